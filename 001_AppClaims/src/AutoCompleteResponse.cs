@@ -1,0 +1,9 @@
+namespace App.Claims
+{
+    /// <summary>
+    /// Search result for Search auto suggest
+    /// </summary>
+    public sealed class AutoCompleteResponse : ListResponse<AutoCompleteSuggestion>
+    {
+    }
+}

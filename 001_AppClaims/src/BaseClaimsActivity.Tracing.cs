@@ -1,0 +1,11 @@
+using System;
+
+namespace App.Claims
+{
+    /// <inheritdoc />
+    internal sealed class StackTraceProvider : IStackTraceProvider
+    {
+        /// <inheritdoc />
+        public string GetStackTrace() => Environment.StackTrace;
+    }
+}

@@ -1,0 +1,22 @@
+#pragma warning disable 1591
+
+namespace Bravavel.Mobile.MyBravavel.Droid {
+    
+    
+    /// <summary>
+    ///  Resource file for the Android application
+    /// </summary>
+    public partial class Resource {
+        
+        public partial class Style {
+            
+            static Style() {
+                global::Android.Runtime.ResourceIdManager.UpdateIdValues();
+            }
+            
+            private Style() {
+            }
+        }
+    }
+}
+#pragma warning restore 1591

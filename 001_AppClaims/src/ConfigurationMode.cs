@@ -1,0 +1,16 @@
+namespace App.Claims
+{
+    /// <summary>
+    /// Environment choice, in order from Local (1) to Production (6), with Default 0.
+    /// </summary>
+    internal enum ConfigurationMode
+    {
+        Default = 0,
+        Local = 1,
+        Development = 2,
+        Test = 3,
+        Staging = 4,
+        PreProduction = 5,
+        Production = 6,
+    }
+}

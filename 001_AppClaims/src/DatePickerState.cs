@@ -1,0 +1,13 @@
+using System;
+
+namespace App.Claims {
+  /// <summary>
+  /// No check ties SelectedDate to lie between MinimumDate and MaximumDate.
+  /// </summary>
+  public sealed class DatePickerState {
+
+    public DateTime MaximumDate {get;set;}
+    public DateTime MinimumDate {get;set;}
+    public DateTime SelectedDate {get;set;}
+  }
+}

@@ -1,0 +1,9 @@
+namespace App.Claims
+{
+    /// <summary>
+    /// Message that carries no data; its type alone is the signal.
+    /// </summary>
+    internal sealed class EmptyMessage : PayloadHolder
+    {
+    }
+}

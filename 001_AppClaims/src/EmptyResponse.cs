@@ -1,0 +1,9 @@
+namespace App.Claims
+{
+    /// <summary>
+    /// Message without any content.
+    /// </summary>
+    internal sealed class EmptyResponse : MessageBase
+    {
+    }
+}

@@ -1,0 +1,9 @@
+namespace App.Claims {
+  /// <summary>
+  /// Pairs an error type with a HashedId, both set by the caller.
+  /// </summary>
+  internal sealed class ErrorDetails {
+    public Toggle2 ErrorType {get;set;}
+    public string HashedId {get;set;}
+  }
+}

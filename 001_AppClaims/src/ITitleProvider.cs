@@ -1,0 +1,10 @@
+namespace App.Claims
+{
+    /// <summary>
+    /// Supplies the title of a screen.
+    /// </summary>
+    public interface ITitleProvider
+    {
+        string GetTitle();
+    }
+}

@@ -1,0 +1,11 @@
+namespace App.Claims
+{
+    /// <summary>
+    /// Handles the next and previous buttons of a wizard.
+    /// </summary>
+    public interface IWizardNavigationHandler
+    {
+        void OnNextPressed();
+        void OnPrevPressed();
+    }
+}

@@ -1,0 +1,22 @@
+namespace App.Claims
+{
+    using Newtonsoft.Json;
+
+    /// <summary>
+    /// Used to deserialize a configuration metadata entry.
+    /// </summary>
+    public sealed class MetadataItem
+    {
+        /// <summary>
+        /// Gets or sets the key.
+        /// </summary>
+        [JsonProperty("key")]
+        public string Key { get; set; }
+
+        /// <summary>
+        /// Gets or sets the value.
+        /// </summary>
+        [JsonProperty("value")]
+        public string Value { get; set; }
+    }
+}

@@ -1,0 +1,18 @@
+using System.Threading.Tasks;
+
+namespace App.Claims
+{
+    public partial class ModalDialogFacade
+    {
+        /// <summary>
+        /// A struct, so copies are independent; assigning Dialog on a copy does not change
+        /// dimDialog.
+        /// </summary>
+        private struct WaitDialog
+        {
+            public AndroidX.AppCompat.App.AlertDialog Dialog { get; set; }
+
+            public TaskCompletionSource<bool> TaskCompletionSource { get; set; }
+        }
+    }
+}

@@ -1,0 +1,295 @@
+using System;
+using Java.Text;
+using Java.Util;
+using Date = Java.Util.Date;
+
+namespace App.Claims
+{
+    public class NativeDateFormatter : DateFormatter2
+    {
+        /// <summary>
+        /// Returns the device's localized short date pattern, or null when no SimpleDateFormat is
+        /// available. The Java wrapper is disposed on every path.
+        /// </summary>
+        protected override string NativeDateFormat
+        {
+            get
+            {
+                SimpleDateFormat simpleDateFormat = (SimpleDateFormat)Android.Text.Format.DateFormat.GetDateFormat(Android.App.Application.Context);
+                try
+                {
+                    return (simpleDateFormat != null) ? simpleDateFormat.ToLocalizedPattern() : null;
+                }
+                finally
+                {
+                    int num;
+                    if ((object)simpleDateFormat != null)
+                    {
+                        num = 0;
+                    }
+                    else
+                    {
+                        num = 1;
+                    }
+                    if (num == 0)
+                    {
+                        simpleDateFormat.Dispose();
+                    }
+                }
+            }
+        }
+
+        /// <summary>
+        /// Null or empty input gives null. Text that fails to parse is also returned as null rather
+        /// than throwing.
+        /// </summary>
+        public override DateTime? ToDateTime(string value, DateFormat2 format = DateFormat2.Short)
+        {
+            if (string.IsNullOrEmpty(value))
+            {
+                return default(DateTime?);
+            }
+            DateFormat dateFormat = CreateDateFormat(format);
+            try
+            {
+                try
+                {
+                    Date date = dateFormat.Parse(value);
+                    try
+                    {
+                        DateTime dateTime = DateExtensions.ToDateTime(date);
+                        // One day is added to the parsed date and the time of day is dropped
+                        // before returning.
+                        dateTime = dateTime.AddDays(1.0);
+                        return new DateTime?(dateTime.Date);
+                    }
+                    finally
+                    {
+                        if ((object)date != null)
+                        {
+                            date.Dispose();
+                        }
+                    }
+                }
+                catch (Exception)
+                {
+                }
+                return default(DateTime?);
+            }
+            finally
+            {
+                if ((object)dateFormat != null)
+                {
+                    dateFormat.Dispose();
+                }
+            }
+        }
+
+        /// <summary>
+        /// Formats using CreateDateFormat. It returns null when the style has no formatter, because
+        /// CreateDateFormat returns null for values outside 1 to 7.
+        /// </summary>
+        public override string FormatDate(DateTime value, DateFormat2 format = DateFormat2.Short)
+        {
+            Date date = DateExtensions.ToJavaDate(value);
+            try
+            {
+                if (object.Equals(date, null))
+                {
+                    return null;
+                }
+                DateFormat dateFormat = CreateDateFormat(format);
+                try
+                {
+                    return (dateFormat != null) ? dateFormat.Format(date) : null;
+                }
+                finally
+                {
+                    int num;
+                    if ((object)dateFormat != null)
+                    {
+                        num = 0;
+                    }
+                    else
+                    {
+                        num = 1;
+                    }
+                    if (num == 0)
+                    {
+                        dateFormat.Dispose();
+                    }
+                }
+            }
+            finally
+            {
+                int num2;
+                if ((object)date != null)
+                {
+                    num2 = 0;
+                }
+                else
+                {
+                    num2 = 1;
+                }
+                if (num2 == 0)
+                {
+                    date.Dispose();
+                }
+            }
+        }
+
+        /// <summary>
+        /// Only the default and Long time formats produce text. Any other TimeFormat gives null.
+        /// </summary>
+        public override string FormatTime(DateTime value, TimeFormat format)
+        {
+            Date date = DateExtensions.ToJavaDate(value);
+            try
+            {
+                if (object.Equals(date, null))
+                {
+                    return null;
+                }
+                DateFormat dateFormat = CreateTimeFormat(format);
+                try
+                {
+                    return (dateFormat != null) ? dateFormat.Format(date) : null;
+                }
+                finally
+                {
+                    int num;
+                    if ((object)dateFormat != null)
+                    {
+                        num = 0;
+                    }
+                    else
+                    {
+                        num = 1;
+                    }
+                    if (num == 0)
+                    {
+                        dateFormat.Dispose();
+                    }
+                }
+            }
+            finally
+            {
+                int num2;
+                if ((object)date != null)
+                {
+                    num2 = 0;
+                }
+                else
+                {
+                    num2 = 1;
+                }
+                if (num2 == 0)
+                {
+                    date.Dispose();
+                }
+            }
+        }
+
+        /// <summary>
+        /// Non-default styles from 1 to 7 use a fixed pattern from GetDateFormat. Other non-default
+        /// values get no formatter. The default style adapts the device's short pattern.
+        /// </summary>
+        private DateFormat CreateDateFormat(DateFormat2 format)
+        {
+            DateFormat dateFormat = null;
+            if (format != default(DateFormat2))
+            {
+                int value = (int)format;
+                if (value >= 1 && value <= 7)
+                {
+                    dateFormat = new SimpleDateFormat(GetDateFormat(format));
+                }
+                return dateFormat;
+            }
+            dateFormat = DateFormat.GetDateInstance(DateFormat.Short);
+            SimpleDateFormat simpleDateFormat = dateFormat as SimpleDateFormat;
+            if ((object)simpleDateFormat == null)
+            {
+                return dateFormat;
+            }
+            string text = simpleDateFormat.ToLocalizedPattern();
+            // Each replacement is guarded by a Contains check, so a pattern that already has the
+            // target token is left unchanged.
+            if (!text.Contains(StringTable3.jvjmajyosmhh(25237)))
+            {
+                text = text.Replace(StringTable3.jvjmajyosmhh(25194), StringTable3.jvjmajyosmhh(25237));
+            }
+            if (!text.Contains(StringTable3.jvjmajyosmhh(25192)))
+            {
+                text = text.Replace(StringTable3.jvjmajyosmhh(26055), StringTable3.jvjmajyosmhh(25192));
+            }
+            // A localized pattern is read, so it must be written back with ApplyLocalizedPattern
+            // rather than ApplyPattern.
+            simpleDateFormat.ApplyLocalizedPattern(text);
+            return dateFormat;
+        }
+
+        /// <summary>
+        /// Both branches start from the device's short time pattern and rewrite tokens in it. The
+        /// order of replacements matters because later steps match the output of earlier ones.
+        /// </summary>
+        private DateFormat CreateTimeFormat(TimeFormat format)
+        {
+            DateFormat dateFormat = null;
+            if (format != default(TimeFormat))
+            {
+                if (format != TimeFormat.Long)
+                {
+                    return dateFormat;
+                }
+                dateFormat = DateFormat.GetTimeInstance(DateFormat.Short);
+                SimpleDateFormat longFormat = dateFormat as SimpleDateFormat;
+                if ((object)longFormat != null)
+                {
+                    string pattern = longFormat.ToLocalizedPattern();
+                    pattern = pattern.Replace(StringTable3.jvjmajyosmhh(25914), StringTable3.jvjmajyosmhh(26072));
+                    if (!pattern.Contains(StringTable3.jvjmajyosmhh(25623)))
+                    {
+                        pattern = pattern.Replace(StringTable3.jvjmajyosmhh(26072), StringTable3.jvjmajyosmhh(25623));
+                    }
+                    if (!pattern.Contains(StringTable3.jvjmajyosmhh(25906)))
+                    {
+                        pattern = pattern.Replace(StringTable3.jvjmajyosmhh(25911), StringTable3.jvjmajyosmhh(25906));
+                    }
+                    // For Long, this token is removed entirely after the other rewrites.
+                    pattern = pattern.Replace(StringTable3.jvjmajyosmhh(25710), "");
+                    longFormat.ApplyLocalizedPattern(pattern);
+                }
+                return dateFormat;
+            }
+            dateFormat = DateFormat.GetTimeInstance(DateFormat.Short);
+            SimpleDateFormat simpleDateFormat = dateFormat as SimpleDateFormat;
+            if ((object)simpleDateFormat == null)
+            {
+                return dateFormat;
+            }
+            string text = simpleDateFormat.ToLocalizedPattern();
+            text = text.Replace(StringTable3.jvjmajyosmhh(26072), StringTable3.jvjmajyosmhh(25914));
+            if (!text.Contains(StringTable3.jvjmajyosmhh(26053)))
+            {
+                text = text.Replace(StringTable3.jvjmajyosmhh(25914), StringTable3.jvjmajyosmhh(26053));
+            }
+            if (!text.Contains(StringTable3.jvjmajyosmhh(25906)))
+            {
+                text = text.Replace(StringTable3.jvjmajyosmhh(25911), StringTable3.jvjmajyosmhh(25906));
+            }
+            if (!text.Contains(StringTable3.jvjmajyosmhh(25705)))
+            {
+                text = text.Replace(StringTable3.jvjmajyosmhh(25710), StringTable3.jvjmajyosmhh(25705));
+            }
+            // If the target token is still missing after the replacement, for example when the
+            // device pattern had neither form, a suffix is appended.
+            if (!text.Contains(StringTable3.jvjmajyosmhh(25705)))
+            {
+                text += StringTable3.jvjmajyosmhh(25708);
+            }
+            simpleDateFormat.ApplyLocalizedPattern(text);
+            return dateFormat;
+        }
+    }
+}

@@ -1,0 +1,12 @@
+namespace App.Claims
+{
+    internal sealed class NoticeWrapper : PayloadHolder
+    {
+        /// <summary>
+        /// Carries only Payload.
+        /// </summary>
+        public NoticeWrapper(object? payload) : base(payload)
+        {
+        }
+    }
+}

@@ -1,0 +1,24 @@
+namespace App.Claims
+{
+    /// <summary>
+    /// Both payloads are optional and default to null, so receivers must handle either one being
+    /// missing.
+    /// </summary>
+    internal sealed class OptionedMessage : MessageBase
+    {
+        private readonly ClaimDetail _context;
+
+        private readonly IRequestIdentified _display;
+
+        public ClaimDetail Context => _context;
+
+        public IRequestIdentified Display => _display;
+
+        public OptionedMessage(object invoker, ClaimDetail context = null, IRequestIdentified display = null)
+            : base(invoker)
+        {
+            _context = context;
+            _display = display;
+        }
+    }
+}

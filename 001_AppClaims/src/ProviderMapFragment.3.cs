@@ -1,0 +1,453 @@
+using System;
+using System.Collections.Generic;
+using System.Collections.Specialized;
+using System.Runtime.CompilerServices;
+using System.Threading.Tasks;
+using Android.Views;
+using Bravavel.Mobile.GarvaRel.Core.Model;
+using Bravavel.Mobile.GarvaRel.Core.Services.DeviceCapabilities;
+using GoogleMapsUtils.Android.Clustering;
+using Microsoft.Maui.ApplicationModel;
+
+namespace App.Claims
+{
+    public partial class ProviderMapFragment : BaseFragment<FindProviderViewModel>, Android.Gms.Maps.GoogleMap.IOnMapLoadedCallback, Android.Runtime.IJavaObject, System.IDisposable, Java.Interop.IJavaPeerable, Android.Gms.Maps.IOnMapReadyCallback, ClusterManager.IOnClusterItemClickListener, ClusterManager.IOnClusterClickListener, Android.Views.View.IOnTouchListener, IBackPressHandler
+    {
+        /// <summary>
+        /// This teardown releases Java peers held by the fragment so the native views, animators,
+        /// map and bitmaps can be collected. Each field is disposed and then nulled, so a second
+        /// call skips work already done.
+        /// </summary>
+        protected override void ReleaseAndroidReferences()
+        {
+
+            // The base release runs first; the map events and the handler wiring are removed next,
+            // before the objects they point to are disposed below.
+            base.ReleaseAndroidReferences();
+            this.DetachMapEvents();
+            this.UnwireEvents();
+            if ((object)this.collapsingToolbar != null)
+            {
+                ((Java.Lang.Object)this.collapsingToolbar).Dispose();
+                this.collapsingToolbar = null;
+            }
+            if ((object)this.appBar != null)
+            {
+                ((Java.Lang.Object)this.appBar).Dispose();
+                this.appBar = null;
+            }
+            if ((object)this.toolbar != null)
+            {
+                ((Java.Lang.Object)this.toolbar).Dispose();
+                this.toolbar = null;
+            }
+            if ((object)this.categoryPanel != null)
+            {
+                ((Java.Lang.Object)this.categoryPanel).Dispose();
+                this.categoryPanel = null;
+            }
+            if ((object)this.providerTypeValue != null)
+            {
+                // The binders and items are cleared and the spinner's adapter is detached before
+                // this adapter is disposed, so the spinner no longer holds a disposed adapter.
+                this.providerTypeValue.ViewBinder = null;
+                this.providerTypeValue.DropDownViewBinder = null;
+                this.providerTypeValue.Items = null;
+                ((Android.Widget.AdapterView<Android.Widget.ISpinnerAdapter>)this.providerTypeSpinner).Adapter = (Android.Widget.ISpinnerAdapter)null;
+                ((Java.Lang.Object)this.providerTypeValue).Dispose();
+                this.providerTypeValue = null;
+            }
+            if ((object)this.providerTypeSpinner != null)
+            {
+                ((Android.Widget.AdapterView<Android.Widget.ISpinnerAdapter>)this.providerTypeSpinner).Adapter = (Android.Widget.ISpinnerAdapter)null;
+                ((Android.Views.View)this.providerTypeSpinner).SetOnTouchListener((Android.Views.View.IOnTouchListener)null);
+                ((Java.Lang.Object)this.providerTypeSpinner).Dispose();
+                this.providerTypeSpinner = null;
+            }
+            if ((object)this.searchTermValue != null)
+            {
+                this.searchTermValue.ViewBinder = null;
+                this.searchTermValue.DropDownViewBinder = null;
+                this.searchTermValue.Items = null;
+                ((Android.Widget.AdapterView<Android.Widget.ISpinnerAdapter>)this.positionSpinner).Adapter = (Android.Widget.ISpinnerAdapter)null;
+                ((Java.Lang.Object)this.searchTermValue).Dispose();
+                this.searchTermValue = null;
+            }
+            if ((object)this.positionSpinner != null)
+            {
+                ((Android.Widget.AdapterView<Android.Widget.ISpinnerAdapter>)this.positionSpinner).Adapter = (Android.Widget.ISpinnerAdapter)null;
+                ((Android.Views.View)this.positionSpinner).SetOnTouchListener((Android.Views.View.IOnTouchListener)null);
+                ((Java.Lang.Object)this.positionSpinner).Dispose();
+                this.positionSpinner = null;
+            }
+            if ((object)this.emptyView != null)
+            {
+                ((Java.Lang.Object)this.emptyView).Dispose();
+                this.emptyView = null;
+            }
+            if ((object)this.memberBadge != null)
+            {
+                ((Java.Lang.Object)this.memberBadge).Dispose();
+                this.memberBadge = null;
+            }
+            if ((object)this.contentRoot != null)
+            {
+                ((Java.Lang.Object)this.contentRoot).Dispose();
+                this.contentRoot = null;
+            }
+            if ((object)this.expandAnimator != null)
+            {
+                // The update handler is removed and the animator cancelled before disposal, so no
+                // update callback reaches this fragment during or after teardown.
+                this.expandAnimator.Update -= new EventHandler<Android.Animation.ValueAnimator.AnimatorUpdateEventArgs>(this.OnAnimationUpdate);
+                ((Android.Animation.Animator)this.expandAnimator).Cancel();
+                ((Java.Lang.Object)this.expandAnimator).Dispose();
+                this.expandAnimator = null;
+            }
+            if ((object)this.collapseAnimator != null)
+            {
+                this.collapseAnimator.Update -= new EventHandler<Android.Animation.ValueAnimator.AnimatorUpdateEventArgs>(this.OnAnimationUpdate);
+                ((Android.Animation.Animator)this.collapseAnimator).Cancel();
+                ((Java.Lang.Object)this.collapseAnimator).Dispose();
+                this.collapseAnimator = null;
+            }
+            if ((object)this.fadeInAnimator != null)
+            {
+                // Cancel comes before the start handler is removed, so any handler run caused by
+                // the cancel still reaches a live fragment.
+                this.fadeInAnimator.Cancel();
+                this.fadeInAnimator.AnimationStart -= new EventHandler(this.OnExpandAnimationStart);
+                ((Java.Lang.Object)this.fadeInAnimator).Dispose();
+                this.fadeInAnimator = null;
+            }
+            if ((object)this.fadeOutAnimator != null)
+            {
+                this.fadeOutAnimator.Cancel();
+                this.fadeOutAnimator.AnimationStart -= new EventHandler(this.OnCollapseAnimationStart);
+                ((Java.Lang.Object)this.fadeOutAnimator).Dispose();
+                this.fadeOutAnimator = null;
+            }
+            if ((object)this.emptyStateText != null)
+            {
+                ((Java.Lang.Object)this.emptyStateText).Dispose();
+                this.emptyStateText = null;
+            }
+            if ((object)this.headerDivider != null)
+            {
+                ((Java.Lang.Object)this.headerDivider).Dispose();
+                this.headerDivider = null;
+            }
+            if ((object)this.filterPanel != null)
+            {
+                ((Java.Lang.Object)this.filterPanel).Dispose();
+                this.filterPanel = null;
+            }
+            if ((object)this.mapToggleButton != null)
+            {
+                ((Java.Lang.Object)this.mapToggleButton).Dispose();
+                this.mapToggleButton = null;
+            }
+            if ((object)this.floatingControls != null)
+            {
+                ((Java.Lang.Object)this.floatingControls).Dispose();
+                this.floatingControls = null;
+            }
+            if ((object)this.EmptyStateView != null)
+            {
+                ((Java.Lang.Object)this.EmptyStateView).Dispose();
+                this.EmptyStateView = null;
+            }
+            if ((object)this.bottomSheet != null)
+            {
+                ((Java.Lang.Object)this.bottomSheet).Dispose();
+                this.bottomSheet = null;
+            }
+            if ((object)this.providerListAdapter != null)
+            {
+                this.providerListAdapter.InteractionChanged -= new EventHandler<bool>(this.SetMapInteractive);
+               ((Java.Lang.Object)this.providerListAdapter).Dispose();
+                this.providerListAdapter = null;
+            }
+            if ((object)this.resultCountText != null)
+            {
+                ((Java.Lang.Object)this.resultCountText).Dispose();
+                this.resultCountText = null;
+            }
+            if ((object)this.ResultsList != null)
+            {
+               ((Java.Lang.Object)this.ResultsList).Dispose();
+                this.ResultsList = null;
+            }
+            if ((object)this.mapPanel != null)
+            {
+               ((Java.Lang.Object)this.mapPanel).Dispose();
+                this.mapPanel = null;
+            }
+            if ((object)this.clusterManager != null)
+            {
+                // Locking on the cluster manager matches the lock in WireMapListeners, so disposal
+                // cannot run between that null check and the listener assignment.
+                lock (this.clusterManager)
+                {
+                    ((Java.Lang.Object)this.clusterManager).Dispose();
+                    this.clusterManager = null;
+                }
+            }
+            if ((object)this.transitionSet != null)
+            {
+                ((Android.Animation.Animator)this.transitionSet).Cancel();
+                ((Java.Lang.Object)this.transitionSet).Dispose();
+                this.transitionSet = null;
+            }
+            if (this.searchAreaPolygons != null)
+            {
+                // Each polygon is a separate Java peer and has to be disposed one by one; nulling
+                // the list alone would not release them.
+                foreach (Android.Gms.Maps.Model.Polygon polygon in this.searchAreaPolygons)
+                {
+                    ((Java.Lang.Object)polygon).Dispose();
+                }
+                this.searchAreaPolygons = null;
+            }
+            if ((object)this.MapFragment != null)
+            {
+                ((Java.Lang.Object)this.MapFragment).Dispose();
+                this.MapFragment = null;
+            }
+            if ((object)this.googleMap != null)
+            {
+                // The map-loaded callback is cleared so the map cannot call back into this
+                // fragment after it is gone.
+                this.googleMap.SetOnMapLoadedCallback((Android.Gms.Maps.GoogleMap.IOnMapLoadedCallback)null);
+                ((Java.Lang.Object)this.googleMap).Dispose();
+                this.googleMap = null;
+            }
+            if ((object)this.MapOverlayView != null)
+            {
+                ((Java.Lang.Object)this.MapOverlayView).Dispose();
+                this.MapOverlayView = null;
+            }
+            if ((object)this.resultsAdapter != null)
+            {
+                ((Java.Lang.Object)this.resultsAdapter).Dispose();
+                this.resultsAdapter = null;
+            }
+            if ((object)this.suburbInput != null)
+            {
+                ((Java.Lang.Object)this.suburbInput).Dispose();
+                this.suburbInput = null;
+            }
+            // Pending cluster and item are plain disposables, not Java views, so they are disposed
+            // directly without the cast.
+            if (this.PendingCluster != null)
+            {
+                this.PendingCluster.Dispose();
+                this.PendingCluster = null;
+            }
+            if (this.PendingItem != null)
+            {
+                this.PendingItem.Dispose();
+                this.PendingItem = null;
+            }
+            if (this.PartnershipMarkerIcons != null)
+            {
+                // Each marker icon is disposed, then the dictionary is emptied rather than nulled,
+                // so later code that uses the map still finds an empty dictionary instead of null.
+                foreach (KeyValuePair<PartnershipType, Android.Gms.Maps.Model.BitmapDescriptor> current in this.PartnershipMarkerIcons)
+                {
+                    ((Java.Lang.Object)current.Value).Dispose();
+                }
+                Dictionary<PartnershipType, Android.Gms.Maps.Model.BitmapDescriptor> bitmapDescriptors = this.PartnershipMarkerIcons;
+                if (bitmapDescriptors != null)
+                    bitmapDescriptors.Clear();
+            }
+            if ((object)this.filterSpinner != null)
+            {
+                ((Java.Lang.Object)this.filterSpinner).Dispose();
+                this.filterSpinner = null;
+            }
+            if ((object)this.providerFilterValue != null)
+            {
+                ((Java.Lang.Object)this.providerFilterValue).Dispose();
+                this.providerFilterValue = null;
+            }
+            if ((object)this.windowInsets != null)
+            {
+                ((Java.Lang.Object)this.windowInsets).Dispose();
+                this.windowInsets = null;
+            }
+            if ((object)this.mapViewState != null)
+            {
+                this.mapViewState.Dispose();
+                this.mapViewState = null;
+            }
+            if ((object)this.clusterAlgorithm != null)
+            {
+               ((System.IDisposable)this.clusterAlgorithm).Dispose();
+                this.clusterAlgorithm = null;
+            }
+            // The activity's action bar is cleared so it no longer refers to the toolbar disposed
+            // above. If the host is not an AppCompatActivity, there is nothing to clear.
+            AndroidX.AppCompat.App.AppCompatActivity appCompatActivity1 = this.Activity as AndroidX.AppCompat.App.AppCompatActivity;
+            if ((object)appCompatActivity1 == null)
+                return;
+            appCompatActivity1.SetSupportActionBar((AndroidX.AppCompat.Widget.Toolbar)null);
+        }
+
+        /// <summary>
+        /// Defaults to no animation. The refresh state is captured first; if the map is missing or
+        /// no search is pending, nothing is scheduled.
+        /// </summary>
+        private void ScheduleLocationRefresh(Position position, float zoomLevel, bool animate = false)
+        {
+            LocationRefreshClosure refresh = new LocationRefreshClosure();
+            refresh.Position = position;
+            refresh.ZoomLevel = zoomLevel;
+            refresh.Animate = animate;
+            refresh.Owner = this;
+            if ((object)this.googleMap == null || !this.HasPendingSearch)
+                return;
+            // The camera is marked as set before the async load is queued, so code that checks
+            // isCameraSet treats the move as done right away.
+            this.isCameraSet = true;
+            // Practices load on the main thread, because map and view calls made inside the
+            // refresh need the UI thread.
+            MainThread.InvokeOnMainThreadAsync(new Func<Task>(refresh.LoadPracticesAsync));
+        }
+
+        private Task RefreshAsync()
+        {
+            // This starts a hand-built async state machine. A State of -1 means "not started", and
+            // Start runs it synchronously up to its first await.
+            MapLoader loader = default;
+            loader.Builder = AsyncTaskMethodBuilder.Create();
+            loader.Owner = this;
+            loader.State = -1;
+            loader.Builder.Start(ref loader);
+            return loader.Builder.Task;
+        }
+
+        /// <summary>
+        /// Returns false at once when there is no map or no position; otherwise the result arrives
+        /// once the bounds check has run on the main thread.
+        /// </summary>
+        private Task<bool> TryMoveToPositionAsync(Position position)
+        {
+            PositionBoundsCheck boundsCheck = new PositionBoundsCheck();
+            boundsCheck.owner = this;
+            boundsCheck.position = position;
+            if ((object)this.googleMap == null || boundsCheck.position == null)
+                return Task.FromResult<bool>(false);
+            // The completion source is created only after the early return, so the false path
+            // never allocates one.
+            boundsCheck.completion = new TaskCompletionSource<bool>();
+            // BeginInvoke queues the check and returns at once; the caller awaits the completion
+            // task, which the check sets when it finishes.
+            MainThread.BeginInvokeOnMainThread(new Action(boundsCheck.CheckPositionInBounds));
+            return boundsCheck.completion.Task;
+        }
+
+        /// <summary>
+        /// Every subscription here must have a matching removal in UnwireEvents, or the view model
+        /// keeps this fragment alive through its handlers.
+        /// </summary>
+        private void WireEvents()
+        {
+            this.suburbInput.ItemClick += new EventHandler<Android.Widget.AdapterView.ItemClickEventArgs>(this.OnSuburbSelected);
+            ((View)this.mapToggleButton).Click += new EventHandler(this.OnSearchRequested);
+            ((View)this.suburbInput).Click += new EventHandler(this.OnPanelRefresh);
+            ((View)this.collapsingToolbar).Click += new EventHandler(this.OnSnackBarDismissed);
+            this.providerListAdapter.InteractionChanged += new EventHandler<bool>(this.SetMapInteractive);
+            ((View)this.emptyStateText).Click += new EventHandler(this.OnToggleClicked);
+            this.toolbar.NavigationClick += new EventHandler<AndroidX.AppCompat.Widget.Toolbar.NavigationClickEventArgs>(this.OnNavigationClicked);
+            ((Android.Widget.TextView)this.suburbInput).EditorAction += new EventHandler<Android.Widget.TextView.EditorActionEventArgs>(this.OnSuburbEditorAction);
+            // View model events outlive the fragment's views, which is why they are the most
+            // important ones to unwire.
+            ViewModel.FilterChanged += new EventHandler<SearchStateContainer>(this.OnViewModelStateChanged);
+            ViewModel.SuburbChanged += new EventHandler<PracticeSelectedArgs>(this.OnPracticesChanged);
+            ViewModel.ResultsChanged += new EventHandler<EventArgs>(this.OnViewModelRefreshed);
+            ViewModel.SearchCleared += new EventHandler<EventArgs>(this.OnResultsChanged);
+            ViewModel.PracticeSelected += new EventHandler<Practice>(this.OnPracticeSelected);
+            ViewModel.ListResults.CollectionChanged += new NotifyCollectionChangedEventHandler(this.OnResultsCollectionChanged);
+            // The fragment itself is the touch listener for both spinners, and the
+            // null-conditional skips a spinner that is absent.
+            this.providerTypeSpinner?.SetOnTouchListener((View.IOnTouchListener)this);
+            this.positionSpinner?.SetOnTouchListener((View.IOnTouchListener)this);
+        }
+
+        /// <summary>
+        /// Most view handlers are removed only when their view exists, so this can run after some
+        /// views have already been released.
+        /// </summary>
+        private void UnwireEvents()
+        {
+            if ((object)this.suburbInput != null)
+            {
+                this.suburbInput.ItemClick -= new EventHandler<Android.Widget.AdapterView.ItemClickEventArgs>(this.OnSuburbSelected);
+                ((View)this.suburbInput).Click -= new EventHandler(this.OnPanelRefresh);
+            }
+            if ((object)this.mapToggleButton != null)
+                ((View)this.mapToggleButton).Click -= new EventHandler(this.OnSearchRequested);
+            if ((object)this.collapsingToolbar != null)
+                ((View)this.collapsingToolbar).Click -= new EventHandler(this.OnSnackBarDismissed);
+            if ((object)this.providerListAdapter != null)
+                this.providerListAdapter.InteractionChanged -= new EventHandler<bool>(this.SetMapInteractive);
+            if ((object)this.emptyStateText != null)
+                ((View)this.emptyStateText).Click -= new EventHandler(this.OnToggleClicked);
+            ViewModel.FilterChanged -= new EventHandler<SearchStateContainer>(this.OnViewModelStateChanged);
+            ViewModel.SuburbChanged -= new EventHandler<PracticeSelectedArgs>(this.OnPracticesChanged);
+            ViewModel.ResultsChanged -= new EventHandler<EventArgs>(this.OnViewModelRefreshed);
+            ViewModel.SearchCleared -= new EventHandler<EventArgs>(this.OnResultsChanged);
+            ViewModel.PracticeSelected -= new EventHandler<Practice>(this.OnPracticeSelected);
+            ViewModel.ListResults.CollectionChanged -= new NotifyCollectionChangedEventHandler(this.OnResultsCollectionChanged);
+            ((Android.Widget.TextView)this.suburbInput).EditorAction -= new EventHandler<Android.Widget.TextView.EditorActionEventArgs>(this.OnSuburbEditorAction);
+            this.providerTypeSpinner?.SetOnTouchListener((View.IOnTouchListener)null);
+            this.positionSpinner?.SetOnTouchListener((View.IOnTouchListener)null);
+            this.toolbar.NavigationClick -= new EventHandler<AndroidX.AppCompat.Widget.Toolbar.NavigationClickEventArgs>(this.OnNavigationClicked);
+            // ObjectDisposedException is swallowed because the root view's managed peer may
+            // already be disposed by the time this runs, and a dead observer cannot fire the
+            // handler anyway.
+            try
+            {
+                // The root is copied to a local so the null check and the observer read use the
+                // same reference.
+                View contentRoot = this.contentRoot;
+                if ((contentRoot != null ? contentRoot.ViewTreeObserver : (ViewTreeObserver)null) != null)
+                    ((View)this.contentRoot).ViewTreeObserver.GlobalLayout -= new EventHandler(this.OnGlobalLayout);
+            }
+            catch (ObjectDisposedException)
+            {
+            }
+        }
+
+        /// <summary>
+        /// The map and cluster listeners are wired only once a map exists and a search is pending.
+        /// </summary>
+        private void WireMapListeners()
+        {
+            // The isLoading flag guards against double subscription: C# events accept the same
+            // handler twice, so without it each call would add another copy of the map click and
+            // camera handlers.
+            if ((object)this.googleMap == null || !this.HasPendingSearch || this.isLoading)
+                return;
+            // The flag is set before subscribing, so a re-entrant call returns early.
+            this.isLoading = true;
+            this.googleMap.MapClick += new EventHandler<Android.Gms.Maps.GoogleMap.MapClickEventArgs>(this.OnMapClick);
+            this.googleMap.CameraChange += new EventHandler<Android.Gms.Maps.GoogleMap.CameraChangeEventArgs>(this.OnCameraChanged);
+            this.googleMap.CameraMoveStarted += new EventHandler<Android.Gms.Maps.GoogleMap.CameraMoveStartedEventArgs>(this.HandleCameraMoveStarted);
+            // Without a cluster manager the camera and click events stay wired, but marker and
+            // info window clicks are left as they were.
+            if ((object)this.clusterManager == null)
+                return;
+            // The cluster manager is locked here and again where it is disposed, so these two
+            // listeners are set while the manager is still a live object.
+            lock (this.clusterManager)
+            {
+                // The cluster manager handles info window and marker clicks for the map, which
+                // routes them to its cluster and item listeners.
+                this.googleMap.SetOnInfoWindowClickListener((Android.Gms.Maps.GoogleMap.IOnInfoWindowClickListener)this.clusterManager);
+                this.googleMap.SetOnMarkerClickListener((Android.Gms.Maps.GoogleMap.IOnMarkerClickListener)this.clusterManager);
+            }
+        }
+    }
+}

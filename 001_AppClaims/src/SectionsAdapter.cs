@@ -1,0 +1,114 @@
+using System.Collections.Generic;
+using Android.Content;
+using Android.Views;
+using Android.Widget;
+
+namespace App.Claims
+{
+    public class SectionsAdapter : GroupedAdapter<RedirectSection, RedirectItem>
+    {
+        /// <summary>
+        /// A negative value is kept apart from the view types the base class returns.
+        /// </summary>
+        private const int HeaderViewType = -1999;
+
+        /// <summary>
+        /// Start maps to -1, which means no icon, so its image view keeps the layout's own image.
+        /// </summary>
+        private static readonly Dictionary<FormStep, int> IconsMap = new Dictionary<FormStep, int>()
+        {
+            { FormStep.Start, -1 },
+            { FormStep.Verify, 2131231053 },
+            { FormStep.Close, 2131231151 },
+            { FormStep.Submit, 2131231096 },
+            { FormStep.Confirm, 2131231095 },
+            { FormStep.Complete, 2131231118 },
+        };
+
+        private LayoutInflater layoutInflater;
+
+        public SectionsAdapter(Context context)
+        {
+            layoutInflater = LayoutInflater.From(context);
+        }
+
+        public void ClearSelection()
+        {
+            SelectedItem = null;
+        }
+
+        /// <summary>
+        /// A section whose SectionType is the default value is drawn with the header layout; every
+        /// other position uses the base type.
+        /// </summary>
+        public override int GetItemViewType(int position)
+        {
+            RedirectSection section = GetSectionForPosition(position);
+            return section.SectionType == default ? HeaderViewType : base.GetItemViewType(position);
+        }
+
+        protected override ChoiceViewHolder CreateSectionViewHolder(ViewGroup parent, int viewType)
+        {
+            return new ChoiceViewHolder(
+                layoutInflater.Inflate(viewType == HeaderViewType ? 2131558670 : 2131558673, parent, false));
+        }
+
+        protected override ChoiceViewHolder CreateRowViewHolder(ViewGroup parent, int viewType)
+        {
+            return new ChoiceViewHolder(layoutInflater.Inflate(2131558672, parent, false));
+        }
+
+        protected override void BindSectionViewHolder(ChoiceViewHolder holder, RedirectSection drawerGroup, int groupIndex)
+        {
+            var groupTextView = holder.FindView<TextView>(2131362995);
+            var groupImageView = holder.FindView<ImageView>(2131362994);
+            var activeGroupIndicatorView = holder.FindView<View>(2131363695);
+
+            if (activeGroupIndicatorView is not null)
+            {
+                // Only the first group shows the active indicator; other groups hide it, so a
+                // reused holder does not keep a stale indicator.
+                activeGroupIndicatorView.Visibility = groupIndex == 0 ? ViewStates.Visible : ViewStates.Gone;
+            }
+
+            if (groupTextView is not null)
+            {
+                groupTextView.Text = drawerGroup.Title;
+            }
+
+            // An icon with no map entry leaves the image unchanged, so a recycled holder may still
+            // show the icon from its last binding.
+            if (!IconsMap.ContainsKey(drawerGroup.Icon))
+            {
+                return;
+            }
+
+            var drawableResource = IconsMap[drawerGroup.Icon];
+
+            if (groupImageView is not null && drawableResource > 0)
+            {
+                groupImageView.SetImageResource(drawableResource);
+            }
+        }
+
+        protected override void BindRowViewHolder(ChoiceViewHolder holder, RedirectSection section, RedirectItem row, int groupIndex, int childIndex)
+        {
+            holder.FindView<TextView>(2131362992).Text = row.Title;
+        }
+
+        /// <summary>
+        /// The inflater is released before the base dispose, and a second call finds it already
+        /// null.
+        /// </summary>
+        protected override void Dispose(bool disposing)
+        {
+            if (layoutInflater != null)
+            {
+                layoutInflater.Dispose();
+                layoutInflater = null;
+            }
+
+            base.Dispose(disposing);
+        }
+    }
+}

@@ -1,0 +1,15 @@
+namespace App.Claims
+{
+    internal sealed class TextWrapper : PayloadHolder
+    {
+        /// <summary>
+        /// The text is stored as given.
+        /// </summary>
+        public TextWrapper(object? payload, string text) : base(payload)
+        {
+            Text = text;
+        }
+
+        public string Text { get; }
+    }
+}

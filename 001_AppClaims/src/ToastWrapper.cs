@@ -1,0 +1,12 @@
+namespace App.Claims
+{
+    internal sealed class ToastWrapper : PayloadHolder
+    {
+        /// <summary>
+        /// Carries only Payload.
+        /// </summary>
+        public ToastWrapper(object? payload) : base(payload)
+        {
+        }
+    }
+}

@@ -1,0 +1,12 @@
+internal delegate void _JniMarshal_PPLL_V (nint jnienv, nint klass, nint p0, nint p1);
+internal delegate void _JniMarshal_PPLZL_V (nint jnienv, nint klass, nint p0, bool p1, nint p2);
+internal delegate int _JniMarshal_PPL_I (nint jnienv, nint klass, nint p0);
+internal delegate nint _JniMarshal_PPL_L (nint jnienv, nint klass, nint p0);
+internal delegate void _JniMarshal_PPL_V (nint jnienv, nint klass, nint p0);
+internal delegate bool _JniMarshal_PPL_Z (nint jnienv, nint klass, nint p0);
+internal delegate void _JniMarshal_PPZ_V (nint jnienv, nint klass, bool p0);
+internal delegate int _JniMarshal_PP_I (nint jnienv, nint klass);
+internal delegate long _JniMarshal_PP_J (nint jnienv, nint klass);
+internal delegate nint _JniMarshal_PP_L (nint jnienv, nint klass);
+internal delegate void _JniMarshal_PP_V (nint jnienv, nint klass);
+internal delegate bool _JniMarshal_PP_Z (nint jnienv, nint klass);
