@@ -4,7 +4,7 @@ namespace App.Claims {
     /// time any field of this class is read, and they keep those values for the rest of the
     /// process.
     /// </summary>
-    internal static class StringTable {
+    internal static class StringTable2 {
         /// <summary>
         /// Every field in this class is assigned only in the static constructor below. Because the
         /// fields are readonly, no other code can replace a text after it has been loaded.
@@ -204,7 +204,7 @@ namespace App.Claims {
         /// too. A readonly string left unassigned stays null, and nothing in this class checks for
         /// that.
         /// </summary>
-        static StringTable() {
+        static StringTable2() {
             // Each field is tied to a fixed number in the app's string store. Only that number
             // decides which text a field holds, not the field's name or its position in this list.
             // The numbers are not in ascending order, and they do not need to be, because each

@@ -426,6 +426,8 @@ namespace App.Claims
 		/// field of this class then throws that same exception again, for as long as the process
 		/// runs, so one bad entry makes the whole table unusable.
 		/// </summary>
+		public static string Get(int id) => StringTable3.Get(id);
+
 		static StringTable()
 		{
 			// Each assignment ties one field to one integer key passed to StringTable3.Get. The

@@ -1,0 +1,1 @@
+namespace Java.Lang { public class Object { } }
