@@ -1,1 +1,0 @@
-namespace Java.Lang { public class Object { } }
