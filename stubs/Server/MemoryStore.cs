@@ -1,0 +1,252 @@
+// The server's state, in memory: accounts that can sign in, memberships, sessions and sign-in grants.
+// Seeded with one membership of three people; routes read and change it under lock (store).
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using Stubs.Server.Models;
+
+namespace Stubs.Server
+{
+    public sealed class Account
+    {
+        public Guid Oid { get; set; }
+
+        public string Username { get; set; }
+
+        public string Password { get; set; }
+
+        public string Email { get; set; }
+
+        public string Mobile { get; set; }
+
+        public long PersonId { get; set; }
+
+        public long MembershipNumber { get; set; }
+
+        public int Suffix { get; set; }
+    }
+
+    public sealed class Session
+    {
+        public Guid Id { get; set; }
+
+        public Guid Oid { get; set; }
+
+        public long MembershipNumber { get; set; }
+
+        public int Suffix { get; set; }
+
+        public string Platform { get; set; }
+
+        public string Version { get; set; }
+
+        public DateTimeOffset Created { get; set; }
+    }
+
+    public sealed class SignInGrant
+    {
+        public Guid Oid { get; set; }
+
+        public string ClientId { get; set; }
+
+        public string RedirectUri { get; set; }
+
+        public string Scope { get; set; }
+
+        public string Nonce { get; set; }
+
+        public string CodeChallenge { get; set; }
+
+        public string CodeChallengeMethod { get; set; }
+
+        public Guid SessionIdentifier { get; set; }
+
+        public DateTimeOffset AuthTime { get; set; }
+
+        public DateTimeOffset Expires { get; set; }
+    }
+
+    public sealed class MemoryStore
+    {
+        public const string TestUsername = "alex.sample@insurer.example";
+        public const string TestPassword = "Sample-Pass1";
+        public const long TestMembershipNumber = 40012345;
+        public const int TestSuffix = 1;
+
+        public List<Account> Accounts { get; } = new List<Account>();
+
+        public Dictionary<long, MembershipInfo> Memberships { get; } = new Dictionary<long, MembershipInfo>();
+
+        public Dictionary<Guid, Session> Sessions { get; } = new Dictionary<Guid, Session>();
+
+        public Dictionary<string, SignInGrant> AuthorizationCodes { get; } = new Dictionary<string, SignInGrant>();
+
+        public Dictionary<string, SignInGrant> RefreshTokens { get; } = new Dictionary<string, SignInGrant>();
+
+        public CardConfiguration Configuration { get; set; }
+
+        public PinningConfiguration Pinning { get; set; }
+
+        public MemoryStore()
+        {
+            Seed();
+        }
+
+        public Account FindAccount(string username, string password) =>
+            Accounts.FirstOrDefault(a => string.Equals(a.Username, username, StringComparison.OrdinalIgnoreCase) && a.Password == password);
+
+        public Account FindAccount(Guid oid) => Accounts.FirstOrDefault(a => a.Oid == oid);
+
+        public MembershipInfo FindMembership(Account account, long membershipNumber, int suffix) =>
+            account != null && account.MembershipNumber == membershipNumber && account.Suffix == suffix
+                && Memberships.TryGetValue(membershipNumber, out var membership) ? membership : null;
+
+        private void Seed()
+        {
+            var today = DateTime.UtcNow.Date;
+            var joined = new DateTime(2015, 7, 1, 0, 0, 0, DateTimeKind.Utc);
+            var paidTo = new DateTime(today.Year, today.Month, 1, 0, 0, 0, DateTimeKind.Utc).AddMonths(1);
+
+            var member = new PersonDetails { PersonSuffix = 1, PersonId = 700101, FullName = "Alex Sample", Gender = "Female", IsOver17 = true, DateOfBirth = new DateTime(1984, 3, 12, 0, 0, 0, DateTimeKind.Utc) };
+            var partner = new PersonDetails { PersonSuffix = 2, PersonId = 700102, FullName = "Sam Sample", Gender = "Male", IsOver17 = true, DateOfBirth = new DateTime(1982, 11, 2, 0, 0, 0, DateTimeKind.Utc) };
+            var child = new PersonDetails { PersonSuffix = 3, PersonId = 700103, FullName = "Riley Sample", Gender = "Female", IsOver17 = false, DateOfBirth = new DateTime(2016, 5, 20, 0, 0, 0, DateTimeKind.Utc) };
+
+            Accounts.Add(new Account
+            {
+                Oid = new Guid("6b0d1c52-3f7e-4a8e-9a53-2d5c1e7f4b10"),
+                Username = TestUsername,
+                Password = TestPassword,
+                Email = TestUsername,
+                Mobile = "0491570110",
+                PersonId = member.PersonId.Value,
+                MembershipNumber = TestMembershipNumber,
+                Suffix = TestSuffix,
+            });
+
+            Memberships[TestMembershipNumber] = new MembershipInfo
+            {
+                MembershipId = TestMembershipNumber,
+                MembershipSuffix = TestSuffix,
+                HashedMembershipIdentifier = "c2FtcGxlLW1lbWJlcnNoaXAtNDAwMTIzNDU=",
+                LoggedInPersonId = member.PersonId,
+                ContributorPersonId = member.PersonId,
+                LoggedInPerson = member,
+                PersonsCovered = new[] { member, partner, child },
+                MembershipStatus = "COVERED",
+                IsCorporatePayrollDeduction = false,
+                IsOverseasMembership = false,
+                IsInArrears = false,
+                IsPackagedProduct = true,
+                Permissions = new[]
+                {
+                    "AccessClaims", "AccessInbox", "AccessPayment", "AccessOffers", "AccessExtrasUsage", "MakeClaim",
+                    "EstimateExtrasBenefit", "DownloadMyStatements", "AccessPeopleCovered", "UpdateContactDetails",
+                    "FindProvider", "FieldCurrentCover", "FieldCoverUntil", "FieldNextPaymentDate", "FieldPaymentType",
+                    "FieldPremium", "FieldFamilyType", "FieldMemberSince", "AccountNav", "SetClaimAuthority",
+                },
+                ContactInformation = new ContactDetails
+                {
+                    Addresses = new[]
+                    {
+                        new Address
+                        {
+                            AddressLine1 = "12 Example Street", Suburb = "Carlton", State = "VIC", PostCode = "3053", CountryCode = "AU",
+                            IsMembershipLevel = true, AddressType = "Residential", ContactId = 880001, PersonId = member.PersonId.Value,
+                            IsValid = true, IsInUse = true, IsPreferred = true, StartDate = joined, IsLoggedInUsers = true,
+                        },
+                    },
+                    Contacts = new[]
+                    {
+                        new PersonContact
+                        {
+                            ContactType = "Email", Detail = TestUsername, ContactId = 880002, PersonId = member.PersonId.Value,
+                            IsValid = true, IsInUse = true, IsPreferred = true, StartDate = joined, IsLoggedInUsers = true,
+                        },
+                        new PersonContact
+                        {
+                            ContactType = "Mobile", Detail = "0491570110", CountryIsdCode = "61", ContactId = 880003, PersonId = member.PersonId.Value,
+                            IsValid = true, IsInUse = true, IsPreferred = true, StartDate = joined, IsLoggedInUsers = true,
+                        },
+                    },
+                },
+                Cover = new PolicyDetails
+                {
+                    MembershipStartDate = joined,
+                    FundId = 1,
+                    State = "VIC",
+                    PackageCode = "GHE",
+                    PackageName = "Gold Hospital and Extras",
+                    FamilyType = "FAMILY",
+                    TotalAmount = 5412.60,
+                    MonthlyAmount = 451.05,
+                    StartDate = new DateTime(today.Year, 1, 1, 0, 0, 0, DateTimeKind.Utc),
+                    RateRebate = 24.608,
+                    Rebate = 24.608,
+                    RebateAsString = "24.608%",
+                    DatePaidFrom = paidTo.AddMonths(-1),
+                    DatePaidTo = paidTo,
+                    PaymentFrequency = "Monthly",
+                    AccessibleToEstimates = true,
+                    AccessibleToLimits = true,
+                    AccessibleToTaxStatement = true,
+                    RebateIsRegistered = true,
+                    SelectedServicesAvailable = true,
+                    ProductDetailsForCover = new ProductSelection
+                    {
+                        HospitalProduct = new ProductOption { OptId = "H100", Name = "Gold Hospital", CoverLevel = "Top", Excess = 500, Amount = "312.40", CoverDescription = "Gold hospital cover" },
+                        AncillaryProduct = new ProductOption { OptId = "A200", Name = "Top Extras", CoverLevel = "Top", Amount = "138.65", CoverDescription = "Top extras cover", ExtraPaidBack = "70%" },
+                        HasCoPayment = "false",
+                        Excess = 500,
+                        PackageOnSale = true,
+                        HospitalOptId = "H100",
+                        AncillaryOptId = "A200",
+                        HasHospitalAndExtras = true,
+                        AncillaryProductExists = true,
+                    },
+                },
+                Financials = new PaymentDetails
+                {
+                    DirectDebit = new PaymentAccount
+                    {
+                        AccountType = "Bank", FinancialAccountType = "BANK", Bsb = "063000", AccountName = "A Sample", AccountNumber = "****5678",
+                        Institute = new BankInstitute { Bsb = "063000", Name = "Example Bank", Address = "1 Bank Place, Melbourne VIC" },
+                        ScheduleProcessDate = paidTo, AuthorityProvided = true,
+                    },
+                    DirectCredit = new PaymentAccount
+                    {
+                        AccountType = "Bank", FinancialAccountType = "BANK", Bsb = "063000", AccountName = "A Sample", AccountNumber = "****5678",
+                        Institute = new BankInstitute { Bsb = "063000", Name = "Example Bank", Address = "1 Bank Place, Melbourne VIC" },
+                        AuthorityProvided = true,
+                    },
+                    PremiumAmount = 451.05m,
+                    DatePaidFrom = paidTo.AddMonths(-1),
+                    DatePaidTo = paidTo,
+                    PremiumDateTo = paidTo,
+                    Frequency = "Monthly",
+                    PaymentSchedule = paidTo,
+                    PaymentType = "DIRECT_DEBIT",
+                },
+                MembershipPaymentDetails = new CoverPremiumDetails
+                {
+                    CurrentCoverEffectiveDate = new DateTime(today.Year, 1, 1, 0, 0, 0, DateTimeKind.Utc),
+                    CoveredUntilDate = paidTo,
+                    LastPaymentReceivedDate = paidTo.AddMonths(-1),
+                    PaymentFrequency = "Monthly",
+                    CertifiedEntryAgeOfContributor = "31",
+                    CertifiedEntryAgeOfPartner = "33",
+                    Premium = 451.05m,
+                },
+                ConnectedCareItems = new ConnectedCare[0],
+            };
+
+            Configuration = new CardConfiguration
+            {
+                Metadata = new KeyValueItem[0],
+                ToggledFeatures = 0,
+                IncludedFeatures = 0,
+            };
+
+            Pinning = new PinningConfiguration { PinningKeys = new KeyValueItem[0] };
+        }
+    }
+}
