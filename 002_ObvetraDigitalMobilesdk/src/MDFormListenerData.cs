@@ -8,7 +8,7 @@ namespace Obvetra.Digital.Mobilesdk;
 /// Wrapper class for passing form listener's arguments when implementation of a Obvetra feedback form events.
 /// </summary>
 [Register("com/obvetra/digital/mobilesdk/MDFormListenerData", DoNotGenerateAcw = true)]
-public class MDFormListenerData : Java.Lang.Object
+public unsafe class MDFormListenerData : Java.Lang.Object
 {
     /// <summary>
     /// Caches the JNI class and member IDs for this Java class. The name must match the Java class

@@ -1,10 +1,10 @@
-// Stand-in for Mono.Android's Java peer base types (Java.Lang.Object, Android.Runtime attributes).
+// Stand-in for Mono.Android's Java peer base types (Java.Lang.Object, Java.Lang.Throwable, Android.Runtime attributes).
 // There is no JVM here: a peer's handle is a number the stand-in hands out and keeps in a table,
 // so GetObject finds the managed peer of a handle.
 using System;
 using System.Collections.Concurrent;
-using System.Threading;
 using Android.Runtime;
+using Java.Interop;
 
 namespace Android.Runtime
 {
@@ -36,35 +36,65 @@ namespace Android.Runtime
         public bool DoNotGenerateAcw { get; set; }
         public int ApiSince { get; set; }
     }
+
+    /// <summary>Handle to managed peer, for Java.Lang.Object and Java.Lang.Throwable alike.</summary>
+    internal static class JavaPeers
+    {
+        private static readonly ConcurrentDictionary<IntPtr, WeakReference<IJavaObject>> Peers = new ConcurrentDictionary<IntPtr, WeakReference<IJavaObject>>();
+
+        public static void Add(IJavaObject peer)
+        {
+            if (peer.Handle != IntPtr.Zero) Peers[peer.Handle] = new WeakReference<IJavaObject>(peer);
+        }
+
+        public static IJavaObject Find(IntPtr handle)
+        {
+            return handle != IntPtr.Zero && Peers.TryGetValue(handle, out var weak) && weak.TryGetTarget(out var peer) ? peer : null;
+        }
+    }
 }
 
 namespace Java.Lang
 {
-    public partial class Object : IJavaObject
+    [Register("java/lang/Object", DoNotGenerateAcw = true)]
+    public partial class Object : IJavaObject, IJavaPeerable
     {
-        private static long nextHandle = 0x1000;
-        private static readonly ConcurrentDictionary<IntPtr, WeakReference<Object>> Peers = new ConcurrentDictionary<IntPtr, WeakReference<Object>>();
+        private static readonly JniPeerMembers _members = new XAPeerMembers("java/lang/Object", typeof(Object));
 
         public Object()
         {
-            Handle = new IntPtr(Interlocked.Increment(ref nextHandle));
-            Peers[Handle] = new WeakReference<Object>(this);
+            SetHandle(JavaVM.NewHandle(), JniHandleOwnership.DoNotTransfer);
         }
 
         public Object(IntPtr handle, JniHandleOwnership transfer)
         {
-            Handle = handle == IntPtr.Zero ? new IntPtr(Interlocked.Increment(ref nextHandle)) : handle;
-            Peers[Handle] = new WeakReference<Object>(this);
+            if (handle != IntPtr.Zero) SetHandle(handle, transfer);
         }
 
         public IntPtr Handle { get; private set; }
 
         public bool IsDisposed { get; private set; }
 
+        public virtual JniPeerMembers JniPeerMembers => _members;
+
+        protected virtual IntPtr ThresholdClass => JniPeerMembers.JniPeerType.PeerReference.Handle;
+
+        protected virtual Type ThresholdType => JniPeerMembers.ManagedPeerType;
+
+        protected void SetHandle(IntPtr value, JniHandleOwnership transfer)
+        {
+            Handle = value;
+            JavaPeers.Add(this);
+        }
+
+        public static IJavaObject PeekObject(IntPtr handle) => JavaPeers.Find(handle);
+
         public static T GetObject<T>(IntPtr handle, JniHandleOwnership transfer) where T : class, IJavaObject
         {
-            return Peers.TryGetValue(handle, out var weak) && weak.TryGetTarget(out var peer) ? peer as T : null;
+            return JavaPeers.Find(handle) as T;
         }
+
+        public static T GetObject<T>(IntPtr jnienv, IntPtr handle, JniHandleOwnership transfer) where T : class, IJavaObject => GetObject<T>(handle, transfer);
 
         public static Object GetObject(IntPtr handle, JniHandleOwnership transfer) => GetObject<Object>(handle, transfer);
 
@@ -92,43 +122,49 @@ namespace Java.Lang
         public static implicit operator Object(double value) => new Double(value);
     }
 
-    /// <summary>A boxed value on the Java side.</summary>
-    public class Boxed<T> : Object
+    [Register("java/lang/Throwable", DoNotGenerateAcw = true)]
+    public partial class Throwable : System.Exception, IJavaObject, IJavaPeerable
     {
-        public Boxed(T value) { Value = value; }
-        public T Value { get; }
-        public override string ToString() => Convert.ToString(Value, System.Globalization.CultureInfo.InvariantCulture);
-        public override bool Equals(object obj) => obj is Boxed<T> other && Equals(Value, other.Value);
-        public override int GetHashCode() => Value?.GetHashCode() ?? 0;
-    }
+        private static readonly JniPeerMembers _members = new XAPeerMembers("java/lang/Throwable", typeof(Throwable));
 
-    public sealed class String : Boxed<string>
-    {
-        public String(string value) : base(value) { }
-        public static implicit operator string(String value) => value?.Value;
-    }
+        public Throwable() : this((string)null) { }
 
-    public sealed class Integer : Boxed<int>
-    {
-        public Integer(int value) : base(value) { }
-        public int IntValue() => Value;
-    }
+        public Throwable(string message) : this(message, null) { }
 
-    public sealed class Long : Boxed<long>
-    {
-        public Long(long value) : base(value) { }
-        public long LongValue() => Value;
-    }
+        public Throwable(string message, Throwable cause) : base(message, cause)
+        {
+            SetHandle(JavaVM.NewHandle(), JniHandleOwnership.DoNotTransfer);
+        }
 
-    public sealed class Boolean : Boxed<bool>
-    {
-        public Boolean(bool value) : base(value) { }
-        public bool BooleanValue() => Value;
-    }
+        public Throwable(IntPtr handle, JniHandleOwnership transfer)
+        {
+            if (handle != IntPtr.Zero) SetHandle(handle, transfer);
+        }
 
-    public sealed class Double : Boxed<double>
-    {
-        public Double(double value) : base(value) { }
-        public double DoubleValue() => Value;
+        public IntPtr Handle { get; private set; }
+
+        public virtual JniPeerMembers JniPeerMembers => _members;
+
+        protected virtual IntPtr ThresholdClass => JniPeerMembers.JniPeerType.PeerReference.Handle;
+
+        protected virtual Type ThresholdType => JniPeerMembers.ManagedPeerType;
+
+        public Throwable Cause => InnerException as Throwable;
+
+        public virtual string LocalizedMessage => Message;
+
+        protected void SetHandle(IntPtr value, JniHandleOwnership transfer)
+        {
+            Handle = value;
+            JavaPeers.Add(this);
+        }
+
+        public void Dispose()
+        {
+            Dispose(true);
+            GC.SuppressFinalize(this);
+        }
+
+        protected virtual void Dispose(bool disposing) { }
     }
 }
