@@ -7,6 +7,7 @@ using System.Runtime.Versioning;
 using IntPtr = System.IntPtr;
 
 using Android.Runtime;
+using Java.Interop;
 using Android.Content;
 using Com.Torvarel.Internal.Data;
 

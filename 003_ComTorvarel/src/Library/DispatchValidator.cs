@@ -6,6 +6,7 @@ using System.Runtime.Versioning;
 using IntPtr = System.IntPtr;
 
 using Android.Runtime;
+using Java.Interop;
 using Com.Torvarel.Internal.Data;
 
 namespace Com.Torvarel.Library

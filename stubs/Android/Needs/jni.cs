@@ -11,7 +11,7 @@ namespace Android.Net
 
 namespace Android.Content
 {
-    public partial interface ISharedPreferences { }
+    public partial interface ISharedPreferences : Android.Runtime.IJavaObject { }
 }
 
 namespace Android.Content.PM

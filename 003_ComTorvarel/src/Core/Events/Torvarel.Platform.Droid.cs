@@ -5,11 +5,8 @@ using System.ComponentModel;
 using Android.Runtime;
 using Java.Interop;
 using System.CodeDom.Compiler;
-using Com.Torvarel.Core.Collectors;
-using Com.Torvarel.Core.Dispatchers;
 using Com.Torvarel.Core.Events;
 using Com.Torvarel.Core.Validation;
-using Com.Torvarel.Core.Messengers;
 using Com.Torvarel.Core.Consent;
 using Org.Json;
 namespace Com.Torvarel.Core.Events {

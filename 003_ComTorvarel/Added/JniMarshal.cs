@@ -1,0 +1,26 @@
+// JNI marshalling delegates of this binding (the build of a binding generates these).
+internal delegate int _JniMarshal_PP_I (nint jnienv, nint klass);
+internal delegate nint _JniMarshal_PP_L (nint jnienv, nint klass);
+internal delegate void _JniMarshal_PP_V (nint jnienv, nint klass);
+internal delegate bool _JniMarshal_PP_Z (nint jnienv, nint klass);
+internal delegate nint _JniMarshal_PPI_L (nint jnienv, nint klass, int p0);
+internal delegate void _JniMarshal_PPI_V (nint jnienv, nint klass, int p0);
+internal delegate void _JniMarshal_PPIF_V (nint jnienv, nint klass, int p0, float p1);
+internal delegate void _JniMarshal_PPIL_V (nint jnienv, nint klass, int p0, nint p1);
+internal delegate void _JniMarshal_PPJ_V (nint jnienv, nint klass, long p0);
+internal delegate nint _JniMarshal_PPL_L (nint jnienv, nint klass, nint p0);
+internal delegate void _JniMarshal_PPL_V (nint jnienv, nint klass, nint p0);
+internal delegate bool _JniMarshal_PPL_Z (nint jnienv, nint klass, nint p0);
+internal delegate void _JniMarshal_PPLDL_V (nint jnienv, nint klass, nint p0, double p1, nint p2);
+internal delegate void _JniMarshal_PPLIL_V (nint jnienv, nint klass, nint p0, int p1, nint p2);
+internal delegate nint _JniMarshal_PPLJL_L (nint jnienv, nint klass, nint p0, long p1, nint p2);
+internal delegate void _JniMarshal_PPLJL_V (nint jnienv, nint klass, nint p0, long p1, nint p2);
+internal delegate nint _JniMarshal_PPLL_L (nint jnienv, nint klass, nint p0, nint p1);
+internal delegate void _JniMarshal_PPLL_V (nint jnienv, nint klass, nint p0, nint p1);
+internal delegate void _JniMarshal_PPLLILL_V (nint jnienv, nint klass, nint p0, nint p1, int p2, nint p3, nint p4);
+internal delegate void _JniMarshal_PPLLL_V (nint jnienv, nint klass, nint p0, nint p1, nint p2);
+internal delegate nint _JniMarshal_PPLLZL_L (nint jnienv, nint klass, nint p0, nint p1, bool p2, nint p3);
+internal delegate void _JniMarshal_PPLZ_V (nint jnienv, nint klass, nint p0, bool p1);
+internal delegate bool _JniMarshal_PPLZ_Z (nint jnienv, nint klass, nint p0, bool p1);
+internal delegate void _JniMarshal_PPLZL_V (nint jnienv, nint klass, nint p0, bool p1, nint p2);
+internal delegate void _JniMarshal_PPZ_V (nint jnienv, nint klass, bool p0);

@@ -1,0 +1,17 @@
+// Members of binding interfaces that are not in src/, as their invokers in src/Dispatcher/Dispatcher.cs implement them.
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using Android.Runtime;
+using Java.Interop;
+
+namespace Com.Torvarel.Dispatcher
+{
+    public partial interface IDispatcher
+    {
+        bool Enabled { get; set; }
+        string Name { get; }
+        global::Java.Lang.Object OnBatchDispatchSend (global::System.Collections.Generic.IList<global::Com.Torvarel.Dispatcher.IDispatch> dispatches, global::Kotlin.Coroutines.IContinuation p1);
+        global::Java.Lang.Object OnDispatchSend (global::Com.Torvarel.Dispatcher.IDispatch dispatch, global::Kotlin.Coroutines.IContinuation p1);
+    }
+}

@@ -1,0 +1,14 @@
+// Members of binding interfaces that are not in src/, as their invokers in src/Core/Messaging/IAfterDispatchSendCallbacksInvoker.cs implement them.
+using System;
+using System.Text;
+using Android.Runtime;
+using Java.Interop;
+
+namespace Com.Torvarel.Core.Messaging
+{
+    public partial interface IAfterDispatchSendCallbacks
+    {
+        void OnEvaluateJavascript (string? js);
+        void SendRemoteCommand (global::Com.Torvarel.Remotecommands.RemoteCommandRequest? request);
+    }
+}

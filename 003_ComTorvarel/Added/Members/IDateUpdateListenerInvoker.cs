@@ -1,0 +1,11 @@
+// Members of binding interfaces that are not in src/, as their invokers in src/Collect/Listeners/IDateUpdateListenerInvoker.cs implement them.
+using System;
+using Android.Runtime;
+
+namespace Com.Torvarel.Collect.Listeners
+{
+    public partial interface IDateUpdateListener
+    {
+        void OnDateUpdate (global::Com.Torvarel.Collect.Attribute.DateAttribute p0, global::Com.Torvarel.Collect.Attribute.DateAttribute p1);
+    }
+}

@@ -1,0 +1,13 @@
+// Members of binding interfaces that are not in src/, as their invokers in src/Core/Persistence/IDeserializerInvoker.cs implement them.
+using System;
+using System.Runtime.CompilerServices;
+using Android.Runtime;
+using Java.Interop;
+
+namespace Com.Torvarel.Core.Persistence
+{
+    public partial interface IDeserializer
+    {
+        global::Java.Lang.Object Deserialize (string? value);
+    }
+}

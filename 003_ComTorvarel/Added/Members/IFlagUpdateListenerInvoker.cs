@@ -1,0 +1,11 @@
+// Members of binding interfaces that are not in src/, as their invokers in src/Collect/Listeners/IFlagUpdateListenerInvoker.cs implement them.
+using System;
+using Android.Runtime;
+
+namespace Com.Torvarel.Collect.Listeners
+{
+    public partial interface IFlagUpdateListener
+    {
+        void OnFlagUpdate (global::Com.Torvarel.Collect.Attribute.FlagAttribute p0, global::Com.Torvarel.Collect.Attribute.FlagAttribute p1);
+    }
+}

@@ -1,0 +1,11 @@
+// Members of binding interfaces that are not in src/, as their invokers in src/Collect/Listeners/IMetricUpdateListenerInvoker.cs implement them.
+using System;
+using Android.Runtime;
+
+namespace Com.Torvarel.Collect.Listeners
+{
+    public partial interface IMetricUpdateListener
+    {
+        void OnMetricUpdate (global::Com.Torvarel.Collect.Attribute.MetricAttribute p0, global::Com.Torvarel.Collect.Attribute.MetricAttribute p1);
+    }
+}

@@ -1,0 +1,11 @@
+// Members of binding interfaces that are not in src/, as their invokers in src/Collect/Listeners/IPropertyUpdateListenerInvoker.cs implement them.
+using System;
+using Android.Runtime;
+
+namespace Com.Torvarel.Collect.Listeners
+{
+    public partial interface IPropertyUpdateListener
+    {
+        void OnPropertyUpdate (global::Com.Torvarel.Collect.Attribute.PropertyAttribute p0, global::Com.Torvarel.Collect.Attribute.PropertyAttribute p1);
+    }
+}

@@ -1,0 +1,13 @@
+// Members of binding interfaces that are not in src/, as their invokers in src/Core/Messaging/IRemoteCommandListenerInvoker.cs implement them.
+using System;
+using Android.Runtime;
+using Java.Interop;
+
+namespace Com.Torvarel.Core.Messaging
+{
+    public partial interface IRemoteCommandListener
+    {
+        void OnProcessRemoteCommand (global::Com.Torvarel.Dispatcher.IDispatch? dispatch);
+        void OnRemoteCommandSend (global::Com.Torvarel.Remotecommands.RemoteCommandRequest? request);
+    }
+}

@@ -1,0 +1,13 @@
+// Members of binding interfaces that are not in src/, as their invokers in src/Core/Persistence/ISerdeInvoker.cs implement them.
+using System;
+using Android.Runtime;
+using Java.Interop;
+
+namespace Com.Torvarel.Core.Persistence
+{
+    public partial interface ISerde
+    {
+        global::Com.Torvarel.Core.Persistence.IDeserializer? Deserializer { get; }
+        global::Com.Torvarel.Core.Persistence.ISerializer? Serializer { get; }
+    }
+}

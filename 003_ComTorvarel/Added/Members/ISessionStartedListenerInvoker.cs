@@ -1,0 +1,12 @@
+// Members of binding interfaces that are not in src/, as their invokers in src/Core/Messaging/ISessionStartedListenerInvoker.cs implement them.
+using System;
+using Android.Runtime;
+using Java.Interop;
+
+namespace Com.Torvarel.Core.Messaging
+{
+    public partial interface ISessionStartedListener
+    {
+        void OnSessionStarted (long sessionId);
+    }
+}

@@ -1,0 +1,13 @@
+// Members of binding interfaces that are not in src/, as their invokers in src/Core/Messaging/ISubscribableInvoker.cs implement them.
+using System;
+using Android.Runtime;
+using Java.Interop;
+
+namespace Com.Torvarel.Core.Messaging
+{
+    public partial interface ISubscribable
+    {
+        void Subscribe (global::Com.Torvarel.Core.Messaging.IListener listener);
+        void Unsubscribe (global::Com.Torvarel.Core.Messaging.IListener listener);
+    }
+}

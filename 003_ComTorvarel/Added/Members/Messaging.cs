@@ -1,0 +1,33 @@
+// Members of binding interfaces that are not in src/ and whose invokers are not in src/ either: as the binding's files call them.
+using System.Collections.Generic;
+using Android.Runtime;
+
+namespace Com.Torvarel.Core
+{
+    public partial interface IModule
+    {
+        bool Enabled { get; set; }
+        string Name { get; }
+    }
+}
+
+namespace Com.Torvarel.Core.Messaging
+{
+    public partial interface IValidationChangedListener
+    {
+        [Register("onRevalidate", "(Ljava/lang/Class;)V", "GetOnRevalidate_Ljava_lang_Class_Handler:Com.Torvarel.Core.Messaging.IValidationChangedListenerInvoker")]
+        void OnRevalidate(Java.Lang.Class @override);
+    }
+
+    public partial interface IDispatchSendListener
+    {
+        [Register("onDispatchSend", "(Lcom/torvarel/dispatcher/Dispatch;Lkotlin/coroutines/Continuation;)Ljava/lang/Object;", "")]
+        Java.Lang.Object OnDispatchSend(Com.Torvarel.Dispatcher.IDispatch dispatch, Kotlin.Coroutines.IContinuation _completion);
+    }
+
+    public partial interface IBatchDispatchSendListener
+    {
+        [Register("onBatchDispatchSend", "(Ljava/util/List;Lkotlin/coroutines/Continuation;)Ljava/lang/Object;", "")]
+        Java.Lang.Object OnBatchDispatchSend(IList<Com.Torvarel.Dispatcher.IDispatch> dispatches, Kotlin.Coroutines.IContinuation _completion);
+    }
+}
