@@ -56,9 +56,13 @@ namespace Android.Runtime
             lock (Values) return Values.TryGetValue(handle, out var value) ? value : null;
         }
 
-        public static void Remove(IntPtr handle)
+        /// <summary>Drops a string or array reference; class references stay for the life of the VM.</summary>
+        public static void Release(IntPtr handle)
         {
-            lock (Values) Values.Remove(handle);
+            lock (Values)
+            {
+                if (Values.TryGetValue(handle, out var value) && !(value is JavaClassName)) Values.Remove(handle);
+            }
         }
 
         public static IntPtr Class(string jniName)
@@ -212,15 +216,16 @@ namespace Android.Runtime
 
         public static IntPtr NewGlobalRef(IntPtr jobject) => jobject;
 
-        public static void DeleteGlobalRef(IntPtr jobject) { }
+        public static void DeleteGlobalRef(IntPtr jobject) => JavaVM.Release(jobject);
 
-        public static void DeleteLocalRef(IntPtr jobject) { }
+        public static void DeleteLocalRef(IntPtr jobject) => JavaVM.Release(jobject);
 
         public static IntPtr NewString(string text) => JavaVM.Put(text);
 
         public static string GetString(IntPtr value, JniHandleOwnership transfer)
         {
             var o = JavaVM.Get(value);
+            if (transfer == JniHandleOwnership.TransferLocalRef) JavaVM.Release(value);
             return o as string ?? (o == null ? (Java.Lang.Object.PeekObject(value) as Java.Lang.ICharSequence)?.ToString() : null);
         }
 
@@ -283,6 +288,7 @@ namespace Android.Runtime
         public static Array GetArray(IntPtr array, JniHandleOwnership transfer, Type elementType)
         {
             if (!(JavaVM.Get(array) is Array source)) return null;
+            if (transfer == JniHandleOwnership.TransferLocalRef) JavaVM.Release(array);
             var result = Array.CreateInstance(elementType, source.Length);
             Array.Copy(source, result, source.Length);
             return result;

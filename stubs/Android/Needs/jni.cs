@@ -28,3 +28,11 @@ namespace Android.Widget
 {
     public partial class Toast { }
 }
+
+namespace Android.Security.Keystore
+{
+    public sealed partial class KeyGenParameterSpec : Java.Lang.Object, Java.Security.Spec.IAlgorithmParameterSpec
+    {
+        public string KeystoreAlias { get; private set; }
+    }
+}
