@@ -33,6 +33,7 @@ namespace Java.IO
     public partial class IOException : Java.Lang.Exception
     {
         public IOException(string message) : base(message) { }
+        public IOException(string message, Java.Lang.Throwable cause) : base(message, cause) { }
     }
 
     public partial class UnsupportedEncodingException : IOException

@@ -48,9 +48,9 @@ namespace Java.Security
     [Register("java/security/MessageDigest", DoNotGenerateAcw = true)]
     public partial class MessageDigest : Java.Lang.Object
     {
-        private readonly HashAlgorithmName name;
+        private readonly IncrementalHash hash;
 
-        private MessageDigest(HashAlgorithmName name) { this.name = name; }
+        private MessageDigest(HashAlgorithmName name) { hash = IncrementalHash.CreateHash(name); }
 
         public static MessageDigest GetInstance(string algorithm)
         {
@@ -65,7 +65,15 @@ namespace Java.Security
             }
         }
 
-        public byte[] Digest(byte[] input) => CryptographicOperations.HashData(name, input);
+        public void Update(byte[] input) => hash.AppendData(input);
+
+        public byte[] Digest() => hash.GetHashAndReset();
+
+        public byte[] Digest(byte[] input)
+        {
+            hash.AppendData(input);
+            return hash.GetHashAndReset();
+        }
     }
 
     [Register("java/security/SecureRandom", DoNotGenerateAcw = true)]
@@ -144,5 +152,6 @@ namespace Java.Security.Cert
 {
     public partial class CertificateException : GeneralSecurityException
     {
+        public CertificateException(string message) : base(message) { }
     }
 }

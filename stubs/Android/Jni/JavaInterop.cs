@@ -12,6 +12,15 @@ namespace Java.Interop
         JniPeerMembers JniPeerMembers { get; }
     }
 
+    /// <summary>Names a managed method that Java (e.g. a web view's script bridge) calls.</summary>
+    [AttributeUsage(AttributeTargets.Method | AttributeTargets.Constructor, AllowMultiple = false)]
+    public sealed class ExportAttribute : Attribute
+    {
+        public ExportAttribute() { }
+        public ExportAttribute(string name) { Name = name; }
+        public string Name { get; }
+    }
+
     public enum JniObjectReferenceType
     {
         Invalid = 0,
