@@ -120,6 +120,8 @@ namespace Java.Lang
         public static implicit operator Object(long value) => new Long(value);
 
         public static implicit operator Object(double value) => new Double(value);
+
+        public static implicit operator Object(Object[] value) => value == null ? null : new Boxed<Object[]>(value);
     }
 
     [Register("java/lang/Throwable", DoNotGenerateAcw = true)]

@@ -5,7 +5,6 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
-using System.Linq;
 using System.Runtime.InteropServices;
 using System.Threading;
 
@@ -298,43 +297,43 @@ namespace Android.Runtime
     }
 
     /// <summary>Java collections as the VM sees them: a handle to a managed copy.</summary>
-    public partial class JavaList : List<object>
+    public static partial class JavaList
     {
         public static IList FromJniHandle(IntPtr handle, JniHandleOwnership transfer) => JavaVM.Get(handle) as IList;
         public static IntPtr ToLocalJniHandle(IList items) => items == null ? IntPtr.Zero : JavaVM.Put(items);
     }
 
-    public partial class JavaList<T> : List<T>
+    public static partial class JavaList<T>
     {
         public static IList<T> FromJniHandle(IntPtr handle, JniHandleOwnership transfer) => JavaVM.Get(handle) as IList<T>;
         public static IntPtr ToLocalJniHandle(IList<T> items) => items == null ? IntPtr.Zero : JavaVM.Put(items);
     }
 
-    public partial class JavaSet : HashSet<object>
+    public static partial class JavaSet
     {
         public static ICollection FromJniHandle(IntPtr handle, JniHandleOwnership transfer) => JavaVM.Get(handle) as ICollection;
         public static IntPtr ToLocalJniHandle(ICollection items) => items == null ? IntPtr.Zero : JavaVM.Put(items);
     }
 
-    public partial class JavaSet<T> : HashSet<T>
+    public static partial class JavaSet<T>
     {
         public static ICollection<T> FromJniHandle(IntPtr handle, JniHandleOwnership transfer) => JavaVM.Get(handle) as ICollection<T>;
         public static IntPtr ToLocalJniHandle(ICollection<T> items) => items == null ? IntPtr.Zero : JavaVM.Put(items);
     }
 
-    public partial class JavaCollection<T> : List<T>
+    public static partial class JavaCollection<T>
     {
         public static ICollection<T> FromJniHandle(IntPtr handle, JniHandleOwnership transfer) => JavaVM.Get(handle) as ICollection<T>;
         public static IntPtr ToLocalJniHandle(ICollection<T> items) => items == null ? IntPtr.Zero : JavaVM.Put(items);
     }
 
-    public partial class JavaDictionary : Hashtable
+    public static partial class JavaDictionary
     {
         public static IDictionary FromJniHandle(IntPtr handle, JniHandleOwnership transfer) => JavaVM.Get(handle) as IDictionary;
         public static IntPtr ToLocalJniHandle(IDictionary items) => items == null ? IntPtr.Zero : JavaVM.Put(items);
     }
 
-    public partial class JavaDictionary<K, V> : Dictionary<K, V>
+    public static partial class JavaDictionary<K, V>
     {
         public static IDictionary<K, V> FromJniHandle(IntPtr handle, JniHandleOwnership transfer) => JavaVM.Get(handle) as IDictionary<K, V>;
         public static IntPtr ToLocalJniHandle(IDictionary<K, V> items) => items == null ? IntPtr.Zero : JavaVM.Put(items);
