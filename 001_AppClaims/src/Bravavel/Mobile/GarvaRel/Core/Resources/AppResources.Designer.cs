@@ -1,4 +1,4 @@
-namespace Bravavel.Mobile.GarvaRel.Core.Resources {
+namespace Bravavel.Mobile.MyBravavel.Core.Resources {
     internal sealed partial class AppResources {
 
         /// <summary>

@@ -11,7 +11,7 @@ namespace Bravavel.Mobile.MyBravavel.Core.Resources {
     // with the /str option, or rebuild your VS project.
     [global::System.CodeDom.Compiler.GeneratedCodeAttribute("System.Resources.Tools.StronglyTypedResourceBuilder", "15.1.0.0")]
     [global::System.Diagnostics.DebuggerNonUserCodeAttribute()]
-    internal sealed class AppResources {
+    internal sealed partial class AppResources {
         
         private static global::System.Resources.ResourceManager resourceMan;
         

@@ -1,0 +1,406 @@
+#!/usr/bin/env python3
+"""The app's Android resource files and its Resource id classes, derived from the ids its code uses.
+
+Re-run (from anywhere; needs Debian's aapt and android-framework-res: apt-get install -y aapt android-framework-res):
+    python3 001_AppClaims/Resources/gen-resource-ids.py          # both steps
+    python3 001_AppClaims/Resources/gen-resource-ids.py files    # step 1 only
+    python3 001_AppClaims/Resources/gen-resource-ids.py ids      # step 2 only
+    python3 001_AppClaims/Resources/gen-resource-ids.py resx     # the AppResources.resx files (step 3)
+
+Step 1 (files)
+Scans 001_AppClaims/src/**/*.cs for Resource.<Kind>.<name> (any qualifier except Android.Resource, the
+framework's) and for "@type/name" in attributes, and writes under 001_AppClaims/Resources/:
+  values/strings.xml colors.xml dimens.xml styles.xml integers.xml arrays.xml ids.xml attrs.xml
+      (values from the names: a string is its name, a colour #000000, a dimen 0dp, a style empty)
+  drawable/, mipmap/: blank <shape/> placeholders; anim/, transition/, menu/, xml/, raw/, font/: minimal files
+  File names are lower case (as Xamarin names them): Resource.Layout.Main is layout/main.xml.
+  layout/<name>.xml: root LinearLayout + one view per id the inflating class looks up (type from
+      FindViewById<T>), for each layout that has no file yet. Layouts already there (written by hand) are kept.
+
+Step 2 (ids) runs aapt on these files and Properties/AndroidManifest.xml, with a values/public.xml (in a temporary
+copy) that pins every id the src/**/Resource*.Designer.cs files already give, so those keep their numbers. It writes
+001_AppClaims/src/Resource.Ids.g.cs: the kinds and names the Designer files lack, as partial nested classes of
+  App.Claims.Resource            - every resource (the bare `Resource.` of the files in namespace App.Claims)
+  the other Resource classes the code names (Bravavel.Mobile.MyBravavel.Droid.Resource, ...): the names used through them.
+The same name has the same id in every class.
+
+Step 3 (resx) writes the AppResources.resx of the .resx accessors (see gen_resx).
+"""
+import collections, glob, os, re, sys
+from xml.sax.saxutils import escape
+
+HERE = os.path.dirname(os.path.abspath(__file__))
+SRC = os.path.join(HERE, '..', 'src')
+
+KINDS = {'String': 'string', 'Color': 'color', 'Dimension': 'dimen', 'Style': 'style', 'Integer': 'integer',
+         'Array': 'array', 'Id': 'id', 'Menu': 'menu', 'Animation': 'anim', 'Animator': 'animator',
+         'Raw': 'raw', 'Transition': 'transition', 'Mipmap': 'mipmap', 'Font': 'font', 'Styleable': 'styleable',
+         'Attribute': 'attr', 'Layout': 'layout', 'Drawable': 'drawable', 'Boolean': 'bool', 'Plurals': 'plurals',
+         'Xml': 'xml', 'Interpolator': 'interpolator'}
+REF = re.compile(r'(?<![\w.])((?:global::)?(?:\w+\.)*?)(Resource|AppResource)\.([A-Z]\w*)\.(\w+)')
+ATTR = re.compile(r'"@(string|style|drawable|color|xml|integer|mipmap|layout|dimen|anim|array|raw)/([\w.]+)"')
+LOOKUP = re.compile(r'(?:FindViewById|FindView|RequireViewById)\s*<\s*([\w.]+)\s*>\s*\(\s*[^()]*?(?:Resource)\.Id\.(\w+)')
+CAST = re.compile(r'\(\s*([\w.]+)\s*\)\s*[\w.?]*FindViewById\s*\(\s*[^()]*?Resource\.Id\.(\w+)')
+CONTAINER = re.compile(r'\.(?:Replace|Add)\s*\(\s*[^()]*?Resource\.Id\.(\w+)')
+
+# C# type -> Java class name for the widgets the code looks up (android.widget/view/webkit short names are
+# valid in layouts).
+PKG = {
+    'Android.Widget': '', 'Android.Views': '', 'Android.Webkit': '',
+    'AndroidX.AppCompat.Widget': 'androidx.appcompat.widget', 'AndroidX.RecyclerView.Widget': 'androidx.recyclerview.widget',
+    'AndroidX.ConstraintLayout.Widget': 'androidx.constraintlayout.widget', 'AndroidX.CardView.Widget': 'androidx.cardview.widget',
+    'AndroidX.ViewPager.Widget': 'androidx.viewpager.widget', 'AndroidX.ViewPager2.Widget': 'androidx.viewpager2.widget',
+    'AndroidX.SwipeRefreshLayout.Widget': 'androidx.swiperefreshlayout.widget', 'AndroidX.Core.Widget': 'androidx.core.widget',
+    'AndroidX.CoordinatorLayout.Widget': 'androidx.coordinatorlayout.widget', 'AndroidX.DrawerLayout.Widget': 'androidx.drawerlayout.widget',
+    'AndroidX.Fragment.App': 'androidx.fragment.app',
+    'Google.Android.Material.TextField': 'com.google.android.material.textfield', 'Google.Android.Material.Button': 'com.google.android.material.button',
+    'Google.Android.Material.Tabs': 'com.google.android.material.tabs', 'Google.Android.Material.AppBar': 'com.google.android.material.appbar',
+    'Google.Android.Material.BottomNavigation': 'com.google.android.material.bottomnavigation', 'Google.Android.Material.Card': 'com.google.android.material.card',
+    'Google.Android.Material.Chip': 'com.google.android.material.chip', 'Google.Android.Material.FloatingActionButton': 'com.google.android.material.floatingactionbutton',
+    'Google.Android.Material.SwitchMaterial': 'com.google.android.material.switchmaterial', 'Google.Android.Material.ProgressIndicator': 'com.google.android.material.progressindicator',
+    'Google.Android.Material.ImageView': 'com.google.android.material.imageview', 'Google.Android.Material.CheckBox': 'com.google.android.material.checkbox',
+    'Google.Android.Material.Navigation': 'com.google.android.material.navigation',
+    'Com.Airbnb.Lottie': 'com.airbnb.lottie',
+}
+WIDGETS = {
+    'Android.Widget': 'TextView Button ImageView ImageButton EditText LinearLayout FrameLayout RelativeLayout ScrollView Spinner '
+                      'CheckBox RadioButton RadioGroup Switch ProgressBar ListView CheckedTextView SeekBar NumberPicker '
+                      'HorizontalScrollView TableLayout TableRow GridLayout GridView Space ToggleButton VideoView RatingBar '
+                      'ViewFlipper AutoCompleteTextView DatePicker TimePicker CalendarView ExpandableListView Toolbar SearchView '
+                      'CompoundButton AbsListView AdapterView ViewAnimator ViewSwitcher TextSwitcher ImageSwitcher',
+    'Android.Views': 'View ViewGroup SurfaceView TextureView ViewStub',
+    'Android.Webkit': 'WebView',
+    'AndroidX.AppCompat.Widget': 'Toolbar SearchView AppCompatTextView AppCompatButton AppCompatImageView AppCompatImageButton '
+                                 'AppCompatEditText AppCompatSpinner AppCompatCheckBox AppCompatRadioButton SwitchCompat '
+                                 'AppCompatCheckedTextView AppCompatSeekBar AppCompatAutoCompleteTextView LinearLayoutCompat',
+    'AndroidX.RecyclerView.Widget': 'RecyclerView', 'AndroidX.ConstraintLayout.Widget': 'ConstraintLayout Guideline Group Barrier',
+    'AndroidX.CardView.Widget': 'CardView', 'AndroidX.ViewPager.Widget': 'ViewPager', 'AndroidX.ViewPager2.Widget': 'ViewPager2',
+    'AndroidX.SwipeRefreshLayout.Widget': 'SwipeRefreshLayout', 'AndroidX.Core.Widget': 'NestedScrollView ContentLoadingProgressBar',
+    'AndroidX.CoordinatorLayout.Widget': 'CoordinatorLayout', 'AndroidX.DrawerLayout.Widget': 'DrawerLayout',
+    'AndroidX.Fragment.App': 'FragmentContainerView',
+    'Google.Android.Material.TextField': 'TextInputLayout TextInputEditText', 'Google.Android.Material.Button': 'MaterialButton MaterialButtonToggleGroup',
+    'Google.Android.Material.Tabs': 'TabLayout', 'Google.Android.Material.AppBar': 'AppBarLayout CollapsingToolbarLayout MaterialToolbar',
+    'Google.Android.Material.BottomNavigation': 'BottomNavigationView', 'Google.Android.Material.Card': 'MaterialCardView',
+    'Google.Android.Material.Chip': 'Chip ChipGroup', 'Google.Android.Material.FloatingActionButton': 'FloatingActionButton ExtendedFloatingActionButton',
+    'Google.Android.Material.SwitchMaterial': 'SwitchMaterial', 'Google.Android.Material.ProgressIndicator': 'LinearProgressIndicator CircularProgressIndicator',
+    'Google.Android.Material.ImageView': 'ShapeableImageView', 'Google.Android.Material.CheckBox': 'MaterialCheckBox',
+    'Google.Android.Material.Navigation': 'NavigationView',
+    'Com.Airbnb.Lottie': 'LottieAnimationView',
+}
+NS_OF = collections.defaultdict(list)
+for ns, names in WIDGETS.items():
+    for n in names.split():
+        NS_OF[n].append(ns)
+
+
+def files():
+    for root, _, fs in os.walk(SRC):
+        for f in sorted(fs):
+            if f.endswith('.cs'):
+                p = os.path.join(root, f)
+                with open(p, encoding='utf-8-sig', errors='replace') as h:
+                    yield p, h.read()
+
+
+APP_TYPES = {}  # custom view classes of the app: name -> Java name
+
+
+def java_name(t, text):
+    """Java class name for C# type t as written in a file with the given text."""
+    aliases = dict(re.findall(r'^\s*using\s+(\w+)\s*=\s*(?:global::)?([\w.]+)\s*;', text, re.M))
+    t = t.replace('global::', '')
+    if t in aliases:
+        t = aliases[t]
+    if '.' in t:
+        ns, _, n = t.rpartition('.')
+        if ns in PKG:
+            return (PKG[ns] + '.' + n) if PKG[ns] else n
+        if n in APP_TYPES:
+            return APP_TYPES[n]
+        return t.lower().rpartition('.')[0] + '.' + n if ns.startswith(('Android', 'Google', 'Com')) else n
+    usings = set(re.findall(r'^\s*using\s+(?:global::)?([\w.]+)\s*;', text, re.M))
+    cands = [ns for ns in NS_OF.get(t, []) if ns in usings] or NS_OF.get(t, [])
+    if t in APP_TYPES and not [ns for ns in NS_OF.get(t, []) if ns in usings]:
+        return APP_TYPES[t]
+    if cands:
+        ns = cands[0] if len(cands) == 1 else next((c for c in cands if c != 'Android.Widget'), cands[0])
+        return (PKG[ns] + '.' + t) if PKG[ns] else t
+    return 'View'
+
+
+def owner(q, cls, text):
+    """The Resource class that a reference q + cls resolves to, as the C# compiler would bind it."""
+    q = q.replace('global::', '')
+    if cls == 'AppResource':
+        return 'Resource'          # `using AppResource = Resource;` binds the global Resource
+    if q:
+        return q + 'Resource'
+    ns = re.search(r'^\s*namespace\s+([\w.]+)', text, re.M).group(1)
+    for droid in ('Bravavel.Mobile.MyBravavel.Droid', 'Bravavel.Mobile.GarvaRel.Droid'):
+        if ns.startswith(droid):
+            return droid + '.Resource'
+    return ns + '.Resource'
+
+
+def scan():
+    refs = collections.defaultdict(set)       # android type -> names
+    used = collections.defaultdict(lambda: collections.defaultdict(set))  # Resource class -> C# kind -> names
+    layout_files = collections.defaultdict(set)
+    id_type = {}
+    placed = collections.defaultdict(dict)    # layout -> {id: java type}
+    texts = list(files())
+    for p, text in texts:
+        for m in re.finditer(r'\[(?:Android\.Runtime\.)?Register\("([\w/$.]+)"[^\]]*\]\s*(?:\[[^\]]*\]\s*)*(?:public|internal)?\s*(?:sealed |abstract |partial )*class (\w+)', text):
+            APP_TYPES[m.group(2)] = m.group(1).replace('/', '.')
+        for m in re.finditer(r'\bclass (\w+)\s*(?:<[^>]*>)?\s*:\s*([\w.]+)', text):
+            if m.group(1) not in APP_TYPES and re.search(r'(View|Layout|Button|TextView|Group|Spinner|Bar|Picker|Image\w*|EditText|Toolbar|WebView|Pager)$', m.group(2)):
+                APP_TYPES.setdefault(m.group(1), 'app.claims.' + m.group(1))
+    per_layout_ids = collections.defaultdict(list)
+    for p, text in texts:
+        layouts = []
+        for m in REF.finditer(text):
+            q, kind, name = m.group(1), m.group(3), m.group(4)
+            if q.replace('global::', '').endswith('Android.') or kind not in KINDS:
+                continue
+            refs[KINDS[kind]].add(name)
+            used[owner(q, m.group(2), text)][kind].add(name)
+            if kind == 'Layout':
+                layouts.append((m.start(), name))
+                layout_files[name].add(p)
+        for m in ATTR.finditer(text):
+            refs[m.group(1)].add(m.group(2))
+        types = {}
+        for m in LOOKUP.finditer(text):
+            types.setdefault(m.group(2), java_name(m.group(1), text))
+        for m in CAST.finditer(text):
+            types.setdefault(m.group(2), java_name(m.group(1), text))
+        for m in CONTAINER.finditer(text):
+            types.setdefault(m.group(1), 'FrameLayout')
+        for n, t in types.items():
+            if t not in ('View', 'ViewGroup') or n not in id_type:
+                id_type[n] = t
+        for m in re.finditer(r'(?<![\w.])(?:(?:\w+\.)*)(?:Resource|AppResource)\.Id\.(\w+)', text):
+            if m.group(0).startswith('Android.'):
+                continue
+            before = [l for pos, l in layouts if pos < m.start()]
+            target = before[-1] if before else (layouts[0][1] if layouts else None)
+            if target:
+                per_layout_ids[target].append(m.group(1))
+    for l in refs['layout']:
+        for n in per_layout_ids.get(l, []):
+            placed[l].setdefault(n, id_type.get(n, 'View'))
+    return refs, placed, id_type, used
+
+
+def put(path, body):
+    os.makedirs(os.path.dirname(path), exist_ok=True)
+    with open(path, 'w') as f:
+        f.write(body)
+
+
+def values(name, items):
+    if not items:
+        return
+    put(os.path.join(HERE, 'values', name + '.xml'),
+        '<?xml version="1.0" encoding="utf-8"?>\n<resources>\n' + ''.join('    %s\n' % i for i in items) + '</resources>\n')
+
+
+def write(refs, placed, id_type):
+    s = sorted
+    values('strings', ['<string name="%s">%s</string>' % (n, escape(n)) for n in s(refs['string'])])
+    values('colors', ['<color name="%s">#000000</color>' % n for n in s(refs['color'])])
+    values('dimens', ['<dimen name="%s">0dp</dimen>' % n for n in s(refs['dimen'])])
+    values('styles', ['<style name="%s" />' % n for n in s(refs['style'])])
+    values('integers', ['<integer name="%s">0</integer>' % n for n in s(refs['integer'])])
+    values('arrays', ['<string-array name="%s" />' % n for n in s(refs['array'])])
+    values('bools', ['<bool name="%s">false</bool>' % n for n in s(refs['bool'])])
+    values('plurals', ['<plurals name="%s"><item quantity="other">%s</item></plurals>' % (n, n) for n in s(refs['plurals'])])
+    values('ids', ['<item type="id" name="%s" />' % n for n in s(refs['id'])])
+    values('attrs', ['<declare-styleable name="%s" />' % n for n in s(refs['styleable'])])
+    for kind, body in (('drawable', '<shape xmlns:android="http://schemas.android.com/apk/res/android" />\n'),
+                       ('mipmap', '<shape xmlns:android="http://schemas.android.com/apk/res/android" />\n'),
+                       ('anim', '<set xmlns:android="http://schemas.android.com/apk/res/android" />\n'),
+                       ('animator', '<set xmlns:android="http://schemas.android.com/apk/res/android" />\n'),
+                       ('transition', '<transitionSet xmlns:android="http://schemas.android.com/apk/res/android" />\n'),
+                       ('interpolator', '<linearInterpolator xmlns:android="http://schemas.android.com/apk/res/android" />\n'),
+                       ('menu', '<menu xmlns:android="http://schemas.android.com/apk/res/android" />\n'),
+                       ('xml', '<PreferenceScreen xmlns:android="http://schemas.android.com/apk/res/android" />\n'),
+                       ('font', '<font-family xmlns:android="http://schemas.android.com/apk/res/android" />\n')):
+        for n in refs[kind]:
+            put(os.path.join(HERE, kind, n.lower() + '.xml'), '<?xml version="1.0" encoding="utf-8"?>\n' + body)
+    for n in refs['raw']:
+        put(os.path.join(HERE, 'raw', n.lower() + '.txt'), '')
+    for n in s(refs['layout']):
+        path = os.path.join(HERE, 'layout', n.lower() + '.xml')
+        if os.path.exists(path):
+            continue
+        views = ''.join('    <%s\n        android:id="@+id/%s"\n        android:layout_width="match_parent"\n'
+                        '        android:layout_height="wrap_content" />\n' % (t, i) for i, t in placed.get(n, {}).items())
+        put(path, '<?xml version="1.0" encoding="utf-8"?>\n<LinearLayout xmlns:android="http://schemas.android.com/apk/res/android"\n'
+                  '    android:layout_width="match_parent"\n    android:layout_height="match_parent"\n'
+                  '    android:orientation="vertical">\n' + views + '</LinearLayout>\n')
+
+
+FILE_KINDS = {'layout', 'drawable', 'menu', 'anim', 'animator', 'raw', 'transition', 'mipmap', 'font', 'xml', 'interpolator'}
+CS_KIND = {v: k for k, v in KINDS.items()}
+OUT = os.path.join(SRC, 'Resource.Ids.g.cs')
+FRAMEWORK = '/usr/share/android-framework-res/framework-res.apk'
+
+
+def android_name(atype, name):
+    return name.lower() if atype in FILE_KINDS else name
+
+
+def existing():
+    """{Resource class: {C# kind: {name: id}}} from the Designer files, and the nested classes not marked partial."""
+    known = collections.defaultdict(lambda: collections.defaultdict(dict))
+    sealed = set()
+    for p, text in files():
+        if not re.search(r'Resource(\.\d+)?\.Designer\.cs$', p, re.I) or p == OUT:
+            continue
+        ns = re.search(r'namespace\s+([\w.]+)', text)
+        if not ns:
+            continue
+        cls = ns.group(1) + '.Resource'
+        kind = None
+        for line in text.splitlines():
+            m = re.search(r'\bclass (\w+)', line)
+            if m and m.group(1) != 'Resource':
+                kind = m.group(1)
+                known[cls][kind]
+                if 'partial' not in line:
+                    sealed.add((cls, kind))
+            m = re.search(r'const int (\w+) = (\d+);', line)
+            if m and kind:
+                known[cls][kind][m.group(1)] = int(m.group(2))
+    return known, sealed
+
+
+def run_aapt(refs, known):
+    """Runs aapt with the known ids pinned; returns ({android type: {name: id}}, {styleable: [ids]})."""
+    import shutil, subprocess, tempfile
+    tmp = tempfile.mkdtemp()
+    res = os.path.join(tmp, 'res')
+    os.makedirs(res)
+    for d in os.listdir(HERE):
+        if os.path.isdir(os.path.join(HERE, d)):
+            shutil.copytree(os.path.join(HERE, d), os.path.join(res, d))
+    # Every id of the Designer files is pinned; those this tree has no file for get a placeholder in the
+    # temporary copy only, so that aapt keeps each kind's type number and numbers the new names past them.
+    have = {t: {android_name(t, n) for n in names} for t, names in refs.items()}
+    pins, extra = {}, []
+    for cls in sorted(known):
+        for kind, names in known[cls].items():
+            atype = KINDS.get(kind)
+            for n, v in names.items():
+                a = android_name(atype, n)
+                if (atype, a) in pins:
+                    continue
+                pins[(atype, a)] = v
+                if a in have.get(atype, ()):
+                    continue
+                if atype in FILE_KINDS:
+                    os.makedirs(os.path.join(res, atype), exist_ok=True)
+                    with open(os.path.join(res, atype, a + ('.txt' if atype == 'raw' else '.xml')), 'w') as f:
+                        f.write('<merge />\n' if atype == 'layout' else '<shape />\n' if atype != 'raw' else '')
+                elif atype == 'plurals':
+                    extra.append('<plurals name="%s"><item quantity="other">x</item></plurals>' % a)
+                else:
+                    extra.append('<item type="%s" name="%s" />' % (atype, a))
+    with open(os.path.join(res, 'values', 'pinned.xml'), 'w') as f:
+        f.write('<resources>\n' + '\n'.join(extra) + '\n</resources>\n')
+    with open(os.path.join(res, 'values', 'public.xml'), 'w') as f:
+        f.write('<resources>\n' + ''.join('<public type="%s" name="%s" id="0x%08x" />\n' % (t, n, v)
+                                          for (t, n), v in sorted(pins.items())) + '</resources>\n')
+    subprocess.run(['aapt', 'package', '-f', '-m', '-J', tmp, '-S', res, '-I', FRAMEWORK,
+                    '-M', os.path.join(HERE, '..', 'Properties', 'AndroidManifest.xml')], check=True)
+    java = open(next(os.path.join(r, 'R.java') for r, _, fs in os.walk(tmp) if 'R.java' in fs)).read()
+    shutil.rmtree(tmp)
+    ids = collections.defaultdict(dict)
+    arrays = {}
+    for block in re.finditer(r'public static final class (\w+) \{(.*?)\n    \}', java, re.S):
+        for m in re.finditer(r'int (\w+)=(0x[0-9a-fA-F]+);', block.group(2)):
+            ids[block.group(1)][m.group(1)] = int(m.group(2), 16)
+        for m in re.finditer(r'int\[\] (\w+) = \{([^}]*)\}', block.group(2)):
+            arrays[m.group(1)] = [int(x, 16) for x in re.findall(r'0x[0-9a-fA-F]+', m.group(2))]
+    for (t, n), v in pins.items():
+        assert ids[t][n.replace('.', '_')] == v, (t, n)
+    return ids, arrays
+
+
+def gen_ids():
+    refs, _, _, used = scan()
+    known, sealed = existing()
+    ids, arrays = run_aapt(refs, known)
+    targets = {'App.Claims.Resource': {CS_KIND[t]: {n.replace('.', '_') for n in names}
+                                       for t, names in refs.items() if t in CS_KIND}}
+    for cls, kinds in used.items():
+        if cls != 'App.Claims.Resource':
+            targets[cls] = kinds
+    out = ['#pragma warning disable 1591', '// Generated by 001_AppClaims/Resources/gen-resource-ids.py (aapt over 001_AppClaims/Resources); do not edit.', '']
+    for cls in sorted(targets):
+        ns, _, name = cls.rpartition('.')
+        ind = '\t' if ns else ''
+        body = []
+        for kind in sorted(targets[cls]):
+            names = sorted(targets[cls][kind] - set(known[cls].get(kind, {})))
+            if not names:
+                continue
+            if (cls, kind) in sealed:
+                sys.exit('%s.%s in a Designer file needs `partial` to take %s' % (cls, kind, names))
+            atype = KINDS[kind]
+            body.append('%s\tpublic partial class %s\n%s\t{' % (ind, kind, ind))
+            for n in names:
+                if kind == 'Styleable':
+                    body.append('%s\t\tpublic static int[] %s = new int[] { %s };' % (ind, n, ', '.join(map(str, arrays[n]))))
+                else:
+                    body.append('%s\t\tpublic const int %s = %d;' % (ind, n, ids[atype][android_name(atype, n).replace('.', '_')]))
+            body.append('%s\t}' % ind)
+        if not body:
+            continue
+        if ns:
+            out += ['namespace ' + ns, '{']
+        out += ['%spublic partial class %s' % (ind, name), ind + '{'] + body + [ind + '}']
+        if ns:
+            out.append('}')
+        out.append('')
+    out.append('#pragma warning restore 1591')
+    with open(OUT, 'w') as f:
+        f.write('\n'.join(out) + '\n')
+
+
+def gen_resx():
+    """AppResources.resx of the .resx accessor AppResources (its pieces are under MyBravavel/ and GarvaRel/): the
+    values its Designer's doc comments show ("Looks up a localized string similar to X."); a key hidden behind
+    StringTable3 keeps its placeholder as its value."""
+    import html
+    entries = {}
+    for p in sorted(glob.glob(os.path.join(SRC, 'Bravavel/Mobile/*/Core/Resources/*.cs'))):
+        text = open(p, encoding='utf-8-sig').read()
+        for m in re.finditer(r'similar to (.*)\.\n\s*/// </summary>\s*internal static string \w+\s*\{\s*get\s*\{\s*'
+                             r'return \w+\.GetString\("(\w+)"', text):
+            entries[m.group(2)] = html.unescape(m.group(1))
+        for m in re.finditer(r'GetString\((?:global::)?(?:App\.Claims\.)?StringTable3\.(?:Get|jvjmajyosmhh)\((\d+)\)', text):
+            entries[m.group(1)] = m.group(1)
+    with open(os.path.join(SRC, 'Bravavel/Mobile/MyBravavel/Core/Resources/AppResources.resx'), 'w') as f:
+        f.write('<?xml version="1.0" encoding="utf-8"?>\n<root>\n'
+                '  <resheader name="resmimetype"><value>text/microsoft-resx</value></resheader>\n'
+                '  <resheader name="version"><value>2.0</value></resheader>\n'
+                '  <resheader name="reader"><value>System.Resources.ResXResourceReader, System.Windows.Forms, Version=4.0.0.0, Culture=neutral, PublicKeyToken=b77a5c561934e089</value></resheader>\n'
+                '  <resheader name="writer"><value>System.Resources.ResXResourceWriter, System.Windows.Forms, Version=4.0.0.0, Culture=neutral, PublicKeyToken=b77a5c561934e089</value></resheader>\n'
+                + ''.join('  <data name="%s" xml:space="preserve"><value>%s</value></data>\n' % (k, escape(v)) for k, v in entries.items())
+                + '</root>\n')
+
+
+def main():
+    step = sys.argv[1] if len(sys.argv) > 1 else 'all'
+    if step in ('resx', 'all'):
+        gen_resx()
+    if step in ('files', 'all'):
+        write(*scan()[:3])
+    if step in ('ids', 'all'):
+        gen_ids()
+
+
+if __name__ == '__main__':
+    main()
