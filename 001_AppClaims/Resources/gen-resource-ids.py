@@ -15,10 +15,12 @@ framework's) and for "@type/name" in attributes, and writes under 001_AppClaims/
   drawable/, mipmap/: blank <shape/> placeholders; anim/, transition/, menu/, xml/, raw/, font/: minimal files
   File names are lower case (as Xamarin names them): Resource.Layout.Main is layout/main.xml.
   layout/<name>.xml: root LinearLayout + one view per id the inflating class looks up (type from
-      FindViewById<T>), for each layout that has no file yet. Layouts already there (written by hand) are kept.
+      FindViewById<T>; Android's views by their Java names, the app's own views by their C# full name,
+      e.g. App.Claims.PinButton2), for each layout that has no file yet. Layouts already there (written by hand) are kept.
 
 Step 2 (ids) runs aapt on these files and Properties/AndroidManifest.xml, with a values/public.xml (in a temporary
-copy) that pins every id the src/**/Resource*.Designer.cs files already give, so those keep their numbers. It writes
+copy) that pins every id: those the src/**/Resource*.Designer.cs files already give keep their numbers, new names are
+numbered in their kind's type past every number the Designer files and the code (ids written as numbers) use. It writes
 001_AppClaims/src/Resource.Ids.g.cs: the kinds and names the Designer files lack, as partial nested classes of
   App.Claims.Resource            - every resource (the bare `Resource.` of the files in namespace App.Claims)
   the other Resource classes the code names (Bravavel.Mobile.MyBravavel.Droid.Resource, ...): the names used through them.
@@ -39,8 +41,9 @@ KINDS = {'String': 'string', 'Color': 'color', 'Dimension': 'dimen', 'Style': 's
          'Xml': 'xml', 'Interpolator': 'interpolator'}
 REF = re.compile(r'(?<![\w.])((?:global::)?(?:\w+\.)*?)(Resource|AppResource)\.([A-Z]\w*)\.(\w+)')
 ATTR = re.compile(r'"@(string|style|drawable|color|xml|integer|mipmap|layout|dimen|anim|array|raw)/([\w.]+)"')
-LOOKUP = re.compile(r'(?:FindViewById|FindView|RequireViewById)\s*<\s*([\w.]+)\s*>\s*\(\s*[^()]*?(?:Resource)\.Id\.(\w+)')
-CAST = re.compile(r'\(\s*([\w.]+)\s*\)\s*[\w.?]*FindViewById\s*\(\s*[^()]*?Resource\.Id\.(\w+)')
+LOOKUP = re.compile(r'(?:FindViewById|FindView|RequireViewById)\s*<\s*([\w.:]+)\s*>\s*\(\s*[^()]*?(?:Resource)\.Id\.(\w+)')
+CAST = re.compile(r'\(\s*([\w.:]+)\s*\)\s*[\w.?]*FindViewById\s*\(\s*[^()]*?Resource\.Id\.(\w+)')
+LITERAL = re.compile(r'(?<![\w.])21\d{8}(?![\w.])')
 CONTAINER = re.compile(r'\.(?:Replace|Add)\s*\(\s*[^()]*?Resource\.Id\.(\w+)')
 
 # C# type -> Java class name for the widgets the code looks up (android.widget/view/webkit short names are
@@ -60,7 +63,8 @@ PKG = {
     'Google.Android.Material.SwitchMaterial': 'com.google.android.material.switchmaterial', 'Google.Android.Material.ProgressIndicator': 'com.google.android.material.progressindicator',
     'Google.Android.Material.ImageView': 'com.google.android.material.imageview', 'Google.Android.Material.CheckBox': 'com.google.android.material.checkbox',
     'Google.Android.Material.Navigation': 'com.google.android.material.navigation',
-    'Com.Airbnb.Lottie': 'com.airbnb.lottie',
+    'Com.Airbnb.Lottie': 'com.airbnb.lottie', 'Com.EightbitLab.BlurViewBinding': 'eightbitlab.com.blurview',
+    'MaterialBanner': 'com.sergivonavi.materialbanner',
 }
 WIDGETS = {
     'Android.Widget': 'TextView Button ImageView ImageButton EditText LinearLayout FrameLayout RelativeLayout ScrollView Spinner '
@@ -85,7 +89,7 @@ WIDGETS = {
     'Google.Android.Material.SwitchMaterial': 'SwitchMaterial', 'Google.Android.Material.ProgressIndicator': 'LinearProgressIndicator CircularProgressIndicator',
     'Google.Android.Material.ImageView': 'ShapeableImageView', 'Google.Android.Material.CheckBox': 'MaterialCheckBox',
     'Google.Android.Material.Navigation': 'NavigationView',
-    'Com.Airbnb.Lottie': 'LottieAnimationView',
+    'Com.Airbnb.Lottie': 'LottieAnimationView', 'Com.EightbitLab.BlurViewBinding': 'BlurView', 'MaterialBanner': 'Banner',
 }
 NS_OF = collections.defaultdict(list)
 for ns, names in WIDGETS.items():
@@ -102,19 +106,20 @@ def files():
                     yield p, h.read()
 
 
-APP_TYPES = {}  # custom view classes of the app: name -> Java name
+APP_TYPES = {}  # the app's own view classes: name -> element name in a layout (the C# type's full name)
 
 
 def java_name(t, text):
     """Java class name for C# type t as written in a file with the given text."""
     aliases = dict(re.findall(r'^\s*using\s+(\w+)\s*=\s*(?:global::)?([\w.]+)\s*;', text, re.M))
     t = t.replace('global::', '')
-    if t in aliases:
-        t = aliases[t]
+    head, _, rest = t.partition('.')
+    if head in aliases:
+        t = aliases[head] + ('.' + rest if rest else '')
     if '.' in t:
         ns, _, n = t.rpartition('.')
         if ns in PKG:
-            return (PKG[ns] + '.' + n) if PKG[ns] else n
+            return 'FrameLayout' if n == 'ViewGroup' else (PKG[ns] + '.' + n) if PKG[ns] else n
         if n in APP_TYPES:
             return APP_TYPES[n]
         return t.lower().rpartition('.')[0] + '.' + n if ns.startswith(('Android', 'Google', 'Com')) else n
@@ -125,7 +130,9 @@ def java_name(t, text):
     if cands:
         ns = cands[0] if len(cands) == 1 else next((c for c in cands if c != 'Android.Widget'), cands[0])
         return (PKG[ns] + '.' + t) if PKG[ns] else t
-    return 'View'
+    if t == 'ViewGroup':
+        return 'FrameLayout'
+    return 'View' if t == 'View' else 'App.Claims.' + t   # a view of the app's that no file defines yet
 
 
 def owner(q, cls, text):
@@ -148,13 +155,15 @@ def scan():
     layout_files = collections.defaultdict(set)
     id_type = {}
     placed = collections.defaultdict(dict)    # layout -> {id: java type}
-    texts = list(files())
+    known, _ = existing()
+    by_value = {v: (kind, n) for cls in known for kind, names in known[cls].items() for n, v in names.items()}
+    # Ids written as numbers (2131558754) that a Designer file names are read as Resource.<Kind>.<name>.
+    texts = [(p, LITERAL.sub(lambda m: 'Resource.%s.%s' % by_value[int(m.group(0))] if int(m.group(0)) in by_value
+                             else m.group(0), text)) for p, text in files() if p != OUT and 'Designer' not in os.path.basename(p)]
     for p, text in texts:
-        for m in re.finditer(r'\[(?:Android\.Runtime\.)?Register\("([\w/$.]+)"[^\]]*\]\s*(?:\[[^\]]*\]\s*)*(?:public|internal)?\s*(?:sealed |abstract |partial )*class (\w+)', text):
-            APP_TYPES[m.group(2)] = m.group(1).replace('/', '.')
         for m in re.finditer(r'\bclass (\w+)\s*(?:<[^>]*>)?\s*:\s*([\w.]+)', text):
-            if m.group(1) not in APP_TYPES and re.search(r'(View|Layout|Button|TextView|Group|Spinner|Bar|Picker|Image\w*|EditText|Toolbar|WebView|Pager)$', m.group(2)):
-                APP_TYPES.setdefault(m.group(1), 'app.claims.' + m.group(1))
+            if re.search(r'(View|Layout|Button|TextView|Group|Spinner|Bar|Picker|Image\w*|EditText|Toolbar|WebView|Pager)$', m.group(2)):
+                APP_TYPES.setdefault(m.group(1), 'App.Claims.' + m.group(1))
     per_layout_ids = collections.defaultdict(list)
     for p, text in texts:
         layouts = []
@@ -167,6 +176,8 @@ def scan():
             if kind == 'Layout':
                 layouts.append((m.start(), name))
                 layout_files[name].add(p)
+        inflated = [(m.start(), m.group(1), m.group(2)) for m in re.finditer(
+            r'(\w+)\s*=\s*[^;=]*?Inflate\s*\(\s*(?:[\w.:]*\.)?Resource\.Layout\.(\w+)', text)]
         for m in ATTR.finditer(text):
             refs[m.group(1)].add(m.group(2))
         types = {}
@@ -184,6 +195,9 @@ def scan():
                 continue
             before = [l for pos, l in layouts if pos < m.start()]
             target = before[-1] if before else (layouts[0][1] if layouts else None)
+            recv = re.search(r'(\w+)\??\.(?:FindViewById|FindView|RequireViewById)\s*(?:<[^>]*>)?\s*\(\s*$', text[max(0, m.start() - 120):m.start()])
+            bound = [l for pos, v, l in inflated if pos < m.start() and recv and v == recv.group(1)]
+            target = bound[-1] if bound else target
             if target:
                 per_layout_ids[target].append(m.group(1))
     for l in refs['layout']:
@@ -241,6 +255,10 @@ def write(refs, placed, id_type):
                   '    android:orientation="vertical">\n' + views + '</LinearLayout>\n')
 
 
+# aapt (1) keeps type 1 for attr: anim, type 1 in the numbers the code shows, goes to 0x17, unused there.
+TYPE_BYTE = {'anim': 23, 'animator': 2, 'array': 3, 'attr': 4, 'bool': 5, 'color': 6, 'dimen': 7, 'drawable': 8,
+             'font': 9, 'id': 10, 'integer': 11, 'interpolator': 12, 'layout': 13, 'menu': 15, 'mipmap': 16,
+             'plurals': 17, 'raw': 18, 'string': 19, 'style': 20, 'transition': 21, 'xml': 22}
 FILE_KINDS = {'layout', 'drawable', 'menu', 'anim', 'animator', 'raw', 'transition', 'mipmap', 'font', 'xml', 'interpolator'}
 CS_KIND = {v: k for k, v in KINDS.items()}
 OUT = os.path.join(SRC, 'Resource.Ids.g.cs')
@@ -285,30 +303,27 @@ def run_aapt(refs, known):
     for d in os.listdir(HERE):
         if os.path.isdir(os.path.join(HERE, d)):
             shutil.copytree(os.path.join(HERE, d), os.path.join(res, d))
-    # Every id of the Designer files is pinned; those this tree has no file for get a placeholder in the
-    # temporary copy only, so that aapt keeps each kind's type number and numbers the new names past them.
-    have = {t: {android_name(t, n) for n in names} for t, names in refs.items()}
-    pins, extra = {}, []
+    # Every id is pinned in a values/public.xml of the copy: the Designer files' ids as they are, each new name
+    # under its kind's type number (the numbering the Designer files and the numbers in the code show), past the
+    # highest entry that the Designer files or the code's numbers use, so no number means two resources.
+    have = {t: sorted({android_name(t, n) for n in names}) for t, names in refs.items()}
+    pins = {}
     for cls in sorted(known):
         for kind, names in known[cls].items():
-            atype = KINDS.get(kind)
             for n, v in names.items():
-                a = android_name(atype, n)
-                if (atype, a) in pins:
-                    continue
-                pins[(atype, a)] = v
-                if a in have.get(atype, ()):
-                    continue
-                if atype in FILE_KINDS:
-                    os.makedirs(os.path.join(res, atype), exist_ok=True)
-                    with open(os.path.join(res, atype, a + ('.txt' if atype == 'raw' else '.xml')), 'w') as f:
-                        f.write('<merge />\n' if atype == 'layout' else '<shape />\n' if atype != 'raw' else '')
-                elif atype == 'plurals':
-                    extra.append('<plurals name="%s"><item quantity="other">x</item></plurals>' % a)
-                else:
-                    extra.append('<item type="%s" name="%s" />' % (atype, a))
-    with open(os.path.join(res, 'values', 'pinned.xml'), 'w') as f:
-        f.write('<resources>\n' + '\n'.join(extra) + '\n</resources>\n')
+                a = android_name(KINDS[kind], n)
+                if a in have.get(KINDS[kind], ()):
+                    pins.setdefault((KINDS[kind], a), v)
+    used = {v for cls in known for names in known[cls].values() for v in names.values()}
+    used |= {int(m.group(0)) for _, text in files() for m in LITERAL.finditer(text)}
+    for t, names in have.items():
+        if t == 'styleable':
+            continue
+        top = max([v & 0xffff for v in used if v >> 16 == 0x7f00 | TYPE_BYTE[t]] + [-1])
+        for a in names:
+            if (t, a) not in pins:
+                top += 1
+                pins[(t, a)] = 0x7f000000 | TYPE_BYTE[t] << 16 | top
     with open(os.path.join(res, 'values', 'public.xml'), 'w') as f:
         f.write('<resources>\n' + ''.join('<public type="%s" name="%s" id="0x%08x" />\n' % (t, n, v)
                                           for (t, n), v in sorted(pins.items())) + '</resources>\n')

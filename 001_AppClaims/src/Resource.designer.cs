@@ -3,4 +3,8 @@
 namespace App.Claims
 {
 }
+
+namespace Bravavel.Mobile.Model.Resource
+{
+}
 #pragma warning restore 1591

@@ -228,12 +228,6 @@ namespace Bravavel.Mobile.MyBravavel.Core.Resources {
             }
         }
 
-        internal static string For {
-            get {
-                return ResourceManager.GetString("For", resourceCulture);
-            }
-        }
-
         internal static string GenericErrorMessage {
             get {
                 return ResourceManager.GetString("GenericErrorMessage", resourceCulture);
@@ -351,12 +345,6 @@ namespace Bravavel.Mobile.MyBravavel.Core.Resources {
         internal static string OIDMismatchExceptionMessage {
             get {
                 return ResourceManager.GetString("OIDMismatchExceptionMessage", resourceCulture);
-            }
-        }
-
-        internal static string On {
-            get {
-                return ResourceManager.GetString("On", resourceCulture);
             }
         }
 
