@@ -315,7 +315,7 @@ def run_aapt(refs, known):
                 if a in have.get(KINDS[kind], ()):
                     pins.setdefault((KINDS[kind], a), v)
     used = {v for cls in known for names in known[cls].values() for v in names.values()}
-    used |= {int(m.group(0)) for _, text in files() for m in LITERAL.finditer(text)}
+    used |= {int(m.group(0)) for p, text in files() if p != OUT for m in LITERAL.finditer(text)}
     for t, names in have.items():
         if t == 'styleable':
             continue
