@@ -1,0 +1,256 @@
+// Members of Android.* that the sdks stand-ins (Material, Maps, Firebase, Maui, ...) need and the skeleton
+// lacks; helper android's versions take their place when merged.
+using System;
+using Android.Content;
+using Android.Runtime;
+
+namespace Android.App
+{
+    public partial class Application
+    {
+        public static string DataDirectory { get; set; }
+    }
+}
+
+namespace Android.Content
+{
+    public abstract partial class Context
+    {
+        public virtual string PackageName { get; set; }
+    }
+}
+
+namespace Android.Content.PM
+{
+    public enum Permission
+    {
+        Denied = -1,
+        Granted = 0,
+    }
+}
+
+namespace Android.OS
+{
+    public partial class Looper : Java.Lang.Object
+    {
+        public static Looper MainLooper { get; } = new Looper();
+
+        public bool IsCurrentThread => true;
+    }
+
+    public partial class Handler : Java.Lang.Object
+    {
+        public Handler(Looper looper) { }
+
+        public bool Post(Action action)
+        {
+            action();
+            return true;
+        }
+    }
+}
+
+namespace Android.Util
+{
+    public partial interface IAttributeSet
+    {
+    }
+}
+
+namespace Android.App
+{
+    public partial class Dialog : Java.Lang.Object
+    {
+        public Dialog(Context context) { }
+        protected Dialog(IntPtr handle, JniHandleOwnership transfer) : base(handle, transfer) { }
+    }
+
+    public partial class Service : ContextWrapper
+    {
+        public Service() { }
+        protected Service(IntPtr handle, JniHandleOwnership transfer) : base(handle, transfer) { }
+    }
+}
+
+namespace Android.Views
+{
+    public abstract partial class ViewGroup
+    {
+        public virtual void AddView(View child) { }
+
+        public virtual void RemoveView(View view) { }
+
+        public partial class LayoutParams : Java.Lang.Object
+        {
+            public LayoutParams(int width, int height) { }
+        }
+
+        public partial class MarginLayoutParams : LayoutParams
+        {
+            public MarginLayoutParams(int width, int height) : base(width, height) { }
+        }
+    }
+}
+
+namespace Android.Widget
+{
+    public partial class FrameLayout : Android.Views.ViewGroup
+    {
+        public FrameLayout(Context context) : base(context) { }
+        protected FrameLayout(IntPtr handle, JniHandleOwnership transfer) : base(handle, transfer) { }
+    }
+
+    public partial class LinearLayout : Android.Views.ViewGroup
+    {
+        public LinearLayout(Context context) : base(context) { }
+        protected LinearLayout(IntPtr handle, JniHandleOwnership transfer) : base(handle, transfer) { }
+
+        public new partial class LayoutParams : MarginLayoutParams
+        {
+            public LayoutParams(int width, int height) : base(width, height) { }
+        }
+    }
+
+    public partial class HorizontalScrollView : FrameLayout
+    {
+        public HorizontalScrollView(Context context) : base(context) { }
+        protected HorizontalScrollView(IntPtr handle, JniHandleOwnership transfer) : base(handle, transfer) { }
+    }
+
+    public partial class TextView : Android.Views.View
+    {
+        public TextView(Context context) : base(context) { }
+        protected TextView(IntPtr handle, JniHandleOwnership transfer) : base(handle, transfer) { }
+    }
+
+    public partial class EditText : TextView
+    {
+        public EditText(Context context) : base(context) { }
+        protected EditText(IntPtr handle, JniHandleOwnership transfer) : base(handle, transfer) { }
+    }
+
+    public partial class ImageView : Android.Views.View
+    {
+        public ImageView(Context context) : base(context) { }
+        protected ImageView(IntPtr handle, JniHandleOwnership transfer) : base(handle, transfer) { }
+    }
+
+    public partial class ImageButton : ImageView
+    {
+        public ImageButton(Context context) : base(context) { }
+        protected ImageButton(IntPtr handle, JniHandleOwnership transfer) : base(handle, transfer) { }
+    }
+}
+
+namespace AndroidX.AppCompat.Widget
+{
+    public partial class AppCompatEditText : Android.Widget.EditText
+    {
+        public AppCompatEditText(Context context) : base(context) { }
+        protected AppCompatEditText(IntPtr handle, JniHandleOwnership transfer) : base(handle, transfer) { }
+    }
+
+    public partial class AppCompatImageView : Android.Widget.ImageView
+    {
+        public AppCompatImageView(Context context) : base(context) { }
+        protected AppCompatImageView(IntPtr handle, JniHandleOwnership transfer) : base(handle, transfer) { }
+    }
+}
+
+namespace AndroidX.AppCompat.App
+{
+    public partial class AppCompatDialog : Android.App.Dialog
+    {
+        public AppCompatDialog(Context context) : base(context) { }
+        protected AppCompatDialog(IntPtr handle, JniHandleOwnership transfer) : base(handle, transfer) { }
+    }
+
+    public partial class AppCompatDialogFragment : AndroidX.Fragment.App.DialogFragment
+    {
+        public AppCompatDialogFragment() { }
+        protected AppCompatDialogFragment(IntPtr handle, JniHandleOwnership transfer) : base(handle, transfer) { }
+    }
+}
+
+namespace AndroidX.Fragment.App
+{
+    public partial class DialogFragment : Fragment
+    {
+        public DialogFragment() { }
+        protected DialogFragment(IntPtr handle, JniHandleOwnership transfer) : base(handle, transfer) { }
+    }
+}
+
+namespace AndroidX.CoordinatorLayout.Widget
+{
+    public partial class CoordinatorLayout : Android.Views.ViewGroup
+    {
+        public CoordinatorLayout(Context context) : base(context) { }
+
+        public abstract partial class Behavior : Java.Lang.Object
+        {
+            protected Behavior() { }
+            protected Behavior(IntPtr handle, JniHandleOwnership transfer) : base(handle, transfer) { }
+        }
+    }
+}
+
+namespace AndroidX.RecyclerView.Widget
+{
+    public partial class RecyclerView
+    {
+        public abstract partial class Adapter : Java.Lang.Object
+        {
+            public abstract int ItemCount { get; }
+        }
+    }
+}
+
+namespace AndroidX.ViewPager2.Widget
+{
+    public partial class ViewPager2 : Android.Views.ViewGroup
+    {
+        public ViewPager2(Context context) : base(context) { }
+
+        public virtual AndroidX.RecyclerView.Widget.RecyclerView.Adapter Adapter { get; set; }
+
+        public virtual int CurrentItem { get; set; }
+
+        public virtual void SetCurrentItem(int item, bool smoothScroll) => this.CurrentItem = item;
+    }
+}
+
+namespace Android.Graphics
+{
+    public partial struct Color
+    {
+    }
+
+    public sealed partial class Bitmap : Java.Lang.Object
+    {
+    }
+
+    public partial class Paint : Java.Lang.Object
+    {
+        public Color Color { get; set; }
+    }
+}
+
+namespace Android.Graphics.Drawables
+{
+    public partial class ShapeDrawable : Java.Lang.Object
+    {
+        public Paint Paint { get; } = new Paint();
+    }
+}
+
+namespace Java.Lang
+{
+    public partial class Throwable : System.Exception
+    {
+    }
+
+    public partial class Exception : Throwable
+    {
+    }
+}
