@@ -35,6 +35,13 @@ namespace Android.Gms.Maps
             void OnMapLoaded();
         }
 
+        public interface ICancelableCallback : IJavaObject
+        {
+            void OnCancel();
+
+            void OnFinish();
+        }
+
         public interface IOnMarkerClickListener : IJavaObject
         {
             bool OnMarkerClick(Marker marker);
@@ -88,6 +95,12 @@ namespace Android.Gms.Maps
         public void MoveCamera(CameraUpdate update) => this.Move(update, OnCameraMoveStartedListener.ReasonDeveloperAnimation);
 
         public void AnimateCamera(CameraUpdate update) => this.Move(update, OnCameraMoveStartedListener.ReasonApiAnimation);
+
+        public void AnimateCamera(CameraUpdate update, int durationMs, ICancelableCallback callback)
+        {
+            this.AnimateCamera(update);
+            callback?.OnFinish();
+        }
 
         public void StopAnimation()
         {

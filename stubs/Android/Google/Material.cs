@@ -25,6 +25,8 @@ namespace Google.Android.Material.TextField
 
         public virtual bool ErrorEnabled { get; set; }
 
+        public virtual bool HintEnabled { get; set; } = true;
+
         public virtual string Error
         {
             get => this.ErrorEnabled ? this.error : null;
@@ -70,6 +72,8 @@ namespace Google.Android.Material.AppBar
         }
 
         public virtual bool Expanded { get; private set; } = true;
+
+        public virtual int TotalScrollRange => 0;
 
         public virtual void AddOnOffsetChangedListener(IOnOffsetChangedListener listener)
         {
@@ -136,6 +140,10 @@ namespace Google.Android.Material.AppBar
         protected CollapsingToolbarLayout(IntPtr handle, JniHandleOwnership transfer) : base(handle, transfer) { }
 
         public virtual string Title { get; set; }
+
+        public virtual int ExpandedTitleMarginTop { get; set; }
+
+        public virtual void SetTitle(string title) => this.Title = title;
     }
 }
 
@@ -240,6 +248,7 @@ namespace Google.Android.Material.Tabs
         private readonly List<Tab> tabs = new List<Tab>();
         private readonly List<IOnTabSelectedListener> listeners = new List<IOnTabSelectedListener>();
         private Tab selected;
+        private AndroidX.ViewPager.Widget.ViewPager pager;
 
         public TabLayout(Context context) : base(context) { }
         public TabLayout(Context context, IAttributeSet attrs) : base(context) { }
@@ -283,6 +292,25 @@ namespace Google.Android.Material.Tabs
             this.selected = null;
         }
 
+        public virtual void SetupWithViewPager(AndroidX.ViewPager.Widget.ViewPager viewPager)
+        {
+            this.RemoveAllTabs();
+            this.TabSelected -= this.OnTabSelectedForPager;
+            if (viewPager?.Adapter == null)
+            {
+                return;
+            }
+
+            for (int i = 0; i < viewPager.Adapter.Count; i++)
+            {
+                this.AddTab(this.NewTab().SetText(viewPager.Adapter.GetPageTitleFormatted(i)?.ToString()));
+            }
+
+            this.GetTabAt(viewPager.CurrentItem)?.Select();
+            this.pager = viewPager;
+            this.TabSelected += this.OnTabSelectedForPager;
+        }
+
         public virtual Tab GetTabAt(int index) => index >= 0 && index < this.tabs.Count ? this.tabs[index] : null;
 
         public virtual void AddOnTabSelectedListener(IOnTabSelectedListener listener)
@@ -294,6 +322,8 @@ namespace Google.Android.Material.Tabs
         }
 
         public virtual void RemoveOnTabSelectedListener(IOnTabSelectedListener listener) => this.listeners.Remove(listener);
+
+        public virtual void SelectTab(Tab tab, bool updateIndicator) => this.SelectTab(tab);
 
         public virtual void SelectTab(Tab tab)
         {
@@ -322,6 +352,8 @@ namespace Google.Android.Material.Tabs
                 this.TabSelected?.Invoke(this, new TabSelectedEventArgs(tab));
             }
         }
+
+        private void OnTabSelectedForPager(object sender, TabSelectedEventArgs e) => this.pager.CurrentItem = e.Tab.Position;
 
         public partial class Tab : Java.Lang.Object
         {
@@ -467,6 +499,8 @@ namespace Google.Android.Material.Card
         public MaterialCardView(Context context) : base(context) { }
         public MaterialCardView(Context context, IAttributeSet attrs) : base(context) { }
         protected MaterialCardView(IntPtr handle, JniHandleOwnership transfer) : base(handle, transfer) { }
+
+        public virtual bool Checked { get; set; }
     }
 }
 

@@ -26,6 +26,8 @@ namespace Com.Airbnb.Lottie
 
         public int RepeatCount { get; set; }
 
+        public float Progress { get; set; }
+
         public bool IsAnimating { get; private set; }
 
         public void SetAnimation(int rawRes) => this.AnimationResId = rawRes;

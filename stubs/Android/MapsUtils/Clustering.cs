@@ -343,7 +343,7 @@ namespace GoogleMapsUtils.Android.Clustering.View
     // The renderer decides per cluster whether it shows as one marker and how each marker looks.
     public class DefaultClusterRenderer : Java.Lang.Object
     {
-        private static readonly int[] Buckets = { 10, 20, 50, 100, 200, 500, 1000 };
+        protected static readonly int[] Buckets = { 10, 20, 50, 100, 200, 500, 1000 };
 
         protected IconGenerator _iconGenerator = new IconGenerator();
         protected ShapeDrawable _colouredCircleBackground = new ShapeDrawable();

@@ -254,3 +254,44 @@ namespace Java.Lang
     {
     }
 }
+
+namespace Android.Views
+{
+    public enum ViewStates
+    {
+        Visible = 0,
+        Invisible = 4,
+        Gone = 8,
+    }
+
+    public partial class View
+    {
+        public virtual ViewStates Visibility { get; set; }
+    }
+}
+
+namespace Java.Lang
+{
+    public partial interface ICharSequence
+    {
+    }
+}
+
+namespace AndroidX.ViewPager.Widget
+{
+    public abstract partial class PagerAdapter : Java.Lang.Object
+    {
+        public abstract int Count { get; }
+
+        public virtual Java.Lang.ICharSequence GetPageTitleFormatted(int position) => null;
+    }
+
+    public partial class ViewPager : Android.Views.ViewGroup
+    {
+        public ViewPager(Context context) : base(context) { }
+
+        public virtual PagerAdapter Adapter { get; set; }
+
+        public virtual int CurrentItem { get; set; }
+    }
+}
