@@ -31,7 +31,7 @@ namespace Com.EightbitLab.BlurViewBinding
     public partial class BlurView : FrameLayout, IBlurViewFacade
     {
         public BlurView(Context context) : base(context) { }
-        public BlurView(Context context, IAttributeSet attrs) : base(context) { }
+        public BlurView(Context context, IAttributeSet attrs) : base(context, attrs) { }
         protected BlurView(IntPtr handle, JniHandleOwnership transfer) : base(handle, transfer) { }
 
         public ViewGroup BlurRoot { get; private set; }

@@ -5,7 +5,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using Android.Gms.Maps.Model;
-using Android.OS;
 using Android.Runtime;
 
 namespace Android.Gms.Maps
@@ -118,7 +117,7 @@ namespace Android.Gms.Maps
         {
             if (callback != null)
             {
-                new Handler(Looper.MainLooper).Post(callback.OnMapLoaded);
+                Microsoft.Maui.ApplicationModel.MainThread.Post(callback.OnMapLoaded);
             }
         }
 
@@ -254,7 +253,7 @@ namespace Android.Gms.Maps
         public void GetMapAsync(IOnMapReadyCallback callback)
         {
             this.map ??= new GoogleMap();
-            new Handler(Looper.MainLooper).Post(() => callback.OnMapReady(this.map));
+            Microsoft.Maui.ApplicationModel.MainThread.Post(() => callback.OnMapReady(this.map));
         }
     }
 }

@@ -1,7 +1,6 @@
 // Stand-in for Android.Gms.Tasks (Play services' Task and its completion listener). A task here is already
 // finished when it is handed out; listeners are called on the main thread.
 using System;
-using Android.OS;
 using Android.Runtime;
 
 namespace Android.Gms.Tasks
@@ -23,7 +22,7 @@ namespace Android.Gms.Tasks
 
         public virtual Task AddOnCompleteListener(IOnCompleteListener listener)
         {
-            new Handler(Looper.MainLooper).Post(() => listener.OnComplete(this));
+            Microsoft.Maui.ApplicationModel.MainThread.Post(() => listener.OnComplete(this));
             return this;
         }
     }

@@ -17,11 +17,11 @@ namespace Google.Android.Material.TextField
         private string error;
 
         public TextInputLayout(Context context) : base(context) { }
-        public TextInputLayout(Context context, IAttributeSet attrs) : base(context) { }
-        public TextInputLayout(Context context, IAttributeSet attrs, int defStyleAttr) : base(context) { }
+        public TextInputLayout(Context context, IAttributeSet attrs) : base(context, attrs) { }
+        public TextInputLayout(Context context, IAttributeSet attrs, int defStyleAttr) : base(context, attrs) { }
         protected TextInputLayout(IntPtr handle, JniHandleOwnership transfer) : base(handle, transfer) { }
 
-        public virtual EditText EditText { get; set; }
+        public virtual EditText EditText => FindEditText(this);
 
         public virtual bool ErrorEnabled { get; set; }
 
@@ -43,14 +43,33 @@ namespace Google.Android.Material.TextField
         public virtual int ErrorTextAppearance { get; private set; }
 
         public virtual void SetErrorTextAppearance(int errorTextAppearance) => this.ErrorTextAppearance = errorTextAppearance;
+
+        private static EditText FindEditText(ViewGroup group)
+        {
+            for (int i = 0; i < group.ChildCount; i++)
+            {
+                var child = group.GetChildAt(i);
+                if (child is EditText editText)
+                {
+                    return editText;
+                }
+
+                if (child is ViewGroup inner && FindEditText(inner) is EditText found)
+                {
+                    return found;
+                }
+            }
+
+            return null;
+        }
     }
 
     [Register("com/google/android/material/textfield/TextInputEditText", DoNotGenerateAcw = true)]
     public partial class TextInputEditText : AndroidX.AppCompat.Widget.AppCompatEditText
     {
         public TextInputEditText(Context context) : base(context) { }
-        public TextInputEditText(Context context, IAttributeSet attrs) : base(context) { }
-        public TextInputEditText(Context context, IAttributeSet attrs, int defStyleAttr) : base(context) { }
+        public TextInputEditText(Context context, IAttributeSet attrs) : base(context, attrs) { }
+        public TextInputEditText(Context context, IAttributeSet attrs, int defStyleAttr) : base(context, attrs) { }
         protected TextInputEditText(IntPtr handle, JniHandleOwnership transfer) : base(handle, transfer) { }
     }
 }
@@ -63,7 +82,7 @@ namespace Google.Android.Material.AppBar
         private readonly List<IOnOffsetChangedListener> offsetChangedListeners = new List<IOnOffsetChangedListener>();
 
         public AppBarLayout(Context context) : base(context) { }
-        public AppBarLayout(Context context, IAttributeSet attrs) : base(context) { }
+        public AppBarLayout(Context context, IAttributeSet attrs) : base(context, attrs) { }
         protected AppBarLayout(IntPtr handle, JniHandleOwnership transfer) : base(handle, transfer) { }
 
         public interface IOnOffsetChangedListener : IJavaObject
@@ -113,7 +132,7 @@ namespace Google.Android.Material.AppBar
         public partial class Behavior : CoordinatorLayout.Behavior
         {
             public Behavior() { }
-            public Behavior(Context context, IAttributeSet attrs) { }
+            public Behavior(Context context, IAttributeSet attrs) : base(context, attrs) { }
             protected Behavior(IntPtr handle, JniHandleOwnership transfer) : base(handle, transfer) { }
 
             public DragCallback Drag { get; private set; }
@@ -136,7 +155,7 @@ namespace Google.Android.Material.AppBar
     public partial class CollapsingToolbarLayout : FrameLayout
     {
         public CollapsingToolbarLayout(Context context) : base(context) { }
-        public CollapsingToolbarLayout(Context context, IAttributeSet attrs) : base(context) { }
+        public CollapsingToolbarLayout(Context context, IAttributeSet attrs) : base(context, attrs) { }
         protected CollapsingToolbarLayout(IntPtr handle, JniHandleOwnership transfer) : base(handle, transfer) { }
 
         public virtual string Title { get; set; }
@@ -165,7 +184,7 @@ namespace Google.Android.Material.BottomSheet
         private View sheet;
 
         public BottomSheetBehavior() { }
-        public BottomSheetBehavior(Context context, IAttributeSet attrs) { }
+        public BottomSheetBehavior(Context context, IAttributeSet attrs) : base(context, attrs) { }
         protected BottomSheetBehavior(IntPtr handle, JniHandleOwnership transfer) : base(handle, transfer) { }
 
         public virtual int State
@@ -251,8 +270,8 @@ namespace Google.Android.Material.Tabs
         private AndroidX.ViewPager.Widget.ViewPager pager;
 
         public TabLayout(Context context) : base(context) { }
-        public TabLayout(Context context, IAttributeSet attrs) : base(context) { }
-        public TabLayout(Context context, IAttributeSet attrs, int defStyleAttr) : base(context) { }
+        public TabLayout(Context context, IAttributeSet attrs) : base(context, attrs) { }
+        public TabLayout(Context context, IAttributeSet attrs, int defStyleAttr) : base(context, attrs) { }
         protected TabLayout(IntPtr handle, JniHandleOwnership transfer) : base(handle, transfer) { }
 
         public event EventHandler<TabSelectedEventArgs> TabSelected;
@@ -474,7 +493,7 @@ namespace Google.Android.Material.FloatingActionButton
     public partial class FloatingActionButton : ImageButton
     {
         public FloatingActionButton(Context context) : base(context) { }
-        public FloatingActionButton(Context context, IAttributeSet attrs) : base(context) { }
+        public FloatingActionButton(Context context, IAttributeSet attrs) : base(context, attrs) { }
         protected FloatingActionButton(IntPtr handle, JniHandleOwnership transfer) : base(handle, transfer) { }
     }
 }
@@ -485,7 +504,7 @@ namespace Google.Android.Material.ImageView
     public partial class ShapeableImageView : AndroidX.AppCompat.Widget.AppCompatImageView
     {
         public ShapeableImageView(Context context) : base(context) { }
-        public ShapeableImageView(Context context, IAttributeSet attrs) : base(context) { }
+        public ShapeableImageView(Context context, IAttributeSet attrs) : base(context, attrs) { }
         protected ShapeableImageView(IntPtr handle, JniHandleOwnership transfer) : base(handle, transfer) { }
     }
 }
@@ -497,7 +516,7 @@ namespace Google.Android.Material.Card
     public partial class MaterialCardView : FrameLayout
     {
         public MaterialCardView(Context context) : base(context) { }
-        public MaterialCardView(Context context, IAttributeSet attrs) : base(context) { }
+        public MaterialCardView(Context context, IAttributeSet attrs) : base(context, attrs) { }
         protected MaterialCardView(IntPtr handle, JniHandleOwnership transfer) : base(handle, transfer) { }
 
         public virtual bool Checked { get; set; }

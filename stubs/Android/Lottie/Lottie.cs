@@ -19,7 +19,7 @@ namespace Com.Airbnb.Lottie
         private readonly List<Java.Lang.Object> animatorListeners = new List<Java.Lang.Object>();
 
         public LottieAnimationView(Context context) : base(context) { }
-        public LottieAnimationView(Context context, IAttributeSet attrs) : base(context) { }
+        public LottieAnimationView(Context context, IAttributeSet attrs) : base(context, attrs) { }
         protected LottieAnimationView(IntPtr handle, JniHandleOwnership transfer) : base(handle, transfer) { }
 
         public int AnimationResId { get; private set; }

@@ -17,7 +17,7 @@ namespace MaterialBanner
     public partial class Banner : ViewGroup
     {
         public Banner(Context context) : base(context) { }
-        public Banner(Context context, IAttributeSet attrs) : base(context) { }
+        public Banner(Context context, IAttributeSet attrs) : base(context, attrs) { }
         protected Banner(IntPtr handle, JniHandleOwnership transfer) : base(handle, transfer) { }
 
         public event EventHandler LeftButtonClicked;

@@ -1,6 +1,6 @@
 // Stand-in for the Android side of Microsoft.Maui.ApplicationModel (Platform, MainThread, Permissions, AppInfo).
-// Platform.CurrentActivity is the activity last initialised or resumed: Platform.Init(activity, bundle) sets it,
-// and the stand-in's activity lifecycle calls Platform.OnResume(activity) when an activity comes to the front.
+// Platform.CurrentActivity is the activity last created or resumed: Platform.Init(application) registers for the
+// application's activity lifecycle callbacks, and Platform.Init(activity, bundle) or OnResume(activity) set it too.
 // Permissions are not asked of anyone: a request is answered with Permissions.Answer (Granted unless the
 // device says otherwise), and the answer is kept for later checks.
 using System;
@@ -15,6 +15,7 @@ namespace Microsoft.Maui.ApplicationModel
 {
     public static class Platform
     {
+        private static readonly LifecycleListener Listener = new LifecycleListener();
         private static WeakReference<Activity> currentActivity = new WeakReference<Activity>(null);
         private static Application application;
 
@@ -22,7 +23,17 @@ namespace Microsoft.Maui.ApplicationModel
 
         public static Context AppContext => (Context)application ?? CurrentActivity;
 
-        public static void Init(Application app) => application = app;
+        public static void Init(Application app)
+        {
+            if (application == app)
+            {
+                return;
+            }
+
+            application?.UnregisterActivityLifecycleCallbacks(Listener);
+            application = app;
+            app.RegisterActivityLifecycleCallbacks(Listener);
+        }
 
         public static void Init(Activity activity, Bundle bundle) => OnResume(activity);
 
@@ -34,26 +45,62 @@ namespace Microsoft.Maui.ApplicationModel
             }
         }
 
-        public static void OnDestroy(Activity activity)
-        {
-            if (ReferenceEquals(CurrentActivity, activity))
-            {
-                currentActivity = new WeakReference<Activity>(null);
-            }
-        }
-
         public static void OnRequestPermissionsResult(int requestCode, string[] permissions, Android.Content.PM.Permission[] grantResults)
         {
+        }
+
+        private sealed class LifecycleListener : Java.Lang.Object, Application.IActivityLifecycleCallbacks
+        {
+            public void OnActivityCreated(Activity activity, Bundle savedInstanceState) => OnResume(activity);
+
+            public void OnActivityResumed(Activity activity) => OnResume(activity);
+
+            public void OnActivityDestroyed(Activity activity)
+            {
+                if (ReferenceEquals(CurrentActivity, activity))
+                {
+                    currentActivity = new WeakReference<Activity>(null);
+                }
+            }
+
+            public void OnActivityPaused(Activity activity)
+            {
+            }
+
+            public void OnActivitySaveInstanceState(Activity activity, Bundle outState)
+            {
+            }
+
+            public void OnActivityStarted(Activity activity)
+            {
+            }
+
+            public void OnActivityStopped(Activity activity)
+            {
+            }
         }
     }
 
     public static class MainThread
     {
-        public static bool IsMainThread => Looper.MainLooper.IsCurrentThread;
+        public static bool IsMainThread => Looper.MainLooper?.IsCurrentThread ?? true;
 
         public static void BeginInvokeOnMainThread(Action action)
         {
             if (IsMainThread)
+            {
+                action();
+            }
+            else
+            {
+                Post(action);
+            }
+        }
+
+        // Queues work for the main thread even when called on it; with no main looper (no device) it runs now.
+        internal static void Post(Action action)
+        {
+            if (Looper.MainLooper == null)
             {
                 action();
             }

@@ -9,6 +9,21 @@ namespace Android.App
     public partial class Application
     {
         public static string DataDirectory { get; set; }
+
+        public void RegisterActivityLifecycleCallbacks(IActivityLifecycleCallbacks callback) { }
+
+        public void UnregisterActivityLifecycleCallbacks(IActivityLifecycleCallbacks callback) { }
+
+        public partial interface IActivityLifecycleCallbacks : Android.Runtime.IJavaObject
+        {
+            void OnActivityCreated(Activity activity, Android.OS.Bundle savedInstanceState);
+            void OnActivityDestroyed(Activity activity);
+            void OnActivityPaused(Activity activity);
+            void OnActivityResumed(Activity activity);
+            void OnActivitySaveInstanceState(Activity activity, Android.OS.Bundle outState);
+            void OnActivityStarted(Activity activity);
+            void OnActivityStopped(Activity activity);
+        }
     }
 }
 
@@ -76,9 +91,15 @@ namespace Android.Views
 {
     public abstract partial class ViewGroup
     {
+        protected ViewGroup(Context context, Android.Util.IAttributeSet attrs) : base(context, attrs) { }
+
         public virtual void AddView(View child) { }
 
         public virtual void RemoveView(View view) { }
+
+        public virtual int ChildCount => 0;
+
+        public virtual View GetChildAt(int index) => null;
 
         public partial class LayoutParams : Java.Lang.Object
         {
@@ -97,12 +118,14 @@ namespace Android.Widget
     public partial class FrameLayout : Android.Views.ViewGroup
     {
         public FrameLayout(Context context) : base(context) { }
+        public FrameLayout(Context context, Android.Util.IAttributeSet attrs) : base(context, attrs) { }
         protected FrameLayout(IntPtr handle, JniHandleOwnership transfer) : base(handle, transfer) { }
     }
 
     public partial class LinearLayout : Android.Views.ViewGroup
     {
         public LinearLayout(Context context) : base(context) { }
+        public LinearLayout(Context context, Android.Util.IAttributeSet attrs) : base(context, attrs) { }
         protected LinearLayout(IntPtr handle, JniHandleOwnership transfer) : base(handle, transfer) { }
 
         public new partial class LayoutParams : MarginLayoutParams
@@ -114,30 +137,35 @@ namespace Android.Widget
     public partial class HorizontalScrollView : FrameLayout
     {
         public HorizontalScrollView(Context context) : base(context) { }
+        public HorizontalScrollView(Context context, Android.Util.IAttributeSet attrs) : base(context, attrs) { }
         protected HorizontalScrollView(IntPtr handle, JniHandleOwnership transfer) : base(handle, transfer) { }
     }
 
     public partial class TextView : Android.Views.View
     {
         public TextView(Context context) : base(context) { }
+        public TextView(Context context, Android.Util.IAttributeSet attrs) : base(context, attrs) { }
         protected TextView(IntPtr handle, JniHandleOwnership transfer) : base(handle, transfer) { }
     }
 
     public partial class EditText : TextView
     {
         public EditText(Context context) : base(context) { }
+        public EditText(Context context, Android.Util.IAttributeSet attrs) : base(context, attrs) { }
         protected EditText(IntPtr handle, JniHandleOwnership transfer) : base(handle, transfer) { }
     }
 
     public partial class ImageView : Android.Views.View
     {
         public ImageView(Context context) : base(context) { }
+        public ImageView(Context context, Android.Util.IAttributeSet attrs) : base(context, attrs) { }
         protected ImageView(IntPtr handle, JniHandleOwnership transfer) : base(handle, transfer) { }
     }
 
     public partial class ImageButton : ImageView
     {
         public ImageButton(Context context) : base(context) { }
+        public ImageButton(Context context, Android.Util.IAttributeSet attrs) : base(context, attrs) { }
         protected ImageButton(IntPtr handle, JniHandleOwnership transfer) : base(handle, transfer) { }
     }
 }
@@ -147,12 +175,14 @@ namespace AndroidX.AppCompat.Widget
     public partial class AppCompatEditText : Android.Widget.EditText
     {
         public AppCompatEditText(Context context) : base(context) { }
+        public AppCompatEditText(Context context, Android.Util.IAttributeSet attrs) : base(context, attrs) { }
         protected AppCompatEditText(IntPtr handle, JniHandleOwnership transfer) : base(handle, transfer) { }
     }
 
     public partial class AppCompatImageView : Android.Widget.ImageView
     {
         public AppCompatImageView(Context context) : base(context) { }
+        public AppCompatImageView(Context context, Android.Util.IAttributeSet attrs) : base(context, attrs) { }
         protected AppCompatImageView(IntPtr handle, JniHandleOwnership transfer) : base(handle, transfer) { }
     }
 }
@@ -190,6 +220,7 @@ namespace AndroidX.CoordinatorLayout.Widget
         public abstract partial class Behavior : Java.Lang.Object
         {
             protected Behavior() { }
+            protected Behavior(Context context, Android.Util.IAttributeSet attrs) { }
             protected Behavior(IntPtr handle, JniHandleOwnership transfer) : base(handle, transfer) { }
         }
     }
@@ -266,6 +297,8 @@ namespace Android.Views
 
     public partial class View
     {
+        public View(Context context, Android.Util.IAttributeSet attrs) : this(context) { }
+
         public virtual ViewStates Visibility { get; set; }
     }
 }

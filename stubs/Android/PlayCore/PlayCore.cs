@@ -2,7 +2,6 @@
 // there is no store here, so the update check answers "no update" and an update flow completes at once.
 using Android.App;
 using Android.Content;
-using Android.OS;
 using Android.Runtime;
 using Com.Google.Android.Play.Core.Install.Model;
 
@@ -30,13 +29,13 @@ namespace Com.Google.Android.Play.Core.Tasks
 
         public Task AddOnSuccessListener(IOnSuccessListener listener)
         {
-            new Handler(Looper.MainLooper).Post(() => listener.OnSuccess(this.Result));
+            Microsoft.Maui.ApplicationModel.MainThread.Post(() => listener.OnSuccess(this.Result));
             return this;
         }
 
         public Task AddOnCompleteListener(IOnCompleteListener listener)
         {
-            new Handler(Looper.MainLooper).Post(() => listener.OnComplete(this));
+            Microsoft.Maui.ApplicationModel.MainThread.Post(() => listener.OnComplete(this));
             return this;
         }
     }
