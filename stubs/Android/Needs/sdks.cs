@@ -222,6 +222,10 @@ namespace AndroidX.CoordinatorLayout.Widget
             protected Behavior() { }
             protected Behavior(Context context, Android.Util.IAttributeSet attrs) { }
             protected Behavior(IntPtr handle, JniHandleOwnership transfer) : base(handle, transfer) { }
+
+            public virtual bool OnInterceptTouchEvent(CoordinatorLayout parent, Java.Lang.Object child, Android.Views.MotionEvent ev) => false;
+
+            public virtual bool OnTouchEvent(CoordinatorLayout parent, Java.Lang.Object child, Android.Views.MotionEvent ev) => false;
         }
     }
 }
@@ -293,6 +297,10 @@ namespace Android.Views
         Visible = 0,
         Invisible = 4,
         Gone = 8,
+    }
+
+    public partial class MotionEvent : Java.Lang.Object
+    {
     }
 
     public partial class View
