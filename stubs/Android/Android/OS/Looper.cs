@@ -1,0 +1,181 @@
+// Stand-in for Android.OS (Looper, Handler, Build, Bundle's store): one main thread that runs posted work in order.
+using System;
+using System.Collections.Concurrent;
+using System.Collections.Generic;
+using System.Linq;
+using System.Threading;
+
+namespace Android.OS
+{
+    public sealed partial class Looper : Java.Lang.Object
+    {
+        private static Looper mainLooper;
+        private readonly BlockingCollection<Action> queue = new BlockingCollection<Action>();
+        private readonly List<(DateTime Due, Action Work, object Token)> delayed = new List<(DateTime, Action, object)>();
+        private int busy;
+
+        private Looper(Thread thread) { Thread = thread; }
+
+        public static Looper MainLooper => mainLooper;
+
+        public Thread Thread { get; private set; }
+
+        public bool IsCurrentThread => Thread.CurrentThread == Thread;
+
+        public static Looper MyLooper() => mainLooper != null && mainLooper.IsCurrentThread ? mainLooper : null;
+
+        public static void Prepare() { }
+
+        /// <summary>Starts the main thread (once) and returns its looper. Unhandled errors go to <paramref name="onError"/>.</summary>
+        public static Looper StartMainThread(Action<System.Exception> onError)
+        {
+            if (mainLooper != null) return mainLooper;
+            var ready = new ManualResetEventSlim();
+            var thread = new Thread(() =>
+            {
+                SynchronizationContext.SetSynchronizationContext(new MainThreadContext());
+                ready.Set();
+                foreach (var work in mainLooper.queue.GetConsumingEnumerable())
+                {
+                    Interlocked.Increment(ref mainLooper.busy);
+                    try { work(); }
+                    catch (System.Exception e) { onError?.Invoke(e); }
+                    finally { Interlocked.Decrement(ref mainLooper.busy); }
+                }
+            }) { IsBackground = true, Name = "main" };
+            mainLooper = new Looper(thread);
+            thread.Start();
+            ready.Wait();
+            return mainLooper;
+        }
+
+        internal static int PendingOperations;
+
+        internal void Post(Action work) => queue.Add(work);
+
+        internal void PostDelayed(Action work, long delayMillis, object token)
+        {
+            if (delayMillis <= 0) { Post(work); return; }
+            var entry = (DateTime.UtcNow.AddMilliseconds(delayMillis), work, token);
+            lock (delayed) delayed.Add(entry);
+            new Timer(_ =>
+            {
+                bool present;
+                lock (delayed) present = delayed.Remove(entry);
+                if (present) Post(work);
+            }, null, delayMillis, Timeout.Infinite);
+        }
+
+        internal void RemoveDelayed(Func<Action, object, bool> match)
+        {
+            lock (delayed) delayed.RemoveAll(d => match(d.Work, d.Token));
+        }
+
+        /// <summary>Runs <paramref name="work"/> on the main thread and waits for it; returns its error, if any.</summary>
+        public System.Exception Invoke(Action work)
+        {
+            if (IsCurrentThread) { work(); return null; }
+            System.Exception error = null;
+            using var done = new ManualResetEventSlim();
+            Post(() => { try { work(); } catch (System.Exception e) { error = e; } finally { done.Set(); } });
+            done.Wait();
+            return error;
+        }
+
+        /// <summary>True when nothing is queued or running on the main thread and no posted work is due within <paramref name="horizon"/>.</summary>
+        public bool IsIdle(TimeSpan horizon)
+        {
+            if (queue.Count > 0 || Volatile.Read(ref busy) > 0 || Volatile.Read(ref PendingOperations) > 0) return false;
+            lock (delayed) return !delayed.Any(d => d.Due <= DateTime.UtcNow + horizon);
+        }
+
+        private sealed class MainThreadContext : SynchronizationContext
+        {
+            public override void Post(SendOrPostCallback d, object state) => mainLooper.Post(() => d(state));
+
+            public override void Send(SendOrPostCallback d, object state) => mainLooper.Invoke(() => d(state));
+
+            public override void OperationStarted() => Interlocked.Increment(ref PendingOperations);
+
+            public override void OperationCompleted() => Interlocked.Decrement(ref PendingOperations);
+
+            public override SynchronizationContext CreateCopy() => this;
+        }
+    }
+
+    public partial class Handler : Java.Lang.Object
+    {
+        private readonly Looper looper;
+        private readonly Action<Message> callback;
+
+        public Handler() : this(Looper.MyLooper() ?? Looper.MainLooper) { }
+
+        public Handler(Looper looper) { this.looper = looper ?? Looper.MainLooper; }
+
+        public Handler(Looper looper, Action<Message> handleMessage) : this(looper) { callback = handleMessage; }
+
+        public Handler(Action<Message> handleMessage) : this() { callback = handleMessage; }
+
+        public Looper Looper => looper;
+
+        public bool Post(Action action) { looper.Post(action); return true; }
+
+        public bool Post(Java.Lang.IRunnable runnable) { looper.Post(runnable.Run); return true; }
+
+        public bool PostDelayed(Action action, long delayMillis) { looper.PostDelayed(action, delayMillis, action); return true; }
+
+        public bool PostDelayed(Java.Lang.IRunnable runnable, long delayMillis) { looper.PostDelayed(runnable.Run, delayMillis, runnable); return true; }
+
+        public bool SendEmptyMessage(int what) => SendMessage(new Message { What = what });
+
+        public bool SendMessage(Message message) { looper.PostDelayed(() => Dispatch(message), 0, this); return true; }
+
+        public bool SendMessageDelayed(Message message, long delayMillis) { looper.PostDelayed(() => Dispatch(message), delayMillis, this); return true; }
+
+        public Message ObtainMessage(int what) => new Message { What = what, Target = this };
+
+        public void RemoveCallbacks(Action action) => looper.RemoveDelayed((w, t) => Equals(t, action));
+
+        public void RemoveCallbacks(Java.Lang.IRunnable runnable) => looper.RemoveDelayed((w, t) => ReferenceEquals(t, runnable));
+
+        public void RemoveCallbacksAndMessages(Java.Lang.Object token) => looper.RemoveDelayed((w, t) => true);
+
+        public void RemoveMessages(int what) => looper.RemoveDelayed((w, t) => ReferenceEquals(t, this));
+
+        public virtual void HandleMessage(Message msg) => callback?.Invoke(msg);
+
+        private void Dispatch(Message message) => HandleMessage(message);
+    }
+
+    public sealed partial class Message : Java.Lang.Object
+    {
+        public int What { get; set; }
+        public int Arg1 { get; set; }
+        public int Arg2 { get; set; }
+        public Java.Lang.Object Obj { get; set; }
+        public Handler Target { get; set; }
+        public Bundle Data { get; set; } = new Bundle();
+        public void SendToTarget() => Target?.SendMessage(this);
+    }
+
+    public enum BuildVersionCodes
+    {
+        Lollipop = 21, LollipopMr1 = 22, M = 23, N = 24, NMr1 = 25, O = 26, OMr1 = 27, P = 28, Q = 29, R = 30, S = 31, SV2 = 32, Tiramisu = 33, UpsideDownCake = 34, VanillaIceCream = 35,
+    }
+
+    public static partial class Build
+    {
+        public static string Manufacturer => "StandIn";
+        public static string Model => "Device";
+        public static string Brand => "StandIn";
+        public static string Device => "device";
+        public static string Product => "device";
+
+        public static partial class VERSION
+        {
+            public static BuildVersionCodes SdkInt => BuildVersionCodes.UpsideDownCake;
+            public static string Release => "14";
+            public static int SdkIntValue => (int)SdkInt;
+        }
+    }
+}

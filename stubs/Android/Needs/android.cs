@@ -1,0 +1,28 @@
+// Members of other helpers' namespaces that the Android framework stand-in needs (merged by the lead).
+using System;
+
+namespace Java.Lang
+{
+    public partial interface IRunnable : Android.Runtime.IJavaObject
+    {
+        void Run();
+    }
+
+    public partial interface ICharSequence : Android.Runtime.IJavaObject
+    {
+    }
+
+    public sealed partial class Float : Boxed<float>
+    {
+        public Float(float value) : base(value) { }
+        public float FloatValue() => Value;
+    }
+}
+
+namespace Android.Runtime
+{
+    [AttributeUsage(AttributeTargets.Parameter | AttributeTargets.ReturnValue | AttributeTargets.Property)]
+    public sealed partial class GeneratedEnumAttribute : Attribute
+    {
+    }
+}
