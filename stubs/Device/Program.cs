@@ -1,24 +1,404 @@
-// Stand-in for the Android device: the host's part that loads the app and takes typed commands.
+// Stand-in for the Android device: reads the app's manifest, creates its Application and starts the launcher
+// activity on one main thread, follows browser tabs the app opens, and takes typed commands on stdin:
+// screen, tap ID, type ID TEXT, item LIST-ID N, back, wait, open URI, quit.
 using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Net;
+using System.Net.Http;
+using System.Reflection;
+using System.Threading;
+using System.Threading.Tasks;
+using System.Xml.Linq;
+using Android.App;
+using Android.Content;
+using Android.Content.Res;
+using Android.OS;
+using Android.Views;
+using Android.Widget;
 
 namespace Device
 {
     public static class Program
     {
+        private static readonly XNamespace AndroidNs = "http://schemas.android.com/apk/res/android";
+        private static int browsing;
+
         public static int Main(string[] args)
         {
+            var data = Path.Combine(Directory.GetCurrentDirectory(), ".device", "data");
+            for (int i = 0; i < args.Length - 1; i++)
+            {
+                if (args[i] == "--data") data = Path.GetFullPath(args[++i]);
+                else if (args[i] == "--server") Application.ServerUrl = args[++i];
+            }
+
+            Directory.CreateDirectory(data);
+            Application.DataDirectory = data;
+
+            var root = FindRoot();
+            var app = Assembly.Load("AppClaims");
+            ResourceTable.Load(app, Path.Combine(root, "001_AppClaims", "Resources"));
+            var (applicationType, launcherType) = ReadManifest(app, Path.Combine(root, "001_AppClaims", "Properties", "AndroidManifest.xml"));
+
+            var looper = Looper.StartMainThread(Crash);
+            ActivityThread.Output = Console.WriteLine;
+            ActivityThread.ExternalIntent = OpenExternally;
+            var startError = looper.Invoke(() =>
+            {
+                ActivityThread.RegisterActivities(app);
+                if (applicationType != null) ActivityThread.CreateApplication(applicationType);
+                else ActivityThread.CreateApplication(typeof(Application));
+                if (launcherType == null)
+                {
+                    Console.WriteLine("error: no launcher activity found");
+                    return;
+                }
+
+                var intent = new Intent(Intent.ActionMain).AddCategory(Intent.CategoryLauncher).SetFlags(ActivityFlags.NewTask);
+                intent.Component = new ComponentName(Application.Context, launcherType);
+                ActivityThread.StartActivity(Application.Context, intent, -1, null);
+            });
+            if (startError != null) Crash(startError);
+            WaitIdle(TimeSpan.FromSeconds(20));
+
             string line;
             while ((line = Console.In.ReadLine()) != null)
             {
-                if (line.Trim() == "quit")
+                line = line.Trim();
+                if (line.Length == 0 || line.StartsWith("#")) continue;
+                var parts = line.Split(' ', 2, StringSplitOptions.RemoveEmptyEntries);
+                var command = parts[0];
+                var rest = parts.Length > 1 ? parts[1].Trim() : string.Empty;
+                if (command == "quit") return 0;
+                if (command == "wait")
                 {
-                    return 0;
+                    Console.WriteLine(WaitIdle(TimeSpan.FromSeconds(60)) ? "idle" : "error: still busy after 60 s");
+                    continue;
                 }
 
-                Console.WriteLine("error: no app loaded yet");
+                var error = looper.Invoke(() => Run(command, rest));
+                if (error != null) Crash(error);
+                WaitIdle(TimeSpan.FromSeconds(2));
             }
 
             return 0;
+        }
+
+        private static void Run(string command, string rest)
+        {
+            switch (command)
+            {
+                case "screen":
+                    PrintScreen();
+                    break;
+                case "tap":
+                    if (Find(rest) is View view)
+                    {
+                        if (!view.Enabled) Console.WriteLine("error: view '" + rest + "' is disabled");
+                        else if (!view.PerformClick()) Console.WriteLine("note: view '" + rest + "' has no click listener");
+                    }
+
+                    break;
+                case "type":
+                {
+                    var p = rest.Split(' ', 2);
+                    if (Find(p[0]) is View v)
+                    {
+                        if (v is TextView text)
+                        {
+                            text.RequestFocus();
+                            text.Text = p.Length > 1 ? p[1] : string.Empty;
+                        }
+                        else
+                        {
+                            Console.WriteLine("error: view '" + p[0] + "' takes no text");
+                        }
+                    }
+
+                    break;
+                }
+
+                case "item":
+                {
+                    var p = rest.Split(' ', 2, StringSplitOptions.RemoveEmptyEntries);
+                    if (p.Length < 2 || !int.TryParse(p[1], out var n))
+                    {
+                        Console.WriteLine("error: usage: item LIST-ID N");
+                        break;
+                    }
+
+                    var list = Find(p[0]);
+                    if (list is AndroidX.RecyclerView.Widget.RecyclerView recycler)
+                    {
+                        if (!recycler.ClickItem(n)) Console.WriteLine("error: list '" + p[0] + "' has no clickable item " + n);
+                    }
+                    else if (list is AdapterView adapterView)
+                    {
+                        if (n < 0 || n >= adapterView.Count) Console.WriteLine("error: list '" + p[0] + "' has no item " + n);
+                        else adapterView.ClickItem(n);
+                    }
+                    else if (list is AutoCompleteTextView auto)
+                    {
+                        auto.ClickItem(n);
+                    }
+                    else if (list != null)
+                    {
+                        Console.WriteLine("error: view '" + p[0] + "' is not a list");
+                    }
+
+                    break;
+                }
+
+                case "back":
+                    ActivityThread.Back();
+                    break;
+                case "open":
+                    if (Android.Net.Uri.Parse(rest) is var uri && uri?.Scheme == null)
+                    {
+                        Console.WriteLine("error: not a URI: " + rest);
+                        break;
+                    }
+
+                    ActivityThread.Deliver(new Intent(Intent.ActionView, uri).AddCategory(Intent.CategoryBrowsable));
+                    break;
+                default:
+                    Console.WriteLine("error: unknown command '" + command + "' (screen, tap ID, type ID TEXT, item LIST-ID N, back, wait, open URI, quit)");
+                    break;
+            }
+        }
+
+        /// <summary>Waits until the main thread, the thread pool and the browser are quiet for half a second.</summary>
+        private static bool WaitIdle(TimeSpan timeout)
+        {
+            var until = DateTime.UtcNow + timeout;
+            var quietSince = DateTime.MaxValue;
+            long completed = -1;
+            while (DateTime.UtcNow < until)
+            {
+                long now = ThreadPool.CompletedWorkItemCount;
+                bool quiet = Looper.MainLooper.IsIdle(TimeSpan.FromSeconds(1)) && ThreadPool.PendingWorkItemCount == 0
+                    && Volatile.Read(ref browsing) == 0 && now == completed;
+                completed = now;
+                if (!quiet) quietSince = DateTime.MaxValue;
+                else if (quietSince == DateTime.MaxValue) quietSince = DateTime.UtcNow;
+                else if (DateTime.UtcNow - quietSince > TimeSpan.FromMilliseconds(500)) return true;
+                Thread.Sleep(50);
+            }
+
+            return false;
+        }
+
+        private static void Crash(Exception e)
+        {
+            while (e is TargetInvocationException { InnerException: not null } || e is AggregateException { InnerException: not null }) e = e.InnerException;
+            Console.WriteLine("error: " + e.GetType().Name + ": " + e.Message.Split('\n')[0]);
+            Console.Error.WriteLine(e);
+        }
+
+        private static void PrintScreen()
+        {
+            var top = ActivityThread.Top;
+            if (top == null)
+            {
+                Console.WriteLine("activity: (none)");
+            }
+            else
+            {
+                Console.WriteLine("activity: " + top.GetType().Name + (string.IsNullOrEmpty(top.Title) ? string.Empty : " \"" + top.Title + "\""));
+                if (top is AndroidX.Fragment.App.FragmentActivity fa) PrintFragments(fa.SupportFragmentManager, 1);
+            }
+
+            foreach (var w in ActivityThread.Windows.ToList()) Console.WriteLine("dialog: " + w.Kind);
+            List<string> toasts;
+            lock (ActivityThread.Toasts)
+            {
+                toasts = ActivityThread.Toasts.ToList();
+                ActivityThread.Toasts.Clear();
+            }
+
+            foreach (var t in toasts) Console.WriteLine("toast: \"" + t + "\"");
+            if (top != null)
+            {
+                Console.WriteLine("views:");
+                foreach (var v in ((ViewGroup)top.Window.DecorView.FindViewById(Android.Resource.Id.Content)).Children) PrintView(v, 1);
+            }
+
+            foreach (var w in ActivityThread.Windows.ToList())
+            {
+                Console.WriteLine("dialog views (" + w.Kind + "):");
+                if (w.Root != null) PrintView(w.Root, 1);
+            }
+        }
+
+        private static void PrintFragments(AndroidX.Fragment.App.FragmentManager manager, int depth)
+        {
+            foreach (var f in manager.Fragments)
+            {
+                var where = f.Id != 0 ? " in " + (ResourceTable.NameOf(f.Id) ?? f.Id.ToString()) : string.Empty;
+                Console.WriteLine(new string(' ', depth * 2) + "fragment: " + f.GetType().Name + where + (f.IsHidden ? " (hidden)" : string.Empty));
+                if (f.IsAdded && f.View != null) PrintFragments(f.ChildFragmentManager, depth + 1);
+            }
+        }
+
+        private static void PrintView(View view, int depth)
+        {
+            if (view.Visibility != ViewStates.Visible) return;
+            var name = ResourceTable.NameOf(view.Id) ?? "-";
+            var line = new string(' ', depth * 2) + name + " " + view.GetType().Name;
+            if (view is TextView text)
+            {
+                if (!string.IsNullOrEmpty(text.Text)) line += " \"" + text.Text.Replace("\n", "\\n") + "\"";
+                else if (!string.IsNullOrEmpty(text.Hint)) line += " hint=\"" + text.Hint + "\"";
+                if (!string.IsNullOrEmpty(text.Error)) line += " error=\"" + text.Error + "\"";
+            }
+            else if (!string.IsNullOrEmpty(view.ContentDescription))
+            {
+                line += " (" + view.ContentDescription + ")";
+            }
+
+            if (view is ICheckable { Checked: true }) line += " [checked]";
+            if (!view.Enabled) line += " [disabled]";
+            bool isWrapper = name == "-" && view is ViewGroup && !(view is TextView) && !view.HasOnClickListeners;
+            if (!isWrapper) Console.WriteLine(line);
+            if (view is ViewGroup group)
+            {
+                foreach (var child in group.Children.ToList()) PrintView(child, isWrapper ? depth : depth + 1);
+            }
+        }
+
+        /// <summary>The first shown view with this id name, topmost window first; prints an error if none.</summary>
+        private static View Find(string idName)
+        {
+            var roots = ActivityThread.Windows.Select(w => w.Root).Reverse().ToList();
+            if (ActivityThread.Top != null) roots.Add(ActivityThread.Top.Window.DecorView);
+            foreach (var root in roots.Where(r => r != null))
+            {
+                var found = Shown(root).FirstOrDefault(v => ResourceTable.NameOf(v.Id) == idName);
+                if (found != null) return found;
+            }
+
+            Console.WriteLine("error: no view '" + idName + "' on screen");
+            return null;
+        }
+
+        private static IEnumerable<View> Shown(View view)
+        {
+            if (view.Visibility != ViewStates.Visible) yield break;
+            yield return view;
+            if (view is ViewGroup group)
+            {
+                foreach (var child in group.Children.ToList())
+                {
+                    foreach (var v in Shown(child)) yield return v;
+                }
+            }
+        }
+
+        /// <summary>An intent no app activity takes: an http(s) page opens in the device's browser, others are noted.</summary>
+        private static void OpenExternally(Intent intent)
+        {
+            var uri = intent.Data?.ToString();
+            if (intent.Action == Intent.ActionView && uri != null && (uri.StartsWith("http://") || uri.StartsWith("https://")))
+            {
+                Console.WriteLine("browser: " + uri);
+                Interlocked.Increment(ref browsing);
+                Task.Run(() => Browse(uri)).ContinueWith(_ => Interlocked.Decrement(ref browsing));
+                return;
+            }
+
+            Console.WriteLine("note: outside app asked for " + intent);
+        }
+
+        /// <summary>Follows a page's redirects until one leaves http(s): that URI comes back to the app as an intent.</summary>
+        private static async Task Browse(string url)
+        {
+            using var handler = new HttpClientHandler { AllowAutoRedirect = false, CookieContainer = new CookieContainer(), UseCookies = true };
+            using var client = new HttpClient(handler) { Timeout = TimeSpan.FromSeconds(30) };
+            try
+            {
+                for (int hop = 0; hop < 20; hop++)
+                {
+                    using var response = await client.GetAsync(url).ConfigureAwait(false);
+                    var location = response.Headers.Location;
+                    if ((int)response.StatusCode < 300 || (int)response.StatusCode >= 400 || location == null)
+                    {
+                        Console.WriteLine("browser: " + url + " shows a page (" + (int)response.StatusCode + ")");
+                        return;
+                    }
+
+                    var next = location.IsAbsoluteUri ? location.OriginalString : new Uri(new Uri(url), location).ToString();
+                    if (!next.StartsWith("http://") && !next.StartsWith("https://"))
+                    {
+                        Console.WriteLine("browser: back to the app with " + next);
+                        ActivityThread.Post(() => ActivityThread.Deliver(new Intent(Intent.ActionView, Android.Net.Uri.Parse(next)).AddCategory(Intent.CategoryBrowsable)));
+                        return;
+                    }
+
+                    url = next;
+                }
+
+                Console.WriteLine("error: browser: too many redirects");
+            }
+            catch (Exception e)
+            {
+                Console.WriteLine("error: browser: " + e.Message);
+            }
+        }
+
+        private static string FindRoot()
+        {
+            foreach (var start in new[] { Directory.GetCurrentDirectory(), AppContext.BaseDirectory })
+            {
+                for (var dir = new DirectoryInfo(start); dir != null; dir = dir.Parent)
+                {
+                    if (Directory.Exists(Path.Combine(dir.FullName, "001_AppClaims"))) return dir.FullName;
+                }
+            }
+
+            return Directory.GetCurrentDirectory();
+        }
+
+        /// <summary>The application class and the launcher activity the manifest names, found in the app by [Register], [Application]/[Activity] Name or class name.</summary>
+        private static (Type Application, Type Launcher) ReadManifest(Assembly app, string path)
+        {
+            Type[] types;
+            try { types = app.GetTypes(); } catch (ReflectionTypeLoadException e) { types = e.Types.Where(t => t != null).ToArray(); }
+            if (!File.Exists(path))
+            {
+                Console.WriteLine("note: no manifest at " + path);
+                return (types.FirstOrDefault(t => typeof(Application).IsAssignableFrom(t) && t.GetCustomAttribute<ApplicationAttribute>() != null),
+                    types.FirstOrDefault(t => t.GetCustomAttribute<ActivityAttribute>()?.MainLauncher == true));
+            }
+
+            var manifest = XDocument.Load(path).Root;
+            var package = (string)manifest.Attribute("package") ?? string.Empty;
+            Application.PackageNameValue = package;
+            var application = manifest.Element("application");
+            var appName = (string)application?.Attribute(AndroidNs + "name");
+            var launcherName = application?.Elements("activity").Concat(application.Elements("activity-alias"))
+                .Where(a => a.Elements("intent-filter").Any(f =>
+                    f.Elements("action").Any(x => (string)x.Attribute(AndroidNs + "name") == Intent.ActionMain) &&
+                    f.Elements("category").Any(x => (string)x.Attribute(AndroidNs + "name") == Intent.CategoryLauncher)))
+                .Select(a => (string)a.Attribute(AndroidNs + "targetActivity") ?? (string)a.Attribute(AndroidNs + "name"))
+                .FirstOrDefault();
+            var appType = appName == null ? null : Lookup(types, appName, package, typeof(Application));
+            var launcher = launcherName == null ? null : Lookup(types, launcherName, package, typeof(Activity));
+            if (appName != null && appType == null) Console.WriteLine("error: the manifest's application " + appName + " is not in the app");
+            if (launcherName != null && launcher == null) Console.WriteLine("error: the manifest's launcher activity " + launcherName + " is not in the app");
+            return (appType, launcher);
+        }
+
+        private static Type Lookup(Type[] types, string name, string package, Type baseType)
+        {
+            if (name.StartsWith(".")) name = package + name;
+            string Norm(string s) => s?.Replace('/', '.');
+            var candidates = types.Where(t => baseType.IsAssignableFrom(t) && !t.IsAbstract).ToList();
+            return candidates.FirstOrDefault(t => Norm(t.GetCustomAttribute<Android.Runtime.RegisterAttribute>(false)?.Name) == name)
+                ?? candidates.FirstOrDefault(t => t.GetCustomAttribute<ActivityAttribute>(false)?.Name == name || t.GetCustomAttribute<ApplicationAttribute>(false)?.Name == name)
+                ?? candidates.FirstOrDefault(t => t.FullName == name)
+                ?? candidates.FirstOrDefault(t => t.Name == name.Split('.').Last());
         }
     }
 }

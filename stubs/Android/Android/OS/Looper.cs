@@ -34,6 +34,7 @@ namespace Android.OS
             var thread = new Thread(() =>
             {
                 SynchronizationContext.SetSynchronizationContext(new MainThreadContext());
+                Android.App.Application.SynchronizationContext = SynchronizationContext.Current;
                 ready.Set();
                 foreach (var work in mainLooper.queue.GetConsumingEnumerable())
                 {

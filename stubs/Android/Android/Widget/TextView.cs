@@ -199,7 +199,7 @@ namespace Android.Widget
         public bool IsPopupShowing => false;
         public event EventHandler<AdapterView.ItemClickEventArgs> ItemClick;
 
-        internal void ClickItem(int position) => ItemClick?.Invoke(this, new AdapterView.ItemClickEventArgs(null, null, position, position));
+        public void ClickItem(int position) => ItemClick?.Invoke(this, new AdapterView.ItemClickEventArgs(null, null, position, position));
     }
 }
 
