@@ -26,3 +26,21 @@ namespace Android.Runtime
     {
     }
 }
+
+namespace Java.Util.Concurrent
+{
+    public partial interface IExecutor : Android.Runtime.IJavaObject
+    {
+        void Execute(Java.Lang.IRunnable command);
+    }
+}
+
+namespace Java.IO
+{
+    public partial class File : Java.Lang.Object
+    {
+        public File(string path) { AbsolutePath = System.IO.Path.GetFullPath(path); }
+        public File(File parent, string child) : this(System.IO.Path.Combine(parent.AbsolutePath, child)) { }
+        public string AbsolutePath { get; }
+    }
+}
