@@ -253,6 +253,10 @@ namespace Device
                 else if (!string.IsNullOrEmpty(text.Hint)) line += " hint=\"" + text.Hint + "\"";
                 if (!string.IsNullOrEmpty(text.Error)) line += " error=\"" + text.Error + "\"";
             }
+            else if (view is Android.Webkit.WebView web)
+            {
+                line += " url=" + web.Url + (string.IsNullOrEmpty(web.Title) ? string.Empty : " \"" + web.Title + "\"");
+            }
             else if (!string.IsNullOrEmpty(view.ContentDescription))
             {
                 line += " (" + view.ContentDescription + ")";

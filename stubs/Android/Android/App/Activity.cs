@@ -216,6 +216,8 @@ namespace Android.App
 
         public virtual bool OnKeyDown(Keycode keyCode, KeyEvent e) => false;
 
+        public virtual bool OnKeyUp(Keycode keyCode, KeyEvent e) => false;
+
         public virtual void SetContentView(int layoutResID)
         {
             Window.Content.RemoveAllViews();

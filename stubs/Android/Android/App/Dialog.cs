@@ -87,6 +87,8 @@ namespace Android.App
         protected internal virtual void OnStart() { }
         protected internal virtual void OnStop() { }
         public virtual void OnBackPressed() { if (Cancelable) Cancel(); }
+        public virtual void OnAttachedToWindow() { }
+        public virtual void OnDetachedFromWindow() { }
 
         public virtual void SetContentView(View view) => Window.SetContentView(view);
         public virtual void SetContentView(int layoutResID) => Window.SetContentView(layoutResID);
@@ -115,6 +117,7 @@ namespace Android.App
             IsShowing = true;
             OnStart();
             ActivityThread.ShowWindow(this, Window.DecorView, GetType().Name);
+            OnAttachedToWindow();
             showListener?.OnShow(this);
             ShowEvent?.Invoke(this, EventArgs.Empty);
         }
@@ -129,6 +132,7 @@ namespace Android.App
             if (!IsShowing) return;
             IsShowing = false;
             ActivityThread.HideWindow(this);
+            OnDetachedFromWindow();
             OnStop();
             dismissListener?.OnDismiss(this);
             DismissEvent?.Invoke(this, EventArgs.Empty);

@@ -82,6 +82,7 @@ namespace Android.Views
             view.Attributes = attrs;
             Apply(view, attrs);
             if (element.HasElements && view is ViewGroup group) AddChildren(element, group);
+            view.OnFinishInflate();
             return view;
         }
 

@@ -80,7 +80,7 @@ namespace Android.Views
         public bool Pressed { get; set; }
         public bool IsFocused { get; private set; }
         public bool HasFocus => IsFocused;
-        public float Alpha { get; set; } = 1f;
+        public virtual float Alpha { get; set; } = 1f;
         public float TranslationX { get; set; }
         public float TranslationY { get; set; }
         public float TranslationZ { get; set; }
@@ -92,8 +92,8 @@ namespace Android.Views
         public float PivotY { get; set; }
         public float GetX() => TranslationX;
         public float GetY() => TranslationY;
-        public void SetX(float x) => TranslationX = x;
-        public void SetY(float y) => TranslationY = y;
+        public virtual void SetX(float x) => TranslationX = x;
+        public virtual void SetY(float y) => TranslationY = y;
         public Java.Lang.Object Tag { get; set; }
         public virtual string ContentDescription { get; set; }
         public ImportantForAccessibility ImportantForAccessibility { get; set; }
@@ -233,7 +233,7 @@ namespace Android.Views
 
         public bool RemoveCallbacks(Action action) { Android.OS.Looper.MainLooper.RemoveDelayed((w, t) => Equals(t, action)); return true; }
 
-        public void SetPadding(int left, int top, int right, int bottom) { PaddingLeft = left; PaddingTop = top; PaddingRight = right; PaddingBottom = bottom; }
+        public virtual void SetPadding(int left, int top, int right, int bottom) { PaddingLeft = left; PaddingTop = top; PaddingRight = right; PaddingBottom = bottom; }
 
         public void SetPaddingRelative(int start, int top, int end, int bottom) => SetPadding(start, top, end, bottom);
 
@@ -291,9 +291,53 @@ namespace Android.Views
 
         internal void NotifyAttached(bool attached)
         {
-            if (attached) ViewAttachedToWindow?.Invoke(this, EventArgs.Empty);
-            else ViewDetachedFromWindow?.Invoke(this, EventArgs.Empty);
+            if (attached)
+            {
+                OnAttachedToWindow();
+                ViewAttachedToWindow?.Invoke(this, EventArgs.Empty);
+            }
+            else
+            {
+                OnDetachedFromWindow();
+                ViewDetachedFromWindow?.Invoke(this, EventArgs.Empty);
+            }
         }
+
+        protected virtual void OnAttachedToWindow() { }
+
+        protected virtual void OnDetachedFromWindow() { }
+
+        protected internal virtual void OnFinishInflate() { }
+
+        protected virtual void OnDraw(Android.Graphics.Canvas canvas) { }
+
+        public virtual void Draw(Android.Graphics.Canvas canvas) => OnDraw(canvas);
+
+        public virtual void OnDrawForeground(Android.Graphics.Canvas canvas) { }
+
+        protected virtual void DispatchDraw(Android.Graphics.Canvas canvas) { }
+
+        protected virtual void OnMeasure(int widthMeasureSpec, int heightMeasureSpec) { }
+
+        protected void SetMeasuredDimension(int measuredWidth, int measuredHeight) { Width = measuredWidth; Height = measuredHeight; }
+
+        protected virtual void OnSizeChanged(int w, int h, int oldw, int oldh) { }
+
+        protected virtual void OnLayout(bool changed, int left, int top, int right, int bottom) { }
+
+        public virtual bool OnTouchEvent(MotionEvent e) => false;
+
+        public virtual bool DispatchTouchEvent(MotionEvent e) => OnTouchEvent(e);
+
+        public virtual bool OnKeyDown(Keycode keyCode, KeyEvent e) => false;
+
+        public virtual bool OnKeyUp(Keycode keyCode, KeyEvent e) => false;
+
+        protected virtual void OnVisibilityChanged(View changedView, ViewStates visibility) { }
+
+        protected virtual void OnFocusChanged(bool gainFocus, Android.Widget.FocusSearchDirection direction, Android.Graphics.Rect previouslyFocusedRect) { }
+
+        public virtual void OnWindowFocusChanged(bool hasWindowFocus) { }
 
         public partial interface IOnClickListener : Android.Runtime.IJavaObject
         {

@@ -20,6 +20,20 @@ namespace Android.Views
 
         public int ChildCount => children.Count;
 
+        public virtual bool OnInterceptTouchEvent(MotionEvent ev) => false;
+
+        public virtual void RequestDisallowInterceptTouchEvent(bool disallowIntercept) { }
+
+        protected virtual bool CheckLayoutParams(LayoutParams p) => true;
+
+        public virtual LayoutParams GenerateLayoutParams(IAttributeSet attrs) => new MarginLayoutParams(LayoutParams.WrapContent, LayoutParams.WrapContent);
+
+        protected virtual LayoutParams GenerateDefaultLayoutParams() => new MarginLayoutParams(LayoutParams.WrapContent, LayoutParams.WrapContent);
+
+        protected virtual void MeasureChildren(int widthMeasureSpec, int heightMeasureSpec) { }
+
+        protected virtual void MeasureChild(View child, int parentWidthMeasureSpec, int parentHeightMeasureSpec) { }
+
         public bool ClipChildren { get; set; } = true;
 
         public bool ClipToPadding { get; set; } = true;

@@ -51,11 +51,11 @@ namespace Android.Widget
         public float TextSize { get; set; } = 14f;
         public Typeface Typeface { get; set; }
         public GravityFlags Gravity { get; set; }
-        public int MaxLines { get; set; } = int.MaxValue;
+        public virtual int MaxLines { get; set; } = int.MaxValue;
         public int MinLines { get; set; }
         public int Lines { get; set; }
         public int LineCount => string.IsNullOrEmpty(text) ? 0 : text.Split('\n').Length;
-        public TextUtils.TruncateAt Ellipsize { get; set; }
+        public virtual TextUtils.TruncateAt Ellipsize { get; set; }
         public InputTypes InputType { get; set; }
         public Android.Views.InputMethods.ImeAction ImeOptions { get; set; }
         public Android.Text.Method.IMovementMethod MovementMethod { get; set; }
@@ -75,9 +75,9 @@ namespace Android.Widget
         public void SetSingleLine(bool singleLine) { }
         public void SetSingleLine() { }
         public void SetLines(int lines) => Lines = lines;
-        public void SetMaxLines(int maxLines) => MaxLines = maxLines;
+        public virtual void SetMaxLines(int maxLines) => MaxLines = maxLines;
         public void SetHorizontallyScrolling(bool whether) { }
-        public void SetLineSpacing(float add, float mult) { }
+        public virtual void SetLineSpacing(float add, float mult) { }
         public void SetTextIsSelectable(bool selectable) { }
         public void SetTextAppearance(int resId) { }
         public void SetTextAppearance(Context context, int resId) { }
@@ -125,12 +125,15 @@ namespace Android.Widget
             text = value;
             formatted = asFormatted;
             SelectionStart = SelectionEnd = value.Length;
+            OnTextChanged(newSeq, 0, old.Length, value.Length);
             foreach (var w in watchers.ToArray()) w.OnTextChanged(newSeq, 0, old.Length, value.Length);
             TextChanged?.Invoke(this, new TextChangedEventArgs(newSeq, 0, old.Length, value.Length));
             var editable = new SpannableStringBuilder(value);
             foreach (var w in watchers.ToArray()) w.AfterTextChanged(editable);
             AfterTextChanged?.Invoke(this, new AfterTextChangedEventArgs(editable));
         }
+
+        protected virtual void OnTextChanged(Java.Lang.ICharSequence text, int start, int lengthBefore, int lengthAfter) { }
 
         /// <summary>Runs the editor action as the keyboard's action key would.</summary>
         public bool OnEditorAction(Android.Views.InputMethods.ImeAction action)
@@ -197,6 +200,7 @@ namespace Android.Widget
         public void ShowDropDown() { }
         public void DismissDropDown() { }
         public bool IsPopupShowing => false;
+        public virtual bool EnoughToFilter() => Text.Length >= Threshold;
         public event EventHandler<AdapterView.ItemClickEventArgs> ItemClick;
 
         public void ClickItem(int position) => ItemClick?.Invoke(this, new AdapterView.ItemClickEventArgs(null, null, position, position));

@@ -142,9 +142,9 @@ namespace Android.Widget
         public Android.Content.Res.ColorStateList ImageTintList { get; set; }
         public bool AdjustViewBounds { get; set; }
         public int ImageResourceId { get; private set; }
-        public void SetImageResource(int resId) { ImageResourceId = resId; Drawable = resId == 0 ? null : new ColorDrawable { ResourceId = resId }; }
-        public void SetImageDrawable(Drawable drawable) { Drawable = drawable; ImageResourceId = drawable?.ResourceId ?? 0; }
-        public void SetImageBitmap(Android.Graphics.Bitmap bitmap) => Drawable = new BitmapDrawable();
+        public virtual void SetImageResource(int resId) { ImageResourceId = resId; Drawable = resId == 0 ? null : new ColorDrawable { ResourceId = resId }; }
+        public virtual void SetImageDrawable(Drawable drawable) { Drawable = drawable; ImageResourceId = drawable?.ResourceId ?? 0; }
+        public virtual void SetImageBitmap(Android.Graphics.Bitmap bitmap) => Drawable = new BitmapDrawable();
         public void SetImageURI(Android.Net.Uri uri) => Drawable = new BitmapDrawable();
         public void SetColorFilter(Android.Graphics.Color color) { }
         public void SetColorFilter(Android.Graphics.Color color, Android.Graphics.PorterDuffMode mode) { }
