@@ -274,6 +274,14 @@ namespace Android.Webkit
                         bool overridden = false;
                         Android.OS.Looper.MainLooper.Invoke(() => overridden = id == loadId && client.ShouldOverrideUrlLoading(this, new WebResourceRequest(next, true)));
                         if (overridden || id != loadId) return;
+                        Android.OS.Looper.MainLooper.Invoke(() =>
+                        {
+                            if (id != loadId) return;
+                            Url = next;
+                            client.OnPageStarted(this, next, null);
+                            chrome?.OnProgressChanged(this, 10);
+                        });
+                        if (id != loadId) return;
                         if (!next.StartsWith("http://") && !next.StartsWith("https://"))
                         {
                             Post(() => Fail(id, next, ClientError.Unknown, "net::ERR_UNKNOWN_URL_SCHEME"));
