@@ -103,7 +103,7 @@ namespace AndroidX.Fragment.App
         public string GetString(int resId, params Java.Lang.Object[] formatArgs) => Resources.GetString(resId, formatArgs);
         public string GetText(int resId) => Resources.GetString(resId);
         public void SetHasOptionsMenu(bool hasMenu) => HasOptionsMenu = hasMenu;
-        public void SetMenuVisibility(bool menuVisible) { }
+        public virtual void SetMenuVisibility(bool menuVisible) { }
         public void SetTargetFragment(Fragment fragment, int requestCode) { TargetFragment = fragment; TargetRequestCode = requestCode; }
         public void StartActivity(Intent intent) => RequireContext().StartActivity(intent);
         public void StartActivity(Intent intent, Bundle options) => StartActivity(intent);

@@ -244,6 +244,8 @@ namespace AndroidX.ViewPager.Widget
         public event EventHandler<PageScrolledEventArgs> PageScrolled;
         public event EventHandler<PageScrollStateChangedEventArgs> PageScrollStateChanged;
 
+        protected virtual void OnPageScrolled(int position, float offset, int offsetPixels) { }
+
         public void AddOnPageChangeListener(IOnPageChangeListener listener) => listeners.Add(listener);
         public void RemoveOnPageChangeListener(IOnPageChangeListener listener) => listeners.Remove(listener);
         public void ClearOnPageChangeListeners() => listeners.Clear();

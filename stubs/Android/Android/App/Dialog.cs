@@ -330,6 +330,14 @@ namespace Android.App
 
         public DatePicker DatePicker { get; }
 
+        public DatePickerDialog(Context context, IOnDateSetListener listener, int year, int month, int dayOfMonth)
+            : this(context, (s, e) => listener?.OnDateSet(((DatePickerDialog)s).DatePicker, e.Year, e.Month, e.DayOfMonth), year, month, dayOfMonth) { }
+
+        public partial interface IOnDateSetListener : Android.Runtime.IJavaObject
+        {
+            void OnDateSet(DatePicker view, int year, int month, int dayOfMonth);
+        }
+
         public partial class DateSetEventArgs : EventArgs
         {
             public DateSetEventArgs(int year, int monthOfYear, int dayOfMonth) { Year = year; Month = monthOfYear; DayOfMonth = dayOfMonth; Date = new DateTime(year, monthOfYear + 1, dayOfMonth); }

@@ -217,6 +217,16 @@ namespace Android.Animation
     public partial class LayoutTransition : Java.Lang.Object
     {
         public void EnableTransitionType(LayoutTransitionType transitionType) { }
+        public void DisableTransitionType(LayoutTransitionType transitionType) { }
+        public void SetDuration(long duration) { }
+        public void AddTransitionListener(ITransitionListener listener) { }
+        public void RemoveTransitionListener(ITransitionListener listener) { }
+
+        public partial interface ITransitionListener : Android.Runtime.IJavaObject
+        {
+            void EndTransition(LayoutTransition transition, Android.Views.ViewGroup container, Android.Views.View view, LayoutTransitionType transitionType);
+            void StartTransition(LayoutTransition transition, Android.Views.ViewGroup container, Android.Views.View view, LayoutTransitionType transitionType);
+        }
     }
 
     public enum LayoutTransitionType

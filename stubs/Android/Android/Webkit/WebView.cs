@@ -191,7 +191,7 @@ namespace Android.Webkit
         public int Progress { get; private set; }
         public bool VerticalScrollBarEnabled { get; set; }
         public bool HorizontalScrollBarEnabled { get; set; }
-        public OverScrollMode OverScrollMode { get; set; }
+        public virtual OverScrollMode OverScrollMode { get; set; }
         public WebViewClient WebViewClient => client;
         public WebChromeClient WebChromeClient => chrome;
         public bool CanGoBack() => history.Count > 1;

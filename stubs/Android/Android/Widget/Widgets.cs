@@ -139,6 +139,11 @@ namespace Android.Widget
 
         public Drawable Drawable { get; private set; }
         public ScaleType ScaleType { get; set; }
+        public virtual Android.Graphics.ColorFilter ColorFilter { get; set; }
+        public virtual void SetScaleType(ScaleType scaleType) => ScaleType = scaleType;
+        public virtual ScaleType GetScaleType() => ScaleType;
+        public virtual void SetAdjustViewBounds(bool adjustViewBounds) => AdjustViewBounds = adjustViewBounds;
+        public virtual void SetColorFilter(Android.Graphics.ColorFilter cf) => ColorFilter = cf;
         public Android.Content.Res.ColorStateList ImageTintList { get; set; }
         public bool AdjustViewBounds { get; set; }
         public int ImageResourceId { get; private set; }
