@@ -160,7 +160,13 @@ namespace Android.App
         public static void Deliver(Intent intent)
         {
             var type = FindActivity(intent);
-            if (type == null) { Output?.Invoke("error: no activity handles " + intent.DataString); return; }
+            if (type == null)
+            {
+                if (ExternalIntent != null && intent.Data?.Scheme?.StartsWith("http") == true) ExternalIntent(intent);
+                else Output?.Invoke("error: no activity handles " + intent.DataString);
+                return;
+            }
+
             var running = Stack.LastOrDefault(a => a.GetType() == type && !a.IsFinishing);
             if (running != null) BringToFront(running, intent, false); else Launch(type, intent, -1, null);
         }

@@ -382,7 +382,7 @@ namespace Android.Views
         {
         }
 
-        public static int GenerateViewId() => Android.Content.Res.ResourceTable.IdOf("id", "generated_" + Guid.NewGuid().ToString("N"));
+        public static int GenerateViewId() => Android.Content.Res.ResourceTable.NewId();
 
         public partial class MeasureSpec
         {

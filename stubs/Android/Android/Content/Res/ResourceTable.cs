@@ -95,6 +95,17 @@ namespace Android.Content.Res
             return slash < 0 ? 0 : IdOf(body.Substring(0, slash), body.Substring(slash + 1));
         }
 
+        /// <summary>A fresh id with no name (View.GenerateViewId).</summary>
+        public static int NewId()
+        {
+            lock (Ids)
+            {
+                while (Names.ContainsKey(nextId)) nextId++;
+                Names[nextId] = ("id", null);
+                return nextId++;
+            }
+        }
+
         public static string NameOf(int id) => id != 0 && Names.TryGetValue(id, out var n) ? n.Name : null;
 
         public static string KindOfId(int id) => id != 0 && Names.TryGetValue(id, out var n) ? n.Kind : null;
