@@ -1,0 +1,46 @@
+// Members of other helpers' namespaces that the Android framework stand-in needs (merged by the lead).
+using System;
+
+namespace Java.Lang
+{
+    public partial interface IRunnable : Android.Runtime.IJavaObject
+    {
+        void Run();
+    }
+
+    public partial interface ICharSequence : Android.Runtime.IJavaObject
+    {
+    }
+
+    public sealed partial class Float : Boxed<float>
+    {
+        public Float(float value) : base(value) { }
+        public float FloatValue() => Value;
+    }
+}
+
+namespace Android.Runtime
+{
+    [AttributeUsage(AttributeTargets.Parameter | AttributeTargets.ReturnValue | AttributeTargets.Property)]
+    public sealed partial class GeneratedEnumAttribute : Attribute
+    {
+    }
+}
+
+namespace Java.Util.Concurrent
+{
+    public partial interface IExecutor : Android.Runtime.IJavaObject
+    {
+        void Execute(Java.Lang.IRunnable command);
+    }
+}
+
+namespace Java.IO
+{
+    public partial class File : Java.Lang.Object
+    {
+        public File(string path) { AbsolutePath = System.IO.Path.GetFullPath(path); }
+        public File(File parent, string child) : this(System.IO.Path.Combine(parent.AbsolutePath, child)) { }
+        public string AbsolutePath { get; }
+    }
+}
