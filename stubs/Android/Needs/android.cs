@@ -5,7 +5,6 @@ namespace Java.Lang
 {
     public partial interface IRunnable : Android.Runtime.IJavaObject
     {
-        void Run();
     }
 
     public partial interface ICharSequence : Android.Runtime.IJavaObject
@@ -14,8 +13,6 @@ namespace Java.Lang
 
     public sealed partial class Float : Boxed<float>
     {
-        public Float(float value) : base(value) { }
-        public float FloatValue() => Value;
     }
 }
 
@@ -39,8 +36,6 @@ namespace Java.IO
 {
     public partial class File : Java.Lang.Object
     {
-        public File(string path) { AbsolutePath = System.IO.Path.GetFullPath(path); }
         public File(File parent, string child) : this(System.IO.Path.Combine(parent.AbsolutePath, child)) { }
-        public string AbsolutePath { get; }
     }
 }

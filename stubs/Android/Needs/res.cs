@@ -3,8 +3,5 @@ namespace Android.Runtime
 {
     public static partial class ResourceIdManager
     {
-        public static void UpdateIdValues()
-        {
-        }
     }
 }
