@@ -199,10 +199,11 @@ def scan():
             bound = [l for pos, v, l in inflated if pos < m.start() and recv and v == recv.group(1)]
             target = bound[-1] if bound else target
             if target:
-                per_layout_ids[target].append(m.group(1))
+                per_layout_ids[target].append((m.group(1), types.get(m.group(1))))
     for l in refs['layout']:
-        for n in per_layout_ids.get(l, []):
-            placed[l].setdefault(n, id_type.get(n, 'View'))
+        for n, t in per_layout_ids.get(l, []):
+            if placed[l].get(n, 'View') in ('View', 'FrameLayout'):
+                placed[l][n] = t or id_type.get(n, 'View')
     return refs, placed, id_type, used
 
 
