@@ -165,8 +165,14 @@ def scan():
             if re.search(r'(View|Layout|Button|TextView|Group|Spinner|Bar|Picker|Image\w*|EditText|Toolbar|WebView|Pager)$', m.group(2)):
                 APP_TYPES.setdefault(m.group(1), 'App.Claims.' + m.group(1))
     per_layout_ids = collections.defaultdict(list)
+    class_layouts = collections.defaultdict(set)   # class -> layouts its files name
+    class_orphans = collections.defaultdict(list)  # class -> ids its files look up in a layout they don't name
+    bases = {}
     for p, text in texts:
         layouts = []
+        cls = re.search(r'\bclass (\w+)\s*(?:<[^>]*>)?\s*(?::\s*([\w.]+))?', text)
+        cls, base = (cls.group(1), (cls.group(2) or '').rpartition('.')[2]) if cls else (None, None)
+        bases.setdefault(cls, base)
         for m in REF.finditer(text):
             q, kind, name = m.group(1), m.group(3), m.group(4)
             if q.replace('global::', '').endswith('Android.') or kind not in KINDS:
@@ -200,6 +206,17 @@ def scan():
             target = bound[-1] if bound else target
             if target:
                 per_layout_ids[target].append((m.group(1), types.get(m.group(1))))
+            elif cls:
+                class_orphans[cls].append((m.group(1), types.get(m.group(1))))
+        class_layouts[cls].update(l for _, l in layouts)
+    # A base class's lookups in the layout its subclass names (LayoutId => Resource.Layout.x) go to that layout.
+    for cls, base in bases.items():
+        seen = {cls}
+        while base in bases and base not in seen:
+            seen.add(base)
+            for l in class_layouts[cls]:
+                per_layout_ids[l].extend(class_orphans.get(base, ()))
+            base = bases[base]
     for l in refs['layout']:
         for n, t in per_layout_ids.get(l, []):
             if placed[l].get(n, 'View') in ('View', 'FrameLayout'):
