@@ -385,7 +385,7 @@ def gen_ids():
             body.append('%s\tpublic partial class %s\n%s\t{' % (ind, kind, ind))
             for n in names:
                 if kind == 'Styleable':
-                    body.append('%s\t\tpublic static int[] %s = new int[] { %s };' % (ind, n, ', '.join(map(str, arrays[n]))))
+                    body.append('%s\t\tpublic static int[] %s = new int[] { %s};' % (ind, n, ''.join('%d, ' % v for v in arrays[n])))
                 else:
                     body.append('%s\t\tpublic const int %s = %d;' % (ind, n, ids[atype][android_name(atype, n).replace('.', '_')]))
             body.append('%s\t}' % ind)

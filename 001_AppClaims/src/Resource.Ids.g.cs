@@ -3305,19 +3305,19 @@ namespace App.Claims
 		}
 		public partial class Styleable
 		{
-			public static int[] BorderFrameLayout = new int[] {  };
-			public static int[] CircleImageView = new int[] {  };
-			public static int[] CircleProgressView = new int[] {  };
-			public static int[] DigitalCard = new int[] {  };
-			public static int[] DropDownSpinner = new int[] {  };
-			public static int[] FittingTextView = new int[] {  };
-			public static int[] PinButton = new int[] {  };
-			public static int[] PrimaryButton = new int[] {  };
-			public static int[] PulsingCircleImageView = new int[] {  };
-			public static int[] StepIndicator = new int[] {  };
-			public static int[] WaitSpinner = new int[] {  };
-			public static int[] WifiBarView = new int[] {  };
-			public static int[] ZoomableImageView = new int[] {  };
+			public static int[] BorderFrameLayout = new int[] { };
+			public static int[] CircleImageView = new int[] { };
+			public static int[] CircleProgressView = new int[] { };
+			public static int[] DigitalCard = new int[] { };
+			public static int[] DropDownSpinner = new int[] { };
+			public static int[] FittingTextView = new int[] { };
+			public static int[] PinButton = new int[] { };
+			public static int[] PrimaryButton = new int[] { };
+			public static int[] PulsingCircleImageView = new int[] { };
+			public static int[] StepIndicator = new int[] { };
+			public static int[] WaitSpinner = new int[] { };
+			public static int[] WifiBarView = new int[] { };
+			public static int[] ZoomableImageView = new int[] { };
 		}
 		public partial class Xml
 		{
@@ -3361,8 +3361,8 @@ namespace Bravavel.Mobile.GarvaRel.Droid
 	{
 		public partial class Styleable
 		{
-			public static int[] WaitSpinner = new int[] {  };
-			public static int[] WifiBarView = new int[] {  };
+			public static int[] WaitSpinner = new int[] { };
+			public static int[] WifiBarView = new int[] { };
 		}
 	}
 }
@@ -3412,18 +3412,18 @@ namespace Bravavel.Mobile.MyBravavel.Droid
 		}
 		public partial class Styleable
 		{
-			public static int[] BorderFrameLayout = new int[] {  };
-			public static int[] CircleImageView = new int[] {  };
-			public static int[] CircleProgressView = new int[] {  };
-			public static int[] DigitalCard = new int[] {  };
-			public static int[] DropDownSpinner = new int[] {  };
-			public static int[] FittingTextView = new int[] {  };
-			public static int[] PinButton = new int[] {  };
-			public static int[] PulsingCircleImageView = new int[] {  };
-			public static int[] StepIndicator = new int[] {  };
-			public static int[] WaitSpinner = new int[] {  };
-			public static int[] WifiBarView = new int[] {  };
-			public static int[] ZoomableImageView = new int[] {  };
+			public static int[] BorderFrameLayout = new int[] { };
+			public static int[] CircleImageView = new int[] { };
+			public static int[] CircleProgressView = new int[] { };
+			public static int[] DigitalCard = new int[] { };
+			public static int[] DropDownSpinner = new int[] { };
+			public static int[] FittingTextView = new int[] { };
+			public static int[] PinButton = new int[] { };
+			public static int[] PulsingCircleImageView = new int[] { };
+			public static int[] StepIndicator = new int[] { };
+			public static int[] WaitSpinner = new int[] { };
+			public static int[] WifiBarView = new int[] { };
+			public static int[] ZoomableImageView = new int[] { };
 		}
 	}
 }
