@@ -250,6 +250,9 @@ namespace Android.Gms.Maps
 
         public static SupportMapFragment NewInstance() => new SupportMapFragment();
 
+        public override Android.Views.View OnCreateView(Android.Views.LayoutInflater inflater, Android.Views.ViewGroup container, Android.OS.Bundle savedInstanceState) =>
+            new Android.Widget.FrameLayout(container?.Context ?? inflater?.Context);
+
         public void GetMapAsync(IOnMapReadyCallback callback)
         {
             this.map ??= new GoogleMap();

@@ -446,12 +446,14 @@ namespace Google.Android.Material.Tabs
         private readonly TabLayout tabLayout;
         private readonly AndroidX.ViewPager2.Widget.ViewPager2 viewPager;
         private readonly ITabConfigurationStrategy strategy;
+        private readonly PageCallback pageCallback;
 
         public TabLayoutMediator(TabLayout tabLayout, AndroidX.ViewPager2.Widget.ViewPager2 viewPager, ITabConfigurationStrategy tabConfigurationStrategy)
         {
             this.tabLayout = tabLayout;
             this.viewPager = viewPager;
             this.strategy = tabConfigurationStrategy;
+            this.pageCallback = new PageCallback(tabLayout);
         }
 
         public interface ITabConfigurationStrategy : IJavaObject
@@ -475,15 +477,32 @@ namespace Google.Android.Material.Tabs
 
             this.tabLayout.GetTabAt(this.viewPager.CurrentItem)?.Select();
             this.tabLayout.TabSelected += this.OnTabSelected;
+            this.viewPager.RegisterOnPageChangeCallback(this.pageCallback);
         }
 
         public virtual void Detach()
         {
             this.tabLayout.TabSelected -= this.OnTabSelected;
+            this.viewPager.UnregisterOnPageChangeCallback(this.pageCallback);
             this.IsAttached = false;
         }
 
         private void OnTabSelected(object sender, TabLayout.TabSelectedEventArgs e) => this.viewPager.SetCurrentItem(e.Tab.Position, true);
+
+        private sealed class PageCallback : AndroidX.ViewPager2.Widget.ViewPager2.OnPageChangeCallback
+        {
+            private readonly TabLayout tabLayout;
+
+            public PageCallback(TabLayout tabLayout) => this.tabLayout = tabLayout;
+
+            public override void OnPageSelected(int position)
+            {
+                if (this.tabLayout.SelectedTabPosition != position)
+                {
+                    this.tabLayout.GetTabAt(position)?.Select();
+                }
+            }
+        }
     }
 }
 

@@ -204,6 +204,11 @@ namespace AndroidX.AppCompat.App
 
 namespace AndroidX.Fragment.App
 {
+    public partial class Fragment
+    {
+        public virtual Android.Views.View OnCreateView(Android.Views.LayoutInflater inflater, Android.Views.ViewGroup container, Android.OS.Bundle savedInstanceState) => null;
+    }
+
     public partial class DialogFragment : Fragment
     {
         public DialogFragment() { }
@@ -252,6 +257,15 @@ namespace AndroidX.ViewPager2.Widget
         public virtual int CurrentItem { get; set; }
 
         public virtual void SetCurrentItem(int item, bool smoothScroll) => this.CurrentItem = item;
+
+        public void RegisterOnPageChangeCallback(OnPageChangeCallback callback) { }
+
+        public void UnregisterOnPageChangeCallback(OnPageChangeCallback callback) { }
+
+        public abstract partial class OnPageChangeCallback : Java.Lang.Object
+        {
+            public virtual void OnPageSelected(int position) { }
+        }
     }
 }
 
@@ -301,6 +315,11 @@ namespace Android.Views
 
     public partial class MotionEvent : Java.Lang.Object
     {
+    }
+
+    public partial class LayoutInflater : Java.Lang.Object
+    {
+        public Context Context { get; }
     }
 
     public partial class View
