@@ -551,7 +551,8 @@ namespace Google.Android.Material.Snackbar
         void AnimateContentOut(int delay, int duration);
     }
 
-    // Show adds the bar's view to its parent and Dismiss takes it away, so the device's screen lists it.
+    // Show adds the bar's view to its parent and Dismiss (or the end of a short or long duration) takes it away,
+    // so the device's screen lists it while it shows.
     public abstract partial class BaseTransientBottomBar : Java.Lang.Object
     {
         public const int LengthIndefinite = -2;
@@ -560,6 +561,7 @@ namespace Google.Android.Material.Snackbar
 
         private readonly List<BaseCallback> callbacks = new List<BaseCallback>();
         private readonly ViewGroup parent;
+        private int showCount;
 
         protected BaseTransientBottomBar(ViewGroup parent, View content, IContentViewCallback contentViewCallback)
         {
@@ -612,9 +614,26 @@ namespace Google.Android.Material.Snackbar
             {
                 callback.OnShown(this);
             }
+
+            int timeout = this.Duration == LengthShort ? 1500 : this.Duration == LengthLong ? 2750 : this.Duration;
+            if (timeout > 0)
+            {
+                int shown = ++this.showCount;
+                this.View.PostDelayed(
+                    () =>
+                    {
+                        if (this.IsShown && shown == this.showCount)
+                        {
+                            this.DismissWith(BaseCallback.DismissEventTimeout);
+                        }
+                    },
+                    timeout);
+            }
         }
 
-        public virtual void Dismiss()
+        public virtual void Dismiss() => this.DismissWith(BaseCallback.DismissEventManual);
+
+        private void DismissWith(int dismissEvent)
         {
             if (!this.IsShown)
             {
@@ -625,7 +644,7 @@ namespace Google.Android.Material.Snackbar
             this.parent.RemoveView(this.View);
             foreach (var callback in this.callbacks.ToArray())
             {
-                callback.OnDismissed(this, BaseCallback.DismissEventManual);
+                callback.OnDismissed(this, dismissEvent);
             }
         }
 

@@ -327,6 +327,8 @@ namespace Android.Views
         public View(Context context, Android.Util.IAttributeSet attrs) : this(context) { }
 
         public virtual ViewStates Visibility { get; set; }
+
+        public bool PostDelayed(Action action, long delayMillis) => true;
     }
 }
 
