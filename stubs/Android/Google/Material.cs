@@ -446,12 +446,14 @@ namespace Google.Android.Material.Tabs
         private readonly TabLayout tabLayout;
         private readonly AndroidX.ViewPager2.Widget.ViewPager2 viewPager;
         private readonly ITabConfigurationStrategy strategy;
+        private readonly PageCallback pageCallback;
 
         public TabLayoutMediator(TabLayout tabLayout, AndroidX.ViewPager2.Widget.ViewPager2 viewPager, ITabConfigurationStrategy tabConfigurationStrategy)
         {
             this.tabLayout = tabLayout;
             this.viewPager = viewPager;
             this.strategy = tabConfigurationStrategy;
+            this.pageCallback = new PageCallback(tabLayout);
         }
 
         public interface ITabConfigurationStrategy : IJavaObject
@@ -475,15 +477,32 @@ namespace Google.Android.Material.Tabs
 
             this.tabLayout.GetTabAt(this.viewPager.CurrentItem)?.Select();
             this.tabLayout.TabSelected += this.OnTabSelected;
+            this.viewPager.RegisterOnPageChangeCallback(this.pageCallback);
         }
 
         public virtual void Detach()
         {
             this.tabLayout.TabSelected -= this.OnTabSelected;
+            this.viewPager.UnregisterOnPageChangeCallback(this.pageCallback);
             this.IsAttached = false;
         }
 
         private void OnTabSelected(object sender, TabLayout.TabSelectedEventArgs e) => this.viewPager.SetCurrentItem(e.Tab.Position, true);
+
+        private sealed class PageCallback : AndroidX.ViewPager2.Widget.ViewPager2.OnPageChangeCallback
+        {
+            private readonly TabLayout tabLayout;
+
+            public PageCallback(TabLayout tabLayout) => this.tabLayout = tabLayout;
+
+            public override void OnPageSelected(int position)
+            {
+                if (this.tabLayout.SelectedTabPosition != position)
+                {
+                    this.tabLayout.GetTabAt(position)?.Select();
+                }
+            }
+        }
     }
 }
 
@@ -532,7 +551,8 @@ namespace Google.Android.Material.Snackbar
         void AnimateContentOut(int delay, int duration);
     }
 
-    // Show adds the bar's view to its parent and Dismiss takes it away, so the device's screen lists it.
+    // Show adds the bar's view to its parent and Dismiss (or the end of a short or long duration) takes it away,
+    // so the device's screen lists it while it shows.
     public abstract partial class BaseTransientBottomBar : Java.Lang.Object
     {
         public const int LengthIndefinite = -2;
@@ -541,6 +561,7 @@ namespace Google.Android.Material.Snackbar
 
         private readonly List<BaseCallback> callbacks = new List<BaseCallback>();
         private readonly ViewGroup parent;
+        private int showCount;
 
         protected BaseTransientBottomBar(ViewGroup parent, View content, IContentViewCallback contentViewCallback)
         {
@@ -593,9 +614,26 @@ namespace Google.Android.Material.Snackbar
             {
                 callback.OnShown(this);
             }
+
+            int timeout = this.Duration == LengthShort ? 1500 : this.Duration == LengthLong ? 2750 : this.Duration;
+            if (timeout > 0)
+            {
+                int shown = ++this.showCount;
+                this.View.PostDelayed(
+                    () =>
+                    {
+                        if (this.IsShown && shown == this.showCount)
+                        {
+                            this.DismissWith(BaseCallback.DismissEventTimeout);
+                        }
+                    },
+                    timeout);
+            }
         }
 
-        public virtual void Dismiss()
+        public virtual void Dismiss() => this.DismissWith(BaseCallback.DismissEventManual);
+
+        private void DismissWith(int dismissEvent)
         {
             if (!this.IsShown)
             {
@@ -606,7 +644,7 @@ namespace Google.Android.Material.Snackbar
             this.parent.RemoveView(this.View);
             foreach (var callback in this.callbacks.ToArray())
             {
-                callback.OnDismissed(this, BaseCallback.DismissEventManual);
+                callback.OnDismissed(this, dismissEvent);
             }
         }
 
