@@ -12,21 +12,11 @@ namespace Android.App
 {
     public partial class Application
     {
-        public static string DataDirectory { get; set; }
 
-        public void RegisterActivityLifecycleCallbacks(IActivityLifecycleCallbacks callback) { }
 
-        public void UnregisterActivityLifecycleCallbacks(IActivityLifecycleCallbacks callback) { }
 
         public partial interface IActivityLifecycleCallbacks : Android.Runtime.IJavaObject
         {
-            void OnActivityCreated(Activity activity, Android.OS.Bundle savedInstanceState);
-            void OnActivityDestroyed(Activity activity);
-            void OnActivityPaused(Activity activity);
-            void OnActivityResumed(Activity activity);
-            void OnActivitySaveInstanceState(Activity activity, Android.OS.Bundle outState);
-            void OnActivityStarted(Activity activity);
-            void OnActivityStopped(Activity activity);
         }
     }
 }
@@ -35,37 +25,23 @@ namespace Android.Content
 {
     public abstract partial class Context
     {
-        public virtual string PackageName { get; set; }
     }
 }
 
 namespace Android.Content.PM
 {
-    public enum Permission
-    {
-        Denied = -1,
-        Granted = 0,
-    }
 }
 
 namespace Android.OS
 {
     public partial class Looper : Java.Lang.Object
     {
-        public static Looper MainLooper { get; } = new Looper();
 
-        public bool IsCurrentThread => true;
     }
 
     public partial class Handler : Java.Lang.Object
     {
-        public Handler(Looper looper) { }
 
-        public bool Post(Action action)
-        {
-            action();
-            return true;
-        }
     }
 }
 
@@ -80,8 +56,6 @@ namespace Android.App
 {
     public partial class Dialog : Java.Lang.Object
     {
-        public Dialog(Context context) { }
-        protected Dialog(IntPtr handle, JniHandleOwnership transfer) : base(handle, transfer) { }
     }
 
     public partial class Service : ContextWrapper
@@ -95,24 +69,17 @@ namespace Android.Views
 {
     public abstract partial class ViewGroup
     {
-        protected ViewGroup(Context context, Android.Util.IAttributeSet attrs) : base(context, attrs) { }
 
-        public virtual void AddView(View child) { }
 
-        public virtual void RemoveView(View view) { }
 
-        public virtual int ChildCount => 0;
 
-        public virtual View GetChildAt(int index) => null;
 
         public partial class LayoutParams : Java.Lang.Object
         {
-            public LayoutParams(int width, int height) { }
         }
 
         public partial class MarginLayoutParams : LayoutParams
         {
-            public MarginLayoutParams(int width, int height) : base(width, height) { }
         }
     }
 }
@@ -121,56 +88,35 @@ namespace Android.Widget
 {
     public partial class FrameLayout : Android.Views.ViewGroup
     {
-        public FrameLayout(Context context) : base(context) { }
-        public FrameLayout(Context context, Android.Util.IAttributeSet attrs) : base(context, attrs) { }
-        protected FrameLayout(IntPtr handle, JniHandleOwnership transfer) : base(handle, transfer) { }
     }
 
     public partial class LinearLayout : Android.Views.ViewGroup
     {
-        public LinearLayout(Context context) : base(context) { }
-        public LinearLayout(Context context, Android.Util.IAttributeSet attrs) : base(context, attrs) { }
-        protected LinearLayout(IntPtr handle, JniHandleOwnership transfer) : base(handle, transfer) { }
 
         public new partial class LayoutParams : MarginLayoutParams
         {
-            public LayoutParams(int width, int height) : base(width, height) { }
         }
     }
 
     public partial class HorizontalScrollView : FrameLayout
     {
-        public HorizontalScrollView(Context context) : base(context) { }
-        public HorizontalScrollView(Context context, Android.Util.IAttributeSet attrs) : base(context, attrs) { }
         protected HorizontalScrollView(IntPtr handle, JniHandleOwnership transfer) : base(handle, transfer) { }
     }
 
     public partial class TextView : Android.Views.View
     {
-        public TextView(Context context) : base(context) { }
-        public TextView(Context context, Android.Util.IAttributeSet attrs) : base(context, attrs) { }
-        protected TextView(IntPtr handle, JniHandleOwnership transfer) : base(handle, transfer) { }
     }
 
     public partial class EditText : TextView
     {
-        public EditText(Context context) : base(context) { }
-        public EditText(Context context, Android.Util.IAttributeSet attrs) : base(context, attrs) { }
-        protected EditText(IntPtr handle, JniHandleOwnership transfer) : base(handle, transfer) { }
     }
 
     public partial class ImageView : Android.Views.View
     {
-        public ImageView(Context context) : base(context) { }
-        public ImageView(Context context, Android.Util.IAttributeSet attrs) : base(context, attrs) { }
-        protected ImageView(IntPtr handle, JniHandleOwnership transfer) : base(handle, transfer) { }
     }
 
     public partial class ImageButton : ImageView
     {
-        public ImageButton(Context context) : base(context) { }
-        public ImageButton(Context context, Android.Util.IAttributeSet attrs) : base(context, attrs) { }
-        protected ImageButton(IntPtr handle, JniHandleOwnership transfer) : base(handle, transfer) { }
     }
 }
 
@@ -178,16 +124,10 @@ namespace AndroidX.AppCompat.Widget
 {
     public partial class AppCompatEditText : Android.Widget.EditText
     {
-        public AppCompatEditText(Context context) : base(context) { }
-        public AppCompatEditText(Context context, Android.Util.IAttributeSet attrs) : base(context, attrs) { }
-        protected AppCompatEditText(IntPtr handle, JniHandleOwnership transfer) : base(handle, transfer) { }
     }
 
     public partial class AppCompatImageView : Android.Widget.ImageView
     {
-        public AppCompatImageView(Context context) : base(context) { }
-        public AppCompatImageView(Context context, Android.Util.IAttributeSet attrs) : base(context, attrs) { }
-        protected AppCompatImageView(IntPtr handle, JniHandleOwnership transfer) : base(handle, transfer) { }
     }
 }
 
@@ -195,14 +135,11 @@ namespace AndroidX.AppCompat.App
 {
     public partial class AppCompatDialog : Android.App.Dialog
     {
-        public AppCompatDialog(Context context) : base(context) { }
         protected AppCompatDialog(IntPtr handle, JniHandleOwnership transfer) : base(handle, transfer) { }
     }
 
     public partial class AppCompatDialogFragment : AndroidX.Fragment.App.DialogFragment
     {
-        public AppCompatDialogFragment() { }
-        protected AppCompatDialogFragment(IntPtr handle, JniHandleOwnership transfer) : base(handle, transfer) { }
     }
 }
 
@@ -210,13 +147,10 @@ namespace AndroidX.Fragment.App
 {
     public partial class Fragment
     {
-        public virtual Android.Views.View OnCreateView(Android.Views.LayoutInflater inflater, Android.Views.ViewGroup container, Android.OS.Bundle savedInstanceState) => null;
     }
 
     public partial class DialogFragment : Fragment
     {
-        public DialogFragment() { }
-        protected DialogFragment(IntPtr handle, JniHandleOwnership transfer) : base(handle, transfer) { }
     }
 }
 
@@ -224,12 +158,9 @@ namespace AndroidX.CoordinatorLayout.Widget
 {
     public partial class CoordinatorLayout : Android.Views.ViewGroup
     {
-        public CoordinatorLayout(Context context) : base(context) { }
 
         public abstract partial class Behavior : Java.Lang.Object
         {
-            protected Behavior() { }
-            protected Behavior(Context context, Android.Util.IAttributeSet attrs) { }
             protected Behavior(IntPtr handle, JniHandleOwnership transfer) : base(handle, transfer) { }
 
             public virtual bool OnInterceptTouchEvent(CoordinatorLayout parent, Java.Lang.Object child, Android.Views.MotionEvent ev) => false;
@@ -245,7 +176,6 @@ namespace AndroidX.RecyclerView.Widget
     {
         public abstract partial class Adapter : Java.Lang.Object
         {
-            public abstract int ItemCount { get; }
         }
     }
 }
@@ -254,21 +184,14 @@ namespace AndroidX.ViewPager2.Widget
 {
     public partial class ViewPager2 : Android.Views.ViewGroup
     {
-        public ViewPager2(Context context) : base(context) { }
 
-        public virtual AndroidX.RecyclerView.Widget.RecyclerView.Adapter Adapter { get; set; }
 
-        public virtual int CurrentItem { get; set; }
 
-        public virtual void SetCurrentItem(int item, bool smoothScroll) => this.CurrentItem = item;
 
-        public void RegisterOnPageChangeCallback(OnPageChangeCallback callback) { }
 
-        public void UnregisterOnPageChangeCallback(OnPageChangeCallback callback) { }
 
         public abstract partial class OnPageChangeCallback : Java.Lang.Object
         {
-            public virtual void OnPageSelected(int position) { }
         }
     }
 }
@@ -285,7 +208,6 @@ namespace Android.Graphics
 
     public partial class Paint : Java.Lang.Object
     {
-        public Color Color { get; set; }
     }
 }
 
@@ -310,12 +232,6 @@ namespace Java.Lang
 
 namespace Android.Views
 {
-    public enum ViewStates
-    {
-        Visible = 0,
-        Invisible = 4,
-        Gone = 8,
-    }
 
     public partial class MotionEvent : Java.Lang.Object
     {
@@ -323,16 +239,12 @@ namespace Android.Views
 
     public partial class LayoutInflater : Java.Lang.Object
     {
-        public Context Context { get; }
     }
 
     public partial class View
     {
-        public View(Context context, Android.Util.IAttributeSet attrs) : this(context) { }
 
-        public virtual ViewStates Visibility { get; set; }
 
-        public bool PostDelayed(Action action, long delayMillis) => true;
     }
 }
 
@@ -347,17 +259,12 @@ namespace AndroidX.ViewPager.Widget
 {
     public abstract partial class PagerAdapter : Java.Lang.Object
     {
-        public abstract int Count { get; }
 
-        public virtual Java.Lang.ICharSequence GetPageTitleFormatted(int position) => null;
     }
 
     public partial class ViewPager : Android.Views.ViewGroup
     {
-        public ViewPager(Context context) : base(context) { }
 
-        public virtual PagerAdapter Adapter { get; set; }
 
-        public virtual int CurrentItem { get; set; }
     }
 }
