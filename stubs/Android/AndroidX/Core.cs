@@ -421,3 +421,78 @@ namespace AndroidX.Core.Widget
         }
     }
 }
+
+namespace AndroidX.Core.App
+{
+    /// <summary>Runs enqueued work on the thread pool, one job after another.</summary>
+    public abstract partial class JobIntentService : Android.App.Service
+    {
+        private static readonly object Gate = new object();
+
+        protected JobIntentService() { }
+        protected JobIntentService(IntPtr handle, Android.Runtime.JniHandleOwnership transfer) : base(handle, transfer) { }
+
+        protected abstract void OnHandleWork(Intent intent);
+
+        public static void EnqueueWork(Context context, Java.Lang.Class cls, int jobId, Intent work) => EnqueueWork(context, cls.Type, jobId, work);
+
+        public static void EnqueueWork(Context context, Type type, int jobId, Intent work) => System.Threading.Tasks.Task.Run(() =>
+        {
+            lock (Gate)
+            {
+                try
+                {
+                    var service = (JobIntentService)Activator.CreateInstance(type, true);
+                    service.Attach(context.ApplicationContext ?? context);
+                    service.OnCreate();
+                    service.OnHandleWork(work);
+                    service.OnDestroy();
+                }
+                catch (Exception e)
+                {
+                    Console.Error.WriteLine("JobIntentService " + type.Name + " failed: " + e);
+                }
+            }
+        });
+    }
+
+    public abstract partial class SharedElementCallback : Java.Lang.Object
+    {
+        protected SharedElementCallback() { }
+        protected SharedElementCallback(IntPtr handle, Android.Runtime.JniHandleOwnership transfer) : base(handle, transfer) { }
+        public virtual void OnMapSharedElements(System.Collections.Generic.IList<string> names, System.Collections.Generic.IDictionary<string, Android.Views.View> sharedElements) { }
+        public virtual void OnSharedElementStart(System.Collections.Generic.IList<string> sharedElementNames, System.Collections.Generic.IList<Android.Views.View> sharedElements, System.Collections.Generic.IList<Android.Views.View> sharedElementSnapshots) { }
+        public virtual void OnSharedElementEnd(System.Collections.Generic.IList<string> sharedElementNames, System.Collections.Generic.IList<Android.Views.View> sharedElements, System.Collections.Generic.IList<Android.Views.View> sharedElementSnapshots) { }
+    }
+}
+
+namespace Android.App
+{
+    public abstract partial class Service : Android.Content.ContextWrapper
+    {
+        protected Service() { }
+        protected Service(IntPtr handle, Android.Runtime.JniHandleOwnership transfer) : base(handle, transfer) { }
+        public virtual void OnCreate() { }
+        public virtual void OnDestroy() { }
+        public virtual StartCommandResult OnStartCommand(Intent intent, StartCommandFlags flags, int startId) => StartCommandResult.NotSticky;
+        public virtual Android.OS.IBinder OnBind(Intent intent) => null;
+        public void StopSelf() { }
+        public void StartForeground(int id, Notification notification) { }
+        public void StopForeground(bool removeNotification) { }
+    }
+
+    public enum StartCommandResult
+    {
+        StickyCompatibility = 0,
+        Sticky = 1,
+        NotSticky = 2,
+        RedeliverIntent = 3,
+    }
+
+    [Flags]
+    public enum StartCommandFlags
+    {
+        Redelivery = 1,
+        Retry = 2,
+    }
+}

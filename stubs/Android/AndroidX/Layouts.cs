@@ -191,6 +191,8 @@ namespace AndroidX.ViewPager.Widget
 {
     public abstract partial class PagerAdapter : Java.Lang.Object
     {
+        protected PagerAdapter() { }
+        protected PagerAdapter(IntPtr handle, Android.Runtime.JniHandleOwnership transfer) : base(handle, transfer) { }
         public const int PositionUnchanged = -1;
         public const int PositionNone = -2;
 
@@ -316,6 +318,7 @@ namespace AndroidX.Fragment.App
 
         protected FragmentPagerAdapter(FragmentManager fm) { manager = fm; }
         protected FragmentPagerAdapter(FragmentManager fm, int behavior) { manager = fm; }
+        protected FragmentPagerAdapter(IntPtr handle, Android.Runtime.JniHandleOwnership transfer) : base(handle, transfer) { }
 
         public abstract Fragment GetItem(int position);
 
@@ -341,6 +344,7 @@ namespace AndroidX.Fragment.App
     {
         protected FragmentStatePagerAdapter(FragmentManager fm) : base(fm) { }
         protected FragmentStatePagerAdapter(FragmentManager fm, int behavior) : base(fm, behavior) { }
+        protected FragmentStatePagerAdapter(IntPtr handle, Android.Runtime.JniHandleOwnership transfer) : base(handle, transfer) { }
     }
 }
 
@@ -352,6 +356,7 @@ namespace AndroidX.ViewPager2.Adapter
         protected FragmentStateAdapter(FragmentActivity fragmentActivity) : this(fragmentActivity.SupportFragmentManager, fragmentActivity.Lifecycle) { }
         protected FragmentStateAdapter(AndroidX.Fragment.App.Fragment fragment) : this(fragment.ChildFragmentManager, fragment.Lifecycle) { }
         protected FragmentStateAdapter(FragmentManager fragmentManager, AndroidX.Lifecycle.Lifecycle lifecycle) { Manager = fragmentManager; }
+        protected FragmentStateAdapter(IntPtr handle, Android.Runtime.JniHandleOwnership transfer) : base(handle, transfer) { }
 
         internal FragmentManager Manager { get; }
 
@@ -467,6 +472,8 @@ namespace AndroidX.ViewPager2.Widget
 
         public abstract partial class OnPageChangeCallback : Java.Lang.Object
         {
+            protected OnPageChangeCallback() { }
+            protected OnPageChangeCallback(IntPtr handle, Android.Runtime.JniHandleOwnership transfer) : base(handle, transfer) { }
             public virtual void OnPageScrollStateChanged(int state) { }
             public virtual void OnPageScrolled(int position, float positionOffset, int positionOffsetPixels) { }
             public virtual void OnPageSelected(int position) { }

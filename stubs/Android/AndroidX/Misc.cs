@@ -130,6 +130,7 @@ namespace AndroidX.Work
     public abstract partial class ListenableWorker : Java.Lang.Object
     {
         protected ListenableWorker(Context context, WorkerParameters workerParams) { ApplicationContext = context; Parameters = workerParams; }
+        protected ListenableWorker(IntPtr handle, Android.Runtime.JniHandleOwnership transfer) : base(handle, transfer) { }
         public Context ApplicationContext { get; }
         internal WorkerParameters Parameters { get; }
         public Data InputData => Parameters.InputData;
@@ -158,6 +159,7 @@ namespace AndroidX.Work
     public abstract partial class Worker : ListenableWorker
     {
         protected Worker(Context context, WorkerParameters workerParams) : base(context, workerParams) { }
+        protected Worker(IntPtr handle, Android.Runtime.JniHandleOwnership transfer) : base(handle, transfer) { }
         public abstract Result DoWork();
     }
 

@@ -207,6 +207,8 @@ namespace AndroidX.RecyclerView.Widget
 
         public abstract partial class ItemDecoration : Java.Lang.Object
         {
+            protected ItemDecoration() { }
+            protected ItemDecoration(IntPtr handle, Android.Runtime.JniHandleOwnership transfer) : base(handle, transfer) { }
             public virtual void GetItemOffsets(Android.Graphics.Rect outRect, View view, RecyclerView parent, State state) { }
             public virtual void OnDraw(Android.Graphics.Canvas c, RecyclerView parent, State state) { }
             public virtual void OnDrawOver(Android.Graphics.Canvas c, RecyclerView parent, State state) { }
@@ -214,6 +216,8 @@ namespace AndroidX.RecyclerView.Widget
 
         public abstract partial class OnScrollListener : Java.Lang.Object
         {
+            protected OnScrollListener() { }
+            protected OnScrollListener(IntPtr handle, Android.Runtime.JniHandleOwnership transfer) : base(handle, transfer) { }
             public virtual void OnScrolled(RecyclerView recyclerView, int dx, int dy) { }
             public virtual void OnScrollStateChanged(RecyclerView recyclerView, int newState) { }
         }
@@ -308,6 +312,58 @@ namespace AndroidX.RecyclerView.Widget
 
     public partial class DefaultItemAnimator : RecyclerView.ItemAnimator
     {
+    }
+
+    /// <summary>Swipe and drag support; the device performs no gestures, so the callbacks are kept only.</summary>
+    public partial class ItemTouchHelper : RecyclerView.ItemDecoration
+    {
+        public const int Up = 1;
+        public const int Down = 2;
+        public const int Left = 4;
+        public const int Right = 8;
+        public const int Start = 16;
+        public const int End = 32;
+        public const int ActionStateIdle = 0;
+        public const int ActionStateSwipe = 1;
+        public const int ActionStateDrag = 2;
+
+        public ItemTouchHelper(Callback callback) { Callback_ = callback; }
+
+        internal Callback Callback_ { get; }
+
+        public void AttachToRecyclerView(RecyclerView recyclerView) { }
+
+        public void StartSwipe(RecyclerView.ViewHolder viewHolder) { }
+
+        public abstract partial class Callback : Java.Lang.Object
+        {
+            protected Callback() { }
+            protected Callback(IntPtr handle, Android.Runtime.JniHandleOwnership transfer) : base(handle, transfer) { }
+            public abstract int GetMovementFlags(RecyclerView recyclerView, RecyclerView.ViewHolder viewHolder);
+            public abstract bool OnMove(RecyclerView recyclerView, RecyclerView.ViewHolder viewHolder, RecyclerView.ViewHolder target);
+            public abstract void OnSwiped(RecyclerView.ViewHolder viewHolder, int direction);
+            public virtual void OnChildDraw(Android.Graphics.Canvas c, RecyclerView recyclerView, RecyclerView.ViewHolder viewHolder, float dX, float dY, int actionState, bool isCurrentlyActive) { }
+            public virtual void OnChildDrawOver(Android.Graphics.Canvas c, RecyclerView recyclerView, RecyclerView.ViewHolder viewHolder, float dX, float dY, int actionState, bool isCurrentlyActive) { }
+            public virtual void ClearView(RecyclerView recyclerView, RecyclerView.ViewHolder viewHolder) { }
+            public virtual void OnSelectedChanged(RecyclerView.ViewHolder viewHolder, int actionState) { }
+            public virtual float GetSwipeThreshold(RecyclerView.ViewHolder viewHolder) => 0.5f;
+            public virtual bool IsItemViewSwipeEnabled => true;
+            public virtual bool IsLongPressDragEnabled => false;
+            public static int MakeMovementFlags(int dragFlags, int swipeFlags) => dragFlags << 16 | swipeFlags;
+        }
+
+        public abstract partial class SimpleCallback : Callback
+        {
+            private readonly int dragDirs;
+            private readonly int swipeDirs;
+
+            protected SimpleCallback(int dragDirs, int swipeDirs) { this.dragDirs = dragDirs; this.swipeDirs = swipeDirs; }
+            protected SimpleCallback(IntPtr handle, Android.Runtime.JniHandleOwnership transfer) : base(handle, transfer) { }
+
+            public virtual int GetSwipeDirs(RecyclerView recyclerView, RecyclerView.ViewHolder viewHolder) => swipeDirs;
+            public virtual int GetDragDirs(RecyclerView recyclerView, RecyclerView.ViewHolder viewHolder) => dragDirs;
+            public override int GetMovementFlags(RecyclerView recyclerView, RecyclerView.ViewHolder viewHolder) => MakeMovementFlags(GetDragDirs(recyclerView, viewHolder), GetSwipeDirs(recyclerView, viewHolder));
+        }
     }
 }
 

@@ -44,3 +44,28 @@ namespace Java.IO
         public string AbsolutePath { get; }
     }
 }
+
+namespace Java.Lang
+{
+    public partial class Class : Object
+    {
+        private Class(System.Type type) { Type = type; }
+        public System.Type Type { get; }
+        public static Class FromType(System.Type type) => new Class(type);
+    }
+}
+
+namespace Android.Runtime
+{
+    public static partial class ResourceIdManager
+    {
+        public static void UpdateIdValues() { }
+    }
+
+    [AttributeUsage(AttributeTargets.All)]
+    public sealed partial class PreserveAttribute : Attribute
+    {
+        public bool AllMembers { get; set; }
+        public bool Conditional { get; set; }
+    }
+}

@@ -127,6 +127,10 @@ namespace Android.Content
         public System.IO.Stream OpenOutputStream(Android.Net.Uri uri) => System.IO.File.Create(uri.Path);
 
         public string GetType(Android.Net.Uri uri) => null;
+
+        public Android.Database.ICursor Query(Android.Net.Uri uri, string[] projection, string selection, string[] selectionArgs, string sortOrder) => new Android.Database.EmptyCursor();
+
+        public int Delete(Android.Net.Uri url, string where, string[] selectionArgs) => 0;
     }
 
     public abstract partial class BroadcastReceiver : Java.Lang.Object

@@ -113,6 +113,8 @@ namespace Android.OS
 
         public Handler(Looper looper) { this.looper = looper ?? Looper.MainLooper; }
 
+        protected Handler(IntPtr handle, Android.Runtime.JniHandleOwnership transfer) : base(handle, transfer) { looper = Looper.MainLooper; }
+
         public Handler(Looper looper, Action<Message> handleMessage) : this(looper) { callback = handleMessage; }
 
         public Handler(Action<Message> handleMessage) : this() { callback = handleMessage; }

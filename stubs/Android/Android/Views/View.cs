@@ -344,6 +344,13 @@ namespace Android.Views
             void OnClick(View v);
         }
 
+        public partial interface IOnApplyWindowInsetsListener : Android.Runtime.IJavaObject
+        {
+            WindowInsets OnApplyWindowInsets(View v, WindowInsets insets);
+        }
+
+        public static View Inflate(Android.Content.Context context, int resource, ViewGroup root) => LayoutInflater.From(context).Inflate(resource, root);
+
         public partial interface IOnLongClickListener : Android.Runtime.IJavaObject
         {
             bool OnLongClick(View v);
@@ -431,9 +438,6 @@ namespace Android.Views
         LightStatusBar = 8192,
     }
 
-    public partial interface IOnApplyWindowInsetsListener : Android.Runtime.IJavaObject
-    {
-    }
 
     public partial class WindowInsets : Java.Lang.Object
     {

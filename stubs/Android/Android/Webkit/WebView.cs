@@ -115,6 +115,8 @@ namespace Android.Webkit
 
     public partial class WebViewClient : Java.Lang.Object
     {
+        public WebViewClient() { }
+        protected WebViewClient(IntPtr handle, Android.Runtime.JniHandleOwnership transfer) : base(handle, transfer) { }
         public virtual bool ShouldOverrideUrlLoading(WebView view, IWebResourceRequest request) => ShouldOverrideUrlLoading(view, request.Url.ToString());
         public virtual bool ShouldOverrideUrlLoading(WebView view, string url) => false;
         public virtual void OnPageStarted(WebView view, string url, Android.Graphics.Bitmap favicon) { }
@@ -129,6 +131,8 @@ namespace Android.Webkit
 
     public partial class WebChromeClient : Java.Lang.Object
     {
+        public WebChromeClient() { }
+        protected WebChromeClient(IntPtr handle, Android.Runtime.JniHandleOwnership transfer) : base(handle, transfer) { }
         public virtual void OnProgressChanged(WebView view, int newProgress) { }
         public virtual void OnReceivedTitle(WebView view, string title) { }
         public virtual bool OnConsoleMessage(ConsoleMessage consoleMessage) => false;
