@@ -238,3 +238,122 @@ namespace AndroidX.AppCompat.Widget
         public LinearLayoutCompat(Context context, IAttributeSet attrs) : base(context, attrs) { }
     }
 }
+
+namespace AndroidX.AppCompat.Widget
+{
+    public partial class PopupMenu : Java.Lang.Object
+    {
+        private IOnMenuItemClickListener listener;
+
+        public PopupMenu(Context context, View anchor) { Context = context; }
+
+        internal Context Context { get; }
+        public IMenu Menu { get; } = new Android.Views.Menu();
+        public event EventHandler<MenuItemClickEventArgs> MenuItemClick;
+        public void SetOnMenuItemClickListener(IOnMenuItemClickListener l) => listener = l;
+        public void Inflate(int menuRes) { }
+        public void Show() { }
+        public void Dismiss() { }
+
+        internal bool Click(IMenuItem item)
+        {
+            var args = new MenuItemClickEventArgs(false, item);
+            MenuItemClick?.Invoke(this, args);
+            return (listener?.OnMenuItemClick(item) ?? false) || args.Handled;
+        }
+
+        public partial interface IOnMenuItemClickListener : Android.Runtime.IJavaObject
+        {
+            bool OnMenuItemClick(IMenuItem item);
+        }
+
+        public partial class MenuItemClickEventArgs : EventArgs
+        {
+            public MenuItemClickEventArgs(bool handled, IMenuItem item) { Handled = handled; Item = item; }
+            public bool Handled { get; set; }
+            public IMenuItem Item { get; }
+        }
+    }
+}
+
+namespace Android.App
+{
+    public partial class TaskStackBuilder : Java.Lang.Object
+    {
+        private readonly Context context;
+        private readonly System.Collections.Generic.List<Intent> intents = new System.Collections.Generic.List<Intent>();
+
+        private TaskStackBuilder(Context context) { this.context = context; }
+
+        public static TaskStackBuilder Create(Context context) => new TaskStackBuilder(context);
+        public TaskStackBuilder AddNextIntent(Intent nextIntent) { intents.Add(nextIntent); return this; }
+        public TaskStackBuilder AddNextIntentWithParentStack(Intent nextIntent) => AddNextIntent(nextIntent);
+        public PendingIntent GetPendingIntent(int requestCode, PendingIntentFlags flags) => PendingIntent.GetActivity(context, requestCode, intents.Count == 0 ? null : intents[intents.Count - 1], flags);
+        public void StartActivities() { foreach (var i in intents) context.StartActivity(i); }
+    }
+}
+
+namespace Android.Text
+{
+    public abstract partial class Layout : Java.Lang.Object
+    {
+        private readonly string text;
+        private readonly int width;
+        private readonly Android.Graphics.Paint paint;
+
+        protected Layout(string text, Android.Graphics.Paint paint, int width) { this.text = text ?? string.Empty; this.paint = paint; this.width = Math.Max(1, width); }
+
+        private int CharsPerLine => Math.Max(1, (int)(width / Math.Max(1f, paint?.TextSize * 0.5f ?? 6f)));
+        public int LineCount => Math.Max(1, (text.Length + CharsPerLine - 1) / CharsPerLine);
+        public int Height => (int)(LineCount * (paint?.TextSize ?? 12f) * 1.2f);
+        public int Width => width;
+        public int GetLineEnd(int line) => Math.Min(text.Length, (line + 1) * CharsPerLine);
+        public int GetLineStart(int line) => Math.Min(text.Length, line * CharsPerLine);
+        public float GetLineWidth(int line) => (GetLineEnd(line) - GetLineStart(line)) * (paint?.TextSize ?? 12f) * 0.5f;
+        public int GetLineTop(int line) => (int)(line * (paint?.TextSize ?? 12f) * 1.2f);
+        public void Draw(Android.Graphics.Canvas canvas) { }
+
+        public enum Alignment
+        {
+            AlignNormal = 0,
+            AlignOpposite = 1,
+            AlignCenter = 2,
+        }
+    }
+
+    /// <summary>Lines are estimated from the text size (half an em a character); nothing is drawn.</summary>
+    public partial class StaticLayout : Layout
+    {
+        public StaticLayout(string source, TextPaint paint, int width, Alignment align, float spacingmult, float spacingadd, bool includepad) : base(source, paint, width) { }
+        public StaticLayout(Java.Lang.ICharSequence source, TextPaint paint, int width, Alignment align, float spacingmult, float spacingadd, bool includepad) : base(source?.ToString(), paint, width) { }
+
+        public partial class Builder : Java.Lang.Object
+        {
+            private readonly string text;
+            private readonly TextPaint paint;
+            private readonly int width;
+
+            private Builder(string text, TextPaint paint, int width) { this.text = text; this.paint = paint; this.width = width; }
+
+            public static Builder Obtain(string source, int start, int end, TextPaint paint, int width) => new Builder(source?.Substring(start, end - start), paint, width);
+            public static Builder Obtain(Java.Lang.ICharSequence source, int start, int end, TextPaint paint, int width) => Obtain(source?.ToString(), start, end, paint, width);
+            public Builder SetAlignment(Alignment alignment) => this;
+            public Builder SetLineSpacing(float spacingAdd, float spacingMult) => this;
+            public Builder SetIncludePad(bool includePad) => this;
+            public Builder SetMaxLines(int maxLines) => this;
+            public Builder SetEllipsize(TextUtils.TruncateAt ellipsize) => this;
+            public StaticLayout Build() => new StaticLayout(text, paint, width, Alignment.AlignNormal, 1f, 0f, true);
+        }
+    }
+}
+
+namespace AndroidX.Core.Hardware.Fingerprint
+{
+    /// <summary>The device has no fingerprint hardware.</summary>
+    public partial class FingerprintManagerCompat : Java.Lang.Object
+    {
+        public static FingerprintManagerCompat From(Context context) => new FingerprintManagerCompat();
+        public bool IsHardwareDetected => false;
+        public bool HasEnrolledFingerprints => false;
+    }
+}

@@ -703,6 +703,7 @@ namespace AndroidX.Lifecycle
 {
     public partial interface ILifecycleOwner : Android.Runtime.IJavaObject
     {
+        Lifecycle Lifecycle { get; }
     }
 
     public partial interface ILifecycleObserver : Android.Runtime.IJavaObject
@@ -725,11 +726,40 @@ namespace AndroidX.Lifecycle
 
         public State CurrentState { get; private set; } = State.Initialized;
 
-        public void AddObserver(ILifecycleObserver observer) => observers.Add(observer);
+        public void AddObserver(ILifecycleObserver observer)
+        {
+            observers.Add(observer);
+            if (CurrentState >= State.Created) Notify(observer, typeof(Event.OnCreateAttribute), o => o.OnCreate(null));
+            if (CurrentState >= State.Started) Notify(observer, typeof(Event.OnStartAttribute), o => o.OnStart(null));
+            if (CurrentState >= State.Resumed) Notify(observer, typeof(Event.OnResumeAttribute), o => o.OnResume(null));
+        }
 
         public void RemoveObserver(ILifecycleObserver observer) => observers.Remove(observer);
 
-        internal void Set(State state) => CurrentState = state;
+        internal void Set(State state)
+        {
+            var old = CurrentState;
+            CurrentState = state;
+            foreach (var o in observers.ToArray())
+            {
+                if (old < State.Created && state >= State.Created) Notify(o, typeof(Event.OnCreateAttribute), d => d.OnCreate(null));
+                if (old < State.Started && state >= State.Started) Notify(o, typeof(Event.OnStartAttribute), d => d.OnStart(null));
+                if (old < State.Resumed && state >= State.Resumed) Notify(o, typeof(Event.OnResumeAttribute), d => d.OnResume(null));
+                if (old >= State.Resumed && state < State.Resumed) Notify(o, typeof(Event.OnPauseAttribute), d => d.OnPause(null));
+                if (old >= State.Started && state < State.Started) Notify(o, typeof(Event.OnStopAttribute), d => d.OnStop(null));
+                if (old >= State.Created && state == State.Destroyed) Notify(o, typeof(Event.OnDestroyAttribute), d => d.OnDestroy(null));
+            }
+        }
+
+        /// <summary>Calls the observer's methods marked with the event's attribute (or its default observer method).</summary>
+        private static void Notify(ILifecycleObserver observer, Type attribute, Action<IDefaultLifecycleObserver> call)
+        {
+            if (observer is IDefaultLifecycleObserver d) call(d);
+            foreach (var m in observer.GetType().GetMethods(System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance))
+            {
+                if (m.GetParameters().Length == 0 && m.IsDefined(attribute, true)) m.Invoke(observer, null);
+            }
+        }
 
         public enum State
         {
@@ -738,6 +768,48 @@ namespace AndroidX.Lifecycle
             Created = 2,
             Started = 3,
             Resumed = 4,
+        }
+
+        public sealed partial class Event : Java.Lang.Object
+        {
+            [AttributeUsage(AttributeTargets.Method)]
+            public sealed class OnCreateAttribute : Attribute { }
+
+            [AttributeUsage(AttributeTargets.Method)]
+            public sealed class OnStartAttribute : Attribute { }
+
+            [AttributeUsage(AttributeTargets.Method)]
+            public sealed class OnResumeAttribute : Attribute { }
+
+            [AttributeUsage(AttributeTargets.Method)]
+            public sealed class OnPauseAttribute : Attribute { }
+
+            [AttributeUsage(AttributeTargets.Method)]
+            public sealed class OnStopAttribute : Attribute { }
+
+            [AttributeUsage(AttributeTargets.Method)]
+            public sealed class OnDestroyAttribute : Attribute { }
+        }
+    }
+
+    /// <summary>The whole app's lifecycle: started while any activity is started.</summary>
+    public partial class ProcessLifecycleOwner : Java.Lang.Object, ILifecycleOwner
+    {
+        private static readonly ProcessLifecycleOwner Instance = new ProcessLifecycleOwner();
+        private int started;
+
+        public static ILifecycleOwner Get() => Instance;
+
+        public Lifecycle Lifecycle { get; } = new Lifecycle();
+
+        internal static void ActivityStarted()
+        {
+            if (Instance.started++ == 0) Instance.Lifecycle.Set(Lifecycle.State.Resumed);
+        }
+
+        internal static void ActivityStopped()
+        {
+            if (--Instance.started == 0) Instance.Lifecycle.Set(Lifecycle.State.Created);
         }
     }
 }

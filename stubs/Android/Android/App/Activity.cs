@@ -164,7 +164,11 @@ namespace Android.App
 
         protected internal virtual void OnPostCreate(Bundle savedInstanceState) { }
 
-        protected internal virtual void OnStart() => ActivityThread.Application?.Dispatch(c => c.OnActivityStarted(this));
+        protected internal virtual void OnStart()
+        {
+            ActivityThread.Application?.Dispatch(c => c.OnActivityStarted(this));
+            AndroidX.Lifecycle.ProcessLifecycleOwner.ActivityStarted();
+        }
 
         protected internal virtual void OnRestart() { }
 
@@ -174,7 +178,11 @@ namespace Android.App
 
         protected internal virtual void OnPause() => ActivityThread.Application?.Dispatch(c => c.OnActivityPaused(this));
 
-        protected internal virtual void OnStop() => ActivityThread.Application?.Dispatch(c => c.OnActivityStopped(this));
+        protected internal virtual void OnStop()
+        {
+            ActivityThread.Application?.Dispatch(c => c.OnActivityStopped(this));
+            AndroidX.Lifecycle.ProcessLifecycleOwner.ActivityStopped();
+        }
 
         protected internal virtual void OnDestroy() => ActivityThread.Application?.Dispatch(c => c.OnActivityDestroyed(this));
 
