@@ -496,3 +496,29 @@ namespace Android.App
         Retry = 2,
     }
 }
+
+namespace AndroidX.Core.Content.Resources
+{
+    public static partial class ResourcesCompat
+    {
+        public static Android.Graphics.Typeface GetFont(Context context, int id) => Android.Graphics.Typeface.Default;
+        public static int GetColor(Android.Content.Res.Resources res, int id, Android.Content.Res.Resources.Theme theme) => res.GetColor(id, theme).ToArgb();
+        public static Drawable GetDrawable(Android.Content.Res.Resources res, int id, Android.Content.Res.Resources.Theme theme) => res.GetDrawable(id, theme);
+    }
+}
+
+namespace AndroidX.Core.Content.PM
+{
+    public static partial class PackageInfoCompat
+    {
+        public static long GetLongVersionCode(PackageInfo info) => info.LongVersionCode;
+    }
+}
+
+namespace AndroidX.Core.Location
+{
+    public static partial class LocationManagerCompat
+    {
+        public static bool IsLocationEnabled(Android.Locations.LocationManager locationManager) => locationManager.IsLocationEnabled;
+    }
+}

@@ -500,3 +500,50 @@ namespace Android.Content
         }
     }
 }
+
+namespace Android.Hardware.Biometrics
+{
+    public enum BiometricErrorCode
+    {
+        HwUnavailable = 1,
+        UnableToProcess = 2,
+        Timeout = 3,
+        NoSpace = 4,
+        Canceled = 5,
+        Lockout = 7,
+        Vendor = 8,
+        LockoutPermanent = 9,
+        UserCanceled = 10,
+        NoBiometrics = 11,
+        HwNotPresent = 12,
+    }
+}
+
+namespace Android.Nfc.CardEmulators
+{
+    public enum DeactivationReason
+    {
+        LinkLoss = 0,
+        Deselected = 1,
+    }
+
+    /// <summary>No NFC on the device: the service is never bound; responses go nowhere.</summary>
+    public abstract partial class HostApduService : Android.App.Service
+    {
+        protected HostApduService() { }
+        protected HostApduService(IntPtr handle, Android.Runtime.JniHandleOwnership transfer) : base(handle, transfer) { }
+        public abstract byte[] ProcessCommandApdu(byte[] commandApdu, Bundle extras);
+        public abstract void OnDeactivated(DeactivationReason reason);
+        public void SendResponseApdu(byte[] responseApdu) { }
+        public void NotifyUnhandled() { }
+    }
+}
+
+namespace Android.Text.Style
+{
+    public partial class AlignmentSpanStandard : Java.Lang.Object
+    {
+        public AlignmentSpanStandard(Android.Text.Layout.Alignment align) { Alignment = align; }
+        public Android.Text.Layout.Alignment Alignment { get; }
+    }
+}
