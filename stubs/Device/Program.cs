@@ -74,7 +74,7 @@ namespace Device
                 if (command == "quit") return 0;
                 if (command == "wait")
                 {
-                    Console.WriteLine(WaitIdle(TimeSpan.FromSeconds(60)) ? "idle" : "error: still busy after 60 s");
+                    Console.WriteLine(WaitIdle(TimeSpan.FromSeconds(30)) ? "idle" : "error: still busy after 30 s");
                     continue;
                 }
 
@@ -219,6 +219,14 @@ namespace Device
             }
 
             foreach (var t in toasts) Console.WriteLine("toast: \"" + t + "\"");
+            List<Notification> notifications;
+            lock (ActivityThread.Notifications)
+            {
+                notifications = ActivityThread.Notifications.ToList();
+                ActivityThread.Notifications.Clear();
+            }
+
+            foreach (var n in notifications) Console.WriteLine("notification: \"" + n.Title + "\" \"" + n.Text + "\"");
             if (top != null)
             {
                 Console.WriteLine("views:");

@@ -12,6 +12,7 @@ namespace Android.OS
         private static Looper mainLooper;
         private readonly BlockingCollection<Action> queue = new BlockingCollection<Action>();
         private readonly List<(DateTime Due, Action Work, object Token)> delayed = new List<(DateTime, Action, object)>();
+        private readonly HashSet<Timer> timers = new HashSet<Timer>();
         private int busy;
 
         private Looper(Thread thread) { Thread = thread; }
@@ -59,12 +60,17 @@ namespace Android.OS
             if (delayMillis <= 0) { Post(work); return; }
             var entry = (DateTime.UtcNow.AddMilliseconds(delayMillis), work, token);
             lock (delayed) delayed.Add(entry);
-            new Timer(_ =>
+            Timer timer = null;
+            timer = new Timer(_ =>
             {
                 bool present;
                 lock (delayed) present = delayed.Remove(entry);
+                lock (timers) timers.Remove(timer);
+                timer.Dispose();
                 if (present) Post(work);
-            }, null, delayMillis, Timeout.Infinite);
+            });
+            lock (timers) timers.Add(timer);
+            timer.Change(delayMillis, Timeout.Infinite);
         }
 
         internal void RemoveDelayed(Func<Action, object, bool> match)
