@@ -57,7 +57,7 @@ namespace AndroidX.Fragment.App
         public Fragment TargetFragment { get; private set; }
         public int TargetRequestCode { get; private set; }
         public Android.Content.Res.Resources Resources => RequireContext().Resources;
-        public LayoutInflater LayoutInflater => inflater ??= LayoutInflater.From(RequireContext());
+        public LayoutInflater LayoutInflater => inflater ??= OnGetLayoutInflater(null);
         public AndroidX.Lifecycle.Lifecycle Lifecycle => lifecycle ??= new AndroidX.Lifecycle.Lifecycle();
         private AndroidX.Lifecycle.Lifecycle lifecycle;
         public ILifecycleOwner ViewLifecycleOwner => this;
@@ -92,7 +92,10 @@ namespace AndroidX.Fragment.App
         public virtual void OnPrepareOptionsMenu(IMenu menu) { }
         public virtual bool OnOptionsItemSelected(IMenuItem item) => false;
         public virtual void OnAttachFragment(Fragment childFragment) { }
-        public virtual LayoutInflater OnGetLayoutInflater(Bundle savedInstanceState) => LayoutInflater.From(RequireContext());
+        public virtual LayoutInflater OnGetLayoutInflater(Bundle savedInstanceState) => LayoutInflater.ForFragment(RequireContext(), this);
+
+        /// <summary>The frame a layout's &lt;fragment&gt; element made for this fragment.</summary>
+        internal ViewGroup LayoutContainer { get; set; }
 
         public FragmentActivity RequireActivity() => Activity ?? throw new InvalidOperationException("Fragment " + GetType().Name + " not attached to an activity.");
         public Context RequireContext() => Context ?? throw new InvalidOperationException("Fragment " + GetType().Name + " not attached to a context.");
@@ -198,7 +201,7 @@ namespace AndroidX.Fragment.App
 
         private protected virtual void CreateView()
         {
-            var container = ContainerId == 0 ? null : Manager.FindContainer(ContainerId)
+            var container = ContainerId == 0 ? null : LayoutContainer ?? Manager.FindContainer(ContainerId)
                 ?? throw new ArgumentException("No view found for id 0x" + ContainerId.ToString("x") + " (" + Android.Content.Res.ResourceTable.NameOf(ContainerId) + ") for fragment " + GetType().Name);
             View = OnCreateView(OnGetLayoutInflater(null), container, null);
             if (View != null)
@@ -377,6 +380,20 @@ namespace AndroidX.Fragment.App
             fragment.IsRemoving = true;
             fragment.MoveTo(keepInstance ? FragmentState.Created : FragmentState.Initializing);
             fragment.Added = false;
+        }
+
+        internal void AddInLayout(Fragment fragment, ViewGroup frame, string tag)
+        {
+            var existing = added.FirstOrDefault(f => f.LayoutContainer != null && f.ContainerId == frame.Id && f.GetType() == fragment.GetType());
+            if (existing != null)
+            {
+                existing.LayoutContainer = frame;
+                existing.MoveTo(state);
+                return;
+            }
+
+            fragment.LayoutContainer = frame;
+            AddFragment(fragment, frame.Id, tag);
         }
 
         internal IEnumerable<Fragment> InContainer(int containerId) => added.Where(f => f.ContainerId == containerId && containerId != 0).ToList();
@@ -594,6 +611,13 @@ namespace AndroidX.Fragment.App
             if (SupportFragmentManager.PopBackStackImmediate()) return;
             base.OnBackPressed();
         }
+    }
+
+    public partial class FragmentContainerView : Android.Widget.FrameLayout
+    {
+        public FragmentContainerView(Context context) : base(context) { }
+        public FragmentContainerView(Context context, Android.Util.IAttributeSet attrs) : base(context, attrs) { }
+        public Fragment GetFragment() => (Context as FragmentActivity)?.SupportFragmentManager.FindFragmentById(Id);
     }
 
     public partial class DialogFragment : Fragment, IDialogInterfaceOnDismissListener, IDialogInterfaceOnCancelListener

@@ -25,7 +25,12 @@ namespace Android.Views
 
         public static LayoutInflater From(Context context) => new LayoutInflater(context);
 
-        public LayoutInflater CloneInContext(Context newContext) => new LayoutInflater(newContext);
+        /// <summary>An inflater whose &lt;fragment&gt; elements become children of <paramref name="owner"/> (a fragment).</summary>
+        internal static LayoutInflater ForFragment(Context context, AndroidX.Fragment.App.Fragment owner) => new LayoutInflater(context) { owner = owner };
+
+        private AndroidX.Fragment.App.Fragment owner;
+
+        public LayoutInflater CloneInContext(Context newContext) => new LayoutInflater(newContext) { owner = owner };
 
         public View Inflate(int resource, ViewGroup root) => Inflate(resource, root, root != null);
 
@@ -78,12 +83,55 @@ namespace Android.Views
             var name = element.Name.LocalName;
             if (name == "view") name = (string)element.Attribute("class") ?? "View";
             var attrs = new AttributeSet(element);
+            var fragmentClass = attrs.Android("name") ?? (string)element.Attribute("class");
+            if (name == "fragment" || (name.EndsWith("FragmentContainerView") && fragmentClass != null))
+            {
+                return InflateFragment(fragmentClass, attrs);
+            }
+
             var view = Create(name, attrs, element.HasElements);
             view.Attributes = attrs;
             Apply(view, attrs);
             if (element.HasElements && view is ViewGroup group) AddChildren(element, group);
             view.OnFinishInflate();
             return view;
+        }
+
+        /// <summary>A layout's &lt;fragment&gt;: a frame holding the named fragment, added at once to the owning fragment manager.</summary>
+        private View InflateFragment(string className, AttributeSet attrs)
+        {
+            var frame = new AndroidX.Fragment.App.FragmentContainerView(Context, attrs);
+            Apply(frame, attrs);
+            if (frame.Id == View.NoId) frame.Id = View.GenerateViewId();
+            var type = className == null ? null : FragmentTypes.GetOrAdd(className, FindFragmentType);
+            var manager = owner?.ChildFragmentManager ?? (Context as AndroidX.Fragment.App.FragmentActivity)?.SupportFragmentManager;
+            if (type == null || manager == null)
+            {
+                Console.Error.WriteLine("inflate: no fragment class " + className);
+                return frame;
+            }
+
+            var fragment = (AndroidX.Fragment.App.Fragment)Activator.CreateInstance(type, true);
+            manager.AddInLayout(fragment, frame, attrs.Android("tag"));
+            return frame;
+        }
+
+        private static readonly ConcurrentDictionary<string, Type> FragmentTypes = new ConcurrentDictionary<string, Type>();
+
+        private static Type FindFragmentType(string name)
+        {
+            var simple = name.Substring(name.LastIndexOf('.') + 1);
+            var javaName = name.Replace('.', '/');
+            foreach (var assembly in new[] { typeof(View).Assembly, ResourceTable.AppAssembly }.Where(a => a != null))
+            {
+                Type[] types;
+                try { types = assembly.GetTypes(); } catch (ReflectionTypeLoadException e) { types = e.Types.Where(t => t != null).ToArray(); }
+                var match = types.Where(t => typeof(AndroidX.Fragment.App.Fragment).IsAssignableFrom(t) && !t.IsAbstract && !t.IsGenericTypeDefinition)
+                    .FirstOrDefault(t => t.GetCustomAttribute<Android.Runtime.RegisterAttribute>(false)?.Name == javaName || t.FullName == name || t.Name == simple);
+                if (match != null) return match;
+            }
+
+            return null;
         }
 
         private View Create(string name, AttributeSet attrs, bool hasChildren)
