@@ -47,6 +47,13 @@ namespace Android
         {
         }
 
+        public sealed partial class Integer
+        {
+            public const int ConfigShortAnimTime = 0x010e0000;
+            public const int ConfigMediumAnimTime = 0x010e0001;
+            public const int ConfigLongAnimTime = 0x010e0002;
+        }
+
         public sealed partial class String
         {
             public const int Ok = 0x0104000a;

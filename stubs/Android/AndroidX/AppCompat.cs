@@ -56,6 +56,10 @@ namespace AndroidX.AppCompat.App
         public void SetDisplayHomeAsUpEnabled(bool showHomeAsUp) { }
         public void SetDisplayShowHomeEnabled(bool showHome) { }
         public void SetDisplayShowTitleEnabled(bool showTitle) { }
+        public void SetDisplayShowCustomEnabled(bool showCustom) { }
+        public Android.Views.View CustomView { get; private set; }
+        public void SetCustomView(Android.Views.View view) => CustomView = view;
+        public void SetCustomView(int resId) => CustomView = LayoutInflater.From(toolbar.Context).Inflate(resId, null);
         public void SetHomeButtonEnabled(bool enabled) { }
         public void SetHomeAsUpIndicator(int resId) { }
         public void SetHomeAsUpIndicator(Android.Graphics.Drawables.Drawable indicator) { }

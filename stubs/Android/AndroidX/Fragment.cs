@@ -142,6 +142,7 @@ namespace AndroidX.Fragment.App
                     case FragmentState.Initializing:
                         OnAttach(Host);
                         OnAttach((Android.App.Activity)Host);
+                        Manager.NotifyAttached(this);
                         Manager.ParentFragment?.OnAttachFragment(this);
                         OnCreate(null);
                         State = FragmentState.Created;
@@ -223,6 +224,11 @@ namespace AndroidX.Fragment.App
         }
     }
 
+    public partial interface IFragmentOnAttachListener : Android.Runtime.IJavaObject
+    {
+        void OnAttachFragment(FragmentManager fragmentManager, Fragment fragment);
+    }
+
     public partial interface IBackStackEntry : Android.Runtime.IJavaObject
     {
         int Id { get; }
@@ -264,6 +270,17 @@ namespace AndroidX.Fragment.App
         public IBackStackEntry GetBackStackEntryAt(int index) => backStack[index];
 
         public void AddOnBackStackChangedListener(IOnBackStackChangedListener listener) => listeners.Add(listener);
+
+        private readonly List<IFragmentOnAttachListener> attachListeners = new List<IFragmentOnAttachListener>();
+
+        public void AddFragmentOnAttachListener(IFragmentOnAttachListener listener) => attachListeners.Add(listener);
+
+        public void RemoveFragmentOnAttachListener(IFragmentOnAttachListener listener) => attachListeners.Remove(listener);
+
+        internal void NotifyAttached(Fragment fragment)
+        {
+            foreach (var l in attachListeners.ToArray()) l.OnAttachFragment(this, fragment);
+        }
 
         public void RemoveOnBackStackChangedListener(IOnBackStackChangedListener listener) => listeners.Remove(listener);
 

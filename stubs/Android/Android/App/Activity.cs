@@ -284,6 +284,8 @@ namespace Android.App
 
         public void OverridePendingTransition(int enterAnim, int exitAnim) { }
 
+        public bool RequestWindowFeature(WindowFeatures featureId) => true;
+
         public void InvalidateOptionsMenu() { }
 
         public void RunOnUiThread(Action action)
@@ -304,16 +306,23 @@ namespace Android.App
     public partial interface IWindowManager : Android.Runtime.IJavaObject
     {
         Display DefaultDisplay { get; }
+        WindowMetrics CurrentWindowMetrics { get; }
     }
 
     internal sealed class WindowManagerImpl : Java.Lang.Object, IWindowManager
     {
         public Display DefaultDisplay { get; } = new Display();
+        public WindowMetrics CurrentWindowMetrics { get; } = new WindowMetrics();
     }
 }
 
 namespace Android.Views
 {
+    public partial class WindowMetrics : Java.Lang.Object
+    {
+        public Android.Graphics.Rect Bounds { get; } = new Android.Graphics.Rect(0, 0, 1080, 2340);
+    }
+
     public partial class Display : Java.Lang.Object
     {
         public void GetMetrics(Android.Util.DisplayMetrics outMetrics) { outMetrics.WidthPixels = 1080; outMetrics.HeightPixels = 2340; }

@@ -95,6 +95,8 @@ namespace Android.Content
 
         public virtual Permission CheckSelfPermission(string permission) => Permission.Granted;
 
+        public virtual void GrantUriPermission(string toPackage, Android.Net.Uri uri, ActivityFlags modeFlags) { }
+
         public virtual Java.Lang.Object GetSystemService(string name)
         {
             lock (Services) return Services.TryGetValue(name, out var s) ? s as Java.Lang.Object : null;
@@ -203,6 +205,7 @@ namespace Android.Content.PM
     [Flags]
     public enum PackageInfoFlags
     {
+        MatchDefaultOnly = 65536,
         Activities = 1,
         MetaData = 128,
         Signatures = 64,
@@ -256,5 +259,12 @@ namespace Android.Content.PM
 
     public partial class ResolveInfo : Java.Lang.Object
     {
+        public ActivityInfo ActivityInfo { get; set; }
+    }
+
+    public partial class ActivityInfo : Java.Lang.Object
+    {
+        public string PackageName { get; set; }
+        public string Name { get; set; }
     }
 }

@@ -497,6 +497,7 @@ namespace Android.Content
             Services[NfcService] = new Android.Nfc.NfcManager();
             Services[AudioService] = new Android.Media.AudioManager();
             Services[NotificationService] = new Android.App.NotificationManager();
+            Services[ConnectivityService] = new Android.Net.ConnectivityManager();
         }
     }
 }
@@ -545,5 +546,33 @@ namespace Android.Text.Style
     {
         public AlignmentSpanStandard(Android.Text.Layout.Alignment align) { Alignment = align; }
         public Android.Text.Layout.Alignment Alignment { get; }
+    }
+}
+
+namespace Android.Net
+{
+    public enum TransportType
+    {
+        Cellular = 0,
+        Wifi = 1,
+        Bluetooth = 2,
+        Ethernet = 3,
+        Vpn = 4,
+    }
+
+    public partial class Network : Java.Lang.Object
+    {
+    }
+
+    /// <summary>The device is on Wi-Fi.</summary>
+    public partial class NetworkCapabilities : Java.Lang.Object
+    {
+        public bool HasTransport(TransportType transportType) => transportType == TransportType.Wifi;
+    }
+
+    public partial class ConnectivityManager : Java.Lang.Object
+    {
+        public Network ActiveNetwork { get; } = new Network();
+        public NetworkCapabilities GetNetworkCapabilities(Network network) => network == null ? null : new NetworkCapabilities();
     }
 }

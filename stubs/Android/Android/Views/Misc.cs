@@ -212,6 +212,13 @@ namespace Android.Animation
 {
     public partial interface ITimeInterpolator : Android.Runtime.IJavaObject
     {
+        float GetInterpolation(float input) => input;
+    }
+
+    public partial class PropertyValuesHolder : Java.Lang.Object
+    {
+        public static PropertyValuesHolder OfFloat(string propertyName, params float[] values) => new PropertyValuesHolder();
+        public static PropertyValuesHolder OfInt(string propertyName, params int[] values) => new PropertyValuesHolder();
     }
 
     public partial class LayoutTransition : Java.Lang.Object
@@ -307,6 +314,7 @@ namespace Android.Animation
         public event EventHandler<AnimatorUpdateEventArgs> Update;
         public static ValueAnimator OfFloat(params float[] values) => new ValueAnimator { floats = values };
         public static ValueAnimator OfInt(params int[] values) => new ValueAnimator { ints = values };
+        public static ValueAnimator OfArgb(params int[] values) => new ValueAnimator { ints = values };
         public void AddUpdateListener(IAnimatorUpdateListener listener) => updateListeners.Add(listener);
         private readonly System.Collections.Generic.List<IAnimatorUpdateListener> updateListeners = new System.Collections.Generic.List<IAnimatorUpdateListener>();
         public override Animator SetDuration(long duration) { Duration = duration; return this; }
@@ -341,6 +349,8 @@ namespace Android.Animation
     {
         public static ObjectAnimator OfFloat(Java.Lang.Object target, string propertyName, params float[] values) => new ObjectAnimator();
         public static ObjectAnimator OfInt(Java.Lang.Object target, string propertyName, params int[] values) => new ObjectAnimator();
+        public static ObjectAnimator OfPropertyValuesHolder(Java.Lang.Object target, params PropertyValuesHolder[] values) => new ObjectAnimator();
+        public static ObjectAnimator OfArgb(Java.Lang.Object target, string propertyName, params int[] values) => new ObjectAnimator();
     }
 
     public partial class AnimatorSet : Animator

@@ -192,6 +192,7 @@ namespace Android.Views
         {
             if (IsFocused) return true;
             IsFocused = true;
+            focusListener?.OnFocusChange(this, true);
             FocusChange?.Invoke(this, new FocusChangeEventArgs(true));
             return true;
         }
@@ -200,6 +201,7 @@ namespace Android.Views
         {
             if (!IsFocused) return;
             IsFocused = false;
+            focusListener?.OnFocusChange(this, false);
             FocusChange?.Invoke(this, new FocusChangeEventArgs(false));
         }
 
@@ -248,6 +250,26 @@ namespace Android.Views
         public void SetMinimumWidth(int width) => MinimumWidth = width;
 
         public void Invalidate() { }
+
+        public void PostInvalidate() { }
+
+        public bool GetLocalVisibleRect(Android.Graphics.Rect r) { r.Set(0, 0, Width, Height); return IsShown; }
+
+        public void GetWindowVisibleDisplayFrame(Android.Graphics.Rect outRect) => outRect.Set(0, 0, 1080, 2340);
+
+        public void GetDrawingRect(Android.Graphics.Rect outRect) => outRect.Set(ScrollX, ScrollY, ScrollX + Width, ScrollY + Height);
+
+        public View FindFocus() => Walk().FirstOrDefault(v => v.IsFocused);
+
+        public IList<View> Touchables => Walk().Where(v => v.Clickable || v.HasOnClickListeners).ToList();
+
+        public bool ScreenReaderFocusable { get; set; }
+
+        public void SetFitsSystemWindows(bool fitSystemWindows) => FitsSystemWindows = fitSystemWindows;
+
+        public void SetOnFocusChangeListener(IOnFocusChangeListener listener) => focusListener = listener;
+
+        private IOnFocusChangeListener focusListener;
 
         public void RequestLayout() { }
 
@@ -395,6 +417,7 @@ namespace Android.Views
         {
             public static int MakeMeasureSpec(int size, MeasureSpecMode mode) => size;
             public static int GetSize(int measureSpec) => measureSpec;
+            public static MeasureSpecMode GetMode(int measureSpec) => MeasureSpecMode.Exactly;
         }
     }
 
@@ -454,6 +477,7 @@ namespace Android.Views
         public float GetY() => 0;
         public float RawX => 0;
         public float RawY => 0;
+        public long EventTime => Environment.TickCount64;
     }
 
     [Flags]
@@ -522,6 +546,7 @@ namespace Android.Views
         }
 
         public ViewPropertyAnimator Alpha(float value) { view.Alpha = value; return this; }
+        public ViewPropertyAnimator AlphaBy(float value) { view.Alpha += value; return this; }
         public ViewPropertyAnimator TranslationX(float value) { view.TranslationX = value; return this; }
         public ViewPropertyAnimator TranslationY(float value) { view.TranslationY = value; return this; }
         public ViewPropertyAnimator TranslationYBy(float value) { view.TranslationY += value; return this; }

@@ -74,6 +74,8 @@ namespace Android.Widget
         public int Length() => text.Length;
         public void SetAllCaps(bool allCaps) { }
         public void SetSingleLine(bool singleLine) { }
+        public void SetIncludeFontPadding(bool includepad) { }
+        public IInputFilter[] GetFilters() => new IInputFilter[0];
         public void SetSingleLine() { }
         public void SetLines(int lines) => Lines = lines;
         public virtual void SetMaxLines(int maxLines) => MaxLines = maxLines;
@@ -199,6 +201,7 @@ namespace Android.Widget
         public IListAdapter Adapter { get; set; }
         public int Threshold { get; set; } = 2;
         public int DropDownHeight { get; set; }
+        public int DropDownAnchor { get; set; }
         public void SetAdapter(IListAdapter adapter) => Adapter = adapter;
         public void ShowDropDown() { }
         public void DismissDropDown() { }

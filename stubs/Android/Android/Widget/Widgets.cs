@@ -129,6 +129,12 @@ namespace Android.Widget
         public ViewFlipper(Context context) : base(context) { }
         public ViewFlipper(Context context, IAttributeSet attrs) : base(context, attrs) { }
         public int DisplayedChild { get; set; }
+        public Android.Views.Animations.Animation InAnimation { get; set; }
+        public Android.Views.Animations.Animation OutAnimation { get; set; }
+        public bool IsFlipping { get; private set; }
+        public int FlipInterval { get; set; }
+        public void StartFlipping() => IsFlipping = true;
+        public void StopFlipping() => IsFlipping = false;
         public void ShowNext() => DisplayedChild = Math.Min(DisplayedChild + 1, ChildCount - 1);
         public void ShowPrevious() => DisplayedChild = Math.Max(DisplayedChild - 1, 0);
     }

@@ -32,7 +32,11 @@ namespace Android.Content.Res
 
         public string[] GetStringArray(int id) => ResourceTable.Array(id) ?? global::System.Array.Empty<string>();
 
-        public int GetInteger(int id) => int.TryParse(ResourceTable.Text(id), out var v) ? v : 0;
+        public int GetInteger(int id) => id == Android.Resource.Integer.ConfigShortAnimTime ? 200 : int.TryParse(ResourceTable.Text(id), out var v) ? v : 0;
+
+        public TypedArray ObtainAttributes(Android.Util.IAttributeSet set, int[] attrs) => new TypedArray(set);
+
+        public TypedArray ObtainTypedArray(int id) => new TypedArray(null);
 
         public bool GetBoolean(int id) => ResourceTable.Text(id) == "true";
 
