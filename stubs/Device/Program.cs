@@ -45,11 +45,20 @@ namespace Device
             var looper = Looper.StartMainThread(Crash);
             ActivityThread.Output = Console.WriteLine;
             ActivityThread.ExternalIntent = OpenExternally;
-            var startError = looper.Invoke(() =>
+            AppDomain.CurrentDomain.UnhandledException += (s, e) => Crash(e.ExceptionObject as Exception ?? new Exception(e.ExceptionObject?.ToString()));
+            TaskScheduler.UnobservedTaskException += (s, e) =>
+            {
+                Console.Error.WriteLine("unobserved task error: " + e.Exception);
+                e.SetObserved();
+            };
+            var appError = looper.Invoke(() =>
             {
                 ActivityThread.RegisterActivities(app);
-                if (applicationType != null) ActivityThread.CreateApplication(applicationType);
-                else ActivityThread.CreateApplication(typeof(Application));
+                ActivityThread.CreateApplication(applicationType ?? typeof(Application));
+            });
+            if (appError != null) Crash(appError);
+            var startError = looper.Invoke(() =>
+            {
                 if (launcherType == null)
                 {
                     Console.WriteLine("error: no launcher activity found");

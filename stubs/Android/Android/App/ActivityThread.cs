@@ -117,7 +117,9 @@ namespace Android.App
 
             var previous = Top;
             if (previous != null && previous.State == ActivityState.Resumed) Pause(previous);
-            var activity = (Activity)Activator.CreateInstance(type, true);
+            var activity = (Activity)(type.GetConstructor(BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance, null, Type.EmptyTypes, null) != null
+                ? Activator.CreateInstance(type, true)
+                : Activator.CreateInstance(type, BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance, null, new object[] { IntPtr.Zero, Android.Runtime.JniHandleOwnership.DoNotTransfer }, null));
             activity.Attach(Application);
             activity.Intent = intent;
             activity.RequestCode = requestCode;
