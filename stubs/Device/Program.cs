@@ -106,6 +106,7 @@ namespace Device
                     if (Find(rest) is View view)
                     {
                         if (!view.Enabled) Console.WriteLine("error: view '" + rest + "' is disabled");
+                        else if (view is AndroidX.SwipeRefreshLayout.Widget.SwipeRefreshLayout refresh && !view.HasOnClickListeners) refresh.PullToRefresh();
                         else if (!view.PerformClick()) Console.WriteLine("note: view '" + rest + "' has no click listener");
                     }
 

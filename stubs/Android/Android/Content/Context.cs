@@ -61,6 +61,15 @@ namespace Android.Content
 
         public virtual Resources.Theme Theme { get; } = new Resources.Theme();
 
+        public virtual Android.Content.Res.AssetManager Assets { get; } = new Android.Content.Res.AssetManager();
+
+        public virtual Java.IO.File GetExternalFilesDir(string type)
+        {
+            var path = System.IO.Path.Combine(Android.App.Application.DataDirectory, "external", type ?? string.Empty);
+            System.IO.Directory.CreateDirectory(path);
+            return new Java.IO.File(path);
+        }
+
         public virtual Android.Content.PM.ApplicationInfo ApplicationInfo => new ApplicationInfo { PackageName = PackageName };
 
         public string GetString(int resId) => Resources.GetString(resId);
