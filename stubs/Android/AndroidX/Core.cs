@@ -346,7 +346,7 @@ namespace AndroidX.Core.Util
 {
     public static partial class ObjectsCompat
     {
-        public static new bool Equals(Java.Lang.Object a, Java.Lang.Object b) => object.Equals(a, b);
+        public static bool Equals(Java.Lang.Object a, Java.Lang.Object b) => object.Equals(a, b);
         public static int Hash(params Java.Lang.Object[] values) => values.Aggregate(17, (h, v) => h * 31 + (v?.GetHashCode() ?? 0));
     }
 }

@@ -67,7 +67,7 @@ namespace Android.Widget
         public Android.Graphics.Color CurrentTextColor { get; private set; }
         public Android.Content.Res.ColorStateList TextColors { get; private set; }
         public Android.Content.Res.ColorStateList HintTextColors { get; private set; }
-        public new TextAlignment TextAlignment { get; set; }
+        public TextAlignment TextAlignment { get; set; }
         public int SelectionStart { get; private set; }
         public int SelectionEnd { get; private set; }
         public int CompoundDrawablePadding { get; set; }
