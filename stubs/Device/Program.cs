@@ -351,10 +351,11 @@ namespace Device
                     }
 
                     var next = location.IsAbsoluteUri ? location.OriginalString : new Uri(new Uri(url), location).ToString();
-                    if (!next.StartsWith("http://") && !next.StartsWith("https://"))
+                    var link = new Intent(Intent.ActionView, Android.Net.Uri.Parse(next)).AddCategory(Intent.CategoryBrowsable);
+                    if (!next.StartsWith("http://") && !next.StartsWith("https://") || ActivityThread.FindActivity(link) != null)
                     {
                         Console.WriteLine("browser: back to the app with " + next);
-                        ActivityThread.Post(() => ActivityThread.Deliver(new Intent(Intent.ActionView, Android.Net.Uri.Parse(next)).AddCategory(Intent.CategoryBrowsable)));
+                        ActivityThread.Post(() => ActivityThread.Deliver(link));
                         return;
                     }
 
