@@ -246,7 +246,8 @@ namespace Device
             foreach (var w in ActivityThread.Windows.ToList())
             {
                 Console.WriteLine("dialog views (" + w.Kind + "):");
-                if (w.Root != null) PrintView(w.Root, 1);
+                if (w.Root?.FindViewById(Android.Resource.Id.Content) is ViewGroup content) foreach (var v in content.Children) PrintView(v, 1);
+                else if (w.Root != null) PrintView(w.Root, 1);
             }
         }
 
@@ -254,7 +255,7 @@ namespace Device
         {
             foreach (var f in manager.Fragments)
             {
-                var where = f.Id != 0 ? " in " + (ResourceTable.NameOf(f.Id) ?? f.Id.ToString()) : string.Empty;
+                var where = f.Id != 0 ? " in " + (ResourceTable.NameOf(f.Id) ?? "-") : string.Empty;
                 Console.WriteLine(new string(' ', depth * 2) + "fragment: " + f.GetType().Name + where + (f.IsHidden ? " (hidden)" : string.Empty));
                 if (f.IsAdded && f.View != null) PrintFragments(f.ChildFragmentManager, depth + 1);
             }
