@@ -45,11 +45,20 @@ namespace Device
             var looper = Looper.StartMainThread(Crash);
             ActivityThread.Output = Console.WriteLine;
             ActivityThread.ExternalIntent = OpenExternally;
-            var startError = looper.Invoke(() =>
+            AppDomain.CurrentDomain.UnhandledException += (s, e) => Crash(e.ExceptionObject as Exception ?? new Exception(e.ExceptionObject?.ToString()));
+            TaskScheduler.UnobservedTaskException += (s, e) =>
+            {
+                Console.Error.WriteLine("unobserved task error: " + e.Exception);
+                e.SetObserved();
+            };
+            var appError = looper.Invoke(() =>
             {
                 ActivityThread.RegisterActivities(app);
-                if (applicationType != null) ActivityThread.CreateApplication(applicationType);
-                else ActivityThread.CreateApplication(typeof(Application));
+                ActivityThread.CreateApplication(applicationType ?? typeof(Application));
+            });
+            if (appError != null) Crash(appError);
+            var startError = looper.Invoke(() =>
+            {
                 if (launcherType == null)
                 {
                     Console.WriteLine("error: no launcher activity found");
@@ -74,7 +83,7 @@ namespace Device
                 if (command == "quit") return 0;
                 if (command == "wait")
                 {
-                    Console.WriteLine(WaitIdle(TimeSpan.FromSeconds(60)) ? "idle" : "error: still busy after 60 s");
+                    Console.WriteLine(WaitIdle(TimeSpan.FromSeconds(30)) ? "idle" : "error: still busy after 30 s");
                     continue;
                 }
 
@@ -97,6 +106,7 @@ namespace Device
                     if (Find(rest) is View view)
                     {
                         if (!view.Enabled) Console.WriteLine("error: view '" + rest + "' is disabled");
+                        else if (view is AndroidX.SwipeRefreshLayout.Widget.SwipeRefreshLayout refresh && !view.HasOnClickListeners) refresh.PullToRefresh();
                         else if (!view.PerformClick()) Console.WriteLine("note: view '" + rest + "' has no click listener");
                     }
 
@@ -219,6 +229,14 @@ namespace Device
             }
 
             foreach (var t in toasts) Console.WriteLine("toast: \"" + t + "\"");
+            List<Notification> notifications;
+            lock (ActivityThread.Notifications)
+            {
+                notifications = ActivityThread.Notifications.ToList();
+                ActivityThread.Notifications.Clear();
+            }
+
+            foreach (var n in notifications) Console.WriteLine("notification: \"" + n.Title + "\" \"" + n.Text + "\"");
             if (top != null)
             {
                 Console.WriteLine("views:");
@@ -228,7 +246,8 @@ namespace Device
             foreach (var w in ActivityThread.Windows.ToList())
             {
                 Console.WriteLine("dialog views (" + w.Kind + "):");
-                if (w.Root != null) PrintView(w.Root, 1);
+                if (w.Root?.FindViewById(Android.Resource.Id.Content) is ViewGroup content) foreach (var v in content.Children) PrintView(v, 1);
+                else if (w.Root != null) PrintView(w.Root, 1);
             }
         }
 
@@ -236,7 +255,7 @@ namespace Device
         {
             foreach (var f in manager.Fragments)
             {
-                var where = f.Id != 0 ? " in " + (ResourceTable.NameOf(f.Id) ?? f.Id.ToString()) : string.Empty;
+                var where = f.Id != 0 ? " in " + (ResourceTable.NameOf(f.Id) ?? "-") : string.Empty;
                 Console.WriteLine(new string(' ', depth * 2) + "fragment: " + f.GetType().Name + where + (f.IsHidden ? " (hidden)" : string.Empty));
                 if (f.IsAdded && f.View != null) PrintFragments(f.ChildFragmentManager, depth + 1);
             }
@@ -333,10 +352,11 @@ namespace Device
                     }
 
                     var next = location.IsAbsoluteUri ? location.OriginalString : new Uri(new Uri(url), location).ToString();
-                    if (!next.StartsWith("http://") && !next.StartsWith("https://"))
+                    var link = new Intent(Intent.ActionView, Android.Net.Uri.Parse(next)).AddCategory(Intent.CategoryBrowsable);
+                    if (!next.StartsWith("http://") && !next.StartsWith("https://") || ActivityThread.FindActivity(link) != null)
                     {
                         Console.WriteLine("browser: back to the app with " + next);
-                        ActivityThread.Post(() => ActivityThread.Deliver(new Intent(Intent.ActionView, Android.Net.Uri.Parse(next)).AddCategory(Intent.CategoryBrowsable)));
+                        ActivityThread.Post(() => ActivityThread.Deliver(link));
                         return;
                     }
 

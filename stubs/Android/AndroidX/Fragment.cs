@@ -57,7 +57,7 @@ namespace AndroidX.Fragment.App
         public Fragment TargetFragment { get; private set; }
         public int TargetRequestCode { get; private set; }
         public Android.Content.Res.Resources Resources => RequireContext().Resources;
-        public LayoutInflater LayoutInflater => inflater ??= LayoutInflater.From(RequireContext());
+        public LayoutInflater LayoutInflater => inflater ??= OnGetLayoutInflater(null);
         public AndroidX.Lifecycle.Lifecycle Lifecycle => lifecycle ??= new AndroidX.Lifecycle.Lifecycle();
         private AndroidX.Lifecycle.Lifecycle lifecycle;
         public ILifecycleOwner ViewLifecycleOwner => this;
@@ -92,7 +92,10 @@ namespace AndroidX.Fragment.App
         public virtual void OnPrepareOptionsMenu(IMenu menu) { }
         public virtual bool OnOptionsItemSelected(IMenuItem item) => false;
         public virtual void OnAttachFragment(Fragment childFragment) { }
-        public virtual LayoutInflater OnGetLayoutInflater(Bundle savedInstanceState) => LayoutInflater.From(RequireContext());
+        public virtual LayoutInflater OnGetLayoutInflater(Bundle savedInstanceState) => LayoutInflater.ForFragment(RequireContext(), this);
+
+        /// <summary>The frame a layout's &lt;fragment&gt; element made for this fragment.</summary>
+        internal ViewGroup LayoutContainer { get; set; }
 
         public FragmentActivity RequireActivity() => Activity ?? throw new InvalidOperationException("Fragment " + GetType().Name + " not attached to an activity.");
         public Context RequireContext() => Context ?? throw new InvalidOperationException("Fragment " + GetType().Name + " not attached to a context.");
@@ -139,6 +142,7 @@ namespace AndroidX.Fragment.App
                     case FragmentState.Initializing:
                         OnAttach(Host);
                         OnAttach((Android.App.Activity)Host);
+                        Manager.NotifyAttached(this);
                         Manager.ParentFragment?.OnAttachFragment(this);
                         OnCreate(null);
                         State = FragmentState.Created;
@@ -198,7 +202,7 @@ namespace AndroidX.Fragment.App
 
         private protected virtual void CreateView()
         {
-            var container = ContainerId == 0 ? null : Manager.FindContainer(ContainerId)
+            var container = ContainerId == 0 ? null : LayoutContainer ?? Manager.FindContainer(ContainerId)
                 ?? throw new ArgumentException("No view found for id 0x" + ContainerId.ToString("x") + " (" + Android.Content.Res.ResourceTable.NameOf(ContainerId) + ") for fragment " + GetType().Name);
             View = OnCreateView(OnGetLayoutInflater(null), container, null);
             if (View != null)
@@ -218,6 +222,11 @@ namespace AndroidX.Fragment.App
             (View?.Parent as ViewGroup)?.RemoveView(View);
             View = null;
         }
+    }
+
+    public partial interface IFragmentOnAttachListener : Android.Runtime.IJavaObject
+    {
+        void OnAttachFragment(FragmentManager fragmentManager, Fragment fragment);
     }
 
     public partial interface IBackStackEntry : Android.Runtime.IJavaObject
@@ -261,6 +270,17 @@ namespace AndroidX.Fragment.App
         public IBackStackEntry GetBackStackEntryAt(int index) => backStack[index];
 
         public void AddOnBackStackChangedListener(IOnBackStackChangedListener listener) => listeners.Add(listener);
+
+        private readonly List<IFragmentOnAttachListener> attachListeners = new List<IFragmentOnAttachListener>();
+
+        public void AddFragmentOnAttachListener(IFragmentOnAttachListener listener) => attachListeners.Add(listener);
+
+        public void RemoveFragmentOnAttachListener(IFragmentOnAttachListener listener) => attachListeners.Remove(listener);
+
+        internal void NotifyAttached(Fragment fragment)
+        {
+            foreach (var l in attachListeners.ToArray()) l.OnAttachFragment(this, fragment);
+        }
 
         public void RemoveOnBackStackChangedListener(IOnBackStackChangedListener listener) => listeners.Remove(listener);
 
@@ -377,6 +397,20 @@ namespace AndroidX.Fragment.App
             fragment.IsRemoving = true;
             fragment.MoveTo(keepInstance ? FragmentState.Created : FragmentState.Initializing);
             fragment.Added = false;
+        }
+
+        internal void AddInLayout(Fragment fragment, ViewGroup frame, string tag)
+        {
+            var existing = added.FirstOrDefault(f => f.LayoutContainer != null && f.ContainerId == frame.Id && f.GetType() == fragment.GetType());
+            if (existing != null)
+            {
+                existing.LayoutContainer = frame;
+                existing.MoveTo(state);
+                return;
+            }
+
+            fragment.LayoutContainer = frame;
+            AddFragment(fragment, frame.Id, tag);
         }
 
         internal IEnumerable<Fragment> InContainer(int containerId) => added.Where(f => f.ContainerId == containerId && containerId != 0).ToList();
@@ -596,6 +630,13 @@ namespace AndroidX.Fragment.App
         }
     }
 
+    public partial class FragmentContainerView : Android.Widget.FrameLayout
+    {
+        public FragmentContainerView(Context context) : base(context) { }
+        public FragmentContainerView(Context context, Android.Util.IAttributeSet attrs) : base(context, attrs) { }
+        public Fragment GetFragment() => (Context as FragmentActivity)?.SupportFragmentManager.FindFragmentById(Id);
+    }
+
     public partial class DialogFragment : Fragment, IDialogInterfaceOnDismissListener, IDialogInterfaceOnCancelListener
     {
         public const int StyleNormal = 0;
@@ -703,6 +744,7 @@ namespace AndroidX.Lifecycle
 {
     public partial interface ILifecycleOwner : Android.Runtime.IJavaObject
     {
+        Lifecycle Lifecycle { get; }
     }
 
     public partial interface ILifecycleObserver : Android.Runtime.IJavaObject
@@ -725,11 +767,40 @@ namespace AndroidX.Lifecycle
 
         public State CurrentState { get; private set; } = State.Initialized;
 
-        public void AddObserver(ILifecycleObserver observer) => observers.Add(observer);
+        public void AddObserver(ILifecycleObserver observer)
+        {
+            observers.Add(observer);
+            if (CurrentState >= State.Created) Notify(observer, typeof(Event.OnCreateAttribute), o => o.OnCreate(null));
+            if (CurrentState >= State.Started) Notify(observer, typeof(Event.OnStartAttribute), o => o.OnStart(null));
+            if (CurrentState >= State.Resumed) Notify(observer, typeof(Event.OnResumeAttribute), o => o.OnResume(null));
+        }
 
         public void RemoveObserver(ILifecycleObserver observer) => observers.Remove(observer);
 
-        internal void Set(State state) => CurrentState = state;
+        internal void Set(State state)
+        {
+            var old = CurrentState;
+            CurrentState = state;
+            foreach (var o in observers.ToArray())
+            {
+                if (old < State.Created && state >= State.Created) Notify(o, typeof(Event.OnCreateAttribute), d => d.OnCreate(null));
+                if (old < State.Started && state >= State.Started) Notify(o, typeof(Event.OnStartAttribute), d => d.OnStart(null));
+                if (old < State.Resumed && state >= State.Resumed) Notify(o, typeof(Event.OnResumeAttribute), d => d.OnResume(null));
+                if (old >= State.Resumed && state < State.Resumed) Notify(o, typeof(Event.OnPauseAttribute), d => d.OnPause(null));
+                if (old >= State.Started && state < State.Started) Notify(o, typeof(Event.OnStopAttribute), d => d.OnStop(null));
+                if (old >= State.Created && state == State.Destroyed) Notify(o, typeof(Event.OnDestroyAttribute), d => d.OnDestroy(null));
+            }
+        }
+
+        /// <summary>Calls the observer's methods marked with the event's attribute (or its default observer method).</summary>
+        private static void Notify(ILifecycleObserver observer, Type attribute, Action<IDefaultLifecycleObserver> call)
+        {
+            if (observer is IDefaultLifecycleObserver d) call(d);
+            foreach (var m in observer.GetType().GetMethods(System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance))
+            {
+                if (m.GetParameters().Length == 0 && m.IsDefined(attribute, true)) m.Invoke(observer, null);
+            }
+        }
 
         public enum State
         {
@@ -738,6 +809,48 @@ namespace AndroidX.Lifecycle
             Created = 2,
             Started = 3,
             Resumed = 4,
+        }
+
+        public sealed partial class Event : Java.Lang.Object
+        {
+            [AttributeUsage(AttributeTargets.Method)]
+            public sealed class OnCreateAttribute : Attribute { }
+
+            [AttributeUsage(AttributeTargets.Method)]
+            public sealed class OnStartAttribute : Attribute { }
+
+            [AttributeUsage(AttributeTargets.Method)]
+            public sealed class OnResumeAttribute : Attribute { }
+
+            [AttributeUsage(AttributeTargets.Method)]
+            public sealed class OnPauseAttribute : Attribute { }
+
+            [AttributeUsage(AttributeTargets.Method)]
+            public sealed class OnStopAttribute : Attribute { }
+
+            [AttributeUsage(AttributeTargets.Method)]
+            public sealed class OnDestroyAttribute : Attribute { }
+        }
+    }
+
+    /// <summary>The whole app's lifecycle: started while any activity is started.</summary>
+    public partial class ProcessLifecycleOwner : Java.Lang.Object, ILifecycleOwner
+    {
+        private static readonly ProcessLifecycleOwner Instance = new ProcessLifecycleOwner();
+        private int started;
+
+        public static ILifecycleOwner Get() => Instance;
+
+        public Lifecycle Lifecycle { get; } = new Lifecycle();
+
+        internal static void ActivityStarted()
+        {
+            if (Instance.started++ == 0) Instance.Lifecycle.Set(Lifecycle.State.Resumed);
+        }
+
+        internal static void ActivityStopped()
+        {
+            if (--Instance.started == 0) Instance.Lifecycle.Set(Lifecycle.State.Created);
         }
     }
 }

@@ -164,7 +164,11 @@ namespace Android.App
 
         protected internal virtual void OnPostCreate(Bundle savedInstanceState) { }
 
-        protected internal virtual void OnStart() => ActivityThread.Application?.Dispatch(c => c.OnActivityStarted(this));
+        protected internal virtual void OnStart()
+        {
+            ActivityThread.Application?.Dispatch(c => c.OnActivityStarted(this));
+            AndroidX.Lifecycle.ProcessLifecycleOwner.ActivityStarted();
+        }
 
         protected internal virtual void OnRestart() { }
 
@@ -174,7 +178,11 @@ namespace Android.App
 
         protected internal virtual void OnPause() => ActivityThread.Application?.Dispatch(c => c.OnActivityPaused(this));
 
-        protected internal virtual void OnStop() => ActivityThread.Application?.Dispatch(c => c.OnActivityStopped(this));
+        protected internal virtual void OnStop()
+        {
+            ActivityThread.Application?.Dispatch(c => c.OnActivityStopped(this));
+            AndroidX.Lifecycle.ProcessLifecycleOwner.ActivityStopped();
+        }
 
         protected internal virtual void OnDestroy() => ActivityThread.Application?.Dispatch(c => c.OnActivityDestroyed(this));
 
@@ -276,6 +284,8 @@ namespace Android.App
 
         public void OverridePendingTransition(int enterAnim, int exitAnim) { }
 
+        public bool RequestWindowFeature(WindowFeatures featureId) => true;
+
         public void InvalidateOptionsMenu() { }
 
         public void RunOnUiThread(Action action)
@@ -296,16 +306,23 @@ namespace Android.App
     public partial interface IWindowManager : Android.Runtime.IJavaObject
     {
         Display DefaultDisplay { get; }
+        WindowMetrics CurrentWindowMetrics { get; }
     }
 
     internal sealed class WindowManagerImpl : Java.Lang.Object, IWindowManager
     {
         public Display DefaultDisplay { get; } = new Display();
+        public WindowMetrics CurrentWindowMetrics { get; } = new WindowMetrics();
     }
 }
 
 namespace Android.Views
 {
+    public partial class WindowMetrics : Java.Lang.Object
+    {
+        public Android.Graphics.Rect Bounds { get; } = new Android.Graphics.Rect(0, 0, 1080, 2340);
+    }
+
     public partial class Display : Java.Lang.Object
     {
         public void GetMetrics(Android.Util.DisplayMetrics outMetrics) { outMetrics.WidthPixels = 1080; outMetrics.HeightPixels = 2340; }

@@ -61,6 +61,15 @@ namespace Android.Content
 
         public virtual Resources.Theme Theme { get; } = new Resources.Theme();
 
+        public virtual Android.Content.Res.AssetManager Assets { get; } = new Android.Content.Res.AssetManager();
+
+        public virtual Java.IO.File GetExternalFilesDir(string type)
+        {
+            var path = System.IO.Path.Combine(Android.App.Application.DataDirectory, "external", type ?? string.Empty);
+            System.IO.Directory.CreateDirectory(path);
+            return new Java.IO.File(path);
+        }
+
         public virtual Android.Content.PM.ApplicationInfo ApplicationInfo => new ApplicationInfo { PackageName = PackageName };
 
         public string GetString(int resId) => Resources.GetString(resId);
@@ -95,6 +104,8 @@ namespace Android.Content
 
         public virtual Permission CheckSelfPermission(string permission) => Permission.Granted;
 
+        public virtual void GrantUriPermission(string toPackage, Android.Net.Uri uri, ActivityFlags modeFlags) { }
+
         public virtual Java.Lang.Object GetSystemService(string name)
         {
             lock (Services) return Services.TryGetValue(name, out var s) ? s as Java.Lang.Object : null;
@@ -127,6 +138,10 @@ namespace Android.Content
         public System.IO.Stream OpenOutputStream(Android.Net.Uri uri) => System.IO.File.Create(uri.Path);
 
         public string GetType(Android.Net.Uri uri) => null;
+
+        public Android.Database.ICursor Query(Android.Net.Uri uri, string[] projection, string selection, string[] selectionArgs, string sortOrder) => new Android.Database.EmptyCursor();
+
+        public int Delete(Android.Net.Uri url, string where, string[] selectionArgs) => 0;
     }
 
     public abstract partial class BroadcastReceiver : Java.Lang.Object
@@ -199,6 +214,7 @@ namespace Android.Content.PM
     [Flags]
     public enum PackageInfoFlags
     {
+        MatchDefaultOnly = 65536,
         Activities = 1,
         MetaData = 128,
         Signatures = 64,
@@ -252,5 +268,12 @@ namespace Android.Content.PM
 
     public partial class ResolveInfo : Java.Lang.Object
     {
+        public ActivityInfo ActivityInfo { get; set; }
+    }
+
+    public partial class ActivityInfo : Java.Lang.Object
+    {
+        public string PackageName { get; set; }
+        public string Name { get; set; }
     }
 }

@@ -30,6 +30,7 @@ namespace Android.Widget
         public TextView(Context context) : base(context) { }
         public TextView(Context context, IAttributeSet attrs) : base(context, attrs) { }
         public TextView(Context context, IAttributeSet attrs, int defStyleAttr) : base(context, attrs) { }
+        public TextView(Context context, IAttributeSet attrs, int defStyleAttr, int defStyleRes) : base(context, attrs) { }
         protected TextView(IntPtr handle, Android.Runtime.JniHandleOwnership transfer) : base(handle, transfer) { }
 
         public virtual string Text
@@ -66,13 +67,15 @@ namespace Android.Widget
         public Android.Graphics.Color CurrentTextColor { get; private set; }
         public Android.Content.Res.ColorStateList TextColors { get; private set; }
         public Android.Content.Res.ColorStateList HintTextColors { get; private set; }
-        public new TextAlignment TextAlignment { get; set; }
+        public TextAlignment TextAlignment { get; set; }
         public int SelectionStart { get; private set; }
         public int SelectionEnd { get; private set; }
         public int CompoundDrawablePadding { get; set; }
         public int Length() => text.Length;
         public void SetAllCaps(bool allCaps) { }
         public void SetSingleLine(bool singleLine) { }
+        public void SetIncludeFontPadding(bool includepad) { }
+        public IInputFilter[] GetFilters() => new IInputFilter[0];
         public void SetSingleLine() { }
         public void SetLines(int lines) => Lines = lines;
         public virtual void SetMaxLines(int maxLines) => MaxLines = maxLines;
@@ -170,6 +173,7 @@ namespace Android.Widget
         public EditText(Context context) : base(context) { Focusable = true; }
         public EditText(Context context, IAttributeSet attrs) : base(context, attrs) { Focusable = true; }
         public EditText(Context context, IAttributeSet attrs, int defStyleAttr) : base(context, attrs) { Focusable = true; }
+        public EditText(Context context, IAttributeSet attrs, int defStyleAttr, int defStyleRes) : base(context, attrs) { Focusable = true; }
         protected EditText(IntPtr handle, Android.Runtime.JniHandleOwnership transfer) : base(handle, transfer) { }
 
         public void SetSelection(int index) { }
@@ -183,6 +187,7 @@ namespace Android.Widget
         public Button(Context context) : base(context) { Clickable = true; }
         public Button(Context context, IAttributeSet attrs) : base(context, attrs) { Clickable = true; }
         public Button(Context context, IAttributeSet attrs, int defStyleAttr) : base(context, attrs) { Clickable = true; }
+        public Button(Context context, IAttributeSet attrs, int defStyleAttr, int defStyleRes) : base(context, attrs) { Clickable = true; }
         protected Button(IntPtr handle, Android.Runtime.JniHandleOwnership transfer) : base(handle, transfer) { }
     }
 
@@ -196,6 +201,7 @@ namespace Android.Widget
         public IListAdapter Adapter { get; set; }
         public int Threshold { get; set; } = 2;
         public int DropDownHeight { get; set; }
+        public int DropDownAnchor { get; set; }
         public void SetAdapter(IListAdapter adapter) => Adapter = adapter;
         public void ShowDropDown() { }
         public void DismissDropDown() { }
