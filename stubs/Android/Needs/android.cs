@@ -44,9 +44,6 @@ namespace Java.Lang
 {
     public partial class Class : Object
     {
-        private Class(System.Type type) { Type = type; }
-        public System.Type Type { get; }
-        public static Class FromType(System.Type type) => new Class(type);
     }
 }
 
@@ -54,7 +51,6 @@ namespace Android.Runtime
 {
     public static partial class ResourceIdManager
     {
-        public static void UpdateIdValues() { }
     }
 
     [AttributeUsage(AttributeTargets.All)]

@@ -60,8 +60,6 @@ namespace Android.App
 
     public partial class Service : ContextWrapper
     {
-        public Service() { }
-        protected Service(IntPtr handle, JniHandleOwnership transfer) : base(handle, transfer) { }
     }
 }
 
@@ -213,10 +211,6 @@ namespace Android.Graphics
 
 namespace Android.Graphics.Drawables
 {
-    public partial class ShapeDrawable : Java.Lang.Object
-    {
-        public Paint Paint { get; } = new Paint();
-    }
 }
 
 namespace Java.Lang
