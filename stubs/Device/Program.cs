@@ -1,5 +1,5 @@
 // Stand-in for the Android device: reads the app's manifest, creates its Application and starts the launcher
-// activity on one main thread, follows browser tabs the app opens, and takes typed commands on stdin:
+// activity on one main thread, follows browser tabs the app opens (Browser.cs), and takes typed commands on stdin:
 // screen, tap ID, type ID TEXT, item LIST-ID N, back, wait, open URI, quit.
 using System;
 using System.Collections.Generic;
@@ -23,7 +23,6 @@ namespace Device
     public static class Program
     {
         private static readonly XNamespace AndroidNs = "http://schemas.android.com/apk/res/android";
-        private static int browsing;
 
         public static int Main(string[] args)
         {
@@ -97,6 +96,7 @@ namespace Device
 
         private static void Run(string command, string rest)
         {
+            if (Browser.Run(command, rest)) return;
             switch (command)
             {
                 case "screen":
@@ -189,7 +189,7 @@ namespace Device
             {
                 long now = ThreadPool.CompletedWorkItemCount;
                 bool quiet = Looper.MainLooper.IsIdle(TimeSpan.FromSeconds(1)) && ThreadPool.PendingWorkItemCount == 0
-                    && Volatile.Read(ref browsing) == 0 && now == completed;
+                    && !Browser.IsBusy && now == completed;
                 completed = now;
                 if (!quiet) quietSince = DateTime.MaxValue;
                 else if (quietSince == DateTime.MaxValue) quietSince = DateTime.UtcNow;
@@ -325,50 +325,11 @@ namespace Device
             var uri = intent.Data?.ToString();
             if (intent.Action == Intent.ActionView && uri != null && (uri.StartsWith("http://") || uri.StartsWith("https://")))
             {
-                Console.WriteLine("browser: " + uri);
-                Interlocked.Increment(ref browsing);
-                Task.Run(() => Browse(uri)).ContinueWith(_ => Interlocked.Decrement(ref browsing));
+                Browser.Open(uri);
                 return;
             }
 
             Console.WriteLine("note: outside app asked for " + intent);
-        }
-
-        /// <summary>Follows a page's redirects until one leaves http(s): that URI comes back to the app as an intent.</summary>
-        private static async Task Browse(string url)
-        {
-            using var handler = new HttpClientHandler { AllowAutoRedirect = false, CookieContainer = new CookieContainer(), UseCookies = true };
-            using var client = new HttpClient(handler) { Timeout = TimeSpan.FromSeconds(30) };
-            try
-            {
-                for (int hop = 0; hop < 20; hop++)
-                {
-                    using var response = await client.GetAsync(url).ConfigureAwait(false);
-                    var location = response.Headers.Location;
-                    if ((int)response.StatusCode < 300 || (int)response.StatusCode >= 400 || location == null)
-                    {
-                        Console.WriteLine("browser: " + url + " shows a page (" + (int)response.StatusCode + ")");
-                        return;
-                    }
-
-                    var next = location.IsAbsoluteUri ? location.OriginalString : new Uri(new Uri(url), location).ToString();
-                    var link = new Intent(Intent.ActionView, Android.Net.Uri.Parse(next)).AddCategory(Intent.CategoryBrowsable);
-                    if (!next.StartsWith("http://") && !next.StartsWith("https://") || ActivityThread.FindActivity(link) != null)
-                    {
-                        Console.WriteLine("browser: back to the app with " + next);
-                        ActivityThread.Post(() => ActivityThread.Deliver(link));
-                        return;
-                    }
-
-                    url = next;
-                }
-
-                Console.WriteLine("error: browser: too many redirects");
-            }
-            catch (Exception e)
-            {
-                Console.WriteLine("error: browser: " + e.Message);
-            }
         }
 
         private static string FindRoot()

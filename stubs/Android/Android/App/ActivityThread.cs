@@ -225,9 +225,24 @@ namespace Android.App
 
         private static void Stop(Activity activity)
         {
+            if (activity.State == ActivityState.Stopped) return;
             activity.OnSaveInstanceState(new Bundle());
             activity.OnStop();
             activity.State = ActivityState.Stopped;
+        }
+
+        /// <summary>Another app (the browser) comes over the activities: the top one pauses and stops.</summary>
+        public static void Leave()
+        {
+            if (Top?.State == ActivityState.Resumed) Pause(Top);
+            if (Top?.State == ActivityState.Paused) Stop(Top);
+        }
+
+        /// <summary>The other app closes without sending anything: the top activity comes back without a result.</summary>
+        public static void Return()
+        {
+            if (Top?.State == ActivityState.Stopped) { Top.OnRestart(); Top.OnStart(); Top.State = ActivityState.Started; }
+            if (Top != null && Top.State != ActivityState.Resumed) Resume(Top);
         }
 
         /// <summary>The back key: cancels the top dialog, else the top activity's OnBackPressed.</summary>
