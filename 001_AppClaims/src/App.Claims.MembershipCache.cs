@@ -5,7 +5,7 @@ using System.Threading;
 using System.Threading.Tasks;
 using Bravavel.Mobile.Framework.Shared.Storage.Interfaces;
 
-internal sealed partial class MembershipCache : ICacheService
+internal sealed partial class CacheService : ICacheService
 {
     private sealed partial class DelayedCall<TRequest, TResult>
     {

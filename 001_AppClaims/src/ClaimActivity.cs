@@ -23,7 +23,7 @@ namespace App.Claims;
     ConfigurationChanges = ConfigChanges.Orientation | ConfigChanges.KeyboardHidden,
     WindowSoftInputMode = SoftInput.AdjustResize | SoftInput.StateHidden)]
 
-public class ClaimActivity : BaseActivity
+public class ContactsActivity : BaseActivity
 {
     private const string FlowKey = "claim.current.flow";
     private const string StepIndexKey = "claim.current.stepindex";
@@ -213,7 +213,7 @@ public class ClaimActivity : BaseActivity
     public override void OnAttachFragment(Fragment fragment)
     {
         base.OnAttachFragment(fragment);
-        UpdateToolbarTitle(fragment);
+        UpdateToolbar(fragment);
     }
 
     public override void OnRequestPermissionsResult(int requestCode, string[] permissions, [GeneratedEnum] Permission[] grantResults)
@@ -442,7 +442,7 @@ public class ClaimActivity : BaseActivity
         return currentFragment as IPageNavigationHandler;
     }
 
-    public void UpdateToolbarTitle(Fragment fragment)
+    public void UpdateToolbar(Fragment fragment)
     {
         if (CollapsingToolbarLayout is null)
         {

@@ -66,8 +66,8 @@ namespace App.Claims
 
             // Both seeders fill the same dictionary, the standard values first and then the
             // redirect values.
-            ConfigurationSeeder.PopulateConfigurationValues(result);
-            ConfigurationSeeder.PopulateRedirectValues(result);
+            ConfigurationDefaults.PopulateConfigurationValues(result);
+            ConfigurationDefaults.PopulateRedirectConfigurationValues(result);
 
             return result;
         }

@@ -6,7 +6,7 @@ namespace App.Claims
     /// <summary>
     /// Builds the HttpClient used for the given OidcClient options.
     /// </summary>
-    internal interface IOidcHttpClientFactory
+    internal interface IOidcHttpClientProvider
     {
         HttpClient GetClient(OidcClientOptions options);
     }

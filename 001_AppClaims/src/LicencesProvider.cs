@@ -6,7 +6,7 @@ using System.Threading.Tasks;
 
 namespace App.Claims
 {
-    public class LicencesProvider : LicencesProviderBase
+    public class LicenceProvider : TermsAndConditionsProvider
     {
         public override string DigitalCardsTermsAndConditions => string.Empty;
 

@@ -24,13 +24,13 @@ namespace App.Claims;
     Theme = "@style/BravavelTheme",
     ConfigurationChanges = ConfigChanges.KeyboardHidden | ConfigChanges.Orientation,
     ScreenOrientation = ScreenOrientation.Portrait)]
-public class LoginActivity : ViewModelActivity<PinLoginViewModel>,
+public class ActivityHost : ViewModelActivity<PinLoginViewModel>,
     IScreenLockPresenter
 {
     private const string PresentingScreenLockKey = "lock.presenting.screenLock";
 
     private readonly Lazy<ISharedMessenger> _messenger;
-    private readonly Lazy<IAnalyticsTracker> _analytics;
+    private readonly Lazy<IAnalyticsService> _analytics;
 
     private LoginPagerAdapter? _pagerAdapter;
     private TabLayout? _tabs;
@@ -43,32 +43,32 @@ public class LoginActivity : ViewModelActivity<PinLoginViewModel>,
     private global::Android.OS.Handler? _handler;
     private TabSelectedListener? _tabSelectedListener;
 
-    private static bool _screenLockSuspended;
+    private static bool isShowing;
 
     /// <summary>
     /// The messenger and tracker are resolved on first use, not during construction.
     /// </summary>
-    public LoginActivity()
+    public ActivityHost()
     {
-        _messenger = new(() => ContainerSetup.Container.Resolve<ISharedMessenger>());
-        _analytics = new(() => ContainerSetup.Container.Resolve<IAnalyticsTracker>());
+        _messenger = new(() => ContainerBootstrap.Container.Resolve<ISharedMessenger>());
+        _analytics = new(() => ContainerBootstrap.Container.Resolve<IAnalyticsService>());
     }
 
-    public LoginActivity(
+    public ActivityHost(
         IntPtr handle,
         JniHandleOwnership transfer)
         : base(handle, transfer)
     {
-        _messenger = new(() => ContainerSetup.Container.Resolve<ISharedMessenger>());
-        _analytics = new(() => ContainerSetup.Container.Resolve<IAnalyticsTracker>());
+        _messenger = new(() => ContainerBootstrap.Container.Resolve<ISharedMessenger>());
+        _analytics = new(() => ContainerBootstrap.Container.Resolve<IAnalyticsService>());
     }
 
     public bool IsPresentingScreenLock => _isPresentingScreenLock;
 
-    public static bool ScreenLockSuspended
+    public static bool IsShowing
     {
-        get => _screenLockSuspended;
-        private set => _screenLockSuspended = value;
+        get => isShowing;
+        private set => isShowing = value;
     }
 
     public TextView TitleText => _titleText ??= FindViewById<TextView>(2131364040)!;
@@ -259,7 +259,7 @@ public class LoginActivity : ViewModelActivity<PinLoginViewModel>,
     protected override void ReleaseAndroidReferences()
     {
         // Cleared on release so a released instance never leaves the shared flag set.
-        ScreenLockSuspended = false;
+        IsShowing = false;
         base.ReleaseAndroidReferences();
 
         _pagerAdapter?.Dispose();
@@ -315,12 +315,12 @@ public class LoginActivity : ViewModelActivity<PinLoginViewModel>,
         ContentViewPager.SetCurrentItem(!ViewModel.IsBiometricAvailableAndEnabled ? 1 : 0, true);
         // This flag is static, so it is shared by all instances; it is true only between OnResume
         // and OnPause or release.
-        ScreenLockSuspended = true;
+        IsShowing = true;
     }
 
     protected override void OnPause()
     {
-        ScreenLockSuspended = false;
+        IsShowing = false;
         ViewModel.AuthenticationStatusChanged -= OnAuthenticationCompleted;
         ViewModel.FailedAttemptsReset -= OnReauthenticationCancel;
         // Biometric listening stops whenever the screen is not in the foreground.
@@ -408,11 +408,11 @@ public class LoginActivity : ViewModelActivity<PinLoginViewModel>,
         /// A weak reference keeps the native listener from holding the activity alive; once it has
         /// been collected, the insets pass through unchanged.
         /// </summary>
-        private readonly WeakReference<LoginActivity>? _activity;
+        private readonly WeakReference<ActivityHost>? _activity;
 
-        public WindowInsetsListener(LoginActivity activity)
+        public WindowInsetsListener(ActivityHost activity)
         {
-            _activity = new WeakReference<LoginActivity>(activity);
+            _activity = new WeakReference<ActivityHost>(activity);
         }
 
         public WindowInsetsListener(IntPtr handle, JniHandleOwnership transfer)

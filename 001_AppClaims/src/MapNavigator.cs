@@ -11,7 +11,7 @@ namespace App.Claims
     /// <summary>
     /// Opens addresses in whichever app handles geo: URIs.
     /// </summary>
-    public class MapNavigator : IMapLauncher
+    public class MapNavigationService : IMapNavigator
     {
         public void NavigateTo(string address)
         {

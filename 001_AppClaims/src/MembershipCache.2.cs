@@ -8,7 +8,7 @@ using Bravavel.Mobile.Framework.Shared.Storage.Interfaces;
 
 namespace App.Claims;
 
-internal sealed partial class MembershipCache : ICacheService
+internal sealed partial class CacheService : ICacheService
 {
     public Task ClearCacheAsync()
     {
@@ -84,7 +84,7 @@ internal sealed partial class MembershipCache : ICacheService
     {
         return key + "_expiry";
     }
-    static MembershipCache()
+    static CacheService()
     {
         hodersoruxcr = TimeSpan.FromHours(4.0);
         hodersoruxcs = new ConcurrentDictionary<string, Task>();

@@ -10,7 +10,7 @@ using Newtonsoft.Json;
 namespace App.Claims
 {
     /// <inheritdoc/>
-    internal sealed partial class MembershipCache : ICacheService
+    internal sealed partial class CacheService : ICacheService
     {
         /// <inheritdoc/>
         public async Task<T> GetCachedValueAsync<T>(string key)

@@ -6,7 +6,7 @@ using Bravavel.Mobile.Framework.Shared.Storage.Interfaces;
 
 namespace App.Claims
 {
-    internal sealed partial class MembershipCache : ICacheService
+    internal sealed partial class CacheService : ICacheService
     {
         public async Task<bool> HasCachedValueAsync(string key)
         {

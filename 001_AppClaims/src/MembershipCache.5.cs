@@ -5,7 +5,7 @@ using Newtonsoft.Json;
 
 namespace App.Claims
 {
-    internal sealed partial class MembershipCache : ICacheService
+    internal sealed partial class CacheService : ICacheService
     {
         /// <summary>
         /// Stores under the current member with DefaultExpiry; resolves the member on every call.

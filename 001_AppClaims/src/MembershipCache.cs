@@ -15,11 +15,11 @@ namespace App.Claims
     /// <summary>
     /// Provides a secure, local cache of data.
     /// </summary>
-    internal sealed partial class MembershipCache : ICacheService
+    internal sealed partial class CacheService : ICacheService
     {
         private static readonly TimeSpan DefaultCacheExpiry = TimeSpan.FromHours(24);
         /// <summary>
-        /// These statics are shared by every MembershipCache instance, so in-flight fetches and
+        /// These statics are shared by every CacheService instance, so in-flight fetches and
         /// locks are coordinated per key string across instances. Entries in SemaphoreSlims are
         /// added per key and never removed.
         /// </summary>
@@ -45,13 +45,13 @@ namespace App.Claims
         };
 
         /// <summary>
-        /// Initializes a new instance of the <see cref="MembershipCache"/> class.
+        /// Initializes a new instance of the <see cref="CacheService"/> class.
         /// </summary>
         /// <param name="secureStore">Injected Xamarin.Essentials SecureKeyStore.</param>
         /// <param name="loggingService">Injected logging service.</param>
         /// <param name="connectivity">Injected connectivity service.</param>
         /// <param name="cacheSettings">Injected cache settings.</param>
-        public MembershipCache(Lazy<ISecureKeyStore> secureStore, Lazy<ILoggingService> loggingService, Lazy<IConnectivity> connectivity, Lazy<CacheSettings> cacheSettings)
+        public CacheService(Lazy<ISecureKeyStore> secureStore, Lazy<ILoggingService> loggingService, Lazy<IConnectivity> connectivity, Lazy<CacheSettings> cacheSettings)
         {
             this.secureStore = secureStore;
             this.loggingService = loggingService;

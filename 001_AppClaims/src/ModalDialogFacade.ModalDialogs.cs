@@ -4,7 +4,7 @@ using Android.Widget;
 
 namespace App.Claims
 {
-    public partial class ModalDialogFacade
+    public partial class AndroidDialogService
     {
         public async Task<bool> ShowEmailFormAsync(string title, string heading, string message, string positiveButton, string negativeButton, Action<bool> resultCallback = null)
         {

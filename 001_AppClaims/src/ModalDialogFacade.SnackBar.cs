@@ -4,7 +4,7 @@ using System.Threading.Tasks;
 
 namespace App.Claims
 {
-    public partial class ModalDialogFacade
+    public partial class AndroidDialogService
     {
         /// <summary>
         /// Created on first access and kept until ReleaseResources disposes it.

@@ -3,7 +3,7 @@ using System.Threading.Tasks;
 
 namespace App.Claims
 {
-    public partial class ModalDialogFacade
+    public partial class AndroidDialogService
     {
         /// <summary>
         /// Method overloading for SnackBar

@@ -2,7 +2,7 @@ using System.Threading.Tasks;
 
 namespace App.Claims
 {
-    public partial class ModalDialogFacade
+    public partial class AndroidDialogService
     {
         /// <summary>
         /// A struct, so copies are independent; assigning Dialog on a copy does not change

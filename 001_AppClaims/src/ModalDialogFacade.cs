@@ -11,7 +11,7 @@ using Refit;
 
 namespace App.Claims
 {
-    public partial class ModalDialogFacade : IUserFeedbackService, IDialogService, IDisposable
+    public partial class AndroidDialogService : IUserFeedbackService, IDialogService, IDisposable
     {
         /// <summary>
         /// Resource ids are fixed integers rather than generated resource constants, so they must
@@ -48,7 +48,7 @@ namespace App.Claims
         private WaitDialog dimDialog;
         private SnackbarService snackBar;
 
-        public ModalDialogFacade(Lazy<IExceptionLogger> exceptionLogger, Lazy<IMainThreadDispatcher> mainThreadDispatcher)
+        public AndroidDialogService(Lazy<IExceptionLogger> exceptionLogger, Lazy<IMainThreadDispatcher> mainThreadDispatcher)
         {
             this.exceptionLogger = exceptionLogger;
             this.mainThreadDispatcher = mainThreadDispatcher;

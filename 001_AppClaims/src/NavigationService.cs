@@ -13,7 +13,7 @@ namespace App.Claims
     /// <summary>
     /// Handle the android UI Navigation.
     /// </summary>
-    public class NavigationService : IParameterStore, IBackstackNavigationService, INavigationService
+    public class StepNavigator : IParameterStore, IBackstackNavigationService, INavigationService
     {
         /// <summary>
         /// Intent part keys.
@@ -63,7 +63,7 @@ namespace App.Claims
         /// </summary>
         /// <param name="appLockService">App lock service Lazy.</param>
         /// <param name="logger">Logger Lazy.</param>
-        public NavigationService(
+        public StepNavigator(
             Lazy<IAppLockService> appLockService,
             Lazy<IExceptionLogger> logger)
         {
@@ -268,7 +268,7 @@ namespace App.Claims
         }
 
         /// <inheritdoc />
-        public void RegisterPageType(string pageKey, Type viewType)
+        public void RegisterRoute(string pageKey, Type viewType)
         {
             lock (this.viewRegistrations)
             {

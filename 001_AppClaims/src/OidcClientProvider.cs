@@ -13,11 +13,11 @@ namespace App.Claims
     internal sealed class OidcClientProvider : IOidcClientProvider
     {
         private readonly Lazy<IRemoteConfiguration> configurationService;
-        private readonly Lazy<IOidcHttpClientFactory> httpClientFactory;
+        private readonly Lazy<IOidcHttpClientProvider> httpClientFactory;
 
         public OidcClientProvider(
             Lazy<IRemoteConfiguration> configurationService,
-            Lazy<IOidcHttpClientFactory> httpClientFactory)
+            Lazy<IOidcHttpClientProvider> httpClientFactory)
         {
             this.configurationService = configurationService;
             this.httpClientFactory = httpClientFactory;

@@ -13,7 +13,7 @@ namespace App.Claims
     /// converted to text with the invariant culture, so they read back the same whatever the device
     /// locale.
     /// </summary>
-    internal sealed class PreferenceStore : IAppPreferences, IPreferenceStore, IDisposable
+    internal sealed class PreferenceStore : IEventPublisher, IPreferenceStore, IDisposable
     {
         /// <summary>
         /// File name of the preferences store. Changing it points the app at a new, empty file, and

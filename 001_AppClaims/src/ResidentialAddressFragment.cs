@@ -172,7 +172,7 @@ namespace App.Claims
             this.Activity.SetResult(Result.Ok);
             // ReorderToFront brings the existing claim activity forward instead of stacking a new
             // copy.
-            var intent = new Intent(this.Activity, typeof(ClaimActivity));
+            var intent = new Intent(this.Activity, typeof(ContactsActivity));
             intent.AddFlags(ActivityFlags.ReorderToFront);
             this.StartActivity(intent);
             this.Activity.SupportFragmentManager.PopBackStack();

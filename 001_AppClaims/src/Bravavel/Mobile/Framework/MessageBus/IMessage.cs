@@ -1,0 +1,6 @@
+namespace Bravavel.Mobile.Framework.MessageBus
+{
+    public interface IMessage
+    {
+    }
+}

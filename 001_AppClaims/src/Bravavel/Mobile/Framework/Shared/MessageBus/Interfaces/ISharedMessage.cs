@@ -1,0 +1,6 @@
+namespace Bravavel.Mobile.Framework.Shared.MessageBus.Interfaces
+{
+    public interface ISharedMessage
+    {
+    }
+}

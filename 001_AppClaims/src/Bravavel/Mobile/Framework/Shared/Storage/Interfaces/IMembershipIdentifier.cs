@@ -1,0 +1,8 @@
+using System;
+
+namespace Bravavel.Mobile.Framework.Shared.Storage.Interfaces
+{
+    public interface IMembershipIdentifier : IEquatable<IMembershipIdentifier>
+    {
+    }
+}

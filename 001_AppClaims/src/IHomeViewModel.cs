@@ -1,0 +1,9 @@
+namespace App.Claims
+{
+    public interface IHomeViewModel
+    {
+        HomeScreenItem HomeScreenItem { get; }
+
+        bool IsVisible { get; }
+    }
+}

@@ -1,0 +1,11 @@
+using System.Net.Http;
+using System.Threading.Tasks;
+using Polly;
+
+namespace App.Claims
+{
+    internal interface IRetryPolicyFactory
+    {
+        Task<IAsyncPolicy<HttpResponseMessage>> CreateAsync();
+    }
+}

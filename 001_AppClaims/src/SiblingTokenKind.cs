@@ -1,0 +1,10 @@
+namespace App.Claims
+{
+    internal enum SiblingTokenKind
+    {
+        Primary,
+        Secondary,
+        Tertiary,
+        Loyalty = Tertiary,
+    }
+}
