@@ -27,7 +27,7 @@ namespace App.Claims
         /// <param name="previousDataContext">The previous data context.</param>
         /// <typeparam name="TGetter">The type of getter value.</typeparam>
         /// <returns>The binding information <see cref="Binding{TGetter,TSetter}"/>.</returns>
-        public static Binding<TGetter, TGetter> BindProperty<TGetter>(
+        public static Binding3<TGetter, TGetter> BindProperty<TGetter>(
             this object @this,
             Expression<Func<TGetter>> getter,
             ListStyle mode = ListStyle.First,
@@ -36,7 +36,7 @@ namespace App.Claims
         {
             // Getter and setter share one type, and no setter expression is passed, so this builds
             // a one-way binding.
-            return new Binding<TGetter, TGetter>(@this, getter, null, null, mode, dataContext, previousDataContext);
+            return new Binding3<TGetter, TGetter>(@this, getter, null, null, mode, dataContext, previousDataContext);
         }
 
         /// <summary>
@@ -51,7 +51,7 @@ namespace App.Claims
         /// <typeparam name="TGetter">The type of binding getter.</typeparam>
         /// <typeparam name="TSetter">The type of binding setter.</typeparam>
         /// <returns>The binding information <see cref="Binding{TGetter,TSetter}"/>.</returns>
-        public static Binding<TGetter, TSetter> BindPropertyPair<TGetter, TSetter>(
+        public static Binding3<TGetter, TSetter> BindPropertyPair<TGetter, TSetter>(
             this object @this,
             Expression<Func<TGetter>> getter,
             Expression<Func<TSetter>> setter = null,
@@ -61,7 +61,7 @@ namespace App.Claims
         {
             // The setter may be null, in which case this also acts as a one-way binding with
             // distinct getter and setter types.
-            return new Binding<TGetter, TSetter>(
+            return new Binding3<TGetter, TSetter>(
                 @this,
                 getter,
                 null,

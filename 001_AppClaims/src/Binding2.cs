@@ -1,0 +1,10 @@
+namespace App.Claims
+{
+    /// <summary>
+    /// A binding between a source property and a view; Detach stops it.
+    /// </summary>
+    public abstract class Binding2
+    {
+        public abstract void Detach();
+    }
+}
