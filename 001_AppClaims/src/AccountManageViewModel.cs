@@ -6,7 +6,7 @@ namespace App.Claims
     using Android.Text;
     using Android.Views;
     using AndroidX.RecyclerView.Widget;
-    using Bravavel.Mobile.GarvaRel.Core.Services.AccountManagement;
+    using Bravavel.Mobile.MyBravavel.Core.Services.AccountManagement;
     using CommunityToolkit.Mvvm.Input;
 
     /// <summary>

@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using System.Threading.Tasks;
 using Bravavel.Mobile.Framework.Shared.Diagnostics.Interfaces;
 using Bravavel.Mobile.Framework.Shared.MessageBus.Interfaces;
-using Bravavel.Mobile.GarvaRel.Core.Services.AccountManagement;
+using Bravavel.Mobile.MyBravavel.Core.Services.AccountManagement;
 using CommunityToolkit.Mvvm.Input;
 
 namespace App.Claims

@@ -7,10 +7,10 @@ namespace App.Claims
     using Bravavel.Mobile.Framework.Shared.Diagnostics.Interfaces;
     using Bravavel.Mobile.Framework.Shared.MessageBus.Interfaces;
     using Bravavel.Mobile.Framework.Shared.Storage.Interfaces;
-    using Bravavel.Mobile.GarvaRel.Core.Model.Auth;
+    using Bravavel.Mobile.MyBravavel.Core.Model.Auth;
     using Bravavel.Mobile.GarvaRel.Core.OidcProvider;
     using Bravavel.Mobile.GarvaRel.Core.Resources;
-    using Bravavel.Mobile.GarvaRel.Core.Services.AccountManagement;
+    using Bravavel.Mobile.MyBravavel.Core.Services.AccountManagement;
     using IdentityModel.OidcClient;
     using Newtonsoft.Json;
 

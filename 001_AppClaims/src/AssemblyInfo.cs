@@ -2,9 +2,9 @@ using System;
 using System.Collections.Generic;
 using System.Threading.Tasks;
 using Bravavel.Mobile.Framework.Shared.Storage.Interfaces;
-using Bravavel.Mobile.GarvaRel.Core.Networking.Interfaces;
-using Bravavel.Mobile.GarvaRel.Core.Networking.Models.PushNotifications;
-using Bravavel.Mobile.GarvaRel.Core.Services.DeviceCapabilities;
+using Bravavel.Mobile.MyBravavel.Core.Networking.Interfaces;
+using Bravavel.Mobile.MyBravavel.Core.Networking.Models.PushNotifications;
+using Bravavel.Mobile.MyBravavel.Core.Services.DeviceCapabilities;
 using Newtonsoft.Json;
 
 namespace App.Claims

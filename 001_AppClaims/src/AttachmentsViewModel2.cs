@@ -8,10 +8,10 @@ using System.Threading;
 using System.Threading.Tasks;
 using Bravavel.Mobile.Framework.Shared.Diagnostics.Interfaces;
 using Bravavel.Mobile.GarvaRel.Core.Extensions;
-using Bravavel.Mobile.GarvaRel.Core.Messages;
+using Bravavel.Mobile.MyBravavel.Core.Messages;
 using Bravavel.Mobile.GarvaRel.Core.Resources;
-using Bravavel.Mobile.GarvaRel.Core.Services.Configuration;
-using Bravavel.Mobile.GarvaRel.Core.Services.FileProvider;
+using Bravavel.Mobile.MyBravavel.Core.Services.Configuration;
+using Bravavel.Mobile.MyBravavel.Core.Services.FileProvider;
 using CommunityToolkit.Mvvm.Input;
 
 namespace App.Claims

@@ -4,8 +4,8 @@ namespace App.Claims
     using System.Linq;
     using System.Threading;
     using System.Threading.Tasks;
-    using Bravavel.Mobile.GarvaRel.Core.Networking.Models.Membership;
-    using Bravavel.Mobile.GarvaRel.Core.Services.Configuration;
+    using Bravavel.Mobile.MyBravavel.Core.Networking.Models.Membership;
+    using Bravavel.Mobile.MyBravavel.Core.Services.Configuration;
 
     internal sealed partial class AuthenticationService : ILogoutService, IAuthenticationService
     {

@@ -1,5 +1,5 @@
 using System.Linq;
-using Bravavel.Mobile.GarvaRel.Core.Networking.Models.Claim;
+using Bravavel.Mobile.MyBravavel.Core.Networking.Models.Claim;
 
 namespace App.Claims
 {

@@ -2,7 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using Bravavel.Mobile.GarvaRel.Core.Extensions;
-using Bravavel.Mobile.GarvaRel.Core.Networking.Models.Claim;
+using Bravavel.Mobile.MyBravavel.Core.Networking.Models.Claim;
 
 namespace App.Claims
 {

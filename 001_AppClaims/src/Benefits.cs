@@ -1,5 +1,5 @@
 using System.Collections.Generic;
-using Bravavel.Mobile.GarvaRel.Core.Networking.Models.Person;
+using Bravavel.Mobile.MyBravavel.Core.Networking.Models.Person;
 using Newtonsoft.Json;
 
 namespace App.Claims

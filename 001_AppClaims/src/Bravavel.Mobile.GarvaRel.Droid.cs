@@ -8,7 +8,7 @@ using Android.Graphics.Drawables;
 using Android.Runtime;
 using AndroidX.Core.Content;
 using Autofac;
-using Bravavel.Mobile.GarvaRel.Core.Services.FileProvider;
+using Bravavel.Mobile.MyBravavel.Core.Services.FileProvider;
 using File = System.IO.File;
 
 namespace App.Claims;

@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using System.Collections.Specialized;
 using System.Linq;
 using System.Threading.Tasks;
-using Bravavel.Mobile.GarvaRel.Core.Model;
+using Bravavel.Mobile.MyBravavel.Core.Model;
 namespace App.Claims
 {
     public partial class HomeCoverViewModel : DeactivatableBase, IClaimServiceSelectionView, IAccountSessionService

@@ -13,7 +13,7 @@ namespace App.Claims
     using Bravavel.Mobile.GarvaRel.Core.Monitoring.Interfaces;
     using Bravavel.Mobile.GarvaRel.Core.Networking.Errors;
     using Bravavel.Mobile.GarvaRel.Core.Networking.Exceptions;
-    using Bravavel.Mobile.GarvaRel.Core.Networking.Models.Payment;
+    using Bravavel.Mobile.MyBravavel.Core.Networking.Models.Payment;
     using Bravavel.Mobile.GarvaRel.Core.Providers.Payment.Interfaces;
     using Bravavel.Mobile.GarvaRel.Core.Shared.Messages.NotificationCenter;
     using Bravavel.Mobile.GarvaRel.Core.Shared.Providers.Busy.Interfaces;

@@ -7,10 +7,10 @@ using System.IO;
 using System.Linq;
 using System.Threading;
 using System.Threading.Tasks;
-using Bravavel.Mobile.GarvaRel.Core.Messages;
+using Bravavel.Mobile.MyBravavel.Core.Messages;
 using Bravavel.Mobile.GarvaRel.Core.Resources;
-using Bravavel.Mobile.GarvaRel.Core.Services.Configuration;
-using Bravavel.Mobile.GarvaRel.Core.Services.FileProvider;
+using Bravavel.Mobile.MyBravavel.Core.Services.Configuration;
+using Bravavel.Mobile.MyBravavel.Core.Services.FileProvider;
 
 namespace App.Claims;
 

@@ -4,7 +4,7 @@ using System.Collections.ObjectModel;
 using System.Linq;
 using System.Threading;
 using System.Threading.Tasks;
-using Bravavel.Mobile.GarvaRel.Core.Networking.Models.Claim;
+using Bravavel.Mobile.MyBravavel.Core.Networking.Models.Claim;
 using Bravavel.Mobile.GarvaRel.Core.Resources;
 
 namespace App.Claims

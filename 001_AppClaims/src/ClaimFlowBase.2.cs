@@ -7,8 +7,8 @@ using System.Threading;
 using System.Threading.Tasks;
 using Bravavel.Mobile.Framework.Shared.Diagnostics.Interfaces;
 using Bravavel.Mobile.Framework.Shared.MessageBus.Interfaces;
-using Bravavel.Mobile.GarvaRel.Core.Services.Claims;
-using Bravavel.Mobile.GarvaRel.Core.ViewModels.Claims.Flows;
+using Bravavel.Mobile.MyBravavel.Core.Services.Claims;
+using Bravavel.Mobile.MyBravavel.Core.ViewModels.Claims.Flows;
 
 namespace App.Claims
 {

@@ -4,11 +4,11 @@ using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.Linq;
 using System.Threading.Tasks;
-using Bravavel.Mobile.GarvaRel.Core.Networking.Interfaces;
-using Bravavel.Mobile.GarvaRel.Core.Networking.Models.Claim;
-using Bravavel.Mobile.GarvaRel.Core.Services.Configuration;
-using Bravavel.Mobile.GarvaRel.Core.ViewModels.Claims.Flows;
-using Bravavel.Mobile.GarvaRel.Core.ViewModels.Claims.Steps;
+using Bravavel.Mobile.MyBravavel.Core.Networking.Interfaces;
+using Bravavel.Mobile.MyBravavel.Core.Networking.Models.Claim;
+using Bravavel.Mobile.MyBravavel.Core.Services.Configuration;
+using Bravavel.Mobile.MyBravavel.Core.ViewModels.Claims.Flows;
+using Bravavel.Mobile.MyBravavel.Core.ViewModels.Claims.Steps;
 using CommunityToolkit.Mvvm.Messaging;
 using Newtonsoft.Json;
 

@@ -16,7 +16,7 @@ namespace App.Claims
     using AndroidX.Core.Widget;
     using AndroidX.RecyclerView.Widget;
     using Autofac;
-    using Bravavel.Mobile.GarvaRel.Core.ViewModels;
+    using Bravavel.Mobile.MyBravavel.Core.ViewModels;
     using Google.Android.Material.AppBar;
     using Newtonsoft.Json;
     using Toolbar = AndroidX.AppCompat.Widget.Toolbar;

@@ -15,7 +15,7 @@ namespace App.Claims
     using Bravavel.Mobile.GarvaRel.Core.Networking.Models;
     using Bravavel.Mobile.GarvaRel.Core.Resources;
     using Bravavel.Mobile.GarvaRel.Core.Services;
-    using Bravavel.Mobile.GarvaRel.Core.Services.Claims;
+    using Bravavel.Mobile.MyBravavel.Core.Services.Claims;
     using Bravavel.Mobile.GarvaRel.HealthHub.ViewModels;
     using Bravavel.Mobile.GarvaRel.Messages;
     using Bravavel.Mobile.GarvaRel.ViewModels;

@@ -4,7 +4,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Threading.Tasks;
-using Bravavel.Mobile.GarvaRel.Core.Networking.Models.Person;
+using Bravavel.Mobile.MyBravavel.Core.Networking.Models.Person;
 using Bravavel.Mobile.GarvaRel.Core.Resources;
 using CommunityToolkit.Mvvm.Input;
 using Refit;

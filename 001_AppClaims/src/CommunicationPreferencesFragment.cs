@@ -15,7 +15,7 @@ namespace App.Claims
     using Bravavel.Mobile.GarvaRel.Droid.Helpers;
     using System;
     using System.Linq;
-    using Bravavel.Mobile.GarvaRel.Core.Networking.Models.Person;
+    using Bravavel.Mobile.MyBravavel.Core.Networking.Models.Person;
     using Toolbar = AndroidX.AppCompat.Widget.Toolbar;
 
     public class CommunicationPreferencesFragment : ViewModelFragment2<CommsPreferencesViewModel>, View.IOnClickListener, AppBarLayout.IOnOffsetChangedListener

@@ -1,5 +1,5 @@
-using Bravavel.Mobile.GarvaRel.Core.Networking.Interfaces;
-using Bravavel.Mobile.GarvaRel.Core.Networking.Models.Membership;
+using Bravavel.Mobile.MyBravavel.Core.Networking.Interfaces;
+using Bravavel.Mobile.MyBravavel.Core.Networking.Models.Membership;
 using CommunityToolkit.Mvvm.Messaging;
 using System;
 using System.Collections.Generic;

@@ -4,7 +4,7 @@ using Android.App;
 using Android.OS;
 using Android.Views;
 using Autofac;
-using Bravavel.Mobile.GarvaRel.Core.ViewModels.Claims.Steps;
+using Bravavel.Mobile.MyBravavel.Core.ViewModels.Claims.Steps;
 using CommunityToolkit.Mvvm.Messaging;
 using IdentityModel.OidcClient.Browser;
 

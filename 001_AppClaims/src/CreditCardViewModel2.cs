@@ -2,7 +2,7 @@ namespace App.Claims;
 
 using Bravavel.Mobile.GarvaRel.Core;
 using Bravavel.Mobile.GarvaRel.Core.NavigationService;
-using Bravavel.Mobile.GarvaRel.Core.Networking.Models.Payment;
+using Bravavel.Mobile.MyBravavel.Core.Networking.Models.Payment;
 using Bravavel.Mobile.GarvaRel.Core.Resources;
 using Bravavel.Mobile.GarvaRel.Core.Utilities;
 using Bravavel.Mobile.GarvaRel.Core.Utilities.Storage;

@@ -6,8 +6,8 @@ using System.Threading.Tasks;
 using Bravavel.Mobile.Framework.Shared.Diagnostics.Interfaces;
 using Bravavel.Mobile.Framework.Shared.MessageBus.Interfaces;
 using Bravavel.Mobile.Framework.Shared.Storage.Interfaces;
-using Bravavel.Mobile.GarvaRel.Core.Networking.Interfaces;
-using Bravavel.Mobile.GarvaRel.Core.Networking.Models.Person;
+using Bravavel.Mobile.MyBravavel.Core.Networking.Interfaces;
+using Bravavel.Mobile.MyBravavel.Core.Networking.Models.Person;
 using Newtonsoft.Json;
 
 namespace App.Claims;

@@ -1,5 +1,5 @@
 using System.Diagnostics;
-using Bravavel.Mobile.GarvaRel.Core.Networking.Models.Oshc;
+using Bravavel.Mobile.MyBravavel.Core.Networking.Models.Oshc;
 using Newtonsoft.Json;
 namespace App.Claims;
 

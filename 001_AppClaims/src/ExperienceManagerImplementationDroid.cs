@@ -5,8 +5,8 @@ using Obvetra.Digital.Mobilesdk;
 using WeakEvent;
 using Microsoft.Maui.ApplicationModel;
 using Newtonsoft.Json;
-using Bravavel.Mobile.GarvaRel.Core.Networking.Interfaces;
-using Bravavel.Mobile.GarvaRel.Core.Services.Configuration;
+using Bravavel.Mobile.MyBravavel.Core.Networking.Interfaces;
+using Bravavel.Mobile.MyBravavel.Core.Services.Configuration;
 using System.Threading.Tasks;
 using System.Runtime.CompilerServices;
 

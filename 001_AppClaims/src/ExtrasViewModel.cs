@@ -11,9 +11,9 @@ namespace App.Claims
     using Bravavel.Mobile.GarvaRel.Core.Maui.Navigation;
     using Bravavel.Mobile.GarvaRel.Core.Maui.Services;
     using Bravavel.Mobile.GarvaRel.Core.Maui.Services.Data;
-    using Bravavel.Mobile.GarvaRel.Core.Networking.Models.Claim;
+    using Bravavel.Mobile.MyBravavel.Core.Networking.Models.Claim;
     using Bravavel.Mobile.GarvaRel.Core.Resources;
-    using Bravavel.Mobile.GarvaRel.Core.Services.Configuration;
+    using Bravavel.Mobile.MyBravavel.Core.Services.Configuration;
     using CommunityToolkit.Mvvm.Input;
     using CommunityToolkit.Mvvm.Messaging;
     using Newtonsoft.Json;

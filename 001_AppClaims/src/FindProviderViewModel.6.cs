@@ -4,7 +4,7 @@ using System.Linq;
 using System.Threading;
 using System.Threading.Tasks;
 using Bravavel.Mobile.GarvaRel.Core.Common;
-using Bravavel.Mobile.GarvaRel.Core.Model;
+using Bravavel.Mobile.MyBravavel.Core.Model;
 using Resource = Bravavel.Mobile.GarvaRel.Core.Resources.AppResources;
 
 namespace App.Claims

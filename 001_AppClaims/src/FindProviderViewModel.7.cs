@@ -8,16 +8,16 @@ namespace App.Claims
     using System.Linq;
     using System.Threading;
     using System.Threading.Tasks;
-    using Bravavel.Mobile.GarvaRel.Core.Model;
+    using Bravavel.Mobile.MyBravavel.Core.Model;
     using Bravavel.Mobile.GarvaRel.Core.Resources;
     using Bravavel.Mobile.GarvaRel.Core.Services;
     using Bravavel.Mobile.GarvaRel.Core.Services.AWS;
-    using Bravavel.Mobile.GarvaRel.Core.Services.Configuration;
-    using Bravavel.Mobile.GarvaRel.Core.Services.DeviceCapabilities;
+    using Bravavel.Mobile.MyBravavel.Core.Services.Configuration;
+    using Bravavel.Mobile.MyBravavel.Core.Services.DeviceCapabilities;
     using Bravavel.Mobile.GarvaRel.Core.Services.Errors;
     using Bravavel.Mobile.GarvaRel.Core.Services.Storage;
-    using Bravavel.Mobile.GarvaRel.Core.ViewModels;
-    using Bravavel.Mobile.GarvaRel.Core.ViewModels.FindProvider;
+    using Bravavel.Mobile.MyBravavel.Core.ViewModels;
+    using Bravavel.Mobile.MyBravavel.Core.ViewModels.FindProvider;
     using Refit;
     #endregion
 

@@ -11,7 +11,7 @@ using AndroidX.AppCompat.Widget;
 using AndroidX.Core.Content;
 using AndroidX.RecyclerView.Widget;
 using AndroidX.SwipeRefreshLayout.Widget;
-using Bravavel.Mobile.GarvaRel.Core.Services.Claims;
+using Bravavel.Mobile.MyBravavel.Core.Services.Claims;
 using Bravavel.Mobile.GarvaRel.Droid;
 using Google.Android.Material.AppBar;
 using static Android.Views.View;

@@ -3,9 +3,9 @@ using System.Collections.Generic;
 using System.ComponentModel;
 using System.Linq;
 using System.Threading.Tasks;
-using Bravavel.Mobile.GarvaRel.Core.Networking.Models.Membership;
+using Bravavel.Mobile.MyBravavel.Core.Networking.Models.Membership;
 using Bravavel.Mobile.GarvaRel.Core.Resources;
-using Bravavel.Mobile.GarvaRel.Core.Services.NearestBravavelCentre;
+using Bravavel.Mobile.MyBravavel.Core.Services.NearestBravavelCentre;
 using CommunityToolkit.Mvvm.Messaging;
 
 namespace App.Claims

@@ -32,7 +32,7 @@ namespace App.Claims
 
         List<PersonDetails> MembersWithClaimsAuthorityFor { get; }
 
-        List<AuthorizedClaimant> MembersAuthorizedToClaimFor { get; }
+        List<CoveredPerson> MembersAuthorizedToClaimFor { get; }
 
         bool IsContributorOrPartnerWithOnlineAuthority { get; }
 

@@ -1,4 +1,4 @@
-using Bravavel.Mobile.GarvaRel.Core.Networking.Interfaces;
+using Bravavel.Mobile.MyBravavel.Core.Networking.Interfaces;
 
 namespace App.Claims;
 

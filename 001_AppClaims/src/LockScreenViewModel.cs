@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using System.Diagnostics.CodeAnalysis;
 using System.Threading;
 using System.Threading.Tasks;
-using Bravavel.Mobile.GarvaRel.Core.Networking.Models.Membership;
+using Bravavel.Mobile.MyBravavel.Core.Networking.Models.Membership;
 using Bravavel.Mobile.GarvaRel.Core.Resources;
 using CommunityToolkit.Mvvm.Input;
 using CommunityToolkit.Mvvm.Messaging;

@@ -4,8 +4,8 @@ using System.Linq;
 using System.Threading.Tasks;
 using Bravavel.Mobile.Extensions;
 using Bravavel.Mobile.Framework.Shared.MessageBus.Interfaces;
-using Bravavel.Mobile.GarvaRel.Core.Networking.Models.Claim;
-using Bravavel.Mobile.GarvaRel.Core.Networking.Models.Membership;
+using Bravavel.Mobile.MyBravavel.Core.Networking.Models.Claim;
+using Bravavel.Mobile.MyBravavel.Core.Networking.Models.Membership;
 using Bravavel.Mobile.GarvaRel.Core.Shared.Constants;
 using Bravavel.Mobile.GarvaRel.Droid.Features.ServiceLocator;
 

@@ -2,7 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Threading;
 using System.Threading.Tasks;
-using Bravavel.Mobile.GarvaRel.Core.Networking.Interfaces;
+using Bravavel.Mobile.MyBravavel.Core.Networking.Interfaces;
 
 namespace App.Claims
 {

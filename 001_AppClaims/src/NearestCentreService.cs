@@ -4,9 +4,9 @@ using System.Threading;
 using System.Threading.Tasks;
 using Bravavel.Mobile.Framework.Shared.MessageBus.Interfaces;
 using Bravavel.Mobile.Framework.Shared.Storage.Interfaces;
-using Bravavel.Mobile.GarvaRel.Core.Networking.Interfaces;
-using Bravavel.Mobile.GarvaRel.Core.Services.DeviceCapabilities;
-using Bravavel.Mobile.GarvaRel.Core.Services.NearestBravavelCentre;
+using Bravavel.Mobile.MyBravavel.Core.Networking.Interfaces;
+using Bravavel.Mobile.MyBravavel.Core.Services.DeviceCapabilities;
+using Bravavel.Mobile.MyBravavel.Core.Services.NearestBravavelCentre;
 
 namespace App.Claims
 {

@@ -1,5 +1,5 @@
 using System;
-using Bravavel.Mobile.GarvaRel.Core.Networking.Models.Membership;
+using Bravavel.Mobile.MyBravavel.Core.Networking.Models.Membership;
 using Newtonsoft.Json;
 
 namespace App.Claims

@@ -2,8 +2,8 @@ namespace App.Claims
 {
     using System;
     using System.Threading.Tasks;
-    using Bravavel.Mobile.GarvaRel.Core.Networking.Models.Membership;
-    using Bravavel.Mobile.GarvaRel.Core.Networking.Models.Payment;
+    using Bravavel.Mobile.MyBravavel.Core.Networking.Models.Membership;
+    using Bravavel.Mobile.MyBravavel.Core.Networking.Models.Payment;
     using Bravavel.Mobile.GarvaRel.Core.Resources;
     internal sealed partial class PaymentArrearsService : CoverMembershipService, IDisposable
     {

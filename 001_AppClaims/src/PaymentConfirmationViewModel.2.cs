@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using System.Threading.Tasks;
 using Bravavel.Mobile.Framework.Shared.MessageBus.Interfaces;
 using Bravavel.Mobile.GarvaRel.Core.Resources;
-using Bravavel.Mobile.GarvaRel.Core.Networking.Models.Claim;
+using Bravavel.Mobile.MyBravavel.Core.Networking.Models.Claim;
 using CommunityToolkit.Mvvm.Input;
 
 namespace App.Claims

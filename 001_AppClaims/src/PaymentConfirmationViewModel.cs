@@ -1,7 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Threading.Tasks;
-using Bravavel.Mobile.GarvaRel.Core.Networking.Models.Claim;
+using Bravavel.Mobile.MyBravavel.Core.Networking.Models.Claim;
 using Bravavel.Mobile.GarvaRel.Core.Resources;
 using CommunityToolkit.Mvvm.Input;
 using CommunityToolkit.Mvvm.Messaging;

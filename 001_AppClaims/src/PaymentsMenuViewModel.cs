@@ -4,9 +4,9 @@ using System;
 using System.Collections.Generic;
 using System.Threading;
 using System.Threading.Tasks;
-using Bravavel.Mobile.GarvaRel.Core.Model;
-using Bravavel.Mobile.GarvaRel.Core.Networking.Models.Membership;
-using Bravavel.Mobile.GarvaRel.Core.Networking.Models.Payment;
+using Bravavel.Mobile.MyBravavel.Core.Model;
+using Bravavel.Mobile.MyBravavel.Core.Networking.Models.Membership;
+using Bravavel.Mobile.MyBravavel.Core.Networking.Models.Payment;
 using Bravavel.Mobile.GarvaRel.Core.Resources;
 using CommunityToolkit.Mvvm.Messaging;
 

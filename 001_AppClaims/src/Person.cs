@@ -5,9 +5,9 @@ using Newtonsoft.Json;
 using Bravavel.Mobile.MyBravavel.Core.Networking.Models.Membership;
 
 /// <summary>
-/// Person class.
+/// CoveredPerson class.
 /// </summary>
-public sealed class Person : IEquatable<Person?>
+public sealed class CoveredPerson : IEquatable<CoveredPerson?>
 {
     /// <summary>
     /// Marker first name, matched ignoring case. When FirstName equals it, the display and greeting
@@ -59,7 +59,7 @@ public sealed class Person : IEquatable<Person?>
     public RelationType? Relation { get; set; }
 
     /// <summary>
-    /// Gets or sets a value indicating whether the Person is an online authority for a cover.
+    /// Gets or sets a value indicating whether the CoveredPerson is an online authority for a cover.
     /// </summary>
     [JsonProperty(PropertyName = "onlineAuthority")]
     public bool? OnlineAuthority { get; set; }
@@ -108,7 +108,7 @@ public sealed class Person : IEquatable<Person?>
     }
 
     /// <inheritdoc/>
-    public bool Equals(Person? other)
+    public bool Equals(CoveredPerson? other)
     {
         if (other == null)
             return false;
@@ -136,7 +136,7 @@ public sealed class Person : IEquatable<Person?>
         if (ReferenceEquals(this, obj))
             return true;
 
-        return this.Equals((Person)obj);
+        return this.Equals((CoveredPerson)obj);
     }
 
     /// <inheritdoc/>

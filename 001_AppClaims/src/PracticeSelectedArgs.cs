@@ -1,7 +1,7 @@
 namespace App.Claims
 {
     using System.Collections.Generic;
-    using Bravavel.Mobile.GarvaRel.Core.Model;
+    using Bravavel.Mobile.MyBravavel.Core.Model;
 
     public sealed class PracticeSelectedArgs : System.EventArgs
     {

@@ -2,7 +2,7 @@ namespace App.Claims
 {
     #region Usings
     using Bravavel.Mobile.GarvaRel.Core.Resources;
-    using Bravavel.Mobile.GarvaRel.Core.ViewModels.FindProvider;
+    using Bravavel.Mobile.MyBravavel.Core.ViewModels.FindProvider;
     #endregion
 
     internal static class ProviderCategoryHelper

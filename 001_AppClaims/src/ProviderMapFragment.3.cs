@@ -4,8 +4,8 @@ using System.Collections.Specialized;
 using System.Runtime.CompilerServices;
 using System.Threading.Tasks;
 using Android.Views;
-using Bravavel.Mobile.GarvaRel.Core.Model;
-using Bravavel.Mobile.GarvaRel.Core.Services.DeviceCapabilities;
+using Bravavel.Mobile.MyBravavel.Core.Model;
+using Bravavel.Mobile.MyBravavel.Core.Services.DeviceCapabilities;
 using GoogleMapsUtils.Android.Clustering;
 using Microsoft.Maui.ApplicationModel;
 

@@ -4,7 +4,7 @@ using System.Threading;
 using System.Threading.Tasks;
 using Bravavel.Mobile.Framework.Shared.Storage.Interfaces;
 using Bravavel.Mobile.GarvaRel.Core.Resources;
-using Bravavel.Mobile.GarvaRel.Core.Services.Configuration;
+using Bravavel.Mobile.MyBravavel.Core.Services.Configuration;
 
 namespace App.Claims
 {

@@ -4,7 +4,7 @@ using System.Collections.ObjectModel;
 using System.Linq;
 using System.Threading;
 using System.Threading.Tasks;
-using Bravavel.Mobile.GarvaRel.Core.Networking.Interfaces;
+using Bravavel.Mobile.MyBravavel.Core.Networking.Interfaces;
 using Bravavel.Mobile.GarvaRel.Core.Resources;
 using CommunityToolkit.Mvvm.Input;
 using WeakEvent;

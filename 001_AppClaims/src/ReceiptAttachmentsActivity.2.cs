@@ -19,7 +19,7 @@ using Android.Graphics;
 using System.Collections.ObjectModel;
 using Bravavel.Mobile.GarvaRel.Services.Helpers;
 using Android.Widget;
-using Bravavel.Mobile.GarvaRel.Core.Messages;
+using Bravavel.Mobile.MyBravavel.Core.Messages;
 
 namespace App.Claims
 {

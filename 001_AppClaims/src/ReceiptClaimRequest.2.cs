@@ -1,4 +1,4 @@
-using Bravavel.Mobile.GarvaRel.Core.Networking.Models.Claim;
+using Bravavel.Mobile.MyBravavel.Core.Networking.Models.Claim;
 using Newtonsoft.Json;
 
 namespace App.Claims;

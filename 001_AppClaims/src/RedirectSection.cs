@@ -1,5 +1,5 @@
 using System.Collections.ObjectModel;
-using Bravavel.Mobile.GarvaRel.Core.Model;
+using Bravavel.Mobile.MyBravavel.Core.Model;
 
 namespace App.Claims
 {

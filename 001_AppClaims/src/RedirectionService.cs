@@ -9,7 +9,7 @@ using System.Threading.Tasks;
 using Bravavel.Mobile.Framework.Shared.Diagnostics.Interfaces;
 using Bravavel.Mobile.Framework.Shared.MessageBus.Interfaces;
 using Bravavel.Mobile.Framework.Shared.Storage.Interfaces;
-using Bravavel.Mobile.GarvaRel.Core.Services.Configuration;
+using Bravavel.Mobile.MyBravavel.Core.Services.Configuration;
 using Newtonsoft.Json;
 
 /// <summary>

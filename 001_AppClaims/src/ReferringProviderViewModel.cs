@@ -6,9 +6,9 @@ namespace App.Claims
     using System.Linq;
     using System.Threading;
     using System.Threading.Tasks;
-    using Bravavel.Mobile.GarvaRel.Core.Networking.Interfaces;
+    using Bravavel.Mobile.MyBravavel.Core.Networking.Interfaces;
     using Bravavel.Mobile.GarvaRel.Core.Resources;
-    using Bravavel.Mobile.GarvaRel.Core.Services.Configuration;
+    using Bravavel.Mobile.MyBravavel.Core.Services.Configuration;
     using CommunityToolkit.Mvvm.Input;
     using WeakEvent;
 

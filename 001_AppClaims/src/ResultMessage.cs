@@ -1,6 +1,6 @@
 using System.Diagnostics;
 using Newtonsoft.Json;
-using Bravavel.Mobile.GarvaRel.Core.Networking.Models.Payment;
+using Bravavel.Mobile.MyBravavel.Core.Networking.Models.Payment;
 namespace App.Claims;
 
 /// <summary>

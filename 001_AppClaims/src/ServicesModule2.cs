@@ -4,8 +4,8 @@ using System.IO;
 using Autofac;
 using Autofac.Features.AttributeFilters;
 
-using Bravavel.Mobile.GarvaRel.Core.Networking.Interfaces;
-using Bravavel.Mobile.GarvaRel.Core.Services.Configuration;
+using Bravavel.Mobile.MyBravavel.Core.Networking.Interfaces;
+using Bravavel.Mobile.MyBravavel.Core.Services.Configuration;
 
 using CommunityToolkit.Mvvm.Messaging;
 

@@ -4,7 +4,7 @@ using System.Net;
 using System.Net.Http;
 using System.Threading;
 using System.Threading.Tasks;
-using Bravavel.Mobile.GarvaRel.Core.Networking.Handlers;
+using Bravavel.Mobile.MyBravavel.Core.Networking.Handlers;
 using Refit;
 
 namespace App.Claims

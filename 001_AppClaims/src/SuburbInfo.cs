@@ -1,6 +1,6 @@
 namespace App.Claims;
 
-using Bravavel.Mobile.GarvaRel.Core.Services.DeviceCapabilities;
+using Bravavel.Mobile.MyBravavel.Core.Services.DeviceCapabilities;
 
 /// <summary>
 /// Places search Model.

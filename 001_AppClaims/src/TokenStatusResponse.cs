@@ -1,6 +1,6 @@
 namespace App.Claims
 {
-	using Bravavel.Mobile.GarvaRel.Core.Networking.Models.User;
+	using Bravavel.Mobile.MyBravavel.Core.Networking.Models.User;
 	using Newtonsoft.Json;
 
 	#pragma warning disable

@@ -4,8 +4,8 @@ using System.Linq;
 using System.Threading.Tasks;
 using Bravavel.Mobile.GarvaRel.Core.Constants;
 using Bravavel.Mobile.GarvaRel.Core.Resources;
-using Bravavel.Mobile.GarvaRel.Core.Services.Configuration;
-using Bravavel.Mobile.GarvaRel.Core.ViewModels.Claims.Steps;
+using Bravavel.Mobile.MyBravavel.Core.Services.Configuration;
+using Bravavel.Mobile.MyBravavel.Core.ViewModels.Claims.Steps;
 using Newtonsoft.Json;
 
 namespace App.Claims

@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using System.Threading;
 using System.Threading.Tasks;
 using Bravavel.Mobile.GarvaRel.Core.Resources;
-using Bravavel.Mobile.GarvaRel.Core.Services.Configuration;
+using Bravavel.Mobile.MyBravavel.Core.Services.Configuration;
 using CommunityToolkit.Mvvm.Input;
 
 namespace App.Claims

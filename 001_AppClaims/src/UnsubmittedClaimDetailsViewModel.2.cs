@@ -7,12 +7,12 @@ namespace App.Claims
     using System.Threading;
     using System.Threading.Tasks;
     using Bravavel.Mobile.Framework.Shared.MessageBus.Interfaces;
-    using Bravavel.Mobile.GarvaRel.Core.Networking.Models.Claim;
-    using Bravavel.Mobile.GarvaRel.Core.Networking.Models.Membership;
-    using Bravavel.Mobile.GarvaRel.Core.Networking.Models.Oshc;
+    using Bravavel.Mobile.MyBravavel.Core.Networking.Models.Claim;
+    using Bravavel.Mobile.MyBravavel.Core.Networking.Models.Membership;
+    using Bravavel.Mobile.MyBravavel.Core.Networking.Models.Oshc;
     using Bravavel.Mobile.GarvaRel.Core.Resources;
-    using Bravavel.Mobile.GarvaRel.Core.ViewModels.Claims;
-    using Bravavel.Mobile.GarvaRel.Core.ViewModels.Claims.Flows;
+    using Bravavel.Mobile.MyBravavel.Core.ViewModels.Claims;
+    using Bravavel.Mobile.MyBravavel.Core.ViewModels.Claims.Flows;
     using CommunityToolkit.Mvvm.Input;
 
     /// <summary>

@@ -1,5 +1,5 @@
-using Bravavel.Mobile.GarvaRel.Core.Messages;
-using Bravavel.Mobile.GarvaRel.Core.Services.FileProvider;
+using Bravavel.Mobile.MyBravavel.Core.Messages;
+using Bravavel.Mobile.MyBravavel.Core.Services.FileProvider;
 using System;
 using System.IO;
 using System.Threading;

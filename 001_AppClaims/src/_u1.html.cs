@@ -5,12 +5,12 @@ using System.Collections.ObjectModel;
 using System.Linq;
 using System.Threading;
 using System.Threading.Tasks;
-using Bravavel.Mobile.GarvaRel.Core.Networking.Interfaces;
-using Bravavel.Mobile.GarvaRel.Core.Networking.Models.Claim;
+using Bravavel.Mobile.MyBravavel.Core.Networking.Interfaces;
+using Bravavel.Mobile.MyBravavel.Core.Networking.Models.Claim;
 using Bravavel.Mobile.GarvaRel.Core.Resources;
-using Bravavel.Mobile.GarvaRel.Core.ViewModels.Claims;
-using Bravavel.Mobile.GarvaRel.Core.ViewModels.Claims.Flows;
-using Bravavel.Mobile.GarvaRel.Core.ViewModels.Claims.Steps;
+using Bravavel.Mobile.MyBravavel.Core.ViewModels.Claims;
+using Bravavel.Mobile.MyBravavel.Core.ViewModels.Claims.Flows;
+using Bravavel.Mobile.MyBravavel.Core.ViewModels.Claims.Steps;
 using CommunityToolkit.Mvvm.Messaging;
 using Newtonsoft.Json;
 namespace App.Claims
