@@ -59,7 +59,7 @@ namespace App.Claims
       this.ClearAttachments();
     }
 
-    private IEnumerable<ErrorAttachmentLog> GetErrorAttachment(ErrorReport report)
+    private IEnumerable<ErrorAttachmentLog> GetErrorAttachment(Microsoft.AppCenter.Crashes.ErrorReport report)
     {
       var logs = GetErrorAttachments();
 

@@ -90,5 +90,43 @@ namespace App.Claims
         /// Certificate pinning keys.
         /// </summary>
         public const string CertificatePinningKeys = "mybupa.pinning.keys";
+
+        public const string AesKeyKey = "mybupa.aesKeyKey";
+
+        public const string BefRefreshTokenCookie = "mybupa.befRefreshTokenCookie";
+
+        public const string BffApiRefreshToken = "mybupa.bffApiRefreshToken";
+
+        public const string CachedMemberships = "mybupa.cachedMemberships";
+
+        public const string CachedPolicySwitched = "mybupa.cachedPolicySwitched";
+
+        public const string CrashLoggerCustomAttributes = "mybupa.crashLoggerCustomAttributes";
+
+        public const string CrashLoggerDefaultAttributes = "mybupa.crashLoggerDefaultAttributes";
+
+        public const string CurrentAccountManagementActionAndResultFilePath = "mybupa.currentAccountManagementActionAndResultFilePath";
+
+        public const string ExternalLoginActionProgressCancellationToken = "mybupa.externalLoginActionProgressCancellationToken";
+
+        public const string ExtrasServiceSelectionHasDisplayed = "mybupa.extrasServiceSelectionHasDisplayed";
+
+        public const string HasSeenGPSBackgroundMessage = "mybupa.hasSeenGPSBackgroundMessage";
+
+        public const string HomeScreenDismissedPrefix = "mybupa.homeScreenDismissedPrefix";
+
+        public const string LongRunCachedMemberships = "mybupa.longRunCachedMemberships";
+
+        public const string NotClearOnLogout = "mybupa.notClearOnLogout";
+
+        public const string OIDCEnableRedirection = "mybupa.oIDCEnableRedirection";
+
+        public const string OidClaim = "mybupa.oidClaim";
+
+        public const string PendingPolicy = "mybupa.pendingPolicy";
+
+        public const string PermissionRequested = "mybupa.permissionRequested";
+
+        public const string TokenDetails = "mybupa.tokenDetails";
     }
 }

@@ -307,7 +307,7 @@ namespace App.Claims
             // caller's key followed by MembershipNumber, the NotClearOnLogout marker, Suffix and
             // the marker again. Changing this layout orphans every value already stored under the
             // old keys.
-            return bravavelMemberDeviceIdentifier == null ? null : $"{key}{bravavelMemberDeviceIdentifier.MembershipNumber}{SecureStorageKeys.NotClearOnLogout}{bravavelMemberDeviceIdentifier.Suffix}{SecureStorageKeys.NotClearOnLogout}";
+            return bravavelMemberDeviceIdentifier == null ? null : $"{key}{bravavelMemberDeviceIdentifier.MembershipNumber}{StorageKeys.NotClearOnLogout}{bravavelMemberDeviceIdentifier.Suffix}{StorageKeys.NotClearOnLogout}";
         }
     }
 }
