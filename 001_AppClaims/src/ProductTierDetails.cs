@@ -7,7 +7,7 @@ namespace App.Claims
     /// <summary>
     /// Product tier details.
     /// </summary>
-    public sealed class ProductTierDetails : ProductOption, IEquatable<ProductTierDetails>
+    public sealed class MembershipDetails : ProductOption, IEquatable<MembershipDetails>
     {
         /// <summary>
         /// Gets or Sets Product Tier.
@@ -17,7 +17,7 @@ namespace App.Claims
         public ProductTier? ProductTier { get; set; }
 
         /// <inheritdoc />
-        public bool Equals(ProductTierDetails? other)
+        public bool Equals(MembershipDetails? other)
         {
             // A null argument is never equal to an instance, so == and != can treat null
             // separately before calling this method.
@@ -58,7 +58,7 @@ namespace App.Claims
                 return false;
             }
 
-            return Equals((ProductTierDetails)obj);
+            return Equals((MembershipDetails)obj);
         }
 
         /// <inheritdoc />
@@ -70,7 +70,7 @@ namespace App.Claims
         /// <param name="left">First item.</param>
         /// <param name="right">Second item.</param>
         /// <returns>True if they are equal, false otherwise.</returns>
-        public static bool operator ==(ProductTierDetails? left, ProductTierDetails? right)
+        public static bool operator ==(MembershipDetails? left, MembershipDetails? right)
         {
             // Two null operands are equal; a null and a non-null operand never are.
             if (left is null)
@@ -87,7 +87,7 @@ namespace App.Claims
         /// <param name="left">First item.</param>
         /// <param name="right">Second item.</param>
         /// <returns>True if they are not equal, false otherwise.</returns>
-        public static bool operator !=(ProductTierDetails? left, ProductTierDetails? right)
+        public static bool operator !=(MembershipDetails? left, MembershipDetails? right)
         {
             // This mirrors operator ==: two nulls are not unequal, and one null against a non-null
             // is.

@@ -40,7 +40,7 @@ namespace App.Claims
         /// OSHC and OVC members are ranked on a different scale, the same one that uses 3 hospital
         /// bars in CoverFlagsChanged.
         /// </summary>
-        private int GetHospitalId(ProductTierDetails hospitalCover)
+        private int GetHospitalId(MembershipDetails hospitalCover)
         {
             if (hospitalCover == null)
             {
