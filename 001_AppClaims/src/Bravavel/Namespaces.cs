@@ -193,7 +193,6 @@ namespace Bravavel.Mobile.MyBravavel.PCL.Core.Constants { }
 namespace Bravavel.Mobile.MyBravavel.PCL.Core.Extensions { }
 namespace Bravavel.Mobile.MyBravavel.Resources { }
 namespace Bravavel.Mobile.MyBravavel.Services.Analytics.Interface { }
-namespace Bravavel.Mobile.MyBravavel.Services.Constants { }
 namespace Bravavel.Mobile.MyBravavel.Services.Services { }
 namespace Bravavel.Mobile.MyBravavel.Services.Services.Interface { }
 namespace Bravavel.Mobile.MyBravavel.Shared.Resx { }
