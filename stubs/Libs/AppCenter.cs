@@ -2,6 +2,19 @@
 using System;
 using System.Collections.Generic;
 
+namespace Microsoft.AppCenter
+{
+    public static class AppCenter
+    {
+        public static bool Configured { get; private set; }
+
+        public static void Start(params Type[] services)
+        {
+            Configured = true;
+        }
+    }
+}
+
 namespace Microsoft.AppCenter.Crashes
 {
     public class ErrorReport
@@ -18,9 +31,11 @@ namespace Microsoft.AppCenter.Crashes
             new ErrorAttachmentLog { Text = text, FileName = fileName };
     }
 
+    public delegate IEnumerable<ErrorAttachmentLog> GetErrorAttachmentsCallback(ErrorReport report);
+
     public static class Crashes
     {
-        public static Func<ErrorReport, IEnumerable<ErrorAttachmentLog>> GetErrorAttachments { get; set; }
+        public static GetErrorAttachmentsCallback GetErrorAttachments { get; set; }
 
         public static void TrackError(Exception exception, IDictionary<string, string> properties = null, params ErrorAttachmentLog[] attachments)
         {
