@@ -8,6 +8,7 @@ using Android.Util;
 using Android.Views;
 using Android.Widget;
 using System;
+using Path = Android.Graphics.Path;
 
 namespace App.Claims
 {

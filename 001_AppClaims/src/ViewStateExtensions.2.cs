@@ -6,7 +6,7 @@ namespace App.Claims
     /// Gone frees the view's layout space; Invisible keeps it reserved, so swapping one helper for
     /// another can shift surrounding views.
     /// </summary>
-    public static class ViewStateExtensions
+    public static partial class ViewStateExtensions
     {
         public static ViewStates ToVisibilityGoneWhenFalse(this bool boolean)
         {

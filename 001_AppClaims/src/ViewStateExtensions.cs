@@ -6,7 +6,7 @@ namespace App.Claims
     /// Gone removes a view from layout so siblings shift into its space; Invisible only hides it
     /// and keeps its space.
     /// </summary>
-    public static class ViewStateExtensions
+    public static partial class ViewStateExtensions
     {
         public static ViewStates ToGoneIfFalse(this bool value)
         {
