@@ -181,7 +181,7 @@ namespace App.Claims
             // Here no Selector is given; the adapter is set up only from the layout resource id.
             return new BindingRecyclerAdapter<TItem, TViewHolder>
             {
-                Resource = resource,
+                ItemLayoutResource = resource,
                 DataSource = @this,
                 Generator = generate,
                 Selection = select
@@ -238,7 +238,7 @@ namespace App.Claims
                 // CartItemViewHolder, and holders come from the resource id.
                 DataSource = @this,
                 Generator = generate,
-                Resource = resource,
+                ItemLayoutResource = resource,
                 Selection = select
             };
 
@@ -264,7 +264,7 @@ namespace App.Claims
             {
                 DataSource = @this,
                 Generator = generate,
-                Resource = resource,
+                ItemLayoutResource = resource,
                 Selection = select
             };
         }
@@ -288,7 +288,7 @@ namespace App.Claims
             {
                 DataSource = @this,
                 Generator = generate,
-                Resource = resource,
+                ItemLayoutResource = resource,
                 Selection = select
             };
         }
