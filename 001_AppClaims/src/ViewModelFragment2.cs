@@ -1,0 +1,96 @@
+using System;
+using Android.Content;
+using Android.Runtime;
+using Android.Views.InputMethods;
+using Autofac;
+
+namespace App.Claims
+{
+    /// <summary>
+    /// The other version's view-model fragment, joined to the running program's <see cref="BaseFragment{TViewModel}"/>:
+    /// adds bindings kept until the references are released and a page name logged on each resume.
+    /// </summary>
+    public abstract class ViewModelFragment2<TViewModel> : BaseFragment<TViewModel>
+        where TViewModel : MessengerViewModelBase
+    {
+        private readonly List<Binding2> bindings = new List<Binding2>();
+
+        protected ViewModelFragment2()
+        {
+        }
+
+        protected ViewModelFragment2(IntPtr javaReference, JniHandleOwnership transfer)
+            : base(javaReference, transfer)
+        {
+        }
+
+        protected string PageName { get; set; }
+
+        public override void OnResume()
+        {
+            base.OnResume();
+            if (!string.IsNullOrEmpty(this.PageName))
+            {
+                ContainerBootstrap.Container.Resolve<IAnalyticsService>().LogEvent(this.PageName, null, true, false, null);
+            }
+        }
+
+        protected void AddBinding(Binding2 binding)
+        {
+            this.bindings.Add(binding);
+        }
+
+        protected void HideKeyboard()
+        {
+            var inputMethodManager = this.Activity?.GetSystemService(Context.InputMethodService) as InputMethodManager;
+            var currentFocus = this.Activity?.CurrentFocus;
+            if (inputMethodManager != null && currentFocus != null)
+            {
+                inputMethodManager.HideSoftInputFromWindow(currentFocus.WindowToken, HideSoftInputFlags.None);
+            }
+        }
+
+        protected override void ReleaseAndroidReferences()
+        {
+            foreach (Binding2 binding in this.bindings)
+            {
+                binding.Detach();
+            }
+
+            this.bindings.Clear();
+            base.ReleaseAndroidReferences();
+        }
+    }
+
+    /// <summary>
+    /// Another name of the other version for <see cref="ViewModelFragment2{TViewModel}"/>.
+    /// </summary>
+    public abstract class ViewModelFragment3<TViewModel> : ViewModelFragment2<TViewModel>
+        where TViewModel : MessengerViewModelBase
+    {
+        protected ViewModelFragment3()
+        {
+        }
+
+        protected ViewModelFragment3(IntPtr javaReference, JniHandleOwnership transfer)
+            : base(javaReference, transfer)
+        {
+        }
+    }
+
+    /// <summary>
+    /// Another name of the other version for <see cref="ViewModelFragment2{TViewModel}"/>.
+    /// </summary>
+    public abstract class ViewModelFragment<TViewModel> : ViewModelFragment2<TViewModel>
+        where TViewModel : MessengerViewModelBase
+    {
+        protected ViewModelFragment()
+        {
+        }
+
+        protected ViewModelFragment(IntPtr javaReference, JniHandleOwnership transfer)
+            : base(javaReference, transfer)
+        {
+        }
+    }
+}
