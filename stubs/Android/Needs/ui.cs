@@ -24,6 +24,20 @@ namespace Android.Widget
         protected BaseAdapter(IntPtr handle, Android.Runtime.JniHandleOwnership transfer) : base(handle, transfer) { }
     }
 
+    public partial class PopupMenu
+    {
+        private IOnMenuItemClickListener menuItemClickListener;
+
+        public PopupMenu(Android.Content.Context context, Android.Views.View anchor, Android.Views.GravityFlags gravity) : this(context, anchor) { }
+
+        public void SetOnMenuItemClickListener(IOnMenuItemClickListener listener) => menuItemClickListener = listener;
+
+        public partial interface IOnMenuItemClickListener : Android.Runtime.IJavaObject
+        {
+            bool OnMenuItemClick(Android.Views.IMenuItem item);
+        }
+    }
+
     public partial class CheckedTextView : TextView, ICheckable
     {
         public CheckedTextView(Android.Content.Context context) : base(context) { }
