@@ -1,6 +1,8 @@
 using System;
+using System.Collections.Generic;
 using System.Threading.Tasks;
 using Android.Widget;
+using AndroidX.RecyclerView.Widget;
 
 namespace App.Claims
 {
@@ -78,6 +80,87 @@ namespace App.Claims
                     toast?.Show();
                 });
             }
+        }
+    
+
+        private AndroidX.AppCompat.App.AlertDialog blockingDialog;
+
+        public async Task<bool> ShowMessage(string message, string accessibilityMessage, string title, string actionTitle, Action<bool> actionName)
+        {
+            var dialog = await CreateMessageDialogAsync(message, title, actionTitle, null, actionName);
+            return await ShowDialogAsync(dialog);
+        }
+
+        public void ShowBlockingMessage(string title, string message, string button, Action<bool> action)
+        {
+            mainThreadDispatcher.Value.BeginInvokeOnMainThread(async () =>
+            {
+                var dialog = await CreateMessageDialogAsync(message, title, button, null, action);
+                dialog.Dialog.SetCancelable(false);
+                this.blockingDialog = dialog.Dialog;
+                await ShowDialogAsync(dialog);
+                this.blockingDialog = null;
+            });
+        }
+
+        public void DismissBlockingMessage()
+        {
+            mainThreadDispatcher.Value.BeginInvokeOnMainThread(() => this.blockingDialog?.Dismiss());
+        }
+
+        public async void ShowDialogWithClickableMessage(string title, string message, string clickableText, string positiveButtonText, Action communicate, string negativeButtonText = null, Action<bool> sentCallback = null)
+        {
+            var dialog = await CreateMessageDialogAsync(message, title, positiveButtonText, negativeButtonText, null);
+            if (await ShowDialogAsync(dialog))
+            {
+                communicate?.Invoke();
+            }
+
+            sentCallback?.Invoke(true);
+        }
+
+        public async Task<bool> ShowImageAttachSourcesAsync(string title, IList<IFileSource> sources, Action<IFileSource> selectedAction = null)
+        {
+            var activity = Microsoft.Maui.ApplicationModel.Platform.CurrentActivity;
+            if (activity == null)
+            {
+                return false;
+            }
+
+            var selectionTaskCompletion = new TaskCompletionSource<bool>();
+            await mainThreadDispatcher.Value.InvokeOnMainThreadAsync(() =>
+            {
+                AndroidX.AppCompat.App.AlertDialog dialog = null;
+                var builder = new AndroidX.AppCompat.App.AlertDialog.Builder(activity);
+                builder.SetTitle(title);
+                builder.SetOnDismissListener(new DialogInterfaceOnDismissListener(() => selectionTaskCompletion.TrySetResult(false)));
+                var recyclerView = new RecyclerView(activity);
+                recyclerView.SetLayoutManager(new LinearLayoutManager(activity));
+                recyclerView.SetAdapter(RecyclerAdapterFactory.Create<IFileSource>(
+                    sources,
+                    BindImageAttachSource,
+                    ChoiceItemLayoutId,
+                    (_, _, position, _) =>
+                    {
+                        selectionTaskCompletion.TrySetResult(true);
+                        dialog?.Dismiss();
+                        selectedAction?.Invoke(sources[position]);
+                    }));
+                builder.SetView(recyclerView);
+                dialog = builder.Create();
+                if (!activity.IsFinishing)
+                {
+                    dialog.Show();
+                }
+            });
+
+            return await selectionTaskCompletion.Task;
+        }
+
+        private async Task<bool> ShowDialogAsync(WaitDialog dialog)
+        {
+            await mainThreadDispatcher.Value.InvokeOnMainThreadAsync(dialog.Dialog.Show);
+            return await dialog.TaskCompletionSource.Task;
         }
     }
 }
