@@ -21,7 +21,7 @@ using Microsoft.Maui.Networking;
 using Microsoft.Maui.Storage;
 using Newtonsoft.Json;
 using BiometricErrorCode = Android.Hardware.Biometrics.BiometricErrorCode;
-using DevicePlatform = Bravavel.Mobile.GarvaRel.Core.Services.DeviceCapabilities.Platform;
+using DevicePlatform = Bravavel.Mobile.MyBravavel.Core.Services.DeviceCapabilities.Platform;
 using Drawable = Android.Graphics.Drawables.Drawable;
 using File = Java.IO.File;
 using Intent = Android.Content.Intent;

@@ -103,7 +103,7 @@ namespace App.Claims
         /// <param name="handler">HTTP message handler.</param>
         public RefitApiClientFactory(
             Lazy<IConfigurationService> configurationService,
-            [KeyFilter(BravavelHttpMessageHandlers.BffAggregateKey)] HttpMessageHandler handler)
+            [KeyFilter(RetryOutcome.Failed)] HttpMessageHandler handler)
             : base(
                 async () =>
                 {

@@ -1,0 +1,10 @@
+namespace App.Claims
+{
+    internal static class KnownConstants
+    {
+        internal static class PersistenceKeys
+        {
+            public const string LastRatingUserFeedbackAsked = nameof(LastRatingUserFeedbackAsked);
+        }
+    }
+}
