@@ -8,6 +8,7 @@ using IdentityModel.OidcClient;
 using Polly;
 using Polly.Retry;
 using Refit;
+using Policy = Polly.Policy;
 using MyBravavelConfigurationKeys = Bravavel.Mobile.MyBravavel.Core.Services.Configuration.ConfigurationKeys;
 using MyBravavelApiSecurityException = Bravavel.Mobile.MyBravavel.Core.Networking.ApiSecurityException;
 using MyBravavelTokenException = Bravavel.Mobile.MyBravavel.Core.Services.Authentication.TokenException;
