@@ -7,7 +7,7 @@ namespace App.Claims
     /// Member number request property attribute.
     /// </summary>
     [AttributeUsage(AttributeTargets.Parameter)]
-    internal sealed class MemberNumberAttribute : PropertyAttribute
+    internal sealed class MemberNumberAttribute : Attribute
     {
         /// <summary>
         /// Member number key.
@@ -18,7 +18,6 @@ namespace App.Claims
         /// Initializes a new instance of the <see cref="MemberNumberAttribute"/> class.
         /// </summary>
         public MemberNumberAttribute()
-            : base(MemberNumberKey)
         {
         }
     }

@@ -7,7 +7,7 @@ namespace App.Claims
     /// Member suffix request property attribute.
     /// </summary>
     [AttributeUsage(AttributeTargets.Parameter)]
-    internal sealed class MemberSuffixAttribute : PropertyAttribute
+    internal sealed class MemberSuffixAttribute : Attribute
     {
         /// <summary>
         /// Member suffix key.
@@ -18,7 +18,6 @@ namespace App.Claims
         /// Initializes a new instance of the <see cref="MemberSuffixAttribute"/> class.
         /// </summary>
         public MemberSuffixAttribute()
-            : base(MemberSuffixKey)
         {
         }
     }

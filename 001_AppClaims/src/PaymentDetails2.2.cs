@@ -8,7 +8,7 @@ namespace App.Claims
     /// Details of a verified payment. Only one of BankAccount, CreditCard and PayPal is expected to
     /// relate to the PaymentMethod, and the others may be null. Nothing here enforces that pairing.
     /// </summary>
-    public sealed class PaymentDetails2
+    public class PaymentDetails2
     {
         /// <summary>
         /// The date the membership is paid up to after this payment. It is null when the server
