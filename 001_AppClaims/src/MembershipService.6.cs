@@ -83,7 +83,7 @@ namespace App.Claims
             return (CoverType)(eligible ? 5 : 6);
         }
 
-        private async Task<IList<PersonDetails>> GetPeopleListAsync()
+        public async Task<IList<PersonDetails>> GetOnlineAuthPersonsListAsync()
         {
             IMemberIdentity key = currentMembershipKey;
             return await coverService.Value.GetAsync<IMemberIdentity, PersonDetails[]>(StringTable3.jvjmajyosmhh(58495), key, new Func<IMemberIdentity, CancellationToken, Task<PersonDetails[]>>(GetDependantsAsync), CancellationToken.None);

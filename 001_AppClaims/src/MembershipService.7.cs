@@ -8,7 +8,7 @@ namespace App.Claims;
 
 internal sealed partial class MembershipService : IMembershipSession, IDisposable
 {
-    public async Task<bool> IsPersonCoveredAsync(long personId)
+    public async Task<bool> IsInClaimsAuthorityAsync(long personId)
     {
         var coverage = new CoverageCache();
         coverage.TargetPersonId = personId;
@@ -27,14 +27,14 @@ internal sealed partial class MembershipService : IMembershipSession, IDisposabl
         return persons.Where(CachedDelegates.Instance.IsNotNullCover).FirstOrDefault(coverage.MatchesPerson) != null;
     }
 
-    public async Task<bool> IsConnectedCareEligibleAsync()
+    public async Task<bool> IsInDomesticGpPilotCohortAsync()
     {
         await IsReadyAsync();
         var connectedCare = GetDomesticGpConnectedCareItem();
         return connectedCare != null && connectedCare.IsConnectedCareEligible;
     }
 
-    public async Task<bool> HasMembershipNumberAsync()
+    public async Task<bool> IsReadyAsync()
     {
         try
         {
@@ -55,7 +55,7 @@ internal sealed partial class MembershipService : IMembershipSession, IDisposabl
         }
     }
 
-    public async Task LoadCurrentPolicyAsync()
+    public async Task RefreshCurrentMembershipAsync()
     {
         var cancellationToken = RenewCancellationToken();
         var policy = await personService.Value.GetCurrentPolicyAsync(cancellationToken);

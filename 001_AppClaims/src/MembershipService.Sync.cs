@@ -108,7 +108,7 @@ namespace App.Claims
         /// <summary>
         /// A null membership is ignored and sends no state message.
         /// </summary>
-        public async Task SelectMembershipAsync(MembershipInfo membership)
+        public async Task SetDataAsync(MembershipInfo membership)
         {
             if (membership == null)
             {
