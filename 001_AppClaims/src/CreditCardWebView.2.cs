@@ -12,7 +12,7 @@ using AndroidX.ConstraintLayout.Widget;
 using Java.Interop;
 using JetBrains.Annotations;
 using WeakEvent;
-using Resource = Mybupa.Droid.Resource;
+using Resource = Bravavel.Mobile.MyBravavel.Droid.Resource;
 
 // ReSharper disable once CheckNamespace
 namespace App.Claims

@@ -33,7 +33,7 @@ namespace App.Claims
         private readonly Lazy<ISecureKeyStore> secureStore;
         private readonly Lazy<ILoggingService> loggingService;
         private readonly Lazy<IConnectivity> connectivity;
-        private readonly Lazy<CacheSettings> cacheSettings;
+        private readonly Lazy<ICurrentUserProvider> cacheSettings;
         private readonly WeakEventSource<PageChangedEventArgs> valueChangedWeakEventSource = new WeakEventSource<PageChangedEventArgs>();
         private readonly string[] nonMembershipSpecificKeys =
         {
@@ -51,7 +51,7 @@ namespace App.Claims
         /// <param name="loggingService">Injected logging service.</param>
         /// <param name="connectivity">Injected connectivity service.</param>
         /// <param name="cacheSettings">Injected cache settings.</param>
-        public CacheService(Lazy<ISecureKeyStore> secureStore, Lazy<ILoggingService> loggingService, Lazy<IConnectivity> connectivity, Lazy<CacheSettings> cacheSettings)
+        public CacheService(Lazy<ISecureKeyStore> secureStore, Lazy<ILoggingService> loggingService, Lazy<IConnectivity> connectivity, Lazy<ICurrentUserProvider> cacheSettings)
         {
             this.secureStore = secureStore;
             this.loggingService = loggingService;

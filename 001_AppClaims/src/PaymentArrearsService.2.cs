@@ -158,14 +158,14 @@ internal sealed partial class PaymentArrearsService : CoverMembershipService, ID
         this.loadLock.Dispose();
     }
 
-    private Bravavel.Mobile.GarvaRel.Core.Networking.Models.Payment.PaymentFrequencyType[] GetAvailableFrequencies()
+    private Bravavel.Mobile.MyBravavel.Core.Networking.Models.Payment.PaymentFrequencyType[] GetAvailableFrequencies()
     {
-        var types = Enum.GetValues(typeof(Bravavel.Mobile.GarvaRel.Core.Networking.Models.Payment.PaymentFrequencyType)).Cast<Bravavel.Mobile.GarvaRel.Core.Networking.Models.Payment.PaymentFrequencyType>().ToList();
+        var types = Enum.GetValues(typeof(Bravavel.Mobile.MyBravavel.Core.Networking.Models.Payment.PaymentFrequencyType)).Cast<Bravavel.Mobile.MyBravavel.Core.Networking.Models.Payment.PaymentFrequencyType>().ToList();
 
         // Unknown and Weekly are removed from every enum value, leaving only frequencies a member
         // may choose.
-        _ = types.Remove(Bravavel.Mobile.GarvaRel.Core.Networking.Models.Payment.PaymentFrequencyType.Unknown);
-        _ = types.Remove(Bravavel.Mobile.GarvaRel.Core.Networking.Models.Payment.PaymentFrequencyType.Weekly);
+        _ = types.Remove(Bravavel.Mobile.MyBravavel.Core.Networking.Models.Payment.PaymentFrequencyType.Unknown);
+        _ = types.Remove(Bravavel.Mobile.MyBravavel.Core.Networking.Models.Payment.PaymentFrequencyType.Weekly);
 
         // We do not allow weekly
         return types.ToArray();

@@ -195,7 +195,7 @@ internal sealed class PaymentsMenuViewModel : HomeItemViewModelBase, IHomeViewMo
             {
                 var outstandingAmountTodayString = DecimalExtensions.ToClaimUnitText(
                     outstandingAmountToday.Value,
-                    Bravavel.Mobile.GarvaRel.Core.Networking.Models.Claim.UnitType.Dollar);
+                    Bravavel.Mobile.MyBravavel.Core.Networking.Models.Claim.UnitType.Dollar);
                 // With no paid-to date, the message gives only the amount. Otherwise it also gives
                 // the date cover is paid to.
                 if (!datePaidTo.HasValue)

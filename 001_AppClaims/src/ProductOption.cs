@@ -103,7 +103,7 @@ public abstract class ProductOption : global::System.Collections.Generic.IEquali
 
 	[global::Newtonsoft.Json.JsonProperty(PropertyName = "coverLevel")]
 	[global::Newtonsoft.Json.JsonConverter(typeof(NullableEnumConverter))]
-	public Bravavel.Mobile.GarvaRel.Core.Networking.Models.Membership.CoverLevel? CoverLevel
+	public Bravavel.Mobile.MyBravavel.Core.Networking.Models.Membership.CoverLevel? CoverLevel
 	{
 		[DebuggerStepThrough]
 		get;

@@ -1,0 +1,7 @@
+namespace App.Claims
+{
+    public interface IApiResponse
+    {
+        ServiceMessage[] Result { get; }
+    }
+}
