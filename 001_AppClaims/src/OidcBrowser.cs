@@ -200,7 +200,7 @@ namespace App.Claims
                     // result.Error.
                     this.telemetryService.Value.LogEvent(
                         StringTable.Text032,
-                        parameters: new List<KeyValuePair<string, string>> { new KeyValuePair<string, string>(StringTable.Text014, result.ResultType == BrowserResultType.Timeout ? "timeout" : result.Error) });
+                        eventData: new List<KeyValuePair<string, string>> { new KeyValuePair<string, string>(StringTable.Text014, result.ResultType == BrowserResultType.Timeout ? "timeout" : result.Error) });
                     break;
                 default:
                     this.telemetryService.Value.LogEvent(StringTable.Text031);

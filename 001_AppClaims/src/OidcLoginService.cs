@@ -139,7 +139,7 @@ namespace App.Claims
             // Authority is set on the shared client and stays set for any later call. The prepare
             // call and its callback must use the same action, so the callback is checked against
             // the authority that issued the state.
-            client.Options.Authority = action.GetAuthority();
+            client.Options.Authority = AccountMessages.GetAccountActionMessage(action);
 
             if (action == AccountManageAction.ExternalLogin)
             {
@@ -167,7 +167,7 @@ namespace App.Claims
 
             // Must resolve to the same authority used in GetAuthorisationStateForActionAsync for
             // this authorizeState.
-            client.Options.Authority = action.GetAuthority();
+            client.Options.Authority = AccountMessages.GetAccountActionMessage(action);
 
             var loginResult = await client.ProcessResponseAsync(callbackUrl, authorizeState).ConfigureAwait(false);
 

@@ -3,9 +3,9 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Threading;
 using System.Threading.Tasks;
-using Bravavel.Mobile.GarvaRel.Core.Networking;
+using Bravavel.Mobile.MyBravavel.Core.Networking;
 using Bravavel.Mobile.MyBravavel.Core.Networking.Models.Membership;
-using Bravavel.Mobile.GarvaRel.Core.Resources;
+using Bravavel.Mobile.MyBravavel.Core.Resources;
 using Bravavel.Mobile.MyBravavel.Core.Services.Configuration;
 
 namespace App.Claims
@@ -72,7 +72,7 @@ namespace App.Claims
             return response != null
                 && response.Status == Status.Active
                 && response.Membership != null
-                && response.Membership.MembershipStatus == MembershipStatus.Active
+                && response.Membership.MembershipStatus == MembershipStatus.Covered
                 && response.Membership.LoggedInPersonId > 0
                 && suffix.HasValue
                 && response.Membership.MembershipId == membershipId

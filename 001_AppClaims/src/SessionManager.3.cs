@@ -8,8 +8,7 @@ namespace App.Claims
 {
     internal sealed partial class SessionManager : ISessionService, IPolicyLinking
     {
-        [Serializable]
-        private sealed class DelegateCache
+        private sealed partial class DelegateCache
         {
             internal AsyncLock CreateHandle(MembershipKey key) {
                 return new AsyncLock();
@@ -34,7 +33,7 @@ namespace App.Claims
             }
 
             internal bool MatchesUserId(KeyValuePair<MembershipKey, CacheEntry> kvp) {
-                return kvp.Value.Token == UserId;
+                return kvp.Value.PolicyId == UserId;
             }
         }
 
@@ -72,7 +71,7 @@ namespace App.Claims
             }
 
             internal CacheEntry ApplyUserId(MembershipKey key, CacheEntry entry) {
-                entry.Token = UserId;
+                entry.PolicyId = UserId;
                 return entry;
             }
         }
@@ -91,7 +90,7 @@ namespace App.Claims
             // An existing entry for the key keeps its other data and only has its token replaced
             // by this user id.
             sessionLock2.AddOrUpdate(key, entry, new Func<MembershipKey, CacheEntry, CacheEntry>(update.ApplyUserId));
-            await StartSessionAsync();
+            await SetExpiryDate();
         }
 
         public async Task<DownloadResult> AuthenticateAsync(bool force) {
@@ -104,7 +103,7 @@ namespace App.Claims
             if (!sessionLock2.TryGetValue(key, out CacheEntry entry)) {
                 return false;
             }
-            if (!entry.Token.HasValue) {
+            if (!entry.PolicyId.HasValue) {
                 return false;
             }
             int startSeconds = await lazyPendingCount.Value;
@@ -112,8 +111,8 @@ namespace App.Claims
             // The check comes after both awaits, so a cancellation during the loads surfaces here
             // rather than as a stale answer.
             cancelToken.ThrowIfCancellationRequested();
-            Guid? token = entry.Token;
-            DateTime? timestamp = entry.Timestamp;
+            Guid? token = entry.PolicyId;
+            DateTime? timestamp = entry.LastSynced;
             if (token.HasValue && timestamp.HasValue) {
                 TimeSpan elapsed = DateTime.UtcNow - timestamp.Value;
                 // A session counts as pending only while the time elapsed since its timestamp,

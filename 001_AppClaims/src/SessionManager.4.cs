@@ -39,13 +39,13 @@ internal sealed partial class SessionManager : ISessionService, IPolicyLinking
 
             if (response != null)
             {
-                await this.LinkMembershipAsync(membershipId, suffix, sessionId);
+                await this.AddSessionAsync(sessionId, membershipId, suffix);
                 return response;
             }
 
             // With no details returned, the session is stored but nothing is linked. Callers get
             // null.
-            await this.StoreSessionAsync(membershipId, suffix);
+            await this.RemoveSessionAsync(membershipId, suffix);
             return null;
         }
         catch (ApiException apiException)
@@ -53,7 +53,7 @@ internal sealed partial class SessionManager : ISessionService, IPolicyLinking
             await this.lazyDeviceRegistry.Value.LogHandledExceptionAsync(apiException);
             // Only service errors store the session before rethrowing. Other errors are just
             // logged.
-            await this.StoreSessionAsync(membershipId, suffix);
+            await this.RemoveSessionAsync(membershipId, suffix);
             throw;
         }
         catch (Exception exception)
@@ -103,7 +103,7 @@ internal sealed partial class SessionManager : ISessionService, IPolicyLinking
         }
 
         // Only a membership that passes both the age and the active checks is saved.
-        await this.SaveMembershipAsync(response.Membership);
+        await this.SaveSettingsAsync(response.Membership);
 
         return PermissionStatus2.First;
     }

@@ -53,7 +53,7 @@ namespace App.Claims
 
 				if (mode == BenefitType.Ambulance || mode == BenefitType.Wellness)
 				{
-					await this.InitializeAsync2();
+					await this.ResetAsync();
 				}
 				else
 				{

@@ -1,6 +1,6 @@
 using System.Collections.Generic;
 using System.Threading.Tasks;
-using Bravavel.Mobile.GarvaRel.Core.Resources;
+using Bravavel.Mobile.MyBravavel.Core.Resources;
 using Newtonsoft.Json;
 
 namespace App.Claims
@@ -9,7 +9,7 @@ namespace App.Claims
     {
         private async Task HandleLoginResultAsync(DownloadResult result)
         {
-            await InitializeAsync2();
+            await ResetAsync();
             // A cancelled sign-in is logged and reported the same as a failed one; a null result
             // leaves the source empty here.
             LoadMode? source = ((result != null) && (result.Kind == LoadMode.Cancelled)) ? LoadMode.Failed : result?.Kind;
@@ -88,7 +88,7 @@ namespace App.Claims
             await tokenLock.WaitAsync();
             try
             {
-                await InitializeAsync2();
+                await ResetAsync();
             }
             finally
             {

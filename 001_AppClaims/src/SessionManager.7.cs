@@ -70,7 +70,7 @@ internal sealed partial class SessionManager : ISessionService, IPolicyLinking
             lazyAccountService.Value.SetDataAsync(settings),
             ((IPreferenceStore)lazyLoginService.Value).SaveStringAsync(StringTable3.GetString(39204), settings.HashedMembershipIdentifier),
             lazyUserProfileService.Value.QueuePnsHandleRegistrationAsync(),
-            EndSessionAsync());
+            SaveDateTimeAsync());
         analyticsService.Value.LogEvent(StringTable.Text035, null, false, true, null);
     }
 
@@ -84,11 +84,11 @@ internal sealed partial class SessionManager : ISessionService, IPolicyLinking
                 await tokenLock.WaitAsync();
                 await lazySyncService.Value.ShowWaitAsync();
                 await RestoreStateAsync();
-                var result = await GetMembershipDetailsAsync(forceDismiss);
+                var result = await AuthenticateAsync(forceDismiss);
                 // Returning here still runs the finally, so the wait indicator is dismissed.
                 if (!result.IsNumeric)
                 {
-                    await SetCurrentUserAsync(result);
+                    await HandleLoginResultAsync(result);
                     return;
                 }
 

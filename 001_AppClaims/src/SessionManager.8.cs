@@ -4,7 +4,7 @@ namespace App.Claims
     using System;
     using System.Threading;
     using System.Threading.Tasks;
-    using Bravavel.Mobile.GarvaRel.Core.Services.Session;
+    using Bravavel.Mobile.MyBravavel.Core.Services.Session;
     using CommunityToolkit.Mvvm.Messaging;
 
     internal sealed partial class SessionManager : ISessionService, IPolicyLinking
@@ -14,7 +14,7 @@ namespace App.Claims
             // Timeout covers the whole prefetch; the same token is passed to the user lookup and
             // the session check, so both share one deadline.
             CancellationTokenSource cancellation = new CancellationTokenSource(sessionTimeout);
-            PolicySet? accountInfo = await GetUserAsync(cancellation.Token);
+            PolicySet? accountInfo = await GetAllLinkedPolicies(cancellation.Token);
             await lazySyncService.Value.ShowWaitAsync();
 
             // With no policy set or no active policy, the result is saved and the session stops
@@ -31,9 +31,9 @@ namespace App.Claims
             await lazyDataMigrator.Value.SetCurrentPolicyAsync(userContext, true);
 
             PermissionStatus2 status = await ResolveSessionAsync(accountInfo.Policies, userContext, cancellation.Token);
-            if (status != PermissionStatus2.Ok)
+            if (status != PermissionStatus2.First)
             {
-                await SaveTokenAsync(status);
+                await NavigateOnFailureAsync(status);
                 return;
             }
 
@@ -46,7 +46,7 @@ namespace App.Claims
         private async Task ReadyCheckAsync()
         {
             await lazyAccountService.Value.IsReadyAsync();
-            await InitializeAsync2();
+            await ResetAsync();
         }
 
         private async Task MarkReadyAsync()
@@ -67,16 +67,16 @@ namespace App.Claims
 
             if (membership == null)
             {
-                await StoreSessionAsync(personId, sessionId);
+                await RemoveSessionAsync(personId, sessionId);
                 throw new SessionException(StringTable3.GetString(39174));
             }
 
             if (IsActiveMembership(membership, personId, sessionId))
             {
-                return PermissionStatus2.Ok;
+                return PermissionStatus2.First;
             }
 
-            await StoreSessionAsync(personId, sessionId);
+            await RemoveSessionAsync(personId, sessionId);
 
             // Under-age members get no MembershipIdentity2 message; only other inactive
             // memberships are broadcast.
@@ -86,7 +86,7 @@ namespace App.Claims
                 lazyMessenger.Value.Send(new MembershipIdentity2(personId, sessionId, true));
             }
 
-            return underAge ? PermissionStatus2.UnderAge : PermissionStatus2.Inactive;
+            return underAge ? PermissionStatus2.Second : PermissionStatus2.Third;
         }
 
         private async Task SaveDateTimeAsync()

@@ -21,7 +21,7 @@ namespace App.Claims
         {
             await this.RefreshTokenAsync();
 
-            var pair = this.sessionLock2.FirstOrDefault(item => item.Key.GetMemberNumber() == token);
+            var pair = this.sessionLock2.FirstOrDefault(item => item.Value.PolicyId == token);
 
             if (pair.Key != null)
             {
@@ -30,7 +30,7 @@ namespace App.Claims
                 var updateRequired = this.sessionLock2.TryUpdate(pair.Key, new CacheEntry(token, timestamp), this.sessionLock2[pair.Key]);
                 if (updateRequired)
                 {
-                    await this.StartSessionAsync();
+                    await this.SetExpiryDate();
                 }
             }
         }

@@ -6,6 +6,7 @@ using System.Linq;
 using System.Runtime.CompilerServices;
 using System.Threading;
 using System.Threading.Tasks;
+using Bravavel.Mobile.MyBravavel.Core.Networking.Handlers;
 using Bravavel.Mobile.MyBravavel.Core.Networking.Interfaces;
 using CommunityToolkit.Mvvm.Messaging;
 
@@ -133,35 +134,12 @@ internal sealed partial class SessionManager : ISessionService, IPolicyLinking
 
     public Task LoginAsync()
     {
-        // Each public async entry follows the same pattern: set up the state with State -1,
-        // meaning not yet started, then Start. Start runs the body on the calling thread until its
-        // first incomplete await and hands back the Task that tracks it.
-        var stateMachine = default(LoginStateMachine);
-        stateMachine.Builder = AsyncTaskMethodBuilder.Create();
-        stateMachine.Owner = this;
-        stateMachine.State = -1;
-        stateMachine.Builder.Start(ref stateMachine);
-        return stateMachine.Builder.Task;
+        return this.StartLoginAsync();
     }
 
     public Task RegisterAsync()
     {
-        var stateMachine = default(MarkReadyStateMachine);
-        stateMachine.Builder = AsyncTaskMethodBuilder.Create();
-        stateMachine.Owner = this;
-        stateMachine.State = -1;
-        stateMachine.Builder.Start(ref stateMachine);
-        return stateMachine.Builder.Task;
-    }
-
-    public Task LogoutAsync()
-    {
-        var stateMachine = default(LogoutStateMachine);
-        stateMachine.Builder = AsyncTaskMethodBuilder.Create();
-        stateMachine.Owner = this;
-        stateMachine.State = -1;
-        stateMachine.Builder.Start(ref stateMachine);
-        return stateMachine.Builder.Task;
+        return this.MarkReadyAsync();
     }
 
     /// <summary>
@@ -169,13 +147,7 @@ internal sealed partial class SessionManager : ISessionService, IPolicyLinking
     /// </summary>
     public Task ForceLogoutAsync(BenefitType mode)
     {
-        var stateMachine = default(ForceLogoutStateMachine);
-        stateMachine.Builder = AsyncTaskMethodBuilder.Create();
-        stateMachine.Owner = this;
-        stateMachine.mode = mode;
-        stateMachine.State = -1;
-        stateMachine.Builder.Start(ref stateMachine);
-        return stateMachine.Builder.Task;
+        return this.LoginPageLaunchRequest(mode);
     }
 
     /// <summary>
@@ -184,30 +156,30 @@ internal sealed partial class SessionManager : ISessionService, IPolicyLinking
     /// </summary>
     public Task<LookupResult> GetSessionAsync(bool forceRefresh = false)
     {
-        var stateMachine = default(GetSessionStateMachine);
-        stateMachine.Builder = AsyncTaskMethodBuilder<LookupResult>.Create();
-        stateMachine.Owner = this;
-        stateMachine.forceRefresh = forceRefresh;
-        stateMachine.State = -1;
-        stateMachine.Builder.Start(ref stateMachine);
-        return stateMachine.Builder.Task;
+        return this.GetSessionTokenAsync(forceRefresh);
     }
 
     /// <summary>
     /// Looks up the session for one customer and item index. useCache defaults to false, so by
     /// default a lookup is made.
     /// </summary>
-    public Task<LookupResult> GetSessionAsync(long customerId, int itemIndex, bool useCache = false)
+    public async Task<LookupResult> GetSessionAsync(long customerId, int itemIndex, bool useCache = false)
     {
-        var stateMachine = default(GetSessionByIdStateMachine);
-        stateMachine.Builder = AsyncTaskMethodBuilder<LookupResult>.Create();
-        stateMachine.Owner = this;
-        stateMachine.CustomerId = customerId;
-        stateMachine.ItemIndex = itemIndex;
-        stateMachine.UseCache = useCache;
-        stateMachine.State = -1;
-        stateMachine.Builder.Start(ref stateMachine);
-        return stateMachine.Builder.Task;
+        var cancellationToken = this.GetOrCreateCancellationToken(customerId, itemIndex);
+        using (await this.GetCacheEntry(customerId, itemIndex).LockAsync())
+        {
+            var key = new MembershipKey(customerId, itemIndex);
+            if (!useCache || !await this.HasPendingSyncAsync(customerId, itemIndex, cancellationToken))
+            {
+                var status = await this.FetchSessionAsync(customerId, itemIndex, cancellationToken);
+                if (status != PermissionStatus2.First)
+                {
+                    return new LookupResult(null, status);
+                }
+            }
+
+            return new LookupResult(this.sessionLock2.TryGetValue(key, out var entry) ? entry.PolicyId : null, PermissionStatus2.First);
+        }
     }
 
     /// <summary>
@@ -216,14 +188,7 @@ internal sealed partial class SessionManager : ISessionService, IPolicyLinking
     /// </summary>
     public Task UpdateLastSuccessfulNetworkTimeAsync(Guid token, DateTime timestamp)
     {
-        var stateMachine = default(UpdateEntryStateMachine);
-        stateMachine.Builder = AsyncTaskMethodBuilder.Create();
-        stateMachine.Owner = this;
-        stateMachine.Token = token;
-        stateMachine.Timestamp = timestamp;
-        stateMachine.State = -1;
-        stateMachine.Builder.Start(ref stateMachine);
-        return stateMachine.Builder.Task;
+        return this.EnforceExpiry(token, timestamp);
     }
 
     /// <summary>
@@ -231,13 +196,7 @@ internal sealed partial class SessionManager : ISessionService, IPolicyLinking
     /// </summary>
     public Task DoPolicyLinkingAsync(bool isBlocking = false)
     {
-        var stateMachine = default(PolicyLinkingStateMachine);
-        stateMachine.Builder = AsyncTaskMethodBuilder.Create();
-        stateMachine.Owner = this;
-        stateMachine.IsBlocking = isBlocking;
-        stateMachine.State = -1;
-        stateMachine.Builder.Start(ref stateMachine);
-        return stateMachine.Builder.Task;
+        return this.LinkPoliciesAsync(isBlocking);
     }
 
     /// <summary>
@@ -250,106 +209,17 @@ internal sealed partial class SessionManager : ISessionService, IPolicyLinking
 
     private Task InitializeAsync()
     {
-        var stateMachine = default(InitializeStateMachine);
-        stateMachine.Builder = AsyncTaskMethodBuilder.Create();
-        stateMachine.Owner = this;
-        stateMachine.State = -1;
-        stateMachine.Builder.Start(ref stateMachine);
-        return stateMachine.Builder.Task;
+        return this.LoadCachedEntriesAsync();
     }
 
     private Task RestoreStateAsync()
     {
-        var stateMachine = default(ReadyCheckStateMachine);
-        stateMachine.Builder = AsyncTaskMethodBuilder.Create();
-        stateMachine.Owner = this;
-        stateMachine.State = -1;
-        stateMachine.Builder.Start(ref stateMachine);
-        return stateMachine.Builder.Task;
-    }
-
-    /// <summary>
-    /// forceDismiss is passed through to the sign-out state change.
-    /// </summary>
-    private Task SetLoggingOutAsync(bool forceDismiss)
-    {
-        var stateMachine = default(SetLoggingOutStateMachine);
-        stateMachine.builder = AsyncTaskMethodBuilder.Create();
-        stateMachine.owner = this;
-        stateMachine.forceDismiss = forceDismiss;
-        stateMachine.state = -1;
-        stateMachine.builder.Start(ref stateMachine);
-        return stateMachine.builder.Task;
-    }
-
-    /// <summary>
-    /// keepAlive defaults to false.
-    /// </summary>
-    private Task PrefetchAsync(bool keepAlive = false)
-    {
-        var stateMachine = default(PrefetchStateMachine);
-        stateMachine.builder = AsyncTaskMethodBuilder.Create();
-        stateMachine.owner = this;
-        stateMachine.keepAlive = keepAlive;
-        stateMachine.state = -1;
-        stateMachine.builder.Start(ref stateMachine);
-        return stateMachine.builder.Task;
+        return this.ReadyCheckAsync();
     }
 
     private Task RefreshTokenAsync()
     {
-        var stateMachine = default(DelayStateMachine);
-        stateMachine.Builder = AsyncTaskMethodBuilder.Create();
-        stateMachine.Owner = this;
-        stateMachine.State = -1;
-        stateMachine.Builder.Start(ref stateMachine);
-        return stateMachine.Builder.Task;
-    }
-
-    /// <summary>
-    /// Resolves one policy against the full set it belongs to. The token lets the work stop early
-    /// when that membership's source is cancelled.
-    /// </summary>
-    private Task<PermissionStatus2> ResolveSessionAsync(MembershipRecord[] policies, MembershipRecord policy, CancellationToken cancellationToken)
-    {
-        var stateMachine = default(ResolveSessionStateMachine);
-        stateMachine.Builder = AsyncTaskMethodBuilder<PermissionStatus2>.Create();
-        stateMachine.Owner = this;
-        stateMachine.Policies = policies;
-        stateMachine.Policy = policy;
-        stateMachine.CancellationToken = cancellationToken;
-        stateMachine.State = -1;
-        stateMachine.Builder.Start(ref stateMachine);
-        return stateMachine.Builder.Task;
-    }
-
-    private Task<PermissionStatus2> FetchSessionAsync(long membershipId, int suffix, CancellationToken cancellationToken)
-    {
-        var stateMachine = default(FetchSessionStateMachine);
-        stateMachine.Builder = AsyncTaskMethodBuilder<PermissionStatus2>.Create();
-        stateMachine.Owner = this;
-        stateMachine.MembershipId = membershipId;
-        stateMachine.Suffix = suffix;
-        stateMachine.CancellationToken = cancellationToken;
-        stateMachine.State = -1;
-        stateMachine.Builder.Start(ref stateMachine);
-        return stateMachine.Builder.Task;
-    }
-
-    /// <summary>
-    /// Reports whether sync work is still pending for the given membership and suffix.
-    /// </summary>
-    private Task<bool> HasPendingSyncAsync(long membershipId, int suffix, CancellationToken cancelToken)
-    {
-        var stateMachine = default(HasPendingSyncStateMachine);
-        stateMachine.Builder = AsyncTaskMethodBuilder<bool>.Create();
-        stateMachine.Owner = this;
-        stateMachine.MembershipId = membershipId;
-        stateMachine.Suffix = suffix;
-        stateMachine.CancelToken = cancelToken;
-        stateMachine.State = -1;
-        stateMachine.Builder.Start(ref stateMachine);
-        return stateMachine.Builder.Task;
+        return this.WaitForInitializationAsync();
     }
 
     /// <summary>
@@ -372,5 +242,28 @@ internal sealed partial class SessionManager : ISessionService, IPolicyLinking
         // membership shares one token. Under contention the factory may run more than once, but
         // only one source is kept.
         return this.cancellationSources.GetOrAdd(key, DelegateCache.Instance.CreateCancellationSource).Token;
+    }
+
+    private async Task<string> GetApiTokenAsync()
+    {
+        var token = await this.lazyStorageService.Value.GetStringAsync(CoreConstants.MemoryKeys.BffApiResult);
+        return string.IsNullOrEmpty(token) ? null : token;
+    }
+
+    private async Task SaveUserAsync(PolicySet policySet, bool keepAlive)
+    {
+        await this.lazySyncService.Value.DismissWaitAsync();
+        this.NavigateToStartup();
+    }
+
+    private async Task HandleErrorAsync(Exception exception)
+    {
+        await this.lazyDeviceRegistry.Value.LogHandledExceptionAsync(exception);
+        if (exception is HandledException || this.TryHandleCertificateError(exception))
+        {
+            return;
+        }
+
+        this.lazyPolicyService.Value.NavigateTo(StringTable3.Get(38436), ErrorViewModel.ErrorReason.TechnicalError);
     }
 }

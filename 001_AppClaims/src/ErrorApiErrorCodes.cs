@@ -1,0 +1,7 @@
+namespace App.Claims
+{
+    internal static class ErrorApiErrorCodes
+    {
+        public const string InvalidUpiEnLoginRemember = "InvalidUpiEnLoginRemember";
+    }
+}

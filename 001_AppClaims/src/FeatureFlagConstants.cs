@@ -1,0 +1,7 @@
+namespace App.Claims
+{
+    internal static class FeatureFlagConstants
+    {
+        public const string JwtSigninMethodViewed = "featureFlag.jwtSigninMethodViewed";
+    }
+}

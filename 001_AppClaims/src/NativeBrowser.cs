@@ -1,0 +1,7 @@
+namespace App.Claims
+{
+    public static class NativeBrowser
+    {
+        public const string CancelledValue = "cancelled";
+    }
+}

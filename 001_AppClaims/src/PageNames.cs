@@ -1,0 +1,7 @@
+namespace App.Claims
+{
+    internal static class PageNames
+    {
+        public const string NetworkError = "NetworkError";
+    }
+}
