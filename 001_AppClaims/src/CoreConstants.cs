@@ -9,7 +9,7 @@ namespace App.Claims
 
         internal static class MemoryKeys
         {
-            public const string BffApiResult = "auth.bffApiResult";
+            public static readonly string BffApiResult = StringTable3.GetString(57165);
         }
 
         internal static class StorageKeys

@@ -111,7 +111,7 @@ namespace App.Claims
 			// An expired session still supplies its identifier; any other status, or a missing
 			// identifier, sends the request without the header.
 			if (session != null
-				&& session.Context is PermissionStatus2.Success or PermissionStatus2.Expired
+				&& session.Context is PermissionStatus2.First or PermissionStatus2.Fifth
 				&& session.Identifier.HasValue)
 			{
 				request.Headers.Add(

@@ -176,7 +176,7 @@ namespace App.Claims
         private async Task<BffApiTokenDetails> GetStoredAccessTokenAsync()
         {
             var tokenString = await ((IPreferenceStore)_settingsStorageService.Value)
-                .GetStringAsync(SettingsStorageServiceKeys.AccessTokenDetails).ConfigureAwait(false);
+                .GetStringAsync(CoreConstants.MemoryKeys.BffApiResult).ConfigureAwait(false);
             if (tokenString == null)
             {
                 return null;
@@ -230,12 +230,12 @@ namespace App.Claims
 
                 if (result is null)
                 {
-                    throw new TokenException(_response: null, _message: "Refresh Token Error: Refresh result is null!");
+                    throw new TokenException(response: null, message: "Refresh Token Error: Refresh result is null!");
                 }
 
                 if (!string.IsNullOrEmpty(result.Error))
                 {
-                    throw new TokenException(_response: result, _message: $"Refresh Token Error: {result.Error}. More error information: {result.ErrorDescription}");
+                    throw new TokenException(response: result, message: $"Refresh Token Error: {result.Error}. More error information: {result.ErrorDescription}");
                 }
 
                 var accessTokenDetails = BffApiTokenDetails.FromRefreshResult(result, out var errorMessage);
