@@ -404,7 +404,7 @@ namespace App.Claims
 
                 // Only keys that have a validation rule are cached and persisted; unknown metadata
                 // keys are dropped silently.
-                this.cachedConfiguration.AddOrUpdateValue(item.Key, item.Value);
+                this.cachedConfiguration.AddOrUpdateItem(item.Key, item.Value);
 
                 await this.applicationSecureStorageService.Value.SaveStringAsync(item.Key, item.Value).ConfigureAwait(false);
             }
@@ -424,7 +424,7 @@ namespace App.Claims
             bool isToggleValueUpdated = toggledFeatures != newFlags;
             bool isIncludedValueUpdated = includedFeatures != oldFlags;
 
-            this.cachedConfiguration.AddOrUpdateValue(
+            this.cachedConfiguration.AddOrUpdateItem(
                 ConfigurationKeys.FeatureToggleBitwiseValue.ToString(),
                 toggleValueInt.ToString());
 
@@ -433,7 +433,7 @@ namespace App.Claims
                     toggleValueInt)
                 .ConfigureAwait(false);
 
-            this.cachedConfiguration.AddOrUpdateValue(
+            this.cachedConfiguration.AddOrUpdateItem(
                 ConfigurationKeys.FeatureIncludedBitwiseValue.ToString(),
                 includedValueInt.ToString());
 
@@ -490,7 +490,7 @@ namespace App.Claims
             if (this.configurationValidationRule.ContainsKey(ConfigurationKeys.DigitalCardQuestionsAndAnswers.ToString())
                 && !string.IsNullOrEmpty(configuration.DigitalCardHelpQuestionAndAnswer))
             {
-                this.cachedConfiguration.AddOrUpdateValue(
+                this.cachedConfiguration.AddOrUpdateItem(
                     ConfigurationKeys.DigitalCardQuestionsAndAnswers.ToString(),
                     configuration.DigitalCardHelpQuestionAndAnswer);
 
@@ -506,7 +506,7 @@ namespace App.Claims
             if (this.configurationValidationRule.ContainsKey(ConfigurationKeys.ExtrasBannerMessages.ToString())
                 && !string.IsNullOrEmpty(configuration.ExtrasBanner))
             {
-                this.cachedConfiguration.AddOrUpdateValue(
+                this.cachedConfiguration.AddOrUpdateItem(
                ConfigurationKeys.ExtrasBannerMessages.ToString(),
                configuration.ExtrasBanner);
 
@@ -522,7 +522,7 @@ namespace App.Claims
             if (this.configurationValidationRule.ContainsKey(ConfigurationKeys.FlextrasBannerMessages.ToString())
                 && !string.IsNullOrEmpty(configuration.FlextrasBanner))
             {
-                this.cachedConfiguration.AddOrUpdateValue(
+                this.cachedConfiguration.AddOrUpdateItem(
                     ConfigurationKeys.FlextrasBannerMessages.ToString(),
                     configuration.FlextrasBanner);
 
@@ -543,7 +543,7 @@ namespace App.Claims
                 // previous value in place.
                 string jsonContent = JsonConvert.SerializeObject(configuration.OshcDigitalCardQuestionsAndAnswers);
 
-                this.cachedConfiguration.AddOrUpdateValue(
+                this.cachedConfiguration.AddOrUpdateItem(
                     ConfigurationKeys.OshcCardQuestionsAndAnswers.ToString(),
                     jsonContent);
 
@@ -570,7 +570,7 @@ namespace App.Claims
                     {
                         string jsonContent = JsonConvert.SerializeObject(configuration.MyBravavelWebRedirectUrlsData);
 
-                        this.cachedConfiguration.AddOrUpdateValue(
+                        this.cachedConfiguration.AddOrUpdateItem(
                           ConfigurationKeys.MyBravavelWebRedirectUrlsDataKey.ToString(),
                           jsonContent);
 
