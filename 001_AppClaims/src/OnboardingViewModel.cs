@@ -122,7 +122,7 @@ namespace App.Claims
 			// declining logs the choice and leaves onboarding incomplete.
 			if (await this.featureRandomisationService.Value.IsFeatureOnAsync(CardFlags.Corporate, true))
 			{
-				var isUserAccepted = await this.dialogService.Value.ShowMessage(
+				var isUserAccepted = await this.dialogService.Value.ShowConfirmDialogAsync(
 					AppResources.SignInPopupModelMessage,
 					AppResources.SignInPopupModelTitle,
 					AppResources.Yes,

@@ -2,6 +2,6 @@ namespace App.Claims
 {
     internal static class PageNames
     {
-        public const string NetworkError = "NetworkError";
+        public const string NetworkError = "contact-support";
     }
 }

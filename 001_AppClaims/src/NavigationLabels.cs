@@ -1,0 +1,7 @@
+namespace App.Claims
+{
+    internal static class NavigationLabels
+    {
+        public const string MakeItYours = "auth-start";
+    }
+}
