@@ -8,6 +8,7 @@ namespace App.Claims
     using Bravavel.Mobile.Framework.Shared.Diagnostics.Interfaces;
     using Bravavel.Mobile.Framework.Shared.Storage.Interfaces;
     using Com.Google.Android.Play.Core.Appupdate;
+    using Com.Google.Android.Play.Core.Install.Model;
     using Com.Google.Android.Play.Core.Tasks;
     using Microsoft.Maui.ApplicationModel;
     using Task = System.Threading.Tasks.Task;

@@ -1,4 +1,4 @@
-// Stands in for members of Android's graphics classes that the sign-in, onboarding and lock screens call.
+// Stands in for members of Android's graphics and AndroidX notification classes that the sign-in, onboarding, lock and notification code call.
 namespace Android.Graphics.Drawables
 {
     public abstract partial class Drawable
@@ -6,5 +6,36 @@ namespace Android.Graphics.Drawables
         public ColorFilter ColorFilter { get; private set; }
 
         public void SetColorFilter(ColorFilter colorFilter) => ColorFilter = colorFilter;
+    }
+}
+
+namespace AndroidX.Core.App
+{
+    public partial class NotificationChannelCompat : Java.Lang.Object
+    {
+        public string Id { get; private set; }
+        public string Name { get; private set; }
+        public int Importance { get; private set; }
+        public bool ShowBadge { get; private set; }
+
+        public partial class Builder : Java.Lang.Object
+        {
+            private readonly NotificationChannelCompat channel = new NotificationChannelCompat();
+
+            public Builder(string id, int importance)
+            {
+                channel.Id = id;
+                channel.Importance = importance;
+            }
+
+            public Builder SetName(string name) { channel.Name = name; return this; }
+            public Builder SetShowBadge(bool showBadge) { channel.ShowBadge = showBadge; return this; }
+            public NotificationChannelCompat Build() => channel;
+        }
+    }
+
+    public partial class NotificationManagerCompat
+    {
+        public void CreateNotificationChannel(NotificationChannelCompat channel) { }
     }
 }
