@@ -9,7 +9,7 @@ namespace App.Claims
     using Bravavel.Mobile.Framework.Shared.Storage.Interfaces;
     using Bravavel.Mobile.MyBravavel.Core.Model.Auth;
     using Bravavel.Mobile.GarvaRel.Core.OidcProvider;
-    using Bravavel.Mobile.GarvaRel.Core.Resources;
+    using Bravavel.Mobile.MyBravavel.Core.Resources;
     using Bravavel.Mobile.MyBravavel.Core.Services.AccountManagement;
     using IdentityModel.OidcClient;
     using Newtonsoft.Json;

@@ -2,7 +2,7 @@ using System;
 using System.Threading;
 using System.Threading.Tasks;
 using Bravavel.Mobile.Framework.Shared.Storage.Interfaces;
-using Bravavel.Mobile.GarvaRel.Core.Resources;
+using Bravavel.Mobile.MyBravavel.Core.Resources;
 using CommunityToolkit.Mvvm.Input;
 
 namespace App.Claims {

@@ -4,7 +4,7 @@ using System.ComponentModel;
 using System.Linq;
 using System.Threading.Tasks;
 using Bravavel.Mobile.MyBravavel.Core.Networking.Models.Membership;
-using Bravavel.Mobile.GarvaRel.Core.Resources;
+using Bravavel.Mobile.MyBravavel.Core.Resources;
 using Bravavel.Mobile.MyBravavel.Core.Services.NearestBravavelCentre;
 using CommunityToolkit.Mvvm.Messaging;
 

@@ -4,7 +4,7 @@ using System.Diagnostics.CodeAnalysis;
 using System.Threading;
 using System.Threading.Tasks;
 using Bravavel.Mobile.MyBravavel.Core.Networking.Models.Membership;
-using Bravavel.Mobile.GarvaRel.Core.Resources;
+using Bravavel.Mobile.MyBravavel.Core.Resources;
 using CommunityToolkit.Mvvm.Input;
 using CommunityToolkit.Mvvm.Messaging;
 

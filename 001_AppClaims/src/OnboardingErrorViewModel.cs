@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using System.Threading.Tasks;
 using Bravavel.Mobile.Framework.Shared.MessageBus.Interfaces;
 
-using Bravavel.Mobile.GarvaRel.Core.Resources;
+using Bravavel.Mobile.MyBravavel.Core.Resources;
 using CommunityToolkit.Mvvm.Input;
 using Bravavel.Mobile.GarvaRel.Core.Models.Onboarding;
 using Bravavel.Mobile.GarvaRel.Core.Services.Apis.Product;

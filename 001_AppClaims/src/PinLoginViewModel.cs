@@ -5,7 +5,7 @@ using System.Threading.Tasks;
 using Bravavel.Mobile.Framework.Shared.MessageBus.Interfaces;
 using Bravavel.Mobile.Framework.Shared.Storage.Interfaces;
 using Bravavel.Mobile.MyBravavel.Core.Networking.Models.Membership;
-using Bravavel.Mobile.GarvaRel.Core.Resources;
+using Bravavel.Mobile.MyBravavel.Core.Resources;
 using CommunityToolkit.Mvvm.Input;
 
 namespace App.Claims
