@@ -418,19 +418,4 @@ namespace App.Claims
             }
         }
     }
-
-    /// <summary>
-    /// The other version's base fragment without a view model, joined to <see cref="VisibilityAwareFragment"/>.
-    /// </summary>
-    public abstract class BaseFragment : VisibilityAwareFragment
-    {
-        protected BaseFragment()
-        {
-        }
-
-        protected BaseFragment(IntPtr handle, JniHandleOwnership ownership)
-            : base(handle, ownership)
-        {
-        }
-    }
 }

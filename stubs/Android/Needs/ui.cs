@@ -6,6 +6,16 @@ namespace Android.Views
     {
         public virtual int Baseline => -1;
     }
+
+    public partial interface IViewParent
+    {
+        void RequestChildFocus(View child, View focused);
+    }
+
+    public abstract partial class ViewGroup
+    {
+        public virtual void RequestChildFocus(View child, View focused) => focused?.RequestFocus();
+    }
 }
 
 namespace Android.OS
