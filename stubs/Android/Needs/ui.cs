@@ -15,6 +15,14 @@ namespace Android.Views
     public abstract partial class ViewGroup
     {
         public virtual void RequestChildFocus(View child, View focused) => focused?.RequestFocus();
+
+        public virtual void BringChildToFront(View child)
+        {
+            if (children.Remove(child))
+            {
+                children.Add(child);
+            }
+        }
     }
 }
 
@@ -54,5 +62,13 @@ namespace Android.Widget
         public CheckedTextView(Android.Content.Context context, Android.Util.IAttributeSet attrs) : base(context, attrs) { }
         public bool Checked { get; set; }
         public void Toggle() => Checked = !Checked;
+    }
+}
+
+namespace Android.Content.Res
+{
+    public partial class Resources
+    {
+        public AssetManager Assets { get; } = new AssetManager();
     }
 }
