@@ -6,7 +6,7 @@ namespace App.Claims
     /// <summary>
     /// Extension methods for <see cref="IDictionary{T1, T2}"/>.
     /// </summary>
-    internal static class DictionaryExtensions
+    internal static partial class DictionaryExtensions
     {
         /// <summary>
         /// Update a dictionary member, or Add the same.

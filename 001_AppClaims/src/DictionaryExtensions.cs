@@ -6,7 +6,7 @@ namespace App.Claims
     /// <summary>
     /// Extension methods for IDictionary.
     /// </summary>
-    internal static class DictionaryExtensions
+    internal static partial class DictionaryExtensions
     {
         /// <summary>
         /// Add to or update dictionary.

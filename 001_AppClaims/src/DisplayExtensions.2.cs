@@ -3,10 +3,11 @@ using Android.Content.Res;
 using Android.Text;
 using Android.Text.Style;
 using Java.Lang;
+using Math = System.Math;
 
 namespace App.Claims
 {
-    public static class DisplayExtensions
+    public static partial class DisplayExtensions
     {
         /// <summary>
         /// Amounts are always formatted in en-AU, regardless of the device locale, so the decimal

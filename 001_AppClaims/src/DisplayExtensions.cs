@@ -11,7 +11,7 @@ namespace App.Claims
     /// <summary>
     /// Extension methods for <see cref="Context"/> class.
     /// </summary>
-    public static class DisplayExtensions
+    public static partial class DisplayExtensions
     {
         /// <summary>
         /// Get color from argb code.

@@ -2,7 +2,7 @@ using System.IO;
 
 namespace App.Claims
 {
-    internal static class StreamExtensions
+    internal static partial class StreamExtensions
     {
         /// <summary>
         /// Non-seekable streams are left unchanged, with no exception.

@@ -9,7 +9,7 @@ namespace App.Claims
     /// <summary>
     /// The stream extensions.
     /// </summary>
-    public static class StreamExtensions
+    static partial class StreamExtensions
     {
         /// <summary>
         /// Open stream and return as a string.

@@ -2,7 +2,7 @@ using System;
 
 namespace App.Claims
 {
-    public static class StringExtensions
+    public static partial class StringExtensions
     {
         private static string INVALID_CHARACTERS = " %:;,*=#@&$^!~`+\\'\"|<>[](){}?/";
 

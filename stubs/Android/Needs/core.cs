@@ -130,3 +130,11 @@ namespace Android.Graphics.Drawables
 namespace Android.Service.Media
 {
 }
+
+namespace Android.Views
+{
+    public partial class MotionEvent
+    {
+        public MotionEventActions ActionMasked => Action & MotionEventActions.Mask;
+    }
+}
