@@ -138,3 +138,11 @@ namespace Android.Views
         public MotionEventActions ActionMasked => Action & MotionEventActions.Mask;
     }
 }
+
+namespace Java.Lang
+{
+    public partial class Object
+    {
+        public static explicit operator string(Object value) => value?.ToString();
+    }
+}
