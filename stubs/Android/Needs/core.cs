@@ -130,3 +130,19 @@ namespace Android.Graphics.Drawables
 namespace Android.Service.Media
 {
 }
+
+namespace Android.Views
+{
+    public partial class MotionEvent
+    {
+        public MotionEventActions ActionMasked => Action & MotionEventActions.Mask;
+    }
+}
+
+namespace Java.Lang
+{
+    public partial class Object
+    {
+        public static explicit operator string(Object value) => value?.ToString();
+    }
+}
