@@ -98,12 +98,12 @@ namespace App.Claims
         {
             ClaimItem2 queuedForUpload = new()
             {
-                xcevhxsmmuao = 0,
-                ooqwbgapouta = fileSize,
-                ooqwbgapousz = retryCount,
-                ooqwbgapousv = Newtonsoft.Json.JsonConvert.SerializeObject(headers),
-                ooqwbgapousx = Newtonsoft.Json.JsonConvert.SerializeObject(attachments),
-                ooqwbgapousy = targetUri.AbsoluteUri
+                Version = 0,
+                FamilyId = fileSize,
+                MemberIndex = retryCount,
+                Headers = Newtonsoft.Json.JsonConvert.SerializeObject(headers),
+                ClaimFiles = Newtonsoft.Json.JsonConvert.SerializeObject(attachments),
+                RequestUri = targetUri.AbsoluteUri
             };
 
             await PushItemAsync(queuedForUpload);
@@ -118,8 +118,8 @@ namespace App.Claims
         {
             // A requeued item gets a fresh timestamp and its first field is reset to 0, as for a
             // newly built one.
-            item.xcevhxsmmuap = System.DateTime.Now;
-            item.xcevhxsmmuao = 0;
+            item.CreatedAt = System.DateTime.Now;
+            item.Version = 0;
             await PushItemAsync(item);
             Start();
         }

@@ -40,7 +40,7 @@ namespace App.Claims
         /// Gets or sets question sections.
         /// </summary>
         [JsonProperty("questionSections")]
-        public QuestionSection[] QuestionSections { get; set; }
+        public GenericQuestionSection[] QuestionSections { get; set; }
 
         /// <summary>
         /// Gets or sets a value indicating whether the form has accident

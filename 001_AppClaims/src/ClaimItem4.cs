@@ -72,6 +72,6 @@ namespace App.Claims
         /// Gets or sets the member.
         /// </summary>
         [JsonIgnore]
-        public ClaimMember Member { get; set; }
+        public CoveredPerson Member { get; set; }
     }
 }

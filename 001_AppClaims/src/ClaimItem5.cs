@@ -55,6 +55,6 @@ namespace App.Claims
         /// Ignored by serialization, so the member is never sent or read from JSON.
         /// </summary>
         [JsonIgnore]
-        public ClaimMember Member { get; set; }
+        public CoveredPerson Member { get; set; }
     }
 }

@@ -5,7 +5,7 @@ namespace App.Claims;
 /// <summary>
 /// Reply to a claim submission, tied to the request that produced it through RequestId.
 /// </summary>
-internal sealed class ClaimResponse : global::App.Claims.IRequestIdentified
+internal sealed class ClaimResponse : global::App.Claims.IRequestTracked
 {
 	[global::Newtonsoft.Json.JsonProperty("claimReferenceId")]
 	public string? ClaimReferenceId

@@ -9,8 +9,8 @@ namespace App.Claims
     public sealed class ClaimSubmissionPayload
     {
         global::System.Collections.Generic.IList<UploadItem> files;
-        global::System.Collections.Generic.IList<QuestionSection> questionSections;
-        global::System.Collections.Generic.IList<ClaimMember> treatmentItems;
+        global::System.Collections.Generic.IList<GenericQuestionSection> questionSections;
+        global::System.Collections.Generic.IList<CoveredPerson> treatmentItems;
 
         /// <summary>
         /// Gets or sets the posted files.
@@ -36,7 +36,7 @@ namespace App.Claims
         /// <value>
         /// The question sections.
         /// </value>
-        public System.Collections.Generic.IList<QuestionSection> QuestionSections
+        public System.Collections.Generic.IList<GenericQuestionSection> QuestionSections
         {
             get
             {
@@ -54,7 +54,7 @@ namespace App.Claims
         /// <value>
         /// The treatment items.
         /// </value>
-        public System.Collections.Generic.IList<ClaimMember> TreatmentItems
+        public System.Collections.Generic.IList<CoveredPerson> TreatmentItems
         {
             get
             {

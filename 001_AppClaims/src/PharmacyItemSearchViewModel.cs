@@ -103,7 +103,7 @@ namespace App.Claims
         /// from null does not trigger it, so gender rules get re-checked when the member changes
         /// after an item was picked.
         /// </summary>
-        public override ClaimMember TreatmentMember
+        public override CoveredPerson TreatmentMember
         {
             get
             {

@@ -11,7 +11,7 @@ namespace App.Claims
     public abstract class TreatmentBase : ObservableRecipient
     {
         private bool inArrears;
-        private Member member;
+        private CoveredPerson member;
         private DateTime? dateOfTreatment;
         private decimal cost;
         private int qty;
@@ -26,7 +26,7 @@ namespace App.Claims
         /// <summary>
         /// Gets or sets the Member property, handles notifications.
         /// </summary>
-        public Member Member
+        public CoveredPerson Member
         {
             get => member;
             set => SetProperty(ref member, value);

@@ -13,7 +13,7 @@ namespace App.Claims
 		/// </summary>
 		/// <value>The file statuses.</value>
 		[JsonProperty(PropertyName = "fileStatuses")]
-		public FileStatus[] FileStatuses { get; set; }
+		public UploadImage[] FileStatuses { get; set; }
 
 		/// <summary>
 		/// Gets or sets the overall status.

@@ -27,7 +27,7 @@ namespace Bravavel.Mobile.MyBravavel.Core.Services.Claims
         /// <summary>
         /// Gets or sets the status.
         /// </summary>
-        public Core.Networking.Models.Claim.Status Status { get; set; }
+        public Networking.Models.Claim.Status Status { get; set; }
 
         /// <summary>
         /// Gets or sets the date submitted.
