@@ -172,7 +172,7 @@ namespace App.Claims
             }
         }
 
-        private View DisplayTreatmentItem(int position, TreatmentItem2 item, View convertView)
+        private View DisplayTreatmentItem(int position, DentalProcedure item, View convertView)
         {
             if (convertView == null)
             {
@@ -225,7 +225,7 @@ namespace App.Claims
 
         private void UpdateViewModelFromSearchTerm()
         {
-            TreatmentItem2 match;
+            DentalProcedure match;
             // Text with a space is taken as a full "code, description" entry. For example, "D110,
             // Exam" is matched whole, while "D110" alone falls to the code-only branch.
             if (this.codeAutoCompleteTextView.Text != null && this.codeAutoCompleteTextView.Text.Contains(' '))

@@ -197,12 +197,12 @@ namespace App.Claims
                 {
                     await dialogService.Value.ShowWaitAsync();
                     await LoadClaimItemMessagesAsync();
-                    TreatmentItem2[] treatmentItems = await claimApi.Value.GetTreatmentItemsAsync(ProviderId, CancellationToken.None);
+                    DentalProcedure[] treatmentItems = await claimApi.Value.GetTreatmentItemsAsync(ProviderId, CancellationToken.None);
                     if (treatmentItems != null)
                     {
                         // One procedure code is filtered out of the treatment types offered in the
                         // editor.
-                        AddEditTreatmentDetailsViewModel.TreatmentItemViewModel.Data = new ObservableCollection<TreatmentItem2>(
+                        AddEditTreatmentDetailsViewModel.TreatmentItemViewModel.Data = new ObservableCollection<DentalProcedure>(
                             treatmentItems.Where(item => !item.ProcedureCode.Equals(StringTable3.GetString(48533), StringComparison.InvariantCultureIgnoreCase)));
                     }
                 }

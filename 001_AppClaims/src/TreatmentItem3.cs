@@ -1,16 +1,16 @@
 namespace App.Claims
 {
     /// <summary>
-    /// Treatment line that refers to a TreatmentItem2 and shows it as code and description.
+    /// Treatment line that refers to a DentalProcedure and shows it as code and description.
     /// </summary>
     public class TreatmentItem3 : TreatmentBase
     {
-        private TreatmentItem2 item;
+        private DentalProcedure item;
 
         /// <summary>
         /// Gets or sets the Item property, handles notifications.
         /// </summary>
-        public TreatmentItem2 Item
+        public DentalProcedure Item
         {
             get => item;
             set => SetProperty(ref item, value);

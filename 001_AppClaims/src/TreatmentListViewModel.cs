@@ -7,7 +7,7 @@ namespace App.Claims
 {
     public sealed class TreatmentListViewModel : TreatmentItemEditor2<TreatmentItem3>
     {
-        private TreatmentItem2 treatmentItem;
+        private DentalProcedure treatmentItem;
         private readonly SearchViewModel treatmentItemViewModel;
 
         public TreatmentListViewModel(Lazy<IMembershipSession> membershipSession, Lazy<IMainThreadDispatcher> mainThreadDispatcher,
@@ -23,7 +23,7 @@ namespace App.Claims
 
         public SearchViewModel TreatmentItemViewModel { get => treatmentItemViewModel; }
 
-        public TreatmentItem2 TreatmentItem { get => treatmentItem; set => SetProperty(ref treatmentItem, value); }
+        public DentalProcedure TreatmentItem { get => treatmentItem; set => SetProperty(ref treatmentItem, value); }
 
         protected override void AddChildValidationRules()
         {

@@ -81,21 +81,21 @@ namespace Refit.Implementation
             }
 
             /// <inheritdoc />
-            public Task<global::App.Claims.TreatmentItem2[]> GetTreatmentItemsAsync(string providerNumber, CancellationToken token)
+            public Task<global::App.Claims.DentalProcedure[]> GetTreatmentItemsAsync(string providerNumber, CancellationToken token)
             {
                 // providerNumber is a string, so leading zeros or letters are passed through
                 // unchanged.
                 var arguments = new object[] { providerNumber, token };
                 // The lookup key is (string, CancellationToken) under GetTreatmentItemsAsync.
-                return (Task<global::App.Claims.TreatmentItem2[]>)requestBuilder.BuildRestResultFuncForMethod("GetTreatmentItemsAsync", new Type[] { typeof(string), typeof(CancellationToken) })(Client, arguments);
+                return (Task<global::App.Claims.DentalProcedure[]>)requestBuilder.BuildRestResultFuncForMethod("GetTreatmentItemsAsync", new Type[] { typeof(string), typeof(CancellationToken) })(Client, arguments);
             }
 
             /// <inheritdoc />
-            Task<global::App.Claims.TreatmentItem2[]> global::Bravavel.Mobile.MyBravavel.Core.Networking.Interfaces.IClaimApi.GetTreatmentItemsAsync(string providerNumber, CancellationToken token)
+            Task<global::App.Claims.DentalProcedure[]> global::Bravavel.Mobile.MyBravavel.Core.Networking.Interfaces.IClaimApi.GetTreatmentItemsAsync(string providerNumber, CancellationToken token)
             {
                 // The explicit implementation mirrors the public one.
                 var arguments = new object[] { providerNumber, token };
-                return (Task<global::App.Claims.TreatmentItem2[]>)requestBuilder.BuildRestResultFuncForMethod("GetTreatmentItemsAsync", new Type[] { typeof(string), typeof(CancellationToken) })(Client, arguments);
+                return (Task<global::App.Claims.DentalProcedure[]>)requestBuilder.BuildRestResultFuncForMethod("GetTreatmentItemsAsync", new Type[] { typeof(string), typeof(CancellationToken) })(Client, arguments);
             }
 
             /// <inheritdoc />

@@ -24,7 +24,7 @@ namespace Bravavel.Mobile.MyBravavel.Core.Networking.Interfaces
       CancellationToken token);
 
     [Get("/api/claim/provider/{providerNumber}/items")]
-    Task<TreatmentItem2[]> GetTreatmentItemsAsync(
+    Task<DentalProcedure[]> GetTreatmentItemsAsync(
       string providerNumber,
       CancellationToken token);
 
