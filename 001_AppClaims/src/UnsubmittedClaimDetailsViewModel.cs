@@ -684,7 +684,7 @@ public sealed class UnsubmittedClaimDetailsViewModel : ValidatableModel<Unsubmit
     /// flow type assigns nothing. A members list shorter than the treatments list throws
     /// ArgumentOutOfRangeException, and a null members list throws NullReferenceException.
     /// </summary>
-    private void AssignTreatmentMembers(ClaimFlowType flowType, IList<TreatmentMember> members)
+    private void AssignTreatmentMembers(ClaimFlowType flowType, IList<CoveredPerson> members)
     {
         if (flowType == ClaimFlowType.Pharmacy)
         {
