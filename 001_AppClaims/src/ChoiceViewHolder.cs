@@ -31,6 +31,12 @@ namespace App.Claims
             set => this.ItemClicked = value;
         }
 
+        public Action<int, View> spbgohnanxil
+        {
+            get => this.ItemClicked;
+            set => this.ItemClicked = value;
+        }
+
         public T FindView<T>(int id)
             where T : View
         {
@@ -44,6 +50,9 @@ namespace App.Claims
         }
 
         public T GetView<T>(int id)
+            where T : View => this.FindView<T>(id);
+
+        public T Get<T>(int id)
             where T : View => this.FindView<T>(id);
 
         protected override void Dispose(bool disposing)
