@@ -64,7 +64,7 @@ namespace App.Claims
         /// Gets or sets all the persons in the current membership.
         /// </summary>
         [JsonProperty(PropertyName = "personsCovered")]
-        public PersonDetails[] PersonsCovered { get; set; }
+        public CoveredPerson[] PersonsCovered { get; set; }
 
         /// <summary>
         /// Gets or sets the cover information.
