@@ -4,10 +4,9 @@ using CommunityToolkit.Mvvm.Messaging;
 
 namespace App.Claims
 {
-    public abstract class ViewModelBase : ObservableRecipient, IDisposable
+    public abstract class ViewModelBase : MessengerViewModelBase, IDisposable
     {
         protected ViewModelBase()
-            : base(WeakReferenceMessenger.Default)
         {
         }
 
