@@ -121,7 +121,7 @@ namespace App.Claims
         {
             get
             {
-                return PhoneFormatter.FormatCountryCode(this.CountryIsdCode);
+                return TextFormatter.GetTextBeforeParenthesis(this.CountryIsdCode);
             }
         }
 

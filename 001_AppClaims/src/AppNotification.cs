@@ -1,0 +1,1 @@
+global using AppNotification = App.Claims.MembershipNotice;

@@ -1,0 +1,1 @@
+global using IInboxClient = App.Claims.IInboxService;
