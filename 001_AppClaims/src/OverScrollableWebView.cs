@@ -10,7 +10,7 @@ using WeakEvent;
 namespace App.Claims
 {
     [Register("bravavel/mobile/garvarel/droid/controls/webviewactivity/OverScrollableWebView")]
-    public class OverScrollableWebView : WebView
+    public class ScrollEdgeWebView : WebView
     {
         /// <summary>
         /// A weak event source keeps subscribers from being held alive by this view.
@@ -18,27 +18,27 @@ namespace App.Claims
         private readonly WeakEventSource<ScrollEdge> onScrollChangedEventSource =
             new WeakEventSource<ScrollEdge>();
 
-        public OverScrollableWebView([NotNull] Context context) : base(context)
+        public ScrollEdgeWebView([NotNull] Context context) : base(context)
         {
         }
 
-        public OverScrollableWebView([NotNull] Context context, IAttributeSet attrs) : base(context, attrs)
+        public ScrollEdgeWebView([NotNull] Context context, IAttributeSet attrs) : base(context, attrs)
         {
         }
 
-        public OverScrollableWebView([NotNull] Context context, IAttributeSet attrs, int defStyleAttr) : base(
+        public ScrollEdgeWebView([NotNull] Context context, IAttributeSet attrs, int defStyleAttr) : base(
             context,
             attrs,
             defStyleAttr)
         {
         }
 
-        public OverScrollableWebView([NotNull] Context context, IAttributeSet attrs, int defStyleAttr, int defStyleRes)
+        public ScrollEdgeWebView([NotNull] Context context, IAttributeSet attrs, int defStyleAttr, int defStyleRes)
             : base(context, attrs, defStyleAttr, defStyleRes)
         {
         }
 
-        protected OverScrollableWebView(IntPtr javaReference, JniHandleOwnership transfer) : base(javaReference,
+        protected ScrollEdgeWebView(IntPtr javaReference, JniHandleOwnership transfer) : base(javaReference,
             transfer)
         {
         }
