@@ -19,7 +19,7 @@ namespace App.Claims
         ConfigurationChanges = ConfigChanges.Orientation | ConfigChanges.KeyboardHidden,
         ScreenOrientation = ScreenOrientation.Portrait,
         WindowSoftInputMode = SoftInput.AdjustResize | SoftInput.StateHidden)]
-    public class AccessVerificationWebViewActivity : BaseWebViewActivity
+    public class AccessVerificationWebViewActivity : WebViewActivity
     {
         public const string SessionIdKey = "AccessVerificationWebViewActivity.sessionId";
         public const string TokenKey = "AccessVerificationWebViewActivity.token";

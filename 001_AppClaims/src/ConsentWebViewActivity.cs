@@ -18,7 +18,7 @@ namespace App.Claims
         ScreenOrientation = ScreenOrientation.Portrait,
         WindowSoftInputMode = SoftInput.StateHidden | SoftInput.AdjustResize,
         Exported = false)]
-    public class ConsentWebViewActivity : BaseWebViewActivity
+    public class ConsentWebViewActivity : WebViewActivity
     {
         public const string SessionIdKey = "ConsentWebViewActivity.sessionId";
         public const string TokenKey = "ConsentWebViewActivity.token";

@@ -11,3 +11,10 @@ namespace Android.Webkit
         public Android.Graphics.Bitmap Favicon => null;
     }
 }
+
+namespace Android.Content
+{
+    public partial class ActivityNotFoundException : Java.Lang.RuntimeException
+    {
+    }
+}
