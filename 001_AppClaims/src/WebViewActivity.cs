@@ -271,7 +271,7 @@ namespace App.Claims
             this.SwipeRefresh.Enabled = false;
             // The URL must be absolute, or the Uri constructor throws.
             this.Url = new Uri(url);
-            PageLoadEventArgs e = new PageLoadEventArgs(url, favicon, progress);
+            ImageEventArgs e = new ImageEventArgs(url, favicon, progress);
 
             this.PageLoading?.Invoke(this, e);
             // Weak subscribers can be collected without unsubscribing; the plain events above hold
@@ -281,7 +281,7 @@ namespace App.Claims
 
         protected virtual void OnPageLoaded(string url, string title)
         {
-            PageLoadEventArgs e = new PageLoadEventArgs(url, title);
+            ImageEventArgs e = new ImageEventArgs(url, title);
 
             this.PageLoaded?.Invoke(this, e);
             this.pageLoadedSource?.Raise(this, e);

@@ -18,3 +18,11 @@ namespace Android.Content
     {
     }
 }
+
+namespace Android.Views
+{
+    public partial class View
+    {
+        public virtual void JumpDrawablesToCurrentState() { }
+    }
+}
