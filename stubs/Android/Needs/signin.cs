@@ -5,7 +5,6 @@ namespace Android.Graphics.Drawables
     {
         public ColorFilter ColorFilter { get; private set; }
 
-        public void SetColorFilter(ColorFilter colorFilter) => ColorFilter = colorFilter;
     }
 }
 
