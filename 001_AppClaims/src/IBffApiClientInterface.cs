@@ -1,0 +1,6 @@
+namespace Bravavel.Mobile.MyBravavel.Core.Networking.Interfaces
+{
+    public interface IBffApiClientInterface
+    {
+    }
+}
