@@ -6,7 +6,7 @@ namespace App.Claims
     /// <summary>
     /// Source of search results.
     /// </summary>
-    public interface ISearchResultsSource
+    internal interface ISearchResultsSource
     {
         /// <summary>
         /// Gets the results.
@@ -20,7 +20,7 @@ namespace App.Claims
     /// <summary>
     /// Receives the start and end of a search.
     /// </summary>
-    public interface ISearchLifecycle
+    internal interface ISearchLifecycle
     {
         /// <summary>
         /// Called when a search started.

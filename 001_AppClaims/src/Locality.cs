@@ -33,6 +33,6 @@ namespace App.Claims
         /// Gets or sets the location point.
         /// </summary>
         /// <value>The location point.</value>
-        public GeoPoint LocationPoint { get; set; }
+        public GeoPoint2 LocationPoint { get; set; }
     }
 }

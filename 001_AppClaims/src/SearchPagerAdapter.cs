@@ -2,6 +2,7 @@ using AndroidX.Fragment.App;
 using Android.Runtime;
 using Android.Views;
 using Java.Lang;
+using Object = Java.Lang.Object;
 
 namespace App.Claims
 {
