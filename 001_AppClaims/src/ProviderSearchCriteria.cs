@@ -110,9 +110,9 @@ namespace App.Claims
                 switch (category)
                 {
                     case ProviderCategory.Doctor:
-                        return ProviderCategoryNames.GetTitleForCategory(ProviderCategory.Doctor);
+                        return ProviderCategoryHelper.GetCategoryLabel(ProviderCategory.Doctor);
                     case ProviderCategory.Hospital:
-                        return ProviderCategoryNames.GetTitleForCategory(ProviderCategory.Hospital);
+                        return ProviderCategoryHelper.GetCategoryLabel(ProviderCategory.Hospital);
                     default:
                         return ProviderTypeNames.GetLocalizedTypeName(Type);
                 }
