@@ -5,7 +5,7 @@ using System.Threading;
 using System.Threading.Tasks;
 using Bravavel.Mobile.GarvaRel.Core.Common;
 using Bravavel.Mobile.MyBravavel.Core.Model;
-using Resource = Bravavel.Mobile.GarvaRel.Core.Resources.AppResources;
+using Resource = Bravavel.Mobile.MyBravavel.Core.Resources.AppResources;
 
 namespace App.Claims
 {

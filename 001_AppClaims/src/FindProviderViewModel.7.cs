@@ -9,7 +9,7 @@ namespace App.Claims
     using System.Threading;
     using System.Threading.Tasks;
     using Bravavel.Mobile.MyBravavel.Core.Model;
-    using Bravavel.Mobile.GarvaRel.Core.Resources;
+    using Bravavel.Mobile.MyBravavel.Core.Resources;
     using Bravavel.Mobile.GarvaRel.Core.Services;
     using Bravavel.Mobile.GarvaRel.Core.Services.AWS;
     using Bravavel.Mobile.MyBravavel.Core.Services.Configuration;

@@ -3,7 +3,7 @@ namespace App.Claims
     /// <summary>
     /// Operation result
     /// </summary>
-    internal sealed class OperationResult
+    public sealed class OperationResult
     {
         /// <summary>
         /// Both fields stay at their defaults, false and null, until set, so a result created with

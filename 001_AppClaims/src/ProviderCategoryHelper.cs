@@ -1,7 +1,7 @@
 namespace App.Claims
 {
     #region Usings
-    using Bravavel.Mobile.GarvaRel.Core.Resources;
+    using Bravavel.Mobile.MyBravavel.Core.Resources;
     using Bravavel.Mobile.MyBravavel.Core.ViewModels.FindProvider;
     #endregion
 

@@ -5,7 +5,7 @@ using System.Linq;
 using System.Threading;
 using System.Threading.Tasks;
 using Bravavel.Mobile.MyBravavel.Core.Networking.Interfaces;
-using Bravavel.Mobile.GarvaRel.Core.Resources;
+using Bravavel.Mobile.MyBravavel.Core.Resources;
 using CommunityToolkit.Mvvm.Input;
 using WeakEvent;
 

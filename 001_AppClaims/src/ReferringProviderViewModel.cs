@@ -7,7 +7,7 @@ namespace App.Claims
     using System.Threading;
     using System.Threading.Tasks;
     using Bravavel.Mobile.MyBravavel.Core.Networking.Interfaces;
-    using Bravavel.Mobile.GarvaRel.Core.Resources;
+    using Bravavel.Mobile.MyBravavel.Core.Resources;
     using Bravavel.Mobile.MyBravavel.Core.Services.Configuration;
     using CommunityToolkit.Mvvm.Input;
     using WeakEvent;

@@ -1,5 +1,5 @@
-// Stand-in for Android.Content.Intent.ResolveActivity and Resources.OpenRawResource: resolution through the
-// stand-in PackageManager, raw resources read from the app's Resources/raw folder.
+// Stand-in for Android.Content.Intent.ResolveActivity, Resources.OpenRawResource and the BaseAdapter<T> constructors:
+// resolution through the stand-in PackageManager, raw resources read from the app's Resources/raw folder.
 namespace Android.Content
 {
     public partial class Intent
@@ -19,5 +19,15 @@ namespace Android.Content.Res
             var files = name == null || !global::System.IO.Directory.Exists(folder) ? global::System.Array.Empty<string>() : global::System.IO.Directory.GetFiles(folder, name + ".*");
             return files.Length > 0 ? global::System.IO.File.OpenRead(files[0]) : throw new NotFoundException("Resource ID #0x" + id.ToString("x"));
         }
+    }
+}
+
+namespace Android.Widget
+{
+    public abstract partial class BaseAdapter<T>
+    {
+        protected BaseAdapter() { }
+
+        protected BaseAdapter(System.IntPtr handle, Android.Runtime.JniHandleOwnership transfer) : base(handle, transfer) { }
     }
 }

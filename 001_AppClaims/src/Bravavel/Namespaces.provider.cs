@@ -1,2 +1,0 @@
-// Namespaces that the provider files' using lines name and that hold no type of their own in this tree.
-namespace Bravavel.Mobile.GarvaRel.Core.Resources { }
