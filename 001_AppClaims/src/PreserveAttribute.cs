@@ -1,0 +1,9 @@
+namespace Bravavel.Mobile.MyBravavel.CoreRefitInternalGenerated
+{
+    using System;
+
+    [AttributeUsage(AttributeTargets.All)]
+    internal sealed class PreserveAttribute : Attribute
+    {
+    }
+}
