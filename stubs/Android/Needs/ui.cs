@@ -38,8 +38,6 @@ namespace Android.Widget
 {
     public abstract partial class BaseAdapter<T>
     {
-        protected BaseAdapter() { }
-        protected BaseAdapter(IntPtr handle, Android.Runtime.JniHandleOwnership transfer) : base(handle, transfer) { }
     }
 
     public partial class PopupMenu
