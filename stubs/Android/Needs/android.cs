@@ -1,4 +1,5 @@
-// Members of other helpers' namespaces that the Android framework stand-in needs (merged by the lead).
+// Stand-in for further members of the Android, AndroidX, Java and Maui types (see the folders beside this one)
+// that the app's android code calls; plain, nothing drawn, state kept in memory.
 using System;
 
 namespace Java.Lang

@@ -1,5 +1,5 @@
-// Needs of the app's start path (helper app), to be merged by the lead with the owners' stand-ins:
-// Maui's Android Preferences. Values stay in memory.
+// Stand-in for further members of the Android, AndroidX, Java and Maui types (see the folders beside this one)
+// that the app's app code calls; plain, nothing drawn, state kept in memory.
 using System;
 using System.Collections.Concurrent;
 using System.Collections.Generic;

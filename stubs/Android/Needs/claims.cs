@@ -1,6 +1,5 @@
-// Members that the claims screens need from other helpers' stand-ins: RecyclerView's LayoutParams
-// (AndroidX.RecyclerView), Resources.Theme's ObtainStyledAttributes and TypedArray's colour read (Android.Content.Res),
-// Rect's SetEmpty and Drawable's Draw (Android.Graphics).
+// Stand-in for further members of the Android, AndroidX, Java and Maui types (see the folders beside this one)
+// that the app's claims code calls; plain, nothing drawn, state kept in memory.
 using Android.Content;
 using Android.Content.Res;
 using Android.Util;

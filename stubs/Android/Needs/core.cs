@@ -1,5 +1,5 @@
-// Members of other helpers' namespaces that the core helper's files need (merged by the lead).
-// Stands in for Android.OS.Parcel, View.BaseSavedState's parcel members, GestureDetector and AndroidX GestureDetectorCompat.
+// Stand-in for further members of the Android, AndroidX, Java and Maui types (see the folders beside this one)
+// that the app's core code calls; plain, nothing drawn, state kept in memory.
 using System;
 using System.Collections.Generic;
 using Android.Runtime;

@@ -1,4 +1,5 @@
-// Stands in for the Android SDK members the cover, card and payment screens call (helper "cover"), until merged.
+// Stand-in for further members of the Android, AndroidX, Java and Maui types (see the folders beside this one)
+// that the app's cover code calls; plain, nothing drawn, state kept in memory.
 namespace Android.Views
 {
     public partial interface IViewManager

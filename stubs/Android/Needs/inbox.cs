@@ -1,4 +1,5 @@
-// Needs of the inbox helper's files (web views), to be merged by the lead with the owners' stand-ins.
+// Stand-in for further members of the Android, AndroidX, Java and Maui types (see the folders beside this one)
+// that the app's inbox code calls; plain, nothing drawn, state kept in memory.
 using Android.Content;
 using Android.Util;
 

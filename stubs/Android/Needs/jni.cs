@@ -1,4 +1,5 @@
-// Types of other areas of the stand-in that the bindings (002, 003) name; the lead merges these with their owners' files.
+// Stand-in for further members of the Android, AndroidX, Java and Maui types (see the folders beside this one)
+// that the app's jni code calls; plain, nothing drawn, state kept in memory.
 namespace Android.Util
 {
     public partial interface IAttributeSet : Android.Runtime.IJavaObject { }

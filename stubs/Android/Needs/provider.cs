@@ -1,5 +1,5 @@
-// Stand-in for Android.Content.Intent.ResolveActivity, Resources.OpenRawResource and the BaseAdapter<T> constructors:
-// resolution through the stand-in PackageManager, raw resources read from the app's Resources/raw folder.
+// Stand-in for further members of the Android, AndroidX, Java and Maui types (see the folders beside this one)
+// that the app's provider code calls; plain, nothing drawn, state kept in memory.
 namespace Android.Content
 {
     public partial class Intent

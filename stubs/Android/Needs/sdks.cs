@@ -1,9 +1,5 @@
-// Members of other helpers' namespaces that the sdks stand-ins (Material, Maps, Firebase, Maui, ...) need and the
-// skeleton lacks; helper android's and jni's versions take their place when merged. Checked against android's
-// tree at 457c174 and jni's at 2d546ab: all are there already except Android.App.Service,
-// Android.Graphics.Drawables.ShapeDrawable (with Paint), the (IntPtr, JniHandleOwnership) constructors of
-// HorizontalScrollView, AppCompatDialog and CoordinatorLayout.Behavior, and Behavior's OnInterceptTouchEvent and
-// OnTouchEvent (CoordinatorLayout, Java.Lang.Object, MotionEvent) virtuals.
+// Stand-in for further members of the Android, AndroidX, Java and Maui types (see the folders beside this one)
+// that the app's sdks code calls; plain, nothing drawn, state kept in memory.
 using System;
 using Android.Content;
 using Android.Runtime;

@@ -1,4 +1,5 @@
-// Stands in for members of Android's graphics and AndroidX notification classes that the sign-in, onboarding, lock and notification code call.
+// Stand-in for further members of the Android, AndroidX, Java and Maui types (see the folders beside this one)
+// that the app's signin code calls; plain, nothing drawn, state kept in memory.
 namespace Android.Graphics.Drawables
 {
     public abstract partial class Drawable
