@@ -42,17 +42,17 @@ namespace Android.Content
         public DialogClickEventArgs(int which) { Which = which; }
         public int Which { get; }
     }
-}
 
-namespace Android.App
-{
     public enum DialogButtonType
     {
         Positive = -1,
         Negative = -2,
         Neutral = -3,
     }
+}
 
+namespace Android.App
+{
     public partial class Dialog : Java.Lang.Object, IDialogInterface
     {
         private bool created;

@@ -165,7 +165,7 @@ namespace Android.Content.Res
         public float GetDimension(int index, float defValue) => defValue;
         public int GetDimensionPixelSize(int index, int defValue) => defValue;
         public int GetResourceId(int index, int defValue) => defValue;
-        public int GetColor(int index, int defValue) => defValue;
+        public Android.Graphics.Color GetColor(int index, int defValue) => new Android.Graphics.Color(defValue);
         public float GetFloat(int index, float defValue) => defValue;
         public bool HasValue(int index) => false;
         public void Recycle() { }

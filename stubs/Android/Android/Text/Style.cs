@@ -202,7 +202,7 @@ namespace Android.Views
 
     public abstract partial class ViewGroup
     {
-        public void SetOnHierarchyChangeListener(IOnHierarchyChangeListener listener) { }
+        public virtual void SetOnHierarchyChangeListener(IOnHierarchyChangeListener listener) { }
 
         public partial interface IOnHierarchyChangeListener : Android.Runtime.IJavaObject
         {
@@ -226,21 +226,21 @@ namespace Android.Util
 {
     public partial class SparseArray : Java.Lang.Object
     {
-        private readonly System.Collections.Generic.SortedDictionary<int, Java.Lang.Object> items = new System.Collections.Generic.SortedDictionary<int, Java.Lang.Object>();
+        private protected readonly System.Collections.Generic.SortedDictionary<int, object> items = new System.Collections.Generic.SortedDictionary<int, object>();
         public int Size() => items.Count;
-        public Java.Lang.Object Get(int key) => items.TryGetValue(key, out var v) ? v : null;
+        public Java.Lang.Object Get(int key) => items.TryGetValue(key, out var v) ? (Java.Lang.Object)v : null;
         public void Put(int key, Java.Lang.Object value) => items[key] = value;
         public void Append(int key, Java.Lang.Object value) => items[key] = value;
         public void Remove(int key) => items.Remove(key);
         public void Clear() => items.Clear();
         public int KeyAt(int index) => System.Linq.Enumerable.ElementAt(items.Keys, index);
-        public Java.Lang.Object ValueAt(int index) => System.Linq.Enumerable.ElementAt(items.Values, index);
+        public Java.Lang.Object ValueAt(int index) => (Java.Lang.Object)System.Linq.Enumerable.ElementAt(items.Values, index);
     }
 
-    public partial class SparseArray<E> : SparseArray where E : Java.Lang.Object
+    public partial class SparseArray<E> : SparseArray
     {
-        public new E Get(int key) => (E)base.Get(key);
-        public void Put(int key, E value) => base.Put(key, value);
-        public new E ValueAt(int index) => (E)base.ValueAt(index);
+        public new E Get(int key) => items.TryGetValue(key, out var v) ? (E)v : default;
+        public void Put(int key, E value) => items[key] = value;
+        public new E ValueAt(int index) => (E)System.Linq.Enumerable.ElementAt(items.Values, index);
     }
 }
