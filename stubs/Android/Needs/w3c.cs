@@ -45,5 +45,31 @@ namespace Android.Views
         public LayerType LayerType { get; private set; }
 
         public void SetLayerType(LayerType layerType, Android.Graphics.Paint paint) => LayerType = layerType;
+
+        public Android.Views.Animations.Animation Animation { get; private set; }
+    }
+
+    public partial class WindowManagerLayoutParams
+    {
+        public void CopyFrom(WindowManagerLayoutParams o)
+        {
+            Width = o.Width; Height = o.Height; Flags = o.Flags; Gravity = o.Gravity; DimAmount = o.DimAmount;
+            ScreenBrightness = o.ScreenBrightness; SoftInputMode = o.SoftInputMode; WindowAnimations = o.WindowAnimations;
+        }
+    }
+}
+
+namespace Android.App
+{
+    public partial class Dialog
+    {
+        public bool RequestWindowFeature(int featureId) => true;
+    }
+
+    public partial class AlertDialog
+    {
+        public Android.Views.View CustomTitleView { get; private set; }
+
+        public void SetCustomTitle(Android.Views.View customTitleView) => CustomTitleView = customTitleView;
     }
 }

@@ -297,9 +297,9 @@ namespace Android.Views
 
         public ViewPropertyAnimator Animate() => new ViewPropertyAnimator(this);
 
-        public void ClearAnimation() { }
+        public void ClearAnimation() => Animation = null;
 
-        public void StartAnimation(Android.Views.Animations.Animation animation) => animation?.RunOn(this);
+        public void StartAnimation(Android.Views.Animations.Animation animation) { Animation = animation; animation?.RunOn(this); }
 
         public WindowInsets DispatchApplyWindowInsets(WindowInsets insets) => insets;
 
