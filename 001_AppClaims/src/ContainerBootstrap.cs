@@ -90,7 +90,7 @@ namespace App.Claims
             builder.RegisterType<FilePreviewer>().As<IPreviewService>();
             builder.RegisterType<LivePersonMessagingService>().As<IMessagingService>();
             builder.RegisterType<BubblePresenter>().As<IStartable>().SingleInstance();
-            builder.Register(c => CreateAnalyticsService(c)).As<IAnalyticsService>().SingleInstance();
+            builder.Register(c => CreateAnalyticsService(c)).As<IAnalyticsService>().As<IAnalyticsTracker>().SingleInstance();
 
             // Single instance so the ignored screens below are registered once and shared by every
             // consumer, including the navigator.

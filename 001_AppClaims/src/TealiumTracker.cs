@@ -11,7 +11,7 @@ namespace App.Claims
     /// Subclasses supply the platform Tealium instance and its initialisation; a null instance
     /// means not yet initialised.
     /// </summary>
-    internal abstract class TealiumTracker : IAnalyticsService
+    internal abstract class TealiumTracker : IAnalyticsTracker
     {
         protected const string SessionIdKey = "tealium_session_id";
 

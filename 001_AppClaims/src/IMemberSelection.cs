@@ -1,0 +1,6 @@
+namespace App.Claims
+{
+    public interface IMemberSelection : ITreatmentStep<TreatmentItem3>
+    {
+    }
+}
