@@ -57,7 +57,7 @@ namespace App.Claims
             var config = new TealiumConfig(
                 StringTable3.jvjmajyosmhh(27949),
                 StringTable3.jvjmajyosmhh(27967),
-                Environment.Prod,
+                global::Tealium.Environment.Prod,
                 new List<Dispatchers>() { Dispatchers.Collect },
                 new List<Collectors>
                 {
