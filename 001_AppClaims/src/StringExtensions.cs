@@ -12,7 +12,7 @@ namespace App.Claims
     /// Helpers for checking, formatting and encoding user-entered strings; most members return
     /// false, empty or the input itself on null or blank input rather than throwing.
     /// </summary>
-    static partial class StringExtensions
+    public static partial class StringExtensions
     {
         private const string LongNumberFormat = "{0:0000 0000 0000 0000 000}";
         private const string ShortNumberFormat = "{0:### ### ###}";
