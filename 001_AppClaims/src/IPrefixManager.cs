@@ -91,42 +91,42 @@ namespace App.Claims
         /// </summary>
         public const string CertificatePinningKeys = "mybupa.pinning.keys";
 
-        public const string AesKeyKey = "mybupa.aesKeyKey";
+        public const string AesKeyKey = "app.aesKeyKey";
 
-        public const string BefRefreshTokenCookie = "mybupa.befRefreshTokenCookie";
+        public const string BefRefreshTokenCookie = "app.befRefreshTokenCookie";
 
-        public const string BffApiRefreshToken = "mybupa.bffApiRefreshToken";
+        public const string BffApiRefreshToken = "app.bffApiRefreshToken";
 
-        public const string CachedMemberships = "mybupa.cachedMemberships";
+        public const string CachedMemberships = "app.cachedMemberships";
 
-        public const string CachedPolicySwitched = "mybupa.cachedPolicySwitched";
+        public const string CachedPolicySwitched = "app.cachedPolicySwitched";
 
-        public const string CrashLoggerCustomAttributes = "mybupa.crashLoggerCustomAttributes";
+        public const string CrashLoggerCustomAttributes = "app.crashLoggerCustomAttributes";
 
-        public const string CrashLoggerDefaultAttributes = "mybupa.crashLoggerDefaultAttributes";
+        public const string CrashLoggerDefaultAttributes = "app.crashLoggerDefaultAttributes";
 
-        public const string CurrentAccountManagementActionAndResultFilePath = "mybupa.currentAccountManagementActionAndResultFilePath";
+        public const string CurrentAccountManagementActionAndResultFilePath = "app.currentAccountManagementActionAndResultFilePath";
 
-        public const string ExternalLoginActionProgressCancellationToken = "mybupa.externalLoginActionProgressCancellationToken";
+        public const string ExternalLoginActionProgressCancellationToken = "app.externalLoginActionProgressCancellationToken";
 
-        public const string ExtrasServiceSelectionHasDisplayed = "mybupa.extrasServiceSelectionHasDisplayed";
+        public const string ExtrasServiceSelectionHasDisplayed = "app.extrasServiceSelectionHasDisplayed";
 
-        public const string HasSeenGPSBackgroundMessage = "mybupa.hasSeenGPSBackgroundMessage";
+        public const string HasSeenGPSBackgroundMessage = "app.hasSeenGPSBackgroundMessage";
 
-        public const string HomeScreenDismissedPrefix = "mybupa.homeScreenDismissedPrefix";
+        public const string HomeScreenDismissedPrefix = "app.homeScreenDismissedPrefix";
 
-        public const string LongRunCachedMemberships = "mybupa.longRunCachedMemberships";
+        public const string LongRunCachedMemberships = "app.longRunCachedMemberships";
 
-        public const string NotClearOnLogout = "mybupa.notClearOnLogout";
+        public const string NotClearOnLogout = "app.notClearOnLogout";
 
-        public const string OIDCEnableRedirection = "mybupa.oIDCEnableRedirection";
+        public const string OIDCEnableRedirection = "app.oIDCEnableRedirection";
 
-        public const string OidClaim = "mybupa.oidClaim";
+        public const string OidClaim = "app.oidClaim";
 
-        public const string PendingPolicy = "mybupa.pendingPolicy";
+        public const string PendingPolicy = "app.pendingPolicy";
 
-        public const string PermissionRequested = "mybupa.permissionRequested";
+        public const string PermissionRequested = "app.permissionRequested";
 
-        public const string TokenDetails = "mybupa.tokenDetails";
+        public const string TokenDetails = "app.tokenDetails";
     }
 }
