@@ -35,6 +35,7 @@ namespace Device
 
             Directory.CreateDirectory(data);
             Application.DataDirectory = data;
+            if (Application.ServerUrl != null) PointAppAt(Application.ServerUrl.TrimEnd('/'), data);
 
             var root = FindRoot();
             var app = Assembly.Load("AppClaims");
@@ -92,6 +93,18 @@ namespace Device
             }
 
             return 0;
+        }
+
+        // The app reads each configuration key first from its preferences store, then from its defaults:
+        // the server's address goes in there, under the keys of the backend and of the sign-in authority.
+        private static void PointAppAt(string server, string data)
+        {
+            var path = Path.Combine(data, "shared_prefs", "garvarel.shared.preferences.json");
+            Directory.CreateDirectory(Path.GetDirectoryName(path));
+            var prefs = File.Exists(path) ? System.Text.Json.Nodes.JsonNode.Parse(File.ReadAllText(path)).AsObject() : new System.Text.Json.Nodes.JsonObject();
+            prefs["BffApiBaseUrl"] = server;
+            prefs["BlueKeyAuthority"] = server;
+            File.WriteAllText(path, prefs.ToJsonString());
         }
 
         private static void Run(string command, string rest)
