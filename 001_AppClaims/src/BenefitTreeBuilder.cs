@@ -47,7 +47,7 @@ namespace App.Claims
             }
         }
 
-        public BenefitSummaryItem? CreateNode(ClaimRecord? model)
+        public BenefitSummaryItem? CreateNode(BenefitLimit? model)
         {
             return model == null ? null : new BenefitSummaryItem(model);
         }
