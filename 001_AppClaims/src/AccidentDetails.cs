@@ -5,7 +5,7 @@ namespace App.Claims;
 /// Accident part of a claim; the three strings are non-nullable yet have no default, so each is
 /// null until set.
 /// </summary>
-internal sealed class AccidentDetails
+internal sealed class AccidentInformation
 {
 	[global::Newtonsoft.Json.JsonProperty("accidentType")]
 	public string AccidentType

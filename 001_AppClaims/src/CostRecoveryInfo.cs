@@ -4,7 +4,7 @@ namespace App.Claims;
 /// <summary>
 /// IsCostRecovery is sent as a string, not a bool, so it is kept as text.
 /// </summary>
-internal sealed class CostRecoveryInfo
+internal sealed class CostRecoveryDetail
 {
 	[global::Newtonsoft.Json.JsonProperty("description")]
 	public string? Description

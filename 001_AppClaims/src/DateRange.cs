@@ -4,7 +4,7 @@ namespace App.Claims;
 /// <summary>
 /// Either end of the range may be null when the server leaves it out.
 /// </summary>
-internal sealed class DateRange
+internal sealed class HospitalPeriod
 {
 	[global::Newtonsoft.Json.JsonProperty("fromDate")]
 	public global::System.DateTime? FromDate

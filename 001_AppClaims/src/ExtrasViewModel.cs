@@ -44,7 +44,7 @@ namespace App.Claims
         private readonly Lazy<IMessenger> messenger;
         private readonly ServiceItemBuilder serviceItemBuilder;
         private readonly SemaphoreSlim reloadSemaphore = new(1);
-        private LoggedInPersonInfo? loggedInPerson;
+        private PersonDetails? loggedInPerson;
         private CancellationTokenSource? loadCancellationTokenSource;
         private CancellationTokenSource? postUnhideCancellationTokenSource;
         private bool isBusy = true;

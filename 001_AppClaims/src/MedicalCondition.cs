@@ -4,7 +4,7 @@ namespace App.Claims;
 /// <summary>
 /// Condition is non-nullable but has no default, so it is null until set.
 /// </summary>
-internal sealed class MedicalCondition
+internal sealed class MedicalDetails
 {
 	[global::Newtonsoft.Json.JsonProperty("condition")]
 	public string Condition

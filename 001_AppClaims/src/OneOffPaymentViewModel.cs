@@ -66,7 +66,7 @@ namespace App.Claims
         private string suggestedAmountDescription;
         private string paymentDetailsAccessibilityText;
         private DateTime selectedDate;
-        private CoverTier selectedPaymentMethod;
+        private PaymentOptionMethod selectedPaymentMethod;
         private PaymentOption paymentOption;
         private RelayCommand backCommand;
         private RelayCommand reviewCommand;
@@ -322,7 +322,7 @@ namespace App.Claims
         /// <summary>
         /// Gets the selected payment method.
         /// </summary>
-        public CoverTier SelectedPaymentMethod
+        public PaymentOptionMethod SelectedPaymentMethod
         {
             get => this.selectedPaymentMethod;
 

@@ -7,7 +7,7 @@ namespace App.Claims
     /// Response envelope for payment verification. Entity may be null when the status reports
     /// failure, so check Status before reading it.
     /// </summary>
-    public sealed class PaymentDetailsResponse : IServiceResponse
+    public sealed class PaymentDetailsResponse : IApiResponse
     {
         private PaymentDetails2 entity;
         private ServiceMessage[] result;

@@ -16,7 +16,7 @@ namespace App.Claims
         /// leaves no leading gap. With the marker, only LastName is shown, and a null LastName
         /// gives null.
         /// </summary>
-        public static string GetFullName(this PersonName name)
+        public static string GetFullName(this CoveredPerson name)
         {
             if (name == null)
             {
@@ -27,7 +27,7 @@ namespace App.Claims
             return (firstName.Equals(OnlyNameMarker, StringComparison.InvariantCultureIgnoreCase) ? name.LastName : firstName + StringTable3.GetString(93921) + name.LastName).Trim();
         }
 
-        public static string GetFirstNameOrLastName(this PersonName name)
+        public static string GetFirstNameOrLastName(this CoveredPerson name)
         {
             if (name == null)
             {

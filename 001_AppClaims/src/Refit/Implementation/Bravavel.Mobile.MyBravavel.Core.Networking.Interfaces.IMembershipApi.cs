@@ -93,20 +93,20 @@ namespace Refit.Implementation
             }
 
             /// <inheritdoc />
-            public Task<global::App.Claims.AppNotification[]> GetHomePageMessagesAsync(long memberNumber, int suffix, CancellationToken token)
+            public Task<global::App.Claims.MembershipNotice[]> GetHomePageMessagesAsync(long memberNumber, int suffix, CancellationToken token)
             {
                 // This has the same shape.
                 var arguments = new object[] { memberNumber, suffix, token };
                 // The result is an array of AppNotification.
-                return (Task<global::App.Claims.AppNotification[]>)requestBuilder.BuildRestResultFuncForMethod("GetHomePageMessagesAsync", new Type[] { typeof(long), typeof(int), typeof(CancellationToken) })(Client, arguments);
+                return (Task<global::App.Claims.MembershipNotice[]>)requestBuilder.BuildRestResultFuncForMethod("GetHomePageMessagesAsync", new Type[] { typeof(long), typeof(int), typeof(CancellationToken) })(Client, arguments);
             }
 
             /// <inheritdoc />
-            Task<global::App.Claims.AppNotification[]> global::Bravavel.Mobile.MyBravavel.Core.Networking.Interfaces.IMembershipApi.GetHomePageMessagesAsync(long memberNumber, int suffix, CancellationToken token)
+            Task<global::App.Claims.MembershipNotice[]> global::Bravavel.Mobile.MyBravavel.Core.Networking.Interfaces.IMembershipApi.GetHomePageMessagesAsync(long memberNumber, int suffix, CancellationToken token)
             {
                 // The explicit implementation mirrors the public one.
                 var arguments = new object[] { memberNumber, suffix, token };
-                return (Task<global::App.Claims.AppNotification[]>)requestBuilder.BuildRestResultFuncForMethod("GetHomePageMessagesAsync", new Type[] { typeof(long), typeof(int), typeof(CancellationToken) })(Client, arguments);
+                return (Task<global::App.Claims.MembershipNotice[]>)requestBuilder.BuildRestResultFuncForMethod("GetHomePageMessagesAsync", new Type[] { typeof(long), typeof(int), typeof(CancellationToken) })(Client, arguments);
             }
 
             /// <inheritdoc />
