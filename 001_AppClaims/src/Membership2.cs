@@ -76,7 +76,7 @@ namespace App.Claims
         /// Gets or sets a value of Organisation.
         /// </summary>
         [JsonProperty("organisation", NullValueHandling = NullValueHandling.Ignore)]
-        public Organisation? Organisation { get; set; }
+        public OrganisationDetails? Organisation { get; set; }
 
         /// <summary>
         /// Gets or sets a value of Is Corporate payroll deduction.
