@@ -9,7 +9,7 @@ using CommunityToolkit.Mvvm.Messaging;
 
 namespace App.Claims
 {
-    internal sealed partial class MembershipService : IMembershipSession, IDisposable
+    public sealed partial class MembershipService : IMembershipSession, IDisposable
     {
         static MembershipService()
         {

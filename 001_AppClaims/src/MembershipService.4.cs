@@ -3,7 +3,7 @@ using System.Threading.Tasks;
 
 namespace App.Claims
 {
-    internal sealed partial class MembershipService : IMembershipSession, IDisposable
+    public sealed partial class MembershipService : IMembershipSession, IDisposable
     {
         /// <summary>
         /// Passes false to RefreshAsync, so this entry point starts an ordinary, non-forced

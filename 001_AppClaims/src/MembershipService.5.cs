@@ -6,7 +6,7 @@ using System.Threading.Tasks;
 
 namespace App.Claims
 {
-    internal sealed partial class MembershipService : IMembershipSession, IDisposable
+    public sealed partial class MembershipService : IMembershipSession, IDisposable
     {
         private sealed partial class CoverageCache
         {

@@ -10,7 +10,7 @@ using Newtonsoft.Json;
 
 namespace App.Claims
 {
-	internal sealed partial class MembershipService : IMembershipSession, IDisposable
+	public sealed partial class MembershipService : IMembershipSession, IDisposable
 	{
         private async Task<MembershipInfo> FetchMembershipAsync(Tuple<IMemberIdentity, bool> input, CancellationToken cancellationToken)
         {

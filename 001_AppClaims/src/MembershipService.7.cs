@@ -6,7 +6,7 @@ using CommunityToolkit.Mvvm.Messaging;
 #nullable enable
 namespace App.Claims;
 
-internal sealed partial class MembershipService : IMembershipSession, IDisposable
+public sealed partial class MembershipService : IMembershipSession, IDisposable
 {
     public async Task<bool> IsInClaimsAuthorityAsync(long personId)
     {

@@ -5,7 +5,7 @@ using CommunityToolkit.Mvvm.Messaging;
 
 namespace App.Claims
 {
-    internal sealed partial class MembershipService : IMembershipSession, IDisposable
+    public sealed partial class MembershipService : IMembershipSession, IDisposable
     {
         /// <summary>
         /// Asks the cover service for an eligibility result for this entry and note; null means no

@@ -1,7 +1,7 @@
 using System.Collections.Concurrent;
 
 namespace App.Claims;
-internal sealed partial class MembershipService : IMembershipSession, IDisposable
+public sealed partial class MembershipService : IMembershipSession, IDisposable
 {
     static readonly Bravavel.Mobile.MyBravavel.Core.Networking.Models.Membership.RelationType[] AuthorisedRelationTypes = new[] { Bravavel.Mobile.MyBravavel.Core.Networking.Models.Membership.RelationType.Contributor };
 

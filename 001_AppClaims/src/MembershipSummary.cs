@@ -118,7 +118,7 @@ namespace App.Claims
         /// Product details for cover.
         /// </summary>
         [JsonProperty("productDetailsForCover")]
-        public CoverProductDetails? ProductDetailsForCover { get; set; }
+        public ProductSelection? ProductDetailsForCover { get; set; }
 
         /// <summary>
         /// Indicates whether it is an overseas visitor.

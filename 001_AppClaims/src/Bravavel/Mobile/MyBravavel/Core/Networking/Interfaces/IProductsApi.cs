@@ -8,7 +8,7 @@ namespace Bravavel.Mobile.MyBravavel.Core.Networking.Interfaces
     /// <summary>
     /// Refit contract for product lookups.
     /// </summary>
-    internal interface IProductsApi : IBffApiClientInterface
+    public interface IProductsApi : IBffApiClientInterface
     {
         /// <summary>
         /// Only ancillaryProdOptId appears in the route; membershipId and suffix are only marked by

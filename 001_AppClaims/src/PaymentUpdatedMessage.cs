@@ -1,0 +1,8 @@
+using Bravavel.Mobile.Framework.Shared.MessageBus.Interfaces;
+
+namespace App.Claims
+{
+    public sealed class PaymentUpdatedMessage : ISharedMessage
+    {
+    }
+}
