@@ -3,7 +3,7 @@ using System.Threading.Tasks;
 
 namespace App.Claims
 {
-    internal interface ISiblingTokenIssuer
+    public interface ISiblingTokenIssuer
     {
         Task<string> IssueSiblingTokenAsync(SiblingTokenKind kind, CancellationToken cancellationToken);
     }

@@ -1,6 +1,6 @@
 namespace App.Claims
 {
-    internal enum SiblingTokenKind
+    public enum SiblingTokenKind
     {
         Primary,
         Secondary,

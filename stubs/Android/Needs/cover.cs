@@ -11,3 +11,16 @@ namespace Android.Views
     {
     }
 }
+
+// Stand-in for the Kotlin coroutines binding: the dispatcher the app hands to a storage class.
+namespace Xamarin.KotlinX.Coroutines
+{
+    public partial class CoroutineDispatcher : Java.Lang.Object
+    {
+    }
+
+    public static partial class Dispatchers
+    {
+        public static CoroutineDispatcher IO { get; } = new CoroutineDispatcher();
+    }
+}
