@@ -292,7 +292,7 @@ namespace App.Claims
                         // This runs after SetAsync, which has already written the standard 24 hour
                         // expiry, and replaces it with the caller's expiry. For example, with
                         // cacheExpiry = 2 hours, "now + 2h" overwrites "now + 24h".
-                        await this.SetAsync(publicKey, DateTimeOffset.Now.Add(cacheExpiry), membershipCorrelationIdentifier: null, forced: true).ConfigureAwait(false);
+                        await this.secureStore.Value.SetAsync(publicKey, DateTimeOffset.Now.Add(cacheExpiry).ToString()).ConfigureAwait(false);
                     }
                     return value;
                 }
@@ -497,11 +497,11 @@ namespace App.Claims
                     if (value?.Equals(default(TReturn)) == false)
                     {
                         // Store the retrieved value
-                        await this.SetAsync(key, value, membershipId, null).ConfigureAwait(false);
+                        await this.SetAsync(key, value, membershipId).ConfigureAwait(false);
                         // membershipId is dereferenced here, so it must be non-null whenever a
                         // non-default value is fetched. The caller's expiry overwrites the one
                         // written by the SetAsync above.
-                        await this.SetAsync(publicKey, DateTimeOffset.Now.Add(cacheExpiry), membershipCorrelationIdentifier: membershipId.CorrelationIdentifier, forced: true).ConfigureAwait(false);
+                        await this.secureStore.Value.SetAsync(publicKey, DateTimeOffset.Now.Add(cacheExpiry).ToString(), membershipId).ConfigureAwait(false);
                     }
                     return value;
                 }
@@ -681,7 +681,7 @@ namespace App.Claims
             await this.secureStore.Value.SetAsync(privateKey, data).ConfigureAwait(false);
             // The default 24 hour expiry is written on every set. GetAsync then overwrites it when
             // a different cacheExpiry was requested.
-            await this.SetAsync(publicKey, DateTimeOffset.Now.Add(DefaultCacheExpiry), null, false).ConfigureAwait(false);
+            await this.secureStore.Value.SetAsync(publicKey, DateTimeOffset.Now.Add(DefaultCacheExpiry).ToString()).ConfigureAwait(false);
             // The event is raised only after both store writes complete, with the unsuffixed key.
             this.valueChangedWeakEventSource.Raise(this, new PageChangedEventArgs(key));
         }
@@ -696,5 +696,27 @@ namespace App.Claims
         /// <returns>Awaitable task.</returns>
         public Task SetAsync<T>(string key, T value, IMembershipIdentifier membershipId) =>
             this.SetAsync(key, value, DefaultCacheExpiry, membershipId);
+
+        public Task SetAsync<T>(string key, T value, TimeSpan expiry) => this.SetAsync(key, value, expiry, null);
+
+        public async Task SetAsync<T>(string key, T value, TimeSpan expiry, IMembershipIdentifier membershipId)
+        {
+            await this.secureStore.Value.SetAsync($"{key}.Private", JsonConvert.SerializeObject(value), membershipId).ConfigureAwait(false);
+            await this.secureStore.Value.SetAsync($"{key}.Public", DateTimeOffset.Now.Add(expiry).ToString(), membershipId).ConfigureAwait(false);
+            this.valueChangedWeakEventSource.Raise(this, new PageChangedEventArgs(key));
+        }
+
+        public Task RemoveAsync(params string[] keys) => this.RemoveAsync(null, keys);
+
+        public async Task RemoveAsync(IMembershipIdentifier membershipId, params string[] keys)
+        {
+            foreach (var key in keys ?? Array.Empty<string>())
+            {
+                await this.secureStore.Value.DeleteItemAsync($"{key}.Private", membershipId).ConfigureAwait(false);
+                await this.secureStore.Value.DeleteItemAsync($"{key}.Public", membershipId).ConfigureAwait(false);
+            }
+        }
+
+        public Task ClearCacheAsync() => Task.CompletedTask;
     }
 }
