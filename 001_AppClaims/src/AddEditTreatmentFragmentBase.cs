@@ -65,13 +65,13 @@ namespace App.Claims
         private TextInputEditText treatmentMedicareBenefitField;
         private ForegroundColorSpan foregroundColorSpan;
         private CoordinatorLayout coordinatorLayout;
-        private ManagedList<PolicyMember> listAdapterWrapper;
+        private ManagedList<CoveredPerson> listAdapterWrapper;
         private Button newTreatmentButton;
         private Button bottomBarAddButton;
         private View layout;
         private ViewStub treatmentsBottomBarStub;
         private View treatmentButtonsContainer;
-        private SectionDividerDecoration recyclerViewDividerItemDecoration;
+        private ColorfulDividerDecoration recyclerViewDividerItemDecoration;
         private RecyclerView treatmentsRecyclerView;
         private View emptyIndicator;
         private TextView treatmentsHeader;
@@ -210,7 +210,7 @@ namespace App.Claims
             // LoadSavedTreatments picks the list or the bottom bar.
             ViewModel.LoadSavedItems();
 
-            listAdapterWrapper = BindingExtensions.BindItemsList<PolicyMember>(ViewModel.AddEditTreatmentDetailsViewModel.MembersList, this.MemberSpinnerViewGetView, this.MemberSpinnerDropDownViewGetView);
+            listAdapterWrapper = BindingExtensions.BindItemsList<CoveredPerson>(ViewModel.AddEditTreatmentDetailsViewModel.MembersList, this.MemberSpinnerViewGetView, this.MemberSpinnerDropDownViewGetView);
 
             treatmentMemberField.Adapter = listAdapterWrapper;
 
@@ -487,7 +487,7 @@ namespace App.Claims
             this.RegisterBinding(BindingFactory.Bind<decimal, string>(this, () => this.ViewModel.TotalCost, () => this.treatmentsHeader.Text, ListStyle.Third, decimal.Zero, decimal.Zero)
                 .ConvertSourceToTarget(this.ConvertTotalCostToString));
 
-            this.RegisterBinding(BindingFactory.Bind<PolicyMember>(this, () => this.ViewModel.AddEditTreatmentDetailsViewModel.TreatmentMember, ListStyle.First, null, null)
+            this.RegisterBinding(BindingFactory.Bind<CoveredPerson>(this, () => this.ViewModel.AddEditTreatmentDetailsViewModel.TreatmentMember, ListStyle.First, null, null)
                 .WhenSourceChanges(this.UpdateTreatmentMemberFromViewModelTreatmentMember));
 
             this.RegisterBinding(BindingFactory.Bind<int>(this, () => this.treatmentMemberField.SelectedItemPosition, ListStyle.First, 0, 0)
@@ -902,8 +902,8 @@ namespace App.Claims
             this.treatmentRowColor = new Color(ContextCompat.GetColor(this.Activity, 2131100795));
             this.arrearsRowColor = new Color(ContextCompat.GetColor(this.Activity, 2131099742));
 
-            this.recyclerViewDividerItemDecoration = new SectionDividerDecoration(this.Activity, 2f.ToPixels(), this.layout.PaddingLeft, this.layout.PaddingRight, AnimationTarget.Enter);
-            this.recyclerViewDividerItemDecoration.ColorForPosition += new Func<int, Color>(this.GetSectionColor);
+            this.recyclerViewDividerItemDecoration = new ColorfulDividerDecoration(this.Activity, 2f.ToPixels(), this.layout.PaddingLeft, this.layout.PaddingRight, PopDirection.Up);
+            this.recyclerViewDividerItemDecoration.ColorSelector += new Func<int, Color>(this.GetSectionColor);
             this.treatmentsRecyclerView.AddItemDecoration(this.recyclerViewDividerItemDecoration);
 
             this.treatmentsAdapter = BindingExtensions.BindRecyclerViewFactory<T>(this.ViewModel.TreatmentList, this.CreateTreatmentViewHolder, this.BindTreatmentItem, null);
@@ -1052,17 +1052,17 @@ namespace App.Claims
             layoutTransitionSetupCompleted = true;
         }
 
-        private View MemberSpinnerViewGetView(int position, PolicyMember member, View convertView)
+        private View MemberSpinnerViewGetView(int position, CoveredPerson member, View convertView)
         {
             return this.GetMemberView(2131558463, member, convertView);
         }
 
-        private View MemberSpinnerDropDownViewGetView(int position, PolicyMember member, View convertView)
+        private View MemberSpinnerDropDownViewGetView(int position, CoveredPerson member, View convertView)
         {
             return this.GetMemberView(2131558455, member, convertView);
         }
 
-        private View GetMemberView(int layoutId, PolicyMember member, View convertView)
+        private View GetMemberView(int layoutId, CoveredPerson member, View convertView)
         {
             if (convertView == null)
             {

@@ -10,7 +10,7 @@ using Android.Webkit;
 using Android.Widget;
 using AndroidX.Core.Content;
 using Google.Android.Material.BottomSheet;
-using Core = Bravavel.Mobile.GarvaRel.Core;
+using Core = Bravavel.Mobile.MyBravavel.Core;
 
 namespace App.Claims
 {

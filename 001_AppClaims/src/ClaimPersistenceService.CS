@@ -4,7 +4,7 @@ using System.Security.Cryptography;
 using System.Threading;
 using System.Threading.Tasks;
 using Bravavel.Mobile.GarvaRel.Core.Resources;
-using Bravavel.Mobile.GarvaRel.Core.Services.Claims;
+using Bravavel.Mobile.MyBravavel.Core.Services.Claims;
 using Newtonsoft.Json;
 
 namespace App.Claims

@@ -835,30 +835,30 @@ public class ClaimSummaryFragment : ViewModelFragment2<UnsubmittedClaimDetailsVi
             {
                 // The accident type is read once here to choose a branch. The bindings in each
                 // branch still track later changes.
-                System.Nullable<Bravavel.Mobile.GarvaRel.Core.ViewModels.Claims.AccidentType> accidentType = this.ViewModel.AccidentType;
+                System.Nullable<Bravavel.Mobile.MyBravavel.Core.ViewModels.Claims.AccidentType> accidentType = this.ViewModel.AccidentType;
 
                 // With a known accident type, the typed fields show and the free-text type and
                 // description rows are hidden.
                 if (accidentType.HasValue == true)
                 {
-                    this.AddBinding<System.Nullable<Bravavel.Mobile.GarvaRel.Core.ViewModels.Claims.AccidentType>, string>(BindingFactory2.CreateBinding<System.Nullable<Bravavel.Mobile.GarvaRel.Core.ViewModels.Claims.AccidentType>, string>(this, (System.Linq.Expressions.Expression<System.Func<System.Nullable<Bravavel.Mobile.GarvaRel.Core.ViewModels.Claims.AccidentType>>>)(() => this.ViewModel.AccidentType), (System.Linq.Expressions.Expression<System.Func<string>>)(() => this!.thirdPartyText!.Text), BindingMode.OneWay, null, null).WithConverter(this.FormatHasAccident));
+                    this.AddBinding<System.Nullable<Bravavel.Mobile.MyBravavel.Core.ViewModels.Claims.AccidentType>, string>(BindingFactory2.CreateBinding<System.Nullable<Bravavel.Mobile.GarvaRel.Core.ViewModels.Claims.AccidentType>, string>(this, (System.Linq.Expressions.Expression<System.Func<System.Nullable<Bravavel.Mobile.GarvaRel.Core.ViewModels.Claims.AccidentType>>>)(() => this.ViewModel.AccidentType), (System.Linq.Expressions.Expression<System.Func<string>>)(() => this!.thirdPartyText!.Text), BindingMode.OneWay, null, null).WithConverter(this.FormatHasAccident));
 
-                    this.AddBinding<System.Nullable<Bravavel.Mobile.GarvaRel.Core.ViewModels.Claims.AccidentType>, string>(BindingFactory2.CreateBinding<System.Nullable<Bravavel.Mobile.GarvaRel.Core.ViewModels.Claims.AccidentType>, string>(this, (System.Linq.Expressions.Expression<System.Func<System.Nullable<Bravavel.Mobile.GarvaRel.Core.ViewModels.Claims.AccidentType>>>)(() => this.ViewModel.AccidentType), (System.Linq.Expressions.Expression<System.Func<string>>)(() => this!.accidentTypeText!.Text), BindingMode.OneWay, null, null).WithConverter(this.FormatAccidentType));
+                    this.AddBinding<System.Nullable<Bravavel.Mobile.MyBravavel.Core.ViewModels.Claims.AccidentType>, string>(BindingFactory2.CreateBinding<System.Nullable<Bravavel.Mobile.GarvaRel.Core.ViewModels.Claims.AccidentType>, string>(this, (System.Linq.Expressions.Expression<System.Func<System.Nullable<Bravavel.Mobile.GarvaRel.Core.ViewModels.Claims.AccidentType>>>)(() => this.ViewModel.AccidentType), (System.Linq.Expressions.Expression<System.Func<string>>)(() => this!.accidentTypeText!.Text), BindingMode.OneWay, null, null).WithConverter(this.FormatAccidentType));
 
                     // Manager details are trimmed for display. A null value stays null.
                     this.AddBinding<string, string>(BindingFactory2.CreateBinding<string, string>(this, (System.Linq.Expressions.Expression<System.Func<string>>)(() => this.ViewModel.ManagerDetails!), (System.Linq.Expressions.Expression<System.Func<string>>)(() => this!.managerDetailsText!.Text), BindingMode.OneWay, null, null).WithConverter(value => value != null ? value.Trim() : null));
 
-                    this.AddBinding<System.Nullable<Bravavel.Mobile.GarvaRel.Core.ViewModels.Claims.AccidentType>, Android.Views.ViewStates>(BindingFactory2.CreateBinding<System.Nullable<Bravavel.Mobile.GarvaRel.Core.ViewModels.Claims.AccidentType>, Android.Views.ViewStates>(this, (System.Linq.Expressions.Expression<System.Func<System.Nullable<Bravavel.Mobile.GarvaRel.Core.ViewModels.Claims.AccidentType>>>)(() => this.ViewModel.AccidentType), (System.Linq.Expressions.Expression<System.Func<Android.Views.ViewStates>>)(() => this!.accidentTypeLabel!.Visibility), BindingMode.OneWay, null, null).WithConverter(value => value.HasValue == true ? Android.Views.ViewStates.Visible : Android.Views.ViewStates.Gone));
+                    this.AddBinding<System.Nullable<Bravavel.Mobile.MyBravavel.Core.ViewModels.Claims.AccidentType>, Android.Views.ViewStates>(BindingFactory2.CreateBinding<System.Nullable<Bravavel.Mobile.GarvaRel.Core.ViewModels.Claims.AccidentType>, Android.Views.ViewStates>(this, (System.Linq.Expressions.Expression<System.Func<System.Nullable<Bravavel.Mobile.GarvaRel.Core.ViewModels.Claims.AccidentType>>>)(() => this.ViewModel.AccidentType), (System.Linq.Expressions.Expression<System.Func<Android.Views.ViewStates>>)(() => this!.accidentTypeLabel!.Visibility), BindingMode.OneWay, null, null).WithConverter(value => value.HasValue == true ? Android.Views.ViewStates.Visible : Android.Views.ViewStates.Gone));
 
-                    this.AddBinding<System.Nullable<Bravavel.Mobile.GarvaRel.Core.ViewModels.Claims.AccidentType>, Android.Views.ViewStates>(BindingFactory2.CreateBinding<System.Nullable<Bravavel.Mobile.GarvaRel.Core.ViewModels.Claims.AccidentType>, Android.Views.ViewStates>(this, (System.Linq.Expressions.Expression<System.Func<System.Nullable<Bravavel.Mobile.GarvaRel.Core.ViewModels.Claims.AccidentType>>>)(() => this.ViewModel.AccidentType), (System.Linq.Expressions.Expression<System.Func<Android.Views.ViewStates>>)(() => this!.accidentTypeText!.Visibility), BindingMode.OneWay, null, null).WithConverter(value => value.HasValue == true ? Android.Views.ViewStates.Visible : Android.Views.ViewStates.Gone));
+                    this.AddBinding<System.Nullable<Bravavel.Mobile.MyBravavel.Core.ViewModels.Claims.AccidentType>, Android.Views.ViewStates>(BindingFactory2.CreateBinding<System.Nullable<Bravavel.Mobile.GarvaRel.Core.ViewModels.Claims.AccidentType>, Android.Views.ViewStates>(this, (System.Linq.Expressions.Expression<System.Func<System.Nullable<Bravavel.Mobile.GarvaRel.Core.ViewModels.Claims.AccidentType>>>)(() => this.ViewModel.AccidentType), (System.Linq.Expressions.Expression<System.Func<Android.Views.ViewStates>>)(() => this!.accidentTypeText!.Visibility), BindingMode.OneWay, null, null).WithConverter(value => value.HasValue == true ? Android.Views.ViewStates.Visible : Android.Views.ViewStates.Gone));
 
-                    this.AddBinding<System.Nullable<Bravavel.Mobile.GarvaRel.Core.ViewModels.Claims.AccidentType>, Android.Views.ViewStates>(BindingFactory2.CreateBinding<System.Nullable<Bravavel.Mobile.GarvaRel.Core.ViewModels.Claims.AccidentType>, Android.Views.ViewStates>(this, (System.Linq.Expressions.Expression<System.Func<System.Nullable<Bravavel.Mobile.GarvaRel.Core.ViewModels.Claims.AccidentType>>>)(() => this.ViewModel.AccidentType), (System.Linq.Expressions.Expression<System.Func<Android.Views.ViewStates>>)(() => this!.managerDetailsLabel!.Visibility), BindingMode.OneWay, null, null).WithConverter(value => value.HasValue == true ? Android.Views.ViewStates.Visible : Android.Views.ViewStates.Gone));
+                    this.AddBinding<System.Nullable<Bravavel.Mobile.MyBravavel.Core.ViewModels.Claims.AccidentType>, Android.Views.ViewStates>(BindingFactory2.CreateBinding<System.Nullable<Bravavel.Mobile.GarvaRel.Core.ViewModels.Claims.AccidentType>, Android.Views.ViewStates>(this, (System.Linq.Expressions.Expression<System.Func<System.Nullable<Bravavel.Mobile.GarvaRel.Core.ViewModels.Claims.AccidentType>>>)(() => this.ViewModel.AccidentType), (System.Linq.Expressions.Expression<System.Func<Android.Views.ViewStates>>)(() => this!.managerDetailsLabel!.Visibility), BindingMode.OneWay, null, null).WithConverter(value => value.HasValue == true ? Android.Views.ViewStates.Visible : Android.Views.ViewStates.Gone));
 
-                    this.AddBinding<System.Nullable<Bravavel.Mobile.GarvaRel.Core.ViewModels.Claims.AccidentType>, Android.Views.ViewStates>(BindingFactory2.CreateBinding<System.Nullable<Bravavel.Mobile.GarvaRel.Core.ViewModels.Claims.AccidentType>, Android.Views.ViewStates>(this, (System.Linq.Expressions.Expression<System.Func<System.Nullable<Bravavel.Mobile.GarvaRel.Core.ViewModels.Claims.AccidentType>>>)(() => this.ViewModel.AccidentType), (System.Linq.Expressions.Expression<System.Func<Android.Views.ViewStates>>)(() => this!.managerDetailsText!.Visibility), BindingMode.OneWay, null, null).WithConverter(value => value.HasValue == true ? Android.Views.ViewStates.Visible : Android.Views.ViewStates.Gone));
+                    this.AddBinding<System.Nullable<Bravavel.Mobile.MyBravavel.Core.ViewModels.Claims.AccidentType>, Android.Views.ViewStates>(BindingFactory2.CreateBinding<System.Nullable<Bravavel.Mobile.GarvaRel.Core.ViewModels.Claims.AccidentType>, Android.Views.ViewStates>(this, (System.Linq.Expressions.Expression<System.Func<System.Nullable<Bravavel.Mobile.GarvaRel.Core.ViewModels.Claims.AccidentType>>>)(() => this.ViewModel.AccidentType), (System.Linq.Expressions.Expression<System.Func<Android.Views.ViewStates>>)(() => this!.managerDetailsText!.Visibility), BindingMode.OneWay, null, null).WithConverter(value => value.HasValue == true ? Android.Views.ViewStates.Visible : Android.Views.ViewStates.Gone));
 
-                    this.AddBinding<System.Nullable<Bravavel.Mobile.GarvaRel.Core.ViewModels.Claims.AccidentType>, Android.Views.ViewStates>(BindingFactory2.CreateBinding<System.Nullable<Bravavel.Mobile.GarvaRel.Core.ViewModels.Claims.AccidentType>, Android.Views.ViewStates>(this, (System.Linq.Expressions.Expression<System.Func<System.Nullable<Bravavel.Mobile.GarvaRel.Core.ViewModels.Claims.AccidentType>>>)(() => this.ViewModel.AccidentType), (System.Linq.Expressions.Expression<System.Func<Android.Views.ViewStates>>)(() => this!.thirdPartyDivider!.Visibility), BindingMode.OneWay, null, null).WithConverter(value => value.HasValue == true ? Android.Views.ViewStates.Visible : Android.Views.ViewStates.Gone));
+                    this.AddBinding<System.Nullable<Bravavel.Mobile.MyBravavel.Core.ViewModels.Claims.AccidentType>, Android.Views.ViewStates>(BindingFactory2.CreateBinding<System.Nullable<Bravavel.Mobile.GarvaRel.Core.ViewModels.Claims.AccidentType>, Android.Views.ViewStates>(this, (System.Linq.Expressions.Expression<System.Func<System.Nullable<Bravavel.Mobile.GarvaRel.Core.ViewModels.Claims.AccidentType>>>)(() => this.ViewModel.AccidentType), (System.Linq.Expressions.Expression<System.Func<Android.Views.ViewStates>>)(() => this!.thirdPartyDivider!.Visibility), BindingMode.OneWay, null, null).WithConverter(value => value.HasValue == true ? Android.Views.ViewStates.Visible : Android.Views.ViewStates.Gone));
 
-                    this.AddBinding<System.Nullable<Bravavel.Mobile.GarvaRel.Core.ViewModels.Claims.AccidentType>, Android.Views.ViewStates>(BindingFactory2.CreateBinding<System.Nullable<Bravavel.Mobile.GarvaRel.Core.ViewModels.Claims.AccidentType>, Android.Views.ViewStates>(this, (System.Linq.Expressions.Expression<System.Func<System.Nullable<Bravavel.Mobile.GarvaRel.Core.ViewModels.Claims.AccidentType>>>)(() => this.ViewModel.AccidentType), (System.Linq.Expressions.Expression<System.Func<Android.Views.ViewStates>>)(() => this!.accidentTypeDivider!.Visibility), BindingMode.OneWay, null, null).WithConverter(value => value.HasValue == true ? Android.Views.ViewStates.Visible : Android.Views.ViewStates.Gone));
+                    this.AddBinding<System.Nullable<Bravavel.Mobile.MyBravavel.Core.ViewModels.Claims.AccidentType>, Android.Views.ViewStates>(BindingFactory2.CreateBinding<System.Nullable<Bravavel.Mobile.GarvaRel.Core.ViewModels.Claims.AccidentType>, Android.Views.ViewStates>(this, (System.Linq.Expressions.Expression<System.Func<System.Nullable<Bravavel.Mobile.GarvaRel.Core.ViewModels.Claims.AccidentType>>>)(() => this.ViewModel.AccidentType), (System.Linq.Expressions.Expression<System.Func<Android.Views.ViewStates>>)(() => this!.accidentTypeDivider!.Visibility), BindingMode.OneWay, null, null).WithConverter(value => value.HasValue == true ? Android.Views.ViewStates.Visible : Android.Views.ViewStates.Gone));
 
                     this.accidentDescriptionContainer!.Visibility = Android.Views.ViewStates.Gone;
 
@@ -868,7 +868,7 @@ public class ClaimSummaryFragment : ViewModelFragment2<UnsubmittedClaimDetailsVi
                 {
                     // Without an accident type, the free-text type and description are shown only
                     // when they are non-empty.
-                    this.AddBinding<System.Nullable<Bravavel.Mobile.GarvaRel.Core.ViewModels.Claims.AccidentType>, string>(BindingFactory2.CreateBinding<System.Nullable<Bravavel.Mobile.GarvaRel.Core.ViewModels.Claims.AccidentType>, string>(this, (System.Linq.Expressions.Expression<System.Func<System.Nullable<Bravavel.Mobile.GarvaRel.Core.ViewModels.Claims.AccidentType>>>)(() => this.ViewModel.AccidentType), (System.Linq.Expressions.Expression<System.Func<string>>)(() => this!.thirdPartyText!.Text), BindingMode.OneWay, null, null).WithConverter(this.FormatNoAccident));
+                    this.AddBinding<System.Nullable<Bravavel.Mobile.MyBravavel.Core.ViewModels.Claims.AccidentType>, string>(BindingFactory2.CreateBinding<System.Nullable<Bravavel.Mobile.GarvaRel.Core.ViewModels.Claims.AccidentType>, string>(this, (System.Linq.Expressions.Expression<System.Func<System.Nullable<Bravavel.Mobile.GarvaRel.Core.ViewModels.Claims.AccidentType>>>)(() => this.ViewModel.AccidentType), (System.Linq.Expressions.Expression<System.Func<string>>)(() => this!.thirdPartyText!.Text), BindingMode.OneWay, null, null).WithConverter(this.FormatNoAccident));
 
                     // This repeats the outer test and is always true inside this branch.
                     if (this.ViewModel.AccidentType.HasValue == false)
@@ -892,17 +892,17 @@ public class ClaimSummaryFragment : ViewModelFragment2<UnsubmittedClaimDetailsVi
                         }
                     }
 
-                    this.AddBinding<System.Nullable<Bravavel.Mobile.GarvaRel.Core.ViewModels.Claims.AccidentType>, Android.Views.ViewStates>(BindingFactory2.CreateBinding<System.Nullable<Bravavel.Mobile.GarvaRel.Core.ViewModels.Claims.AccidentType>, Android.Views.ViewStates>(this, (System.Linq.Expressions.Expression<System.Func<System.Nullable<Bravavel.Mobile.GarvaRel.Core.ViewModels.Claims.AccidentType>>>)(() => this.ViewModel.AccidentType), (System.Linq.Expressions.Expression<System.Func<Android.Views.ViewStates>>)(() => this!.accidentTypeLabel!.Visibility), BindingMode.OneWay, null, null).WithConverter(value => value.HasValue == true ? Android.Views.ViewStates.Visible : Android.Views.ViewStates.Gone));
+                    this.AddBinding<System.Nullable<Bravavel.Mobile.MyBravavel.Core.ViewModels.Claims.AccidentType>, Android.Views.ViewStates>(BindingFactory2.CreateBinding<System.Nullable<Bravavel.Mobile.GarvaRel.Core.ViewModels.Claims.AccidentType>, Android.Views.ViewStates>(this, (System.Linq.Expressions.Expression<System.Func<System.Nullable<Bravavel.Mobile.GarvaRel.Core.ViewModels.Claims.AccidentType>>>)(() => this.ViewModel.AccidentType), (System.Linq.Expressions.Expression<System.Func<Android.Views.ViewStates>>)(() => this!.accidentTypeLabel!.Visibility), BindingMode.OneWay, null, null).WithConverter(value => value.HasValue == true ? Android.Views.ViewStates.Visible : Android.Views.ViewStates.Gone));
 
-                    this.AddBinding<System.Nullable<Bravavel.Mobile.GarvaRel.Core.ViewModels.Claims.AccidentType>, Android.Views.ViewStates>(BindingFactory2.CreateBinding<System.Nullable<Bravavel.Mobile.GarvaRel.Core.ViewModels.Claims.AccidentType>, Android.Views.ViewStates>(this, (System.Linq.Expressions.Expression<System.Func<System.Nullable<Bravavel.Mobile.GarvaRel.Core.ViewModels.Claims.AccidentType>>>)(() => this.ViewModel.AccidentType), (System.Linq.Expressions.Expression<System.Func<Android.Views.ViewStates>>)(() => this!.accidentTypeText!.Visibility), BindingMode.OneWay, null, null).WithConverter(value => value.HasValue == true ? Android.Views.ViewStates.Visible : Android.Views.ViewStates.Gone));
+                    this.AddBinding<System.Nullable<Bravavel.Mobile.MyBravavel.Core.ViewModels.Claims.AccidentType>, Android.Views.ViewStates>(BindingFactory2.CreateBinding<System.Nullable<Bravavel.Mobile.GarvaRel.Core.ViewModels.Claims.AccidentType>, Android.Views.ViewStates>(this, (System.Linq.Expressions.Expression<System.Func<System.Nullable<Bravavel.Mobile.GarvaRel.Core.ViewModels.Claims.AccidentType>>>)(() => this.ViewModel.AccidentType), (System.Linq.Expressions.Expression<System.Func<Android.Views.ViewStates>>)(() => this!.accidentTypeText!.Visibility), BindingMode.OneWay, null, null).WithConverter(value => value.HasValue == true ? Android.Views.ViewStates.Visible : Android.Views.ViewStates.Gone));
 
-                    this.AddBinding<System.Nullable<Bravavel.Mobile.GarvaRel.Core.ViewModels.Claims.AccidentType>, Android.Views.ViewStates>(BindingFactory2.CreateBinding<System.Nullable<Bravavel.Mobile.GarvaRel.Core.ViewModels.Claims.AccidentType>, Android.Views.ViewStates>(this, (System.Linq.Expressions.Expression<System.Func<System.Nullable<Bravavel.Mobile.GarvaRel.Core.ViewModels.Claims.AccidentType>>>)(() => this.ViewModel.AccidentType), (System.Linq.Expressions.Expression<System.Func<Android.Views.ViewStates>>)(() => this!.managerDetailsLabel!.Visibility), BindingMode.OneWay, null, null).WithConverter(value => value.HasValue == true ? Android.Views.ViewStates.Visible : Android.Views.ViewStates.Gone));
+                    this.AddBinding<System.Nullable<Bravavel.Mobile.MyBravavel.Core.ViewModels.Claims.AccidentType>, Android.Views.ViewStates>(BindingFactory2.CreateBinding<System.Nullable<Bravavel.Mobile.GarvaRel.Core.ViewModels.Claims.AccidentType>, Android.Views.ViewStates>(this, (System.Linq.Expressions.Expression<System.Func<System.Nullable<Bravavel.Mobile.GarvaRel.Core.ViewModels.Claims.AccidentType>>>)(() => this.ViewModel.AccidentType), (System.Linq.Expressions.Expression<System.Func<Android.Views.ViewStates>>)(() => this!.managerDetailsLabel!.Visibility), BindingMode.OneWay, null, null).WithConverter(value => value.HasValue == true ? Android.Views.ViewStates.Visible : Android.Views.ViewStates.Gone));
 
-                    this.AddBinding<System.Nullable<Bravavel.Mobile.GarvaRel.Core.ViewModels.Claims.AccidentType>, Android.Views.ViewStates>(BindingFactory2.CreateBinding<System.Nullable<Bravavel.Mobile.GarvaRel.Core.ViewModels.Claims.AccidentType>, Android.Views.ViewStates>(this, (System.Linq.Expressions.Expression<System.Func<System.Nullable<Bravavel.Mobile.GarvaRel.Core.ViewModels.Claims.AccidentType>>>)(() => this.ViewModel.AccidentType), (System.Linq.Expressions.Expression<System.Func<Android.Views.ViewStates>>)(() => this!.managerDetailsText!.Visibility), BindingMode.OneWay, null, null).WithConverter(value => value.HasValue == true ? Android.Views.ViewStates.Visible : Android.Views.ViewStates.Gone));
+                    this.AddBinding<System.Nullable<Bravavel.Mobile.MyBravavel.Core.ViewModels.Claims.AccidentType>, Android.Views.ViewStates>(BindingFactory2.CreateBinding<System.Nullable<Bravavel.Mobile.GarvaRel.Core.ViewModels.Claims.AccidentType>, Android.Views.ViewStates>(this, (System.Linq.Expressions.Expression<System.Func<System.Nullable<Bravavel.Mobile.GarvaRel.Core.ViewModels.Claims.AccidentType>>>)(() => this.ViewModel.AccidentType), (System.Linq.Expressions.Expression<System.Func<Android.Views.ViewStates>>)(() => this!.managerDetailsText!.Visibility), BindingMode.OneWay, null, null).WithConverter(value => value.HasValue == true ? Android.Views.ViewStates.Visible : Android.Views.ViewStates.Gone));
 
-                    this.AddBinding<System.Nullable<Bravavel.Mobile.GarvaRel.Core.ViewModels.Claims.AccidentType>, Android.Views.ViewStates>(BindingFactory2.CreateBinding<System.Nullable<Bravavel.Mobile.GarvaRel.Core.ViewModels.Claims.AccidentType>, Android.Views.ViewStates>(this, (System.Linq.Expressions.Expression<System.Func<System.Nullable<Bravavel.Mobile.GarvaRel.Core.ViewModels.Claims.AccidentType>>>)(() => this.ViewModel.AccidentType), (System.Linq.Expressions.Expression<System.Func<Android.Views.ViewStates>>)(() => this!.thirdPartyDivider!.Visibility), BindingMode.OneWay, null, null).WithConverter(value => value.HasValue == true ? Android.Views.ViewStates.Visible : Android.Views.ViewStates.Gone));
+                    this.AddBinding<System.Nullable<Bravavel.Mobile.MyBravavel.Core.ViewModels.Claims.AccidentType>, Android.Views.ViewStates>(BindingFactory2.CreateBinding<System.Nullable<Bravavel.Mobile.GarvaRel.Core.ViewModels.Claims.AccidentType>, Android.Views.ViewStates>(this, (System.Linq.Expressions.Expression<System.Func<System.Nullable<Bravavel.Mobile.GarvaRel.Core.ViewModels.Claims.AccidentType>>>)(() => this.ViewModel.AccidentType), (System.Linq.Expressions.Expression<System.Func<Android.Views.ViewStates>>)(() => this!.thirdPartyDivider!.Visibility), BindingMode.OneWay, null, null).WithConverter(value => value.HasValue == true ? Android.Views.ViewStates.Visible : Android.Views.ViewStates.Gone));
 
-                    this.AddBinding<System.Nullable<Bravavel.Mobile.GarvaRel.Core.ViewModels.Claims.AccidentType>, Android.Views.ViewStates>(BindingFactory2.CreateBinding<System.Nullable<Bravavel.Mobile.GarvaRel.Core.ViewModels.Claims.AccidentType>, Android.Views.ViewStates>(this, (System.Linq.Expressions.Expression<System.Func<System.Nullable<Bravavel.Mobile.GarvaRel.Core.ViewModels.Claims.AccidentType>>>)(() => this.ViewModel.AccidentType), (System.Linq.Expressions.Expression<System.Func<Android.Views.ViewStates>>)(() => this!.accidentTypeDivider!.Visibility), BindingMode.OneWay, null, null).WithConverter(value => value.HasValue == true ? Android.Views.ViewStates.Visible : Android.Views.ViewStates.Gone));
+                    this.AddBinding<System.Nullable<Bravavel.Mobile.MyBravavel.Core.ViewModels.Claims.AccidentType>, Android.Views.ViewStates>(BindingFactory2.CreateBinding<System.Nullable<Bravavel.Mobile.GarvaRel.Core.ViewModels.Claims.AccidentType>, Android.Views.ViewStates>(this, (System.Linq.Expressions.Expression<System.Func<System.Nullable<Bravavel.Mobile.GarvaRel.Core.ViewModels.Claims.AccidentType>>>)(() => this.ViewModel.AccidentType), (System.Linq.Expressions.Expression<System.Func<Android.Views.ViewStates>>)(() => this!.accidentTypeDivider!.Visibility), BindingMode.OneWay, null, null).WithConverter(value => value.HasValue == true ? Android.Views.ViewStates.Visible : Android.Views.ViewStates.Gone));
                 }
             }
         }
@@ -1702,12 +1702,12 @@ public class ClaimSummaryFragment : ViewModelFragment2<UnsubmittedClaimDetailsVi
     /// This maps a missing accident type to the negative answer and any known type to the positive
     /// one.
     /// </summary>
-    private string FormatHasAccident(System.Nullable<Bravavel.Mobile.GarvaRel.Core.ViewModels.Claims.AccidentType> value)
+    private string FormatHasAccident(System.Nullable<Bravavel.Mobile.MyBravavel.Core.ViewModels.Claims.AccidentType> value)
     {
         return this.GetString(value.HasValue == false ? 2131952897 : 2131953665);
     }
 
-    private string FormatAccidentType(System.Nullable<Bravavel.Mobile.GarvaRel.Core.ViewModels.Claims.AccidentType> value)
+    private string FormatAccidentType(System.Nullable<Bravavel.Mobile.MyBravavel.Core.ViewModels.Claims.AccidentType> value)
     {
         if (value.HasValue == false)
         {
@@ -1719,27 +1719,27 @@ public class ClaimSummaryFragment : ViewModelFragment2<UnsubmittedClaimDetailsVi
         // Any type not listed, including values added later, falls to the default string.
         switch (value.GetValueOrDefault())
         {
-            case Bravavel.Mobile.GarvaRel.Core.ViewModels.Claims.AccidentType.CommonLaw:
+            case Bravavel.Mobile.MyBravavel.Core.ViewModels.Claims.AccidentType.CommonLaw:
                 resourceId = 2131951649;
 
                 break;
 
-            case Bravavel.Mobile.GarvaRel.Core.ViewModels.Claims.AccidentType.CompulsoryThirdParty:
+            case Bravavel.Mobile.MyBravavel.Core.ViewModels.Claims.AccidentType.CompulsoryThirdParty:
                 resourceId = 2131951648;
 
                 break;
 
-            case Bravavel.Mobile.GarvaRel.Core.ViewModels.Claims.AccidentType.MedicalNegligence:
+            case Bravavel.Mobile.MyBravavel.Core.ViewModels.Claims.AccidentType.MedicalNegligence:
                 resourceId = 2131951650;
 
                 break;
 
-            case Bravavel.Mobile.GarvaRel.Core.ViewModels.Claims.AccidentType.PublicLiability:
+            case Bravavel.Mobile.MyBravavel.Core.ViewModels.Claims.AccidentType.PublicLiability:
                 resourceId = 2131951652;
 
                 break;
 
-            case Bravavel.Mobile.GarvaRel.Core.ViewModels.Claims.AccidentType.WorkCover:
+            case Bravavel.Mobile.MyBravavel.Core.ViewModels.Claims.AccidentType.WorkCover:
                 resourceId = 2131951654;
 
                 break;
@@ -1757,7 +1757,7 @@ public class ClaimSummaryFragment : ViewModelFragment2<UnsubmittedClaimDetailsVi
     /// This has the same mapping as FormatHasAccident and is used on the branch where no accident
     /// type was set.
     /// </summary>
-    private string FormatNoAccident(System.Nullable<Bravavel.Mobile.GarvaRel.Core.ViewModels.Claims.AccidentType> value)
+    private string FormatNoAccident(System.Nullable<Bravavel.Mobile.MyBravavel.Core.ViewModels.Claims.AccidentType> value)
     {
         return this.GetString(value.HasValue == false ? 2131952897 : 2131953665);
     }

@@ -20,7 +20,7 @@ namespace App.Claims
 
         private readonly Lazy<IPreviewService> previewService;
         private readonly Lazy<IMainThreadDispatcher> mainThreadDispatcher;
-        private readonly Lazy<Bravavel.Mobile.GarvaRel.Core.Networking.Interfaces.IClaimApi> claimApi;
+        private readonly Lazy<Bravavel.Mobile.MyBravavel.Core.Networking.Interfaces.IClaimApi> claimApi;
         private readonly Lazy<IMembershipSession> membershipSession;
         private readonly Lazy<IAnalyticsService> analyticsService;
         private readonly Lazy<IUserFeedbackService> userFeedbackService;
@@ -35,7 +35,7 @@ namespace App.Claims
         private readonly CommunityToolkit.Mvvm.Input.RelayCommand<string> answerImageTappedCommand;
 
         public ClaimTreatmentsViewModel(
-            Lazy<Bravavel.Mobile.GarvaRel.Core.Networking.Interfaces.IClaimApi> claimApi,
+            Lazy<Bravavel.Mobile.MyBravavel.Core.Networking.Interfaces.IClaimApi> claimApi,
             Lazy<IMembershipSession> membershipSession,
             Lazy<IUserFeedbackService> userFeedbackService,
             Lazy<IRedirectService> redirectService,

@@ -1,0 +1,1 @@
+global using IAttachmentSourceProvider = App.Claims.IFileSourceProvider;

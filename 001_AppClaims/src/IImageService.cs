@@ -1,0 +1,1 @@
+global using IImageService = App.Claims.IImageProcessor;
