@@ -14,7 +14,7 @@ using Google.Android.Material.BottomSheet;
 
 namespace App.Claims
 {
-    public class AccidentClaimFragment: ViewModelFragment3<ClaimViewModel3>
+    public class AccidentClaimFragment: ViewModelFragment3<AccidentQuestionViewModel>
     {
         private const string HintStateKey = "hint.state";
         private TextView isAccidentErrorText;
@@ -54,7 +54,7 @@ namespace App.Claims
             // The flow must be assigned to the view model before Initialize runs, and SetUpHint
             // reads QuestionsAndAnswers only after initialization.
             ViewModel.ClaimFlow = Flow;
-            ViewModel.Initialize();
+            ViewModel.SyncFromClaimFlow();
             hintOverlay.SetBackgroundColor(overlayColor);
             // A global layout listener is used because the sheet sizes depend on measured heights
             // that exist only after layout.

@@ -12,7 +12,7 @@ namespace App.Claims
     /// Bottom-sheet style selector whose two image buttons run the view model's statement commands
     /// and whose third button closes the dialog.
     /// </summary>
-    public class AddMedicalItemDialog : SelectorDialogBase<MedicalItemViewModel>
+    public class AddMedicalItemDialog : BaseDialogFragment<MedicalItemViewModel>
     {
         public const string DialogTag = "addMedicalItem.Dialog";
 

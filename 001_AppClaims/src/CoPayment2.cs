@@ -1,0 +1,1 @@
+global using CoPayment2 = App.Claims.CoPaymentSummary;

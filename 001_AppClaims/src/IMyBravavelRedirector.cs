@@ -1,0 +1,1 @@
+global using IMyBravavelRedirector = App.Claims.IRedirectService;

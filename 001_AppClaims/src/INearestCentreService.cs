@@ -1,0 +1,1 @@
+global using INearestCentreService = App.Claims.INearestBranchService;

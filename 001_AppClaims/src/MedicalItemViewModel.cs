@@ -1,0 +1,1 @@
+global using MedicalItemViewModel = App.Claims.ClaimTreatmentsViewModel3;
