@@ -1,0 +1,1 @@
+global using ApiResponse = App.Claims.ApiEnvelope;

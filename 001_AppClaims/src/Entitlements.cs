@@ -1,0 +1,1 @@
+global using Entitlements = App.Claims.ServiceBenefits;

@@ -1,0 +1,1 @@
+global using IRatingAware = App.Claims.IRatingEligibility;
