@@ -23,7 +23,7 @@ namespace App.Claims;
     ConfigurationChanges = ConfigChanges.Orientation | ConfigChanges.KeyboardHidden,
     WindowSoftInputMode = SoftInput.AdjustResize | SoftInput.StateHidden)]
 
-public class ContactsActivity : BaseActivity
+public class ContactsActivity : KeyboardAwareActivity2
 {
     private const string FlowKey = "claim.current.flow";
     private const string StepIndexKey = "claim.current.stepindex";
@@ -336,12 +336,12 @@ public class ContactsActivity : BaseActivity
         {
             // The step index and flow name are saved only when a lifetime scope exists. Without
             // one the keys are absent, and restore reads a null flow, so it skips rebuilding.
-            outState.PutInt(StepIndexKey, ViewModel!.hxwgepraqphn);
+            outState.PutInt(StepIndexKey, ViewModel!.CurrentStepIndex);
             if (ViewModel.CurrentFlow is not null)
             {
                 var currentFlow = ViewModel.CurrentFlow;
                 outState.PutString(FlowKey, currentFlow.FlowName);
-                ViewModel.tpirgcxixcdh(currentFlow.GetCurrentState());
+                ViewModel.SetSavedClaimData(currentFlow.GetCurrentState());
             }
             else
             {
@@ -384,7 +384,7 @@ public class ContactsActivity : BaseActivity
             // Enum.Parse throws.
             var claimFlowType = (ClaimFlowType)Enum.Parse(typeof(ClaimFlowType), flow);
             var stepIndex = savedInstanceState.GetInt(StepIndexKey);
-            await ViewModel!.tpirgcxixcdi(LifetimeScope, claimFlowType, stepIndex);
+            await ViewModel!.ResumeClaimAsync(LifetimeScope, claimFlowType, stepIndex);
 
             foreach (var fragment in SupportFragmentManager.Fragments)
             {
@@ -403,14 +403,14 @@ public class ContactsActivity : BaseActivity
 
     private async Task ContinueFromLastStep(int stepIndex)
     {
-        var steps = await ViewModel!.tpirgcxixcdj();
+        var steps = await ViewModel!.GetStepsAsync();
         // Steps 0 through stepIndex inclusive are replayed in order, so a saved index of 2 pushes
         // three fragments and leaves step 2 on top with steps 0 and 1 reachable via back. An index
         // past the end of the step list throws.
         for (var i = 0; i <= stepIndex; i++)
         {
             var step = steps[i];
-            var fragment = await ViewModel.pkvsqscmbpmm(step);
+            var fragment = await ViewModel.GetStepFragmentAsync(step);
             ShowFragment(fragment, false);
         }
     }

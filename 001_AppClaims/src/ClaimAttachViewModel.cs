@@ -7,6 +7,7 @@ using CommunityToolkit.Mvvm.Messaging;
 using Bravavel.Mobile.MyBravavel.Core.Messages;
 using Bravavel.Mobile.MyBravavel.Core.Networking.Models.Claim;
 using Bravavel.Mobile.MyBravavel.Core.Resources;
+using UploadStatus = Bravavel.Mobile.MyBravavel.Core.Messages.UploadStatus;
 
 public sealed class ClaimAttachViewModel : ClaimDetailBase<ClaimAttachViewModel>
 {

@@ -1,6 +1,6 @@
 namespace App.Claims {
 
-    internal abstract class ClaimFlowBase : ObservableViewModelBase<ClaimFlowBase>, IClaimFlow {
+    internal abstract class ClaimFlowBase : ViewModelBase, IClaimFlow {
 
         private readonly System.Lazy<IClaimFlowService> claimFlowService;
 

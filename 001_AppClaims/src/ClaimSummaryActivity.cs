@@ -178,7 +178,7 @@ namespace App.Claims
         /// </summary>
         private void AnimateCoverageProgress()
         {
-            CoverageProgress.shdbmclfwfxv(ViewModel.CoverageUsed, 1500L);
+            CoverageProgress.UpdateProgress(ViewModel.CoverageUsed, 1500L);
         }
     }
 }

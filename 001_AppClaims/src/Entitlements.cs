@@ -1,1 +1,2 @@
+// The other generation's entitlements are the running program's ServiceBenefits.
 global using Entitlements = App.Claims.ServiceBenefits;

@@ -16,3 +16,11 @@ namespace Android.Views
         }
     }
 }
+
+namespace AndroidX.Fragment.App
+{
+    public partial class FragmentActivity
+    {
+        public virtual void OnAttachFragment(Fragment fragment) { }
+    }
+}
