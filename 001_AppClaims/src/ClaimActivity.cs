@@ -122,7 +122,7 @@ public class ContactsActivity : KeyboardAwareActivity2
             return view!;
         }
     }
-    private ILifetimeScope? LifetimeScope => ScopeProvider.omjjbwugfofg;
+    private ILifetimeScope? LifetimeScope => LifetimeScopeHolder.LifetimeScope;
 
     /// <summary>
     /// The service is resolved lazily from the scope and then cached. It stays null while no scope
@@ -265,7 +265,7 @@ public class ContactsActivity : KeyboardAwareActivity2
         // come from the saved state, or are rebuilt in OnRestoreInstanceState.
         if (savedInstanceState is null)
         {
-            var stepFragment = new ClaimStepFragment();
+            var stepFragment = new ClaimServiceFragment();
             ShowFragment(stepFragment, false);
         }
     }
@@ -394,7 +394,7 @@ public class ContactsActivity : KeyboardAwareActivity2
                 SupportFragmentManager.BeginTransaction().Remove(fragment).CommitNowAllowingStateLoss();
             }
 
-            ShowFragment(new ClaimStepFragment(ViewModel.dktmttcualar), false);
+            ShowFragment(new ClaimServiceFragment(ViewModel.FlowInstance), false);
             await ContinueFromLastStep(stepIndex);
         }
 
