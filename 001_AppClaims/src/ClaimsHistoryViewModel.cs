@@ -80,7 +80,7 @@ namespace App.Claims
         private bool isPreStartMember;
         private List<int> years;
         private int yearFilter;
-        private LogonPerson logonPerson;
+        private CoveredPerson logonPerson;
         private CancellationTokenSource cancellationTokenSource;
         private CancellationTokenSource membersCancellationTokenSource;
 
@@ -144,7 +144,7 @@ namespace App.Claims
         /// </summary>
         public IDateFormatter DateFormatter => this.dateFormatter.Value;
 
-        private LogonPerson LoggedInPerson
+        private CoveredPerson LoggedInPerson
         {
             get => this.logonPerson;
             set => this.SetProperty(ref this.logonPerson, value);

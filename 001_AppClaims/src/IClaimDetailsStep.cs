@@ -12,17 +12,17 @@ namespace App.Claims
         /// <summary>
         /// Gets or sets the current user.
         /// </summary>
-        IDependantViewModel CurrentUser { get; set; }
+        CoveredPerson CurrentUser { get; set; }
 
         /// <summary>
         /// Gets or sets the members included in the cover.
         /// </summary>
-        ObservableCollection<IDependantViewModel> MembersIncludedInTheCover { get; set; }
+        ObservableCollection<CoveredPerson> MembersIncludedInTheCover { get; set; }
 
         /// <summary>
         /// Gets or sets the claim is for.
         /// </summary>
-        IDependantViewModel ClaimIsFor { get; set; }
+        CoveredPerson ClaimIsFor { get; set; }
 
         /// <summary>
         /// Gets or sets a value indicating if the treatment was received as an in patient.

@@ -10,7 +10,7 @@ namespace App.Claims
         /// <summary>
         /// Gets the question pages.
         /// </summary>
-        IList<QuestionPageModel> QuestionPages { get; }
+        IList<GenericQuestionSection> QuestionPages { get; }
 
         /// <summary>
         /// Gets the question answers.

@@ -82,7 +82,7 @@ namespace App.Claims
         /// <summary>
         /// Backing field for <see cref="MembersIncludedInTheCover"/>.
         /// </summary>
-        private ObservableCollection<Member> members;
+        private ObservableCollection<CoveredPerson> members;
 
         /// <summary>
         /// Backing field for <see cref="SearchMode"/>.
@@ -147,7 +147,7 @@ namespace App.Claims
         /// <summary>
         /// Backing field for <see cref="ClaimIsFor"/>.
         /// </summary>
-        private Member whoSheIsClaimingFor;
+        private CoveredPerson whoSheIsClaimingFor;
 
         /// <summary>
         /// Backing field for <see cref="HowToRecoverCostsDescription"/>.
@@ -192,7 +192,7 @@ namespace App.Claims
         /// <summary>
         /// Backing field for <see cref="CurrentUser"/>.
         /// </summary>
-        private Member currentUser;
+        private CoveredPerson currentUser;
 
         /// <summary>
         /// Backing field for <see cref="PreSelectedMemberId"/>.
@@ -305,11 +305,11 @@ namespace App.Claims
         /// <value>
         /// The members.
         /// </value>
-        public ObservableCollection<Member> MembersIncludedInTheCover
+        public ObservableCollection<CoveredPerson> MembersIncludedInTheCover
         {
             // The collection is created lazily so bindings and Clear/Add calls never see null.
             // Assigning null resets it to a fresh empty list on the next read.
-            get => this.members ??= new ObservableCollection<Member>();
+            get => this.members ??= new ObservableCollection<CoveredPerson>();
 
             set => this.members = value;
         }
@@ -394,7 +394,7 @@ namespace App.Claims
         /// <value>
         /// The logged in member.
         /// </value>
-        public Member CurrentUser
+        public CoveredPerson CurrentUser
         {
             get => this.currentUser;
             set => this.SetAndNotify(ref this.currentUser, value);
@@ -503,7 +503,7 @@ namespace App.Claims
         /// <value>
         /// The claim is for.
         /// </value>
-        public Member ClaimIsFor
+        public CoveredPerson ClaimIsFor
         {
             get => this.whoSheIsClaimingFor;
             set => this.SetAndNotify(ref this.whoSheIsClaimingFor, value);
@@ -829,7 +829,7 @@ namespace App.Claims
                     break;
                 case nameof(this.MembersIncludedInTheCover):
                     this.MembersIncludedInTheCover =
-                        JsonConvert.DeserializeObject<ObservableCollection<Member>>(
+                        JsonConvert.DeserializeObject<ObservableCollection<CoveredPerson>>(
                             keyValuePair.Value);
                     break;
                 case nameof(this.Attachments):
@@ -853,11 +853,11 @@ namespace App.Claims
                         typeof(PhoneNumber), keyValuePair.Value);
                     break;
                 case nameof(this.CurrentUser):
-                    this.CurrentUser = JsonConvert.DeserializeObject<Member>(
+                    this.CurrentUser = JsonConvert.DeserializeObject<CoveredPerson>(
                         keyValuePair.Value);
                     break;
                 case nameof(this.ClaimIsFor):
-                    this.ClaimIsFor = JsonConvert.DeserializeObject<Member>(
+                    this.ClaimIsFor = JsonConvert.DeserializeObject<CoveredPerson>(
                         keyValuePair.Value);
                     break;
                 case nameof(this.IsAccident):

@@ -49,7 +49,7 @@ namespace App.Claims
         private readonly Lazy<IMessenger> _messenger;
         private readonly Lazy<IMembershipApi> _membershipApi;
 
-        private ObservableCollection<Person> _membersIncludedInTheCover;
+        private ObservableCollection<CoveredPerson> _membersIncludedInTheCover;
         private string _chequeSendToAddress;
         private bool _hasInvoice;
         private string _emailAddress;
@@ -61,7 +61,7 @@ namespace App.Claims
         private string _bankName;
         private AccidentType? _accidentType;
         private string _accidentDescription;
-        private Person _claimIsFor;
+        private CoveredPerson _claimIsFor;
         private ThreeStateResponse _canRecoverFromOtherSource;
         private bool? _isInpatient;
         private DateTime? _admissionDate;
@@ -70,7 +70,7 @@ namespace App.Claims
         private string _conditionDescription;
         private string _phoneContactNumber;
         private string _howToRecoverCostsDescription;
-        private Person _currentUser;
+        private CoveredPerson _currentUser;
         private long? _preSelectedMemberId;
         private DateTime? _preSelectedTreatmentDate;
         private decimal _totalCost;
@@ -143,11 +143,11 @@ namespace App.Claims
             _attachments = new ObservableCollection<UploadItem>();
         }
 
-        public ObservableCollection<Person> MembersIncludedInTheCover
+        public ObservableCollection<CoveredPerson> MembersIncludedInTheCover
         {
             // Created on first read so callers never see null. LoadMemberDetails clears and
             // refills this same collection.
-            get => _membersIncludedInTheCover ??= new ObservableCollection<Person>();
+            get => _membersIncludedInTheCover ??= new ObservableCollection<CoveredPerson>();
             set => _membersIncludedInTheCover = value;
         }
 
@@ -192,7 +192,7 @@ namespace App.Claims
             set => SetAndNotify(ref _phoneNumberType, value);
         }
 
-        public Person CurrentUser
+        public CoveredPerson CurrentUser
         {
             get => _currentUser;
             set => SetAndNotify(ref _currentUser, value);
@@ -246,7 +246,7 @@ namespace App.Claims
             set => SetAndNotify(ref _accidentDescription, value);
         }
 
-        public Person ClaimIsFor
+        public CoveredPerson ClaimIsFor
         {
             get => _claimIsFor;
             set => SetAndNotify(ref _claimIsFor, value);
@@ -466,7 +466,7 @@ namespace App.Claims
                     }
                     else if (key == StringTable3.GetString(35239))
                     {
-                        ClaimIsFor = JsonConvert.DeserializeObject<Person>(value);
+                        ClaimIsFor = JsonConvert.DeserializeObject<CoveredPerson>(value);
                     }
                     else if (key == StringTable3.GetString(35260))
                     {
@@ -484,7 +484,7 @@ namespace App.Claims
                     }
                     else if (key == StringTable3.GetString(35177))
                     {
-                        MembersIncludedInTheCover = JsonConvert.DeserializeObject<ObservableCollection<Person>>(value);
+                        MembersIncludedInTheCover = JsonConvert.DeserializeObject<ObservableCollection<CoveredPerson>>(value);
                     }
                     else if (key == StringTable3.GetString(35191))
                     {
@@ -500,7 +500,7 @@ namespace App.Claims
                     }
                     else if (key == StringTable3.GetString(35125))
                     {
-                        CurrentUser = JsonConvert.DeserializeObject<Person>(value);
+                        CurrentUser = JsonConvert.DeserializeObject<CoveredPerson>(value);
                     }
                     else if (key == StringTable3.GetString(35073))
                     {

@@ -107,7 +107,7 @@ namespace App.Claims
         /// Gets or sets detail about logged in person.
         /// </summary>
         [JsonProperty(PropertyName = "loggedInPerson")]
-        public PersonDetails LoggedInPerson { get; set; }
+        public CoveredPerson LoggedInPerson { get; set; }
 
         /// <summary>
         /// Gets or sets permissions about logged in person.

@@ -22,7 +22,7 @@ namespace App.Claims {
 		/// <summary>
 		/// <see cref="ClaimIsFor"/> from OSHC Claim request. This field is mandatory and must be selected by user.
 		/// </summary>
-		private CoverMember claimIsFor;
+		private CoveredPerson claimIsFor;
 
 		/// <summary>
 		/// <see cref="ConditionDescription"/> from OSHC Claim request. This field is optional if <see cref="IsMedicalConsultation"/> is false.
@@ -52,7 +52,7 @@ namespace App.Claims {
 		/// <summary>
 		/// <see cref="CurrentUser"/> of the claim flow.
 		/// </summary>
-		private CoverMember currentUser;
+		private CoveredPerson currentUser;
 
 		/// <summary>
 		/// <see cref="AccidentDescription"/> from OSHC Claim request. This field is optional if <see cref="IsAccident"/> is false.
@@ -77,7 +77,7 @@ namespace App.Claims {
 		/// <summary>
 		/// <see cref="MembersIncludedInTheCover"/> of the claim flow.
 		/// </summary>
-		private ObservableCollection<CoverMember> membersIncludedInTheCover = new();
+		private ObservableCollection<CoveredPerson> membersIncludedInTheCover = new();
 
 		/// <summary>
 		/// Initializes a new instance of the <see cref="OshcClaimViewModel"/> class.
@@ -184,7 +184,7 @@ namespace App.Claims {
 		/// <summary>
 		/// Gets <see cref="ClaimIsFor"/> from OSHC Claim request. This field is mandatory and must be selected by user.
 		/// </summary>
-		public CoverMember ClaimIsFor {
+		public CoveredPerson ClaimIsFor {
 			get {
 				return this.claimIsFor;
 			}
@@ -384,7 +384,7 @@ namespace App.Claims {
 		/// <summary>
 		/// Gets <see cref="CurrentUser"/> of the claim flow.
 		/// </summary>
-		public CoverMember CurrentUser {
+		public CoveredPerson CurrentUser {
 			get {
 				return this.currentUser;
 			}
@@ -409,7 +409,7 @@ namespace App.Claims {
 		/// <summary>
 		/// Gets or sets the members included in the cover.
 		/// </summary>
-		public ObservableCollection<CoverMember> MembersIncludedInTheCover {
+		public ObservableCollection<CoveredPerson> MembersIncludedInTheCover {
 			get => this.membersIncludedInTheCover;
 			// Assigning here replaces the reference. LoadFromClaimFlow uses this to share the
 			// flow's member collection.

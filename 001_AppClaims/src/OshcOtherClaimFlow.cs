@@ -48,7 +48,7 @@ namespace App.Claims
         private static readonly IEnumerable<ClaimStep> StepsList =
                 new List<ClaimStep> { ClaimStep.OshcConfirmContactDetails, ClaimStep.AttachmentsStep, ClaimStep.OshcAccidentInpatientQuestions, ClaimStep.PaymentDetails, ClaimStep.OshcTermsAndConditions };
 
-        private ObservableCollection<MemberForClaim> membersIncludedInTheCover;
+        private ObservableCollection<CoveredPerson> membersIncludedInTheCover;
         private string chequeSendToAddress;
         private PaymentMethod paymentMethod;
         private bool hasInvoice;
@@ -64,7 +64,7 @@ namespace App.Claims
         private bool? isAccident;
         private string accidentType;
         private string accidentDescription;
-        private MemberForClaim claimIsFor;
+        private CoveredPerson claimIsFor;
         private string howToRecoverCostsDescription;
         private ThreeStateResponse canRecoverFromOtherSource;
         private bool? isInpatient;
@@ -72,7 +72,7 @@ namespace App.Claims
         private DateTime? dischargeDate;
         private bool? isMedicalConsultation;
         private string conditionDescription;
-        private MemberForClaim currentUser;
+        private CoveredPerson currentUser;
         private string phoneContactNumber;
         private readonly ObservableCollection<UploadItem> attachments = new ObservableCollection<UploadItem>();
 
@@ -121,9 +121,9 @@ namespace App.Claims
         }
 
         /// <inheritdoc/>
-        public ObservableCollection<MemberForClaim> MembersIncludedInTheCover
+        public ObservableCollection<CoveredPerson> MembersIncludedInTheCover
         {
-            get => this.membersIncludedInTheCover ?? (this.membersIncludedInTheCover = new ObservableCollection<MemberForClaim>());
+            get => this.membersIncludedInTheCover ?? (this.membersIncludedInTheCover = new ObservableCollection<CoveredPerson>());
             set => this.membersIncludedInTheCover = value;
         }
 
@@ -188,7 +188,7 @@ namespace App.Claims
         }
 
         /// <inheritdoc/>
-        public MemberForClaim CurrentUser
+        public CoveredPerson CurrentUser
         {
             get => this.currentUser;
             set
@@ -279,7 +279,7 @@ namespace App.Claims
         }
 
         /// <inheritdoc/>
-        public MemberForClaim ClaimIsFor
+        public CoveredPerson ClaimIsFor
         {
             get => this.claimIsFor;
             set
@@ -433,7 +433,7 @@ namespace App.Claims
                             ViewModelJsonExtensions.SetCurrentModality(this, value);
                             break;
                         case "MembersIncludedInTheCover":
-                            this.MembersIncludedInTheCover = JsonConvert.DeserializeObject<ObservableCollection<MemberForClaim>>(value);
+                            this.MembersIncludedInTheCover = JsonConvert.DeserializeObject<ObservableCollection<CoveredPerson>>(value);
                             break;
                         case "Attachments":
                             ViewModelJsonExtensions.ApplyAttachments(this, value);
@@ -448,13 +448,13 @@ namespace App.Claims
                             this.PhoneNumberType = (PhoneNumber)Enum.Parse(typeof(PhoneNumber), value);
                             break;
                         case "CurrentUser":
-                            this.CurrentUser = JsonConvert.DeserializeObject<MemberForClaim>(value);
+                            this.CurrentUser = JsonConvert.DeserializeObject<CoveredPerson>(value);
                             break;
                         case "IsAccident":
                             this.IsAccident = bool.Parse(value);
                             break;
                         case "ClaimIsFor":
-                            this.ClaimIsFor = JsonConvert.DeserializeObject<MemberForClaim>(value);
+                            this.ClaimIsFor = JsonConvert.DeserializeObject<CoveredPerson>(value);
                             break;
                         case "IsInpatient":
                             this.IsInpatient = bool.Parse(value);

@@ -17,7 +17,7 @@ namespace App.Claims
    /// <summary>
     ///     PharmacyItemEditViewModel Class.
     /// </summary>
-    public sealed class PharmacyItemEditViewModel : AddEditTreatmentViewModel2<ProcedureLine>
+    public sealed class PharmacyItemEditViewModel : TreatmentItemEditor2<ProcedureLine>
     {
         /// <summary>
         /// Upper cost bound per pharmacy item, applied through MaxItemCost by the base class.
@@ -814,7 +814,7 @@ namespace App.Claims
             this.ResetSearch(true);
         }
 
-        private bool IsAboveOvcAmount(AddEditTreatmentViewModel2<ProcedureLine> model)
+        private bool IsAboveOvcAmount(TreatmentItemEditor2<ProcedureLine> model)
         {
             // Reads coPayment without a null check. The rule is only added after coPayment is
             // known to be non-null.

@@ -28,7 +28,7 @@ public sealed class Question : MessengerViewModel
     private bool forceReload;
     private readonly IList<IValidationRule> validationRules;
 
-    public Question(QuestionPage page, ClaimQuestion question, string? response)
+    public Question(QuestionPage page, ClaimQuestion2 question, string? response)
     {
         this.page = page;
         this.Type = question.Type;

@@ -9,7 +9,7 @@ namespace App.Claims;
 /// Page model that builds the questions for one page of the session and saves the visible answers
 /// whenever one changes.
 /// </summary>
-public sealed class QuestionPage : ViewModelBase2<QuestionPage>, IQuestionnaire, IClaimFlowHost
+public sealed class QuestionPage : ViewModelBase2<QuestionPage>, IClaimFlowHost
 {
     private readonly WeakEventSource<QuestionEventArgs> pageChanged = new WeakEventSource<QuestionEventArgs>();
     private string? title;
@@ -39,7 +39,7 @@ public sealed class QuestionPage : ViewModelBase2<QuestionPage>, IQuestionnaire,
 
     public void SetPageIndex(int index)
     {
-        var session = this.ClaimFlow as ClaimSession;
+        var session = this.ClaimFlow as IQuestionnaire;
         // Out-of-range indexes and non-session flows leave the page unchanged.
         if (session == null || index < 0 || index >= session.QuestionPages.Count)
         {
@@ -84,7 +84,7 @@ public sealed class QuestionPage : ViewModelBase2<QuestionPage>, IQuestionnaire,
     /// </summary>
     private void SaveAnswers()
     {
-        if (this.ClaimFlow is not ClaimSession session)
+        if (this.ClaimFlow is not IQuestionnaire session)
         {
             return;
         }
@@ -110,7 +110,7 @@ public sealed class QuestionPage : ViewModelBase2<QuestionPage>, IQuestionnaire,
         SaveAnswers();
     }
 
-    private class QuestionsValidation : IPageValidation<QuestionPage>
+    private class QuestionsValidation : IFieldRule<QuestionPage>
     {
         private readonly string property = ResourceStrings.GetString(51329);
         private readonly Func<QuestionPage, bool> method;

@@ -6,7 +6,7 @@ using Android.Widget;
 using AndroidX.Core.Text;
 using AndroidX.RecyclerView.Widget;
 using Bravavel.Mobile.MyBravavel.Droid;
-using Com.Google.Android.Material.Snackbar;
+using Google.Android.Material.Snackbar;
 
 namespace App.Claims
 {

@@ -279,7 +279,7 @@ namespace App.Claims
         /// <summary>
         /// Sends one message per file. If the claim has no registered streams, nothing is sent.
         /// </summary>
-        private void MarkQueueItemAs(ClaimItem2 queueItem, Bravavel.Mobile.GarvaRel.Core.Messages.UploadStatus status)
+        private void MarkQueueItemAs(ClaimItem2 queueItem, Bravavel.Mobile.MyBravavel.Core.Messages.UploadStatus status)
         {
             if (!_readStreamDictionary.TryGetValue(queueItem.Id, out var readStreamList))
             {
