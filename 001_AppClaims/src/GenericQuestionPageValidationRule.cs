@@ -3,11 +3,11 @@ namespace App.Claims
     using System.Text.RegularExpressions;
     using Bravavel.Mobile.MyBravavel.Core.Networking.Models.Claim;
 
-    internal abstract class ValidationRule2 : IValidationRule
+    internal abstract class ClaimQuestionValidationRule : IValidationRule
     {
         private readonly string _message;
 
-        protected ValidationRule2(string message)
+        protected ClaimQuestionValidationRule(string message)
         {
             _message = message;
         }
@@ -17,7 +17,7 @@ namespace App.Claims
         public abstract bool Validate(ClaimQuestion pageItem);
     }
 
-    internal sealed class MandatoryRule : ValidationRule2
+    internal sealed class MandatoryRule : ClaimQuestionValidationRule
     {
         public MandatoryRule(string message)
             : base(message)
@@ -31,7 +31,7 @@ namespace App.Claims
         }
     }
 
-    internal sealed class RegexRule : ValidationRule2
+    internal sealed class RegexRule : ClaimQuestionValidationRule
     {
         private readonly Regex _regex;
 

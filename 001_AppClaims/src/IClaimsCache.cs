@@ -9,7 +9,7 @@ namespace App.Claims
     /// <summary>
     /// Claims cache; implementers must release resources in Dispose.
     /// </summary>
-    public interface IClaimsCache : IDisposable
+    internal interface IClaimsCache : IDisposable
     {
         /// <summary>
         /// count limits how many claim headers are returned.
