@@ -12,6 +12,7 @@ using Bravavel.Mobile.MyBravavel.Core.Networking.Models.Claim;
 using Bravavel.Mobile.MyBravavel.Core.Resources;
 using Bravavel.Mobile.MyBravavel.Core.Services;
 using Bravavel.Mobile.MyBravavel.Core.Services.Configuration;
+using DialogService = Bravavel.Mobile.MyBravavel.Core.Services.DialogService;
 using Bravavel.Mobile.MyBravavel.Core.Services.NearestBravavelCentre;
 using Bravavel.Mobile.MyBravavel.Core.UI.Navigation;
 using Bravavel.Mobile.MyBravavel.Core.ViewModels.Claims.Flows;
@@ -552,7 +553,7 @@ public sealed class StartClaimViewModel : WizardStepBase<StartClaimViewModel>, I
 
         if (!result)
         {
-            _ = this.dialogService.Value.ShowSnackBar(AppResources.GenericServerError, SnackBarStyle.Default, null, null, false);
+            this.dialogService.Value.ShowSnackBar(AppResources.GenericServerError, SnackBarStyle.Default, null, null, false);
         }
     }
 

@@ -1,0 +1,7 @@
+namespace App.Claims
+{
+    internal static class SecurityConstants
+    {
+        public const string BearerHeaderPrefix = "Bearer ";
+    }
+}
