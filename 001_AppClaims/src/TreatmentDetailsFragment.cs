@@ -198,7 +198,7 @@ namespace App.Claims
             }
         }
 
-        protected override void BindTreatmentItem(ItemViewHolder2 holder, BillableItem treatmentItem, int position)
+        protected override void BindTreatmentItem(ChoiceViewHolder holder, BillableItem treatmentItem, int position)
         {
             var priceLabel = holder.FindView<TextView>(Resource.Id.tvPrice);
             var specialFeatureLabel = holder.FindView<TextView>(Resource.Id.tvSpecialFeatures);
