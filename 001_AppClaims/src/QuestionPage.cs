@@ -17,7 +17,7 @@ public sealed class QuestionPage : ViewModelBase2<QuestionPage>, IClaimFlowHost
 
     public QuestionPage(Lazy<IAnalyticsTracker> analyticsTracker, Lazy<ClaimFlowContext> claimFlowContext)
         : base(analyticsTracker, claimFlowContext) =>
-        this.AddValidation(new QuestionsValidation());
+        this.RegisterRule(new QuestionsValidation());
 
     public event EventHandler<QuestionEventArgs>? PageChanged
     {
@@ -48,7 +48,7 @@ public sealed class QuestionPage : ViewModelBase2<QuestionPage>, IClaimFlowHost
 
         try
         {
-            this.IsInitializing = true;
+            this.ValidationDisabled = true;
             var pageDefinition = session.QuestionPages[index];
             Title = pageDefinition.Title;
             Questions = pageDefinition.Questions.Select(question =>
@@ -74,7 +74,7 @@ public sealed class QuestionPage : ViewModelBase2<QuestionPage>, IClaimFlowHost
         }
         finally
         {
-            this.IsInitializing = false;
+            this.ValidationDisabled = false;
         }
     }
 
