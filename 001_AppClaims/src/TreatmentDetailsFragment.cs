@@ -30,7 +30,7 @@ using Java.Lang;
 
 namespace App.Claims
 {
-    public class TreatmentDetailsFragment : AddEditTreatmentFragmentBase<MedicalItemViewModel, ClaimItemEditor, BillableItem>
+    public class TreatmentDetailsFragment : AddEditTreatmentFragmentBase<MedicalItemViewModel, ClaimItemViewModel, BillableItem>
     {
         /// <summary>
         /// Bundle key for the hint sheet state, saved and restored with the fragment.

@@ -308,7 +308,7 @@ namespace App.Claims
                     // Completion waits for the bar animation to finish;
                     // ProgressBar_AnimationStateChanged calls back here when the animation reaches
                     // Completed.
-                    if (UploadProgress.AnimationState != GridLayoutMode.Completed)
+                    if (UploadProgress.AnimationState != ProgressAnimationState.Completed)
                     {
                         return;
                     }
@@ -337,7 +337,7 @@ namespace App.Claims
 
                     // As with Complete, the message is only shown after the bar animation has
                     // reached Completed.
-                    if (UploadProgress.AnimationState != GridLayoutMode.Completed)
+                    if (UploadProgress.AnimationState != ProgressAnimationState.Completed)
                     {
                         return;
                     }
@@ -357,9 +357,9 @@ namespace App.Claims
         /// async void because this is an event handler; the 200 ms delay lets the bar's final frame
         /// show before the status view changes.
         /// </summary>
-        private async void ProgressBar_AnimationStateChanged(object sender, GridLayoutMode animationState)
+        private async void ProgressBar_AnimationStateChanged(object sender, ProgressAnimationState animationState)
         {
-            if (sender is not AnimatedProgressView || animationState != GridLayoutMode.Completed)
+            if (sender is not AnimatedProgressView || animationState != ProgressAnimationState.Completed)
             {
                 return;
             }
