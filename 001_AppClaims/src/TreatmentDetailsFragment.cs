@@ -30,7 +30,7 @@ using Java.Lang;
 
 namespace App.Claims
 {
-    public class TreatmentDetailsFragment : AddEditTreatmentFragmentBase<MedicalItemViewModel, ClaimItemEditor, BillableItem>
+    public class TreatmentDetailsFragment : AddEditTreatmentFragmentBase<MedicalItemViewModel, ClaimItemViewModel, BillableItem>
     {
         /// <summary>
         /// Bundle key for the hint sheet state, saved and restored with the fragment.
@@ -198,7 +198,7 @@ namespace App.Claims
             }
         }
 
-        protected override void BindTreatmentItem(ItemViewHolder2 holder, BillableItem treatmentItem, int position)
+        protected override void BindTreatmentItem(ChoiceViewHolder holder, BillableItem treatmentItem, int position)
         {
             var priceLabel = holder.FindView<TextView>(Resource.Id.tvPrice);
             var specialFeatureLabel = holder.FindView<TextView>(Resource.Id.tvSpecialFeatures);
