@@ -10,7 +10,7 @@ using System.Threading.Tasks;
 
 namespace App.Claims
 {
-    public class AccessVerificationFlow : AccessVerificationFlowBase
+    public class AccessVerificationFlow : PolicyManager
     {
         private readonly Lazy<IUserFeedbackService> userFeedback;
         private readonly Lazy<IAnalyticsService> analytics;

@@ -8,7 +8,7 @@ namespace App.Claims
     /// <summary>
     /// Class for all identification of file signatures.
     /// </summary>
-    internal sealed class FileTypeDetector
+    internal sealed partial class FileTypeDetector
     {
         /// <summary>
         /// Get a list of all file signatures.

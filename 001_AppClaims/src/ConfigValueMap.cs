@@ -1,0 +1,8 @@
+namespace App.Claims
+{
+    using System.Collections.Generic;
+
+    internal sealed class ConfigValueMap : Dictionary<string, ConfigurationMode>
+    {
+    }
+}

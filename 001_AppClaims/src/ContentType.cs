@@ -1,0 +1,7 @@
+namespace App.Claims
+{
+    internal enum ContentType
+    {
+        Pdf,
+    }
+}

@@ -1,0 +1,12 @@
+namespace App.Claims
+{
+    using System.Collections.ObjectModel;
+    using CommunityToolkit.Mvvm.Input;
+
+    public interface IBenefitsViewModel
+    {
+        ObservableCollection<ServiceBenefit> Items { get; }
+
+        RelayCommand<string> MakeClaimCommand { get; }
+    }
+}

@@ -1,0 +1,9 @@
+namespace App.Claims
+{
+    using System;
+
+    internal interface ICorrelationApiException
+    {
+        Guid? CorrelationId { get; }
+    }
+}

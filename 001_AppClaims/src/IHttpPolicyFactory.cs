@@ -1,0 +1,1 @@
+global using IHttpPolicyFactory = App.Claims.IRetryPolicyFactory;

@@ -1,0 +1,18 @@
+namespace App.Claims
+{
+    public enum RowDescriptor
+    {
+        Language,
+        Marketing,
+        Biometric,
+        ChangePassword,
+        Tutorial,
+        CrossBorderPreference,
+        ChangeSignInDetails,
+        ChangePin,
+        BiometricId,
+        UpdateContactDetails,
+        CommunicationPreferences,
+        MembershipCard,
+    }
+}

@@ -1,0 +1,12 @@
+namespace App.Claims
+{
+    public enum ServiceSelectionMessageType
+    {
+        ShowServiceSelection,
+        NoServicesToSelect,
+        NoFlagNluOrCustom,
+        NoFlagFluOrCustom,
+        PendingNextSelection,
+        RemovedNaturalTherapies,
+    }
+}
