@@ -98,46 +98,4 @@ namespace App.Claims
             return new FileSource(fileName, path);
         }
     }
-
-    /// <summary>
-    /// Class for file metadata.
-    /// </summary>
-    public sealed class FileMetadata
-    {
-        private long size;
-
-        private string name;
-
-        /// <summary>
-        /// Gets or sets the size.
-        /// </summary>
-        public long Size
-        {
-            get
-            {
-                return this.size;
-            }
-
-            set
-            {
-                this.size = value;
-            }
-        }
-
-        /// <summary>
-        /// Gets or sets the name.
-        /// </summary>
-        public string Name
-        {
-            get
-            {
-                return this.name;
-            }
-
-            set
-            {
-                this.name = value;
-            }
-        }
-    }
 }

@@ -7,7 +7,7 @@ namespace App.Claims;
 /// Builds a question's rules in their listed order; a question with no validations gets an empty
 /// list.
 /// </summary>
-internal static class ValidationRuleFactory
+internal static partial class ValidationRuleFactory
 {
     public static IList<IValidationRule> Create(ClaimQuestion question)
     {

@@ -3,7 +3,7 @@ namespace App.Claims
     using Bravavel.Mobile.MyBravavel.Core.Networking.Models.Claim;
     using System.Collections.Generic;
 
-    internal static class ValidationRuleFactory
+    internal static partial class ValidationRuleFactory
     {
         /// <summary>
         /// This never returns null. A question with no validations gets an empty list.

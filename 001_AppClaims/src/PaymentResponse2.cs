@@ -1,0 +1,1 @@
+global using PaymentResponse2 = App.Claims.PaymentResponse;
