@@ -8,7 +8,7 @@ namespace App.Claims
     /// </summary>
     /// <seealso cref="Attribute" />
     [AttributeUsage(AttributeTargets.Method)]
-    internal sealed class AnonymousHeaderAttribute : HeadersAttribute
+    internal sealed class AnonymousHeaderAttribute : Attribute
     {
         /// <summary>
         /// X MyBravavel.
@@ -24,8 +24,10 @@ namespace App.Claims
         /// Initializes a new instance of the <see cref="AnonymousHeaderAttribute"/> class.
         /// </summary>
         public AnonymousHeaderAttribute()
-            : base($"{MyBravavelHeaderName}: {AnonymousValue}")
         {
+            this.Header = $"{MyBravavelHeaderName}: {AnonymousValue}";
         }
+
+        public string Header { get; }
     }
 }

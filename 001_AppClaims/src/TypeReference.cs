@@ -8,7 +8,7 @@ namespace App.Claims
 	/// distributed codebase, meaning that you cannot trust types to 
 	/// assignable due to and compiling against a different dll.
 	/// </summary>
-	public sealed class TypeReference : EntityBase<TypeReference>, IEquatable<TypeReference>
+	public sealed partial class TypeReference : EntityBase<TypeReference>, IEquatable<TypeReference>
 	{
 		private string _typeName;
 

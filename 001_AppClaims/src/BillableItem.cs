@@ -1,0 +1,1 @@
+global using BillableItem = App.Claims.ClaimItemViewModel2;

@@ -1,0 +1,1 @@
+global using CacheRecord = App.Claims.TypeReference;

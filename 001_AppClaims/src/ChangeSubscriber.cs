@@ -1,0 +1,1 @@
+global using ChangeSubscriber = App.Claims.IWeakEventListener;

@@ -1,0 +1,6 @@
+namespace App.Claims
+{
+    internal abstract class JobHandlerBase
+    {
+    }
+}
