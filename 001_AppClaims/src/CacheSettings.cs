@@ -1,0 +1,1 @@
+global using CacheSettings = App.Claims.ICurrentUserProvider;

@@ -1,0 +1,1 @@
+global using Policy2 = App.Claims.MembershipRecord;
