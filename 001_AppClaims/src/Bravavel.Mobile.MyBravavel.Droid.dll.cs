@@ -8,7 +8,7 @@ using Bravavel.Mobile.MyBravavel.Core.Resources;
 
 namespace App.Claims
 {
-	public sealed class ClaimItemEditor : AddEditTreatmentViewModel2<BillableItem>
+	internal sealed class ClaimItemEditor : AddEditTreatmentViewModel2<BillableItem>
 	{
 		public ClaimItemEditor(Lazy<MembershipService> membershipService, Lazy<IAnalyticsTracker> analyticsTracker, Lazy<IExtendedDialogService> dialogService, Lazy<IClaimApi> claimApi, Lazy<IMainThreadDispatcher> mainThreadDispatcher, Lazy<ILoggingService> loggingService) : base(membershipService, analyticsTracker, dialogService)
 		{

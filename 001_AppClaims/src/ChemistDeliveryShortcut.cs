@@ -8,7 +8,7 @@ using Bravavel.Mobile.MyBravavel.Core.Resources;
 
 namespace App.Claims
 {
-    public sealed class ChemistDeliveryShortcut : HomeScreenViewModelBase, AlertingItem, IDisposable
+    internal sealed class ChemistDeliveryShortcut : HomeScreenViewModelBase, AlertingItem, IDisposable
     {
         private readonly Lazy<IEPharmaPresenter> _ePharmaPresenter;
         private readonly Lazy<ISharedMessenger> _messenger;

@@ -15,7 +15,7 @@ namespace App.Claims
     /// <summary>
     /// Implements a presenter for the CC Consent flow ("Electronic Pharmacy")
     /// </summary>
-    public abstract class ConsentCoordinator : IEPharmaPresenter
+    internal abstract class ConsentCoordinator : IEPharmaPresenter
     {
         private const string ConsentCompleteUrl = "{0}://consent/complete";
         /// <summary>

@@ -1,6 +1,5 @@
 using Android.OS;
 using Android.Runtime;
-using Android.Service.Media;
 using Android.Views;
 using Android.Widget;
 using AndroidX.AppCompat.Widget;

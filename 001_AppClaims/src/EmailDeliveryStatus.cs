@@ -13,7 +13,7 @@ internal sealed class EmailDeliveryStatus
 	/// </summary>
 	[global::Newtonsoft.Json.JsonProperty("deliveryStatus")]
 	[global::Newtonsoft.Json.JsonConverter(typeof(NullableEnumConverter))]
-	public Bravavel.Mobile.GarvaRel.Core.Networking.Models.Oshc.DeliveryStatus? Status
+	public Bravavel.Mobile.MyBravavel.Core.Networking.Models.Oshc.DeliveryStatus? Status
 	{
 		[DebuggerStepThrough]
 		get;

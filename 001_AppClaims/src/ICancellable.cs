@@ -13,14 +13,14 @@ using Bravavel.Mobile.MyBravavel.Core.Resources;
 using Bravavel.Mobile.MyBravavel.Core.Services.Configuration;
 using CommunityToolkit.Mvvm.Input;
 using Newtonsoft.Json;
-using MyBravavel.Core.Constants;
+using Bravavel.Mobile.MyBravavel.Core.Constants;
 
 namespace App.Claims;
 
 /// <summary>
 /// Defines the <see cref="ICancellable" />.
 /// </summary>
-public sealed class ICancellable : MessengerViewModel, IActivatable, INotifyPropertyChanged, IBenefitsViewModel
+internal sealed class ICancellable : MessengerViewModel, IActivatable, INotifyPropertyChanged, IBenefitsViewModel
 {
     /// <summary>
     /// Defines the <see cref="ExtrasRootNavStackParameter" />.

@@ -127,10 +127,6 @@ namespace Android.Graphics.Drawables
     }
 }
 
-namespace Android.Service.Media
-{
-}
-
 namespace Android.Views
 {
     public partial class MotionEvent
@@ -144,5 +140,22 @@ namespace Java.Lang
     public partial class Object
     {
         public static explicit operator string(Object value) => value?.ToString();
+    }
+}
+
+namespace Android.Flexbox
+{
+    using Android.Content;
+    using Android.Util;
+
+    public partial class FlexboxLayout : Android.Views.ViewGroup
+    {
+        public FlexboxLayout(Context context) : base(context) { }
+
+        public FlexboxLayout(Context context, IAttributeSet attrs) : base(context, attrs) { }
+
+        public FlexboxLayout(Context context, IAttributeSet attrs, int defStyleAttr) : base(context, attrs, defStyleAttr) { }
+
+        public FlexboxLayout(IntPtr handle, JniHandleOwnership transfer) : base(handle, transfer) { }
     }
 }

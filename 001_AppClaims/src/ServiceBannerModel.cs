@@ -1,0 +1,1 @@
+global using ServiceBannerModel = App.Claims.DialogMessage;
