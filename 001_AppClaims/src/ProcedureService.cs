@@ -25,7 +25,7 @@ namespace App.Claims
             }
             return string.Empty;
         }
-        public override bool AreEqual(TreatmentItem3 other)
+        public override bool AreEqual(TreatmentBase other)
         {
             if ((object)other == this)
             {
