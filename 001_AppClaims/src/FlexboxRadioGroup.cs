@@ -14,6 +14,7 @@ namespace App.Claims
         /// -1 means no button is checked.
         /// </summary>
         public int CheckedId { get; private set; } = -1;
+        protected int CheckedItem => this.CheckedId;
         public event EventHandler<RadioGroup.CheckedChangeEventArgs> CheckedChange;
         public TextView EmptyStateView { get; set; }
         private WeakCheckedChangeListener onCheckedChangeListener;

@@ -1,0 +1,1 @@
+global using ChoiceGroup = App.Claims.FlexboxRadioGroup;
