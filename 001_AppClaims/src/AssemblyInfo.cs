@@ -108,7 +108,7 @@ namespace App.Claims
             return this.ProcessInnerWorkDataAsync(innerWorkData, isDataMessage: true, cancellationToken);
         }
 
-        public Task<JobErrorKind> OnBackgroundProcessJobErrorAsync(string innerWorkData, CancellationToken cancellationToken)
+        public Task<JobErrorAction> OnBackgroundProcessJobErrorAsync(string innerWorkData, CancellationToken cancellationToken)
         {
             return this.CheckFallbackRetryAsync(innerWorkData);
         }
@@ -118,31 +118,31 @@ namespace App.Claims
             return this.ProcessInnerWorkDataAsync(innerWorkData, isDataMessage: true, cancellationToken);
         }
 
-        public Task<JobErrorKind> OnForegroundProcessJobErrorAsync(string innerWorkData, CancellationToken cancellationToken)
+        public Task<JobErrorAction> OnForegroundProcessJobErrorAsync(string innerWorkData, CancellationToken cancellationToken)
         {
             return this.CheckFallbackRetryAsync(innerWorkData);
         }
 
-        private Task<JobErrorKind> CheckFallbackRetryAsync(string innerWorkData)
+        private Task<JobErrorAction> CheckFallbackRetryAsync(string innerWorkData)
         {
             if (string.IsNullOrEmpty(innerWorkData))
             {
-                return Task.FromResult(JobErrorKind.Transient);
+                return Task.FromResult(JobErrorAction.Retry);
             }
 
             var deserializedJob = JsonConvert.DeserializeObject<JobMessage>(innerWorkData);
             if (deserializedJob == null)
             {
-                return Task.FromResult(JobErrorKind.Transient);
+                return Task.FromResult(JobErrorAction.Retry);
             }
 
             if (this.failingRetriesCount >= 10)
             {
-                return Task.FromResult(JobErrorKind.Transient);
+                return Task.FromResult(JobErrorAction.Retry);
             }
 
             this.failingRetriesCount++;
-            return Task.FromResult(JobErrorKind.Permanent);
+            return Task.FromResult(JobErrorAction.Discard);
         }
 
         private Task ProcessInnerWorkDataAsync(string innerWorkData, bool isDataMessage, CancellationToken cancellationToken)
