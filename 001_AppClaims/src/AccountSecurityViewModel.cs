@@ -11,7 +11,7 @@ namespace App.Claims
     /// <summary>
     /// Account security view model.
     /// </summary>
-    public sealed class AccountSecurityViewModel : ScreenViewModelBase
+    public sealed class AccountSecurityViewModel : AccountManagementViewModelBase
     {
         /// <summary>
         /// analytics screen name.

@@ -23,7 +23,7 @@ internal sealed class ResultMessage
 	/// </summary>
 	[global::Newtonsoft.Json.JsonProperty("severity")]
 	[global::Newtonsoft.Json.JsonConverter(typeof(NullableEnumConverter))]
-	public Bravavel.Mobile.GarvaRel.Core.Networking.Models.Payment.ResultCode? Severity
+	public Bravavel.Mobile.MyBravavel.Core.Networking.Models.Payment.ResultCode? Severity
 	{
 		[DebuggerStepThrough]
 		get;

@@ -23,7 +23,7 @@ public sealed class ServiceMessage
 	/// </summary>
 	[global::Newtonsoft.Json.JsonProperty(PropertyName = "severity")]
 	[global::Newtonsoft.Json.JsonConverter(typeof(NullableEnumConverter))]
-	public Bravavel.Mobile.GarvaRel.Core.Networking.Models.Payment.ServiceResponseSeverity? Severity
+	public Bravavel.Mobile.MyBravavel.Core.Networking.Models.Payment.ServiceResponseSeverity? Severity
 	{
 		[DebuggerStepThrough]
 		get;

@@ -41,20 +41,20 @@ namespace Refit.Implementation
             /// </summary>
             public HttpClient Client { get; }
             /// <inheritdoc />
-            public Task<global::App.Claims.GetContactResponse> GetAllInfoForPersonAsync(long personId, CancellationToken token)
+            public Task<global::App.Claims.ContactInfo> GetAllInfoForPersonAsync(long personId, CancellationToken token)
             {
                 // This is keyed by personId only.
                 var arguments = new object[] { personId, token };
-                // The lookup key is (long, CancellationToken). The result is GetContactResponse.
-                return (Task<global::App.Claims.GetContactResponse>)requestBuilder.BuildRestResultFuncForMethod("GetAllInfoForPersonAsync", new Type[] { typeof(long), typeof(CancellationToken) })(Client, arguments);
+                // The lookup key is (long, CancellationToken). The result is ContactInfo.
+                return (Task<global::App.Claims.ContactInfo>)requestBuilder.BuildRestResultFuncForMethod("GetAllInfoForPersonAsync", new Type[] { typeof(long), typeof(CancellationToken) })(Client, arguments);
             }
 
             /// <inheritdoc />
-            Task<global::App.Claims.GetContactResponse> global::Bravavel.Mobile.MyBravavel.Core.Networking.Interfaces.IContactApi.GetAllInfoForPersonAsync(long personId, CancellationToken token)
+            Task<global::App.Claims.ContactInfo> global::Bravavel.Mobile.MyBravavel.Core.Networking.Interfaces.IContactApi.GetAllInfoForPersonAsync(long personId, CancellationToken token)
             {
                 // The explicit implementation mirrors the public one.
                 var arguments = new object[] { personId, token };
-                return (Task<global::App.Claims.GetContactResponse>)requestBuilder.BuildRestResultFuncForMethod("GetAllInfoForPersonAsync", new Type[] { typeof(long), typeof(CancellationToken) })(Client, arguments);
+                return (Task<global::App.Claims.ContactInfo>)requestBuilder.BuildRestResultFuncForMethod("GetAllInfoForPersonAsync", new Type[] { typeof(long), typeof(CancellationToken) })(Client, arguments);
             }
 
             /// <inheritdoc />

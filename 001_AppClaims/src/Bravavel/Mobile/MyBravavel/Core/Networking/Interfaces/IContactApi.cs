@@ -11,7 +11,7 @@ namespace Bravavel.Mobile.MyBravavel.Core.Networking.Interfaces
   public interface IContactApi : IBffApiClientInterface
   {
     [Get("/api/contact/{personId}")]
-    Task<PersonContactDetails> GetAllInfoForPersonAsync(long personId, CancellationToken token);
+    Task<ContactInfo> GetAllInfoForPersonAsync(long personId, CancellationToken token);
 
     /// <summary>
     /// Changes use PUT to person routes, while reads and deletes use contact routes.

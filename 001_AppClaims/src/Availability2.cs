@@ -1,0 +1,9 @@
+namespace App.Claims
+{
+    public enum Availability2
+    {
+        Available,
+        Limited,
+        Unavailable,
+    }
+}

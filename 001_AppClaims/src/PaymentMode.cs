@@ -1,0 +1,9 @@
+namespace App.Claims
+{
+    public enum PaymentMode
+    {
+        Option1,
+        Option2,
+        Option3,
+    }
+}
