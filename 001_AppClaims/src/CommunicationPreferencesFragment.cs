@@ -34,7 +34,7 @@ namespace App.Claims
         private RecyclerView otherRecyclerView;
         private BindingAdapter<MarketingPreference, RecyclerView.ViewHolder> marketingTemplatedCollectionView;
         private BindingAdapter<EssentialContactPreference, RecyclerView.ViewHolder> essentialTemplatedCollectionView;
-        private BindingAdapter<OtherTopicsPreference, OtherTopicViewHolder> otherTemplatedCollectionView;
+        private BindingAdapter<OtherTopicsPreference, CommPrefSummaryView> otherTemplatedCollectionView;
         private Switch marketingTopicsUpdate;
         private TextView viewTitle;
         private TextView viewDescription;
@@ -171,7 +171,7 @@ namespace App.Claims
 
             this.essentialRecyclerView.AddItemDecoration(divider);
 
-            this.otherTemplatedCollectionView = BindingFactory.CreateRecyclerAdapter<OtherTopicsPreference, OtherTopicViewHolder>(
+            this.otherTemplatedCollectionView = BindingFactory.CreateRecyclerAdapter<OtherTopicsPreference, CommPrefSummaryView>(
                this.ViewModel.OtherTopics, this.OtherBinder, this.OtherCreator, null);
             this.otherRecyclerView.HasFixedSize = false;
             this.otherRecyclerView.SetAdapter(this.otherTemplatedCollectionView);
@@ -483,19 +483,19 @@ namespace App.Claims
             this.ViewModel.GoToEssentialTopicCommand.Execute(topic);
         }
 
-        private OtherTopicViewHolder OtherCreator(ViewGroup parent, int position)
+        private CommPrefSummaryView OtherCreator(ViewGroup parent, int position)
         {
             var inflater = LayoutInflater.From(parent.Context);
 
-            return new OtherTopicViewHolder(inflater?.Inflate(Resource.Layout.essential_or_other_topic_cell, parent, false))
+            return new CommPrefSummaryView(inflater?.Inflate(Resource.Layout.essential_or_other_topic_cell, parent, false))
             {
-                Tapped = this.OnOtherTopicInvoked,
+                ClickAction = this.OnOtherTopicInvoked,
             };
         }
 
-        private void OtherBinder(OtherTopicViewHolder holder, OtherTopicsPreference value, int position)
+        private void OtherBinder(CommPrefSummaryView holder, OtherTopicsPreference value, int position)
         {
-            holder.OtherTopic = value;
+            holder.Option = value;
         }
 
         private void OnOtherTopicInvoked(int position, View view)

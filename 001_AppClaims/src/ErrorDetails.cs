@@ -3,7 +3,7 @@ namespace App.Claims {
   /// Pairs an error type with a HashedId, both set by the caller.
   /// </summary>
   internal sealed class ErrorDetails {
-    public Toggle2 ErrorType {get;set;}
+    public Toggle ErrorType {get;set;}
     public string HashedId {get;set;}
   }
 }

@@ -21,7 +21,7 @@ private const string BaseUrl  = "file:///android_asset/DigitalCard/";
 private readonly DigitalCardViewModel viewModel;
 private Toolbar toolbar;
 private WebView webView;
-private LinkWebViewClient webViewClient;
+private TappableWebViewClient webViewClient;
 			public HelpContentsFragment() {}
 			public HelpContentsFragment(DigitalCardViewModel            viewModel) {
 			this.viewModel = viewModel;
@@ -44,7 +44,7 @@ public override global::Android.Views.View OnCreateView(LayoutInflater inflater,
 			// under the status bar.
 			ViewCompat.SetOnApplyWindowInsetsListener(view, this);
 			webView = view.FindViewById<WebView>(global::Bravavel.Mobile.MyBravavel.Droid.Resource.Id.webView);
-			webViewClient = new LinkWebViewClient();
+			webViewClient = new TappableWebViewClient();
 			toolbar = view.FindViewById<Toolbar>(Resource.Id.toolbar);
 			webView?.SetWebViewClient(webViewClient);
 			SetUpToolbar(toolbar);

@@ -55,7 +55,7 @@ namespace App.Claims
         private CancellationTokenSource? refreshCancellationToken;
         private CancellationTokenSource? cancellationToken;
 
-        private ProductPerson? loggedInPerson;
+        private PersonDetails? loggedInPerson;
 
         private PersonDetails? selectedPerson;
 

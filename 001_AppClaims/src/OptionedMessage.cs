@@ -8,13 +8,13 @@ namespace App.Claims
     {
         private readonly ClaimDetail _context;
 
-        private readonly IRequestIdentified _display;
+        private readonly IRequestTracked _display;
 
         public ClaimDetail Context => _context;
 
-        public IRequestIdentified Display => _display;
+        public IRequestTracked Display => _display;
 
-        public OptionedMessage(object invoker, ClaimDetail context = null, IRequestIdentified display = null)
+        public OptionedMessage(object invoker, ClaimDetail context = null, IRequestTracked display = null)
             : base(invoker)
         {
             _context = context;

@@ -27,3 +27,16 @@ namespace Android.Views
         public virtual void JumpDrawablesToCurrentState() { }
     }
 }
+
+namespace AndroidX.ViewPager2.Widget
+{
+    // Stand-in for ViewPager2's margin transformer: keeps the margin; nothing is drawn.
+    public sealed partial class MarginPageTransformer : Java.Lang.Object, ViewPager2.IPageTransformer
+    {
+        public MarginPageTransformer(int marginPx) { MarginPx = marginPx; }
+
+        public int MarginPx { get; }
+
+        public void TransformPage(Android.Views.View page, float position) { }
+    }
+}

@@ -1,0 +1,9 @@
+namespace App.Claims
+{
+    public enum BannerMessageKind
+    {
+        Persistent,
+        Arrears,
+        ServiceAlert,
+    }
+}
