@@ -28,7 +28,7 @@ namespace App.Claims
         /// </summary>
         private readonly WeakEventSource<string> urlLoadedFailedEvent = new WeakEventSource<string>();
         private readonly WeakEventSource<string> webviewLoaded = new WeakEventSource<string>();
-        private NavigationFilterHolder<UrlNavigationArgs, bool> shouldOverrideUrlLoading;
+        private WeakFunc<UrlNavigationArgs, bool> shouldOverrideUrlLoading;
         private Uri uri;
         private ConstraintLayout loadingOverlay;
         private ProgressBar loadingProgressBar;
@@ -92,7 +92,7 @@ namespace App.Claims
                     return;
                 }
 
-                shouldOverrideUrlLoading = new NavigationFilterHolder<UrlNavigationArgs, bool>(value, false);
+                shouldOverrideUrlLoading = new WeakFunc<UrlNavigationArgs, bool>(value, false);
             }
         }
 
@@ -330,7 +330,7 @@ namespace App.Claims
         {
             bool? overrideUrl = null;
             UrlNavigationArgs eventData = new UrlNavigationArgs { PageUrl = pageUrl, RequestUrl = requestUrl, IsMainFrame = isMainFrameNavigation };
-            NavigationFilterHolder<UrlNavigationArgs, bool> overrideDelegate = shouldOverrideUrlLoading;
+            WeakFunc<UrlNavigationArgs, bool> overrideDelegate = shouldOverrideUrlLoading;
             if (overrideDelegate != null)
             {
                 overrideUrl = overrideDelegate.Invoke(eventData);

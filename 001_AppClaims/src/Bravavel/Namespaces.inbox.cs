@@ -3,3 +3,5 @@
 global using Bravavel.Mobile.MyBravavel.Core.Resources;
 
 namespace Bravavel.Mobile.GarvaRel.Core.Resources { }
+
+namespace Droid.BravavelApp.Constants { }

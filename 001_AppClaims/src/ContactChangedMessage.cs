@@ -1,0 +1,1 @@
+global using ContactChangedMessage = App.Claims.ReadOnlyFlag;

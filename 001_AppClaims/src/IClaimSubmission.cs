@@ -1,0 +1,1 @@
+global using IClaimSubmission = App.Claims.IContactDetailsStep;
