@@ -296,6 +296,8 @@ public sealed class ResidentialAddressViewModel : AddressEditViewModel
         return Task.CompletedTask;
     }
 
+    protected override Task OnAfterDeleteAsync() => this.OnAfterSaveAsync();
+
     /// <summary>
     /// Clears the address.
     /// </summary>

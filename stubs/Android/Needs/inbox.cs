@@ -40,3 +40,11 @@ namespace AndroidX.ViewPager2.Widget
         public void TransformPage(Android.Views.View page, float position) { }
     }
 }
+
+namespace Android.App
+{
+    public partial class Activity
+    {
+        public virtual bool ReleaseInstance() => false;
+    }
+}
