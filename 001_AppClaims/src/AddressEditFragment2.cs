@@ -1,6 +1,6 @@
 namespace App.Claims
 {
-    public class AddressEditFragment2 : ViewModelFragment3<AddressViewModel>
+    public class AddressEditFragment2 : FormStepFragment<AddressViewModel>
     {
         private Google.Android.Material.TextField.TextInputEditText _emailEditText;
 
