@@ -120,7 +120,7 @@ namespace App.Claims
 	/// <summary>
 	/// Contact details for a member, compared by value across the email, phone and address groups.
 	/// </summary>
-	public sealed class ContactDetails : System.IEquatable<ContactDetails>
+	public sealed class ContactInfo : System.IEquatable<ContactInfo>
 	{
 		private EmailGroup emailAddresses;
 		private PhoneGroup phoneNumbers;
@@ -131,7 +131,7 @@ namespace App.Claims
 		/// from the JSON stays a new empty instance instead of null. An explicit JSON null still
 		/// replaces it.
 		/// </summary>
-		public ContactDetails()
+		public ContactInfo()
 		{
 			EmailAddresses = new EmailGroup();
 			PhoneNumbers = new PhoneGroup();
@@ -178,11 +178,11 @@ namespace App.Claims
 		}
 
 		/// <summary>
-		/// Any object that is not a ContactDetails, including null, is unequal.
+		/// Any object that is not a ContactInfo, including null, is unequal.
 		/// </summary>
 		public override bool Equals(object obj)
 		{
-			ContactDetails other = obj as ContactDetails;
+			ContactInfo other = obj as ContactInfo;
 			if (other == null)
 			{
 				return false;
@@ -190,7 +190,7 @@ namespace App.Claims
 			return Equals(other);
 		}
 
-		public bool Equals(ContactDetails other)
+		public bool Equals(ContactInfo other)
 		{
 			if (other == null)
 			{

@@ -48,3 +48,11 @@ namespace Android.App
         public virtual bool ReleaseInstance() => false;
     }
 }
+
+namespace Android.Content
+{
+    public abstract partial class Context
+    {
+        public virtual Java.IO.File FilesDir => new Java.IO.File(Android.App.Application.DataDirectory, "files");
+    }
+}
