@@ -27,3 +27,32 @@ namespace Android.Views
         public virtual void JumpDrawablesToCurrentState() { }
     }
 }
+
+namespace AndroidX.ViewPager2.Widget
+{
+    // Stand-in for ViewPager2's margin transformer: keeps the margin; nothing is drawn.
+    public sealed partial class MarginPageTransformer : Java.Lang.Object, ViewPager2.IPageTransformer
+    {
+        public MarginPageTransformer(int marginPx) { MarginPx = marginPx; }
+
+        public int MarginPx { get; }
+
+        public void TransformPage(Android.Views.View page, float position) { }
+    }
+}
+
+namespace Android.App
+{
+    public partial class Activity
+    {
+        public virtual bool ReleaseInstance() => false;
+    }
+}
+
+namespace Android.Content
+{
+    public abstract partial class Context
+    {
+        public virtual Java.IO.File FilesDir => new Java.IO.File(Android.App.Application.DataDirectory, "files");
+    }
+}
