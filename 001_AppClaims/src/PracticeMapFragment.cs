@@ -564,7 +564,7 @@ namespace App.Claims
         /// Provider types other than those listed leave the bullet text as it is; SetBullet has
         /// already cleared its spans.
         /// </summary>
-        private void SetPartnershipText(NavigationArguments provider)
+        private void SetPartnershipText(ProviderSearchCriteria provider)
         {
             switch (provider.Type)
             {

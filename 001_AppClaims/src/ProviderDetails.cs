@@ -9,7 +9,7 @@ namespace App.Claims {
     /// DateTime.MinValue when the key is absent, so a missing value cannot be told apart from a
     /// real default.
     /// </summary>
-    internal sealed class ProviderDetails {
+    internal sealed class ProviderSearchDetails {
 
         /// <summary>
         /// Gets or sets the provider number.
@@ -180,12 +180,12 @@ namespace App.Claims {
         /// callers must not expect contact details, codes or a location point. The source must not
         /// be null, since its members are read without a check.
         /// </summary>
-        public static ProviderDetails FromProviderSource(HealthProvider source)
+        public static ProviderSearchDetails FromProviderSource(HealthProvider source)
         {
             // The field names do not line up one to one: ProviderId becomes ProviderNumber, State
             // is stored in StateFull rather than StateAbbr, and the source's third address line
             // Address3 becomes the Suburb. Keep this mapping if either type changes.
-            return new ProviderDetails
+            return new ProviderSearchDetails
             {
                 ProviderNumber = source.ProviderId,
                 ProviderName = source.ProviderName,

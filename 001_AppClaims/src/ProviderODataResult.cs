@@ -18,6 +18,6 @@ namespace App.Claims {
         /// Gets or sets the value.
         /// </summary>
         [JsonProperty("value")]
-        public ProviderDetails[] Value { get; set; }
+        public ProviderSearchDetails[] Value { get; set; }
     }
 }

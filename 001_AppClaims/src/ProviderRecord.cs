@@ -3,7 +3,7 @@ namespace App.Claims
     /// <summary>
     /// Provider class.
     /// </summary>
-    public sealed class ProviderRecord
+    internal sealed class ProviderRecord
     {
         /// <summary>
         /// Gets or sets the identifier.

@@ -13,6 +13,8 @@ using WeakEvent;
 
 namespace App.Claims;
 
+using ResultStatus = App.Claims.ProviderLookupResult.ResultStatus;
+
 /// <summary>
 /// Referring Provider Viewmodel.
 /// </summary>

@@ -11,7 +11,7 @@ namespace App.Claims
 {
     public class SearchPanel : ChoiceViewHolder
     {
-        private readonly PageChangeListener pageChangedListener = new PageChangeListener();
+        private readonly PageChangedCallback pageChangedListener = new PageChangedCallback();
         private readonly WeakReference<FragmentActivity> weakContext;
         private readonly ReferringProviderViewModel viewModel;
 

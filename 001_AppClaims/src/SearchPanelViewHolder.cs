@@ -22,7 +22,7 @@ namespace App.Claims
         /// </summary>
         private readonly ProviderSearchViewModel3 vm;
         private readonly WeakReference<FragmentActivity> windowWeakReference;
-        private readonly PageChangeListener viewPagerChangeCallback = new PageChangeListener();
+        private readonly PageChangedCallback viewPagerChangeCallback = new PageChangedCallback();
         private readonly List<Binding2> bindings = new List<Binding2>();
         private Button buttonExpand;
         private Button buttonClear;

@@ -32,7 +32,7 @@ namespace App.Claims
         private ProviderPagerAdapter2 adapter;
 
         // Need to be kept as a strong reference
-        private readonly PageChangeListener pageStateChangeCallback = new PageChangeListener();
+        private readonly PageChangedCallback pageStateChangeCallback = new PageChangedCallback();
 
         /// <summary>
         /// Every binding made in BindView is collected here so that Clear can detach all of them

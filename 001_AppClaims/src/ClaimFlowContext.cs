@@ -1,0 +1,1 @@
+global using ClaimFlowContext = App.Claims.IClaimFlowService;

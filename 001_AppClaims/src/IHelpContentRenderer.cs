@@ -1,0 +1,1 @@
+global using IHelpContentRenderer = App.Claims.IHtmlProvider;
