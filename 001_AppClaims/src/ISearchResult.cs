@@ -6,7 +6,7 @@ namespace App.Claims
     /// <summary>
     /// Source of search results.
     /// </summary>
-    internal interface ISearchResultsSource
+    public interface ISearchResultsSource
     {
         /// <summary>
         /// Gets the results.
@@ -20,7 +20,7 @@ namespace App.Claims
     /// <summary>
     /// Receives the start and end of a search.
     /// </summary>
-    internal interface ISearchLifecycle
+    public interface ISearchLifecycle
     {
         /// <summary>
         /// Called when a search started.

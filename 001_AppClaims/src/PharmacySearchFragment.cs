@@ -5,7 +5,7 @@ namespace App.Claims;
 /// <summary>
 /// Fragment for searching a pharmacy provider by postcode and name.
 /// </summary>
-public class PharmacySearchFragment : ViewModelFragment3<ProviderViewModel>
+internal class PharmacySearchFragment : ViewModelFragment3<ProviderViewModel>
 {
     /// <summary>
     /// These keys are not used below; save and restore read their keys from ResourceStrings

@@ -5,7 +5,7 @@ namespace App.Claims;
 /// <summary>
 /// Fragment that lists the previously used providers.
 /// </summary>
-public class PreviousProvidersFragment : ViewModelFragment3<ProviderViewModel>, IToolbarTitleProvider
+internal class PreviousProvidersFragment : ViewModelFragment3<ProviderViewModel>, IToolbarTitleProvider
 {
     private RecyclerView providersRecyclerView;
     private RecyclerView.Adapter providersAdapter;

@@ -315,7 +315,7 @@ namespace App.Claims
             MainThread.InvokeOnMainThreadAsync(new Func<Task>(refresh.LoadPracticesAsync));
         }
 
-        private Task RefreshAsync()
+        private Task LoadProvidersAsync()
         {
             // This starts a hand-built async state machine. A State of -1 means "not started", and
             // Start runs it synchronously up to its first await.

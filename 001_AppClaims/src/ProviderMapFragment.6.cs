@@ -61,70 +61,6 @@ namespace App.Claims
             }
         }
 
-        async void OnCameraChanged(object? sender, GoogleMap.CameraChangeEventArgs e)
-        {
-            // The refresh button is shown 300 ms after the camera moves, on the main thread.
-            // Returning false makes each timer fire only once.
-            Device.StartTimer(new TimeSpan(0, 0, 0, 0, 300), () =>
-            {
-                MainThread.BeginInvokeOnMainThread(() =>
-                {
-                    ViewModel.ShowRefreshMapButton();
-                });
-                return false;
-            });
-
-            try
-            {
-                // This block runs at most once per pending resume, because ShouldResumeSearch is
-                // cleared before the search starts. That stops later camera events from firing
-                // searches again.
-                if (ViewModel.ShouldResumeSearch && ViewModel.CanInitiateSearch())
-                {
-                    IsRefreshPending = false;
-                    ViewModel.ShouldResumeSearch = false;
-                    // The view model is filled with the camera's current target and zoom before
-                    // Search is called, so the search covers the area the user is actually looking
-                    // at. The zoom is rounded, for example 14.6 becomes 15.
-                    ViewModel.CameraLocation = new Bravavel.Mobile.MyBravavel.Core.Services.DeviceCapabilities.Position(googleMap.CameraPosition.Target.Latitude, googleMap.CameraPosition.Target.Longitude);
-                    BusyState = 0;
-                    ViewModel.CenterMap = true;
-                    ViewModel.ZoomLevel = Convert.ToInt32(googleMap.CameraPosition.Zoom);
-                    await ViewModel.Search();
-                }
-            }
-            catch (International.iOS.Maps.NearestPracticeOutsideAustraliaException ex)
-            {
-                var logger = ContainerBootstrap.Container.Resolve<ILogger>();
-                logger.Crash(ex.Message, ex);
-                HandleRefreshMapButtonVisibility();
-            }
-            catch (Google.Maps.NearestPracticeOutsideAustraliaException ex)
-            {
-                var logger = ContainerBootstrap.Container.Resolve<ILogger>();
-                logger.Crash(ex.Message, ex);
-                HandleRefreshMapButtonVisibility();
-            }
-            finally
-            {
-                // This runs 550 ms after a camera change, which is later than the 300 ms timer
-                // above. By then the refresh button has been offered and any search has started,
-                // so visibility is decided from the latest state.
-                Device.StartTimer(new TimeSpan(0, 0, 0, 0, 550), () =>
-                {
-                    MainThread.BeginInvokeOnMainThread(() =>
-                    {
-                        ViewModel.IsSearchButtonVisible = ViewModel.ShouldShowRefreshMapButton();
-                    });
-                    return false;
-                });
-
-                // The location button is repositioned on every camera change, even when the search
-                // fails.
-                PositionLocationButton();
-            }
-        }
-
         void OnMapClick(object? sender, GoogleMap.MapClickEventArgs e)
         {
             HideKeyboard();
@@ -158,7 +94,7 @@ namespace App.Claims
             DismissSnackBarMessage();
         }
 
-        void OnPracticesChanged(object? sender, PracticesLoadedEventArgs e)
+        void OnPracticesChanged(object? sender, PracticeSelectedArgs e)
         {
             if (clusterManager is null)
             {

@@ -12,7 +12,7 @@ namespace App.Claims
     /// <summary>
     /// A view model to manage the Provider navigation item.
     /// </summary>
-    public sealed class ProviderMenuViewModel : HomeScreenViewModelBase, AlertingItem
+    internal sealed class ProviderMenuViewModel : HomeScreenViewModelBase, AlertingItem
     {
         private readonly SemaphoreSlim updateSemaphore = new(1);
         private CancellationTokenSource updateDetailsCancellationToken;

@@ -15,7 +15,7 @@ namespace App.Claims
     /// <summary>
     /// The Pharmacy Provider Search Flow Page View Model.
     /// </summary>
-    public sealed class ProviderViewModel : ViewModelBase2<ProviderViewModel>, SearchCriteria, IClaimFlowHost, ISearchStateHost
+    internal sealed class ProviderViewModel : ViewModelBase2<ProviderViewModel>, SearchCriteria, IClaimFlowHost, ISearchStateHost
     {
         /// <summary>
         /// Identifier of the provider selection step.
@@ -58,7 +58,7 @@ namespace App.Claims
         private RelayCommand<int> setSelectedProvider;
         private RelayCommand<SearchKind> searchCommand;
         private ResultsLoader previousProvidersLoader;
-        private ProviderSearchCriteria pharmacyClaimProviderSearchMethod;
+        private PharmacySearchField pharmacyClaimProviderSearchMethod;
 
         /// <summary>
         /// Initializes a new instance of the <see cref="ProviderViewModel" /> class.
@@ -237,6 +237,8 @@ namespace App.Claims
             }
         }
 
+        PharmacySearchScope IPharmacySearchStep.SearchMode { get => (PharmacySearchScope)this.SearchMode; set => this.SearchMode = (SearchKind)value; }
+
         /// <summary>
         /// Gets or sets the pharmacy name and number.
         /// </summary>
@@ -279,7 +281,7 @@ namespace App.Claims
         /// <summary>
         /// Gets the pharmacy claim provider search method.
         /// </summary>
-        public ProviderSearchCriteria PharmacyProviderSearchMethod =>
+        public PharmacySearchField PharmacyProviderSearchMethod =>
             this.pharmacyClaimProviderSearchMethod ??= this.GetPharmacyProviderSearchMethod();
 
         /// <summary>
@@ -302,7 +304,7 @@ namespace App.Claims
             {
                 this.SearchResultStateLabel = null;
                 this.ShowClearButton = false;
-                this.SearchMode = step.SearchMode;
+                this.SearchMode = (SearchKind)step.SearchMode;
 
                 // Both empty clears the criteria; otherwise the stored values are copied in.
                 if (string.IsNullOrEmpty(step.ProviderPharmacy) && string.IsNullOrEmpty(step.PostCode))
@@ -557,7 +559,7 @@ namespace App.Claims
                     // Set pharmacy claim step properties
                     if (this.ClaimFlow is SearchCriteria pharmacyClaimStep)
                     {
-                        pharmacyClaimStep.SearchMode = searchMode;
+                        pharmacyClaimStep.SearchMode = (PharmacySearchScope)searchMode;
                         // Trailing whitespace is trimmed from the criteria stored in the claim.
                         pharmacyClaimStep.ProviderPharmacy = StringExtensions2.SafeTrimEnd(this.PharmacyProviderSearchMethod.ProviderPharmacy);
                         pharmacyClaimStep.PostCode = StringExtensions2.SafeTrimEnd(this.PharmacyProviderSearchMethod.PostCode);
@@ -648,7 +650,7 @@ namespace App.Claims
                 if (this.ClaimFlow is SearchCriteria pharmacyClaimStep)
                 {
                     // Recorded even when loading was cancelled or failed.
-                    pharmacyClaimStep.SearchMode = SearchKind.RecentlyUsedProviders;
+                    pharmacyClaimStep.SearchMode = PharmacySearchScope.Third;
                 }
 
                 if (lockTaken)
@@ -834,7 +836,7 @@ namespace App.Claims
         /// <summary>
         /// Gets the provider pharmacy claim search method instance.
         /// </summary>
-        private ProviderSearchCriteria GetPharmacyProviderSearchMethod() => new (this, this.analyticsTracker, this.claimFlowContext, this.providerApi, this.loggingService);
+        private PharmacySearchField GetPharmacyProviderSearchMethod() => new (this, this.analyticsTracker, this.claimFlowContext, this.providerApi, this.loggingService);
 
         /// <summary>
         /// Updates the result state shown below the search.
@@ -915,7 +917,7 @@ namespace App.Claims
             if (this.ClaimFlow is SearchCriteria pharmacyClaimStep)
             {
                 // Stores lastIndexedSearchMode, which can differ from the mode shown on screen.
-                pharmacyClaimStep.SearchMode = this.lastIndexedSearchMode;
+                pharmacyClaimStep.SearchMode = (PharmacySearchScope)this.lastIndexedSearchMode;
                 if (this.lastIndexedSearchMode == SearchKind.ConfirmExit)
                 {
                     // Confirm exit empties both the stored and the shown results and the stored

@@ -11,7 +11,7 @@ using AView = Android.Views.View;
 
 namespace App.Claims
 {
-    public class SearchHolder : ItemViewHolder2
+    internal class SearchHolder : ItemViewHolder2
     {
         private readonly ProviderViewModel viewModel;
 

@@ -1,16 +1,16 @@
 namespace App.Claims
 {
     /// <summary>
-    /// Pharmacy provider search mode.
+    /// Pharmacy provider search mode; the values match PharmacySearchScope's.
     /// </summary>
     public enum SearchKind
     {
-        RecentlyUsedProviders,
         PharmacyNameOrNumber,
         ConfirmExit,
-        Pharmacy = RecentlyUsedProviders,
-        ClaimResults = RecentlyUsedProviders,
+        RecentlyUsedProviders,
         Map = PharmacyNameOrNumber,
         GP = ConfirmExit,
+        Pharmacy = RecentlyUsedProviders,
+        ClaimResults = RecentlyUsedProviders,
     }
 }

@@ -1,0 +1,1 @@
+global using ProviderDetails = App.Claims.HealthProvider;
