@@ -9,15 +9,6 @@ namespace App.Claims
 {
     internal sealed partial class CentreRepository : IPaymentService, IDisposable
     {
-        private partial struct BoolTaskStateHolder : IAsyncStateMachine
-        {
-            [System.Diagnostics.DebuggerHidden]
-            void IAsyncStateMachine.SetStateMachine(IAsyncStateMachine stateMachine)
-            {
-                Builder.SetStateMachine(stateMachine);
-            }
-        }
-
         [StructLayout(LayoutKind.Auto)]
         private struct CheckUserDirectDebitDetailsStateMachine : IAsyncStateMachine
         {

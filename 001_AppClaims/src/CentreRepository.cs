@@ -8,7 +8,6 @@ using Bravavel.Mobile.MyBravavel.Core.Networking.Models.Payment.MakeAPayment;
 using Bravavel.Mobile.MyBravavel.Core.Networking.Models.Payment.UpdatePaymentMethod;
 using Bravavel.Mobile.MyBravavel.Core.Networking.Models.Payment.UpdatePaymentMethodFrequency;
 using CommunityToolkit.Mvvm.Messaging;
-using Status = Bravavel.Mobile.MyBravavel.Core.Networking.Models.Payment.UserPaymentDetails.Status;
 
 namespace App.Claims
 {
@@ -113,46 +112,6 @@ namespace App.Claims
         public int MaximumSelectableMonths => 14;
 
         /// <summary>
-        /// Gets the current payment details async.
-        /// </summary>
-        public async Task<PaymentDetails3> GetCurrentPaymentDetailsAsync()
-        {
-            // A null result means the details could not be obtained. Callers get null and nothing
-            // is cached.
-            var user = await this.EnsureTokenValidationOrRefreshAsync();
-            if (user == null)
-            {
-                return null;
-            }
-
-            string value = await this.featureToggles.Value
-                                     .ReadFeatureFlagProperty(DynatraceServices.FeatureFlags.DisableDdEscalationFlagKey);
-            // TryParse gives false for a null, empty or non-boolean value, so a missing flag
-            // property counts as not disabled.
-            bool.TryParse(value, out bool isFeatureFlagDisabled);
-            user.IsDisableDirectDebitEscalationFlag = isFeatureFlagDisabled;
-
-            // IT Break Clause Feature Flag Is Active START
-            if (await this.featureToggles.Value.GetValueForFlagAsync<bool>(FeatureFlags.PS_ITBreakClause))
-            {
-                user.IsITBreakClauseCrossed = await this.paymentApi.Value.IsITBreakClauseAsync();
-            }
-
-            // IT Break Clause Feature Flag Is Active END
-
-            // Get Catch Up Payment Summary
-            this.paymentRepository.Value.GetPaymentSummary();
-
-            // This is a synchronous Wait inside an async method, so it blocks the calling thread,
-            // not just this task, until the slot is free.
-            this.gate.Wait(); // Lock before checking if object is available
-            this.currentAccount = user;
-            this.gate.Release();
-
-            return user;
-        }
-
-        /// <summary>
         /// Gets the current direct debit details asynchronous.
         /// </summary>
         public async Task<PaymentDetails2> GetCurrentDirectDebitDetailsAsync()
@@ -195,55 +154,6 @@ namespace App.Claims
         }
 
         /// <summary>
-        /// Gets the user pending transactions asynchronous.
-        /// </summary>
-        public async Task<StatusResponse[]> GetPendingSinglePaymentTransactionsAsync()
-        {
-            // The return value is ignored, and the filter reads the cache that the refresh is
-            // expected to fill.
-            await this.EnsureTokenValidationOrRefreshAsync();
-            // Only these three statuses count as pending. A null account or a null transaction
-            // list gives an empty array, never null.
-            return this.currentAccount?.Transactions?.Where(
-                                                      x => x.Status == Status.Pending ||
-                                                           x.Status == Status.InProcess ||
-                                                           x.Status == Status.Unresolved)
-                                                  .ToArray() ??
-                   Array.Empty<StatusResponse>();
-        }
-
-        /// <summary>
-        /// Updates the cog ID and payment summary.
-        /// </summary>
-        /// <param name="cancellationToken">
-        /// Cancellation Token
-        /// </param>
-        /// <returns>
-        /// Returns PaymentDetails3 if sucessfull otherwise null
-        /// </returns>
-        public async Task<PaymentDetails3> GetCurrentPaymentDetailsWithTokenAsync(CancellationToken cancellationToken)
-        {
-            var user = await this.UpdateCogAndPaymentMethodAsync(cancellationToken);
-
-            // If the token is cancelled, Wait throws OperationCanceledException and the cached
-            // account is left unchanged.
-            this.gate.Wait(cancellationToken); // Lock before checking if object is available
-            // The cached account is overwritten even when the refresh returned null, so a failed
-            // refresh clears it. GetCurrentPaymentDetailsAsync returns before touching the cache
-            // in that case.
-            this.currentAccount = user;
-            this.gate.Release();
-
-            if (user != null)
-            {
-                // Get Catch Up Payment Summary
-                this.paymentRepository.Value.GetPaymentSummary();
-            }
-
-            return user;
-        }
-
-        /// <summary>
         /// Updates the payment method direct debit details.
         /// </summary>
         /// <param name="cancellationToken">
@@ -274,16 +184,6 @@ namespace App.Claims
         {
             var user = await this.EnsureTokenValidationOrRefreshAsync();
             return this.ShouldHideUpdateButton(user);
-        }
-
-        /// <summary>
-        /// Get payment frequency details.
-        /// </summary>
-        public async Task<ScheduledPaymentAmount[]> GetPaymentFrequencyDetailsAsync()
-        {
-            await this.EnsureTokenValidationOrRefreshAsync();
-            // This returns null when no account is cached after the refresh.
-            return this.currentAccount?.PaymentFrequenciesCharges;
         }
 
         /// <summary>
