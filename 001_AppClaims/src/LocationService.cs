@@ -380,9 +380,9 @@ namespace App.Claims
 
             // RequestedPermissions and GrantResults are parallel arrays, so index i in one matches
             // index i in the other. A permission missing from the result keeps its previous flag.
-            for (var i = 0; i < result.RequestedPermissions.Length; ++i)
+            for (var i = 0; i < result.Permissions.Length; ++i)
             {
-                var permission = result.RequestedPermissions[i];
+                var permission = result.Permissions[i];
                 if (permission == Android.Manifest.Permission.AccessFineLocation)
                 {
                     this.hasFinePermission = result.GrantResults[i] == Permission.Granted;

@@ -131,11 +131,11 @@ namespace App.Claims
         /// </summary>
         public void Reset()
         {
-            this.IsResetting = true;
+            this.ValidationDisabled = true;
             // IsResetting stays true while the property is set, so the base class can tell this
             // clear from user input.
             this.ProviderNumber = string.Empty;
-            this.IsResetting = false;
+            this.ValidationDisabled = false;
         }
 
         /// <summary>

@@ -177,8 +177,8 @@ namespace App.Claims
         {
             // Two-way binds the view model fields to the inputs; it needs the views created in
             // OnCreateView.
-            this.RegisterBinding(BindingFactory.CreateBinding(this, () => ViewModel.PostCode, () => postCodeInput.Text, ListStyle.Fourth));
-            this.RegisterBinding(BindingFactory.CreateBinding(this, () => ViewModel.ProviderName, () => providerNameInput.Text, ListStyle.Fourth));
+            this.RegisterBinding(BindingFactory.CreateBinding(this, () => ViewModel.PostCode, () => postCodeInput.Text, ListStyle.Fourth, null, null));
+            this.RegisterBinding(BindingFactory.CreateBinding(this, () => ViewModel.ProviderName, () => providerNameInput.Text, ListStyle.Fourth, null, null));
         }
 
         protected override void OnFieldValidated(string propertyName, string errorMessage, bool focusOnError, ref bool isValid)

@@ -128,7 +128,7 @@ public sealed class SearchViewModel : MessengerViewModelBase, ISearchableResults
             var filtered = string.IsNullOrWhiteSpace(SearchTerm)
                 ? Data
                 : Data.TakeWhile(
-                            delegate
+                            delegate (TreatmentItem2 item)
                             {
                                 // Throws on cancellation, which ends the enumeration at once
                                 // instead of testing the remaining items.
