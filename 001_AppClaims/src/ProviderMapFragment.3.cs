@@ -300,7 +300,7 @@ namespace App.Claims
         /// </summary>
         private void ScheduleLocationRefresh(Position position, float zoomLevel, bool animate = false)
         {
-            LocationRefreshClosure refresh = new LocationRefreshClosure();
+            CameraMoveClosure refresh = new CameraMoveClosure();
             refresh.Position = position;
             refresh.ZoomLevel = zoomLevel;
             refresh.Animate = animate;
@@ -312,7 +312,7 @@ namespace App.Claims
             this.isCameraSet = true;
             // Practices load on the main thread, because map and view calls made inside the
             // refresh need the UI thread.
-            MainThread.InvokeOnMainThreadAsync(new Func<Task>(refresh.LoadPracticesAsync));
+            MainThread.InvokeOnMainThreadAsync(new Func<Task>(refresh.ApplyAsync));
         }
 
         private Task LoadProvidersAsync()

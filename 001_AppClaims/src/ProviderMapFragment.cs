@@ -155,8 +155,8 @@ namespace App.Claims
             this.DefaultMarkerIcon = new Lazy<BitmapDescriptor>(() =>
                 BitmapDescriptorFactory.FromResource(Resource.Drawable.ic_map_icon));
             this.viewModelLazy =
-                new Lazy<IParameterStore>(() => AutofacResolver.ServiceProvider.Resolve<IParameterStore>());
-            this.messengerLazy = new Lazy<IMessenger>(() => AutofacResolver.ServiceProvider.Resolve<IMessenger>());
+                new Lazy<IParameterStore>(() => ContainerBootstrap.Container.Resolve<IParameterStore>());
+            this.messengerLazy = new Lazy<IMessenger>(() => ContainerBootstrap.Container.Resolve<IMessenger>());
 
             // Both constructors start from the same network state and an empty polygon list, so
             // code that runs before the view exists can still read these fields.
@@ -181,8 +181,8 @@ namespace App.Claims
             this.DefaultMarkerIcon = new Lazy<BitmapDescriptor>(() =>
                 BitmapDescriptorFactory.FromResource(Resource.Drawable.ic_map_icon));
             this.viewModelLazy =
-                new Lazy<IParameterStore>(() => AutofacResolver.ServiceProvider.Resolve<IParameterStore>());
-            this.messengerLazy = new Lazy<IMessenger>(() => AutofacResolver.ServiceProvider.Resolve<IMessenger>());
+                new Lazy<IParameterStore>(() => ContainerBootstrap.Container.Resolve<IParameterStore>());
+            this.messengerLazy = new Lazy<IMessenger>(() => ContainerBootstrap.Container.Resolve<IMessenger>());
 
             this.lastState = NetworkState.Second;
             this.searchAreaPolygons = new List<Polygon>();

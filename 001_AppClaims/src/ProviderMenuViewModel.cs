@@ -70,13 +70,13 @@ namespace App.Claims
 
         private void RegisterMessage()
         {
-            this.sharedMessenger.Value.Register<ProviderSelectedMessage>(
+            this.sharedMessenger.Value.Register<TextWrapper>(
                 this,
                 (recipient, message) =>
                 {
                     // The chosen doctor's name is kept so later refreshes can still show it as the
                     // tile's sub value.
-                    this.subText = message.DoctorName;
+                    this.subText = message.Text;
                     this.isRecent = true;
                     // The handler runs synchronously, so the refresh is pushed to the thread pool
                     // and not awaited; its failures are logged inside UpdateDetailsAsync.
@@ -172,7 +172,7 @@ namespace App.Claims
 
             // Stops selection messages from reaching this instance and starting refreshes once it
             // is unregistered.
-            this.sharedMessenger.Value.Unregister<ProviderSelectedMessage>(this);
+            this.sharedMessenger.Value.Unregister<TextWrapper>(this);
         }
     }
 }
