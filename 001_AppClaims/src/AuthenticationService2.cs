@@ -23,7 +23,7 @@ namespace App.Claims
     /// </summary>
     internal sealed class AuthenticationService2 :
         IAuthenticationService2,
-        IAccountManagementService,
+        IUrlRouter,
         IAccountSessionService
     {
         public const string AuthResponseType = "auth";

@@ -1,0 +1,1 @@
+global using IClaimServiceSelectionView = App.Claims.IUrlHandler;
