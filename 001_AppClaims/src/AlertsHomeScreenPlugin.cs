@@ -79,7 +79,7 @@ namespace App.Claims
                 var views = new System.Collections.Generic.Dictionary<string, View>();
                 foreach (var item in items)
                 {
-                    var view = new HomeScreenItemViewHolder().CreateView(inflater, item.Value);
+                    var view = new HomeScreenTileHolder().CreateView(inflater, item.Value);
                     views.Add(item.Key, view);
                 }
 

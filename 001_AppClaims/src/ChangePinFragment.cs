@@ -10,7 +10,7 @@ using Google.Android.Material.TextField;
 /// Screen where a member changes the PIN; field errors from local validation and from the service
 /// both land on the matching input layout.
 /// </summary>
-public class ChangePinFragment : FormFragment<ResetandChangePinViewModel>, IWizardButtonTitles, ITitleProvider, View.IOnClickListener
+public class ChangePinFragment : FormFragment<SettingsChangePinViewModel>, IWizardButtonTitles, ITitleProvider, View.IOnClickListener
 {
     public const string ChangePinTag = "settings.changepin";
     private TextInputLayout __existingPinLayout;

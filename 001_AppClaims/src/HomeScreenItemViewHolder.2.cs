@@ -8,7 +8,7 @@ using AndroidX.Core.Graphics.Drawable;
 
 namespace App.Claims
 {
-    public class HomeScreenItemViewHolder :
+    public class HomeScreenTileHolder :
         HomeScreenItemViewModel
     {
         private readonly IList<BindingBridge> bindings = new List<BindingBridge>();

@@ -10,15 +10,6 @@ namespace App.Claims
     /// </summary>
     public partial class HomeScreenViewModel : ViewModelBase, IUrlHandler, IAccountActions
     {
-        private readonly Lazy<IStorageService> MembersServiceLazy;
-        private int RetryCount;
-        private int LoadCount;
-
-        /// <summary>
-        /// Gets or sets the home screen items.
-        /// </summary>
-        public NotifyingCollection<HomeScreenItemBase> HomeScreenItems { get; set; }
-
         /// <summary>
         /// Returns before changing any property when details or its cover is null, so values from
         /// an earlier load stay shown.
