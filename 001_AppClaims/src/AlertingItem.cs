@@ -1,0 +1,1 @@
+global using AlertingItem = App.Claims.IHomeViewModel;

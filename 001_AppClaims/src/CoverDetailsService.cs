@@ -1,0 +1,1 @@
+global using CoverDetailsService = App.Claims.IPdfViewer;

@@ -1,0 +1,1 @@
+global using DigitalCardService2 = App.Claims.IDigitalCardService;

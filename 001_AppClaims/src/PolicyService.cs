@@ -1,0 +1,1 @@
+global using PolicyService = App.Claims.IPolicyService;
