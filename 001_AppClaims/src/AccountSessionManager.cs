@@ -99,11 +99,11 @@ namespace App.Claims
 
                 var callbackState = await this.HandleCallbackAsync(url);
 
-                // Option3 means the callback produced valid tokens and the pending action can go
-                // on. Any other state ends here, and only Option2 counts as handled.
-                if (callbackState != ActivityState.Option3)
+                // Done means the callback produced valid tokens and the pending action can go
+                // on. Any other state ends here, and only Running counts as handled.
+                if (callbackState != TaskState.Done)
                 {
-                    return callbackState == ActivityState.Option2;
+                    return callbackState == TaskState.Running;
                 }
 
                 var pendingAction = await this.GetVarAsync<PendingAccountAction>(DataStoreAccountManageCallback);
@@ -244,13 +244,13 @@ namespace App.Claims
             this.deviceCapabilities.Value.ShowWebPage(new Uri(authorizeState.StartUrl), false);
         }
 
-        private async Task<ActivityState> HandleCallbackAsync(string url)
+        private async Task<TaskState> HandleCallbackAsync(string url)
         {
             var savedTokenDetails = await this.GetVarAsync<BffApiTokenDetails>(DataStoreBffApiToken);
 
             if (savedTokenDetails == null)
             {
-                return ActivityState.Option1;
+                return TaskState.Pending;
             }
 
             // Without the saved authorize state the callback cannot be validated, so it is
@@ -259,7 +259,7 @@ namespace App.Claims
 
             if (authorizeState == null)
             {
-                return ActivityState.Option1;
+                return TaskState.Pending;
             }
 
             var pendingAction = await this.GetVarAsync<PendingAccountAction>(DataStoreAccountManageCallback);
@@ -278,8 +278,8 @@ namespace App.Claims
             if (tokenDetails == null || tokenDetails.Oid == Guid.Empty)
             {
                 return await this.RefreshAccessTokenAsync(savedTokenDetails, pendingAction?.Action, CancellationToken.None)
-                    ? ActivityState.Option3
-                    : ActivityState.Option1;
+                    ? TaskState.Done
+                    : TaskState.Pending;
             }
 
             // The identity that came back must be the signed-in member. A different Oid must never
@@ -290,7 +290,7 @@ namespace App.Claims
                 // locking the app.
                 if (pendingAction == null || pendingAction.Action == AccountManageAction.Delete)
                 {
-                    return ActivityState.Option1;
+                    return TaskState.Pending;
                 }
 
                 var callbackCompleted = new TaskCompletionSource<bool>();
@@ -312,7 +312,7 @@ namespace App.Claims
                 // message.
                 await callbackCompleted.Task;
 
-                return ActivityState.Option2;
+                return TaskState.Running;
             }
 
             this.analyticsTracker.Value.LogEvent(AnalyticsEvents.AccountActionProcessed, new List<KeyValuePair<string, string?>>
@@ -322,7 +322,7 @@ namespace App.Claims
 
             this.sharedMessenger.Value.Send(ApiTokenMessage.Create(tokenDetails));
 
-            return ActivityState.Option3;
+            return TaskState.Done;
         }
 
         private async Task<bool> RefreshAccessTokenAsync(BffApiTokenDetails savedTokenDetails, AccountManageAction? action, CancellationToken cancellationToken)
@@ -365,7 +365,7 @@ namespace App.Claims
             }
             catch (OperationCanceledException)
             {
-                // A cancelled refresh returns true, so HandleCallbackAsync treats it as Option3
+                // A cancelled refresh returns true, so HandleCallbackAsync treats it as Done
                 // rather than as a failure.
                 return true;
             }

@@ -1,0 +1,9 @@
+namespace App.Claims
+{
+    internal enum TaskState
+    {
+        Pending,
+        Running,
+        Done,
+    }
+}
