@@ -32,7 +32,7 @@ namespace App.Claims
         private readonly Lazy<IParameterExtractor> parameterExtractor;
         private PopupWindow popupWindow;
         private RecyclerView recyclerView;
-        private HomeAdapter homescreenAdapter;
+        private HomeItemsAdapter homescreenAdapter;
         private BlurView topViewsContainer;
         private ViewGroup displayContainer;
         private NestedScrollView nestedScrollView;
@@ -306,7 +306,7 @@ namespace App.Claims
 
         private void OnScreenViewCreation()
         {
-            this.homescreenAdapter = new HomeAdapter();
+            this.homescreenAdapter = new HomeItemsAdapter(null);
             this.SetUpRecyclerView();
             this.SetUpTopViewBlurEffect();
         }

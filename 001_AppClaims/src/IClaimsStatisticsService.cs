@@ -1,0 +1,1 @@
+global using IClaimsStatisticsService = App.Claims.IStatisticsService;

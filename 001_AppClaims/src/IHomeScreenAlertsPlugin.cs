@@ -1,0 +1,6 @@
+namespace Bravavel.Mobile.Features.Shared.Plugin.Interfaces
+{
+    public interface IHomeScreenAlertsPlugin
+    {
+    }
+}

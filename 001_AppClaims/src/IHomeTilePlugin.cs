@@ -1,0 +1,7 @@
+namespace Bravavel.Mobile.Features.Shared.Plugin.Interfaces
+{
+    public interface IHomeTilePlugin
+    {
+        string Title { get; }
+    }
+}

@@ -1,0 +1,1 @@
+global using IOnboardingStatus = App.Claims.IOnboardingService;

@@ -1,0 +1,1 @@
+global using IServiceStarter = App.Claims.ISessionStarter;
