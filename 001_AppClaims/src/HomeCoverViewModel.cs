@@ -166,7 +166,7 @@ namespace App.Claims
 
         private List<NameWithSuffix> digitalCardMembersCovered;
 
-        private ProductTierDetails hospitalCover;
+        private MembershipDetails hospitalCover;
 
         private ExtraPaidBackDetails extrasCover;
 
@@ -558,7 +558,7 @@ namespace App.Claims
         /// <value>
         /// The hospital cover.
         /// </value>
-        public ProductTierDetails HospitalCover
+        public MembershipDetails HospitalCover
         {
             get => hospitalCover;
             private set => SetProperty(ref hospitalCover, value);

@@ -19,7 +19,7 @@ namespace App.Claims
         /// <summary>
         /// The listener.
         /// </summary>
-        private IOnApplyWindowInsetsListener? listener;
+        private AndroidX.Core.View.IOnApplyWindowInsetsListener? listener;
 
         /// <summary>
         /// The initial inset.
@@ -141,7 +141,7 @@ namespace App.Claims
         /// <summary>
         /// WindowInsetsListener.
         /// </summary>
-        private class WindowInsetsListener : Java.Lang.Object, IOnApplyWindowInsetsListener
+        private class WindowInsetsListener : Java.Lang.Object, AndroidX.Core.View.IOnApplyWindowInsetsListener
         {
             /// <summary>
             /// The container.

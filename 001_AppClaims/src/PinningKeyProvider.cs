@@ -46,15 +46,15 @@ namespace App.Claims
         {
             switch (securityScope)
             {
-                case SecurityScope.BravavelApi:
+                case SecurityScope.First:
                     return await this.configurationService.Value.GetStringArrayAsync(ConfigurationKeys.BravavelApiMPublicEndpointExpectedCertificates);
-                case SecurityScope.BlueKey:
+                case SecurityScope.Fifth:
                     return await this.configurationService.Value.GetStringArrayAsync(ConfigurationKeys.BlueKeyCertificates);
                 // Unknown hosts get an empty key list.
-                case SecurityScope.Unknown:
+                case SecurityScope.Second:
                     return await Task.FromResult(Array.Empty<string>());
-                case SecurityScope.LowCode:
-                case SecurityScope.DocumentStreaming:
+                case SecurityScope.Third:
+                case SecurityScope.Fourth:
                     return await RetrievePinningKeysAsync(securityScope);
                 // Any other scope also gets an empty key list.
                 default:
@@ -69,15 +69,15 @@ namespace App.Claims
             // case-sensitive.
             if ((await this.documentStreamingUrl).Host == host)
             {
-                return SecurityScope.DocumentStreaming;
+                return SecurityScope.Fourth;
             }
 
             if ((await this.blueKeyAuthority)?.Host == host)
             {
-                return SecurityScope.BlueKey;
+                return SecurityScope.Fifth;
             }
 
-            return (await this.blueKeyApiBaseUrl).Host == host ? SecurityScope.BravavelApi : SecurityScope.Unknown;
+            return (await this.blueKeyApiBaseUrl).Host == host ? SecurityScope.First : SecurityScope.Second;
         }
 
         private async Task<string[]> RetrievePinningKeysAsync(SecurityScope securityScope)
@@ -96,22 +96,22 @@ namespace App.Claims
         {
             if (string.IsNullOrEmpty(uri))
             {
-                return SecurityScope.Unknown;
+                return SecurityScope.Second;
             }
 
             // The scheme match ignores case. A key without an http or https scheme maps to Unknown
             // and is never returned.
             if (uri.StartsWith("http://", StringComparison.InvariantCultureIgnoreCase))
             {
-                return SecurityScope.DocumentStreaming;
+                return SecurityScope.Fourth;
             }
 
             if (uri.StartsWith("https://", StringComparison.InvariantCultureIgnoreCase))
             {
-                return SecurityScope.LowCode;
+                return SecurityScope.Third;
             }
 
-            return SecurityScope.Unknown;
+            return SecurityScope.Second;
         }
 
         private async Task<SystemMetadata> RetrievePinKeysFromServerAsync()

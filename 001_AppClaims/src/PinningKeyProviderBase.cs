@@ -1,0 +1,1 @@
+global using PinningKeyProviderBase = App.Claims.IPinningService;
