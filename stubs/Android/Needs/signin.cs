@@ -39,3 +39,44 @@ namespace AndroidX.Core.App
         public void CreateNotificationChannel(NotificationChannelCompat channel) { }
     }
 }
+
+namespace Android.App
+{
+    public enum AlarmType
+    {
+        RtcWakeup = 0,
+    }
+
+    /// <summary>Keeps the alarms the app sets, by their pending intent; none fires by itself.</summary>
+    public partial class AlarmManager : Java.Lang.Object
+    {
+        public System.Collections.Generic.Dictionary<PendingIntent, long> Alarms { get; } = new System.Collections.Generic.Dictionary<PendingIntent, long>();
+
+        public void Set(AlarmType type, long triggerAtMillis, PendingIntent operation) => Alarms[operation] = triggerAtMillis;
+
+        public void Cancel(PendingIntent operation) => Alarms.Remove(operation);
+    }
+}
+
+namespace Android.Net.Http
+{
+    /// <summary>There is no trust store here: the chain the caller gives is the validated chain.</summary>
+    public partial class X509TrustManagerExtensions : Java.Lang.Object
+    {
+        public X509TrustManagerExtensions(Javax.Net.Ssl.IX509TrustManager tm)
+        {
+        }
+
+        public System.Collections.Generic.IList<Java.Security.Cert.X509Certificate> CheckServerTrusted(Java.Security.Cert.X509Certificate[] chain, string authType, string host) =>
+            new System.Collections.Generic.List<Java.Security.Cert.X509Certificate>(chain ?? System.Array.Empty<Java.Security.Cert.X509Certificate>());
+    }
+}
+
+namespace Xamarin.Android.Net
+{
+    /// <summary>Sends through .NET's HttpClientHandler; there is no Java TLS session, so the hostname verifier is never asked.</summary>
+    public partial class AndroidMessageHandler : System.Net.Http.HttpClientHandler
+    {
+        protected virtual Javax.Net.Ssl.IHostnameVerifier GetSSLHostnameVerifier(Javax.Net.Ssl.HttpsURLConnection connection) => null;
+    }
+}
