@@ -16,7 +16,7 @@ namespace App.Claims
     /// <summary>
     /// Holds the state of one sign-in at a time; a new launch replaces the previous one.
     /// </summary>
-    public class AuthenticationCoordinator : IAuthenticatedAppLauncher
+    internal class AuthenticationCoordinator : IAuthenticatedAppLauncher
     {
         private readonly Lazy<IMainThreadDispatcher> dispatcherService;
         private readonly Lazy<IAuthenticationService2> authenticationService;

@@ -1,0 +1,1 @@
+global using CoverMembershipService = App.Claims.IPaymentService;
