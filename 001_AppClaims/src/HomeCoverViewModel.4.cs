@@ -540,7 +540,7 @@ namespace App.Claims
         }
 
         [System.Runtime.InteropServices.StructLayout(System.Runtime.InteropServices.LayoutKind.Auto)]
-        partial struct CancelableLoadStateMachine : global::System.Runtime.CompilerServices.IAsyncStateMachine
+        partial struct CancelableLoadStateMachine
         {
             public int State;
 

@@ -11,7 +11,7 @@ namespace App.Claims
     /// Turns SDK broadcasts into the outcome of a pending logout prompt: true when cancelled, false
     /// when shown, dismissed or timed out.
     /// </summary>
-    public class SessionTimeoutReceiver : BroadcastReceiver
+    internal class SessionTimeoutReceiver : BroadcastReceiver
     {
         /// <summary>
         /// Held weakly so this receiver does not keep the messaging service alive.
