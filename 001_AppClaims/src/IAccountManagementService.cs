@@ -4,7 +4,7 @@ using Bravavel.Mobile.MyBravavel.Core.Services.AccountManagement;
 
 namespace App.Claims
 {
-    public interface IAccountManagementService
+    public interface IAccountManagementService : IAccountActions
     {
         Task StartAccountManagementActivityAsync(AccountManageAction actionToPerform);
 
