@@ -90,13 +90,13 @@ namespace App.Claims
         }
 
         /// <inheritdoc />
-        public Task<AuthResult> AuthenticateAsync(bool interactive)
+        public Task<DownloadResult> AuthenticateAsync(bool interactive)
         {
             return this.AuthenticateAsync(interactive, CancellationToken.None);
         }
 
         /// <inheritdoc />
-        public async Task<AuthResult> AuthenticateAsync(bool interactive, CancellationToken cancellationToken)
+        public async Task<DownloadResult> AuthenticateAsync(bool interactive, CancellationToken cancellationToken)
         {
             var oidcClient = await this.ConfigureClientAsync(this.appInAppBrowser.Value).ConfigureAwait(false);
 
@@ -148,7 +148,7 @@ namespace App.Claims
 
             // Success carries zero values here. Callers read the token details from the store, not
             // from this result.
-            return AuthResult.Success(0L, 0);
+            return DownloadResult.FromNumbers(0L, 0);
         }
 
         /// <inheritdoc />
@@ -462,7 +462,7 @@ namespace App.Claims
         /// Stored token details are cleared before the error is classified, so any failed login
         /// leaves no saved tokens. error must be non-null here, since StartsWith is called on it.
         /// </summary>
-        private async Task<AuthResult> CheckForPolicyResetAsync(string error)
+        private async Task<DownloadResult> CheckForPolicyResetAsync(string error)
         {
             await this.SaveBffApiTokenDetails(null).ConfigureAwait(false);
 
@@ -473,10 +473,10 @@ namespace App.Claims
                 error.StartsWith(ResourceStrings.GetString(43762)) ||
                 error.Contains(ResourceStrings.GetString(43800)))
             {
-                return AuthResult.Reset();
+                return DownloadResult.FromDefaultMessage();
             }
 
-            return AuthResult.Failed(error);
+            return DownloadResult.FromMessage(error);
         }
 
         /// <summary>

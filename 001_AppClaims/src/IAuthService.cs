@@ -9,6 +9,8 @@ namespace App.Claims
 {
     internal interface IAuthService
     {
+        Task<DownloadResult> AuthenticateAsync(bool promptLogin);
+
         Task<AuthorizeState> GetAuthorisationStateForActionAsync(AccountManageAction action);
 
         Task<BffApiTokenDetails> GetTokenDetailsFromCallbackAsync(string callbackUrl, AccountManageAction action, AuthorizeState authorizeState);

@@ -10,7 +10,7 @@ namespace App.Claims
 
     internal interface IAuthenticationService2 : IAccountSessionService
     {
-        Task<AuthResult> AuthenticateAsync(bool interactive);
+        Task<DownloadResult> AuthenticateAsync(bool interactive);
 
         Task<AuthorizeState> GetAuthorisationStateForActionAsync(AccountManageAction action);
 

@@ -80,3 +80,19 @@ namespace Xamarin.Android.Net
         protected virtual Javax.Net.Ssl.IHostnameVerifier GetSSLHostnameVerifier(Javax.Net.Ssl.HttpsURLConnection connection) => null;
     }
 }
+
+namespace Android.Views
+{
+    public partial class View
+    {
+        public virtual OverScrollMode OverScrollMode { get; set; }
+    }
+}
+
+namespace Android.Content.Res
+{
+    public partial class Resources
+    {
+        public ColorStateList GetColorStateList(int id) => GetColorStateList(id, null);
+    }
+}
