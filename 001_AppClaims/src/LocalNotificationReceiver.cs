@@ -58,15 +58,15 @@ namespace App.Claims
 
             var builder = new NotificationCompat
                 .Builder(Application.Context, channelId)
-                .SetContentTitle(notification.ifulifumnheo)
-                .SetContentText(notification.ifulifumnhep)
-                .SetSmallIcon(notification.ifulifumnher)
+                .SetContentTitle(notification.NotificationTitle)
+                .SetContentText(notification.NotificationBody)
+                .SetSmallIcon(notification.Category)
                 .SetAutoCancel(true)
                 .SetColor(color
                     .ToArgb())
                 .SetStyle(new NotificationCompat
                     .BigTextStyle()
-                    .BigText(notification.ifulifumnhep))
+                    .BigText(notification.NotificationBody))
                 .SetLights(color
                         .ToArgb(),
                     1000,
@@ -99,7 +99,7 @@ namespace App.Claims
 
             NotificationManagerCompat
                 .From(Application.Context)
-                .Notify(notification.ifulifumnheq, builder
+                .Notify(notification.Id, builder
                     .Build());
         }
 
@@ -133,7 +133,7 @@ namespace App.Claims
                 .GetStringAsync(StringTable3.jvjmajyosmhh(6983));
 
             return NotificationSerializer
-                .walbhttpvgvp(value);
+                .DeserializeList(value);
         }
 
         private async Task SaveNotificationsAsync(List<PendingNotification> notifications)

@@ -96,3 +96,11 @@ namespace Android.Content.Res
         public ColorStateList GetColorStateList(int id) => GetColorStateList(id, null);
     }
 }
+
+namespace AndroidX.Core.App
+{
+    public partial class TaskStackBuilder
+    {
+        public Android.App.PendingIntent GetPendingIntent(int requestCode, int flags) => GetPendingIntent(requestCode, (Android.App.PendingIntentFlags)flags);
+    }
+}
