@@ -288,7 +288,7 @@ namespace App.Claims
             {
                 // With no pending action, or for Delete, a mismatch is simply rejected without
                 // locking the app.
-                if (pendingAction == null || pendingAction.Action == AccountManageAction.Delete)
+                if (pendingAction == null || pendingAction.Action == AccountManageAction.DeleteAccount)
                 {
                     return TaskState.Pending;
                 }
@@ -403,7 +403,7 @@ namespace App.Claims
                 var category = action switch
                 {
                     null => ServiceCategory.Option2,
-                    AccountManageAction.Delete => ServiceCategory.Option12,
+                    AccountManageAction.DeleteAccount => ServiceCategory.Option12,
                     _ => ServiceCategory.Option13,
                 };
 

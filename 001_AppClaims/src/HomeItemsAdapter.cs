@@ -10,12 +10,12 @@ namespace App.Claims
         public HomeItemsAdapter(ObservableCollection<HomeScreenItemBase> sections)
         {
             DataSource = sections;
-            viewHolderCallback = CreateBaseViewHolder;
+            ViewHolderFactory = CreateBaseViewHolder;
         }
 
         public override int GetItemViewType(int position)
         {
-            HomeScreenItemBase item = GetItem(position);
+            HomeScreenItemBase item = GetItemAt(position);
             // A null item falls back to view type 5, which is neither the default type nor Footer,
             // so it is given the item layout and a HomeScreenItemViewHolder.
             return (int?)item?.ItemType ?? 5;
@@ -55,7 +55,7 @@ namespace App.Claims
 
         public override void OnBindViewHolder(RecyclerView.ViewHolder holder, int position)
         {
-            HomeScreenItemBase item = GetItem(position);
+            HomeScreenItemBase item = GetItemAt(position);
 
             if (holder is HomeScreenItemViewHolder itemViewHolder)
             {

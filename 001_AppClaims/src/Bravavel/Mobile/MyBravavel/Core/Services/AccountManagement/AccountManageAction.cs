@@ -11,5 +11,6 @@ namespace Bravavel.Mobile.MyBravavel.Core.Services.AccountManagement
         UpdateMobile,
         UpdateEmail,
         ExternalLogin,
+        None,
     }
 }
