@@ -1,0 +1,2 @@
+// The other generation's redirector is the running program's IRedirectService.
+global using IMyBravavelRedirector = App.Claims.IRedirectService;

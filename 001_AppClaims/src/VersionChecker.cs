@@ -1,0 +1,1 @@
+global using VersionChecker = App.Claims.IVersionChecker;

@@ -1,0 +1,1 @@
+global using WebRedirectUrl = App.Claims.RedirectUrlData;
