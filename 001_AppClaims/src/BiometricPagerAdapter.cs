@@ -190,8 +190,8 @@ namespace App.Claims
         {
             // Only these two prompt properties refresh the pages; every other property change is
             // ignored.
-            if (e.PropertyName == nameof(LockScreenViewModel.IsFingerprintPromptRequired) ||
-                e.PropertyName == nameof(LockScreenViewModel.IsFaceIdPromptRequired))
+            if (e.PropertyName == nameof(LockScreenViewModel.HasBiometricIdHardware) ||
+                e.PropertyName == nameof(LockScreenViewModel.HasFaceSensor))
             {
                 // Explicit notification of page count for Android call back
                 this.NotifyDataSetChanged();

@@ -47,11 +47,11 @@ namespace App.Claims
 
             var notification = new PendingNotification
             {
-                Title = title,
-                Text = text,
-                NotificationId = notificationId,
-                TriggerTime = triggerTime,
-                IconResourceId = Resource.Drawable.ic_logo_blue,
+                NotificationTitle = title,
+                NotificationBody = text,
+                Id = notificationId,
+                Delay = triggerTime,
+                Category = Resource.Drawable.ic_logo_blue,
             };
             // The notification is stored before the alarm is set, so the saved list holds it even
             // if scheduling fails.
@@ -66,7 +66,7 @@ namespace App.Claims
                 0,
                 intent,
                 PendingIntentExtensions.WithImmutableFlag(PendingIntentFlags.CancelCurrent));
-            var alarmTime = GetAlarmTime(notification.TriggerTime);
+            var alarmTime = GetAlarmTime(notification.Delay);
             var alarmManager = GetAlarmManager();
 
             // Set may be delivered later than the exact time on newer Android versions; RtcWakeup

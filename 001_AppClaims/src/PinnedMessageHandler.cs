@@ -121,7 +121,7 @@ namespace App.Claims
         {
             var trustManagerFactory = TrustManagerFactory.GetInstance(TrustManagerFactory.DefaultAlgorithm);
             // A null KeyStore initialises the factory with the platform's default trusted CAs.
-            trustManagerFactory?.Init((KeyStore)null);
+            trustManagerFactory?.Init((Java.Security.KeyStore)null);
             var trustManagers = trustManagerFactory?.GetTrustManagers();
             var context = SSLContext.GetInstance(@"TLS");
             context?.Init(null, trustManagers, null);
@@ -156,12 +156,12 @@ namespace App.Claims
         {
             var uriHost = uri.Host.ToLowerInvariant();
             var pinningRequestResult = await this.pinningKeyProvider.Value.GetSecurityScopeForUriAsync(uriHost);
-            if (pinningRequestResult != SecurityScope.Unpinned)
+            if (pinningRequestResult != SecurityScope.Second)
             {
                 // Standard-scope pins are cached after the first non-empty fetch; any other pinned
                 // scope fetches keys on every request.
                 if (!this.pinnedKeysByHost.TryGetValue(uriHost, out var array)
-                    || !array.Any() || pinningRequestResult != SecurityScope.Standard)
+                    || !array.Any() || pinningRequestResult != SecurityScope.First)
                 {
                     var stringArray = await this.pinningKeyProvider.Value.GetPinningKeysAsync(pinningRequestResult);
                     // An empty or null key list unpins the host rather than storing an empty

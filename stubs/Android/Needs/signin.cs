@@ -104,3 +104,23 @@ namespace AndroidX.Core.App
         public Android.App.PendingIntent GetPendingIntent(int requestCode, int flags) => GetPendingIntent(requestCode, (Android.App.PendingIntentFlags)flags);
     }
 }
+
+namespace AndroidX.Core.App
+{
+    public partial class NotificationCompat
+    {
+        public partial class Builder
+        {
+            public Builder SetLights(int argb, int onMs, int offMs) => this;
+        }
+    }
+}
+
+namespace Java.Net
+{
+    [Android.Runtime.Register("java/net/SocketException", DoNotGenerateAcw = true)]
+    public partial class SocketException : Java.IO.IOException
+    {
+        public SocketException(string message) : base(message) { }
+    }
+}
