@@ -22,7 +22,7 @@ namespace App.Claims
                 SetBusy);
         }
 
-        private async Task<bool> HandleUrlAsync(string path, bool refresh, IDictionary<string, string> parameters)
+        public async Task<bool> ProcessUrlAsync(string path, IDictionary<string, string> parameters, bool refresh)
         {
             try
             {

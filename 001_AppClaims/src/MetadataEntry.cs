@@ -1,0 +1,1 @@
+global using MetadataEntry = App.Claims.MetadataItem;
