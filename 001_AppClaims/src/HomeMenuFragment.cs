@@ -347,7 +347,7 @@ namespace App.Claims
             {
                 _greetingMessage.Text = greetingName;
                 // Short names use the B1 style and longer ones B0.
-                _greetingMessage.SetTextAppearance(TextFormatter.IsShortText(greetingName) ? Resource.Style.MyBravavelTextStyle_B1 : Resource.Style.MyBravavelTextStyle_B0);
+                _greetingMessage.SetTextAppearance(!TextFormatter.IsLongText(greetingName) ? Resource.Style.MyBravavelTextStyle_B1 : Resource.Style.MyBravavelTextStyle_B0);
                 _greetingMessage.SetTextColor(Resources!.GetColorStateList(Resource.Color.grey50));
             }
         }
