@@ -103,7 +103,7 @@ namespace App.Claims
 
         public Binding3<TSource, TTarget> BindElseDo(Action callback) => this.WhenSourceChanges(callback);
 
-        public virtual void ForceUpdateValueFromSourceToTarget()
+        public override void ForceUpdateValueFromSourceToTarget()
         {
             if (this.detached || this.targetBody is not MemberExpression member)
             {
@@ -114,6 +114,10 @@ namespace App.Claims
             object converted = this.sourceToTarget != null ? this.sourceToTarget(value) : value;
             SetMember(member, converted);
         }
+
+        public override event EventHandler ValueChanged;
+
+        public override void ForceUpdateValueFromTargetToSource() => this.OnTargetChanged();
 
         public override void Detach()
         {
@@ -218,11 +222,12 @@ namespace App.Claims
             }
 
             this.sourceChanged?.Invoke();
+            this.ValueChanged?.Invoke(this, EventArgs.Empty);
         }
 
         private void OnTargetChanged()
         {
-            if (this.detached || this.sourceBody is not MemberExpression member)
+            if (this.detached || this.targetBody == null || this.sourceBody is not MemberExpression member)
             {
                 return;
             }

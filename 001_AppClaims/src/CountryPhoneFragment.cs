@@ -96,7 +96,7 @@ namespace App.Claims
 
             // CountrySpinnerTextLayoutCreated renders the closed spinner and
             // CountrySpinnerCountryLayoutCreated renders each dropdown row with its flag.
-            var adapter = BindingFactory.CreateAdapter<CountryPhoneInfo>(CountryCatalog.CountryPhoneList, CountrySpinnerTextLayoutCreated, CountrySpinnerCountryLayoutCreated);
+            var adapter = BindingFactory.CreateAdapter<CountryDialCode>(CountryCatalog.CountryPhoneList, CountrySpinnerTextLayoutCreated, CountrySpinnerCountryLayoutCreated);
             this.countrySpinner.Adapter = (ISpinnerAdapter)adapter;
         }
 
@@ -269,7 +269,7 @@ namespace App.Claims
             }
         }
 
-        private Android.Views.View CountrySpinnerTextLayoutCreated(int position, CountryPhoneInfo data, Android.Views.View view)
+        private Android.Views.View CountrySpinnerTextLayoutCreated(int position, CountryDialCode data, Android.Views.View view)
         {
             // LayoutInflater.From can throw ObjectDisposedException once this fragment's Java peer
             // is released. The row is then skipped by returning null.
@@ -294,14 +294,14 @@ namespace App.Claims
 
             if (view is TextView valueTextView)
             {
-                valueTextView.Text = data.ToShortString();
+                valueTextView.Text = data.FormatDialCode();
                 valueTextView.SetTextColor(new Android.Graphics.Color(ContextCompat.GetColor(this.Activity as AppCompatActivity, Resource.Color.mba_grey_500)));
             }
 
             return view;
         }
 
-        private View CountrySpinnerCountryLayoutCreated(int position, CountryPhoneInfo data, View view)
+        private View CountrySpinnerCountryLayoutCreated(int position, CountryDialCode data, View view)
         {
             if (view == null)
             {

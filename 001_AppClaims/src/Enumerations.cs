@@ -12,6 +12,11 @@ namespace App.Claims
         Second,
         Third,
         Fourth,
+        Default = First,
+        OneTime = Second,
+        OneWay = Third,
+        TwoWay = Fourth,
+        SourceToTarget = Third,
     }
 
     /// <summary>

@@ -42,16 +42,16 @@ namespace App.Claims
         private static readonly int[] AnimatedRouteTagIds = { 23194, 23462, 23478, 24614, 26196 };
 
         private readonly Lazy<ISecureKeyStore> secureKeyStore;
-        private readonly Lazy<IUrlClickHandler> urlClickHandler;
+        private readonly Lazy<IUrlClickRouter> urlClickHandler;
         private readonly Lazy<IAppLockService> appLockService;
-        private readonly Lazy<IStartupRouter> startupRouter;
+        private readonly Lazy<IStartupDestinationProvider> startupRouter;
         private readonly Lazy<IParameterExtractor> parameterExtractor;
-        private readonly Lazy<IStatusHub> statusHub;
+        private readonly Lazy<IStatusHubLogger> statusHub;
         private readonly Lazy<IAnalyticsTracker> analyticsTracker;
         private readonly Lazy<IAuthFlowBrowser> authFlowBrowser;
         private readonly Lazy<ISharedMessenger> messageBusSubscriber;
         private readonly WeakReference<AndroidX.Fragment.App.Fragment> currentFragment;
-        private readonly WeakEventSource<PermissionsRequestedEventArgs> permissionsRequested;
+        private readonly WeakEventSource<PermissionsResultEventArgs> permissionsRequested;
 
         private ViewState? fragmentViewState;
         private CancellationTokenSource cancellationTokenSource;
@@ -59,7 +59,7 @@ namespace App.Claims
         private WindowInsetsCompat rootWindowInsets;
         private Android.Views.View contentView;
 
-        public event EventHandler<PermissionsRequestedEventArgs> PermissionsRequested
+        public event EventHandler<PermissionsResultEventArgs> PermissionsRequested
         {
             add => permissionsRequested.Subscribe(value);
             remove => permissionsRequested.Unsubscribe(value);
@@ -70,38 +70,38 @@ namespace App.Claims
         public HostActivity()
         {
             this.secureKeyStore = new Lazy<ISecureKeyStore>(() => ContainerSetup.Container.Resolve<ISecureKeyStore>());
-            this.urlClickHandler = new Lazy<IUrlClickHandler>(() => ContainerSetup.Container.Resolve<IUrlClickHandler>());
+            this.urlClickHandler = new Lazy<IUrlClickRouter>(() => ContainerSetup.Container.Resolve<IUrlClickRouter>());
             this.appLockService = new Lazy<IAppLockService>(() => ContainerSetup.Container.Resolve<IAppLockService>());
-            this.startupRouter = new Lazy<IStartupRouter>(() => ContainerSetup.Container.Resolve<IStartupRouter>());
+            this.startupRouter = new Lazy<IStartupDestinationProvider>(() => ContainerSetup.Container.Resolve<IStartupDestinationProvider>());
             this.parameterExtractor = new Lazy<IParameterExtractor>(() => ContainerSetup.Container.Resolve<IParameterExtractor>());
-            this.statusHub = new Lazy<IStatusHub>(() => ContainerSetup.Container.Resolve<IStatusHub>());
+            this.statusHub = new Lazy<IStatusHubLogger>(() => ContainerSetup.Container.Resolve<IStatusHubLogger>());
             this.analyticsTracker = new Lazy<IAnalyticsTracker>(() => ContainerSetup.Container.Resolve<IAnalyticsTracker>());
             this.authFlowBrowser = new Lazy<IAuthFlowBrowser>(() => ContainerSetup.Container.Resolve<IAuthFlowBrowser>());
             this.messageBusSubscriber = new Lazy<ISharedMessenger>(() => ContainerSetup.Container.Resolve<ISharedMessenger>());
             this.currentFragment = new WeakReference<AndroidX.Fragment.App.Fragment>(null);
-            this.permissionsRequested = new WeakEventSource<PermissionsRequestedEventArgs>();
+            this.permissionsRequested = new WeakEventSource<PermissionsResultEventArgs>();
         }
 
         public HostActivity(IntPtr javaReference, JniHandleOwnership transfer)
             : base(javaReference, transfer)
         {
             this.secureKeyStore = new Lazy<ISecureKeyStore>(() => ContainerSetup.Container.Resolve<ISecureKeyStore>());
-            this.urlClickHandler = new Lazy<IUrlClickHandler>(() => ContainerSetup.Container.Resolve<IUrlClickHandler>());
+            this.urlClickHandler = new Lazy<IUrlClickRouter>(() => ContainerSetup.Container.Resolve<IUrlClickRouter>());
             this.appLockService = new Lazy<IAppLockService>(() => ContainerSetup.Container.Resolve<IAppLockService>());
-            this.startupRouter = new Lazy<IStartupRouter>(() => ContainerSetup.Container.Resolve<IStartupRouter>());
+            this.startupRouter = new Lazy<IStartupDestinationProvider>(() => ContainerSetup.Container.Resolve<IStartupDestinationProvider>());
             this.parameterExtractor = new Lazy<IParameterExtractor>(() => ContainerSetup.Container.Resolve<IParameterExtractor>());
-            this.statusHub = new Lazy<IStatusHub>(() => ContainerSetup.Container.Resolve<IStatusHub>());
+            this.statusHub = new Lazy<IStatusHubLogger>(() => ContainerSetup.Container.Resolve<IStatusHubLogger>());
             this.analyticsTracker = new Lazy<IAnalyticsTracker>(() => ContainerSetup.Container.Resolve<IAnalyticsTracker>());
             this.authFlowBrowser = new Lazy<IAuthFlowBrowser>(() => ContainerSetup.Container.Resolve<IAuthFlowBrowser>());
             this.messageBusSubscriber = new Lazy<ISharedMessenger>(() => ContainerSetup.Container.Resolve<ISharedMessenger>());
             this.currentFragment = new WeakReference<AndroidX.Fragment.App.Fragment>(null);
-            this.permissionsRequested = new WeakEventSource<PermissionsRequestedEventArgs>();
+            this.permissionsRequested = new WeakEventSource<PermissionsResultEventArgs>();
         }
 
         public override void OnRequestPermissionsResult(int requestCode, string[] permissions, Android.Content.PM.Permission[] grantResults)
         {
             Microsoft.Maui.ApplicationModel.Platform.OnRequestPermissionsResult(requestCode, permissions, grantResults);
-            permissionsRequested.Raise(this, new PermissionsRequestedEventArgs(requestCode, permissions, grantResults));
+            permissionsRequested.Raise(this, new PermissionsResultEventArgs(requestCode, permissions, grantResults));
             base.OnRequestPermissionsResult(requestCode, permissions, grantResults);
         }
 

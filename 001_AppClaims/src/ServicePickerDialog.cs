@@ -12,7 +12,7 @@ namespace App.Claims
 {
     /// <summary>
     /// Dialog listing claim services with a filter box; choosing a service or closing raises
-    /// OverlayCompleted.
+    /// DialogCloseEvent.
     /// </summary>
     public class ServicePickerDialog : BaseDialogFragment<StartClaimViewModel>
     {
@@ -26,7 +26,7 @@ namespace App.Claims
         /// Raised from both OnCancel and OnDismiss, so a cancel can fire it more than once;
         /// subscribers must tolerate repeats.
         /// </summary>
-        public event EventHandler OverlayCompleted;
+        public event EventHandler DialogCloseEvent;
 
         public ServicePickerDialog() { }
 
@@ -100,13 +100,13 @@ namespace App.Claims
 
         public override void OnCancel(IDialogInterface dialog)
         {
-            OverlayCompleted?.Invoke(this, EventArgs.Empty);
+            DialogCloseEvent?.Invoke(this, EventArgs.Empty);
             base.OnCancel(dialog);
         }
 
         public override void OnDismiss(IDialogInterface dialog)
         {
-            OverlayCompleted?.Invoke(this, EventArgs.Empty);
+            DialogCloseEvent?.Invoke(this, EventArgs.Empty);
             base.OnDismiss(dialog);
         }
 

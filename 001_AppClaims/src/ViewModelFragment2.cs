@@ -92,5 +92,35 @@ namespace App.Claims
             : base(javaReference, transfer)
         {
         }
+
+        public override void OnResume()
+        {
+            base.OnResume();
+            if (this.ViewModel is ValidatableModel<TViewModel> model)
+            {
+                model.ValidationChanged += this.OnFieldValidated;
+            }
+        }
+
+        public override void OnPause()
+        {
+            if (this.ViewModel is ValidatableModel<TViewModel> model)
+            {
+                model.ValidationChanged -= this.OnFieldValidated;
+            }
+
+            base.OnPause();
+        }
+
+        protected virtual void OnFieldValidated(string memberName, string label, bool isAnnounceable, ref bool isFirstError)
+        {
+        }
+
+        private void OnFieldValidated(object sender, PromptEventArgs args)
+        {
+            bool isFirstError = args.IsSelected;
+            this.OnFieldValidated(args.Title, args.Message, args.IsCancelable, ref isFirstError);
+            args.IsSelected = isFirstError;
+        }
     }
 }

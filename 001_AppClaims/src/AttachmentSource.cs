@@ -1,0 +1,1 @@
+global using AttachmentSource = App.Claims.IFileSource;

@@ -1,0 +1,1 @@
+global using BindingMode = App.Claims.ListStyle;

@@ -1,0 +1,1 @@
+global using ReportType = App.Claims.Priority2;
