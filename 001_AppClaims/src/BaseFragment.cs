@@ -418,4 +418,19 @@ namespace App.Claims
             }
         }
     }
+
+    /// <summary>
+    /// Base Fragment of a screen without a view model.
+    /// </summary>
+    public abstract class BaseFragment : VisibilityAwareFragment
+    {
+        protected BaseFragment()
+        {
+        }
+
+        protected BaseFragment(IntPtr handle, JniHandleOwnership ownership)
+            : base(handle, ownership)
+        {
+        }
+    }
 }

@@ -14,7 +14,7 @@ namespace App.Claims
     /// Opens the consent web page and completes the awaiting request once any ConsentClosedMessage
     /// arrives, whatever its result.
     /// </summary>
-    public class ConsentPromptService : ConsentCoordinator
+    internal class ConsentPromptService : ConsentCoordinator
     {
         private readonly Lazy<ISharedMessenger> _lazyMessenger;
         private TaskCompletionSource<bool> _consentSourceTask;

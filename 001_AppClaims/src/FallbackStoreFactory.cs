@@ -1,6 +1,6 @@
 namespace App.Claims
 {
-    internal abstract class FallbackStoreFactory : KeyValueStore
+    public abstract class FallbackStoreFactory : KeyValueStore
     {
     }
 }

@@ -28,7 +28,7 @@ namespace App.Claims
         /// </summary>
         private const string StateKey = "hint.state";
 
-        private ClaimViewModel2 viewModel;
+        private ProviderSearchViewModel2 viewModel;
 
         private WebView questionAnswerWebView;
 
@@ -54,13 +54,13 @@ namespace App.Claims
         {
         }
 
-        protected override ClaimViewModel2 ViewModel
+        protected override ProviderSearchViewModel2 ViewModel
         {
             get
             {
                 // Resolved once under the hint key and cached, so every later access uses the same
                 // view model instance.
-                return this.viewModel ??= ServiceLocator.Current.Resolve<ClaimViewModel2>(ProviderViewModelKey.HintViewModel);
+                return this.viewModel ??= ServiceLocator.Current.Resolve<ProviderSearchViewModel2>(ProviderViewModelKey.HintViewModel);
             }
         }
 

@@ -74,7 +74,7 @@ public class HistoryFragment : BaseFragment<ClaimsHistoryViewModel>, IOnClickLis
     private TextView? emptyListMessageLabel;
     private TextView? authorisedLabel;
     private View? contentView;
-    private MemberAdapter<PersonDetails>? membersAdapter;
+    private ManagedList<PersonDetails>? membersAdapter;
     private ArrayAdapter? statusTypeSpinnerAdapter;
     private ArrayAdapter? periodsSpinnerAdapter;
     private CancellationTokenSource? refreshCancellationToken;

@@ -7,7 +7,7 @@ namespace App.Claims
     /// <summary>
     /// Platform-agnostic abstract class representing a storage service.
     /// </summary>
-    internal abstract class KeyValueStore : IPreferenceStore
+    public abstract class KeyValueStore : IPreferenceStore
     {
         /// <summary>
         /// Removes all items from local storage.

@@ -13,7 +13,7 @@ namespace App.Claims
     /// The Java class name is fixed by this attribute, so layouts that reference it keep resolving.
     /// </summary>
     [Register("bravavel/mobile/mybupa/droid/controls/PulsingCircleImageView")]
-    public class PulsingCircleImageView2 : CircleImageView
+    public class PulsingCircleImageView2 : CircleImageView2
     {
         private static readonly Color DefaultCircleColor = Color.White;
 

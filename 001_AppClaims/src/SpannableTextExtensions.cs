@@ -17,7 +17,7 @@ namespace App.Claims
         /// Every TextView given a link is held here with its link spans until RemoveClickableSpans
         /// is called for it, so the view stays referenced until then.
         /// </summary>
-        private static readonly Dictionary<TextView, List<TextLinkSpan>> _uriSpanMapping = new Dictionary<TextView, List<TextLinkSpan>>();
+        private static readonly Dictionary<TextView, List<ActionLinkSpan>> _uriSpanMapping = new Dictionary<TextView, List<ActionLinkSpan>>();
 
         /// <summary>
         /// Looks up the string and colour resources, then adds the link exactly as the string
@@ -134,10 +134,10 @@ namespace App.Claims
             {
                 if (!_uriSpanMapping.ContainsKey(textView))
                 {
-                    _uriSpanMapping.Add(textView, new List<TextLinkSpan>());
+                    _uriSpanMapping.Add(textView, new List<ActionLinkSpan>());
                 }
 
-                var newSpan = new TextLinkSpan(colorCode, action);
+                var newSpan = new ActionLinkSpan(colorCode, action);
 
                 _uriSpanMapping[textView].Add(newSpan);
 

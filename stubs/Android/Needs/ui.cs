@@ -71,3 +71,10 @@ namespace Android.Content.Res
         public AssetManager Assets { get; } = new AssetManager();
     }
 }
+
+namespace Android.Graphics.Drawables
+{
+    public partial class PaintDrawable : ShapeDrawable
+    {
+    }
+}

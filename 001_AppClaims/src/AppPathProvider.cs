@@ -1,0 +1,1 @@
+global using AppPathProvider = App.Claims.IAppPaths;

@@ -1,0 +1,1 @@
+global using CardValidationBase = App.Claims.ICreditCardValidator;

@@ -1,0 +1,1 @@
+global using CreditCardModel = App.Claims.CardDetails;

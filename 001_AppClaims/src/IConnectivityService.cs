@@ -1,0 +1,1 @@
+global using IConnectivityService = App.Claims.ClaimStatusService;

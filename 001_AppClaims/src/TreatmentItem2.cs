@@ -1,0 +1,1 @@
+global using TreatmentItem2 = App.Claims.DentalProcedure;
