@@ -1,0 +1,1 @@
+global using ExtrasCatalogService = App.Claims.IObvetraSurvey;

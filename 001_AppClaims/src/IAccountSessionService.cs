@@ -1,0 +1,1 @@
+global using IAccountSessionService = App.Claims.IAccountActions;

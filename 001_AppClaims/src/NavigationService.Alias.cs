@@ -1,0 +1,1 @@
+global using NavigationService = App.Claims.IBackstackNavigationService;
