@@ -11,7 +11,7 @@ namespace App.Claims
     /// optional target property. Modes: First and Third update the target on every change, Second
     /// once, Fourth also writes the target's value back when it is itself observable.
     /// </summary>
-    public class Binding3<TSource, TTarget> : Binding2
+    public partial class Binding3<TSource, TTarget> : Binding2
     {
         private readonly List<(INotifyPropertyChanged Owner, PropertyChangedEventHandler Handler)> subscriptions = new();
         private readonly Expression sourceBody;

@@ -10,7 +10,7 @@ namespace App.Claims
     /// Creates the running program's bindings (<see cref="Binding3{TSource, TTarget}"/>) between an owner's
     /// properties, and wires view events to commands.
     /// </summary>
-    public static class BindingFactory
+    public static partial class BindingFactory
     {
         public static Binding3<TSource, TTarget> SetBinding<TSource, TTarget>(object source, Expression<Func<TSource>> sourceExpression, Expression<Func<TTarget>> targetExpression, ListStyle mode, TSource fallbackValue, TSource targetNullValue)
             => new Binding3<TSource, TTarget>(source, sourceExpression, source, targetExpression, mode, fallbackValue, targetNullValue);
@@ -81,7 +81,7 @@ namespace App.Claims
         /// Runs the command with the parameter when the view raises the named event, and keeps the view
         /// enabled only while the command can run.
         /// </summary>
-        private static void SetCommand<T>(View view, string eventName, ICommand command, T parameter)
+        public static void SetCommand<T>(View view, string eventName, ICommand command, T parameter)
         {
             EventInfo info = view.GetType().GetEvent(eventName)
                 ?? throw new ArgumentException($"Event {eventName} not found on {view.GetType().Name}", nameof(eventName));

@@ -1,0 +1,1 @@
+global using BindingFactory2 = App.Claims.BindingFactory;
