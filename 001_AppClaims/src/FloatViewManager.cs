@@ -73,6 +73,16 @@ namespace App.Claims
             remove => this.visibilityChangedSource.Unsubscribe(value);
         }
 
+        public event EventHandler<bool> ActiveChanged
+        {
+            add => this.VisibilityChanged += value;
+            remove => this.VisibilityChanged -= value;
+        }
+
+        public bool IsShown => this.IsVisible;
+
+        public Task FadeToAsync(float alpha, long? duration) => this.FadeAsync(alpha, duration);
+
         /// <summary>
         /// The badge is stored before the window is added, so the badge text is set on the new
         /// button, and later screens get it as well.

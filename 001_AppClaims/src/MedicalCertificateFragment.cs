@@ -48,7 +48,7 @@ namespace App.Claims
             {
                 this.healthShareAppText.Text = this.GetString(Resource.String.medical_certificate_options_text_2);
 
-                SpannableTextExtensions.irmowguarusw(this.healthShareAppText,
+                SpannableTextExtensions.SetTextWithLink(this.healthShareAppText,
                     2131953273,
                     Resource.Color.white,
                     () =>

@@ -31,6 +31,24 @@ namespace App.Claims
             textView.SetTextWithLink(text, colour, action);
         }
 
+        public static void AddClickableSpan(this TextView textView, int resId, int colourResId, Action action) => textView.SetTextWithLink(resId, colourResId, action);
+
+        public static void ConfigureLinkText(this TextView textView, int resId, int colourResId, Action action) => textView.SetTextWithLink(resId, colourResId, action);
+
+        public static void SetA11YNavBackMessage(this TextView textView, int resId, int colourResId, Action action) => textView.SetTextWithLink(resId, colourResId, action);
+
+        public static void SetClickableText(this TextView textView, int resId, int colourResId, Action action) => textView.SetTextWithLink(resId, colourResId, action);
+
+        public static void SetClickableText(this TextView textView, string resourceText, Color colorCode, Action action, string defaultText = "") => textView.SetTextWithLink(resourceText, colorCode, action, defaultText);
+
+        public static void SetHtmlWithClickableLink(this TextView textView, string resourceText, Color colorCode, Action action, string defaultText = "") => textView.SetTextWithLink(resourceText, colorCode, action, defaultText);
+
+        public static void HighlightText(this TextView textView, List<string> strings, List<Color> colors) => textView.SetSpannableStrings(strings, colors);
+
+        public static void SpannableStringWithColour(this TextView textView, List<string> strings, List<Color> colors) => textView.SetSpannableStrings(strings, colors);
+
+        public static void SetTextWithSpans(this TextView textView, string resourceText, List<SpanRule> spanRules) => textView.SetStyledText(resourceText, spanRules);
+
         /// <summary>
         /// The colour comes from a resource; defaultText is shown only when the TextView is empty.
         /// </summary>
