@@ -34,6 +34,8 @@ namespace App.Claims
         /// </summary>
         private static readonly Dictionary<EditText, DateRangeBinding> TimerDictionary = new();
 
+        public static void AttachDatePicker(this EditText source, Func<DateTime?> getDate, bool areFormFieldsEnabled, DateTime? minDate, DateTime? maxDate = default) => source.AddDatePicker(getDate, areFormFieldsEnabled, minDate, maxDate);
+
         public static void AddDatePicker(this EditText source, Func<DateTime?> getDate, bool areFormFieldsEnabled, DateTime? minDate, DateTime? maxDate = default)
         {
             AttachDatePickerWithFormat(source, getDate, DateFormat2.Short, areFormFieldsEnabled, minDate, maxDate);

@@ -15,6 +15,8 @@ public static class NavigationBarExtensions
     private const string DimenResourceType = "dimen";
     private const string AndroidPackageName = "android";
 
+    public static void ApplyBottomInset(this Activity activity) => activity.UpdateNavigationBarPadding();
+
     /// <summary>
     /// Sets the app navigation bar background color to your-custom-color.
     /// Sets relative layout bottom padding equal to device system default navigation bar height to prevent issue with

@@ -9,6 +9,8 @@ using System.Linq;
 
 public static class TabLayoutExtensions
 {
+    public static void SetTabTitlesFromResources(this TabLayout? tabLayout, params int[] resourceId) => tabLayout.SetTabTitles(resourceId);
+
     /// <summary>
     ///     Public API for adding string[] to tabLayout.
     /// </summary>

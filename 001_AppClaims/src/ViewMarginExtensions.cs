@@ -57,6 +57,8 @@ namespace App.Claims
             return layoutParams.MarginStart;
         }
 
+        public static float GetMarginEnd(this View view) => view.GetEndMargin();
+
         public static float GetEndMargin(this View view)
         {
             if (!(view.LayoutParameters is ViewGroup.MarginLayoutParams layoutParams))
