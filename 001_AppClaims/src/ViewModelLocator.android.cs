@@ -30,6 +30,8 @@ namespace App.Claims
             }
         }
 
+        public static ViewModelLocator Current => Instance;
+
         private readonly Dictionary<Type, MessengerViewModelBase> viewModels = new Dictionary<Type, MessengerViewModelBase>();
 
         private ViewModelLocator()
@@ -68,6 +70,18 @@ namespace App.Claims
         {
             return this.ResolveCore<TViewModel>(null, null);
         }
+
+        public TViewModel qgalrfuiuyir<TViewModel>()
+            where TViewModel : MessengerViewModelBase
+            => this.Resolve<TViewModel>();
+
+        public void qgalrfuiuyiv<TViewModel>()
+            where TViewModel : MessengerViewModelBase
+            => this.Release<TViewModel>();
+
+        public void Reset<TViewModel>()
+            where TViewModel : MessengerViewModelBase
+            => this.Release<TViewModel>();
 
         /// <summary>
         /// Resolves view model implementation from type and lifetime scope.
