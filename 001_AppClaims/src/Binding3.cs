@@ -11,7 +11,7 @@ namespace App.Claims
     /// optional target property. Modes: First and Third update the target on every change, Second
     /// once, Fourth also writes the target's value back when it is itself observable.
     /// </summary>
-    public class Binding3<TSource, TTarget> : Binding2
+    public partial class Binding3<TSource, TTarget> : Binding2
     {
         private readonly List<(INotifyPropertyChanged Owner, PropertyChangedEventHandler Handler)> subscriptions = new();
         private readonly Expression sourceBody;
@@ -105,7 +105,7 @@ namespace App.Claims
 
         public Binding3<TSource, TTarget> BindElseDo(Action callback) => this.WhenSourceChanges(callback);
 
-        public virtual void ForceUpdateValueFromSourceToTarget()
+        public override void ForceUpdateValueFromSourceToTarget()
         {
             if (this.detached || this.targetBody is not MemberExpression member)
             {
@@ -116,6 +116,10 @@ namespace App.Claims
             object converted = this.sourceToTarget != null ? this.sourceToTarget(value) : value;
             SetMember(member, converted);
         }
+
+        public override event EventHandler ValueChanged;
+
+        public override void ForceUpdateValueFromTargetToSource() => this.OnTargetChanged();
 
         public override void Detach()
         {
@@ -220,11 +224,12 @@ namespace App.Claims
             }
 
             this.sourceChanged?.Invoke();
+            this.ValueChanged?.Invoke(this, EventArgs.Empty);
         }
 
         private void OnTargetChanged()
         {
-            if (this.detached || this.sourceBody is not MemberExpression member)
+            if (this.detached || this.targetBody == null || this.sourceBody is not MemberExpression member)
             {
                 return;
             }
