@@ -114,7 +114,7 @@ namespace App.Claims
             if (isAnswer != null)
             {
                 var checkedAnswer = (bool)isAnswer ? YesLabel : NoLabel;
-                RadioGroupExtensions.SetCheckedByText(AnswerGroup, checkedAnswer);
+                RadioGroupExtensions.SelectByText(AnswerGroup, checkedAnswer);
             }
             // The question is pinned to the top, the answers sit below it and the error below the
             // answers; each rule needs the referenced view's id set.
@@ -206,7 +206,7 @@ namespace App.Claims
 
             if (isNoAnswerChecked != null)
             {
-                RadioGroupExtensions.SetCheckedByText(AnswerGroup, (bool)isNoAnswerChecked ? YesLabel : NoLabel);
+                RadioGroupExtensions.SelectByText(AnswerGroup, (bool)isNoAnswerChecked ? YesLabel : NoLabel);
             }
             else
             {

@@ -56,7 +56,7 @@ namespace App.Claims
 
         private AnimatedProgressView UploadProgress
         {
-            get => uploadProgress ?? (uploadProgress = FindViewById<AnimatedProgressView>(Resource.Id.upload_progress));
+            get => uploadProgress ?? (uploadProgress = FindView<AnimatedProgressView>(Resource.Id.upload_progress));
         }
 
         private string ServerDownText
@@ -127,11 +127,11 @@ namespace App.Claims
 
         private void SetMessage()
         {
-            ImageView uploadRetryImage = FindViewById<ImageView>(Resource.Id.user_attachment_upload_retry);
-            TextView attachmentMessage = FindViewById<TextView>(Resource.Id.attachment_message);
-            TextView attachmentFileName = FindViewById<TextView>(Resource.Id.attachment_file_name);
-            TextView attachmentFileSize = FindViewById<TextView>(Resource.Id.user_attachment_file_size);
-            ImageView attachmentIcon = FindViewById<ImageView>(Resource.Id.attachment_icon);
+            ImageView uploadRetryImage = FindView<ImageView>(Resource.Id.user_attachment_upload_retry);
+            TextView attachmentMessage = FindView<TextView>(Resource.Id.attachment_message);
+            TextView attachmentFileName = FindView<TextView>(Resource.Id.attachment_file_name);
+            TextView attachmentFileSize = FindView<TextView>(Resource.Id.user_attachment_file_size);
+            ImageView attachmentIcon = FindView<ImageView>(Resource.Id.attachment_icon);
 
             if (UploadProgress != null)
             {
@@ -168,8 +168,8 @@ namespace App.Claims
                 attachmentFileName.Text = string.Empty;
             }
 
-            RelativeLayout userAttachmentDetails = FindViewById<RelativeLayout>(Resource.Id.user_attachment_details);
-            RelativeLayout userUploadRetryArea = FindViewById<RelativeLayout>(Resource.Id.user_upload_retry_area);
+            RelativeLayout userAttachmentDetails = FindView<RelativeLayout>(Resource.Id.user_attachment_details);
+            RelativeLayout userUploadRetryArea = FindView<RelativeLayout>(Resource.Id.user_upload_retry_area);
 
             if (attachmentFileName != null)
             {
@@ -243,10 +243,10 @@ namespace App.Claims
 
         private void SetData()
         {
-            TextView attachmentFileName = FindViewById<TextView>(Resource.Id.attachment_file_name);
-            TextView attachmentFileSize = FindViewById<TextView>(Resource.Id.user_attachment_file_size);
-            ImageView attachmentIcon = FindViewById<ImageView>(Resource.Id.attachment_icon);
-            ImageView uploadRetryImage = FindViewById<ImageView>(Resource.Id.user_attachment_upload_retry);
+            TextView attachmentFileName = FindView<TextView>(Resource.Id.attachment_file_name);
+            TextView attachmentFileSize = FindView<TextView>(Resource.Id.user_attachment_file_size);
+            ImageView attachmentIcon = FindView<ImageView>(Resource.Id.attachment_icon);
+            ImageView uploadRetryImage = FindView<ImageView>(Resource.Id.user_attachment_upload_retry);
             UploadProgress.Visibility = ViewStates.Visible;
             UploadProgress.Alpha = 1;
             uploadRetryImage.Visibility = ViewStates.Visible;
@@ -255,8 +255,8 @@ namespace App.Claims
             attachmentFileSize.Alpha = 1;
             attachmentFileSize.Visibility = ViewStates.Visible;
             attachmentFileName.Text = string.Empty;
-            RelativeLayout userAttachmentDetails = FindViewById<RelativeLayout>(Resource.Id.user_attachment_details);
-            RelativeLayout userUploadRetryArea = FindViewById<RelativeLayout>(Resource.Id.user_upload_retry_area);
+            RelativeLayout userAttachmentDetails = FindView<RelativeLayout>(Resource.Id.user_attachment_details);
+            RelativeLayout userUploadRetryArea = FindView<RelativeLayout>(Resource.Id.user_upload_retry_area);
             userAttachmentDetails.Visibility = ViewStates.Visible;
             userUploadRetryArea.Visibility = ViewStates.Invisible;
             // oldUploadState starts at Idle so that the first non-Idle status event counts as a
@@ -293,8 +293,8 @@ namespace App.Claims
 
         private void CheckUploadStatusInternal()
         {
-            ImageView uploadRetryImage = FindViewById<ImageView>(Resource.Id.user_attachment_upload_retry);
-            TextView messageView = FindViewById<TextView>(Resource.Id.attachment_message);
+            ImageView uploadRetryImage = FindView<ImageView>(Resource.Id.user_attachment_upload_retry);
+            TextView messageView = FindView<TextView>(Resource.Id.attachment_message);
 
             switch (currentUploadState)
             {
