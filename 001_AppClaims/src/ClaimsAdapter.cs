@@ -33,7 +33,7 @@ namespace App.Claims
             claimsService = iClaimsService;
             DataSource = dataSource;
             ShowFooter = false;
-            CreateViewHolderCallback = OnCreateViewHolder;
+            ViewHolderFactory = OnCreateViewHolder;
         }
 
         /// <summary>
@@ -205,7 +205,7 @@ namespace App.Claims
 
             var viewHolder = new ItemViewHolder2(inflater?.Inflate(Resource.Layout.list_item_claims, parent, false));
             // Only claim rows get the click handler; the footer reacts through its span instead.
-            viewHolder.ViewHolderClickedHandler = OnViewHolderClicked;
+            viewHolder.ViewHolderClickedHandler = OnItemClicked;
             return viewHolder;
         }
 
