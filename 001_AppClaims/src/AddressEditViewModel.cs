@@ -366,7 +366,7 @@ namespace App.Claims
       }
 
       // A null address gives a null alert text, and IsUnknownAlert is false.
-      this.PageAlertText = address?.GetAlertText(selection.ContactPosition);
+      this.PageAlertText = address?.GetActionLabel(selection.ContactPosition);
       this.IsUnknownAlert = address?.IsUnknown == true;
 
       // Base initialisation runs last, after every field has been assigned from the address.

@@ -55,7 +55,7 @@ namespace App.Claims
         private CancellationTokenSource? refreshCancellationToken;
         private CancellationTokenSource? cancellationToken;
 
-        private PersonDetails? loggedInPerson;
+        private CoveredPerson? loggedInPerson;
 
         private PersonDetails? selectedPerson;
 

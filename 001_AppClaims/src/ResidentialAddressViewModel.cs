@@ -230,7 +230,7 @@ public sealed class ResidentialAddressViewModel : AddressEditViewModel
         // gives ResidentialPostalAddressSame, not Residential.
         var locatorType = this.IsResidentialSameAsPostal
             ? LocatorType.ResidentialPostalAddressSame
-            : this.ContactPosition == 0 ? LocatorType.Postal : LocatorType.Residential;
+            : this.ContactPosition == 0 ? LocatorType.PostalAddress : LocatorType.ResidentialAddress;
         // The country is forced before it is copied into the address below.
         this.CountryCode = "AU";
         var address = this.Contact == null ? new Address3() : new Address3(this.Contact);

@@ -56,3 +56,13 @@ namespace Android.Content
         public virtual Java.IO.File FilesDir => new Java.IO.File(Android.App.Application.DataDirectory, "files");
     }
 }
+
+namespace AndroidX.ViewPager2.Widget
+{
+    public partial class ViewPager2
+    {
+        private readonly System.Collections.Generic.List<AndroidX.RecyclerView.Widget.RecyclerView.ItemDecoration> itemDecorations = new System.Collections.Generic.List<AndroidX.RecyclerView.Widget.RecyclerView.ItemDecoration>();
+
+        public void AddItemDecoration(AndroidX.RecyclerView.Widget.RecyclerView.ItemDecoration decor) => itemDecorations.Add(decor);
+    }
+}
