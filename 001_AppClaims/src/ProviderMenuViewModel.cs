@@ -12,7 +12,7 @@ namespace App.Claims
     /// <summary>
     /// A view model to manage the Provider navigation item.
     /// </summary>
-    internal sealed class ProviderMenuViewModel : HomeScreenViewModelBase, AlertingItem
+    public sealed class ProviderMenuViewModel : HomeScreenViewModelBase, AlertingItem
     {
         private readonly SemaphoreSlim updateSemaphore = new(1);
         private CancellationTokenSource updateDetailsCancellationToken;

@@ -18,7 +18,7 @@ using ResultStatus = App.Claims.ProviderLookupResult.ResultStatus;
 /// <summary>
 /// Referring Provider Viewmodel.
 /// </summary>
-internal sealed class ReferringProviderSearchViewModel : ViewModelBase2<ReferringProviderSearchViewModel>, IReferringClaimFlow, IClaimFlowHost, ClaimContext, ISearchStateHost
+public sealed class ReferringProviderSearchViewModel : ViewModelBase2<ReferringProviderSearchViewModel>, IReferringClaimFlow, IClaimFlowHost, ClaimContext, ISearchStateHost
 {
     /// <summary>
     /// Analytics name used when a referring provider is selected.
