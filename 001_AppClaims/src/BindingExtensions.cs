@@ -39,6 +39,12 @@ namespace App.Claims
             return new Binding3<TGetter, TGetter>(@this, getter, null, null, mode, dataContext, previousDataContext);
         }
 
+        public static Binding3<TGetter, TGetter> SetBinding<TGetter>(this object @this, Expression<Func<TGetter>> getter, ListStyle mode = ListStyle.First, TGetter dataContext = default, TGetter previousDataContext = default)
+            => @this.BindProperty(getter, mode, dataContext, previousDataContext);
+
+        public static Binding3<TGetter, TSetter> SetBinding<TGetter, TSetter>(this object @this, Expression<Func<TGetter>> getter, Expression<Func<TSetter>> setter, ListStyle mode = ListStyle.First, TGetter dataContext = default, TGetter previousDataContext = default)
+            => @this.BindPropertyPair(getter, setter, mode, dataContext, previousDataContext);
+
         /// <summary>
         /// The Register OneWay Binding.
         /// </summary>

@@ -40,6 +40,8 @@ namespace App.Claims
             this.bindings.Add(binding);
         }
 
+        protected void ConnectBinding(Binding2 binding) => this.AddBinding(binding);
+
         protected void HideKeyboard()
         {
             var inputMethodManager = this.Activity?.GetSystemService(Context.InputMethodService) as InputMethodManager;
