@@ -12,5 +12,11 @@ namespace App.Claims
         Staging = 4,
         PreProduction = 5,
         Production = 6,
+        String = 7,
+        Uri = 8,
+        Long = 9,
+        Int = 10,
+        Enum = 11,
+        Json = 12,
     }
 }

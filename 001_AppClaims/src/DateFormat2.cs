@@ -13,5 +13,11 @@ namespace App.Claims
         Monthly = 5,
         Yearly = 6,
         Iso = 7,
+        Medium = 8,
+        Compact = 9,
+        Relative = 10,
+        Verbose = 11,
+        DayMonthYear = 12,
+        DayMonthYearLong = 13,
     }
 }

@@ -8,5 +8,10 @@ namespace App.Claims
         NoFlagFluOrCustom,
         PendingNextSelection,
         RemovedNaturalTherapies,
+        None = NoServicesToSelect,
+        BeforeCurrentCoveredPeriod = PendingNextSelection,
+        FinalPeriodCoveredUnselected = RemovedNaturalTherapies,
+        FutureUnselected = NoFlagNluOrCustom,
+        FutureSelected = NoFlagFluOrCustom,
     }
 }

@@ -229,5 +229,14 @@ namespace Bravavel.Mobile.MyBravavel.Core.Services.Configuration
         Redirect_ChatLocale,
         Redirect_ChatSslPublicKey,
         Redirect_ByPassFeatureFlagKey,
+        GarvaRelWebRedirectUrlsDataKey,
+        OvcNumber,
+        OvcNumberOverseas,
+        OshcOpticalWebsiteUrl,
+        OshcMedicalWebsiteUrl,
+        ClaimServicesNearestCentrePhoneNumber,
+        ClaimServicesDefaultPhoneNumber,
+        ClaimDisclaimer,
+        ClaimCentreDisclaimer,
     }
 }

@@ -1,0 +1,7 @@
+namespace App.Claims
+{
+    internal static class BundleKey
+    {
+        public const string Value = "Value";
+    }
+}

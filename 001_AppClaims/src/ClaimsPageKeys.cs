@@ -1,0 +1,10 @@
+namespace App.Claims
+{
+    internal static class ClaimsPageKeys
+    {
+        public const string AddDirectDebitPage = "AddDirectDebitPage";
+        public const string AddDirectDebitSectionKey = "AddDirectDebitSectionKey";
+        public const string CheckAddDirectDebitWithBackstackPage = "CheckAddDirectDebitWithBackstackPage";
+        public const string ClaimPaymentDetailsSectionKey = "ClaimPaymentDetailsSectionKey";
+    }
+}

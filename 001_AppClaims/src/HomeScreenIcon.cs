@@ -1,0 +1,18 @@
+namespace App.Claims
+{
+    public enum HomeScreenIcon
+    {
+        DefaultIcon,
+        BravavelMark,
+        Claims,
+        EPharma,
+        Extras,
+        Inote,
+        Payments,
+        Phone,
+        ProfileColour,
+        ProviderSite,
+        Pulse,
+        Rewards,
+    }
+}

@@ -1,0 +1,1 @@
+global using MessageType = App.Claims.ServiceSelectionMessageType;

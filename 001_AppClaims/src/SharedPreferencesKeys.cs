@@ -1,0 +1,7 @@
+namespace App.Claims
+{
+    internal static class SharedPreferencesKeys
+    {
+        public const string CachedInformationKey = "CachedInformation";
+    }
+}
