@@ -13,7 +13,7 @@ namespace App.Claims
         public const string ClaimModalityDataCacheKey = "ClaimModalityData";
         public const string ConfigurationListDelimiter = ", ";
         public const string CurrentPageLoginLocator = "Login";
-        public const string EmailRegex = @"^[^@\s]+@[^@\s]+\.[^@\s]+$";
+        public const string EmailRegex = @"[^@\s]+@[^@\s]+\.[^@\s]+([^@\s\.])";
         public const string IndianFormattedCultureString = "en-IN";
         public const string MemberHashKey = "MemberHash";
         public const string MyBravavelClaimContactNumberPreference = "MyBravavelClaimContactNumberPreference";
@@ -24,7 +24,7 @@ namespace App.Claims
         public const string NotificationCorrelationId = "NotificationCorrelationId";
         public const string NotificationDeeplinkingData = "NotificationDeeplinkingData";
         public const string NotificationReceivedDate = "NotificationReceivedDate";
-        public const string NumberRegex = @"^\d+$";
+        public const string NumberRegex = "^[0-9]*$";
         public const string OshcClaimContactNumberPreference = "OshcClaimContactNumberPreference";
         public const string Space = " ";
         public const string UserPreferenceType = "UserPreferenceType";

@@ -14,6 +14,7 @@ using AndroidX.SwipeRefreshLayout.Widget;
 using Autofac;
 using Google.Android.Material.AppBar;
 using Toolbar = AndroidX.AppCompat.Widget.Toolbar;
+using MessageType = App.Claims.ServiceSelectionMessageType;
 
 namespace App.Claims
 {

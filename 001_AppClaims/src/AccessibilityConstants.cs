@@ -1,0 +1,7 @@
+namespace App.Claims
+{
+    internal static class AccessibilityConstants
+    {
+        public const string Comma = ",";
+    }
+}

@@ -1,0 +1,7 @@
+namespace App.Claims
+{
+    internal static class AnalyticsDimensions
+    {
+        public const string Fail = "Fail";
+    }
+}

@@ -1,0 +1,7 @@
+namespace App.Claims
+{
+    internal static class AppPages
+    {
+        public const string MakeAClaim = "MakeAClaim";
+    }
+}

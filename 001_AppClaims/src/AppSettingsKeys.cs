@@ -1,0 +1,7 @@
+namespace App.Claims
+{
+    internal static class AppSettingsKeys
+    {
+        public const string ExternalClaimScreenStatus = "ExternalClaimScreenStatus";
+    }
+}

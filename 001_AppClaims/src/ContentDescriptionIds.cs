@@ -1,0 +1,7 @@
+namespace App.Claims
+{
+    internal static class ContentDescriptionIds
+    {
+        public const string BackContentDescription = "Back";
+    }
+}

@@ -1,0 +1,7 @@
+namespace App.Claims
+{
+    internal static class DataStoreKeyNames
+    {
+        public const string HomePassDataKeyName = "HomePassData";
+    }
+}

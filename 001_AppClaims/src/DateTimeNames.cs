@@ -1,0 +1,7 @@
+namespace App.Claims
+{
+    internal static class DateTimeNames
+    {
+        public const string ManageCover = "ManageCover";
+    }
+}

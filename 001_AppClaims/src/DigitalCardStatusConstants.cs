@@ -1,0 +1,7 @@
+namespace App.Claims
+{
+    internal static class DigitalCardStatusConstants
+    {
+        public const string NoUserOrCardFound = "NoUserOrCardFound";
+    }
+}

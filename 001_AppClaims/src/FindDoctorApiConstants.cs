@@ -1,0 +1,7 @@
+namespace App.Claims
+{
+    internal static class FindDoctorApiConstants
+    {
+        public const string ProviderFinder = "ProviderFinder";
+    }
+}

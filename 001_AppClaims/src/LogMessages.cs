@@ -1,0 +1,7 @@
+namespace App.Claims
+{
+    internal static class LogMessages
+    {
+        public const string UanbleToGenerateSecret = "Unable to generate secret";
+    }
+}

@@ -1,1 +1,0 @@
-global using MessageType = App.Claims.ServiceSelectionMessageType;

@@ -1,0 +1,9 @@
+namespace App.Claims
+{
+    internal static class PageId
+    {
+        public const string MyHealth = "MyHealth";
+        public const string Policy = "Policy";
+        public const string SettingsContactMyHealthManagePageId = "SettingsContactMyHealthManagePage";
+    }
+}

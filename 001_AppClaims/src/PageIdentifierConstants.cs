@@ -1,0 +1,7 @@
+namespace App.Claims
+{
+    internal static class PageIdentifierConstants
+    {
+        public const string ContactScreen = "ContactScreen";
+    }
+}

@@ -1,0 +1,8 @@
+namespace App.Claims
+{
+    internal static class Pages
+    {
+        public const string AutonomousModel = "AutonomousModel";
+        public const string Contact = "Contact";
+    }
+}

@@ -1,0 +1,7 @@
+namespace App.Claims
+{
+    internal static class PreferencesKeys
+    {
+        public const string MemberDataKey = "MemberData";
+    }
+}

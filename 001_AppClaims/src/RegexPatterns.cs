@@ -1,0 +1,7 @@
+namespace App.Claims
+{
+    internal static class RegexPatterns
+    {
+        public const string ValidationStringRegex = @"[^@\s]+@[^@\s]+\.[^@\s]+([^@\s\.])";
+    }
+}

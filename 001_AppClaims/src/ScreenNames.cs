@@ -1,0 +1,7 @@
+namespace App.Claims
+{
+    internal static class ScreenNames
+    {
+        public const string Logout = "Logout";
+    }
+}

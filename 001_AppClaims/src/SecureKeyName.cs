@@ -1,0 +1,7 @@
+namespace App.Claims
+{
+    internal static class SecureKeyName
+    {
+        public const string LastStoredPhoneNumber = "LastStoredPhoneNumber";
+    }
+}

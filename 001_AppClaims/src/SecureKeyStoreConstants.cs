@@ -1,0 +1,7 @@
+namespace App.Claims
+{
+    internal static class SecureKeyStoreConstants
+    {
+        public const string MedicalHistoryAccessTokenKey = "MedicalHistoryAccessToken";
+    }
+}

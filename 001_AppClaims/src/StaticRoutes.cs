@@ -1,0 +1,7 @@
+namespace App.Claims
+{
+    internal static class StaticRoutes
+    {
+        public const string HomeContactRoute = "HomeContact";
+    }
+}

@@ -1,0 +1,7 @@
+namespace App.Claims
+{
+    internal static class StorageConstant
+    {
+        public const string Credentials = "Credentials";
+    }
+}

@@ -1,0 +1,8 @@
+namespace App.Claims
+{
+    internal static class UserPreferenceKeys
+    {
+        public const string ConnectedCarePromoLastDisplayedDate = "ConnectedCarePromoLastDisplayedDate";
+        public const string ConnectedCarePromoOptOut = "ConnectedCarePromoOptOut";
+    }
+}

@@ -1,0 +1,7 @@
+namespace App.Claims
+{
+    internal static class VisualElementKeys
+    {
+        public const string ClaimHistoryScreenKey = "ClaimHistoryScreen";
+    }
+}
