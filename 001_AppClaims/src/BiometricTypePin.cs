@@ -1,0 +1,7 @@
+namespace App.Claims
+{
+    internal static class BiometricTypePin
+    {
+        public const string BiometricSettings = "BiometricSettings";
+    }
+}

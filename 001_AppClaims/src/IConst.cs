@@ -1,0 +1,7 @@
+namespace App.Claims
+{
+    internal static class IConst
+    {
+        public const string ForceRequestRatingAndReviewNow = "ForceRequestRatingAndReviewNow";
+    }
+}

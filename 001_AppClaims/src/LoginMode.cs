@@ -1,0 +1,1 @@
+global using LoginMode = App.Claims.AuthMode;

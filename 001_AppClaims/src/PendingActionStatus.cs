@@ -1,0 +1,8 @@
+namespace App.Claims
+{
+    public enum PendingActionStatus
+    {
+        Authenticating,
+        ActionStarted,
+    }
+}

@@ -1,0 +1,7 @@
+namespace App.Claims
+{
+    internal static class PreferenceSettings
+    {
+        public const string FailedPinAttemptsKey = "FailedPinAttempts";
+    }
+}

@@ -1,0 +1,7 @@
+namespace App.Claims
+{
+    internal static class SettingsService
+    {
+        public const string EnableBiometricId = "EnableBiometricId";
+    }
+}
