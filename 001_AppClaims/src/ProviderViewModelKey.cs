@@ -1,0 +1,8 @@
+namespace App.Claims
+{
+    internal static class ProviderViewModelKey
+    {
+        public const string ClaimTreatments = "ClaimTreatments";
+        public const string HintViewModel = "HintViewModel";
+    }
+}
