@@ -7,5 +7,7 @@ namespace App.Claims
     {
         TwentyFourHour = 0,
         TwelveHour = 1,
+        Short = TwentyFourHour,
+        Long = TwelveHour,
     }
 }
