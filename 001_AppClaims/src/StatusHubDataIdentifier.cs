@@ -1,0 +1,7 @@
+namespace App.Claims
+{
+    internal static class StatusHubDataIdentifier
+    {
+        public const string AppInstallTag = "appInstallTag";
+    }
+}
