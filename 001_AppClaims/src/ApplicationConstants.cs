@@ -4,7 +4,8 @@ namespace App.Claims
     {
         internal static class PinningParameters
         {
-            public const string PinningDictionaryInvalidMessage = "No pinning entry for host ";
+            public const string PinningDictionaryInvalidMessage = "No pinning keys are set for host ";
+
             public const string PinningDictionaryInvalidMessage2 = ".";
         }
     }

@@ -2,6 +2,6 @@ namespace App.Claims
 {
     internal static class DatePrefKeyConstants
     {
-        public const string CreditCardcountdownExpires = "CreditCardCountdownExpires";
+        public const string CreditCardcountdownExpires = "CreditCardcountdownExpires";
     }
 }

@@ -2,6 +2,7 @@ namespace App.Claims
 {
     internal static class ScreenNames
     {
-        public const string Logout = "Logout";
+        // Signing out ends on the signed-out start screen, MainActivity's "onboarding" route.
+        public const string Logout = "onboarding";
     }
 }

@@ -2,6 +2,7 @@ namespace App.Claims
 {
     internal static class StaticRoutes
     {
-        public const string HomeContactRoute = "HomeContact";
+        // The route MainActivity opens the nearest centre's contact page for.
+        public const string HomeContactRoute = "nearest-centre";
     }
 }

@@ -2,6 +2,6 @@ namespace App.Claims
 {
     internal static class StorageKey
     {
-        public const string HasFlowFromPinChangeSuccessfully = "HasFlowFromPinChangeSuccessfully";
+        public const string HasFlowFromPinChangeSuccessfully = "pin.hasFlowFromPinChangeSuccessfully";
     }
 }
