@@ -2,7 +2,7 @@ namespace App.Claims
 {
     internal static class AppRoutes
     {
-        public const string BlueKeyEntry = "BlueKeyEntry";
+        public const string BlueKeyEntry = "onboarding";
         public const string BlueKeyRegisterPolicyFor = "BlueKeyRegisterPolicyFor";
     }
 }

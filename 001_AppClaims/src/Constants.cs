@@ -12,12 +12,12 @@ namespace App.Claims
         public const string ClaimCoPaymentCacheKey = "ClaimCoPayment";
         public const string ClaimModalityDataCacheKey = "ClaimModalityData";
         public const string ConfigurationListDelimiter = ", ";
-        public const string CurrentPageLoginLocator = "Login";
+        public const string CurrentPageLoginLocator = "onboarding";
         public const string EmailRegex = @"[^@\s]+@[^@\s]+\.[^@\s]+([^@\s\.])";
         public const string IndianFormattedCultureString = "en-IN";
         public const string MemberHashKey = "MemberHash";
         public const string MyBravavelClaimContactNumberPreference = "MyBravavelClaimContactNumberPreference";
-        public const string MyDetailsContactDetailScreen = "MyDetailsContactDetailScreen";
+        public const string MyDetailsContactDetailScreen = "contact-details";
         public const string NonBreakingSpace = "\u00A0";
         public const string NotificationActionResumeApp = "NotificationActionResumeApp";
         public const string NotificationCategoryId = "NotificationCategoryId";

@@ -2,6 +2,6 @@ namespace App.Claims
 {
     internal static class FindDoctorApiConstants
     {
-        public const string ProviderFinder = "ProviderFinder";
+        public const string ProviderFinder = "provider-map";
     }
 }

@@ -2,7 +2,7 @@ namespace App.Claims
 {
     internal static class HomePageNavigationPaths
     {
-        public const string PaymentManageDirectDebitFullPageLinkPath = "PaymentManageDirectDebitFullPageLinkPath";
-        public const string PaymentsFullPageLinkPath = "PaymentsFullPageLinkPath";
+        public const string PaymentManageDirectDebitFullPageLinkPath = "direct-debit";
+        public const string PaymentsFullPageLinkPath = "payment-option";
     }
 }

@@ -4,11 +4,11 @@ namespace App.Claims
     {
         public const string ClaimFailed = "ClaimFailed";
         public const string ClaimSuccessful = "ClaimSuccessful";
-        public const string CreditCardInput = "CreditCardInput";
+        public const string CreditCardInput = "credit-card-input";
         public const string FlextrasCategoryServicePage = "FlextrasCategoryServicePage";
-        public const string FlextrasServicePage = "FlextrasServicePage";
-        public const string HomeViewModel = "HomeViewModel";
+        public const string FlextrasServicePage = "service-detail";
+        public const string HomeViewModel = "home";
         public const string OshcClaimPage = "OshcClaimPage";
-        public const string PdfPreview = "PdfPreview";
+        public const string PdfPreview = "pdf-viewer";
     }
 }

@@ -2,7 +2,7 @@ namespace App.Claims
 {
     internal static class NavigationTokens
     {
-        public const string ContactBrandErrorView = "ContactBrandErrorView";
-        public const string LoginView = "LoginView";
+        public const string ContactBrandErrorView = "contact-support";
+        public const string LoginView = "onboarding";
     }
 }

@@ -3,7 +3,7 @@ namespace App.Claims
     internal static class PageId
     {
         public const string MyHealth = "MyHealth";
-        public const string Policy = "Policy";
+        public const string Policy = "policy";
         public const string SettingsContactMyHealthManagePageId = "SettingsContactMyHealthManagePage";
     }
 }

@@ -2,6 +2,6 @@ namespace App.Claims
 {
     internal static class PageIdentifierConstants
     {
-        public const string ContactScreen = "ContactScreen";
+        public const string ContactScreen = "nearest-centre";
     }
 }

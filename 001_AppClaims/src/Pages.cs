@@ -3,6 +3,6 @@ namespace App.Claims
     internal static class Pages
     {
         public const string AutonomousModel = "AutonomousModel";
-        public const string Contact = "Contact";
+        public const string Contact = "contact-support";
     }
 }

@@ -2,8 +2,8 @@ namespace App.Claims
 {
     internal static class Routes
     {
-        public const string ChangeChatRoute = "ChangeChatRoute";
-        public const string IntroPage = "IntroPage";
-        public const string MénūPage = "MenuPage";
+        public const string ChangeChatRoute = "chat";
+        public const string IntroPage = "onboarding";
+        public const string MénūPage = "home";
     }
 }

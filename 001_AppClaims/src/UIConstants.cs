@@ -3,7 +3,7 @@ namespace App.Claims
     internal static class UIConstants
     {
         public const string Extras = "Extras";
-        public const string HomeKey = "Home";
+        public const string HomeKey = "home";
         public const string MybHomeFragmentKey = "MybHomeFragment";
         public const string PendingClaimsCount = "0";
     }
