@@ -1,7 +1,8 @@
 namespace App.Claims
 {
     /// <summary>
-    /// Environment choice, in order from Local (1) to Production (6), with Default 0.
+    /// Environment choice, in order from Local (1) to Production (6), with Default 0; then the kinds
+    /// a configuration value can have (String to Json), which RedirectionService checks pushed values by.
     /// </summary>
     internal enum ConfigurationMode
     {
