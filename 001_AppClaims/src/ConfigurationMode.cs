@@ -1,7 +1,8 @@
 namespace App.Claims
 {
     /// <summary>
-    /// Environment choice, in order from Local (1) to Production (6), with Default 0.
+    /// Environment choice, in order from Local (1) to Production (6), with Default 0; then the kinds
+    /// a configuration value can have (String to Json), which RedirectionService checks pushed values by.
     /// </summary>
     internal enum ConfigurationMode
     {
@@ -12,5 +13,11 @@ namespace App.Claims
         Staging = 4,
         PreProduction = 5,
         Production = 6,
+        String = 7,
+        Uri = 8,
+        Long = 9,
+        Int = 10,
+        Enum = 11,
+        Json = 12,
     }
 }
