@@ -114,6 +114,7 @@ namespace Android.OS
     {
         private readonly Looper looper;
         private readonly Action<Message> callback;
+        private readonly HashSet<Message> pending = new HashSet<Message>();
 
         public Handler() : this(Looper.MyLooper() ?? Looper.MainLooper) { }
 
@@ -131,29 +132,53 @@ namespace Android.OS
 
         public bool Post(Java.Lang.IRunnable runnable) { looper.Post(runnable.Run); return true; }
 
-        public bool PostDelayed(Action action, long delayMillis) { looper.PostDelayed(action, delayMillis, action); return true; }
+        public bool PostDelayed(Action action, long delayMillis) { looper.PostDelayed(action, delayMillis, (this, (object)action)); return true; }
 
-        public bool PostDelayed(Java.Lang.IRunnable runnable, long delayMillis) { looper.PostDelayed(runnable.Run, delayMillis, runnable); return true; }
+        public bool PostDelayed(Java.Lang.IRunnable runnable, long delayMillis) { looper.PostDelayed(runnable.Run, delayMillis, (this, (object)runnable)); return true; }
 
         public bool SendEmptyMessage(int what) => SendMessage(new Message { What = what });
 
-        public bool SendMessage(Message message) { looper.PostDelayed(() => Dispatch(message), 0, this); return true; }
+        public bool SendMessage(Message message) => SendMessageDelayed(message, 0);
 
-        public bool SendMessageDelayed(Message message, long delayMillis) { looper.PostDelayed(() => Dispatch(message), delayMillis, this); return true; }
+        public bool SendMessageDelayed(Message message, long delayMillis)
+        {
+            message.Target = this;
+            lock (pending) pending.Add(message);
+            looper.PostDelayed(() => Dispatch(message), delayMillis, (this, (object)message));
+            return true;
+        }
 
         public Message ObtainMessage(int what) => new Message { What = what, Target = this };
 
-        public void RemoveCallbacks(Action action) => looper.RemoveDelayed((w, t) => Equals(t, action));
+        public void RemoveCallbacks(Action action) => looper.RemoveDelayed((w, t) => Mine(t, out var o) && Equals(o, action));
 
-        public void RemoveCallbacks(Java.Lang.IRunnable runnable) => looper.RemoveDelayed((w, t) => ReferenceEquals(t, runnable));
+        public void RemoveCallbacks(Java.Lang.IRunnable runnable) => looper.RemoveDelayed((w, t) => Mine(t, out var o) && ReferenceEquals(o, runnable));
 
-        public void RemoveCallbacksAndMessages(Java.Lang.Object token) => looper.RemoveDelayed((w, t) => true);
+        public void RemoveCallbacksAndMessages(Java.Lang.Object token)
+        {
+            lock (pending) pending.RemoveWhere(m => token == null || m.Obj == token);
+            looper.RemoveDelayed((w, t) => Mine(t, out var o) && (token == null || o is Message m && m.Obj == token));
+        }
 
-        public void RemoveMessages(int what) => looper.RemoveDelayed((w, t) => ReferenceEquals(t, this));
+        public void RemoveMessages(int what)
+        {
+            lock (pending) pending.RemoveWhere(m => m.What == what);
+            looper.RemoveDelayed((w, t) => Mine(t, out var o) && o is Message m && m.What == what);
+        }
 
         public virtual void HandleMessage(Message msg) => callback?.Invoke(msg);
 
-        private void Dispatch(Message message) => HandleMessage(message);
+        private bool Mine(object token, out object item)
+        {
+            item = token is ValueTuple<Handler, object> pair && pair.Item1 == this ? pair.Item2 : null;
+            return item != null;
+        }
+
+        private void Dispatch(Message message)
+        {
+            lock (pending) if (!pending.Remove(message)) return;
+            HandleMessage(message);
+        }
     }
 
     public sealed partial class Message : Java.Lang.Object

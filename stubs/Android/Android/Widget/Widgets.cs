@@ -148,10 +148,10 @@ namespace Android.Widget
         protected ImageView(IntPtr handle, Android.Runtime.JniHandleOwnership transfer) : base(handle, transfer) { }
 
         public Drawable Drawable { get; private set; }
-        public ScaleType ScaleType { get; set; }
+        private ScaleType scaleType;
         public virtual Android.Graphics.ColorFilter ColorFilter { get; set; }
-        public virtual void SetScaleType(ScaleType scaleType) => ScaleType = scaleType;
-        public virtual ScaleType GetScaleType() => ScaleType;
+        public virtual void SetScaleType(ScaleType scaleType) => this.scaleType = scaleType;
+        public virtual ScaleType GetScaleType() => scaleType;
         public virtual void SetAdjustViewBounds(bool adjustViewBounds) => AdjustViewBounds = adjustViewBounds;
         public virtual void SetColorFilter(Android.Graphics.ColorFilter cf) => ColorFilter = cf;
         public Android.Content.Res.ColorStateList ImageTintList { get; set; }
@@ -159,23 +159,23 @@ namespace Android.Widget
         public int ImageResourceId { get; private set; }
         public virtual void SetImageResource(int resId) { ImageResourceId = resId; Drawable = resId == 0 ? null : new ColorDrawable { ResourceId = resId }; }
         public virtual void SetImageDrawable(Drawable drawable) { Drawable = drawable; ImageResourceId = drawable?.ResourceId ?? 0; }
-        public virtual void SetImageBitmap(Android.Graphics.Bitmap bitmap) => Drawable = new BitmapDrawable();
+        public virtual void SetImageBitmap(Android.Graphics.Bitmap bitmap) => Drawable = new BitmapDrawable(null, bitmap);
         public void SetImageURI(Android.Net.Uri uri) => Drawable = new BitmapDrawable();
         public void SetColorFilter(Android.Graphics.Color color) { }
         public void SetColorFilter(Android.Graphics.Color color, Android.Graphics.PorterDuffMode mode) { }
         public void ClearColorFilter() { }
-    }
 
-    public enum ScaleType
-    {
-        Matrix = 0,
-        FitXy = 1,
-        FitStart = 2,
-        FitCenter = 3,
-        FitEnd = 4,
-        Center = 5,
-        CenterCrop = 6,
-        CenterInside = 7,
+        public enum ScaleType
+        {
+            Matrix = 0,
+            FitXy = 1,
+            FitStart = 2,
+            FitCenter = 3,
+            FitEnd = 4,
+            Center = 5,
+            CenterCrop = 6,
+            CenterInside = 7,
+        }
     }
 
     public partial class ImageButton : ImageView

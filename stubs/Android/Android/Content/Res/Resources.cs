@@ -52,7 +52,12 @@ namespace Android.Content.Res
 
         public ColorStateList GetColorStateList(int id, Theme theme) => ColorStateList.ValueOf(GetColor(id, theme));
 
-        public Android.Graphics.Drawables.Drawable GetDrawable(int id, Theme theme) => new Android.Graphics.Drawables.ColorDrawable { ResourceId = id };
+        public Android.Graphics.Drawables.Drawable GetDrawable(int id, Theme theme)
+        {
+            var file = global::System.IO.Path.Combine(ResourceTable.ResourceFolder ?? string.Empty, "drawable", ResourceTable.NameOf(id) + ".xml");
+            if (global::System.IO.File.Exists(file) && global::System.Xml.Linq.XDocument.Load(file).Root?.Name.LocalName == "rotate") return new Android.Graphics.Drawables.RotateDrawable { ResourceId = id };
+            return new Android.Graphics.Drawables.ColorDrawable { ResourceId = id };
+        }
 
         public Android.Graphics.Drawables.Drawable GetDrawable(int id) => GetDrawable(id, null);
 
