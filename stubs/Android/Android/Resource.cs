@@ -45,6 +45,13 @@ namespace Android
 
         public sealed partial class Drawable
         {
+            public const int ProgressHorizontal = 17301612;
+        }
+
+        public sealed partial class Transition
+        {
+            public const int NoTransition = 0x010f0000;
+            public const int Move = 0x010f0001;
         }
 
         public sealed partial class Integer
@@ -62,12 +69,15 @@ namespace Android
 
         public sealed partial class Style
         {
+            public const int WidgetProgressBarHorizontal = 0x01030078;
         }
 
         public sealed partial class Animation
         {
             public const int FadeIn = 0x010a0000;
             public const int FadeOut = 0x010a0001;
+            public const int SlideInLeft = 0x010a0002;
+            public const int SlideOutRight = 0x010a0003;
         }
     }
 }

@@ -136,6 +136,8 @@ namespace AndroidX.AppCompat.Widget
         public void SetNavigationOnClickListener(View.IOnClickListener listener) => NavigationButton.SetOnClickListener(listener);
         public void InflateMenu(int resId) { }
         public void SetContentInsetsAbsolute(int contentInsetLeft, int contentInsetRight) { }
+        public bool Collapsible { get; private set; }
+        public void SetCollapsible(bool collapsible) => Collapsible = collapsible;
 
         public partial class NavigationClickEventArgs : EventArgs
         {
@@ -253,6 +255,7 @@ namespace AndroidX.AppCompat.Widget
 
         internal Context Context { get; }
         public IMenu Menu { get; } = new Android.Views.Menu();
+        public MenuInflater MenuInflater => new MenuInflater(Context);
         public event EventHandler<MenuItemClickEventArgs> MenuItemClick;
         public void SetOnMenuItemClickListener(IOnMenuItemClickListener l) => listener = l;
         public void Inflate(int menuRes) { }

@@ -53,7 +53,7 @@ namespace AndroidX.Fragment.App
         public bool IsInLayout => false;
         public bool RetainInstance { get; set; }
         public bool UserVisibleHint { get; set; } = true;
-        public bool HasOptionsMenu { get; private set; }
+        public bool HasOptionsMenu { get; set; }
         public Fragment TargetFragment { get; private set; }
         public int TargetRequestCode { get; private set; }
         public Android.Content.Res.Resources Resources => RequireContext().Resources;

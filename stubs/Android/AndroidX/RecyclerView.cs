@@ -28,7 +28,7 @@ namespace AndroidX.RecyclerView.Widget
         public RecyclerView(Context context, IAttributeSet attrs, int defStyle) : base(context, attrs) { }
         protected RecyclerView(IntPtr handle, Android.Runtime.JniHandleOwnership transfer) : base(handle, transfer) { }
 
-        public bool HasFixedSize { get; private set; }
+        public bool HasFixedSize { get; set; }
         public bool NestedScrollingEnabled { get; set; } = true;
         public ItemAnimator GetItemAnimator() => itemAnimator;
         private ItemAnimator itemAnimator;
@@ -203,6 +203,14 @@ namespace AndroidX.RecyclerView.Widget
             public virtual bool CanScrollHorizontally() => false;
             public virtual void ScrollToPosition(int position) { }
             public int GetPosition(View view) => RecyclerView?.GetChildAdapterPosition(view) ?? NoPosition;
+            public virtual Android.OS.IParcelable OnSaveInstanceState() => new SavedState(this);
+            public virtual void OnRestoreInstanceState(Android.OS.IParcelable state) { if (state is SavedState saved) ScrollToPosition(saved.Position); }
+
+            private sealed class SavedState : Java.Lang.Object, Android.OS.IParcelable
+            {
+                public SavedState(LayoutManager manager) { Position = manager is LinearLayoutManager linear ? linear.FindFirstVisibleItemPosition() : 0; }
+                public int Position { get; }
+            }
         }
 
         public abstract partial class ItemDecoration : Java.Lang.Object
@@ -237,6 +245,7 @@ namespace AndroidX.RecyclerView.Widget
         public abstract partial class ItemAnimator : Java.Lang.Object
         {
             public bool SupportsChangeAnimations { get; set; }
+            public bool IsRunning => false;
             public long ChangeDuration { get; set; }
         }
 

@@ -71,6 +71,7 @@ namespace Google.Android.Material.TextField
         public TextInputEditText(Context context, IAttributeSet attrs) : base(context, attrs) { }
         public TextInputEditText(Context context, IAttributeSet attrs, int defStyleAttr) : base(context, attrs) { }
         protected TextInputEditText(IntPtr handle, JniHandleOwnership transfer) : base(handle, transfer) { }
+        public global::Android.Content.Res.ColorStateList SupportBackgroundTintList { get => BackgroundTintList; set => BackgroundTintList = value; }
     }
 }
 

@@ -7,6 +7,7 @@ namespace Java.Lang
 {
     public partial interface ICharSequence : IJavaObject
     {
+        char CharAt(int index) => ToString()[index];
     }
 
     public partial interface IRunnable : IJavaObject

@@ -122,6 +122,18 @@ namespace Java.Lang
         public static implicit operator Object(double value) => new Double(value);
 
         public static implicit operator Object(Object[] value) => value == null ? null : new Boxed<Object[]>(value);
+
+        public static explicit operator int(Object value) => (int)Number(value);
+
+        public static explicit operator long(Object value) => (long)Number(value);
+
+        public static explicit operator float(Object value) => (float)Number(value);
+
+        public static explicit operator double(Object value) => Number(value);
+
+        public static explicit operator bool(Object value) => bool.Parse(value.ToString());
+
+        private static double Number(Object value) => double.Parse(value.ToString(), global::System.Globalization.CultureInfo.InvariantCulture);
     }
 
     [Register("java/lang/Throwable", DoNotGenerateAcw = true)]

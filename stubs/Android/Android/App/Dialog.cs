@@ -231,6 +231,7 @@ namespace Android.App
 
         protected AlertDialog(Context context) : base(context) { }
         protected AlertDialog(Context context, int themeResId) : base(context, themeResId) { }
+        protected AlertDialog(IntPtr handle, Android.Runtime.JniHandleOwnership transfer) : base(handle, transfer) { }
 
         internal sealed class Parts
         {
@@ -332,6 +333,11 @@ namespace Android.App
 
         public DatePickerDialog(Context context, IOnDateSetListener listener, int year, int month, int dayOfMonth)
             : this(context, (s, e) => listener?.OnDateSet(((DatePickerDialog)s).DatePicker, e.Year, e.Month, e.DayOfMonth), year, month, dayOfMonth) { }
+
+        public DatePickerDialog(Context context, int themeResId, IOnDateSetListener listener, int year, int monthOfYear, int dayOfMonth)
+            : this(context, listener, year, monthOfYear, dayOfMonth) { }
+
+        protected DatePickerDialog(IntPtr handle, Android.Runtime.JniHandleOwnership transfer) : base(handle, transfer) { }
 
         public partial interface IOnDateSetListener : Android.Runtime.IJavaObject
         {

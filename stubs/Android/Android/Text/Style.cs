@@ -10,6 +10,7 @@ namespace Android.Text
     {
         public TextPaint() { }
         public TextPaint(PaintFlags flags) : base(flags) { }
+        public TextPaint(Paint p) : base(p) { }
         public int LinkColor { get; set; }
         public bool UnderlineText { get; set; }
         public Color BgColor { get; set; }
@@ -21,6 +22,8 @@ namespace Android.Text.Style
 {
     public abstract partial class CharacterStyle : Java.Lang.Object
     {
+        protected CharacterStyle() { }
+        protected CharacterStyle(IntPtr handle, Android.Runtime.JniHandleOwnership transfer) : base(handle, transfer) { }
         public virtual void UpdateDrawState(TextPaint tp) { }
     }
 
@@ -31,6 +34,8 @@ namespace Android.Text.Style
 
     public abstract partial class ClickableSpan : CharacterStyle
     {
+        protected ClickableSpan() { }
+        protected ClickableSpan(IntPtr handle, Android.Runtime.JniHandleOwnership transfer) : base(handle, transfer) { }
         public abstract void OnClick(View widget);
     }
 
@@ -177,6 +182,8 @@ namespace Android.Views
     public abstract partial class ViewOutlineProvider : Java.Lang.Object
     {
         public static readonly ViewOutlineProvider Background = new None();
+        protected ViewOutlineProvider() { }
+        protected ViewOutlineProvider(IntPtr handle, Android.Runtime.JniHandleOwnership transfer) : base(handle, transfer) { }
         public abstract void GetOutline(View view, Android.Graphics.Outline outline);
 
         private sealed class None : ViewOutlineProvider
@@ -219,6 +226,9 @@ namespace Android.Graphics
         public void SetRoundRect(int left, int top, int right, int bottom, float radius) { }
         public void SetRect(int left, int top, int right, int bottom) { }
         public void SetOval(int left, int top, int right, int bottom) { }
+        public void SetPath(Path path) { }
+        public void SetConvexPath(Path convexPath) { }
+        public void Offset(int dx, int dy) { }
     }
 }
 

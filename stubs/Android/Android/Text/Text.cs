@@ -53,8 +53,15 @@ namespace Android.Text
     {
     }
 
-    public partial class SpannableString : Java.Lang.Object, ISpanned
+    public partial interface ISpannable : ISpanned
     {
+    }
+
+    public partial class SpannableString : Java.Lang.Object, ISpannable
+    {
+        public static SpannableString ValueOf(Java.Lang.ICharSequence source) => source as SpannableString ?? new SpannableString(source);
+        public static SpannableString ValueOf(string source) => new SpannableString(source);
+
         private readonly string text;
         private readonly List<(Java.Lang.Object Span, int Start, int End)> spans = new List<(Java.Lang.Object, int, int)>();
 
@@ -135,12 +142,21 @@ namespace Android.Text
         public static string HtmlEncode(string s) => System.Net.WebUtility.HtmlEncode(s);
         public static bool IsDigitsOnly(string str) => str != null && System.Linq.Enumerable.All(str, char.IsDigit);
 
-        public enum TruncateAt
+        /// <summary>Cuts the end of <paramref name="text"/> and adds an ellipsis until the paint measures it within <paramref name="avail"/>.</summary>
+        public static string Ellipsize(string text, TextPaint p, float avail, TruncateAt where)
         {
-            Start = 0,
-            Middle = 1,
-            End = 2,
-            Marquee = 3,
+            if (text == null || p.MeasureText(text) <= avail) return text;
+            var cut = text;
+            while (cut.Length > 0 && p.MeasureText(cut + "\u2026") > avail) cut = cut.Substring(0, cut.Length - 1);
+            return cut + "\u2026";
+        }
+
+        public sealed partial class TruncateAt : Java.Lang.Object
+        {
+            public static readonly TruncateAt Start = new TruncateAt();
+            public static readonly TruncateAt Middle = new TruncateAt();
+            public static readonly TruncateAt End = new TruncateAt();
+            public static readonly TruncateAt Marquee = new TruncateAt();
         }
     }
 

@@ -25,6 +25,7 @@ namespace Android.Views
         IMenuItem FindItem(int id);
         IMenuItem Add(int groupId, int itemId, int order, string title);
         IMenuItem Add(string title);
+        IMenuItem Add(int titleRes) => Add(Android.App.Application.Context?.GetString(titleRes));
         void Clear();
         void RemoveItem(int id);
     }

@@ -223,6 +223,14 @@ namespace Android.Animation
 
     public partial class LayoutTransition : Java.Lang.Object
     {
+        private readonly System.Collections.Generic.Dictionary<LayoutTransitionType, Animator> animators = new System.Collections.Generic.Dictionary<LayoutTransitionType, Animator>();
+        public bool AnimateParentHierarchy { get; private set; } = true;
+        public Animator GetAnimator(LayoutTransitionType transitionType) => animators.TryGetValue(transitionType, out var a) ? a : null;
+        public void SetAnimator(LayoutTransitionType transitionType, Animator animator) => animators[transitionType] = animator;
+        public void SetAnimateParentHierarchy(bool animateParentHierarchy) => AnimateParentHierarchy = animateParentHierarchy;
+        public void SetInterpolator(LayoutTransitionType transitionType, ITimeInterpolator interpolator) { }
+        public void HideChild(Android.Views.ViewGroup parent, Android.Views.View child, Android.Views.ViewStates newVisibility) { }
+        public void ShowChild(Android.Views.ViewGroup parent, Android.Views.View child, Android.Views.ViewStates oldVisibility) { }
         public void EnableTransitionType(LayoutTransitionType transitionType) { }
         public void DisableTransitionType(LayoutTransitionType transitionType) { }
         public void SetDuration(long duration) { }
@@ -298,6 +306,8 @@ namespace Android.Animation
 
     public partial class AnimatorListenerAdapter : Java.Lang.Object, Animator.IAnimatorListener
     {
+        public AnimatorListenerAdapter() { }
+        protected AnimatorListenerAdapter(IntPtr javaReference, Android.Runtime.JniHandleOwnership transfer) : base(javaReference, transfer) { }
         public virtual void OnAnimationCancel(Animator animation) { }
         public virtual void OnAnimationEnd(Animator animation) { }
         public virtual void OnAnimationRepeat(Animator animation) { }
@@ -308,6 +318,7 @@ namespace Android.Animation
     {
         private float[] floats = new float[0];
         private int[] ints = new int[0];
+        public const int Infinite = -1;
         public Java.Lang.Object AnimatedValue { get; private set; }
         public int RepeatCount { get; set; }
         public ValueAnimatorRepeatMode RepeatMode { get; set; }

@@ -24,6 +24,17 @@ namespace Android.Views
         NoHideDescendants = 4,
     }
 
+    public enum TextAlignment
+    {
+        Inherit = 0,
+        Gravity = 1,
+        TextStart = 2,
+        TextEnd = 3,
+        Center = 4,
+        ViewStart = 5,
+        ViewEnd = 6,
+    }
+
     public enum GravityFlags
     {
         NoGravity = 0,
@@ -43,6 +54,7 @@ namespace Android.Views
 
     public partial interface IViewParent : Android.Runtime.IJavaObject
     {
+        IViewParent Parent => (this as View)?.Parent;
     }
 
     public partial class View
@@ -119,6 +131,10 @@ namespace Android.Views
         public Drawable Background { get; set; }
         public Android.Content.Res.ColorStateList BackgroundTintList { get; set; }
         public Drawable Foreground { get; set; }
+        public GravityFlags ForegroundGravity { get; set; }
+        public void SetForegroundGravity(GravityFlags gravity) => ForegroundGravity = gravity;
+        public TextAlignment TextAlignment { get; set; }
+        public bool VerticalScrollBarEnabled { get; set; } = true;
         public string TransitionName { get; set; }
         public virtual ViewGroup.LayoutParams LayoutParameters { get; set; }
         public IViewParent Parent { get; internal set; }
@@ -252,6 +268,8 @@ namespace Android.Views
         public void Invalidate() { }
 
         public void PostInvalidate() { }
+
+        public void PostInvalidateOnAnimation() { }
 
         public bool GetLocalVisibleRect(Android.Graphics.Rect r) { r.Set(0, 0, Width, Height); return IsShown; }
 
@@ -488,6 +506,10 @@ namespace Android.Views
         Move = 2,
         Cancel = 3,
         Outside = 4,
+        PointerDown = 5,
+        PointerUp = 6,
+        Pointer2Down = 261,
+        Pointer2Up = 262,
         Mask = 255,
     }
 
@@ -550,6 +572,7 @@ namespace Android.Views
         public ViewPropertyAnimator TranslationX(float value) { view.TranslationX = value; return this; }
         public ViewPropertyAnimator TranslationY(float value) { view.TranslationY = value; return this; }
         public ViewPropertyAnimator TranslationYBy(float value) { view.TranslationY += value; return this; }
+        public ViewPropertyAnimator TranslationXBy(float value) { view.TranslationX += value; return this; }
         public ViewPropertyAnimator ScaleX(float value) { view.ScaleX = value; return this; }
         public ViewPropertyAnimator ScaleY(float value) { view.ScaleY = value; return this; }
         public ViewPropertyAnimator Rotation(float value) { view.Rotation = value; return this; }

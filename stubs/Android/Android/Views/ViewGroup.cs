@@ -35,6 +35,13 @@ namespace Android.Views
         protected virtual void MeasureChild(View child, int parentWidthMeasureSpec, int parentHeightMeasureSpec) { }
 
         public bool ClipChildren { get; set; } = true;
+        public void SetClipChildren(bool clipChildren) => ClipChildren = clipChildren;
+
+        public void OffsetDescendantRectToMyCoords(View descendant, Android.Graphics.Rect rect)
+        {
+            for (var v = descendant; v != null && v != this; v = v.Parent as View)
+                rect.Set(rect.Left + v.Left, rect.Top + v.Top, rect.Right + v.Left, rect.Bottom + v.Top);
+        }
 
         public bool ClipToPadding { get; set; } = true;
 

@@ -19,6 +19,7 @@ namespace Android.Widget
 
     public partial interface IListAdapter : IAdapter
     {
+        int GetItemViewType(int position) => 0;
     }
 
     public partial interface ISpinnerAdapter : IAdapter
@@ -249,8 +250,10 @@ namespace Android.Widget
 
     public partial class PopupMenu : Java.Lang.Object
     {
-        public PopupMenu(Context context, View anchor) { }
+        private readonly Context context;
+        public PopupMenu(Context context, View anchor) { this.context = context; }
         public IMenu Menu { get; } = new Menu();
+        public MenuInflater MenuInflater => new MenuInflater(context);
         public event EventHandler<MenuItemClickEventArgs> MenuItemClick;
         public void Inflate(int menuRes) { }
         public void Show() { }

@@ -10,15 +10,10 @@ using Android.Views;
 
 namespace Android.Widget
 {
-    public enum TextAlignment
+    public enum AutoSizeTextType
     {
-        Inherit = 0,
-        Gravity = 1,
-        TextStart = 2,
-        TextEnd = 3,
-        Center = 4,
-        ViewStart = 5,
-        ViewEnd = 6,
+        None = 0,
+        Uniform = 1,
     }
 
     public partial class TextView : View
@@ -57,17 +52,21 @@ namespace Android.Widget
         public int Lines { get; set; }
         public int LineCount => string.IsNullOrEmpty(text) ? 0 : text.Split('\n').Length;
         public virtual TextUtils.TruncateAt Ellipsize { get; set; }
+        public void SetMinHeight(int minPixels) => MinHeight = minPixels;
+        public int MinHeight { get; set; }
+        public AutoSizeTextType AutoSizeTextType { get; private set; }
+        public void SetAutoSizeTextTypeWithDefaults(AutoSizeTextType autoSizeTextType) => AutoSizeTextType = autoSizeTextType;
+        public void SetAutoSizeTextTypeUniformWithConfiguration(int autoSizeMinTextSize, int autoSizeMaxTextSize, int autoSizeStepGranularity, int unit) => AutoSizeTextType = AutoSizeTextType.Uniform;
         public InputTypes InputType { get; set; }
         public Android.Views.InputMethods.ImeAction ImeOptions { get; set; }
         public Android.Text.Method.IMovementMethod MovementMethod { get; set; }
         public Android.Text.Method.ITransformationMethod TransformationMethod { get; set; }
         public PaintFlags PaintFlags { get; set; }
-        public Paint Paint { get; } = new Paint();
+        public TextPaint Paint { get; } = new TextPaint();
         public bool LinksClickable { get; set; }
         public Android.Graphics.Color CurrentTextColor { get; private set; }
         public Android.Content.Res.ColorStateList TextColors { get; private set; }
         public Android.Content.Res.ColorStateList HintTextColors { get; private set; }
-        public TextAlignment TextAlignment { get; set; }
         public int SelectionStart { get; private set; }
         public int SelectionEnd { get; private set; }
         public int CompoundDrawablePadding { get; set; }

@@ -44,6 +44,7 @@ namespace Android.Widget
         public float WeightSum { get; set; }
         public void SetGravity(GravityFlags gravity) { }
         public void SetHorizontalGravity(GravityFlags gravity) { }
+        public void SetVerticalGravity(GravityFlags gravity) { }
 
         public new partial class LayoutParams : ViewGroup.MarginLayoutParams
         {
@@ -133,6 +134,10 @@ namespace Android.Widget
         public Android.Views.Animations.Animation OutAnimation { get; set; }
         public bool IsFlipping { get; private set; }
         public int FlipInterval { get; set; }
+        public bool AutoStart { get; set; }
+        public void SetFlipInterval(int milliseconds) => FlipInterval = milliseconds;
+        public void SetInAnimation(Context context, int resourceId) => InAnimation = Android.Views.Animations.AnimationUtils.LoadAnimation(context, resourceId);
+        public void SetOutAnimation(Context context, int resourceId) => OutAnimation = Android.Views.Animations.AnimationUtils.LoadAnimation(context, resourceId);
         public void StartFlipping() => IsFlipping = true;
         public void StopFlipping() => IsFlipping = false;
         public void ShowNext() => DisplayedChild = Math.Min(DisplayedChild + 1, ChildCount - 1);
@@ -338,6 +343,8 @@ namespace Android.Widget
         public bool Indeterminate { get; set; }
         public Android.Content.Res.ColorStateList IndeterminateTintList { get; set; }
         public Android.Content.Res.ColorStateList ProgressTintList { get; set; }
+        public Android.Content.Res.ColorStateList ProgressBackgroundTintList { get; set; }
+        public Drawable ProgressDrawable { get; set; }
         public void SetProgress(int progress, bool animate) => Progress = progress;
     }
 
@@ -351,6 +358,7 @@ namespace Android.Widget
         public long MinDate { get; set; }
         public long MaxDate { get; set; }
         public void UpdateDate(int year, int month, int dayOfMonth) { Year = year; Month = month; DayOfMonth = dayOfMonth; }
+        public DateTime DateTime => new DateTime(Year, Month + 1, DayOfMonth);
     }
 
     public enum ToastLength
