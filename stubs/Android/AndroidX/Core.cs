@@ -157,11 +157,18 @@ namespace Android.App
 
     public partial class PendingIntent : Java.Lang.Object
     {
+        private bool broadcast;
         public Intent Intent { get; private set; }
         public static PendingIntent GetActivity(Context context, int requestCode, Intent intent, PendingIntentFlags flags) => new PendingIntent { Intent = intent };
-        public static PendingIntent GetBroadcast(Context context, int requestCode, Intent intent, PendingIntentFlags flags) => new PendingIntent { Intent = intent };
+        public static PendingIntent GetBroadcast(Context context, int requestCode, Intent intent, PendingIntentFlags flags) => new PendingIntent { Intent = intent, broadcast = true };
         public static PendingIntent GetService(Context context, int requestCode, Intent intent, PendingIntentFlags flags) => new PendingIntent { Intent = intent };
-        public void Send() => ActivityThread.StartActivity(Application.Context, Intent, -1, null);
+        public void Send() => Send(Application.Context, Result.Ok, null);
+
+        public void Send(Context context, Result code, Intent intent)
+        {
+            if (broadcast) (context ?? Application.Context).SendBroadcast(Intent);
+            else ActivityThread.StartActivity(Application.Context, Intent, -1, null);
+        }
     }
 
     public enum NotificationImportance
@@ -174,6 +181,53 @@ namespace Android.App
         Max = 5,
     }
 
+    public enum NotificationVisibility
+    {
+        Secret = -1,
+        Private = 0,
+        Public = 1,
+    }
+
+    public enum Importance
+    {
+        Foreground = 100,
+        Visible = 200,
+        Service = 300,
+        Cached = 400,
+        Gone = 1000,
+    }
+
+    public partial class ActivityManager : Java.Lang.Object
+    {
+        /// <summary>The app is in the foreground while one of its activities is shown.</summary>
+        public static void GetMyMemoryState(RunningAppProcessInfo outState) => outState.Importance = ActivityThread.Stack.Count > 0 ? Importance.Foreground : Importance.Cached;
+
+        public partial class RunningAppProcessInfo : Java.Lang.Object
+        {
+            public Importance Importance { get; set; }
+        }
+    }
+
+    public partial class KeyguardManager : Java.Lang.Object
+    {
+        public bool IsKeyguardSecure => true;
+        public Intent CreateConfirmDeviceCredentialIntent(string title, string description) => new Intent("android.app.action.CONFIRM_DEVICE_CREDENTIAL").PutExtra("android.app.extra.TITLE", title).PutExtra("android.app.extra.DESCRIPTION", description);
+    }
+
+    public enum PopBackStackFlags
+    {
+        None = 0,
+        Inclusive = 1,
+    }
+
+    public enum DialogFragmentStyle
+    {
+        Normal = 0,
+        NoTitle = 1,
+        NoFrame = 2,
+        NoInput = 3,
+    }
+
     public partial class NotificationChannel : Java.Lang.Object
     {
         public NotificationChannel(string id, string name, NotificationImportance importance) { Id = id; Name = name; Importance = importance; }
@@ -181,6 +235,14 @@ namespace Android.App
         public string Name { get; }
         public NotificationImportance Importance { get; }
         public string Description { get; set; }
+        public int LightColor { get; set; }
+        public NotificationVisibility LockscreenVisibility { get; set; }
+        public bool CanBypassDnd { get; private set; }
+        public long[] VibrationPattern { get; private set; }
+        public Android.Net.Uri Sound { get; private set; }
+        public void SetBypassDnd(bool bypassDnd) => CanBypassDnd = bypassDnd;
+        public void SetVibrationPattern(long[] vibrationPattern) => VibrationPattern = vibrationPattern;
+        public void SetSound(Android.Net.Uri sound, Android.Media.AudioAttributes audioAttributes) => Sound = sound;
         public void EnableLights(bool lights) { }
         public void EnableVibration(bool vibration) { }
         public void SetShowBadge(bool showBadge) { }

@@ -326,6 +326,8 @@ namespace AndroidX.Biometric
 
         public abstract partial class AuthenticationCallback : Java.Lang.Object
         {
+            protected AuthenticationCallback() { }
+            protected AuthenticationCallback(IntPtr javaReference, Android.Runtime.JniHandleOwnership transfer) : base(javaReference, transfer) { }
             public virtual void OnAuthenticationError(int errorCode, Java.Lang.ICharSequence errString) { }
             public virtual void OnAuthenticationFailed() { }
             public virtual void OnAuthenticationSucceeded(AuthenticationResult result) { }

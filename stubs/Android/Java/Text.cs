@@ -5,6 +5,14 @@ using System.Globalization;
 using System.Text;
 using Android.Runtime;
 
+namespace Android.Text.Format
+{
+    public static partial class DateFormat
+    {
+        public static Java.Text.DateFormat GetDateFormat(Android.Content.Context context) => Java.Text.DateFormat.GetDateInstance(Java.Text.DateFormat.Short);
+    }
+}
+
 namespace Java.Text
 {
     [Register("java/text/DateFormat", DoNotGenerateAcw = true)]

@@ -169,6 +169,8 @@ namespace Android.Content.Res
         public float GetFloat(int index, float defValue) => defValue;
         public bool HasValue(int index) => false;
         public void Recycle() { }
+        public int Length() => 0;
+        public Android.Graphics.Drawables.Drawable GetDrawable(int index) => null;
     }
 }
 
@@ -192,6 +194,7 @@ namespace Android.Content.PM
         SensorLandscape = 6,
         SensorPortrait = 7,
         FullSensor = 10,
+        FullUser = 13,
         Locked = 14,
     }
 

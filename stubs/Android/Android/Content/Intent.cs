@@ -40,6 +40,7 @@ namespace Android.Content
     public partial class Intent : IParcelable
     {
         public const string ActionMain = "android.intent.action.MAIN";
+        public const string ActionLocaleChanged = "android.intent.action.LOCALE_CHANGED";
         public const string ActionView = "android.intent.action.VIEW";
         public const string ActionSend = "android.intent.action.SEND";
         public const string ActionSendto = "android.intent.action.SENDTO";
@@ -143,7 +144,7 @@ namespace Android.Content
 
 namespace Android.Net
 {
-    public abstract partial class Uri : Java.Lang.Object
+    public abstract partial class Uri : Java.Lang.Object, Android.OS.IParcelable
     {
         public static readonly Uri Empty = Parse(string.Empty);
 

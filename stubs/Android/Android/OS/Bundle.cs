@@ -59,6 +59,7 @@ namespace Android.OS
         public double GetDouble(string key) => Read(key, 0d);
         public void PutFloat(string key, float value) => values[key] = value;
         public float GetFloat(string key) => Read(key, 0f);
+        public float GetFloat(string key, float defaultValue) => Read(key, defaultValue);
         public void PutBundle(string key, Bundle value) => values[key] = value;
         public Bundle GetBundle(string key) => Read<Bundle>(key, null);
         public void PutParcelable(string key, IParcelable value) => values[key] = value;

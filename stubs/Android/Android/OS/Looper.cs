@@ -53,6 +53,27 @@ namespace Android.OS
 
         internal static int PendingOperations;
 
+        /// <summary>A looper of its own thread (a HandlerThread's); an error in its work goes to the main thread.</summary>
+        internal static Looper StartThread(string name)
+        {
+            Looper looper = null;
+            var thread = new Thread(() =>
+            {
+                foreach (var work in looper.queue.GetConsumingEnumerable())
+                {
+                    try { work(); }
+                    catch (System.Exception e) { mainLooper?.Post(() => throw e); }
+                }
+            }) { IsBackground = true, Name = name };
+            looper = new Looper(thread);
+            thread.Start();
+            return looper;
+        }
+
+        public void Quit() => queue.CompleteAdding();
+
+        public void QuitSafely() => queue.CompleteAdding();
+
         internal void Post(Action work) => queue.Add(work);
 
         internal void PostDelayed(Action work, long delayMillis, object token)
@@ -181,6 +202,30 @@ namespace Android.OS
         }
     }
 
+    public partial class HandlerThread : Java.Lang.Object
+    {
+        private readonly string name;
+
+        public HandlerThread(string name) { this.name = name; }
+        public Looper Looper { get; private set; }
+        public void Start() => Looper ??= Looper.StartThread(name);
+        public bool Quit() { Looper?.Quit(); return Looper != null; }
+        public bool QuitSafely() => Quit();
+        protected override void Dispose(bool disposing) { if (disposing) Quit(); base.Dispose(disposing); }
+    }
+
+    public static partial class BatteryManager
+    {
+        public const string ExtraLevel = "level";
+        public const string ExtraScale = "scale";
+    }
+
+    public partial class OperationCanceledException : Java.Lang.RuntimeException
+    {
+        public OperationCanceledException() { }
+        public OperationCanceledException(string message) : base(message) { }
+    }
+
     public sealed partial class Message : Java.Lang.Object
     {
         public int What { get; set; }
@@ -194,7 +239,7 @@ namespace Android.OS
 
     public enum BuildVersionCodes
     {
-        Lollipop = 21, LollipopMr1 = 22, M = 23, N = 24, NMr1 = 25, O = 26, OMr1 = 27, P = 28, Q = 29, R = 30, S = 31, SV2 = 32, Tiramisu = 33, UpsideDownCake = 34, VanillaIceCream = 35,
+        JellyBeanMr2 = 18, Lollipop = 21, LollipopMr1 = 22, M = 23, N = 24, NMr1 = 25, O = 26, OMr1 = 27, P = 28, Q = 29, R = 30, S = 31, SV2 = 32, Tiramisu = 33, UpsideDownCake = 34, VanillaIceCream = 35,
     }
 
     public static partial class Build

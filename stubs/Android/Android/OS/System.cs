@@ -293,13 +293,26 @@ namespace Android.Media
         {
             public Builder SetUsage(AudioUsageKind usage) => this;
             public Builder SetContentType(AudioContentType contentType) => this;
+            public Builder SetLegacyStreamType(Stream streamType) => this;
             public AudioAttributes Build() => new AudioAttributes();
         }
     }
 
     public partial class AudioManager : Java.Lang.Object
     {
+        private static int sessions;
         public RingerMode RingerMode => RingerMode.Normal;
+        public int GenerateAudioSessionId() => System.Threading.Interlocked.Increment(ref sessions);
+    }
+
+    public enum Stream
+    {
+        VoiceCall = 0,
+        System = 1,
+        Ring = 2,
+        Music = 3,
+        Alarm = 4,
+        Notification = 5,
     }
 
     public enum RingerMode
@@ -313,6 +326,7 @@ namespace Android.Media
     {
         public static MediaPlayer Create(Context context, int resid) => new MediaPlayer();
         public static MediaPlayer Create(Context context, Android.Net.Uri uri) => new MediaPlayer();
+        public static MediaPlayer Create(Context context, Android.Net.Uri uri, Android.Views.ISurfaceHolder holder, AudioAttributes audioAttributes, int audioSessionId) => new MediaPlayer();
         public void Start() { }
         public void Stop() { }
         public void Release() { }
@@ -441,6 +455,11 @@ namespace Android.Provider
 
         public static partial class Images
         {
+            public static partial class ImageColumns
+            {
+                public const string Id = "_id";
+            }
+
             public static partial class Media
             {
                 public static readonly Android.Net.Uri ExternalContentUri = Android.Net.Uri.Parse("content://media/external/images/media");
@@ -492,6 +511,7 @@ namespace AndroidX.Loader.Content
     {
         public CursorLoader(Context context, Android.Net.Uri uri, string[] projection, string selection, string[] selectionArgs, string sortOrder) { }
         public Android.Database.ICursor LoadInBackground() => new Android.Database.EmptyCursor();
+        public void Reset() { }
     }
 }
 
@@ -514,6 +534,7 @@ namespace Android.Content
             Services[AudioService] = new Android.Media.AudioManager();
             Services[NotificationService] = new Android.App.NotificationManager();
             Services[ConnectivityService] = new Android.Net.ConnectivityManager();
+            Services[KeyguardService] = new Android.App.KeyguardManager();
         }
     }
 }

@@ -25,6 +25,8 @@ namespace Android.Views
 
         public static LayoutInflater From(Context context) => new LayoutInflater(context);
 
+        public static LayoutInflater FromContext(Context context) => From(context);
+
         /// <summary>An inflater whose &lt;fragment&gt; elements become children of <paramref name="owner"/> (a fragment).</summary>
         internal static LayoutInflater ForFragment(Context context, AndroidX.Fragment.App.Fragment owner) => new LayoutInflater(context) { owner = owner };
 

@@ -367,6 +367,7 @@ namespace Android.Animation
     public partial class AnimatorSet : Animator
     {
         public void PlayTogether(params Animator[] items) { }
+        public void PlayTogether(System.Collections.Generic.ICollection<Animator> items) { }
         public void PlaySequentially(params Animator[] items) { }
     }
 }

@@ -52,6 +52,16 @@ namespace Android.Views
         Fill = 119,
     }
 
+    public partial interface ISurfaceHolder : Android.Runtime.IJavaObject
+    {
+    }
+
+    public partial class InflateException : Java.Lang.RuntimeException
+    {
+        public InflateException() { }
+        public InflateException(string message) : base(message) { }
+    }
+
     public partial interface IViewParent : Android.Runtime.IJavaObject
     {
         IViewParent Parent => (this as View)?.Parent;

@@ -147,6 +147,9 @@ namespace Android.Util
             ComplexUnitType.Sp => value * metrics.ScaledDensity,
             _ => value,
         };
+
+        /// <summary>A dimension <paramref name="data"/> holds its unit in the low 4 bits and its whole value above bit 8.</summary>
+        public static int ComplexToDimensionPixelSize(int data, DisplayMetrics metrics) => (int)Math.Round(ApplyDimension((ComplexUnitType)(data & 0xf), data >> 8, metrics));
     }
 
     public enum ComplexUnitType
