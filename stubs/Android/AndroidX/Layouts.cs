@@ -18,6 +18,7 @@ namespace AndroidX.ConstraintLayout.Widget
         public ConstraintLayout(Context context) : base(context) { }
         public ConstraintLayout(Context context, IAttributeSet attrs) : base(context, attrs) { }
         public ConstraintLayout(Context context, IAttributeSet attrs, int defStyleAttr) : base(context, attrs) { }
+        public ConstraintLayout(Context context, IAttributeSet attrs, int defStyleAttr, int defStyleRes) : base(context, attrs) { }
         protected ConstraintLayout(IntPtr handle, Android.Runtime.JniHandleOwnership transfer) : base(handle, transfer) { }
 
         public new partial class LayoutParams : ViewGroup.MarginLayoutParams
@@ -25,6 +26,8 @@ namespace AndroidX.ConstraintLayout.Widget
             public const int ParentId = 0;
             public const int Unset = -1;
             public const int MatchConstraint = 0;
+            public const int Horizontal = 0;
+            public const int Vertical = 1;
 
             public LayoutParams(int width, int height) : base(width, height) { }
             public LayoutParams(ViewGroup.LayoutParams source) : base(source) { }
@@ -52,7 +55,29 @@ namespace AndroidX.ConstraintLayout.Widget
             public int MatchConstraintMaxHeight { get; set; }
             public bool ConstrainedWidth { get; set; }
             public bool ConstrainedHeight { get; set; }
+            public int Orientation { get; set; } = Unset;
+            public float MatchConstraintPercentWidth { get; set; } = 1f;
+            public float MatchConstraintPercentHeight { get; set; } = 1f;
+            public int GoneTopMargin { get; set; }
         }
+    }
+
+    public partial class Barrier : View
+    {
+        public const int Left = 0;
+        public const int Right = 1;
+        public const int Top = 2;
+        public const int Bottom = 3;
+        public const int Start = 5;
+        public const int End = 6;
+
+        private int[] referencedIds = new int[0];
+
+        public Barrier(Context context) : base(context) { }
+        public Barrier(Context context, IAttributeSet attrs) : base(context, attrs) { }
+        public int Type { get; set; }
+        public int[] GetReferencedIds() => referencedIds;
+        public void SetReferencedIds(int[] ids) => referencedIds = ids ?? new int[0];
     }
 
     public partial class Guideline : View
@@ -403,6 +428,10 @@ namespace AndroidX.ViewPager2.Widget
         public bool SaveFromParentEnabled { get; set; } = true;
         public int ScrollState => ScrollStateIdle;
         public void SetPageTransformer(IPageTransformer transformer) { }
+        public int ItemDecorationCount => decorations.Count;
+        public void AddItemDecoration(AndroidX.RecyclerView.Widget.RecyclerView.ItemDecoration decor) => decorations.Add(decor);
+        public void RemoveItemDecoration(AndroidX.RecyclerView.Widget.RecyclerView.ItemDecoration decor) => decorations.Remove(decor);
+        private readonly List<AndroidX.RecyclerView.Widget.RecyclerView.ItemDecoration> decorations = new List<AndroidX.RecyclerView.Widget.RecyclerView.ItemDecoration>();
 
         public AndroidX.RecyclerView.Widget.RecyclerView.Adapter Adapter
         {

@@ -210,3 +210,36 @@ namespace Javax.Crypto.Spec
         internal int KeyLength { get; }
     }
 }
+
+namespace Android.Security.Keystore
+{
+    [Flags]
+    public enum KeyStorePurpose
+    {
+        Encrypt = 1,
+        Decrypt = 2,
+        Sign = 4,
+        Verify = 8,
+    }
+
+    public sealed partial class KeyGenParameterSpec
+    {
+        public KeyStorePurpose Purposes { get; private set; }
+        public string[] BlockModes { get; private set; }
+        public string[] EncryptionPaddings { get; private set; }
+        public bool IsUserAuthenticationRequired { get; private set; }
+        public int UserAuthenticationValidityDurationSeconds { get; private set; }
+
+        public sealed partial class Builder : Java.Lang.Object
+        {
+            private readonly KeyGenParameterSpec spec = new KeyGenParameterSpec();
+
+            public Builder(string keystoreAlias, KeyStorePurpose purposes) { spec.KeystoreAlias = keystoreAlias; spec.Purposes = purposes; }
+            public Builder SetBlockModes(params string[] blockModes) { spec.BlockModes = blockModes; return this; }
+            public Builder SetEncryptionPaddings(params string[] paddings) { spec.EncryptionPaddings = paddings; return this; }
+            public Builder SetUserAuthenticationRequired(bool required) { spec.IsUserAuthenticationRequired = required; return this; }
+            public Builder SetUserAuthenticationValidityDurationSeconds(int seconds) { spec.UserAuthenticationValidityDurationSeconds = seconds; return this; }
+            public KeyGenParameterSpec Build() => spec;
+        }
+    }
+}

@@ -229,7 +229,22 @@ namespace Android.Widget
         }
     }
 
-    public partial class ListView : AdapterView<IListAdapter>
+    public abstract partial class AbsListView : AdapterView<IListAdapter>
+    {
+        protected AbsListView(Context context) : base(context) { }
+        protected AbsListView(Context context, IAttributeSet attrs) : base(context, attrs) { }
+        protected AbsListView(IntPtr handle, Android.Runtime.JniHandleOwnership transfer) : base(handle, transfer) { }
+
+        public new partial class LayoutParams : ViewGroup.LayoutParams
+        {
+            public LayoutParams(int width, int height) : base(width, height) { }
+            public LayoutParams(int width, int height, int viewType) : base(width, height) { ViewType = viewType; }
+            public LayoutParams(ViewGroup.LayoutParams source) : base(source) { }
+            public int ViewType { get; set; }
+        }
+    }
+
+    public partial class ListView : AbsListView
     {
         public ListView(Context context) : base(context) { }
         public ListView(Context context, IAttributeSet attrs) : base(context, attrs) { }
