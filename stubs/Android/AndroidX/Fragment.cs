@@ -143,7 +143,8 @@ namespace AndroidX.Fragment.App
                         OnAttach(Host);
                         OnAttach((Android.App.Activity)Host);
                         Manager.NotifyAttached(this);
-                        Manager.ParentFragment?.OnAttachFragment(this);
+                        if (Manager.ParentFragment != null) Manager.ParentFragment.OnAttachFragment(this);
+                        else Host?.OnAttachFragment(this);
                         OnCreate(null);
                         State = FragmentState.Created;
                         break;

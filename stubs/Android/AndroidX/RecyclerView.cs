@@ -94,15 +94,23 @@ namespace AndroidX.RecyclerView.Widget
             RemoveAllViews();
             if (adapter == null) return;
             int count = adapter.ItemCount;
-            for (int i = 0; i < count; i++)
+            IsComputingLayout = true;
+            try
             {
-                var type = adapter.GetItemViewType(i);
-                var holder = adapter.OnCreateViewHolder(this, type);
-                holder.Bind(this, i, type, adapter.HasStableIds ? adapter.GetItemId(i) : NoPosition);
-                adapter.OnBindViewHolder(holder, i, new List<Java.Lang.Object>());
-                holders.Add(holder);
-                AddView(holder.ItemView);
-                adapter.OnViewAttachedToWindow(holder);
+                for (int i = 0; i < count; i++)
+                {
+                    var type = adapter.GetItemViewType(i);
+                    var holder = adapter.OnCreateViewHolder(this, type);
+                    holder.Bind(this, i, type, adapter.HasStableIds ? adapter.GetItemId(i) : NoPosition);
+                    adapter.OnBindViewHolder(holder, i, new List<Java.Lang.Object>());
+                    holders.Add(holder);
+                    AddView(holder.ItemView);
+                    adapter.OnViewAttachedToWindow(holder);
+                }
+            }
+            finally
+            {
+                IsComputingLayout = false;
             }
 
             foreach (var l in scrollListeners.ToArray()) l.OnScrolled(this, 0, 0);
