@@ -332,6 +332,7 @@ namespace Android.Text
     public partial class StaticLayout : Layout
     {
         public StaticLayout(string source, TextPaint paint, int width, Alignment align, float spacingmult, float spacingadd, bool includepad) : base(source, paint, width) { }
+        public StaticLayout(string source, Android.Graphics.Paint paint, int width, Alignment align, float spacingmult, float spacingadd, bool includepad) : base(source, paint, width) { }
         public StaticLayout(Java.Lang.ICharSequence source, TextPaint paint, int width, Alignment align, float spacingmult, float spacingadd, bool includepad) : base(source?.ToString(), paint, width) { }
 
         public partial class Builder : Java.Lang.Object

@@ -220,12 +220,6 @@ namespace Android.OS
         public const string ExtraScale = "scale";
     }
 
-    public partial class OperationCanceledException : Java.Lang.RuntimeException
-    {
-        public OperationCanceledException() { }
-        public OperationCanceledException(string message) : base(message) { }
-    }
-
     public sealed partial class Message : Java.Lang.Object
     {
         public int What { get; set; }

@@ -55,6 +55,7 @@ namespace Android.Text
 
     public partial interface ISpannable : ISpanned
     {
+        void SetSpan(Java.Lang.Object what, int start, int end, SpanTypes flags);
     }
 
     public partial class SpannableString : Java.Lang.Object, ISpannable

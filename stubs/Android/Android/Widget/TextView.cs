@@ -62,7 +62,7 @@ namespace Android.Widget
         public Android.Text.Method.IMovementMethod MovementMethod { get; set; }
         public Android.Text.Method.ITransformationMethod TransformationMethod { get; set; }
         public PaintFlags PaintFlags { get; set; }
-        public TextPaint Paint { get; } = new TextPaint();
+        public Paint Paint { get; } = new TextPaint();
         public bool LinksClickable { get; set; }
         public Android.Graphics.Color CurrentTextColor { get; private set; }
         public Android.Content.Res.ColorStateList TextColors { get; private set; }
