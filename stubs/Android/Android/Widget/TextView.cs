@@ -54,6 +54,11 @@ namespace Android.Widget
         public virtual TextUtils.TruncateAt Ellipsize { get; set; }
         public void SetMinHeight(int minPixels) => MinHeight = minPixels;
         public int MinHeight { get; set; }
+        public int MaxHeight { get; set; } = int.MaxValue;
+        public int MinWidth { get; set; }
+        public void SetMaxHeight(int maxPixels) => MaxHeight = maxPixels;
+        public bool IsCursorVisible { get; private set; } = true;
+        public void SetCursorVisible(bool visible) => IsCursorVisible = visible;
         public AutoSizeTextType AutoSizeTextType { get; private set; }
         public void SetAutoSizeTextTypeWithDefaults(AutoSizeTextType autoSizeTextType) => AutoSizeTextType = autoSizeTextType;
         public void SetAutoSizeTextTypeUniformWithConfiguration(int autoSizeMinTextSize, int autoSizeMaxTextSize, int autoSizeStepGranularity, int unit) => AutoSizeTextType = AutoSizeTextType.Uniform;
@@ -200,6 +205,7 @@ namespace Android.Widget
         public IListAdapter Adapter { get; set; }
         public int Threshold { get; set; } = 2;
         public int DropDownHeight { get; set; }
+        public int DropDownVerticalOffset { get; set; }
         public int DropDownAnchor { get; set; }
         public void SetAdapter(IListAdapter adapter) => Adapter = adapter;
         public void ShowDropDown() { }

@@ -154,6 +154,7 @@ namespace Android.Widget
 
         public Drawable Drawable { get; private set; }
         private ScaleType scaleType;
+        public Android.Graphics.Matrix ImageMatrix { get; set; } = new Android.Graphics.Matrix();
         public virtual Android.Graphics.ColorFilter ColorFilter { get; set; }
         public virtual void SetScaleType(ScaleType scaleType) => this.scaleType = scaleType;
         public virtual ScaleType GetScaleType() => scaleType;
