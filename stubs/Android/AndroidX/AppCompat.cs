@@ -328,6 +328,13 @@ namespace Android.Text
         }
     }
 
+    public enum BreakStrategy
+    {
+        Simple = 0,
+        HighQuality = 1,
+        Balanced = 2,
+    }
+
     /// <summary>Lines are estimated from the text size (half an em a character); nothing is drawn.</summary>
     public partial class StaticLayout : Layout
     {
@@ -350,6 +357,7 @@ namespace Android.Text
             public Builder SetIncludePad(bool includePad) => this;
             public Builder SetMaxLines(int maxLines) => this;
             public Builder SetEllipsize(TextUtils.TruncateAt ellipsize) => this;
+            public Builder SetBreakStrategy(BreakStrategy breakStrategy) => this;
             public StaticLayout Build() => new StaticLayout(text, paint, width, Alignment.AlignNormal, 1f, 0f, true);
         }
     }

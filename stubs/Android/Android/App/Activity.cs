@@ -272,6 +272,11 @@ namespace Android.App
 
         public virtual void Finish() => ActivityThread.Finish(this);
 
+        public void FinishActivity(int requestCode)
+        {
+            foreach (var a in ActivityThread.Stack.ToList()) if (a.ResultTo == this && a.RequestCode == requestCode) a.Finish();
+        }
+
         public void FinishAffinity() { foreach (var a in ActivityThread.Stack.ToList()) a.Finish(); }
 
         public void FinishAndRemoveTask() => FinishAffinity();

@@ -57,6 +57,7 @@ namespace Android.OS
         public bool GetBoolean(string key, bool defaultValue) => Read(key, defaultValue);
         public void PutDouble(string key, double value) => values[key] = value;
         public double GetDouble(string key) => Read(key, 0d);
+        public double GetDouble(string key, double defaultValue) => Read(key, defaultValue);
         public void PutFloat(string key, float value) => values[key] = value;
         public float GetFloat(string key) => Read(key, 0f);
         public float GetFloat(string key, float defaultValue) => Read(key, defaultValue);

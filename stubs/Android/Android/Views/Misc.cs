@@ -234,6 +234,7 @@ namespace Android.Animation
         public void EnableTransitionType(LayoutTransitionType transitionType) { }
         public void DisableTransitionType(LayoutTransitionType transitionType) { }
         public void SetDuration(long duration) { }
+        public void SetDuration(LayoutTransitionType transitionType, long duration) { }
         public void AddTransitionListener(ITransitionListener listener) { }
         public void RemoveTransitionListener(ITransitionListener listener) { }
 
