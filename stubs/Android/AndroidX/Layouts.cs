@@ -428,10 +428,7 @@ namespace AndroidX.ViewPager2.Widget
         public bool SaveFromParentEnabled { get; set; } = true;
         public int ScrollState => ScrollStateIdle;
         public void SetPageTransformer(IPageTransformer transformer) { }
-        public int ItemDecorationCount => decorations.Count;
-        public void AddItemDecoration(AndroidX.RecyclerView.Widget.RecyclerView.ItemDecoration decor) => decorations.Add(decor);
-        public void RemoveItemDecoration(AndroidX.RecyclerView.Widget.RecyclerView.ItemDecoration decor) => decorations.Remove(decor);
-        private readonly List<AndroidX.RecyclerView.Widget.RecyclerView.ItemDecoration> decorations = new List<AndroidX.RecyclerView.Widget.RecyclerView.ItemDecoration>();
+        public void RemoveItemDecoration(AndroidX.RecyclerView.Widget.RecyclerView.ItemDecoration decor) { }
 
         public AndroidX.RecyclerView.Widget.RecyclerView.Adapter Adapter
         {
