@@ -84,10 +84,12 @@ namespace Android.Views.Animations
         private IAnimationListener listener;
         public void SetAnimationListener(IAnimationListener l) => listener = l;
         public void Cancel() { }
-        public void Reset() { }
+        public void Reset() => HasStarted = false;
+        public bool HasStarted { get; private set; }
 
         internal void RunOn(View view)
         {
+            HasStarted = true;
             listener?.OnAnimationStart(this);
             AnimationStart?.Invoke(this, new AnimationStartEventArgs(this));
             view.Post(() =>
