@@ -181,6 +181,10 @@ namespace AndroidX.RecyclerView.Widget
             protected ViewHolder(IntPtr handle, Android.Runtime.JniHandleOwnership transfer) : base(handle, transfer) { }
 
             public View ItemView { get; }
+
+            /// <summary>Not on Android's holder: the app's holders call it for a view of their row.</summary>
+            public T FindViewById<T>(int id) where T : View => ItemView?.FindViewById<T>(id);
+
             public int ItemViewType { get; private set; }
             public long ItemId { get; private set; } = NoPosition;
             public bool IsRecyclable { get; private set; } = true;
