@@ -1,6 +1,6 @@
 // Stand-in for AndroidX.Core (ContextCompat, ActivityCompat, ViewCompat, WindowInsetsCompat, TextViewCompat,
-// DrawableCompat, ImageViewCompat, ObjectsCompat, notifications, FileProvider, NestedScrollView): thin helpers
-// over the framework stand-in.
+// DrawableCompat, ImageViewCompat, ObjectsCompat, notifications, FileProvider, NestedScrollView) and Android.App's
+// ActivityManager and KeyguardManager: thin helpers over the framework stand-in.
 using System;
 using System.Linq;
 using Android.App;

@@ -1,4 +1,5 @@
-// Stand-in for Mono.Android's java.text bindings (DateFormat, SimpleDateFormat, DecimalFormatSymbols), handed on to
+// Stand-in for Mono.Android's java.text bindings (DateFormat, SimpleDateFormat, DecimalFormatSymbols) and
+// Android.Text.Format.DateFormat, handed on to
 // .NET formatting with the current culture. Java patterns are turned into .NET ones where the two differ (a, E, S).
 using System;
 using System.Globalization;

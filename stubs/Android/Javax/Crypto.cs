@@ -1,4 +1,5 @@
-// Stand-in for Mono.Android's javax.crypto bindings (Cipher, KeyGenerator, SecretKeyFactory and the key specs).
+// Stand-in for Mono.Android's javax.crypto bindings (Cipher, KeyGenerator, SecretKeyFactory and the key specs, with
+// Android.Security.Keystore's KeyGenParameterSpec builder).
 // The crypto work is handed on to System.Security.Cryptography, so data is really encrypted.
 using System;
 using System.Security.Cryptography;

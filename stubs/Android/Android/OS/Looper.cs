@@ -1,4 +1,5 @@
-// Stand-in for Android.OS (Looper, Handler, Build, Bundle's store): one main thread that runs posted work in order.
+// Stand-in for Android.OS (Looper, Handler, HandlerThread, Build, BatteryManager): one main thread that runs posted
+// work in order; a HandlerThread runs its own looper on a thread of its own.
 using System;
 using System.Collections.Concurrent;
 using System.Collections.Generic;
