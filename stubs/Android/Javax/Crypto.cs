@@ -1,4 +1,5 @@
-// Stand-in for Mono.Android's javax.crypto bindings (Cipher, KeyGenerator, SecretKeyFactory and the key specs).
+// Stand-in for Mono.Android's javax.crypto bindings (Cipher, KeyGenerator, SecretKeyFactory and the key specs, with
+// Android.Security.Keystore's KeyGenParameterSpec builder).
 // The crypto work is handed on to System.Security.Cryptography, so data is really encrypted.
 using System;
 using System.Security.Cryptography;
@@ -208,5 +209,38 @@ namespace Javax.Crypto.Spec
         internal byte[] Salt { get; }
         internal int IterationCount { get; }
         internal int KeyLength { get; }
+    }
+}
+
+namespace Android.Security.Keystore
+{
+    [Flags]
+    public enum KeyStorePurpose
+    {
+        Encrypt = 1,
+        Decrypt = 2,
+        Sign = 4,
+        Verify = 8,
+    }
+
+    public sealed partial class KeyGenParameterSpec
+    {
+        public KeyStorePurpose Purposes { get; private set; }
+        public string[] BlockModes { get; private set; }
+        public string[] EncryptionPaddings { get; private set; }
+        public bool IsUserAuthenticationRequired { get; private set; }
+        public int UserAuthenticationValidityDurationSeconds { get; private set; }
+
+        public sealed partial class Builder : Java.Lang.Object
+        {
+            private readonly KeyGenParameterSpec spec = new KeyGenParameterSpec();
+
+            public Builder(string keystoreAlias, KeyStorePurpose purposes) { spec.KeystoreAlias = keystoreAlias; spec.Purposes = purposes; }
+            public Builder SetBlockModes(params string[] blockModes) { spec.BlockModes = blockModes; return this; }
+            public Builder SetEncryptionPaddings(params string[] paddings) { spec.EncryptionPaddings = paddings; return this; }
+            public Builder SetUserAuthenticationRequired(bool required) { spec.IsUserAuthenticationRequired = required; return this; }
+            public Builder SetUserAuthenticationValidityDurationSeconds(int seconds) { spec.UserAuthenticationValidityDurationSeconds = seconds; return this; }
+            public KeyGenParameterSpec Build() => spec;
+        }
     }
 }

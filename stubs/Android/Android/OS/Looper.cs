@@ -1,4 +1,5 @@
-// Stand-in for Android.OS (Looper, Handler, Build, Bundle's store): one main thread that runs posted work in order.
+// Stand-in for Android.OS (Looper, Handler, HandlerThread, Build, BatteryManager): one main thread that runs posted
+// work in order; a HandlerThread runs its own looper on a thread of its own.
 using System;
 using System.Collections.Concurrent;
 using System.Collections.Generic;
@@ -52,6 +53,27 @@ namespace Android.OS
         }
 
         internal static int PendingOperations;
+
+        /// <summary>A looper of its own thread (a HandlerThread's); an error in its work goes to the main thread.</summary>
+        internal static Looper StartThread(string name)
+        {
+            Looper looper = null;
+            var thread = new Thread(() =>
+            {
+                foreach (var work in looper.queue.GetConsumingEnumerable())
+                {
+                    try { work(); }
+                    catch (System.Exception e) { mainLooper?.Post(() => throw e); }
+                }
+            }) { IsBackground = true, Name = name };
+            looper = new Looper(thread);
+            thread.Start();
+            return looper;
+        }
+
+        public void Quit() => queue.CompleteAdding();
+
+        public void QuitSafely() => queue.CompleteAdding();
 
         internal void Post(Action work) => queue.Add(work);
 
@@ -114,6 +136,7 @@ namespace Android.OS
     {
         private readonly Looper looper;
         private readonly Action<Message> callback;
+        private readonly HashSet<Message> pending = new HashSet<Message>();
 
         public Handler() : this(Looper.MyLooper() ?? Looper.MainLooper) { }
 
@@ -131,29 +154,71 @@ namespace Android.OS
 
         public bool Post(Java.Lang.IRunnable runnable) { looper.Post(runnable.Run); return true; }
 
-        public bool PostDelayed(Action action, long delayMillis) { looper.PostDelayed(action, delayMillis, action); return true; }
+        public bool PostDelayed(Action action, long delayMillis) { looper.PostDelayed(action, delayMillis, (this, (object)action)); return true; }
 
-        public bool PostDelayed(Java.Lang.IRunnable runnable, long delayMillis) { looper.PostDelayed(runnable.Run, delayMillis, runnable); return true; }
+        public bool PostDelayed(Java.Lang.IRunnable runnable, long delayMillis) { looper.PostDelayed(runnable.Run, delayMillis, (this, (object)runnable)); return true; }
 
         public bool SendEmptyMessage(int what) => SendMessage(new Message { What = what });
 
-        public bool SendMessage(Message message) { looper.PostDelayed(() => Dispatch(message), 0, this); return true; }
+        public bool SendMessage(Message message) => SendMessageDelayed(message, 0);
 
-        public bool SendMessageDelayed(Message message, long delayMillis) { looper.PostDelayed(() => Dispatch(message), delayMillis, this); return true; }
+        public bool SendMessageDelayed(Message message, long delayMillis)
+        {
+            message.Target = this;
+            lock (pending) pending.Add(message);
+            looper.PostDelayed(() => Dispatch(message), delayMillis, (this, (object)message));
+            return true;
+        }
 
         public Message ObtainMessage(int what) => new Message { What = what, Target = this };
 
-        public void RemoveCallbacks(Action action) => looper.RemoveDelayed((w, t) => Equals(t, action));
+        public void RemoveCallbacks(Action action) => looper.RemoveDelayed((w, t) => Mine(t, out var o) && Equals(o, action));
 
-        public void RemoveCallbacks(Java.Lang.IRunnable runnable) => looper.RemoveDelayed((w, t) => ReferenceEquals(t, runnable));
+        public void RemoveCallbacks(Java.Lang.IRunnable runnable) => looper.RemoveDelayed((w, t) => Mine(t, out var o) && ReferenceEquals(o, runnable));
 
-        public void RemoveCallbacksAndMessages(Java.Lang.Object token) => looper.RemoveDelayed((w, t) => true);
+        public void RemoveCallbacksAndMessages(Java.Lang.Object token)
+        {
+            lock (pending) pending.RemoveWhere(m => token == null || m.Obj == token);
+            looper.RemoveDelayed((w, t) => Mine(t, out var o) && (token == null || o is Message m && m.Obj == token));
+        }
 
-        public void RemoveMessages(int what) => looper.RemoveDelayed((w, t) => ReferenceEquals(t, this));
+        public void RemoveMessages(int what)
+        {
+            lock (pending) pending.RemoveWhere(m => m.What == what);
+            looper.RemoveDelayed((w, t) => Mine(t, out var o) && o is Message m && m.What == what);
+        }
 
         public virtual void HandleMessage(Message msg) => callback?.Invoke(msg);
 
-        private void Dispatch(Message message) => HandleMessage(message);
+        private bool Mine(object token, out object item)
+        {
+            item = token is ValueTuple<Handler, object> pair && pair.Item1 == this ? pair.Item2 : null;
+            return item != null;
+        }
+
+        private void Dispatch(Message message)
+        {
+            lock (pending) if (!pending.Remove(message)) return;
+            HandleMessage(message);
+        }
+    }
+
+    public partial class HandlerThread : Java.Lang.Object
+    {
+        private readonly string name;
+
+        public HandlerThread(string name) { this.name = name; }
+        public Looper Looper { get; private set; }
+        public void Start() => Looper ??= Looper.StartThread(name);
+        public bool Quit() { Looper?.Quit(); return Looper != null; }
+        public bool QuitSafely() => Quit();
+        protected override void Dispose(bool disposing) { if (disposing) Quit(); base.Dispose(disposing); }
+    }
+
+    public static partial class BatteryManager
+    {
+        public const string ExtraLevel = "level";
+        public const string ExtraScale = "scale";
     }
 
     public sealed partial class Message : Java.Lang.Object
@@ -169,7 +234,7 @@ namespace Android.OS
 
     public enum BuildVersionCodes
     {
-        Lollipop = 21, LollipopMr1 = 22, M = 23, N = 24, NMr1 = 25, O = 26, OMr1 = 27, P = 28, Q = 29, R = 30, S = 31, SV2 = 32, Tiramisu = 33, UpsideDownCake = 34, VanillaIceCream = 35,
+        JellyBeanMr2 = 18, Lollipop = 21, LollipopMr1 = 22, M = 23, N = 24, NMr1 = 25, O = 26, OMr1 = 27, P = 28, Q = 29, R = 30, S = 31, SV2 = 32, Tiramisu = 33, UpsideDownCake = 34, VanillaIceCream = 35,
     }
 
     public static partial class Build

@@ -84,10 +84,12 @@ namespace Android.Views.Animations
         private IAnimationListener listener;
         public void SetAnimationListener(IAnimationListener l) => listener = l;
         public void Cancel() { }
-        public void Reset() { }
+        public void Reset() => HasStarted = false;
+        public bool HasStarted { get; private set; }
 
         internal void RunOn(View view)
         {
+            HasStarted = true;
             listener?.OnAnimationStart(this);
             AnimationStart?.Invoke(this, new AnimationStartEventArgs(this));
             view.Post(() =>
@@ -223,9 +225,18 @@ namespace Android.Animation
 
     public partial class LayoutTransition : Java.Lang.Object
     {
+        private readonly System.Collections.Generic.Dictionary<LayoutTransitionType, Animator> animators = new System.Collections.Generic.Dictionary<LayoutTransitionType, Animator>();
+        public bool AnimateParentHierarchy { get; private set; } = true;
+        public Animator GetAnimator(LayoutTransitionType transitionType) => animators.TryGetValue(transitionType, out var a) ? a : null;
+        public void SetAnimator(LayoutTransitionType transitionType, Animator animator) => animators[transitionType] = animator;
+        public void SetAnimateParentHierarchy(bool animateParentHierarchy) => AnimateParentHierarchy = animateParentHierarchy;
+        public void SetInterpolator(LayoutTransitionType transitionType, ITimeInterpolator interpolator) { }
+        public void HideChild(Android.Views.ViewGroup parent, Android.Views.View child, Android.Views.ViewStates newVisibility) { }
+        public void ShowChild(Android.Views.ViewGroup parent, Android.Views.View child, Android.Views.ViewStates oldVisibility) { }
         public void EnableTransitionType(LayoutTransitionType transitionType) { }
         public void DisableTransitionType(LayoutTransitionType transitionType) { }
         public void SetDuration(long duration) { }
+        public void SetDuration(LayoutTransitionType transitionType, long duration) { }
         public void AddTransitionListener(ITransitionListener listener) { }
         public void RemoveTransitionListener(ITransitionListener listener) { }
 
@@ -298,6 +309,8 @@ namespace Android.Animation
 
     public partial class AnimatorListenerAdapter : Java.Lang.Object, Animator.IAnimatorListener
     {
+        public AnimatorListenerAdapter() { }
+        protected AnimatorListenerAdapter(IntPtr javaReference, Android.Runtime.JniHandleOwnership transfer) : base(javaReference, transfer) { }
         public virtual void OnAnimationCancel(Animator animation) { }
         public virtual void OnAnimationEnd(Animator animation) { }
         public virtual void OnAnimationRepeat(Animator animation) { }
@@ -308,6 +321,7 @@ namespace Android.Animation
     {
         private float[] floats = new float[0];
         private int[] ints = new int[0];
+        public const int Infinite = -1;
         public Java.Lang.Object AnimatedValue { get; private set; }
         public int RepeatCount { get; set; }
         public ValueAnimatorRepeatMode RepeatMode { get; set; }
@@ -356,6 +370,7 @@ namespace Android.Animation
     public partial class AnimatorSet : Animator
     {
         public void PlayTogether(params Animator[] items) { }
+        public void PlayTogether(System.Collections.Generic.ICollection<Animator> items) { }
         public void PlaySequentially(params Animator[] items) { }
     }
 }

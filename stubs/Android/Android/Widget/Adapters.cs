@@ -19,6 +19,7 @@ namespace Android.Widget
 
     public partial interface IListAdapter : IAdapter
     {
+        int GetItemViewType(int position) => 0;
     }
 
     public partial interface ISpinnerAdapter : IAdapter
@@ -228,7 +229,22 @@ namespace Android.Widget
         }
     }
 
-    public partial class ListView : AdapterView<IListAdapter>
+    public abstract partial class AbsListView : AdapterView<IListAdapter>
+    {
+        protected AbsListView(Context context) : base(context) { }
+        protected AbsListView(Context context, IAttributeSet attrs) : base(context, attrs) { }
+        protected AbsListView(IntPtr handle, Android.Runtime.JniHandleOwnership transfer) : base(handle, transfer) { }
+
+        public new partial class LayoutParams : ViewGroup.LayoutParams
+        {
+            public LayoutParams(int width, int height) : base(width, height) { }
+            public LayoutParams(int width, int height, int viewType) : base(width, height) { ViewType = viewType; }
+            public LayoutParams(ViewGroup.LayoutParams source) : base(source) { }
+            public int ViewType { get; set; }
+        }
+    }
+
+    public partial class ListView : AbsListView
     {
         public ListView(Context context) : base(context) { }
         public ListView(Context context, IAttributeSet attrs) : base(context, attrs) { }
@@ -249,8 +265,10 @@ namespace Android.Widget
 
     public partial class PopupMenu : Java.Lang.Object
     {
-        public PopupMenu(Context context, View anchor) { }
+        private readonly Context context;
+        public PopupMenu(Context context, View anchor) { this.context = context; }
         public IMenu Menu { get; } = new Menu();
+        public MenuInflater MenuInflater => new MenuInflater(context);
         public event EventHandler<MenuItemClickEventArgs> MenuItemClick;
         public void Inflate(int menuRes) { }
         public void Show() { }
