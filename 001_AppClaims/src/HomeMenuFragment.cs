@@ -108,7 +108,7 @@ namespace App.Claims
             {
                 _navigationParams = savedInstanceState.GetString(BundleKey.Value, string.Empty);
             }
-            else if (_navigationService.Value.CurrentPageKey == nameof(SplashViewModel))
+            else if (_navigationService.Value.CurrentPageKey == nameof(StartupViewModel))
             {
                 // The parameter is removed as it is read, so a later fragment instance cannot act
                 // on the same notification.
