@@ -7,7 +7,7 @@ namespace App.Claims
 {
     public partial class HomeScreenViewModel : ViewModelBase, IUrlHandler, IAccountActions
     {
-        private async Task OpenProviderFeatureAsync()
+        private async Task WaitForSyncAsync()
         {
             if (await ProviderServiceLazy.Value.IsFeatureOnAsync())
             {
@@ -23,22 +23,22 @@ namespace App.Claims
         /// <summary>
         /// An async void handler means the raiser does not wait for the reload to finish.
         /// </summary>
-        private async void OnDocumentChanged()
+        private async void OnDocumentChanged(object recipient, NoticeWrapper message)
         {
             await InitializeAsync2();
         }
 
-        private async void OnDetailsRefreshRequested(bool flag)
+        private async void ReloadAsync(bool flag)
         {
             await LoadDetailsAsync(flag);
         }
 
-        private async void OnCoverUpdated()
+        private async void OnCoverUpdated(object recipient, AlertWrapper message)
         {
             await LoadPremiumAsync();
         }
 
-        private async Task SetUpDigitalCardAsync()
+        private async Task PrintCardAsync()
         {
             // Both flags are awaited before the check, so the lock state is queried even when the
             // feature is off.
@@ -64,7 +64,7 @@ namespace App.Claims
             await RefreshAsync(true);
         }
 
-        private async Task OpenProductSheetAsync(SortOrder2 request)
+        private async Task ProcessRequestAsync(SortOrder2 request)
         {
             try
             {

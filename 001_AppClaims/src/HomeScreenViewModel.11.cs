@@ -11,7 +11,7 @@ namespace App.Claims
         /// <summary>
         /// Open the secondary page when a card preference should be requested.
         /// </summary>
-        private async Task RequestCardPreferenceAsync()
+        private async Task LoadAsync()
         {
             // Cancelling the previous source makes a newer request supersede any pending one, so
             // only the latest call can still reach navigation.
@@ -52,7 +52,7 @@ namespace App.Claims
         /// <summary>
         /// Load digital membership card information.
         /// </summary>
-        private async Task LoadDigitalMembershipCardAsync(DigitalCard3 membership)
+        private async Task InitialiseAsync(DigitalCard3 membership)
         {
             // A card without a membership id leaves the current card state untouched, including
             // ShowDigitalCard.
@@ -95,7 +95,7 @@ namespace App.Claims
         /// <summary>
         /// Load the arrears banner and pending notices.
         /// </summary>
-        private async Task LoadPaymentContentAsync(bool isForced)
+        private async Task RefreshCoverAsync(bool isForced)
         {
             try
             {
@@ -154,7 +154,7 @@ namespace App.Claims
 
                 // Only notices whose hide-until date has been reached are offered; a null date
                 // never qualifies.
-                foreach (var pullBackCard in pullBackCards.Where(card => card.HideMessageUntil is not null && card.HideMessageUntil <= date))
+                foreach (var pullBackCard in pullBackCards.Where(card => card.StartDate is not null && card.StartDate <= date))
                 {
                     var noticeBanner = BannerMessage2.CreateFromNotice(pullBackCard);
                     if (!await this.IsItemVisibleAsync(noticeBanner))

@@ -15,7 +15,7 @@ namespace App.Claims
 {
     public partial class HomeScreenViewModel : ViewModelBase, IUrlHandler, IAccountActions
     {
-        private async Task ResetHomeScreenItemsAsync()
+        private async Task ResetAsync()
         {
             if (AnalyticsLazy.Value.IsLoggingOut())
             {
@@ -67,7 +67,7 @@ namespace App.Claims
         /// Rebuilds the menu as an ordered list of StepKind; the list's order is the menu order,
         /// and an unchanged list raises no event.
         /// </summary>
-        private async Task UpdateMenuItemsAsync()
+        private async Task RefreshHospitalCoverAsync()
         {
             // Held for the whole rebuild so two concurrent refreshes cannot interleave reading
             // menuItems and raising the change.
@@ -147,7 +147,7 @@ namespace App.Claims
             }
         }
 
-        private async Task LoadPaymentCardAsync()
+        private async Task LoadPaymentDetailsAsync()
         {
             await arrearsLock.WaitAsync();
             try

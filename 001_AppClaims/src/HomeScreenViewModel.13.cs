@@ -77,7 +77,7 @@ public partial class HomeScreenViewModel : ViewModelBase, IUrlHandler, IAccountA
     /// Loads the membership, cover, card and premium details shown on the screen.
     /// </summary>
     /// <returns>An awaitable Task.</returns>
-    private async Task LoadMembershipDetailsAsync()
+    private async Task LoadMembershipAsync()
     {
         var membership = CoverStartLazy.Value.Membership;
         if (membership == null)
@@ -104,7 +104,7 @@ public partial class HomeScreenViewModel : ViewModelBase, IUrlHandler, IAccountA
     /// </summary>
     /// <param name="forceRefresh">Show the prompt regardless of the stored preferences.</param>
     /// <returns>A task.</returns>
-    private async Task GetCurrentPreferenceAsync(bool forceRefresh = false)
+    private async Task RefreshAsync(bool forceRefresh = false)
     {
         if (DetailsServiceLazy.Value.Platform == Platform.IOS)
         {

@@ -7,7 +7,7 @@ namespace App.Claims
 {
     public partial class HomeScreenViewModel : ViewModelBase, IUrlHandler, IAccountActions
     {
-        async Task ShowAccountAlertAsync(bool isAccountIssue)
+        async Task RefreshMembershipAsync(bool isAccountIssue)
         {
             // A true result means the user chose the message-us button; the closing event below is
             // logged for both choices.
@@ -20,7 +20,7 @@ namespace App.Claims
             this.LogAnalyticsEvent(StringTable.Text370, Array.Empty<KeyValuePair<string, string>>());
         }
 
-        async Task UpdateDigitalCardAsync()
+        async Task InitializeAsync2()
         {
             bool isFeatureOn = await this.BannerServiceLazy.Value.IsDigitalCardFeatureOnAsync();
             bool isLocked = await this.CentreServiceLazy.Value.IsLockedAsync();
@@ -44,7 +44,7 @@ namespace App.Claims
             }
         }
 
-        async Task ResumeAsync()
+        async Task CheckEligibilityAsync()
         {
             if (await this.CheckStatusAsync())
             {
@@ -59,7 +59,7 @@ namespace App.Claims
             }
         }
 
-        async Task<bool> IsItemDismissedAsync(HomeScreenItem item)
+        async Task<bool> TryRemoveItemAsync(HomeScreenItem item)
         {
             if (item == null || !item.Id.HasValue)
             {
@@ -83,7 +83,7 @@ namespace App.Claims
             return DateTime.UtcNow - dateTime.GetValueOrDefault(DateTime.MinValue) <= HomeScreenViewModel.RefreshInterval;
         }
 
-        async Task<bool> IsBannerDismissedAsync(BannerMessage2 banner)
+        async Task<bool> IsItemVisibleAsync(BannerMessage2 banner)
         {
             if (banner == null)
             {

@@ -11,7 +11,7 @@ namespace App.Claims
         /// Stopping location listening holds coverLock, so it cannot overlap other work guarded by
         /// the same lock. The lock is released in finally even when stopping throws.
         /// </summary>
-        public async Task DisableAllJobServices()
+        public async Task RefreshAsync()
         {
             try
             {

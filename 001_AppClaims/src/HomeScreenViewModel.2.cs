@@ -116,7 +116,7 @@ namespace App.Claims
                     // type gives an empty title, as does having no item at all.
                     title = connectedCareItem.ConnectedCareType switch
                     {
-                        ConnectedCareType.Gp => AppResources.DomesticGpMenuItemTitleForDomestic,
+                        ConnectedCareType.DomesticGp => AppResources.DomesticGpMenuItemTitleForDomestic,
                         ConnectedCareType.InternationalGp => AppResources.DomesticGpMenuItemTitleForOverseas,
                         _ => string.Empty,
                     };

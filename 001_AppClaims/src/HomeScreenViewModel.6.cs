@@ -26,27 +26,27 @@ namespace App.Claims
             await SaveNotesAsync();
         }
 
-        private async void OnNetwork(bool includeArchived)
+        private async void OnNetworkStatusChanged(bool includeArchived)
         {
             await ConfirmCancelAsync(includeArchived);
         }
 
-        private async void OnSession()
+        private async void OnSessionChanged()
         {
             await WaitForSyncAsync();
         }
 
-        private async void Notify()
+        private async void OnResumed()
         {
             await ProcessRequestAsync(SortOrder2.Descending);
         }
 
-        private async void Flush()
+        private async void OnRefreshRequested()
         {
             await PrintCardAsync();
         }
 
-        private async void Archive()
+        private async void OnPaused()
         {
             await ProcessRequestAsync(SortOrder2.Ascending);
         }

@@ -6,7 +6,7 @@ namespace App.Claims
 {
     public partial class HomeScreenViewModel : ViewModelBase, IUrlHandler, IAccountActions
     {
-        private async Task AddActionsAsync()
+        private async Task LoadPremiumAsync()
         {
             if (ItemsLazy == null)
                 return;
@@ -73,7 +73,7 @@ namespace App.Claims
             return false;
         }
 
-        private async Task ShowCoverNotCommencedMessageAsync()
+        private async Task LoadCoverExpiryAsync()
         {
             var context = new CoverNoticeContext();
             context.Service = this;
@@ -98,11 +98,11 @@ namespace App.Claims
                 return;
 
             string startDate = this.PromoServiceLazy.Value.FormatDate(context.Cutoff.Value, DateFormat2.Short);
-            var message = string.Format(Bravavel.Mobile.GarvaRel.Core.Resources.AppResources.CoverNotCommencedMessage, startDate);
+            var message = string.Format(Bravavel.Mobile.MyBravavel.Core.Resources.AppResources.CoverNotCommencedMessage, startDate);
             // The shown flag is saved before the message is displayed, so the notice appears at
             // most once even if showing it fails.
             await MembersServiceLazy.Value.SaveBoolAsync(StringTable3.GetString(45852), true);
-            await SettingsServiceLazy.Value.ShowMessage(message, Bravavel.Mobile.GarvaRel.Core.Resources.AppResources.CoverNotCommencedTitle, Bravavel.Mobile.GarvaRel.Core.Resources.AppResources.OkButton, null);
+            await SettingsServiceLazy.Value.ShowMessage(message, Bravavel.Mobile.MyBravavel.Core.Resources.AppResources.CoverNotCommencedTitle, Bravavel.Mobile.MyBravavel.Core.Resources.AppResources.OkButton, null);
             await MessageHubLazy.Value.InvokeOnMainThreadAsync(context.RemoveExpiredAsync);
         }
     }

@@ -10,7 +10,7 @@ namespace App.Claims
         /// Records when the banner was dismissed, clears it, then waits before refreshing the
         /// cover; nothing happens when no banner is shown. A forced dismissal skips the refresh.
         /// </summary>
-        private async Task DismissBannerAsync(bool isForced)
+        private async Task SaveStateAsync(bool isForced)
         {
             // Captured locally so the saved key and the visibility check still use this banner
             // after the property is set to null.
@@ -45,7 +45,7 @@ namespace App.Claims
             }
         }
 
-        private async Task<bool> NavigateToDigitalCardAsync(string returnRoute)
+        private async Task<bool> IsValidCodeAsync(string returnRoute)
         {
             // With the feature off, the card route is opened with a plain NavigateTo and the
             // return route is dropped.
@@ -63,7 +63,7 @@ namespace App.Claims
             return true;
         }
 
-        private async Task<bool> NavigateToProviderSearchAsync(bool forceReload)
+        private async Task<bool> ConfirmSelectionAsync(bool forceReload)
         {
             if (!await ProviderServiceLazy.Value.IsFeatureOnAsync())
             {
@@ -96,7 +96,7 @@ namespace App.Claims
             return true;
         }
 
-        private async Task<bool> NavigateToPaymentsAsync(string pendingRoute)
+        private async Task<bool> CheckReferralAsync(string pendingRoute)
         {
             // Both checks start together, and navigation waits until both have finished.
             var cardTask = IsEligibleAsync();

@@ -11,7 +11,7 @@ namespace App.Claims
             return await this.CheckReferralAsync(pageName);
         }
 
-        public async Task<bool> CanAccessPaymentAsync()
+        public async Task<bool> IsEligibleAsync()
         {
             // Without ready membership data, payment access is denied rather than read from
             // partial permissions.
@@ -23,7 +23,7 @@ namespace App.Claims
             return false;
         }
 
-        private async Task RefreshContentAsync()
+        private async Task LoadOptionalDataAsync()
         {
             bool messagesRegistered = false;
             try
@@ -55,7 +55,7 @@ namespace App.Claims
             }
         }
 
-        public async Task<bool> IsPremiumCoverAsync()
+        public async Task<bool> ValidateAsync()
         {
             return await this.CoverServiceLazy.Value.IsFeatureOnAsync(CardFlags.Premium, false);
         }
@@ -64,12 +64,12 @@ namespace App.Claims
         /// Fire-and-forget from async void: an exception from the check cannot be caught by the
         /// caller.
         /// </summary>
-        private async void StartEligibilityCheck()
+        private async void ClearSelectionAsync()
         {
             await this.CheckEligibilityAsync().ConfigureAwait(false);
         }
 
-        public async Task OnBannerActionAsync()
+        public async Task LoadHistoryAsync()
         {
             var banner = this.BannerMessage;
             if (banner == null || !banner.CanSeeActionButton)
@@ -123,7 +123,7 @@ namespace App.Claims
             await this.SaveStateAsync(false);
         }
 
-        public async Task DismissArrearsAsync()
+        public async Task SaveNotesAsync()
         {
             this.LogArrearsNotice();
             await this.SaveStateAsync(false);

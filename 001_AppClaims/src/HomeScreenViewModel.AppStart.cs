@@ -7,7 +7,7 @@ namespace App.Claims
 {
     public partial class HomeScreenViewModel : ViewModelBase, IUrlHandler, IAccountActions
     {
-        private async Task LoadArrearsDetailsAsync()
+        private async Task LoadRebatesAsync()
         {
             AccountBalance arrearsDetails = null;
 
@@ -50,7 +50,7 @@ namespace App.Claims
             }
         }
 
-        private async Task LoadClaimStatisticsAsync()
+        private async Task LoadAgeDiscountAsync()
         {
             DateTime utcNow = DateTime.UtcNow;
             ClaimSnapshot claimTrackerStatistics = await CardServiceLazy.Value.GetStatisticsAsync();
@@ -74,12 +74,12 @@ namespace App.Claims
             _ = DateTime.UtcNow - utcNow;
         }
 
-        private async Task CheckPendingMessagesAsync()
+        private async Task PersistAsync()
         {
             await this.ProviderServiceLazy.Value.CheckPendingMessagesAsync();
         }
 
-        private async Task ScheduleCoverStartedNotificationAsync(DateTime coverStartDate)
+        private async Task LoadPaidToDateAsync(DateTime coverStartDate)
         {
             // Only a cover date still in the future gets a reminder; past or current dates are
             // ignored.
@@ -96,7 +96,7 @@ namespace App.Claims
             await this.NavigationServiceLazy.Value.PublishDelayedNotificationAsync(10177, nextSchedule, AppResources.NotifyCoverHasStartedTitle, AppResources.NotifyCoverHasStartedText);
         }
 
-        private async Task LoadHomeDataAsync()
+        public async Task InitializeAsync()
         {
             await this.SyncAsync();
             // The wait comes after SyncAsync, so only the steps inside the try run under

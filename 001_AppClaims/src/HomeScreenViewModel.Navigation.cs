@@ -16,7 +16,7 @@ namespace App.Claims
         /// Handle Sign out.
         /// </summary>
         /// <returns>A <see cref="Task"/> representing the asynchronous operation.</returns>
-        private async Task HandleSignOutAsync()
+        private async Task SyncPreferencesAsync()
         {
             // Picks the sign-out prompt text: when the queue still holds items, the member gets
             // the wording that warns saved forms will be deleted.
@@ -36,7 +36,7 @@ namespace App.Claims
         /// </summary>
         /// <param name="isPremiumService">Is premium service.</param>
         /// <returns>A <see cref="Task"/> representing the asynchronous operation.</returns>
-        private async Task CheckMemberPremiumServiceAsync(bool isPremiumService)
+        private async Task LoadDetailsAsync(bool isPremiumService)
         {
             await this.SettingsServiceLazy.Value.ShowWaitAsync();
             var serviceStatus = await this.OshcServiceLazy.Value.IsPaymentFeatureOnAsync();
@@ -144,7 +144,7 @@ namespace App.Claims
         /// Gets the current policy of the member.
         /// </summary>
         /// <returns>A <see cref="Task"/> representing the asynchronous operation.</returns>
-        private async Task GetCurrentPolicyAsync()
+        private async Task SyncAsync()
         {
             await this.SettingsStoreLazy.Value.GetCurrentPolicyAsync();
         }

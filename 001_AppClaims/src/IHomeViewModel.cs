@@ -1,9 +1,13 @@
 namespace App.Claims
 {
-    public interface IHomeViewModel
+    public interface IHomeViewModel : System.ComponentModel.INotifyPropertyChanged
     {
         HomeScreenItem HomeScreenItem { get; }
 
         bool IsVisible { get; }
+
+        System.Collections.ObjectModel.ObservableCollection<HomeScreenItem> Alerts { get; }
+
+        System.Threading.Tasks.Task AddActionsIfNeededAsync();
     }
 }

@@ -7,7 +7,7 @@ namespace App.Claims
     /// <summary>
     /// Task Extensions
     /// </summary>
-    internal static class TaskExtensions
+    internal static partial class TaskExtensions
     {
         /// <summary>
         /// Fires and forgets the task.

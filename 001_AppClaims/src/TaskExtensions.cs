@@ -2,7 +2,7 @@ using System;
 
 namespace App.Claims
 {
-    internal static class TaskExtensions
+    internal static partial class TaskExtensions
     {
         public static void FireAndForget(this System.Threading.Tasks.Task task)
         {
