@@ -116,6 +116,11 @@ namespace App.Claims
                 .OnChanged(UpdateLoadingState));
         }
 
+        private void ToolbarClick(object sender, AndroidX.AppCompat.Widget.Toolbar.NavigationClickEventArgs e)
+        {
+            Activity?.OnBackPressed();
+        }
+
         private void OnContinue()
         {
             ViewModel.ContinueCommand.Execute(null);

@@ -196,7 +196,7 @@ public class ChangePinFragment : FormFragment<SettingsChangePinViewModel>, IWiza
     /// </summary>
     private void __showPinErrorHandlerditor(object? sender, PinResultEventArgs pinResult)
     {
-      if (pinResult.PinType == Bravavel.Core.Expressions.PinType.ExistingPin)
+      if (pinResult.PinType == YesNoChoice.First)
       {
         this.__existingPinLayout.Error = pinResult.Success ? (string) null : pinResult.Message;
         this.WatchLayoutChanges(pinResult.Success, true, (View) this.__existingPinLayout);

@@ -75,9 +75,9 @@ namespace App.Claims
                 await this.semaphore.WaitAsync(cancelToken);
                 semaphoreAcquired = true;
 
-                IMembershipSession membershipSession = this.MembershipSession.Value;
+                IMembershipSession membershipSession = this.lazyDataService.Value;
                 PolicyDetails cover = membershipSession?.Membership?.Cover;
-                bool canAccessClaims = this.MembershipSession.Value?.Permissions.HasFlag(SecurityPermissions.AccessClaims) ?? false;
+                bool canAccessClaims = this.lazyDataService.Value?.Permissions.HasFlag(SecurityPermissions.AccessClaims) ?? false;
                 // Check here, after reading the session, so a superseded call stops before it
                 // changes visibility or card text.
                 cancelToken.ThrowIfCancellationRequested();
@@ -135,7 +135,7 @@ namespace App.Claims
             catch (Exception ex)
             {
                 // Log the exception error
-                await this.ErrorHandlerService.Value.LogHandledExceptionAsync(ex);
+                await this.lazyTaskTracker.Value.LogHandledExceptionAsync(ex);
             }
             finally
             {

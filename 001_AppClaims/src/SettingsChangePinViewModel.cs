@@ -99,7 +99,7 @@ namespace App.Claims
                 this.failedAttempts++;
                 // The count is persisted on every failure so it survives the screen being
                 // recreated; ResetFailedEntries reads it back into failedAttempts.
-                await this.preferenceSettings.Value.SaveIntAsync(PreferenceSettings.FailedPinAttemptsKey, this.failedAttempts);
+                await this.preferenceSettings.Value.SaveIntAsync(PreferenceKeys.ChangePinAttempts, this.failedAttempts);
 
                 // Only exactly 4 and 5 are special: with the counter starting at 0, the fourth
                 // wrong PIN gets a warning, the fifth signs out, and any other count shows the
@@ -138,10 +138,10 @@ namespace App.Claims
 
             // Reset pin attempt counter
             this.failedAttempts = 0;
-            await this.preferenceSettings.Value.SaveIntAsync(PreferenceSettings.FailedPinAttemptsKey, this.failedAttempts);
+            await this.preferenceSettings.Value.SaveIntAsync(PreferenceKeys.ChangePinAttempts, this.failedAttempts);
 
             // Work out whether biometric is enabled
-            bool? isBiometricEnabled = await this.preferenceSettings.Value.GetBoolAsync(BiometricTypePin.BiometricSettings);
+            bool? isBiometricEnabled = await this.preferenceSettings.Value.GetBoolAsync(PreferenceKeys.AllowTouchId);
 
             // A missing biometric setting is treated as false, so the new PIN is stored with
             // biometrics off.
@@ -197,7 +197,7 @@ namespace App.Claims
         {
             try
             {
-                int? value = await this.preferenceSettings.Value.GetIntAsync(PreferenceSettings.FailedPinAttemptsKey);
+                int? value = await this.preferenceSettings.Value.GetIntAsync(PreferenceKeys.ChangePinAttempts);
                 // A missing stored count is read as 0.
                 this.failedAttempts = value.GetValueOrDefault();
 

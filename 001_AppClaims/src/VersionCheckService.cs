@@ -1,5 +1,6 @@
 namespace App.Claims;
 
+using DeviceCapabilities = Bravavel.Mobile.MyBravavel.Core.Services.DeviceCapabilities;
 using System.Net.Http;
 using System.Threading.Tasks;
 using Autofac;

@@ -1,0 +1,7 @@
+namespace App.Claims
+{
+    internal static class StorageKey
+    {
+        public const string HasFlowFromPinChangeSuccessfully = "pin.hasFlowFromPinChangeSuccessfully";
+    }
+}
