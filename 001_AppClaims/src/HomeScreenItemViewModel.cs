@@ -200,7 +200,7 @@ namespace App.Claims
                 // Note that the check is on SubValue, not SubText, so the consultation service
                 // value suppresses the sub text line.
                 return attachedScreenItem != null && attachedScreenItem.ItemType.HasValue ||
-                       this.ScreenItem.SubValue == Constalyticsdimensions.NextConsultationService ||
+                       this.ScreenItem.SubValue == Translations.HomeScreenItemProfileKey ||
                        string.IsNullOrEmpty(this.ScreenItem.SubText)
                     ? ViewStates.Gone
                     : ViewStates.Visible;
@@ -225,7 +225,7 @@ namespace App.Claims
                     // its ItemType has a value.
                     return this.ScreenItem.AttachedScreenItem != null &&
                            this.ScreenItem.AttachedScreenItem.ItemType.HasValue ||
-                           this.ScreenItem.SubValue == Constalyticsdimensions.NextReferralService ||
+                           this.ScreenItem.SubValue == Translations.HomeScreenItemLinkKey ||
                            string.IsNullOrEmpty(this.ScreenItem.SubValue)
                         ? ViewStates.Gone
                         : ViewStates.Visible;

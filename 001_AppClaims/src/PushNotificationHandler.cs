@@ -94,7 +94,7 @@ namespace App.Claims
             // carried in its Name and Path, which LogToStatusHub reads back.
             var pushNotification = new EntryPair
             {
-                second = new PushNotificationData(
+                second = new PathEntry(
                     request.CorrelationId,
                     request.CategoryTag,
                     createdDateUtc ?? DateTime.UtcNow),
