@@ -6,7 +6,7 @@ namespace App.Claims
     /// <summary>
     /// Extension methods for activities.
     /// </summary>
-    public static class ActivityExtensions
+    public static partial class ActivityExtensions
     {
         /// <summary>
         /// Gets the content view.

@@ -1,7 +1,7 @@
 namespace App.Claims
 {
     /// <inheritdoc/>
-    internal sealed class HandledResult : PayloadHolder
+    internal sealed class HandledResult : PayloadHolder, Bravavel.Mobile.Framework.Shared.MessageBus.Interfaces.ISharedMessage
     {
         private bool isHandled;
 

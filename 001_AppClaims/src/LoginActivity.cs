@@ -123,7 +123,7 @@ public class ActivityHost : ViewModelActivity<PinLoginViewModel>,
 
     protected override void OnActivityResult(int requestCode, [GeneratedEnum] Result resultCode, Intent? data)
     {
-        AuthenticationCompleted? message = null;
+        HandledResult? message = null;
 
         base.OnActivityResult(requestCode, resultCode, data);
         // Only results for this request code are handled; other results pass through to the base
@@ -344,7 +344,7 @@ public class ActivityHost : ViewModelActivity<PinLoginViewModel>,
         {
             Finish();
         }
-        else if (e.Mode == LoginMode.Biometric)
+        else if (e.Mode == AuthMode.Biometric)
         {
             if (!e.IsSuccess)
             {
