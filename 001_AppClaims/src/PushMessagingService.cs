@@ -208,14 +208,14 @@ namespace App.Claims
 
             // Every parsed, non-personalized message is reported as received, whether or not it
             // was shown.
-            await _statusHubProvider.Value.LogToStatusHubAsync(notification.PrimaryDependency, true);
+            await _statusHubProvider.Value.LogToStatusHubAsync(notification.PrimaryDependency, true, System.Threading.CancellationToken.None);
         }
 
         private async Task<bool> ShouldShowNotificationAsync(PlatformServices notification)
         {
             try
             {
-                var userHash = await ((IPreferenceStore)preferencesRepository.Value).GetStringAsync(PreferencesKeys.MemberDataKey);
+                var userHash = await ((IPreferenceStore)preferencesRepository.Value).GetStringAsync(StringTable3.GetString(39204));
                 // With no signed-in member stored, nothing is shown, even for untargeted messages.
                 if (string.IsNullOrWhiteSpace(userHash))
                 {
