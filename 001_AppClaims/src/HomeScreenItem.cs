@@ -7,7 +7,7 @@ namespace App.Claims
     /// <summary>
     /// UI model for HomeScreen items.
     /// </summary>
-    public sealed class HomeScreenItem : HomeScreenItemBase
+    public sealed partial class HomeScreenItem : HomeScreenItemBase
     {
         private Guid? id;
 

@@ -1,7 +1,7 @@
 namespace App.Claims
 {
     /// <inheritdoc/>
-    public class HomeTilePluginOne : HomeTilePluginBase<ChemistDeliveryShortcut>
+    internal class HomeTilePluginOne : HomeTilePluginBase<ChemistDeliveryShortcut>
     {
         /// <summary>
         /// Initializes a new instance of the <see cref="HomeTilePluginOne"/> class.

@@ -1,7 +1,7 @@
 namespace App.Claims
 {
     /// <inheritdoc/>
-    public class HomeTilePluginSeven :
+    internal class HomeTilePluginSeven :
         HomeTilePluginBase<ProviderMenuViewModel>
     {
         /// <summary>

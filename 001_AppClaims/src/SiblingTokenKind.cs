@@ -6,9 +6,6 @@ namespace App.Claims
         Secondary,
         Tertiary,
         Loyalty = Tertiary,
-        Option1 = Primary,
-        Option2 = Secondary,
-        Option3 = Tertiary,
         Option4,
     }
 }
