@@ -8,11 +8,11 @@ namespace App.Claims
         {
         }
 
-        protected MessageBase(object sender)
+        protected MessageBase(object invoker)
         {
-            this.Sender = sender;
+            Invoker = invoker;
         }
 
-        public object Sender { get; }
+        public object Invoker { get; }
     }
 }

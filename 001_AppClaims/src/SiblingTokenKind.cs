@@ -6,5 +6,6 @@ namespace App.Claims
         Secondary,
         Tertiary,
         Loyalty = Tertiary,
+        Option4,
     }
 }
