@@ -65,7 +65,7 @@ namespace App.Claims
             {
                 return
                     Membership?.ContactInformation?.Addresses?.FirstOrDefault(x =>
-                        x.Type == AddressType.Postal);
+                        x.AddressType == "Postal");
             }
         }
 
@@ -93,7 +93,7 @@ namespace App.Claims
             {
                 return
                     Membership?.ContactInformation?.Contacts?.FirstOrDefault(x =>
-                        x.Type == ContactType.HomePhone);
+                        x.ContactType == Bravavel.Mobile.MyBravavel.Core.Networking.Models.Contact.PersonContactType.Email);
             }
         }
 
@@ -103,7 +103,7 @@ namespace App.Claims
             {
                 return
                     Membership?.ContactInformation?.Contacts?.FirstOrDefault(x =>
-                        x.Type == ContactType.MobilePhone);
+                        x.ContactType == Bravavel.Mobile.MyBravavel.Core.Networking.Models.Contact.PersonContactType.Mobile);
             }
         }
 
@@ -136,7 +136,7 @@ namespace App.Claims
                 return new List<PersonDetails>();
             }
 
-            Person loggedInPerson = Membership.LoggedInPerson;
+            CoveredPerson loggedInPerson = Membership.LoggedInPerson;
             // Contributors act on everyone covered. OrderBy is stable, so the primary contact
             // comes first and the rest keep their original order.
             var isContributor = loggedInPerson.Relation == RelationType.Contributor;
@@ -144,8 +144,8 @@ namespace App.Claims
             if (isContributor)
             {
                 return Membership.PersonsCovered
-                    .Select(person => new PersonDetails(person, isContributor))
-                    .OrderBy(member => member.IsPrimaryContact ? 0 : 1)
+                    .Select(person => person.ToPersonSummary())
+                    .OrderBy(member => member.PersonId == Membership.ContributorPersonId ? 0 : 1)
                     .ToList();
             }
 
@@ -244,8 +244,7 @@ namespace App.Claims
         /// <inheritdoc cref="IMembershipSession" />
         public ConnectedCare2? GetDomesticGpConnectedCareItem() =>
             Membership?.ConnectedCareItems?.FirstOrDefault(item =>
-                item.Name.Equals("Domestic", StringComparison.InvariantCultureIgnoreCase) &&
-                item.Description.Equals("Bravavel Primary Care Online", StringComparison.OrdinalIgnoreCase));
+                item.ConnectedCareType == Bravavel.Mobile.MyBravavel.Core.Networking.Models.Membership.ConnectedCareType.DomesticGp);
 
         /// <inheritdoc cref="IMembershipSession" />
         public Task<CoverType> GetCoverTypeAsync()
@@ -256,7 +255,7 @@ namespace App.Claims
             var year = EnrolmentYear;
             var isOverseasStudent = membership.Cover?.IsOverseasStudent;
             var organisation = membership.Organisation;
-            return ResolveCoverTypeAsync(isOverseasStudent, organisation, year);
+            return GetMembershipStatusAsync(isOverseasStudent, year, organisation);
         }
 
         /// <inheritdoc cref="IDisposable" />

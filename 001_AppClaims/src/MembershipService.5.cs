@@ -57,7 +57,7 @@ namespace App.Claims
             }
 
             // A null result from the online check counts as not eligible rather than as an error.
-            IList<ClaimCheck> claimChecks = await FetchOnlineAuthPersonsAsync();
+            IList<ClaimCheck> claimChecks = await GetUltimateHealthCoverAsync();
             return claimChecks != null && claimChecks.Any(productScope.MatchesId);
         }
 
@@ -115,8 +115,8 @@ namespace App.Claims
                     DateFormat2.Short)
                 : string.Empty;
             CoverType coverType =
-                await ResolveCoverTypeAsync(isOverseasStudent,
-                    membership?.Organisation, enrolmentCount);
+                await GetMembershipStatusAsync(isOverseasStudent,
+                    enrolmentCount, membership?.Organisation);
 
             DigitalCard3 digitalCard =
                 new DigitalCard3(card, membership, coverType, enrolmentCount, formattedCoveredUntil);

@@ -70,7 +70,7 @@ namespace App.Claims
             {
                 return CoverType.Hospital;
             }
-            bool eligible = await CheckEligibilityAsync();
+            bool eligible = await IsHospitalProductEligibleAsync();
             filter.PersonId = account?.Id;
             if (FallbackDelays.Any(new Func<int, bool>(filter.MatchesPersonId)))
             {
@@ -111,7 +111,7 @@ namespace App.Claims
             {
                 try
                 {
-                    await ReloadDataAsync();
+                    await RefreshCurrentMembershipAsync();
                 }
                 catch (Exception exception)
                 {
@@ -124,8 +124,8 @@ namespace App.Claims
                 // Registration sits in finally so the handlers are attached and the gate released
                 // even when the reload fails; the exception is logged and still rethrown to the
                 // caller.
-                messenger.Value.Register<SequencePair>(this, new MessageHandler<object, SequencePair>(OnMembershipChanged));
-                messenger.Value.Register<PairHolder>(this, new MessageHandler<object, PairHolder>(OnPolicyChanged));
+                messenger.Value.Register<SequencePair>(this, (_, m) => OnLinkedPoliciesChanged(m));
+                messenger.Value.Register<PairHolder>(this, (_, m) => HandlePolicyChanged(m));
                 // Releasing here pairs with whoever acquired loadGate before this call; skipping
                 // it on a failed reload would leave later waiters blocked.
                 loadGate.Release();

@@ -17,7 +17,7 @@ public sealed partial class MembershipService : IMembershipSession, IDisposable
         {
             return false;
         }
-        await LoadPersonAsync(member, CancellationToken.None);
+        await LoadPersonsAsync(member, CancellationToken.None);
         // A null key or a person load that leaves no entry both report not covered rather than
         // throwing.
         if (!membersByKey.TryGetValue(member, out var persons))

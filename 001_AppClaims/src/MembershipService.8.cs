@@ -19,7 +19,7 @@ public sealed partial class MembershipService : IMembershipSession, IDisposable
         {
             others.Remove(current);
         }
-        await ProcessUpdatesAsync(others.ToArray()).ConfigureAwait(continueOnCapturedContext: false);
+        await RemoveMembershipsAsync(others.ToArray()).ConfigureAwait(continueOnCapturedContext: false);
         await RefreshAsync(false).ConfigureAwait(continueOnCapturedContext: false);
     }
 
@@ -55,7 +55,7 @@ public sealed partial class MembershipService : IMembershipSession, IDisposable
 
     private async Task LoadPersonsAsync(IMemberIdentity member, CancellationToken cancellationToken)
     {
-        PersonDetails[] persons = await coverService.Value.GetForPolicyAsync<IMemberIdentity, PersonDetails[]>(StringTable3.jvjmajyosmhh(58396), member, member, GetCoveredAsync, cancellationToken);
+        PersonDetails[] persons = await coverService.Value.GetForPolicyAsync<IMemberIdentity, PersonDetails[]>(StringTable3.jvjmajyosmhh(58396), member, member, GetCoveredPersonsAsync, cancellationToken);
         // A null result leaves any cached persons for this member as they were.
         if (persons != null)
         {

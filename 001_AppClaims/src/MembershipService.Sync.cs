@@ -18,7 +18,7 @@ namespace App.Claims
                 StringTable3.Get(59327),
                 entry,
                 request,
-                this.ValidateAsync,
+                this.IsComplexExtrasProductAsync,
                 token);
             token.ThrowIfCancellationRequested();
             return result;
@@ -36,7 +36,7 @@ namespace App.Claims
                 StringTable3.Get(59192),
                 key,
                 key,
-                this.GetPersonsAsync,
+                this.GetDigitalCardAsync,
                 token);
             token.ThrowIfCancellationRequested();
             // A null card leaves the cached card in place instead of clearing it.
@@ -63,7 +63,7 @@ namespace App.Claims
                 StringTable3.Get(59131),
                 key,
                 key,
-                this.GetAgeAsync,
+                this.GetEnrolmentYearAsync,
                 token);
             token.ThrowIfCancellationRequested();
             // No value means nothing fetched; the cached count is kept.

@@ -73,13 +73,13 @@ public sealed partial class MembershipService : IMembershipSession, IDisposable
         this.messenger = messenger;
         // Person-change messages reach OnPersonChanged from here on. The finalizer removes the
         // registration when the instance is collected.
-        this.messenger.Value.Register<PlainWrapper>(this, OnPersonChanged);
+        this.messenger.Value.Register<PlainWrapper>(this, (_, _) => HandleDataClear());
         // The gate's single slot is taken synchronously before the background load starts. Any
         // later wait on loadGate therefore blocks until something releases it.
         loadGate.Wait();
         // This is fire-and-forget, so the constructor returns before membership data exists.
         // Faults go to the exception logger instead of going unobserved.
-        TaskExtensions.ObserveExceptions(Task.Run(ApplyMembershipAsync), this.logService);
+        TaskExtensions.ObserveExceptions(Task.Run(RegisterMessengersAsync), this.logService);
     }
 
     /// <summary>
@@ -176,7 +176,7 @@ public sealed partial class MembershipService : IMembershipSession, IDisposable
     /// <summary>
     /// The first contact with both type and category code 2 is taken. Later matches are ignored.
     /// </summary>
-    public string? PreferredLandlineHomePhoneDetail => Membership?.ContactInformation?.Contacts?.FirstOrDefault(p => p is { ContactTypeCode: 2, ContactCategoryCode: 2 })?.Detail;
+    public string? PreferredLandlineHomePhoneDetail => Membership?.ContactInformation?.Contacts?.FirstOrDefault(p => p is { ContactType: Bravavel.Mobile.MyBravavel.Core.Networking.Models.Contact.PersonContactType.LandlineHome, IsPreferred: true })?.Detail;
 
     public string? PreferredMobilePhoneDetail => PreferredMobile?.Detail;
 
@@ -292,20 +292,7 @@ public sealed partial class MembershipService : IMembershipSession, IDisposable
             // logged-in person comes first (0), then members (1), then everyone else (2).
             return membershipList
                 .Distinct()
-                .OrderBy(membership =>
-                {
-                    if (membership.Id == loggedInId)
-                    {
-                        return 0;
-                    }
-
-                    if (membership.IsMember)
-                    {
-                        return 1;
-                    }
-
-                    return 2;
-                })
+                .OrderBy(new MembershipFilter { Owner = this, MembershipNumber = loggedInId }.CountForMembership)
                 .ToList();
         }
     }

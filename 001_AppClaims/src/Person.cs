@@ -7,7 +7,7 @@ using Bravavel.Mobile.MyBravavel.Core.Networking.Models.Membership;
 /// <summary>
 /// CoveredPerson class.
 /// </summary>
-public sealed class CoveredPerson : IEquatable<CoveredPerson?>
+public sealed partial class CoveredPerson : IEquatable<CoveredPerson?>
 {
     /// <summary>
     /// Marker first name, matched ignoring case. When FirstName equals it, the display and greeting

@@ -25,6 +25,8 @@ namespace Bravavel.Mobile.MyBravavel.Core.Networking.Models.Membership
         [EnumMember(Value = "OVER_16_DEPENDANT")]
         Over16Dependant,
         [EnumMember(Value = "BELOW_16_DEPENDANT")]
-        Below16Dependant
+        Below16Dependant,
+        [EnumMember(Value = "DEPENDENT")]
+        Dependent
     }
 }

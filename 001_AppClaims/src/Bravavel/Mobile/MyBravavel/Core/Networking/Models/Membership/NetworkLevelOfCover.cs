@@ -1,0 +1,9 @@
+namespace Bravavel.Mobile.MyBravavel.Core.Networking.Models.Membership
+{
+    public enum NetworkLevelOfCover
+    {
+        Hospital,
+        OverseasHospital,
+        Comprehensive
+    }
+}
