@@ -229,7 +229,7 @@ namespace App.Claims
             }
 
             // Fallback with function provided
-            if (this.connectivity.Value.IsConnected)
+            if (this.connectivity.Value.Current == Microsoft.Maui.Networking.NetworkAccess.Internet)
             {
                 this.loggingService.Value.LogInformation($"Getting value for {key}...");
 
@@ -449,7 +449,7 @@ namespace App.Claims
             }
 
             // Fallback with function provided
-            if (this.connectivity.Value.IsConnected)
+            if (this.connectivity.Value.Current == Microsoft.Maui.Networking.NetworkAccess.Internet)
             {
                 this.loggingService.Value.LogInformation($"Getting value for {key}...");
 
@@ -573,6 +573,21 @@ namespace App.Claims
             return keyExists && await this.CheckHasExpiredAsync(key, membershipId) == false;
         }
 
+        private async Task<TReturn> GetResultFromTaskAsync<TReturn>(string key, string publicKey, RetrieverTask task)
+        {
+            try
+            {
+                await task.ConfigureAwait(false);
+            }
+            catch (Exception)
+            {
+                this.loggingService.Value.LogInformation($"Cancelled getting value for {key}");
+                return default;
+            }
+
+            return task is Task<TReturn> typedTask ? typedTask.Result : default;
+        }
+
         /// <summary>
         /// Check if the key has expired.
         /// </summary>
@@ -683,7 +698,7 @@ namespace App.Claims
             // a different cacheExpiry was requested.
             await this.secureStore.Value.SetAsync(publicKey, DateTimeOffset.Now.Add(DefaultCacheExpiry).ToString()).ConfigureAwait(false);
             // The event is raised only after both store writes complete, with the unsuffixed key.
-            this.valueChangedWeakEventSource.Raise(this, new PageChangedEventArgs(key));
+            this.valueChangedWeakEventSource.Raise(this, new PageChangedEventArgs(key, null, value));
         }
 
         /// <summary>
@@ -703,7 +718,7 @@ namespace App.Claims
         {
             await this.secureStore.Value.SetAsync($"{key}.Private", JsonConvert.SerializeObject(value), membershipId).ConfigureAwait(false);
             await this.secureStore.Value.SetAsync($"{key}.Public", DateTimeOffset.Now.Add(expiry).ToString(), membershipId).ConfigureAwait(false);
-            this.valueChangedWeakEventSource.Raise(this, new PageChangedEventArgs(key));
+            this.valueChangedWeakEventSource.Raise(this, new PageChangedEventArgs(key, null, value));
         }
 
         public Task RemoveAsync(params string[] keys) => this.RemoveAsync(null, keys);
