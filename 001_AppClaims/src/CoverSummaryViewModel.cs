@@ -73,7 +73,7 @@ namespace App.Claims
             try
             {
                 await this.detailsLock.WaitAsync();
-                var cover = this.LazyMembershipSession.Value?.Membership?.Cover;
+                var cover = this.lazyDataService.Value?.Membership?.Cover;
                 if (cover == null)
                 {
                     this.IsVisible = false;
@@ -86,7 +86,7 @@ namespace App.Claims
             }
             catch (Exception exception)
             {
-                await this.LazyExceptionLogger.Value.LogHandledExceptionAsync(exception);
+                await this.lazyTaskTracker.Value.LogHandledExceptionAsync(exception);
             }
             finally
             {
@@ -133,7 +133,7 @@ namespace App.Claims
             }
             catch (Exception exception)
             {
-                await this.LazyExceptionLogger.Value.LogHandledExceptionAsync(exception);
+                await this.lazyTaskTracker.Value.LogHandledExceptionAsync(exception);
             }
             finally
             {
@@ -145,7 +145,7 @@ namespace App.Claims
         {
             if (existingAlert == null)
             {
-                existingAlert = new HomeScreenItem(alert.ShowInfoIcon ? HomeScreenItemType.InfoWithLink : HomeScreenItemType.Alert)
+                existingAlert = new HomeScreenItem(alert.ShowInfoIcon ? HomeScreenItemType.Info : HomeScreenItemType.Urgent)
                 {
                     Id = alert.Id,
                     Title = alert.Title,
@@ -201,13 +201,13 @@ namespace App.Claims
             {
                 // Closing posts the item to the messenger; removal of the alert is left to whoever
                 // receives that message.
-                existingAlert.PrimaryCloseAction = () => this.LazyMessenger.Value.Send(new ReadingHolder(this, existingAlert));
+                existingAlert.PrimaryCloseAction = () => this.lazyMessenger.Value.Send(new ReadingHolder(this, existingAlert));
             }
         }
 
         private void NavigateToMyCover()
         {
-            ((INavigationService)this.LazyNavigationService.Value).NavigateTo("manageCover");
+            ((INavigationService)this.lazyNavigation.Value).NavigateTo("manageCover");
         }
     }
 }

@@ -131,7 +131,7 @@ namespace App.Claims
                 isLocked = true;
 
                 var isExtrasEnabled = await this.starAppConfigService.Value.IsFeatureOnAsync(CardFlags.Physical, true);
-                var hasExtrasAccess = this.membershipSession.Value.Permissions.HasFlag(SecurityPermissions.AccessExtrasUsage);
+                var hasExtrasAccess = this.lazyDataService.Value.Permissions.HasFlag(SecurityPermissions.AccessExtrasUsage);
 
                 // A newer refresh may have started during the awaits above; in that case this run
                 // stops before touching the tile.
@@ -179,7 +179,7 @@ namespace App.Claims
             {
                 // Other failures are logged and swallowed, leaving the tile's visibility and sub
                 // information as they were before this run.
-                await this.exceptionLogger.Value.LogHandledExceptionAsync(ex);
+                await this.lazyTaskTracker.Value.LogHandledExceptionAsync(ex);
             }
             finally
             {
@@ -224,7 +224,7 @@ namespace App.Claims
         /// </summary>
         private void NavigateTo()
         {
-            this.navigationService.Value.NavigateTo(ExtrasUsageNavigationPath);
+            this.lazyNavigation.Value.NavigateTo(ExtrasUsageNavigationPath);
         }
     }
 }

@@ -10,5 +10,8 @@ namespace App.Claims
         SubscribeToPolicy,
         DifferentPolicy,
         Cancelled,
+        Unknown,
+        AwaitingResponse,
+        Restricted,
     }
 }

@@ -494,12 +494,12 @@ namespace App.Claims
             // This cast assumes the storage service also implements IPreferenceStore. If it does
             // not, the cast throws, and AsyncUpdateUi turns that into the generic error toast.
             IPreferenceStore preferences = (IPreferenceStore)this.storageService.Value;
-            DateTime? savedDate = await preferences.GetDateTimeAsync(DateTimeNames.ManageCover);
+            DateTime? savedDate = await preferences.GetDateTimeAsync(PreferenceKeys.ManageCoverMessageShownDate);
             // On the first visit the current time is stored, and this starts the display window.
             if (!savedDate.HasValue)
             {
                 this.ShowMessage = true;
-                await preferences.SaveDateTimeAsync(DateTimeNames.ManageCover, DateTime.UtcNow);
+                await preferences.SaveDateTimeAsync(PreferenceKeys.ManageCoverMessageShownDate, DateTime.UtcNow);
                 return;
             }
 
@@ -610,7 +610,7 @@ namespace App.Claims
                 // always fails the 30-day check.
                 this.ShowMessage = false;
 
-                await ((IPreferenceStore)this.storageService.Value).SaveDateTimeAsync(DateTimeNames.ManageCover, DateTime.MinValue);
+                await ((IPreferenceStore)this.storageService.Value).SaveDateTimeAsync(PreferenceKeys.ManageCoverMessageShownDate, DateTime.MinValue);
             }
 
             // Track each slide and right click on item.

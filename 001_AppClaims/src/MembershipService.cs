@@ -1,4 +1,5 @@
 using System.Collections.Concurrent;
+using CommunityToolkit.Mvvm.Messaging;
 
 namespace App.Claims;
 public sealed partial class MembershipService : IMembershipSession, IDisposable

@@ -713,7 +713,7 @@ namespace App.Claims
 				AppResources.PendingPaymentDialogTitle,
 				AppResources.OkButton,
 				AppResources.PaymentAssistanceMenuItem,
-				successAction: success =>
+				actionName: success =>
 				{
 					// The flag is cleared on either outcome, so the dialog can be shown again on
 					// the next tap.

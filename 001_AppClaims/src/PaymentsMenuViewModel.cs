@@ -99,7 +99,7 @@ internal sealed class PaymentsMenuViewModel : HomeItemViewModelBase, IHomeViewMo
             // and its token is honoured while it waits.
             await this.updateSemaphore.WaitAsync(cancellationToken);
 
-            var hasPaymentAccess = this.membershipSession.Value.Permissions.HasFlag(SecurityPermissions.AccessPayment);
+            var hasPaymentAccess = this.lazyDataService.Value.Permissions.HasFlag(SecurityPermissions.AccessPayment);
             var isPaymentFeatureOn = await this.paymentService.Value.IsPaymentFeatureOnAsync();
             // If a newer update started during the feature check, this run stops before touching
             // the tile.
@@ -162,7 +162,7 @@ internal sealed class PaymentsMenuViewModel : HomeItemViewModelBase, IHomeViewMo
         }
         catch (Exception exception)
         {
-            await this.exceptionLogger.Value.LogHandledExceptionAsync(exception);
+            await this.lazyTaskTracker.Value.LogHandledExceptionAsync(exception);
         }
         finally
         {
@@ -180,13 +180,13 @@ internal sealed class PaymentsMenuViewModel : HomeItemViewModelBase, IHomeViewMo
         }
         catch (Exception exception)
         {
-            await this.exceptionLogger.Value.LogHandledExceptionAsync(exception);
+            await this.lazyTaskTracker.Value.LogHandledExceptionAsync(exception);
         }
 
         // Whether arrears are shown depends on the session flag, not on the arrears fetch. If that
         // fetch failed, the generic message is used instead of an amount.
         var datePaidTo = details.DatePaidTo;
-        var haveArrears = this.membershipSession.Value.IsInArrears;
+        var haveArrears = this.lazyDataService.Value.IsInArrears;
         if (haveArrears == true)
         {
             string message;
@@ -336,7 +336,7 @@ internal sealed class PaymentsMenuViewModel : HomeItemViewModelBase, IHomeViewMo
         }
         catch (Exception exception)
         {
-            await this.exceptionLogger.Value.LogHandledExceptionAsync(exception);
+            await this.lazyTaskTracker.Value.LogHandledExceptionAsync(exception);
         }
     }
 
@@ -370,17 +370,16 @@ internal sealed class PaymentsMenuViewModel : HomeItemViewModelBase, IHomeViewMo
         }
 
         // The alert path and the tile path lead to different routes.
-        this.navigationService.Value.NavigateTo(isFromAlert ? StringTable3.Get(50368) : StringTable3.Get(50629));
+        this.lazyNavigation.Value.NavigateTo(isFromAlert ? StringTable3.Get(50368) : StringTable3.Get(50629));
     }
 
     private async Task ShowAccountIssueAsync(bool isAccountIssue = false)
     {
-        var messageUs = await this.userFeedbackService.Value.ShowMessage(
-            bodyText: isAccountIssue ? AppResources.AccountIssueBodyLabel : AppResources.OverduePaymentAlertBody,
+        var messageUs = await this.userFeedbackService.Value.ShowConfirmDialogAsync(
+            subtitle: isAccountIssue ? AppResources.AccountIssueBodyLabel : AppResources.OverduePaymentAlertBody,
             title: isAccountIssue ? AppResources.AccountIssueTitleLabel : AppResources.OverduePaymentAlertMessage,
-            positiveText: AppResources.MessageUsLabel,
-            negativeText: AppResources.CancelButton,
-            negativeButtonAction: null);
+            positiveButton: AppResources.MessageUsLabel,
+            negativeButton: AppResources.CancelButton);
 
         if (messageUs)
         {
@@ -400,7 +399,7 @@ internal sealed class PaymentsMenuViewModel : HomeItemViewModelBase, IHomeViewMo
         // dialog is shown instead.
         if (await this.messagingService.Value.IsFeatureOnAsync())
         {
-            this.navigationService.Value.NavigateTo(StringTable3.Get(50200));
+            this.lazyNavigation.Value.NavigateTo(StringTable3.Get(50200));
 
             this.LogEvent(
                 StringTable.Text365,

@@ -390,6 +390,8 @@ namespace App.Claims
         /// </summary>
         public const string ManageCoverShown = "mybupa.manage.cover.shown";
 
+        public const string DigitalCardMultiCardHintSeen = "DigitalCardMultiCardHintSeen";
+
         /// <summary>
         /// Key for storing time of check to show app rating.
         /// </summary>

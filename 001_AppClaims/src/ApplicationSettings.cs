@@ -1,0 +1,7 @@
+namespace App.Claims
+{
+    internal static class ApplicationSettings
+    {
+        public const string ServiceSelection4NaturalTherapiesSeen = "ServiceSelection4NaturalTherapiesSeen";
+    }
+}

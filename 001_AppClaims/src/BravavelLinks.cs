@@ -1,0 +1,9 @@
+namespace App.Claims
+{
+    internal static class BravavelLinks
+    {
+        public const string EnrtyPointAdvancePayments = "EnrtyPointAdvancePayments";
+        public const string UpdateCardDetailsKey = "UpdateCardDetailsKey";
+        public const string YearToDateUsageUrl = "YearToDateUsageUrl";
+    }
+}

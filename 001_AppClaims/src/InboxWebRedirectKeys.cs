@@ -1,0 +1,7 @@
+namespace App.Claims
+{
+    internal static class InboxWebRedirectKeys
+    {
+        public const string BravavelPlusPromitionalOffersSection = "BravavelPlusPromitionalOffersSection";
+    }
+}

@@ -1,0 +1,7 @@
+namespace App.Claims
+{
+    internal static class ManageCoverWebRedirect
+    {
+        public const string ShowReward = "ShowReward";
+    }
+}
