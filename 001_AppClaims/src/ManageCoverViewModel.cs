@@ -433,8 +433,8 @@ namespace App.Claims
                             }
 
                             r.WebRedirectUrl = loyaltyCallbackUrl;
-                            r.IsGarvaRelUrl = false;
-                            r.IsGarvaRelWebSso = false;
+                            r.IsMyBravavelUrl = false;
+                            r.IsMyBravavelWebSso = false;
                             return r;
                         })
                         .ToList();
@@ -573,8 +573,8 @@ namespace App.Claims
                     {
                         Title = row.Title,
                         WebRedirectUrl = row.WebRedirectUrl,
-                        IsGarvaRelWebSso = row.IsGarvaRelWebSso,
-                        IsGarvaRelUrl = row.IsGarvaRelUrl,
+                        IsGarvaRelWebSso = row.IsMyBravavelWebSso,
+                        IsGarvaRelUrl = row.IsMyBravavelUrl,
                     });
                 }
 
@@ -728,8 +728,8 @@ namespace App.Claims
         {
             await this.PerformSecureRedirectActionAsync(
                         webRedirect.WebRedirectUrl,
-                        webRedirect.IsGarvaRelUrl,
-                        webRedirect.IsGarvaRelWebSso,
+                        webRedirect.IsMyBravavelUrl,
+                        webRedirect.IsMyBravavelWebSso,
                         false,
                         true,
                         webRedirect.Title);
@@ -763,7 +763,7 @@ namespace App.Claims
                     }
                     else
                     {
-                        redirected = await this.redirectService.Value.RedirectToGarvaRelUrlAsync(url, isGarvaRelUrl, isGarvaRelWebSso, check45s);
+                        redirected = await this.redirectService.Value.RedirectToMyBravavelUrlAsync(url, isGarvaRelUrl, isGarvaRelWebSso, check45s);
                     }
                 }
                 catch (Exception e)
@@ -840,7 +840,7 @@ namespace App.Claims
             {
                 // Deeplink targets are always treated as host-relative. SSO is used only when the
                 // sso value is exactly "true".
-                await this.redirectService.Value.RedirectToGarvaRelUrlAsync(
+                await this.redirectService.Value.RedirectToMyBravavelUrlAsync(
                     targetUrl,
                     true,
                     ssoValue?.Equals("true") ?? false,

@@ -102,9 +102,9 @@ namespace App.Claims
 			// feedback are reported as different pages.
 			await this.ratingService.Value
 				.ShowFormAsync(
-					isCampaign: true,
-					productId: null,
-					customPageUrl: this.IsFromOneOffPaymentScreen ?
+					showAlertOnError: true,
+					formId: null,
+					pageName: this.IsFromOneOffPaymentScreen ?
 					this.ratingService.Value.GetValueForPageOneoffConfirmation() :
 					this.ratingService.Value.GetValueForPageDirectDebitConfirmation());
 		});
@@ -251,11 +251,11 @@ namespace App.Claims
 											 this.IsFromOneOffPaymentScreen ?
 											 this.ratingService.Value.GetValueForPageOneoff() :
 											 this.ratingService.Value.GetValueForPageDirectDebit(),
-											  addToUrlPath: true);
+											  persist: true);
 					this.ratingService.Value.SetCustomParameter(
 											 this.ratingService.Value.GetFunctionKey(),
 											 this.ratingService.Value.GetFunctionValueForPaymentsPage(),
-											 addToUrlPath: true);
+											 persist: true);
 				}
 			}
 		}
