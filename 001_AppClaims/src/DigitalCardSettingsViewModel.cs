@@ -230,8 +230,8 @@ namespace App.Claims
             // The success action here is empty. The finally block in SaveCardPreferenceAsync still
             // always dispatches it to the main thread.
             CardPreferenceChange change = new CardPreferenceChange(
-                digital ? CardPreference.Digital :
-                          CardPreference.Plastic, () => { });
+                digital ? CardPreference.DigitalCard :
+                          CardPreference.PlasticCard, () => { });
 
             // Exceptions other than API and HTTP failures come back out of this await.
             await this.SaveCardPreferenceAsync(change, showBanner);

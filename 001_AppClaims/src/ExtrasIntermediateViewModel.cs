@@ -100,7 +100,7 @@ namespace App.Claims
             var builder = this.ExtrasService.Items[index];
 
             // Entries with no limit type are treated as not navigable.
-            if (builder is null || builder.ServiceLimitType == ServiceLimitType.None)
+            if (builder is null || builder.ServiceLimitType == GenderChoice.Third)
             {
                 return;
             }

@@ -402,7 +402,7 @@ namespace App.Claims
 
             cancellationToken.ThrowIfCancellationRequested();
 
-            this.loggedInPerson = this.memberService.Value.Membership?.LoggedInPerson;
+            this.loggedInPerson = this.memberService.Value.Membership?.LoggedInPerson?.ToPersonSummary();
 
             var persons = this.memberService.Value.GetPersonsCovered();
 
@@ -658,7 +658,7 @@ namespace App.Claims
                 this.FooterMessage = AppResources.ExtrasRenewalDateMessage + " " + string.Format(
                     AppResources.ExtrasCacheUpdatedOn,
                     this.dateFormatter.Value.FormatDate(lastUpdatedOn.Value, DateFormat2.Short),
-                    this.dateFormatter.Value.FormatTime(lastUpdatedOn.Value, TimeFormat.Short));
+                    this.dateFormatter.Value.FormatTime(lastUpdatedOn.Value, TimeFormat.TwentyFourHour));
                 return;
             }
 
@@ -915,7 +915,7 @@ namespace App.Claims
             }
 
             var item = this.Items[idx];
-            if (item == null || item.ServiceLimitType == ServiceLimitType.Null)
+            if (item == null || item.ServiceLimitType == GenderChoice.Third)
             {
                 return;
             }

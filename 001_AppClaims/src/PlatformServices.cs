@@ -3,7 +3,7 @@ namespace App.Claims
     /// <summary>
     /// Holds a push payload and a push alert as settable properties with no checks.
     /// </summary>
-    public class PlatformServices
+    public partial class PlatformServices
     {
         private PushPayload primaryDependency;
         private PushAlert secondaryDependency;
