@@ -1270,7 +1270,7 @@ namespace App.Claims
                 return 0;
             }
 
-            return CoverLevelExtensions.GetExtrasRank(coverInfo);
+            return CoverLevelExtensions.GetCoverRank(coverInfo);
         }
 
         private int CalculateHospitalPackageType(MembershipDetails coverInfo)

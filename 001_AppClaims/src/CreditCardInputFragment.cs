@@ -48,7 +48,7 @@ namespace App.Claims
                 // Handlers are detached on pause and re-attached on resume, so a token or error
                 // arriving while paused is not handled, and resuming never adds a second
                 // subscription.
-                creditCardWebView.ErrorReceived -= OnErrorReceived;
+                creditCardWebView.ErrorOccurred -= OnErrorReceived;
                 creditCardWebView.TokenReceived -= OnTokenReceived;
             }
 
@@ -64,7 +64,7 @@ namespace App.Claims
                 return;
             }
 
-            creditCardWebView.ErrorReceived += OnErrorReceived;
+            creditCardWebView.ErrorOccurred += OnErrorReceived;
             creditCardWebView.TokenReceived += OnTokenReceived;
         }
 

@@ -543,7 +543,7 @@ namespace App.Claims
             // no bank account exists.
             if (this.currentDirectDebitDetails?.BankAccount != null)
             {
-                this.BankAccountViewModel.SetBankAccountDetails(this.currentDirectDebitDetails.BankAccount);
+                this.BankAccountViewModel.LoadAccount(this.currentDirectDebitDetails.BankAccount);
             }
             else
             {

@@ -6,6 +6,14 @@ namespace App.Claims;
 
 public sealed class DirectDebitViewModel : DialogViewModelBase<DirectDebitViewModel>
 {
+    public const string KAccountNameFieldName = nameof(AccountName);
+
+    public const string KAccountNumberFieldName = nameof(AccountNumber);
+
+    public const string KBankNameFieldName = nameof(BankName);
+
+    public const string KBsbNumberFieldName = nameof(BsbNumber);
+
     private readonly Lazy<IPaymentService> paymentService;
 
     private readonly Lazy<IExceptionLogger> exceptionLogger;

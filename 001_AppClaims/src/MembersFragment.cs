@@ -383,7 +383,7 @@ namespace App.Claims
                                         }
 
                                         var clickAction = ViewModel.HeaderMessage.ClickWeakAction;
-                                        clickAction?.Invoke();
+                                        clickAction?.InvokeTarget();
                                     },
                                     "");
                             }

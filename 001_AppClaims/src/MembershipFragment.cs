@@ -241,7 +241,7 @@ namespace App.Claims
                 retrievedLocalMembershipCard = ViewModel.DigitalMembershipCard;
             }
 
-            digitalCardView.DigitalMembershipCard = retrievedLocalMembershipCard;
+            digitalCardView.Data = retrievedLocalMembershipCard;
             Android.App.Activity activity = (Android.App.Activity)Activity;
             if (activity == null)
             {
@@ -384,7 +384,7 @@ namespace App.Claims
             RegisterBinding(BindingExtensions.BindPropertyPair(this, () => ViewModel.CoverPackage, () => coverPackageTextView.Text, ListStyle.Third, null, null));
             RegisterBinding(BindingExtensions.BindPropertyPair(this, () => ViewModel.ShowDigitalCard, () => digitalCard.Visibility, ListStyle.First, false, false)
                 .ConvertSourceToTarget(value => value ? ViewStates.Visible : ViewStates.Gone));
-            RegisterBinding(BindingExtensions.BindPropertyPair(this, () => ViewModel.DigitalMembershipCard, () => digitalCardView.DigitalMembershipCard, ListStyle.Third, null, null));
+            RegisterBinding(BindingExtensions.BindPropertyPair(this, () => ViewModel.DigitalMembershipCard, () => digitalCardView.Data, ListStyle.Third, null, null));
             // hospitalCover and claimHospitalNoCoverReciprocal are each bound twice, from
             // IsHospitalOnlyOverseasCover and from IsHospitalOnlyCover. Whichever property changes
             // last sets the visibility. The converters also read other view model properties at
@@ -757,7 +757,7 @@ namespace App.Claims
             {
                 digitalCard.Visibility = ViewModel.ShowDigitalCard ? ViewStates.Visible : ViewStates.Gone;
                 extrasUsageReciprocal.Visibility = ViewModel.ShowExtrasUsage ? ViewStates.Visible : ViewStates.Gone;
-                digitalCardView.DigitalMembershipCard = ViewModel.DigitalMembershipCard;
+                digitalCardView.Data = ViewModel.DigitalMembershipCard;
             }
 
             // The popup is anchored to the menu button and built once per view.

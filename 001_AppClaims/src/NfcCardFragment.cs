@@ -327,7 +327,7 @@ namespace App.Claims
             {
                 // In the single-card layout, the selected card drives both the card view and its
                 // description text. The multi-card bindings are not registered.
-                this.RegisterBinding(BindingExtensions.BindPropertyPair(this, () => this.ViewModel.SelectedCard, () => this.digitalCard!.Card, ListStyle.Third, null, null));
+                this.RegisterBinding(BindingExtensions.BindPropertyPair(this, () => this.ViewModel.SelectedCard, () => this.digitalCard!.Data, ListStyle.Third, null, null));
                 this.RegisterBinding(BindingExtensions.BindPropertyPair(this, () => this.ViewModel.SelectedCard, () => this.cardDescriptionTextView!.Text, ListStyle.Third, null, null).WithConverter(this.GetCardDescription));
                 return;
             }

@@ -1,0 +1,7 @@
+namespace App.Claims
+{
+    internal static class PaymentReviewBoostrapper
+    {
+        public const string PaymentReviewNextStepKey = "PaymentReviewNextStepKey";
+    }
+}

@@ -1,0 +1,7 @@
+namespace App.Claims
+{
+    internal static class RootCheckFragment
+    {
+        public const string ShowRootCheckIntentDataKey = "ShowRootCheckIntentDataKey";
+    }
+}
