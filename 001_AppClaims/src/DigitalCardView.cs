@@ -126,7 +126,7 @@ namespace App.Claims
         /// <summary>
         /// Backing field for Details
         /// </summary>
-        private DigitalCard2 _details;
+        private DigitalCard3 _details;
 
         /// <summary>
         /// Backing field for StrokeColor
@@ -158,7 +158,7 @@ namespace App.Claims
         /// <param name="id">The resource identifier for the color to retrieve.</param>
         private static Color GetColor(int id)
         {
-            return ActivityExtensions.GetColor(Application.Context, id);
+            return DisplayExtensions.GetColor(Application.Context, id);
         }
 
         /// <inheritdoc />
@@ -263,7 +263,7 @@ namespace App.Claims
         /// <summary>
         /// Gets or sets the card details shown by the view
         /// </summary>
-        public DigitalCard2 Details
+        public DigitalCard3 Details
         {
             get => _details;
             set
@@ -943,7 +943,7 @@ namespace App.Claims
                 Indeterminate = false,
                 ProgressTintList = Android.Content.Res.ColorStateList.ValueOf(progressBarColorTint)
             };
-            progressBar.ProgressBackgroundTintList = Android.Content.Res.ColorStateList.ValueOf(ActivityExtensions.GetColor(Context ?? Application.Context, 2131100802));
+            progressBar.ProgressBackgroundTintList = Android.Content.Res.ColorStateList.ValueOf(DisplayExtensions.GetColor(Context ?? Application.Context, 2131100802));
             progressBar.ProgressDrawable = ContextCompat.GetDrawable(Context ?? Application.Context, 17301612);
 
             // The progress handlers are only attached when both slide animations loaded. Disposal

@@ -1,0 +1,7 @@
+namespace App.Claims
+{
+    internal static class CoverTypeMapper
+    {
+        public static Priority ToPriority(CoverType coverType) => (Priority)coverType.ToCategory();
+    }
+}
