@@ -32,10 +32,16 @@ namespace App.Claims
         /// Every item starts with the view-claims entry; subclasses can extend this list but not
         /// replace it.
         /// </summary>
-        private readonly List<Tier> serviceMenu = new List<Tier>() { Tier.ViewClaims };
+        private readonly List<Tier> serviceMenu = new List<Tier>() { Tier.Third };
         private readonly ObservableCollection<BenefitViewModel> items = new ObservableCollection<BenefitViewModel>();
         private long id;
         private string loyaltyBonus;
+
+        protected bool SetProperty<T>(ref T field, T value, System.Linq.Expressions.Expression<Func<T>> property) =>
+            this.SetProperty(ref field, value, ((System.Linq.Expressions.MemberExpression)property.Body).Member.Name);
+
+        protected void OnPropertyChanged<T>(System.Linq.Expressions.Expression<Func<T>> property) =>
+            this.OnPropertyChanged(((System.Linq.Expressions.MemberExpression)property.Body).Member.Name);
 
         /// <summary>
         /// Initializes a new instance of the <see cref="BenefitViewModel" /> class.

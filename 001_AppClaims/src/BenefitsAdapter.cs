@@ -37,8 +37,8 @@ namespace App.Claims
             this._services = services;
             this.SetItems(services.Items);
 
-            this.ItemViewHolderFactory = this.OnCreateItemViewHolder;
-            this.ItemViewHolderBinder = this.BindItemViewHolder;
+            this.ViewHolderFactory = this.OnCreateItemViewHolder;
+            this.BindViewHolderAction = this.BindItemViewHolder;
         }
 
         /// <summary>

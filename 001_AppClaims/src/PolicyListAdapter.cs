@@ -37,7 +37,7 @@ namespace App.Claims
             // removes it.
             this.linkedPoliciesViewModel.PropertyChanged += this.LinkedPoliciesViewModelOnPropertyChanged;
             this.DataSource = this.linkedPoliciesViewModel.LinkedPolicies;
-            this.BindingItemLayoutFactory = this.OnCreateViewHolder;
+            this.ViewHolderFactory = this.OnCreateViewHolder;
         }
 
         /// <summary>
