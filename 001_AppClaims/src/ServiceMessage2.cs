@@ -42,6 +42,9 @@ namespace App.Claims
         [JsonConverter(typeof(NullableEnumConverter))]
         public ServiceInnerLimitType? InnerLimitType { get; set; }
 
+        [JsonProperty("excludedAmount")]
+        public decimal? ExcludedAmount { get; set; }
+
         /// <summary>
         /// Gets or sets the unit type of the message.
         /// </summary>

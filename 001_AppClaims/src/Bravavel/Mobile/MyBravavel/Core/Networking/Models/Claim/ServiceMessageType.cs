@@ -16,6 +16,8 @@ namespace Bravavel.Mobile.MyBravavel.Core.Networking.Models.Claim
         LimitApplies = 8,
         NaturalTherapiesRemovedGroup = 9,
         DentalNonPlatinum = 10,
-        DentalPlatinumApplies = 11
+        DentalPlatinumApplies = 11,
+        MembersFirstUltimateExcludedLimit = 12,
+        YearlyLimitExceeded = 13
     }
 }

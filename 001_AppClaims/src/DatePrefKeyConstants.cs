@@ -1,0 +1,7 @@
+namespace App.Claims
+{
+    internal static class DatePrefKeyConstants
+    {
+        public const string CreditCardcountdownExpires = "CreditCardcountdownExpires";
+    }
+}
