@@ -57,6 +57,8 @@ namespace App.Claims
 
         public int BackgroundColor { get; set; }
 
+        public float CornerRadius { get; set; }
+
         public int uxnlcowqtvex => BackgroundColor;
 
         public BackgroundEdge uxnlcowqtveo => Edge;

@@ -728,8 +728,8 @@ namespace App.Claims
         {
             await this.PerformSecureRedirectActionAsync(
                         webRedirect.WebRedirectUrl,
-                        webRedirect.IsMyBravavelUrl,
-                        webRedirect.IsMyBravavelWebSso,
+                        webRedirect.IsGarvaRelUrl,
+                        webRedirect.IsGarvaRelWebSso,
                         false,
                         true,
                         webRedirect.Title);
