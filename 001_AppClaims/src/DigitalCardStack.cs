@@ -582,7 +582,7 @@ public class DigitalCardStack : ConstraintLayout, LayoutTransition.ITransitionLi
 
         if (constrainedHolder != null)
         {
-            constrainedHolder.CardBackground = itemViewModel;
+            constrainedHolder.Data = itemViewModel;
             // The primary color is resolved once and reused for every card.
             primaryColor = primaryColor ?? new Color(ContextCompat.GetColor(context, Resource.Color.primary));
             constrainedHolder.StrokeColor = primaryColor.Value;
