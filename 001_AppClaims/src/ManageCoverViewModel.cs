@@ -433,8 +433,8 @@ namespace App.Claims
                             }
 
                             r.WebRedirectUrl = loyaltyCallbackUrl;
-                            r.IsGarvaRelUrl = false;
-                            r.IsGarvaRelWebSso = false;
+                            r.IsMyBravavelUrl = false;
+                            r.IsMyBravavelWebSso = false;
                             return r;
                         })
                         .ToList();
@@ -494,12 +494,12 @@ namespace App.Claims
             // This cast assumes the storage service also implements IPreferenceStore. If it does
             // not, the cast throws, and AsyncUpdateUi turns that into the generic error toast.
             IPreferenceStore preferences = (IPreferenceStore)this.storageService.Value;
-            DateTime? savedDate = await preferences.GetDateTimeAsync(DateTimeNames.ManageCover);
+            DateTime? savedDate = await preferences.GetDateTimeAsync(PreferenceKeys.ManageCoverMessageShownDate);
             // On the first visit the current time is stored, and this starts the display window.
             if (!savedDate.HasValue)
             {
                 this.ShowMessage = true;
-                await preferences.SaveDateTimeAsync(DateTimeNames.ManageCover, DateTime.UtcNow);
+                await preferences.SaveDateTimeAsync(PreferenceKeys.ManageCoverMessageShownDate, DateTime.UtcNow);
                 return;
             }
 
@@ -573,8 +573,8 @@ namespace App.Claims
                     {
                         Title = row.Title,
                         WebRedirectUrl = row.WebRedirectUrl,
-                        IsGarvaRelWebSso = row.IsGarvaRelWebSso,
-                        IsGarvaRelUrl = row.IsGarvaRelUrl,
+                        IsGarvaRelWebSso = row.IsMyBravavelWebSso,
+                        IsGarvaRelUrl = row.IsMyBravavelUrl,
                     });
                 }
 
@@ -610,7 +610,7 @@ namespace App.Claims
                 // always fails the 30-day check.
                 this.ShowMessage = false;
 
-                await ((IPreferenceStore)this.storageService.Value).SaveDateTimeAsync(DateTimeNames.ManageCover, DateTime.MinValue);
+                await ((IPreferenceStore)this.storageService.Value).SaveDateTimeAsync(PreferenceKeys.ManageCoverMessageShownDate, DateTime.MinValue);
             }
 
             // Track each slide and right click on item.
@@ -763,7 +763,7 @@ namespace App.Claims
                     }
                     else
                     {
-                        redirected = await this.redirectService.Value.RedirectToGarvaRelUrlAsync(url, isGarvaRelUrl, isGarvaRelWebSso, check45s);
+                        redirected = await this.redirectService.Value.RedirectToMyBravavelUrlAsync(url, isGarvaRelUrl, isGarvaRelWebSso, check45s);
                     }
                 }
                 catch (Exception e)
@@ -840,7 +840,7 @@ namespace App.Claims
             {
                 // Deeplink targets are always treated as host-relative. SSO is used only when the
                 // sso value is exactly "true".
-                await this.redirectService.Value.RedirectToGarvaRelUrlAsync(
+                await this.redirectService.Value.RedirectToMyBravavelUrlAsync(
                     targetUrl,
                     true,
                     ssoValue?.Equals("true") ?? false,
