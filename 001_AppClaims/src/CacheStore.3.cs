@@ -8,6 +8,9 @@ namespace App.Claims
     {
         private sealed partial class ArgFuncHolder<TArg, T>
         {
+            public Func<TArg, Task<T>> Work;
+            public TArg Argument;
+
             internal async Task<T> InvokeAsync(TArg arg, CancellationToken token)
             {
                 return await Work(Argument);
@@ -62,7 +65,7 @@ namespace App.Claims
                 return false;
             }
 
-            return await ExistsAsync(key);
+            return await IsExpiredAsync(key);
         }
 
         private async Task<Task<T>> GetOrLoadAsync<TArg, T>(string key, bool bypassLock, CacheEntryFactory<TArg, T> loader, TimeSpan lifetime, CancellationToken cancellationToken)
@@ -85,7 +88,7 @@ namespace App.Claims
                 }
 
                 // The cast relies on each key always being stored with the same T.
-                return (Task<T>)pendingLoads.GetOrAdd(key, AwaitRequestAsync<TArg, T>(key, loader, lifetime, cancellationToken));
+                return (Task<T>)pendingLoads.GetOrAdd(key, GetOrCreateAsync(loader, cancellationToken, key, lifetime));
             }
             finally
             {
@@ -94,7 +97,7 @@ namespace App.Claims
             }
         }
 
-        public async Task<T> GetForPolicyAsync<TArg, T>(string key, TArg argument, Func<TArg, CancellationToken, Task<T>> factory, TimeSpan lifetime, CancellationToken cancellationToken)
+        public async Task<T> GetAsync<TArg, T>(string key, TArg argument, Func<TArg, CancellationToken, Task<T>> factory, TimeSpan lifetime, CancellationToken cancellationToken)
         {
             IMemberIdentity policy = await logger.Value.GetCurrentAsync();
             return await GetForPolicyAsync<TArg, T>(key, policy, argument, factory, lifetime, cancellationToken);

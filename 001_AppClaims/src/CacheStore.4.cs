@@ -92,17 +92,17 @@ namespace App.Claims
                     acquired = true;
 
                     cancellationToken.ThrowIfCancellationRequested();
-                    if (await this.ContainsKeyAsync(fullKey))
+                    if (await this.ContainsEntryAsync(fullKey))
                     {
                         // The saved copy is returned even when a refresh runs. The refreshed value
                         // is not what this call returns.
                         outcome = await this.GetAsync2<TResult>(fullKey, expiresOn);
-                        if (await this.ExistsAsync(fullKey))
+                        if (await this.IsExpiredAsync(fullKey))
                         {
                             var refreshRequest = this.CreateRequest<TInput, TResult>(argument, action);
                             // Passes true on the path where a saved copy already exists, and false
                             // below where none does.
-                            await this.RunSingleFlightAsync<TInput, TResult>(fullKey, refreshRequest, expiresOn, true, cancellationToken);
+                            await this.GetOrLoadAsync<TInput, TResult>(fullKey, true, refreshRequest, expiresOn, cancellationToken);
                         }
 
                         return outcome;
@@ -110,8 +110,8 @@ namespace App.Claims
 
                     // With no saved entry, the caller waits for the fetch and gets its result.
                     var request = this.CreateRequest<TInput, TResult>(argument, action);
-                    var pending = await this.RunSingleFlightAsync<TInput, TResult>(fullKey, request, expiresOn, false, cancellationToken);
-                    // RunSingleFlightAsync yields a task whose result is awaited again to get the
+                    var pending = await this.GetOrLoadAsync<TInput, TResult>(fullKey, false, request, expiresOn, cancellationToken);
+                    // GetOrLoadAsync yields a task whose result is awaited again to get the
                     // value.
                     return await pending;
                 }

@@ -19,7 +19,7 @@ namespace App.Claims
         /// Reports true only when a non-empty string is stored under the member-scoped key; an
         /// empty built key or a stored empty string both count as not cached.
         /// </summary>
-        private async Task<bool> HasCachedValueAsync(string key, IMemberIdentity identity)
+        public async Task<bool> HasCachedValueAsync(string key, IMemberIdentity identity)
         {
             string fullKey = this.BuildKey(key, identity);
             if (string.IsNullOrEmpty(fullKey) == false)

@@ -29,7 +29,7 @@ namespace App.Claims
         /// <param name="value">The value to be stored</param>
         /// <param name="expiryTime">The time after which the saved item gets expired</param>
         /// <param name="identity">The member the value belongs to</param>
-        private async Task SetAsync<T>(string key, T value, TimeSpan expiryTime, IMemberIdentity identity)
+        public async Task SetAsync<T>(string key, T value, TimeSpan expiryTime, IMemberIdentity identity)
         {
             string localCopyKey = this.BuildKey(key, identity);
             if (!string.IsNullOrEmpty(localCopyKey))
@@ -50,7 +50,7 @@ namespace App.Claims
         /// </summary>
         /// <param name="identity">The member the items belong to</param>
         /// <param name="keys">Array of keys to be marked expired</param>
-        private async Task SetExpiredAsync(IMemberIdentity identity, string[] keys)
+        public async Task SetExpiredAsync(IMemberIdentity identity, params string[] keys)
         {
             if (!EnumerableExtensions.IsNullOrEmpty<string>(keys))
             {
