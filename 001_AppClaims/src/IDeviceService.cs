@@ -20,6 +20,8 @@ namespace App.Claims
         /// The alarm sound.
         /// </summary>
         Alarm = 1,
+
+        Pin = 2,
     }
 
     /// <summary>
@@ -31,6 +33,8 @@ namespace App.Claims
         /// The general settings screen.
         /// </summary>
         General = 0,
+
+        Notifications = 1,
     }
 
     /// <summary>
