@@ -152,7 +152,7 @@ namespace App.Claims
             var intent = new Intent(activity, typeof(AccessVerificationWebViewActivity));
             intent.PutExtra(StringTable3.Get(5206), session.SessionId);
             intent.PutExtra(StringTable3.Get(6138), session.AccessVerificationURL);
-            intent.PutExtra(StringTable3.Get(5888), RedirectUri.AbsoluteUri);
+            intent.PutExtra(StringTable3.Get(5888), VerificationCompleteUri.AbsoluteUri);
             intent.PutExtra(StringTable3.Get(5884), apiKey);
             intent.PutExtra(StringTable3.Get(5999), false);
             intent.PutExtra(StringTable3.Get(6071), idToken);

@@ -121,6 +121,11 @@ namespace App.Claims
         First,
         Second,
         Third,
+        Lowest = First,
+        Low = Second,
+        Normal = Third,
+        High,
+        Highest,
     }
 
     /// <summary>
