@@ -1,6 +1,11 @@
 namespace App.Claims
 {
+    using System;
+    using System.Net.Http;
+    using System.Threading.Tasks;
+    using Autofac.Features.AttributeFilters;
     using Bravavel.Mobile.MyBravavel.Core.Networking.Interfaces;
+    using Bravavel.Mobile.MyBravavel.Core.Services.Configuration;
     using global::Refit;
 
     /// <summary>
@@ -8,6 +13,20 @@ namespace App.Claims
     /// </summary>
     internal sealed class ExternalApiFactory : BaseApiClient
     {
+        // No file names the handler chain for outside APIs; the plain retry chain (no session or version headers) is used.
+        public ExternalApiFactory(
+            Lazy<IConfigurationService> configurationService,
+            [KeyFilter(RetryOutcome.Cancelled)] HttpMessageHandler handler,
+            ConfigurationKeys baseUrlKey)
+            : base(() => configurationService.Value.GetUriAsync(baseUrlKey), handler)
+        {
+        }
+
+        public ExternalApiFactory([KeyFilter(RetryOutcome.Cancelled)] HttpMessageHandler handler, Uri baseUrl)
+            : base(() => Task.FromResult(baseUrl), handler)
+        {
+        }
+
         /// <summary>
         /// Creates an api interface proxy.
         /// </summary>
