@@ -282,7 +282,7 @@ internal sealed class RedirectionService : RedirectionServiceBase, IRemoteConfig
 
     private async Task<bool> TrySaveRedirectLogAsync(RedirectSettingsPayload settings)
     {
-        if (RedirectUrlValidator.IsValid(settings.GarvaRelWebRedirectUrlsData))
+        if (RedirectValidator.ValidateRedirects(settings.GarvaRelWebRedirectUrlsData))
         {
             return true;
         }
