@@ -40,20 +40,20 @@ namespace App.Claims
 
         public AccessVerificationActivity() : base()
         {
-            navigation = new System.Lazy<IParameterExtractor>(() => ContainerSetup.Container.Resolve<IParameterExtractor>());
-            logoutService = new System.Lazy<ILogoutService>(() => ContainerSetup.Container.Resolve<ILogoutService>());
-            mainThreadDispatcher = new System.Lazy<IMainThreadDispatcher>(() => ContainerSetup.Container.Resolve<IMainThreadDispatcher>());
-            analyticsTracker = new System.Lazy<IAnalyticsTracker>(() => ContainerSetup.Container.Resolve<IAnalyticsTracker>());
-            messenger = new System.Lazy<ISharedMessenger>(() => ContainerSetup.Container.Resolve<ISharedMessenger>());
+            navigation = new System.Lazy<IParameterExtractor>(() => ContainerBootstrap.Container.Resolve<IParameterExtractor>());
+            logoutService = new System.Lazy<ILogoutService>(() => ContainerBootstrap.Container.Resolve<ILogoutService>());
+            mainThreadDispatcher = new System.Lazy<IMainThreadDispatcher>(() => ContainerBootstrap.Container.Resolve<IMainThreadDispatcher>());
+            analyticsTracker = new System.Lazy<IAnalyticsTracker>(() => ContainerBootstrap.Container.Resolve<IAnalyticsTracker>());
+            messenger = new System.Lazy<ISharedMessenger>(() => ContainerBootstrap.Container.Resolve<ISharedMessenger>());
         }
 
         public AccessVerificationActivity(System.IntPtr javaReference, JniHandleOwnership transfer) : base(javaReference, transfer)
         {
-            navigation = new System.Lazy<IParameterExtractor>(() => ContainerSetup.Container.Resolve<IParameterExtractor>());
-            logoutService = new System.Lazy<ILogoutService>(() => ContainerSetup.Container.Resolve<ILogoutService>());
-            mainThreadDispatcher = new System.Lazy<IMainThreadDispatcher>(() => ContainerSetup.Container.Resolve<IMainThreadDispatcher>());
-            analyticsTracker = new System.Lazy<IAnalyticsTracker>(() => ContainerSetup.Container.Resolve<IAnalyticsTracker>());
-            messenger = new System.Lazy<ISharedMessenger>(() => ContainerSetup.Container.Resolve<ISharedMessenger>());
+            navigation = new System.Lazy<IParameterExtractor>(() => ContainerBootstrap.Container.Resolve<IParameterExtractor>());
+            logoutService = new System.Lazy<ILogoutService>(() => ContainerBootstrap.Container.Resolve<ILogoutService>());
+            mainThreadDispatcher = new System.Lazy<IMainThreadDispatcher>(() => ContainerBootstrap.Container.Resolve<IMainThreadDispatcher>());
+            analyticsTracker = new System.Lazy<IAnalyticsTracker>(() => ContainerBootstrap.Container.Resolve<IAnalyticsTracker>());
+            messenger = new System.Lazy<ISharedMessenger>(() => ContainerBootstrap.Container.Resolve<ISharedMessenger>());
         }
 
         protected override void OnCreate(Bundle? savedInstanceState)

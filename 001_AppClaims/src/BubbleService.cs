@@ -46,7 +46,7 @@ namespace App.Claims
         /// <inheritdoc/>
         protected override INavigationService GetNavigationService()
         {
-            return ContainerSetup.Container.Resolve<INavigationService>();
+            return ContainerBootstrap.Container.Resolve<INavigationService>();
         }
 
         /// <inheritdoc/>

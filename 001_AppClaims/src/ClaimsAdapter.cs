@@ -49,7 +49,7 @@ namespace App.Claims
         {
             // Resolved lazily on first use, so the container is only consulted when the footer
             // link is actually tapped.
-            get => navigationService ?? (navigationService = ContainerSetup.Container.Resolve<NavigationService>());
+            get => navigationService ?? (navigationService = ContainerBootstrap.Container.Resolve<NavigationService>());
         }
 
         /// <summary>

@@ -28,7 +28,7 @@ namespace App.Claims
         /// The extractor is resolved from the container on first use, not when the fragment is
         /// constructed.
         /// </summary>
-        private readonly Lazy<IParameterExtractor> page = new Lazy<IParameterExtractor>(() => ContainerSetup.Container.Resolve<IParameterExtractor>());
+        private readonly Lazy<IParameterExtractor> page = new Lazy<IParameterExtractor>(() => ContainerBootstrap.Container.Resolve<IParameterExtractor>());
 
         private TextView phoneNumberTitleTextView;
         private TextView phoneNumberErrorTextView;

@@ -333,7 +333,7 @@ namespace App.Claims
                 : base(javaReference, transfer)
             {
                 // The formatter is resolved from the container lazily, on first use, at dismissal.
-                textLocalizerService = new Lazy<IDateFormatter>(() => ContainerSetup.Container.Resolve<IDateFormatter>());
+                textLocalizerService = new Lazy<IDateFormatter>(() => ContainerBootstrap.Container.Resolve<IDateFormatter>());
             }
 
             protected override void OnStart()

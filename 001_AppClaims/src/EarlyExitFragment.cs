@@ -39,7 +39,7 @@ namespace App.Claims
         {
             // Each constructor repeats this setup, because Android may recreate the fragment
             // through the parameterless or the handle constructor.
-            _sharedMessenger = new Lazy<ISharedMessenger>(() => ContainerSetup.Container.Resolve<ISharedMessenger>());
+            _sharedMessenger = new Lazy<ISharedMessenger>(() => ContainerBootstrap.Container.Resolve<ISharedMessenger>());
             _exitRequestedSource = new WeakEventSource<PolicySwitchedEventArgs>();
         }
 
@@ -49,7 +49,7 @@ namespace App.Claims
         /// <param name="dialogService">The dialog service.</param>
         public EarlyExitFragment(Lazy<IExtendedDialogService> dialogService)
         {
-            _sharedMessenger = new Lazy<ISharedMessenger>(() => ContainerSetup.Container.Resolve<ISharedMessenger>());
+            _sharedMessenger = new Lazy<ISharedMessenger>(() => ContainerBootstrap.Container.Resolve<ISharedMessenger>());
             _exitRequestedSource = new WeakEventSource<PolicySwitchedEventArgs>();
             _dialogService = dialogService;
         }
@@ -63,7 +63,7 @@ namespace App.Claims
         public EarlyExitFragment(IntPtr handle, JniHandleOwnership transfer)
             : base(handle, transfer)
         {
-            _sharedMessenger = new Lazy<ISharedMessenger>(() => ContainerSetup.Container.Resolve<ISharedMessenger>());
+            _sharedMessenger = new Lazy<ISharedMessenger>(() => ContainerBootstrap.Container.Resolve<ISharedMessenger>());
             _exitRequestedSource = new WeakEventSource<PolicySwitchedEventArgs>();
         }
 

@@ -55,7 +55,7 @@ namespace App.Claims
         {
             // The extractor is resolved from the container on first use, in OnCreate, not at
             // construction.
-            this.parameterExtractor = new Lazy<IParameterExtractor>(() => ContainerSetup.Container!.Resolve<IParameterExtractor>());
+            this.parameterExtractor = new Lazy<IParameterExtractor>(() => ContainerBootstrap.Container!.Resolve<IParameterExtractor>());
             this.permissionSemaphoreSlim = new SemaphoreSlim(1, 1);
             this.alertsSemaphoreSlim = new SemaphoreSlim(1, 1);
             this.hometilesDictionary = new Dictionary<string, View>();
@@ -68,7 +68,7 @@ namespace App.Claims
         public HomeFragment(nint javaReference, JniHandleOwnership transfer)
             : base(javaReference, transfer)
         {
-            this.parameterExtractor = new Lazy<IParameterExtractor>(() => ContainerSetup.Container!.Resolve<IParameterExtractor>());
+            this.parameterExtractor = new Lazy<IParameterExtractor>(() => ContainerBootstrap.Container!.Resolve<IParameterExtractor>());
             this.permissionSemaphoreSlim = new SemaphoreSlim(1, 1);
             this.alertsSemaphoreSlim = new SemaphoreSlim(1, 1);
             this.hometilesDictionary = new Dictionary<string, View>();

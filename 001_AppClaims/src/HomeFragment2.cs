@@ -50,7 +50,7 @@ namespace App.Claims
 
         public HomeFragment2()
         {
-            this.parameterExtractor = new Lazy<IParameterExtractor>(() => ContainerSetup.Container.Resolve<IParameterExtractor>());
+            this.parameterExtractor = new Lazy<IParameterExtractor>(() => ContainerBootstrap.Container.Resolve<IParameterExtractor>());
         }
 
         /// <summary>
@@ -60,7 +60,7 @@ namespace App.Claims
         public HomeFragment2(global::System.IntPtr javaReference, global::Android.Runtime.JniHandleOwnership transfer)
             : base(javaReference, transfer)
         {
-            this.parameterExtractor = new Lazy<IParameterExtractor>(() => ContainerSetup.Container.Resolve<IParameterExtractor>());
+            this.parameterExtractor = new Lazy<IParameterExtractor>(() => ContainerBootstrap.Container.Resolve<IParameterExtractor>());
         }
 
         public override ViewState FragmentViewState => ViewState.Main;

@@ -69,15 +69,15 @@ namespace App.Claims
 
         public HostActivity()
         {
-            this.secureKeyStore = new Lazy<ISecureKeyStore>(() => ContainerSetup.Container.Resolve<ISecureKeyStore>());
-            this.urlClickHandler = new Lazy<IUrlClickRouter>(() => ContainerSetup.Container.Resolve<IUrlClickRouter>());
-            this.appLockService = new Lazy<IAppLockService>(() => ContainerSetup.Container.Resolve<IAppLockService>());
-            this.startupRouter = new Lazy<IStartupDestinationProvider>(() => ContainerSetup.Container.Resolve<IStartupDestinationProvider>());
-            this.parameterExtractor = new Lazy<IParameterExtractor>(() => ContainerSetup.Container.Resolve<IParameterExtractor>());
-            this.statusHub = new Lazy<IStatusHubLogger>(() => ContainerSetup.Container.Resolve<IStatusHubLogger>());
-            this.analyticsTracker = new Lazy<IAnalyticsTracker>(() => ContainerSetup.Container.Resolve<IAnalyticsTracker>());
-            this.authFlowBrowser = new Lazy<IAuthFlowBrowser>(() => ContainerSetup.Container.Resolve<IAuthFlowBrowser>());
-            this.messageBusSubscriber = new Lazy<ISharedMessenger>(() => ContainerSetup.Container.Resolve<ISharedMessenger>());
+            this.secureKeyStore = new Lazy<ISecureKeyStore>(() => ContainerBootstrap.Container.Resolve<ISecureKeyStore>());
+            this.urlClickHandler = new Lazy<IUrlClickRouter>(() => ContainerBootstrap.Container.Resolve<IUrlClickRouter>());
+            this.appLockService = new Lazy<IAppLockService>(() => ContainerBootstrap.Container.Resolve<IAppLockService>());
+            this.startupRouter = new Lazy<IStartupDestinationProvider>(() => ContainerBootstrap.Container.Resolve<IStartupDestinationProvider>());
+            this.parameterExtractor = new Lazy<IParameterExtractor>(() => ContainerBootstrap.Container.Resolve<IParameterExtractor>());
+            this.statusHub = new Lazy<IStatusHubLogger>(() => ContainerBootstrap.Container.Resolve<IStatusHubLogger>());
+            this.analyticsTracker = new Lazy<IAnalyticsTracker>(() => ContainerBootstrap.Container.Resolve<IAnalyticsTracker>());
+            this.authFlowBrowser = new Lazy<IAuthFlowBrowser>(() => ContainerBootstrap.Container.Resolve<IAuthFlowBrowser>());
+            this.messageBusSubscriber = new Lazy<ISharedMessenger>(() => ContainerBootstrap.Container.Resolve<ISharedMessenger>());
             this.currentFragment = new WeakReference<AndroidX.Fragment.App.Fragment>(null);
             this.permissionsRequested = new WeakEventSource<PermissionsResultEventArgs>();
         }
@@ -85,15 +85,15 @@ namespace App.Claims
         public HostActivity(IntPtr javaReference, JniHandleOwnership transfer)
             : base(javaReference, transfer)
         {
-            this.secureKeyStore = new Lazy<ISecureKeyStore>(() => ContainerSetup.Container.Resolve<ISecureKeyStore>());
-            this.urlClickHandler = new Lazy<IUrlClickRouter>(() => ContainerSetup.Container.Resolve<IUrlClickRouter>());
-            this.appLockService = new Lazy<IAppLockService>(() => ContainerSetup.Container.Resolve<IAppLockService>());
-            this.startupRouter = new Lazy<IStartupDestinationProvider>(() => ContainerSetup.Container.Resolve<IStartupDestinationProvider>());
-            this.parameterExtractor = new Lazy<IParameterExtractor>(() => ContainerSetup.Container.Resolve<IParameterExtractor>());
-            this.statusHub = new Lazy<IStatusHubLogger>(() => ContainerSetup.Container.Resolve<IStatusHubLogger>());
-            this.analyticsTracker = new Lazy<IAnalyticsTracker>(() => ContainerSetup.Container.Resolve<IAnalyticsTracker>());
-            this.authFlowBrowser = new Lazy<IAuthFlowBrowser>(() => ContainerSetup.Container.Resolve<IAuthFlowBrowser>());
-            this.messageBusSubscriber = new Lazy<ISharedMessenger>(() => ContainerSetup.Container.Resolve<ISharedMessenger>());
+            this.secureKeyStore = new Lazy<ISecureKeyStore>(() => ContainerBootstrap.Container.Resolve<ISecureKeyStore>());
+            this.urlClickHandler = new Lazy<IUrlClickRouter>(() => ContainerBootstrap.Container.Resolve<IUrlClickRouter>());
+            this.appLockService = new Lazy<IAppLockService>(() => ContainerBootstrap.Container.Resolve<IAppLockService>());
+            this.startupRouter = new Lazy<IStartupDestinationProvider>(() => ContainerBootstrap.Container.Resolve<IStartupDestinationProvider>());
+            this.parameterExtractor = new Lazy<IParameterExtractor>(() => ContainerBootstrap.Container.Resolve<IParameterExtractor>());
+            this.statusHub = new Lazy<IStatusHubLogger>(() => ContainerBootstrap.Container.Resolve<IStatusHubLogger>());
+            this.analyticsTracker = new Lazy<IAnalyticsTracker>(() => ContainerBootstrap.Container.Resolve<IAnalyticsTracker>());
+            this.authFlowBrowser = new Lazy<IAuthFlowBrowser>(() => ContainerBootstrap.Container.Resolve<IAuthFlowBrowser>());
+            this.messageBusSubscriber = new Lazy<ISharedMessenger>(() => ContainerBootstrap.Container.Resolve<ISharedMessenger>());
             this.currentFragment = new WeakReference<AndroidX.Fragment.App.Fragment>(null);
             this.permissionsRequested = new WeakEventSource<PermissionsResultEventArgs>();
         }

@@ -31,7 +31,7 @@ namespace App.Claims
         /// <summary>
         /// Resolved from the container only on first use, when a next selection date is formatted.
         /// </summary>
-        private readonly Lazy<IDateFormatter> dateTime = new Lazy<IDateFormatter>(() => ContainerSetup.Container.Resolve<IDateFormatter>());
+        private readonly Lazy<IDateFormatter> dateTime = new Lazy<IDateFormatter>(() => ContainerBootstrap.Container.Resolve<IDateFormatter>());
         private readonly object observationLock = new object();
         private readonly SemaphoreSlim semaphore = new SemaphoreSlim(1);
         private NestedScrollView nestedScrollView;

@@ -276,7 +276,7 @@ namespace App.Claims
         /// </summary>
         protected override PinLoginViewModel ViewModelForReattach()
         {
-            return ContainerSetup.Container.Resolve<PinLoginViewModel>();
+            return ContainerBootstrap.Container.Resolve<PinLoginViewModel>();
         }
 
         /// <summary>

@@ -26,7 +26,7 @@ namespace App.Claims
         {
             // The messenger is resolved from the container on first use, not at construction, so
             // creating the fragment does not need the container to be ready.
-            Lazy<ISharedMessenger> lazySharedMessenger = new Lazy<ISharedMessenger>(() => ContainerSetup.Container.Resolve<ISharedMessenger>());
+            Lazy<ISharedMessenger> lazySharedMessenger = new Lazy<ISharedMessenger>(() => ContainerBootstrap.Container.Resolve<ISharedMessenger>());
             this.sharedMessenger = lazySharedMessenger;
         }
 
@@ -36,7 +36,7 @@ namespace App.Claims
         /// </summary>
         public PrivacyPolicyFragment(IntPtr javaReference, JniHandleOwnership transfer): base(javaReference, transfer)
         {
-            Lazy<ISharedMessenger> lazySharedMessenger = new Lazy<ISharedMessenger>(() => ContainerSetup.Container.Resolve<ISharedMessenger>());
+            Lazy<ISharedMessenger> lazySharedMessenger = new Lazy<ISharedMessenger>(() => ContainerBootstrap.Container.Resolve<ISharedMessenger>());
             this.sharedMessenger = lazySharedMessenger;
         }
 

@@ -24,8 +24,8 @@ namespace App.Claims
         /// </summary>
         public QueueStatusFragment()
         {
-            _sharedMessenger = new Lazy<ISharedMessenger>(() => ContainerSetup.Container.Resolve<ISharedMessenger>());
-            _analyticsTracker = new Lazy<IAnalyticsTracker>(() => ContainerSetup.Container.Resolve<IAnalyticsTracker>());
+            _sharedMessenger = new Lazy<ISharedMessenger>(() => ContainerBootstrap.Container.Resolve<ISharedMessenger>());
+            _analyticsTracker = new Lazy<IAnalyticsTracker>(() => ContainerBootstrap.Container.Resolve<IAnalyticsTracker>());
             _statusChangedSource = new WeakEventSource<PolicySwitchedEventArgs>();
         }
 
@@ -38,8 +38,8 @@ namespace App.Claims
         public QueueStatusFragment(IntPtr handle, JniHandleOwnership transfer)
             : base(handle, transfer)
         {
-            _sharedMessenger = new Lazy<ISharedMessenger>(() => ContainerSetup.Container.Resolve<ISharedMessenger>());
-            _analyticsTracker = new Lazy<IAnalyticsTracker>(() => ContainerSetup.Container.Resolve<IAnalyticsTracker>());
+            _sharedMessenger = new Lazy<ISharedMessenger>(() => ContainerBootstrap.Container.Resolve<ISharedMessenger>());
+            _analyticsTracker = new Lazy<IAnalyticsTracker>(() => ContainerBootstrap.Container.Resolve<IAnalyticsTracker>());
             _statusChangedSource = new WeakEventSource<PolicySwitchedEventArgs>();
         }
 

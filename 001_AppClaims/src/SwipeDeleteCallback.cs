@@ -280,7 +280,7 @@ namespace App.Claims
                 && this.context.TryGetTarget(out Context medicareContext)
                 && medicareContext.Resources != null)
             {
-                IDialogService dialogService = ContainerSetup.Container.Resolve<IDialogService>();
+                IDialogService dialogService = ContainerBootstrap.Container.Resolve<IDialogService>();
                 string title = items[1].Cost == decimal.Zero ? medicareContext.Resources.GetString(2131952520) : medicareContext.Resources.GetString(2131952526);
                 string message = items[1].Cost == decimal.Zero ? medicareContext.Resources.GetString(2131952519) : medicareContext.Resources.GetString(2131952527);
                 dialogService.ShowMessage(title, message);
@@ -296,7 +296,7 @@ namespace App.Claims
                 && this.context.TryGetTarget(out Context costContext)
                 && costContext.Resources != null)
             {
-                ContainerSetup.Container.Resolve<IDialogService>().ShowMessage(costContext.Resources.GetString(2131952526), costContext.Resources.GetString(2131952527));
+                ContainerBootstrap.Container.Resolve<IDialogService>().ShowMessage(costContext.Resources.GetString(2131952526), costContext.Resources.GetString(2131952527));
                 apaptermessageboxdetailsrecyclerviewadapter.NotifyItemChanged(viewHolder.AdapterPosition);
                 return true;
             }

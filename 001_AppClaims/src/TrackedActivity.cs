@@ -30,7 +30,7 @@ public abstract class TrackedActivity : PermissionAwareActivity
 	/// The scope is created on first use and disposed in Dispose, so a screen that never logs never
 	/// opens one.
 	/// </summary>
-	private ILifetimeScope LifetimeScope => lifetimeScope ?? (lifetimeScope = ContainerSetup.Container.BeginLifetimeScope());
+	private ILifetimeScope LifetimeScope => lifetimeScope ?? (lifetimeScope = ContainerBootstrap.Container.BeginLifetimeScope());
 
 	private IAnalyticsTracker AnalyticsTracker => analyticsTracker ?? (analyticsTracker = ResolutionExtensions.Resolve<IAnalyticsTracker>(LifetimeScope));
 

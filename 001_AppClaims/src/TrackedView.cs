@@ -17,7 +17,7 @@ public abstract class TrackedView : TextWatcherFragment
 	/// <summary>
 	/// Resolved from the root container, not a child scope, so nothing here needs disposing.
 	/// </summary>
-	private IAnalyticsTracker AnalyticsTracker => analyticsTracker ?? (analyticsTracker = ResolutionExtensions.Resolve<IAnalyticsTracker>(ContainerSetup.Container));
+	private IAnalyticsTracker AnalyticsTracker => analyticsTracker ?? (analyticsTracker = ResolutionExtensions.Resolve<IAnalyticsTracker>(ContainerBootstrap.Container));
 
 	protected string ScreenName
 	{

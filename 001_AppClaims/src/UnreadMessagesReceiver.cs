@@ -15,7 +15,7 @@ namespace App.Claims
         // Resolved on first use rather than at construction, so the container only has to be built
         // by the time the first broadcast arrives.
         private static readonly Lazy<ISharedMessenger> Messenger =
-            new Lazy<ISharedMessenger>(() => ContainerSetup.Container.Resolve<ISharedMessenger>());
+            new Lazy<ISharedMessenger>(() => ContainerBootstrap.Container.Resolve<ISharedMessenger>());
 
         public UnreadMessagesReceiver()
         {

@@ -45,7 +45,7 @@ namespace App.Claims
                 bindingMode,
                 sourceConverter,
                 targetConverter)
-                => this._logger = new Lazy<ILoggingService>(() => ContainerSetup.Container.Resolve<ILoggingService>());
+                => this._logger = new Lazy<ILoggingService>(() => ContainerBootstrap.Container.Resolve<ILoggingService>());
 
         /// <summary>
         /// Initializes a new instance of the <see cref="ValueBinding{TSource, TValue}"/> class.
@@ -73,7 +73,7 @@ namespace App.Claims
                 bindingMode,
                 sourceConverter,
                 targetConverter)
-                => this._logger = new Lazy<ILoggingService>(() => ContainerSetup.Container.Resolve<ILoggingService>());
+                => this._logger = new Lazy<ILoggingService>(() => ContainerBootstrap.Container.Resolve<ILoggingService>());
 
         /// <summary>
         /// Forces an update to take place using the data source.
