@@ -576,7 +576,7 @@ namespace App.Claims
             // or No shows the third button. Going back, any id that is not one of the two known
             // buttons becomes NotSure.
             this.RegisterBinding(
-                BindingFactory.SetBinding(this, () => this.ViewModel.CanRecoverFromOtherSource, () => this.RecoverFromOtherSourceRadioGroup.CheckedOptionId, ListStyle.Fourth, ThreeStateResponse.Yes, ThreeStateResponse.Yes)
+                BindingFactory.SetBinding(this, () => this.ViewModel.CanRecoverFromOtherSource, () => this.RecoverFromOtherSourceRadioGroup.CheckedId, ListStyle.Fourth, ThreeStateResponse.Yes, ThreeStateResponse.Yes)
                     .ObserveTargetEvent<RadioGroup.CheckedChangeEventArgs>(StringTable3.Get(2518))
                     .ConvertSourceToTarget(value =>
                     {

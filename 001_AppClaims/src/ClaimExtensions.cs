@@ -50,7 +50,7 @@ namespace App.Claims
 
                 switch (message.LimitType)
                 {
-                    case Bravavel.Mobile.MyBravavel.Core.Networking.Models.Claim.ServiceLimitType.Medical:
+                    case Bravavel.Mobile.MyBravavel.Core.Networking.Models.Claim.ServiceLimitType.Person:
                         return message.GetMedicalLimitLabel();
                     case Bravavel.Mobile.MyBravavel.Core.Networking.Models.Claim.ServiceLimitType.Membership:
                         return message.GetMembershipLimitLabel();
@@ -117,7 +117,7 @@ namespace App.Claims
             {
                 switch (message.InnerLimitType.Value)
                 {
-                    case Bravavel.Mobile.MyBravavel.Core.Networking.Models.Claim.ServiceInnerLimitType.SubLimit:
+                    case Bravavel.Mobile.MyBravavel.Core.Networking.Models.Claim.ServiceInnerLimitType.Sub:
                         type = global::Bravavel.Mobile.MyBravavel.Core.Resources.AppResources.EnESub;
                         break;
                     case Bravavel.Mobile.MyBravavel.Core.Networking.Models.Claim.ServiceInnerLimitType.Combined:
@@ -153,7 +153,7 @@ namespace App.Claims
                         }
 
                         return global::Bravavel.Mobile.MyBravavel.Core.Resources.AppResources.EnEMembership;
-                    case Bravavel.Mobile.MyBravavel.Core.Networking.Models.Claim.ServiceLimitType.Medical:
+                    case Bravavel.Mobile.MyBravavel.Core.Networking.Models.Claim.ServiceLimitType.Person:
                         if (message.InnerLimitType == Bravavel.Mobile.MyBravavel.Core.Networking.Models.Claim.ServiceInnerLimitType.Combined)
                         {
                             return global::Bravavel.Mobile.MyBravavel.Core.Resources.AppResources.CombinedYearly;
@@ -183,7 +183,7 @@ namespace App.Claims
                         }
 
                         return global::Bravavel.Mobile.MyBravavel.Core.Resources.AppResources.EnEMembershipLifetime;
-                    case Bravavel.Mobile.MyBravavel.Core.Networking.Models.Claim.ServiceLimitType.Medical:
+                    case Bravavel.Mobile.MyBravavel.Core.Networking.Models.Claim.ServiceLimitType.Person:
                         if (message.InnerLimitType == Bravavel.Mobile.MyBravavel.Core.Networking.Models.Claim.ServiceInnerLimitType.Combined)
                         {
                             return global::Bravavel.Mobile.MyBravavel.Core.Resources.AppResources.EnECombinedLifetime;

@@ -68,5 +68,11 @@ namespace App.Claims
         /// The claim has been completed.
         /// </summary>
         Completed = 3,
+
+        Pending = 4,
+
+        Failed = 5,
+
+        Cancelled = 6,
     }
 }

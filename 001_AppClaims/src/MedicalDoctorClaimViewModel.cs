@@ -1171,7 +1171,7 @@ namespace App.Claims
             {
                 this.PhoneNumberType = this.membershipService.Value.PreferredLandlineHomePhoneDetail
                     != null ?
-                    PhoneNumber.LandLine : PhoneNumber.PhoneNumber;
+                    PhoneNumber.Home : PhoneNumber.Mobile;
             }
 
             this.CurrentUser = this.membershipService.Value.Membership.LoggedInPerson;

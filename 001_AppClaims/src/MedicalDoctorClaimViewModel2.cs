@@ -768,7 +768,7 @@ namespace App.Claims
             PhoneNumberType = PhoneNumber.Any;
             if (platform != Bravavel.Mobile.MyBravavel.Core.Services.DeviceCapabilities.Platform.IOS)
             {
-                PhoneNumberType = _membershipSession.Value.PreferredLandlineHomePhoneDetail != null ? PhoneNumber.Landline : PhoneNumber.Mobile;
+                PhoneNumberType = _membershipSession.Value.PreferredLandlineHomePhoneDetail != null ? PhoneNumber.Home : PhoneNumber.Mobile;
             }
 
             CurrentUser = _membershipSession.Value.Membership.LoggedInPerson;

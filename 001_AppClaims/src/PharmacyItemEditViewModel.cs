@@ -254,7 +254,7 @@ namespace App.Claims
                 {
                     case CustomerClassification.OverseasVisitor:
                         return AppResources.PharmacyAddEditItemCoPaymentOvcButton;
-                    case CustomerClassification.Domestic:
+                    case CustomerClassification.Retail:
                         return AppResources.PharmacyAddEditItemCoPaymentRetailButton;
                     default:
                         return string.Empty;

@@ -225,7 +225,7 @@ namespace App.Claims
                 {
                     case CustomerClassification.OverseasVisitor:
                         return AppResources.PharmacyAddEditItemCoPaymentOvcButton;
-                    case CustomerClassification.Domestic:
+                    case CustomerClassification.Retail:
                         return AppResources.PharmacyAddEditItemCoPaymentRetailButton;
                     default:
                         return string.Empty;

@@ -504,7 +504,7 @@ public sealed class StartClaimViewModel : WizardStepBase<StartClaimViewModel>, I
         var clientFormType = this.CurrentService.FormType;
 
         // Services of type None are recorded in analytics but open no flow.
-        if (clientFormType == ClaimFormType.None)
+        if (clientFormType == ClaimFormType.Offline)
         {
             return;
         }
@@ -581,7 +581,7 @@ public sealed class StartClaimViewModel : WizardStepBase<StartClaimViewModel>, I
             // shows the start claim text.
             switch (this.CurrentService.FormType)
             {
-                case ClaimFormType.None:
+                case ClaimFormType.Offline:
                     this.NextText = default;
                     return;
                 case ClaimFormType.Web:
