@@ -27,7 +27,7 @@ namespace App.Claims
         /// </summary>
         /// <param name="amount">Amount.</param>
         /// <returns>Money display string with decimal format.</returns>
-        public static string ToCurrencyWithCents(this decimal amount)
+        public static string ToCurrencyWithCents(decimal amount)
         {
             return amount.ToString(Strings.DecimalMoneyFormatWithDecimal, PriceFormatInfo.Value);
         }

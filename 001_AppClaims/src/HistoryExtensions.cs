@@ -43,7 +43,7 @@ namespace App.Claims
         /// True when effectiveDate lies outside the latest period, compared by date only; a missing
         /// start or end leaves that side open.
         /// </summary>
-        public static bool IsOutsideSuspension(this ProviderDetails hi, DateTime effectiveDate)
+        public static bool IsOutsideSuspension(ProviderDetails hi, DateTime effectiveDate)
         {
             if (hi?.SuspendedCeasedHistory == null)
             {

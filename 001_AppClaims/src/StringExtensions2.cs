@@ -78,7 +78,7 @@ namespace App.Claims
         /// <param name="value">The text to covert</param>
         /// <param name="canPreserveAcronymWords">Preserves words in all uppercase.</param>
         /// <returns>New text with all words in sentence case.</returns>
-        public static string ToPascalCase(this string value, bool canPreserveAcronymWords = false)
+        public static string ToPascalCase(string value, bool canPreserveAcronymWords = false)
         {
             if (!string.IsNullOrWhiteSpace(value))
             {
