@@ -67,8 +67,8 @@ namespace App.Claims
                 new HelpQuestion
                 {
                     MessageType = Priority.Third,
-                    Question = Bravavel.Mobile.GarvaRel.Core.Resources.AppResources.ToothIdHelpQuestion,
-                    Answer = htmlProvider.Value.GetStyledHtml($"{Bravavel.Mobile.GarvaRel.Core.Resources.AppResources.ToothIdHelpAnswerPart1}{Environment.NewLine}{Environment.NewLine}{Bravavel.Mobile.GarvaRel.Core.Resources.AppResources.ToothIdHelpAnswerPart2}{Environment.NewLine}{Environment.NewLine}{Bravavel.Mobile.GarvaRel.Core.Resources.AppResources.ToothIdHelpAnswerPart3}", null),
+                    Question = Bravavel.Mobile.MyBravavel.Core.Resources.AppResources.ToothIdHelpQuestion,
+                    Answer = htmlProvider.Value.GetStyledHtml($"{Bravavel.Mobile.MyBravavel.Core.Resources.AppResources.ToothIdHelpAnswerPart1}{Environment.NewLine}{Environment.NewLine}{Bravavel.Mobile.MyBravavel.Core.Resources.AppResources.ToothIdHelpAnswerPart2}{Environment.NewLine}{Environment.NewLine}{Bravavel.Mobile.MyBravavel.Core.Resources.AppResources.ToothIdHelpAnswerPart3}", null),
                     AnswerImage = StringTable3.GetString(48638),
                     AnswerImageTappedCommand = AnswerImageTappedCommand,
                 },
@@ -138,7 +138,7 @@ namespace App.Claims
                 // once rather than once per item.
                 if (TreatmentList.Any(item => !item.IsDateValid))
                 {
-                    userFeedbackService.Value.ShowSnackBar(Bravavel.Mobile.GarvaRel.Core.Resources.AppResources.ClaimScreenAddTreatmentDateErrors, SnackBarStyle.Default, null, null, false);
+                    userFeedbackService.Value.ShowSnackBar(Bravavel.Mobile.MyBravavel.Core.Resources.AppResources.ClaimScreenAddTreatmentDateErrors, SnackBarStyle.Default, null, null, false);
                 }
             }
             finally
@@ -158,7 +158,7 @@ namespace App.Claims
             // When the flow is not an orthodontic step, the codes come from configuration as a
             // JSON integer array.
             string orthodonticItems = await configurationService.Value
-                .GetStringAsync(Bravavel.Mobile.GarvaRel.Core.Services.Configuration.ConfigurationKeys.OrthodonticItems);
+                .GetStringAsync(Bravavel.Mobile.MyBravavel.Core.Services.Configuration.ConfigurationKeys.OrthodonticItems);
             // Returns null when the setting is empty or is not valid JSON. Callers read null as
             // having no orthodontic codes.
             if (string.IsNullOrEmpty(orthodonticItems))
@@ -208,7 +208,7 @@ namespace App.Claims
                 }
                 catch (Exception ex)
                 {
-                    dialogService.Value.ShowSnackBar(Bravavel.Mobile.GarvaRel.Core.Resources.AppResources.GenericError, SnackBarStyle.Default, null, null, false);
+                    dialogService.Value.ShowSnackBar(Bravavel.Mobile.MyBravavel.Core.Resources.AppResources.GenericError, SnackBarStyle.Default, null, null, false);
                     await exceptionLogger.Value.LogHandledExceptionAsync(ex);
                 }
                 finally
@@ -234,7 +234,7 @@ namespace App.Claims
         private async Task LoadClaimItemMessagesAsync()
         {
             string claimItemMessages = await configurationService.Value
-                .GetStringAsync(Bravavel.Mobile.GarvaRel.Core.Services.Configuration.ConfigurationKeys.ClaimItemMessages);
+                .GetStringAsync(Bravavel.Mobile.MyBravavel.Core.Services.Configuration.ConfigurationKeys.ClaimItemMessages);
             AddEditTreatmentDetailsViewModel?.LoadClaimItemMessages(claimItemMessages);
         }
 
@@ -302,7 +302,7 @@ namespace App.Claims
                 return;
             }
 
-            await ((IDialogService)dialogService.Value).ShowError(Bravavel.Mobile.GarvaRel.Core.Resources.AppResources.LoadingModalitiesErrorMessage, Bravavel.Mobile.GarvaRel.Core.Resources.AppResources.ErrorDialogTitle, null, null);
+            await ((IDialogService)dialogService.Value).ShowError(Bravavel.Mobile.MyBravavel.Core.Resources.AppResources.LoadingModalitiesErrorMessage, Bravavel.Mobile.MyBravavel.Core.Resources.AppResources.ErrorDialogTitle, null, null);
             callBack(false);
         }
 
@@ -364,7 +364,7 @@ namespace App.Claims
             if (!maxTreatmentItemsCount.HasValue)
             {
                 maxTreatmentItemsCount = await configurationService.Value
-                    .GetIntAsync(Bravavel.Mobile.GarvaRel.Core.Services.Configuration.ConfigurationKeys.MaxTreatmentItemsCount);
+                    .GetIntAsync(Bravavel.Mobile.MyBravavel.Core.Services.Configuration.ConfigurationKeys.MaxTreatmentItemsCount);
             }
 
             // If the configuration returns no value, the limit falls back to 20. In that case the

@@ -149,19 +149,19 @@ namespace App.Claims
                 // its files on disk.
                 if (result != null && result.OverallStatus == UploadStatus.Success)
                 {
-                    MarkQueueItemAs(queueItem, Bravavel.Mobile.GarvaRel.Core.Messages.UploadStatus.Complete);
+                    MarkQueueItemAs(queueItem, Bravavel.Mobile.MyBravavel.Core.Messages.UploadStatus.Complete);
                     // Files are deleted only after the server reports overall success.
                     await ReleaseUploadResources(queueItem).ConfigureAwait(false);
                 }
             }
             catch (ApiException apiException)
             {
-                MarkQueueItemAs(queueItem, Bravavel.Mobile.GarvaRel.Core.Messages.UploadStatus.Failed);
+                MarkQueueItemAs(queueItem, Bravavel.Mobile.MyBravavel.Core.Messages.UploadStatus.Failed);
                 await _logger.LogHandledExceptionAsync(apiException).ConfigureAwait(false);
             }
             catch (WebException webException)
             {
-                MarkQueueItemAs(queueItem, Bravavel.Mobile.GarvaRel.Core.Messages.UploadStatus.ServerDown);
+                MarkQueueItemAs(queueItem, Bravavel.Mobile.MyBravavel.Core.Messages.UploadStatus.ServerDown);
                 await _logger.LogHandledExceptionAsync(webException).ConfigureAwait(false);
             }
             finally
@@ -272,7 +272,7 @@ namespace App.Claims
             // passed along so subscribers can cancel.
             if (_cancellationTokens.TryGetValue(item.Id, out var cancellationToken))
             {
-                _messenger.Send(new UploadJob(this, metadata.FileName, bytesWritten, totalBytes, size, Bravavel.Mobile.GarvaRel.Core.Messages.UploadStatus.Uploading, cancellationToken, item));
+                _messenger.Send(new UploadJob(this, metadata.FileName, bytesWritten, totalBytes, size, Bravavel.Mobile.MyBravavel.Core.Messages.UploadStatus.Uploading, cancellationToken, item));
             }
         }
 
@@ -295,7 +295,7 @@ namespace App.Claims
 
                 // For Complete, the total is reported as the full stream length, so a 2048-byte
                 // file shows 2048 of 2048. Other statuses report 0.
-                if (status == Bravavel.Mobile.GarvaRel.Core.Messages.UploadStatus.Complete)
+                if (status == Bravavel.Mobile.MyBravavel.Core.Messages.UploadStatus.Complete)
                 {
                     total = size;
                 }

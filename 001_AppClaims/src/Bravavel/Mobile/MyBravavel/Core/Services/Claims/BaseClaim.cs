@@ -175,13 +175,13 @@ namespace Bravavel.Mobile.MyBravavel.Core.Services.Claims
             switch (claimType)
             {
                 case ClaimType.Extras:
-                    return Core.Resources.AppResources.ClaimTypeExtras;
+                    return Resources.AppResources.ClaimTypeExtras;
                 case ClaimType.Hospital:
-                    return Core.Resources.AppResources.ClaimTypeHospital;
+                    return Resources.AppResources.ClaimTypeHospital;
                 case ClaimType.Medical:
-                    return Core.Resources.AppResources.ClaimTypeMedical;
+                    return Resources.AppResources.ClaimTypeMedical;
                 case ClaimType.Unknown:
-                    return Core.Resources.AppResources.ClaimTypeUnknown;
+                    return Resources.AppResources.ClaimTypeUnknown;
                 default:
                     return string.Empty;
             }
