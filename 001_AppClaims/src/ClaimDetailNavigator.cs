@@ -2,6 +2,7 @@ using System;
 using System.Diagnostics.CodeAnalysis;
 using System.Threading.Tasks;
 using Bravavel.Mobile.MyBravavel.Core.Networking.Models;
+using Claim = Bravavel.Mobile.MyBravavel.Core.Networking.Models.Claim;
 
 namespace App.Claims;
 

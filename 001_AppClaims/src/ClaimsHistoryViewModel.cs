@@ -6,6 +6,7 @@ using System.Linq;
 using System.Threading;
 using System.Threading.Tasks;
 using Bravavel.Mobile.MyBravavel.Core.Networking.Models;
+using Claim = Bravavel.Mobile.MyBravavel.Core.Networking.Models.Claim;
 using Bravavel.Mobile.MyBravavel.Core.Networking.Models.Membership;
 using Bravavel.Mobile.MyBravavel.Core.Resources;
 using Bravavel.Mobile.MyBravavel.Core.Services.Claims;

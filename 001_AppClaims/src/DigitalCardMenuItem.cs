@@ -33,6 +33,7 @@ namespace App.Claims
         };
 
         private bool isCardInstalled;
+        private bool IsDirty { get; set; }
         private string? lastSubText;
         private CancellationTokenSource? updateCancellationSource;
 
@@ -111,7 +112,7 @@ namespace App.Claims
                 await this.updateSemaphore.WaitAsync(cancellationToken);
                 isLockTaken = true;
 
-                PolicyDetails? cover = this.membershipSession.Value?.Membership?.Cover;
+                PolicyDetails? cover = this.lazyDataService.Value?.Membership?.Cover;
                 bool isFeatureOn = await this.digitalCardService.Value.IsDigitalCardFeatureOnAsync().ConfigureAwait(false);
                 // The token is checked after each awaited service call so a superseded update does
                 // not write visibility or sub text computed from stale data.
@@ -149,7 +150,7 @@ namespace App.Claims
             }
             catch (Exception error)
             {
-                await this.exceptionLogger.Value.LogHandledExceptionAsync(error).ConfigureAwait(false);
+                await this.lazyTaskTracker.Value.LogHandledExceptionAsync(error).ConfigureAwait(false);
             }
             finally
             {
@@ -199,7 +200,7 @@ namespace App.Claims
             }
 
             long? cardMembershipId = card.MembershipId;
-            long? currentMembershipId = this.membershipSession.Value.MembershipId;
+            long? currentMembershipId = this.lazyDataService.Value.MembershipId;
             // A change for another membership is ignored, so only the signed-in membership's card
             // refreshes this tile.
             if (cardMembershipId != currentMembershipId)

@@ -72,7 +72,7 @@ namespace App.Claims
                 isLockTaken = true;
 
                 var dgpBrokerFlag = await this.featureFlagService.Value.IsFeatureOnAsync(CardFlags.Premium, true);
-                var isDGPPilotUser = await this.domesticGpService.Value.IsInDomesticGpPilotCohortAsync();
+                var isDGPPilotUser = await this.membershipService.Value.IsInDomesticGpPilotCohortAsync();
                 // This is checked after both awaits so that a run replaced meanwhile does not
                 // overwrite IsVisible with stale flag or cohort results.
                 cancelToken.ThrowIfCancellationRequested();
@@ -86,7 +86,7 @@ namespace App.Claims
                 }
 
                 this.IsVisible = true;
-                var currentDgpItem = this.domesticGpService.Value.GetDomesticGpConnectedCareItem();
+                var currentDgpItem = this.membershipService.Value.GetDomesticGpConnectedCareItem();
 
                 // A null item, a null type or an unrecognised type all give an empty title while
                 // the card stays visible.
@@ -107,7 +107,7 @@ namespace App.Claims
             }
             catch (Exception ex)
             {
-                await this.exceptionLogger.Value.LogHandledExceptionAsync(ex);
+                await this.lazyTaskTracker.Value.LogHandledExceptionAsync(ex);
             }
             finally
             {
@@ -131,7 +131,7 @@ namespace App.Claims
                 // The tap is logged before the URL is resolved, so it is recorded even when no
                 // portal opens.
                 this.analyticsService.Value.LogEvent(StringTable.Text153, this.GetAnalyticsProperties(), false, true, null);
-                var dgpItem = this.domesticGpService.Value.GetDomesticGpConnectedCareItem();
+                var dgpItem = this.membershipService.Value.GetDomesticGpConnectedCareItem();
                 var dgpPortalUrl = string.Empty;
                 // Both known types use the item's own URL. Anything else leaves the URL empty, and
                 // OnDGPCardTapped then opens nothing.
@@ -150,7 +150,7 @@ namespace App.Claims
             }
             catch (Exception ex)
             {
-                await this.exceptionLogger.Value.LogHandledExceptionAsync(ex);
+                await this.lazyTaskTracker.Value.LogHandledExceptionAsync(ex);
             }
         }
 

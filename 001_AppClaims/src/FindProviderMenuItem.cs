@@ -18,6 +18,7 @@ namespace App.Claims
         private readonly Lazy<IConfigurationService> featureAccessService;
         private readonly Lazy<IMessenger> messengerService;
         private readonly SemaphoreSlim updateSemaphore = new SemaphoreSlim(1);
+        private bool isRegistered;
         private string recentDoctorAccessed;
         private CancellationTokenSource refreshCancellationTokenSource;
 
@@ -73,7 +74,7 @@ namespace App.Claims
                 await this.updateSemaphore.WaitAsync(refreshCancellationToken);
                 hasEnteredSemaphore = true;
 
-                var membership = this.membershipSession.Value;
+                var membership = this.lazyDataService.Value;
                 var cover = membership?.Membership?.Cover;
                 var isPrivateHealthCoverMember = membership != null && membership.Permissions.HasFlag(SecurityPermissions.FindProvider);
                 var isOshcMember = membership != null && membership.Permissions.HasFlag(SecurityPermissions.FindDoctor);
@@ -108,7 +109,7 @@ namespace App.Claims
             }
             catch (Exception ex)
             {
-                await this.logger.Value.LogHandledExceptionAsync(ex);
+                await this.lazyTaskTracker.Value.LogHandledExceptionAsync(ex);
             }
             finally
             {
@@ -146,7 +147,7 @@ namespace App.Claims
 
         private void OnBannerClicked()
         {
-            this.navigationService.Value.NavigateTo(FindDoctorApiConstants.ProviderFinder);
+            this.lazyNavigation.Value.NavigateTo(FindDoctorApiConstants.ProviderFinder);
         }
     }
 }
