@@ -14,6 +14,12 @@ namespace App.Claims
     /// </summary>
     public sealed class AccidentQuestionViewModel : WizardStepBase<AccidentQuestionViewModel>, IAccidentStep, IClaimFlowStep
     {
+        public const string IsAccidentEvent = nameof(IsAccident);
+
+        public const string TypeOfAccidentEvent = nameof(AccidentType);
+
+        public const string ClaimManagerDetailsEvent = nameof(ClaimManagerDetails);
+
         private readonly System.Lazy<IHtmlProvider> htmlProvider;
 
         private readonly System.Lazy<IConfigurationService> configurationService;

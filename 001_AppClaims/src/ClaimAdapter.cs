@@ -39,7 +39,13 @@ namespace App.Claims
             this.dateFormatter = dateFormatter;
             this.DataSource = dataSource;
             this.HasFooter = false;
-            this.CreateHolder = this.CreateViewHolder;
+            this.ViewHolderFactory = this.CreateViewHolder;
+        }
+
+        public Action<int, View, int, View> ItemClick
+        {
+            get => this.ItemSelectedAction;
+            set => this.ItemSelectedAction = value;
         }
 
         /// <summary>
@@ -230,7 +236,7 @@ namespace App.Claims
             {
                 var view = inflater?.Inflate(Resource.Layout.claim_common_cell, parent, attachToRoot: false);
                 viewHolder = new ChoiceViewHolder(view);
-                viewHolder.ItemClicked = this.ClaimCell_OnClick;
+                viewHolder.ItemClicked = this.OnItemClicked;
             }
             else
             {

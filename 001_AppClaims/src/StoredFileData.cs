@@ -30,6 +30,8 @@ namespace App.Claims
         /// </summary>
         public string Name { get; private set; }
 
+        public string Extension => this.Name;
+
         /// <summary>
         /// Gets the value for FullPath.
         /// </summary>
