@@ -522,7 +522,7 @@ namespace App.Claims
 
             if (listAdapterWrapper != null)
             {
-                listAdapterWrapper.Source = null;
+                listAdapterWrapper.Collection = null;
                 listAdapterWrapper.Dispose();
                 listAdapterWrapper = null;
             }
@@ -907,7 +907,7 @@ namespace App.Claims
             this.treatmentsRecyclerView.AddItemDecoration(this.recyclerViewDividerItemDecoration);
 
             this.treatmentsAdapter = BindingExtensions.BindRecyclerViewFactory<T>(this.ViewModel.TreatmentList, this.CreateTreatmentViewHolder, this.BindTreatmentItem, null);
-            this.treatmentsAdapter.ViewRecycled = this.OnTreatmentViewRecycled;
+            this.treatmentsAdapter.ViewHolderDisposingAction = this.OnTreatmentViewRecycled;
 
             this.attentionSectionColor = new Color(ContextCompat.GetColor(this.Activity, 2131099740));
 
@@ -1475,7 +1475,7 @@ namespace App.Claims
             // because ProceedRequested may be raised off the UI thread.
             if (treatmentsAdapter.PendingCount > 0)
             {
-                treatmentsAdapter.ApplyPendingChanges();
+                treatmentsAdapter.RemoveAllPending();
             }
         }
 

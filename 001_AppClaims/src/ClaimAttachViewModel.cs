@@ -73,7 +73,7 @@ public sealed class ClaimAttachViewModel : ClaimDetailBase<ClaimAttachViewModel>
 
     public RelayCommand AttachCommand => this.attachCommand ??= new RelayCommand(async () => await this.ExecuteAttachCommandAsync());
 
-    public RelayCommand DontHaveReceiptCommand => this.dontHaveReceiptCommand ??= new RelayCommand(() => this.navigationService.Value.NavigateTo(ClaimsSubmitFormViewModel.CommandName, new ClaimNavigation { Claim = this.ClaimResponseModel, Suffix = this.SuffixFilter }));
+    public RelayCommand DontHaveReceiptCommand => this.dontHaveReceiptCommand ??= new RelayCommand(() => this.navigationService.Value.NavigateTo(ClaimFormViewModel.PostClaimStatusKey, new ClaimNavigation { Claim = this.ClaimResponseModel, Suffix = this.SuffixFilter }));
 
     public bool ReceiptsReceived
     {
