@@ -156,7 +156,7 @@ namespace App.Claims
             // screen shows current data; with no claim nothing is loaded.
             if (this.claimNavigation != null)
             {
-                await this.ViewModel.LoadClaimAsync(
+                await this.ViewModel.InitViewModel(
                     this.claimNavigation.Claim,
                     null);
             }
@@ -290,7 +290,7 @@ namespace App.Claims
 
             if (this.claimNavigation != null)
             {
-                this.ViewModel.SetSuffix(
+                this.ViewModel.SetSuffixFilter(
                     this.claimNavigation.Suffix);
 
                 this.ViewModel.NavigatedFromHistory = this.claimNavigation.NavigatedFromHistory;
@@ -518,7 +518,7 @@ namespace App.Claims
 
             var serviceDate = this.dateFormatter.Value.FormatDate(item.DateOfService, DateFormat2.Short);
 
-            claimDateView.Text = $"{this.ViewModel.GetSuffixLabel(item.Suffix)}{FormatWithShared.LabelSeparator}{serviceDate}";
+            claimDateView.Text = $"{this.ViewModel.GetMemberLineTitle(item.Suffix)}{FormatWithShared.LabelSeparator}{serviceDate}";
 
             // The code is prefixed to the description, as "code, separator, description", except
             // for consultation items and hospital claims, which show the description alone.

@@ -308,13 +308,13 @@ namespace App.Claims
             {
                 // Only these flows and OshcMedicalProvider get a treatment adapter. Any other flow
                 // that has treatments leaves the list empty while the section stays visible.
-                if (ViewModel.ClaimData.ClaimFlowType == ClaimFlowType.Dental ||
+                if (ViewModel.ClaimData.ClaimFlowType == ClaimFlowType.RetailStandard ||
                     ViewModel.ClaimData.ClaimFlowType == ClaimFlowType.RetailDental ||
                     ViewModel.ClaimData.ClaimFlowType == ClaimFlowType.RetailOrthodontic ||
                     ViewModel.ClaimData.ClaimFlowType == ClaimFlowType.Pharmacy)
                 {
                     recyclerViewTreatments!.SetLayoutManager(new LinearLayoutManager(Activity));
-                    recyclerViewTreatments.AddItemDecoration(new SpacingItemDecoration(Activity));
+                    recyclerViewTreatments.AddItemDecoration(new ItemDivider(Activity));
 
                     // The adapter stays null when Treatments is null. The bind callback looks each
                     // row up by position in the live Treatments rather than using the list copy
@@ -329,7 +329,7 @@ namespace App.Claims
                 else if (ViewModel.ClaimData.ClaimFlowType == ClaimFlowType.OshcMedicalProvider)
                 {
                     recyclerViewTreatments!.SetLayoutManager(new LinearLayoutManager(Activity));
-                    recyclerViewTreatments.AddItemDecoration(new SpacingItemDecoration(Activity));
+                    recyclerViewTreatments.AddItemDecoration(new ItemDivider(Activity));
 
                     medicalTreatmentsAdapter = ViewModel.MedicalTreatments is null ? null : BindingExtensions.BindRecyclerViewWithCount<ClaimItem5, ChoiceViewHolder>(ViewModel.MedicalTreatments.ToList(), Resource.Layout.view_submit_treatment, (holder, dataObject, position) =>
                     {
@@ -367,7 +367,7 @@ namespace App.Claims
 
                     imageViewType.SetImageResource(imageResource);
                 }, null);
-                recyclerViewAttachments!.AddItemDecoration(new SpacingItemDecoration(Activity));
+                recyclerViewAttachments!.AddItemDecoration(new ItemDivider(Activity));
                 recyclerViewAttachments!.SetAdapter(attachmentsAdapter);
             }
             else

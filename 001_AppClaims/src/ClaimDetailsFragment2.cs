@@ -194,7 +194,7 @@ namespace App.Claims
             if (ViewModel.HasTreatments)
             {
                 recyclerViewTreatments.SetLayoutManager(new LinearLayoutManager(Activity));
-                recyclerViewTreatments.AddItemDecoration(new SpacingItemDecoration(Activity));
+                recyclerViewTreatments.AddItemDecoration(new ItemDivider(Activity));
                 var treatments = ViewModel.Treatments;
                 // A null Treatments list gives a null adapter, which leaves the list empty while
                 // the section stays visible.
@@ -211,7 +211,7 @@ namespace App.Claims
             if (ViewModel.HasAttachments)
             {
                 recyclerViewAttachments.SetLayoutManager(new LinearLayoutManager(Activity));
-                recyclerViewAttachments.AddItemDecoration(new SpacingItemDecoration(Activity));
+                recyclerViewAttachments.AddItemDecoration(new ItemDivider(Activity));
                 attachmentsAdapter = BindingExtensions.BindRecyclerViewWithCount<UploadItem, ChoiceViewHolder>(ViewModel.Attachments, 2131558731, AttachmentViewHolder, null);
                 recyclerViewAttachments.SetAdapter(attachmentsAdapter);
             }
