@@ -33,7 +33,7 @@ public class TaggedStream<T> : CountingStream
 }
 
 
-public class CountingStream : Stream
+public partial class CountingStream : Stream
     {
         public delegate void ByteCountHandler(Stream stream, long bytesRead, long totalRead);
 

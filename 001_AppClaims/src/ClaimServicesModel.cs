@@ -164,7 +164,7 @@ namespace App.Claims
                 ClaimantSuffix = service.ClaimantSuffix,
                 Email = service.Email,
                 IsPending = service.IsPending,
-                Provider = ProviderDetails.FromProviderSource(service.Provider),
+                Provider = service.Provider,
                 Status = service.Status,
                 TotalBenefitPaid = service.TotalBenefitPaid,
                 TotalFeeCharged = service.TotalFeeCharged,
