@@ -29,6 +29,8 @@ namespace App.Claims
         /// </summary>
         private static readonly AsyncLock ClaimLock = new AsyncLock();
 
+        private string SplitString => StringTable3.GetString(36481);
+
         /// <summary>
         /// Backing field for <see cref="IUserFeedbackService" />.
         /// </summary>

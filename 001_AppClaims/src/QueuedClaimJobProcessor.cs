@@ -323,7 +323,7 @@ namespace App.Claims
                         request,
                         claim.MembershipId.GetValueOrDefault(),
                         claim.Suffix.GetValueOrDefault(),
-                        claim.AdditionalClaimDetailsDto.ToRetailClaimRequestAdditionalDetails(),
+                        claim.AdditionalClaimDetailsDto.ToFileParts(),
                         token).ConfigureAwait(false);
 
                     claimResponse = response;
@@ -335,7 +335,7 @@ namespace App.Claims
                         (MedicalDoctorClaimRequest)claim.BaseClaimRequest,
                         claim.MembershipId.GetValueOrDefault(),
                         claim.Suffix.GetValueOrDefault(),
-                        claim.AdditionalClaimDetailsDto.ToRetailClaimRequestAdditionalDetails(),
+                        claim.AdditionalClaimDetailsDto.ToFileParts(),
                         token).ConfigureAwait(false);
 
                     claimResponse = response;
@@ -344,7 +344,7 @@ namespace App.Claims
                 case ClaimFlowType.OshcOther:
                 {
                     var request = (OshcClaimRequest)claim.BaseClaimRequest;
-                    var response = await oshcApi.Value.PostOshcClaimAsync(claim.MembershipId.GetValueOrDefault(), claim.Suffix.GetValueOrDefault(), request, claim.AdditionalClaimDetailsDto.ToRetailClaimRequestAdditionalDetails(), token).ConfigureAwait(false);
+                    var response = await oshcApi.Value.PostOshcClaimAsync(claim.MembershipId.GetValueOrDefault(), claim.Suffix.GetValueOrDefault(), request, claim.AdditionalClaimDetailsDto.ToFileParts(), token).ConfigureAwait(false);
                     if (response != null)
                     {
                         claimResponse = response;
@@ -363,7 +363,7 @@ namespace App.Claims
                         (RetailClaimRequestWithReceipts)claim.BaseClaimRequest,
                         claim.MembershipId.GetValueOrDefault(),
                         claim.Suffix.GetValueOrDefault(),
-                        claim.AdditionalClaimDetailsDto.ToRetailClaimRequestAdditionalDetails(),
+                        claim.AdditionalClaimDetailsDto.ToFileParts(),
                         token).ConfigureAwait(false);
                     claimResponse = response;
                     break;
@@ -375,7 +375,7 @@ namespace App.Claims
                         (RetailClaimRequestWithReceipts)claim.BaseClaimRequest,
                         claim.MembershipId.GetValueOrDefault(),
                         claim.Suffix.GetValueOrDefault(),
-                        claim.AdditionalClaimDetailsDto.ToRetailClaimRequestAdditionalDetails(),
+                        claim.AdditionalClaimDetailsDto.ToFileParts(),
                         token).ConfigureAwait(false);
 
                     claimResponse = response;

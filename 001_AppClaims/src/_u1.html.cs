@@ -90,7 +90,7 @@ namespace App.Claims
         /// <summary>
         /// The user.
         /// </summary>
-        private GenericClaimMembership? user;
+        private CoveredPerson? user;
 
         /// <summary>
         /// The account name.
@@ -120,7 +120,7 @@ namespace App.Claims
         /// <summary>
         /// The question pages.
         /// </summary>
-        private readonly List<GenericClaimQuestionSection> questionPages = new List<GenericClaimQuestionSection>();
+        private readonly List<GenericQuestionSection> questionPages = new List<GenericQuestionSection>();
 
         /// <summary>
         /// The question answers.
@@ -199,7 +199,7 @@ namespace App.Claims
                     // QuestionPages, so the nth ClaimQuestions step matches the nth page. For
                     // example, two sections plus an accident set give seven steps: Attachments,
                     // Questions, Questions, Accident, Payment, Review, Terms.
-                    foreach (GenericClaimQuestionSection question in CurrentModality.QuestionSections)
+                    foreach (GenericQuestionSection question in CurrentModality.QuestionSections)
                     {
                         this.claimSteps.Add(ClaimStep.ClaimQuestions);
                         this.questionPages.Add(question);
@@ -213,7 +213,7 @@ namespace App.Claims
 
                 // Payment, review and terms always close the flow, in this order, whatever the
                 // form asks.
-                this.claimSteps.AddRange(values: new[]
+                this.claimSteps.AddRange(collection: new[]
                 {
                     ClaimStep.PaymentDetails,
                     ClaimStep.ClaimReviewStep,
@@ -261,7 +261,7 @@ namespace App.Claims
         /// <value>
         /// The current user.
         /// </value>
-        public GenericClaimMembership? CurrentUser
+        public CoveredPerson? CurrentUser
         {
             get => this.user;
             set
@@ -336,7 +336,7 @@ namespace App.Claims
         /// <value>
         /// The question pages.
         /// </value>
-        public IList<GenericClaimQuestionSection> QuestionPages => this.questionPages;
+        public IList<GenericQuestionSection> QuestionPages => this.questionPages;
 
         /// <summary>
         /// Gets the question answers.
@@ -493,7 +493,7 @@ namespace App.Claims
                         case "CurrentUser":
                             // A saved null user is stored as the JSON text "null", which is not
                             // empty, so it restores as a null CurrentUser.
-                            this.CurrentUser = JsonConvert.DeserializeObject<GenericClaimMembership>(value);
+                            this.CurrentUser = JsonConvert.DeserializeObject<CoveredPerson>(value);
                             break;
                         case "QuestionPages":
                             ViewModelJsonExtensions.SetQuestionPages(this, value);
@@ -781,7 +781,7 @@ namespace App.Claims
 
             var answers = new List<SectionAnswers>();
 
-            foreach (GenericClaimQuestionSection question in this.QuestionPages)
+            foreach (GenericQuestionSection question in this.QuestionPages)
             {
                 var section = new SectionAnswers
                 {
@@ -872,7 +872,7 @@ namespace App.Claims
             }
 
             List<KeyValuePair<string, string>> answers = new List<KeyValuePair<string, string>>();
-            foreach (GenericClaimQuestionSection question in this.QuestionPages)
+            foreach (GenericQuestionSection question in this.QuestionPages)
             {
                 foreach (ClaimQuestion2 questionDetail in question.Questions)
                 {
@@ -970,17 +970,17 @@ namespace App.Claims
                 var value = accidentType.GetValueOrDefault();
                 switch (value)
                 {
-                    case global::Bravavel.Mobile.GarvaRel.Core.ViewModels.Claims.AccidentType.CommonLaw:
+                    case global::Bravavel.Mobile.MyBravavel.Core.ViewModels.Claims.AccidentType.CommonLaw:
                         return AppResources.AccidentTypeCommonLawOption;
-                    case global::Bravavel.Mobile.GarvaRel.Core.ViewModels.Claims.AccidentType.MedicalNegligence:
+                    case global::Bravavel.Mobile.MyBravavel.Core.ViewModels.Claims.AccidentType.MedicalNegligence:
                         return AppResources.AccidentTypeMedicalNegligenceOption;
-                    case global::Bravavel.Mobile.GarvaRel.Core.ViewModels.Claims.AccidentType.ProductLiability:
+                    case global::Bravavel.Mobile.MyBravavel.Core.ViewModels.Claims.AccidentType.ProductLiability:
                         return AppResources.AccidentTypeProductLiabilityOption;
-                    case global::Bravavel.Mobile.GarvaRel.Core.ViewModels.Claims.AccidentType.PublicLiability:
+                    case global::Bravavel.Mobile.MyBravavel.Core.ViewModels.Claims.AccidentType.PublicLiability:
                         return AppResources.AccidentTypePublicLiabilityOption;
-                    case global::Bravavel.Mobile.GarvaRel.Core.ViewModels.Claims.AccidentType.WorkCover:
+                    case global::Bravavel.Mobile.MyBravavel.Core.ViewModels.Claims.AccidentType.WorkCover:
                         return AppResources.AccidentTypeWorkCoverOption;
-                    case global::Bravavel.Mobile.GarvaRel.Core.ViewModels.Claims.AccidentType.CompulsoryThirdParty:
+                    case global::Bravavel.Mobile.MyBravavel.Core.ViewModels.Claims.AccidentType.CompulsoryThirdParty:
                         return AppResources.AccidentTypeCTPOption;
                 }
 

@@ -109,12 +109,12 @@ namespace App.Claims
         {
             return string.IsNullOrEmpty(value) ? false : PatternRegex.Value.IsMatch(value);
         }
-        public static bool ContainsDelimiter(string value)
+        public static bool ContainsDelimiter(this string value)
         {
             return string.IsNullOrEmpty(value) ? false : value.Contains(StringTable3.jvjmajyosmhh(96836));
         }
 
-        public static string GetTextAfterDelimiter(string value)
+        public static string GetTextAfterDelimiter(this string value)
         {
             if (string.IsNullOrEmpty(value))
             {
