@@ -193,7 +193,7 @@ public sealed class ClaimTreatmentsViewModel4 : TreatmentListViewModelBase<Claim
     private void ShowCoPaymentInfo()
     {
         ((INavigationService)backstackNavigationService.Value).NavigateTo(
-            nameof(CoPaymentInformationPopupScreen),
+            ViewNames.ClaimFormPopupPage,
             PopupScreenType.CoPayment);
 
         // The event records the name of the claim's current modality. This needs ClaimFlow and its

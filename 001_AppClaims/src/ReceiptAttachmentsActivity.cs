@@ -280,7 +280,7 @@ namespace App.Claims
         /// </summary>
         private bool IsItemUploading(int index)
         {
-            return this.adapter!.GetItem(index).UploadStatus == Bravavel.Mobile.MyBravavel.Core.Messages.UploadStatus.Uploading;
+            return this.adapter!.GetItemAt(index).UploadStatus == Bravavel.Mobile.MyBravavel.Core.Messages.UploadStatus.Uploading;
         }
 
         private void InitializeRecyclerView(SelectableAdapter<UploadItem, CartItemViewHolder> adapter)

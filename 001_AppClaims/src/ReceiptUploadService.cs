@@ -143,7 +143,7 @@ namespace App.Claims
 
                 var uploadStreams = MakeRefitStreamPartsAndReadStreamWrappers(queueItem);
 
-                var result = await _claimApi.UploadReceiptsAsync(queueItem.MemberIndex.GetValueOrDefault(), queueItem.FamilyId.GetValueOrDefault(), claimId, uploadStreams, cancellationToken).ConfigureAwait(false);
+                var result = await _claimApi.UploadReceiptsAsync(queueItem.FamilyId.GetValueOrDefault(), queueItem.MemberIndex.GetValueOrDefault(), claimId, uploadStreams, cancellationToken).ConfigureAwait(false);
 
                 // A null result or a status other than Success leaves the claim unmarked and keeps
                 // its files on disk.

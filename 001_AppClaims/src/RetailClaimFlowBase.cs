@@ -9,6 +9,7 @@ using Bravavel.Mobile.MyBravavel.Core.Networking.Interfaces;
 using Bravavel.Mobile.MyBravavel.Core.Networking.Models.Claim;
 using Bravavel.Mobile.MyBravavel.Core.Resources;
 using Bravavel.Mobile.MyBravavel.Core.ViewModels.Claims.Flows;
+using C = Bravavel.Mobile.MyBravavel.Core.Constants;
 using CommunityToolkit.Mvvm.Messaging;
 using Newtonsoft.Json;
 

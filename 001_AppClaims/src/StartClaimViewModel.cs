@@ -328,7 +328,7 @@ public sealed class StartClaimViewModel : WizardStepBase<StartClaimViewModel>, I
     /// <returns>A <see cref="Task{TResult}"/> representing the asynchronous operation.</returns>
     public Task<bool> ProcessUrlAsync(string url, IDictionary<string, string> parameters, bool isFromSearch)
     {
-        if (url != TelServicesTag)
+        if (url != ClaimStartKey)
         {
             return Task.FromResult(false);
         }

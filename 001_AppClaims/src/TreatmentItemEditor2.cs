@@ -513,7 +513,7 @@ public abstract class TreatmentItemEditor2<T> : ValidatableModel<TreatmentItemEd
             return;
         }
 
-        analytics.Value.LogEvent(eventName: eventName, customProperties: customProperties);
+        analytics.Value.LogEvent(eventName: eventName, eventData: customProperties);
     }
 
     /// <summary>

@@ -382,7 +382,7 @@ namespace App.Claims
                 // The analytics event is logged only when the banner changes from hidden to shown.
                 if (ShowArrearsMessage)
                 {
-                    _analyticsService.Value.LogEvent(StringTable.Text108, new ()
+                    _analyticsService.Value.LogEvent(StringTable.Text108, new List<KeyValuePair<string, string>>
                     {
                         new (StringTable.Text062, StringTable.Text063),
                     });
@@ -825,7 +825,7 @@ namespace App.Claims
                 UpdateFlowTotalCost();
             }
 
-            if (e.PropertyName == nameof(TreatmentBase.IsInArrears))
+            if (e.PropertyName == nameof(TreatmentBase.InArrears))
             {
                 // The arrears state is recomputed only while the banner is showing, so an item
                 // moving into arrears does not raise the banner from here.
@@ -1133,7 +1133,7 @@ namespace App.Claims
                 return;
             }
 
-            _analyticsService.Value.LogEvent(StringTable.Text110, new ()
+            _analyticsService.Value.LogEvent(StringTable.Text110, new List<KeyValuePair<string, string>>
             {
                 new (StringTable.Text014, exceptionMessage),
             });
