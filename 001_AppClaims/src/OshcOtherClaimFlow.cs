@@ -757,7 +757,7 @@ namespace App.Claims
             var postedFiles = this.Attachments.ToList();
 
             // A cheque payment sends an account with no details, only the BankCheque type.
-            var account = this.PaymentMethod == PaymentMethod.Bank ?
+            var account = this.PaymentMethod == PaymentMethod.DirectCredit ?
                 new PaymentAccount
                 {
                     AccountName = this.AccountName,
