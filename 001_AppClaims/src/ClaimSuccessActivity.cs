@@ -89,7 +89,7 @@ namespace App.Claims
             this.recyclerView = this.FindViewById<RecyclerView>(2131362435);
             this.recyclerView.SetLayoutManager(new LinearLayoutManager(this));
             var attachedFilesAdapter =
-                RecyclerAdapterFactory.GetRecyclerAdapter<string>(
+                RecyclerAdapterFactory.Create<string>(
                     this.ViewModel.AttachmentFileNames,
                     new Action<ChoiceViewHolder, string, int>(this.BindAttachmentCell),
                     2131558763,
@@ -464,7 +464,7 @@ namespace App.Claims
                 this.cancellationTokenSource = new CancellationTokenSource();
                 // Exceptions from the dialog task are observed here, because the task is not
                 // awaited.
-                TaskExtensions.ObserveExceptions(vm.ShowPreRatingDialogAsync(true, this.cancellationTokenSource.Token), null);
+                TaskExtensions.ObserveExceptions(((ClaimStatusService)vm).ShowPreRatingDialogAsync(true, this.cancellationTokenSource.Token), null);
             }
         }
 
