@@ -33,7 +33,7 @@ namespace App.Claims
             claimsService = iClaimsService;
             DataSource = dataSource;
             ShowFooter = false;
-            ViewHolderFactory = OnCreateViewHolder;
+            CreateViewHolderCallback = OnCreateViewHolder;
         }
 
         /// <summary>
@@ -49,7 +49,7 @@ namespace App.Claims
         {
             // Resolved lazily on first use, so the container is only consulted when the footer
             // link is actually tapped.
-            get => navigationService ?? (navigationService = ContainerBootstrap.Container.Resolve<NavigationService>());
+            get => navigationService ?? (navigationService = ContainerSetup.Container.Resolve<NavigationService>());
         }
 
         /// <summary>
@@ -126,7 +126,7 @@ namespace App.Claims
                 : ViewStates.Gone;
             tvAdditionalDocument.Visibility = dataSource.UnSubmittedStatus == ClaimStage.Submitted ? ViewStates.Visible : ViewStates.Gone;
             tvUpload.Visibility = dataSource.UnSubmittedStatus == ClaimStage.Completed ? ViewStates.Visible : ViewStates.Gone;
-            tvMore.Visibility = dataSource.UnSubmittedStatus == ClaimStage.Processing ? ViewStates.Visible : ViewStates.Gone;
+            tvMore.Visibility = dataSource.UnSubmittedStatus == ClaimStage.Pending ? ViewStates.Visible : ViewStates.Gone;
             // Unsubmitted claims hide the claim reference text.
             tvAmountClaimed.Visibility = dataSource.IsUnSubmitted ? ViewStates.Gone : ViewStates.Visible;
             tvTotalApprovedBenefit.Visibility = dataSource.Status == Status.ReceiptsRequested
@@ -205,7 +205,7 @@ namespace App.Claims
 
             var viewHolder = new ItemViewHolder2(inflater?.Inflate(Resource.Layout.list_item_claims, parent, false));
             // Only claim rows get the click handler; the footer reacts through its span instead.
-            viewHolder.ViewHolderClickedHandler = OnItemClicked;
+            viewHolder.ViewHolderClickedHandler = OnViewHolderClicked;
             return viewHolder;
         }
 

@@ -29,6 +29,8 @@ namespace App.Claims
         /// </summary>
         private static readonly AsyncLock ClaimLock = new AsyncLock();
 
+        private string SplitString => StringTable3.GetString(36481);
+
         /// <summary>
         /// Backing field for <see cref="IUserFeedbackService" />.
         /// </summary>
@@ -1171,7 +1173,7 @@ namespace App.Claims
             {
                 this.PhoneNumberType = this.membershipService.Value.PreferredLandlineHomePhoneDetail
                     != null ?
-                    PhoneNumber.LandLine : PhoneNumber.PhoneNumber;
+                    PhoneNumber.Home : PhoneNumber.Mobile;
             }
 
             this.CurrentUser = this.membershipService.Value.Membership.LoggedInPerson;

@@ -328,7 +328,7 @@ public sealed class StartClaimViewModel : WizardStepBase<StartClaimViewModel>, I
     /// <returns>A <see cref="Task{TResult}"/> representing the asynchronous operation.</returns>
     public Task<bool> ProcessUrlAsync(string url, IDictionary<string, string> parameters, bool isFromSearch)
     {
-        if (url != TelServicesTag)
+        if (url != ClaimStartKey)
         {
             return Task.FromResult(false);
         }
@@ -504,7 +504,7 @@ public sealed class StartClaimViewModel : WizardStepBase<StartClaimViewModel>, I
         var clientFormType = this.CurrentService.FormType;
 
         // Services of type None are recorded in analytics but open no flow.
-        if (clientFormType == ClaimFormType.None)
+        if (clientFormType == ClaimFormType.Offline)
         {
             return;
         }
@@ -581,7 +581,7 @@ public sealed class StartClaimViewModel : WizardStepBase<StartClaimViewModel>, I
             // shows the start claim text.
             switch (this.CurrentService.FormType)
             {
-                case ClaimFormType.None:
+                case ClaimFormType.Offline:
                     this.NextText = default;
                     return;
                 case ClaimFormType.Web:
