@@ -32,8 +32,6 @@ namespace App.Claims
 
         public Binding3<TSource, TTarget> Select(Func<TSource, TTarget> convert) => this.ConvertSourceToTarget(convert);
 
-        public Binding3<TSource, TTarget> rqcghfwoijcw(Func<TSource, TTarget> convert) => this.ConvertSourceToTarget(convert);
-
         public Binding3<TSource, TTarget> ConvertBack(Func<TTarget, TSource> convert) => this.ConvertTargetToSource(convert);
 
         public Binding3<TSource, TTarget> SetBack(Func<TTarget, TSource> convert) => this.ConvertTargetToSource(convert);
