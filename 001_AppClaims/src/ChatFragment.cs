@@ -20,6 +20,8 @@ namespace App.Claims
 {
     public class ChatFragment : BaseFragment<ChatViewModel>, IBackPressHandler, IFragmentOnAttachListener
     {
+        public const string TAG = "chat";
+
         private WeakReference<FragmentManager> conversationFragmentManager;
 
         private IOnApplyWindowInsetsListener insetsListener;

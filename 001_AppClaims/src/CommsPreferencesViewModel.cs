@@ -465,7 +465,7 @@ namespace App.Claims
             // The completion is awaited so callers continue only after the main-thread update has
             // actually run.
             var completion = new TaskCompletionSource<bool>();
-            var person = membership.LoggedInPerson.ToPersonDetails();
+            var person = membership.LoggedInPerson.ToPersonSummary();
 
             await this.mainThreadDispatcher.Value.InvokeOnMainThreadAsync(() =>
             {

@@ -228,7 +228,7 @@ namespace App.Claims
 
             if (sameAsAlternate)
             {
-                ((IDialogService)this.WaitIndicator.Value).ShowError(AppResources.DuplicateEmailError, AppResources.DuplicateContactErrorTitle, AppResources.OkButton);
+                ((IDialogService)this.WaitIndicator.Value).ShowError(AppResources.DuplicateEmailError, AppResources.DuplicateContactErrorTitle, AppResources.OkButton, null);
             }
 
             return sameAsAlternate;

@@ -14,6 +14,9 @@ public sealed class DigitalCardViewModel : MembershipCardViewModelBase
 {
     public const string DigitalCardFeatureKey = "mybupa.digitalcard";
 
+    // No file gives the page key this screen is registered under; its own name stands in.
+    public const string Name = nameof(DigitalCardViewModel);
+
     private readonly Lazy<IDeviceService> _deviceService;
     private readonly Lazy<IDigitalCardService> _digitalCardService;
     private readonly Lazy<IPolicyService> _policyService;

@@ -1,13 +1,24 @@
 namespace App.Claims
 {
+    using System;
+    using System.Net.Http;
+    using Autofac.Features.AttributeFilters;
     using Bravavel.Mobile.MyBravavel.Core.Networking.Interfaces;
     using global::Refit;
+    using MyBravavelConfigurationKeys = Bravavel.Mobile.MyBravavel.Core.Services.Configuration.ConfigurationKeys;
 
     /// <summary>
     /// Document download api factory.
     /// </summary>
     internal sealed class DocumentDownloadApiFactory : BaseApiClient
     {
+        public DocumentDownloadApiFactory(
+            Lazy<IConfigurationService> configurationService,
+            [KeyFilter(RetryOutcome.Failed)] HttpMessageHandler handler)
+            : base(() => configurationService.Value.GetUriAsync(MyBravavelConfigurationKeys.DocumentStreamingUrl), handler)
+        {
+        }
+
         /// <summary>
         /// Creates the document download api.
         /// </summary>

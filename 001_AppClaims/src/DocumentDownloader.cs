@@ -26,8 +26,8 @@ internal sealed class DocumentDownloader : IFileDownloader<InboxDocumentService.
 		var generateDocumentRequest = new DocumentLookup()
 		{
 			DocumentId = documentDownloadRequest.DocumentId,
-			MembershipNumber = documentDownloadRequest.MembershipNumber,
-			PersonId = documentDownloadRequest.PersonId,
+			MembershipNumber = documentDownloadRequest.MembershipId,
+			PersonId = documentDownloadRequest.LoggedInPersonId,
 		};
 
 		// A fresh token is requested on every call, so the token is tied to this one document,
@@ -37,8 +37,8 @@ internal sealed class DocumentDownloader : IFileDownloader<InboxDocumentService.
 		var documentDownloadRequestData = new DocumentDownloadRequest()
 		{
 			Id = documentDownloadRequest.DocumentId,
-			MembershipNumber = documentDownloadRequest.MembershipNumber,
-			PersonId = documentDownloadRequest.PersonId,
+			MembershipNumber = documentDownloadRequest.MembershipId,
+			PersonId = documentDownloadRequest.LoggedInPersonId,
 			DownloadToken = downloadToken,
 		};
 

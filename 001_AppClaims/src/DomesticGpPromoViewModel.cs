@@ -91,7 +91,7 @@ namespace App.Claims
                         case CareType.InternationalGp:
                             connectedCareUrl = connectedCareItem.ConnectedCareUrl;
                             break;
-                        case CareType.NurseConnectGP:
+                        case CareType.DomesticGp:
                             connectedCareUrl = connectedCareItem.ConnectedCareUrl;
                             break;
                         // Any other care type leaves the URL empty, and OpenUrl then does nothing.
@@ -152,7 +152,7 @@ namespace App.Claims
                 {
                     switch (connectedCareItem.ConnectedCareType)
                     {
-                        case CareType.NurseConnectGP:
+                        case CareType.DomesticGp:
                             displayText = AppResources.DomesticGpPromoBodyForDomestic;
                             break;
                         case CareType.InternationalGp:

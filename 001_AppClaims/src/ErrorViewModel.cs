@@ -274,7 +274,7 @@ namespace App.Claims
             // yet.
             this.TrackAction(ErrorScreenAction.SignOut);
 
-            var shouldClose = await ((IDialogService)this.alertService.Value).ShowMessage(AppResources.SignOutPopupMessage, AppResources.SignOutPopupTitle, AppResources.Yes, AppResources.No);
+            var shouldClose = await ((IDialogService)this.alertService.Value).ShowMessage(AppResources.SignOutPopupMessage, AppResources.SignOutPopupTitle, AppResources.Yes, AppResources.No, null);
 
             // The recorded value is the localized Yes or No button text, so it varies with the app
             // language.

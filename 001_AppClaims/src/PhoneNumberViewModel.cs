@@ -203,10 +203,10 @@ namespace App.Claims
             // HomePhone locator.
             contact.ContactType = ContactPosition == Availability2.Available
                 ? PersonContactType.Mobile
-                : PersonContactType.Home;
+                : PersonContactType.LandlineHome;
             contact.LocatorType = ContactPosition == Availability2.Available
-                ? LocatorType.MobilePhone
-                : LocatorType.HomePhone;
+                ? LocatorType.MobileNumber
+                : LocatorType.LandlineNumber;
             contact.CountryCode = CountryCode;
             contact.CountryIsdCode = CountryIsdCode;
             // Spaces are removed before sending, so the stored number holds no grouping.

@@ -271,13 +271,13 @@ namespace App.Claims
 
                 if (showError)
                 {
-                    await this.userFeedbackService.Value.ShowError(AppResources.DigitalCardAddErrorMessage, AppResources.ErrorDialogTitle, AppResources.OkButton);
+                    await this.userFeedbackService.Value.ShowError(AppResources.DigitalCardAddErrorMessage, AppResources.ErrorDialogTitle, AppResources.OkButton, null);
                 }
                 else
                 {
                     this.analyticsService.Value.LogEvent(StringTable.Text257);
                     var data = new DigitalCardPreferences(hasPreference, prefersDigitalCard, isInstalled, false);
-                    this.navigationService.Value.NavigateTo(Bravavel.Mobile.GarvaRel.ViewModels.DigitalCardViewModel.Name, data);
+                    this.navigationService.Value.NavigateTo(DigitalCardViewModel.Name, data);
                 }
             }
         }

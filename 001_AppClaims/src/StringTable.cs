@@ -428,6 +428,10 @@ namespace App.Claims
 		/// </summary>
 		public static string Get(int id) => StringTable3.Get(id);
 
+		// No file gives these two values; they are the flag as analytics writes it.
+		public const string ParameterCompletedActionTrue = "true";
+		public const string ParameterCompletedActionFalse = "false";
+
 		static StringTable()
 		{
 			// Each assignment ties one field to one integer key passed to StringTable3.Get. The

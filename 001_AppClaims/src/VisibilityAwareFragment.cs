@@ -81,8 +81,8 @@ namespace App.Claims
         /// </summary>
         private bool IsCurrentlyVisibleFragment()
         {
-            BaseFragment visibleFragment = null;
-            IList<BaseFragment> fragmentList = FragmentManager?.Fragments;
+            AndroidX.Fragment.App.Fragment visibleFragment = null;
+            IList<AndroidX.Fragment.App.Fragment> fragmentList = FragmentManager?.Fragments;
             if (fragmentList is not null)
             {
                 foreach (var fragment in fragmentList)
