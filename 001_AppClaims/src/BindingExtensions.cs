@@ -39,11 +39,14 @@ namespace App.Claims
             return new Binding3<TGetter, TGetter>(@this, getter, null, null, mode, dataContext, previousDataContext);
         }
 
-        public static Binding3<TGetter, TGetter> SetBinding<TGetter>(this object @this, Expression<Func<TGetter>> getter, ListStyle mode = ListStyle.First, TGetter dataContext = default, TGetter previousDataContext = default)
-            => @this.BindProperty(getter, mode, dataContext, previousDataContext);
+        public static Binding<TGetter, TGetter> SetBinding<TGetter>(this object @this, Expression<Func<TGetter>> getter, ListStyle mode = ListStyle.First, TGetter dataContext = default, TGetter previousDataContext = default)
+            => new Binding<TGetter, TGetter>(@this, getter, mode: mode, fallbackValue: dataContext, targetNullValue: previousDataContext);
 
-        public static Binding3<TGetter, TSetter> SetBinding<TGetter, TSetter>(this object @this, Expression<Func<TGetter>> getter, Expression<Func<TSetter>> setter, ListStyle mode = ListStyle.First, TGetter dataContext = default, TGetter previousDataContext = default)
-            => @this.BindPropertyPair(getter, setter, mode, dataContext, previousDataContext);
+        public static Binding<TGetter, TSetter> SetBinding<TGetter, TSetter>(this object @this, Expression<Func<TGetter>> getter, Expression<Func<TSetter>> setter, ListStyle mode = ListStyle.First, TGetter dataContext = default, TGetter previousDataContext = default)
+            => new Binding<TGetter, TSetter>(@this, getter, null, setter, mode, dataContext, previousDataContext);
+
+        public static Binding<TGetter, TSetter> CreateBinding<TGetter, TSetter>(this object @this, Expression<Func<TGetter>> getter, Expression<Func<TSetter>> setter, ListStyle mode)
+            => @this.SetBinding(getter, setter, mode);
 
         /// <summary>
         /// The Register OneWay Binding.

@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq.Expressions;
+using System.Reflection;
 using System.Windows.Input;
 using Android.Views;
 using AndroidX.RecyclerView.Widget;
@@ -18,6 +19,9 @@ namespace App.Claims
         public static Binding3<TSource, TTarget> CreateBinding<TSource, TTarget>(object source, Expression<Func<TSource>> sourceExpression, Expression<Func<TTarget>> targetExpression, ListStyle mode)
             => SetBinding(source, sourceExpression, targetExpression, mode, default, default);
 
+        public static Binding3<TSource, TSource> Bind<TSource>(object source, Expression<Func<TSource>> sourceExpression, ListStyle mode, TSource fallbackValue, TSource targetNullValue)
+            => SetBinding(source, sourceExpression, mode, fallbackValue, targetNullValue);
+
         public static Binding3<TSource, TSource> CreateSourceBinding<TSource>(object source, Expression<Func<TSource>> sourceExpression, ListStyle mode)
             => SetBinding(source, sourceExpression, mode, default, default);
 
@@ -28,6 +32,26 @@ namespace App.Claims
             => SetBinding(source, sourceExpression, mode, fallbackValue, targetNullValue);
 
         public static void SetSearchCommand(View view, ICommand command) => SetCommand(view, command);
+
+        /// <summary>
+        /// Runs the command with the binding's current value when the target raises the named event.
+        /// </summary>
+        public static void SetCommand<T>(object target, string eventName, ICommand command, Binding3<T, T> parameterBinding)
+        {
+            EventInfo info = target.GetType().GetEvent(eventName)
+                ?? throw new ArgumentException($"Event {eventName} not found on {target.GetType().Name}", nameof(eventName));
+            Action run = () =>
+            {
+                T parameter = parameterBinding.Value;
+                if (command.CanExecute(parameter))
+                {
+                    command.Execute(parameter);
+                }
+            };
+            Type handlerType = info.EventHandlerType;
+            ParameterExpression[] arguments = Array.ConvertAll(handlerType.GetMethod(nameof(Action.Invoke)).GetParameters(), p => Expression.Parameter(p.ParameterType, p.Name));
+            info.AddEventHandler(target, Expression.Lambda(handlerType, Expression.Invoke(Expression.Constant(run)), arguments).Compile());
+        }
 
         public static void BindCommand<T>(View view, string eventName, ICommand command, T parameter) => SetCommand(view, eventName, command, parameter);
 

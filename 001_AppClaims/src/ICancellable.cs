@@ -762,7 +762,7 @@ internal sealed class ICancellable : MessengerViewModel, IActivatable, INotifyPr
 
         try
         {
-            var serde = JsonConvert.DeserializeObject<List<BannerMessage2>>(bannerConfig);
+            var serde = JsonConvert.DeserializeObject<List<NoticeContent>>(bannerConfig);
             if (serde is null)
             {
                 return null;
@@ -776,7 +776,7 @@ internal sealed class ICancellable : MessengerViewModel, IActivatable, INotifyPr
 
             if (activeMessages.Any())
             {
-                BannerMessage2? messageToShow = GetMessageToDisplay(activeMessages, items!);
+                NoticeContent? messageToShow = GetMessageToDisplay(activeMessages, items!);
 
                 if (messageToShow is not null)
                 {
@@ -797,7 +797,7 @@ internal sealed class ICancellable : MessengerViewModel, IActivatable, INotifyPr
     /// wins, a parent is checked before its children, and among matching messages the first in
     /// configuration order is used.
     /// </summary>
-    private BannerMessage2? GetMessageToDisplay(IList<BannerMessage2> messages, IEnumerable<ServiceBenefit> benefits)
+    private NoticeContent? GetMessageToDisplay(IList<NoticeContent> messages, IEnumerable<ServiceBenefit> benefits)
     {
         ServiceBenefit[] benefitsCollection = benefits as ServiceBenefit[] ?? benefits.ToArray();
 
@@ -808,7 +808,7 @@ internal sealed class ICancellable : MessengerViewModel, IActivatable, INotifyPr
 
         foreach (ServiceBenefit benefit in benefitsCollection)
         {
-            BannerMessage2? message = messages.FirstOrDefault(msg => msg.EntitlementIds != null && msg.EntitlementIds.Contains(benefit.Data.Code));
+            NoticeContent? message = messages.FirstOrDefault(msg => msg.EntitlementIds != null && msg.EntitlementIds.Contains(benefit.Data.Code));
 
             if (message is not null)
             {
