@@ -54,6 +54,8 @@ namespace App.Claims
 
         public Binding3<TSource, TTarget> Then(Action callback) => this.WhenSourceChanges(callback);
 
+        public Binding3<TSource, TTarget> Then(Func<TSource, TTarget> convert) => this.ConvertSourceToTarget(convert);
+
         public Binding3<TSource, TTarget> WithCallback(Action callback) => this.WhenSourceChanges(callback);
 
         public Binding3<TSource, TTarget> ChangeProperty(Action callback) => this.WhenSourceChanges(callback);

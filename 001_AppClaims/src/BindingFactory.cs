@@ -59,7 +59,7 @@ namespace App.Claims
 
         public static void SetCommand(View view, ICommand command) => SetCommand(view, nameof(View.Click), command);
 
-        public static void SetCommand(View view, string eventName, ICommand command) => SetCommand<object>(view, eventName, command, null);
+        public static void SetCommand(View view, string eventName, ICommand command) => SetCommand<object>(view, eventName, command, (object)null);
 
         public static void BindCommand(View view, ICommand command) => SetCommand(view, command);
 

@@ -201,4 +201,6 @@ public sealed partial class ContactSupportFragment : BaseFragment<ContactViewMod
             : string.Format(this.GetString(2131952047), localNumber)
               + ", " + this.GetString(2131951724);
     }
+
+    private void NavigateBack() => this.Activity?.SupportFragmentManager.PopBackStack();
 }
