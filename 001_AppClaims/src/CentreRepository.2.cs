@@ -230,7 +230,7 @@ namespace App.Claims
         {
             // Overwrites the cached option without taking the gate; LoadFrequencyAsync is the
             // gated path.
-            this.currentOption = await this.paymentApi.Value.GetPaymentOptionsAsync(cancellationToken);
+            this.currentOption = await this.GetCurrentDirectDebitDetailsWithTokenAsync(cancellationToken);
         }
 
         /// <summary>
@@ -258,7 +258,7 @@ namespace App.Claims
         /// <returns>A Task.</returns>
         private async Task LoadAccountAsync()
         {
-            this.currentAccount = await this.paymentApi.Value.GetCurrentPaymentDetailsAsync();
+            this.currentAccount = await this.GetCurrentPaymentDetailsWithTokenAsync(CancellationToken.None);
         }
 
         /// <summary>
@@ -289,7 +289,7 @@ namespace App.Claims
         /// <returns>A Task.</returns>
         private async Task<ScheduledPaymentAmount[]> GetPaymentRecordsAsync(CancellationToken cancellationToken)
         {
-            var balances = await this.paymentApi.Value.GetPaymentFrequencyAsync(cancellationToken);
+            var balances = await this.GetPaymentFrequencyAsync(cancellationToken);
             return balances;
         }
 

@@ -9,6 +9,20 @@ namespace App.Claims
 {
     internal sealed partial class CentreRepository : IPaymentService, IDisposable
     {
+        private System.Threading.Tasks.Task<PaymentDetails2> EnsureTokenValidationOrRefreshAsync()
+        {
+            var machine = new CancellableRefreshStateMachine { Owner = this, State = -1, Builder = AsyncTaskMethodBuilder<PaymentDetails2>.Create() };
+            machine.Builder.Start(ref machine);
+            return machine.Builder.Task;
+        }
+
+        private System.Threading.Tasks.Task<PaymentDetails2> UpdateCogAndPaymentMethodAsync(CancellationToken cancellationToken)
+        {
+            var machine = new CurrentDirectDebitStateMachine { Owner = this, CancellationToken = cancellationToken, State = -1, Builder = AsyncTaskMethodBuilder<PaymentDetails2>.Create() };
+            machine.Builder.Start(ref machine);
+            return machine.Builder.Task;
+        }
+
         [StructLayout(LayoutKind.Auto)]
         private struct CheckUserDirectDebitDetailsStateMachine : IAsyncStateMachine
         {

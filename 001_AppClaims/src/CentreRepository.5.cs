@@ -11,6 +11,18 @@ namespace App.Claims
     {
         private partial struct PendingFetchState : IAsyncStateMachine
         {
+            public int State;
+
+            public AsyncTaskMethodBuilder Builder;
+
+            public CancellationToken Token;
+
+            public CentreRepository Owner;
+
+            private TaskAwaiter<bool> BoolAwaiter;
+
+            private TaskAwaiter<PaymentDetails3> CentreAwaiter;
+
             /// <summary>
             /// Resumes the pending-payment refresh. State 0 means it is waiting on the pending
             /// check, 1 means it is waiting on the details fetch, -1 means it is running, and -2
