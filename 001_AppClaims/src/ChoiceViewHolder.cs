@@ -8,7 +8,7 @@ namespace App.Claims
     /// <summary>
     /// Row holder that finds its child views by id and reports a click on the row with its position.
     /// </summary>
-    public class ChoiceViewHolder : RecyclerView.ViewHolder
+    public partial class ChoiceViewHolder : RecyclerView.ViewHolder
     {
         private readonly Dictionary<int, View> views = new Dictionary<int, View>();
 

@@ -37,7 +37,7 @@ namespace App.Claims
             locationCts = new CancellationTokenSource();
             var token = locationCts.Token;
             Task.Run(
-                async () => await FilterPracticesAsync(practices, token),
+                async () => await LoadNearbyPracticesAsync(token, practices),
                 token);
         }
 
@@ -142,7 +142,7 @@ namespace App.Claims
             {
                 var token = ResetResultsToken();
                 pendingRefresh = Task.Run(
-                    async () => await ProcessPositionUpdateAsync(token),
+                    async () => await RefreshClusters(token),
                     token);
             }
             catch (OperationCanceledException)
@@ -219,7 +219,7 @@ namespace App.Claims
         {
             Task.Run(async () =>
             {
-                await ApplySearchAsync(isRecenter);
+                await ChangeLocateMeViewState(isRecenter);
             });
         }
 
@@ -232,7 +232,7 @@ namespace App.Claims
             try
             {
                 Task.Run(
-                    async () => await RunFilterUpdateAsync(token),
+                    async () => await RefreshSuburbBoundary(token),
                     token);
             }
             catch (OperationCanceledException)

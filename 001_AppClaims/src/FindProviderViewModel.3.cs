@@ -98,7 +98,7 @@ namespace App.Claims
 
 		private Task LocateUserAsync()
 		{
-			return this.WaitForLocationAsync(this.searchCancellation.Token);
+			return this.RefreshProviderCategories(this.searchCancellation.Token);
 		}
 
 		private async Task DetermineLocationAsync()
@@ -170,12 +170,12 @@ namespace App.Claims
 
 		private async void RefreshProvidersAsync()
 		{
-			await this.LoadPracticesAsync();
+			await this.ShowMembersFirstPage();
 		}
 
 		private async void SelectSuburbAsync()
 		{
-			await this.SyncPracticesAsync();
+			await this.SelectNearestPlatinumPractice();
 		}
 	}
 }

@@ -168,7 +168,7 @@ namespace App.Claims
                         return;
                     }
 
-                    await Owner.ProcessPositionUpdateAsync(Token);
+                    await Owner.RefreshClusters(Token);
                 }
                 catch (OperationCanceledException)
                 {
@@ -219,7 +219,7 @@ namespace App.Claims
 
                     if (Owner.ProviderType == ProviderType.Dentist)
                     {
-                        await Owner.ApplySearchAsync(IncludeDentists);
+                        await Owner.ChangeLocateMeViewState(IncludeDentists);
                     }
                 }
                 finally

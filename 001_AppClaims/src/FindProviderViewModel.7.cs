@@ -155,7 +155,7 @@ namespace App.Claims
                     double startRadius = GetHalfDistance();
                     IList<Practice> oshcPractices = await lazyClock.Value.GetDoctorsAsync(CameraLocation, startRadius, cancellationToken);
                     cancellationToken.ThrowIfCancellationRequested();
-                    await FilterPracticesAsync(oshcPractices, cancellationToken);
+                    await LoadNearbyPracticesAsync(cancellationToken, oshcPractices);
                 }
                 else if (IsUnfiltered)
                 {
@@ -169,9 +169,10 @@ namespace App.Claims
                                                     ProviderType,
                                                     CameraLocation,
                                                     radiusInKms,
+                                                    null,
                                                     cancellationToken: cancellationToken);
                     cancellationToken.ThrowIfCancellationRequested();
-                    await FilterPracticesAsync(practices, cancellationToken);
+                    await LoadNearbyPracticesAsync(cancellationToken, practices);
                 }
 
                 // Logged only after the results are filtered. API failures are logged instead, and

@@ -309,7 +309,7 @@ public sealed partial class FindProviderViewModel : ConnectivityViewModel, ISear
     {
         get
         {
-            return this.locationStartCommand ??= new RelayCommand(this.RefreshLocationAsync);
+            return this.locationStartCommand ??= new RelayCommand(this.StartListeningForLocationAsync);
         }
     }
 
@@ -320,7 +320,7 @@ public sealed partial class FindProviderViewModel : ConnectivityViewModel, ISear
     {
         get
         {
-            return this.locationStopCommand ??= new RelayCommand(this.ReloadProvidersAsync);
+            return this.locationStopCommand ??= new RelayCommand(this.StopListeningForLocationAsync);
         }
     }
 
@@ -724,7 +724,7 @@ public sealed partial class FindProviderViewModel : ConnectivityViewModel, ISear
                 this.StartPositionUpdate();
                 // The camera is moved to the midpoint between the two visible corners. For
                 // example, corners (-33, 151) and (-34, 152) give (-33.5, 151.5).
-                this.CameraLocation = this.GetMidpoint(
+                this.CameraLocation = GetMidpoint(
                     this.TopLeftPosition,
                     this.BottomRightPosition);
             }
@@ -742,7 +742,7 @@ public sealed partial class FindProviderViewModel : ConnectivityViewModel, ISear
             // a category and a type are chosen.
             return this.ProviderCategory is ProviderCategory.NotDecided ||
                 (this.ProviderCategory is not ProviderCategory.Hospital
-                    && this.ProviderType is ProviderType.NotDecided);
+                    && this.ProviderType is ProviderType.Empty);
         }
     }
 
@@ -806,8 +806,8 @@ public sealed partial class FindProviderViewModel : ConnectivityViewModel, ISear
                 Location.CalculateDistance(
                     origin.Latitude,
                     origin.Longitude,
-                    practice.Latitude,
-                    practice.Longitude,
+                    practice.Location.Latitude,
+                    practice.Location.Longitude,
                     DistanceUnits.Kilometers));
     }
 

@@ -15,7 +15,7 @@ namespace App.Claims
         private async Task LoadVisibleRegionAsync()
         {
             var completion = new TaskCompletionSource<int>();
-            MainThread.BeginInvokeOnMainThread(() => this.RunVisibleRegionUpdate(completion));
+            MainThread.BeginInvokeOnMainThread(() => new VisibleRegionClosure { owner = this, completion = completion }.RunVisibleRegionUpdate());
             await completion.Task;
         }
     }

@@ -50,8 +50,8 @@ namespace App.Claims
             {
                 // The binders and items are cleared and the spinner's adapter is detached before
                 // this adapter is disposed, so the spinner no longer holds a disposed adapter.
-                this.providerTypeValue.ViewBinder = null;
-                this.providerTypeValue.DropDownViewBinder = null;
+                this.providerTypeValue.Generator = null;
+                this.providerTypeValue.Regeneration = null;
                 this.providerTypeValue.Items = null;
                 ((Android.Widget.AdapterView<Android.Widget.ISpinnerAdapter>)this.providerTypeSpinner).Adapter = (Android.Widget.ISpinnerAdapter)null;
                 ((Java.Lang.Object)this.providerTypeValue).Dispose();
@@ -66,8 +66,8 @@ namespace App.Claims
             }
             if ((object)this.searchTermValue != null)
             {
-                this.searchTermValue.ViewBinder = null;
-                this.searchTermValue.DropDownViewBinder = null;
+                this.searchTermValue.Generator = null;
+                this.searchTermValue.Regeneration = null;
                 this.searchTermValue.Items = null;
                 ((Android.Widget.AdapterView<Android.Widget.ISpinnerAdapter>)this.positionSpinner).Adapter = (Android.Widget.ISpinnerAdapter)null;
                 ((Java.Lang.Object)this.searchTermValue).Dispose();
@@ -164,7 +164,7 @@ namespace App.Claims
             }
             if ((object)this.providerListAdapter != null)
             {
-                this.providerListAdapter.InteractionChanged -= new EventHandler<bool>(this.SetMapInteractive);
+                this.providerListAdapter.ShownChanged -= new EventHandler<bool>(this.SetMapInteractive);
                ((Java.Lang.Object)this.providerListAdapter).Dispose();
                 this.providerListAdapter = null;
             }
@@ -357,7 +357,7 @@ namespace App.Claims
             ((View)this.mapToggleButton).Click += new EventHandler(this.OnSearchRequested);
             ((View)this.suburbInput).Click += new EventHandler(this.OnPanelRefresh);
             ((View)this.collapsingToolbar).Click += new EventHandler(this.OnSnackBarDismissed);
-            this.providerListAdapter.InteractionChanged += new EventHandler<bool>(this.SetMapInteractive);
+            this.providerListAdapter.ShownChanged += new EventHandler<bool>(this.SetMapInteractive);
             ((View)this.emptyStateText).Click += new EventHandler(this.OnToggleClicked);
             this.toolbar.NavigationClick += new EventHandler<AndroidX.AppCompat.Widget.Toolbar.NavigationClickEventArgs>(this.OnNavigationClicked);
             ((Android.Widget.TextView)this.suburbInput).EditorAction += new EventHandler<Android.Widget.TextView.EditorActionEventArgs>(this.OnSuburbEditorAction);
@@ -391,7 +391,7 @@ namespace App.Claims
             if ((object)this.collapsingToolbar != null)
                 ((View)this.collapsingToolbar).Click -= new EventHandler(this.OnSnackBarDismissed);
             if ((object)this.providerListAdapter != null)
-                this.providerListAdapter.InteractionChanged -= new EventHandler<bool>(this.SetMapInteractive);
+                this.providerListAdapter.ShownChanged -= new EventHandler<bool>(this.SetMapInteractive);
             if ((object)this.emptyStateText != null)
                 ((View)this.emptyStateText).Click -= new EventHandler(this.OnToggleClicked);
             ViewModel.FilterChanged -= new EventHandler<SearchStateContainer>(this.OnViewModelStateChanged);

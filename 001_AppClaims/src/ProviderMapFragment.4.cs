@@ -78,7 +78,7 @@ namespace App.Claims
 
 			// The analytics event is logged only when both a category and a suburb have been
 			// chosen.
-			if (ViewModel.ProviderCategory != ProviderCategory.None && ViewModel.SelectedSuburb != null)
+			if (ViewModel.ProviderCategory != ProviderCategory.NotDecided && ViewModel.SelectedSuburb != null)
 			{
 				ViewModel.LogAnalyticsEventCommand.Execute(StringTable.Text165);
 			}
@@ -303,7 +303,7 @@ namespace App.Claims
 
 			// None hides the toggle. Doctor and Hospital always show it. For any other category, a
 			// GP type hides it and every other type shows it.
-			if (ViewModel.ProviderCategory == ProviderCategory.None)
+			if (ViewModel.ProviderCategory == ProviderCategory.NotDecided)
 			{
 				visibility = ViewStates.Invisible;
 			}
@@ -311,7 +311,7 @@ namespace App.Claims
 			{
 				visibility = ViewStates.Visible;
 			}
-			else if (ViewModel.ProviderType == ProviderType.GP)
+			else if (ViewModel.ProviderType == ProviderType.Empty)
 			{
 				visibility = ViewStates.Invisible;
 			}

@@ -378,7 +378,7 @@ namespace App.Claims
                 // never cleared here, so callers rebuild the manager to replace the set.
                 var listToBind = practiceList.ToList().Distinct()
                     .Where(item => item.Location != null && item.Location.Latitude != 0 && item.Location.Longitude != 0)
-                    .Select(ProviderClusterItem.From).ToList();
+                    .Select(item => new ProviderClusterItem(item)).ToList();
                 clusterManager.AddItems(listToBind);
                 clusterManager.Cluster();
             }
@@ -411,7 +411,7 @@ namespace App.Claims
                 return;
             }
 
-            Activity.RunOnUiThread(() => OnViewModelStateChangedOnMainThread(null, state));
+            Activity.RunOnUiThread(() => new LocationLayerUpdate { owner = this, permissionState = state }.ApplyMyLocationState());
             lastState = state.State;
         }
 

@@ -54,7 +54,7 @@ namespace App.Claims
                 var rlp = new RelativeLayout.LayoutParams(viewLocation.LayoutParameters.Height, viewLocation.LayoutParameters.Width);
                 rlp.AddRule(LayoutRules.AlignParentBottom);
                 rlp.AddRule(LayoutRules.AlignParentRight);
-                rlp.SetMargins((int)40f.ConvertDpToPx(), 0, 0, (int)40f.ConvertDpToPx());
+                rlp.SetMargins((int)40f.DpToPixels(), 0, 0, (int)40f.DpToPixels());
                 viewLocation.LayoutParameters = rlp;
                 // The my-location button is enabled only for users located in Australia.
                 googleMap.UiSettings.MyLocationButtonEnabled = ViewModel.IsLocatedInAustralia;
@@ -155,8 +155,8 @@ namespace App.Claims
             var completion = new TaskCompletionSource<LatLngBounds>();
             // The bounds are computed on the main thread because the map must be read there. The
             // background task then awaits that completion source.
-            MainThread.BeginInvokeOnMainThread(() => ComputeVisibleBounds(completion));
-            _ = Task.Run(() => GetVisibleBoundsAsync(completion), SearchCancellation.Token);
+            MainThread.BeginInvokeOnMainThread(() => new SearchClosure { owner = this, completion = completion }.ComputeVisibleBounds());
+            _ = Task.Run(() => new SearchClosure { owner = this, completion = completion }.GetVisibleBoundsAsync(), SearchCancellation.Token);
         }
 
         void ShowPannedResults()
@@ -189,7 +189,7 @@ namespace App.Claims
 
         void ShowMessageResource(int count)
         {
-            MainThread.BeginInvokeOnMainThread(() => ApplyCountLabel(count));
+            MainThread.BeginInvokeOnMainThread(() => new CountLabelUpdater { Owner = this, Count = count }.ApplyCountLabel());
         }
 
         void ApplyPendingUpdates()
@@ -199,7 +199,7 @@ namespace App.Claims
 
         void ApplyFilterChange(bool isVisible = false)
         {
-            MainThread.BeginInvokeOnMainThread(() => ApplySheetAndAnalytics(isVisible));
+            MainThread.BeginInvokeOnMainThread(() => new FilterClosure { Owner = this, IsVisible = isVisible }.ApplySheetAndAnalytics());
         }
 
         void ResetMap()
@@ -215,7 +215,7 @@ namespace App.Claims
             // BusyState is set to 1 atomically while the tapped item's practice is loaded.
             // SetMapInteractive(true) sets it back to 0.
             Interlocked.Exchange(ref BusyState, 1);
-            MainThread.BeginInvokeOnMainThread(() => AddPracticeToResults(clusterItem));
+            MainThread.BeginInvokeOnMainThread(() => new ClusterItemClosure { Owner = this, ClusterItem = clusterItem }.AddPracticeToResults());
         }
 
         void OnClusterClick2(ICluster cluster)
@@ -223,7 +223,7 @@ namespace App.Claims
             SetPendingCluster(new SerialisableCluster(cluster));
             Interlocked.Exchange(ref BusyState, 1);
             FadeOutBoundary();
-            MainThread.BeginInvokeOnMainThread(() => LoadClusterPractices(cluster));
+            MainThread.BeginInvokeOnMainThread(() => new ClusterClosure { Owner = this, Cluster = cluster }.LoadClusterPractices());
         }
 
         private void OnResultItemClick(int clusterId, View view, int position, View markerView)
@@ -294,7 +294,7 @@ namespace App.Claims
             }
             this.ViewModel.ResetSearchIfTermChanged();
             FadeOutBoundary();
-            MainThread.BeginInvokeOnMainThread(() => MoveCameraToPosition(cameraLocation, zoom));
+            MainThread.BeginInvokeOnMainThread(() => new CameraClosure { Owner = this, Position = cameraLocation, Zoom = zoom }.MoveCameraToPosition());
         }
 
         /// <summary>

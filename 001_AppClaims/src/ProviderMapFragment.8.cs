@@ -26,7 +26,7 @@ namespace App.Claims
             // Only non-OSHC members get a provider type, and only for categories other than
             // Hospital and Empty. Position 0 has already returned above, so the first entry of
             // ProviderTypes is never assigned from the spinner.
-            this.ViewModel.ProviderType = this.ViewModel.IsOshcMember ? ProviderType.Empty : (this.ViewModel.ProviderCategory == ProviderCategory.Hospital || this.ViewModel.ProviderCategory == ProviderCategory.Empty ? ProviderType.Empty : (this.providerTypeSpinner.SelectedItemPosition < 0 ? ProviderType.Empty : this.ViewModel.ProviderTypes[this.providerTypeSpinner.SelectedItemPosition]));
+            this.ViewModel.ProviderType = this.ViewModel.IsOshcMember ? ProviderType.Empty : (this.ViewModel.ProviderCategory == ProviderCategory.Hospital || this.ViewModel.ProviderCategory == ProviderCategory.NotDecided ? ProviderType.Empty : (this.providerTypeSpinner.SelectedItemPosition < 0 ? ProviderType.Empty : this.ViewModel.ProviderTypes[this.providerTypeSpinner.SelectedItemPosition]));
         }
 
         private void UpdateSuburbText()
@@ -63,7 +63,7 @@ namespace App.Claims
 
         private ViewStates GetCategoryVisibility2(ProviderCategory category)
         {
-            return ((this.ViewModel.ProviderCategory != ProviderCategory.Empty) ? ViewStates.Visible : ViewStates.Gone);
+            return ((this.ViewModel.ProviderCategory != ProviderCategory.NotDecided) ? ViewStates.Visible : ViewStates.Gone);
         }
 
         private void RefreshLocationOnMainThread()
@@ -100,7 +100,7 @@ namespace App.Claims
 
         private void ApplyCategoryChange()
         {
-            if ((this.ViewModel.ProviderCategory == ProviderCategory.Empty))
+            if ((this.ViewModel.ProviderCategory == ProviderCategory.NotDecided))
             {
                 return;
             }

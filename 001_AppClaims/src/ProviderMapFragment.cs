@@ -310,7 +310,7 @@ namespace App.Claims
             this.isResumed = true;
             // Initialisation runs on a pool thread and is not awaited, so the code below runs
             // before it has finished and must not depend on its results.
-            Task.Run(this.InitializeAsync);
+            Task.Run(this.InitializeMapAsync);
             this.WireEvents();
 
             // The map is reset only on a first load. Coming back after a save keeps the restored

@@ -1,3 +1,5 @@
+using System;
+using System.Runtime.CompilerServices;
 using Bravavel.Mobile.MyBravavel.Core.Services.DeviceCapabilities;
 
 namespace App.Claims
@@ -13,6 +15,48 @@ namespace App.Claims
             internal bool Animate;
 
             internal ProviderMapFragment Owner;
+        }
+
+        private struct MapLoader : IAsyncStateMachine
+        {
+            public int State;
+
+            public AsyncTaskMethodBuilder Builder;
+
+            public ProviderMapFragment Owner;
+
+            private TaskAwaiter awaiter;
+
+            void IAsyncStateMachine.MoveNext()
+            {
+                try
+                {
+                    if (State != 0)
+                    {
+                        awaiter = Owner.LoadVisibleRegionAsync().GetAwaiter();
+                        if (!awaiter.IsCompleted)
+                        {
+                            State = 0;
+                            Builder.AwaitUnsafeOnCompleted(ref awaiter, ref this);
+                            return;
+                        }
+                    }
+
+                    State = -1;
+                    awaiter.GetResult();
+                }
+                catch (Exception exception)
+                {
+                    State = -2;
+                    Builder.SetException(exception);
+                    return;
+                }
+
+                State = -2;
+                Builder.SetResult();
+            }
+
+            void IAsyncStateMachine.SetStateMachine(IAsyncStateMachine stateMachine) => Builder.SetStateMachine(stateMachine);
         }
     }
 }

@@ -8,7 +8,7 @@ namespace App.Claims
     /// <summary>
     /// Provides access to viewmodels by type.
     /// </summary>
-    public class ViewModelLocator
+    public partial class ViewModelLocator
     {
         private static ViewModelLocator locator;
 
