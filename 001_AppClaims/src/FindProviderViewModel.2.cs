@@ -37,7 +37,7 @@ namespace App.Claims
             locationCts = new CancellationTokenSource();
             var token = locationCts.Token;
             Task.Run(
-                async () => await LoadNearbyPracticesAsync(token, practices),
+                async () => await new PracticeLoadState { Owner = this, Practices = practices, Token = token }.LoadPracticesAsync(),
                 token);
         }
 

@@ -28,7 +28,7 @@ namespace App.Claims
                             ", ",
                             StringExtensions.ToPascalCase(viewModel.SelectedSuburb.SuburbName, false))))
                     {
-                        await viewModel.LoadSuburbsAsync();
+                        await viewModel.DisplayNewSearchResultsAsync();
                     }
                 }
 

@@ -5,7 +5,7 @@ using System.Threading;
 using System.Threading.Tasks;
 using Bravavel.Mobile.GarvaRel.Core.Common;
 using Bravavel.Mobile.MyBravavel.Core.Model;
-using Resource = Bravavel.Mobile.MyBravavel.Core.Resources.AppResources;
+using Bravavel.Mobile.MyBravavel.Core.Resources;
 
 namespace App.Claims
 {
@@ -96,7 +96,7 @@ namespace App.Claims
                 var nearbyLocations = await lazyClock.Value.SearchForSuburbAsync(lastSearchedTerm, otherPostcodes, cancelToken);
                 cancelToken.ThrowIfCancellationRequested();
 
-                await lazyMainThread.Value.InvokeOnMainThreadAsync(() => SearchResults = nearbyLocations);
+                await lazyMainThread.Value.InvokeOnMainThreadAsync(new ResultsCopyContext { Owner = this, Source = nearbyLocations }.CopySourceResults);
             }
             catch (OperationCanceledException)
             {
@@ -104,7 +104,7 @@ namespace App.Claims
             }
             catch (System.Exception e)
             {
-                lazyNavigation.Value.ShowSnackBar(Resource.GenericError, SnackBarStyle.Default, null, null, false);
+                lazyNavigation.Value.ShowSnackBar(AppResources.GenericError, SnackBarStyle.Default, null, null, false);
                 LogError(e);
             }
             finally
@@ -117,7 +117,7 @@ namespace App.Claims
 
         async Task ChangeLocateMeViewState(bool messageShown)
         {
-            if (await ConfirmLeaveAsync())
+            if (await IsOshcSessionAsync())
             {
                 return;
             }
@@ -133,14 +133,14 @@ namespace App.Claims
             // The prompt appears only for the home country or at zoom level 8 or closer.
             if (IsLocatedInAustralia || ZoomLevel >= 8)
             {
-                var message = Resource.MembersFirstPlatinumOptionMessage;
+                var message = AppResources.MembersFirstPlatinumOptionMessage;
 
                 lazyNavigation.Value.ShowSnackBarWithClickableText(
                     message,
-                    Resource.MembersFirstPlatinumOptionMessageClickableText,
+                    AppResources.MembersFirstPlatinumOptionMessageClickableText,
                     RefreshProvidersAsync,
                     TimeSpan.FromSeconds(10),
-                    Resource.MembersFirstPlatinumOptionButton,
+                    AppResources.MembersFirstPlatinumOptionButton,
                     SelectSuburbAsync,
                     false);
 

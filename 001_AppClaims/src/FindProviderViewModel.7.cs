@@ -99,7 +99,7 @@ namespace App.Claims
                 // Sorts all practices by distance, then takes the first partner. If none
                 // qualifies, the event is still raised, with null.
                 Practice nearestPractice = practicesById.Values
-                                                        .OrderBy(practice => GetDistance(userPosition, practice))
+                                                        .OrderBy(new NearestPracticeState { Origin = userPosition }.DistanceFrom)
                                                         .FirstOrDefault(practice => IsPlatinumPartnership(practice));
                 practiceSelected.Raise(this, nearestPractice);
             }

@@ -13,5 +13,7 @@ namespace App.Claims
         /// Defaults to null, not empty, until assigned.
         /// </summary>
         public ProviderType[] Types { get; set; }
+
+        public int DisplayOrder { get; set; }
     }
 }
