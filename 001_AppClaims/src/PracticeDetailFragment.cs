@@ -18,6 +18,8 @@ namespace App.Claims;
 
 public class PracticeDetailFragment : BaseFragment<ProviderDetailsViewModel>, ViewTreeObserver.IOnGlobalLayoutListener, IOnMapReadyCallback
 {
+    private const string KeyForLayoutManagerState = "KeyForLayoutManagerState";
+
     [SuppressMessage("Style", "IDE0044:Add readonly modifier", Justification = "Mvvmcross")]
     private SupportMapFragment mapFragment;
 

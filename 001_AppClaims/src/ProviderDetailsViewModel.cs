@@ -20,6 +20,8 @@ namespace App.Claims
     {
         public const string ProviderDetailsKey = "provider.details";
 
+        public const string ProviderNavigationDataKey = "provider.navigation.data";
+
         /// <summary>
         /// Services are held as Lazy so each is resolved only the first time a member uses it.
         /// </summary>
@@ -143,7 +145,7 @@ namespace App.Claims
                 if (SetProperty(ref _providerParameter, value))
                 {
                     ((IPreferenceStore)_storageService.Value).SaveStringAsync(ProviderDetailsKey, ProviderParameter.Practice.Name);
-                    ((IPreferenceStore)_storageService.Value).SaveStringAsync(IExceptionLogger.jmcfqvnpeffw, JsonConvert.SerializeObject(value));
+                    ((IPreferenceStore)_storageService.Value).SaveStringAsync(ProviderNavigationDataKey, JsonConvert.SerializeObject(value));
                     CommunityToolkit.Mvvm.Messaging.IMessengerExtensions.Send(_messenger.Value, new TextWrapper(this, ProviderParameter.Practice.Name));
                     // Runs on a pool thread and is not awaited; LoadDurationAsync marshals its
                     // Duration update back through the main-thread dispatcher, and its exceptions

@@ -39,7 +39,7 @@ namespace App.Claims
 			this.viewModel = viewModel;
 			this.viewModel.ProviderChanged += OnProviderChanged;
 			((ObservableObject)this.viewModel).PropertyChanged += OnViewModelPropertyChanged;
-			ViewHolderCreator = BuildViewHolder;
+			ViewHolderFactory = BuildViewHolder;
 			enabledColor = new Color(ContextCompat.GetColor(fragment.Context, Android.Resource.Color.Transparent));
 			disabledColor = new Color(ContextCompat.GetColor(fragment.Context, 2131099742));
 			SetDataSource();

@@ -85,7 +85,7 @@ namespace App.Claims
         {
             base.AttachBindings();
 
-            this.RegisterBinding<bool, bool>(BindingFactory.Bind<bool>(this, () => this.ViewModel.IsBusy, ListStyle.First, false, false).OnChange(this.ScrollListTop));
+            this.RegisterBinding<bool, bool>(BindingFactory.BindSource<bool>(this, () => this.ViewModel.IsBusy, ListStyle.First, false, false).OnChange(this.ScrollListTop));
         }
 
         protected override void OnFieldValidated(

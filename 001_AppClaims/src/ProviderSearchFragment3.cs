@@ -208,13 +208,13 @@ namespace App.Claims
 
             switch (propertyName)
             {
-                case Keys.PostCode:
+                case nameof(PharmacySearchField.PostCode):
                     // When processDefault is set, the error text is cleared rather than shown.
                     this.postCodeTextInputLayout.Error = processDefault ? null : errorMessage;
                     this.ScrollWhenLaidOut(processDefault, isValid, this.postCodeEditText);
                     break;
 
-                case Keys.ProviderPharmacy:
+                case nameof(PharmacySearchField.ProviderPharmacy):
                     this.providerPharmacyTextInputLayout.Error = processDefault ? null : errorMessage;
                     this.ScrollWhenLaidOut(processDefault, isValid, this.providerPharmacyEditText);
                     break;

@@ -29,7 +29,7 @@ namespace App.Claims
             // the adapter alive.
             _viewModel.ProviderSelected += OnProviderSelected;
             _viewModel.PropertyChanged += OnViewModelPropertyChanged;
-            OnCreateViewHolderCallback = CreateHolder;
+            ViewHolderFactory = CreateHolder;
             _availableBackgroundColor = new Android.Graphics.Color(ContextCompat.GetColor(activity, Android.Resource.Color.Transparent));
             _unavailableBackgroundColor = new Android.Graphics.Color(ContextCompat.GetColor(activity, Resource.Color.graySolid));
             SetDataSource();

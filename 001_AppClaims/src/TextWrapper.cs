@@ -1,6 +1,6 @@
 namespace App.Claims
 {
-    internal sealed class TextWrapper : PayloadHolder
+    internal sealed class TextWrapper : PayloadHolder, Bravavel.Mobile.Framework.Shared.MessageBus.Interfaces.ISharedMessage
     {
         /// <summary>
         /// The text is stored as given.
