@@ -1,0 +1,6 @@
+namespace App.Claims
+{
+    public sealed class PlaceholderMarker
+    {
+    }
+}
