@@ -31,6 +31,21 @@ namespace App.Claims
         /// </summary>
         protected readonly Lazy<IMessenger> lazyMessenger;
 
+        // The same services under the names the item view models call them by.
+        protected Lazy<IMembershipSession> membershipSession => lazyDataService;
+
+        protected Lazy<IMembershipSession> LazyMembershipSession => lazyDataService;
+
+        protected Lazy<IExceptionLogger> exceptionLogger => lazyTaskTracker;
+
+        protected Lazy<IExceptionLogger> LazyExceptionLogger => lazyTaskTracker;
+
+        protected Lazy<IBackstackNavigationService> navigationService => lazyNavigation;
+
+        protected Lazy<IBackstackNavigationService> LazyNavigationService => lazyNavigation;
+
+        protected Lazy<IMessenger> LazyMessenger => lazyMessenger;
+
         private readonly ObservableCollection<HomeScreenItem> alerts = new ObservableCollection<HomeScreenItem>();
         private bool isVisible;
         private bool hasDisposed;
