@@ -14,9 +14,9 @@ namespace App.Claims
         /// Each refresh replaces this source. The previous one is cancelled but never disposed.
         /// </summary>
         private CancellationTokenSource updateCancellation;
-        private readonly HomeScreenItem homeScreenItem = new HomeScreenItem(Bravavel.Mobile.GarvaRel.Core.Model.HomeScreenItemType.Standard)
+        private readonly HomeScreenItem homeScreenItem = new HomeScreenItem(Bravavel.Mobile.MyBravavel.Core.Model.HomeScreenItemType.Standard)
         {
-            Title = Bravavel.Mobile.GarvaRel.Core.Resources.AppResources.MainMenuOshcClaimTitle,
+            Title = Bravavel.Mobile.MyBravavel.Core.Resources.AppResources.MainMenuOshcClaimTitle,
             Icon = HomeScreenIcon.Claims,
             OrderSequence = HomeScreenOrder.Claims,
         };
@@ -68,7 +68,7 @@ namespace App.Claims
                 // Retrieve current selected cover.
                 var currentCover = this.LazyDataService.Value?.Membership?.Cover;
                 var hasAccessClaimsPermission = this.LazyDataService.Value?.Permissions
-                    .HasFlag(Bravavel.Mobile.GarvaRel.Core.Networking.Models.Membership.SecurityPermissions.AccessClaims) ?? false;
+                    .HasFlag(Bravavel.Mobile.MyBravavel.Core.Networking.Models.Membership.SecurityPermissions.AccessClaims) ?? false;
 
                 // Without a cover or the claims permission, the card is hidden and no statistics
                 // are requested.
@@ -78,15 +78,15 @@ namespace App.Claims
                     return;
                 }
 
-                var isHospitalOnly = MembershipExtensions.IsHospitalOnlyProduct(currentCover);
-                var isOverseasWithoutExtras = MembershipExtensions.HasOverseasStatus(currentCover) &&
+                var isHospitalOnly = MembershipExtensions.IsHospitalOnlyCover(currentCover);
+                var isOverseasWithoutExtras = MembershipExtensions.IsOverseasCover(currentCover) &&
                     currentCover.ProductDetailsForCover?.AncillaryProduct == null;
                 // This check comes before the statistics request, so overseas cover without extras
                 // never loads a count and shows fixed text.
                 if (isOverseasWithoutExtras)
                 {
-                    this.HomeScreenItem.Title = Bravavel.Mobile.GarvaRel.Core.Resources.AppResources.MainMenuOshcClaimTitle;
-                    this.HomeScreenItem.Description = Bravavel.Mobile.GarvaRel.Core.Resources.AppResources.MainMenuOshcClaimSubtitle;
+                    this.HomeScreenItem.Title = Bravavel.Mobile.MyBravavel.Core.Resources.AppResources.MainMenuOshcClaimTitle;
+                    this.HomeScreenItem.Description = Bravavel.Mobile.MyBravavel.Core.Resources.AppResources.MainMenuOshcClaimSubtitle;
                     // Overseas cover without extras shows no pending count, so any count text left
                     // by an earlier refresh is cleared here.
                     this.HomeScreenItem.SubValue = string.Empty;
@@ -110,10 +110,10 @@ namespace App.Claims
                     this.pendingClaimsCount = statistics?.PendingClaimsCount;
                 }
 
-                this.HomeScreenItem.Title = Bravavel.Mobile.GarvaRel.Core.Resources.AppResources.MainMenuClaimsTitle;
+                this.HomeScreenItem.Title = Bravavel.Mobile.MyBravavel.Core.Resources.AppResources.MainMenuClaimsTitle;
                 this.HomeScreenItem.Description = isHospitalOnly
-                    ? Bravavel.Mobile.GarvaRel.Core.Resources.AppResources.MainMenuHospitalOnlyClaimsSubtitle
-                    : Bravavel.Mobile.GarvaRel.Core.Resources.AppResources.MainMenuClaimsSubtitle;
+                    ? Bravavel.Mobile.MyBravavel.Core.Resources.AppResources.MainMenuHospitalOnlyClaimsSubtitle
+                    : Bravavel.Mobile.MyBravavel.Core.Resources.AppResources.MainMenuClaimsSubtitle;
 
                 var localRecordsCount = this.pendingClaimsCount;
 
@@ -170,11 +170,11 @@ namespace App.Claims
             // label.
             if (this.pendingClaimsCount > 1)
             {
-                pendingText = Bravavel.Mobile.GarvaRel.Core.Resources.AppResources.MainMenuClaimsLabel;
+                pendingText = Bravavel.Mobile.MyBravavel.Core.Resources.AppResources.MainMenuClaimsLabel;
                 return this.pendingClaimsCount + ResourceStrings.GetString(16140) + pendingText;
             }
 
-            pendingText = Bravavel.Mobile.GarvaRel.Core.Resources.AppResources.MainMenuPendingClaimSingularLabel;
+            pendingText = Bravavel.Mobile.MyBravavel.Core.Resources.AppResources.MainMenuPendingClaimSingularLabel;
             return this.pendingClaimsCount.ToString() + ResourceStrings.GetString(16140) + pendingText;
         }
 

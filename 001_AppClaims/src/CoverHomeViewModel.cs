@@ -195,7 +195,7 @@ namespace App.Claims
         // Create message or update existing message. Assume the customer won't be able to view the messages if date is not valid
         private void UpdateOrCreateMessage(HomeScreenItem homeScreenAlert, MembershipNotice messageFromService)
         {
-            var homeScreenItemType = HomeScreenItemType.Opportunity;
+            var homeScreenItemType = HomeScreenItemType.Caution;
             // Notices flagged with the info icon render as Info cards; all others as Opportunity.
             // The type is fixed at creation and not changed on later updates.
             if (messageFromService.ShowInfoIcon)

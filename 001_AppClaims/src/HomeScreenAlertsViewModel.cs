@@ -187,7 +187,7 @@ namespace App.Claims
                 if (globalMessage == null)
                 {
                     globalMessage = new HomeScreenItem(notice.ShowInfoIcon
-                                                       ? HomeScreenItemType.SalesDetail
+                                                       ? HomeScreenItemType.Info
                                                        : HomeScreenItemType.Caution)
                     {
                         Id = notice.Id,
