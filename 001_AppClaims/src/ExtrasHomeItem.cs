@@ -88,7 +88,7 @@ namespace App.Claims
         // call.
         if (!this._extrasRemainingAmount.HasValue)
         {
-          ClaimsSummary? claimsSummary = await this._claimsStatisticsService.Value.GetStatisticsAsync().ConfigureAwait(false);
+          ClaimSnapshot? claimsSummary = await this._claimsStatisticsService.Value.GetStatisticsAsync().ConfigureAwait(false);
           // If a newer refresh started while the statistics were loading, this result is dropped
           // instead of being cached.
           token.ThrowIfCancellationRequested();
