@@ -147,10 +147,10 @@ public class BiometricSettingsFragment : BindableActivity<LockScreenViewModel>
     {
         // Three of the bound flags share one handler because the enrol and activate hints depend
         // on all of them together.
-        this.AddBinding(BindingFactory.Bind<bool>(this, () => ViewModel.HasFaceSensor, ListStyle.First, false, false).ChangeProperty(this.OnImageChanged));
-        this.AddBinding(BindingFactory.Bind<bool>(this, () => ViewModel.UseBiometricId, ListStyle.First, false, false).ChangeProperty(this.BiometricVisibilityChanged));
-        this.AddBinding(BindingFactory.Bind<bool>(this, () => ViewModel.HasBiometricIdHardware, ListStyle.First, false, false).ChangeProperty(this.BiometricVisibilityChanged));
-        this.AddBinding(BindingFactory.Bind<bool>(this, () => ViewModel.IsBiometricIdEnrolled, ListStyle.First, false, false).ChangeProperty(this.BiometricVisibilityChanged));
+        this.AddBinding(BindingFactory.SetBinding<bool>(this, () => ViewModel.HasFaceSensor, ListStyle.First, false, false).ChangeProperty(this.OnImageChanged));
+        this.AddBinding(BindingFactory.SetBinding<bool>(this, () => ViewModel.UseBiometricId, ListStyle.First, false, false).ChangeProperty(this.BiometricVisibilityChanged));
+        this.AddBinding(BindingFactory.SetBinding<bool>(this, () => ViewModel.HasBiometricIdHardware, ListStyle.First, false, false).ChangeProperty(this.BiometricVisibilityChanged));
+        this.AddBinding(BindingFactory.SetBinding<bool>(this, () => ViewModel.IsBiometricIdEnrolled, ListStyle.First, false, false).ChangeProperty(this.BiometricVisibilityChanged));
         this.AddBinding(BindingFactory.Bind<bool, string>(this, () => ViewModel.HasFaceSensor, () => this.EnrollText.Text, ListStyle.First, false, false).ToProperty(this.GetEnrollmentNeededText));
         this.AddBinding(BindingFactory.Bind<bool, string>(this, () => ViewModel.HasFaceSensor, () => this.UseBiometricLabel.Text, ListStyle.First, false, false).ToProperty(this.GetSecurityActionText));
         // Dimmed to 0.3 when biometrics are unavailable or off, full opacity otherwise.
@@ -198,7 +198,7 @@ public class BiometricSettingsFragment : BindableActivity<LockScreenViewModel>
     private void BiometricRequestCompleted(object? sender, ModeResultEventArgs result)
     {
         // Only setup challenges are handled; results from other modes pass through silently.
-        if (result.Mode != BiometricChallengeMode.Setup)
+        if (result.Mode != Toggle.First)
         {
             return;
         }
