@@ -832,7 +832,7 @@ namespace App.Claims
             };
             layout.AddView(horizontalGuideline, horizontalGuidelineLayoutParams);
 
-            var barrier = new Barrier(Context ?? Application.Context)
+            var barrier = new AndroidX.ConstraintLayout.Widget.Barrier(Context ?? Application.Context)
             {
                 Id = ViewCompat.GenerateViewId()
             };

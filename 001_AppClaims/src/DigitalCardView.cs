@@ -976,7 +976,7 @@ namespace App.Claims
             };
             containerLayoutParams.AddView(horizontalGuideline, horizontalGuidelineLayoutParams);
 
-            var barrier = new Barrier(Context ?? Application.Context)
+            var barrier = new AndroidX.ConstraintLayout.Widget.Barrier(Context ?? Application.Context)
             {
                 Id = ViewCompat.GenerateViewId()
             };
