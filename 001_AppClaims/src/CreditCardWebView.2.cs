@@ -165,7 +165,7 @@ namespace App.Claims
             {
                 Id = GenerateViewId(),
                 Text = Context.GetString(Resource.String.loading),
-                TextAlignment = TextAlignment.Center
+                TextAlignment = Android.Views.TextAlignment.Center
             };
 
             // Makes sure the views are added once the main thread processes its queue
