@@ -658,7 +658,7 @@ namespace App.Claims
                 this.FooterMessage = AppResources.ExtrasRenewalDateMessage + " " + string.Format(
                     AppResources.ExtrasCacheUpdatedOn,
                     this.dateFormatter.Value.FormatDate(lastUpdatedOn.Value, DateFormat2.Short),
-                    this.dateFormatter.Value.FormatTime(lastUpdatedOn.Value, TimeFormat.TwentyFourHour));
+                    this.dateFormatter.Value.FormatTime(lastUpdatedOn.Value, TimeFormat.Short));
                 return;
             }
 
