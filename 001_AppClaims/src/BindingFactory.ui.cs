@@ -18,6 +18,9 @@ namespace App.Claims
         public static Binding3<TSource, TTarget> CreateBinding<TSource, TTarget>(object source, Expression<Func<TSource>> sourceExpression, Expression<Func<TTarget>> targetExpression, ListStyle mode)
             => SetBinding(source, sourceExpression, targetExpression, mode, default, default);
 
+        public static Binding3<TSource, TSource> Bind<TSource>(object source, Expression<Func<TSource>> sourceExpression, ListStyle mode, TSource fallbackValue, TSource targetNullValue)
+            => SetBinding(source, sourceExpression, mode, fallbackValue, targetNullValue);
+
         public static Binding3<TSource, TSource> CreateSourceBinding<TSource>(object source, Expression<Func<TSource>> sourceExpression, ListStyle mode)
             => SetBinding(source, sourceExpression, mode, default, default);
 
