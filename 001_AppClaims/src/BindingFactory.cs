@@ -57,9 +57,9 @@ namespace App.Claims
         public static Binding3<TSource, TSource> CreateSourceBinding<TSource>(object source, Expression<Func<TSource>> sourceExpression, ListStyle mode, TSource fallbackValue, TSource targetNullValue)
             => SetBinding(source, sourceExpression, mode, fallbackValue, targetNullValue);
 
-        public static void SetCommand(View view, ICommand command) => SetCommand(view, nameof(View.Click), command);
+        public static void SetCommand(this View view, ICommand command) => SetCommand(view, nameof(View.Click), command);
 
-        public static void SetCommand(View view, string eventName, ICommand command) => SetCommand<object>(view, eventName, command, null);
+        public static void SetCommand(this View view, string eventName, ICommand command) => SetCommand<object>(view, eventName, command, (object)null);
 
         public static void BindCommand(View view, ICommand command) => SetCommand(view, command);
 
