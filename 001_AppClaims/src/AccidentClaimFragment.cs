@@ -235,7 +235,7 @@ namespace App.Claims
             this.AddBinding(BindingFactory2.CreateBinding<bool?, int>(
                     this,
                     () => ViewModel.IsAccident,
-                    () => isAccidentRadioGroup.SelectedButtonId,
+                    () => isAccidentRadioGroup.SelectedId,
                     BindingMode.TwoWay,
                     default(bool?),
                     default(bool?)).
@@ -265,7 +265,7 @@ namespace App.Claims
             this.AddBinding(BindingFactory2.CreateBinding<AccidentType?, int>(
                     this,
                     () => ViewModel.AccidentType,
-                    () => accidentTypeRadioGroup.SelectedButtonId,
+                    () => accidentTypeRadioGroup.SelectedId,
                     BindingMode.TwoWay,
                     default(AccidentType?),
                     default(AccidentType?)).
@@ -629,7 +629,7 @@ namespace App.Claims
 
         private AccidentType? ConvertOptionIdToAccidentType(int optionId)
         {
-            return ToAccidentType(optionId: accidentTypeRadioGroup.SelectedButtonId); 
+            return ToAccidentType(optionId: accidentTypeRadioGroup.SelectedId); 
         }
 
         private int ConvertAccidentTypeToOptionId(AccidentType? accidentType)

@@ -124,9 +124,9 @@ namespace App.Claims
             tvDateSubmitted.Visibility = dataSource.Status == Status.Submitted || dataSource.Status == Status.Paid || dataSource.Status == Status.Processed || dataSource.Status == Status.Rejected
                 ? ViewStates.Visible
                 : ViewStates.Gone;
-            tvAdditionalDocument.Visibility = dataSource.UnSubmittedStatus == ClaimStage.Submitted ? ViewStates.Visible : ViewStates.Gone;
-            tvUpload.Visibility = dataSource.UnSubmittedStatus == ClaimStage.Completed ? ViewStates.Visible : ViewStates.Gone;
-            tvMore.Visibility = dataSource.UnSubmittedStatus == ClaimStage.Pending ? ViewStates.Visible : ViewStates.Gone;
+            tvAdditionalDocument.Visibility = dataSource.UnSubmittedStatus == ReminderInterval.Weekly ? ViewStates.Visible : ViewStates.Gone;
+            tvUpload.Visibility = dataSource.UnSubmittedStatus == ReminderInterval.Yearly ? ViewStates.Visible : ViewStates.Gone;
+            tvMore.Visibility = dataSource.UnSubmittedStatus == ReminderInterval.Monthly ? ViewStates.Visible : ViewStates.Gone;
             // Unsubmitted claims hide the claim reference text.
             tvAmountClaimed.Visibility = dataSource.IsUnSubmitted ? ViewStates.Gone : ViewStates.Visible;
             tvTotalApprovedBenefit.Visibility = dataSource.Status == Status.ReceiptsRequested

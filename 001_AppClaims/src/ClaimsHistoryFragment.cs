@@ -34,11 +34,11 @@ namespace App.Claims
         /// </summary>
         private static readonly List<ClaimStatusFlags> StatusFilters = new List<ClaimStatusFlags>
         {
+            ClaimStatusFlags.Invalid,
             ClaimStatusFlags.All,
-            ClaimStatusFlags.Combined,
             ClaimStatusFlags.Submitted,
-            ClaimStatusFlags.Paid,
-            ClaimStatusFlags.Rejected,
+            ClaimStatusFlags.Closed,
+            ClaimStatusFlags.Declined,
             ClaimStatusFlags.Approved,
             ClaimStatusFlags.Pending
         };
@@ -209,7 +209,7 @@ namespace App.Claims
             base.AttachBindings();
 
             this.RegisterBinding(
-                BindingFactory2.CreateSourceBinding(this, () => ViewModel.Order, BindingMode.Default, PaymentChoice.First, PaymentChoice.First)
+                BindingFactory2.CreateSourceBinding(this, () => ViewModel.Order, BindingMode.Default, SortOrder.Descending, SortOrder.Descending)
                     .WhenSourceChanged(UpdateSortOrderIcon));
 
             this.RegisterBinding(
@@ -512,7 +512,7 @@ namespace App.Claims
             var order = savedState.GetInt(SortOrderKey, -1);
             if (order >= 0)
             {
-                ViewModel.Order = (PaymentChoice)order;
+                ViewModel.Order = (SortOrder)order;
             }
 
             // The scroll state is restored last. It is ignored if the layout manager has not been
@@ -674,10 +674,10 @@ namespace App.Claims
         {
             switch (ViewModel.Order)
             {
-                case PaymentChoice.First:
+                case SortOrder.Descending:
                     this.sortOrderButton.SetImageResource(2131231193);
                     break;
-                case PaymentChoice.Third:
+                case SortOrder.None:
                     this.sortOrderButton.SetImageResource(2131231117);
                     break;
                 default:
