@@ -12,7 +12,7 @@ namespace App.Claims
     /// </summary>
     public static partial class BindingFactory
     {
-        public static Binding3<TSource, TTarget> SetBinding<TSource, TTarget>(object source, Expression<Func<TSource>> sourceExpression, Expression<Func<TTarget>> targetExpression, ListStyle mode)
+        public static Binding3<TSource, TTarget> SetBinding<TSource, TTarget>(this object source, Expression<Func<TSource>> sourceExpression, Expression<Func<TTarget>> targetExpression, ListStyle mode)
             => SetBinding(source, sourceExpression, targetExpression, mode, default, default);
 
         public static Binding3<TSource, TTarget> CreateBinding<TSource, TTarget>(object source, Expression<Func<TSource>> sourceExpression, Expression<Func<TTarget>> targetExpression, ListStyle mode)

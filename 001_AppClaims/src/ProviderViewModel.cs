@@ -812,7 +812,7 @@ namespace App.Claims
                 properties.Add(new KeyValuePair<string, string>(AnalyticsEvents.ErrorMessageKey, error));
             }
 
-            this.TrackAction(eventName, properties);
+            this.LogValidationEvent(eventName, properties);
         }
 
         /// <summary>
@@ -820,7 +820,7 @@ namespace App.Claims
         /// </summary>
         private void SetPharmacySelectedProviderTrackableAction()
         {
-            this.TrackAction(
+            this.LogValidationEvent(
                 AnalyticsEvents.ProviderSelected,
                 new List<KeyValuePair<string, string>>
                 {

@@ -324,7 +324,7 @@ public sealed class ReferringProviderSearchViewModel : ViewModelBase2<ReferringP
     /// <inheritdoc/>
     public override async Task<bool> ValidateAsync()
     {
-        var isValid = this.ValidateProperty(vm => vm.SelectedReferringProvider, false);
+        var isValid = this.ValidatePropertyWithNotify(vm => vm.SelectedReferringProvider, false);
         if (isValid)
         {
             // A selected but suspended provider fails validation, and the ceased message is shown.
@@ -468,7 +468,7 @@ public sealed class ReferringProviderSearchViewModel : ViewModelBase2<ReferringP
         }
 
         // Any mode other than Name or Providers falls through to loading previous providers.
-        this.TrackEvent(AnalyticsEvents.PreviousProvidersViewed, null);
+        this.LogValidationEvent(AnalyticsEvents.PreviousProvidersViewed, null);
         return await this.FetchPreviousProvidersAsync(this.searchCancellation.Token);
     }
 
@@ -532,7 +532,7 @@ public sealed class ReferringProviderSearchViewModel : ViewModelBase2<ReferringP
 
         if (this.SearchReferringResults?.Count == 0)
         {
-            this.TrackEvent(eventName, new List<KeyValuePair<string, string>> { new (AnalyticsEvents.SearchTermKey, searchText) });
+            this.LogValidationEvent(eventName, new List<KeyValuePair<string, string>> { new (AnalyticsEvents.SearchTermKey, searchText) });
         }
     }
 
@@ -814,12 +814,12 @@ public sealed class ReferringProviderSearchViewModel : ViewModelBase2<ReferringP
             additionalInfo.Add(new KeyValuePair<string, string>(AnalyticsEvents.ErrorMessageKey, error));
         }
 
-        this.TrackEvent(eventName, additionalInfo);
+        this.LogValidationEvent(eventName, additionalInfo);
     }
 
     private void CaptureHintTapped()
     {
-        this.TrackEvent(AnalyticsEvents.ReferringProviderHelpTapped, null);
+        this.LogValidationEvent(AnalyticsEvents.ReferringProviderHelpTapped, null);
     }
 
     private void TrackProviderSelected()
@@ -828,7 +828,7 @@ public sealed class ReferringProviderSearchViewModel : ViewModelBase2<ReferringP
         // that property is set.
         if (this.SearchMode == SearchMode2.Name)
         {
-            this.TrackEvent(
+            this.LogValidationEvent(
                 AnalyticsEvents.ReferringProviderSelected,
                 new List<KeyValuePair<string, string>> { new (AnalyticsEvents.ProviderNameKey, this.SelectedReferringProvider.ProviderName) });
             return;
@@ -836,7 +836,7 @@ public sealed class ReferringProviderSearchViewModel : ViewModelBase2<ReferringP
 
         if (this.SearchMode == SearchMode2.Providers)
         {
-            this.TrackEvent(
+            this.LogValidationEvent(
                 AnalyticsEvents.ReferringProviderSelected,
                 new List<KeyValuePair<string, string>> { new (AnalyticsEvents.ProviderIdKey, this.SelectedReferringProvider.ProviderId) });
         }
