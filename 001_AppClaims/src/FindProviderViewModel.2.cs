@@ -142,7 +142,7 @@ namespace App.Claims
             {
                 var token = ResetResultsToken();
                 pendingRefresh = Task.Run(
-                    async () => await RefreshClusters(token),
+                    new NearbyState { Owner = this, Token = token }.RefreshAsync,
                     token);
             }
             catch (OperationCanceledException)
@@ -217,10 +217,7 @@ namespace App.Claims
 
         private void StartSearchAsync(bool isRecenter = false)
         {
-            Task.Run(async () =>
-            {
-                await ChangeLocateMeViewState(isRecenter);
-            });
+            Task.Run(new ProviderNoticeContext { Owner = this, IncludeDentists = isRecenter }.CheckProviderNoticeAsync);
         }
 
         private void StartFilterUpdate()
