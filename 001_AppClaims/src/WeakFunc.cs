@@ -28,19 +28,19 @@ namespace App.Claims
                     staticFunc = func;
                     if (target != null)
                     {
-                        ypirrcroxghd = new WeakReference(target);
+                        TargetReference = new WeakReference(target);
                     }
 
                     return;
                 }
             }
 
-            ypirrcroxgha = ((func != null) ? func.Method : null);
-            ypirrcroxghb = new WeakReference(func.Target);
+            TargetMethod = ((func != null) ? func.Method : null);
+            MethodTargetRef = new WeakReference(func.Target);
             // A strong reference is kept only when asked, pinning the target for the wrapper's
             // lifetime.
-            ypirrcroxghc = (keepTargetAlive ? func.Target : null);
-            ypirrcroxghd = new WeakReference(target);
+            StrongTarget = (keepTargetAlive ? func.Target : null);
+            TargetReference = new WeakReference(target);
         }
 
         public override string MethodName
@@ -49,7 +49,7 @@ namespace App.Claims
             {
                 if (staticFunc == null)
                 {
-                    return ypirrcroxgha.Name;
+                    return TargetMethod.Name;
                 }
 
                 return staticFunc.Method.Name;
@@ -61,23 +61,23 @@ namespace App.Claims
             get
             {
                 // With neither a static delegate nor a tracked target there is nothing callable.
-                if (staticFunc == null && ypirrcroxghd == null)
+                if (staticFunc == null && TargetReference == null)
                 {
                     return false;
                 }
 
                 if (staticFunc != null)
                 {
-                    if (ypirrcroxghd != null)
+                    if (TargetReference != null)
                     {
-                        return ypirrcroxghd.IsAlive;
+                        return TargetReference.IsAlive;
                     }
 
                     // A static delegate with no tracked target stays alive until Release.
                     return true;
                 }
 
-                return ypirrcroxghd?.IsAlive ?? false;
+                return TargetReference?.IsAlive ?? false;
             }
         }
 
@@ -93,12 +93,12 @@ namespace App.Claims
                 return staticFunc(parameter);
             }
 
-            object target = ypirrcroxghe;
+            object target = FunctionTarget;
             // Every part must still be present; otherwise the call is skipped and default(TResult)
             // comes back.
-            if (IsAlive && ypirrcroxgha != null && (ypirrcroxghc != null || ypirrcroxghb != null) && target != null)
+            if (IsAlive && TargetMethod != null && (StrongTarget != null || MethodTargetRef != null) && target != null)
             {
-                return (TResult)ypirrcroxgha.Invoke(target, new object[1] { parameter });
+                return (TResult)TargetMethod.Invoke(target, new object[1] { parameter });
             }
 
             return default(TResult);
@@ -113,7 +113,7 @@ namespace App.Claims
         public void Release()
         {
             staticFunc = null;
-            fggbtfsrfcxk();
+            ClearReferences();
         }
     }
 }
