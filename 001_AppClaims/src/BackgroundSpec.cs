@@ -1,0 +1,73 @@
+using System;
+using Android.Content;
+using Android.Views;
+using Android.Widget;
+
+namespace App.Claims
+{
+    /// <summary>
+    /// An info tip anchored to a view: its text, colours, and the edge and side its pointer sits on.
+    /// </summary>
+    public sealed class BackgroundSpec : IDisposable
+    {
+        public BackgroundSpec(Context context, View anchorView, View parentView, string message, BackgroundEdge edge)
+        {
+            AnchorView = anchorView;
+            ParentView = parentView;
+            Message = message;
+            Edge = edge;
+            TipView = new TextView(context) { Text = message };
+        }
+
+        public enum BackgroundEdge
+        {
+            Top,
+            Bottom,
+            Start,
+            End,
+            rmvsctrxaxri = Top,
+            rmvsctrxaxrj = Bottom,
+            rmvsctrxaxrk = Start,
+            rmvsctrxaxrl = End,
+        }
+
+        public enum BackgroundSide
+        {
+            Center,
+            Start,
+            End,
+            jldexncsoqew = Center,
+            jldexncsoqex = Start,
+            jldexncsoqey = End,
+        }
+
+        public View AnchorView { get; }
+
+        public View ParentView { get; }
+
+        public TextView TipView { get; private set; }
+
+        public string Message { get; }
+
+        public BackgroundEdge Edge { get; }
+
+        public BackgroundSide Side { get; set; }
+
+        public int TextColor { get; set; }
+
+        public int BackgroundColor { get; set; }
+
+        public float CornerRadius { get; set; }
+
+        public int uxnlcowqtvex => BackgroundColor;
+
+        public BackgroundEdge uxnlcowqtveo => Edge;
+
+        public BackgroundSide uxnlcowqtvep => Side;
+
+        public void Dispose()
+        {
+            TipView = null;
+        }
+    }
+}
