@@ -9,6 +9,12 @@ namespace App.Claims
     /// </summary>
     internal sealed partial class CorrelatedApiException : ApiException, ICorrelationApiException
     {
+        private CorrelatedApiException(ApiException originalException, Guid correlationId)
+            : base(originalException.Message, originalException.RequestMessage, originalException.HttpMethod, originalException.Content, originalException.StatusCode, originalException.ReasonPhrase, originalException.Headers, originalException.RefitSettings, originalException)
+        {
+            this.CorrelationId = correlationId;
+        }
+
         /// <summary>
         /// Gets or sets the correlation identifier.
         /// </summary>

@@ -9,6 +9,12 @@ namespace App.Claims
     /// </summary>
     internal sealed partial class CorrelatedHttpRequestException : HttpRequestException, ICorrelationApiException
     {
+        private CorrelatedHttpRequestException(HttpRequestException originalException, Guid correlationId)
+            : base(originalException.Message, originalException, originalException.StatusCode)
+        {
+            this.CorrelationId = correlationId;
+        }
+
         /// <summary>
         /// Gets or sets the correlation identifier.
         /// </summary>

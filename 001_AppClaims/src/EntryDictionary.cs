@@ -82,10 +82,10 @@ namespace App.Claims
                 writer.WriteEndObject();
 
                 writer.WritePropertyName(SecureStorageConstants.SequentialIdKeyName);
-                writer.WriteValue(value.Token);
+                writer.WriteValue(value.PolicyId);
 
                 writer.WritePropertyName(SecureStorageConstants.ExpiryDateKeyName);
-                writer.WriteValue(value.Timestamp);
+                writer.WriteValue(value.LastSynced);
 
                 writer.WriteEndObject();
             }
