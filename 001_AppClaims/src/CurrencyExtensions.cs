@@ -44,7 +44,7 @@ namespace App.Claims
         /// <returns>Formatted decimal value.</returns>
         public static string ToCurrencyForUnit(this decimal number, UnitType type)
         {
-            if (type == UnitType.Currency)
+            if (type == UnitType.Dollar)
             {
                 // Uses the current culture, not en-AU, and adds the currency symbol.
                 return number.ToString("c");

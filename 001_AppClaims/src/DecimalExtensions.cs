@@ -40,7 +40,7 @@ namespace App.Claims
         /// <returns>value display string.</returns>
         public static string ToClaimUnitText(this decimal amount, UnitType unitType)
         {
-            if (unitType == UnitType.DollarPercentCounts)
+            if (unitType == UnitType.Service)
             {
                 // Counts and percentages are shown with up to two decimals and no currency, for
                 // example 2.50 as "2.5". This uses the current culture, not en-AU.

@@ -316,17 +316,6 @@ namespace App.Claims
         }
 
         /// <summary>
-        /// Removes all white space characters (\t \n \f space)
-        /// </summary>
-        /// <param name="value">Sentence to clean.</param>
-        /// <returns>A string with all white space removed.</returns>
-        public static string RemoveWhitespace(this string value)
-        {
-            char[] characters = value.ToCharArray();
-            return new string(characters.Where(c => !char.IsWhiteSpace(c)).ToArray());
-        }
-
-        /// <summary>
         /// Gets the PostScript marker for a language based on its hexadecimal glyph code.
         /// </summary>
         /// <param name="value">Sentence to generate the PostScript marker to.</param>
@@ -490,7 +479,7 @@ namespace App.Claims
                 return isMobileNumber || isLandLineNumber;
             }
 
-            if (phoneNumber == PhoneNumber.LandLine)
+            if (phoneNumber == PhoneNumber.Home)
             {
                 return isLandLineNumber;
             }
