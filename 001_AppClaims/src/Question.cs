@@ -38,7 +38,7 @@ public sealed class Question : MessengerViewModel
         // no options the array is empty, not null.
         Options = question.Options?.Split(new[] { ResourceStrings.GetString(52958) }, StringSplitOptions.RemoveEmptyEntries) ?? Array.Empty<string>();
         this.VisibilityExpression = question.PreReq;
-        this.validationRules = ValidationRuleFactory.Create(question);
+        this.validationRules = ValidationRuleFactory.CreateRules(question);
         // Set before subscribing to the page, so loading the stored answer raises ResponseChanged
         // but triggers no page-wide re-evaluation here.
         Response = response;
