@@ -101,7 +101,8 @@ namespace App.Claims
             await ((IDialogService)this.paymentRepository.Value).ShowMessage(
                 AppResources.DirectDebitDoneAlertBody,
                 AppResources.DirectDebitDoneAlertTitle,
-                AppResources.OkButton);
+                AppResources.OkButton,
+                null);
 
             result = true;
 
