@@ -175,7 +175,7 @@ namespace App.Claims
         {
             // Pages are cleared even when the JSON is null, so a null payload leaves an empty
             // list. Malformed JSON throws before the clear.
-            var pages = JsonConvert.DeserializeObject<ObservableCollection<phvcweseynge>>(json);
+            var pages = JsonConvert.DeserializeObject<ObservableCollection<GenericQuestionSection>>(json);
 
             questionnaire.QuestionPages.Clear();
 
