@@ -266,7 +266,7 @@ namespace App.Claims
                                     // Dock is On only for a release on the left half, and only
                                     // then is the mode Condensed.
                                     checkBox!.Dock = e.RawX < middlePointX ? ToggleMode.On : ToggleMode.Off;
-                                        checkBox.Mode = checkBox.Dock == ToggleMode.On ? ViewDensity.Condensed : ViewDensity.Regular;
+                                        checkBox.Mode = checkBox.Dock == ToggleMode.On ? ViewDensity.Compact : ViewDensity.Regular;
                                         break;
                                 }
                                 // Vertical snap: the lower half goes to minY, otherwise to _maxY.
