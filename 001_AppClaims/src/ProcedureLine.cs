@@ -33,7 +33,7 @@ public sealed class ProcedureLine : TreatmentItem3
     /// Two lines match only if they are both ProcedureLine, the base fields agree, and the items
     /// are equal by value. A null Item equals only another null Item.
     /// </summary>
-    public override bool AreEqual(TreatmentItem3? other)
+    public override bool AreEqual(TreatmentBase other)
     {
         if ((object)other == this)
         {
