@@ -14,7 +14,9 @@ namespace App.Claims
             Invalid,
             Failed,
             Incomplete,
-            Pending
+            Pending,
+            Cancelled = Invalid,
+            None = Invalid
         }
 
         private IEnumerable<HealthProvider> providers;
