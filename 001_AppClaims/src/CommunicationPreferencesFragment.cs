@@ -33,7 +33,7 @@ namespace App.Claims
         private RecyclerView essentialRecyclerView;
         private RecyclerView otherRecyclerView;
         private BindingAdapter<MarketingPreference, RecyclerView.ViewHolder> marketingTemplatedCollectionView;
-        private BindingAdapter<EssentialContactPreference, RecyclerView.ViewHolder> essentialTemplatedCollectionView;
+        private BindingAdapter<CommPrefEssentialSetting, RecyclerView.ViewHolder> essentialTemplatedCollectionView;
         private BindingAdapter<OtherTopicsPreference, CommPrefSummaryView> otherTemplatedCollectionView;
         private Switch marketingTopicsUpdate;
         private TextView viewTitle;
@@ -163,7 +163,7 @@ namespace App.Claims
 
             this.marketingRecyclerView.AddItemDecoration(divider);
 
-            this.essentialTemplatedCollectionView = BindingFactory.CreateRecyclerAdapter<EssentialContactPreference, RecyclerView.ViewHolder>(
+            this.essentialTemplatedCollectionView = BindingFactory.CreateRecyclerAdapter<CommPrefEssentialSetting, RecyclerView.ViewHolder>(
                this.ViewModel.EssentialTopics, this.EssentialBinder, this.EssentialCreator, null);
             this.essentialRecyclerView.HasFixedSize = false;
             this.essentialRecyclerView.SetAdapter(this.essentialTemplatedCollectionView);
@@ -454,7 +454,7 @@ namespace App.Claims
             };
         }
 
-        private void EssentialBinder(RecyclerView.ViewHolder holder, EssentialContactPreference value, int position)
+        private void EssentialBinder(RecyclerView.ViewHolder holder, CommPrefEssentialSetting value, int position)
         {
             if (!(holder is ItemViewHolder2 genericHolder))
             {
