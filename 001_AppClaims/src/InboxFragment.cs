@@ -438,7 +438,7 @@ public class InboxFragment : BaseFragment<InboxViewModel>
             return;
         }
 
-        if (inboxItem.Type is not DocumentType.Statement)
+        if (inboxItem.Type is not DocumentType.TaxStatement)
         {
             subtitleLabel.Text = inboxItem.Type == DocumentType.RateReview
                 ? GetString(Resource.String.inbox_dashboard_rate_and_review_title)
