@@ -2,7 +2,7 @@ using Bravavel.Mobile.Framework.MessageBus;
 
 namespace App.Claims
 {
-    public abstract class MessageBase : IMessage
+    public abstract class MessageBase : IMessage, Bravavel.Mobile.Framework.Shared.MessageBus.Interfaces.ISharedMessage
     {
         protected MessageBase()
         {

@@ -3,7 +3,7 @@ namespace App.Claims
     /// <summary>
     /// Base for message types: the sender or context object rides in Payload, which may be null.
     /// </summary>
-    public abstract class PayloadHolder
+    public abstract class PayloadHolder : Bravavel.Mobile.Framework.Shared.MessageBus.Interfaces.ISharedMessage
     {
         /// <summary>
         /// Subclasses with no sender chain here, leaving Payload null.
