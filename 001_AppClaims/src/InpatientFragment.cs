@@ -101,6 +101,13 @@ namespace App.Claims
             ReleaseAndDispose(ref radioOutpatientText);
         }
 
+        private static void ReleaseAndDispose<T>(ref T view)
+            where T : class, IDisposable
+        {
+            view?.Dispose();
+            view = null;
+        }
+
         protected override void OnFieldValidated(string propertyName, string errorMessage, bool visited, ref bool isValid)
         {
             // Only the inpatient field owns this error label; other fields' results leave it
