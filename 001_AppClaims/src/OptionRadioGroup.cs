@@ -9,7 +9,7 @@ namespace App.Claims
     /// Layout XML refers to this Java name; renaming it breaks inflation.
     /// </summary>
     [Register("bravavel/mobile/mybupa/droid/controls/BindableFlexboxRadioGroup")]
-    public class OptionRadioGroup : ChoiceGroup
+    public partial class OptionRadioGroup : ChoiceGroup
     {
         public OptionRadioGroup(Context context)
             : base(context)
