@@ -128,7 +128,7 @@ namespace App.Claims
             {
                 // raise that a change of details is underway
                 this.StartedAction = action;
-                await this.StartAccountActionAsync(action);
+                await this.HandleAccountManageActionAsync(action);
             }
         }
 

@@ -354,7 +354,7 @@ namespace App.Claims
         /// </summary>
         private static void ConfirmActionLogic(string positiveButton, string negativeButton, Action<bool> resultCallback, AndroidX.AppCompat.App.AlertDialog.Builder builder, TaskCompletionSource<bool> confirmTaskCompletion)
         {
-            builder.SetPositiveButton(positiveButton ?? TextFactory.Get(TextKeys.Okay), (sender, args) =>
+            builder.SetPositiveButton(positiveButton ?? Bravavel.Mobile.MyBravavel.Core.Resources.AppResources.OkButton, (sender, args) =>
             {
                 // A button press also dismisses the dialog, so the dismiss listener runs afterward
                 // and calls resultCallback(false) a second time.
