@@ -45,6 +45,9 @@ namespace App.Claims
         public static Binding<TGetter, TSetter> SetBinding<TGetter, TSetter>(this object @this, Expression<Func<TGetter>> getter, Expression<Func<TSetter>> setter, ListStyle mode = ListStyle.First, TGetter dataContext = default, TGetter previousDataContext = default)
             => new Binding<TGetter, TSetter>(@this, getter, null, setter, mode, dataContext, previousDataContext);
 
+        public static Binding<TGetter, TGetter> SetSourceBinding<TGetter>(this object @this, Expression<Func<TGetter>> getter, ListStyle mode, TGetter dataContext, TGetter previousDataContext)
+            => @this.SetBinding(getter, mode, dataContext, previousDataContext);
+
         public static Binding<TGetter, TSetter> CreateBinding<TGetter, TSetter>(this object @this, Expression<Func<TGetter>> getter, Expression<Func<TSetter>> setter, ListStyle mode)
             => @this.SetBinding(getter, setter, mode);
 
