@@ -113,7 +113,7 @@ public class BindableAdapter<h, p> : RecyclerItemList<h, p> where h : class wher
                         NotifyItemInserted(args.NewStartingIndex + index);
                         // The item is read back from the adapter rather than from NewItems, so the
                         // adapter is expected to already hold it at that position.
-                        System.ComponentModel.INotifyPropertyChanged added = GetItem(args.NewStartingIndex + index) as System.ComponentModel.INotifyPropertyChanged;
+                        System.ComponentModel.INotifyPropertyChanged added = GetItemAt(args.NewStartingIndex + index) as System.ComponentModel.INotifyPropertyChanged;
                         if (added != null)
                         {
                             added.PropertyChanged += new System.ComponentModel.PropertyChangedEventHandler(OnItemPropertyChanged);

@@ -10,8 +10,5 @@ namespace App.Claims
             get => this.ItemClicked;
             set => this.ItemClicked = value;
         }
-
-        public T FindViewByIdCached<T>(int id)
-            where T : View => this.FindView<T>(id);
     }
 }

@@ -15,6 +15,8 @@ namespace App.Claims
         where TItem : class
         where TViewHolder : RecyclerView.ViewHolder
     {
+        private TItem lastRemovedItem;
+
         public RecyclerDataSourceAdapter()
         {
         }
@@ -36,7 +38,7 @@ namespace App.Claims
                     int count = e.NewItems.Count;
                     for (int index = 0; index < count; index++)
                     {
-                        if (GetItem(e.NewStartingIndex + index) is INotifyPropertyChanged instance)
+                        if (GetItemAt(e.NewStartingIndex + index) is INotifyPropertyChanged instance)
                         {
                             instance.PropertyChanged += HandlePropertyChanged;
                         }

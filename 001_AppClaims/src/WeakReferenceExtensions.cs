@@ -132,6 +132,10 @@ namespace App.Claims
             }
         }
 
+        public void Execute() => this.InvokeTarget();
+
+        public void Invoke() => this.InvokeTarget();
+
         public void InvokeTarget()
         {
             if (action != null)
