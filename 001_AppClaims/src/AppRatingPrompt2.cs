@@ -77,7 +77,7 @@ namespace App.Claims
             {
                 // The lock stays held until the dialog call returns, so two concurrent callers
                 // cannot stack feedback dialogs.
-                using var loaderSuppressed = await this.lockProvider.AcquireAsync();
+                using var loaderSuppressed = await this.lockProvider.LockAsync();
 
                 // Waiting for the lock can take a while, so the token is checked again before any
                 // UI is shown.

@@ -95,7 +95,7 @@ namespace App.Claims
                     tempPath = Path.Combine(tempFolder, tempName);
                     // Decoding reads from the copy while the result is written back over the
                     // original path.
-                    this.CopyFile(filePath, tempPath);
+                    this.CopyFileIfExists(filePath, tempPath);
 
                     // The first decode reads only the dimensions, without allocating pixel memory.
                     using (Android.Graphics.BitmapFactory.Options options = new Android.Graphics.BitmapFactory.Options { InJustDecodeBounds = true })
@@ -150,7 +150,7 @@ namespace App.Claims
                     }
 
                     // The temp copy is deleted whether or not the resize succeeded.
-                    this.DeleteFile(tempPath);
+                    this.DeleteFileIfExists(tempPath);
                 }
 
                 // The same path is returned, because the file is overwritten in place.
