@@ -211,11 +211,11 @@ public class BankAccountFragment : ViewModelFragment3<BankAccountViewModel2>
     {
         if (e.State == 0)
         {
-            DatePickerExtensions.ShowLoadingIcon(bsbEditText, Activity);
+            DatePickerBinding.StartIconAnimation(bsbEditText, Activity);
         }
         else
         {
-            DatePickerExtensions.ShowClearIcon(bsbEditText, Activity);
+            DatePickerBinding.HideIconTransition(bsbEditText, Activity);
         }
     }
 
