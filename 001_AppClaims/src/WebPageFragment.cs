@@ -104,5 +104,10 @@ namespace App.Claims
         {
             this.ViewModel.LogPageViewed();
         }
+
+        private void OnPageFailed(object sender, string e)
+        {
+            this.ViewModel.ReportLoadFailure(e, () => this.webView?.Reload());
+        }
     }
 }

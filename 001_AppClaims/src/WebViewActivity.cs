@@ -49,6 +49,10 @@ namespace App.Claims
         protected TextView ToolbarTitle => this.toolbarTitle ??= this.FindViewById<TextView>(Resource.Id.toolbar_title);
         protected SwipeRefreshLayout SwipeRefresh => this.swipeRefresh ??= this.FindViewById<SwipeRefreshLayout>(Resource.Id.swipe_refresh);
         protected ScrollEdgeWebView WebView => this.webView ??= this.FindViewById<ScrollEdgeWebView>(Resource.Id.webview);
+
+        protected ScrollEdgeWebView HybridWebView => this.WebView;
+
+        protected ScrollEdgeWebView MyBravavelWebView => this.WebView;
         protected ProgressBar ProgressBar => this.progressBar ??= this.FindViewById<ProgressBar>(Resource.Id.progressBar);
         protected ImageView LoadingImageView => this.loadingImageView ??= this.FindViewById<ImageView>(Resource.Id.loadingImageView);
         protected Uri Url { get; private set; }
