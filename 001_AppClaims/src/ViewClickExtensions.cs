@@ -5,10 +5,15 @@ using Autofac;
 namespace App.Claims
 {
     /// <summary>
-    /// Runs a command when a view is tapped, logging the tap under the given analytics name.
+    /// Runs a command when a view is tapped (or raises the named event); SubscribeClick also logs the
+    /// tap under the given analytics name.
     /// </summary>
     public static class ViewClickExtensions
     {
+        public static void SetCommand(this View view, ICommand command) => BindingFactory.SetCommand(view, command);
+
+        public static void SetCommand(this View view, string eventName, ICommand command) => BindingFactory.SetCommand(view, eventName, command);
+
         public static void SubscribeClick(this View view, string analyticsName, ICommand command) => view.SubscribeClick<object>(analyticsName, command, null);
 
         public static void SubscribeClick<T>(this View view, string analyticsName, ICommand command, T parameter)
