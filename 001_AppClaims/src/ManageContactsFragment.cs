@@ -163,14 +163,14 @@ namespace App.Claims
             if (_contactModel != null)
             {
                 // The title depends on whether the contact is the primary one.
-                ScreenName = _contactModel.ContactPosition == ContactType.Primary
+                ScreenName = _contactModel.ContactPosition == Availability2.Available
                     ? StringTable2.Text063
                     : StringTable2.Text062;
                 _viewModelAccess.Initialize(_contactModel);
 
                 // A primary contact is checked through its postal address and any other contact
                 // through its residential one.
-                var addressModel = _contactModel.ContactPosition == ContactType.Primary ? _contactModel?.Contact?.Postal : _contactModel?.Contact?.Residential;
+                var addressModel = _contactModel.ContactPosition == Availability2.Available ? _contactModel?.Contact?.Postal : _contactModel?.Contact?.Residential;
 
                 if (addressModel?.IsOverseasAddress == true)
                 {
