@@ -11,7 +11,7 @@ namespace App.Claims
     /// <summary>
     /// Account security view model.
     /// </summary>
-    public sealed class AccountSecurityViewModel : ScreenViewModelBase
+    public sealed class AccountSecurityViewModel : AccountManagementViewModelBase
     {
         /// <summary>
         /// analytics screen name.
@@ -128,7 +128,7 @@ namespace App.Claims
             {
                 // raise that a change of details is underway
                 this.StartedAction = action;
-                await this.StartAccountActionAsync(action);
+                await this.HandleAccountManageActionAsync(action);
             }
         }
 

@@ -10,7 +10,7 @@ namespace App.Claims
     /// Creates the running program's bindings (<see cref="Binding3{TSource, TTarget}"/>) between an owner's
     /// properties, and wires view events to commands.
     /// </summary>
-    public static class BindingFactory
+    public static partial class BindingFactory
     {
         public static Binding3<TSource, TTarget> SetBinding<TSource, TTarget>(object source, Expression<Func<TSource>> sourceExpression, Expression<Func<TTarget>> targetExpression, ListStyle mode, TSource fallbackValue, TSource targetNullValue)
             => new Binding3<TSource, TTarget>(source, sourceExpression, source, targetExpression, mode, fallbackValue, targetNullValue);
@@ -57,9 +57,9 @@ namespace App.Claims
         public static Binding3<TSource, TSource> CreateSourceBinding<TSource>(object source, Expression<Func<TSource>> sourceExpression, ListStyle mode, TSource fallbackValue, TSource targetNullValue)
             => SetBinding(source, sourceExpression, mode, fallbackValue, targetNullValue);
 
-        public static void SetCommand(View view, ICommand command) => SetCommand(view, nameof(View.Click), command);
+        public static void SetCommand(this View view, ICommand command) => SetCommand(view, nameof(View.Click), command);
 
-        public static void SetCommand(View view, string eventName, ICommand command) => SetCommand<object>(view, eventName, command, null);
+        public static void SetCommand(this View view, string eventName, ICommand command) => SetCommand<object>(view, eventName, command, (object)null);
 
         public static void BindCommand(View view, ICommand command) => SetCommand(view, command);
 
@@ -81,7 +81,7 @@ namespace App.Claims
         /// Runs the command with the parameter when the view raises the named event, and keeps the view
         /// enabled only while the command can run.
         /// </summary>
-        private static void SetCommand<T>(View view, string eventName, ICommand command, T parameter)
+        public static void SetCommand<T>(View view, string eventName, ICommand command, T parameter)
         {
             EventInfo info = view.GetType().GetEvent(eventName)
                 ?? throw new ArgumentException($"Event {eventName} not found on {view.GetType().Name}", nameof(eventName));

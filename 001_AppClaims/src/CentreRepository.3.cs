@@ -9,13 +9,18 @@ namespace App.Claims
 {
     internal sealed partial class CentreRepository : IPaymentService, IDisposable
     {
-        private partial struct BoolTaskStateHolder : IAsyncStateMachine
+        private System.Threading.Tasks.Task<PaymentDetails2> EnsureTokenValidationOrRefreshAsync()
         {
-            [System.Diagnostics.DebuggerHidden]
-            void IAsyncStateMachine.SetStateMachine(IAsyncStateMachine stateMachine)
-            {
-                Builder.SetStateMachine(stateMachine);
-            }
+            var machine = new CancellableRefreshStateMachine { Owner = this, State = -1, Builder = AsyncTaskMethodBuilder<PaymentDetails2>.Create() };
+            machine.Builder.Start(ref machine);
+            return machine.Builder.Task;
+        }
+
+        private System.Threading.Tasks.Task<PaymentDetails2> UpdateCogAndPaymentMethodAsync(CancellationToken cancellationToken)
+        {
+            var machine = new CurrentDirectDebitStateMachine { Owner = this, CancellationToken = cancellationToken, State = -1, Builder = AsyncTaskMethodBuilder<PaymentDetails2>.Create() };
+            machine.Builder.Start(ref machine);
+            return machine.Builder.Task;
         }
 
         [StructLayout(LayoutKind.Auto)]

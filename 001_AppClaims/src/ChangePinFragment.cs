@@ -10,7 +10,7 @@ using Google.Android.Material.TextField;
 /// Screen where a member changes the PIN; field errors from local validation and from the service
 /// both land on the matching input layout.
 /// </summary>
-public class ChangePinFragment : FormFragment<ResetandChangePinViewModel>, IWizardButtonTitles, ITitleProvider, View.IOnClickListener
+public class ChangePinFragment : FormFragment<SettingsChangePinViewModel>, IWizardButtonTitles, ITitleProvider, View.IOnClickListener
 {
     public const string ChangePinTag = "settings.changepin";
     private TextInputLayout __existingPinLayout;
@@ -196,7 +196,7 @@ public class ChangePinFragment : FormFragment<ResetandChangePinViewModel>, IWiza
     /// </summary>
     private void __showPinErrorHandlerditor(object? sender, PinResultEventArgs pinResult)
     {
-      if (pinResult.PinType == Bravavel.Core.Expressions.PinType.ExistingPin)
+      if (pinResult.PinType == YesNoChoice.First)
       {
         this.__existingPinLayout.Error = pinResult.Success ? (string) null : pinResult.Message;
         this.WatchLayoutChanges(pinResult.Success, true, (View) this.__existingPinLayout);

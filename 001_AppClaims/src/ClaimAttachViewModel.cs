@@ -7,6 +7,7 @@ using CommunityToolkit.Mvvm.Messaging;
 using Bravavel.Mobile.MyBravavel.Core.Messages;
 using Bravavel.Mobile.MyBravavel.Core.Networking.Models.Claim;
 using Bravavel.Mobile.MyBravavel.Core.Resources;
+using UploadStatus = Bravavel.Mobile.MyBravavel.Core.Messages.UploadStatus;
 
 public sealed class ClaimAttachViewModel : ClaimDetailBase<ClaimAttachViewModel>
 {
@@ -72,7 +73,7 @@ public sealed class ClaimAttachViewModel : ClaimDetailBase<ClaimAttachViewModel>
 
     public RelayCommand AttachCommand => this.attachCommand ??= new RelayCommand(async () => await this.ExecuteAttachCommandAsync());
 
-    public RelayCommand DontHaveReceiptCommand => this.dontHaveReceiptCommand ??= new RelayCommand(() => this.navigationService.Value.NavigateTo(ClaimsSubmitFormViewModel.CommandName, new ClaimNavigation { Claim = this.ClaimResponseModel, Suffix = this.SuffixFilter }));
+    public RelayCommand DontHaveReceiptCommand => this.dontHaveReceiptCommand ??= new RelayCommand(() => this.navigationService.Value.NavigateTo(ClaimFormViewModel.PostClaimStatusKey, new ClaimNavigation { Claim = this.ClaimResponseModel, Suffix = this.SuffixFilter }));
 
     public bool ReceiptsReceived
     {

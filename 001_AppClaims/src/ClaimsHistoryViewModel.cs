@@ -6,6 +6,7 @@ using System.Linq;
 using System.Threading;
 using System.Threading.Tasks;
 using Bravavel.Mobile.MyBravavel.Core.Networking.Models;
+using Claim = Bravavel.Mobile.MyBravavel.Core.Networking.Models.Claim;
 using Bravavel.Mobile.MyBravavel.Core.Networking.Models.Membership;
 using Bravavel.Mobile.MyBravavel.Core.Resources;
 using Bravavel.Mobile.MyBravavel.Core.Services.Claims;
@@ -80,7 +81,7 @@ namespace App.Claims
         private bool isPreStartMember;
         private List<int> years;
         private int yearFilter;
-        private LogonPerson logonPerson;
+        private CoveredPerson logonPerson;
         private CancellationTokenSource cancellationTokenSource;
         private CancellationTokenSource membersCancellationTokenSource;
 
@@ -144,7 +145,7 @@ namespace App.Claims
         /// </summary>
         public IDateFormatter DateFormatter => this.dateFormatter.Value;
 
-        private LogonPerson LoggedInPerson
+        private CoveredPerson LoggedInPerson
         {
             get => this.logonPerson;
             set => this.SetProperty(ref this.logonPerson, value);

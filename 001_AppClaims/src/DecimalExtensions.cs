@@ -27,7 +27,7 @@ namespace App.Claims
         /// </summary>
         /// <param name="amount">Amount.</param>
         /// <returns>Money display string with decimal format.</returns>
-        public static string ToCurrencyWithCents(this decimal amount)
+        public static string ToCurrencyWithCents(decimal amount)
         {
             return amount.ToString(Strings.DecimalMoneyFormatWithDecimal, PriceFormatInfo.Value);
         }
@@ -40,7 +40,7 @@ namespace App.Claims
         /// <returns>value display string.</returns>
         public static string ToClaimUnitText(this decimal amount, UnitType unitType)
         {
-            if (unitType == UnitType.DollarPercentCounts)
+            if (unitType == UnitType.Service)
             {
                 // Counts and percentages are shown with up to two decimals and no currency, for
                 // example 2.50 as "2.5". This uses the current culture, not en-AU.

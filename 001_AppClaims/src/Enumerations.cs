@@ -12,6 +12,11 @@ namespace App.Claims
         Second,
         Third,
         Fourth,
+        Default = First,
+        OneTime = Second,
+        OneWay = Third,
+        TwoWay = Fourth,
+        SourceToTarget = Third,
     }
 
     /// <summary>
@@ -116,6 +121,11 @@ namespace App.Claims
         First,
         Second,
         Third,
+        Lowest = First,
+        Low = Second,
+        Normal = Third,
+        High,
+        Highest,
     }
 
     /// <summary>

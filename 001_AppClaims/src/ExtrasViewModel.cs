@@ -44,7 +44,7 @@ namespace App.Claims
         private readonly Lazy<IMessenger> messenger;
         private readonly ServiceItemBuilder serviceItemBuilder;
         private readonly SemaphoreSlim reloadSemaphore = new(1);
-        private LoggedInPersonInfo? loggedInPerson;
+        private PersonDetails? loggedInPerson;
         private CancellationTokenSource? loadCancellationTokenSource;
         private CancellationTokenSource? postUnhideCancellationTokenSource;
         private bool isBusy = true;
@@ -402,7 +402,7 @@ namespace App.Claims
 
             cancellationToken.ThrowIfCancellationRequested();
 
-            this.loggedInPerson = this.memberService.Value.Membership?.LoggedInPerson;
+            this.loggedInPerson = this.memberService.Value.Membership?.LoggedInPerson?.ToPersonSummary();
 
             var persons = this.memberService.Value.GetPersonsCovered();
 
@@ -915,7 +915,7 @@ namespace App.Claims
             }
 
             var item = this.Items[idx];
-            if (item == null || item.ServiceLimitType == ServiceLimitType.Null)
+            if (item == null || item.ServiceLimitType == GenderChoice.Third)
             {
                 return;
             }

@@ -37,7 +37,7 @@ namespace App.Claims
             locationCts = new CancellationTokenSource();
             var token = locationCts.Token;
             Task.Run(
-                async () => await FilterPracticesAsync(practices, token),
+                async () => await new PracticeLoadState { Owner = this, Practices = practices, Token = token }.LoadPracticesAsync(),
                 token);
         }
 
@@ -142,7 +142,7 @@ namespace App.Claims
             {
                 var token = ResetResultsToken();
                 pendingRefresh = Task.Run(
-                    async () => await ProcessPositionUpdateAsync(token),
+                    new NearbyState { Owner = this, Token = token }.RefreshAsync,
                     token);
             }
             catch (OperationCanceledException)
@@ -217,10 +217,7 @@ namespace App.Claims
 
         private void StartSearchAsync(bool isRecenter = false)
         {
-            Task.Run(async () =>
-            {
-                await ApplySearchAsync(isRecenter);
-            });
+            Task.Run(new ProviderNoticeContext { Owner = this, IncludeDentists = isRecenter }.CheckProviderNoticeAsync);
         }
 
         private void StartFilterUpdate()
@@ -232,7 +229,7 @@ namespace App.Claims
             try
             {
                 Task.Run(
-                    async () => await RunFilterUpdateAsync(token),
+                    async () => await RefreshSuburbBoundary(token),
                     token);
             }
             catch (OperationCanceledException)

@@ -32,7 +32,7 @@ namespace App.Claims
         private readonly Lazy<IParameterExtractor> parameterExtractor;
         private PopupWindow popupWindow;
         private RecyclerView recyclerView;
-        private HomeAdapter homescreenAdapter;
+        private HomeItemsAdapter homescreenAdapter;
         private BlurView topViewsContainer;
         private ViewGroup displayContainer;
         private NestedScrollView nestedScrollView;
@@ -50,7 +50,7 @@ namespace App.Claims
 
         public HomeFragment2()
         {
-            this.parameterExtractor = new Lazy<IParameterExtractor>(() => ContainerSetup.Container.Resolve<IParameterExtractor>());
+            this.parameterExtractor = new Lazy<IParameterExtractor>(() => ContainerBootstrap.Container.Resolve<IParameterExtractor>());
         }
 
         /// <summary>
@@ -60,7 +60,7 @@ namespace App.Claims
         public HomeFragment2(global::System.IntPtr javaReference, global::Android.Runtime.JniHandleOwnership transfer)
             : base(javaReference, transfer)
         {
-            this.parameterExtractor = new Lazy<IParameterExtractor>(() => ContainerSetup.Container.Resolve<IParameterExtractor>());
+            this.parameterExtractor = new Lazy<IParameterExtractor>(() => ContainerBootstrap.Container.Resolve<IParameterExtractor>());
         }
 
         public override ViewState FragmentViewState => ViewState.Main;
@@ -306,7 +306,7 @@ namespace App.Claims
 
         private void OnScreenViewCreation()
         {
-            this.homescreenAdapter = new HomeAdapter();
+            this.homescreenAdapter = new HomeItemsAdapter(null);
             this.SetUpRecyclerView();
             this.SetUpTopViewBlurEffect();
         }

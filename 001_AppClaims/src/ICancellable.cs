@@ -13,14 +13,14 @@ using Bravavel.Mobile.MyBravavel.Core.Resources;
 using Bravavel.Mobile.MyBravavel.Core.Services.Configuration;
 using CommunityToolkit.Mvvm.Input;
 using Newtonsoft.Json;
-using MyBravavel.Core.Constants;
+using Bravavel.Mobile.MyBravavel.Core.Constants;
 
 namespace App.Claims;
 
 /// <summary>
 /// Defines the <see cref="ICancellable" />.
 /// </summary>
-public sealed class ICancellable : MessengerViewModel, IActivatable, INotifyPropertyChanged, IBenefitsViewModel
+internal sealed class ICancellable : MessengerViewModel, IActivatable, INotifyPropertyChanged, IBenefitsViewModel
 {
     /// <summary>
     /// Defines the <see cref="ExtrasRootNavStackParameter" />.
@@ -762,7 +762,7 @@ public sealed class ICancellable : MessengerViewModel, IActivatable, INotifyProp
 
         try
         {
-            var serde = JsonConvert.DeserializeObject<List<BannerMessage2>>(bannerConfig);
+            var serde = JsonConvert.DeserializeObject<List<NoticeContent>>(bannerConfig);
             if (serde is null)
             {
                 return null;
@@ -776,7 +776,7 @@ public sealed class ICancellable : MessengerViewModel, IActivatable, INotifyProp
 
             if (activeMessages.Any())
             {
-                BannerMessage2? messageToShow = GetMessageToDisplay(activeMessages, items!);
+                NoticeContent? messageToShow = GetMessageToDisplay(activeMessages, items!);
 
                 if (messageToShow is not null)
                 {
@@ -797,7 +797,7 @@ public sealed class ICancellable : MessengerViewModel, IActivatable, INotifyProp
     /// wins, a parent is checked before its children, and among matching messages the first in
     /// configuration order is used.
     /// </summary>
-    private BannerMessage2? GetMessageToDisplay(IList<BannerMessage2> messages, IEnumerable<ServiceBenefit> benefits)
+    private NoticeContent? GetMessageToDisplay(IList<NoticeContent> messages, IEnumerable<ServiceBenefit> benefits)
     {
         ServiceBenefit[] benefitsCollection = benefits as ServiceBenefit[] ?? benefits.ToArray();
 
@@ -808,7 +808,7 @@ public sealed class ICancellable : MessengerViewModel, IActivatable, INotifyProp
 
         foreach (ServiceBenefit benefit in benefitsCollection)
         {
-            BannerMessage2? message = messages.FirstOrDefault(msg => msg.EntitlementIds != null && msg.EntitlementIds.Contains(benefit.Data.Code));
+            NoticeContent? message = messages.FirstOrDefault(msg => msg.EntitlementIds != null && msg.EntitlementIds.Contains(benefit.Data.Code));
 
             if (message is not null)
             {

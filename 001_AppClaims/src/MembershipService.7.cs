@@ -6,7 +6,7 @@ using CommunityToolkit.Mvvm.Messaging;
 #nullable enable
 namespace App.Claims;
 
-internal sealed partial class MembershipService : IMembershipSession, IDisposable
+public sealed partial class MembershipService : IMembershipSession, IDisposable
 {
     public async Task<bool> IsInClaimsAuthorityAsync(long personId)
     {
@@ -17,7 +17,7 @@ internal sealed partial class MembershipService : IMembershipSession, IDisposabl
         {
             return false;
         }
-        await LoadPersonAsync(member, CancellationToken.None);
+        await LoadPersonsAsync(member, CancellationToken.None);
         // A null key or a person load that leaves no entry both report not covered rather than
         // throwing.
         if (!membersByKey.TryGetValue(member, out var persons))

@@ -54,74 +54,10 @@ namespace App.Claims
                 var rlp = new RelativeLayout.LayoutParams(viewLocation.LayoutParameters.Height, viewLocation.LayoutParameters.Width);
                 rlp.AddRule(LayoutRules.AlignParentBottom);
                 rlp.AddRule(LayoutRules.AlignParentRight);
-                rlp.SetMargins((int)40f.ConvertDpToPx(), 0, 0, (int)40f.ConvertDpToPx());
+                rlp.SetMargins((int)40f.DpToPixels(), 0, 0, (int)40f.DpToPixels());
                 viewLocation.LayoutParameters = rlp;
                 // The my-location button is enabled only for users located in Australia.
                 googleMap.UiSettings.MyLocationButtonEnabled = ViewModel.IsLocatedInAustralia;
-            }
-        }
-
-        async void OnCameraChanged(object? sender, GoogleMap.CameraChangeEventArgs e)
-        {
-            // The refresh button is shown 300 ms after the camera moves, on the main thread.
-            // Returning false makes each timer fire only once.
-            Device.StartTimer(new TimeSpan(0, 0, 0, 0, 300), () =>
-            {
-                MainThread.BeginInvokeOnMainThread(() =>
-                {
-                    ViewModel.ShowRefreshMapButton();
-                });
-                return false;
-            });
-
-            try
-            {
-                // This block runs at most once per pending resume, because ShouldResumeSearch is
-                // cleared before the search starts. That stops later camera events from firing
-                // searches again.
-                if (ViewModel.ShouldResumeSearch && ViewModel.CanInitiateSearch())
-                {
-                    IsRefreshPending = false;
-                    ViewModel.ShouldResumeSearch = false;
-                    // The view model is filled with the camera's current target and zoom before
-                    // Search is called, so the search covers the area the user is actually looking
-                    // at. The zoom is rounded, for example 14.6 becomes 15.
-                    ViewModel.CameraLocation = new Bravavel.Mobile.MyBravavel.Core.Services.DeviceCapabilities.Position(googleMap.CameraPosition.Target.Latitude, googleMap.CameraPosition.Target.Longitude);
-                    BusyState = 0;
-                    ViewModel.CenterMap = true;
-                    ViewModel.ZoomLevel = Convert.ToInt32(googleMap.CameraPosition.Zoom);
-                    await ViewModel.Search();
-                }
-            }
-            catch (International.iOS.Maps.NearestPracticeOutsideAustraliaException ex)
-            {
-                var logger = ContainerBootstrap.Container.Resolve<ILogger>();
-                logger.Crash(ex.Message, ex);
-                HandleRefreshMapButtonVisibility();
-            }
-            catch (Google.Maps.NearestPracticeOutsideAustraliaException ex)
-            {
-                var logger = ContainerBootstrap.Container.Resolve<ILogger>();
-                logger.Crash(ex.Message, ex);
-                HandleRefreshMapButtonVisibility();
-            }
-            finally
-            {
-                // This runs 550 ms after a camera change, which is later than the 300 ms timer
-                // above. By then the refresh button has been offered and any search has started,
-                // so visibility is decided from the latest state.
-                Device.StartTimer(new TimeSpan(0, 0, 0, 0, 550), () =>
-                {
-                    MainThread.BeginInvokeOnMainThread(() =>
-                    {
-                        ViewModel.IsSearchButtonVisible = ViewModel.ShouldShowRefreshMapButton();
-                    });
-                    return false;
-                });
-
-                // The location button is repositioned on every camera change, even when the search
-                // fails.
-                PositionLocationButton();
             }
         }
 
@@ -158,7 +94,7 @@ namespace App.Claims
             DismissSnackBarMessage();
         }
 
-        void OnPracticesChanged(object? sender, PracticesLoadedEventArgs e)
+        void OnPracticesChanged(object? sender, PracticeSelectedArgs e)
         {
             if (clusterManager is null)
             {
@@ -219,8 +155,8 @@ namespace App.Claims
             var completion = new TaskCompletionSource<LatLngBounds>();
             // The bounds are computed on the main thread because the map must be read there. The
             // background task then awaits that completion source.
-            MainThread.BeginInvokeOnMainThread(() => ComputeVisibleBounds(completion));
-            _ = Task.Run(() => GetVisibleBoundsAsync(completion), SearchCancellation.Token);
+            MainThread.BeginInvokeOnMainThread(() => new SearchClosure { owner = this, completion = completion }.ComputeVisibleBounds());
+            _ = Task.Run(() => new SearchClosure { owner = this, completion = completion }.GetVisibleBoundsAsync(), SearchCancellation.Token);
         }
 
         void ShowPannedResults()
@@ -253,7 +189,7 @@ namespace App.Claims
 
         void ShowMessageResource(int count)
         {
-            MainThread.BeginInvokeOnMainThread(() => ApplyCountLabel(count));
+            MainThread.BeginInvokeOnMainThread(() => new CountLabelUpdater { Owner = this, Count = count }.ApplyCountLabel());
         }
 
         void ApplyPendingUpdates()
@@ -263,7 +199,7 @@ namespace App.Claims
 
         void ApplyFilterChange(bool isVisible = false)
         {
-            MainThread.BeginInvokeOnMainThread(() => ApplySheetAndAnalytics(isVisible));
+            MainThread.BeginInvokeOnMainThread(() => new FilterClosure { Owner = this, IsVisible = isVisible }.ApplySheetAndAnalytics());
         }
 
         void ResetMap()
@@ -279,7 +215,7 @@ namespace App.Claims
             // BusyState is set to 1 atomically while the tapped item's practice is loaded.
             // SetMapInteractive(true) sets it back to 0.
             Interlocked.Exchange(ref BusyState, 1);
-            MainThread.BeginInvokeOnMainThread(() => AddPracticeToResults(clusterItem));
+            MainThread.BeginInvokeOnMainThread(() => new ClusterItemClosure { Owner = this, ClusterItem = clusterItem }.AddPracticeToResults());
         }
 
         void OnClusterClick2(ICluster cluster)
@@ -287,7 +223,7 @@ namespace App.Claims
             SetPendingCluster(new SerialisableCluster(cluster));
             Interlocked.Exchange(ref BusyState, 1);
             FadeOutBoundary();
-            MainThread.BeginInvokeOnMainThread(() => LoadClusterPractices(cluster));
+            MainThread.BeginInvokeOnMainThread(() => new ClusterClosure { Owner = this, Cluster = cluster }.LoadClusterPractices());
         }
 
         private void OnResultItemClick(int clusterId, View view, int position, View markerView)
@@ -358,7 +294,7 @@ namespace App.Claims
             }
             this.ViewModel.ResetSearchIfTermChanged();
             FadeOutBoundary();
-            MainThread.BeginInvokeOnMainThread(() => MoveCameraToPosition(cameraLocation, zoom));
+            MainThread.BeginInvokeOnMainThread(() => new CameraClosure { Owner = this, Position = cameraLocation, Zoom = zoom }.MoveCameraToPosition());
         }
 
         /// <summary>

@@ -143,25 +143,25 @@ namespace App.Claims
 
                 var uploadStreams = MakeRefitStreamPartsAndReadStreamWrappers(queueItem);
 
-                var result = await _claimApi.UploadReceiptsAsync(queueItem.MemberIndex.GetValueOrDefault(), queueItem.FamilyId.GetValueOrDefault(), claimId, uploadStreams, cancellationToken).ConfigureAwait(false);
+                var result = await _claimApi.UploadReceiptsAsync(queueItem.FamilyId.GetValueOrDefault(), queueItem.MemberIndex.GetValueOrDefault(), claimId, uploadStreams, cancellationToken).ConfigureAwait(false);
 
                 // A null result or a status other than Success leaves the claim unmarked and keeps
                 // its files on disk.
                 if (result != null && result.OverallStatus == UploadStatus.Success)
                 {
-                    MarkQueueItemAs(queueItem, Bravavel.Mobile.GarvaRel.Core.Messages.UploadStatus.Complete);
+                    MarkQueueItemAs(queueItem, Bravavel.Mobile.MyBravavel.Core.Messages.UploadStatus.Complete);
                     // Files are deleted only after the server reports overall success.
                     await ReleaseUploadResources(queueItem).ConfigureAwait(false);
                 }
             }
             catch (ApiException apiException)
             {
-                MarkQueueItemAs(queueItem, Bravavel.Mobile.GarvaRel.Core.Messages.UploadStatus.Failed);
+                MarkQueueItemAs(queueItem, Bravavel.Mobile.MyBravavel.Core.Messages.UploadStatus.Failed);
                 await _logger.LogHandledExceptionAsync(apiException).ConfigureAwait(false);
             }
             catch (WebException webException)
             {
-                MarkQueueItemAs(queueItem, Bravavel.Mobile.GarvaRel.Core.Messages.UploadStatus.ServerDown);
+                MarkQueueItemAs(queueItem, Bravavel.Mobile.MyBravavel.Core.Messages.UploadStatus.ServerDown);
                 await _logger.LogHandledExceptionAsync(webException).ConfigureAwait(false);
             }
             finally
@@ -272,14 +272,14 @@ namespace App.Claims
             // passed along so subscribers can cancel.
             if (_cancellationTokens.TryGetValue(item.Id, out var cancellationToken))
             {
-                _messenger.Send(new UploadJob(this, metadata.FileName, bytesWritten, totalBytes, size, Bravavel.Mobile.GarvaRel.Core.Messages.UploadStatus.Uploading, cancellationToken, item));
+                _messenger.Send(new UploadJob(this, metadata.FileName, bytesWritten, totalBytes, size, Bravavel.Mobile.MyBravavel.Core.Messages.UploadStatus.Uploading, cancellationToken, item));
             }
         }
 
         /// <summary>
         /// Sends one message per file. If the claim has no registered streams, nothing is sent.
         /// </summary>
-        private void MarkQueueItemAs(ClaimItem2 queueItem, Bravavel.Mobile.GarvaRel.Core.Messages.UploadStatus status)
+        private void MarkQueueItemAs(ClaimItem2 queueItem, Bravavel.Mobile.MyBravavel.Core.Messages.UploadStatus status)
         {
             if (!_readStreamDictionary.TryGetValue(queueItem.Id, out var readStreamList))
             {
@@ -295,7 +295,7 @@ namespace App.Claims
 
                 // For Complete, the total is reported as the full stream length, so a 2048-byte
                 // file shows 2048 of 2048. Other statuses report 0.
-                if (status == Bravavel.Mobile.GarvaRel.Core.Messages.UploadStatus.Complete)
+                if (status == Bravavel.Mobile.MyBravavel.Core.Messages.UploadStatus.Complete)
                 {
                     total = size;
                 }

@@ -1,10 +1,11 @@
 namespace App.Claims
 {
-    internal enum SiblingTokenKind
+    public enum SiblingTokenKind
     {
         Primary,
         Secondary,
         Tertiary,
         Loyalty = Tertiary,
+        Option4,
     }
 }

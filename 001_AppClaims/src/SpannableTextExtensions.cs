@@ -17,7 +17,7 @@ namespace App.Claims
         /// Every TextView given a link is held here with its link spans until RemoveClickableSpans
         /// is called for it, so the view stays referenced until then.
         /// </summary>
-        private static readonly Dictionary<TextView, List<TextLinkSpan>> _uriSpanMapping = new Dictionary<TextView, List<TextLinkSpan>>();
+        private static readonly Dictionary<TextView, List<ActionLinkSpan>> _uriSpanMapping = new Dictionary<TextView, List<ActionLinkSpan>>();
 
         /// <summary>
         /// Looks up the string and colour resources, then adds the link exactly as the string
@@ -30,6 +30,24 @@ namespace App.Claims
             Color colour = new Color(ContextCompat.GetColor(context, colourResId));
             textView.SetTextWithLink(text, colour, action);
         }
+
+        public static void AddClickableSpan(this TextView textView, int resId, int colourResId, Action action) => textView.SetTextWithLink(resId, colourResId, action);
+
+        public static void ConfigureLinkText(this TextView textView, int resId, int colourResId, Action action) => textView.SetTextWithLink(resId, colourResId, action);
+
+        public static void SetA11YNavBackMessage(this TextView textView, int resId, int colourResId, Action action) => textView.SetTextWithLink(resId, colourResId, action);
+
+        public static void SetClickableText(this TextView textView, int resId, int colourResId, Action action) => textView.SetTextWithLink(resId, colourResId, action);
+
+        public static void SetClickableText(this TextView textView, string resourceText, Color colorCode, Action action, string defaultText = "") => textView.SetTextWithLink(resourceText, colorCode, action, defaultText);
+
+        public static void SetHtmlWithClickableLink(this TextView textView, string resourceText, Color colorCode, Action action, string defaultText = "") => textView.SetTextWithLink(resourceText, colorCode, action, defaultText);
+
+        public static void HighlightText(this TextView textView, List<string> strings, List<Color> colors) => textView.SetSpannableStrings(strings, colors);
+
+        public static void SpannableStringWithColour(this TextView textView, List<string> strings, List<Color> colors) => textView.SetSpannableStrings(strings, colors);
+
+        public static void SetTextWithSpans(this TextView textView, string resourceText, List<SpanRule> spanRules) => textView.SetStyledText(resourceText, spanRules);
 
         /// <summary>
         /// The colour comes from a resource; defaultText is shown only when the TextView is empty.
@@ -134,10 +152,10 @@ namespace App.Claims
             {
                 if (!_uriSpanMapping.ContainsKey(textView))
                 {
-                    _uriSpanMapping.Add(textView, new List<TextLinkSpan>());
+                    _uriSpanMapping.Add(textView, new List<ActionLinkSpan>());
                 }
 
-                var newSpan = new TextLinkSpan(colorCode, action);
+                var newSpan = new ActionLinkSpan(colorCode, action);
 
                 _uriSpanMapping[textView].Add(newSpan);
 

@@ -12,6 +12,7 @@ using Bravavel.Mobile.MyBravavel.Core.Networking.Models.Claim;
 using Bravavel.Mobile.MyBravavel.Core.Resources;
 using Bravavel.Mobile.MyBravavel.Core.Services;
 using Bravavel.Mobile.MyBravavel.Core.Services.Configuration;
+using DialogService = Bravavel.Mobile.MyBravavel.Core.Services.DialogService;
 using Bravavel.Mobile.MyBravavel.Core.Services.NearestBravavelCentre;
 using Bravavel.Mobile.MyBravavel.Core.UI.Navigation;
 using Bravavel.Mobile.MyBravavel.Core.ViewModels.Claims.Flows;
@@ -327,7 +328,7 @@ public sealed class StartClaimViewModel : WizardStepBase<StartClaimViewModel>, I
     /// <returns>A <see cref="Task{TResult}"/> representing the asynchronous operation.</returns>
     public Task<bool> ProcessUrlAsync(string url, IDictionary<string, string> parameters, bool isFromSearch)
     {
-        if (url != TelServicesTag)
+        if (url != ClaimStartKey)
         {
             return Task.FromResult(false);
         }
@@ -503,7 +504,7 @@ public sealed class StartClaimViewModel : WizardStepBase<StartClaimViewModel>, I
         var clientFormType = this.CurrentService.FormType;
 
         // Services of type None are recorded in analytics but open no flow.
-        if (clientFormType == ClaimFormType.None)
+        if (clientFormType == ClaimFormType.Offline)
         {
             return;
         }
@@ -552,7 +553,7 @@ public sealed class StartClaimViewModel : WizardStepBase<StartClaimViewModel>, I
 
         if (!result)
         {
-            _ = this.dialogService.Value.ShowSnackBar(AppResources.GenericServerError, SnackBarStyle.Default, null, null, false);
+            this.dialogService.Value.ShowSnackBar(AppResources.GenericServerError, SnackBarStyle.Default, null, null, false);
         }
     }
 
@@ -580,7 +581,7 @@ public sealed class StartClaimViewModel : WizardStepBase<StartClaimViewModel>, I
             // shows the start claim text.
             switch (this.CurrentService.FormType)
             {
-                case ClaimFormType.None:
+                case ClaimFormType.Offline:
                     this.NextText = default;
                     return;
                 case ClaimFormType.Web:

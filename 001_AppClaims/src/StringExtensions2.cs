@@ -78,7 +78,7 @@ namespace App.Claims
         /// <param name="value">The text to covert</param>
         /// <param name="canPreserveAcronymWords">Preserves words in all uppercase.</param>
         /// <returns>New text with all words in sentence case.</returns>
-        public static string ToPascalCase(this string value, bool canPreserveAcronymWords = false)
+        public static string ToPascalCase(string value, bool canPreserveAcronymWords = false)
         {
             if (!string.IsNullOrWhiteSpace(value))
             {
@@ -316,17 +316,6 @@ namespace App.Claims
         }
 
         /// <summary>
-        /// Removes all white space characters (\t \n \f space)
-        /// </summary>
-        /// <param name="value">Sentence to clean.</param>
-        /// <returns>A string with all white space removed.</returns>
-        public static string RemoveWhitespace(this string value)
-        {
-            char[] characters = value.ToCharArray();
-            return new string(characters.Where(c => !char.IsWhiteSpace(c)).ToArray());
-        }
-
-        /// <summary>
         /// Gets the PostScript marker for a language based on its hexadecimal glyph code.
         /// </summary>
         /// <param name="value">Sentence to generate the PostScript marker to.</param>
@@ -490,7 +479,7 @@ namespace App.Claims
                 return isMobileNumber || isLandLineNumber;
             }
 
-            if (phoneNumber == PhoneNumber.LandLine)
+            if (phoneNumber == PhoneNumber.Home)
             {
                 return isLandLineNumber;
             }

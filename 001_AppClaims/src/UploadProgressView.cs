@@ -56,7 +56,7 @@ namespace App.Claims
 
         private AnimatedProgressView UploadProgress
         {
-            get => uploadProgress ?? (uploadProgress = FindViewById<AnimatedProgressView>(Resource.Id.upload_progress));
+            get => uploadProgress ?? (uploadProgress = FindView<AnimatedProgressView>(Resource.Id.upload_progress));
         }
 
         private string ServerDownText
@@ -127,11 +127,11 @@ namespace App.Claims
 
         private void SetMessage()
         {
-            ImageView uploadRetryImage = FindViewById<ImageView>(Resource.Id.user_attachment_upload_retry);
-            TextView attachmentMessage = FindViewById<TextView>(Resource.Id.attachment_message);
-            TextView attachmentFileName = FindViewById<TextView>(Resource.Id.attachment_file_name);
-            TextView attachmentFileSize = FindViewById<TextView>(Resource.Id.user_attachment_file_size);
-            ImageView attachmentIcon = FindViewById<ImageView>(Resource.Id.attachment_icon);
+            ImageView uploadRetryImage = FindView<ImageView>(Resource.Id.user_attachment_upload_retry);
+            TextView attachmentMessage = FindView<TextView>(Resource.Id.attachment_message);
+            TextView attachmentFileName = FindView<TextView>(Resource.Id.attachment_file_name);
+            TextView attachmentFileSize = FindView<TextView>(Resource.Id.user_attachment_file_size);
+            ImageView attachmentIcon = FindView<ImageView>(Resource.Id.attachment_icon);
 
             if (UploadProgress != null)
             {
@@ -168,8 +168,8 @@ namespace App.Claims
                 attachmentFileName.Text = string.Empty;
             }
 
-            RelativeLayout userAttachmentDetails = FindViewById<RelativeLayout>(Resource.Id.user_attachment_details);
-            RelativeLayout userUploadRetryArea = FindViewById<RelativeLayout>(Resource.Id.user_upload_retry_area);
+            RelativeLayout userAttachmentDetails = FindView<RelativeLayout>(Resource.Id.user_attachment_details);
+            RelativeLayout userUploadRetryArea = FindView<RelativeLayout>(Resource.Id.user_upload_retry_area);
 
             if (attachmentFileName != null)
             {
@@ -243,10 +243,10 @@ namespace App.Claims
 
         private void SetData()
         {
-            TextView attachmentFileName = FindViewById<TextView>(Resource.Id.attachment_file_name);
-            TextView attachmentFileSize = FindViewById<TextView>(Resource.Id.user_attachment_file_size);
-            ImageView attachmentIcon = FindViewById<ImageView>(Resource.Id.attachment_icon);
-            ImageView uploadRetryImage = FindViewById<ImageView>(Resource.Id.user_attachment_upload_retry);
+            TextView attachmentFileName = FindView<TextView>(Resource.Id.attachment_file_name);
+            TextView attachmentFileSize = FindView<TextView>(Resource.Id.user_attachment_file_size);
+            ImageView attachmentIcon = FindView<ImageView>(Resource.Id.attachment_icon);
+            ImageView uploadRetryImage = FindView<ImageView>(Resource.Id.user_attachment_upload_retry);
             UploadProgress.Visibility = ViewStates.Visible;
             UploadProgress.Alpha = 1;
             uploadRetryImage.Visibility = ViewStates.Visible;
@@ -255,8 +255,8 @@ namespace App.Claims
             attachmentFileSize.Alpha = 1;
             attachmentFileSize.Visibility = ViewStates.Visible;
             attachmentFileName.Text = string.Empty;
-            RelativeLayout userAttachmentDetails = FindViewById<RelativeLayout>(Resource.Id.user_attachment_details);
-            RelativeLayout userUploadRetryArea = FindViewById<RelativeLayout>(Resource.Id.user_upload_retry_area);
+            RelativeLayout userAttachmentDetails = FindView<RelativeLayout>(Resource.Id.user_attachment_details);
+            RelativeLayout userUploadRetryArea = FindView<RelativeLayout>(Resource.Id.user_upload_retry_area);
             userAttachmentDetails.Visibility = ViewStates.Visible;
             userUploadRetryArea.Visibility = ViewStates.Invisible;
             // oldUploadState starts at Idle so that the first non-Idle status event counts as a
@@ -293,8 +293,8 @@ namespace App.Claims
 
         private void CheckUploadStatusInternal()
         {
-            ImageView uploadRetryImage = FindViewById<ImageView>(Resource.Id.user_attachment_upload_retry);
-            TextView messageView = FindViewById<TextView>(Resource.Id.attachment_message);
+            ImageView uploadRetryImage = FindView<ImageView>(Resource.Id.user_attachment_upload_retry);
+            TextView messageView = FindView<TextView>(Resource.Id.attachment_message);
 
             switch (currentUploadState)
             {
@@ -308,7 +308,7 @@ namespace App.Claims
                     // Completion waits for the bar animation to finish;
                     // ProgressBar_AnimationStateChanged calls back here when the animation reaches
                     // Completed.
-                    if (UploadProgress.AnimationState != GridLayoutMode.Completed)
+                    if (UploadProgress.AnimationState != ProgressAnimationState.Completed)
                     {
                         return;
                     }
@@ -337,7 +337,7 @@ namespace App.Claims
 
                     // As with Complete, the message is only shown after the bar animation has
                     // reached Completed.
-                    if (UploadProgress.AnimationState != GridLayoutMode.Completed)
+                    if (UploadProgress.AnimationState != ProgressAnimationState.Completed)
                     {
                         return;
                     }
@@ -357,9 +357,9 @@ namespace App.Claims
         /// async void because this is an event handler; the 200 ms delay lets the bar's final frame
         /// show before the status view changes.
         /// </summary>
-        private async void ProgressBar_AnimationStateChanged(object sender, GridLayoutMode animationState)
+        private async void ProgressBar_AnimationStateChanged(object sender, ProgressAnimationState animationState)
         {
-            if (sender is not AnimatedProgressView || animationState != GridLayoutMode.Completed)
+            if (sender is not AnimatedProgressView || animationState != ProgressAnimationState.Completed)
             {
                 return;
             }

@@ -40,6 +40,8 @@ namespace App.Claims
             this.bindings.Add(binding);
         }
 
+        protected void ConnectBinding(Binding2 binding) => this.AddBinding(binding);
+
         protected void HideKeyboard()
         {
             var inputMethodManager = this.Activity?.GetSystemService(Context.InputMethodService) as InputMethodManager;
@@ -91,6 +93,36 @@ namespace App.Claims
         protected ViewModelFragment(IntPtr javaReference, JniHandleOwnership transfer)
             : base(javaReference, transfer)
         {
+        }
+
+        public override void OnResume()
+        {
+            base.OnResume();
+            if (this.ViewModel is ValidatableModel<TViewModel> model)
+            {
+                model.ValidationChanged += this.OnFieldValidated;
+            }
+        }
+
+        public override void OnPause()
+        {
+            if (this.ViewModel is ValidatableModel<TViewModel> model)
+            {
+                model.ValidationChanged -= this.OnFieldValidated;
+            }
+
+            base.OnPause();
+        }
+
+        protected virtual void OnFieldValidated(string memberName, string label, bool isAnnounceable, ref bool isFirstError)
+        {
+        }
+
+        private void OnFieldValidated(object sender, PromptEventArgs args)
+        {
+            bool isFirstError = args.IsSelected;
+            this.OnFieldValidated(args.Title, args.Message, args.IsCancelable, ref isFirstError);
+            args.IsSelected = isFirstError;
         }
     }
 }

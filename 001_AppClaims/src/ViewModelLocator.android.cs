@@ -8,7 +8,7 @@ namespace App.Claims
     /// <summary>
     /// Provides access to viewmodels by type.
     /// </summary>
-    public class ViewModelLocator
+    public partial class ViewModelLocator
     {
         private static ViewModelLocator locator;
 
@@ -29,6 +29,8 @@ namespace App.Claims
                 return locator;
             }
         }
+
+        public static ViewModelLocator Current => Instance;
 
         private readonly Dictionary<Type, MessengerViewModelBase> viewModels = new Dictionary<Type, MessengerViewModelBase>();
 
@@ -68,6 +70,18 @@ namespace App.Claims
         {
             return this.ResolveCore<TViewModel>(null, null);
         }
+
+        public TViewModel qgalrfuiuyir<TViewModel>()
+            where TViewModel : MessengerViewModelBase
+            => this.Resolve<TViewModel>();
+
+        public void qgalrfuiuyiv<TViewModel>()
+            where TViewModel : MessengerViewModelBase
+            => this.Release<TViewModel>();
+
+        public void Reset<TViewModel>()
+            where TViewModel : MessengerViewModelBase
+            => this.Release<TViewModel>();
 
         /// <summary>
         /// Resolves view model implementation from type and lifetime scope.

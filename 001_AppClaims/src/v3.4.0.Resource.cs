@@ -109,12 +109,12 @@ namespace App.Claims
         {
             return string.IsNullOrEmpty(value) ? false : PatternRegex.Value.IsMatch(value);
         }
-        public static bool ContainsDelimiter(string value)
+        public static bool ContainsDelimiter(this string value)
         {
             return string.IsNullOrEmpty(value) ? false : value.Contains(StringTable3.jvjmajyosmhh(96836));
         }
 
-        public static string GetTextAfterDelimiter(string value)
+        public static string GetTextAfterDelimiter(this string value)
         {
             if (string.IsNullOrEmpty(value))
             {
@@ -175,7 +175,7 @@ namespace App.Claims
         {
             // Pages are cleared even when the JSON is null, so a null payload leaves an empty
             // list. Malformed JSON throws before the clear.
-            var pages = JsonConvert.DeserializeObject<ObservableCollection<phvcweseynge>>(json);
+            var pages = JsonConvert.DeserializeObject<ObservableCollection<GenericQuestionSection>>(json);
 
             questionnaire.QuestionPages.Clear();
 

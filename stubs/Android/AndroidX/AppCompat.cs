@@ -136,6 +136,8 @@ namespace AndroidX.AppCompat.Widget
         public void SetNavigationOnClickListener(View.IOnClickListener listener) => NavigationButton.SetOnClickListener(listener);
         public void InflateMenu(int resId) { }
         public void SetContentInsetsAbsolute(int contentInsetLeft, int contentInsetRight) { }
+        public bool Collapsible { get; private set; }
+        public void SetCollapsible(bool collapsible) => Collapsible = collapsible;
 
         public partial class NavigationClickEventArgs : EventArgs
         {
@@ -253,6 +255,7 @@ namespace AndroidX.AppCompat.Widget
 
         internal Context Context { get; }
         public IMenu Menu { get; } = new Android.Views.Menu();
+        public MenuInflater MenuInflater => new MenuInflater(Context);
         public event EventHandler<MenuItemClickEventArgs> MenuItemClick;
         public void SetOnMenuItemClickListener(IOnMenuItemClickListener l) => listener = l;
         public void Inflate(int menuRes) { }
@@ -325,10 +328,18 @@ namespace Android.Text
         }
     }
 
+    public enum BreakStrategy
+    {
+        Simple = 0,
+        HighQuality = 1,
+        Balanced = 2,
+    }
+
     /// <summary>Lines are estimated from the text size (half an em a character); nothing is drawn.</summary>
     public partial class StaticLayout : Layout
     {
         public StaticLayout(string source, TextPaint paint, int width, Alignment align, float spacingmult, float spacingadd, bool includepad) : base(source, paint, width) { }
+        public StaticLayout(string source, Android.Graphics.Paint paint, int width, Alignment align, float spacingmult, float spacingadd, bool includepad) : base(source, paint, width) { }
         public StaticLayout(Java.Lang.ICharSequence source, TextPaint paint, int width, Alignment align, float spacingmult, float spacingadd, bool includepad) : base(source?.ToString(), paint, width) { }
 
         public partial class Builder : Java.Lang.Object
@@ -346,6 +357,7 @@ namespace Android.Text
             public Builder SetIncludePad(bool includePad) => this;
             public Builder SetMaxLines(int maxLines) => this;
             public Builder SetEllipsize(TextUtils.TruncateAt ellipsize) => this;
+            public Builder SetBreakStrategy(BreakStrategy breakStrategy) => this;
             public StaticLayout Build() => new StaticLayout(text, paint, width, Alignment.AlignNormal, 1f, 0f, true);
         }
     }

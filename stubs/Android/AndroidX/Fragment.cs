@@ -53,7 +53,7 @@ namespace AndroidX.Fragment.App
         public bool IsInLayout => false;
         public bool RetainInstance { get; set; }
         public bool UserVisibleHint { get; set; } = true;
-        public bool HasOptionsMenu { get; private set; }
+        public bool HasOptionsMenu { get; set; }
         public Fragment TargetFragment { get; private set; }
         public int TargetRequestCode { get; private set; }
         public Android.Content.Res.Resources Resources => RequireContext().Resources;
@@ -143,7 +143,8 @@ namespace AndroidX.Fragment.App
                         OnAttach(Host);
                         OnAttach((Android.App.Activity)Host);
                         Manager.NotifyAttached(this);
-                        Manager.ParentFragment?.OnAttachFragment(this);
+                        if (Manager.ParentFragment != null) Manager.ParentFragment.OnAttachFragment(this);
+                        else Host?.OnAttachFragment(this);
                         OnCreate(null);
                         State = FragmentState.Created;
                         break;

@@ -28,7 +28,7 @@ namespace AndroidX.RecyclerView.Widget
         public RecyclerView(Context context, IAttributeSet attrs, int defStyle) : base(context, attrs) { }
         protected RecyclerView(IntPtr handle, Android.Runtime.JniHandleOwnership transfer) : base(handle, transfer) { }
 
-        public bool HasFixedSize { get; private set; }
+        public bool HasFixedSize { get; set; }
         public bool NestedScrollingEnabled { get; set; } = true;
         public ItemAnimator GetItemAnimator() => itemAnimator;
         private ItemAnimator itemAnimator;
@@ -94,15 +94,23 @@ namespace AndroidX.RecyclerView.Widget
             RemoveAllViews();
             if (adapter == null) return;
             int count = adapter.ItemCount;
-            for (int i = 0; i < count; i++)
+            IsComputingLayout = true;
+            try
             {
-                var type = adapter.GetItemViewType(i);
-                var holder = adapter.OnCreateViewHolder(this, type);
-                holder.Bind(this, i, type, adapter.HasStableIds ? adapter.GetItemId(i) : NoPosition);
-                adapter.OnBindViewHolder(holder, i, new List<Java.Lang.Object>());
-                holders.Add(holder);
-                AddView(holder.ItemView);
-                adapter.OnViewAttachedToWindow(holder);
+                for (int i = 0; i < count; i++)
+                {
+                    var type = adapter.GetItemViewType(i);
+                    var holder = adapter.OnCreateViewHolder(this, type);
+                    holder.Bind(this, i, type, adapter.HasStableIds ? adapter.GetItemId(i) : NoPosition);
+                    adapter.OnBindViewHolder(holder, i, new List<Java.Lang.Object>());
+                    holders.Add(holder);
+                    AddView(holder.ItemView);
+                    adapter.OnViewAttachedToWindow(holder);
+                }
+            }
+            finally
+            {
+                IsComputingLayout = false;
             }
 
             foreach (var l in scrollListeners.ToArray()) l.OnScrolled(this, 0, 0);
@@ -173,6 +181,10 @@ namespace AndroidX.RecyclerView.Widget
             protected ViewHolder(IntPtr handle, Android.Runtime.JniHandleOwnership transfer) : base(handle, transfer) { }
 
             public View ItemView { get; }
+
+            /// <summary>Not on Android's holder: the app's holders call it for a view of their row.</summary>
+            public T FindViewById<T>(int id) where T : View => ItemView?.FindViewById<T>(id);
+
             public int ItemViewType { get; private set; }
             public long ItemId { get; private set; } = NoPosition;
             public bool IsRecyclable { get; private set; } = true;
@@ -203,6 +215,14 @@ namespace AndroidX.RecyclerView.Widget
             public virtual bool CanScrollHorizontally() => false;
             public virtual void ScrollToPosition(int position) { }
             public int GetPosition(View view) => RecyclerView?.GetChildAdapterPosition(view) ?? NoPosition;
+            public virtual Android.OS.IParcelable OnSaveInstanceState() => new SavedState(this);
+            public virtual void OnRestoreInstanceState(Android.OS.IParcelable state) { if (state is SavedState saved) ScrollToPosition(saved.Position); }
+
+            private sealed class SavedState : Java.Lang.Object, Android.OS.IParcelable
+            {
+                public SavedState(LayoutManager manager) { Position = manager is LinearLayoutManager linear ? linear.FindFirstVisibleItemPosition() : 0; }
+                public int Position { get; }
+            }
         }
 
         public abstract partial class ItemDecoration : Java.Lang.Object
@@ -237,6 +257,7 @@ namespace AndroidX.RecyclerView.Widget
         public abstract partial class ItemAnimator : Java.Lang.Object
         {
             public bool SupportsChangeAnimations { get; set; }
+            public bool IsRunning => false;
             public long ChangeDuration { get; set; }
         }
 

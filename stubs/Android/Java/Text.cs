@@ -1,9 +1,18 @@
-// Stand-in for Mono.Android's java.text bindings (DateFormat, SimpleDateFormat, DecimalFormatSymbols), handed on to
+// Stand-in for Mono.Android's java.text bindings (DateFormat, SimpleDateFormat, DecimalFormatSymbols) and
+// Android.Text.Format.DateFormat, handed on to
 // .NET formatting with the current culture. Java patterns are turned into .NET ones where the two differ (a, E, S).
 using System;
 using System.Globalization;
 using System.Text;
 using Android.Runtime;
+
+namespace Android.Text.Format
+{
+    public static partial class DateFormat
+    {
+        public static Java.Text.DateFormat GetDateFormat(Android.Content.Context context) => Java.Text.DateFormat.GetDateInstance(Java.Text.DateFormat.Short);
+    }
+}
 
 namespace Java.Text
 {

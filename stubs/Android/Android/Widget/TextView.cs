@@ -10,15 +10,10 @@ using Android.Views;
 
 namespace Android.Widget
 {
-    public enum TextAlignment
+    public enum AutoSizeTextType
     {
-        Inherit = 0,
-        Gravity = 1,
-        TextStart = 2,
-        TextEnd = 3,
-        Center = 4,
-        ViewStart = 5,
-        ViewEnd = 6,
+        None = 0,
+        Uniform = 1,
     }
 
     public partial class TextView : View
@@ -57,17 +52,26 @@ namespace Android.Widget
         public int Lines { get; set; }
         public int LineCount => string.IsNullOrEmpty(text) ? 0 : text.Split('\n').Length;
         public virtual TextUtils.TruncateAt Ellipsize { get; set; }
+        public void SetMinHeight(int minPixels) => MinHeight = minPixels;
+        public int MinHeight { get; set; }
+        public int MaxHeight { get; set; } = int.MaxValue;
+        public int MinWidth { get; set; }
+        public void SetMaxHeight(int maxPixels) => MaxHeight = maxPixels;
+        public bool IsCursorVisible { get; private set; } = true;
+        public void SetCursorVisible(bool visible) => IsCursorVisible = visible;
+        public AutoSizeTextType AutoSizeTextType { get; private set; }
+        public void SetAutoSizeTextTypeWithDefaults(AutoSizeTextType autoSizeTextType) => AutoSizeTextType = autoSizeTextType;
+        public void SetAutoSizeTextTypeUniformWithConfiguration(int autoSizeMinTextSize, int autoSizeMaxTextSize, int autoSizeStepGranularity, int unit) => AutoSizeTextType = AutoSizeTextType.Uniform;
         public InputTypes InputType { get; set; }
         public Android.Views.InputMethods.ImeAction ImeOptions { get; set; }
         public Android.Text.Method.IMovementMethod MovementMethod { get; set; }
         public Android.Text.Method.ITransformationMethod TransformationMethod { get; set; }
         public PaintFlags PaintFlags { get; set; }
-        public Paint Paint { get; } = new Paint();
+        public Paint Paint { get; } = new TextPaint();
         public bool LinksClickable { get; set; }
         public Android.Graphics.Color CurrentTextColor { get; private set; }
         public Android.Content.Res.ColorStateList TextColors { get; private set; }
         public Android.Content.Res.ColorStateList HintTextColors { get; private set; }
-        public TextAlignment TextAlignment { get; set; }
         public int SelectionStart { get; private set; }
         public int SelectionEnd { get; private set; }
         public int CompoundDrawablePadding { get; set; }
@@ -201,6 +205,7 @@ namespace Android.Widget
         public IListAdapter Adapter { get; set; }
         public int Threshold { get; set; } = 2;
         public int DropDownHeight { get; set; }
+        public int DropDownVerticalOffset { get; set; }
         public int DropDownAnchor { get; set; }
         public void SetAdapter(IListAdapter adapter) => Adapter = adapter;
         public void ShowDropDown() { }
@@ -230,7 +235,27 @@ namespace Android.Views
     public enum Keycode
     {
         Back = 4,
+        Num0 = 7,
+        Num1 = 8,
+        Num2 = 9,
+        Num3 = 10,
+        Num4 = 11,
+        Num5 = 12,
+        Num6 = 13,
+        Num7 = 14,
+        Num8 = 15,
+        Num9 = 16,
         Enter = 66,
         Del = 67,
+        Numpad0 = 144,
+        Numpad1 = 145,
+        Numpad2 = 146,
+        Numpad3 = 147,
+        Numpad4 = 148,
+        Numpad5 = 149,
+        Numpad6 = 150,
+        Numpad7 = 151,
+        Numpad8 = 152,
+        Numpad9 = 153,
     }
 }

@@ -44,6 +44,7 @@ namespace Android.Widget
         public float WeightSum { get; set; }
         public void SetGravity(GravityFlags gravity) { }
         public void SetHorizontalGravity(GravityFlags gravity) { }
+        public void SetVerticalGravity(GravityFlags gravity) { }
 
         public new partial class LayoutParams : ViewGroup.MarginLayoutParams
         {
@@ -133,6 +134,10 @@ namespace Android.Widget
         public Android.Views.Animations.Animation OutAnimation { get; set; }
         public bool IsFlipping { get; private set; }
         public int FlipInterval { get; set; }
+        public bool AutoStart { get; set; }
+        public void SetFlipInterval(int milliseconds) => FlipInterval = milliseconds;
+        public void SetInAnimation(Context context, int resourceId) => InAnimation = Android.Views.Animations.AnimationUtils.LoadAnimation(context, resourceId);
+        public void SetOutAnimation(Context context, int resourceId) => OutAnimation = Android.Views.Animations.AnimationUtils.LoadAnimation(context, resourceId);
         public void StartFlipping() => IsFlipping = true;
         public void StopFlipping() => IsFlipping = false;
         public void ShowNext() => DisplayedChild = Math.Min(DisplayedChild + 1, ChildCount - 1);
@@ -148,10 +153,11 @@ namespace Android.Widget
         protected ImageView(IntPtr handle, Android.Runtime.JniHandleOwnership transfer) : base(handle, transfer) { }
 
         public Drawable Drawable { get; private set; }
-        public ScaleType ScaleType { get; set; }
+        private ScaleType scaleType;
+        public Android.Graphics.Matrix ImageMatrix { get; set; } = new Android.Graphics.Matrix();
         public virtual Android.Graphics.ColorFilter ColorFilter { get; set; }
-        public virtual void SetScaleType(ScaleType scaleType) => ScaleType = scaleType;
-        public virtual ScaleType GetScaleType() => ScaleType;
+        public virtual void SetScaleType(ScaleType scaleType) => this.scaleType = scaleType;
+        public virtual ScaleType GetScaleType() => scaleType;
         public virtual void SetAdjustViewBounds(bool adjustViewBounds) => AdjustViewBounds = adjustViewBounds;
         public virtual void SetColorFilter(Android.Graphics.ColorFilter cf) => ColorFilter = cf;
         public Android.Content.Res.ColorStateList ImageTintList { get; set; }
@@ -159,23 +165,23 @@ namespace Android.Widget
         public int ImageResourceId { get; private set; }
         public virtual void SetImageResource(int resId) { ImageResourceId = resId; Drawable = resId == 0 ? null : new ColorDrawable { ResourceId = resId }; }
         public virtual void SetImageDrawable(Drawable drawable) { Drawable = drawable; ImageResourceId = drawable?.ResourceId ?? 0; }
-        public virtual void SetImageBitmap(Android.Graphics.Bitmap bitmap) => Drawable = new BitmapDrawable();
+        public virtual void SetImageBitmap(Android.Graphics.Bitmap bitmap) => Drawable = new BitmapDrawable(null, bitmap);
         public void SetImageURI(Android.Net.Uri uri) => Drawable = new BitmapDrawable();
         public void SetColorFilter(Android.Graphics.Color color) { }
         public void SetColorFilter(Android.Graphics.Color color, Android.Graphics.PorterDuffMode mode) { }
         public void ClearColorFilter() { }
-    }
 
-    public enum ScaleType
-    {
-        Matrix = 0,
-        FitXy = 1,
-        FitStart = 2,
-        FitCenter = 3,
-        FitEnd = 4,
-        Center = 5,
-        CenterCrop = 6,
-        CenterInside = 7,
+        public enum ScaleType
+        {
+            Matrix = 0,
+            FitXy = 1,
+            FitStart = 2,
+            FitCenter = 3,
+            FitEnd = 4,
+            Center = 5,
+            CenterCrop = 6,
+            CenterInside = 7,
+        }
     }
 
     public partial class ImageButton : ImageView
@@ -338,6 +344,8 @@ namespace Android.Widget
         public bool Indeterminate { get; set; }
         public Android.Content.Res.ColorStateList IndeterminateTintList { get; set; }
         public Android.Content.Res.ColorStateList ProgressTintList { get; set; }
+        public Android.Content.Res.ColorStateList ProgressBackgroundTintList { get; set; }
+        public Drawable ProgressDrawable { get; set; }
         public void SetProgress(int progress, bool animate) => Progress = progress;
     }
 
@@ -351,6 +359,7 @@ namespace Android.Widget
         public long MinDate { get; set; }
         public long MaxDate { get; set; }
         public void UpdateDate(int year, int month, int dayOfMonth) { Year = year; Month = month; DayOfMonth = dayOfMonth; }
+        public DateTime DateTime => new DateTime(Year, Month + 1, DayOfMonth);
     }
 
     public enum ToastLength
