@@ -839,7 +839,7 @@ namespace App.Claims
             // Normal and High covers show the shimmer at half strength. The same rule is applied
             // again whenever the priority changes.
             var shimmerAlpha = CardPriority == Priority.Normal || CardPriority == Priority.High ? 0.5f : 1f;
-            statusLabelView.SetupShimmer(_chartColors.Value, _chartOffsets.Value, shimmerAlpha);
+            statusLabelView.SetShimmerColors(_chartColors.Value, _chartOffsets.Value, shimmerAlpha);
             var regularTypeface = Typeface.Create(ResourceStrings.GetString(2247), TypefaceStyle.Normal);
             statusLabelView.SetTypeface(regularTypeface, TypefaceStyle.Normal);
             statusLabelView.SetTextColor(GetTextColor(CardPriority));
@@ -876,7 +876,7 @@ namespace App.Claims
                 Id = _membershipSecondaryNumberId,
                 Text = SecondaryLabel + ResourceStrings.GetString(2857) + SecondaryNumber,
                 TextColor = GetTextColor(CardPriority),
-                TextTypeface = Typeface.DefaultBold
+                FontTypeface = Typeface.DefaultBold
             };
             secondaryNumberView.SetForegroundGravity(GravityFlags.Bottom);
             containerLayoutParams.AddView(secondaryNumberView,
@@ -895,7 +895,7 @@ namespace App.Claims
             {
                 Id = _membershipNumberId,
                 TextColor = GetTextColor(CardPriority),
-                TextTypeface = Typeface.DefaultBold
+                FontTypeface = Typeface.DefaultBold
             };
             membershipNumberView.SetForegroundGravity(GravityFlags.Top);
             containerLayoutParams.AddView(membershipNumberView,
@@ -1367,7 +1367,7 @@ namespace App.Claims
             return new AutoSizeTextView2(Context)
             {
                 FontFamily = ResourceStrings.GetString(2917),
-                MaxTextSize = suffix,
+                Value = suffix,
                 Text = name,
                 TextColor = colorId
             };

@@ -59,7 +59,7 @@ namespace App.Claims
     /// <summary>
     /// Both values start null until set.
     /// </summary>
-    internal sealed class ValueHolder
+    internal sealed class ValuePairHolder
     {
         private string firstValue;
         private string secondValue;

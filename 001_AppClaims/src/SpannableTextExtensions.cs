@@ -49,6 +49,8 @@ namespace App.Claims
 
         public static void SetTextWithSpans(this TextView textView, string resourceText, List<SpanRule> spanRules) => textView.SetStyledText(resourceText, spanRules);
 
+        public static void SetBoldText(this TextView textView, string resourceText, List<string> boldWords) => textView.SetStyledText(resourceText, boldWords.Select(word => new SpanRule(word, null, TypefaceStyle.Bold)).ToList());
+
         /// <summary>
         /// The colour comes from a resource; defaultText is shown only when the TextView is empty.
         /// </summary>
