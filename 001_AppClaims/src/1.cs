@@ -236,6 +236,12 @@ namespace App.Claims {
                 datePaidTo = value;
             }
         }
+
+        [JsonProperty("directDebitDetails")]
+        public PaymentDetails DirectDebitDetails { get; set; }
+
+        [JsonProperty("directDebitDate")]
+        public DateTime DirectDebitDate { get; set; }
     
         public bool Equals(PaymentDetails3 other) {
             if (other is null) {

@@ -37,6 +37,9 @@ public sealed class BankAccountDetails : IEquatable<BankAccountDetails>
     [JsonProperty("accountNumber")]
     public string AccountNumber { get; set; }
 
+    [JsonProperty("escalation")]
+    public bool Escalation { get; set; }
+
     /// <summary>
     /// Delegates to static object.Equals, which handles nulls and then calls the overridden Equals,
     /// so two null operands compare equal.

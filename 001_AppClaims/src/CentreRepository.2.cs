@@ -136,15 +136,7 @@ namespace App.Claims
         /// <returns>Payment Bank Details.</returns>
         public async Task<string> GetPaymentBankDetailsAsync(string customerLifePersonNumber)
         {
-            var result = await this.paymentApi.Value.GetPaymentBankDetailsAsync(customerLifePersonNumber);
-            // Only a successful status returns the number; any other status becomes an
-            // HttpRequestException carrying the server message.
-            if (result.ResponseStatus.IsSuccess)
-            {
-                return result.ResponsePayLoad.Pmtaccbsbnbr.Pmtaccbsbnbr;
-            }
-
-            throw new HttpRequestException(result.ResponseStatus.Message);
+            return await this.GetBankNameAsync(customerLifePersonNumber);
         }
 
         /// <summary>
@@ -155,7 +147,9 @@ namespace App.Claims
         public async Task<AccountBalance> GetArrearsDetailsAsync(string membershipId = null)
         {
             // A null membership id is passed through unchanged to the API call.
-            AccountBalance arrearsResponse = await this.paymentApi.Value.GetArrearsDetailsAsync(membershipId);
+            var machine = new ArrearsDetailsStateMachine { Owner = this, ArrearsUptoDate = membershipId, State = -1, Builder = System.Runtime.CompilerServices.AsyncTaskMethodBuilder<AccountBalance>.Create() };
+            machine.Builder.Start(ref machine);
+            AccountBalance arrearsResponse = await machine.Builder.Task;
             return arrearsResponse;
         }
 

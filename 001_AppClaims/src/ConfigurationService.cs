@@ -115,6 +115,11 @@ namespace App.Claims
             return int.TryParse(value, out int result) ? result : default;
         }
 
+        public Task<int> GetValueForFlagAsync(string flag)
+        {
+            return Task.FromResult(this.cachedConfiguration.TryGetValue(flag, out string value) && int.TryParse(value, out int result) ? result : default);
+        }
+
         public async Task<bool> GetBoolAsync(ConfigurationKeys key)
         {
             var valueString = await this.GetStringAsync(key).ConfigureAwait(false);

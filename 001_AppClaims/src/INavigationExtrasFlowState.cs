@@ -117,6 +117,8 @@ namespace App.Claims
         /// <returns>The string array or an empty array if not found.</returns>
         Task<string[]> GetStringArrayAsync(ConfigurationKeys key);
 
+        Task<int> GetValueForFlagAsync(string flag);
+
         /// <summary>
         /// Returns a list of web redirect URL's.
         /// </summary>

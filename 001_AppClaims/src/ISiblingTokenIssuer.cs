@@ -1,3 +1,4 @@
+using System;
 using System.Threading;
 using System.Threading.Tasks;
 
@@ -6,5 +7,7 @@ namespace App.Claims
     public interface ISiblingTokenIssuer
     {
         Task<string> IssueSiblingTokenAsync(SiblingTokenKind kind, CancellationToken cancellationToken);
+
+        DateTime UtcNow => DateTime.UtcNow;
     }
 }

@@ -65,6 +65,24 @@ namespace App.Claims
         [JsonProperty("payPal")]
         public PayPalAccount PayPal { get; set; }
 
+        [JsonProperty("individualId")]
+        public long? IndividualId { get; set; }
+
+        [JsonProperty("priceBasic")]
+        public decimal PriceBasic { get; set; }
+
+        [JsonProperty("priceExtras")]
+        public decimal PriceExtras { get; set; }
+
+        [JsonProperty("priceHospital")]
+        public decimal PriceHospital { get; set; }
+
+        [JsonProperty("paymentFrequency")]
+        public PaymentFrequencyType? PaymentFrequency { get; set; }
+
+        [JsonProperty("directDebitDate")]
+        public DateTime DirectDebitDate { get; set; }
+
         /// <summary>
         /// The equals.
         /// </summary>

@@ -247,6 +247,91 @@ namespace Refit.Implementation
                 var arguments = new object[] { request, token };
                 return (Task<global::App.Claims.CreditCard>)requestBuilder.BuildRestResultFuncForMethod("AddNewCreditCardAsync", new Type[] { typeof(global::App.Claims.PaymentIdentity), typeof(CancellationToken) })(Client, arguments);
             }
+
+            /// <inheritdoc />
+            public Task<global::App.Claims.CatchUpBalance> PostCatchUpPaymentCalculatorAsync(global::Bravavel.Mobile.MyBravavel.Core.Networking.Models.Payment.UpdatePaymentMethodFrequency.PaymentTransactionRequest request, CancellationToken token)
+            {
+                // A PaymentTransactionRequest body is sent.
+                var arguments = new object[] { request, token };
+                // The result is CatchUpBalance.
+                return (Task<global::App.Claims.CatchUpBalance>)requestBuilder.BuildRestResultFuncForMethod("PostCatchUpPaymentCalculatorAsync", new Type[] { typeof(global::Bravavel.Mobile.MyBravavel.Core.Networking.Models.Payment.UpdatePaymentMethodFrequency.PaymentTransactionRequest), typeof(CancellationToken) })(Client, arguments);
+            }
+
+            /// <inheritdoc />
+            Task<global::App.Claims.CatchUpBalance> global::Bravavel.Mobile.MyBravavel.Core.Networking.Interfaces.IPaymentApi.PostCatchUpPaymentCalculatorAsync(global::Bravavel.Mobile.MyBravavel.Core.Networking.Models.Payment.UpdatePaymentMethodFrequency.PaymentTransactionRequest request, CancellationToken token)
+            {
+                // The explicit implementation mirrors the public one.
+                var arguments = new object[] { request, token };
+                return (Task<global::App.Claims.CatchUpBalance>)requestBuilder.BuildRestResultFuncForMethod("PostCatchUpPaymentCalculatorAsync", new Type[] { typeof(global::Bravavel.Mobile.MyBravavel.Core.Networking.Models.Payment.UpdatePaymentMethodFrequency.PaymentTransactionRequest), typeof(CancellationToken) })(Client, arguments);
+            }
+
+            /// <inheritdoc />
+            public Task<global::App.Claims.PaymentResponse> PostPaymentTransactionDirectDebitAsync(global::Bravavel.Mobile.MyBravavel.Core.Networking.Models.Payment.UpdatePaymentMethod.PaymentTransactionDirectDebitRequest request, CancellationToken token)
+            {
+                // A PaymentTransactionDirectDebitRequest body is sent.
+                var arguments = new object[] { request, token };
+                // The result is PaymentResponse.
+                return (Task<global::App.Claims.PaymentResponse>)requestBuilder.BuildRestResultFuncForMethod("PostPaymentTransactionDirectDebitAsync", new Type[] { typeof(global::Bravavel.Mobile.MyBravavel.Core.Networking.Models.Payment.UpdatePaymentMethod.PaymentTransactionDirectDebitRequest), typeof(CancellationToken) })(Client, arguments);
+            }
+
+            /// <inheritdoc />
+            Task<global::App.Claims.PaymentResponse> global::Bravavel.Mobile.MyBravavel.Core.Networking.Interfaces.IPaymentApi.PostPaymentTransactionDirectDebitAsync(global::Bravavel.Mobile.MyBravavel.Core.Networking.Models.Payment.UpdatePaymentMethod.PaymentTransactionDirectDebitRequest request, CancellationToken token)
+            {
+                // The explicit implementation mirrors the public one.
+                var arguments = new object[] { request, token };
+                return (Task<global::App.Claims.PaymentResponse>)requestBuilder.BuildRestResultFuncForMethod("PostPaymentTransactionDirectDebitAsync", new Type[] { typeof(global::Bravavel.Mobile.MyBravavel.Core.Networking.Models.Payment.UpdatePaymentMethod.PaymentTransactionDirectDebitRequest), typeof(CancellationToken) })(Client, arguments);
+            }
+
+            /// <inheritdoc />
+            public Task<global::App.Claims.PaymentStatusResponse> PostPaymentTransactionAsync(global::Bravavel.Mobile.MyBravavel.Core.Networking.Models.Payment.MakeAPayment.PaymentTransactionOneOffRequest request, CancellationToken token)
+            {
+                // A PaymentTransactionOneOffRequest body is sent.
+                var arguments = new object[] { request, token };
+                // The result is PaymentStatusResponse.
+                return (Task<global::App.Claims.PaymentStatusResponse>)requestBuilder.BuildRestResultFuncForMethod("PostPaymentTransactionAsync", new Type[] { typeof(global::Bravavel.Mobile.MyBravavel.Core.Networking.Models.Payment.MakeAPayment.PaymentTransactionOneOffRequest), typeof(CancellationToken) })(Client, arguments);
+            }
+
+            /// <inheritdoc />
+            Task<global::App.Claims.PaymentStatusResponse> global::Bravavel.Mobile.MyBravavel.Core.Networking.Interfaces.IPaymentApi.PostPaymentTransactionAsync(global::Bravavel.Mobile.MyBravavel.Core.Networking.Models.Payment.MakeAPayment.PaymentTransactionOneOffRequest request, CancellationToken token)
+            {
+                // The explicit implementation mirrors the public one.
+                var arguments = new object[] { request, token };
+                return (Task<global::App.Claims.PaymentStatusResponse>)requestBuilder.BuildRestResultFuncForMethod("PostPaymentTransactionAsync", new Type[] { typeof(global::Bravavel.Mobile.MyBravavel.Core.Networking.Models.Payment.MakeAPayment.PaymentTransactionOneOffRequest), typeof(CancellationToken) })(Client, arguments);
+            }
+
+            /// <inheritdoc />
+            public Task<global::App.Claims.CreditCard> CreateUserPaymentMethodCreditCardAsync(long cogId, long? creditCardNumber, string expiryMonth, string expiryYear, CancellationToken token)
+            {
+                // cogId fills the path and the other values go in the query.
+                var arguments = new object[] { cogId, creditCardNumber, expiryMonth, expiryYear, token };
+                // The result is CreditCard.
+                return (Task<global::App.Claims.CreditCard>)requestBuilder.BuildRestResultFuncForMethod("CreateUserPaymentMethodCreditCardAsync", new Type[] { typeof(long), typeof(long?), typeof(string), typeof(string), typeof(CancellationToken) })(Client, arguments);
+            }
+
+            /// <inheritdoc />
+            Task<global::App.Claims.CreditCard> global::Bravavel.Mobile.MyBravavel.Core.Networking.Interfaces.IPaymentApi.CreateUserPaymentMethodCreditCardAsync(long cogId, long? creditCardNumber, string expiryMonth, string expiryYear, CancellationToken token)
+            {
+                // The explicit implementation mirrors the public one.
+                var arguments = new object[] { cogId, creditCardNumber, expiryMonth, expiryYear, token };
+                return (Task<global::App.Claims.CreditCard>)requestBuilder.BuildRestResultFuncForMethod("CreateUserPaymentMethodCreditCardAsync", new Type[] { typeof(long), typeof(long?), typeof(string), typeof(string), typeof(CancellationToken) })(Client, arguments);
+            }
+
+            /// <inheritdoc />
+            public Task<global::App.Claims.DatePickerState> PostPaymentInformationWithDigitalOnboardingAsync(global::Bravavel.Mobile.MyBravavel.Core.Networking.Models.Payment.PaymentWithDigitalOnboardingRequest request, CancellationToken token)
+            {
+                // A PaymentWithDigitalOnboardingRequest body is sent.
+                var arguments = new object[] { request, token };
+                // The result is DatePickerState.
+                return (Task<global::App.Claims.DatePickerState>)requestBuilder.BuildRestResultFuncForMethod("PostPaymentInformationWithDigitalOnboardingAsync", new Type[] { typeof(global::Bravavel.Mobile.MyBravavel.Core.Networking.Models.Payment.PaymentWithDigitalOnboardingRequest), typeof(CancellationToken) })(Client, arguments);
+            }
+
+            /// <inheritdoc />
+            Task<global::App.Claims.DatePickerState> global::Bravavel.Mobile.MyBravavel.Core.Networking.Interfaces.IPaymentApi.PostPaymentInformationWithDigitalOnboardingAsync(global::Bravavel.Mobile.MyBravavel.Core.Networking.Models.Payment.PaymentWithDigitalOnboardingRequest request, CancellationToken token)
+            {
+                // The explicit implementation mirrors the public one.
+                var arguments = new object[] { request, token };
+                return (Task<global::App.Claims.DatePickerState>)requestBuilder.BuildRestResultFuncForMethod("PostPaymentInformationWithDigitalOnboardingAsync", new Type[] { typeof(global::Bravavel.Mobile.MyBravavel.Core.Networking.Models.Payment.PaymentWithDigitalOnboardingRequest), typeof(CancellationToken) })(Client, arguments);
+            }
         }
     }
 }

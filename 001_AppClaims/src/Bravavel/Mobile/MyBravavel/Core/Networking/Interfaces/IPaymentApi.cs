@@ -2,6 +2,9 @@ using System.Threading;
 using System.Threading.Tasks;
 using App.Claims;
 using Bravavel.Mobile.MyBravavel.Core.Networking.Models.Payment;
+using Bravavel.Mobile.MyBravavel.Core.Networking.Models.Payment.MakeAPayment;
+using Bravavel.Mobile.MyBravavel.Core.Networking.Models.Payment.UpdatePaymentMethod;
+using Bravavel.Mobile.MyBravavel.Core.Networking.Models.Payment.UpdatePaymentMethodFrequency;
 using Refit;
 
 namespace Bravavel.Mobile.MyBravavel.Core.Networking.Interfaces
@@ -67,5 +70,23 @@ namespace Bravavel.Mobile.MyBravavel.Core.Networking.Interfaces
 
         [Post("/api/payment/AddNewCreditCard")]
         Task<CreditCard> AddNewCreditCardAsync([Body] PaymentIdentity request, CancellationToken token);
+
+        [Post("/api/payment/CatchUpPaymentCalculator")]
+        Task<CatchUpBalance> PostCatchUpPaymentCalculatorAsync([Body] PaymentTransactionRequest request, CancellationToken token = default);
+
+        [Post("/api/payment/PaymentTransactionDirectDebit")]
+        Task<PaymentResponse> PostPaymentTransactionDirectDebitAsync([Body] PaymentTransactionDirectDebitRequest request, CancellationToken token = default);
+
+        [Post("/api/payment/PaymentTransaction")]
+        Task<PaymentStatusResponse> PostPaymentTransactionAsync([Body] PaymentTransactionOneOffRequest request, CancellationToken token = default);
+
+        /// <summary>
+        /// cogId fills the path; the card number and expiry go in the query.
+        /// </summary>
+        [Post("/api/payment/{cogId}/CreditCard")]
+        Task<CreditCard> CreateUserPaymentMethodCreditCardAsync(long cogId, long? creditCardNumber, string expiryMonth, string expiryYear, CancellationToken token = default);
+
+        [Post("/api/payment/PaymentInformationWithDigitalOnboarding")]
+        Task<DatePickerState> PostPaymentInformationWithDigitalOnboardingAsync([Body] PaymentWithDigitalOnboardingRequest request, CancellationToken token = default);
     }
 }

@@ -21,6 +21,8 @@ namespace Bravavel.Mobile.MyBravavel.Core.Networking.Models.Payment
         [EnumMember(Value = "Semiannually")]
         Semiannually,
         [EnumMember(Value = "Annually")]
-        Annually
+        Annually,
+        [EnumMember(Value = "Individual")]
+        Individual
     }
 }
