@@ -213,6 +213,7 @@ namespace App.Claims
 
             // Camera moves to the practice after navigation is requested, on both branches.
             CameraLocation = practice.Location;
+            PickedPractice = practice;
         }
 
         private void StartSearchAsync(bool isRecenter = false)

@@ -767,22 +767,8 @@ public sealed partial class FindProviderViewModel : ConnectivityViewModel, ISear
                     nameof(this.SearchTerm)))
             {
                 // The lookup runs on a background task without being awaited. Replies can arrive
-                // out of order, and the last one to finish wins. Results is modified from that
-                // background thread.
-                Task.Run(async () =>
-                {
-                    var searchResult = await this.lazyNavigation.Value
-                        .GetSearchResult(value);
-
-                    this.Results.Clear();
-                    // A null search result clears the suggestions rather than keeping the old
-                    // ones.
-                    foreach (SuburbInfo item in searchResult?.Results ??
-                        Enumerable.Empty<SuburbInfo>())
-                    {
-                        this.Results.Add(item);
-                    }
-                });
+                // out of order, and the last one to finish wins.
+                Task.Run(new ProviderSearchContext { viewModel = this, searchText = value }.RunAsync);
             }
         }
     }

@@ -85,7 +85,7 @@ namespace App.Claims
         {
             using var scope = ContainerBootstrap.Container.BeginLifetimeScope();
             var snackbarFactory = scope.Resolve<IUserFeedbackService>();
-            var closeString = GetString(UserDialogs.Localisation.Resources.Ok);
+            var closeString = GetString(Resource.String.Ok);
             snackbarFactory.DismissSnackBar(closeString);
         }
 
@@ -342,7 +342,7 @@ namespace App.Claims
             this.IsRefreshPending = false;
             MainThread.BeginInvokeOnMainThread(() =>
             {
-                ViewModel.ShowDetailedViewCommand.Execute(ViewModel.PickedPractice.PracticeId);
+                ViewModel.ShowDetailedViewCommand.Execute(practice.PracticeId);
             });
         }
 

@@ -50,7 +50,7 @@ namespace App.Claims
         public override HomeScreenItem HomeScreenItem { get; } = new HomeScreenItem(HomeScreenItemType.Standard)
         {
             Title = AppResources.MainMenuProviderTitle,
-            Icon = HomeScreenIcon.ProviderSite,
+            Icon = ScreenKind.Providers,
             OrderSequence = HomeScreenOrder.ProviderSite,
         };
 

@@ -410,7 +410,7 @@ namespace App.Claims
 
                     SyncSearchResultsToFlow(SearchResults);
                 }
-                else if (status != OperationResult.ResultStatus.None)
+                else if (status != OperationResult.ResultStatus.Success)
                 {
                     await userFeedbackService.Value.DismissWaitAsync();
                     await AsyncDialogExtensions.ShowGenericErrorAsync(userFeedbackService, status == OperationResult.ResultStatus.Incomplete);
@@ -418,7 +418,7 @@ namespace App.Claims
             }
 
             // A search that reports None logs no outcome event.
-            if (status != OperationResult.ResultStatus.None)
+            if (status != OperationResult.ResultStatus.Success)
             {
                 LogSearchOutcome(SearchMode, error);
             }

@@ -482,7 +482,7 @@ namespace App.Claims
 
             // Analytics uses SearchReferringMode, the mode stored before this search, not the mode
             // just searched.
-            if (status != OperationResult.ResultStatus.Cancelled)
+            if (status != OperationResult.ResultStatus.Invalid)
             {
                 this.LogSearchPerformed(this.SearchReferringMode, error);
             }
@@ -517,7 +517,7 @@ namespace App.Claims
         {
             // A cancelled search leaves the current list and dialogs untouched; Pending is treated
             // as success.
-            if (status == OperationResult.ResultStatus.Cancelled)
+            if (status == OperationResult.ResultStatus.Invalid)
             {
                 return;
             }
