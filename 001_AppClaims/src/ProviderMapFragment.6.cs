@@ -174,8 +174,8 @@ namespace App.Claims
 
                 // The cluster item is matched by exact coordinate equality with the practice
                 // location. It is null when no item has the same coordinates.
-                var clusterItem = this.clusterManager?.Algorithm?.Items?.Cast<ProviderClusterItem>().FirstOrDefault(x => x.Position.Latitude == item?.Location?.Lat
-                                                                            && x.Position.Longitude == item?.Location?.Lon);
+                var clusterItem = this.clusterManager?.Algorithm?.Items?.Cast<ProviderClusterItem>().FirstOrDefault(x => x.Position.Latitude == item?.Location?.Latitude
+                                                                            && x.Position.Longitude == item?.Location?.Longitude);
                 if (this.ViewModel.IsPraciceDetailedViewNotNull() == true)
                 {
                     SetPendingItem(clusterItem);
