@@ -385,6 +385,7 @@ namespace App.Claims
             var values = Enum.GetValues(typeof(PaymentFrequencyType)).Cast<PaymentFrequencyType>().ToList();
             values.Remove(PaymentFrequencyType.Unknown);
             values.Remove(PaymentFrequencyType.Weekly);
+            values.Remove(PaymentFrequencyType.Individual);
             return values.ToArray();
         }
     }
