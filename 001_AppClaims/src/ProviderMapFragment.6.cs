@@ -85,7 +85,7 @@ namespace App.Claims
         {
             using var scope = ContainerBootstrap.Container.BeginLifetimeScope();
             var snackbarFactory = scope.Resolve<IUserFeedbackService>();
-            var closeString = GetString(UserDialogs.Localisation.Resources.Ok);
+            var closeString = GetString(Resource.String.Ok);
             snackbarFactory.DismissSnackBar(closeString);
         }
 
@@ -174,8 +174,8 @@ namespace App.Claims
 
                 // The cluster item is matched by exact coordinate equality with the practice
                 // location. It is null when no item has the same coordinates.
-                var clusterItem = this.clusterManager?.Algorithm?.Items?.Cast<ProviderClusterItem>().FirstOrDefault(x => x.Position.Latitude == item?.Location?.Lat
-                                                                            && x.Position.Longitude == item?.Location?.Lon);
+                var clusterItem = this.clusterManager?.Algorithm?.Items?.Cast<ProviderClusterItem>().FirstOrDefault(x => x.Position.Latitude == item?.Location?.Latitude
+                                                                            && x.Position.Longitude == item?.Location?.Longitude);
                 if (this.ViewModel.IsPraciceDetailedViewNotNull() == true)
                 {
                     SetPendingItem(clusterItem);
@@ -342,7 +342,7 @@ namespace App.Claims
             this.IsRefreshPending = false;
             MainThread.BeginInvokeOnMainThread(() =>
             {
-                ViewModel.ShowDetailedViewCommand.Execute(ViewModel.PickedPractice.PracticeId);
+                ViewModel.ShowDetailedViewCommand.Execute(practice.PracticeId);
             });
         }
 
