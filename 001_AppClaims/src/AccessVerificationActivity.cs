@@ -81,7 +81,7 @@ namespace App.Claims
                 string returnUrl = savedInstanceState.GetString(ResourceStrings.GetString(30393));
                 // On restore the return address may be absent; returnUri then stays null and
                 // IsReturnUrl never matches.
-                if (!ArrayUtil.qpnoiwyxjjjf<char>(returnUrl))
+                if (!ArrayUtil.IsNullOrEmpty<char>(returnUrl))
                 {
                     returnUri = new System.Uri(returnUrl);
                 }

@@ -184,6 +184,13 @@ namespace App.Claims
             return IsUnknown ? $"{AppResources.AddressBouncebackActionLabelPrefix} {typeLabel} {AppResources.AddressBouncebackActionLabelSuffix}" : string.Empty;
         }
 
+        public string GetTypeLabel(Availability2 type, bool hasOnlineAuthority, bool isEditable) => GetAddressHeader(type, false);
+
+        /// <summary>
+        /// A membership-level address can be changed only with online authority.
+        /// </summary>
+        public bool IsValidAddress(bool hasOnlineAuthority) => hasOnlineAuthority || !IsMembershipLevel;
+
         public override bool Equals(object obj) => Equals(obj as Address3);
 
         /// <summary>

@@ -303,7 +303,7 @@ namespace App.Claims
             paint.TextSize = textSize;
 
             var height = 0;
-            using (var layout = new StaticLayout(content, paint, width, Layout.Alignment.AlignNormal, 0f, 0f, true))
+            using (var layout = new StaticLayout(content, paint, width, Android.Text.Layout.Alignment.AlignNormal, 0f, 0f, true))
             {
                 height = layout.Height;
             }

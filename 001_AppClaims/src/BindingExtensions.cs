@@ -49,7 +49,7 @@ namespace App.Claims
             => @this.SetBinding(getter, mode, dataContext, previousDataContext);
 
         public static Binding<TGetter, TSetter> CreateBinding<TGetter, TSetter>(this object @this, Expression<Func<TGetter>> getter, Expression<Func<TSetter>> setter, ListStyle mode)
-            => @this.SetBinding(getter, setter, mode);
+            => BindingExtensions.SetBinding(@this, getter, setter, mode);
 
         /// <summary>
         /// The Register OneWay Binding.

@@ -96,7 +96,7 @@ namespace App.Claims
 
             // CountrySpinnerTextLayoutCreated renders the closed spinner and
             // CountrySpinnerCountryLayoutCreated renders each dropdown row with its flag.
-            var adapter = BindingFactory.CreateAdapter<CountryDialCode>(CountryCatalog.CountryPhoneList, CountrySpinnerTextLayoutCreated, CountrySpinnerCountryLayoutCreated);
+            var adapter = BindingFactory.CreateAdapter<CountryDialCode>(CountryPhoneData.CountryPhoneList, CountrySpinnerTextLayoutCreated, CountrySpinnerCountryLayoutCreated);
             this.countrySpinner.Adapter = (ISpinnerAdapter)adapter;
         }
 
@@ -252,7 +252,7 @@ namespace App.Claims
             if (savedInstanceState == null && this.Activity is AppCompatActivity activity)
             {
                 var param = this.page.Value.GetAndRemoveParameter(activity.Intent);
-                if (param is ContactNavigationState<PhoneDetails> args)
+                if (param is ContactSelection<PhoneNumber2> args)
                 {
                     this.ViewModel.InitData(args);
                 }
@@ -260,7 +260,7 @@ namespace App.Claims
             else
             {
                 // A missing key falls back to position 0, the first country in
-                // CountryCatalog.CountryPhoneList.
+                // CountryPhoneData.CountryPhoneList.
                 var spinnerPosition = savedInstanceState?.GetInt(SettingsPhoneCountry, 0) ?? 0;
                 var phoneNumber = savedInstanceState?.GetString(SettingsPhonePhoneNumber);
 
@@ -333,10 +333,10 @@ namespace App.Claims
 
         private void OnCountryIsdCodeChanged()
         {
-            var selectedCountryPhoneInfo = CountryCatalog.CountryPhoneList.FirstOrDefault(x => x.PhoneCode == this.ViewModel.CountryIsdCode);
+            var selectedCountryPhoneInfo = CountryPhoneData.CountryPhoneList.FirstOrDefault(x => x.PhoneCode == this.ViewModel.CountryIsdCode);
             // A code not found in the catalog, including null, selects position 0 instead of
             // leaving the previous selection.
-            var spinnerPosition = selectedCountryPhoneInfo != null ? CountryCatalog.CountryPhoneList.IndexOf(selectedCountryPhoneInfo) : 0;
+            var spinnerPosition = selectedCountryPhoneInfo != null ? CountryPhoneData.CountryPhoneList.IndexOf(selectedCountryPhoneInfo) : 0;
             this.countrySpinner.SetSelection(spinnerPosition);
         }
 
@@ -344,7 +344,7 @@ namespace App.Claims
         {
             // SelectedItemPosition indexes CountryPhoneList directly. This holds only while the
             // adapter is built from that same list in the same order.
-            var item = CountryCatalog.CountryPhoneList[this.countrySpinner.SelectedItemPosition];
+            var item = CountryPhoneData.CountryPhoneList[this.countrySpinner.SelectedItemPosition];
             this.ViewModel.CountryIsdCode = item.PhoneCode;
             this.ViewModel.CountryCode = item.RegionCode;
         }

@@ -328,7 +328,7 @@ namespace App.Claims
         {
             textPaint.TextSize = textSize;
             using (var sizingLayout = StaticLayout.Builder.Obtain(text, 0, text.Length, textPaint, widthSize)
-                 .SetAlignment(Layout.Alignment.AlignNormal)
+                 .SetAlignment(Android.Text.Layout.Alignment.AlignNormal)
                  .SetBreakStrategy(BreakStrategy.Balanced)
                  .SetIncludePad(true)
                  .SetMaxLines(this.LineLimit)

@@ -237,7 +237,7 @@ namespace App.Claims
                 {
                     Id = GenerateViewId(),
                     Text = Context.GetString(Resource.String.find_provider_clear_cache_message),
-                    TextAlignment = TextAlignment.Center,
+                    TextAlignment = Android.Views.TextAlignment.Center,
                 };
 
                 // Deferred until the view is attached so children are added on the UI thread after

@@ -239,8 +239,7 @@ namespace App.Claims
                 {
                     Id = View.GenerateViewId(),
                     Background = Context.GetDrawable(
-                        Resource.Color
-                            .transparent_black)
+                        Resource.Color.transparent_black)
                 };
 
             _loadingSpinner =
@@ -258,10 +257,9 @@ namespace App.Claims
                 {
                     Id = View.GenerateViewId(),
                     Text = Context.GetString(
-                        Resource.String
-                            .something_went_wrong),
+                        Resource.String.something_went_wrong),
                     TextAlignment =
-                        TextAlignment
+                        Android.Views.TextAlignment
                             .Center
                 };
 

@@ -181,12 +181,12 @@ namespace App.Claims
             if (!istyleLarge)
             {
                 titleView.SetTextAppearance(Resource.Style.SacShareAndSettingsTitleLarge);
-                titleView.TextAlignment = TextAlignment.TextStart;
+                titleView.TextAlignment = Android.Views.TextAlignment.TextStart;
                 return;
             }
 
             titleView.SetTextAppearance(Resource.Style.SacShareAndSettingsTitle);
-            titleView.TextAlignment = TextAlignment.Center;
+            titleView.TextAlignment = Android.Views.TextAlignment.Center;
         }
 
         private void OnViewModelPropertyChanged(object sender, PropertyChangedEventArgs e)

@@ -27,7 +27,7 @@ namespace App.Claims
         {
             var tv = new TextView(context)
             {
-                TextAlignment = TextAlignment.Center,
+                TextAlignment = Android.Views.TextAlignment.Center,
                 Gravity = GravityFlags.CenterVertical,
                 Text = context.GetString(Resource.String.health_path_exercise_no_exercise)
             };

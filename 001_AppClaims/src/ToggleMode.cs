@@ -7,5 +7,6 @@ namespace App.Claims
     {
         Off,
         On,
+        Left = On,
     }
 }

@@ -10,10 +10,6 @@ namespace App.Claims
     /// </summary>
     public static class ViewClickExtensions
     {
-        public static void SetCommand(this View view, ICommand command) => BindingFactory.SetCommand(view, command);
-
-        public static void SetCommand(this View view, string eventName, ICommand command) => BindingFactory.SetCommand(view, eventName, command);
-
         public static void SubscribeClick(this View view, string analyticsName, ICommand command) => view.SubscribeClick<object>(analyticsName, command, null);
 
         public static void SubscribeClick<T>(this View view, string analyticsName, ICommand command, T parameter)

@@ -8,5 +8,8 @@ namespace App.Claims
         Compact,
         Regular,
         Spacious,
+        Normal = Compact,
+        Floating = Regular,
+        Docked = Spacious,
     }
 }
