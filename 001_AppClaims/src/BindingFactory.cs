@@ -71,7 +71,11 @@ namespace App.Claims
 
         public static void BindEventToCommand(View view, string eventName, ICommand command) => SetCommand(view, eventName, command);
 
-        public static void BindCommandForContentDescription(View view, string eventName, ICommand command) => SetCommand(view, eventName, command);
+        public static void BindCommandForContentDescription(View view, string contentDescription, ICommand command)
+        {
+            view.ContentDescription = contentDescription;
+            SetCommand(view, command);
+        }
 
         public static void BindEventToAction<T>(View view, string eventName, ICommand command, T parameter) => SetCommand(view, eventName, command, parameter);
 

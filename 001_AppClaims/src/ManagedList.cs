@@ -50,6 +50,8 @@ namespace App.Claims
 
         public Func<int, TItem, View, View> Regeneration { get; set; }
 
+        public Action<TItem> ItemSelected { get; set; }
+
         public override int Count => this.collection?.Count ?? 0;
 
         public override TItem this[int position] => this.collection[position];

@@ -64,7 +64,7 @@ namespace App.Claims
 
             // Starting SettingsActivity keeps the flag set, so the cover still appears when moving
             // to that screen.
-            var screen = intent?.Component?.ClassName?.Contains(nameof(SettingsActivity));
+            var screen = intent?.Component?.ClassName?.Contains("SettingsActivity");
             if (screen.GetValueOrDefault())
             {
                 return;

@@ -392,6 +392,10 @@ namespace App.Claims
 
         public const string DigitalCardMultiCardHintSeen = "DigitalCardMultiCardHintSeen";
 
+        public const string NextDismissalDateForADigitalCardCampaign = "NextDismissalDateForADigitalCardCampaign";
+
+        public const string IsInstallDigitalCardCampaignDismissed = "IsInstallDigitalCardCampaignDismissed";
+
         /// <summary>
         /// Key for storing time of check to show app rating.
         /// </summary>

@@ -29,7 +29,7 @@ namespace App.Claims
         public override void OnReceive(Context context, Intent intent)
         {
             // A missing count also reads as 0.
-            var unreadMessages = intent.GetIntExtra(nameof(IndexedMessage.Message), 0);
+            var unreadMessages = intent.GetIntExtra("Message", 0);
 
             // A count of zero sends a plain PayloadMessage; any other count, including negative,
             // goes out as an IndexedMessage carrying the number.

@@ -12,7 +12,7 @@ namespace App.Claims
     /// Form model base class that offers some helpers to track, flag and indicate UI errors for submitted fields.
     /// </summary>
     /// <typeparam name="TForm">The form type.</typeparam>
-    public abstract class ValidatableModel<TForm> : ViewModelBase
+    public abstract class ValidatableModel<TForm> : ViewModelBase, IValidationSource
         where TForm : ValidatableModel<TForm>
     {
         /// <summary>

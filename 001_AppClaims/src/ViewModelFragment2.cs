@@ -98,7 +98,7 @@ namespace App.Claims
         public override void OnResume()
         {
             base.OnResume();
-            if (this.ViewModel is ValidatableModel<TViewModel> model)
+            if (this.ViewModel is IValidationSource model)
             {
                 model.ValidationChanged += this.OnFieldValidated;
             }
@@ -106,7 +106,7 @@ namespace App.Claims
 
         public override void OnPause()
         {
-            if (this.ViewModel is ValidatableModel<TViewModel> model)
+            if (this.ViewModel is IValidationSource model)
             {
                 model.ValidationChanged -= this.OnFieldValidated;
             }

@@ -8,5 +8,6 @@ namespace Bravavel.Mobile.MyBravavel.Core.ViewModels
         Mobile,
         Home,
         Any,
+        Work,
     }
 }

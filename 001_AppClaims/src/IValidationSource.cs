@@ -1,0 +1,9 @@
+using System;
+
+namespace App.Claims
+{
+    public interface IValidationSource
+    {
+        event EventHandler<PromptEventArgs>? ValidationChanged;
+    }
+}
