@@ -65,6 +65,8 @@ namespace App.Claims
 
         public BackgroundSide uxnlcowqtvep => Side;
 
+        public bool pdyxstwhqiiz() => AnchorView == null;
+
         public void Dispose()
         {
             TipView = null;

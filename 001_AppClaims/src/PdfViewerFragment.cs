@@ -289,7 +289,7 @@ namespace App.Claims
                 // runs.
                 _ = Task.Run(this.PrepareDataForPager, this._cancelStream.Token); // run only when cancellation is not requested
             }
-            catch (Android.OS.OperationCanceledException)
+            catch (System.OperationCanceledException)
             {
                 return;
             }

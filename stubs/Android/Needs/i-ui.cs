@@ -34,10 +34,3 @@ namespace Android.Graphics.Pdf
         }
     }
 }
-
-namespace Android.OS
-{
-    public partial class OperationCanceledException : Java.Lang.RuntimeException
-    {
-    }
-}
