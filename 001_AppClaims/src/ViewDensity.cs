@@ -8,8 +8,8 @@ namespace App.Claims
         Compact,
         Regular,
         Spacious,
-        Normal = Compact,
+        Docked = Compact,
         Floating = Regular,
-        Docked = Spacious,
+        Normal = Spacious,
     }
 }
