@@ -141,10 +141,11 @@ namespace App.Claims
 			public const int text_alert_red = 2131100917;
 			public const int text_chat_sentence_light = 2131100918;
 			public const int text_primary = 2131100919;
-			public const int vivid_sky_blue = 2131100920;
-			public const int vivid_sky_blue_light = 2131100921;
-			public const int warning_900 = 2131100922;
-			public const int white = 2131100923;
+			public const int transparent_black = 2131100920;
+			public const int vivid_sky_blue = 2131100921;
+			public const int vivid_sky_blue_light = 2131100922;
+			public const int warning_900 = 2131100923;
+			public const int white = 2131100924;
 		}
 		public partial class Dimension
 		{
@@ -3244,33 +3245,34 @@ namespace App.Claims
 			public const int settings = 2131954103;
 			public const int settingsActionBarBackButtonDescription = 2131954104;
 			public const int settings_change_pin = 2131954105;
-			public const int storage = 2131954106;
-			public const int storage_permission_title = 2131954107;
-			public const int submit_claim_review_claim = 2131954108;
-			public const int submit_claims_body_part = 2131954109;
-			public const int submit_claims_prescriber_label = 2131954110;
-			public const int submit_claims_provider_address_label = 2131954111;
-			public const int submit_claims_your_medicare_benefit_payable = 2131954112;
-			public const int submit_treatment_is_for = 2131954113;
-			public const int tag_membersFirst = 2131954114;
-			public const int tag_membersFirstPlatinum = 2131954115;
-			public const int tag_membersFirstUltimate = 2131954116;
-			public const int toolbar_back_button = 2131954117;
-			public const int treatment_claims_accident_cml = 2131954118;
-			public const int treatment_claims_accident_ctp = 2131954119;
-			public const int treatment_claims_accident_mdn = 2131954120;
-			public const int treatment_claims_accident_pbl = 2131954121;
-			public const int treatment_claims_accident_prl = 2131954122;
-			public const int treatment_claims_accident_wkc = 2131954123;
-			public const int une_contact_us = 2131954124;
-			public const int une_single_sign_on_title = 2131954125;
-			public const int une_single_sign_on_view_policies = 2131954126;
-			public const int update_now = 2131954127;
-			public const int update_prompt_message = 2131954128;
-			public const int view_authority_to_act_howto = 2131954129;
-			public const int view_authority_to_act_howto_hyphen_sameText = 2131954130;
-			public const int wifi = 2131954131;
-			public const int yes = 2131954132;
+			public const int something_went_wrong = 2131954106;
+			public const int storage = 2131954107;
+			public const int storage_permission_title = 2131954108;
+			public const int submit_claim_review_claim = 2131954109;
+			public const int submit_claims_body_part = 2131954110;
+			public const int submit_claims_prescriber_label = 2131954111;
+			public const int submit_claims_provider_address_label = 2131954112;
+			public const int submit_claims_your_medicare_benefit_payable = 2131954113;
+			public const int submit_treatment_is_for = 2131954114;
+			public const int tag_membersFirst = 2131954115;
+			public const int tag_membersFirstPlatinum = 2131954116;
+			public const int tag_membersFirstUltimate = 2131954117;
+			public const int toolbar_back_button = 2131954118;
+			public const int treatment_claims_accident_cml = 2131954119;
+			public const int treatment_claims_accident_ctp = 2131954120;
+			public const int treatment_claims_accident_mdn = 2131954121;
+			public const int treatment_claims_accident_pbl = 2131954122;
+			public const int treatment_claims_accident_prl = 2131954123;
+			public const int treatment_claims_accident_wkc = 2131954124;
+			public const int une_contact_us = 2131954125;
+			public const int une_single_sign_on_title = 2131954126;
+			public const int une_single_sign_on_view_policies = 2131954127;
+			public const int update_now = 2131954128;
+			public const int update_prompt_message = 2131954129;
+			public const int view_authority_to_act_howto = 2131954130;
+			public const int view_authority_to_act_howto_hyphen_sameText = 2131954131;
+			public const int wifi = 2131954132;
+			public const int yes = 2131954133;
 		}
 		public partial class Style
 		{
@@ -3342,7 +3344,7 @@ namespace AppLinkingResources
 	{
 		public partial class Color
 		{
-			public const int white = 2131100923;
+			public const int white = 2131100924;
 		}
 		public partial class String
 		{

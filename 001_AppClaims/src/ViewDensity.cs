@@ -8,5 +8,8 @@ namespace App.Claims
         Compact,
         Regular,
         Spacious,
+        Docked = Compact,
+        Floating = Regular,
+        Normal = Spacious,
     }
 }
