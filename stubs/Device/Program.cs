@@ -35,6 +35,9 @@ namespace Device
 
             Directory.CreateDirectory(data);
             Application.DataDirectory = data;
+            // The app's personal folders (.NET's $HOME and $HOME/Documents) lie in its data folder, as on Android.
+            System.Environment.SetEnvironmentVariable("HOME", data);
+            Directory.CreateDirectory(Path.Combine(data, "Documents"));
             if (Application.ServerUrl != null) PointAppAt(Application.ServerUrl.TrimEnd('/'), data);
 
             var root = FindRoot();
