@@ -24,7 +24,8 @@ namespace Device
     {
         private static readonly XNamespace AndroidNs = "http://schemas.android.com/apk/res/android";
 
-        public static int Main(string[] args)
+        // Loads the app as the host does and starts its launcher activity; the tests start it the same way.
+        internal static Looper Start(string[] args)
         {
             var data = Path.Combine(Directory.GetCurrentDirectory(), ".device", "data");
             for (int i = 0; i < args.Length - 1; i++)
@@ -75,6 +76,12 @@ namespace Device
             if (startError != null) Crash(startError);
             WaitIdle(TimeSpan.FromSeconds(20));
 
+            return looper;
+        }
+
+        public static int Main(string[] args)
+        {
+            var looper = Start(args);
             string line;
             while ((line = Console.In.ReadLine()) != null)
             {

@@ -113,7 +113,7 @@ namespace Android.Content.Res
         public static string LayoutFile(int layoutId)
         {
             var name = NameOf(layoutId);
-            return name == null ? null : Path.Combine(ResourceFolder ?? string.Empty, "layout", name + ".xml");
+            return name == null ? null : Path.Combine(ResourceFolder ?? string.Empty, "layout", name.ToLowerInvariant() + ".xml");
         }
 
         public static XElement Value(int id) => Names.TryGetValue(id, out var n) && Values.TryGetValue(n, out var e) ? e : null;
