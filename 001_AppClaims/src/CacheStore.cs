@@ -37,6 +37,9 @@ namespace App.Claims
             CacheKeyConstants.CommonwealthPolicyHolderInformation,
             CacheKeyConstants.AustraliaAchProviderDetails,
             CacheKeyConstants.SearchProvider,
+            // The account's memberships come before any member is chosen, so they are not kept per member.
+            StorageKeys.CachedMemberships,
+            StorageKeys.LongRunCachedMemberships,
         };
 
         public CacheStore(

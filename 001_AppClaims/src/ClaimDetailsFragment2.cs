@@ -23,7 +23,7 @@ namespace App.Claims
     /// </summary>
     public class ClaimDetailsFragment2 : FormStepFragment<ClaimDetailsViewModel>
     {
-        private static readonly CultureInfo cultureInfo = CultureInfo.GetCultureInfo(StringTable3.Lookup(3608));
+        private static readonly CultureInfo cultureInfo = CultureInfo.CurrentCulture;
 
         private readonly Lazy<IDateFormatter> dateFormatter = new Lazy<IDateFormatter>(() => ContainerBootstrap.Container.Resolve<IDateFormatter>());
 

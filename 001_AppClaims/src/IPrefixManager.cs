@@ -93,7 +93,8 @@ namespace App.Claims
 
         public const string AesKeyKey = "app.aesKeyKey";
 
-        public const string BefRefreshTokenCookie = "app.befRefreshTokenCookie";
+        /// <summary>The stored token details of the signed-in user (see <see cref="CoreConstants.MemoryKeys.BffApiResult"/>).</summary>
+        public static readonly string BefRefreshTokenCookie = CoreConstants.MemoryKeys.BffApiResult;
 
         public const string BffApiRefreshToken = "app.bffApiRefreshToken";
 
@@ -123,7 +124,8 @@ namespace App.Claims
 
         public const string OidClaim = "app.oidClaim";
 
-        public const string PendingPolicy = "app.pendingPolicy";
+        /// <summary>A policy stored for a later switch is stored as the current one; the switch in memory comes when it is read.</summary>
+        public const string PendingPolicy = PolicyManager.CurrentPolicyKey;
 
         public const string PermissionRequested = "app.permissionRequested";
 

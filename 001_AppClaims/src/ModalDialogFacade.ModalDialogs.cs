@@ -87,7 +87,7 @@ namespace App.Claims
 
         public async Task<bool> ShowMessage(string message, string accessibilityMessage, string title, string actionTitle, Action<bool> actionName)
         {
-            var dialog = await CreateMessageDialogAsync(message, title, actionTitle, null, actionName);
+            var dialog = await CreateMessageDialogAsync(message, accessibilityMessage, title, actionTitle, actionName);
             return await ShowDialogAsync(dialog);
         }
 

@@ -227,9 +227,8 @@ namespace App.Claims
                     ChoiceItemLayoutId,
                     (_, _, position, _) =>
                     {
-                        // Dismiss runs before the task is set to true, so the dismiss listener's
-                        // TrySetResult(false) wins and the awaited result is false even after a
-                        // choice.
+                        // The dismiss listener runs later, from a posted message, so the choice's
+                        // TrySetResult(true) below stands.
                         dialog?.Dismiss();
 
                         switch (position)
@@ -459,8 +458,9 @@ namespace App.Claims
         public async Task<bool> ShowConfirmDialogAsync(string message, string title, string confirmButtonText, string cancelButtonText, bool isDelete = false)
         {
             // The neutral text is null, so the list still has three items and position 2 is the
-            // cancel choice; isDelete is not used.
-            var confirmationResponse = await ShowMessage(message, title, confirmButtonText, cancelButtonText, null);
+            // cancel choice; isDelete is not used. Confirmed is the first choice, as the result callback reports it.
+            var confirmationResponse = false;
+            await ShowMessage(message, title, confirmButtonText, cancelButtonText, null, null, result => confirmationResponse = result);
             return confirmationResponse;
         }
 

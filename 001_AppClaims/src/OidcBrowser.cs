@@ -88,8 +88,6 @@ namespace App.Claims
             // callback URL. The screen then reports its own result, and the awaited task is
             // released that way rather than by the token itself.
             this.cts = new CancellationTokenSource(options.Timeout);
-            // The registered callback also runs when the finally block cancels the token, so an
-            // explicit Cancel there would fire it too.
             this.cts.Token.Register(() => this.mainThreadService.Value.BeginInvokeOnMainThread(() =>
             {
                 Context context = Platform.CurrentActivity;
@@ -119,11 +117,11 @@ namespace App.Claims
             }
             finally
             {
-                // Ends the timer once a result exists. Cancel runs only if the timeout has not
-                // already fired.
+                // Ends the timer once a result exists, without running the timeout callback.
+                // Disposed only if the timeout has not already fired.
                 if (!this.cts.IsCancellationRequested)
                 {
-                    this.cts.Cancel();
+                    this.cts.Dispose();
                 }
 
                 this.IsInAuthFlow = false;

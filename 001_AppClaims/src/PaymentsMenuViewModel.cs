@@ -254,7 +254,7 @@ internal sealed class PaymentsMenuViewModel : HomeItemViewModelBase, IHomeViewMo
         {
             this.arrearsAlert = new HomeScreenItem(HomeScreenItemType.Urgent)
             {
-                Id = new Guid(StringTable3.Get(49884)),
+                Id = new Guid(),
                 Title = AppResources.OutstandingBalanceLabel,
                 Description = message,
                 SubText = AppResources.ArrearsCoveredPayNowLabel,

@@ -24,7 +24,7 @@ public abstract class PolicyManager : IPolicyService, IDisposable, ICurrentUserP
     /// <summary>
     /// The key with which to store and retrieve the current policy stored locally.
     /// </summary>
-    private const string CurrentPolicyKey = "mybupa.current.policy";
+    internal const string CurrentPolicyKey = "mybupa.current.policy";
 
     /// <summary>
     /// The key with which to store and retrieve the locally stored policies.

@@ -9,8 +9,8 @@ namespace App.Claims
     /// </summary>
     public static class RecyclerAdapterFactory
     {
-        public static BindingRecyclerAdapter<TItem, ChoiceViewHolder> Create<TItem>(IList<TItem> items, Action<ChoiceViewHolder, TItem, int> bind, int layoutId, Action<int, View, int, View> select)
-            => new BindingRecyclerAdapter<TItem, ChoiceViewHolder>
+        public static BindingRecyclerAdapter<TItem, ItemViewHolder2> Create<TItem>(IList<TItem> items, Action<ChoiceViewHolder, TItem, int> bind, int layoutId, Action<int, View, int, View> select)
+            => new BindingRecyclerAdapter<TItem, ItemViewHolder2>
             {
                 ItemLayoutResource = layoutId,
                 DataSource = items,

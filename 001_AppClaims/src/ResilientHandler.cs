@@ -38,11 +38,11 @@ namespace App.Claims
             // by the factories.
             await initialization;
 
-            var context = new Context { { StringTable3.jvjmajyosmhh(54752), 0 } };
+            var context = new Context { { StringTable3.jvjmajyosmhh(55050), 0 } };
 
             request.Headers.Add(
                 StringTable3.jvjmajyosmhh(53816),
-                context.CorrelationId.ToString(StringTable3.jvjmajyosmhh(53762)));
+                context.CorrelationId.ToString());
 
             // Without any factories there is no policy: the request goes out once, and exceptions
             // are not wrapped with the correlation id.

@@ -342,7 +342,7 @@ namespace App.Claims
             _accessTokenLifeExpiryToleranceSeconds = await _configurationService.Value
                 .GetIntAsync(ConfigurationKeys.AccessTokenEndLifeToleranceSeconds).ConfigureAwait(false);
             _isLoggedIn = await ((IPreferenceStore)_settingsStorageService.Value)
-                .GetBoolAsync(StringTable3.GetString(55859)).ConfigureAwait(false);
+                .GetBoolAsync(StringTable3.GetString(55418)).ConfigureAwait(false);
             _messenger.Value.Register<PlainWrapper>(this, OnSessionCleared);
             _messenger.Value.Register<TokenDetailsMessage>(this, OnTokenDetailsReceived);
         }

@@ -100,8 +100,10 @@ namespace Device
             }
         }
 
-        /// <summary>The visible inputs and submit buttons of the page's forms, by view id.</summary>
-        private static IEnumerable<(string Id, IHtmlFormElement Form, IElement Element)> Views()
+        private static IEnumerable<(string Id, IHtmlFormElement Form, IElement Element)> Views() => Fields(page);
+
+        /// <summary>The visible inputs and submit buttons of a page's forms, by view id.</summary>
+        internal static IEnumerable<(string Id, IHtmlFormElement Form, IElement Element)> Fields(IDocument page)
         {
             foreach (var form in page?.Forms ?? Enumerable.Empty<IHtmlFormElement>())
             {

@@ -1,8 +1,9 @@
 // Stand-in for the Android device: reads the app's manifest, creates its Application and starts the launcher
 // activity on one main thread, follows browser tabs the app opens (Browser.cs), and takes typed commands on stdin:
-// screen, tap ID, type ID TEXT, item LIST-ID N, back, wait, open URI, quit.
+// screen, tap ID, type ID TEXT, item LIST-ID N, back, wait, open URI, start KEY=VALUE ..., quit.
 using System;
 using System.Collections.Generic;
+using DiagnosticListener = System.Diagnostics.DiagnosticListener;
 using System.IO;
 using System.Linq;
 using System.Net;
@@ -23,6 +24,9 @@ namespace Device
     public static class Program
     {
         private static readonly XNamespace AndroidNs = "http://schemas.android.com/apk/res/android";
+
+        /// <summary>The manifest's launcher activity, which <c>start</c> sends its intents to.</summary>
+        private static Type launcher;
 
         // Loads the app as the host does and starts its launcher activity; the tests start it the same way.
         internal static Looper Start(string[] args)
@@ -45,7 +49,10 @@ namespace Device
             var app = Assembly.Load("AppClaims");
             ResourceTable.Load(app, Path.Combine(root, "001_AppClaims", "Resources"));
             var (applicationType, launcherType) = ReadManifest(app, Path.Combine(root, "001_AppClaims", "Properties", "AndroidManifest.xml"));
+            launcher = launcherType;
 
+            if (System.Environment.GetEnvironmentVariable("DEVICE_TRACE") != null) AppDomain.CurrentDomain.FirstChanceException += (s, e) => Console.Error.WriteLine("first-chance: " + e.Exception.GetType().Name + ": " + e.Exception.Message + " @ " + e.Exception.StackTrace?.Split('\n').FirstOrDefault());
+            DiagnosticListener.AllListeners.Subscribe(new HttpWatch());
             var looper = Looper.StartMainThread(Crash);
             ActivityThread.Output = Console.WriteLine;
             ActivityThread.ExternalIntent = OpenExternally;
@@ -81,28 +88,35 @@ namespace Device
 
         public static int Main(string[] args)
         {
-            var looper = Start(args);
+            Start(args);
             string line;
             while ((line = Console.In.ReadLine()) != null)
             {
-                line = line.Trim();
-                if (line.Length == 0 || line.StartsWith("#")) continue;
-                var parts = line.Split(' ', 2, StringSplitOptions.RemoveEmptyEntries);
-                var command = parts[0];
-                var rest = parts.Length > 1 ? parts[1].Trim() : string.Empty;
-                if (command == "quit") return 0;
-                if (command == "wait")
-                {
-                    Console.WriteLine(WaitIdle(TimeSpan.FromSeconds(30)) ? "idle" : "error: still busy after 30 s");
-                    continue;
-                }
-
-                var error = looper.Invoke(() => Run(command, rest));
-                if (error != null) Crash(error);
-                WaitIdle(TimeSpan.FromSeconds(2));
+                if (!Execute(line)) return 0;
             }
 
             return 0;
+        }
+
+        /// <summary>Runs one typed command line; false for quit.</summary>
+        internal static bool Execute(string line)
+        {
+            line = line.Trim();
+            if (line.Length == 0 || line.StartsWith("#")) return true;
+            var parts = line.Split(' ', 2, StringSplitOptions.RemoveEmptyEntries);
+            var command = parts[0];
+            var rest = parts.Length > 1 ? parts[1].Trim() : string.Empty;
+            if (command == "quit") return false;
+            if (command == "wait")
+            {
+                Console.WriteLine(WaitIdle(TimeSpan.FromSeconds(30)) ? "idle" : "error: still busy after 30 s");
+                return true;
+            }
+
+            var error = Looper.MainLooper.Invoke(() => Run(command, rest));
+            if (error != null) Crash(error);
+            WaitIdle(TimeSpan.FromSeconds(2));
+            return true;
         }
 
         // The app reads each configuration key first from its preferences store, then from its defaults:
@@ -120,6 +134,7 @@ namespace Device
         private static void Run(string command, string rest)
         {
             if (Browser.Run(command, rest)) return;
+            if (RunInWebPage(command, rest)) return;
             switch (command)
             {
                 case "screen":
@@ -187,6 +202,28 @@ namespace Device
                 case "back":
                     ActivityThread.Back();
                     break;
+                case "start":
+                {
+                    // As `am start --es KEY VALUE ...`: an intent with string extras to the launcher activity,
+                    // started if none runs, else handed to its OnNewIntent.
+                    var intent = new Intent();
+                    intent.Component = new ComponentName(Application.Context, launcher);
+                    foreach (var pair in rest.Split(' ', StringSplitOptions.RemoveEmptyEntries))
+                    {
+                        var kv = pair.Split('=', 2);
+                        if (kv.Length < 2)
+                        {
+                            Console.WriteLine("error: usage: start KEY=VALUE ...");
+                            return;
+                        }
+
+                        intent.PutExtra(kv[0], kv[1]);
+                    }
+
+                    ActivityThread.Deliver(intent);
+                    break;
+                }
+
                 case "open":
                     if (Android.Net.Uri.Parse(rest) is var uri && uri?.Scheme == null)
                     {
@@ -197,12 +234,34 @@ namespace Device
                     ActivityThread.Deliver(new Intent(Intent.ActionView, uri).AddCategory(Intent.CategoryBrowsable));
                     break;
                 default:
-                    Console.WriteLine("error: unknown command '" + command + "' (screen, tap ID, type ID TEXT, item LIST-ID N, back, wait, open URI, quit)");
+                    Console.WriteLine("error: unknown command '" + command + "' (screen, tap ID, type ID TEXT, item LIST-ID N, back, wait, open URI, start KEY=VALUE ..., quit)");
                     break;
             }
         }
 
-        /// <summary>Waits until the main thread, the thread pool and the browser are quiet for half a second.</summary>
+        /// <summary>The app's HTTP requests in flight, counted from System.Net.Http's diagnostic events.</summary>
+        private static int requestsInFlight;
+
+        private sealed class HttpWatch : IObserver<DiagnosticListener>, IObserver<KeyValuePair<string, object>>
+        {
+            public void OnNext(DiagnosticListener listener)
+            {
+                if (listener.Name == "HttpHandlerDiagnosticListener") listener.Subscribe(this, (name, request, context) => true);
+            }
+
+            public void OnNext(KeyValuePair<string, object> e)
+            {
+                if (e.Key == "System.Net.Http.HttpRequestOut.Start") Interlocked.Increment(ref requestsInFlight);
+                else if (e.Key == "System.Net.Http.HttpRequestOut.Stop") Interlocked.Decrement(ref requestsInFlight);
+            }
+
+            public void OnCompleted() { }
+
+            public void OnError(Exception error) { }
+        }
+
+        /// <summary>Waits until the main thread, the thread pool, the app's HTTP requests and the browser are quiet for
+        /// half a second. Work that waits (a timer, main-thread work posted for later, a dialog's answer) is not counted, as on Android.</summary>
         private static bool WaitIdle(TimeSpan timeout)
         {
             var until = DateTime.UtcNow + timeout;
@@ -211,8 +270,8 @@ namespace Device
             while (DateTime.UtcNow < until)
             {
                 long now = ThreadPool.CompletedWorkItemCount;
-                bool quiet = Looper.MainLooper.IsIdle(TimeSpan.FromSeconds(1)) && ThreadPool.PendingWorkItemCount == 0
-                    && !Browser.IsBusy && now == completed;
+                bool quiet = Looper.MainLooper.IsIdle(TimeSpan.Zero) && ThreadPool.PendingWorkItemCount == 0
+                    && Volatile.Read(ref requestsInFlight) == 0 && !Browser.IsBusy && now == completed;
                 completed = now;
                 if (!quiet) quietSince = DateTime.MaxValue;
                 else if (quietSince == DateTime.MaxValue) quietSince = DateTime.UtcNow;
@@ -298,6 +357,16 @@ namespace Device
             else if (view is Android.Webkit.WebView web)
             {
                 line += " url=" + web.Url + (string.IsNullOrEmpty(web.Title) ? string.Empty : " \"" + web.Title + "\"");
+                Console.WriteLine(line);
+                var pageText = System.Text.RegularExpressions.Regex.Replace(web.PageText ?? string.Empty, "\\s+", " ").Trim();
+                if (pageText.Length > 0) Console.WriteLine(new string(' ', depth * 2 + 2) + "text \"" + pageText + "\"");
+                foreach (var (fieldName, _, element) in Browser.Fields(WebPage(web)))
+                {
+                    var value = element is AngleSharp.Html.Dom.IHtmlInputElement input ? input.Value : element.TextContent.Trim();
+                    Console.WriteLine(new string(' ', depth * 2 + 2) + fieldName + " " + (element.GetAttribute("type") ?? element.LocalName) + (string.IsNullOrEmpty(value) ? string.Empty : " \"" + value + "\""));
+                }
+
+                return;
             }
             else if (!string.IsNullOrEmpty(view.ContentDescription))
             {
@@ -312,6 +381,60 @@ namespace Device
             {
                 foreach (var child in group.Children.ToList()) PrintView(child, isWrapper ? depth : depth + 1);
             }
+        }
+
+        private static readonly System.Runtime.CompilerServices.ConditionalWeakTable<Android.Webkit.WebView, Tuple<string, AngleSharp.Html.Dom.IHtmlDocument>> WebPages = new();
+
+        /// <summary>The page a web view of the app shows, parsed once for each load (typed values stay until it loads again).</summary>
+        private static AngleSharp.Html.Dom.IHtmlDocument WebPage(Android.Webkit.WebView web)
+        {
+            if (web.Html == null) return null;
+            if (!WebPages.TryGetValue(web, out var page) || !ReferenceEquals(page.Item1, web.Html))
+            {
+                page = Tuple.Create(web.Html, new AngleSharp.Html.Parser.HtmlParser().ParseDocument(web.Html));
+                WebPages.AddOrUpdate(web, page);
+            }
+
+            return page.Item2;
+        }
+
+        /// <summary>type and tap on the form fields of a web view the app shows, by their names, where no view has that id.</summary>
+        private static bool RunInWebPage(string command, string rest)
+        {
+            if ((command != "type" && command != "tap") || ActivityThread.Top == null) return false;
+            var name = rest.Split(' ', 2)[0];
+            var root = ActivityThread.Top.Window.DecorView;
+            if (Shown(root).Any(v => ResourceTable.NameOf(v.Id) == name)) return false;
+            foreach (var web in Shown(root).OfType<Android.Webkit.WebView>())
+            {
+                var field = Browser.Fields(WebPage(web)).FirstOrDefault(f => f.Id == name);
+                if (field.Element == null) continue;
+                if (command == "type")
+                {
+                    if (field.Element is AngleSharp.Html.Dom.IHtmlInputElement { Type: not "submit" } input) input.Value = rest.Split(' ', 2).Skip(1).FirstOrDefault() ?? string.Empty;
+                    else Console.WriteLine("error: view '" + name + "' takes no text");
+                    return true;
+                }
+
+                if (field.Element is AngleSharp.Html.Dom.IHtmlInputElement { Type: not "submit" })
+                {
+                    Console.WriteLine("note: view '" + name + "' has no click listener");
+                    return true;
+                }
+
+                // The form goes as the web view sends it: POST as form data, GET in the query.
+                var pairs = field.Form.Elements.OfType<AngleSharp.Html.Dom.IHtmlInputElement>()
+                    .Where(i => !string.IsNullOrEmpty(i.Name) && i.Type != "submit" && ((i.Type != "checkbox" && i.Type != "radio") || i.IsChecked))
+                    .Select(i => (i.Name, i.Value)).ToList();
+                if (!string.IsNullOrEmpty(field.Element.GetAttribute("name"))) pairs.Add((field.Element.GetAttribute("name"), field.Element.GetAttribute("value") ?? string.Empty));
+                var body = string.Join("&", pairs.Select(p => Uri.EscapeDataString(p.Item1) + "=" + Uri.EscapeDataString(p.Item2 ?? string.Empty)));
+                var action = new Uri(new Uri(web.Url), string.IsNullOrEmpty(field.Form.GetAttribute("action")) ? web.Url : field.Form.GetAttribute("action")).ToString();
+                if (string.Equals(field.Form.Method, "post", StringComparison.OrdinalIgnoreCase)) web.PostUrl(action, System.Text.Encoding.UTF8.GetBytes(body));
+                else web.LoadUrl(action.Split('?')[0] + "?" + body);
+                return true;
+            }
+
+            return false;
         }
 
         /// <summary>The first shown view with this id name, topmost window first; prints an error if none.</summary>

@@ -42,9 +42,21 @@ namespace Android.Runtime
     {
         private static readonly ConcurrentDictionary<IntPtr, WeakReference<IJavaObject>> Peers = new ConcurrentDictionary<IntPtr, WeakReference<IJavaObject>>();
 
+        private static int added;
+
         public static void Add(IJavaObject peer)
         {
-            if (peer.Handle != IntPtr.Zero) Peers[peer.Handle] = new WeakReference<IJavaObject>(peer);
+            if (peer.Handle == IntPtr.Zero) return;
+            Peers[peer.Handle] = new WeakReference<IJavaObject>(peer);
+
+            // Now and then the entries of collected peers go, so that short-lived objects don't pile up.
+            if (System.Threading.Interlocked.Increment(ref added) % 10000 == 0)
+            {
+                foreach (var entry in Peers)
+                {
+                    if (!entry.Value.TryGetTarget(out _)) Peers.TryRemove(entry.Key, out _);
+                }
+            }
         }
 
         public static IJavaObject Find(IntPtr handle)

@@ -80,7 +80,7 @@ namespace Stubs.Server.SignIn
             var password = Get("password");
             if (username == null && password == null)
             {
-                return Html(StatusCodes.Status200OK, LoginForm(parameters, Get("login_hint")));
+                return Html(StatusCodes.Status200OK, LoginForm(parameters, Get("login_hint"), null));
             }
 
             string code;
@@ -111,8 +111,9 @@ namespace Stubs.Server.SignIn
                 }
             }
 
+            // Wrong details: the form again, with its error; nobody is signed in.
             return code == null
-                ? Results.Redirect(WithQuery(redirectUri, ("error", "access_denied"), ("error_description", "The login details are not correct."), ("state", state)))
+                ? Html(StatusCodes.Status200OK, LoginForm(parameters, username, "The login details are not correct."))
                 : Results.Redirect(WithQuery(redirectUri, ("code", code), ("state", state)));
         }
 
@@ -270,9 +271,14 @@ namespace Stubs.Server.SignIn
             return expected == grant.CodeChallenge;
         }
 
-        private static string LoginForm(Dictionary<string, string> parameters, string loginHint)
+        private static string LoginForm(Dictionary<string, string> parameters, string loginHint, string error)
         {
             var html = new StringBuilder("<!DOCTYPE html><html><head><title>Sign in</title></head><body><h1>Sign in</h1>");
+            if (error != null)
+            {
+                html.Append("<p class=\"error\">").Append(WebUtility.HtmlEncode(error)).Append("</p>");
+            }
+
             html.Append("<form id=\"login\" method=\"post\" action=\"").Append(AuthorizePath).Append("\">");
             foreach (var parameter in parameters.Where(p => p.Key != "username" && p.Key != "password"))
             {

@@ -11,7 +11,7 @@ namespace Refit.Implementation
     using Refit;
     #nullable disable
 
-    internal static partial class Generated
+    internal static partial class GeneratedAppClaims
     {
         /// <summary>
         /// Client for IAzureFindProviderApi. Every call is forwarded to the shared request builder,
@@ -22,7 +22,7 @@ namespace Refit.Implementation
         [ExcludeFromCodeCoverage]
         [global::System.Diagnostics.DebuggerNonUserCode]
         [global::System.ComponentModel.EditorBrowsable(global::System.ComponentModel.EditorBrowsableState.Never)]
-        private class LorneNoMyBravavelCoreNetworkingInterfacesIAzureFindProviderApi : global::Bravavel.Mobile.MyBravavel.Core.Networking.Interfaces.IAzureFindProviderApi, global::Bravavel.Mobile.MyBravavel.Core.Networking.Interfaces.IExternalApiInterface
+        private class BravavelMobileMyBravavelCoreNetworkingInterfacesIAzureFindProviderApi : global::Bravavel.Mobile.MyBravavel.Core.Networking.Interfaces.IAzureFindProviderApi, global::Bravavel.Mobile.MyBravavel.Core.Networking.Interfaces.IExternalApiInterface
         {
             /// <summary>
             /// The shared builder maps a method name plus its parameter types to the request
@@ -35,7 +35,7 @@ namespace Refit.Implementation
             /// Both dependencies are stored as given, without a null check. A null client or
             /// builder only fails on the first call.
             /// </summary>
-            public LorneNoMyBravavelCoreNetworkingInterfacesIAzureFindProviderApi(HttpClient client, IRequestBuilder requestBuilder)
+            public BravavelMobileMyBravavelCoreNetworkingInterfacesIAzureFindProviderApi(HttpClient client, IRequestBuilder requestBuilder)
             {
                 this.requestBuilder = requestBuilder;
                 Client = client;

@@ -11,7 +11,7 @@ namespace Refit.Implementation
     using Refit;
     #nullable disable
 
-    internal static partial class Generated
+    internal static partial class GeneratedAppClaims
     {
         /// <summary>
         /// Client for IAzurePharmacySearchApi, marked with IExternalApiInterface. Both calls send a
@@ -21,7 +21,7 @@ namespace Refit.Implementation
         [ExcludeFromCodeCoverage]
         [global::System.Diagnostics.DebuggerNonUserCode]
         [global::System.ComponentModel.EditorBrowsable(global::System.ComponentModel.EditorBrowsableState.Never)]
-        private class LorneNoMyBravavelCoreNetworkingInterfacesIAzurePharmacySearchApi : global::Bravavel.Mobile.MyBravavel.Core.Networking.Interfaces.IAzurePharmacySearchApi, global::Bravavel.Mobile.MyBravavel.Core.Networking.Interfaces.IExternalApiInterface
+        private class BravavelMobileMyBravavelCoreNetworkingInterfacesIAzurePharmacySearchApi : global::Bravavel.Mobile.MyBravavel.Core.Networking.Interfaces.IAzurePharmacySearchApi, global::Bravavel.Mobile.MyBravavel.Core.Networking.Interfaces.IExternalApiInterface
         {
             /// <summary>
             /// The shared request builder resolves each method by name and parameter types.
@@ -31,7 +31,7 @@ namespace Refit.Implementation
             /// <summary>
             /// The client and builder are stored without validation.
             /// </summary>
-            public LorneNoMyBravavelCoreNetworkingInterfacesIAzurePharmacySearchApi(HttpClient client, IRequestBuilder requestBuilder)
+            public BravavelMobileMyBravavelCoreNetworkingInterfacesIAzurePharmacySearchApi(HttpClient client, IRequestBuilder requestBuilder)
             {
                 this.requestBuilder = requestBuilder;
                 Client = client;

@@ -11,7 +11,7 @@ namespace Refit.Implementation
     using Refit;
     #nullable disable
 
-    internal static partial class Generated
+    internal static partial class GeneratedAppClaims
     {
         /// <summary>
         /// Client for IClaimApi, marked with IBffApiClientInterface. It holds overloads that differ
@@ -21,7 +21,7 @@ namespace Refit.Implementation
         [ExcludeFromCodeCoverage]
         [global::System.Diagnostics.DebuggerNonUserCode]
         [global::System.ComponentModel.EditorBrowsable(global::System.ComponentModel.EditorBrowsableState.Never)]
-        private class LorneNoMyBravavelCoreNetworkingInterfacesIClaimApi : global::Bravavel.Mobile.MyBravavel.Core.Networking.Interfaces.IClaimApi, global::Bravavel.Mobile.MyBravavel.Core.Networking.Interfaces.IBffApiClientInterface
+        private class BravavelMobileMyBravavelCoreNetworkingInterfacesIClaimApi : global::Bravavel.Mobile.MyBravavel.Core.Networking.Interfaces.IClaimApi, global::Bravavel.Mobile.MyBravavel.Core.Networking.Interfaces.IBffApiClientInterface
         {
             /// <summary>
             /// The shared request builder resolves methods by name plus parameter types, and this
@@ -32,7 +32,7 @@ namespace Refit.Implementation
             /// <summary>
             /// The dependencies are stored unchecked.
             /// </summary>
-            public LorneNoMyBravavelCoreNetworkingInterfacesIClaimApi(HttpClient client, IRequestBuilder requestBuilder)
+            public BravavelMobileMyBravavelCoreNetworkingInterfacesIClaimApi(HttpClient client, IRequestBuilder requestBuilder)
             {
                 this.requestBuilder = requestBuilder;
                 Client = client;

@@ -11,7 +11,7 @@ namespace Refit.Implementation
     using Refit;
     #nullable disable
 
-    internal static partial class Generated
+    internal static partial class GeneratedAppClaims
     {
         /// <summary>
         /// Client for IDocumentApi, marked with IBffApiClientInterface. GetDocumentsAsync is
@@ -21,7 +21,7 @@ namespace Refit.Implementation
         [ExcludeFromCodeCoverage]
         [global::System.Diagnostics.DebuggerNonUserCode]
         [global::System.ComponentModel.EditorBrowsable(global::System.ComponentModel.EditorBrowsableState.Never)]
-        private class LorneNoMyBravavelCoreNetworkingInterfacesIDocumentApi : global::Bravavel.Mobile.MyBravavel.Core.Networking.Interfaces.IDocumentApi, global::Bravavel.Mobile.MyBravavel.Core.Networking.Interfaces.IBffApiClientInterface
+        private class BravavelMobileMyBravavelCoreNetworkingInterfacesIDocumentApi : global::Bravavel.Mobile.MyBravavel.Core.Networking.Interfaces.IDocumentApi, global::Bravavel.Mobile.MyBravavel.Core.Networking.Interfaces.IBffApiClientInterface
         {
             /// <summary>
             /// The shared request builder.
@@ -31,7 +31,7 @@ namespace Refit.Implementation
             /// <summary>
             /// The dependencies are stored unchecked.
             /// </summary>
-            public LorneNoMyBravavelCoreNetworkingInterfacesIDocumentApi(HttpClient client, IRequestBuilder requestBuilder)
+            public BravavelMobileMyBravavelCoreNetworkingInterfacesIDocumentApi(HttpClient client, IRequestBuilder requestBuilder)
             {
                 this.requestBuilder = requestBuilder;
                 Client = client;

@@ -11,7 +11,7 @@ namespace Refit.Implementation
     using Refit;
     #nullable disable
 
-    internal static partial class Generated
+    internal static partial class GeneratedAppClaims
     {
         /// <summary>
         /// Client for IDocumentDownloadApi. Unlike most clients here it implements no marker
@@ -21,7 +21,7 @@ namespace Refit.Implementation
         [ExcludeFromCodeCoverage]
         [global::System.Diagnostics.DebuggerNonUserCode]
         [global::System.ComponentModel.EditorBrowsable(global::System.ComponentModel.EditorBrowsableState.Never)]
-        private class LorneNoMyBravavelCoreNetworkingInterfacesIDocumentDownloadApi : global::Bravavel.Mobile.MyBravavel.Core.Networking.Interfaces.IDocumentDownloadApi
+        private class BravavelMobileMyBravavelCoreNetworkingInterfacesIDocumentDownloadApi : global::Bravavel.Mobile.MyBravavel.Core.Networking.Interfaces.IDocumentDownloadApi
         {
             /// <summary>
             /// The shared request builder.
@@ -31,7 +31,7 @@ namespace Refit.Implementation
             /// <summary>
             /// The dependencies are stored unchecked.
             /// </summary>
-            public LorneNoMyBravavelCoreNetworkingInterfacesIDocumentDownloadApi(HttpClient client, IRequestBuilder requestBuilder)
+            public BravavelMobileMyBravavelCoreNetworkingInterfacesIDocumentDownloadApi(HttpClient client, IRequestBuilder requestBuilder)
             {
                 this.requestBuilder = requestBuilder;
                 Client = client;

@@ -10,7 +10,7 @@ namespace Refit.Implementation
     using Refit;
     #nullable disable
 
-    internal static partial class Generated
+    internal static partial class GeneratedAppClaims
     {
         /// <summary>
         /// Client for IGoogleDirectionsApi, marked with IExternalApiInterface. Its only method
@@ -20,7 +20,7 @@ namespace Refit.Implementation
         [ExcludeFromCodeCoverage]
         [global::System.Diagnostics.DebuggerNonUserCode]
         [global::System.ComponentModel.EditorBrowsable(global::System.ComponentModel.EditorBrowsableState.Never)]
-        private class LorneNoMyBravavelCoreNetworkingInterfacesIGoogleDirectionsApi : global::Bravavel.Mobile.MyBravavel.Core.Networking.Interfaces.IGoogleDirectionsApi, global::Bravavel.Mobile.MyBravavel.Core.Networking.Interfaces.IExternalApiInterface
+        private class BravavelMobileMyBravavelCoreNetworkingInterfacesIGoogleDirectionsApi : global::Bravavel.Mobile.MyBravavel.Core.Networking.Interfaces.IGoogleDirectionsApi, global::Bravavel.Mobile.MyBravavel.Core.Networking.Interfaces.IExternalApiInterface
         {
             /// <summary>
             /// The shared request builder.
@@ -30,7 +30,7 @@ namespace Refit.Implementation
             /// <summary>
             /// The dependencies are stored unchecked.
             /// </summary>
-            public LorneNoMyBravavelCoreNetworkingInterfacesIGoogleDirectionsApi(HttpClient client, IRequestBuilder requestBuilder)
+            public BravavelMobileMyBravavelCoreNetworkingInterfacesIGoogleDirectionsApi(HttpClient client, IRequestBuilder requestBuilder)
             {
                 this.requestBuilder = requestBuilder;
                 Client = client;

@@ -11,7 +11,7 @@ namespace Refit.Implementation
     using Refit;
     #nullable disable
 
-    internal static partial class Generated
+    internal static partial class GeneratedAppClaims
     {
         /// <summary>
         /// Client for ILivePersonApi, marked with IBffApiClientInterface. Both calls return a
@@ -21,7 +21,7 @@ namespace Refit.Implementation
         [ExcludeFromCodeCoverage]
         [global::System.Diagnostics.DebuggerNonUserCode]
         [global::System.ComponentModel.EditorBrowsable(global::System.ComponentModel.EditorBrowsableState.Never)]
-        private class LorneNoMyBravavelCoreNetworkingInterfacesILivePersonApi : global::Bravavel.Mobile.MyBravavel.Core.Networking.Interfaces.ILivePersonApi, global::Bravavel.Mobile.MyBravavel.Core.Networking.Interfaces.IBffApiClientInterface
+        private class BravavelMobileMyBravavelCoreNetworkingInterfacesILivePersonApi : global::Bravavel.Mobile.MyBravavel.Core.Networking.Interfaces.ILivePersonApi, global::Bravavel.Mobile.MyBravavel.Core.Networking.Interfaces.IBffApiClientInterface
         {
             /// <summary>
             /// The shared request builder.
@@ -31,7 +31,7 @@ namespace Refit.Implementation
             /// <summary>
             /// The dependencies are stored unchecked.
             /// </summary>
-            public LorneNoMyBravavelCoreNetworkingInterfacesILivePersonApi(HttpClient client, IRequestBuilder requestBuilder)
+            public BravavelMobileMyBravavelCoreNetworkingInterfacesILivePersonApi(HttpClient client, IRequestBuilder requestBuilder)
             {
                 this.requestBuilder = requestBuilder;
                 Client = client;

@@ -279,7 +279,8 @@ namespace Android.App
 
         public void FinishAffinity() { foreach (var a in ActivityThread.Stack.ToList()) a.Finish(); }
 
-        public void FinishAndRemoveTask() => FinishAffinity();
+        // As Android's: the whole task goes only when this activity is its root; else this activity alone finishes.
+        public void FinishAndRemoveTask() { if (ActivityThread.Stack.FirstOrDefault() == this) FinishAffinity(); else Finish(); }
 
         public void FinishAfterTransition() => Finish();
 

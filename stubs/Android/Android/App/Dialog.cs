@@ -134,14 +134,21 @@ namespace Android.App
             ActivityThread.HideWindow(this);
             OnDetachedFromWindow();
             OnStop();
-            dismissListener?.OnDismiss(this);
-            DismissEvent?.Invoke(this, EventArgs.Empty);
+            // As on Android, the dismiss and cancel listeners run from a message posted to the main thread.
+            ActivityThread.Post(() =>
+            {
+                dismissListener?.OnDismiss(this);
+                DismissEvent?.Invoke(this, EventArgs.Empty);
+            });
         }
 
         public virtual void Cancel()
         {
-            cancelListener?.OnCancel(this);
-            CancelEvent?.Invoke(this, EventArgs.Empty);
+            ActivityThread.Post(() =>
+            {
+                cancelListener?.OnCancel(this);
+                CancelEvent?.Invoke(this, EventArgs.Empty);
+            });
             Dismiss();
         }
     }

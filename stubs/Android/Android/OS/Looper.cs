@@ -1,5 +1,6 @@
 // Stand-in for Android.OS (Looper, Handler, HandlerThread, Build, BatteryManager): one main thread that runs posted
-// work in order; a HandlerThread runs its own looper on a thread of its own.
+// work in order, delayed work when it is due (kept by the looper itself, as Android's message queue does); a
+// HandlerThread runs its own looper on a thread of its own.
 using System;
 using System.Collections.Concurrent;
 using System.Collections.Generic;
@@ -13,8 +14,12 @@ namespace Android.OS
         private static Looper mainLooper;
         private readonly BlockingCollection<Action> queue = new BlockingCollection<Action>();
         private readonly List<(DateTime Due, Action Work, object Token)> delayed = new List<(DateTime, Action, object)>();
-        private readonly HashSet<Timer> timers = new HashSet<Timer>();
         private int busy;
+
+        /// <summary>Queued animation ticks (see <see cref="Handler"/>), and whether the work running now is one.</summary>
+        private int pendingTicks;
+        private bool runningTick;
+        private readonly HashSet<Action> delayedTicks = new HashSet<Action>();
 
         private Looper(Thread thread) { Thread = thread; }
 
@@ -38,13 +43,7 @@ namespace Android.OS
                 SynchronizationContext.SetSynchronizationContext(new MainThreadContext());
                 Android.App.Application.SynchronizationContext = SynchronizationContext.Current;
                 ready.Set();
-                foreach (var work in mainLooper.queue.GetConsumingEnumerable())
-                {
-                    Interlocked.Increment(ref mainLooper.busy);
-                    try { work(); }
-                    catch (System.Exception e) { onError?.Invoke(e); }
-                    finally { Interlocked.Decrement(ref mainLooper.busy); }
-                }
+                mainLooper.Loop(onError);
             }) { IsBackground = true, Name = "main" };
             mainLooper = new Looper(thread);
             thread.Start();
@@ -58,17 +57,53 @@ namespace Android.OS
         internal static Looper StartThread(string name)
         {
             Looper looper = null;
-            var thread = new Thread(() =>
-            {
-                foreach (var work in looper.queue.GetConsumingEnumerable())
-                {
-                    try { work(); }
-                    catch (System.Exception e) { mainLooper?.Post(() => throw e); }
-                }
-            }) { IsBackground = true, Name = name };
+            var thread = new Thread(() => looper.Loop(e => mainLooper?.Post(() => throw e))) { IsBackground = true, Name = name };
             looper = new Looper(thread);
             thread.Start();
             return looper;
+        }
+
+        /// <summary>Runs posted work in order, and delayed work once it is due, until the looper quits.</summary>
+        private void Loop(Action<System.Exception> onError)
+        {
+            while (!queue.IsCompleted)
+            {
+                Action work = null;
+                lock (delayed)
+                {
+                    var now = DateTime.UtcNow;
+                    int next = -1;
+                    for (int i = 0; i < delayed.Count; i++)
+                    {
+                        if (delayed[i].Due <= now && (next < 0 || delayed[i].Due < delayed[next].Due)) next = i;
+                    }
+
+                    if (next >= 0)
+                    {
+                        work = delayed[next].Work;
+                        delayed.RemoveAt(next);
+                    }
+                }
+
+                if (work == null)
+                {
+                    TimeSpan wait;
+                    lock (delayed) wait = delayed.Count == 0 ? Timeout.InfiniteTimeSpan : TimeSpan.FromTicks(Math.Max(0, (delayed.Min(d => d.Due) - DateTime.UtcNow).Ticks));
+                    try
+                    {
+                        if (!queue.TryTake(out work, wait)) continue;
+                    }
+                    catch (InvalidOperationException)
+                    {
+                        return;
+                    }
+                }
+
+                Interlocked.Increment(ref busy);
+                try { work(); }
+                catch (System.Exception e) { onError?.Invoke(e); }
+                finally { Interlocked.Decrement(ref busy); }
+            }
         }
 
         public void Quit() => queue.CompleteAdding();
@@ -77,27 +112,45 @@ namespace Android.OS
 
         internal void Post(Action work) => queue.Add(work);
 
+        /// <summary>Posts a tick of an animation: it runs as any work does, but the looper counts as idle while only ticks wait.
+        /// A tick waits at least for the next frame (16 ms), as drawing paces it on a device.</summary>
+        internal void PostTick(Action work, long delayMillis, object token)
+        {
+            delayMillis = Math.Max(delayMillis, 16);
+            Action tick = null;
+            tick = () =>
+            {
+                Interlocked.Decrement(ref pendingTicks);
+                lock (delayed) delayedTicks.Remove(tick);
+                runningTick = true;
+                try { work(); } finally { runningTick = false; }
+            };
+            Interlocked.Increment(ref pendingTicks);
+            if (delayMillis <= 0)
+            {
+                queue.Add(tick);
+                return;
+            }
+
+            lock (delayed) delayedTicks.Add(tick);
+            PostDelayed(tick, delayMillis, token);
+        }
+
         internal void PostDelayed(Action work, long delayMillis, object token)
         {
             if (delayMillis <= 0) { Post(work); return; }
-            var entry = (DateTime.UtcNow.AddMilliseconds(delayMillis), work, token);
-            lock (delayed) delayed.Add(entry);
-            Timer timer = null;
-            timer = new Timer(_ =>
-            {
-                bool present;
-                lock (delayed) present = delayed.Remove(entry);
-                lock (timers) timers.Remove(timer);
-                timer.Dispose();
-                if (present) Post(work);
-            });
-            lock (timers) timers.Add(timer);
-            timer.Change(delayMillis, Timeout.Infinite);
+            lock (delayed) delayed.Add((DateTime.UtcNow.AddMilliseconds(delayMillis), work, token));
+            // Wakes the loop, which then waits until the earliest due work.
+            queue.Add(() => { });
         }
 
         internal void RemoveDelayed(Func<Action, object, bool> match)
         {
-            lock (delayed) delayed.RemoveAll(d => match(d.Work, d.Token));
+            lock (delayed)
+            {
+                foreach (var d in delayed.Where(d => match(d.Work, d.Token) && delayedTicks.Remove(d.Work))) Interlocked.Decrement(ref pendingTicks);
+                delayed.RemoveAll(d => match(d.Work, d.Token));
+            }
         }
 
         /// <summary>Runs <paramref name="work"/> on the main thread and waits for it; returns its error, if any.</summary>
@@ -114,8 +167,8 @@ namespace Android.OS
         /// <summary>True when nothing is queued or running on the main thread and no posted work is due within <paramref name="horizon"/>.</summary>
         public bool IsIdle(TimeSpan horizon)
         {
-            if (queue.Count > 0 || Volatile.Read(ref busy) > 0 || Volatile.Read(ref PendingOperations) > 0) return false;
-            lock (delayed) return !delayed.Any(d => d.Due <= DateTime.UtcNow + horizon);
+            if (queue.Count - Volatile.Read(ref pendingTicks) > 0 || (Volatile.Read(ref busy) > 0 && !runningTick) || Volatile.Read(ref PendingOperations) > 0) return false;
+            lock (delayed) return !delayed.Any(d => d.Due <= DateTime.UtcNow + horizon && !delayedTicks.Contains(d.Work));
         }
 
         private sealed class MainThreadContext : SynchronizationContext
@@ -124,9 +177,6 @@ namespace Android.OS
 
             public override void Send(SendOrPostCallback d, object state) => mainLooper.Invoke(() => d(state));
 
-            public override void OperationStarted() => Interlocked.Increment(ref PendingOperations);
-
-            public override void OperationCompleted() => Interlocked.Decrement(ref PendingOperations);
 
             public override SynchronizationContext CreateCopy() => this;
         }
@@ -162,11 +212,17 @@ namespace Android.OS
 
         public bool SendMessage(Message message) => SendMessageDelayed(message, 0);
 
+        /// <summary>The message this handler is handling now, if any.</summary>
+        [ThreadStatic]
+        private static Message handling;
+
+        /// <summary>A message sent again while its own kind is being handled is an animation's tick (see Looper.PostTick).</summary>
         public bool SendMessageDelayed(Message message, long delayMillis)
         {
             message.Target = this;
             lock (pending) pending.Add(message);
-            looper.PostDelayed(() => Dispatch(message), delayMillis, (this, (object)message));
+            if (handling != null && handling.Target == this && handling.What == message.What) looper.PostTick(() => Dispatch(message), delayMillis, (this, (object)message));
+            else looper.PostDelayed(() => Dispatch(message), delayMillis, (this, (object)message));
             return true;
         }
 
@@ -199,7 +255,9 @@ namespace Android.OS
         private void Dispatch(Message message)
         {
             lock (pending) if (!pending.Remove(message)) return;
-            HandleMessage(message);
+            var outer = handling;
+            handling = message;
+            try { HandleMessage(message); } finally { handling = outer; }
         }
     }
 

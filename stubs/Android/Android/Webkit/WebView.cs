@@ -192,6 +192,9 @@ namespace Android.Webkit
         /// <summary>The loaded page's text (tags stripped).</summary>
         public string PageText { get; private set; }
 
+        /// <summary>The loaded page's HTML.</summary>
+        public string Html { get; private set; }
+
         public int Progress { get; private set; }
         public bool VerticalScrollBarEnabled { get; set; }
         public bool HorizontalScrollBarEnabled { get; set; }
@@ -266,7 +269,13 @@ namespace Android.Webkit
                 for (int hop = 0; hop < 20; hop++)
                 {
                     using var message = new HttpRequestMessage(postData != null && hop == 0 ? HttpMethod.Post : HttpMethod.Get, url);
-                    if (postData != null && hop == 0) message.Content = new ByteArrayContent(postData);
+                    if (postData != null && hop == 0)
+                    {
+                        // As Android's postUrl: the data goes as a form.
+                        message.Content = new ByteArrayContent(postData);
+                        message.Content.Headers.TryAddWithoutValidation("Content-Type", "application/x-www-form-urlencoded");
+                    }
+
                     var cookie = CookieManager.Instance.GetCookie(url);
                     if (cookie != null) message.Headers.TryAddWithoutValidation("Cookie", cookie);
                     using var response = await Http.SendAsync(message).ConfigureAwait(false);
@@ -329,6 +338,7 @@ namespace Android.Webkit
             if (id != loadId) return;
             Url = url;
             history.Add(url);
+            Html = html;
             var title = Regex.Match(html ?? string.Empty, "<title>(.*?)</title>", RegexOptions.IgnoreCase | RegexOptions.Singleline);
             Title = title.Success ? WebUtility.HtmlDecode(title.Groups[1].Value.Trim()) : url;
             PageText = Android.Text.Html.FromHtml(Regex.Replace(html ?? string.Empty, "<(script|style|head)[^>]*>.*?</\\1>", string.Empty, RegexOptions.IgnoreCase | RegexOptions.Singleline)).ToString();

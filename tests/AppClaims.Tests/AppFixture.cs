@@ -1,0 +1,68 @@
+using System;
+using System.IO;
+using System.Linq;
+using App.Claims;
+using Autofac;
+using Stubs.Server;
+using Xunit;
+
+namespace AppClaims.Tests
+{
+    // The app as the device runs it, against the server in-process on a loopback port. The device and the app's
+    // container are one per process, so every test that uses them is in this collection and they run one by one.
+    [CollectionDefinition("app")]
+    public class AppCollection : ICollectionFixture<AppFixture>
+    {
+    }
+
+    public sealed class AppFixture : IDisposable
+    {
+        public AppFixture()
+        {
+            Server = ServerHost.StartAsync(0, TextWriter.Null).GetAwaiter().GetResult();
+            Device.Program.Start(new[] { "--data", Directory.CreateTempSubdirectory("app-claims-").FullName, "--server", Server.BaseUrl });
+
+            // The launcher activity asked first (the first-run route); asked again before any test runs.
+            FirstDestination = ContainerBootstrap.Container.Resolve<IStartupDestinationProvider>().GetStartupDestinationAsync().GetAwaiter().GetResult();
+        }
+
+        public ServerHost Server { get; }
+
+        internal NamedValue FirstDestination { get; }
+
+        /// <summary>Types the lines into the device, as a user would; returns what it printed.</summary>
+        public string Run(params string[] lines)
+        {
+            var output = new StringWriter();
+            var console = Console.Out;
+            Console.SetOut(output);
+            try
+            {
+                foreach (var line in lines)
+                {
+                    Device.Program.Execute(line);
+                }
+            }
+            finally
+            {
+                Console.SetOut(console);
+            }
+
+            return output.ToString();
+        }
+
+        /// <summary>Signs the seeded member in from the onboarding screen, unless a session is already open.</summary>
+        public void SignIn()
+        {
+            if (Server.Store.Sessions.Values.Any())
+            {
+                return;
+            }
+
+            Run("start route=onboarding", "wait", "tap btn_get_started", "wait", "item multi_option_listview 0", "wait",
+                "type username " + MemoryStore.TestUsername, "type password " + MemoryStore.TestPassword, "tap submit", "wait");
+        }
+
+        public void Dispose() => Server.Dispose();
+    }
+}
