@@ -260,19 +260,16 @@ namespace Device
             public void OnError(Exception error) { }
         }
 
-        /// <summary>Waits until the main thread, the thread pool, the app's HTTP requests and the browser are quiet for
+        /// <summary>Waits until the main thread, the thread pool's queue, the app's HTTP requests and the browser are quiet for
         /// half a second. Work that waits (a timer, main-thread work posted for later, a dialog's answer) is not counted, as on Android.</summary>
         private static bool WaitIdle(TimeSpan timeout)
         {
             var until = DateTime.UtcNow + timeout;
             var quietSince = DateTime.MaxValue;
-            long completed = -1;
             while (DateTime.UtcNow < until)
             {
-                long now = ThreadPool.CompletedWorkItemCount;
                 bool quiet = Looper.MainLooper.IsIdle(TimeSpan.Zero) && ThreadPool.PendingWorkItemCount == 0
-                    && Volatile.Read(ref requestsInFlight) == 0 && !Browser.IsBusy && now == completed;
-                completed = now;
+                    && Volatile.Read(ref requestsInFlight) == 0 && !Browser.IsBusy;
                 if (!quiet) quietSince = DateTime.MaxValue;
                 else if (quietSince == DateTime.MaxValue) quietSince = DateTime.UtcNow;
                 else if (DateTime.UtcNow - quietSince > TimeSpan.FromMilliseconds(500)) return true;
