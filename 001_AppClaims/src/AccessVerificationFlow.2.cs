@@ -10,9 +10,9 @@ using Refit;
 namespace App.Claims
 {
     /// <summary>
-    /// AccessVerificationFlow.
+    /// AccessVerificationFlow2.
     /// </summary>
-    public abstract partial class AccessVerificationFlow : PolicyService, IDisposable, CacheSettings
+    public abstract partial class AccessVerificationFlow2 : PolicyService, IDisposable, CacheSettings
     {
         /// <summary>
         /// GetAllLinkedPoliciesAsync.

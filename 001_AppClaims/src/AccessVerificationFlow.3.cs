@@ -10,7 +10,7 @@ namespace App.Claims
     /// <summary>
     /// Represents a plugin that handles default policies verification.
     /// </summary>
-    public abstract partial class AccessVerificationFlow :
+    public abstract partial class AccessVerificationFlow2 :
         PolicyService,
         IDisposable,
         CacheSettings
@@ -20,7 +20,7 @@ namespace App.Claims
         {
             try
             {
-                bool isLoggedIn = await this.IsLoggedInAsync().ConfigureAwait(false);
+                bool isLoggedIn = await this.HasSessionIdAsync().ConfigureAwait(false);
                 cancellationToken.ThrowIfCancellationRequested();
 
                 // With no session, any policy still held is replaced before returning null, so
@@ -95,7 +95,7 @@ namespace App.Claims
         /// Indicates whether a stored session exists.
         /// </summary>
         /// <returns><c>true</c> if a session exists; otherwise <c>false</c>.</returns>
-        private async Task<bool> IsLoggedInAsync()
+        private async Task<bool> HasSessionIdAsync()
         {
             var sessionId = await GetSessionIdAsync().ConfigureAwait(false);
             return string.IsNullOrEmpty(sessionId) == false;

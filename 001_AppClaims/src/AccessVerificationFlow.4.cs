@@ -6,7 +6,7 @@ using System.Threading.Tasks;
 using Newtonsoft.Json;
 
 namespace App.Claims {
-    public abstract partial class AccessVerificationFlow : PolicyService, IDisposable, CacheSettings {
+    public abstract partial class AccessVerificationFlow2 : PolicyService, IDisposable, CacheSettings {
         /// <summary>
         /// If both arrays are null or empty, it returns without merging or messaging.
         /// </summary>

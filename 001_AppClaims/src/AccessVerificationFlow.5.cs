@@ -6,9 +6,9 @@ using System.Threading.Tasks;
 namespace App.Claims
 {
     /// <summary>
-    /// AccessVerificationFlow.
+    /// AccessVerificationFlow2.
     /// </summary>
-    public abstract partial class AccessVerificationFlow : PolicyService, IDisposable, CacheSettings
+    public abstract partial class AccessVerificationFlow2 : PolicyService, IDisposable, CacheSettings
     {
         /// <summary>
         /// Applies the given policy for the current user.

@@ -7,7 +7,7 @@ using Newtonsoft.Json;
 
 namespace App.Claims
 {
-    public abstract partial class AccessVerificationFlow : PolicyService, IDisposable, CacheSettings
+    public abstract partial class AccessVerificationFlow2 : PolicyService, IDisposable, CacheSettings
     {
         /// <summary>
         /// Performs access token verification.

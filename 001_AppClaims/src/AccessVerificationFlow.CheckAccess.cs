@@ -8,7 +8,7 @@ namespace App.Claims
     /// <summary>
     /// Access verification logic
     /// </summary>
-    public abstract partial class AccessVerificationFlow
+    public abstract partial class AccessVerificationFlow2
     {
         /// <summary>
         /// Runs the access verification until it is completed or abandoned

@@ -12,7 +12,7 @@ namespace App.Claims
     /// <summary>
     /// Manages the current policy, the linked policies and the access verification flow.
     /// </summary>
-    public abstract partial class AccessVerificationFlow : PolicyService, IDisposable, CacheSettings
+    public abstract partial class AccessVerificationFlow2 : PolicyService, IDisposable, CacheSettings
     {
         private const string CurrentPolicyKey = "mybupa.current.policy";
         private const string PoliciesKey = "mybupa.policies";
@@ -27,7 +27,7 @@ namespace App.Claims
         private readonly Lazy<ISharedMessenger> messenger;
         private readonly SemaphoreSlim switchLock = new SemaphoreSlim(1);
         private readonly SemaphoreSlim loadLock = new SemaphoreSlim(1);
-        private readonly Lazy<Bravavel.Mobile.Framework.Shared.Connectivity.Interfaces.IConnectivity> connectivity;
+        private readonly Lazy<IConnectivity> connectivity;
         private readonly Lazy<IChatService> dialogService;
         private readonly Lazy<IMainThreadDispatcher> logService;
         private CancellationTokenSource cancelSource;
@@ -37,7 +37,7 @@ namespace App.Claims
         private Policy2 currentPolicy;
 
         /// <summary>
-        /// Initializes a new instance of the <see cref="AccessVerificationFlow"/> class.
+        /// Initializes a new instance of the <see cref="AccessVerificationFlow2"/> class.
         /// </summary>
         /// <param name="settingsCache">The settings cache.</param>
         /// <param name="identityApi">the identity management api.</param>
@@ -50,7 +50,7 @@ namespace App.Claims
         /// <param name="connectivity">The connectivity reference.</param>
         /// <param name="dialogService">The chat service.</param>
         /// <param name="logService">The main thread dispatcher.</param>
-        protected AccessVerificationFlow(
+        protected AccessVerificationFlow2(
             Lazy<ICacheService> settingsCache,
             Lazy<IIdentityManagementApi> identityApi,
             Lazy<ISecureKeyStore> secureKeyStore,
@@ -59,7 +59,7 @@ namespace App.Claims
             Lazy<ILogoutService> policyAccessService,
             Lazy<IAnalyticsTracker> navigationService,
             Lazy<ISharedMessenger> messenger,
-            Lazy<Bravavel.Mobile.Framework.Shared.Connectivity.Interfaces.IConnectivity> connectivity,
+            Lazy<IConnectivity> connectivity,
             Lazy<IChatService> dialogService,
             Lazy<IMainThreadDispatcher> logService)
         {
@@ -86,9 +86,9 @@ namespace App.Claims
         }
 
         /// <summary>
-        /// Finalizes an instance of the <see cref="AccessVerificationFlow"/> class.
+        /// Finalizes an instance of the <see cref="AccessVerificationFlow2"/> class.
         /// </summary>
-        ~AccessVerificationFlow()
+        ~AccessVerificationFlow2()
         {
             this.Dispose(false);
         }
@@ -140,13 +140,13 @@ namespace App.Claims
         /// </summary>
         /// <param name="cancellationToken">The cancellation token.</param>
         /// <returns>An array of policies.</returns>
-        public async Task<Policy2[]> GetAllLinkedPoliciesAsync(CancellationToken cancellationToken)
+        public async Task<Policy2[]> GetLinkedMembershipsAsync(CancellationToken cancellationToken)
         {
-            return await this.GetAllLinkedPoliciesAsync(true, cancellationToken);
+            return await this.GetLinkedMembershipsAsync(true, cancellationToken);
         }
 
         /// <inheritdoc/>
-        public async Task<Policy2[]> GetAllLinkedPoliciesAsync(
+        public async Task<Policy2[]> GetLinkedMembershipsAsync(
             bool awaitableTask,
             CancellationToken cancellationToken)
         {
@@ -364,41 +364,8 @@ namespace App.Claims
         /// <returns>A task.</returns>
         public async Task<VerificationResult> PerformAccessVerificationAsync(CancellationToken cancellationToken)
         {
-            var allPolicies = await this.GetAllLinkedPoliciesAsync(true, cancellationToken);
-
-            var isLoggedIn = await this.IsLoggedInAsync();
-
-            // The checks run in a fixed order. Not signed in gives None. No current policy gives
-            // SelectPolicy. More than one linked policy requires post-verification. Only a single
-            // policy with a current selection redirects to verification.
-            var multiplePolicies = allPolicies.Length > 1;
-
-            var hasCurrentPolicy = await this.GetCurrentPolicyAsync() != null;
-
-            if (!isLoggedIn)
-            {
-                return VerificationResult.None;
-            }
-
-            if (isLoggedIn && !hasCurrentPolicy)
-            {
-                return VerificationResult.SelectPolicy;
-            }
-
-            if (multiplePolicies)
-            {
-                return VerificationResult.PostAccessVerificationRequired;
-            }
-
-            if (hasCurrentPolicy)
-            {
-                // The completion callback uses the app package identifier as its URL scheme,
-                // matching CompleteUrlFormat.
-                await this.RedirectToAccessVerification(this, $"{AppConstants.AppPackageIdentifier}://ava/complete");
-                return VerificationResult.None;
-            }
-
-            return VerificationResult.None;
+            // The verification itself runs in CheckAccessAsync (initiate, redirect, complete, reload).
+            return await this.CheckAccessAsync(cancellationToken);
         }
 
         /// <summary>

@@ -17,7 +17,7 @@ using Bravavel.Mobile.MyBravavel.Droid.Activities;
 namespace App.Claims;/// <summary>
 /// Manage AccessVerification operation.
 /// </summary>
-public class AccessVerificationPresenter : AccessVerificationFlow
+public class AccessVerificationPresenter : AccessVerificationFlow2
 {
     private readonly Lazy<IExtendedDialogService> modalService;
     private readonly Lazy<IAnalyticsTracker> analyticsService;

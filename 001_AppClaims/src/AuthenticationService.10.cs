@@ -10,7 +10,7 @@ namespace App.Claims
     using Bravavel.Mobile.Framework.Shared.Storage.Interfaces;
     using Bravavel.Mobile.MyBravavel.Core.Networking.Interfaces;
 
-    internal sealed partial class AuthenticationService : ILogoutService, IAuthenticationService
+    internal sealed partial class AuthenticationService3 : ILogoutService, IAuthenticationService
     {
         private const string SignInTitle = "Sign in";
         private const string CreateAccountLabel = "Create Account";
@@ -91,7 +91,7 @@ namespace App.Claims
         /// Parameter names do not match the fields they are stored in. The assignments below are
         /// the real mapping, so check them when adding or reordering dependencies.
         /// </summary>
-        public AuthenticationService(
+        public AuthenticationService3(
             System.Lazy<IAuthenticationService2> logoutService,
             System.Lazy<MembershipService> loginService,
             System.Lazy<ISecureKeyStore> secureKeyStore,
@@ -160,92 +160,20 @@ namespace App.Claims
         /// This method will launch the login url.
         /// </summary>
         /// <returns>Returns the awaitable task.</returns>
-        [System.Runtime.CompilerServices.AsyncStateMachine(typeof(LoginStateMachine))]
         public System.Threading.Tasks.Task LoginAsync()
         {
-            // This and the methods below share one pattern. A state of -1 marks the state machine
-            // as not started. Start runs the body synchronously until the first await that does
-            // not complete at once, and then the builder's Task is returned to the caller.
-            LoginStateMachine stateMachine = default;
-            stateMachine.Builder = System.Runtime.CompilerServices.AsyncTaskMethodBuilder.Create();
-            stateMachine.Owner = this;
-            stateMachine.State = -1;
-            stateMachine.Builder.Start<LoginStateMachine>(ref stateMachine);
-            return stateMachine.Builder.Task;
+            // The body stands in RefreshLoginStateAsync.
+            return this.RefreshLoginStateAsync();
         }
 
         /// <summary>
         /// This method will register the user.
         /// </summary>
         /// <returns>Returns the awaitable task.</returns>
-        [System.Runtime.CompilerServices.AsyncStateMachine(typeof(RegisterStateMachine))]
         public System.Threading.Tasks.Task RegisterAsync()
         {
-            RegisterStateMachine stateMachine = default;
-            stateMachine.builder = System.Runtime.CompilerServices.AsyncTaskMethodBuilder.Create();
-            stateMachine.owner = this;
-            stateMachine.state = -1;
-            stateMachine.builder.Start<RegisterStateMachine>(ref stateMachine);
-            return stateMachine.builder.Task;
-        }
-
-        /// <summary>
-        /// This method will expire the current session and logout the
-        /// app.
-        /// </summary>
-        /// <returns>Returns an awaitable task.</returns>
-        [System.Runtime.CompilerServices.AsyncStateMachine(typeof(GuardedOperation))]
-        public System.Threading.Tasks.Task LogoutAsync()
-        {
-            GuardedOperation stateMachine = default;
-            stateMachine.Builder = System.Runtime.CompilerServices.AsyncTaskMethodBuilder.Create();
-            stateMachine.Owner = this;
-            stateMachine.State = -1;
-            stateMachine.Builder.Start<GuardedOperation>(ref stateMachine);
-            return stateMachine.Builder.Task;
-        }
-
-        /// <summary>
-        /// This method will expire the current session and logout the
-        /// app.
-        /// </summary>
-        /// <param name="method">
-        /// The service category whose request failed to authenticate.
-        /// </param>
-        /// <returns>Returns an awaitable task.</returns>
-        [System.Runtime.CompilerServices.AsyncStateMachine(typeof(ForceLogoutStateMachine))]
-        public System.Threading.Tasks.Task ForceLogoutAsync(ServiceCategory method)
-        {
-            ForceLogoutStateMachine stateMachine = default;
-            stateMachine.Builder = System.Runtime.CompilerServices.AsyncTaskMethodBuilder.Create();
-            stateMachine.Owner = this;
-            // The failed service category is copied into the state machine before Start, because
-            // the body reads it as soon as it begins.
-            stateMachine.Method = method;
-            stateMachine.State = -1;
-            stateMachine.Builder.Start<ForceLogoutStateMachine>(ref stateMachine);
-            return stateMachine.Builder.Task;
-        }
-
-        /// <summary>
-        /// This method will return the session info.
-        /// </summary>
-        /// <param name="forceRefresh">Indicates whether need to get a new
-        /// session or not.</param>
-        /// <returns>LookupResult instance.</returns>
-        [System.Runtime.CompilerServices.AsyncStateMachine(typeof(GetSessionStateMachine))]
-        public System.Threading.Tasks.Task<LookupResult> GetSessionAsync(
-            bool forceRefresh = false)
-        {
-            GetSessionStateMachine stateMachine = default;
-            stateMachine.Builder = System.Runtime.CompilerServices.AsyncTaskMethodBuilder<LookupResult>.Create();
-            // The refresh flag is set before Start, since Start may run the body up to its first
-            // await straight away.
-            stateMachine.ForceRefresh = forceRefresh;
-            stateMachine.Owner = this;
-            stateMachine.State = -1;
-            stateMachine.Builder.Start<GetSessionStateMachine>(ref stateMachine);
-            return stateMachine.Builder.Task;
+            // The body stands in CompleteLoginAsync.
+            return this.CompleteLoginAsync();
         }
 
         /// <summary>
@@ -259,40 +187,21 @@ namespace App.Claims
         /// <param name="forceRefresh">Indicates whether need to get a new
         /// session or not.</param>
         /// <returns>LookupResult instance.</returns>
-        [System.Runtime.CompilerServices.AsyncStateMachine(typeof(GetSessionWithIdStateMachine))]
         public System.Threading.Tasks.Task<LookupResult> GetSessionAsync(
             long constituentId,
             int resourceServerIndex,
             bool forceRefresh = false)
         {
-            GetSessionWithIdStateMachine stateMachine = default;
-            stateMachine.Builder = System.Runtime.CompilerServices.AsyncTaskMethodBuilder<LookupResult>.Create();
-            stateMachine.ForceRefresh = forceRefresh;
-            stateMachine.Owner = this;
-            // The constituent ID and resource server index are copied in before Start, for the
-            // same reason.
-            stateMachine.ConstituentId = constituentId;
-            stateMachine.ResourceServerIndex = resourceServerIndex;
-            stateMachine.State = -1;
-            stateMachine.Builder.Start<GetSessionWithIdStateMachine>(ref stateMachine);
-            return stateMachine.Builder.Task;
+            // The body stands in GetAccessToken.
+            return this.GetAccessToken(constituentId, resourceServerIndex, forceRefresh);
         }
 
-        [System.Runtime.CompilerServices.AsyncStateMachine(typeof(UpdateEntryStateMachine))]
         public System.Threading.Tasks.Task UpdateLastSuccessfulNetworkTimeAsync(
             System.Guid calleeType,
             System.DateTime dateTime)
         {
-            UpdateEntryStateMachine stateMachine = default;
-            stateMachine.Builder = System.Runtime.CompilerServices.AsyncTaskMethodBuilder.Create();
-            // The policy ID and timestamp must be set before Start, because the body can read them
-            // synchronously.
-            stateMachine.PolicyId = calleeType;
-            stateMachine.Timestamp = dateTime;
-            stateMachine.Owner = this;
-            stateMachine.State = -1;
-            stateMachine.Builder.Start<UpdateEntryStateMachine>(ref stateMachine);
-            return stateMachine.Builder.Task;
+            // The body stands in UpdateLastUsedSession.
+            return this.UpdateLastUsedSession(calleeType, dateTime);
         }
 
         /// <summary>
@@ -302,18 +211,10 @@ namespace App.Claims
         /// Indicates whether to forcefully retrieve the rules.
         /// </param>
         /// <returns>Returns the awaitable task.</returns>
-        [System.Runtime.CompilerServices.AsyncStateMachine(typeof(PolicyLinkingStateMachine))]
         public System.Threading.Tasks.Task DoPolicyLinkingAsync(bool refreshRules = false)
         {
-            PolicyLinkingStateMachine stateMachine = default;
-            stateMachine.Builder = System.Runtime.CompilerServices.AsyncTaskMethodBuilder.Create();
-            // The rules flag is assigned before Start, so the synchronous part of the body already
-            // sees it.
-            stateMachine.RefreshRules = refreshRules;
-            stateMachine.Owner = this;
-            stateMachine.State = -1;
-            stateMachine.Builder.Start<PolicyLinkingStateMachine>(ref stateMachine);
-            return stateMachine.Builder.Task;
+            // The body stands in ShowLoadingAsync.
+            return this.ShowLoadingAsync(refreshRules);
         }
 
         /// <summary>
@@ -325,82 +226,28 @@ namespace App.Claims
             return this.isLoggingOut;
         }
 
-        [System.Runtime.CompilerServices.AsyncStateMachine(typeof(InitializeStateMachine))]
         private System.Threading.Tasks.Task CleanUpPendingSessionAsync()
         {
-            InitializeStateMachine stateMachine = default;
-            stateMachine.Builder = System.Runtime.CompilerServices.AsyncTaskMethodBuilder.Create();
-            stateMachine.Owner = this;
-            stateMachine.State = -1;
-            stateMachine.Builder.Start<InitializeStateMachine>(ref stateMachine);
-            return stateMachine.Builder.Task;
+            // The body stands in RestoreCachedEntriesAsync.
+            return this.RestoreCachedEntriesAsync();
         }
 
-        [System.Runtime.CompilerServices.AsyncStateMachine(typeof(ReadyCheckStateMachine))]
         private System.Threading.Tasks.Task ResetSessionStateAsync()
         {
-            ReadyCheckStateMachine stateMachine = default;
-            stateMachine.builder = System.Runtime.CompilerServices.AsyncTaskMethodBuilder.Create();
-            stateMachine.owner = this;
-            stateMachine.state = -1;
-            stateMachine.builder.Start<ReadyCheckStateMachine>(ref stateMachine);
-            return stateMachine.builder.Task;
+            // The body stands in WaitUntilReadyAsync.
+            return this.WaitUntilReadyAsync();
         }
 
-        [System.Runtime.CompilerServices.AsyncStateMachine(typeof(CheckStateMachine))]
         private System.Threading.Tasks.Task CheckLoginStateAsync(bool isForced)
         {
-            CheckStateMachine stateMachine = default;
-            stateMachine.Builder = System.Runtime.CompilerServices.AsyncTaskMethodBuilder.Create();
-            // The forced flag is assigned before Start, for the same reason.
-            stateMachine.IsForced = isForced;
-            stateMachine.Owner = this;
-            stateMachine.State = -1;
-            stateMachine.Builder.Start<CheckStateMachine>(ref stateMachine);
-            return stateMachine.Builder.Task;
+            // The body stands in RestoreLoginAsync.
+            return this.RestoreLoginAsync(isForced);
         }
 
-        [System.Runtime.CompilerServices.AsyncStateMachine(typeof(ClearStateMachine))]
         private System.Threading.Tasks.Task ClearCachedSessionsAsync(bool forceReset = false)
         {
-            ClearStateMachine stateMachine = default;
-            stateMachine.builder = System.Runtime.CompilerServices.AsyncTaskMethodBuilder.Create();
-            // The reset flag is set before the machine starts running.
-            stateMachine.forceReset = forceReset;
-            stateMachine.owner = this;
-            stateMachine.state = -1;
-            stateMachine.builder.Start<ClearStateMachine>(ref stateMachine);
-            return stateMachine.builder.Task;
-        }
-
-        [System.Runtime.CompilerServices.AsyncStateMachine(typeof(SyncStateMachine))]
-        private System.Threading.Tasks.Task SyncAccountStateAsync()
-        {
-            SyncStateMachine stateMachine = default;
-            stateMachine.Builder = System.Runtime.CompilerServices.AsyncTaskMethodBuilder.Create();
-            stateMachine.Owner = this;
-            stateMachine.State = -1;
-            stateMachine.Builder.Start<SyncStateMachine>(ref stateMachine);
-            return stateMachine.Builder.Task;
-        }
-
-        [System.Runtime.CompilerServices.AsyncStateMachine(typeof(FetchStateMachine))]
-        private System.Threading.Tasks.Task<LookupOutcome> FetchSessionAsync(
-            Policy2[] policies,
-            Policy2 policy,
-            System.Threading.CancellationToken cancellationToken)
-        {
-            FetchStateMachine stateMachine = default;
-            stateMachine.Builder = System.Runtime.CompilerServices.AsyncTaskMethodBuilder<LookupOutcome>.Create();
-            // The token and both policy arguments are stored before Start. The body may use them
-            // before the caller gets the task back.
-            stateMachine.CancellationToken = cancellationToken;
-            stateMachine.Policies = policies;
-            stateMachine.Policy = policy;
-            stateMachine.Owner = this;
-            stateMachine.State = -1;
-            stateMachine.Builder.Start<FetchStateMachine>(ref stateMachine);
-            return stateMachine.Builder.Task;
+            // The body stands in VerifySessionAsync.
+            return this.VerifySessionAsync(forceReset);
         }
 
         /// <param name="constituentId"> Indicates current constituent ID for
@@ -408,22 +255,13 @@ namespace App.Claims
         /// <param name="resourceServerIndex">Indicates the resource server index
         /// whose session infomation should be generated.</param>
         /// <param name="cancellationToken">The cancellation token to link.</param>
-        [System.Runtime.CompilerServices.AsyncStateMachine(typeof(FetchByIdStateMachine))]
         private System.Threading.Tasks.Task<LookupOutcome> FetchSessionByIdAsync(
             long constituentId,
             int resourceServerIndex,
             System.Threading.CancellationToken cancellationToken)
         {
-            FetchByIdStateMachine stateMachine = default;
-            stateMachine.Builder = System.Runtime.CompilerServices.AsyncTaskMethodBuilder<LookupOutcome>.Create();
-            stateMachine.Owner = this;
-            // The ID, server index and token are copied into the state machine before it starts.
-            stateMachine.Id = constituentId;
-            stateMachine.Sequence = resourceServerIndex;
-            stateMachine.Cancellation = cancellationToken;
-            stateMachine.State = -1;
-            stateMachine.Builder.Start<FetchByIdStateMachine>(ref stateMachine);
-            return stateMachine.Builder.Task;
+            // The body stands in RefreshPolicySessionAsync.
+            return this.RefreshPolicySessionAsync(constituentId, resourceServerIndex, cancellationToken);
         }
 
         /// <param name="constituentId"> Indicates current constituent ID for
@@ -431,23 +269,13 @@ namespace App.Claims
         /// <param name="resourceServerIndex">Indicates the resource server index
         /// whose session infomation should be generated.</param>
         /// <param name="cancellationToken">The cancellation token to link.</param>
-        [System.Runtime.CompilerServices.AsyncStateMachine(typeof(ValidateStateMachine))]
         private System.Threading.Tasks.Task<bool> ValidateSessionAsync(
             long constituentId,
             int resourceServerIndex,
             System.Threading.CancellationToken cancellationToken)
         {
-            ValidateStateMachine stateMachine = default;
-            stateMachine.Builder = System.Runtime.CompilerServices.AsyncTaskMethodBuilder<bool>.Create();
-            stateMachine.Owner = this;
-            // All three arguments are set before Start, so validation sees them from its first
-            // step.
-            stateMachine.CancellationToken = cancellationToken;
-            stateMachine.ConstituentId = constituentId;
-            stateMachine.ResourceServerIndex = resourceServerIndex;
-            stateMachine.State = -1;
-            stateMachine.Builder.Start<ValidateStateMachine>(ref stateMachine);
-            return stateMachine.Builder.Task;
+            // The body stands in IsSessionValidAsync.
+            return this.IsSessionValidAsync(constituentId, resourceServerIndex, cancellationToken);
         }
 
         /// <summary>

@@ -7,7 +7,7 @@ namespace App.Claims
     using Bravavel.Mobile.MyBravavel.Core.Networking.Models.Membership;
     using Bravavel.Mobile.MyBravavel.Core.Services.Configuration;
 
-    internal sealed partial class AuthenticationService : ILogoutService, IAuthenticationService
+    internal sealed partial class AuthenticationService3 : ILogoutService, IAuthenticationService
     {
         private static readonly SemaphoreSlim loginLock = new SemaphoreSlim(1);
         private static readonly SemaphoreSlim refreshLock = new SemaphoreSlim(1);

@@ -6,7 +6,7 @@ using Newtonsoft.Json;
 
 namespace App.Claims
 {
-    internal sealed partial class AuthenticationService : ILogoutService, IAuthenticationService
+    internal sealed partial class AuthenticationService3 : ILogoutService, IAuthenticationService
     {
         /// <summary>
         /// Stores the session id for the given member once the account state is synchronised.

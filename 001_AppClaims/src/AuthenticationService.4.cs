@@ -6,7 +6,7 @@ using Refit;
 
 namespace App.Claims
 {
-    internal sealed partial class AuthenticationService : ILogoutService, IAuthenticationService
+    internal sealed partial class AuthenticationService3 : ILogoutService, IAuthenticationService
     {
         public async Task<PolicyRecord> CreateSessionAsync(long? membershipNumber, int? suffix, CancellationToken cancellationToken)
         {

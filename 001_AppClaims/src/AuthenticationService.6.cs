@@ -11,9 +11,8 @@ namespace App.Claims
     using Bravavel.Mobile.MyBravavel.Core.Resources;
     using Newtonsoft.Json;
     using Refit;
-    using static Bravavel.Mobile.MyBravavel.Core.Constants.TrackingNames;
 
-    internal sealed partial class AuthenticationService : ILogoutService, IAuthenticationService
+    internal sealed partial class AuthenticationService3 : ILogoutService, IAuthenticationService
     {
         /// <summary>
         /// Returns null when no token details are stored, so callers must handle a missing token.

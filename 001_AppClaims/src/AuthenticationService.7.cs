@@ -5,7 +5,7 @@ using Bravavel.Mobile.Framework.Shared.Storage.Interfaces;
 
 namespace App.Claims
 {
-    internal sealed partial class AuthenticationService : ILogoutService, IAuthenticationService
+    internal sealed partial class AuthenticationService3 : ILogoutService, IAuthenticationService
     {
         public async Task LogoutAsync()
         {

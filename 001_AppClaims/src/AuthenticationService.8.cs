@@ -7,7 +7,7 @@ namespace App.Claims
     /// <summary>
     /// Authentication Service.
     /// </summary>
-    internal sealed partial class AuthenticationService : ILogoutService, IAuthenticationService
+    internal sealed partial class AuthenticationService3 : ILogoutService, IAuthenticationService
     {
         /// <summary>
         /// Restores the pending login, or clears the cached sessions when there is none.

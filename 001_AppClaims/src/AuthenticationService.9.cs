@@ -7,7 +7,7 @@ using Newtonsoft.Json;
 
 namespace App.Claims
 {
-    internal sealed partial class AuthenticationService : ILogoutService, IAuthenticationService
+    internal sealed partial class AuthenticationService3 : ILogoutService, IAuthenticationService
     {
         /// <summary>
         /// Returns Valid only when the fetched record matches this membership. Every other path

@@ -2,7 +2,7 @@ namespace App.Claims {
     using System.Collections.Generic;
     using System.Threading.Tasks;
 
-    internal sealed partial class AuthenticationService : ILogoutService, IAuthenticationService {
+    internal sealed partial class AuthenticationService3 : ILogoutService, IAuthenticationService {
         private async Task ApplyUserStateAsync(AuthResult session) {
             await WaitForIdleAsync();
             // A null session and the Created state both end up as Archived, so a missing result is

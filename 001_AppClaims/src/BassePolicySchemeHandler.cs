@@ -7,7 +7,7 @@ using Bravavel.Mobile.MyBravavel.Core.Resources;
 
 namespace App.Claims
 {
-    public abstract partial class AccessVerificationFlow : PolicyService, IDisposable, CacheSettings
+    public abstract partial class AccessVerificationFlow2 : PolicyService, IDisposable, CacheSettings
     {
         /// <summary>
         /// Keeps the current policy when it is still usable; otherwise tries each other member
@@ -143,15 +143,5 @@ namespace App.Claims
             // A complete result with any status other than Completed is dismissed without logging.
             return PolicyCollection.Dismissed;
         }
-    }
-
-    public sealed class PolicySwitchedEventArgs : EventArgs
-    {
-        public PolicySwitchedEventArgs(PolicyCollection policy)
-        {
-            Policy = policy;
-        }
-
-        public PolicyCollection Policy { get; set; }
     }
 }

@@ -13,7 +13,7 @@ namespace App.Claims
    /// Screen for changing the PIN; its three text fields are bound two-way to the view model and
    /// the toolbar back arrow routes through OnClick.
    /// </summary>
-   public class ChangePinFragment : ViewModelFragment<ChangePinViewModel>, INavigationButtonTitles, ITitleProvider, View.IOnClickListener
+   public class ChangePinFragment2 : ViewModelFragment<ChangePinViewModel>, INavigationButtonTitles, ITitleProvider, View.IOnClickListener
     {
         public const string SettingKey = "settings.changepin";
         private TextInputLayout existingPinLayout;
@@ -25,7 +25,7 @@ namespace App.Claims
         private AndroidX.AppCompat.Widget.Toolbar toolbar;
         private Button updatePinButton;
 
-        public ChangePinFragment()
+        public ChangePinFragment2()
         {
         }
 
@@ -33,7 +33,7 @@ namespace App.Claims
         /// Used by the Android runtime to wrap an existing Java instance; it must stay even if
         /// nothing in C# calls it.
         /// </summary>
-        public ChangePinFragment(IntPtr javaReference, global::Android.Runtime.JniHandleOwnership transfer) : base(javaReference, transfer)
+        public ChangePinFragment2(IntPtr javaReference, global::Android.Runtime.JniHandleOwnership transfer) : base(javaReference, transfer)
         {
         }
 

@@ -88,7 +88,7 @@ namespace App.Claims
             get
             {
                 // The rating prompt is allowed for every claim view model except a rejected one.
-                return !(this.ViewModel is ClaimRejectedViewModel);
+                return !(this.ViewModel is ClaimRejectedViewModel2);
             }
         }
 

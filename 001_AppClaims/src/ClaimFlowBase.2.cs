@@ -13,7 +13,7 @@ using Bravavel.Mobile.MyBravavel.Core.ViewModels.Claims.Flows;
 namespace App.Claims
 {
     /// <inheritdoc />
-    internal abstract class ClaimFlowBase : ViewModelBase<ClaimFlowBase>, IClaimFlow
+    internal abstract class ClaimFlowBase2 : ViewModelBase<ClaimFlowBase2>, IClaimFlow
     {
         private readonly Lazy<ClaimFlowContext> claimFlowContext;
         private readonly Lazy<IAnalyticsTracker> analyticsTracker;
@@ -56,7 +56,7 @@ namespace App.Claims
             }
         }
 
-        protected ClaimFlowBase(Lazy<ClaimFlowContext> claimFlowContext, Lazy<IClaimUploadQueue> claimUploadQueue, Lazy<IExtendedDialogService> dialogService, Lazy<IAnalyticsTracker> analyticsTracker, Lazy<ILoggingService> loggingService, Lazy<IJobQueue> jobQueue, Lazy<IJobQueueProcessor> jobQueueProcessor, Lazy<ISharedMessenger> sharedMessenger)
+        protected ClaimFlowBase2(Lazy<ClaimFlowContext> claimFlowContext, Lazy<IClaimUploadQueue> claimUploadQueue, Lazy<IExtendedDialogService> dialogService, Lazy<IAnalyticsTracker> analyticsTracker, Lazy<ILoggingService> loggingService, Lazy<IJobQueue> jobQueue, Lazy<IJobQueueProcessor> jobQueueProcessor, Lazy<ISharedMessenger> sharedMessenger)
         {
             this.claimFlowContext = claimFlowContext;
             this.analyticsTracker = analyticsTracker;

@@ -9,7 +9,7 @@ namespace App.Claims
     /// View model for the failed-claim screen, which offers a retry or a download of the paper
     /// claim form.
     /// </summary>
-    public sealed class ClaimFormViewModel : MessengerViewModel
+    public sealed class ClaimFormViewModel2 : MessengerViewModel
     {
         public const string ErrorEventName = "oshc.claim.error";
         private readonly System.Lazy<CoverDetailsService> _coverDetailsService;
@@ -21,7 +21,7 @@ namespace App.Claims
         private string _serviceTitle;
         private System.Collections.Generic.List<System.Collections.Generic.KeyValuePair<string, string>> _analyticsContextData;
 
-        public ClaimFormViewModel(System.Lazy<CoverDetailsService> coverDetailsService,
+        public ClaimFormViewModel2(System.Lazy<CoverDetailsService> coverDetailsService,
             System.Lazy<NavigationService> navigationService,
             System.Lazy<IRemoteConfiguration> remoteConfiguration,
             System.Lazy<IAnalyticsTracker> analyticsTracker)

@@ -9,7 +9,7 @@ namespace App.Claims
     /// View model for a paid claim. It adds the out-of-pocket amount, the share of the fee covered
     /// and a toolbar title showing the benefit paid.
     /// </summary>
-    public sealed class ClaimPaidViewModel : ClaimViewModelBase<ClaimPaidViewModel>
+    public sealed class ClaimPaidViewModel2 : ClaimViewModelBase<ClaimPaidViewModel2>
     {
         /// <summary>
         /// The view name.
@@ -23,7 +23,7 @@ namespace App.Claims
         private decimal? outOfPocketValue;
 
         /// <summary>
-        /// Initializes a new instance of the <see cref="ClaimPaidViewModel" /> class.
+        /// Initializes a new instance of the <see cref="ClaimPaidViewModel2" /> class.
         /// </summary>
         /// <param name="dialogService">The dialog service.</param>
         /// <param name="attachmentSourceProvider">The attachment source provider.</param>
@@ -35,7 +35,7 @@ namespace App.Claims
         /// <param name="analyticsTracker">The analytics tracker.</param>
         /// <param name="mainThreadDispatcher">The main thread dispatcher.</param>
         /// <param name="claimsLookupService">The claims lookup service.</param>
-        public ClaimPaidViewModel(
+        public ClaimPaidViewModel2(
             Lazy<IExtendedDialogService> dialogService,
             Lazy<IAttachmentSourceProvider> attachmentSourceProvider,
             Lazy<IImageService> imageService,

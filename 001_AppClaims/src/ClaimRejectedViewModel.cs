@@ -9,7 +9,7 @@ namespace App.Claims
     /// commands must be added here rather than in the base class, where they would also apply to
     /// the paid, pending and posted screens.
     /// </summary>
-    public sealed class ClaimRejectedViewModel : ClaimViewModelBase<ClaimRejectedViewModel>
+    public sealed class ClaimRejectedViewModel2 : ClaimViewModelBase<ClaimRejectedViewModel2>
     {
         /// <summary>
         /// The view name.
@@ -17,7 +17,7 @@ namespace App.Claims
         public const string RejectedClaimStatus = "standard.claim.rejected";
 
         /// <summary>
-        /// Initializes a new instance of the <see cref="ClaimRejectedViewModel" /> class.
+        /// Initializes a new instance of the <see cref="ClaimRejectedViewModel2" /> class.
         /// </summary>
         /// <param name="dialogService">The dialog service.</param>
         /// <param name="attachmentSourceProvider">The attachment source provider.</param>
@@ -29,7 +29,7 @@ namespace App.Claims
         /// <param name="analyticsTracker">The analytics tracker.</param>
         /// <param name="mainThreadDispatcher">The main thread dispatcher.</param>
         /// <param name="claimsLookupService">The claims lookup service.</param>
-        public ClaimRejectedViewModel(
+        public ClaimRejectedViewModel2(
             Lazy<IExtendedDialogService> dialogService,
             Lazy<IAttachmentSourceProvider> attachmentSourceProvider,
             Lazy<IImageService> imageService,

@@ -216,7 +216,7 @@ public static class ContainerSetup
                 var authTokenHandler = new AuthTokenHandler(
                     context.Resolve<Lazy<IAuthenticationService2>>(),
                     clientVersionHandler);
-                var tokenRefreshHandler = new TokenRefreshHandler(
+                var tokenRefreshHandler = new TokenRefreshHandler2(
                     context.Resolve<Lazy<ISecureKeyStore>>(),
                     context.Resolve<Lazy<IRemoteConfiguration>>(),
                     context.Resolve<Lazy<ILogoutService>>(),
@@ -321,7 +321,7 @@ public static class ContainerSetup
                 factory.Register(ClaimStep.MedicalTreatmentItems, typeof(TreatmentDetailsFragment));
                 factory.Register(ClaimStep.OrthodonticClaimQuestions, typeof(FinalClaimFragment));
                 factory.Register(ClaimStep.PharmacySelectProvider, typeof(PreviousProvidersFragment));
-                factory.Register(ClaimStep.MedicalSelectReferringProvider, typeof(HintFragment));
+                factory.Register(ClaimStep.MedicalSelectReferringProvider, typeof(HintFragment2));
 
                 return factory;
             })

@@ -7,7 +7,7 @@ namespace App.Claims
     /// Extension helpers that map cover levels and product tiers to display labels and ranks; a
     /// null receiver yields an empty label or rank 0 instead of throwing.
     /// </summary>
-    internal static class CoverLevelExtensions
+    internal static partial class CoverLevelExtensions
     {
         public static string MembershipLabel(this ProductTierDetails productTierDetails, bool isOnShore)
         {

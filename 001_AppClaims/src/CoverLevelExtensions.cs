@@ -7,7 +7,7 @@ namespace App.Claims
     /// <summary>
     /// Defines the <see cref="CoverLevelExtensions" />.
     /// </summary>
-    internal static class CoverLevelExtensions
+    internal static partial class CoverLevelExtensions
     {
         /// <summary>
         /// The GetCoverLabel.

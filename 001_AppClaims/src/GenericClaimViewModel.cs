@@ -17,7 +17,7 @@ using Newtonsoft.Json;
 
 namespace App.Claims
 {
-    internal sealed class GenericClaimViewModel : ClaimFlowBase, IClaimFlowStep, IClaimFlowHost, IClaimAttachmentHandler, IClaimFlowSerializer, IClaimFlowSubmitter, ClaimSession, IClaimDetailsProvider
+    internal sealed class GenericClaimViewModel2 : ClaimFlowBase2, IClaimFlowStep, IClaimFlowHost, IClaimAttachmentHandler, IClaimFlowSerializer, IClaimFlowSubmitter, ClaimSession, IClaimDetailsProvider
     {
         private static readonly AsyncLockProvider _asyncLock = new AsyncLockProvider();
 
@@ -48,7 +48,7 @@ namespace App.Claims
         private string _accountBsb;
         private string _bankName;
 
-        public GenericClaimViewModel(
+        public GenericClaimViewModel2(
             Lazy<IMembershipApi> membershipApiLazy,
             Lazy<IExtendedDialogService> alertService,
             Lazy<MembershipService> sessionClientLazy,

@@ -18,7 +18,7 @@ namespace App.Claims
     /// <summary>
     /// The referring provider search fragment with a collapsible hint.
     /// </summary>
-    public class HintFragment : ViewModelFragment3<ReferringProviderSearchViewModel>
+    public class HintFragment2 : ViewModelFragment3<ReferringProviderSearchViewModel>
     {
         /// <summary>
         /// The key of the hint state for when the orientation changes.
@@ -86,18 +86,18 @@ namespace App.Claims
         private int bottomSheetState = BottomSheetBehavior.StateCollapsed;
 
         /// <summary>
-        /// Initializes a new instance of the <see cref="HintFragment"/> class.
+        /// Initializes a new instance of the <see cref="HintFragment2"/> class.
         /// </summary>
-        public HintFragment() : base()
+        public HintFragment2() : base()
         {
         }
 
         /// <summary>
-        /// Initializes a new instance of the <see cref="HintFragment"/> class.
+        /// Initializes a new instance of the <see cref="HintFragment2"/> class.
         /// </summary>
         /// <param name="javaReference">The java reference.</param>
         /// <param name="transfer">The handle ownership.</param>
-        public HintFragment(System.IntPtr javaReference, Android.Runtime.JniHandleOwnership transfer)
+        public HintFragment2(System.IntPtr javaReference, Android.Runtime.JniHandleOwnership transfer)
               : base(javaReference, transfer)
         {
         }

@@ -824,7 +824,7 @@ namespace App.Claims
 
                 if (fragmentTag == ResourceStrings.GetString(25569))
                 {
-                    return new ProviderMapFragment();
+                    return new ProviderMapFragment2();
                 }
 
                 if (fragmentTag == ResourceStrings.GetString(27669))
@@ -854,7 +854,7 @@ namespace App.Claims
 
                 if (fragmentTag == ResourceStrings.GetString(27900))
                 {
-                    return new PaymentOptionFragment();
+                    return new PaymentOptionFragment2();
                 }
 
                 if (fragmentTag == ResourceStrings.GetString(27885))
@@ -884,7 +884,7 @@ namespace App.Claims
 
                 if (fragmentTag == ResourceStrings.GetString(28142))
                 {
-                    return new ViewCoverFragment();
+                    return new ViewCoverFragment2();
                 }
 
                 if (fragmentTag == ResourceStrings.GetString(28159))
@@ -936,7 +936,7 @@ namespace App.Claims
 
                 if (fragmentTag == ResourceStrings.GetString(28329))
                 {
-                    return new ChangePinFragment();
+                    return new ChangePinFragment2();
                 }
 
                 if (fragmentTag == ResourceStrings.GetString(28348))

@@ -8,7 +8,7 @@ namespace App.Claims
     /// <summary>
     /// Membership summary extensions.
     /// </summary>
-    internal static class MembershipExtensions
+    internal static partial class MembershipExtensions
     {
         /// <summary>
         /// Membership start dates on or before this value are treated as unset, so placeholder

@@ -7,7 +7,7 @@ namespace App.Claims
     /// <summary>
     /// Extension methods for policy details.
     /// </summary>
-    internal static class MembershipExtensions
+    internal static partial class MembershipExtensions
     {
         /// <summary>
         /// Whether the contract is overseas.

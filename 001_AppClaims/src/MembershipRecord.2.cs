@@ -8,7 +8,7 @@ namespace App.Claims
 	/// <summary>
 	/// Data class container to hold the stored membership data with its hit count.
 	/// </summary>
-	internal sealed class MembershipRecord
+	internal sealed class MembershipRecord3
 	{
 		/// <summary>
 		/// Private properties are still serialized and read back by Newtonsoft.Json because they
@@ -40,7 +40,7 @@ namespace App.Claims
 			}
 
 			// Deserialize the stored record
-			var currentNotificationData = JsonConvert.DeserializeObject<MembershipRecord>(notificationDeDupData);
+			var currentNotificationData = JsonConvert.DeserializeObject<MembershipRecord3>(notificationDeDupData);
 
 			if (currentNotificationData != null)
 			{
@@ -72,7 +72,7 @@ namespace App.Claims
 				return false;
 			}
 
-			var existingNotificationData = JsonConvert.DeserializeObject<MembershipRecord>(notificationDeDupData);
+			var existingNotificationData = JsonConvert.DeserializeObject<MembershipRecord3>(notificationDeDupData);
 
 			// If the existing data is null, treat this as a new membership
 			// and store it in the key store.
@@ -107,7 +107,7 @@ namespace App.Claims
 		/// <param name="newNotificationCacheHashObject">Stored record.</param>
 		/// <param name="dataStore">Storage class.</param>
 		/// <returns>Completed task.</returns>
-		private static async Task SaveAttemptAsync(MembershipRecord newNotificationCacheHashObject, Lazy<ISecureKeyStore> dataStore)
+		private static async Task SaveAttemptAsync(MembershipRecord3 newNotificationCacheHashObject, Lazy<ISecureKeyStore> dataStore)
 		{
 			// The record is changed in place before being serialized, so the caller's instance
 			// also holds the new count.
@@ -125,7 +125,7 @@ namespace App.Claims
 		{
 			// Storing a membership always resets the count to 1, which also discards any count
 			// kept for another membership.
-			var notificationCacheHashObject = new MembershipRecord
+			var notificationCacheHashObject = new MembershipRecord3
 			{
 				HitCount = 1,
 				HashValue = notificationHash,

@@ -3,7 +3,7 @@ namespace App.Claims
     /// <summary>
     /// Operation result
     /// </summary>
-    public sealed class OperationResult
+    public sealed class OperationResult4
     {
         /// <summary>
         /// Both fields stay at their defaults, false and null, until set, so a result created with
@@ -34,12 +34,12 @@ namespace App.Claims
         /// Creates a successful result
         /// </summary>
         /// <param name="value">message</param>
-        /// <returns>OperationResult</returns>
-        public static OperationResult Success(string value)
+        /// <returns>OperationResult4</returns>
+        public static OperationResult4 Success(string value)
         {
             // The message is stored as given, so a null value still yields a success result whose
             // Message is null.
-            return new OperationResult
+            return new OperationResult4
             {
                 IsSuccess = true,
                 Message = value
@@ -49,11 +49,11 @@ namespace App.Claims
         /// <summary>
         /// Creates a failed result
         /// </summary>
-        /// <returns>OperationResult</returns>
-        public static OperationResult Failure()
+        /// <returns>OperationResult4</returns>
+        public static OperationResult4 Failure()
         {
             // A failure never carries a message, so callers cannot read a reason from it.
-            return new OperationResult
+            return new OperationResult4
             {
                 IsSuccess = false,
                 Message = null

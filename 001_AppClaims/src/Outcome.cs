@@ -3,7 +3,7 @@ namespace App.Claims
     /// <summary>
     /// Immutable success or failure result, created only through the factory methods.
     /// </summary>
-    public class Outcome : MessageBase
+    public class Outcome2 : MessageBase
     {
         #region Fields
 
@@ -15,7 +15,7 @@ namespace App.Claims
 
         #region Constructors and Destructors
 
-        private Outcome(
+        private Outcome2(
             bool
                 succeeded,
             string
@@ -37,23 +37,23 @@ namespace App.Claims
 
         #region Public Methods and Operators
 
-        public static Outcome Success(string message)
+        public static Outcome2 Success(string message)
         {
-            return new Outcome(true, message);
+            return new Outcome2(true, message);
         }
 
-        public static Outcome Failure(string message)
+        public static Outcome2 Failure(string message)
         {
-            return new Outcome(false, message);
+            return new Outcome2(false, message);
         }
 
         /// <summary>
         /// Counts as a failure with a null message, so callers cannot tell it apart from
         /// Failure(null).
         /// </summary>
-        public static Outcome Unknown()
+        public static Outcome2 Unknown()
         {
-            return new Outcome(false, null);
+            return new Outcome2(false, null);
         }
 
         #endregion

@@ -14,7 +14,7 @@ namespace App.Claims
     using Bravavel.Mobile.MyBravavel.Core.Networking.Models.Payment;
     using Toolbar = AndroidX.AppCompat.Widget.Toolbar;
 
-    public class PaymentOptionFragment : ViewModelFragment2<PaymentOptionViewModel>
+    public class PaymentOptionFragment2 : ViewModelFragment2<PaymentOptionViewModel>
     {
         private const string PaymentAmountKey = "payment.option.amount";
 
@@ -70,11 +70,11 @@ namespace App.Claims
 
         private View oneOffPaymentView;
 
-        public PaymentOptionFragment()
+        public PaymentOptionFragment2()
         {
         }
 
-        public PaymentOptionFragment(System.IntPtr javaReference, Android.Runtime.JniHandleOwnership transfer) : base(javaReference, transfer)
+        public PaymentOptionFragment2(System.IntPtr javaReference, Android.Runtime.JniHandleOwnership transfer) : base(javaReference, transfer)
         {
         }
 

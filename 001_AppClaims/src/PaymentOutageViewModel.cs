@@ -7,7 +7,7 @@ namespace App.Claims;
 /// <summary>
 /// Payment outage view model class.
 /// </summary>
-public sealed class PaymentOutageViewModel : DeactivatableBase
+public sealed class PaymentOutageViewModel2 : DeactivatableBase
 {
     /// <summary>
     /// The view key.
@@ -29,13 +29,13 @@ public sealed class PaymentOutageViewModel : DeactivatableBase
     private RelayCommand callCommand;
 
     /// <summary>
-    /// Initializes a new instance of the <see cref="PaymentOutageViewModel"/> class.
+    /// Initializes a new instance of the <see cref="PaymentOutageViewModel2"/> class.
     /// </summary>
     /// <param name="navigationService">The navigation service.</param>
     /// <param name="helpContentRenderer">The help content renderer.</param>
     /// <param name="deviceCapabilities">The device capabilities.</param>
     /// <param name="analyticsTracker">The analytics tracker.</param>
-    public PaymentOutageViewModel(Lazy<NavigationService> navigationService, Lazy<IHelpContentRenderer> helpContentRenderer, Lazy<IDeviceCapabilities> deviceCapabilities, Lazy<IAnalyticsTracker> analyticsTracker)
+    public PaymentOutageViewModel2(Lazy<NavigationService> navigationService, Lazy<IHelpContentRenderer> helpContentRenderer, Lazy<IDeviceCapabilities> deviceCapabilities, Lazy<IAnalyticsTracker> analyticsTracker)
     {
         this.navigationService = navigationService;
         this.helpContentRenderer = helpContentRenderer;

@@ -8,7 +8,7 @@ namespace App.Claims {
   /// Public mutable fields rather than properties. Nullable scheduledDate and rejectionReason can
   /// stay null when they do not apply.
   /// </summary>
-  internal sealed class PaymentRequest {
+  internal sealed class PaymentRequest2 {
     public bool isSuccessful;
     public string transactionId;
     public string receiptNumber;

@@ -7,7 +7,7 @@ namespace App.Claims;
 /// Reply from a card payment; the "new..." values are nullable so that a field the server leaves
 /// out stays null rather than reading as zero.
 /// </summary>
-internal sealed class PaymentResponse
+internal sealed class PaymentResponse3
 {
 	[global::Newtonsoft.Json.JsonProperty("success")]
 	public bool Success

@@ -20,7 +20,7 @@ namespace App.Claims
 
     #endregion
 
-    internal sealed class PharmacyClaimFlow : ClaimFlowBase, ClaimFlowModel, ITreatmentItemsStep<ProcedureLine>, IClaimFlowHost, IClaimDetailsProvider, IClaimAttachmentHandler, SearchCriteria, IClaimFlowSerializer, IClaimFlowSubmitter
+    internal sealed class PharmacyClaimFlow : ClaimFlowBase2, ClaimFlowModel, ITreatmentItemsStep<ProcedureLine>, IClaimFlowHost, IClaimDetailsProvider, IClaimAttachmentHandler, SearchCriteria, IClaimFlowSerializer, IClaimFlowSubmitter
     {
         private const string BsbTag = "P064501";
         private const string BankKey = "9913298";
@@ -434,9 +434,9 @@ namespace App.Claims
                 TreatmentItems = treatmentItemsLimited,
                 PostedFiles = this.Attachments.ToList(),
                 Type = ClaimType.Extras,
-                ReceiptValueOne = isUnknownProvider ? null : this.SelectedProvider!.ProviderName,
-                ReceiptValueTwo = isUnknownProvider ? null : this.SelectedProvider!.Address1,
-                ReceiptValueThree = this.SearchMode == SearchKind.GP ? AppResources.PharmacyGpProvider : AppResources.PharmacyPharmacyProvider,
+                ReceiptNumber = isUnknownProvider ? null : this.SelectedProvider!.ProviderName,
+                ReceiptFileName = isUnknownProvider ? null : this.SelectedProvider!.Address1,
+                ReceiptUrl = this.SearchMode == SearchKind.GP ? AppResources.PharmacyGpProvider : AppResources.PharmacyPharmacyProvider,
             };
 
             return ret;

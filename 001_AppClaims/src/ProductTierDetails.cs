@@ -1,3 +1,4 @@
+global using ProductTierDetails = App.Claims.MembershipDetails;
 using System;
 using Bravavel.Mobile.MyBravavel.Core.Networking.Models.Membership;
 using Newtonsoft.Json;

@@ -8,7 +8,7 @@ using System.Threading.Tasks;
 
 namespace App.Claims
 {
-    public partial class ProviderMapFragment : ViewModelFragment2<ProviderSearchViewModel>, Android.Gms.Maps.GoogleMap.IOnMapLoadedCallback, Android.Runtime.IJavaObject, System.IDisposable, Java.Interop.IJavaPeerable, Android.Gms.Maps.IOnMapReadyCallback, GoogleMapsUtils.Android.Clustering.ClusterManager.IOnClusterItemClickListener, GoogleMapsUtils.Android.Clustering.ClusterManager.IOnClusterClickListener, Android.Views.View.IOnTouchListener, IBackPressHandler
+    public partial class ProviderMapFragment2 : ViewModelFragment2<ProviderSearchViewModel5>, Android.Gms.Maps.GoogleMap.IOnMapLoadedCallback, Android.Runtime.IJavaObject, System.IDisposable, Java.Interop.IJavaPeerable, Android.Gms.Maps.IOnMapReadyCallback, GoogleMapsUtils.Android.Clustering.ClusterManager.IOnClusterItemClickListener, GoogleMapsUtils.Android.Clustering.ClusterManager.IOnClusterClickListener, Android.Views.View.IOnTouchListener, IBackPressHandler
     {
         private partial struct AwaitMapStateMachine : IAsyncStateMachine
         {
@@ -20,7 +20,7 @@ namespace App.Claims
             void IAsyncStateMachine.MoveNext()
             {
                 int num = State;
-                ProviderMapFragment owner = Owner;
+                ProviderMapFragment2 owner = Owner;
                 try
                 {
                     TaskAwaiter<GoogleMap> taskAwaiter;
@@ -79,7 +79,7 @@ namespace App.Claims
 
             public AsyncTaskMethodBuilder Builder;
 
-            public ProviderMapFragment Owner;
+            public ProviderMapFragment2 Owner;
 
             public Android.Gms.Maps.Model.CameraPosition TargetPosition;
 
@@ -92,7 +92,7 @@ namespace App.Claims
             void IAsyncStateMachine.MoveNext()
             {
                 int num = State;
-                ProviderMapFragment owner = Owner;
+                ProviderMapFragment2 owner = Owner;
                 try
                 {
                     TaskAwaiter taskAwaiter;
@@ -170,7 +170,7 @@ namespace App.Claims
 
             public AsyncTaskMethodBuilder Builder;
 
-            public ProviderMapFragment Owner;
+            public ProviderMapFragment2 Owner;
 
             private TaskAwaiter<int> awaiter;
 

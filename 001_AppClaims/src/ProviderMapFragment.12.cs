@@ -30,7 +30,7 @@ namespace App.Claims
     using GoogleMapsUtils.Android.Clustering;
     using GoogleMapsUtils.Android.Clustering.Algo;
 
-    public partial class ProviderMapFragment : ViewModelFragment2<ProviderSearchViewModel>, GoogleMap.IOnMapLoadedCallback, Android.Gms.Maps.IOnMapReadyCallback,
+    public partial class ProviderMapFragment2 : ViewModelFragment2<ProviderSearchViewModel5>, GoogleMap.IOnMapLoadedCallback, Android.Gms.Maps.IOnMapReadyCallback,
         ClusterManager.IOnClusterItemClickListener, ClusterManager.IOnClusterClickListener,
         View.IOnTouchListener, IBackPressHandler
     {
@@ -223,7 +223,7 @@ namespace App.Claims
 
         private AnimatorSet SheetAnimatorSet;
 
-        public ProviderMapFragment()
+        public ProviderMapFragment2()
         {
             this.DefaultClusterColor = new Color(ContextCompat.GetColor(Application.Context, Resource.Color.brand_black));
             this.PlatinumColor = new Color(ContextCompat.GetColor(Application.Context, Resource.Color.provider_cluster_text));
@@ -247,7 +247,7 @@ namespace App.Claims
         /// Used by the Android runtime when it wraps an existing Java object, so it must leave the
         /// fragment in the same state as the default constructor.
         /// </summary>
-        public ProviderMapFragment(IntPtr javaReference, JniHandleOwnership transfer)
+        public ProviderMapFragment2(IntPtr javaReference, JniHandleOwnership transfer)
             : base(javaReference, transfer)
         {
             this.DefaultClusterColor = new Color(ContextCompat.GetColor(Application.Context, Resource.Color.brand_black));

@@ -25,7 +25,7 @@ using System.Collections.Concurrent;
 
 namespace App.Claims;
 
-public partial class ProviderMapFragment : ViewModelFragment2<ProviderSearchViewModel>, Android.Gms.Maps.GoogleMap.IOnMapLoadedCallback, IJavaObject, IDisposable, IJavaPeerable, IOnMapReadyCallback, ClusterManager.IOnClusterItemClickListener, ClusterManager.IOnClusterClickListener, View.IOnTouchListener, IBackPressHandler
+public partial class ProviderMapFragment2 : ViewModelFragment2<ProviderSearchViewModel5>, Android.Gms.Maps.GoogleMap.IOnMapLoadedCallback, IJavaObject, IDisposable, IJavaPeerable, IOnMapReadyCallback, ClusterManager.IOnClusterItemClickListener, ClusterManager.IOnClusterClickListener, View.IOnTouchListener, IBackPressHandler
 {
     protected override void AttachBindings()
     {

@@ -9,7 +9,7 @@ using Bravavel.Mobile.MyBravavel.Core.Services.DeviceCapabilities;
 
 namespace App.Claims
 {
-    public partial class ProviderMapFragment : ViewModelFragment2<ProviderSearchViewModel>, GoogleMap.IOnMapLoadedCallback,
+    public partial class ProviderMapFragment2 : ViewModelFragment2<ProviderSearchViewModel5>, GoogleMap.IOnMapLoadedCallback,
         IOnMapReadyCallback, ClusterManager.IOnClusterItemClickListener, ClusterManager.IOnClusterClickListener,
         View.IOnTouchListener, IBackPressHandler
     {

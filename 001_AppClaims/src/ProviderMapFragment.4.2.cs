@@ -15,7 +15,7 @@ namespace App.Claims
     /// <summary>
     ///     Find a provider map and list based screen.
     /// </summary>
-    public partial class ProviderMapFragment
+    public partial class ProviderMapFragment2
     {
         #region Map
 

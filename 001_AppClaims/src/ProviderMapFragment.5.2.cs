@@ -19,7 +19,7 @@ using Microsoft.Maui.ApplicationModel;
 
 namespace App.Claims
 {
-    public partial class ProviderMapFragment : ViewModelFragment2<ProviderSearchViewModel>, GoogleMap.IOnMapLoadedCallback, IOnMapReadyCallback,
+    public partial class ProviderMapFragment2 : ViewModelFragment2<ProviderSearchViewModel5>, GoogleMap.IOnMapLoadedCallback, IOnMapReadyCallback,
         ClusterManager.IOnClusterItemClickListener, ClusterManager.IOnClusterClickListener, View.IOnTouchListener, IBackPressHandler
     {
         private View CreateProviderTypeView(int position, ProviderType value, View convertView)

@@ -30,7 +30,7 @@ namespace App.Claims
     /// <summary>
     /// Fragment for Maps view.
     /// </summary>
-    public partial class ProviderMapFragment : ViewModelFragment2<ProviderSearchViewModel>, GoogleMap.IOnMapLoadedCallback,
+    public partial class ProviderMapFragment2 : ViewModelFragment2<ProviderSearchViewModel5>, GoogleMap.IOnMapLoadedCallback,
         IOnMapReadyCallback,
         GoogleClusterManager.IOnClusterItemClickListener,
         GoogleClusterManager.IOnClusterClickListener,
@@ -313,7 +313,7 @@ namespace App.Claims
 
             // If the camera is still on the default location but the user has zoomed past level 3,
             // the view is left alone and only the my-location setting is synced.
-            if (cameraLocation is not null && cameraLocation.Equals(ProviderSearchViewModel.DefaultLocation) && this.ViewModel.ZoomLevel > 3)
+            if (cameraLocation is not null && cameraLocation.Equals(ProviderSearchViewModel5.DefaultLocation) && this.ViewModel.ZoomLevel > 3)
             {
                 MainThread.BeginInvokeOnMainThread(camera.SyncMyLocationEnabled);
                 return;
@@ -325,9 +325,9 @@ namespace App.Claims
             // A missing current location, one equal to the default, or a user outside Australia
             // all fall back to the default location at zoom 3. Otherwise the camera goes to the
             // current location at street-level zoom 15.
-            if (camera.Position is null || camera.Position.Equals(ProviderSearchViewModel.DefaultLocation) || !this.ViewModel.IsLocatedInAustralia)
+            if (camera.Position is null || camera.Position.Equals(ProviderSearchViewModel5.DefaultLocation) || !this.ViewModel.IsLocatedInAustralia)
             {
-                camera.Position = ProviderSearchViewModel.DefaultLocation;
+                camera.Position = ProviderSearchViewModel5.DefaultLocation;
                 camera.Zoom = 3;
             }
 

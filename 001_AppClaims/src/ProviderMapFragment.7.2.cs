@@ -24,7 +24,7 @@ using GoogleMapsUtils.Android.Clustering;
 
 namespace App.Claims
 {
-    public partial class ProviderMapFragment : ViewModelFragment2<ProviderSearchViewModel>, GoogleMap.IOnMapLoadedCallback, IOnMapReadyCallback, ClusterManager.IOnClusterItemClickListener, ClusterManager.IOnClusterClickListener, View.IOnTouchListener, IBackPressHandler
+    public partial class ProviderMapFragment2 : ViewModelFragment2<ProviderSearchViewModel5>, GoogleMap.IOnMapLoadedCallback, IOnMapReadyCallback, ClusterManager.IOnClusterItemClickListener, ClusterManager.IOnClusterClickListener, View.IOnTouchListener, IBackPressHandler
     {
         /// <summary>
         /// Icons are cached per partnership type so each drawable is decoded once. The default icon
@@ -105,7 +105,7 @@ namespace App.Claims
             // The listener is created once and reused if the view is set up again.
             if (this.MapState == null)
             {
-                this.MapState = new ProviderMapFragment.InsetsListener(this);
+                this.MapState = new ProviderMapFragment2.InsetsListener(this);
             }
 
             ViewCompat.SetOnApplyWindowInsetsListener(view, this.MapState);
@@ -371,7 +371,7 @@ namespace App.Claims
 
                     // The fill is not animated. The listener sets it to the fade colour in one
                     // step.
-                    fadeIn?.AddListener(new ProviderMapFragment.ActionAnimatorListener(() => polygon.FillColor = (int)fadeColor));
+                    fadeIn?.AddListener(new ProviderMapFragment2.ActionAnimatorListener(() => polygon.FillColor = (int)fadeColor));
 
                     if (fadeIn != null)
                     {
@@ -404,7 +404,7 @@ namespace App.Claims
 
                     // Each polygon removes itself from the map through its listener rather than
                     // being removed immediately.
-                    fadeOut?.AddListener(new ProviderMapFragment.ActionAnimatorListener(new Action(polygon.Remove)));
+                    fadeOut?.AddListener(new ProviderMapFragment2.ActionAnimatorListener(new Action(polygon.Remove)));
 
                     if (fadeOut != null)
                     {

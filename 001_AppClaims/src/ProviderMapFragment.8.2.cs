@@ -17,7 +17,7 @@ namespace App.Claims
     /// <summary>
     /// Find provider view.
     /// </summary>
-    public partial class ProviderMapFragment : ViewModelFragment2<ProviderSearchViewModel>, GoogleMap.IOnMapLoadedCallback, IOnMapReadyCallback, ClusterManager.IOnClusterItemClickListener, ClusterManager.IOnClusterClickListener, View.IOnTouchListener, IBackPressHandler
+    public partial class ProviderMapFragment2 : ViewModelFragment2<ProviderSearchViewModel5>, GoogleMap.IOnMapLoadedCallback, IOnMapReadyCallback, ClusterManager.IOnClusterItemClickListener, ClusterManager.IOnClusterClickListener, View.IOnTouchListener, IBackPressHandler
     {
         /// <summary>
         /// Position 0 and -1 (no selection) are skipped so a placeholder entry never overwrites the
@@ -447,16 +447,16 @@ namespace App.Claims
             /// A weak reference keeps the listener from holding the fragment alive after it is
             /// destroyed.
             /// </summary>
-            private readonly WeakReference<ProviderMapFragment> ownerReference;
+            private readonly WeakReference<ProviderMapFragment2> ownerReference;
 
             public InsetsListener(IntPtr handle, JniHandleOwnership transfer)
                 : base(handle, transfer)
             {
             }
 
-            public InsetsListener(ProviderMapFragment owner)
+            public InsetsListener(ProviderMapFragment2 owner)
             {
-                this.ownerReference = new WeakReference<ProviderMapFragment>(owner);
+                this.ownerReference = new WeakReference<ProviderMapFragment2>(owner);
             }
 
             public WindowInsetsCompat OnApplyWindowInsets(View v, WindowInsetsCompat insets)

@@ -14,7 +14,7 @@ using View = Android.Views.View;
 
 namespace App.Claims
 {
-    public partial class ProviderMapFragment : ViewModelFragment2<ProviderSearchViewModel>, GoogleMap.IOnMapLoadedCallback,
+    public partial class ProviderMapFragment2 : ViewModelFragment2<ProviderSearchViewModel5>, GoogleMap.IOnMapLoadedCallback,
         IOnMapReadyCallback, ClusterManager.IOnClusterItemClickListener, ClusterManager.IOnClusterClickListener,
         View.IOnTouchListener, IBackPressHandler
     {
@@ -60,7 +60,7 @@ namespace App.Claims
             public Position Position;
             public float Zoom;
             public bool Animate;
-            public ProviderMapFragment Owner;
+            public ProviderMapFragment2 Owner;
 
             internal async Task MoveCameraAsync()
             {
@@ -89,7 +89,7 @@ namespace App.Claims
 
         private sealed class ZoomToBoundsContext
         {
-            public ProviderMapFragment Owner;
+            public ProviderMapFragment2 Owner;
             public TaskCompletionSource<int> Completion;
 
             internal void RunBoundsUpdate()
@@ -134,7 +134,7 @@ namespace App.Claims
 
         private sealed class LocationCheckClosure
         {
-            public ProviderMapFragment Owner;
+            public ProviderMapFragment2 Owner;
             public TaskCompletionSource<bool> Result;
             public Position Position;
 
@@ -148,7 +148,7 @@ namespace App.Claims
         private sealed class CategoryChangeClosure
         {
             public ProviderCategory Category;
-            public ProviderMapFragment Owner;
+            public ProviderMapFragment2 Owner;
 
             internal void ApplyProviderCategory()
             {
@@ -208,7 +208,7 @@ namespace App.Claims
 
         private sealed class ProviderTypeSelector
         {
-            public ProviderMapFragment Owner;
+            public ProviderMapFragment2 Owner;
             public ProviderCategory Category;
             public ProviderType ProviderType;
 
@@ -238,7 +238,7 @@ namespace App.Claims
         private sealed class LocationPromptHandler
         {
             public BottomSheetStateChangedEventArgs Status;
-            public ProviderMapFragment Owner;
+            public ProviderMapFragment2 Owner;
 
             internal void ShowLocationPrompt()
             {
@@ -258,7 +258,7 @@ namespace App.Claims
         {
             public LatLngBounds Bounds;
             public int Padding;
-            public ProviderMapFragment Owner;
+            public ProviderMapFragment2 Owner;
 
             internal void AnimateToBounds()
             {
@@ -272,7 +272,7 @@ namespace App.Claims
 
         private sealed class LoadPracticesClosure
         {
-            public ProviderMapFragment Owner;
+            public ProviderMapFragment2 Owner;
             public TaskCompletionSource<LatLngBounds> Completion;
 
             internal void BuildVisibleBounds()
@@ -373,7 +373,7 @@ namespace App.Claims
 
         private sealed partial class CameraTarget
         {
-            public ProviderMapFragment Owner;
+            public ProviderMapFragment2 Owner;
             public LatLng Center;
         }
     }

@@ -6,9 +6,9 @@ using AndroidX.ViewPager2.Adapter;
 namespace App.Claims;
 
 /// <summary>
-/// ProviderPagerAdapter.
+/// ProviderPagerAdapter3.
 /// </summary>
-public class ProviderPagerAdapter : FragmentStateAdapter
+public class ProviderPagerAdapter3 : FragmentStateAdapter
 {
 	/// <summary>
 	/// Both pages are created once from the view model's values at construction and are not
@@ -18,11 +18,11 @@ public class ProviderPagerAdapter : FragmentStateAdapter
 	private readonly ProviderNumberFragment mapFragment;
 
 	/// <summary>
-	/// Initializes a new instance of the <see cref="ProviderPagerAdapter"/> class.
+	/// Initializes a new instance of the <see cref="ProviderPagerAdapter3"/> class.
 	/// </summary>
 	/// <param name="fragment">the fragment.</param>
 	/// <param name="viewModel">the viewModel.</param>
-	public ProviderPagerAdapter(Fragment fragment, ISearchViewModel viewModel)
+	public ProviderPagerAdapter3(Fragment fragment, ISearchViewModel viewModel)
 	 : base(fragment.ChildFragmentManager, fragment.RequireActivity().Lifecycle)
 	{
 		this.searchFragment = new ProviderDetailsFragment(viewModel.ProviderName);
@@ -30,11 +30,11 @@ public class ProviderPagerAdapter : FragmentStateAdapter
 	}
 
 	/// <summary>
-	/// Initializes a new instance of the <see cref="ProviderPagerAdapter"/> class.
+	/// Initializes a new instance of the <see cref="ProviderPagerAdapter3"/> class.
 	/// </summary>
 	/// <param name="handle">the handle.</param>
 	/// <param name="transfer">the transfer.</param>
-	public ProviderPagerAdapter(IntPtr handle, Android.Runtime.JniHandleOwnership transfer)
+	public ProviderPagerAdapter3(IntPtr handle, Android.Runtime.JniHandleOwnership transfer)
 		: base(handle, transfer)
 	{
 	}

@@ -12,7 +12,7 @@ namespace App.Claims
     /// <summary>
     /// ViewModel for find a practice screen.
     /// </summary>
-    public sealed partial class ProviderSearchViewModel : NetworkAwareViewModel, IMessageHandler<PostcodeSuburb>
+    public sealed partial class ProviderSearchViewModel5 : NetworkAwareViewModel, IMessageHandler<PostcodeSuburb>
     {
         /// <summary>
         /// Updates the search suburb boundary

@@ -9,9 +9,9 @@ using Bravavel.Mobile.MyBravavel.Core.ViewModels.FindProvider;
 
 namespace App.Claims
 {
-    public sealed partial class ProviderSearchViewModel : NetworkAwareViewModel, IMessageHandler<PostcodeSuburb>
+    public sealed partial class ProviderSearchViewModel5 : NetworkAwareViewModel, IMessageHandler<PostcodeSuburb>
     {
-        static ProviderSearchViewModel()
+        static ProviderSearchViewModel5()
         {
             DefaultLocation = new Position { Longitude = 133.7751, Latitude = -25.2744 };
             cameraLock = new object();
@@ -169,7 +169,7 @@ namespace App.Claims
         private sealed class SearchTermClosure
         {
             public string searchTerm;
-            public ProviderSearchViewModel owner;
+            public ProviderSearchViewModel5 owner;
 
             internal async Task RunSuburbSearchAsync()
             {
@@ -217,7 +217,7 @@ namespace App.Claims
         {
             public CancellationToken cancellationToken;
             public IEnumerable<Practice> practices;
-            public ProviderSearchViewModel owner;
+            public ProviderSearchViewModel5 owner;
 
             internal double GetDistanceFromCamera(Practice practice)
             {

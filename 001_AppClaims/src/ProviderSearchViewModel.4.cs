@@ -9,7 +9,7 @@ using Bravavel.Mobile.MyBravavel.Core.ViewModels.FindProvider;
 
 namespace App.Claims
 {
-    public sealed partial class ProviderSearchViewModel : NetworkAwareViewModel, IMessageHandler<PostcodeSuburb>
+    public sealed partial class ProviderSearchViewModel5 : NetworkAwareViewModel, IMessageHandler<PostcodeSuburb>
     {
         private async Task SortResultsByDistanceAsync(IEnumerable<Practice> practices, CancellationToken cancellationToken)
         {

@@ -12,7 +12,7 @@ namespace App.Claims
     /// <summary>
     /// Find providers view model.
     /// </summary>
-    public sealed partial class ProviderSearchViewModel : NetworkAwareViewModel, IMessageHandler<PostcodeSuburb>
+    public sealed partial class ProviderSearchViewModel5 : NetworkAwareViewModel, IMessageHandler<PostcodeSuburb>
     {
         /// <summary>
         /// Loads the provider filters and refreshes the provider categories.

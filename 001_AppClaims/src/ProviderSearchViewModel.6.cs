@@ -8,7 +8,7 @@ using Bravavel.Mobile.MyBravavel.Core.Services.Configuration;
 
 namespace App.Claims
 {
-    public sealed partial class ProviderSearchViewModel : NetworkAwareViewModel, IMessageHandler<PostcodeSuburb>
+    public sealed partial class ProviderSearchViewModel5 : NetworkAwareViewModel, IMessageHandler<PostcodeSuburb>
     {
         private async Task DebounceSearchAsync()
         {

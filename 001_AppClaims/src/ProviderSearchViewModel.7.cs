@@ -9,7 +9,7 @@ using System.Threading.Tasks;
 
 namespace App.Claims
 {
-    public sealed partial class ProviderSearchViewModel : NetworkAwareViewModel, IMessageHandler<PostcodeSuburb>
+    public sealed partial class ProviderSearchViewModel5 : NetworkAwareViewModel, IMessageHandler<PostcodeSuburb>
     {
         public async Task SelectNearestPracticeAsync()
         {

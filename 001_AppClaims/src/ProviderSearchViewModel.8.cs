@@ -20,7 +20,7 @@ namespace App.Claims
     /// The provider map view model class.
     /// </summary>
     [SuppressMessage("ReSharper", "PossibleMultipleEnumeration", Justification = "SonarQube")]
-    public sealed partial class ProviderSearchViewModel : NetworkAwareViewModel, IMessageHandler<PostcodeSuburb>
+    public sealed partial class ProviderSearchViewModel5 : NetworkAwareViewModel, IMessageHandler<PostcodeSuburb>
     {
         /// <summary>
         /// The default map position.
@@ -96,7 +96,7 @@ namespace App.Claims
 
         private string previousSearchTerm = string.Empty;
 
-        public ProviderSearchViewModel(
+        public ProviderSearchViewModel5(
             Lazy<MembershipService> membershipService,
             Lazy<IExtendedDialogService> dialogService,
             Lazy<LocationClassifier> locationClassifier,

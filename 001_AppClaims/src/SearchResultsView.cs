@@ -27,7 +27,7 @@ namespace App.Claims
         private TextView provinceTextView;
         private TextView errorMessageTextView;
         private LinearLayout resultsLinearLayout;
-        private ProviderPagerAdapter onNetworkProviderListPageAdapter;
+        private ProviderPagerAdapter3 onNetworkProviderListPageAdapter;
         private readonly List<BindingBridge> disposableBindings = new List<BindingBridge>();
 
         public SearchResultsView(IntPtr javaReference, global::Android.Runtime.JniHandleOwnership transfer) : base(javaReference, transfer)
@@ -106,7 +106,7 @@ namespace App.Claims
             // With no live fragment there is no adapter, and the pager stays empty.
             if (fragment.TryGetTarget(out var f))
             {
-                onNetworkProviderListPageAdapter = new ProviderPagerAdapter(f, viewModel);
+                onNetworkProviderListPageAdapter = new ProviderPagerAdapter3(f, viewModel);
                 // Pager state is not saved, so the adapter's pages are rebuilt from the view model
                 // instead of being restored.
                 viewPager2.SaveEnabled = false;

@@ -14,7 +14,7 @@ namespace App.Claims
     /// Bottom sheet listing claim services with a text filter; choosing a service sets it on the
     /// view model and closes the sheet.
     /// </summary>
-    public class ServicePickerDialog : SelectorDialogBase<ClaimServiceSelectionViewModel>
+    public class ServicePickerDialog2 : SelectorDialogBase<ClaimServiceSelectionViewModel>
     {
         private Button closeBottomSheetButton;
         private RecyclerView serviceRecyclerView;
@@ -28,15 +28,15 @@ namespace App.Claims
         /// </summary>
         public event EventHandler Dismissed;
 
-        public ServicePickerDialog()
+        public ServicePickerDialog2()
         {
         }
 
-        public ServicePickerDialog(ClaimServiceSelectionViewModel viewModel) : base(viewModel)
+        public ServicePickerDialog2(ClaimServiceSelectionViewModel viewModel) : base(viewModel)
         {
         }
 
-        public ServicePickerDialog(IntPtr javaReference, JniHandleOwnership transfer) : base(javaReference, transfer)
+        public ServicePickerDialog2(IntPtr javaReference, JniHandleOwnership transfer) : base(javaReference, transfer)
         {
         }
 

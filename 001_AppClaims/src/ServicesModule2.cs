@@ -73,14 +73,14 @@ namespace App.Claims
             builder.RegisterType<ClaimsHistoryViewModel>();
             builder.RegisterType<ClaimSuccessViewModel>();
             builder.RegisterType<ClaimReviewViewModel>();
-            builder.RegisterType<ClaimFormViewModel>();
+            builder.RegisterType<ClaimFormViewModel2>();
             builder.RegisterType<ContactUsViewModel>();
-            builder.RegisterType<ClaimRejectedViewModel>();
-            builder.RegisterType<ClaimPaidViewModel>();
-            builder.RegisterType<ClaimPendingViewModel>();
+            builder.RegisterType<ClaimRejectedViewModel2>();
+            builder.RegisterType<ClaimPaidViewModel2>();
+            builder.RegisterType<ClaimPendingViewModel2>();
             builder.RegisterType<ClaimPostedViewModel>();
             builder.RegisterType<AttachReceiptsViewModel>();
-            builder.RegisterType<ProviderSearchViewModel>();
+            builder.RegisterType<ProviderSearchViewModel5>();
             builder.RegisterType<PaymentOptionViewModel>();
             builder.RegisterType<PaymentReviewViewModel>();
             builder.RegisterType<PaymentConfirmationViewModel>();
@@ -140,7 +140,7 @@ namespace App.Claims
             builder.RegisterType<ClaimNavigation>().As<IClaimNavigation>();
             // Both interfaces resolve to the same singleton, so logout and authentication see the
             // same state.
-            builder.RegisterType<AuthenticationService>().As<ILogoutService>().As<IAuthenticationService>().SingleInstance();
+            builder.RegisterType<AuthenticationService3>().As<ILogoutService>().As<IAuthenticationService>().SingleInstance();
             builder.RegisterType<OnboardingStatusService>().As<IOnboardingStatus>();
             builder.RegisterType<ExpiringQueue<SyncRecord>>().As<IRetryableQueue<SyncRecord>>();
             builder.RegisterType<MembershipService2>().As<MembershipService>().SingleInstance();

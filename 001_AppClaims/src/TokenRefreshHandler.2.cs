@@ -17,7 +17,7 @@ namespace App.Claims
     using Newtonsoft.Json;
     using Refit;
 
-    internal sealed class TokenRefreshHandler : DelegatingHandler
+    internal sealed class TokenRefreshHandler2 : DelegatingHandler
     {
         private const string AuthorizationHeader = "Authorization";
         private static readonly SemaphoreSlim CrossProfileSemaphore = new(1);
@@ -36,7 +36,7 @@ namespace App.Claims
         private int idTokenEndLifeTimeSeconds = 300;
 
         /// <summary>
-        /// Initializes a new instance of the <see cref="TokenRefreshHandler"/> class.
+        /// Initializes a new instance of the <see cref="TokenRefreshHandler2"/> class.
         /// </summary>
         /// <param name="secureKeyStore">secureKeyStore.</param>
         /// <param name="remoteConfiguration">remoteConfiguration.</param>
@@ -45,7 +45,7 @@ namespace App.Claims
         /// <param name="oidcServiceLazy">oidcServiceLazy.</param>
         /// <param name="messenger">messenger.</param>
         /// <param name="innerHandler"><see cref="HttpMessageHandler"/>.</param>
-        public TokenRefreshHandler(Lazy<ISecureKeyStore> secureKeyStore, Lazy<IRemoteConfiguration> remoteConfiguration, Lazy<ILogoutService> logoutService, Lazy<ILoggingService> loggingService, Lazy<IAuthenticationService2> oidcServiceLazy, Lazy<ISharedMessenger> messenger, HttpMessageHandler innerHandler)
+        public TokenRefreshHandler2(Lazy<ISecureKeyStore> secureKeyStore, Lazy<IRemoteConfiguration> remoteConfiguration, Lazy<ILogoutService> logoutService, Lazy<ILoggingService> loggingService, Lazy<IAuthenticationService2> oidcServiceLazy, Lazy<ISharedMessenger> messenger, HttpMessageHandler innerHandler)
             : base(innerHandler)
         {
             this.secureKeyStore = secureKeyStore;

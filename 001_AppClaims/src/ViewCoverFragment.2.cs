@@ -14,7 +14,7 @@ namespace App.Claims
     using Bravavel.Mobile.MyBravavel.Core.Networking.Models.Claim;
     using Bravavel.Mobile.MyBravavel.Droid.Views.Common;
 
-    public partial class ViewCoverFragment : ViewModelFragment2<HomeCoverViewModel>, ViewTreeObserver.IOnGlobalLayoutListener, CoverTipController.ICoverTipHost
+    public partial class ViewCoverFragment2 : ViewModelFragment2<HomeCoverViewModel>, ViewTreeObserver.IOnGlobalLayoutListener, CoverTipController.ICoverTipHost
     {
         /// <summary>
         /// Bundle key for the scroll offset saved in OnSaveInstanceState and read back in
@@ -78,7 +78,7 @@ namespace App.Claims
         /// </summary>
         private readonly string entitlementsheadertext = Android.App.Application.Context.GetString(2131952668);
 
-        public ViewCoverFragment()
+        public ViewCoverFragment2()
         {
         }
 
@@ -86,14 +86,14 @@ namespace App.Claims
         /// JNI constructor used by the runtime when it rebuilds the managed peer of an existing
         /// Java object; it must stay even though nothing here calls it.
         /// </summary>
-        public ViewCoverFragment(IntPtr handle, JniHandleOwnership transfer)
+        public ViewCoverFragment2(IntPtr handle, JniHandleOwnership transfer)
                 : base(handle, transfer)
         {
         }
 
         public override ViewState FragmentViewState => ViewState.ViewCover;
 
-        public override string FragmentTag => nameof(ViewCoverFragment);
+        public override string FragmentTag => nameof(ViewCoverFragment2);
 
         /// <summary>
         /// Only looks up views. Click handlers are attached in OnResume and the bindings elsewhere,

@@ -7,7 +7,7 @@ using AndroidX.ConstraintLayout.Widget;
 
 namespace App.Claims
 {
-    public partial class ViewCoverFragment
+    public partial class ViewCoverFragment2
     {
         /// <summary>
         /// Hidden unless the flag is set and the discount is strictly above zero; a null or 0

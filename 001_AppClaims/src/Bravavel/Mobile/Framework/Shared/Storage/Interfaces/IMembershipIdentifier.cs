@@ -1,11 +1,2 @@
-using System;
-
-namespace Bravavel.Mobile.Framework.Shared.Storage.Interfaces
-{
-    public interface IMembershipIdentifier : IEquatable<IMembershipIdentifier>
-    {
-        long? MembershipNumber { get; }
-
-        int? Suffix { get; }
-    }
-}
+// The other version's name for the running program's IMemberIdentity (membership number and suffix).
+global using IMembershipIdentifier = App.Claims.IMemberIdentity;

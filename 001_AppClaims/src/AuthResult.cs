@@ -1,0 +1,1 @@
+global using AuthResult = App.Claims.DownloadResult;

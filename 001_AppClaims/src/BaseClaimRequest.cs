@@ -1,0 +1,1 @@
+global using BaseClaimRequest = App.Claims.ModalityBase;

@@ -1,0 +1,1 @@
+global using IClaimUploadQueue = App.Claims.IClaimQueue;

@@ -1,0 +1,1 @@
+global using QueuedClaim2 = App.Claims.ClaimQueue;

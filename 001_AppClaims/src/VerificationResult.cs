@@ -1,0 +1,1 @@
+global using VerificationResult = App.Claims.PolicySet;
