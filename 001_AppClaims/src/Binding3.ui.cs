@@ -70,6 +70,12 @@ namespace App.Claims
 
         public Binding3<TSource, TTarget> ObserveSourceEvent<TEventArgs>(string eventName) => this.ObserveEvent(eventName);
 
+        public Binding3<TSource, TTarget> ilwvctqncucy<TEventArgs>(string eventName) => this.ObserveEvent(eventName);
+
+        public Binding3<TSource, TTarget> ilwvctqncucv(Func<TSource, TTarget> convert) => this.ConvertSourceToTarget(convert);
+
+        public Binding3<TSource, TTarget> ilwvctqncudb(Action callback) => this.WhenSourceChanges(callback);
+
         public Binding3<TSource, TTarget> ObserveTargetEvent<TEventArgs>(string eventName) => this.ObserveEvent(eventName);
 
         public Binding3<TSource, TTarget> UpdateTargetTrigger(string eventName) => this.ObserveEvent(eventName);

@@ -6,7 +6,7 @@ namespace App.Claims
     /// <summary>
     /// Messaging client service message type extensions.
     /// </summary>
-    internal static partial class ClaimExtensions
+    internal static class ClaimExtensions
     {
         /// <summary>
         /// Gets service message type.

@@ -9,7 +9,7 @@ namespace App.Claims
     /// Turns a claim service message into the limit wording shown to members, picking a resource
     /// string by unit type, limit type, inner limit type and the lifetime flag.
     /// </summary>
-    internal static partial class ClaimExtensions
+    internal static class ClaimExtensions
     {
         /// <summary>
         /// A null message gives an empty string. A Service unit type wins over every limit flag.

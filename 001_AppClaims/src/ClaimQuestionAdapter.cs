@@ -162,7 +162,7 @@ namespace App.Claims
                 return;
             }
 
-            holder.Layout.Question = item;
+            holder.Styles.Question = item;
 
             holder.Bind(item);
         }

@@ -17,6 +17,9 @@ namespace App.Claims
         OneWay = Third,
         TwoWay = Fourth,
         SourceToTarget = Third,
+        cijelcbngyqz = First,
+        cijelcbngyrb = Third,
+        cijelcbngyrc = Fourth,
     }
 
     /// <summary>
@@ -258,6 +261,8 @@ namespace App.Claims
         /// </summary>
         First,
         Second,
+        Collapsed = First,
+        Expanded = Second,
     }
 
     /// <summary>

@@ -95,7 +95,7 @@ namespace App.Claims
             // when the fragment resumes again.
             if (finalCostET is not null)
             {
-                DatePickerExtensions.AddDecimalFilter(finalCostET);
+                DatePickerBinding.AddCurrencyFilter(finalCostET);
             }
 
             // Handlers attached in OnResume are detached in OnPause; the two must stay paired or a
@@ -110,7 +110,7 @@ namespace App.Claims
         {
             if (finalCostET is not null)
             {
-                DatePickerExtensions.RemoveDecimalFilter(finalCostET);
+                DatePickerBinding.RemoveCurrencyFilter(finalCostET);
             }
 
             claimTypeHospital.Click -= OnOptionButtonClicked;

@@ -18,6 +18,8 @@ namespace App.Claims
 
         Task<RefreshTokenResult> RefreshAccessTokenAsync(string refreshToken, CancellationToken cancellationToken);
 
+        Task<RefreshTokenResult> ForceRefreshAccessTokenAsync(string refreshToken, CancellationToken cancellationToken);
+
         Task<BffApiTokenDetails> GetCurrentBffApiTokenDetailsAsync(CancellationToken cancellationToken);
 
         Task<AuthorizeState> GetAuthorizeStateWithTokenHintAsync(CancellationToken cancellationToken);

@@ -433,7 +433,7 @@ namespace App.Claims
                 // For a service group, the entitlement message is hidden if any child service has
                 // an AccidentOnly message type. The non-short-circuit & still needs the message to
                 // be non-empty.
-                hasServiceAndServiceMessages = !item.Data.Services.Any(service => ClaimExtensions.GetServiceMessageType(service) == ServiceMessageType.AccidentOnly) & hasServiceAndServiceMessages;
+                hasServiceAndServiceMessages = !item.Data.Services.Any(service => ServiceMessageExtensions.GetServiceMessageType(service) == ServiceMessageType.AccidentOnly) & hasServiceAndServiceMessages;
             }
 
             // Text and styling are only set when the extras block is shown. A recycled holder

@@ -347,9 +347,9 @@ namespace App.Claims
 
             var renderer = new ClusterMarkerContext
             {
-                OnConfigureMarker = ConfigureMarker,
-                ClusterColor = new WeakReferenceFunc<StaticCluster, Color>(GetClusterColor, false),
-                IsExtraProvider = new WeakReferenceFunc<bool>(IsExtraProviderCategory, false)
+                OnItemRenderedAction = ConfigureMarker,
+                ClusterColorSelector = new WeakReferenceFunc<StaticCluster, Color>(GetClusterColor, false),
+                FilterEnabled = new WeakReferenceFunc<bool>(IsExtraProviderCategory, false)
             };
 
             clusterManager = new ClusterManager(Context, Map, renderer, ClusterAlgorithm)

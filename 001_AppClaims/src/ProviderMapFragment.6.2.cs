@@ -382,9 +382,9 @@ namespace App.Claims
             MainThread.BeginInvokeOnMainThread(focus.FocusPractice);
         }
 
-        private void ConfigureMarker(ClusterMarkerContext.ClusterMarkerArgs pinDropFormatting)
+        private void ConfigureMarker(ClusterMarkerContext.ItemRenderArgs pinDropFormatting)
         {
-            var practice = pinDropFormatting.ProviderPin;
+            var practice = pinDropFormatting.Item;
             var options = pinDropFormatting.MarkerOptions;
 
             // The default icon and bottom anchor are set first. When the pin has a practice, the

@@ -246,11 +246,11 @@ namespace App.Claims
                 // icon.
                 if (this.Status.State == default)
                 {
-                    DatePickerExtensions.ShowLoadingIcon(this.Owner.SearchInput, this.Owner.Activity);
+                    DatePickerBinding.StartIconAnimation(this.Owner.SearchInput, this.Owner.Activity);
                     return;
                 }
 
-                DatePickerExtensions.ShowClearIcon(this.Owner.SearchInput, this.Owner.Activity);
+                DatePickerBinding.HideIconTransition(this.Owner.SearchInput, this.Owner.Activity);
             }
         }
 

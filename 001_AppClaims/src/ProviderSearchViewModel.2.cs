@@ -224,9 +224,9 @@ namespace App.Claims
         private void OnLocationChanged(object sender, LocationChangedMessage message)
         {
             // Null locations are ignored, so the last known location is kept.
-            if (message.CurrentLocation != null)
+            if (message.Position != null)
             {
-                this.CurrentLocation = message.CurrentLocation;
+                this.CurrentLocation = message.Position;
             }
         }
 

@@ -140,7 +140,7 @@ namespace App.Claims
         private static bool MatchesMemberId(CachedItem item, string memberId)
         {
             // Only Ancillary items can match, and the id comparison is ordinal and case-sensitive.
-            return item.CheckType == CachedItem.CheckTypes.Ancillary && item.Id == memberId;
+            return item.CheckType == CachedItem.CheckKind.Primary && item.Id == memberId;
         }
 
         private static double DistanceFrom(Practice practice, Position origin)

@@ -178,7 +178,7 @@ namespace App.Claims
             // previous check is not cleared.
             if (!string.IsNullOrEmpty(response))
             {
-                RadioGroupExtensions.SetCheckedByText(this.radioGroup, response);
+                RadioGroupExtensions.SelectByText(this.radioGroup, response);
                 // After SetCheckedByText, a null checked text means no radio button carries the
                 // stored response, so the response is treated as free text typed into the "other"
                 // box.
@@ -215,7 +215,7 @@ namespace App.Claims
             // already initialized when the "other" views exist.
             if (flag)
             {
-                RadioGroupExtensions.SetCheckedByText(this.radioGroup, this.otherOptionText);
+                RadioGroupExtensions.SelectByText(this.radioGroup, this.otherOptionText);
                 this.otherEditText.Text = response;
                 this.otherInputLayout.Visibility = ViewStates.Visible;
                 this.otherLabelTextView.Visibility = ViewStates.Visible;
@@ -364,7 +364,7 @@ namespace App.Claims
                 return;
             }
 
-            RadioGroupExtensions.SetCheckedByText(this.radioGroup, this.otherOptionText);
+            RadioGroupExtensions.SelectByText(this.radioGroup, this.otherOptionText);
             this.otherEditText.Text = response;
             this.otherInputLayout.Visibility = ViewStates.Visible;
             this.otherLabelTextView.Visibility = ViewStates.Visible;

@@ -42,6 +42,8 @@ namespace App.Claims
 
         protected void ConnectBinding(Binding2 binding) => this.AddBinding(binding);
 
+        protected void lvktmxxpicbe(Binding2 binding) => this.AddBinding(binding);
+
         protected void HideKeyboard()
         {
             var inputMethodManager = this.Activity?.GetSystemService(Context.InputMethodService) as InputMethodManager;
@@ -65,9 +67,9 @@ namespace App.Claims
     }
 
     /// <summary>
-    /// Another name of the other version for <see cref="ViewModelFragment2{TViewModel}"/>.
+    /// Another name of the other version for <see cref="ViewModelFragment{TViewModel}"/> (its screens override the validation hook).
     /// </summary>
-    public abstract class ViewModelFragment3<TViewModel> : ViewModelFragment2<TViewModel>
+    public abstract class ViewModelFragment3<TViewModel> : ViewModelFragment<TViewModel>
         where TViewModel : MessengerViewModelBase
     {
         protected ViewModelFragment3()

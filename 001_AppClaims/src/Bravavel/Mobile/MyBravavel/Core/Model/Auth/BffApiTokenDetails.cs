@@ -46,6 +46,12 @@ namespace Bravavel.Mobile.MyBravavel.Core.Model.Auth
         public DateTimeOffset? LastLogin { get; set; }
 
         /// <summary>
+        /// The id token the other version's handlers send; the running program leaves it unset, and unset it is not written.
+        /// </summary>
+        [JsonProperty(PropertyName = "id_token", NullValueHandling = NullValueHandling.Ignore)]
+        public string IdToken { get; set; }
+
+        /// <summary>
         /// Never throws for a bad token: it returns null with error set, or details with error
         /// null.
         /// </summary>

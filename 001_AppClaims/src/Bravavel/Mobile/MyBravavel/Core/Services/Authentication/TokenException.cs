@@ -7,6 +7,8 @@ namespace Bravavel.Mobile.MyBravavel.Core.Services.Authentication
     [Serializable]
     public class TokenException : ApplicationException
     {
+        public const string IdTokenNotFoundExceptionMessage = "No id token was found.";
+
         private readonly Result response;
 
         /// <summary>

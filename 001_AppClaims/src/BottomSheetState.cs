@@ -1,0 +1,2 @@
+global using BottomSheetState = App.Claims.NetworkState;
+global using BottomSheetStateChangedEventArgs = App.Claims.SearchStateContainer;

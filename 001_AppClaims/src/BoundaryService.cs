@@ -1,0 +1,1 @@
+global using BoundaryService = App.Claims.IProviderSearch;

@@ -1,0 +1,1 @@
+global using CachedItem = App.Claims.ClaimCheck;

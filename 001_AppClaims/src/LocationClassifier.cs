@@ -1,0 +1,1 @@
+global using LocationClassifier = App.Claims.ILocationService;

@@ -1,0 +1,1 @@
+global using Question = App.Claims.ClaimQuestion;

@@ -1,0 +1,1 @@
+global using RadioQuestionView = App.Claims.ChoiceQuestionView;
