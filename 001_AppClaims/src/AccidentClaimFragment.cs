@@ -235,7 +235,7 @@ namespace App.Claims
             this.AddBinding(BindingFactory2.CreateBinding<bool?, int>(
                     this,
                     () => ViewModel.IsAccident,
-                    () => isAccidentRadioGroup.SelectedId,
+                    () => isAccidentRadioGroup.SelectedButtonId,
                     BindingMode.TwoWay,
                     default(bool?),
                     default(bool?)).
@@ -265,7 +265,7 @@ namespace App.Claims
             this.AddBinding(BindingFactory2.CreateBinding<AccidentType?, int>(
                     this,
                     () => ViewModel.AccidentType,
-                    () => accidentTypeRadioGroup.SelectedId,
+                    () => accidentTypeRadioGroup.SelectedButtonId,
                     BindingMode.TwoWay,
                     default(AccidentType?),
                     default(AccidentType?)).
@@ -629,7 +629,7 @@ namespace App.Claims
 
         private AccidentType? ConvertOptionIdToAccidentType(int optionId)
         {
-            return ToAccidentType(optionId: accidentTypeRadioGroup.SelectedId); 
+            return ToAccidentType(optionId: accidentTypeRadioGroup.SelectedButtonId); 
         }
 
         private int ConvertAccidentTypeToOptionId(AccidentType? accidentType)

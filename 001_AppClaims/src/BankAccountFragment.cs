@@ -122,7 +122,7 @@ public class BankAccountFragment : ViewModelFragment3<BankAccountViewModel2>
     {
         if (ViewModel is object)
         {
-            ViewModel.FieldValidated -= OnViewModelFieldValidated;
+            ViewModel.BankDetailsChanged -= OnViewModelFieldValidated;
         }
         base.OnDestroy();
     }
@@ -144,7 +144,7 @@ public class BankAccountFragment : ViewModelFragment3<BankAccountViewModel2>
 
         // Initialize runs only after the base class has set up the activity, and after the views
         // exist, so bindings can see its values.
-        ViewModel.Initialize();
+        ViewModel.LoadFromClaimFlow();
     }
 
     /// <summary>
@@ -209,7 +209,7 @@ public class BankAccountFragment : ViewModelFragment3<BankAccountViewModel2>
     /// </summary>
     private void OnViewModelFieldValidated(object sender, FieldValidatedEventArgs e)
     {
-        if (e.State == 0)
+        if (e.SelectedStep == 0)
         {
             DatePickerBinding.StartIconAnimation(bsbEditText, Activity);
         }

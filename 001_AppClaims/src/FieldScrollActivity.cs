@@ -156,9 +156,9 @@ namespace App.Claims
 
         private void OnFormFieldValidated(object sender, EmailValidationEventArgs args)
         {
-            var isValid = args.IsValid;
-            this.OnFieldValidated(args.Tag, args.ErrorMessage, args.ScrollToInvalidField, ref isValid);
-            args.IsValid = isValid;
+            var isValid = args.IsSelected;
+            this.OnFieldValidated(args.Title, args.Message, args.IsCancelable, ref isValid);
+            args.IsSelected = isValid;
         }
 
         private void ProcessToFocus(View retryableView)

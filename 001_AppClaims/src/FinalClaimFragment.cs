@@ -126,12 +126,12 @@ namespace App.Claims
         {
             base.AttachBindings();
 
-            this.AddBinding(BindingFactory2.CreateBinding<bool?, int>(this, () => ViewModel.HasPaidInFull, () => typeOfHospitalizationRadioGrp.SelectedId, BindingMode.TwoWay, default, default)
+            this.AddBinding(BindingFactory2.CreateBinding<bool?, int>(this, () => ViewModel.HasPaidInFull, () => typeOfHospitalizationRadioGrp.SelectedButtonId, BindingMode.TwoWay, default, default)
                 .ObserveTargetEvent<RadioGroup.CheckedChangeEventArgs>(ResourceStrings.GetString(25924))
                 .ConvertSourceToTarget(GetIdFromHasPaidInFull)
                 .ConvertTargetToSource(GetHasPaidInFull));
 
-            this.AddBinding(BindingFactory2.CreateBinding<bool?, int>(this, () => ViewModel.IsThisFinalClaim, () => finalClaimRadioGroup.SelectedId, BindingMode.TwoWay, default, default)
+            this.AddBinding(BindingFactory2.CreateBinding<bool?, int>(this, () => ViewModel.IsThisFinalClaim, () => finalClaimRadioGroup.SelectedButtonId, BindingMode.TwoWay, default, default)
                 .ObserveTargetEvent<RadioGroup.CheckedChangeEventArgs>(ResourceStrings.GetString(25924))
                 .ConvertSourceToTarget(GetIdFromIsThisFinalClaim)
                 .ConvertTargetToSource(GetIsThisFinalClaim));
@@ -291,7 +291,7 @@ namespace App.Claims
 
             // The text labels next to the radio buttons act as extra tap targets; the hospital
             // label selects radioDrHospital and any other sender selects radioGpHospital.
-            typeOfHospitalizationRadioGrp.SelectedId = sender == claimTypeHospital ? radioDrHospital.Id : radioGpHospital.Id;
+            typeOfHospitalizationRadioGrp.SelectedButtonId = sender == claimTypeHospital ? radioDrHospital.Id : radioGpHospital.Id;
         }
 
         private SpannableString GetFormattedCurrencyValue(string value)

@@ -105,7 +105,7 @@ namespace App.Claims
 
             // A message with no policies is treated as an empty list, so an empty dependant set is
             // saved.
-            List<Policy2> membersList = message.Policies?.ToList();
+            List<Policy2> membersList = message.LeftItems?.ToList();
             if (membersList == null)
             {
                 membersList = new List<Policy2>();

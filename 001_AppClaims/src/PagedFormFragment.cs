@@ -84,6 +84,8 @@ namespace App.Claims
         /// <returns>A fragment.</returns>
         public abstract AndroidX.Fragment.App.Fragment Build(int position);
 
+        public abstract MessengerViewModelBase ViewModelForPage(int position);
+
         /// <summary>
         /// Gets the index of the page that is currently visible.
         /// </summary>

@@ -198,7 +198,7 @@ internal class PharmacySearchFragment : ViewModelFragment3<ProviderViewModel>
     /// </summary>
     private void OnPharmacyFieldValidated(object sender, EmailValidationEventArgs e)
     {
-        bool isValid = e.IsValid;
-        this.OnFieldValidated(e.FieldName, e.ErrorMessage, e.ShowError, ref isValid);
+        bool isValid = e.IsSelected;
+        this.OnFieldValidated(e.Title, e.Message, e.IsCancelable, ref isValid);
     }
 }

@@ -49,7 +49,7 @@ public sealed class ReferringProviderSearchViewModel : ViewModelBase2<ReferringP
     private SearchMode2 searchReferringMode = SearchMode2.Default2;
     private ObservableCollection<ProviderDetails> searchReferringResults;
     private CancellationTokenSource? searchCancellation;
-    private ObservableCollection<QuestionAnswer>? questionsAndAnswers;
+    private ObservableCollection<HelpQuestion>? questionsAndAnswers;
     private RelayCommand? captureHintTappedCommand;
     private RelayCommand? doLoadPreviousProvidersCommand;
     private RelayCommand<int>? setSelectedProviderCommand;
@@ -196,12 +196,12 @@ public sealed class ReferringProviderSearchViewModel : ViewModelBase2<ReferringP
         }
     }
 
-    public ObservableCollection<QuestionAnswer> QuestionsAndAnswers =>
-        this.questionsAndAnswers ??= new ObservableCollection<QuestionAnswer>()
+    public ObservableCollection<HelpQuestion> QuestionsAndAnswers =>
+        this.questionsAndAnswers ??= new ObservableCollection<HelpQuestion>()
         {
-            new QuestionAnswer
+            new HelpQuestion
             {
-                MessageType = QuestionKind.Card,
+                MessageType = Priority.Third,
                 Question = AppResources.ReferringProviderHelpTitle,
                 Answer = this.helpContentRenderer.Value.GetStyledHtml(AppResources.ReferringProviderHelpMessage, null),
             },

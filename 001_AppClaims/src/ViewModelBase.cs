@@ -21,3 +21,24 @@ namespace App.Claims
         }
     }
 }
+
+namespace App.Claims
+{
+    /// <summary>
+    /// The other version's generic view model base, on <see cref="MessengerViewModel"/>: the type
+    /// argument is the deriving view model.
+    /// </summary>
+    public abstract class ViewModelBase<TViewModel> : MessengerViewModel, IDisposable
+        where TViewModel : ViewModelBase<TViewModel>
+    {
+        public void Dispose()
+        {
+            this.Dispose(true);
+            GC.SuppressFinalize(this);
+        }
+
+        protected virtual void Dispose(bool disposing)
+        {
+        }
+    }
+}

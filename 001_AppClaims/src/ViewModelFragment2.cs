@@ -44,6 +44,8 @@ namespace App.Claims
 
         protected void lvktmxxpicbe(Binding2 binding) => this.AddBinding(binding);
 
+        protected void AddBinding<TSource, TTarget>(Binding3<TSource, TTarget> binding) => this.AddBinding((Binding2)binding);
+
         protected void HideKeyboard()
         {
             var inputMethodManager = this.Activity?.GetSystemService(Context.InputMethodService) as InputMethodManager;
@@ -80,6 +82,53 @@ namespace App.Claims
             : base(javaReference, transfer)
         {
         }
+
+        /// <summary>
+        /// The claim flow of the current claim; the other version's screens also name it
+        /// CurrentClaimFlow and ClaimFlowName.
+        /// </summary>
+        protected IClaimFlow Flow => LifetimeScopeHolder.LifetimeScope.Resolve<IClaimFlowService>().CurrentFlow;
+
+        protected IClaimFlow CurrentClaimFlow => this.Flow;
+
+        protected IClaimFlow ClaimFlowName => this.Flow;
+
+        protected string FlowKey { get; set; }
+
+        /// <summary>
+        /// The screen's title; the other version's screens also name it ToolbarTitle and SearchPrompt.
+        /// </summary>
+        protected string ScreenTitle { get; set; }
+
+        protected string ToolbarTitle
+        {
+            get => this.ScreenTitle;
+            set => this.ScreenTitle = value;
+        }
+
+        protected string SearchPrompt
+        {
+            get => this.ScreenTitle;
+            set => this.ScreenTitle = value;
+        }
+
+        /// <summary>
+        /// Brings an invalid field into view when asked to; the other version's screens also name
+        /// it SetLabelVisibility, SetValidationVisibility and TryUpdateEditTextErrorState.
+        /// </summary>
+        protected void UpdateFieldState(bool isValid, bool scrollIfNotValid, Android.Views.View view)
+        {
+            if (!isValid && scrollIfNotValid)
+            {
+                view?.RequestFocus();
+            }
+        }
+
+        protected void SetLabelVisibility(bool isValid, bool scrollIfNotValid, Android.Views.View view) => this.UpdateFieldState(isValid, scrollIfNotValid, view);
+
+        protected void SetValidationVisibility(bool isValid, bool scrollIfNotValid, Android.Views.View view) => this.UpdateFieldState(isValid, scrollIfNotValid, view);
+
+        protected void TryUpdateEditTextErrorState(bool isValid, bool scrollIfNotValid, Android.Views.View view) => this.UpdateFieldState(isValid, scrollIfNotValid, view);
     }
 
     /// <summary>

@@ -1,0 +1,1 @@
+global using AppContainer = App.Claims.ViewModelLocator;

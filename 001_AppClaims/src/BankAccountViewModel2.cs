@@ -1,0 +1,1 @@
+global using BankAccountViewModel2 = App.Claims.BankDetailsForm;

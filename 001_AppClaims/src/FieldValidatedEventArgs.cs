@@ -1,0 +1,1 @@
+global using FieldValidatedEventArgs = App.Claims.StepChangedEventArgs;

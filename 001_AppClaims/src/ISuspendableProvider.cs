@@ -1,0 +1,1 @@
+global using ISuspendableProvider = App.Claims.ClaimFlow2;

@@ -1,0 +1,1 @@
+global using ITreatmentClaimFlow = App.Claims.IMemberSelection;
