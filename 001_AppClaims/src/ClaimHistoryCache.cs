@@ -115,7 +115,7 @@ namespace App.Claims
         /// <param name="personId">The person identifier.</param>
         /// <param name="forceRefresh">if set to <c>true</c> the cached detail is expired first.</param>
         /// <returns>A task.</returns>
-        public async Task<ClaimDetail> GetClaimDetailAsync(string claimNumber, long personId, bool forceRefresh = false)
+        public async Task<ClaimHeader> GetClaimDetailAsync(string claimNumber, long personId, bool forceRefresh = false)
         {
             var cacheKey = string.Format(ClaimDetailKey, claimNumber, personId);
 
@@ -135,7 +135,7 @@ namespace App.Claims
         /// <param name="cachedDetailClaim">The cached detail claim to update.</param>
         /// <param name="personId">The person identifier.</param>
         /// <returns>A task.</returns>
-        public async Task<ClaimDetail> UpdateCacheAsync(ClaimDetail cachedDetailClaim, long? personId)
+        public async Task<ClaimHeader> UpdateCacheAsync(ClaimHeader cachedDetailClaim, long? personId)
         {
             if (cachedDetailClaim is null)
             {
@@ -158,7 +158,7 @@ namespace App.Claims
         /// </summary>
         /// <param name="cachedDetailClaim">The cached detail claim to update.</param>
         /// <returns>A task.</returns>
-        public async Task<ClaimDetail> UpdateCacheWithCombinedClaimAsync(ClaimDetail cachedDetailClaim)
+        public async Task<ClaimHeader> UpdateCacheWithCombinedClaimAsync(ClaimHeader cachedDetailClaim)
         {
             // One entry per distinct member suffix. A null Items list skips the loop and returns
             // the input unchanged.
@@ -257,7 +257,7 @@ namespace App.Claims
             return newClaimHistory;
         }
 
-        private async Task<ClaimDetail> LoadClaimDetailAsync(long personId, string claimNumber)
+        private async Task<ClaimHeader> LoadClaimDetailAsync(long personId, string claimNumber)
         {
             if (this.MembershipId is null)
             {
@@ -265,7 +265,7 @@ namespace App.Claims
             }
 
             // Stays null on cancellation or failure.
-            ClaimDetail result = null;
+            ClaimHeader result = null;
 
             try
             {
@@ -288,7 +288,7 @@ namespace App.Claims
             return result;
         }
 
-        private async Task UpdateClaimsHeaderCacheAsync(ClaimDetail cachedDetailClaim, long personId)
+        private async Task UpdateClaimsHeaderCacheAsync(ClaimHeader cachedDetailClaim, long personId)
         {
             // The new summary is built from the detail through UpdateFrom.
             var cachedHeaderClaim = new CachedHeaderClaim();
@@ -305,7 +305,7 @@ namespace App.Claims
             await this.myBravavelCacheService.Value.SetAsync(cacheKey, cachedHeaderClaims);
         }
 
-        private Task UpdateClaimDetailCacheAsync(ClaimDetail cachedDetailClaim, long? personId)
+        private Task UpdateClaimDetailCacheAsync(ClaimHeader cachedDetailClaim, long? personId)
         {
             // A null person ID formats as an empty string in the key. This differs from the 0 used
             // for the header key.
@@ -314,7 +314,7 @@ namespace App.Claims
             return this.myBravavelCacheService.Value.SetAsync(cacheKey, cachedDetailClaim);
         }
 
-        private ClaimDetail UpdateClaimDetailWithClaimAuthorisedFee(ClaimDetail cachedDetailClaim, int suffix)
+        private ClaimHeader UpdateClaimDetailWithClaimAuthorisedFee(ClaimHeader cachedDetailClaim, int suffix)
         {
             var selectedClaims = cachedDetailClaim.Items.Where(x => x.Suffix == suffix).ToList();
             // Null amounts count as 0. For example, billed amounts 10, null and 5 give a total of
@@ -329,7 +329,7 @@ namespace App.Claims
 
             // The copy keeps the parent status but replaces the claimant suffix, the items and
             // both totals.
-            return new ClaimDetail(cachedDetailClaim)
+            return new ClaimHeader(cachedDetailClaim)
             {
                 ClaimantSuffix = suffix,
                 Items = selectedClaims.ToArray(),

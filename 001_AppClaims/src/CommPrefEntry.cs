@@ -191,9 +191,9 @@ public sealed class
             var request =
                 new CommunicationPreferences
                 {
-                    EssentialInformation = new List<CommunicationPreference>
+                    EssentialInformation = new List<CommunicationTopic>
                     {
-                        new CommunicationPreference
+                        new CommunicationTopic
                         {
                             TopicName = this.Title,
                             ContactPreference = value,
@@ -231,7 +231,7 @@ public sealed class
     {
         // The title is converted to snake case so the card title reported to analytics follows
         // that format.
-        var cardTitle = PhoneFormatter.SanitiseSnakeCase(this.Title);
+        var cardTitle = PhoneFormatter.ToCamelCase(this.Title);
 
         var trackData =
             new List<KeyValuePair<string, string>>

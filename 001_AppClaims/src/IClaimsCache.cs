@@ -23,13 +23,13 @@ namespace App.Claims
 
         Task<List<CachedHeaderClaim>> GetClaimsAsync(long membershipNumber, int count, bool forceRefresh, CancellationToken cancellationToken);
 
-        Task<ClaimDetail> GetClaimDetailAsync(string claimId, long membershipNumber, bool forceRefresh = false);
+        Task<ClaimHeader> GetClaimDetailAsync(string claimId, long membershipNumber, bool forceRefresh = false);
 
         /// <summary>
         /// membershipNumber may be null; the updated claim is returned.
         /// </summary>
-        Task<ClaimDetail> UpdateCacheAsync(ClaimDetail claim, long? membershipNumber);
+        Task<ClaimHeader> UpdateCacheAsync(ClaimHeader claim, long? membershipNumber);
 
-        Task<ClaimDetail> UpdateCacheWithCombinedClaimAsync(ClaimDetail claim);
+        Task<ClaimHeader> UpdateCacheWithCombinedClaimAsync(ClaimHeader claim);
     }
 }

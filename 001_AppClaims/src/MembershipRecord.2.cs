@@ -15,7 +15,7 @@ namespace App.Claims
 		/// carry JsonProperty, so they persist without public setters.
 		/// </summary>
 		[JsonProperty]
-		private MembershipId HashValue { get; set; }
+		private ContactMethodDetails HashValue { get; set; }
 
 		[JsonProperty]
 		private int HitCount { get; set; }
@@ -62,7 +62,7 @@ namespace App.Claims
 		/// <param name="notificationHash">Incoming membership.</param>
 		/// <param name="dataStore">Data store.</param>
 		/// <returns><c>true</c>, if the hit count has reached its limit, <c>false</c> otherwise.</returns>
-		public static async Task<bool> ValidateMembershipAsync(MembershipId notificationHash, Lazy<ISecureKeyStore> dataStore)
+		public static async Task<bool> ValidateMembershipAsync(ContactMethodDetails notificationHash, Lazy<ISecureKeyStore> dataStore)
 		{
 			var notificationDeDupData = await dataStore.Value.GetStringAsync(ResourceStrings.GetString(86144));
 
@@ -121,7 +121,7 @@ namespace App.Claims
 		/// <param name="notificationHash">Membership to store.</param>
 		/// <param name="dataStore">Storage class.</param>
 		/// <returns>Completed task.</returns>
-		private static async Task StoreAsync(MembershipId notificationHash, Lazy<ISecureKeyStore> dataStore)
+		private static async Task StoreAsync(ContactMethodDetails notificationHash, Lazy<ISecureKeyStore> dataStore)
 		{
 			// Storing a membership always resets the count to 1, which also discards any count
 			// kept for another membership.

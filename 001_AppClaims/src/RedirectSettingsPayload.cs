@@ -27,5 +27,22 @@ namespace App.Claims
 
         [JsonProperty("includedFeatures")]
         public CardFeature IncludedFeatures { get; set; }
+
+        /// <summary>
+        /// The same settings as the configuration API returns them (the other version read them
+        /// into this class directly); the feature masks carry the same bits.
+        /// </summary>
+        public static RedirectSettingsPayload From(CardConfiguration configuration) =>
+            configuration == null ? null : new RedirectSettingsPayload
+            {
+                Metadata = configuration.Metadata,
+                GarvaRelWebRedirectUrlsData = configuration.MyBravavelWebRedirectUrlsData,
+                OshcDigitalCardQuestionsAndAnswers = configuration.OshcDigitalCardQuestionsAndAnswers,
+                DigitalCardHelpQuestionAndAnswer = configuration.DigitalCardHelpQuestionAndAnswer,
+                ExtrasBanner = configuration.ExtrasBanner,
+                FlextrasBanner = configuration.FlextrasBanner,
+                ToggledFeatures = (CardFeature)(int)configuration.ToggledFeatures,
+                IncludedFeatures = (CardFeature)(int)configuration.IncludedFeatures,
+            };
     }
 }

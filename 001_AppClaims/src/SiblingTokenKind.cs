@@ -6,6 +6,9 @@ namespace App.Claims
         Secondary,
         Tertiary,
         Loyalty = Tertiary,
+        Option1 = Primary,
+        Option2 = Secondary,
+        Option3 = Tertiary,
         Option4,
     }
 }

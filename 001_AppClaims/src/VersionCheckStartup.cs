@@ -163,7 +163,7 @@ internal sealed class VersionCheckStartup : VersionChecker, IStartable
         return storedVersionInfo?.Version?.Equals(appVersion) == true ? storedVersionInfo : null;
     }
 
-    private async Task<RedirectSettingsPayload> RequestServerVersionAsync(CancellationToken cancellationToken)
+    private async Task<CardConfiguration> RequestServerVersionAsync(CancellationToken cancellationToken)
     {
         try
         {
@@ -177,7 +177,7 @@ internal sealed class VersionCheckStartup : VersionChecker, IStartable
 
             // The message goes out only when the cache actually runs this fetch and the request
             // was not cancelled. A cached hit sends nothing.
-            this.messenger.Value.Send(new RedirectSettingsChangedMessage(this, versionInfo));
+            this.messenger.Value.Send(new RedirectSettingsChangedMessage(this, RedirectSettingsPayload.From(versionInfo)));
 
             return versionInfo;
         }

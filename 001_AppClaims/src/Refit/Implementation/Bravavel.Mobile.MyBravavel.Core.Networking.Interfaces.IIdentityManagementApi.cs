@@ -159,6 +159,13 @@ namespace Refit.Implementation
                 var arguments = new object[] { token };
                 return (Task<string>)requestBuilder.BuildRestResultFuncForMethod("GetLoyaltyReferenceTokenAsync", new Type[] { typeof(CancellationToken) })(Client, arguments);
             }
+
+            /// <inheritdoc />
+            public Task<string> CreateTokenIdHintAsync(CancellationToken token)
+            {
+                var arguments = new object[] { token };
+                return (Task<string>)requestBuilder.BuildRestResultFuncForMethod("CreateTokenIdHintAsync", new Type[] { typeof(CancellationToken) })(Client, arguments);
+            }
         }
     }
 }

@@ -51,5 +51,11 @@ namespace Bravavel.Mobile.MyBravavel.Core.Networking.Interfaces
 
     [Get("/api/user/getLoyaltyReferenceToken")]
     Task<string> GetLoyaltyReferenceTokenAsync(CancellationToken token);
+
+    /// <summary>
+    /// The token id hint the other version's SiblingTokenIssuer asks for (its legacy link token).
+    /// </summary>
+    [Post("/api/user/createTokenIdHint")]
+    Task<string> CreateTokenIdHintAsync(CancellationToken token);
   }
 }

@@ -1,0 +1,1 @@
+global using MemberIdentifier = App.Claims.MembershipIdentity;

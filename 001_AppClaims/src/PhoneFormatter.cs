@@ -1,0 +1,1 @@
+global using PhoneFormatter = App.Claims.TextFormatter;
