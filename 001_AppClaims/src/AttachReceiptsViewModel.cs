@@ -14,7 +14,7 @@ using CommunityToolkit.Mvvm.Input;
 
 namespace App.Claims
 {
-    public sealed class AttachReceiptsViewModel : ClaimViewModelBase<AttachReceiptsViewModel>
+    internal sealed class AttachReceiptsViewModel : ClaimViewModelBase<AttachReceiptsViewModel>
     {
         public const string AttachPageKey = "standard.claim.attach";
         private readonly Lazy<ISessionService> _ahClaimSubmitterPlugin;
@@ -440,7 +440,7 @@ namespace App.Claims
         /// Logs each terminal or failure status as one analytics event, with the status name as its
         /// only parameter.
         /// </summary>
-        private void FireUploadStatusChangedAnalyticsEvent(UploadStatus uploadStatus)
+        private void FireUploadStatusChangedAnalyticsEvent(Bravavel.Mobile.MyBravavel.Core.Messages.UploadStatus uploadStatus)
         {
             var parameters = new List<KeyValuePair<string, string>>
             {

@@ -130,7 +130,7 @@ namespace App.Claims
             if (attachmentFile != null)
             {
                 // Only the extensions in ValidImageTypes pass this check.
-                if (!this.IsAllowedFileType(attachmentFile.ImagePath))
+                if (!this.IsAllowedFileType(attachmentFile.Path))
                 {
                     await ((IDialogService)this.dialogService.Value).ShowMessage(
                         AppResources.InvalidImageFormatDescription,
@@ -140,18 +140,18 @@ namespace App.Claims
                 }
 
                 AttachmentItem attachment;
-                if (this.IsPdfFile(attachmentFile.ImagePath))
+                if (this.IsPdfFile(attachmentFile.Path))
                 {
                     attachment = new AttachmentItem
                     {
-                        Path = attachmentFile.ImagePath,
-                        DisplayPath = attachmentFile.DisplayPath,
-                        FileSize = attachmentFile.FileSize,
+                        Path = attachmentFile.Path,
+                        DisplayPath = attachmentFile.Name,
+                        FileSize = attachmentFile.Size,
                         UploadStatus = UploadStatus.Idle,
                         Progress = 0,
                     };
                 }
-                else if (!this.imageServiceProvider.Value.IsValidImage(attachmentFile.ImagePath))
+                else if (!this.imageServiceProvider.Value.IsValidImage(attachmentFile.Path))
                 {
                     await ((IDialogService)this.dialogService.Value).ShowMessage(
                     AppResources.InvalidImageFormatDescription,
@@ -159,19 +159,19 @@ namespace App.Claims
                     AppResources.OkButton);
                     // A file that fails image validation is deleted before returning, so it leaves
                     // nothing behind.
-                    this.fileService.Value.Delete(attachmentFile.ImagePath);
+                    this.fileService.Value.Delete(attachmentFile.Path);
                     return;
                 }
                 else
                 {
                     // Later steps use the returned path, not the picked one, for both the stored
                     // path and the reported size.
-                    var resizedImagePath = await this.imageServiceProvider.Value.ResizeImageAsync(attachmentFile.ImagePath, 3500);
+                    var resizedImagePath = await this.imageServiceProvider.Value.ResizeImageAsync(attachmentFile.Path, 3500);
 
                     attachment = new AttachmentItem
                     {
                         Path = resizedImagePath,
-                        DisplayPath = attachmentFile.DisplayPath,
+                        DisplayPath = attachmentFile.Name,
                         FileSize = this.fileService.Value.GetFileSize(resizedImagePath),
                         UploadStatus = UploadStatus.Idle,
                         Progress = 0,
@@ -181,12 +181,12 @@ namespace App.Claims
                 // Every added item gets a fresh unique Id, so two picks of the same file give
                 // distinct Ids.
                 attachment.Id = Guid.NewGuid().ToString();
-                attachment.AttachmentSource = attachmentFile.AttachmentSource;
+                attachment.AttachmentSource = attachmentFile.SourceType;
 
                 // For images the limit is checked against the resized file, so an original larger
                 // than the limit can still pass once it has been shrunk.
                 var maxFileSize = await this.MaxFileSizeTask;
-                var maxFileSizeFormatted = maxFileSize.ToFormattedFileSize();
+                var maxFileSizeFormatted = TextFormatter.FormatByteSize(maxFileSize);
 
                 if (attachment.FileSize > maxFileSize)
                 {

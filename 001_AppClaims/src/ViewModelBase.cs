@@ -40,5 +40,16 @@ namespace App.Claims
         protected virtual void Dispose(bool disposing)
         {
         }
+
+        /// <summary>
+        /// Raises PropertyChanged for the property the expression names.
+        /// </summary>
+        protected void RaisePropertyChanged<TValue>(System.Linq.Expressions.Expression<Func<TViewModel, TValue>> property, bool broadcast = false)
+        {
+            if (property.Body is System.Linq.Expressions.MemberExpression member)
+            {
+                this.OnPropertyChanged(member.Member.Name);
+            }
+        }
     }
 }

@@ -1,0 +1,1 @@
+global using BenefitItem = App.Claims.ClaimItem3;

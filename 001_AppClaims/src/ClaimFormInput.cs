@@ -1,0 +1,1 @@
+global using ClaimFormInput = App.Claims.ClaimSubmission;
