@@ -23,7 +23,7 @@ namespace App.Claims;
 /// <summary>
 /// Geolocation service.
 /// </summary>
-public class GeolocationService : ILocationService, IDisposable
+public class GeolocationService : ILocationService2, IDisposable
 {
     private readonly string[] _permissions =
     {

@@ -1,0 +1,1 @@
+global using PermissionsRequestedEventArgs = App.Claims.PermissionsResultEventArgs;
