@@ -10,7 +10,7 @@ namespace App.Claims;
 /// Lists chat, local and overseas call options; TalkBack labels and chat visibility follow the view
 /// model through bindings.
 /// </summary>
-public sealed class ContactOptionsFragment : ViewModelFragment2<ContactViewModel>, IBackPressHandler
+internal sealed class ContactOptionsFragment : ViewModelFragment2<ContactViewModel>, IBackPressHandler
 {
     private Toolbar? _toolbar;
 

@@ -10,7 +10,7 @@ using Bravavel.Mobile.GarvaRel.Core.Services.Apis.Product;
 
 namespace App.Claims;
 
-public sealed class OnboardingErrorViewModel : DeactivatableBase
+internal sealed class OnboardingErrorViewModel : DeactivatableBase
 {
     public const string PageName = "onboarding.error";
     private readonly Lazy<INavigationService> _navigationService;
@@ -230,7 +230,7 @@ public sealed class OnboardingErrorViewModel : DeactivatableBase
     private async Task ConfirmSignOutAsync(Action<bool> callback)
     {
         TrackAction(ErrorAction.SignOut);
-        var confirmed = await _dialogService.Value.ShowMessage(AppResources.SignOutPopupMessage, AppResources.SignOutPopupTitle, AppResources.Yes, AppResources.No);
+        var confirmed = await _dialogService.Value.ShowConfirmDialogAsync(AppResources.SignOutPopupTitle, AppResources.SignOutPopupMessage, AppResources.Yes, AppResources.No);
         // skipErrorName is true, so the confirmation event carries only the button label, either
         // the Yes or the No text, and no error name.
         TrackEvent(AnalyticsEvents.SignOutConfirmation, confirmed ? AppResources.Yes : AppResources.No, true);

@@ -12,7 +12,7 @@ namespace App.Claims {
     public bool isSuccessful;
     public string transactionId;
     public string receiptNumber;
-    public CoverTier paymentAccount;
+    public PaymentOptionMethod paymentAccount;
     public ResultFlag paymentPlan;
     public PaymentOption paymentOption;
     public DateTime paymentDate;

@@ -108,7 +108,7 @@ internal sealed class PaymentResponse3
 	/// </summary>
 	[global::Newtonsoft.Json.JsonProperty("rejectionReason")]
 	[global::Newtonsoft.Json.JsonConverter(typeof(NullableEnumConverter))]
-	public Bravavel.Mobile.GarvaRel.Core.Networking.Models.Payment.PaymentRejectionReason? RejectionReason
+	public PaymentRejectionReason? RejectionReason
 	{
 		[DebuggerStepThrough]
 		get;

@@ -22,7 +22,7 @@ namespace App.Claims
     /// Lists the services of the chosen member, keeps the spinner and ViewModel.SelectedPerson in
     /// step, and restores the chosen member after recreation.
     /// </summary>
-    public class PeopleFragment : ViewModelFragment2<ICancellable>
+    internal class PeopleFragment : ViewModelFragment2<ICancellable>
     {
         /// <summary>
         /// Key under which the selected PersonId is kept across recreation.
