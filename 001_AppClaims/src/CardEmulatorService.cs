@@ -246,7 +246,7 @@ namespace App.Claims
                 return null;
             }
 
-            var userCardDetails = JsonConvert.DeserializeObject<DigitalCard2>(homepass);
+            var userCardDetails = JsonConvert.DeserializeObject<DigitalCard3>(homepass);
 
             if (userCardDetails is null)
             {

@@ -190,32 +190,32 @@ public abstract class DigitalCardManager : DigitalCardService2, IDisposable
     return Task.CompletedTask;
   }
 
-  public async Task<List<DigitalCard2>> GetAllDigitalCardsAsync()
+  public async Task<List<DigitalCard3>> GetAllDigitalCardsAsync()
   {
     string json = await ((IDataStore)this.dataStore.Value).GetStringAsync(ResourceStrings.GetString(40004));
     // A missing value, empty JSON or unreadable JSON all give an empty list rather than an
     // exception. A JSON "null" literal can still deserialize to null, which OnMembershipChanged
     // guards against.
     if (string.IsNullOrEmpty(json))
-      return new List<DigitalCard2>();
+      return new List<DigitalCard3>();
     try
     {
-      return JsonConvert.DeserializeObject<List<DigitalCard2>>(json);
+      return JsonConvert.DeserializeObject<List<DigitalCard3>>(json);
     }
     catch (JsonException)
     {
-      return new List<DigitalCard2>();
+      return new List<DigitalCard3>();
     }
   }
 
-  public virtual Task SetDefaultCardAsync(DigitalCard2 card)
+  public virtual Task SetDefaultCardAsync(DigitalCard3 card)
   {
     return Task.CompletedTask;
   }
 
-  public virtual Task<DigitalCard2> GetDefaultCardAsync()
+  public virtual Task<DigitalCard3> GetDefaultCardAsync()
   {
-    return Task.FromResult<DigitalCard2>(this.membershipService.Value.Card);
+    return Task.FromResult<DigitalCard3>(this.membershipService.Value.Card);
   }
 
   protected virtual void OnMemberLoggedOut(object sender, AuthorityChangedMessage message)
@@ -297,18 +297,18 @@ public abstract class DigitalCardManager : DigitalCardService2, IDisposable
     Policy2 policy = message.pwbslwqacrqu;
     if (policy == null || !policy.MembershipNumber.HasValue || !message.pwbslwqacrqu.Suffix.HasValue)
       return;
-    List<DigitalCard2> cards = await this.GetAllDigitalCardsAsync();
+    List<DigitalCard3> cards = await this.GetAllDigitalCardsAsync();
     // Exits before taking the semaphore, so the finally below never releases a semaphore it did
     // not acquire.
-    if (ArrayUtil.qpnoiwyxjjjf<DigitalCard2>(cards))
+    if (ArrayUtil.qpnoiwyxjjjf<DigitalCard3>(cards))
       return;
     try
     {
       await this.semaphore.WaitAsync();
       long membershipNumber = message.pwbslwqacrqu.MembershipNumber.Value;
       int suffix = message.pwbslwqacrqu.Suffix.Value;
-      DigitalCard2 defaultCard = null;
-      foreach (DigitalCard2 card in cards)
+      DigitalCard3 defaultCard = null;
+      foreach (DigitalCard3 card in cards)
       {
         // Exactly the card that matches the policy's number and suffix becomes the default; every
         // other card is cleared, and if none matches, all are cleared.
@@ -346,7 +346,7 @@ public abstract class DigitalCardManager : DigitalCardService2, IDisposable
       await this.semaphore.WaitAsync(token);
       acquired = true;
       token.ThrowIfCancellationRequested();
-      Task<List<DigitalCard2>> cardsTask = this.GetAllDigitalCardsAsync();
+      Task<List<DigitalCard3>> cardsTask = this.GetAllDigitalCardsAsync();
       Task<Policy2> policyTask = this.policyService.Value.GetCurrentPolicyAsync(token);
       await Task.WhenAll(cardsTask, policyTask);
       token.ThrowIfCancellationRequested();
@@ -354,7 +354,7 @@ public abstract class DigitalCardManager : DigitalCardService2, IDisposable
       if (policy == null || !policy.MembershipNumber.HasValue || !policy.Suffix.HasValue)
         return;
       // Guards against a stored JSON "null" that deserialized to a null list.
-      List<DigitalCard2> cards = await cardsTask ?? new List<DigitalCard2>();
+      List<DigitalCard3> cards = await cardsTask ?? new List<DigitalCard3>();
       await this.MergeCardAsync(cards, policy, message.ehnokqfhebuo);
       // Checked after the merge so a cancelled refresh does not save its list over the newer one.
       token.ThrowIfCancellationRequested();
@@ -370,12 +370,12 @@ public abstract class DigitalCardManager : DigitalCardService2, IDisposable
     }
   }
 
-  private async Task MergeCardAsync(ICollection<DigitalCard2> cards, Policy2 policy, DigitalCard2 card)
+  private async Task MergeCardAsync(ICollection<DigitalCard3> cards, Policy2 policy, DigitalCard3 card)
   {
-    DigitalCard2 defaultCard = null;
+    DigitalCard3 defaultCard = null;
     // Cards are matched on membership id plus suffix; a match is updated in place so its position
     // in the list stays the same.
-    DigitalCard2 existing = cards.FirstOrDefault(x => x.MembershipId == card.MembershipId && x.Suffix == card.Suffix);
+    DigitalCard3 existing = cards.FirstOrDefault(x => x.MembershipId == card.MembershipId && x.Suffix == card.Suffix);
     if (existing != null)
     {
       existing.CardNumber = card.CardNumber;
@@ -401,7 +401,7 @@ public abstract class DigitalCardManager : DigitalCardService2, IDisposable
       await this.SetDefaultCardAsync(defaultCard);
   }
 
-  private async Task SaveCardsAsync(IReadOnlyCollection<DigitalCard2> cards)
+  private async Task SaveCardsAsync(IReadOnlyCollection<DigitalCard3> cards)
   {
     await ((IDataStore)this.dataStore.Value).SaveStringAsync(ResourceStrings.GetString(40448), JsonConvert.SerializeObject(cards));
   }

@@ -31,8 +31,8 @@ namespace App.Claims
 
         private readonly AsyncLockProvider networkSemaphore = new AsyncLockProvider();
 
-        private DigitalCard2 selectedCard;
-        private List<DigitalCard2> membershipCards;
+        private DigitalCard3 selectedCard;
+        private List<DigitalCard3> membershipCards;
 
         private string helpContentsHtml;
         private bool showMultiCardHint;
@@ -96,7 +96,7 @@ namespace App.Claims
         /// Gets or sets the selected membership card.
         /// </summary>
         /// <value>The selected membership card.</value>
-        public DigitalCard2 SelectedCard
+        public DigitalCard3 SelectedCard
         {
             get
             {
@@ -117,9 +117,9 @@ namespace App.Claims
         }
 
         /// <summary>
-        /// Gets list of <see cref="DigitalCard2"/> to be populated from card selection
+        /// Gets list of <see cref="DigitalCard3"/> to be populated from card selection
         /// </summary>
-        public List<DigitalCard2> MembershipCards
+        public List<DigitalCard3> MembershipCards
         {
             get => this.membershipCards;
             private set => this.SetProperty(ref this.membershipCards, value, "DigitalCardsViewModel-2");
@@ -198,7 +198,7 @@ namespace App.Claims
                 if (allCards == null)
                 {
                     // Legacy way of showing one card.
-                    this.MembershipCards = new List<DigitalCard2> { this.DigitalMembershipCard };
+                    this.MembershipCards = new List<DigitalCard3> { this.DigitalMembershipCard };
                     if (this.SelectedCard == null)
                     {
                         this.SelectedCard = this.DigitalMembershipCard;
@@ -211,7 +211,7 @@ namespace App.Claims
                     // before initialisation runs.
                     if (this.keepDefaultSelection)
                     {
-                        foreach (DigitalCard2 mc in allCards)
+                        foreach (DigitalCard3 mc in allCards)
                         {
                             // A card counts as the default only when both MembershipId and Suffix
                             // match the stored default. Every other card is cleared, so at most
@@ -317,7 +317,7 @@ namespace App.Claims
             }
         }
 
-        private void SetDefaultCard(DigitalCard2 selectedCard)
+        private void SetDefaultCard(DigitalCard3 selectedCard)
         {
             // With no cards or no selection there is nothing to mark, so the flags stay as they
             // are.
@@ -341,7 +341,7 @@ namespace App.Claims
             }
         }
 
-        private void TrackDefaultMembershipCard(DigitalCard2 selectedCard)
+        private void TrackDefaultMembershipCard(DigitalCard3 selectedCard)
         {
             this.SetDefaultCard(selectedCard);
             this.TrackEvent(AnalyticsEvents.DefaultCardEdited);

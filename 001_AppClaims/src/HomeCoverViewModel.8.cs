@@ -94,7 +94,7 @@ namespace App.Claims
             }
         }
 
-        private async Task SetDigitalCardAsync(DigitalCard2 card)
+        private async Task SetDigitalCardAsync(DigitalCard3 card)
         {
             if (card == null || !card.MembershipId.HasValue)
             {

@@ -170,7 +170,7 @@ namespace App.Claims
 
         private ExtraPaidBackDetails extrasCover;
 
-        private DigitalCard2 digitalMembershipCard;
+        private DigitalCard3 digitalMembershipCard;
 
         /// <summary>
         /// HomeScreenItems is an ObservableCollection, so views see item changes within it.
@@ -472,7 +472,7 @@ namespace App.Claims
         /// <value>
         /// The digital membership card.
         /// </value>
-        public DigitalCard2 DigitalMembershipCard
+        public DigitalCard3 DigitalMembershipCard
         {
             get => digitalMembershipCard;
             private set => SetProperty(ref digitalMembershipCard, value);

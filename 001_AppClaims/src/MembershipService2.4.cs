@@ -26,7 +26,7 @@ namespace App.Claims
         }
 
         /// <inheritdoc />
-        public async Task<DigitalCard2> DigitalCardInformationAsync(IMembershipIdentifier membershipIdentifier, CancellationToken cancellationToken = default(CancellationToken))
+        public async Task<DigitalCard3> DigitalCardInformationAsync(IMembershipIdentifier membershipIdentifier, CancellationToken cancellationToken = default(CancellationToken))
         {
             // Both the membership number and the suffix are required; without either, null is
             // returned and the service is not called.
@@ -70,7 +70,7 @@ namespace App.Claims
                 : string.Empty;
 
             CoverType coverType = await this.ResolveCoverTypeAsync(isOverseasStudent, cachedMember?.Organisation, count);
-            return new DigitalCard2(digitalCard, cachedMember, coverType, count, formattedDate);
+            return new DigitalCard3(digitalCard, cachedMember, coverType, count, formattedDate);
         }
 
         /// <inheritdoc />

@@ -26,7 +26,7 @@ namespace App.Claims
         /// identifiers are matched by that comparer rather than by reference.
         /// </summary>
         private readonly ConcurrentDictionary<IMembershipIdentifier, Membership2> membershipCache = new ConcurrentDictionary<IMembershipIdentifier, Membership2>(MembershipIdentifierEqualityComparer.Default);
-        private readonly ConcurrentDictionary<IMembershipIdentifier, DigitalCard2> authorityEntries = new ConcurrentDictionary<IMembershipIdentifier, DigitalCard2>(MembershipIdentifierEqualityComparer.Default);
+        private readonly ConcurrentDictionary<IMembershipIdentifier, DigitalCard3> authorityEntries = new ConcurrentDictionary<IMembershipIdentifier, DigitalCard3>(MembershipIdentifierEqualityComparer.Default);
         private readonly ConcurrentDictionary<IMembershipIdentifier, int> counts = new ConcurrentDictionary<IMembershipIdentifier, int>(MembershipIdentifierEqualityComparer.Default);
         private readonly ConcurrentDictionary<IMembershipIdentifier, bool> complexProductCache = new ConcurrentDictionary<IMembershipIdentifier, bool>(MembershipIdentifierEqualityComparer.Default);
         private readonly ConcurrentDictionary<IMembershipIdentifier, PersonDetails[]> claimMembersCache = new ConcurrentDictionary<IMembershipIdentifier, PersonDetails[]>(MembershipIdentifierEqualityComparer.Default);
@@ -107,7 +107,7 @@ namespace App.Claims
             }
         }
 
-        public DigitalCard2 Card 
+        public DigitalCard3 Card 
         {
             get
             {

@@ -270,13 +270,13 @@ public sealed class MultiCardHintFragment : ViewModelFragment2<DigitalCardViewMo
         // label; the stack, multi-card dialog and hint are not bound.
         if (this.isSingleCardLayout)
         {
-            this.AddBinding(BindingFactory.CreateBinding<DigitalCard2, DigitalCard2>(this, () => this.ViewModel.SelectedCard, () => this.cardView.Details, BindingMode.OneWay, null, null));
-            this.AddBinding(BindingFactory.CreateBinding<DigitalCard2, string>(this, () => this.ViewModel.SelectedCard, () => this.cardNumberLabel.Text, BindingMode.OneWay, null, null).ConvertSourceToTarget(this.GetCardNumberText));
+            this.AddBinding(BindingFactory.CreateBinding<DigitalCard3, DigitalCard3>(this, () => this.ViewModel.SelectedCard, () => this.cardView.Details, BindingMode.OneWay, null, null));
+            this.AddBinding(BindingFactory.CreateBinding<DigitalCard3, string>(this, () => this.ViewModel.SelectedCard, () => this.cardNumberLabel.Text, BindingMode.OneWay, null, null).ConvertSourceToTarget(this.GetCardNumberText));
             return;
         }
         // The card list is copied to an array because the stack takes an array; a null list stays
         // null.
-        this.AddBinding(BindingFactory.CreateBinding<List<DigitalCard2>, DigitalCard2[]>(this, () => this.ViewModel.MembershipCards, () => this.cardStack.Cards, BindingMode.OneWay, null, null).ConvertSourceToTarget(cards => cards?.ToArray()));
+        this.AddBinding(BindingFactory.CreateBinding<List<DigitalCard3>, DigitalCard3[]>(this, () => this.ViewModel.MembershipCards, () => this.cardStack.Cards, BindingMode.OneWay, null, null).ConvertSourceToTarget(cards => cards?.ToArray()));
         this.AddBinding(BindingFactory.CreateBinding<bool>(this, () => this.ViewModel.ShowMultiCardHint, BindingMode.Default, false, false).WhenSourceChanges(this.ShowMultiCardHintDialog));
     }
 
@@ -473,7 +473,7 @@ public sealed class MultiCardHintFragment : ViewModelFragment2<DigitalCardViewMo
         }
     }
 
-    private void OnSelectedCardChanged(object sender, DigitalCard2 card)
+    private void OnSelectedCardChanged(object sender, DigitalCard3 card)
     {
         this.ViewModel.SelectedCard = card;
     }
@@ -602,7 +602,7 @@ public sealed class MultiCardHintFragment : ViewModelFragment2<DigitalCardViewMo
         activity.SupportFragmentManager.PopBackStackImmediate();
     }
 
-    private string GetCardNumberText(DigitalCard2 card)
+    private string GetCardNumberText(DigitalCard3 card)
     {
         if (card != null)
         {
