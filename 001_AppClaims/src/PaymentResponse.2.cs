@@ -7,7 +7,7 @@ namespace App.Claims;
 /// Reply from a card payment; the "new..." values are nullable so that a field the server leaves
 /// out stays null rather than reading as zero.
 /// </summary>
-internal sealed class PaymentResponse
+internal sealed class PaymentResponse3
 {
 	[global::Newtonsoft.Json.JsonProperty("success")]
 	public bool Success
@@ -108,7 +108,7 @@ internal sealed class PaymentResponse
 	/// </summary>
 	[global::Newtonsoft.Json.JsonProperty("rejectionReason")]
 	[global::Newtonsoft.Json.JsonConverter(typeof(NullableEnumConverter))]
-	public Bravavel.Mobile.GarvaRel.Core.Networking.Models.Payment.PaymentRejectionReason? RejectionReason
+	public PaymentRejectionReason? RejectionReason
 	{
 		[DebuggerStepThrough]
 		get;

@@ -19,7 +19,7 @@ using Microsoft.Maui.ApplicationModel;
 
 namespace App.Claims
 {
-    public partial class ProviderMapFragment : ViewModelFragment2<ProviderSearchViewModel>, GoogleMap.IOnMapLoadedCallback, IOnMapReadyCallback,
+    public partial class ProviderMapFragment2 : ViewModelFragment2<ProviderSearchViewModel5>, GoogleMap.IOnMapLoadedCallback, IOnMapReadyCallback,
         ClusterManager.IOnClusterItemClickListener, ClusterManager.IOnClusterClickListener, View.IOnTouchListener, IBackPressHandler
     {
         private View CreateProviderTypeView(int position, ProviderType value, View convertView)
@@ -347,9 +347,9 @@ namespace App.Claims
 
             var renderer = new ClusterMarkerContext
             {
-                OnConfigureMarker = ConfigureMarker,
-                ClusterColor = new WeakReferenceFunc<StaticCluster, Color>(GetClusterColor, false),
-                IsExtraProvider = new WeakReferenceFunc<bool>(IsExtraProviderCategory, false)
+                OnItemRenderedAction = ConfigureMarker,
+                ClusterColorSelector = new WeakReferenceFunc<StaticCluster, Color>(GetClusterColor, false),
+                FilterEnabled = new WeakReferenceFunc<bool>(IsExtraProviderCategory, false)
             };
 
             clusterManager = new ClusterManager(Context, Map, renderer, ClusterAlgorithm)

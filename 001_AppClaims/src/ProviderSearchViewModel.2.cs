@@ -12,7 +12,7 @@ namespace App.Claims
     /// <summary>
     /// ViewModel for find a practice screen.
     /// </summary>
-    public sealed partial class ProviderSearchViewModel : NetworkAwareViewModel, IMessageHandler<PostcodeSuburb>
+    public sealed partial class ProviderSearchViewModel5 : NetworkAwareViewModel, IMessageHandler<PostcodeSuburb>
     {
         /// <summary>
         /// Updates the search suburb boundary
@@ -224,9 +224,9 @@ namespace App.Claims
         private void OnLocationChanged(object sender, LocationChangedMessage message)
         {
             // Null locations are ignored, so the last known location is kept.
-            if (message.CurrentLocation != null)
+            if (message.Position != null)
             {
-                this.CurrentLocation = message.CurrentLocation;
+                this.CurrentLocation = message.Position;
             }
         }
 
