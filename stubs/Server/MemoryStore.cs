@@ -66,7 +66,7 @@ namespace Stubs.Server
         public DateTimeOffset Expires { get; set; }
     }
 
-    public sealed class MemoryStore
+    public sealed partial class MemoryStore
     {
         public const string TestUsername = "alex.sample@insurer.example";
         public const string TestPassword = "Sample-Pass1";
