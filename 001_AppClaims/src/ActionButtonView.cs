@@ -53,5 +53,17 @@ namespace App.Claims
             get => this.SecondaryText;
             set => this.SecondaryText = value;
         }
+
+        public string Text
+        {
+            get => this.PrimaryText;
+            set => this.PrimaryText = value;
+        }
+
+        public ActionCommand Command
+        {
+            get => this.PrimaryClick;
+            set => this.PrimaryClick = value;
+        }
     }
 }

@@ -8,7 +8,7 @@ namespace App.Claims
     /// <summary>
     /// An info tip anchored to a view: its text, colours, and the edge and side its pointer sits on.
     /// </summary>
-    public sealed class BackgroundSpec : IDisposable
+    public sealed partial class BackgroundSpec : IDisposable
     {
         public BackgroundSpec(Context context, View anchorView, View parentView, string message, BackgroundEdge edge)
         {

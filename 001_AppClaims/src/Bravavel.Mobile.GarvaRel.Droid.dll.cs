@@ -123,7 +123,7 @@ namespace App.Claims
             // The checks short-circuit left to right. GetHomeScreenAsync runs only when
             // coverTiming and its Value are set, and IsRefreshing is read only after that await
             // has returned true.
-            if (coverTiming != null && coverTiming.Value != null && await coverTiming.Value.HomeScreenStatus.GetHomeScreenAsync().ConfigureAwait(continueOnCapturedContext: false) && !IsRefreshing)
+            if (coverTiming != null && coverTiming.Value != null && await coverTiming.Value.IsReadyAsync().ConfigureAwait(continueOnCapturedContext: false) && !IsRefreshing)
             {
                 await EvaluateHomeScreenSectionStatus(HomeScreenItemType.Standard);
             }

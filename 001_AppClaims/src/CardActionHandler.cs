@@ -5,7 +5,7 @@ namespace App.Claims
     /// <summary>
     /// Shows one info tip at a time for a card screen and tells the host when it is dismissed.
     /// </summary>
-    public sealed class CardActionHandler
+    public sealed partial class CardActionHandler
     {
         private readonly ICardHost host;
 

@@ -36,7 +36,7 @@ namespace App.Claims
 
         public override HomeScreenItem HomeScreenItem { get; } = new HomeScreenItem(HomeScreenItemType.Standard)
         {
-            Icon = HomeScreenIcon.EPharma,
+            TileIcon = HomeScreenIcon.EPharma,
             OrderSequence = HomeScreenOrder.EPharma,
         };
 

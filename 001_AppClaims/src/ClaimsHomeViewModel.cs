@@ -17,7 +17,7 @@ namespace App.Claims
         private readonly HomeScreenItem homeScreenItem = new HomeScreenItem(Bravavel.Mobile.MyBravavel.Core.Model.HomeScreenItemType.Standard)
         {
             Title = Bravavel.Mobile.MyBravavel.Core.Resources.AppResources.MainMenuOshcClaimTitle,
-            Icon = HomeScreenIcon.Claims,
+            TileIcon = HomeScreenIcon.Claims,
             OrderSequence = HomeScreenOrder.Claims,
         };
 

@@ -31,7 +31,7 @@ namespace App.Claims
             Lazy<IAnalyticsTracker> analyticsTracker,
             Lazy<ILoggingService> loggingService,
             Lazy<INavigationService> navigationService,
-            Lazy<ILocationService> locationService,
+            Lazy<ILocationService2> locationService,
             Lazy<CoverDetailsService> coverDetailsService,
             Lazy<DigitalCardService2> digitalCardService,
             Lazy<ISecureKeyStore> secureKeyStore,
@@ -45,7 +45,7 @@ namespace App.Claims
             Lazy<IMainThreadDispatcher> mainThreadDispatcher,
             Lazy<ISharedMessenger> messenger,
             Lazy<IEnumerable<AlertingItem>> alertingItems,
-            Lazy<ISessionService> sessionService,
+            Lazy<IUploadQueue> sessionService,
             Lazy<ILogoutService> logoutService,
             Lazy<ExtrasCatalogService> extrasCatalogService,
             Lazy<IChatService> chatService)

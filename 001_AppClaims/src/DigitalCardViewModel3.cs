@@ -25,7 +25,7 @@ namespace App.Claims
         {
             Title = AppResources.MainMenuUpliftMembershipLabel,
             Description = AppResources.ActiveCardMenuItemSubtitle,
-            Icon = HomeScreenIcon.ProfileColour,
+            TileIcon = HomeScreenIcon.ProfileColour,
             OrderSequence = HomeScreenOrder.DigitalHealthCard,
         };
 

@@ -24,7 +24,7 @@ namespace App.Claims {
         private readonly HomeScreenItem domesticGpHomeScreenItem = new HomeScreenItem(HomeScreenItemType.Standard)
         {
             Title = AppResources.DomesticGpMenuItemTitleForDomestic,
-            Icon = HomeScreenIcon.DefaultIcon,
+            TileIcon = HomeScreenIcon.DefaultIcon,
             OrderSequence = HomeScreenOrder.FirstPosition,
         };
 
@@ -98,7 +98,7 @@ namespace App.Claims {
                     return;
                 }
 
-                ConnectedCareStatus connectedCareItem = this.LazyDataService.Value.GetDomesticGpConnectedCareItem();
+                var connectedCareItem = this.LazyDataService.Value.GetDomesticGpConnectedCareItem();
                 // Stays empty when there is no connected-care item or its type is unknown, so the
                 // card can show with no title.
                 string title = string.Empty;
@@ -154,7 +154,7 @@ namespace App.Claims {
                 // Logged before the item is looked up, so the tap is counted even when no page
                 // opens.
                 this.analyticsTracker.Value.LogEvent(AnalyticsEvents.DomesticGpTapped, this.BuildAnalyticsParameters(), false, true, null);
-                ConnectedCareStatus connectedCareItem = this.LazyDataService.Value.GetDomesticGpConnectedCareItem();
+                var connectedCareItem = this.LazyDataService.Value.GetDomesticGpConnectedCareItem();
                 string url = string.Empty;
                 if (connectedCareItem != null)
                 {
@@ -193,7 +193,7 @@ namespace App.Claims {
         {
             List<KeyValuePair<string, string>> parameters = new List<KeyValuePair<string, string>>();
             // Cover can be null; the ?. below then leaves the package name out of the parameters.
-            MembershipSummary cover = this.membership.Value.Membership.Cover;
+            var cover = this.membership.Value.Membership.Cover;
             string packageName = cover?.PackageName;
             // Keys with null or empty values are left out, so the list may be empty.
             if (!string.IsNullOrEmpty(packageName))

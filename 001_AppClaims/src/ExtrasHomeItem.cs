@@ -22,7 +22,7 @@ namespace App.Claims
     {
       Title = AppResources.MainMenuExtrasTitle,
       Description = AppResources.MainMenuExtrasSubtitle,
-      Icon = new HomeScreenIcon?(HomeScreenIcon.Extras),
+      TileIcon = new HomeScreenIcon?(HomeScreenIcon.Extras),
       OrderSequence = new HomeScreenOrder?(HomeScreenOrder.Extras)
     };
 

@@ -131,11 +131,11 @@ namespace App.Claims
                 return false;
             }
 
-            DateTime? storedDate = await ((IDataStore)secureKeyStore.Value).GetDateTimeAsync(ResourceStrings.GetString(12999) + membership.Id.Value.ToString(ResourceStrings.GetString(13079)));
+            DateTime? storedDate = await ((IDataStore)secureKeyStore.Value).GetDateTimeAsync(ResourceStrings.GetString(12999) + membership.Id.Value.ToString());
 
             // Only the item whose Id matches this fixed Guid is checked for age; every other item
             // counts as recent whenever any date is stored.
-            if (membership.Id != new Guid(ResourceStrings.GetString(13077)))
+            if (membership.Id != new Guid())
             {
                 return storedDate.HasValue;
             }

@@ -187,7 +187,7 @@ public partial class HomeCoverViewModel : DeactivatableBase, IClaimServiceSelect
     /// </summary>
     /// <param name="membership">The membership details.</param>
     /// <param name="coverType">The cover type.</param>
-    private Task ApplyCover(Membership2 membership, CoverType coverType)
+    private Task ApplyCover(MembershipInfo membership, CoverType coverType)
     {
         // A null membership leaves every existing value as it is. It does not clear them, so call
         // ResetCoverState first when the details must be emptied.
@@ -229,16 +229,16 @@ public partial class HomeCoverViewModel : DeactivatableBase, IClaimServiceSelect
                 this.AncillaryCoverDescription = null;
             }
 
-            this.MemberSince = MembershipExtensions.GetMembershipStartDate(cover);
+            this.MemberSince = MembershipExtensions.GetValidMembershipStartDate(cover);
             this.CoverPackage = cover.PackageName;
             this.MembershipType = MembershipExtensions.GetFamilyTypeDisplayText(cover);
             this.IsOvcUser = cover.IsOverseasVisitor;
-            this.IsHospitalOnlyCover = MembershipExtensions.IsHospitalOnlyProduct(cover);
+            this.IsHospitalOnlyCover = MembershipExtensions.IsHospitalOnlyCover(cover);
             this.IsOshcUser = cover.IsOverseasStudent;
 
             // Overseas cover with no ancillary product counts as hospital-only, whether or not
             // IsHospitalOnlyProduct says so.
-            if (MembershipExtensions.HasOverseasStatus(cover) && cover.ProductDetailsForCover?.AncillaryProduct == null)
+            if (MembershipExtensions.IsOverseasCover(cover) && cover.ProductDetailsForCover?.AncillaryProduct == null)
             {
                 this.IsHospitalOnlyOverseasCover = true;
             }
@@ -259,7 +259,7 @@ public partial class HomeCoverViewModel : DeactivatableBase, IClaimServiceSelect
     /// Method which populate cover  bills stuff.
     /// </summary>
     /// <param name="bill">The payment details.</param>
-    private Task ApplyPremiumDetailsAsync(PaymentDetails3 bill)
+    private Task ApplyPremiumDetailsAsync(CoverPremiumDetails bill)
     {
         // A null bill leaves the earlier premium and payment values as they were.
         if (bill == null)

@@ -71,7 +71,7 @@ namespace App.Claims
 			await Task.WhenAll(ebusAlerts);
 		}
 
-		private async Task ApplyAccountAsync(Membership2 membership)
+		private async Task ApplyAccountAsync(MembershipInfo membership)
 		{
 			if (membership == null)
 			{

@@ -53,7 +53,7 @@ namespace App.Claims
         private readonly Lazy<IAnalyticsTracker> coverStateSource;
         private readonly Lazy<ILoggingService> loggingService;
         private readonly Lazy<INavigationService> lazyNavigator;
-        private readonly Lazy<ILocationService> memberProfile;
+        private readonly Lazy<ILocationService2> memberProfile;
         private readonly Lazy<CoverDetailsService> coverDetails;
         private readonly Lazy<DigitalCardService2> benefitsSource;
         private readonly Lazy<ISecureKeyStore> secureKeyStore;
@@ -79,7 +79,7 @@ namespace App.Claims
         private readonly SemaphoreSlim loadLock = new SemaphoreSlim(1);
         private readonly Lazy<ExtrasCatalogService> extrasCatalog;
         private readonly Lazy<PolicyService> hospitalCatalog;
-        private readonly Lazy<ISessionService> productSheetSource;
+        private readonly Lazy<IUploadQueue> productSheetSource;
         private readonly Lazy<ILogoutService> urlRouter;
         private readonly Lazy<IChatService> digitalCardService;
 
@@ -168,7 +168,7 @@ namespace App.Claims
 
         private MembershipDetails hospitalCover;
 
-        private ExtraPaidBackDetails extrasCover;
+        private ExtraPaidBackRecord extrasCover;
 
         private DigitalCard3 digitalMembershipCard;
 
@@ -232,7 +232,7 @@ namespace App.Claims
             Lazy<IAnalyticsTracker> coverStateSource,
             Lazy<ILoggingService> loggingService,
             Lazy<INavigationService> lazyNavigator,
-            Lazy<ILocationService> memberProfile,
+            Lazy<ILocationService2> memberProfile,
             Lazy<CoverDetailsService> coverDetails,
             Lazy<DigitalCardService2> benefitsSource,
             Lazy<ISecureKeyStore> secureKeyStore,
@@ -246,7 +246,7 @@ namespace App.Claims
             Lazy<IMainThreadDispatcher> coverSettings,
             Lazy<ISharedMessenger> messenger,
             Lazy<IEnumerable<AlertingItem>> coveredMembers,
-            Lazy<ISessionService> productSheetSource,
+            Lazy<IUploadQueue> productSheetSource,
             Lazy<ILogoutService> urlRouter,
             Lazy<ExtrasCatalogService> extrasCatalog,
             Lazy<IChatService> digitalCardService)
@@ -510,7 +510,7 @@ namespace App.Claims
         /// <value>
         /// The extras cover.
         /// </value>
-        public ExtraPaidBackDetails ExtrasCover
+        public ExtraPaidBackRecord ExtrasCover
         {
             get => extrasCover;
             private set => SetProperty(ref extrasCover, value);

@@ -91,7 +91,7 @@ namespace App.Claims
                 .ConvertSourceToTarget(SubTextSeparatorViewState));
             AddBinding(BindingFactory.SetBinding<string, ViewStates>(this, () => _screenItem.SubValue, () => _subValue.Visibility, BindingMode.OneWay, null, null)
                 .ConvertSourceToTarget(SubValueViewState));
-            AddBinding(BindingFactory.SetBinding<HomeScreenIconType?, ViewStates>(this, () => _screenItem.Icon, () => _iconStart.Visibility, BindingMode.OneWay, null, null)
+            AddBinding(BindingFactory.SetBinding<HomeScreenIconType?, ViewStates>(this, () => _screenItem.BadgeIcon, () => _iconStart.Visibility, BindingMode.OneWay, null, null)
                 .ConvertSourceToTarget(icon => ViewStateExtensions.ToVisibilityGoneWhenFalse(icon.HasValue)));
             AddBinding(BindingFactory.SetBinding<HomeScreenItemAction, ViewStates>(this, () => _screenItem.ActionType, () => _iconEnd.Visibility, BindingMode.OneWay, HomeScreenItemAction.None, HomeScreenItemAction.None)
                 .ConvertSourceToTarget(action => ViewStateExtensions.ToVisibilityGoneWhenTrue(action == HomeScreenItemAction.None)));
@@ -119,7 +119,7 @@ namespace App.Claims
                 .ConvertSourceToTarget(value => ViewStateExtensions.ToVisibilityGoneWhenTrue(string.IsNullOrWhiteSpace(value))));
             AddBinding(BindingFactory.SetBinding<string, ViewStates>(this, () => _screenItem.AttachedScreenItem.SubValue, () => _attachedSubValue.Visibility, BindingMode.OneWay, null, null)
                 .ConvertSourceToTarget(value => ViewStateExtensions.ToVisibilityGoneWhenTrue(string.IsNullOrWhiteSpace(value))));
-            AddBinding(BindingFactory.SetBinding<HomeScreenIconType?, ViewStates>(this, () => _screenItem.AttachedScreenItem.Icon, () => _attachedIconStart.Visibility, BindingMode.OneWay, null, null)
+            AddBinding(BindingFactory.SetBinding<HomeScreenIconType?, ViewStates>(this, () => _screenItem.AttachedScreenItem.BadgeIcon, () => _attachedIconStart.Visibility, BindingMode.OneWay, null, null)
                 .ConvertSourceToTarget(icon => ViewStateExtensions.ToVisibilityGoneWhenFalse(icon.HasValue)));
             AddBinding(BindingFactory.SetBinding<HomeScreenItemAction, ViewStates>(this, () => _screenItem.AttachedScreenItem.ActionType, () => _attachedIconEnd.Visibility, BindingMode.OneWay, HomeScreenItemAction.None, HomeScreenItemAction.None)
                 .ConvertSourceToTarget(action => ViewStateExtensions.ToVisibilityGoneWhenTrue(action == HomeScreenItemAction.None)));
@@ -310,7 +310,7 @@ namespace App.Claims
 
         private void SetImageViewType()
         {
-            var drawable = RetrieveVitalityImageForIconType(_screenItem.Icon);
+            var drawable = RetrieveVitalityImageForIconType(_screenItem.BadgeIcon);
 
             if(drawable != null)
             {
@@ -327,7 +327,7 @@ namespace App.Claims
                 return;
             }
 
-            var drawable = RetrieveVitalityImageForIconType(_screenItem.AttachedScreenItem.Icon);
+            var drawable = RetrieveVitalityImageForIconType(_screenItem.AttachedScreenItem.BadgeIcon);
 
             if(drawable != null)
             {
@@ -623,7 +623,7 @@ namespace App.Claims
         /// </summary>
         private string RetrieveValueAndSubValue()
         {
-            if (_screenItem.Icon == HomeScreenIconType.BlueArmyCost)
+            if (_screenItem.BadgeIcon == HomeScreenIconType.BlueArmyCost)
             {
                 return _screenItem.SubValue == ResourceStrings.GetString(20946) ? _screenItem.SubValue + ResourceStrings.GetString(20944) + _screenItem.SubText : _screenItem.SubText;
             }
@@ -661,7 +661,7 @@ namespace App.Claims
 
         private string RetrieveActionSubText()
         {
-            if (_screenItem.Icon == HomeScreenIconType.BlueArmyCost)
+            if (_screenItem.BadgeIcon == HomeScreenIconType.BlueArmyCost)
             {
                 return string.Empty;
             }
@@ -747,7 +747,7 @@ namespace App.Claims
         /// </summary>
         private void OnHomeScreenTileClicked(object sender, System.EventArgs e)
         {
-            if (_screenItem.Icon == HomeScreenIconType.WhiteAndGreenShield)
+            if (_screenItem.BadgeIcon == HomeScreenIconType.WhiteAndGreenShield)
             {
                 return;
             }

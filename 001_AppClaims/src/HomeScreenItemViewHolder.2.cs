@@ -133,7 +133,7 @@ namespace App.Claims
                         value => this.GetSubValueVisibility()));
             // The icon view is gone when the item has no icon value.
             this.AttachBinding(
-                this.SetBinding(() => this.item.Icon, () => this.icon.Visibility, BindingMode.OneWay)
+                this.SetBinding(() => this.item.BadgeIcon, () => this.icon.Visibility, BindingMode.OneWay)
                     .ConvertSourceToTarget(
                         value => ViewStateExtensions.ToVisibilityGoneWhenFalse(value.HasValue)));
 
@@ -192,7 +192,7 @@ namespace App.Claims
 
         private void SetItemIcon()
         {
-            var drawable = GetCategoryIcon(this.item.Icon);
+            var drawable = GetCategoryIcon(this.item.BadgeIcon);
             if (drawable != null)
             {
                 DrawableCompat.SetTint(drawable, (int) GetStatusColor(false));
@@ -235,7 +235,7 @@ namespace App.Claims
         {
             // Tiles showing the BravavelMark icon ignore taps on the click area. The forward arrow
             // still runs the primary command for them.
-            if (!(this.item.Icon == HomeScreenIcon.BravavelMark))
+            if (!(this.item.TileIcon == HomeScreenIcon.BravavelMark))
             {
                 this.item.PrimaryCommand.Execute(null);
             }

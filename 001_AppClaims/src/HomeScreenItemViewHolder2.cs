@@ -215,7 +215,7 @@ namespace App.Claims
                     .ConvertSourceToTarget(_ => GetSubValueVisibility()));
 
             AddBinding(
-                BindingFactory.SetBinding(this, () => this.homeScreenModel.Icon, () => systemIconImageView.Visibility, BindingMode.OneWay)
+                BindingFactory.SetBinding(this, () => this.homeScreenModel.BadgeIcon, () => systemIconImageView.Visibility, BindingMode.OneWay)
                     .ConvertSourceToTarget(value => ViewStateExtensions.ToVisibilityGoneWhenFalse(value.HasValue)));
 
             AddBinding(
@@ -271,7 +271,7 @@ namespace App.Claims
                     .ConvertSourceToTarget(value => ViewStateExtensions.ToVisibilityGoneWhenTrue(string.IsNullOrWhiteSpace(value))));
 
             AddBinding(
-                BindingFactory.SetBinding(this, () => this.homeScreenModel.AttachedScreenItem.Icon, () => attachedSystemIconImageView.Visibility, BindingMode.OneWay)
+                BindingFactory.SetBinding(this, () => this.homeScreenModel.AttachedScreenItem.BadgeIcon, () => attachedSystemIconImageView.Visibility, BindingMode.OneWay)
                     .ConvertSourceToTarget(value => ViewStateExtensions.ToVisibilityGoneWhenFalse(value.HasValue)));
 
             AddBinding(
@@ -328,7 +328,7 @@ namespace App.Claims
 
         private void InitializeSystemIconView()
         {
-            var drawable = GetCategoryIcon(this.homeScreenModel.Icon);
+            var drawable = GetCategoryIcon(this.homeScreenModel.BadgeIcon);
             if (drawable != null)
             {
                 AndroidX.Core.Graphics.Drawable.DrawableCompat.SetTint(drawable, (int)GetStatusColor(false));
@@ -344,7 +344,7 @@ namespace App.Claims
                 return;
             }
 
-            var drawable = GetCategoryIcon(this.homeScreenModel.AttachedScreenItem.Icon);
+            var drawable = GetCategoryIcon(this.homeScreenModel.AttachedScreenItem.BadgeIcon);
             if (drawable != null)
             {
                 // The attached category icon follows the attached text colour rather than the
@@ -463,14 +463,14 @@ namespace App.Claims
         /// </summary>
         private string GetAttachedItemSubText()
         {
-            return this.homeScreenModel.Icon == HomeScreenIcon.Pulse && this.homeScreenModel.SubValue == ResourceStrings.GetString(71)
+            return this.homeScreenModel.TileIcon == HomeScreenIcon.Pulse && this.homeScreenModel.SubValue == ResourceStrings.GetString(71)
                        ? this.homeScreenModel.SubValue + ResourceStrings.GetString(134) + this.homeScreenModel.SubText
                        : this.homeScreenModel.SubText;
         }
 
         private string GetAttachedScreenItemSubValue()
         {
-            return this.homeScreenModel.Icon == HomeScreenIcon.Pulse
+            return this.homeScreenModel.TileIcon == HomeScreenIcon.Pulse
                        ? string.Empty
                        : this.homeScreenModel.SubValue;
         }
@@ -494,7 +494,7 @@ namespace App.Claims
         /// </summary>
         private void OnItemClick(object sender, EventArgs e)
         {
-            if (this.homeScreenModel.Icon != HomeScreenIcon.Inote)
+            if (this.homeScreenModel.TileIcon != HomeScreenIcon.Inote)
             {
                 this.homeScreenModel.PrimaryCommand.Execute(null);
             }

@@ -13,5 +13,7 @@ namespace App.Claims
         Task<LookupResult> GetSessionAsync(bool forceRefresh = false);
 
         Task<LookupResult> GetSessionAsync(long constituentId, int resourceServerIndex, bool forceRefresh = false);
+
+        bool IsLoggingOut();
     }
 }

@@ -21,7 +21,7 @@ namespace App.Claims
         {
             Title = AppResources.MainMenuContactTitle,
             Description = AppResources.MainMenuContactSubtitle,
-            Icon = HomeScreenIcon.Phone,
+            TileIcon = HomeScreenIcon.Phone,
             OrderSequence = HomeScreenOrder.FindUs,
         };
 
@@ -136,7 +136,7 @@ namespace App.Claims
                 this,
                 (_, message) =>
                 {
-                    this.nearestCentre = message.UpdatedBravavelCentre;
+                    this.nearestCentre = message.SelectedCentre;
                     this.needUpdateHomeScreenItem = true;
                     // Runs on the thread pool so the messenger callback returns at once.
                     // Exceptions inside the update are caught and logged there, not surfaced to

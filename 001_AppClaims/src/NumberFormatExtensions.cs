@@ -6,7 +6,7 @@ using System.Text;
 
 namespace App.Claims
 {
-	internal static class NumberFormatExtensions
+	internal static partial class NumberFormatExtensions
 	{
 		private const string MegabyteUnit = "MB";
 

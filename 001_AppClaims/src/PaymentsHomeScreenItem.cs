@@ -27,7 +27,7 @@ namespace App.Claims
         private readonly HomeScreenItem arrearsAlertItem = new HomeScreenItem(HomeScreenItemType.Standard)
         {
             Title = AppResources.PaymentsMenuItemTitle,
-            Icon = HomeScreenIcon.Payments,
+            TileIcon = HomeScreenIcon.Payments,
             OrderSequence = HomeScreenOrder.Three,
             AttachedScreenItem = new HomeScreenItem(HomeScreenItemType.Standard),
         };
@@ -243,7 +243,7 @@ namespace App.Claims
             this.sharedMessenger.Value.Unregister<HomeItemsChangedMessage>(this);
         }
 
-        private async Task ApplyPaymentDetailsAsync(PaymentPlan paymentPlan)
+        private async Task ApplyPaymentDetailsAsync(PaymentDetails3 paymentPlan)
         {
             AccountBalance arrearsDetails = null;
 
@@ -361,7 +361,7 @@ namespace App.Claims
         /// Mar and paid to 10 Mar it returns 1 Mar if today is on or before 1 Mar, and otherwise 10
         /// Mar.
         /// </summary>
-        private DateTime? CheckDirectDebitDateIsInFuture(PaymentPlan paymentModel)
+        private DateTime? CheckDirectDebitDateIsInFuture(PaymentDetails3 paymentModel)
         {
             DateTime? scheduledPaymentDate = default(DateTime?);
 

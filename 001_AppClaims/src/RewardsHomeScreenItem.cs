@@ -31,7 +31,7 @@ public sealed class RewardsHomeScreenItem : HomeScreenViewModelBase, AlertingIte
     {
         Title = AppResources.RewardsTitle,
         Description = AppResources.RewardsSubTitle,
-        Icon = HomeScreenIcon.Rewards,
+        TileIcon = HomeScreenIcon.Rewards,
         OrderSequence = HomeScreenOrder.GetHealthInsightsLoyalty
     };
 

@@ -8,6 +8,7 @@ namespace App.Claims
         Ascending,
         Descending,
         Hospital = Ascending,
+        Option1 = Ascending,
         Option2 = Descending,
     }
 }

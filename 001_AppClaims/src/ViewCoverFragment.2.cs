@@ -495,13 +495,13 @@ namespace App.Claims
 
             this.RegisterBinding(BindingFactory.SetBinding<ProductTierDetails, int>(this, () => this.ViewModel.HospitalCover, () => this.hospitalCoverLevel.ActiveBarIndex, BindingMode.OneWay, null, null)
                 .ConvertSourceToTarget(this.GetHospitalId));
-            this.RegisterBinding(BindingFactory.SetBinding<ExtraPaidBackDetails, int>(this, () => this.ViewModel.ExtrasCover, () => this.extrasCoverLevel.ActiveBarIndex, BindingMode.OneWay, null, null)
+            this.RegisterBinding(BindingFactory.SetBinding<ExtraPaidBackRecord, int>(this, () => this.ViewModel.ExtrasCover, () => this.extrasCoverLevel.ActiveBarIndex, BindingMode.OneWay, null, null)
                 .ConvertSourceToTarget(this.GetExtrasId));
             // A change to hospital cover, extras cover or IsPackagedProduct recomputes the whole
             // layout of the cover tiles.
             this.RegisterBinding(BindingFactory.SetBinding<ProductTierDetails>(this, () => this.ViewModel.HospitalCover, BindingMode.Default, null, null)
                 .WhenSourceChanges(this.CoverFlagsChanged));
-            this.RegisterBinding(BindingFactory.SetBinding<ExtraPaidBackDetails>(this, () => this.ViewModel.ExtrasCover, BindingMode.Default, null, null)
+            this.RegisterBinding(BindingFactory.SetBinding<ExtraPaidBackRecord>(this, () => this.ViewModel.ExtrasCover, BindingMode.Default, null, null)
                 .WhenSourceChanges(this.CoverFlagsChanged));
             this.RegisterBinding(BindingFactory.SetBinding<bool>(this, () => this.ViewModel.IsPackagedProduct, BindingMode.Default, false, false)
                 .WhenSourceChanges(this.CoverFlagsChanged));

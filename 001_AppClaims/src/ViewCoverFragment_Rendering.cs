@@ -26,14 +26,14 @@ namespace App.Claims
         /// <summary>
         /// No extras cover gives bar index 0.
         /// </summary>
-        private int GetExtrasId(ExtraPaidBackDetails extrasCover)
+        private int GetExtrasId(ExtraPaidBackRecord extrasCover)
         {
             if (extrasCover == null)
             {
                 return 0;
             }
 
-            return CoverLevelExtensions.CoverLevelRank(extrasCover);
+            return CoverLevelExtensions.GetCoverRank(extrasCover);
         }
 
         /// <summary>

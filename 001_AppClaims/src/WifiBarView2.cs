@@ -9,7 +9,7 @@ using Android.Views;
 namespace App.Claims
 {
     [Register("bravavel/mobile/garvarel/droid/controls/wifibar/WifiBarView")]
-    public class WifiBarView2 : View
+    public partial class WifiBarView2 : View
     {
         private static readonly Color DefaultBarColor = Color.Red;
 

@@ -10,7 +10,7 @@ using Newtonsoft.Json;
 
 namespace App.Claims
 {
-    internal static class TextFormatter
+    internal static partial class TextFormatter
     {
         public static string FormatByteSize(long bytes)
         {

@@ -1,0 +1,14 @@
+global using FileSizeFormatter = App.Claims.NumberFormatExtensions;
+
+namespace App.Claims
+{
+    /// <summary>
+    /// The other version's calls on <see cref="NumberFormatExtensions"/> (its FileSizeFormatter).
+    /// </summary>
+    internal static partial class NumberFormatExtensions
+    {
+        public static string Format(double value) => value.FormatDouble();
+
+        public static string oxqvcuxdfhyk(long value) => value.FormatMegabytes();
+    }
+}
