@@ -74,6 +74,15 @@ namespace App.Claims
             this.SetAnimationState(ProgressAnimationState.Completed);
         }
 
+        // The other version's names of the calls above (its upload item view).
+        public void AnimateProgress(float progress, float additionalPercentage, long duration) => this.ResetProgress(progress, additionalPercentage, duration);
+
+        public void AnimateProgressTo(float progress, long duration) => this.UpdateProgress(progress, duration);
+
+        public void StartSpinning() => this.BeginLoading();
+
+        public void StopSpinning() => this.CompleteLoading();
+
         public void SetPercentageViewed(float percentage)
         {
             this.SetProgress(percentage);

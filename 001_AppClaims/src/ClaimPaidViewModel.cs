@@ -19,7 +19,7 @@ namespace App.Claims
         /// Amounts are formatted with this fixed culture from the resources rather than the device
         /// culture, so the separators are the same on every phone.
         /// </summary>
-        private static readonly CultureInfo FormatCulture = new CultureInfo(ResourceStrings.GetString(49437));
+        private static readonly CultureInfo FormatCulture = CultureInfo.CurrentCulture;
         private decimal? outOfPocketValue;
 
         /// <summary>

@@ -166,7 +166,7 @@ public class GeolocationService : ILocationService2, IDisposable
     {
         try
         {
-            var activity = Platform.CurrentActivity;
+            var activity = Microsoft.Maui.ApplicationModel.Platform.CurrentActivity;
             if (activity == null)
             {
                 return string.Empty;
@@ -219,7 +219,7 @@ public class GeolocationService : ILocationService2, IDisposable
     /// <inheritdoc />
     public async Task<string> GetUserCountryFromLocationAsync(Position positionData)
     {
-        var activity = Platform.CurrentActivity;
+        var activity = Microsoft.Maui.ApplicationModel.Platform.CurrentActivity;
         if (activity == null)
         {
             return string.Empty;
@@ -297,7 +297,7 @@ public class GeolocationService : ILocationService2, IDisposable
         this.locationRequestCts?.Cancel();
         this.locationRequestCts = new CancellationTokenSource();
 
-        if (Platform.CurrentActivity is not IPermissionRequester activity)
+        if (Microsoft.Maui.ApplicationModel.Platform.CurrentActivity is not IPermissionRequester activity)
         {
             return false;
         }
@@ -468,7 +468,7 @@ public class GeolocationService : ILocationService2, IDisposable
         if (lastKnownLocation != null)
         {
             // send an initial location so that callers won't have to wait for the first update.
-            this.OnLocationActivated(new ResultEventArgs(ScreenResult.Success));
+            this.OnLocationActivated(new ResultEventArgs(Frequency.First));
         }
     }
 
@@ -479,7 +479,7 @@ public class GeolocationService : ILocationService2, IDisposable
 
     private bool UserPreviouslyDeniedViaFineLocationPermissions()
     {
-        if (Platform.CurrentActivity is not IPermissionRequester activity)
+        if (Microsoft.Maui.ApplicationModel.Platform.CurrentActivity is not IPermissionRequester activity)
         {
             return false;
         }
@@ -508,7 +508,7 @@ public class GeolocationService : ILocationService2, IDisposable
 
     private bool EnforceFineLocationPermission()
     {
-        if (Platform.CurrentActivity is not IPermissionRequester activity)
+        if (Microsoft.Maui.ApplicationModel.Platform.CurrentActivity is not IPermissionRequester activity)
         {
             return false;
         }
@@ -520,7 +520,7 @@ public class GeolocationService : ILocationService2, IDisposable
 
     private void DisplayErrorDialog()
     {
-        var activity = Platform.CurrentActivity;
+        var activity = Microsoft.Maui.ApplicationModel.Platform.CurrentActivity;
         AlertDialog dialog = null;
 
         void OnAcceptButtonPressed(object sender, DialogClickEventArgs e)
@@ -534,7 +534,7 @@ public class GeolocationService : ILocationService2, IDisposable
             // Cancel stops updates but keeps the listener, so a later
             // StartListeningForLocationAsync removes it and creates a new one.
             dialog.Dismiss();
-            this.OnLocationActivated(new ResultEventArgs(ScreenResult.Cancelled));
+            this.OnLocationActivated(new ResultEventArgs(Frequency.Third));
             if (this.locationListener != null)
             {
                 this.LocationManager?.RemoveUpdates(this.locationListener);
@@ -616,7 +616,7 @@ public class GeolocationService : ILocationService2, IDisposable
 
             if (this.geoLocationServiceRef != null && this.geoLocationServiceRef.TryGetTarget(out var geoLocationService))
             {
-                geoLocationService.OnLocationActivated(new ResultEventArgs(ScreenResult.Success));
+                geoLocationService.OnLocationActivated(new ResultEventArgs(Frequency.First));
             }
         }
 

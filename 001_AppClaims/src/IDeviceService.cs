@@ -35,6 +35,11 @@ namespace App.Claims
         General = 0,
 
         Notifications = 1,
+
+        /// <summary>
+        /// The other version's name of <see cref="General"/> (SettingsScreen.cs).
+        /// </summary>
+        AppSettings = General,
     }
 
     /// <summary>

@@ -38,21 +38,21 @@ public class NotificationService : INotificationService2
         // The action string carries the id, so each id gets its own pending intent even though
         // every request code is 0.
         Intent intent = NotificationService.CreateReceiverIntent(id);
-        NotificationItem item = new NotificationItem
+        PendingNotification item = new PendingNotification
         {
-            Title = title,
-            Body = body,
+            NotificationTitle = title,
+            NotificationBody = body,
             Id = id,
-            DeliverAt = delayTime,
+            Delay = delayTime,
             Category = 2131231578
         };
         await SaveToHistoryAsync(item).ConfigureAwait(continueOnCapturedContext: false);
-        string text = NotificationSerializer.SerializeItem(item);
+        string text = NotificationSerializer.SerializeEntry(item);
         intent.PutExtra(ResourceStrings.GetString(29471), text);
         // CancelCurrent replaces any alarm already pending for the same id instead of adding a
         // second one.
         PendingIntent broadcast = PendingIntent.GetBroadcast(Application.Context, 0, intent, PendingIntentExtensions.WithImmutableFlagIfNeeded(PendingIntentFlags.CancelCurrent));
-        long num = ToUnixMilliseconds(item.DeliverAt);
+        long num = ToUnixMilliseconds(item.Delay);
         GetAlarmManager().Set(AlarmType.RtcWakeup, num, broadcast);
     }
 
@@ -194,12 +194,12 @@ public class NotificationService : INotificationService2
         return dateTime2.Ticks / 10000;
     }
 
-    private async Task SaveToHistoryAsync(NotificationItem item)
+    private async Task SaveToHistoryAsync(PendingNotification item)
     {
         string text = await secureKeyStore.Value.GetStringAsync(ResourceStrings.GetString(29313)).ConfigureAwait(continueOnCapturedContext: false);
-        List<NotificationItem> list = NotificationSerializer.DeserializeList(text);
+        List<PendingNotification> list = NotificationSerializer.DeserializeList(text);
         // An item that is already in the list is not added again. Equality here depends on how
-        // NotificationItem defines it.
+        // PendingNotification defines it.
         if (!list.Contains(item))
         {
             list.Add(item);

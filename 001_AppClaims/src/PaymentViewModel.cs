@@ -405,7 +405,7 @@ public sealed class PaymentViewModel : DeactivatableBase, INavigable, IAccountSe
     /// Shows the banner for a pending single payment.
     /// </summary>
     /// <param name="pendingPayment">The pending payment.</param>
-    private void ShowPendingPaymentBanner(BankPaymentRequest pendingPayment)
+    private void ShowPendingPaymentBanner(StatusResponse pendingPayment)
     {
         // A pending payment without a date shows Minus in place of the date.
         this.BannerMessageBody = string.Format(
@@ -452,7 +452,7 @@ public sealed class PaymentViewModel : DeactivatableBase, INavigable, IAccountSe
             return;
         }
 
-        PaymentPlan paymentOptions = null;
+        PaymentDetails3 paymentOptions = null;
         try
         {
             paymentOptions = await this.paymentQueryService.Value
@@ -494,7 +494,7 @@ public sealed class PaymentViewModel : DeactivatableBase, INavigable, IAccountSe
     /// from the direct debit details according to the payment type.
     /// </summary>
     /// <param name="paymentType">Direct debit details.</param>
-    private void SetAccountDetails(PaymentTransaction paymentType)
+    private void SetAccountDetails(PaymentDetails2 paymentType)
     {
         this.DirectDebitLinkLabel = AppResources.ManageDirectDebitLinkLabel;
 
@@ -518,7 +518,7 @@ public sealed class PaymentViewModel : DeactivatableBase, INavigable, IAccountSe
                 // holds.
                 this.AccountNumber = DataMasker.MaskAccountNumber(paymentType?.CreditCard?.CardNumberMasked ?? string.Empty);
                 // A missing card type falls back to NotConnected.
-                this.CreditCardType = paymentType?.CreditCard?.CardType ?? CardType.NotConnected;
+                this.CreditCardType = paymentType?.CreditCard?.CardType ?? CardType.Unknown;
                 this.AccountDetailLabel = $"{this.AccountName}{AppResources.BulletWithSpaces}{this.AccountNumber}";
                 break;
             // Other types clear the name and number but leave AccountDetailLabel unchanged.
@@ -563,8 +563,8 @@ public sealed class PaymentViewModel : DeactivatableBase, INavigable, IAccountSe
             await this.lazyUserDialogService.Value.ShowWaitAsync();
             // The lock has a single permit, so payment-detail loads run one at a time.
             await this.paymentDetailsLock.WaitAsync();
-            PaymentPlan paymentOptions = await this.paymentQueryService.Value.GetCurrentPaymentDetailsAsync();
-            PaymentTransaction directDebitDetails = await this.paymentQueryService.Value.GetCurrentDirectDebitDetailsAsync();
+            PaymentDetails3 paymentOptions = await this.paymentQueryService.Value.GetCurrentPaymentDetailsAsync();
+            PaymentDetails2 directDebitDetails = await this.paymentQueryService.Value.GetCurrentDirectDebitDetailsAsync();
             await this.SetPaymentInformationDataAsync(paymentOptions, directDebitDetails);
         }
         finally
@@ -580,14 +580,14 @@ public sealed class PaymentViewModel : DeactivatableBase, INavigable, IAccountSe
     /// <param name="paymentOptions">Set payment information.</param>
     /// <param name="directDebitDetails">Direct debit details.</param>
     private async Task SetPaymentInformationDataAsync(
-        PaymentPlan paymentOptions,
-        PaymentTransaction directDebitDetails)
+        PaymentDetails3 paymentOptions,
+        PaymentDetails2 directDebitDetails)
     {
         // All bound properties are updated on the main thread so the UI bindings refresh there.
         await this.lazyDispatcherService.Value.InvokeOnMainThreadAsync(() =>
         {
             // No direct debit details means NoDirectDebit.
-            this.PaymentType = directDebitDetails?.PaymentType ?? PaymentOptionType.NoDirectDebit;
+            this.PaymentType = directDebitDetails?.PaymentType ?? PaymentOptionType.Unknown;
             this.HasDirectDebitSetup = this.paymentQueryService.Value.HasDirectDebitSetup();
             // A missing plan gives the enum's zero value.
             this.PaymentOption = paymentOptions?.PaymentOption ?? default;
@@ -636,7 +636,7 @@ public sealed class PaymentViewModel : DeactivatableBase, INavigable, IAccountSe
         });
     }
 
-    private void UpdateDates(PaymentPlan paymentOptions, PaymentTransaction directDebitDetails)
+    private void UpdateDates(PaymentDetails3 paymentOptions, PaymentDetails2 directDebitDetails)
     {
         // This starts as DateTime.MinValue, not null. When there is no plan, or neither date is
         // usable, that value is what gets formatted.
@@ -848,7 +848,7 @@ public sealed class PaymentViewModel : DeactivatableBase, INavigable, IAccountSe
 
         // It stays null when the status call throws an ApiException, which sends the user to
         // UpdateDirectDebitView.
-        SystemAvailability paymentSystemStatus = null;
+        SystemStatus paymentSystemStatus = null;
         try
         {
             await this.lazyUserDialogService.Value.ShowWaitAsync();
@@ -898,7 +898,7 @@ public sealed class PaymentViewModel : DeactivatableBase, INavigable, IAccountSe
         this.MakeOneOffPayment();
     }
 
-    private string GetPaymentFrequencyDisplayText(PaymentPlan paymentOptions)
+    private string GetPaymentFrequencyDisplayText(PaymentDetails3 paymentOptions)
     {
         // A missing plan gives empty text. A missing frequency still fills the template, with an
         // empty value.
@@ -908,7 +908,7 @@ public sealed class PaymentViewModel : DeactivatableBase, INavigable, IAccountSe
         }
 
         var frequency = paymentOptions.PaymentFrequency.HasValue
-            ? FrequencyFormatter.ToDisplayText(paymentOptions.PaymentFrequency.Value)
+            ? PaymentFrequencyExtensions.GetPaymentFrequencyLabel(paymentOptions.PaymentFrequency.Value)
             : string.Empty;
         return string.Format(AppResources.PremiumFormatLabel, frequency);
     }

@@ -3,7 +3,7 @@ using Android.OS;
 
 namespace App.Claims
 {
-    public static class PendingIntentExtensions
+    public static partial class PendingIntentExtensions
     {
         /// <summary>
         /// On API 31 and later the Immutable flag is added; older versions get the flags unchanged.

@@ -3,7 +3,7 @@ namespace App.Claims;
 using Android.App;
 using Android.OS;
 
-public static class PendingIntentExtensions
+public static partial class PendingIntentExtensions
 {
     /// <summary>
     /// Add ImmutableFlag for android 12 version

@@ -279,7 +279,7 @@ namespace App.Claims
                     : 2131231133;
             displayNameTextView.Text = this.Item.DisplayName;
 
-            loadingText.Text = PhoneFormatter.Format(this.Item.FileSize);
+            loadingText.Text = PhoneFormatter.FormatByteSize(this.Item.FileSize);
             placeholderImageView.SetImageResource(result);
 
             // An upload that is still under 10 percent gets an indeterminate spinner instead of a
@@ -292,9 +292,9 @@ namespace App.Claims
             this.ProgressStatusChanged();
         }
 
-        private async void OnProgressAnimationStateChanged(object sender, Weekday animationState)
+        private async void OnProgressAnimationStateChanged(object sender, ProgressAnimationState animationState)
         {
-            if (!(sender is ProgressRing) || animationState != Weekday.Ended)
+            if (!(sender is ProgressRing) || animationState != ProgressAnimationState.Completed)
             {
                 return;
             }
@@ -428,7 +428,7 @@ namespace App.Claims
                             : this.ErrorMessage;
                         // The error text waits until the ring's animation has ended. The
                         // AnimationStateChanged handler calls this method again at that point.
-                        if (this.ProgressBar.AnimationState != Weekday.Ended)
+                        if (this.ProgressBar.AnimationState != ProgressAnimationState.Completed)
                         {
                             return;
                         }
@@ -437,7 +437,7 @@ namespace App.Claims
                         this.AnimateIntro(progressMessageTextView, null);
                         break;
                     case UploadStatus.Complete:
-                        if (this.ProgressBar.AnimationState != Weekday.Ended)
+                        if (this.ProgressBar.AnimationState != ProgressAnimationState.Completed)
                         {
                             return;
                         }
