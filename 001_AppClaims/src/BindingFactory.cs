@@ -85,7 +85,7 @@ namespace App.Claims
         /// Runs the command with the parameter when the view raises the named event, and keeps the view
         /// enabled only while the command can run.
         /// </summary>
-        public static void SetCommand<T>(View view, string eventName, ICommand command, T parameter)
+        public static void SetCommand<T>(this View view, string eventName, ICommand command, T parameter)
         {
             EventInfo info = view.GetType().GetEvent(eventName)
                 ?? throw new ArgumentException($"Event {eventName} not found on {view.GetType().Name}", nameof(eventName));

@@ -175,17 +175,17 @@ namespace App.Claims
             base.OnResume();
 
             this.updatePinButton.Click += this.UpdatePinButton_Click;
-            this.ViewModel.PinValidation += this.ViewModel_PinValidation;
-            this.ViewModel.InformationRequest += this.ViewModel_InformationRequest;
+            this.ViewModel.MessageRaised += this.ViewModel_PinValidation;
+            this.ViewModel.FieldsCleared += this.ViewModel_InformationRequest;
         }
 
         public override void OnPause()
         {
             base.OnPause();
 
-            this.ViewModel.InformationRequest -= this.ViewModel_InformationRequest;
+            this.ViewModel.FieldsCleared -= this.ViewModel_InformationRequest;
             this.updatePinButton.Click -= this.UpdatePinButton_Click;
-            this.ViewModel.PinValidation -= this.ViewModel_PinValidation;
+            this.ViewModel.MessageRaised -= this.ViewModel_PinValidation;
         }
 
         /// <summary>
@@ -219,7 +219,7 @@ namespace App.Claims
         /// </summary>
         private void ViewModel_PinValidation(object sender, PinResultEventArgs e)
         {
-            if (e.PinType == PinType.Existing)
+            if (e.PinType == YesNoChoice.First)
             {
                 this.existingPinLayout.Error = e.Success ? null : e.Message;
                 // The second argument is always true here, so the state is always shown.

@@ -122,19 +122,19 @@ namespace App.Claims {
 				// is shown and the normal error message is raised too. From the sixth failure on,
 				// only the normal message is raised.
 				if (_failedAttempts == 4) {
-					MessageRaised?.Invoke (this, new PinResultEventArgs (false, AppResources.SettingsIncorrectPin4thAttempt, PinKind.ExistingPin));
+					MessageRaised?.Invoke (this, new PinResultEventArgs (false, AppResources.SettingsIncorrectPin4thAttempt, YesNoChoice.First));
 					return;
 				}
 				if (_failedAttempts == 5)
 					await _dialogService.Value.ShowError (AppResources.SettingsLoggedOutMessage, AppResources.ErrorDialogTitle, AppResources.OkButton, LogoutAfterDialog);
-				MessageRaised?.Invoke (this, new PinResultEventArgs (false, AppResources.SettingsIncorrectPinError, PinKind.ExistingPin));
+				MessageRaised?.Invoke (this, new PinResultEventArgs (false, AppResources.SettingsIncorrectPinError, YesNoChoice.First));
 				return;
 			}
 
 			// Checked only after the existing PIN is verified. A rejected reuse leaves the counter
 			// unchanged.
 			if (NewPin.Equals (ExistingPin)) {
-				MessageRaised?.Invoke (this, new PinResultEventArgs (false, AppResources.SettingsSameAsOldPinError, PinKind.NewPin));
+				MessageRaised?.Invoke (this, new PinResultEventArgs (false, AppResources.SettingsSameAsOldPinError, YesNoChoice.Second));
 				return;
 			}
 

@@ -214,18 +214,18 @@ namespace App.Claims
             TextSpanExtensions.SetClickableText(this.viewTitle, this.GetString(Resource.String.CommunicationText1), Resource.Color.grey_body, this.FormatCommunicationTextText_OnClick, string.Empty);
             // The subscriptions made here are undone in OnPause with the same handlers; adding
             // them anywhere else would double them on each resume.
-            this.ViewModel.OtherTopics.ItemChanged += this.MembersChanged;
-            this.ViewModel.MarketingTopics.ItemChanged += this.MarketingTopicsChanged;
+            this.ViewModel.OtherTopics.ItemPropertyChanged += this.MembersChanged;
+            this.ViewModel.MarketingTopics.ItemPropertyChanged += this.MarketingTopicsChanged;
         }
 
         public override void OnPause()
         {
             this.appBarLayout.RemoveOnOffsetChangedListener(this);
-            this.ViewModel.MarketingTopics.ItemChanged -= this.MarketingTopicsChanged;
+            this.ViewModel.MarketingTopics.ItemPropertyChanged -= this.MarketingTopicsChanged;
             // The clickable span is removed on pause and rebuilt on resume, so the title does not
             // keep the fragment's click handler while it is not shown.
             TextSpanExtensions.ClearClickableSpans(this.viewTitle);
-            this.ViewModel.OtherTopics.ItemChanged -= this.MembersChanged;
+            this.ViewModel.OtherTopics.ItemPropertyChanged -= this.MembersChanged;
             base.OnPause();
         }
 
@@ -369,7 +369,7 @@ namespace App.Claims
             // that reference before disposal.
             if (this.recipientAdapter != null)
             {
-                this.recipientAdapter.GetTemplateInstanceCallback = null;
+                this.recipientAdapter.ViewFactory = null;
                 this.recipientAdapter.Dispose();
                 this.recipientAdapter = null;
             }
@@ -507,7 +507,7 @@ namespace App.Claims
         /// <summary>
         /// Only the changed row is rebound, using the index supplied by the collection.
         /// </summary>
-        private void MarketingTopicsChanged(object sender, CollectionItemChangedEventArgs e)
+        private void MarketingTopicsChanged(object sender, ItemPropertyChangedEventArgs e)
         {
             this.marketingTemplatedCollectionView.NotifyItemChanged(e.ItemIndex);
         }
@@ -515,7 +515,7 @@ namespace App.Claims
         /// <summary>
         /// Any item change in OtherTopics rebinds the whole list, not only the changed row.
         /// </summary>
-        private void MembersChanged(object sender, CollectionItemChangedEventArgs e)
+        private void MembersChanged(object sender, ItemPropertyChangedEventArgs e)
         {
             this.otherTemplatedCollectionView?.NotifyDataSetChanged();
         }

@@ -10,7 +10,7 @@ namespace App.Claims;
 /// Lists chat, local and overseas call options; TalkBack labels and chat visibility follow the view
 /// model through bindings.
 /// </summary>
-internal sealed class ContactOptionsFragment : ViewModelFragment2<ContactViewModel>, IBackPressHandler
+internal sealed partial class ContactOptionsFragment : ViewModelFragment2<ContactViewModel>, IBackPressHandler
 {
     private Toolbar? _toolbar;
 
@@ -34,7 +34,7 @@ internal sealed class ContactOptionsFragment : ViewModelFragment2<ContactViewMod
     /// </summary>
     public ContactOptionsFragment(OnboardingErrorViewModel.ErrorReason errorReason)
     {
-        ViewModel.ReportError(errorReason);
+        ViewModel.ReportCallError((ErrorViewModel.ErrorReason)errorReason);
     }
 
     public ContactOptionsFragment(IntPtr ptr, Android.Runtime.JniHandleOwnership jh) : base(ptr, jh)
@@ -63,8 +63,8 @@ internal sealed class ContactOptionsFragment : ViewModelFragment2<ContactViewMod
         // All three buttons share the same resource string with the command; the two call buttons
         // differ only in the CallTarget passed to CallCommand.
         _btnChat?.SetCommand(ResourceStrings.GetString(22506), ViewModel.ChatCommand);
-        _btnLocalNumber?.SetCommand<CallTarget>(ResourceStrings.GetString(22506), ViewModel.CallCommand, CallTarget.Local);
-        _btnOverseasNumber?.SetCommand<CallTarget>(ResourceStrings.GetString(22506), ViewModel.CallCommand, CallTarget.Overseas);
+        _btnLocalNumber?.SetCommand<Outcome>(ResourceStrings.GetString(22506), ViewModel.CallCommand, Outcome.First);
+        _btnOverseasNumber?.SetCommand<Outcome>(ResourceStrings.GetString(22506), ViewModel.CallCommand, Outcome.Second);
 
         return root;
     }

@@ -53,5 +53,8 @@ namespace App.Claims
 
         public T FindViewById<T>(int id)
             where T : View => this.FindView<T>(id);
+
+        public T FindViewByIdCached<T>(int id)
+            where T : View => this.FindView<T>(id);
     }
 }

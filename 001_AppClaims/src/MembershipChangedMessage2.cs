@@ -12,5 +12,7 @@ namespace App.Claims
         public DigitalCard3 Card { get; }
 
         public DigitalCard3 Inner => this.Card;
+
+        public DigitalCard3 ehnokqfhebuo => this.Card;
     }
 }

@@ -66,6 +66,17 @@ namespace App.Claims
             this.bindings.Clear();
             base.ReleaseAndroidReferences();
         }
+
+        /// <summary>
+        /// The other version's field-state call (its PIN screen): an invalid field is brought into view.
+        /// </summary>
+        protected void SetFieldValidationState(bool isValid, bool scrollIfNotValid, Android.Views.View view)
+        {
+            if (!isValid && scrollIfNotValid)
+            {
+                view?.RequestFocus();
+            }
+        }
     }
 
     /// <summary>
@@ -129,6 +140,7 @@ namespace App.Claims
         protected void SetValidationVisibility(bool isValid, bool scrollIfNotValid, Android.Views.View view) => this.UpdateFieldState(isValid, scrollIfNotValid, view);
 
         protected void TryUpdateEditTextErrorState(bool isValid, bool scrollIfNotValid, Android.Views.View view) => this.UpdateFieldState(isValid, scrollIfNotValid, view);
+
     }
 
     /// <summary>
