@@ -1,6 +1,6 @@
 namespace App.Claims
 {
-    public class AddressEditFragment2 : FormStepFragment<AddressViewModel>
+    public partial class AddressEditFragment2 : FormStepFragment<AddressViewModel>
     {
         private Google.Android.Material.TextField.TextInputEditText _emailEditText;
 
@@ -230,7 +230,7 @@ namespace App.Claims
             base.OnResume();
             // Refresh runs last, after the adapter and the base resume, so values it raises land
             // on a fully prepared view.
-            ViewModel.Refresh();
+            ViewModel.LoadFromClaimFlow();
         }
 
         /// <summary>
@@ -276,7 +276,7 @@ namespace App.Claims
             {
                 // Inflated against View without attaching, so the row gets layout parameters from
                 // the fragment's root; a recycled convertView skips this.
-                convertView = ((global::Android.App.Activity)Activity).LayoutInflater.Inflate(2131558463, View, false);
+                convertView = ((global::Android.App.Activity)Activity).LayoutInflater.Inflate(2131558463, View as global::Android.Views.ViewGroup, false);
             }
 
             (convertView as global::Android.Widget.TextView).Text = text;

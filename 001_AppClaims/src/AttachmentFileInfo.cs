@@ -5,7 +5,7 @@ namespace App.Claims
     /// <summary>
     /// AttachmentFileInfo.
     /// </summary>
-    public sealed class AttachmentFileInfo
+    public sealed partial class AttachmentFileInfo
     {
         /// <summary>
         /// Gets or sets a value for Size.

@@ -32,6 +32,8 @@ namespace App.Claims
 
         public string Extension => this.Name;
 
+        public string aebtuwgrgoau => this.Extension;
+
         /// <summary>
         /// Gets the value for FullPath.
         /// </summary>
