@@ -140,7 +140,7 @@ namespace App.Claims
 
         private void InAttachValidation()
         {
-            if (this.ViewModel is IClaimValidation formPage)
+            if (this.ViewModel is ViewModelBase<T> formPage)
             {
                 formPage.FieldValidated += this.OnFormFieldValidated;
             }
@@ -148,7 +148,7 @@ namespace App.Claims
 
         private void InDettachValidation()
         {
-            if (this.ViewModel is IClaimValidation formPage)
+            if (this.ViewModel is ViewModelBase<T> formPage)
             {
                 formPage.FieldValidated -= this.OnFormFieldValidated;
             }

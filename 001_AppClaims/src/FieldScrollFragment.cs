@@ -177,7 +177,7 @@ namespace App.Claims
 
         private void InAttachValidation()
         {
-            if (ViewModel is IClaimValidation formPage)
+            if (ViewModel is ViewModelBase<T> formPage)
             {
                 formPage.FieldValidated += OnFormFieldValidated;
             }
@@ -185,7 +185,7 @@ namespace App.Claims
 
         private void InDettachValidation()
         {
-            if (ViewModel is IClaimValidation formPage)
+            if (ViewModel is ViewModelBase<T> formPage)
             {
                 formPage.FieldValidated -= OnFormFieldValidated;
             }
