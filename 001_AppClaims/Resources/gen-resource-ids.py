@@ -160,6 +160,8 @@ def scan():
     # Ids written as numbers (2131558754) that a Designer file names are read as Resource.<Kind>.<name>.
     texts = [(p, LITERAL.sub(lambda m: 'Resource.%s.%s' % by_value[int(m.group(0))] if int(m.group(0)) in by_value
                              else m.group(0), text)) for p, text in files() if p != OUT and 'Designer' not in os.path.basename(p)]
+    for (t, n) in literals(by_value):
+        refs[t].add(n)
     for p, text in texts:
         for m in re.finditer(r'\bclass (\w+)\s*(?:<[^>]*>)?\s*:\s*([\w.]+)', text):
             if re.search(r'(View|Layout|Button|TextView|Group|Spinner|Bar|Picker|Image\w*|EditText|Toolbar|WebView|Pager)$', m.group(2)):
@@ -287,6 +289,16 @@ def android_name(atype, name):
     return name.lower() if atype in FILE_KINDS else name
 
 
+def literals(by_value):
+    """{(android type, name): id} for the ids written as numbers that no Designer file names: each is given a name
+    made from its number (r7f1303fb) under the type its number shows, so it has a value like any other. Layouts
+    (no views known) and type 1 (attr to aapt) are left out."""
+    kinds = {b: t for t, b in TYPE_BYTE.items() if t != 'layout'}
+    found = {int(m.group(0)) for p, text in files() if p != OUT for m in LITERAL.finditer(text)}
+    return {(kinds[v >> 16 & 0xff], 'r%08x' % v): v for v in sorted(found)
+            if v not in by_value and v >> 24 == 0x7f and (v >> 16 & 0xff) in kinds}
+
+
 def existing():
     """{Resource class: {C# kind: {name: id}}} from the Designer files, and the nested classes not marked partial."""
     known = collections.defaultdict(lambda: collections.defaultdict(dict))
@@ -332,6 +344,7 @@ def run_aapt(refs, known):
                 a = android_name(KINDS[kind], n)
                 if a in have.get(KINDS[kind], ()):
                     pins.setdefault((KINDS[kind], a), v)
+    pins.update(literals({v for cls in known for names in known[cls].values() for v in names.values()}))
     used = {v for cls in known for names in known[cls].values() for v in names.values()}
     used |= {int(m.group(0)) for p, text in files() if p != OUT for m in LITERAL.finditer(text)}
     for t, names in have.items():

@@ -114,6 +114,14 @@ namespace App.Claims
 
             var value = this.Value;
             object converted = this.sourceToTarget != null ? this.sourceToTarget(value) : value;
+
+            // Before its converter is given (ConvertSourceToTarget follows the constructor), a value the target
+            // can't take is not written.
+            if (converted != null && !(member.Member is PropertyInfo p ? p.PropertyType : ((FieldInfo)member.Member).FieldType).IsInstanceOfType(converted))
+            {
+                return;
+            }
+
             SetMember(member, converted);
         }
 

@@ -10,6 +10,7 @@ using Android.Nfc.CardEmulators;
 using Android.OS;
 using Android.Runtime;
 using Android.Util;
+using CommunityToolkit.Mvvm.Messaging;
 using Autofac;
 using Bravavel.Mobile.Framework.Shared.Diagnostics.Interfaces;
 using Bravavel.Mobile.Framework.Shared.MessageBus.Interfaces;
@@ -46,14 +47,14 @@ namespace App.Claims
         private static readonly byte[] SelectAidMaestro = BuildSelectAidCommand(MaestroAid);
         private static readonly byte[] SelectAidMastercard = BuildSelectAidCommand(MastercardAid);
 
-        private static readonly Lazy<IInsecureKeyStore> HomePassStorage = new(() => new InsecureKeyStore(new Lazy<INativeInsecureStorage>(() => new SharedPreferencesInsecureStorage(Platform.AppContext, Dispatchers.IO))));
+        private static readonly Lazy<IEventPublisher> HomePassStorage = new(() => ContainerBootstrap.Container.Resolve<IEventPublisher>());
         // These are static, so the storage and device services are shared by all instances of the
         // service and are created on first use.
-        private static readonly Lazy<IExtendedDialogService> DialogService = new Lazy<IExtendedDialogService>();
-        private static readonly Lazy<ISharedMessenger> SharedMessenger = new(() => ContainerSetup.Container.Resolve<ISharedMessenger>());
-        private static readonly Lazy<IDeviceCapabilities> HapticFeedback = new(() => new AndroidDeviceService(HomePassStorage, DialogService, null, SharedMessenger));
+        private static readonly Lazy<IUserFeedbackService> DialogService = new(() => ContainerBootstrap.Container.Resolve<IUserFeedbackService>());
+        private static readonly Lazy<IMessenger> SharedMessenger = new(() => ContainerBootstrap.Container.Resolve<IMessenger>());
+        private static readonly Lazy<AndroidDeviceService> HapticFeedback = new(() => new AndroidDeviceService(HomePassStorage, DialogService, null, SharedMessenger));
 
-        private TealiumAnalyticsService? _nfcLogger;
+        private IAnalyticsService? _nfcLogger;
         private CardDetails? _currentUserCard;
         private CancellationTokenSource? _waitForResetCts;
 
@@ -76,6 +77,14 @@ namespace App.Claims
 
         // The values AidMatch.Missing and AidMatch.Unrecognised fall to the default branch of the
         // caller's switch, which only vibrates.
+        // What a tap answers with: the card number with its expiry year, and the membership id.
+        private sealed class CardDetails
+        {
+            public string? Expiry { get; set; }
+
+            public string? StringMembershipId { get; set; }
+        }
+
         private enum AidMatch
         {
             FirstAid = 0,
@@ -239,7 +248,7 @@ namespace App.Claims
 
         private async Task<CardDetails?> GetUserCardAsync()
         {
-            var homepass = await HomePassStorage.Value.GetStringAsync(DataStoreKeyNames.HomePassDataKeyName);
+            var homepass = await HomePassStorage.Value.GetStringAsync(MyBravavelConstants.AndroidDefaultDigitalCardNameKey);
 
             if (string.IsNullOrEmpty(homepass))
             {
@@ -289,7 +298,7 @@ namespace App.Claims
                 return;
             }
 
-            HapticFeedback.Value.Vibrate(vibrationType);
+            HapticFeedback.Value.Vibrate((VibrationPattern)vibrationType);
         }
 
         private void LogSuccess()
@@ -305,7 +314,7 @@ namespace App.Claims
             {
                 if (_nfcLogger == null)
                 {
-                    _nfcLogger = new TealiumAnalyticsService(new Lazy<ILoggingService>(), new Lazy<IAppLifetimeSharedKeystore>(), new Lazy<ISecureKeyStore>(), new Lazy<MembershipService>());
+                    _nfcLogger = ContainerBootstrap.Container.Resolve<IAnalyticsService>();
                 }
 
                 if (isSuccess)
@@ -344,13 +353,13 @@ namespace App.Claims
             // started from a service context.
             if (currentActivity is null)
             {
-                var intent = new Intent(this, typeof(HostActivity));
+                var intent = new Intent(this, typeof(MainActivity));
                 intent.AddFlags(ActivityFlags.NewTask | ActivityFlags.ReorderToFront);
                 intent.PutExtra("HomePass", true);
                 intent.PutExtra("extra_faq_id", "faq_id");
 
                 var stackBuilder = AndroidX.Core.App.TaskStackBuilder.Create(this);
-                var leadUpIntent = new Intent(this, typeof(HostActivity));
+                var leadUpIntent = new Intent(this, typeof(MainActivity));
                 leadUpIntent.PutExtra("extra_faq_id", ResourceStrings.GetString(32052));
 
                 stackBuilder.AddNextIntent(leadUpIntent);
@@ -359,7 +368,7 @@ namespace App.Claims
             }
             else
             {
-                var intent = new Intent(currentActivity, typeof(HostActivity));
+                var intent = new Intent(currentActivity, typeof(MainActivity));
                 intent.AddFlags(ActivityFlags.ReorderToFront);
                 intent.PutExtra("HomePass", true);
                 intent.PutExtra("extra_faq_id", "faq_id");

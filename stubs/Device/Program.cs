@@ -1,6 +1,6 @@
 // Stand-in for the Android device: reads the app's manifest, creates its Application and starts the launcher
 // activity on one main thread, follows browser tabs the app opens (Browser.cs), and takes typed commands on stdin:
-// screen, tap ID, type ID TEXT, item LIST-ID N, back, wait, open URI, start KEY=VALUE ..., quit.
+// screen, tap ID, type ID TEXT, item LIST-ID N, back, wait, open URI, start KEY=VALUE ..., nfc HEX, quit.
 using System;
 using System.Collections.Generic;
 using DiagnosticListener = System.Diagnostics.DiagnosticListener;
@@ -224,6 +224,9 @@ namespace Device
                     break;
                 }
 
+                case "nfc":
+                    Nfc.Command(rest);
+                    break;
                 case "open":
                     if (Android.Net.Uri.Parse(rest) is var uri && uri?.Scheme == null)
                     {
@@ -234,7 +237,7 @@ namespace Device
                     ActivityThread.Deliver(new Intent(Intent.ActionView, uri).AddCategory(Intent.CategoryBrowsable));
                     break;
                 default:
-                    Console.WriteLine("error: unknown command '" + command + "' (screen, tap ID, type ID TEXT, item LIST-ID N, back, wait, open URI, start KEY=VALUE ..., quit)");
+                    Console.WriteLine("error: unknown command '" + command + "' (screen, tap ID, type ID TEXT, item LIST-ID N, back, wait, open URI, start KEY=VALUE ..., nfc HEX, quit)");
                     break;
             }
         }

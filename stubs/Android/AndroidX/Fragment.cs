@@ -150,8 +150,16 @@ namespace AndroidX.Fragment.App
                         break;
                     case FragmentState.Created:
                         if (IsDetached) return;
-                        CreateView();
-                        State = FragmentState.ViewCreated;
+                        try
+                        {
+                            CreateView();
+                        }
+                        finally
+                        {
+                            // A view whose setup failed is still this fragment's: it goes when the fragment goes.
+                            State = FragmentState.ViewCreated;
+                        }
+
                         childManager?.Dispatch(FragmentState.ViewCreated);
                         break;
                     case FragmentState.ViewCreated:

@@ -47,7 +47,7 @@ namespace Android.Content
         public const string ActivityService = "activity";
         public const string FingerprintService = "fingerprint";
 
-        private static readonly Dictionary<string, object> Services = new Dictionary<string, object>();
+        private static readonly Dictionary<string, object> Services = new Dictionary<string, object> { ["nfc"] = new Android.Nfc.NfcManager() };
 
         public virtual Resources Resources => Resources.System;
 

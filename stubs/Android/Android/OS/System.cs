@@ -1,6 +1,6 @@
 // Stand-in for the device's system services and hardware: location (a fixed position, settable), telephony
 // (no SIM), accessibility (no services), storage stats, vibrator (none), media and ringtones, PDF pages, NFC
-// (none), the media store and cursors (empty). Each keeps what the app sets in memory.
+// (on; card emulation answers the commands of the device's nfc command), the media store and cursors (empty). Each keeps what the app sets in memory.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -426,13 +426,15 @@ namespace Android.Nfc
 {
     public partial class NfcAdapter : Java.Lang.Object
     {
-        public bool IsEnabled => false;
+        public bool IsEnabled => true;
     }
 
-    /// <summary>The device has no NFC: the default adapter is null.</summary>
+    /// <summary>The device's NFC, turned on: a reader's commands come from the device's nfc command.</summary>
     public partial class NfcManager : Java.Lang.Object
     {
-        public NfcAdapter DefaultAdapter => null;
+        private static readonly NfcAdapter Adapter = new NfcAdapter();
+
+        public NfcAdapter DefaultAdapter => Adapter;
     }
 }
 
@@ -565,15 +567,15 @@ namespace Android.Nfc.CardEmulators
         Deselected = 1,
     }
 
-    /// <summary>No NFC on the device: the service is never bound; responses go nowhere.</summary>
+    /// <summary>The device's `nfc HEX` command hands a reader's command to the service; an answer it sends later is printed.</summary>
     public abstract partial class HostApduService : Android.App.Service
     {
         protected HostApduService() { }
         protected HostApduService(IntPtr handle, Android.Runtime.JniHandleOwnership transfer) : base(handle, transfer) { }
         public abstract byte[] ProcessCommandApdu(byte[] commandApdu, Bundle extras);
         public abstract void OnDeactivated(DeactivationReason reason);
-        public void SendResponseApdu(byte[] responseApdu) { }
-        public void NotifyUnhandled() { }
+        public void SendResponseApdu(byte[] responseApdu) => Android.App.ActivityThread.Output?.Invoke("nfc answer: " + Convert.ToHexString(responseApdu));
+        public void NotifyUnhandled() => Android.App.ActivityThread.Output?.Invoke("nfc: the service could not answer");
     }
 }
 
