@@ -38,7 +38,7 @@ namespace App.Claims
 
         private async void OnResumed()
         {
-            await ProcessRequestAsync(SortOrder2.Descending);
+            await ProcessRequestAsync(SortOrder2.Ascending);
         }
 
         private async void OnRefreshRequested()
@@ -48,7 +48,7 @@ namespace App.Claims
 
         private async void OnPaused()
         {
-            await ProcessRequestAsync(SortOrder2.Ascending);
+            await ProcessRequestAsync(SortOrder2.Descending);
         }
 
         private sealed class ArrearsState

@@ -56,6 +56,7 @@ namespace Device
             var looper = Looper.StartMainThread(Crash);
             ActivityThread.Output = Console.WriteLine;
             ActivityThread.ExternalIntent = OpenExternally;
+            ActivityThread.ExternalApp = ExternalApp;
             AppDomain.CurrentDomain.UnhandledException += (s, e) => Crash(e.ExceptionObject as Exception ?? new Exception(e.ExceptionObject?.ToString()));
             TaskScheduler.UnobservedTaskException += (s, e) =>
             {
@@ -120,7 +121,7 @@ namespace Device
         }
 
         // The app reads each configuration key first from its preferences store, then from its defaults:
-        // the server's address goes in there, under the keys of the backend and of the sign-in authority.
+        // the server's address goes in there, under the keys of the backend, the sign-in authority and the member website.
         private static void PointAppAt(string server, string data)
         {
             var path = Path.Combine(data, "shared_prefs", "garvarel.shared.preferences.json");
@@ -128,6 +129,7 @@ namespace Device
             var prefs = File.Exists(path) ? System.Text.Json.Nodes.JsonNode.Parse(File.ReadAllText(path)).AsObject() : new System.Text.Json.Nodes.JsonObject();
             prefs["BffApiBaseUrl"] = server;
             prefs["BlueKeyAuthority"] = server;
+            prefs["MyBravavelWebBase"] = server + "/";
             File.WriteAllText(path, prefs.ToJsonString());
         }
 
@@ -465,14 +467,27 @@ namespace Device
             }
         }
 
-        /// <summary>An intent no app activity takes: an http(s) page opens in the device's browser, others are noted.</summary>
+        /// <summary>The device's own apps: a browser for http(s) pages, a PDF viewer for PDF files.</summary>
+        private static string ExternalApp(Intent intent)
+        {
+            var uri = intent.Data?.ToString();
+            if (intent.Action != Intent.ActionView) return null;
+            if (uri != null && (uri.StartsWith("http://") || uri.StartsWith("https://"))) return "device.browser";
+            return intent.Type == PdfViewer.MimeType || (uri != null && uri.EndsWith(".pdf", StringComparison.OrdinalIgnoreCase)) ? "device.pdfviewer" : null;
+        }
+
+        /// <summary>An intent no app activity takes: an http(s) page opens in the device's browser, a PDF file in its PDF viewer, others are noted.</summary>
         private static void OpenExternally(Intent intent)
         {
             var uri = intent.Data?.ToString();
-            if (intent.Action == Intent.ActionView && uri != null && (uri.StartsWith("http://") || uri.StartsWith("https://")))
+            switch (ExternalApp(intent))
             {
-                Browser.Open(uri);
-                return;
+                case "device.browser":
+                    Browser.Open(uri);
+                    return;
+                case "device.pdfviewer":
+                    PdfViewer.Open(intent.Data);
+                    return;
             }
 
             Console.WriteLine("note: outside app asked for " + intent);

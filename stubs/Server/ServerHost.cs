@@ -72,9 +72,13 @@ namespace Stubs.Server
             SystemRoutes.Map(host.app);
             UserRoutes.Map(host.app);
             MembershipRoutes.Map(host.app);
+            CoverRoutes.Map(host.app);
+            ExtrasRoutes.Map(host.app);
+            DigitalCardRoutes.Map(host.app);
 
             await host.app.StartAsync();
             host.BaseUrl = host.app.Urls.First().TrimEnd('/');
+            host.Store.PublishProductSheets(host.BaseUrl);
             return host;
         }
 

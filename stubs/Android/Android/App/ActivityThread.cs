@@ -32,6 +32,9 @@ namespace Android.App
         /// <summary>Receives an intent no app activity handles (a browser tab, a dialer, ...).</summary>
         public static Action<Intent> ExternalIntent { get; set; }
 
+        /// <summary>The package of an app on the device outside this one that takes an intent (a browser, a PDF viewer), or null.</summary>
+        public static Func<Intent, string> ExternalApp { get; set; }
+
         /// <summary>Receives what the device should print (errors, notes).</summary>
         public static Action<string> Output { get; set; } = Console.WriteLine;
 

@@ -266,7 +266,13 @@ namespace Android.Content.PM
 
         public ResolveInfo ResolveActivity(Intent intent, PackageInfoFlags flags) => Android.App.ActivityThread.FindActivity(intent) is Type t ? new ResolveInfo() : null;
 
-        public System.Collections.Generic.IList<ResolveInfo> QueryIntentActivities(Intent intent, PackageInfoFlags flags) => new System.Collections.Generic.List<ResolveInfo>();
+        public System.Collections.Generic.IList<ResolveInfo> QueryIntentActivities(Intent intent, PackageInfoFlags flags)
+        {
+            var package = Android.App.ActivityThread.FindActivity(intent) != null ? Android.App.Application.PackageNameValue : Android.App.ActivityThread.ExternalApp?.Invoke(intent);
+            var found = new System.Collections.Generic.List<ResolveInfo>();
+            if (package != null) found.Add(new ResolveInfo { ActivityInfo = new ActivityInfo { PackageName = package } });
+            return found;
+        }
     }
 
     public partial class ResolveInfo : Java.Lang.Object
