@@ -1,6 +1,7 @@
 using System;
 using System.IO;
 using System.Linq;
+using System.Threading;
 using App.Claims;
 using Autofac;
 using Stubs.Server;
@@ -51,16 +52,32 @@ namespace AppClaims.Tests
             return output.ToString();
         }
 
-        /// <summary>Signs the seeded member in from the onboarding screen, unless a session is already open.</summary>
+        /// <summary>What the sign-in form showed after a wrong password, and the sessions the server had then.</summary>
+        public string WrongPasswordScreen { get; private set; }
+
+        public int SessionsAfterWrongPassword { get; private set; }
+
+        /// <summary>
+        /// Signs the seeded member in from the onboarding screen, once a process: a wrong password first, then the
+        /// right one. Sign-in then waits at a hidden string while it loads the membership (see the README), so the
+        /// app can't sign in again in this process.
+        /// </summary>
         public void SignIn()
         {
-            if (Server.Store.Sessions.Values.Any())
+            lock (this)
             {
-                return;
-            }
+                if (WrongPasswordScreen != null)
+                {
+                    return;
+                }
 
-            Run("start route=onboarding", "wait", "tap btn_get_started", "wait", "item multi_option_listview 0", "wait",
-                "type username " + MemoryStore.TestUsername, "type password " + MemoryStore.TestPassword, "tap submit", "wait");
+                Run("start route=onboarding", "wait", "tap btn_get_started", "wait", "item multi_option_listview 0", "wait",
+                    "type username " + MemoryStore.TestUsername, "type password wrong", "tap submit", "wait");
+                WrongPasswordScreen = Run("screen");
+                SessionsAfterWrongPassword = Server.Store.Sessions.Count;
+                Run("type password " + MemoryStore.TestPassword, "tap submit", "wait");
+                SpinWait.SpinUntil(() => Server.Store.Sessions.Any(), TimeSpan.FromSeconds(30));
+            }
         }
 
         public void Dispose() => Server.Dispose();
