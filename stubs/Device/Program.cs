@@ -1,6 +1,7 @@
 // Stand-in for the Android device: reads the app's manifest, creates its Application and starts the launcher
 // activity on one main thread, follows browser tabs the app opens (Browser.cs), and takes typed commands on stdin:
-// screen, tap ID, type ID TEXT, item LIST-ID N, back, wait, open URI, start KEY=VALUE ..., quit.
+// screen, tap ID, type ID TEXT, item LIST-ID N, back, wait, open URI, start KEY=VALUE ..., push KEY=VALUE ...,
+// notification N, sdk, quit.
 using System;
 using System.Collections.Generic;
 using DiagnosticListener = System.Diagnostics.DiagnosticListener;
@@ -28,6 +29,12 @@ namespace Device
         /// <summary>The manifest's launcher activity, which <c>start</c> sends its intents to.</summary>
         private static Type launcher;
 
+        /// <summary>The app's Firebase messaging service (the service whose intent filter takes MESSAGING_EVENT), which <c>push</c> delivers to.</summary>
+        private static Type messagingService;
+
+        /// <summary>How many of the JNI recorder's calls and of the error reports <c>sdk</c> has printed.</summary>
+        private static int jniPrinted, reportsPrinted;
+
         // Loads the app as the host does and starts its launcher activity; the tests start it the same way.
         internal static Looper Start(string[] args)
         {
@@ -50,6 +57,8 @@ namespace Device
             ResourceTable.Load(app, Path.Combine(root, "001_AppClaims", "Resources"));
             var (applicationType, launcherType) = ReadManifest(app, Path.Combine(root, "001_AppClaims", "Properties", "AndroidManifest.xml"));
             launcher = launcherType;
+            messagingService = FindTypes(app).FirstOrDefault(t => typeof(Firebase.Messaging.FirebaseMessagingService).IsAssignableFrom(t)
+                && t.GetCustomAttributes<IntentFilterAttribute>(false).Any(f => f.Actions.Contains("com.google.firebase.MESSAGING_EVENT")));
 
             if (System.Environment.GetEnvironmentVariable("DEVICE_TRACE") != null) AppDomain.CurrentDomain.FirstChanceException += (s, e) => Console.Error.WriteLine("first-chance: " + e.Exception.GetType().Name + ": " + e.Exception.Message + " @ " + e.Exception.StackTrace?.Split('\n').FirstOrDefault());
             DiagnosticListener.AllListeners.Subscribe(new HttpWatch());
@@ -224,6 +233,54 @@ namespace Device
                     break;
                 }
 
+                case "push":
+                {
+                    // As a push message from the server: KEY=VALUE data pairs; gcm.notification.title/body make its
+                    // notification block. Firebase hands it to the app's messaging service or, for a notification
+                    // message while the app is in the background, shows it itself.
+                    var pairs = new Dictionary<string, string>();
+                    foreach (var pair in rest.Split(' ', StringSplitOptions.RemoveEmptyEntries).Select(p => p.Split('=', 2)))
+                    {
+                        if (pair.Length < 2)
+                        {
+                            Console.WriteLine("error: usage: push KEY=VALUE ...");
+                            return;
+                        }
+
+                        pairs[pair[0]] = pair[1];
+                    }
+
+                    if (messagingService == null) Console.WriteLine("error: the app has no messaging service");
+                    else Firebase.Messaging.FirebaseMessagingService.Deliver(messagingService, launcher, Firebase.Messaging.RemoteMessage.FromPairs(pairs));
+                    break;
+                }
+
+                case "notification":
+                {
+                    // A tap on the Nth notification that screen lists.
+                    List<Notification> shown;
+                    lock (ActivityThread.Notifications) shown = ActivityThread.Notifications.ToList();
+                    if (!int.TryParse(rest, out var n) || n < 0 || n >= shown.Count) Console.WriteLine("error: no notification " + rest + " (" + shown.Count + " shown)");
+                    else ActivityThread.Tap(shown[n]);
+                    break;
+                }
+
+                case "sdk":
+                    // What the app handed to outside SDKs since the last sdk command: the bindings' calls into the JVM
+                    // stand-in (the JNI recorder) and the error reports sent to the crash service.
+                    foreach (var call in Android.Runtime.JniCallLog.Entries.Skip(jniPrinted))
+                    {
+                        Console.WriteLine("jni: " + call.ClassName + "." + call.Method + " " + call.Signature + " (" + string.Join(", ", call.Arguments.Select(a => a == null ? "null" : a is string ? "\"" + a + "\"" : a.ToString())) + ")");
+                        jniPrinted++;
+                    }
+
+                    foreach (var report in Microsoft.AppCenter.Crashes.Crashes.Reports.Skip(reportsPrinted))
+                    {
+                        Console.WriteLine("error report: " + report.Exception.GetType().Name + ": " + report.Exception.Message.Split('\n')[0]);
+                        reportsPrinted++;
+                    }
+
+                    break;
                 case "open":
                     if (Android.Net.Uri.Parse(rest) is var uri && uri?.Scheme == null)
                     {
@@ -234,7 +291,7 @@ namespace Device
                     ActivityThread.Deliver(new Intent(Intent.ActionView, uri).AddCategory(Intent.CategoryBrowsable));
                     break;
                 default:
-                    Console.WriteLine("error: unknown command '" + command + "' (screen, tap ID, type ID TEXT, item LIST-ID N, back, wait, open URI, start KEY=VALUE ..., quit)");
+                    Console.WriteLine("error: unknown command '" + command + "' (screen, tap ID, type ID TEXT, item LIST-ID N, back, wait, open URI, start KEY=VALUE ..., push KEY=VALUE ..., notification N, sdk, quit)");
                     break;
             }
         }
@@ -309,11 +366,7 @@ namespace Device
 
             foreach (var t in toasts) Console.WriteLine("toast: \"" + t + "\"");
             List<Notification> notifications;
-            lock (ActivityThread.Notifications)
-            {
-                notifications = ActivityThread.Notifications.ToList();
-                ActivityThread.Notifications.Clear();
-            }
+            lock (ActivityThread.Notifications) notifications = ActivityThread.Notifications.ToList();
 
             foreach (var n in notifications) Console.WriteLine("notification: \"" + n.Title + "\" \"" + n.Text + "\"");
             if (top != null)
@@ -491,8 +544,7 @@ namespace Device
         /// <summary>The application class and the launcher activity the manifest names, found in the app by [Register], [Application]/[Activity] Name or class name.</summary>
         private static (Type Application, Type Launcher) ReadManifest(Assembly app, string path)
         {
-            Type[] types;
-            try { types = app.GetTypes(); } catch (ReflectionTypeLoadException e) { types = e.Types.Where(t => t != null).ToArray(); }
+            var types = FindTypes(app);
             if (!File.Exists(path))
             {
                 Console.WriteLine("note: no manifest at " + path);
@@ -516,6 +568,11 @@ namespace Device
             if (appName != null && appType == null) Console.WriteLine("error: the manifest's application " + appName + " is not in the app");
             if (launcherName != null && launcher == null) Console.WriteLine("error: the manifest's launcher activity " + launcherName + " is not in the app");
             return (appType, launcher);
+        }
+
+        private static Type[] FindTypes(Assembly app)
+        {
+            try { return app.GetTypes(); } catch (ReflectionTypeLoadException e) { return e.Types.Where(t => t != null).ToArray(); }
         }
 
         private static Type Lookup(Type[] types, string name, string package, Type baseType)

@@ -73,7 +73,7 @@ namespace AndroidX.Core.App
             public Builder SetLargeIcon(Android.Graphics.Bitmap icon) => this;
             public Builder SetContentTitle(string title) { notification.Title = title; return this; }
             public Builder SetContentText(string text) { notification.Text = text; return this; }
-            public Builder SetAutoCancel(bool autoCancel) => this;
+            public Builder SetAutoCancel(bool autoCancel) { notification.AutoCancel = autoCancel; return this; }
             public Builder SetContentIntent(PendingIntent intent) { notification.ContentIntent = intent; return this; }
             public Builder SetStyle(Style style) => this;
             public Builder SetPriority(int priority) => this;
@@ -110,11 +110,11 @@ namespace AndroidX.Core.App
 
         public void Notify(int id, Notification notification) => ActivityThread.Notify(id, notification);
 
-        public void Notify(string tag, int id, Notification notification) => Notify(id, notification);
+        public void Notify(string tag, int id, Notification notification) => ActivityThread.Notify(id, notification, tag);
 
-        public void Cancel(int id) { }
+        public void Cancel(int id) => ActivityThread.Cancel(id);
 
-        public void CancelAll() { }
+        public void CancelAll() => ActivityThread.Cancel(null);
 
         public void CreateNotificationChannel(NotificationChannel channel) { }
     }
@@ -142,6 +142,8 @@ namespace Android.App
         public string Title { get; set; }
         public string Text { get; set; }
         public PendingIntent ContentIntent { get; set; }
+        public bool AutoCancel { get; set; }
+        internal (string Tag, int Id) Key { get; set; }
     }
 
     [Flags]
@@ -252,19 +254,37 @@ namespace Android.App
     {
         public void CreateNotificationChannel(NotificationChannel channel) { }
         public void Notify(int id, Notification notification) => ActivityThread.Notify(id, notification);
-        public void Cancel(int id) { }
-        public void CancelAll() { }
+        public void Cancel(int id) => ActivityThread.Cancel(id);
+        public void CancelAll() => ActivityThread.Cancel(null);
         public bool AreNotificationsEnabled() => true;
     }
 
     public static partial class ActivityThread
     {
-        /// <summary>Notifications posted since the device last read them.</summary>
+        /// <summary>The notifications shown, oldest first: one posted under the tag and id of another takes its place.</summary>
         public static readonly System.Collections.Generic.List<Notification> Notifications = new System.Collections.Generic.List<Notification>();
 
-        internal static void Notify(int id, Notification notification)
+        internal static void Notify(int id, Notification notification, string tag = null)
         {
-            lock (Notifications) Notifications.Add(notification);
+            notification.Key = (tag, id);
+            lock (Notifications)
+            {
+                Notifications.RemoveAll(n => n.Key == notification.Key);
+                Notifications.Add(notification);
+            }
+        }
+
+        /// <summary>Takes away the app's notification with this id (no tag), or all of them.</summary>
+        internal static void Cancel(int? id)
+        {
+            lock (Notifications) Notifications.RemoveAll(n => id == null || n.Key == (null, id.Value));
+        }
+
+        /// <summary>A tap on a shown notification: its content intent is sent, and an auto-cancel one goes away.</summary>
+        public static void Tap(Notification notification)
+        {
+            if (notification.AutoCancel) lock (Notifications) Notifications.Remove(notification);
+            notification.ContentIntent?.Send();
         }
     }
 }

@@ -1,5 +1,6 @@
-// Stand-in for Play Core's in-app updates (Com.Google.Android.Play.Core.Appupdate, .Install.Model, .Tasks):
-// there is no store here, so the update check answers "no update" and an update flow completes at once.
+// Stand-in for Play Core's in-app updates (Com.Google.Android.Play.Core.Appupdate, .Install.Model, .Tasks): the
+// store's latest version code is the installed one (no update) unless a test sets a higher one; an update flow the
+// app starts is recorded and completes at once.
 using Android.App;
 using Android.Content;
 using Android.Runtime;
@@ -71,21 +72,37 @@ namespace Com.Google.Android.Play.Core.Appupdate
 
     public static class AppUpdateManagerFactory
     {
-        public static IAppUpdateManager Create(Context context) => new NoUpdateManager();
+        /// <summary>The version code the store offers; null: the installed one.</summary>
+        public static int? StoreVersionCode { get; set; }
 
-        private sealed class NoUpdateManager : Java.Lang.Object, IAppUpdateManager
+        /// <summary>The update types of the update flows the app started.</summary>
+        public static System.Collections.Generic.List<int> StartedFlows { get; } = new System.Collections.Generic.List<int>();
+
+        public static IAppUpdateManager Create(Context context) => new StoreUpdateManager();
+
+        private sealed class StoreUpdateManager : Java.Lang.Object, IAppUpdateManager
         {
-            public Task AppUpdateInfo => new Task(new AppUpdateInfo());
+            public Task AppUpdateInfo => new Task(new AppUpdateInfo(StoreVersionCode ?? global::Android.Content.PM.PackageManager.VersionCode));
 
-            public Task StartUpdateFlow(AppUpdateInfo appUpdateInfo, Activity activity, AppUpdateOptions options) => new Task(null);
+            public Task StartUpdateFlow(AppUpdateInfo appUpdateInfo, Activity activity, AppUpdateOptions options)
+            {
+                lock (StartedFlows) StartedFlows.Add(options.AppUpdateType);
+                return new Task(null);
+            }
         }
     }
 
     public sealed partial class AppUpdateInfo : Java.Lang.Object
     {
-        public int UpdateAvailability() => Install.Model.UpdateAvailability.UpdateNotAvailable;
+        internal AppUpdateInfo(int availableVersionCode) => this.AvailableVersionCode = availableVersionCode;
 
-        public bool IsUpdateTypeAllowed(int appUpdateType) => false;
+        public int AvailableVersionCode { get; }
+
+        public int UpdateAvailability() => this.AvailableVersionCode > global::Android.Content.PM.PackageManager.VersionCode
+            ? Install.Model.UpdateAvailability.UpdateAvailable
+            : Install.Model.UpdateAvailability.UpdateNotAvailable;
+
+        public bool IsUpdateTypeAllowed(int appUpdateType) => this.UpdateAvailability() == Install.Model.UpdateAvailability.UpdateAvailable;
     }
 
     public sealed partial class AppUpdateOptions : Java.Lang.Object

@@ -206,7 +206,9 @@ namespace Tealium.Droid
 
             public Dispatch Dispatch { get; }
 
-            public override string ToString() => Dispatch.EventName;
+            /// <summary>What the recorder shows for it: its kind, name and data.</summary>
+            public override string ToString() => (Dispatch is TealiumView ? "view " : "event ") + Dispatch.EventName
+                + " {" + string.Join(", ", System.Linq.Enumerable.Select(Dispatch.DataLayer, p => p.Key + "=" + p.Value)) + "}";
         }
     }
 }

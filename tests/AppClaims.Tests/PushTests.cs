@@ -1,0 +1,59 @@
+using System;
+using System.Linq;
+using System.Threading;
+using Android.App;
+using Android.OS;
+using App.Claims;
+using Autofac;
+using Firebase.Messaging;
+using Stubs.Server;
+using Xunit;
+
+namespace AppClaims.Tests
+{
+    // Push messages as Firebase delivers them (the device's push command): a data message to the app's
+    // PushMessagingService, which shows its notification; a notification message while the app is closed, shown by
+    // the system, whose tap starts MainActivity with the message's data; the device token Firebase gives at start.
+    [Collection("app")]
+    public class PushTests
+    {
+        private readonly AppFixture app;
+
+        public PushTests(AppFixture app) => this.app = app;
+
+        [Fact]
+        public void NotificationTappedWhileTheAppIsClosedOpensTheScreenItNames()
+        {
+            Looper.MainLooper.Invoke(() => ActivityThread.Stack.ToList().ForEach(a => a.Finish()));
+            app.Run("wait", "push gcm.notification.title=Offer gcm.notification.body=Inside fromNotification=popup", "wait");
+
+            var shown = app.Run("screen").Split('\n').Where(l => l.StartsWith("notification:")).ToList();
+            app.Run("notification " + shown.FindIndex(l => l.Contains("\"Offer\" \"Inside\"")), "wait");
+
+            Assert.Contains("fragment: PopupScreenFragment in main", app.Run("screen"));
+        }
+
+        [Fact]
+        public void DataMessageIsShownToTheSignedInMemberUnlessItTargetsAnotherOrIsSilent()
+        {
+            app.SignIn();
+            var hash = app.Server.Store.Memberships[MemoryStore.TestMembershipNumber].HashedMembershipIdentifier;
+
+            Assert.Contains("notification: \"Paid\" \"Claim\"", app.Run("push title=Paid body=Claim correlation_id=c-1", "wait", "screen"));
+            Assert.Contains("notification: \"Yours\" \"Claim\"", app.Run("push title=Yours body=Claim is_targeted_to_user=true member_hash=" + hash, "wait", "screen"));
+            Assert.DoesNotContain("\"Theirs\"", app.Run("push title=Theirs body=Claim is_targeted_to_user=true member_hash=other", "wait", "screen"));
+            Assert.DoesNotContain("\"Quiet\"", app.Run("push title=Quiet body=Claim is_silent_notification=true", "wait", "screen"));
+        }
+
+        [Fact]
+        public void DeviceTokenFromFirebaseIsKeptForTheRegistration()
+        {
+            // At start PushTokenRegistrar hands Firebase's token to PushNotificationService, which keeps it for the
+            // registration with the server (see the README's stops for where that registration ends).
+            var token = FirebaseMessaging.Instance.GetToken().Result.ToString();
+            var preferences = (IPreferenceStore)ContainerBootstrap.Container.Resolve<FallbackStoreFactory>();
+
+            Assert.True(SpinWait.SpinUntil(() => preferences.GetStringAsync(StringTable3.jvjmajyosmhh(40607)).Result == token, TimeSpan.FromSeconds(30)));
+        }
+    }
+}
