@@ -72,6 +72,7 @@ namespace Stubs.Server
             SystemRoutes.Map(host.app);
             UserRoutes.Map(host.app);
             MembershipRoutes.Map(host.app);
+            PushRoutes.Map(host.app);
             CoverRoutes.Map(host.app);
             ExtrasRoutes.Map(host.app);
             DigitalCardRoutes.Map(host.app);
