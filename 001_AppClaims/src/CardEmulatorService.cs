@@ -145,7 +145,7 @@ namespace App.Claims
             // The length byte counts the bytes of the AID, which is half its number of hex
             // characters: ten hex characters give a length of 5.
             var length = aid.Length / 2;
-            return HexBytes.FromHex(SelectAidApdu + length.ToString(ResourceStrings.GetString(32150)) + aid);
+            return HexBytes.FromHex(SelectAidApdu + length.ToString() + aid);
         }
 
         private AidMatch HandleCommandApdu(byte[] commandApdu)
