@@ -17,7 +17,7 @@ namespace App.Claims
     /// </summary>
     internal sealed class NearestCentreService : INearestCentreService, IDisposable
     {
-        private readonly Lazy<ILocationService> _deviceCapabiltiesService;
+        private readonly Lazy<ILocationService2> _deviceCapabiltiesService;
         private readonly Lazy<ISecureKeyStore> _preferenceManager;
         private readonly Lazy<IAzureFindProviderApi> _azureFindProviderApi;
 
@@ -65,7 +65,7 @@ namespace App.Claims
         /// <param name="locationClassifier">The location classifier.</param>
         /// <param name="messageBus">The message bus.</param>
         public NearestCentreService(
-            Lazy<ILocationService> deviceCapabiltiesService,
+            Lazy<ILocationService2> deviceCapabiltiesService,
             Lazy<ISecureKeyStore> preferenceManager,
             Lazy<IAzureFindProviderApi> azureFindProviderApi,
             Lazy<LocationClassifier> locationClassifier,
@@ -96,7 +96,7 @@ namespace App.Claims
                 var cachedLocationJsonString = await this._preferenceManager.Value.GetStringAsync(DataStoreKeys.CurrentLocation);
                 var cachedNearestCentreJsonString = await this._preferenceManager.Value.GetStringAsync(DataStoreKeys.NearestCentre);
 
-                LastKnownLocation = string.IsNullOrEmpty(cachedLocationJsonString) ? null : Position.FromJsonString(cachedLocationJsonString);
+                LastKnownLocation = string.IsNullOrEmpty(cachedLocationJsonString) ? null : Position.FromJson(cachedLocationJsonString);
 
                 // A cached centre is restored only when the cached location is in Australia.
                 // Otherwise the centre is cleared, even if a cached centre exists.
@@ -260,7 +260,7 @@ namespace App.Claims
         {
             if (this.LastKnownLocation != null)
             {
-                await this._preferenceManager.Value.SaveStringAsync(DataStoreKeys.CurrentLocation, this.LastKnownLocation.ToJsonString());
+                await this._preferenceManager.Value.SaveStringAsync(DataStoreKeys.CurrentLocation, this.LastKnownLocation.ToJson());
             }
 
             // A null centre is never written, so the previously cached centre stays in storage.
@@ -291,9 +291,9 @@ namespace App.Claims
             }
 
             // Calculate distance
-            double distance = previousPosition.CalculateDistanceBetween(currentPosition);
+            double distance = previousPosition.DistanceTo(currentPosition);
 
-            // The threshold is 1 in the units CalculateDistanceBetween returns. For example, a
+            // The threshold is 1 in the units DistanceTo returns (km). For example, a
             // distance of 0.8 keeps the old centre and 1.2 triggers a new lookup.
             return Math.Abs(distance) > 1;
         }
