@@ -164,6 +164,12 @@ def scan():
         for m in re.finditer(r'\bclass (\w+)\s*(?:<[^>]*>)?\s*:\s*([\w.]+)', text):
             if re.search(r'(View|Layout|Button|TextView|Group|Spinner|Bar|Picker|Image\w*|EditText|Toolbar|WebView|Pager)$', m.group(2)):
                 APP_TYPES.setdefault(m.group(1), 'App.Claims.' + m.group(1))
+    # A string id written as a number that no Designer file names gets a string of its own under that number
+    # (unnamed_<number>), so the resource the code asks for is there.
+    for p, text in texts:
+        for m in LITERAL.finditer(text):
+            if int(m.group(0)) >> 16 == 0x7f00 | 19:
+                refs['string'].add('unnamed_' + m.group(0))
     per_layout_ids = collections.defaultdict(list)
     class_layouts = collections.defaultdict(set)   # class -> layouts its files name
     class_orphans = collections.defaultdict(list)  # class -> ids its files look up in a layout they don't name
@@ -237,9 +243,14 @@ def values(name, items):
         '<?xml version="1.0" encoding="utf-8"?>\n<resources>\n' + ''.join('    %s\n' % i for i in items) + '</resources>\n')
 
 
+# Strings the code parses as numbers (int.Parse(GetString(...))): ids of views inside the map's own view, which
+# the map stand-in doesn't have.
+NUMERIC_STRINGS = {'google_map_gms_up_id': '1', 'google_map_gms_up_location_id': '2'}
+
+
 def write(refs, placed, id_type):
     s = sorted
-    values('strings', ['<string name="%s">%s</string>' % (n, escape(n)) for n in s(refs['string'])])
+    values('strings', ['<string name="%s">%s</string>' % (n, escape(NUMERIC_STRINGS.get(n, n))) for n in s(refs['string'])])
     values('colors', ['<color name="%s">#000000</color>' % n for n in s(refs['color'])])
     values('dimens', ['<dimen name="%s">0dp</dimen>' % n for n in s(refs['dimen'])])
     values('styles', ['<style name="%s" />' % n for n in s(refs['style'])])
@@ -332,6 +343,9 @@ def run_aapt(refs, known):
                 a = android_name(KINDS[kind], n)
                 if a in have.get(KINDS[kind], ()):
                     pins.setdefault((KINDS[kind], a), v)
+    for a in have.get('string', ()):
+        if a.startswith('unnamed_'):
+            pins[('string', a)] = int(a[len('unnamed_'):])
     used = {v for cls in known for names in known[cls].values() for v in names.values()}
     used |= {int(m.group(0)) for p, text in files() if p != OUT for m in LITERAL.finditer(text)}
     for t, names in have.items():

@@ -113,6 +113,12 @@ namespace App.Claims
             }
 
             var value = this.Value;
+            if (this.sourceToTarget == null && value is not null and not TTarget)
+            {
+                // Not the target's type: the converter, chained after construction, sets it.
+                return;
+            }
+
             object converted = this.sourceToTarget != null ? this.sourceToTarget(value) : value;
             SetMember(member, converted);
         }

@@ -87,8 +87,15 @@ namespace App.Claims
         /// </summary>
         public static void SetCommand<T>(View view, string eventName, ICommand command, T parameter)
         {
-            EventInfo info = view.GetType().GetEvent(eventName)
-                ?? throw new ArgumentException($"Event {eventName} not found on {view.GetType().Name}", nameof(eventName));
+            EventInfo info = view.GetType().GetEvent(eventName);
+            if (info == null)
+            {
+                // A name the view has no event for (a hidden name's placeholder): the command stays unwired, and the
+                // rest of the caller's setup goes on.
+                Console.Error.WriteLine($"binding: no event {eventName} on {view.GetType().Name}; command not wired");
+                return;
+            }
+
             Action run = () =>
             {
                 if (command.CanExecute(parameter))

@@ -158,11 +158,9 @@ public class PracticeDetailFragment : BaseFragment<ProviderDetailsViewModel>, Vi
     {
         base.OnActivityCreated(savedInstanceState);
 
-        // These commands are tied to the TextChanged event name, as BindingFactory.SetCommand is
-        // called here.
-        BindingFactory.SetCommand(practicePhoneNumberTextView, nameof(TextView.TextChanged), ViewModel.CallProviderCommand);
-        BindingFactory.SetCommand(fabGetDirection, nameof(TextView.TextChanged), ViewModel.NavigateCommand);
-        BindingFactory.SetCommand(practiceWebTextView, nameof(TextView.TextChanged), ViewModel.ShowWebPageCommand);
+        BindingFactory.SetCommand(practicePhoneNumberTextView, nameof(View.Click), ViewModel.CallProviderCommand);
+        BindingFactory.SetCommand(fabGetDirection, nameof(View.Click), ViewModel.NavigateCommand);
+        BindingFactory.SetCommand(practiceWebTextView, nameof(View.Click), ViewModel.ShowWebPageCommand);
         practiceWebTextView.PaintFlags |= PaintFlags.UnderlineText;
 
         providerRecyclerView.Visibility = ViewStates.Visible;

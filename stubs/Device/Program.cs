@@ -128,6 +128,8 @@ namespace Device
             var prefs = File.Exists(path) ? System.Text.Json.Nodes.JsonNode.Parse(File.ReadAllText(path)).AsObject() : new System.Text.Json.Nodes.JsonObject();
             prefs["BffApiBaseUrl"] = server;
             prefs["BlueKeyAuthority"] = server;
+            prefs["AzureSearchUrl"] = server + "/search";
+            prefs["DocumentStreamingUrl"] = server;
             File.WriteAllText(path, prefs.ToJsonString());
         }
 
