@@ -338,8 +338,17 @@ namespace Device
             {
                 var where = f.Id != 0 ? " in " + (ResourceTable.NameOf(f.Id) ?? "-") : string.Empty;
                 Console.WriteLine(new string(' ', depth * 2) + "fragment: " + f.GetType().Name + where + (f.IsHidden ? " (hidden)" : string.Empty));
+                if (f is Android.Gms.Maps.SupportMapFragment { Map: { } map }) PrintMap(map, depth + 1);
                 if (f.IsAdded && f.View != null) PrintFragments(f.ChildFragmentManager, depth + 1);
             }
+        }
+
+        private static void PrintMap(Android.Gms.Maps.GoogleMap map, int depth)
+        {
+            var camera = map.CameraPosition;
+            var indent = new string(' ', depth * 2);
+            Console.WriteLine(FormattableString.Invariant($"{indent}map: camera {camera.Target.Latitude:0.####},{camera.Target.Longitude:0.####} zoom {camera.Zoom:0.#}, {map.Markers.Count(m => m.Visible)} markers"));
+            foreach (var marker in map.Markers.Where(m => m.Visible)) Console.WriteLine(FormattableString.Invariant($"{indent}  marker {marker.Position.Latitude:0.####},{marker.Position.Longitude:0.####} \"{marker.Title}\""));
         }
 
         private static void PrintView(View view, int depth)

@@ -250,6 +250,9 @@ namespace Android.Gms.Maps
 
         public static SupportMapFragment NewInstance() => new SupportMapFragment();
 
+        /// <summary>The map once GetMapAsync has been asked for it (the device shows its camera and markers).</summary>
+        public GoogleMap Map => this.map;
+
         public override Android.Views.View OnCreateView(Android.Views.LayoutInflater inflater, Android.Views.ViewGroup container, Android.OS.Bundle savedInstanceState) =>
             new Android.Widget.FrameLayout(container?.Context ?? inflater?.Context);
 

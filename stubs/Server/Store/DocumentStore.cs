@@ -30,7 +30,7 @@ namespace Stubs.Server
             new MemberDocument
             {
                 MembershipNumber = TestMembershipNumber, PersonId = personId, Id = id, StatementId = id + 5000, TypeId = typeId, TypeDescription = type,
-                Description = description, FinancialYear = year, ReceivedDate = new DateTime(year, 7, 15, 0, 0, 0, DateTimeKind.Utc),
+                Description = description, FinancialYear = year, ReceivedDate = new DateTime(year, 7, 1, 0, 0, 0, DateTimeKind.Utc).AddDays(id % 100),
                 FileSize = (pages * 24) + " KB", SuffixNo = 1, Pages = pages,
             };
     }

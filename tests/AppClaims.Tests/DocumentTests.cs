@@ -1,0 +1,87 @@
+using System;
+using System.IO;
+using System.Linq;
+using System.Net;
+using System.Net.Http;
+using System.Net.Http.Headers;
+using System.Text;
+using System.Threading.Tasks;
+using App.Claims;
+using Bravavel.Mobile.MyBravavel.Core.Networking.Models.Document;
+using Newtonsoft.Json;
+using Newtonsoft.Json.Linq;
+using Stubs.Server;
+using Xunit;
+
+namespace AppClaims.Tests
+{
+    // The inbox and its documents. The app asks for them through the BFF chain, which waits after sign-in (README), so
+    // the server's routes are asked here with the app's own models, as the seeded member, and the PDF a download gives is
+    // opened in the app's viewer cache (PdfPageCache, what PdfViewerFragment shows).
+    [Collection("app")]
+    public class DocumentTests
+    {
+        private const long Member = MemoryStore.TestMembershipNumber;
+        private const long Person = 700101;
+
+        private readonly AppFixture app;
+
+        public DocumentTests(AppFixture app) => this.app = app;
+
+        [Fact]
+        public async Task InboxListsTheMembersDocumentsOfTheChosenType()
+        {
+            var all = await this.GetDocumentsAsync(Person, 0);
+            var tax = await this.GetDocumentsAsync(Person, 1);
+
+            Assert.Equal(new DocumentType?[] { DocumentType.Other, DocumentType.RateReview, DocumentType.TaxStatement }, all.Select(d => d.Type));
+            Assert.Equal(new long?[] { 910001 }, tax.Select(d => d.Id));
+        }
+
+        [Fact]
+        public async Task StatementDownloadedWithItsTokenOpensInTheViewerWithItsPages()
+        {
+            var token = JsonConvert.DeserializeObject<string>(await this.PostAsync("/api/document/generateDocumentDownloadToken", new DocumentLookup { DocumentId = 910001, MembershipNumber = Member, PersonId = Person }));
+            var pdf = await this.DownloadAsync(910001, token);
+
+            var viewer = new PdfPageCache();
+            Assert.True(await viewer.LoadDocumentAsync(pdf));
+            Assert.Equal(2, viewer.PageCount);
+        }
+
+        [Fact]
+        public async Task DocumentsAreOnlyForTheMembersPeopleAndATokenOpensOneDocumentOnce()
+        {
+            await Assert.ThrowsAsync<HttpRequestException>(() => this.GetDocumentsAsync(700999, 0));
+            await Assert.ThrowsAsync<HttpRequestException>(() => this.PostAsync("/api/document/generateDocumentDownloadToken", new DocumentLookup { DocumentId = 910004, MembershipNumber = Member, PersonId = Person }));
+
+            var token = JsonConvert.DeserializeObject<string>(await this.PostAsync("/api/document/generateDocumentDownloadToken", new DocumentLookup { DocumentId = 910002, MembershipNumber = Member, PersonId = Person }));
+            await Assert.ThrowsAsync<HttpRequestException>(() => this.DownloadAsync(910003, token));
+            await Assert.ThrowsAsync<HttpRequestException>(() => this.DownloadAsync(910002, token));
+        }
+
+        private async Task<StatementDocument[]> GetDocumentsAsync(long person, int type) =>
+            JsonConvert.DeserializeObject<StatementDocument[]>(await this.SendAsync(new HttpRequestMessage(HttpMethod.Get, $"/api/document/{Member}/person/{person}/documents/{type}")));
+
+        // As IDocumentDownloadApi sends it: the app's request model in its JSON body.
+        private async Task<Stream> DownloadAsync(long document, string token) =>
+            new MemoryStream(Encoding.Latin1.GetBytes(await this.PostAsync("/Home/ApplicationAndFileName", new DocumentDownloadRequest { Id = document, MembershipNumber = Member, PersonId = Person, DownloadToken = token })));
+
+        private Task<string> PostAsync(string path, object body) => this.SendAsync(new HttpRequestMessage(HttpMethod.Post, path)
+        {
+            Content = new StringContent(JsonConvert.SerializeObject(body), Encoding.UTF8, "application/json"),
+        });
+
+        // As the seeded member: a bearer token of the server's sign-in stand-in.
+        private async Task<string> SendAsync(HttpRequestMessage request)
+        {
+            var account = app.Server.Store.Accounts.Single(a => a.MembershipNumber == Member);
+            var bearer = app.Server.Tokens.Sign(new JObject { ["sub"] = account.Oid.ToString(), ["exp"] = DateTimeOffset.UtcNow.AddMinutes(5).ToUnixTimeSeconds() });
+            request.Headers.Authorization = new AuthenticationHeaderValue("Bearer", bearer);
+            using var client = new HttpClient { BaseAddress = new Uri(app.Server.BaseUrl) };
+            using var response = await client.SendAsync(request);
+            response.EnsureSuccessStatusCode();
+            return Encoding.Latin1.GetString(await response.Content.ReadAsByteArrayAsync());
+        }
+    }
+}

@@ -1,0 +1,131 @@
+using System;
+using System.Linq;
+using System.Net.Http;
+using System.Text;
+using System.Threading;
+using System.Threading.Tasks;
+using App.Claims;
+using Autofac;
+using Bravavel.Mobile.MyBravavel.Core.Networking.Models.FindProvider;
+using Bravavel.Mobile.MyBravavel.Core.Services.NearestBravavelCentre;
+using CommunityToolkit.Mvvm.Messaging;
+using Newtonsoft.Json;
+using Xunit;
+using Position = Bravavel.Mobile.MyBravavel.Core.Services.DeviceCapabilities.Position;
+
+namespace AppClaims.Tests
+{
+    // Find a provider and the nearest centre. The app reaches the search index (suburbs, branches) only through
+    // IAzureFindProviderApi, which AppModule can't build (hidden NamedParameter names), and the provider search only
+    // through the BFF chain, which waits after sign-in (README); so the server's routes are asked here with the app's
+    // own request and response models, and the app's screen and rules are fed what they return.
+    [Collection("app")]
+    public class FindProviderTests
+    {
+        private static readonly Position Device = new Position(Android.Locations.LocationManager.Latitude, Android.Locations.LocationManager.Longitude);
+
+        private readonly AppFixture app;
+
+        public FindProviderTests(AppFixture app) => this.app = app;
+
+        [Fact]
+        public async Task ProviderSearchFindsTheTypesProvidersAroundTheDevice()
+        {
+            var found = await this.SearchAsync("PersonAtLocation", WellKnownRemoteProviderSubCategories.DentistRemoteSubCategory, 10000, 1000);
+
+            Assert.Equal(new[] { "Dr Mia Chen", "Dr Omar Haddad" }, found.Results.Select(p => p.PersonName));
+            Assert.All(found.Results, p => Assert.Equal(new[] { ProviderAgreement.MembersFirstPlatinum }, p.AgreementCodes));
+        }
+
+        [Fact]
+        public async Task SearchKeepsTheRadiusTheCountAndTheKindOfProvider()
+        {
+            Assert.Equal(3, (await this.SearchAsync("PersonAtLocation", WellKnownRemoteProviderSubCategories.DentistRemoteSubCategory, 30000, 1000)).Results.Length);
+            Assert.Equal("Dr Mia Chen", (await this.SearchAsync("PersonAtLocation", WellKnownRemoteProviderSubCategories.DentistRemoteSubCategory, 30000, 1)).Results.Single().PersonName);
+            Assert.Contains("Jordan Park", (await this.SearchAsync("PersonAtLocation", string.Empty, 5000, 1000)).Results.Select(p => p.PersonName));
+
+            // The location search (hospitals, optical) gives facilities, not the practitioners in them.
+            var optical = (await this.SearchAsync("Location", string.Empty, 5000, 1000)).Results.Single();
+            Assert.Equal(("Clearview Optical", (string)null), (optical.FacilityName, optical.PersonName));
+        }
+
+        [Fact]
+        public async Task SuburbSearchMatchesPostcodeOrSuburbNamePrefixes()
+        {
+            var byPostcode = await this.GetAsync<AddressResponse>("/search/postalcode/docs?search=20*&searchFields=Postcode&$orderby=LocalityName&$top=100");
+            var byName = await this.GetAsync<AddressResponse>("/search/postalcode/docs?search=syd*&searchFields=LocalityName&$orderby=search.score() desc, LocalityName&$top=100");
+
+            Assert.Equal(new[] { "2050", "2060", "2010", "2000" }, byPostcode.Results.Select(SuburbInfo.FromLocality).Select(s => s.PostCode));
+            Assert.Equal(new[] { "SYDNEY", "NORTH SYDNEY" }, byName.Results.Select(SuburbInfo.FromLocality).Select(s => s.SuburbName));
+        }
+
+        [Fact]
+        public async Task NearestCentreShowsTheBranchClosestToTheDevice()
+        {
+            var branch = (await this.GetAsync<ProviderLocationResponse>(FormattableString.Invariant(
+                $"/search/branches/docs?&search=*&$orderby=geo.distance(LocationPoint, geography'POINT({Device.Longitude} {Device.Latitude})')&$top=1"))).Results.Single();
+            app.Run("start route=nearest-centre", "wait");
+
+            // As NearestCentreFinder hands on the branch it found.
+            ContainerBootstrap.Container.Resolve<IMessenger>().Send(new CentreHolder(new BravavelCentre(branch)));
+
+            Assert.Equal("Sydney CBD", branch.BranchName);
+            Assert.Contains("marker -33.8704,151.2078", app.Run("wait", "screen"));
+        }
+
+        [Fact]
+        public void DistanceToTheCentreIsInMetresUnderAKilometreThenInKilometres()
+        {
+            var contact = ViewModelLocator.Instance.Resolve<ContactUsViewModel>();
+            Assert.True(SpinWait.SpinUntil(() => ContainerBootstrap.Container.Resolve<INearestBranchService>().LastKnownLocation != null, TimeSpan.FromSeconds(30)));
+
+            Assert.Matches(@"^\d+ m$", DistanceTo(contact, new Position(Device.Latitude - 0.002, Device.Longitude)));
+            Assert.Equal("2.22 km", DistanceTo(contact, new Position(Device.Latitude - 0.02, Device.Longitude)));
+            Assert.Equal("22 km", DistanceTo(contact, new Position(Device.Latitude - 0.2, Device.Longitude)));
+        }
+
+        [Fact]
+        public void OnlyPositionsWithinAustraliasRegionsCountAsInAustralia()
+        {
+            var location = ContainerBootstrap.Container.Resolve<ILocationService>();
+
+            Assert.True(location.IsLocatedInAustralia(Device));
+            Assert.False(location.IsLocatedInAustralia(new Position(-36.8485, 174.7633)));
+            Assert.False(location.IsLocatedInAustralia(null));
+        }
+
+        private static string DistanceTo(ContactUsViewModel contact, Position location)
+        {
+            var centre = new BravavelCentre("Test centre", "1 Test Street", null, "Sydney", "NSW", "2000", location);
+            ContainerBootstrap.Container.Resolve<IMessenger>().Send(new CentreHolder(centre));
+            Assert.True(SpinWait.SpinUntil(() => contact.NearestBravavelCentre == centre, TimeSpan.FromSeconds(30)));
+            return contact.NearestBravavelCentreDistance;
+        }
+
+        private Task<FacilityResponse> SearchAsync(string endpoint, string subType, double radius, int maxResults)
+        {
+            var request = new ProviderSearchRequest
+            {
+                Type = WellKnownProviderCategories.ExtraProvider,
+                SubType = subType,
+                SearchPoint = (GeoPoint)Device,
+                Radius = radius,
+                MaxResults = maxResults,
+            };
+            return this.SendAsync<FacilityResponse>(new HttpRequestMessage(HttpMethod.Post, "/api/FindProvider/" + endpoint)
+            {
+                Content = new StringContent(JsonConvert.SerializeObject(request), Encoding.UTF8, "application/json"),
+            });
+        }
+
+        private Task<T> GetAsync<T>(string path) => this.SendAsync<T>(new HttpRequestMessage(HttpMethod.Get, path));
+
+        private async Task<T> SendAsync<T>(HttpRequestMessage request)
+        {
+            using var client = new HttpClient { BaseAddress = new Uri(app.Server.BaseUrl) };
+            using var response = await client.SendAsync(request);
+            response.EnsureSuccessStatusCode();
+            return JsonConvert.DeserializeObject<T>(await response.Content.ReadAsStringAsync());
+        }
+    }
+}
