@@ -246,6 +246,9 @@ def values(name, items):
 # Strings the code parses as numbers (int.Parse(GetString(...))): ids of views inside the map's own view, which
 # the map stand-in doesn't have.
 NUMERIC_STRINGS = {'google_map_gms_up_id': '1', 'google_map_gms_up_location_id': '2'}
+# Drawables the code casts to RotateDrawable (DatePickerBinding's progress icon, by its number 2131231610).
+ROTATE_DRAWABLES = {'sync_rotate'}
+ROTATE_DRAWABLE = '<rotate xmlns:android="http://schemas.android.com/apk/res/android" />\n'
 
 
 def write(refs, placed, id_type):
@@ -270,7 +273,8 @@ def write(refs, placed, id_type):
                        ('xml', '<PreferenceScreen xmlns:android="http://schemas.android.com/apk/res/android" />\n'),
                        ('font', '<font-family xmlns:android="http://schemas.android.com/apk/res/android" />\n')):
         for n in refs[kind]:
-            put(os.path.join(HERE, kind, n.lower() + '.xml'), '<?xml version="1.0" encoding="utf-8"?>\n' + body)
+            shape = ROTATE_DRAWABLE if kind == 'drawable' and n in ROTATE_DRAWABLES else body
+            put(os.path.join(HERE, kind, n.lower() + '.xml'), '<?xml version="1.0" encoding="utf-8"?>\n' + shape)
     for n in refs['raw']:
         put(os.path.join(HERE, 'raw', n.lower() + '.txt'), '')
     for n in s(refs['layout']):

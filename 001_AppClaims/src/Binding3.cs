@@ -41,6 +41,12 @@ namespace App.Claims
             this.fallbackValue = fallbackValue;
             this.targetNullValue = targetNullValue;
             this.Observe();
+            if (mode == ListStyle.Fourth && this.targetBody is MemberExpression { Member.Name: "Text" })
+            {
+                // Two-way to a text box's text: its typing (TextChanged) writes back, as the binding library does.
+                HookEvent(this.targetBody, "TextChanged", this.OnTargetChanged);
+            }
+
             this.ForceUpdateValueFromSourceToTarget();
         }
 
