@@ -119,13 +119,15 @@ namespace App.Claims
             }
 
             var value = this.Value;
-            if (this.sourceToTarget == null && value is not null and not TTarget)
+            object converted = this.sourceToTarget != null ? this.sourceToTarget(value) : value;
+
+            // Before its converter is given (ConvertSourceToTarget follows the constructor), a value the target
+            // can't take is not written.
+            if (converted != null && !(member.Member is PropertyInfo p ? p.PropertyType : ((FieldInfo)member.Member).FieldType).IsInstanceOfType(converted))
             {
-                // Not the target's type: the converter, chained after construction, sets it.
                 return;
             }
 
-            object converted = this.sourceToTarget != null ? this.sourceToTarget(value) : value;
             SetMember(member, converted);
         }
 
