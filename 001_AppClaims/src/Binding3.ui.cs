@@ -66,6 +66,8 @@ namespace App.Claims
 
         public Binding3<TSource, TTarget> Do(Action callback) => this.WhenSourceChanges(callback);
 
+        public Binding3<TSource, TTarget> OnTrigger(Action callback) => this.WhenSourceChanges(callback);
+
         public Binding3<TSource, TTarget> ObserveSourceEvent(string eventName) => this.ObserveEvent(eventName);
 
         public Binding3<TSource, TTarget> ObserveSourceEvent<TEventArgs>(string eventName) => this.ObserveEvent(eventName);

@@ -31,6 +31,9 @@ namespace App.Claims
         public static Binding3<TSource, TSource> CreatePropertyBinding<TSource>(object source, Expression<Func<TSource>> sourceExpression, ListStyle mode, TSource fallbackValue, TSource targetNullValue)
             => SetBinding(source, sourceExpression, mode, fallbackValue, targetNullValue);
 
+        public static Binding3<TSource, TTarget> CreateBindingSet<TSource, TTarget>(this object source, Expression<Func<TSource>> sourceExpression, Expression<Func<TTarget>> targetExpression, ListStyle mode, TSource fallbackValue, TSource targetNullValue)
+            => SetBinding(source, sourceExpression, targetExpression, mode, fallbackValue, targetNullValue);
+
         public static void SetSearchCommand(View view, ICommand command) => SetCommand(view, command);
 
         public static Binding3<TSource, TSource> kdsnrrirkmix<TSource>(object source, Expression<Func<TSource>> sourceExpression, ListStyle mode, TSource fallbackValue, TSource targetNullValue)

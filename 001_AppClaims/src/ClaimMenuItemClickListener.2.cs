@@ -1,10 +1,10 @@
 using System;
 
 namespace App.Claims {
-	public class ClaimMenuItemClickListener : global::Java.Lang.Object, global::AndroidX.AppCompat.Widget.PopupMenu.IOnMenuItemClickListener {
+	public class ClaimMenuItemClickListener2 : global::Java.Lang.Object, global::AndroidX.AppCompat.Widget.PopupMenu.IOnMenuItemClickListener {
 		readonly IBenefitsViewModel viewModel;
 		readonly string commandParameter;
-		public ClaimMenuItemClickListener (IBenefitsViewModel viewModel, string commandParameter){
+		public ClaimMenuItemClickListener2 (IBenefitsViewModel viewModel, string commandParameter){
 			this.viewModel = viewModel;
 			this.commandParameter = commandParameter;
 		}
@@ -12,7 +12,7 @@ namespace App.Claims {
 		/// Used by the Android runtime when wrapping an existing Java object; viewModel and
 		/// commandParameter stay unset on this path.
 		/// </summary>
-		public ClaimMenuItemClickListener (IntPtr handle, global::Android.Runtime.JniHandleOwnership transfer) : base (handle, transfer)
+		public ClaimMenuItemClickListener2 (IntPtr handle, global::Android.Runtime.JniHandleOwnership transfer) : base (handle, transfer)
 		{
 		}
 		public bool OnMenuItemClick (global::Android.Views.IMenuItem item)

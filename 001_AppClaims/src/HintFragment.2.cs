@@ -130,7 +130,7 @@ namespace App.Claims
             this.ViewModel.UpdateSearchState();
             this.ViewModel.DoLoadPreviousProvidersCommand.Execute(null);
             this.SearchPrompt = this.GetString(Resource.String.ask_for_covered_location_to_search);
-            this.adapter = new ReferringProviderAdapter(this.ViewModel, this.Activity);
+            this.adapter = new ReferringProviderAdapter2(this.ViewModel, this.Activity);
             this.searchResultsRecyclerView.HasFixedSize = false;
             this.searchResultsRecyclerView.SetLayoutManager(new LinearLayoutManager(this.Activity));
             this.searchResultsRecyclerView.SetAdapter(this.adapter);

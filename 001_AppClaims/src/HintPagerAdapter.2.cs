@@ -6,26 +6,26 @@ namespace App.Claims
     /// <summary>
     /// The viewpager adapter for the provider pager fragment.
     /// </summary>
-    public class HintPagerAdapter : FragmentStateAdapter
+    public class HintPagerAdapter2 : FragmentStateAdapter
     {
         /// <summary>
         /// Each page fragment is created once in the constructor and handed back on every
         /// CreateFragment call.
         /// </summary>
-        private readonly ProviderDetailsFragment providerDetailsFragment;
+        private readonly ProviderDetailsFragment2 providerDetailsFragment;
 
-        private readonly ProviderNumberFragment providerNumberFragment;
+        private readonly ProviderNumberFragment3 providerNumberFragment;
 
         /// <summary>
         /// Initializes a new instance of the <see cref="HintPagerAdapter"/> class.
         /// </summary>
         /// <param name="activity">The activity.</param>
         /// <param name="viewModel">The view model.</param>
-        public HintPagerAdapter(FragmentActivity activity, ReferringProviderSearchViewModel viewModel)
+        public HintPagerAdapter2(FragmentActivity activity, ReferringProviderSearchViewModel viewModel)
           : base(activity)
         {
-            this.providerDetailsFragment = new ProviderDetailsFragment(viewModel.ProviderName);
-            this.providerNumberFragment = new ProviderNumberFragment(viewModel.ProviderNumber);
+            this.providerDetailsFragment = new ProviderDetailsFragment2(viewModel.ProviderName);
+            this.providerNumberFragment = new ProviderNumberFragment3(viewModel.ProviderNumber);
         }
 
         /// <summary>
@@ -33,7 +33,7 @@ namespace App.Claims
         /// </summary>
         /// <param name="javaReference">The java reference.</param>
         /// <param name="transfer">The handle ownership.</param>
-        public HintPagerAdapter(System.IntPtr javaReference, Android.Runtime.JniHandleOwnership transfer)
+        public HintPagerAdapter2(System.IntPtr javaReference, Android.Runtime.JniHandleOwnership transfer)
             : base(javaReference, transfer)
         {
         }

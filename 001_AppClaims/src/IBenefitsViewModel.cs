@@ -8,5 +8,7 @@ namespace App.Claims
         ObservableCollection<ServiceBenefit> Items { get; }
 
         RelayCommand<string> MakeClaimCommand { get; }
+
+        RelayCommand<int> NavigateToChildCommand { get; }
     }
 }

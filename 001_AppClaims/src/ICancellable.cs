@@ -61,7 +61,7 @@ internal sealed class ICancellable : MessengerViewModel, IActivatable, INotifyPr
     private ServiceSelectionMessageType serviceSelectionMessageType;
     private bool isEmpty = true;
     private bool serviceSelectionSeenComplete;
-    private ServiceSelectionPeriod? serviceSelectionModel;
+    private ServiceSelection? serviceSelectionModel;
     private readonly CommunityToolkit.Mvvm.Input.RelayCommand refreshDataCommand;
     private readonly CommunityToolkit.Mvvm.Input.RelayCommand showProductSheetCommand;
     private readonly CommunityToolkit.Mvvm.Input.RelayCommand showContactUsCommand;
@@ -270,7 +270,7 @@ internal sealed class ICancellable : MessengerViewModel, IActivatable, INotifyPr
     /// <summary>
     /// Gets the services selection feature.
     /// </summary>
-    public ServiceSelectionPeriod? ServiceSelectionFeature => serviceSelectionModel;
+    public ServiceSelection? ServiceSelectionFeature => serviceSelectionModel;
 
     /// <summary>
     /// Gets the service selection message type.
@@ -524,7 +524,7 @@ internal sealed class ICancellable : MessengerViewModel, IActivatable, INotifyPr
 
                 // A missing suffix is sent as 0; isReloadedData is true only for the refresh
                 // command.
-                ExtendedServiceInfo? extrasUsage = await serviceUseCase.Value.GetExtrasUsageAsync(SelectedPerson?.PersonSuffix ?? 0, isReloadedData, cancellationToken);
+                ServiceSummary? extrasUsage = await serviceUseCase.Value.GetExtrasUsageAsync(SelectedPerson?.PersonSuffix ?? 0, isReloadedData, cancellationToken);
                 cancellationToken.ThrowIfCancellationRequested();
 
                 // With no usage or no services this returns early, and the finally block then
@@ -560,7 +560,7 @@ internal sealed class ICancellable : MessengerViewModel, IActivatable, INotifyPr
                     return;
                 }
 
-                ServiceSelectionPeriod? extrasServiceSelection = extrasUsage.ServiceSelectionFeature;
+                ServiceSelection? extrasServiceSelection = extrasUsage.ServiceSelectionFeature;
 
                 if (extrasServiceSelection is null)
                 {
@@ -617,7 +617,7 @@ internal sealed class ICancellable : MessengerViewModel, IActivatable, INotifyPr
     /// Determine whether service selection is on task.
     /// </summary>
     /// <returns>A <see cref="Task"/> to determine whether service selection is on.</returns>
-    private async Task DetermineServiceSelectionIsOnAsync(ServiceSelectionPeriod extrasServiceSelection, IEnumerable<ClaimDetails> extrasServices)
+    private async Task DetermineServiceSelectionIsOnAsync(ServiceSelection extrasServiceSelection, IEnumerable<ClaimDetails> extrasServices)
     {
         this.serviceSelectionModel = extrasServiceSelection;
         ClaimDetails[] extrasServicesCollection = extrasServices as ClaimDetails[] ?? extrasServices.ToArray();

@@ -4,9 +4,9 @@ using AndroidX.RecyclerView.Widget;
 
 namespace App.Claims
 {
-    public class ItemAdapter : ItemListAdapter<ICancellable>
+    internal class ItemAdapter2 : ItemListAdapter<ICancellable>
     {
-        public ItemAdapter(ICancellable item) : base(item)
+        public ItemAdapter2(ICancellable item) : base(item)
         {
         }
 
@@ -14,7 +14,7 @@ namespace App.Claims
         /// Constructor for Android's JNI interop, used when the runtime wraps an existing Java
         /// object; it must keep this signature.
         /// </summary>
-        public ItemAdapter(nint javaReference, Android.Runtime.JniHandleOwnership transfer) : base(javaReference,
+        public ItemAdapter2(nint javaReference, Android.Runtime.JniHandleOwnership transfer) : base(javaReference,
             transfer)
         {
         }

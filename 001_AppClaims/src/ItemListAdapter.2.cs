@@ -26,8 +26,8 @@ namespace App.Claims
         /// The icon loader is resolved from the container when the field initializer runs, not on
         /// first use. Only the date formatter below defers resolution until its Value is read.
         /// </summary>
-        private readonly Lazy<IIconLoader> imageLoaderService = new Lazy<IIconLoader>(ContainerSetup.Container.Resolve<IIconLoader>());
-        private readonly Lazy<IDateFormatter> dateFormatterService = new Lazy<IDateFormatter>(() => ContainerSetup.Container.Resolve<IDateFormatter>());
+        private readonly Lazy<IIconLoader> imageLoaderService = new Lazy<IIconLoader>(ContainerBootstrap.Container.Resolve<IIconLoader>());
+        private readonly Lazy<IDateFormatter> dateFormatterService = new Lazy<IDateFormatter>(() => ContainerBootstrap.Container.Resolve<IDateFormatter>());
 
         /// <summary>
         /// The context is held weakly so that a cached adapter does not keep an activity alive.
@@ -45,7 +45,7 @@ namespace App.Claims
             this.Source = bind;
             this.Initialize(bind.Items);
 
-            this.CreateItemViewHolderFunc = this.OnCreateItemViewHolder;
+            this.ViewHolderFactory = this.OnCreateItemViewHolder;
             this.BindViewHolderAction = this.OnBindItemViewHolder;
         }
 
@@ -254,7 +254,7 @@ namespace App.Claims
                 return;
             }
 
-            indicatorView.SweepDirection = Switch2.Off;
+            indicatorView.Direction = TextAlignment.Start;
 
             var backgroundColor = type switch
             {
@@ -349,7 +349,7 @@ namespace App.Claims
                 menu?.FindItem(Resource.Id.benefitsMenuPopup_benefitsGuide)
                     ?.SetVisible(item.ServiceMenu.Contains(ServiceMenuItem.BenefitsGuideSupported));
 
-                var extensions = new ClaimMenuItemClickListener(this.Source, item.ExtrasTitle);
+                var extensions = new ClaimMenuItemClickListener2(this.Source, item.ExtrasTitle);
                 popupMenu.SetOnMenuItemClickListener(extensions);
 
                 popupMenu.Show();
@@ -480,11 +480,11 @@ namespace App.Claims
             var progressView = viewHolder.FindView<MultiSegmentCircleView>(Resource.Id.benefitItemIndicatorView);
             var extrasTitleTextView = viewHolder.FindView<TextView>(Resource.Id.benefitItemPoolExtrasTitleTextView);
 
-            this.imageLoaderService.Value.LoadIconInto(Icons.BenefitsSummary, icon);
+            this.imageLoaderService.Value.LoadIconInto(SupportedItemKind.Item25, icon);
             // Both totals are formatted as spans, so TextFormatted is set rather than Text.
             remainingTextView.TextFormatted = DisplayExtensions.FormatDecimalSpanned(item.TotalBenefitRemaining);
             usedTextView.TextFormatted = DisplayExtensions.FormatDecimalSpanned(item.TotalBenefitUsed);
-            progressView.SetSegmentValues(new[] { item.RemainingPercent }, false);
+            progressView.SetProgresses(new[] { item.RemainingPercent }, false);
 
             extrasTitleTextView.Text = string.Format(this.GetString(Resource.String.general_claims_benefit_fraction_title), DisplayExtensions.FormatDecimalSpanned(item.TotalBenefits));
             // Old spans are cleared before new ones are added. Without this, a recycled view could
@@ -533,13 +533,13 @@ namespace App.Claims
                 limitTextView.SetTextColor(this.GetColor(Resource.Color.g1));
             }
 
-            progressView.SweepDirection = Switch2.Off;
+            progressView.Direction = TextAlignment.Start;
             // A third segment is added on every bind. Because the indicator view is reused,
             // rebinding the same holder adds more segments each time.
             progressView.AddSegmentFromResource(0f, Resource.Color.g1);
             // Two values are given here, one for remaining and one for waiting, to match the two
             // segments set up in ConfigureProgressBar.
-            progressView.SetSegmentValues(new[] { item.RemainingPercent, item.WaitingPercent }, false);
+            progressView.SetProgresses(new[] { item.RemainingPercent, item.WaitingPercent }, false);
         }
 
         /// <summary>
@@ -564,7 +564,7 @@ namespace App.Claims
             // any other item gives {1, 0}.
             var waitingPeriodPercent = item.IsInWaitingPeriod ? 0 : 1f;
             var remainingPeriodPercent = item.IsInWaitingPeriod ? 1f : 0;
-            progressView.SetSegmentValues(new[] { waitingPeriodPercent, remainingPeriodPercent }, false);
+            progressView.SetProgresses(new[] { waitingPeriodPercent, remainingPeriodPercent }, false);
 
             if (item.IsInWaitingPeriod)
             {
@@ -619,7 +619,7 @@ namespace App.Claims
                 limitTextView.SetTextColor(this.GetColor(Resource.Color.p1));
             }
 
-            progressView.SetSegmentValues(new[] { item.RemainingPercent, item.WaitingPercent }, false);
+            progressView.SetProgresses(new[] { item.RemainingPercent, item.WaitingPercent }, false);
         }
 
         /// <summary>
@@ -640,7 +640,7 @@ namespace App.Claims
             usedLimitTextView.TextFormatted = DisplayExtensions.FormatDecimalSpanned(benefit.TotalBenefitUsed);
             // A suppressed limit never shows progress, so the remaining segment is always empty.
             var remainingPercent = 0f;
-            progressView.SetSegmentValues(new[] { remainingPercent }, false);
+            progressView.SetProgresses(new[] { remainingPercent }, false);
         }
 
         /// <summary>
@@ -717,7 +717,7 @@ namespace App.Claims
             // Otherwise the tap does nothing.
             if (this.Source is ICancellable cancellable)
             {
-                cancellable.Cancel();
+                cancellable.ShowTopUpBonusLearnMore();
             }
         }
     }

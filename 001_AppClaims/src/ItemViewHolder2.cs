@@ -54,6 +54,9 @@ namespace App.Claims
         public T FindViewById<T>(int id)
             where T : View => this.FindView<T>(id);
 
+        public T qxqxxwcmgxes<T>(int id)
+            where T : View => this.FindView<T>(id);
+
         public T FindViewByIdCached<T>(int id)
             where T : View => this.FindView<T>(id);
     }

@@ -37,7 +37,7 @@ namespace App.Claims
         private readonly SemaphoreSlim semaphore = new SemaphoreSlim(1);
         private NestedScrollView nestedScrollView;
         private RecyclerView recyclerView;
-        private ItemAdapter adapter;
+        private ItemAdapter2 adapter;
         private Toolbar toolbar;
         private SwipeRefreshLayout swipeRefreshLayout;
         private AppCompatSpinner memberSelectionSpinner;
@@ -532,7 +532,7 @@ namespace App.Claims
         {
             collapsingToolbar.Title = GetString(Resource.String.observations_details_title);
 
-            adapter = new ItemAdapter(ViewModel);
+            adapter = new ItemAdapter2(ViewModel);
             recyclerView.SetLayoutManager(new LinearLayoutManager(Activity));
             recyclerView.SetAdapter(adapter);
             //toolbar

@@ -13,7 +13,7 @@ namespace App.Claims
     /// <summary>
     /// Panel for the provider's name and postcode, bound two-way to a ProviderNameField.
     /// </summary>
-    public class ProviderDetailsFragment : ViewModelFragment3<ProviderNameField>
+    public class ProviderDetailsFragment2 : ViewModelFragment3<ProviderNameField>
     {
         private const string PostCodeBundleReference = "provider.postcode";
         private const string ProviderNameBundleReference = "provider.name";
@@ -24,13 +24,13 @@ namespace App.Claims
         private TextInputLayout? postcodeTextInputLayout;
         private TextInputLayout? providerNameTextInputLayout;
 
-        public ProviderDetailsFragment()
+        public ProviderDetailsFragment2()
         {
         }
 
-        public ProviderDetailsFragment(ProviderNameField viewModel) => this.viewModel = viewModel;
+        public ProviderDetailsFragment2(ProviderNameField viewModel) => this.viewModel = viewModel;
 
-        public ProviderDetailsFragment(nint javaReference, JniHandleOwnership transfer) : base(javaReference, transfer)
+        public ProviderDetailsFragment2(nint javaReference, JniHandleOwnership transfer) : base(javaReference, transfer)
         {
         }
 
@@ -76,7 +76,7 @@ namespace App.Claims
             // view model is taken from the current claim scope.
             if (ViewModel == null)
             {
-                viewModel = AppContainer.Current.Resolve<ISearchViewModel>(ScopeProvider.CurrentClaim)
+                viewModel = AppContainer.Current.Resolve<ReferringProviderSearchViewModel>(ScopeProvider.Default)
                     .ProviderName;
             }
 

@@ -10,20 +10,20 @@ namespace App.Claims
     /// <summary>
     /// Panel for the provider number, bound two-way to a ProviderNumberViewModel.
     /// </summary>
-    public class ProviderNumberFragment : ViewModelFragment3<ProviderNumberViewModel>
+    public class ProviderNumberFragment3 : ViewModelFragment3<ProviderNumberViewModel>
     {
         private const string ProviderNumberBundleReference = "provider.number";
         private ProviderNumberViewModel? viewModel;
         private TextInputEditText? providerNumberTextInputEditText;
         private TextInputLayout? providerNumberTextInputLayout;
 
-        public ProviderNumberFragment()
+        public ProviderNumberFragment3()
         {
         }
 
-        public ProviderNumberFragment(ProviderNumberViewModel viewModel) => this.viewModel = viewModel;
+        public ProviderNumberFragment3(ProviderNumberViewModel viewModel) => this.viewModel = viewModel;
 
-        public ProviderNumberFragment(nint javaReference, JniHandleOwnership transfer) : base(javaReference, transfer)
+        public ProviderNumberFragment3(nint javaReference, JniHandleOwnership transfer) : base(javaReference, transfer)
         {
         }
 
@@ -51,7 +51,7 @@ namespace App.Claims
             // resolved from the current claim.
             if (ViewModel == null)
             {
-                viewModel = AppContainer.Current.Resolve<ISearchViewModel>(ScopeProvider.CurrentClaim)
+                viewModel = AppContainer.Current.Resolve<ReferringProviderSearchViewModel>(ScopeProvider.Default)
                     .ProviderNumber;
             }
 

@@ -16,7 +16,7 @@ namespace App.Claims
     /// <summary>
     /// Adapter for the referring provider search results and their header.
     /// </summary>
-    public class ReferringProviderAdapter : BindingAdapter<ProviderDetails, ItemViewHolder2>
+    public class ReferringProviderAdapter2 : BindingAdapter<ProviderDetails, ItemViewHolder2>
     {
         /// <summary>
         /// The position of the header in the list.
@@ -63,7 +63,7 @@ namespace App.Claims
         /// </summary>
         /// <param name="referringFindAProviderViewModel">The referring find a provider view model.</param>
         /// <param name="activity">The current activity.</param>
-        public ReferringProviderAdapter(ReferringProviderSearchViewModel referringFindAProviderViewModel, FragmentActivity activity)
+        public ReferringProviderAdapter2(ReferringProviderSearchViewModel referringFindAProviderViewModel, FragmentActivity activity)
         {
             this.activityReference = new WeakReference<FragmentActivity>(activity);
             this.viewModel = referringFindAProviderViewModel;
@@ -71,7 +71,7 @@ namespace App.Claims
             // model holds a reference to it.
             this.viewModel.ProviderChosen += this.OnProviderChosen;
             this.viewModel.PropertyChanged += this.OnViewModelPropertyChanged;
-            this.sehyawxdpist = this.CreateViewHolder;
+            this.ViewHolderFactory = this.CreateViewHolder;
             // A transparent background on enabled rows lets the layout's own background show
             // through.
             this.enabledColour = new Color(ContextCompat.GetColor(activity, Android.Resource.Color.Transparent));
@@ -86,7 +86,7 @@ namespace App.Claims
         /// </summary>
         /// <param name="handle">The handle.</param>
         /// <param name="transfer">How the JNI object peer is to be managed.</param>
-        public ReferringProviderAdapter(IntPtr handle, Android.Runtime.JniHandleOwnership transfer)
+        public ReferringProviderAdapter2(IntPtr handle, Android.Runtime.JniHandleOwnership transfer)
             : base(handle, transfer)
         {
         }
@@ -240,7 +240,7 @@ namespace App.Claims
 
                 // The header gets its own holder type, which receives the view model. Only result
                 // rows get the click handler.
-                return new SearchPanel(activity, this.viewModel, referringHeaderView);
+                return new SearchPanel2(activity, this.viewModel, referringHeaderView);
             }
 
             var referringSearchResultView = LayoutInflater.From(activity)?.Inflate(Resource.Layout.bh, parent, false);

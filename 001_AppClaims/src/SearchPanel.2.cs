@@ -10,7 +10,7 @@ namespace App.Claims
     /// <summary>
     /// Search panel with mode tabs, filter and find buttons and search result state.
     /// </summary>
-    public class SearchPanel : ItemViewHolder2
+    public class SearchPanel2 : ItemViewHolder2
     {
         private readonly ReferringProviderSearchViewModel viewModel;
         private readonly WeakReference<FragmentActivity> fragmentActivityWeakReference;
@@ -21,7 +21,7 @@ namespace App.Claims
         private Android.Widget.TextView searchResultStateLabel;
         private Android.Widget.TextView searchResultStateCaption;
         private Android.Widget.LinearLayout searchResultStateView;
-        private HintPagerAdapter serviceTabsListViewPagerAdapter;
+        private HintPagerAdapter2 serviceTabsListViewPagerAdapter;
         private readonly PageChangedCallback onPageChangeCallback = new ();
         private readonly List<BindingBridge> disposables = new ();
 
@@ -30,7 +30,7 @@ namespace App.Claims
         /// </summary>
         /// <param name="javaReference">The java reference.</param>
         /// <param name="transfer">The transfer.</param>
-        public SearchPanel(IntPtr javaReference, Android.Runtime.JniHandleOwnership transfer)
+        public SearchPanel2(IntPtr javaReference, Android.Runtime.JniHandleOwnership transfer)
             : base(javaReference, transfer)
         {
         }
@@ -41,7 +41,7 @@ namespace App.Claims
         /// <param name="fragmentActivity">The fragment activity.</param>
         /// <param name="viewModel">The view model.</param>
         /// <param name="view">The view object.</param>
-        public SearchPanel(FragmentActivity fragmentActivity, ReferringProviderSearchViewModel viewModel, Android.Views.View view)
+        public SearchPanel2(FragmentActivity fragmentActivity, ReferringProviderSearchViewModel viewModel, Android.Views.View view)
             : base(view)
         {
             fragmentActivityWeakReference = new WeakReference<FragmentActivity>(fragmentActivity);
@@ -160,7 +160,7 @@ namespace App.Claims
             // button handlers are still attached.
             if (fragmentActivityWeakReference.TryGetTarget(out var fragmentActivity))
             {
-                serviceTabsListViewPagerAdapter = new HintPagerAdapter(fragmentActivity, viewModel);
+                serviceTabsListViewPagerAdapter = new HintPagerAdapter2(fragmentActivity, viewModel);
                 // State saving is off, so the pager does not restore its own page on recreation;
                 // the selected page comes from the view model's search mode instead.
                 serviceProviderViewPager.SaveEnabled = false;

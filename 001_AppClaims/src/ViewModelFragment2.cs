@@ -125,7 +125,7 @@ namespace App.Claims
 
         /// <summary>
         /// Brings an invalid field into view when asked to; the other version's screens also name
-        /// it SetLabelVisibility, SetValidationVisibility and TryUpdateEditTextErrorState.
+        /// it SetLabelVisibility, SetValidationVisibility, TryUpdateEditTextErrorState and ShowViewWithReason.
         /// </summary>
         protected void UpdateFieldState(bool isValid, bool scrollIfNotValid, Android.Views.View view)
         {
@@ -140,6 +140,8 @@ namespace App.Claims
         protected void SetValidationVisibility(bool isValid, bool scrollIfNotValid, Android.Views.View view) => this.UpdateFieldState(isValid, scrollIfNotValid, view);
 
         protected void TryUpdateEditTextErrorState(bool isValid, bool scrollIfNotValid, Android.Views.View view) => this.UpdateFieldState(isValid, scrollIfNotValid, view);
+
+        protected void ShowViewWithReason(bool isValid, bool scrollIfNotValid, Android.Views.View view) => this.UpdateFieldState(isValid, scrollIfNotValid, view);
 
     }
 
