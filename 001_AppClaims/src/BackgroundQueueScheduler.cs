@@ -10,7 +10,7 @@ namespace App.Claims
     /// <summary>
     /// Represents a job queue processor that runs on Android.
     /// </summary>    
-    public class BackgroundQueueScheduler : BackgroundQueueProcessorBase
+    public class BackgroundQueueScheduler : BackgroundQueueProcessor
     {
         /// <summary>
         /// The minimum time between queue processing.
@@ -26,8 +26,8 @@ namespace App.Claims
         /// <param name="keyStore">The key store service.</param>
         public BackgroundQueueScheduler(
             Lazy<IComponentContext> componentContext,
-            Lazy<IJobQueue> jobQueue,
-            Lazy<ILoggingService> loggingService,
+            Lazy<IPersistentQueue> jobQueue,
+            Lazy<IExceptionLogger> loggingService,
             Lazy<ISecureKeyStore> keyStore)
             : base(SafetyBuffer, componentContext, jobQueue, loggingService)
         {
@@ -54,7 +54,7 @@ namespace App.Claims
             // Unique work under the refresh worker tag with Keep means at most one pending request
             // of this name; if one is already enqueued, this request is discarded.
             WorkManager.GetInstance(Application.Context)
-                .BeginUniqueWork(BackgroundRefreshWorker.BackgroundRefreshWorkerTag, ExistingWorkPolicy.Keep, request)
+                .BeginUniqueWork(BackgroundRefreshWorker.WorkerName, ExistingWorkPolicy.Keep, request)
                 .Enqueue();
         }
 
@@ -69,13 +69,13 @@ namespace App.Claims
         /// </summary>
         private static OneTimeWorkRequest BuildOneTimeWorkRequest(TimeSpan interval)
             => new OneTimeWorkRequest.Builder(typeof(BackgroundRefreshWorker))
-                .AddTag(ForegroundQueueWorker.WorkerTag)
+                .AddTag(ForegroundQueueWorker.WorkerName)
                 .SetConstraints(BuildWorkConstraints())
                 .SetInitialDelay(interval)
                 .Build();
 
         private PeriodicWorkRequest BuildPeriodicWorkRequest(TimeSpan interval) => new PeriodicWorkRequest.Builder(typeof(BackgroundRefreshWorker), interval)
-                .AddTag(BackgroundRefreshWorker.BackgroundRefreshWorkerTag)
+                .AddTag(BackgroundRefreshWorker.WorkerName)
                 .SetConstraints(BuildWorkConstraints())
                 .Build();
 

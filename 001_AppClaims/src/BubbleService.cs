@@ -183,7 +183,7 @@ namespace App.Claims
         private async void OnStatusUpdateCompleted(object sender, EventArgs e)
         {
             await this.HideBubbleInternalAsync();
-            this.OnBubbleClicked();
+            this.LaunchScreen();
         }
     }
 }

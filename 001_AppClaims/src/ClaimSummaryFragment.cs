@@ -159,7 +159,7 @@ public class ClaimSummaryFragment : ViewModelFragment2<UnsubmittedClaimDetailsVi
 
     private Android.Widget.TextView? attachmentsHeaderText;
 
-    private BindingAdapter<TreatmentItem2, ItemViewHolder2>? treatmentsAdapter;
+    private BindingAdapter<ClaimItem4, ItemViewHolder2>? treatmentsAdapter;
 
     private BindingAdapter<MedicalTreatmentItem, ItemViewHolder2>? medicalTreatmentsAdapter;
 
@@ -171,8 +171,8 @@ public class ClaimSummaryFragment : ViewModelFragment2<UnsubmittedClaimDetailsVi
     /// </summary>
     public ClaimSummaryFragment()
     {
-        this.parameterExtractor = new Lazy<IParameterExtractor>((() => Autofac.ResolutionExtensions.Resolve<IParameterExtractor>((Autofac.IComponentContext)ContainerSetup.Container)));
-        this.dateFormatter = new Lazy<IDateFormatter>((() => Autofac.ResolutionExtensions.Resolve<IDateFormatter>((Autofac.IComponentContext)ContainerSetup.Container)));
+        this.parameterExtractor = new Lazy<IParameterExtractor>((() => Autofac.ResolutionExtensions.Resolve<IParameterExtractor>((Autofac.IComponentContext)ContainerBootstrap.Container)));
+        this.dateFormatter = new Lazy<IDateFormatter>((() => Autofac.ResolutionExtensions.Resolve<IDateFormatter>((Autofac.IComponentContext)ContainerBootstrap.Container)));
 
     }
 
@@ -182,8 +182,8 @@ public class ClaimSummaryFragment : ViewModelFragment2<UnsubmittedClaimDetailsVi
     /// </summary>
     public ClaimSummaryFragment(nint javaReference, Android.Runtime.JniHandleOwnership transfer) : base(javaReference, transfer)
     {
-        this.parameterExtractor = new Lazy<IParameterExtractor>((() => Autofac.ResolutionExtensions.Resolve<IParameterExtractor>((Autofac.IComponentContext)ContainerSetup.Container)));
-        this.dateFormatter = new Lazy<IDateFormatter>((() => Autofac.ResolutionExtensions.Resolve<IDateFormatter>((Autofac.IComponentContext)ContainerSetup.Container)));
+        this.parameterExtractor = new Lazy<IParameterExtractor>((() => Autofac.ResolutionExtensions.Resolve<IParameterExtractor>((Autofac.IComponentContext)ContainerBootstrap.Container)));
+        this.dateFormatter = new Lazy<IDateFormatter>((() => Autofac.ResolutionExtensions.Resolve<IDateFormatter>((Autofac.IComponentContext)ContainerBootstrap.Container)));
 
     }
 
@@ -414,11 +414,11 @@ public class ClaimSummaryFragment : ViewModelFragment2<UnsubmittedClaimDetailsVi
         if (claim != null)
         {
             // Screen name and analytics context are set only when a claim was actually loaded.
-            this.ViewModel.LoadClaim(claim);
+            this.ViewModel.Initialize(claim);
 
             this.ScreenName = StringTable.Text040;
 
-            this.ScreenContextData = this.ViewModel.AnalyticsContextData;
+            this.ScreenParameters = this.ViewModel.AnalyticsContextData;
         }
 
         // The retry count check comes first. A claim above the threshold shows the retry button
@@ -448,7 +448,7 @@ public class ClaimSummaryFragment : ViewModelFragment2<UnsubmittedClaimDetailsVi
         {
             // The default flow type falls into the retail group. Any flow type outside both groups
             // leaves the list with no adapter, but the section stays visible.
-            if (this.ViewModel.ClaimData.ClaimFlowType == default(Bravavel.Mobile.GarvaRel.Core.ViewModels.Claims.Flows.ClaimFlowType) || this.ViewModel.ClaimData.ClaimFlowType == Bravavel.Mobile.GarvaRel.Core.ViewModels.Claims.Flows.ClaimFlowType.RetailDental || this.ViewModel.ClaimData.ClaimFlowType == Bravavel.Mobile.GarvaRel.Core.ViewModels.Claims.Flows.ClaimFlowType.RetailOrthodontic || this.ViewModel.ClaimData.ClaimFlowType == Bravavel.Mobile.GarvaRel.Core.ViewModels.Claims.Flows.ClaimFlowType.Pharmacy)
+            if (this.ViewModel.ClaimData.ClaimFlowType == default(Bravavel.Mobile.MyBravavel.Core.ViewModels.Claims.Flows.ClaimFlowType) || this.ViewModel.ClaimData.ClaimFlowType == Bravavel.Mobile.MyBravavel.Core.ViewModels.Claims.Flows.ClaimFlowType.RetailDental || this.ViewModel.ClaimData.ClaimFlowType == Bravavel.Mobile.MyBravavel.Core.ViewModels.Claims.Flows.ClaimFlowType.RetailOrthodontic || this.ViewModel.ClaimData.ClaimFlowType == Bravavel.Mobile.MyBravavel.Core.ViewModels.Claims.Flows.ClaimFlowType.Pharmacy)
             {
                 this.treatmentsList!.SetLayoutManager((AndroidX.RecyclerView.Widget.RecyclerView.LayoutManager)new AndroidX.RecyclerView.Widget.LinearLayoutManager((Android.Content.Context?)this.Activity));
 
@@ -456,11 +456,11 @@ public class ClaimSummaryFragment : ViewModelFragment2<UnsubmittedClaimDetailsVi
 
                 // The adapter gets a copy of the treatments made here, so later changes to the
                 // view model list are not shown by this adapter.
-                this.treatmentsAdapter = this.ViewModel.Treatments != null ? BindingFactory.CreateAdapter<TreatmentItem2, ItemViewHolder2>(System.Linq.Enumerable.ToList<TreatmentItem2>((IEnumerable<TreatmentItem2>)this.ViewModel.Treatments), 2131558841, this.BindTreatmentAt, null) : null;
+                this.treatmentsAdapter = this.ViewModel.Treatments != null ? BindingFactory.CreateAdapter<ClaimItem4, ItemViewHolder2>(System.Linq.Enumerable.ToList<ClaimItem4>((IEnumerable<ClaimItem4>)this.ViewModel.Treatments), 2131558841, this.BindTreatmentAt, null) : null;
 
                 this.treatmentsList.SetAdapter((AndroidX.RecyclerView.Widget.RecyclerView.Adapter?)this.treatmentsAdapter);
             }
-            else if (this.ViewModel.ClaimData.ClaimFlowType == Bravavel.Mobile.GarvaRel.Core.ViewModels.Claims.Flows.ClaimFlowType.OshcMedicalProvider)
+            else if (this.ViewModel.ClaimData.ClaimFlowType == Bravavel.Mobile.MyBravavel.Core.ViewModels.Claims.Flows.ClaimFlowType.OshcMedicalProvider)
             {
                 this.treatmentsList!.SetLayoutManager((AndroidX.RecyclerView.Widget.RecyclerView.LayoutManager)new AndroidX.RecyclerView.Widget.LinearLayoutManager((Android.Content.Context?)this.Activity));
 
@@ -841,24 +841,24 @@ public class ClaimSummaryFragment : ViewModelFragment2<UnsubmittedClaimDetailsVi
                 // description rows are hidden.
                 if (accidentType.HasValue == true)
                 {
-                    this.AddBinding<System.Nullable<Bravavel.Mobile.MyBravavel.Core.ViewModels.Claims.AccidentType>, string>(BindingFactory2.CreateBinding<System.Nullable<Bravavel.Mobile.GarvaRel.Core.ViewModels.Claims.AccidentType>, string>(this, (System.Linq.Expressions.Expression<System.Func<System.Nullable<Bravavel.Mobile.GarvaRel.Core.ViewModels.Claims.AccidentType>>>)(() => this.ViewModel.AccidentType), (System.Linq.Expressions.Expression<System.Func<string>>)(() => this!.thirdPartyText!.Text), BindingMode.OneWay, null, null).WithConverter(this.FormatHasAccident));
+                    this.AddBinding<System.Nullable<Bravavel.Mobile.MyBravavel.Core.ViewModels.Claims.AccidentType>, string>(BindingFactory2.CreateBinding<System.Nullable<Bravavel.Mobile.MyBravavel.Core.ViewModels.Claims.AccidentType>, string>(this, (System.Linq.Expressions.Expression<System.Func<System.Nullable<Bravavel.Mobile.MyBravavel.Core.ViewModels.Claims.AccidentType>>>)(() => this.ViewModel.AccidentType), (System.Linq.Expressions.Expression<System.Func<string>>)(() => this!.thirdPartyText!.Text), BindingMode.OneWay, null, null).WithConverter(this.FormatHasAccident));
 
-                    this.AddBinding<System.Nullable<Bravavel.Mobile.MyBravavel.Core.ViewModels.Claims.AccidentType>, string>(BindingFactory2.CreateBinding<System.Nullable<Bravavel.Mobile.GarvaRel.Core.ViewModels.Claims.AccidentType>, string>(this, (System.Linq.Expressions.Expression<System.Func<System.Nullable<Bravavel.Mobile.GarvaRel.Core.ViewModels.Claims.AccidentType>>>)(() => this.ViewModel.AccidentType), (System.Linq.Expressions.Expression<System.Func<string>>)(() => this!.accidentTypeText!.Text), BindingMode.OneWay, null, null).WithConverter(this.FormatAccidentType));
+                    this.AddBinding<System.Nullable<Bravavel.Mobile.MyBravavel.Core.ViewModels.Claims.AccidentType>, string>(BindingFactory2.CreateBinding<System.Nullable<Bravavel.Mobile.MyBravavel.Core.ViewModels.Claims.AccidentType>, string>(this, (System.Linq.Expressions.Expression<System.Func<System.Nullable<Bravavel.Mobile.MyBravavel.Core.ViewModels.Claims.AccidentType>>>)(() => this.ViewModel.AccidentType), (System.Linq.Expressions.Expression<System.Func<string>>)(() => this!.accidentTypeText!.Text), BindingMode.OneWay, null, null).WithConverter(this.FormatAccidentType));
 
                     // Manager details are trimmed for display. A null value stays null.
                     this.AddBinding<string, string>(BindingFactory2.CreateBinding<string, string>(this, (System.Linq.Expressions.Expression<System.Func<string>>)(() => this.ViewModel.ManagerDetails!), (System.Linq.Expressions.Expression<System.Func<string>>)(() => this!.managerDetailsText!.Text), BindingMode.OneWay, null, null).WithConverter(value => value != null ? value.Trim() : null));
 
-                    this.AddBinding<System.Nullable<Bravavel.Mobile.MyBravavel.Core.ViewModels.Claims.AccidentType>, Android.Views.ViewStates>(BindingFactory2.CreateBinding<System.Nullable<Bravavel.Mobile.GarvaRel.Core.ViewModels.Claims.AccidentType>, Android.Views.ViewStates>(this, (System.Linq.Expressions.Expression<System.Func<System.Nullable<Bravavel.Mobile.GarvaRel.Core.ViewModels.Claims.AccidentType>>>)(() => this.ViewModel.AccidentType), (System.Linq.Expressions.Expression<System.Func<Android.Views.ViewStates>>)(() => this!.accidentTypeLabel!.Visibility), BindingMode.OneWay, null, null).WithConverter(value => value.HasValue == true ? Android.Views.ViewStates.Visible : Android.Views.ViewStates.Gone));
+                    this.AddBinding<System.Nullable<Bravavel.Mobile.MyBravavel.Core.ViewModels.Claims.AccidentType>, Android.Views.ViewStates>(BindingFactory2.CreateBinding<System.Nullable<Bravavel.Mobile.MyBravavel.Core.ViewModels.Claims.AccidentType>, Android.Views.ViewStates>(this, (System.Linq.Expressions.Expression<System.Func<System.Nullable<Bravavel.Mobile.MyBravavel.Core.ViewModels.Claims.AccidentType>>>)(() => this.ViewModel.AccidentType), (System.Linq.Expressions.Expression<System.Func<Android.Views.ViewStates>>)(() => this!.accidentTypeLabel!.Visibility), BindingMode.OneWay, null, null).WithConverter(value => value.HasValue == true ? Android.Views.ViewStates.Visible : Android.Views.ViewStates.Gone));
 
-                    this.AddBinding<System.Nullable<Bravavel.Mobile.MyBravavel.Core.ViewModels.Claims.AccidentType>, Android.Views.ViewStates>(BindingFactory2.CreateBinding<System.Nullable<Bravavel.Mobile.GarvaRel.Core.ViewModels.Claims.AccidentType>, Android.Views.ViewStates>(this, (System.Linq.Expressions.Expression<System.Func<System.Nullable<Bravavel.Mobile.GarvaRel.Core.ViewModels.Claims.AccidentType>>>)(() => this.ViewModel.AccidentType), (System.Linq.Expressions.Expression<System.Func<Android.Views.ViewStates>>)(() => this!.accidentTypeText!.Visibility), BindingMode.OneWay, null, null).WithConverter(value => value.HasValue == true ? Android.Views.ViewStates.Visible : Android.Views.ViewStates.Gone));
+                    this.AddBinding<System.Nullable<Bravavel.Mobile.MyBravavel.Core.ViewModels.Claims.AccidentType>, Android.Views.ViewStates>(BindingFactory2.CreateBinding<System.Nullable<Bravavel.Mobile.MyBravavel.Core.ViewModels.Claims.AccidentType>, Android.Views.ViewStates>(this, (System.Linq.Expressions.Expression<System.Func<System.Nullable<Bravavel.Mobile.MyBravavel.Core.ViewModels.Claims.AccidentType>>>)(() => this.ViewModel.AccidentType), (System.Linq.Expressions.Expression<System.Func<Android.Views.ViewStates>>)(() => this!.accidentTypeText!.Visibility), BindingMode.OneWay, null, null).WithConverter(value => value.HasValue == true ? Android.Views.ViewStates.Visible : Android.Views.ViewStates.Gone));
 
-                    this.AddBinding<System.Nullable<Bravavel.Mobile.MyBravavel.Core.ViewModels.Claims.AccidentType>, Android.Views.ViewStates>(BindingFactory2.CreateBinding<System.Nullable<Bravavel.Mobile.GarvaRel.Core.ViewModels.Claims.AccidentType>, Android.Views.ViewStates>(this, (System.Linq.Expressions.Expression<System.Func<System.Nullable<Bravavel.Mobile.GarvaRel.Core.ViewModels.Claims.AccidentType>>>)(() => this.ViewModel.AccidentType), (System.Linq.Expressions.Expression<System.Func<Android.Views.ViewStates>>)(() => this!.managerDetailsLabel!.Visibility), BindingMode.OneWay, null, null).WithConverter(value => value.HasValue == true ? Android.Views.ViewStates.Visible : Android.Views.ViewStates.Gone));
+                    this.AddBinding<System.Nullable<Bravavel.Mobile.MyBravavel.Core.ViewModels.Claims.AccidentType>, Android.Views.ViewStates>(BindingFactory2.CreateBinding<System.Nullable<Bravavel.Mobile.MyBravavel.Core.ViewModels.Claims.AccidentType>, Android.Views.ViewStates>(this, (System.Linq.Expressions.Expression<System.Func<System.Nullable<Bravavel.Mobile.MyBravavel.Core.ViewModels.Claims.AccidentType>>>)(() => this.ViewModel.AccidentType), (System.Linq.Expressions.Expression<System.Func<Android.Views.ViewStates>>)(() => this!.managerDetailsLabel!.Visibility), BindingMode.OneWay, null, null).WithConverter(value => value.HasValue == true ? Android.Views.ViewStates.Visible : Android.Views.ViewStates.Gone));
 
-                    this.AddBinding<System.Nullable<Bravavel.Mobile.MyBravavel.Core.ViewModels.Claims.AccidentType>, Android.Views.ViewStates>(BindingFactory2.CreateBinding<System.Nullable<Bravavel.Mobile.GarvaRel.Core.ViewModels.Claims.AccidentType>, Android.Views.ViewStates>(this, (System.Linq.Expressions.Expression<System.Func<System.Nullable<Bravavel.Mobile.GarvaRel.Core.ViewModels.Claims.AccidentType>>>)(() => this.ViewModel.AccidentType), (System.Linq.Expressions.Expression<System.Func<Android.Views.ViewStates>>)(() => this!.managerDetailsText!.Visibility), BindingMode.OneWay, null, null).WithConverter(value => value.HasValue == true ? Android.Views.ViewStates.Visible : Android.Views.ViewStates.Gone));
+                    this.AddBinding<System.Nullable<Bravavel.Mobile.MyBravavel.Core.ViewModels.Claims.AccidentType>, Android.Views.ViewStates>(BindingFactory2.CreateBinding<System.Nullable<Bravavel.Mobile.MyBravavel.Core.ViewModels.Claims.AccidentType>, Android.Views.ViewStates>(this, (System.Linq.Expressions.Expression<System.Func<System.Nullable<Bravavel.Mobile.MyBravavel.Core.ViewModels.Claims.AccidentType>>>)(() => this.ViewModel.AccidentType), (System.Linq.Expressions.Expression<System.Func<Android.Views.ViewStates>>)(() => this!.managerDetailsText!.Visibility), BindingMode.OneWay, null, null).WithConverter(value => value.HasValue == true ? Android.Views.ViewStates.Visible : Android.Views.ViewStates.Gone));
 
-                    this.AddBinding<System.Nullable<Bravavel.Mobile.MyBravavel.Core.ViewModels.Claims.AccidentType>, Android.Views.ViewStates>(BindingFactory2.CreateBinding<System.Nullable<Bravavel.Mobile.GarvaRel.Core.ViewModels.Claims.AccidentType>, Android.Views.ViewStates>(this, (System.Linq.Expressions.Expression<System.Func<System.Nullable<Bravavel.Mobile.GarvaRel.Core.ViewModels.Claims.AccidentType>>>)(() => this.ViewModel.AccidentType), (System.Linq.Expressions.Expression<System.Func<Android.Views.ViewStates>>)(() => this!.thirdPartyDivider!.Visibility), BindingMode.OneWay, null, null).WithConverter(value => value.HasValue == true ? Android.Views.ViewStates.Visible : Android.Views.ViewStates.Gone));
+                    this.AddBinding<System.Nullable<Bravavel.Mobile.MyBravavel.Core.ViewModels.Claims.AccidentType>, Android.Views.ViewStates>(BindingFactory2.CreateBinding<System.Nullable<Bravavel.Mobile.MyBravavel.Core.ViewModels.Claims.AccidentType>, Android.Views.ViewStates>(this, (System.Linq.Expressions.Expression<System.Func<System.Nullable<Bravavel.Mobile.MyBravavel.Core.ViewModels.Claims.AccidentType>>>)(() => this.ViewModel.AccidentType), (System.Linq.Expressions.Expression<System.Func<Android.Views.ViewStates>>)(() => this!.thirdPartyDivider!.Visibility), BindingMode.OneWay, null, null).WithConverter(value => value.HasValue == true ? Android.Views.ViewStates.Visible : Android.Views.ViewStates.Gone));
 
-                    this.AddBinding<System.Nullable<Bravavel.Mobile.MyBravavel.Core.ViewModels.Claims.AccidentType>, Android.Views.ViewStates>(BindingFactory2.CreateBinding<System.Nullable<Bravavel.Mobile.GarvaRel.Core.ViewModels.Claims.AccidentType>, Android.Views.ViewStates>(this, (System.Linq.Expressions.Expression<System.Func<System.Nullable<Bravavel.Mobile.GarvaRel.Core.ViewModels.Claims.AccidentType>>>)(() => this.ViewModel.AccidentType), (System.Linq.Expressions.Expression<System.Func<Android.Views.ViewStates>>)(() => this!.accidentTypeDivider!.Visibility), BindingMode.OneWay, null, null).WithConverter(value => value.HasValue == true ? Android.Views.ViewStates.Visible : Android.Views.ViewStates.Gone));
+                    this.AddBinding<System.Nullable<Bravavel.Mobile.MyBravavel.Core.ViewModels.Claims.AccidentType>, Android.Views.ViewStates>(BindingFactory2.CreateBinding<System.Nullable<Bravavel.Mobile.MyBravavel.Core.ViewModels.Claims.AccidentType>, Android.Views.ViewStates>(this, (System.Linq.Expressions.Expression<System.Func<System.Nullable<Bravavel.Mobile.MyBravavel.Core.ViewModels.Claims.AccidentType>>>)(() => this.ViewModel.AccidentType), (System.Linq.Expressions.Expression<System.Func<Android.Views.ViewStates>>)(() => this!.accidentTypeDivider!.Visibility), BindingMode.OneWay, null, null).WithConverter(value => value.HasValue == true ? Android.Views.ViewStates.Visible : Android.Views.ViewStates.Gone));
 
                     this.accidentDescriptionContainer!.Visibility = Android.Views.ViewStates.Gone;
 
@@ -868,7 +868,7 @@ public class ClaimSummaryFragment : ViewModelFragment2<UnsubmittedClaimDetailsVi
                 {
                     // Without an accident type, the free-text type and description are shown only
                     // when they are non-empty.
-                    this.AddBinding<System.Nullable<Bravavel.Mobile.MyBravavel.Core.ViewModels.Claims.AccidentType>, string>(BindingFactory2.CreateBinding<System.Nullable<Bravavel.Mobile.GarvaRel.Core.ViewModels.Claims.AccidentType>, string>(this, (System.Linq.Expressions.Expression<System.Func<System.Nullable<Bravavel.Mobile.GarvaRel.Core.ViewModels.Claims.AccidentType>>>)(() => this.ViewModel.AccidentType), (System.Linq.Expressions.Expression<System.Func<string>>)(() => this!.thirdPartyText!.Text), BindingMode.OneWay, null, null).WithConverter(this.FormatNoAccident));
+                    this.AddBinding<System.Nullable<Bravavel.Mobile.MyBravavel.Core.ViewModels.Claims.AccidentType>, string>(BindingFactory2.CreateBinding<System.Nullable<Bravavel.Mobile.MyBravavel.Core.ViewModels.Claims.AccidentType>, string>(this, (System.Linq.Expressions.Expression<System.Func<System.Nullable<Bravavel.Mobile.MyBravavel.Core.ViewModels.Claims.AccidentType>>>)(() => this.ViewModel.AccidentType), (System.Linq.Expressions.Expression<System.Func<string>>)(() => this!.thirdPartyText!.Text), BindingMode.OneWay, null, null).WithConverter(this.FormatNoAccident));
 
                     // This repeats the outer test and is always true inside this branch.
                     if (this.ViewModel.AccidentType.HasValue == false)
@@ -892,17 +892,17 @@ public class ClaimSummaryFragment : ViewModelFragment2<UnsubmittedClaimDetailsVi
                         }
                     }
 
-                    this.AddBinding<System.Nullable<Bravavel.Mobile.MyBravavel.Core.ViewModels.Claims.AccidentType>, Android.Views.ViewStates>(BindingFactory2.CreateBinding<System.Nullable<Bravavel.Mobile.GarvaRel.Core.ViewModels.Claims.AccidentType>, Android.Views.ViewStates>(this, (System.Linq.Expressions.Expression<System.Func<System.Nullable<Bravavel.Mobile.GarvaRel.Core.ViewModels.Claims.AccidentType>>>)(() => this.ViewModel.AccidentType), (System.Linq.Expressions.Expression<System.Func<Android.Views.ViewStates>>)(() => this!.accidentTypeLabel!.Visibility), BindingMode.OneWay, null, null).WithConverter(value => value.HasValue == true ? Android.Views.ViewStates.Visible : Android.Views.ViewStates.Gone));
+                    this.AddBinding<System.Nullable<Bravavel.Mobile.MyBravavel.Core.ViewModels.Claims.AccidentType>, Android.Views.ViewStates>(BindingFactory2.CreateBinding<System.Nullable<Bravavel.Mobile.MyBravavel.Core.ViewModels.Claims.AccidentType>, Android.Views.ViewStates>(this, (System.Linq.Expressions.Expression<System.Func<System.Nullable<Bravavel.Mobile.MyBravavel.Core.ViewModels.Claims.AccidentType>>>)(() => this.ViewModel.AccidentType), (System.Linq.Expressions.Expression<System.Func<Android.Views.ViewStates>>)(() => this!.accidentTypeLabel!.Visibility), BindingMode.OneWay, null, null).WithConverter(value => value.HasValue == true ? Android.Views.ViewStates.Visible : Android.Views.ViewStates.Gone));
 
-                    this.AddBinding<System.Nullable<Bravavel.Mobile.MyBravavel.Core.ViewModels.Claims.AccidentType>, Android.Views.ViewStates>(BindingFactory2.CreateBinding<System.Nullable<Bravavel.Mobile.GarvaRel.Core.ViewModels.Claims.AccidentType>, Android.Views.ViewStates>(this, (System.Linq.Expressions.Expression<System.Func<System.Nullable<Bravavel.Mobile.GarvaRel.Core.ViewModels.Claims.AccidentType>>>)(() => this.ViewModel.AccidentType), (System.Linq.Expressions.Expression<System.Func<Android.Views.ViewStates>>)(() => this!.accidentTypeText!.Visibility), BindingMode.OneWay, null, null).WithConverter(value => value.HasValue == true ? Android.Views.ViewStates.Visible : Android.Views.ViewStates.Gone));
+                    this.AddBinding<System.Nullable<Bravavel.Mobile.MyBravavel.Core.ViewModels.Claims.AccidentType>, Android.Views.ViewStates>(BindingFactory2.CreateBinding<System.Nullable<Bravavel.Mobile.MyBravavel.Core.ViewModels.Claims.AccidentType>, Android.Views.ViewStates>(this, (System.Linq.Expressions.Expression<System.Func<System.Nullable<Bravavel.Mobile.MyBravavel.Core.ViewModels.Claims.AccidentType>>>)(() => this.ViewModel.AccidentType), (System.Linq.Expressions.Expression<System.Func<Android.Views.ViewStates>>)(() => this!.accidentTypeText!.Visibility), BindingMode.OneWay, null, null).WithConverter(value => value.HasValue == true ? Android.Views.ViewStates.Visible : Android.Views.ViewStates.Gone));
 
-                    this.AddBinding<System.Nullable<Bravavel.Mobile.MyBravavel.Core.ViewModels.Claims.AccidentType>, Android.Views.ViewStates>(BindingFactory2.CreateBinding<System.Nullable<Bravavel.Mobile.GarvaRel.Core.ViewModels.Claims.AccidentType>, Android.Views.ViewStates>(this, (System.Linq.Expressions.Expression<System.Func<System.Nullable<Bravavel.Mobile.GarvaRel.Core.ViewModels.Claims.AccidentType>>>)(() => this.ViewModel.AccidentType), (System.Linq.Expressions.Expression<System.Func<Android.Views.ViewStates>>)(() => this!.managerDetailsLabel!.Visibility), BindingMode.OneWay, null, null).WithConverter(value => value.HasValue == true ? Android.Views.ViewStates.Visible : Android.Views.ViewStates.Gone));
+                    this.AddBinding<System.Nullable<Bravavel.Mobile.MyBravavel.Core.ViewModels.Claims.AccidentType>, Android.Views.ViewStates>(BindingFactory2.CreateBinding<System.Nullable<Bravavel.Mobile.MyBravavel.Core.ViewModels.Claims.AccidentType>, Android.Views.ViewStates>(this, (System.Linq.Expressions.Expression<System.Func<System.Nullable<Bravavel.Mobile.MyBravavel.Core.ViewModels.Claims.AccidentType>>>)(() => this.ViewModel.AccidentType), (System.Linq.Expressions.Expression<System.Func<Android.Views.ViewStates>>)(() => this!.managerDetailsLabel!.Visibility), BindingMode.OneWay, null, null).WithConverter(value => value.HasValue == true ? Android.Views.ViewStates.Visible : Android.Views.ViewStates.Gone));
 
-                    this.AddBinding<System.Nullable<Bravavel.Mobile.MyBravavel.Core.ViewModels.Claims.AccidentType>, Android.Views.ViewStates>(BindingFactory2.CreateBinding<System.Nullable<Bravavel.Mobile.GarvaRel.Core.ViewModels.Claims.AccidentType>, Android.Views.ViewStates>(this, (System.Linq.Expressions.Expression<System.Func<System.Nullable<Bravavel.Mobile.GarvaRel.Core.ViewModels.Claims.AccidentType>>>)(() => this.ViewModel.AccidentType), (System.Linq.Expressions.Expression<System.Func<Android.Views.ViewStates>>)(() => this!.managerDetailsText!.Visibility), BindingMode.OneWay, null, null).WithConverter(value => value.HasValue == true ? Android.Views.ViewStates.Visible : Android.Views.ViewStates.Gone));
+                    this.AddBinding<System.Nullable<Bravavel.Mobile.MyBravavel.Core.ViewModels.Claims.AccidentType>, Android.Views.ViewStates>(BindingFactory2.CreateBinding<System.Nullable<Bravavel.Mobile.MyBravavel.Core.ViewModels.Claims.AccidentType>, Android.Views.ViewStates>(this, (System.Linq.Expressions.Expression<System.Func<System.Nullable<Bravavel.Mobile.MyBravavel.Core.ViewModels.Claims.AccidentType>>>)(() => this.ViewModel.AccidentType), (System.Linq.Expressions.Expression<System.Func<Android.Views.ViewStates>>)(() => this!.managerDetailsText!.Visibility), BindingMode.OneWay, null, null).WithConverter(value => value.HasValue == true ? Android.Views.ViewStates.Visible : Android.Views.ViewStates.Gone));
 
-                    this.AddBinding<System.Nullable<Bravavel.Mobile.MyBravavel.Core.ViewModels.Claims.AccidentType>, Android.Views.ViewStates>(BindingFactory2.CreateBinding<System.Nullable<Bravavel.Mobile.GarvaRel.Core.ViewModels.Claims.AccidentType>, Android.Views.ViewStates>(this, (System.Linq.Expressions.Expression<System.Func<System.Nullable<Bravavel.Mobile.GarvaRel.Core.ViewModels.Claims.AccidentType>>>)(() => this.ViewModel.AccidentType), (System.Linq.Expressions.Expression<System.Func<Android.Views.ViewStates>>)(() => this!.thirdPartyDivider!.Visibility), BindingMode.OneWay, null, null).WithConverter(value => value.HasValue == true ? Android.Views.ViewStates.Visible : Android.Views.ViewStates.Gone));
+                    this.AddBinding<System.Nullable<Bravavel.Mobile.MyBravavel.Core.ViewModels.Claims.AccidentType>, Android.Views.ViewStates>(BindingFactory2.CreateBinding<System.Nullable<Bravavel.Mobile.MyBravavel.Core.ViewModels.Claims.AccidentType>, Android.Views.ViewStates>(this, (System.Linq.Expressions.Expression<System.Func<System.Nullable<Bravavel.Mobile.MyBravavel.Core.ViewModels.Claims.AccidentType>>>)(() => this.ViewModel.AccidentType), (System.Linq.Expressions.Expression<System.Func<Android.Views.ViewStates>>)(() => this!.thirdPartyDivider!.Visibility), BindingMode.OneWay, null, null).WithConverter(value => value.HasValue == true ? Android.Views.ViewStates.Visible : Android.Views.ViewStates.Gone));
 
-                    this.AddBinding<System.Nullable<Bravavel.Mobile.MyBravavel.Core.ViewModels.Claims.AccidentType>, Android.Views.ViewStates>(BindingFactory2.CreateBinding<System.Nullable<Bravavel.Mobile.GarvaRel.Core.ViewModels.Claims.AccidentType>, Android.Views.ViewStates>(this, (System.Linq.Expressions.Expression<System.Func<System.Nullable<Bravavel.Mobile.GarvaRel.Core.ViewModels.Claims.AccidentType>>>)(() => this.ViewModel.AccidentType), (System.Linq.Expressions.Expression<System.Func<Android.Views.ViewStates>>)(() => this!.accidentTypeDivider!.Visibility), BindingMode.OneWay, null, null).WithConverter(value => value.HasValue == true ? Android.Views.ViewStates.Visible : Android.Views.ViewStates.Gone));
+                    this.AddBinding<System.Nullable<Bravavel.Mobile.MyBravavel.Core.ViewModels.Claims.AccidentType>, Android.Views.ViewStates>(BindingFactory2.CreateBinding<System.Nullable<Bravavel.Mobile.MyBravavel.Core.ViewModels.Claims.AccidentType>, Android.Views.ViewStates>(this, (System.Linq.Expressions.Expression<System.Func<System.Nullable<Bravavel.Mobile.MyBravavel.Core.ViewModels.Claims.AccidentType>>>)(() => this.ViewModel.AccidentType), (System.Linq.Expressions.Expression<System.Func<Android.Views.ViewStates>>)(() => this!.accidentTypeDivider!.Visibility), BindingMode.OneWay, null, null).WithConverter(value => value.HasValue == true ? Android.Views.ViewStates.Visible : Android.Views.ViewStates.Gone));
                 }
             }
         }
@@ -1025,9 +1025,9 @@ public class ClaimSummaryFragment : ViewModelFragment2<UnsubmittedClaimDetailsVi
     /// Reads the treatment by position from the view model rather than using the item passed in.
     /// The two match only while the view model list has the same order as the adapter's copy.
     /// </summary>
-    private void BindTreatmentAt(ItemViewHolder2 holder, TreatmentItem2 item, int position)
+    private void BindTreatmentAt(ItemViewHolder2 holder, ClaimItem4 item, int position)
     {
-        TreatmentItem2? treatment = System.Linq.Enumerable.ElementAtOrDefault<TreatmentItem2>((IEnumerable<TreatmentItem2>)this.ViewModel.Treatments!, position);
+        ClaimItem4? treatment = System.Linq.Enumerable.ElementAtOrDefault<ClaimItem4>((IEnumerable<ClaimItem4>)this.ViewModel.Treatments!, position);
 
         this.BindTreatment(holder, treatment);
     }
@@ -1045,7 +1045,7 @@ public class ClaimSummaryFragment : ViewModelFragment2<UnsubmittedClaimDetailsVi
     /// Fills one retail treatment row: code and description, with the body part appended when
     /// present, then the member with the treatment date, then the cost.
     /// </summary>
-    private void BindTreatment(ItemViewHolder2 holder, TreatmentItem2 treatment)
+    private void BindTreatment(ItemViewHolder2 holder, ClaimItem4 treatment)
     {
         Android.Widget.TextView descriptionView = holder.FindView<Android.Widget.TextView>(2131362293);
 
@@ -1110,7 +1110,7 @@ public class ClaimSummaryFragment : ViewModelFragment2<UnsubmittedClaimDetailsVi
         costView!.Text = treatment.BilledAmount.ToString(ResourceStrings.GetString(25645), (IFormatProvider?)DisplayCulture);
 
         // The benefit line is empty when there is no benefit amount.
-        benefitView!.Text = treatment.MedicareBenefit != null ? string.Format(this.GetString(2131952003), (object)CurrencyExtensions.ToCurrencyForUnit(treatment.MedicareBenefit.Value, Bravavel.Mobile.GarvaRel.Core.Networking.Models.Claim.UnitType.Dollar)) : string.Empty;
+        benefitView!.Text = treatment.MedicareBenefit != null ? string.Format(this.GetString(2131952003), (object)CurrencyExtensions.ToCurrencyForUnit(treatment.MedicareBenefit.Value, Bravavel.Mobile.MyBravavel.Core.Networking.Models.Claim.UnitType.Dollar)) : string.Empty;
     }
 
     /// <inheritdoc />

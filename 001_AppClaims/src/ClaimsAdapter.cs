@@ -33,7 +33,7 @@ namespace App.Claims
             claimsService = iClaimsService;
             DataSource = dataSource;
             ShowFooter = false;
-            CreateViewHolderCallback = OnCreateViewHolder;
+            ViewHolderFactory = OnCreateViewHolder;
         }
 
         /// <summary>
@@ -49,7 +49,7 @@ namespace App.Claims
         {
             // Resolved lazily on first use, so the container is only consulted when the footer
             // link is actually tapped.
-            get => navigationService ?? (navigationService = ContainerSetup.Container.Resolve<NavigationService>());
+            get => navigationService ?? (navigationService = ContainerBootstrap.Container.Resolve<NavigationService>());
         }
 
         /// <summary>
@@ -124,9 +124,9 @@ namespace App.Claims
             tvDateSubmitted.Visibility = dataSource.Status == Status.Submitted || dataSource.Status == Status.Paid || dataSource.Status == Status.Processed || dataSource.Status == Status.Rejected
                 ? ViewStates.Visible
                 : ViewStates.Gone;
-            tvAdditionalDocument.Visibility = dataSource.UnSubmittedStatus == ReminderInterval.Weekly ? ViewStates.Visible : ViewStates.Gone;
-            tvUpload.Visibility = dataSource.UnSubmittedStatus == ReminderInterval.Yearly ? ViewStates.Visible : ViewStates.Gone;
-            tvMore.Visibility = dataSource.UnSubmittedStatus == ReminderInterval.Monthly ? ViewStates.Visible : ViewStates.Gone;
+            tvAdditionalDocument.Visibility = dataSource.UnSubmittedStatus == (ClaimStage)ReminderInterval.Weekly ? ViewStates.Visible : ViewStates.Gone;
+            tvUpload.Visibility = dataSource.UnSubmittedStatus == (ClaimStage)ReminderInterval.Yearly ? ViewStates.Visible : ViewStates.Gone;
+            tvMore.Visibility = dataSource.UnSubmittedStatus == (ClaimStage)ReminderInterval.Monthly ? ViewStates.Visible : ViewStates.Gone;
             // Unsubmitted claims hide the claim reference text.
             tvAmountClaimed.Visibility = dataSource.IsUnSubmitted ? ViewStates.Gone : ViewStates.Visible;
             tvTotalApprovedBenefit.Visibility = dataSource.Status == Status.ReceiptsRequested
@@ -205,7 +205,7 @@ namespace App.Claims
 
             var viewHolder = new ItemViewHolder2(inflater?.Inflate(Resource.Layout.list_item_claims, parent, false));
             // Only claim rows get the click handler; the footer reacts through its span instead.
-            viewHolder.ViewHolderClickedHandler = OnViewHolderClicked;
+            viewHolder.ViewHolderClickedHandler = OnItemClicked;
             return viewHolder;
         }
 

@@ -34,11 +34,11 @@ namespace App.Claims
         /// </summary>
         private static readonly List<ClaimStatusFlags> StatusFilters = new List<ClaimStatusFlags>
         {
-            ClaimStatusFlags.Invalid,
             ClaimStatusFlags.All,
+            ClaimStatusFlags.Combined,
             ClaimStatusFlags.Submitted,
-            ClaimStatusFlags.Closed,
-            ClaimStatusFlags.Declined,
+            ClaimStatusFlags.Paid,
+            ClaimStatusFlags.Rejected,
             ClaimStatusFlags.Approved,
             ClaimStatusFlags.Pending
         };
@@ -209,7 +209,7 @@ namespace App.Claims
             base.AttachBindings();
 
             this.RegisterBinding(
-                BindingFactory2.CreateSourceBinding(this, () => ViewModel.Order, BindingMode.Default, SortOrder.Descending, SortOrder.Descending)
+                BindingFactory2.CreateSourceBinding(this, () => ViewModel.Order, BindingMode.Default, PaymentChoice.First, PaymentChoice.First)
                     .WhenSourceChanged(UpdateSortOrderIcon));
 
             this.RegisterBinding(
@@ -416,7 +416,7 @@ namespace App.Claims
 
             claimsAdapter = new ClaimsAdapter(ViewModel.Claims, ViewModel.DateFormatter)
             {
-                ItemClicked = this.ClaimClicked,
+                ItemSelectedAction = this.ClaimClicked,
             };
 
             layoutManager = new LinearLayoutManager(this.Activity);
@@ -512,7 +512,7 @@ namespace App.Claims
             var order = savedState.GetInt(SortOrderKey, -1);
             if (order >= 0)
             {
-                ViewModel.Order = (SortOrder)order;
+                ViewModel.Order = (PaymentChoice)order;
             }
 
             // The scroll state is restored last. It is ignored if the layout manager has not been
@@ -674,10 +674,10 @@ namespace App.Claims
         {
             switch (ViewModel.Order)
             {
-                case SortOrder.Descending:
+                case PaymentChoice.First:
                     this.sortOrderButton.SetImageResource(2131231193);
                     break;
-                case SortOrder.None:
+                case PaymentChoice.Third:
                     this.sortOrderButton.SetImageResource(2131231117);
                     break;
                 default:

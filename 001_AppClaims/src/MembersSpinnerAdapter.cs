@@ -13,7 +13,7 @@ namespace App.Claims
     /// Adapter that works with lists that implement <see cref="System.Collections.IEnumerable"/>.
     /// </summary>
     /// <typeparam name="T">The data list element type.</typeparam>
-    public class MembersSpinnerAdapter<T> : ArrayAdapterBase<T>
+    public partial class MembersSpinnerAdapter<T> : ArrayAdapterBase<T>
     {
         /// <summary>
         /// Gets or sets a function to be called when the user is shown list of items to select from.

@@ -106,7 +106,7 @@ namespace App.Claims
             // The view is inflated without attaching to the container; the fragment host attaches
             // it.
             View view = inflater.Inflate(2131558774, container, false);
-            qggxyukbthnv = StringTable.Text073;
+            ScreenName = StringTable.Text073;
             // Views must be found before the toolbar is set up, because SetUpToolbar uses the
             // toolbar field.
             this.FindViews(view);
