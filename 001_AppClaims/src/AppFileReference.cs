@@ -17,7 +17,7 @@ namespace App.Claims
         /// <summary>
         /// The provider is resolved from the container on first use, not when the type loads.
         /// </summary>
-        private readonly static Lazy<AppPathProvider> pathProvider = new (() => ServicesModule2.Container.Resolve<AppPathProvider>());
+        private readonly static Lazy<AppPathProvider> pathProvider = new (() => ContainerBootstrap.Container.Resolve<AppPathProvider>());
 
         public static AppFileReference CreateRelative(string fileName, string path)
         {

@@ -39,7 +39,7 @@ namespace App.Claims
             // Boot delivers the broadcast in a fresh process, so the application state must be set
             // up before any job is queued; otherwise the job would run against uninitialised
             // state.
-            MainApplication.EnsureInitialized();
+            ProviderFinderApplication.EnsureInitialised();
             ExecuteBootCompleteAlarm(context);
         }
 

@@ -21,7 +21,7 @@ namespace App.Claims
             ResourceStrings.GetString(187485), ResourceStrings.GetString(187508)
         };
 
-        private readonly IContainer container = ServicesModule2.Container;
+        private readonly IContainer container = ContainerBootstrap.Container;
         private readonly Lazy<MembershipService> membershipService;
         private readonly Lazy<ISecureKeyStore> secureKeyStore;
         private readonly Lazy<INavigationService> navigationService;
@@ -234,7 +234,7 @@ namespace App.Claims
 
                 // Order matters if a service implements more than one interface: account handlers
                 // take priority, then claim selection views, then plain navigation.
-                if (service is IAccountManagementService accountManagementService)
+                if (service is IAccountManagementFlow accountManagementService)
                 {
                     return await this.ProcessHandlerAsync(accountManagementService, link, silent)
                                      .ConfigureAwait(continueOnCapturedContext: true);
@@ -271,7 +271,7 @@ namespace App.Claims
             }
         }
 
-        private async Task<bool> ProcessHandlerAsync(IAccountManagementService service, LinkInfo link, bool silent)
+        private async Task<bool> ProcessHandlerAsync(IAccountManagementFlow service, LinkInfo link, bool silent)
         {
             Dictionary<string, string> context = new();
 
