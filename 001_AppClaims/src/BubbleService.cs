@@ -143,7 +143,7 @@ namespace App.Claims
 
         private bool HideBubbleIfShown()
         {
-            if (Microsoft.Maui.ApplicationModel.Platform.CurrentActivity is HostActivity hostActivity &&
+            if (Microsoft.Maui.ApplicationModel.Platform.CurrentActivity is MainActivity hostActivity &&
                      hostActivity.SupportFragmentManager.FindFragmentByTag("overlaySheet") is ChatFragment)
             {
                 return true;

@@ -138,7 +138,7 @@ namespace App.Claims
         public override void OnActivityCreated(Bundle savedInstanceState)
         {
             base.OnActivityCreated(savedInstanceState);
-            HostActivity activity = base.Activity as HostActivity;
+            MainActivity activity = base.Activity as MainActivity;
 
             // Without the expected host activity the toolbar is not made the action bar and saved
             // state is not restored.
