@@ -71,7 +71,7 @@ namespace App.Claims
         /// The resolved formatter is passed in as a ready value, so the container is queried when
         /// the fragment is constructed, not on first use of Value.
         /// </summary>
-        private readonly Lazy<IDateFormatter> dateTimeService = new Lazy<IDateFormatter>(ContainerSetup.Container.Resolve<IDateFormatter>());
+        private readonly Lazy<IDateFormatter> dateTimeService = new Lazy<IDateFormatter>(ContainerBootstrap.Container.Resolve<IDateFormatter>());
         /// <summary>
         /// Read once from the application context when the fragment is constructed, so a locale
         /// change after that is not picked up by this instance.
@@ -234,14 +234,14 @@ namespace App.Claims
 
         /// <summary>
         /// Toolbar, bar counts, tip controller and popup are set up only when hosted by
-        /// HostActivity. Under any other activity tipController and cardInfoPopup stay null, and
+        /// MainActivity. Under any other activity tipController and cardInfoPopup stay null, and
         /// ShowCardInfo would then fail.
         /// </summary>
         public override void OnActivityCreated(Bundle savedInstanceState)
         {
             base.OnActivityCreated(savedInstanceState);
 
-            if (!(this.Activity is HostActivity activity))
+            if (!(this.Activity is MainActivity activity))
             {
                 return;
             }
