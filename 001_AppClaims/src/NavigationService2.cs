@@ -259,7 +259,7 @@ public class NavigationService2 : IParameterExtractor, INavigationService, Navig
         }
 
         // With this extra present, the parameter is handed out only while the named fragment
-        // exists on the current HostActivity. Otherwise null is returned and the key stays in the
+        // exists on the current MainActivity. Otherwise null is returned and the key stays in the
         // intent for a later call.
         if (intent.Extras is not null &&
             intent.Extras.ContainsKey(ResourceStrings.GetString(32432)))
@@ -267,7 +267,7 @@ public class NavigationService2 : IParameterExtractor, INavigationService, Navig
             string fragmentTag = intent.GetStringExtra(ResourceStrings.GetString(32459));
 
             AndroidX.Fragment.App.Fragment fragment =
-                (Microsoft.Maui.ApplicationModel.Platform.CurrentActivity as HostActivity)?.SupportFragmentManager.FindFragmentByTag(
+                (Microsoft.Maui.ApplicationModel.Platform.CurrentActivity as MainActivity)?.SupportFragmentManager.FindFragmentByTag(
                     fragmentTag);
 
             if (fragment is null)

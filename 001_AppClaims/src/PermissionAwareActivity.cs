@@ -10,7 +10,7 @@ using WeakEvent;
 
 namespace App.Claims
 {
-    public abstract class PermissionAwareActivity : LifecycleActivity, IPermissionRequester
+    public abstract partial class PermissionAwareActivity : LifecycleActivity, IPermissionRequester
     {
         /// <summary>
         /// Static and lazy so the container is only touched on the first pause or resume, after the
