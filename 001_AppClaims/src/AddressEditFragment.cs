@@ -375,7 +375,7 @@ namespace App.Claims
         /// </summary>
         protected void ApplyContactPositionState()
         {
-            if (ViewModel.ContactPosition != PaymentMode.Option2)
+            if (ViewModel.ContactPosition != (Availability2)PaymentMode.Option2)
             {
                 alertDetails.Visibility = ViewStates.Gone;
             }
@@ -387,7 +387,7 @@ namespace App.Claims
             textInputContainerState.SetBackgroundColor(new Android.Graphics.Color(ContextCompat.GetColor(Context, Resource.Color.delete_button_border_grey_disabled)));
             stateTextInput.Focusable = stateTextInput.Clickable = false;
             stateTextInput.ShowArrow = false;
-            if (ViewModel.ContactPosition == PaymentMode.Option3)
+            if (ViewModel.ContactPosition == (Availability2)PaymentMode.Option3)
             {
                 contactInfoDetails.Visibility = ViewStates.Visible;
                 // These bindings are added on every call, so calling this more than once registers

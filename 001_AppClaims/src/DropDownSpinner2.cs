@@ -17,7 +17,7 @@ namespace App.Claims
     /// clicks set SelectedPosition.
     /// </summary>
     [global::Android.Runtime.Register("bravavel/mobile/mybupa/droid/controls/dropdownspinner/DropDownSpinner")]
-    public class DropDownSpinner2 : AppCompatAutoCompleteTextView, ViewTreeObserver.IOnGlobalLayoutListener
+    public partial class DropDownSpinner2 : AppCompatAutoCompleteTextView, ViewTreeObserver.IOnGlobalLayoutListener
     {
         private Drawable iconDrawable;
         private bool isDropDownShown;

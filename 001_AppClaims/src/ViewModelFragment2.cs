@@ -77,6 +77,11 @@ namespace App.Claims
                 view?.RequestFocus();
             }
         }
+
+        /// <summary>
+        /// The other version's name of the same call (its address screens).
+        /// </summary>
+        protected void UpdatePasteEventArgFor(bool isValid, bool scrollIfNotValid, Android.Views.View view) => this.SetFieldValidationState(isValid, scrollIfNotValid, view);
     }
 
     /// <summary>
