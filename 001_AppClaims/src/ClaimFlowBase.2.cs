@@ -228,7 +228,7 @@ namespace App.Claims
         protected async Task HandleSlowSubmissionAsync()
         {
             await DiscardSavedClaimAsync();
-            await ((IDialogService)dialogService.Value).ShowMessage(text: Bravavel.Mobile.GarvaRel.Core.Resources.AppResources.ClaimSubmissionMessage, message: Bravavel.Mobile.GarvaRel.Core.Resources.AppResources.ClaimSubmissionTakeLongerMessage, closeButtonTitle: Bravavel.Mobile.GarvaRel.Core.Resources.AppResources.ContinueButton, requestCloseAction: CloseClaim);
+            await ((IDialogService)dialogService.Value).ShowMessage(Bravavel.Mobile.MyBravavel.Core.Resources.AppResources.ClaimSubmissionMessage, Bravavel.Mobile.MyBravavel.Core.Resources.AppResources.ClaimSubmissionTakeLongerMessage, Bravavel.Mobile.MyBravavel.Core.Resources.AppResources.ContinueButton, CloseClaim);
             analyticsTracker.Value.LogEvent(AnalyticsEvents.ClaimSubmissionTakingLonger);
         }
 
