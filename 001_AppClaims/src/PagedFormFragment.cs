@@ -19,7 +19,7 @@ namespace App.Claims
     /// A fragment hosting a paged form.
     /// </summary>
     /// <typeparam name="TViewModel">The type of the t view model.</typeparam>
-    public abstract class PagedFormFragment<TViewModel> : ViewModelFragment2<TViewModel>, IFragmentPager, View.IOnClickListener
+    public abstract class PagedFormFragment<TViewModel> : ViewModelFragment2<TViewModel>, IFragmentPager, IFragmentFactory, View.IOnClickListener
         where TViewModel : ViewModelBase<TViewModel>
     {
         /// <summary>
