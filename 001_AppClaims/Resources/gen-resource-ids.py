@@ -405,11 +405,13 @@ def gen_ids():
 def gen_resx():
     """AppResources.resx of the .resx accessor AppResources (its pieces are under MyBravavel/ and GarvaRel/): the
     values its Designer's doc comments show ("Looks up a localized string similar to X."); a key hidden behind
-    StringTable3 keeps its placeholder as its value."""
+    StringTable3 keeps its placeholder as its value, and a key no doc comment shows has its own name as its value."""
     import html
     entries = {}
     for p in sorted(glob.glob(os.path.join(SRC, 'Bravavel/Mobile/*/Core/Resources/*.cs'))):
         text = open(p, encoding='utf-8-sig').read()
+        for m in re.finditer(r'internal static string \w+\s*\{\s*get\s*\{\s*return \w+\.GetString\("(\w+)"', text):
+            entries.setdefault(m.group(1), m.group(1))
         for m in re.finditer(r'similar to (.*)\.\n\s*/// </summary>\s*internal static string \w+\s*\{\s*get\s*\{\s*'
                              r'return \w+\.GetString\("(\w+)"', text):
             entries[m.group(2)] = html.unescape(m.group(1))

@@ -113,6 +113,12 @@ namespace App.Claims
             }
 
             var value = this.Value;
+            if (this.sourceToTarget == null && value is not null && value is not TTarget)
+            {
+                // A value the target can't take waits for the converter (WithConverter after construction).
+                return;
+            }
+
             object converted = this.sourceToTarget != null ? this.sourceToTarget(value) : value;
             SetMember(member, converted);
         }

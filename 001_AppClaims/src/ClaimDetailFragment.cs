@@ -25,7 +25,6 @@ namespace App.Claims
     public class ClaimDetailFragment : BaseFragment<UnsubmittedClaimDetailsViewModel>, View.IOnClickListener
     {
         private const string ClaimsQueueDataParameter = "claim.unsubmitted.data";
-        private const string CommandEventName = "EVENT_NAME";
         private const string CurrencyCultureName = "CULTURE_NAME";
         private const int MaxRetryIntervalCount = 168;
 
@@ -213,8 +212,8 @@ namespace App.Claims
 
             // Retry and cancel are wired to the view model commands. Their visibility is decided
             // later in OnActivityCreated.
-            BindingFactory.SetCommand(btnRetry!, CommandEventName, ViewModel.RetryCommand);
-            BindingFactory.SetCommand(btnCancel!, CommandEventName, ViewModel.CancelCommand);
+            BindingFactory.SetCommand(btnRetry!, ViewModel.RetryCommand);
+            BindingFactory.SetCommand(btnCancel!, ViewModel.CancelCommand);
 
             return view;
         }

@@ -472,8 +472,8 @@ public class HistoryFragment : BaseFragment<ClaimsHistoryViewModel>, IOnClickLis
         periodsSpinner!.Adapter = periodsSpinnerAdapter;
 
         preStartLayout!.ContentDescription = $"{GetString(Resource.String.home_view_pre_start_message)}. {GetString(Resource.String.home_view_start_my_enrolment)}";
-        BindingFactory.BindCommand(preStartLayout, StringTable3.Get(4388), ViewModel.NewClaimCommand);
-        BindingFactory.BindCommand(sortButton!, StringTable3.Get(4388), ViewModel.ToggleOrderCommand);
+        BindingFactory.BindCommand(preStartLayout, ViewModel.NewClaimCommand);
+        BindingFactory.BindCommand(sortButton!, ViewModel.ToggleOrderCommand);
 
         RestoreInstanceState(savedInstanceState);
     }

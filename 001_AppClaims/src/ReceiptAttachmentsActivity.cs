@@ -128,8 +128,8 @@ namespace App.Claims
             // Consulted per index; reports true only for items whose upload is still in progress.
             this.adapter.SelectionFilter = this.IsItemUploading;
 
-            BindingFactory.BindCommand(this.AttachFabView, StringTable3.Get(15872), this.ViewModel.AttachCommand);
-            BindingFactory.BindCommand(this.DontHaveReceiptButton, StringTable3.Get(15872), this.ViewModel.DontHaveReceiptCommand);
+            BindingFactory.BindCommand(this.AttachFabView, this.ViewModel.AttachCommand);
+            BindingFactory.BindCommand(this.DontHaveReceiptButton, this.ViewModel.DontHaveReceiptCommand);
 
             this.InitializeRecyclerView(this.adapter);
             this.TouchCallBack(this.adapter);

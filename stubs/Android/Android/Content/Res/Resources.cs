@@ -12,7 +12,9 @@ namespace Android.Content.Res
 
         public Configuration Configuration { get; } = new Configuration();
 
-        public virtual string GetString(int id) => ResourceTable.Text(id) ?? throw new NotFoundException("String resource ID #0x" + id.ToString("x"));
+        // A string id the app writes as a number that none of its Resource classes names is in the package all the same;
+        // its text is not in this tree, so it reads as a placeholder made from the id.
+        public virtual string GetString(int id) => ResourceTable.Text(id) ?? (id >> 16 == 0x7f13 ? "#" + id.ToString("x") : throw new NotFoundException("String resource ID #0x" + id.ToString("x")));
 
         public virtual string GetString(int id, params Java.Lang.Object[] formatArgs) => ResourceTable.Format(GetString(id), formatArgs);
 
