@@ -211,8 +211,9 @@ namespace Android.Webkit
         public void AddJavascriptInterface(Java.Lang.Object @object, string name) { }
         public void RemoveJavascriptInterface(string name) { }
         public void EvaluateJavascript(string script, IValueCallback resultCallback) => Post(() => resultCallback?.OnReceiveValue(null));
-        public void LoadUrl(string url) => Load(url, null);
-        public void LoadUrl(string url, IDictionary<string, string> additionalHttpHeaders) => Load(url, null);
+        // A javascript: URL runs in the page shown and loads nothing; no script runs here.
+        public void LoadUrl(string url) { if (url?.StartsWith("javascript:") != true) Load(url, null); }
+        public void LoadUrl(string url, IDictionary<string, string> additionalHttpHeaders) => LoadUrl(url);
         public void PostUrl(string url, byte[] postData) => Load(url, postData);
         public void Reload() { if (Url != null) Load(Url, null); }
         public void StopLoading() => loadId++;
