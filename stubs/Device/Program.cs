@@ -145,7 +145,10 @@ namespace Device
                     {
                         if (!view.Enabled) Console.WriteLine("error: view '" + rest + "' is disabled");
                         else if (view is AndroidX.SwipeRefreshLayout.Widget.SwipeRefreshLayout refresh && !view.HasOnClickListeners) refresh.PullToRefresh();
-                        else if (!view.PerformClick()) Console.WriteLine("note: view '" + rest + "' has no click listener");
+                        else if (!view.PerformClick() && !(!view.Clickable && Ancestors(view).FirstOrDefault(a => a.HasOnClickListeners) is View row && row.PerformClick()))
+                        {
+                            Console.WriteLine("note: view '" + rest + "' has no click listener");
+                        }
                     }
 
                     break;
@@ -447,6 +450,12 @@ namespace Device
 
             Console.WriteLine("error: no view '" + idName + "' on screen");
             return null;
+        }
+
+        /// <summary>The views a view lies in, nearest first: a touch a view doesn't take goes to them, as on Android.</summary>
+        private static IEnumerable<View> Ancestors(View view)
+        {
+            for (var parent = view.Parent as View; parent != null; parent = parent.Parent as View) yield return parent;
         }
 
         private static IEnumerable<View> Shown(View view)

@@ -87,6 +87,7 @@ namespace Android.App
                 var type = FindActivity(intent);
                 if (type == null)
                 {
+                    if (DeviceFiles.Answer(intent, requestCode, caller)) return;
                     if (ExternalIntent != null) ExternalIntent(intent);
                     else Output?.Invoke("note: no activity for " + intent);
                     return;
@@ -208,6 +209,17 @@ namespace Android.App
             var intent = activity.Intent;
             Destroy(activity, true);
             Launch(activity.GetType(), intent, -1, null);
+        }
+
+        /// <summary>An activity of the device's own (the file chooser) came and went: the caller pauses, gets the result, resumes.</summary>
+        internal static void ReturnResult(Activity caller, int requestCode, Result result, Intent data)
+        {
+            if (caller.State == ActivityState.Resumed) Pause(caller);
+            Post(() =>
+            {
+                caller.OnActivityResult(requestCode, result, data);
+                if (caller == Top && caller.State == ActivityState.Paused) Resume(caller);
+            });
         }
 
         private static void Resume(Activity activity)

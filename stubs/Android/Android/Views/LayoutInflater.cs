@@ -183,6 +183,7 @@ namespace Android.Views
             ApplyVisibility(view, attrs.Android("visibility"));
             if (attrs.Android("enabled") == "false") view.Enabled = false;
             if (attrs.Android("clickable") == "true") view.Clickable = true;
+            else if (attrs.Android("clickable") == "false") view.Clickable = false;
             if (attrs.Android("contentDescription") is string cd) view.ContentDescription = ResourceTable.TextOf(cd);
             if (attrs.Android("tag") is string tag) view.Tag = ResourceTable.TextOf(tag);
             if (attrs.Android("alpha") is string alpha && float.TryParse(alpha, System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out var a)) view.Alpha = a;

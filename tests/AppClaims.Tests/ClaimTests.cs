@@ -1,0 +1,151 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Net.Http;
+using System.Net.Http.Headers;
+using System.Threading.Tasks;
+using App.Claims;
+using Autofac;
+using Bravavel.Mobile.MyBravavel.Core.Networking.Interfaces;
+using Bravavel.Mobile.MyBravavel.Core.Networking.Models.Claim;
+using Bravavel.Mobile.MyBravavel.Core.Services.Claims;
+using Bravavel.Mobile.MyBravavel.Core.ViewModels.Claims.Flows;
+using Newtonsoft.Json.Linq;
+using Refit;
+using Stubs.Server;
+using Xunit;
+
+namespace AppClaims.Tests
+{
+    // The claim screens as the device shows them, and the app's claim API (its IClaimApi and models, sent without the
+    // handler chain that waits after sign-in, see the README's hidden strings) against the server in-process.
+    [Collection("app")]
+    public class ClaimTests
+    {
+        private const long SamPersonId = 700102;
+        private readonly AppFixture app;
+
+        public ClaimTests(AppFixture app) => this.app = app;
+
+        [Fact]
+        public async Task HistoryOpensAndTheServerKeepsEachPersonsClaims()
+        {
+            var screen = app.Run("start route=history", "wait", "screen");
+            Assert.Contains("fragment: HistoryFragment", screen);
+            Assert.Contains("MembersSpinner", screen);
+            Assert.DoesNotContain("error:", screen);
+
+            var claims = await ClaimApi().GetClaimHistoryAsync(MemoryStore.TestMembershipNumber, SamPersonId, default);
+            Assert.NotEmpty(claims);
+            Assert.All(claims, c => Assert.All(c.Items, i => Assert.Equal(2, i.Suffix)));
+        }
+
+        [Fact]
+        public async Task SubmittedClaimGetsANumberAndItsBenefitAndShowsInTheHistory()
+        {
+            var api = ClaimApi();
+            var request = new RetailClaimRequestWithReceipts
+            {
+                ModalityId = 2,
+                ProviderNumber = "2405678B",
+                Suffix = 1,
+                Email = MemoryStore.TestUsername,
+                AccountInformation = new BankAccount3 { Bsb = "063000", AccountName = "A Sample", AccountNumber = "12345678" },
+                TreatmentItems = new List<ClaimItem4> { new ClaimItem4 { Suffix = 2, DateOfTreatment = DateTime.Today.AddDays(-3), Qty = 1, ProcedureCode = "505", Cost = 80m } },
+            };
+            var receipt = Path.Combine(Directory.CreateTempSubdirectory().FullName, "physio.jpg");
+            File.WriteAllBytes(receipt, new byte[] { 0xFF, 0xD8, 0xFF, 0xE0 });
+
+            var envelope = await api.PostClaimWithReceiptsAsync(request, MemoryStore.TestMembershipNumber, 1, new[] { new FileInfoPart(new FileInfo(receipt), "physio.jpg", "image/jpeg") }, default);
+
+            var claim = envelope.RawClaimResponseBody;
+            Assert.Equal(envelope.RawClaimResponseStatus.ClaimNumber, claim.ClaimNumber);
+            Assert.Equal(Status.Paid, claim.Status);
+            Assert.Equal(56m, claim.TotalBenefitPaid);
+            Assert.Contains(claim.ClaimNumber, (await api.GetClaimHistoryAsync(MemoryStore.TestMembershipNumber, SamPersonId, default)).Select(c => c.ClaimNumber));
+            Assert.Single(app.Server.Store.Receipts[claim.ClaimNumber]);
+        }
+
+        [Fact]
+        public void ClaimScreensOpenUnderThePageKeysTheyAreRegisteredTo()
+        {
+            var claim = new ClaimHeader { ClaimNumber = "5100042", SubmittedDate = DateTime.Today, ClaimantSuffix = 1, Status = Status.Paid };
+            var screens = new (int Key, string Activity, object Parameter)[]
+            {
+                (8492, "ClaimSuccessActivity", new ClaimSubmission(new List<string>()) { ReferenceNumber = claim.ClaimNumber }),
+                (8497, "ClaimErrorActivity", new ServiceResponseError()),
+                (8448, "ClaimRejectedActivity", new ClaimNavigation { Claim = claim }),
+                (8424, "ClaimNumberActivity", new ClaimNavigation { Claim = claim }),
+                (8433, "ClaimSummaryActivity", new ClaimNavigation { Claim = claim }),
+                (8389, "ReceiptsActivity", new ClaimNavigation { Claim = claim }),
+                (8361, "ReceiptAttachmentsActivity", new ClaimNavigation { Claim = claim }),
+                (9328, "ContactsActivity", null),
+            };
+
+            foreach (var (key, activity, parameter) in screens)
+            {
+                ContainerBootstrap.Container.Resolve<INavigationService>().NavigateTo(StringTable3.Get(key), parameter);
+                var screen = app.Run("wait", "screen");
+                Assert.Contains("activity: " + activity, screen);
+                Assert.DoesNotContain("error:", screen);
+                Assert.True(key == 8497 || key == 9328 || screen.Contains(claim.ClaimNumber), activity);
+                app.Run("back", "wait");
+            }
+        }
+
+        [Fact]
+        public async Task ReceiptFromTheGalleryIsAddedAndTheServerKeepsReceiptsWithTheirClaim()
+        {
+            var pictures = Path.Combine(Android.App.Application.DataDirectory, "Pictures");
+            Directory.CreateDirectory(pictures);
+            File.WriteAllBytes(Path.Combine(pictures, "receipt.jpg"), new byte[] { 0xFF, 0xD8, 0xFF, 0xE0 });
+            var waiting = app.Server.Store.ClaimsOf(MemoryStore.TestMembershipNumber).First(c => c.Status == Status.ReceiptsRequested);
+
+            ContainerBootstrap.Container.Resolve<INavigationService>().NavigateTo(StringTable3.Get(8361), new ClaimNavigation { Claim = waiting });
+            var screen = app.Run("wait", "tap claim_submitted_attach_button", "wait", "tap attach_button", "wait", "screen");
+            Assert.Contains("attachment_file_name TextView \"receipt.jpg\"", screen);
+            app.Run("back", "wait");
+
+            using var photo = File.OpenRead(Path.Combine(pictures, "receipt.jpg"));
+            var report = await ClaimApi().UploadReceiptsAsync(MemoryStore.TestMembershipNumber, 1, long.Parse(waiting.ClaimNumber), new[] { new StreamPart(photo, "receipt.jpg", "application/octet-stream", "ReceiptImage") }, default);
+
+            Assert.Equal(Bravavel.Mobile.MyBravavel.Core.Networking.Models.Claim.UploadStatus.Success, report.OverallStatus);
+            Assert.Single(app.Server.Store.Receipts[waiting.ClaimNumber]);
+            Assert.Equal(Status.Paid, waiting.Status);
+        }
+
+        [Fact]
+        public async Task SavedDraftComesBackAfterARestart()
+        {
+            app.SignIn();
+            Assert.True(System.Threading.SpinWait.SpinUntil(() => ContainerBootstrap.Container.Resolve<IMembershipSession>().MembershipId != null, TimeSpan.FromSeconds(30)));
+            var draft = new PersistentClaim
+            {
+                ClaimData = new Dictionary<string, string> { ["AccountName"] = "A Sample", ["EmailAddress"] = MemoryStore.TestUsername },
+                ClaimStartedDate = DateTime.Today,
+                ClaimStartedModality = new ClaimForm { ModalityId = 2, Name = "Physiotherapy" },
+                ClaimFlowType = ClaimFlowType.RetailStandard,
+            };
+            await ContainerBootstrap.Container.Resolve<ISavedClaimStore>().SaveClaimAsync(draft);
+
+            // A new process has a new store: the draft comes back from the file, which is not plain text.
+            using var restarted = ContainerBootstrap.Container.BeginLifetimeScope(b => b.RegisterType<ClaimPersistenceService>().As<ISavedClaimStore>());
+            var restored = await restarted.Resolve<ISavedClaimStore>().GetSavedClaimDataAsync();
+
+            Assert.Equal(draft.ClaimData, restored.ClaimData);
+            Assert.Equal("Physiotherapy", restored.ClaimStartedModality.Name);
+            var file = Directory.GetFiles(ContainerBootstrap.Container.Resolve<IAppPaths>().ClaimDirectoryPath).Single();
+            Assert.DoesNotContain("A Sample", File.ReadAllText(file));
+        }
+
+        private IClaimApi ClaimApi()
+        {
+            var account = app.Server.Store.FindAccount(MemoryStore.TestUsername, MemoryStore.TestPassword);
+            var token = app.Server.Tokens.Sign(new JObject { ["sub"] = account.Oid.ToString(), ["exp"] = DateTimeOffset.UtcNow.AddHours(1).ToUnixTimeSeconds() });
+            var http = new HttpClient { BaseAddress = new Uri(app.Server.BaseUrl) };
+            http.DefaultRequestHeaders.Authorization = new AuthenticationHeaderValue("Bearer", token);
+            return RestService.For<IClaimApi>(http, new RefitSettings { ContentSerializer = new NewtonsoftJsonContentSerializer() });
+        }
+    }
+}
