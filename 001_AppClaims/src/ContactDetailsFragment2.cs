@@ -79,7 +79,7 @@ namespace App.Claims
                 ViewModel.ClaimFlow = ActiveFlow;
             }
 
-            BindingFactory.SetCommand(EditAddressButton, "edit_address_button", ViewModel.EditAddressCommand);
+            BindingFactory.SetCommand(EditAddressButton, ViewModel.EditAddressCommand);
         }
 
         /// <summary>

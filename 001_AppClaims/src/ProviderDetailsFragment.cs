@@ -178,7 +178,7 @@ namespace App.Claims
         {
             readonly Java.Lang.String replacementSource = new Java.Lang.String(string.Empty);
 
-            readonly Regex regex = new Regex("[!§$%&/=?#+*°\\_{}\\[\\]<>]", RegexOptions.Compiled);
+            readonly Regex regex = new Regex("[!§$%&/=?#+*°_{}\\[\\]<>]", RegexOptions.Compiled);
 
             /// <summary>
             /// A chunk containing any listed symbol returns null, which keeps the input as typed.

@@ -63,7 +63,7 @@ namespace Android.Views
             foreach (var child in parent.Elements())
             {
                 var name = child.Name.LocalName;
-                if (name == "requestFocus" || name == "tag" || name == "ViewStub") continue;
+                if (name == "requestFocus" || name == "tag") continue;
                 if (name == "include")
                 {
                     var layout = ResourceTable.Resolve((string)child.Attribute("layout"));
@@ -147,7 +147,8 @@ namespace Android.Views
                 if (ctor != null) return (View)Invoke(ctor, Context);
             }
 
-            return hasChildren ? new FrameLayout(Context) : new View(Context);
+            // A view group the layout names only by the abstract ViewGroup stands as the plainest one, a FrameLayout.
+            return hasChildren || name == nameof(ViewGroup) ? new FrameLayout(Context) : new View(Context);
         }
 
         private static object Invoke(ConstructorInfo ctor, params object[] args)
