@@ -160,6 +160,8 @@ def scan():
     # Ids written as numbers (2131558754) that a Designer file names are read as Resource.<Kind>.<name>.
     texts = [(p, LITERAL.sub(lambda m: 'Resource.%s.%s' % by_value[int(m.group(0))] if int(m.group(0)) in by_value
                              else m.group(0), text)) for p, text in files() if p != OUT and 'Designer' not in os.path.basename(p)]
+    for (t, n) in literals(by_value):
+        refs[t].add(n)
     for p, text in texts:
         for m in re.finditer(r'\bclass (\w+)\s*(?:<[^>]*>)?\s*:\s*([\w.]+)', text):
             if re.search(r'(View|Layout|Button|TextView|Group|Spinner|Bar|Picker|Image\w*|EditText|Toolbar|WebView|Pager)$', m.group(2)):
@@ -237,9 +239,17 @@ def values(name, items):
         '<?xml version="1.0" encoding="utf-8"?>\n<resources>\n' + ''.join('    %s\n' % i for i in items) + '</resources>\n')
 
 
+# Strings the code parses as numbers (int.Parse(GetString(...))): ids of views inside the map's own view, which
+# the map stand-in doesn't have.
+NUMERIC_STRINGS = {'google_map_gms_up_id': '1', 'google_map_gms_up_location_id': '2'}
+# Drawables the code casts to RotateDrawable (DatePickerBinding's progress icon, by its number 2131231610).
+ROTATE_DRAWABLES = {'sync_rotate'}
+ROTATE_DRAWABLE = '<rotate xmlns:android="http://schemas.android.com/apk/res/android" />\n'
+
+
 def write(refs, placed, id_type):
     s = sorted
-    values('strings', ['<string name="%s">%s</string>' % (n, escape(n)) for n in s(refs['string'])])
+    values('strings', ['<string name="%s">%s</string>' % (n, escape(NUMERIC_STRINGS.get(n, n))) for n in s(refs['string'])])
     values('colors', ['<color name="%s">#000000</color>' % n for n in s(refs['color'])])
     values('dimens', ['<dimen name="%s">0dp</dimen>' % n for n in s(refs['dimen'])])
     values('styles', ['<style name="%s" />' % n for n in s(refs['style'])])
@@ -259,7 +269,8 @@ def write(refs, placed, id_type):
                        ('xml', '<PreferenceScreen xmlns:android="http://schemas.android.com/apk/res/android" />\n'),
                        ('font', '<font-family xmlns:android="http://schemas.android.com/apk/res/android" />\n')):
         for n in refs[kind]:
-            put(os.path.join(HERE, kind, n.lower() + '.xml'), '<?xml version="1.0" encoding="utf-8"?>\n' + body)
+            shape = ROTATE_DRAWABLE if kind == 'drawable' and n in ROTATE_DRAWABLES else body
+            put(os.path.join(HERE, kind, n.lower() + '.xml'), '<?xml version="1.0" encoding="utf-8"?>\n' + shape)
     for n in refs['raw']:
         put(os.path.join(HERE, 'raw', n.lower() + '.txt'), '')
     for n in s(refs['layout']):
@@ -285,6 +296,16 @@ FRAMEWORK = '/usr/share/android-framework-res/framework-res.apk'
 
 def android_name(atype, name):
     return name.lower() if atype in FILE_KINDS else name
+
+
+def literals(by_value):
+    """{(android type, name): id} for the ids written as numbers that no Designer file names: each is given a name
+    made from its number (r7f1303fb) under the type its number shows, so it has a value like any other. Layouts
+    (no views known) and type 1 (attr to aapt) are left out."""
+    kinds = {b: t for t, b in TYPE_BYTE.items() if t != 'layout'}
+    found = {int(m.group(0)) for p, text in files() if p != OUT for m in LITERAL.finditer(text)}
+    return {(kinds[v >> 16 & 0xff], 'r%08x' % v): v for v in sorted(found)
+            if v not in by_value and v >> 24 == 0x7f and (v >> 16 & 0xff) in kinds}
 
 
 def existing():
@@ -332,6 +353,7 @@ def run_aapt(refs, known):
                 a = android_name(KINDS[kind], n)
                 if a in have.get(KINDS[kind], ()):
                     pins.setdefault((KINDS[kind], a), v)
+    pins.update(literals({v for cls in known for names in known[cls].values() for v in names.values()}))
     used = {v for cls in known for names in known[cls].values() for v in names.values()}
     used |= {int(m.group(0)) for p, text in files() if p != OUT for m in LITERAL.finditer(text)}
     for t, names in have.items():

@@ -41,6 +41,12 @@ namespace App.Claims
             this.fallbackValue = fallbackValue;
             this.targetNullValue = targetNullValue;
             this.Observe();
+            if (mode == ListStyle.Fourth && this.targetBody is MemberExpression { Member.Name: "Text" })
+            {
+                // Two-way to a text box's text: its typing (TextChanged) writes back, as the binding library does.
+                HookEvent(this.targetBody, "TextChanged", this.OnTargetChanged);
+            }
+
             this.ForceUpdateValueFromSourceToTarget();
         }
 
@@ -113,13 +119,15 @@ namespace App.Claims
             }
 
             var value = this.Value;
-            if (this.sourceToTarget == null && value is not null && value is not TTarget)
+            object converted = this.sourceToTarget != null ? this.sourceToTarget(value) : value;
+
+            // Before its converter is given (ConvertSourceToTarget follows the constructor), a value the target
+            // can't take is not written.
+            if (converted != null && !(member.Member is PropertyInfo p ? p.PropertyType : ((FieldInfo)member.Member).FieldType).IsInstanceOfType(converted))
             {
-                // A value the target can't take waits for the converter (WithConverter after construction).
                 return;
             }
 
-            object converted = this.sourceToTarget != null ? this.sourceToTarget(value) : value;
             SetMember(member, converted);
         }
 

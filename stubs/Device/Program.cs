@@ -1,6 +1,7 @@
 // Stand-in for the Android device: reads the app's manifest, creates its Application and starts the launcher
 // activity on one main thread, follows browser tabs the app opens (Browser.cs), and takes typed commands on stdin:
-// screen, tap ID, type ID TEXT, item LIST-ID N, back, wait, open URI, start KEY=VALUE ..., quit.
+// screen, tap ID, type ID TEXT, item LIST-ID N, back, wait, open URI, start KEY=VALUE ..., push KEY=VALUE ...,
+// notification N, sdk, nfc HEX, quit.
 using System;
 using System.Collections.Generic;
 using DiagnosticListener = System.Diagnostics.DiagnosticListener;
@@ -28,6 +29,12 @@ namespace Device
         /// <summary>The manifest's launcher activity, which <c>start</c> sends its intents to.</summary>
         private static Type launcher;
 
+        /// <summary>The app's Firebase messaging service (the service whose intent filter takes MESSAGING_EVENT), which <c>push</c> delivers to.</summary>
+        private static Type messagingService;
+
+        /// <summary>How many of the JNI recorder's calls and of the error reports <c>sdk</c> has printed.</summary>
+        private static int jniPrinted, reportsPrinted;
+
         // Loads the app as the host does and starts its launcher activity; the tests start it the same way.
         internal static Looper Start(string[] args)
         {
@@ -50,12 +57,15 @@ namespace Device
             ResourceTable.Load(app, Path.Combine(root, "001_AppClaims", "Resources"));
             var (applicationType, launcherType) = ReadManifest(app, Path.Combine(root, "001_AppClaims", "Properties", "AndroidManifest.xml"));
             launcher = launcherType;
+            messagingService = FindTypes(app).FirstOrDefault(t => typeof(Firebase.Messaging.FirebaseMessagingService).IsAssignableFrom(t)
+                && t.GetCustomAttributes<IntentFilterAttribute>(false).Any(f => f.Actions.Contains("com.google.firebase.MESSAGING_EVENT")));
 
             if (System.Environment.GetEnvironmentVariable("DEVICE_TRACE") != null) AppDomain.CurrentDomain.FirstChanceException += (s, e) => Console.Error.WriteLine("first-chance: " + e.Exception.GetType().Name + ": " + e.Exception.Message + " @ " + e.Exception.StackTrace?.Split('\n').FirstOrDefault());
             DiagnosticListener.AllListeners.Subscribe(new HttpWatch());
             var looper = Looper.StartMainThread(Crash);
             ActivityThread.Output = Console.WriteLine;
             ActivityThread.ExternalIntent = OpenExternally;
+            ActivityThread.ExternalApp = ExternalApp;
             AppDomain.CurrentDomain.UnhandledException += (s, e) => Crash(e.ExceptionObject as Exception ?? new Exception(e.ExceptionObject?.ToString()));
             TaskScheduler.UnobservedTaskException += (s, e) =>
             {
@@ -120,7 +130,7 @@ namespace Device
         }
 
         // The app reads each configuration key first from its preferences store, then from its defaults:
-        // the server's address goes in there, under the keys of the backend and of the sign-in authority.
+        // the server's address goes in there, under the keys of the backend, the sign-in authority and the member website.
         private static void PointAppAt(string server, string data)
         {
             var path = Path.Combine(data, "shared_prefs", "garvarel.shared.preferences.json");
@@ -128,6 +138,9 @@ namespace Device
             var prefs = File.Exists(path) ? System.Text.Json.Nodes.JsonNode.Parse(File.ReadAllText(path)).AsObject() : new System.Text.Json.Nodes.JsonObject();
             prefs["BffApiBaseUrl"] = server;
             prefs["BlueKeyAuthority"] = server;
+            prefs["AzureSearchUrl"] = server + "/search";
+            prefs["DocumentStreamingUrl"] = server;
+            prefs["MyBravavelWebBase"] = server + "/";
             File.WriteAllText(path, prefs.ToJsonString());
         }
 
@@ -227,6 +240,57 @@ namespace Device
                     break;
                 }
 
+                case "push":
+                {
+                    // As a push message from the server: KEY=VALUE data pairs; gcm.notification.title/body make its
+                    // notification block. Firebase hands it to the app's messaging service or, for a notification
+                    // message while the app is in the background, shows it itself.
+                    var pairs = new Dictionary<string, string>();
+                    foreach (var pair in rest.Split(' ', StringSplitOptions.RemoveEmptyEntries).Select(p => p.Split('=', 2)))
+                    {
+                        if (pair.Length < 2)
+                        {
+                            Console.WriteLine("error: usage: push KEY=VALUE ...");
+                            return;
+                        }
+
+                        pairs[pair[0]] = pair[1];
+                    }
+
+                    if (messagingService == null) Console.WriteLine("error: the app has no messaging service");
+                    else Firebase.Messaging.FirebaseMessagingService.Deliver(messagingService, launcher, Firebase.Messaging.RemoteMessage.FromPairs(pairs));
+                    break;
+                }
+
+                case "notification":
+                {
+                    // A tap on the Nth notification that screen lists.
+                    List<Notification> shown;
+                    lock (ActivityThread.Notifications) shown = ActivityThread.Notifications.ToList();
+                    if (!int.TryParse(rest, out var n) || n < 0 || n >= shown.Count) Console.WriteLine("error: no notification " + rest + " (" + shown.Count + " shown)");
+                    else ActivityThread.Tap(shown[n]);
+                    break;
+                }
+
+                case "sdk":
+                    // What the app handed to outside SDKs since the last sdk command: the bindings' calls into the JVM
+                    // stand-in (the JNI recorder) and the error reports sent to the crash service.
+                    foreach (var call in Android.Runtime.JniCallLog.Entries.Skip(jniPrinted))
+                    {
+                        Console.WriteLine("jni: " + call.ClassName + "." + call.Method + " " + call.Signature + " (" + string.Join(", ", call.Arguments.Select(a => a == null ? "null" : a is string ? "\"" + a + "\"" : a.ToString())) + ")");
+                        jniPrinted++;
+                    }
+
+                    foreach (var report in Microsoft.AppCenter.Crashes.Crashes.Reports.Skip(reportsPrinted))
+                    {
+                        Console.WriteLine("error report: " + report.Exception.GetType().Name + ": " + report.Exception.Message.Split('\n')[0]);
+                        reportsPrinted++;
+                    }
+
+                    break;
+                case "nfc":
+                    Nfc.Command(rest);
+                    break;
                 case "open":
                     if (Android.Net.Uri.Parse(rest) is var uri && uri?.Scheme == null)
                     {
@@ -237,7 +301,7 @@ namespace Device
                     ActivityThread.Deliver(new Intent(Intent.ActionView, uri).AddCategory(Intent.CategoryBrowsable));
                     break;
                 default:
-                    Console.WriteLine("error: unknown command '" + command + "' (screen, tap ID, type ID TEXT, item LIST-ID N, back, wait, open URI, start KEY=VALUE ..., quit)");
+                    Console.WriteLine("error: unknown command '" + command + "' (screen, tap ID, type ID TEXT, item LIST-ID N, back, wait, open URI, start KEY=VALUE ..., push KEY=VALUE ..., notification N, sdk, nfc HEX, quit)");
                     break;
             }
         }
@@ -312,11 +376,7 @@ namespace Device
 
             foreach (var t in toasts) Console.WriteLine("toast: \"" + t + "\"");
             List<Notification> notifications;
-            lock (ActivityThread.Notifications)
-            {
-                notifications = ActivityThread.Notifications.ToList();
-                ActivityThread.Notifications.Clear();
-            }
+            lock (ActivityThread.Notifications) notifications = ActivityThread.Notifications.ToList();
 
             foreach (var n in notifications) Console.WriteLine("notification: \"" + n.Title + "\" \"" + n.Text + "\"");
             if (top != null)
@@ -339,8 +399,17 @@ namespace Device
             {
                 var where = f.Id != 0 ? " in " + (ResourceTable.NameOf(f.Id) ?? "-") : string.Empty;
                 Console.WriteLine(new string(' ', depth * 2) + "fragment: " + f.GetType().Name + where + (f.IsHidden ? " (hidden)" : string.Empty));
+                if (f is Android.Gms.Maps.SupportMapFragment { Map: { } map }) PrintMap(map, depth + 1);
                 if (f.IsAdded && f.View != null) PrintFragments(f.ChildFragmentManager, depth + 1);
             }
+        }
+
+        private static void PrintMap(Android.Gms.Maps.GoogleMap map, int depth)
+        {
+            var camera = map.CameraPosition;
+            var indent = new string(' ', depth * 2);
+            Console.WriteLine(FormattableString.Invariant($"{indent}map: camera {camera.Target.Latitude:0.####},{camera.Target.Longitude:0.####} zoom {camera.Zoom:0.#}, {map.Markers.Count(m => m.Visible)} markers"));
+            foreach (var marker in map.Markers.Where(m => m.Visible)) Console.WriteLine(FormattableString.Invariant($"{indent}  marker {marker.Position.Latitude:0.####},{marker.Position.Longitude:0.####} \"{marker.Title}\""));
         }
 
         private static void PrintView(View view, int depth)
@@ -471,14 +540,27 @@ namespace Device
             }
         }
 
-        /// <summary>An intent no app activity takes: an http(s) page opens in the device's browser, others are noted.</summary>
+        /// <summary>The device's own apps: a browser for http(s) pages, a PDF viewer for PDF files.</summary>
+        private static string ExternalApp(Intent intent)
+        {
+            var uri = intent.Data?.ToString();
+            if (intent.Action != Intent.ActionView) return null;
+            if (uri != null && (uri.StartsWith("http://") || uri.StartsWith("https://"))) return "device.browser";
+            return intent.Type == PdfViewer.MimeType || (uri != null && uri.EndsWith(".pdf", StringComparison.OrdinalIgnoreCase)) ? "device.pdfviewer" : null;
+        }
+
+        /// <summary>An intent no app activity takes: an http(s) page opens in the device's browser, a PDF file in its PDF viewer, others are noted.</summary>
         private static void OpenExternally(Intent intent)
         {
             var uri = intent.Data?.ToString();
-            if (intent.Action == Intent.ActionView && uri != null && (uri.StartsWith("http://") || uri.StartsWith("https://")))
+            switch (ExternalApp(intent))
             {
-                Browser.Open(uri);
-                return;
+                case "device.browser":
+                    Browser.Open(uri);
+                    return;
+                case "device.pdfviewer":
+                    PdfViewer.Open(intent.Data);
+                    return;
             }
 
             Console.WriteLine("note: outside app asked for " + intent);
@@ -500,8 +582,7 @@ namespace Device
         /// <summary>The application class and the launcher activity the manifest names, found in the app by [Register], [Application]/[Activity] Name or class name.</summary>
         private static (Type Application, Type Launcher) ReadManifest(Assembly app, string path)
         {
-            Type[] types;
-            try { types = app.GetTypes(); } catch (ReflectionTypeLoadException e) { types = e.Types.Where(t => t != null).ToArray(); }
+            var types = FindTypes(app);
             if (!File.Exists(path))
             {
                 Console.WriteLine("note: no manifest at " + path);
@@ -525,6 +606,11 @@ namespace Device
             if (appName != null && appType == null) Console.WriteLine("error: the manifest's application " + appName + " is not in the app");
             if (launcherName != null && launcher == null) Console.WriteLine("error: the manifest's launcher activity " + launcherName + " is not in the app");
             return (appType, launcher);
+        }
+
+        private static Type[] FindTypes(Assembly app)
+        {
+            try { return app.GetTypes(); } catch (ReflectionTypeLoadException e) { return e.Types.Where(t => t != null).ToArray(); }
         }
 
         private static Type Lookup(Type[] types, string name, string package, Type baseType)

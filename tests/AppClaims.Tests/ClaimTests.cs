@@ -2,8 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
-using System.Net.Http;
-using System.Net.Http.Headers;
 using System.Threading.Tasks;
 using App.Claims;
 using Autofac;
@@ -11,7 +9,6 @@ using Bravavel.Mobile.MyBravavel.Core.Networking.Interfaces;
 using Bravavel.Mobile.MyBravavel.Core.Networking.Models.Claim;
 using Bravavel.Mobile.MyBravavel.Core.Services.Claims;
 using Bravavel.Mobile.MyBravavel.Core.ViewModels.Claims.Flows;
-using Newtonsoft.Json.Linq;
 using Refit;
 using Stubs.Server;
 using Xunit;
@@ -36,7 +33,7 @@ namespace AppClaims.Tests
             Assert.Contains("MembersSpinner", screen);
             Assert.DoesNotContain("error:", screen);
 
-            var claims = await ClaimApi().GetClaimHistoryAsync(MemoryStore.TestMembershipNumber, SamPersonId, default);
+            var claims = await ServerApi.For<IClaimApi>(app).GetClaimHistoryAsync(MemoryStore.TestMembershipNumber, SamPersonId, default);
             Assert.NotEmpty(claims);
             Assert.All(claims, c => Assert.All(c.Items, i => Assert.Equal(2, i.Suffix)));
         }
@@ -44,20 +41,20 @@ namespace AppClaims.Tests
         [Fact]
         public async Task SubmittedClaimGetsANumberAndItsBenefitAndShowsInTheHistory()
         {
-            var api = ClaimApi();
+            var api = ServerApi.For<IClaimApi>(app);
             var request = new RetailClaimRequestWithReceipts
             {
-                ModalityId = 2,
-                ProviderNumber = "2405678B",
+                ModalityId = 9,
+                ProviderNumber = "2401006F",
                 Suffix = 1,
                 Email = MemoryStore.TestUsername,
                 AccountInformation = new BankAccount3 { Bsb = "063000", AccountName = "A Sample", AccountNumber = "12345678" },
-                TreatmentItems = new List<ClaimItem4> { new ClaimItem4 { Suffix = 2, DateOfTreatment = DateTime.Today.AddDays(-3), Qty = 1, ProcedureCode = "505", Cost = 80m } },
+                TreatmentItems = new List<ClaimItem4> { new ClaimItem4 { Suffix = 2, DateOfTreatment = DateTime.Today.AddDays(-3), Qty = 1, ProcedureCode = "210", Cost = 80m } },
             };
-            var receipt = Path.Combine(Directory.CreateTempSubdirectory().FullName, "physio.jpg");
+            var receipt = Path.Combine(Directory.CreateTempSubdirectory().FullName, "optical.jpg");
             File.WriteAllBytes(receipt, new byte[] { 0xFF, 0xD8, 0xFF, 0xE0 });
 
-            var envelope = await api.PostClaimWithReceiptsAsync(request, MemoryStore.TestMembershipNumber, 1, new[] { new FileInfoPart(new FileInfo(receipt), "physio.jpg", "image/jpeg") }, default);
+            var envelope = await api.PostClaimWithReceiptsAsync(request, MemoryStore.TestMembershipNumber, 1, new[] { new FileInfoPart(new FileInfo(receipt), "optical.jpg", "image/jpeg") }, default);
 
             var claim = envelope.RawClaimResponseBody;
             Assert.Equal(envelope.RawClaimResponseStatus.ClaimNumber, claim.ClaimNumber);
@@ -65,6 +62,27 @@ namespace AppClaims.Tests
             Assert.Equal(56m, claim.TotalBenefitPaid);
             Assert.Contains(claim.ClaimNumber, (await api.GetClaimHistoryAsync(MemoryStore.TestMembershipNumber, SamPersonId, default)).Select(c => c.ClaimNumber));
             Assert.Single(app.Server.Store.Receipts[claim.ClaimNumber]);
+        }
+
+        [Fact]
+        public async Task ClaimPaysTheProductsShareOfTheFeeUpToWhatRemainsOfTheLimit()
+        {
+            var api = ServerApi.For<IClaimApi>(app);
+            RetailClaimRequest Optical() => new RetailClaimRequest
+            {
+                ModalityId = 9,
+                ProviderNumber = "2401006F",
+                Suffix = 1,
+                Email = MemoryStore.TestUsername,
+                AccountInformation = new BankAccount3 { Bsb = "063000", AccountName = "A Sample", AccountNumber = "12345678" },
+                TreatmentItems = new List<ClaimItem4> { new ClaimItem4 { Suffix = 3, DateOfTreatment = DateTime.Today, Qty = 1, ProcedureCode = "210", Cost = 500m } },
+            };
+
+            var first = (await api.PostClaimAsync(Optical(), MemoryStore.TestMembershipNumber, 1, default)).RawClaimResponseBody;
+            var second = (await api.PostClaimAsync(Optical(), MemoryStore.TestMembershipNumber, 1, default)).RawClaimResponseBody;
+
+            Assert.Equal((Status.Paid, 300m), (first.Status, first.TotalBenefitPaid));
+            Assert.Equal((Status.Rejected, 0m), (second.Status, second.TotalBenefitPaid));
         }
 
         [Fact]
@@ -108,7 +126,7 @@ namespace AppClaims.Tests
             app.Run("back", "wait");
 
             using var photo = File.OpenRead(Path.Combine(pictures, "receipt.jpg"));
-            var report = await ClaimApi().UploadReceiptsAsync(MemoryStore.TestMembershipNumber, 1, long.Parse(waiting.ClaimNumber), new[] { new StreamPart(photo, "receipt.jpg", "application/octet-stream", "ReceiptImage") }, default);
+            var report = await ServerApi.For<IClaimApi>(app).UploadReceiptsAsync(MemoryStore.TestMembershipNumber, 1, long.Parse(waiting.ClaimNumber), new[] { new StreamPart(photo, "receipt.jpg", "application/octet-stream", "ReceiptImage") }, default);
 
             Assert.Equal(Bravavel.Mobile.MyBravavel.Core.Networking.Models.Claim.UploadStatus.Success, report.OverallStatus);
             Assert.Single(app.Server.Store.Receipts[waiting.ClaimNumber]);
@@ -137,15 +155,6 @@ namespace AppClaims.Tests
             Assert.Equal("Physiotherapy", restored.ClaimStartedModality.Name);
             var file = Directory.GetFiles(ContainerBootstrap.Container.Resolve<IAppPaths>().ClaimDirectoryPath).Single();
             Assert.DoesNotContain("A Sample", File.ReadAllText(file));
-        }
-
-        private IClaimApi ClaimApi()
-        {
-            var account = app.Server.Store.FindAccount(MemoryStore.TestUsername, MemoryStore.TestPassword);
-            var token = app.Server.Tokens.Sign(new JObject { ["sub"] = account.Oid.ToString(), ["exp"] = DateTimeOffset.UtcNow.AddHours(1).ToUnixTimeSeconds() });
-            var http = new HttpClient { BaseAddress = new Uri(app.Server.BaseUrl) };
-            http.DefaultRequestHeaders.Authorization = new AuthenticationHeaderValue("Bearer", token);
-            return RestService.For<IClaimApi>(http, new RefitSettings { ContentSerializer = new NewtonsoftJsonContentSerializer() });
         }
     }
 }

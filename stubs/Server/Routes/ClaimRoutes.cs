@@ -47,10 +47,6 @@ namespace Stubs.Server.Routes
                     DomesticList = new[] { new YearCoPayment { Year = DateTime.UtcNow.Year, CoPaymentAmount = MemoryStore.PharmacyCoPayment } },
                 })));
             app.MapGet("/api/claim/membership/{memberNumber:long}/suffix/{suffix:int}/limits", Limits);
-            app.MapGet("/api/claim/membership/{memberNumber:long}/suffix/{suffix:int}/entitlements", Entitlements);
-            app.MapGet("/api/claim/LimitsMetadata", (HttpContext context, MemoryStore store) =>
-                Member(context, store, null, (account, membership) => Json((store.Benefits.GetValueOrDefault(account.MembershipNumber) ?? new List<ExtrasBenefit>())
-                    .Select(b => new ClaimBenefit { Codes = new[] { b.Code }, Name = b.Name, Description = string.Format(CultureInfo.InvariantCulture, "{0:0}% of the fee, up to ${1:0} a person a year", b.Rate * 100, b.Limit) }).ToArray())));
             app.MapGet("/api/claim/uploadavailability", (HttpContext context, MemoryStore store) => Member(context, store, null, (account, membership) => Json(true)));
 
             app.MapPost("/api/claim/membership/{memberNumber:long}/submitWithResponse", (long memberNumber, HttpContext context, MemoryStore store) => SubmitRetailAsync(memberNumber, context, store, false));
@@ -170,59 +166,29 @@ namespace Stubs.Server.Routes
             });
         }
 
-        // Each benefit's limit and what the person has used of it this year.
+        // Each group of the product's extras benefits with each benefit's limit and what the person has used of it this year.
         private static IResult Limits(long memberNumber, int suffix, HttpContext context, MemoryStore store)
         {
-            return Member(context, store, memberNumber, (account, membership) => Json(new ClaimTier2Set
+            return Member(context, store, memberNumber, (account, membership) =>
             {
-                Tier2s = (store.Benefits.GetValueOrDefault(memberNumber) ?? new List<ExtrasBenefit>()).Select(b => new ClaimTier2
+                var optId = membership.Cover?.ProductDetailsForCover?.AncillaryProduct?.OptId;
+                var benefits = optId == null ? null : store.ExtrasBenefits.GetValueOrDefault(optId);
+                return Json(new ClaimTier2Set
                 {
-                    Code = b.Code,
-                    Name = b.Name,
-                    Limits = new[] { new ClaimLimit2 { Unit = "$", Type = "Person", Value = (double)b.Limit } },
-                    Usage = new ClaimUsage { Unit = "$", Value = (double)b.Used.GetValueOrDefault(suffix) },
-                    Tier1s = new ClaimTier1[0],
-                }).ToArray(),
-            }));
-        }
-
-        private static IResult Entitlements(long memberNumber, int suffix, HttpContext context, MemoryStore store)
-        {
-            var year = DateTime.UtcNow.Year;
-            return Member(context, store, memberNumber, (account, membership) => Json(new ServiceBenefits
-            {
-                Services = (store.Benefits.GetValueOrDefault(memberNumber) ?? new List<ExtrasBenefit>()).Select(b => new Service2
-                {
-                    Id = b.Id,
-                    Code = b.Code,
-                    Name = b.Name,
-                    ModalityId = b.ModalityIds[0],
-                    IsLimitService = true,
-                    IsUsageService = true,
-                    IsDisplayService = true,
-                    Periods = new[]
+                    Tier2s = (benefits ?? new List<ExtrasBenefit>()).GroupBy(b => (b.GroupCode, b.GroupName)).Select(group => new ClaimTier2
                     {
-                        new CoverDetail
+                        Code = group.Key.GroupCode,
+                        Name = group.Key.GroupName,
+                        Tier1s = group.Select(b => new ClaimTier1
                         {
-                            Id = b.Id,
-                            StartDate = new DateTime(year, 1, 1),
-                            EndDate = new DateTime(year, 12, 31),
-                            Limits = new[]
-                            {
-                                new ClaimLimit
-                                {
-                                    Id = b.Id,
-                                    Description = b.Name,
-                                    Type = ExtrasLimitType.Person,
-                                    Value = b.Limit,
-                                    AmountUsed = b.Used.GetValueOrDefault(suffix),
-                                    AmountRemaining = b.Remaining(suffix),
-                                },
-                            },
-                        },
-                    },
-                }).ToArray(),
-            }));
+                            Code = b.Code,
+                            Name = b.Name,
+                            Limits = new[] { new ClaimLimit2 { Unit = "Dollar", Type = b.LimitType, Value = (double)b.Limit } },
+                            Usage = new ClaimUsage { Unit = "Dollar", Value = (double)store.UsedOf(memberNumber, suffix, b) },
+                        }).ToArray(),
+                    }).ToArray(),
+                });
+            });
         }
 
         private static IResult MedicalItem(string providerNumber, HttpContext context, MemoryStore store)

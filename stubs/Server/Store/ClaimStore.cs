@@ -1,7 +1,7 @@
-// The server's claims, in the app's own claim models: the claim types (modalities) it offers, providers and the items
-// they bill, each person's extras benefits (annual limit, amount used, share of the fee paid back), the claims of each
-// membership (a seeded history, then each submitted claim under a new claim number) and the receipts kept with them.
-// Assess works out a claim's benefit from the benefits; routes call it under lock (store).
+// The server's claims, in the app's own claim models: the claim types (modalities) it offers and the extras benefit each
+// pays from (ExtrasStore's benefits and their use), the providers claims name and the items they bill, the claims of each
+// membership (a seeded history that the year's use stands for, then each submitted claim under a new claim number) and
+// the receipts kept with them. Assess works out a claim's benefit; routes call it under lock (store).
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -10,27 +10,6 @@ using Bravavel.Mobile.MyBravavel.Core.Networking.Models.Claim;
 
 namespace Stubs.Server
 {
-    /// <summary>An extras benefit of a membership: the claim types it pays, its share of the fee and each person's annual limit.</summary>
-    public sealed class ExtrasBenefit
-    {
-        public long Id { get; set; }
-
-        public string Code { get; set; }
-
-        public string Name { get; set; }
-
-        public int[] ModalityIds { get; set; }
-
-        public decimal Rate { get; set; }
-
-        public decimal Limit { get; set; }
-
-        /// <summary>Benefit paid this year, by person suffix.</summary>
-        public Dictionary<int, decimal> Used { get; } = new Dictionary<int, decimal>();
-
-        public decimal Remaining(int suffix) => Math.Max(0, this.Limit - this.Used.GetValueOrDefault(suffix));
-    }
-
     public sealed class StoredReceipt
     {
         public string FileName { get; set; }
@@ -64,10 +43,14 @@ namespace Stubs.Server
     {
         public const decimal PharmacyCoPayment = 31.60m;
 
+        /// <summary>The extras benefit (ExtrasStore's code) each claim type pays from; a claim type without one is not covered.</summary>
+        public Dictionary<int, string> ClaimTypeBenefits { get; } = new Dictionary<int, string> { [1] = "DEN-GEN", [2] = "PHY-TRT", [9] = "OPT-GLS" };
+
         public List<ClaimForm> ClaimTypes { get; } = new List<ClaimForm>
         {
             new ClaimForm { ModalityId = 1, Name = "Dental", FormType = ClaimFormType.Basic, DisplayOrder = 1, DescriptionHtml = "<p>General and major dental.</p>", UploadDescription = "Your itemised dental invoice" },
             new ClaimForm { ModalityId = 2, Name = "Physiotherapy", FormType = ClaimFormType.Basic, DisplayOrder = 2, DescriptionHtml = "<p>Physiotherapy consultations.</p>", UploadDescription = "Your physiotherapy receipt" },
+            new ClaimForm { ModalityId = 9, Name = "Optical", FormType = ClaimFormType.Basic, DisplayOrder = 3, DescriptionHtml = "<p>Prescription glasses and contact lenses.</p>", UploadDescription = "Your optical receipt" },
             new ClaimForm { ModalityId = 3, Name = "Remedial massage", FormType = ClaimFormType.BasicNoReceipt, DisplayOrder = 3, DescriptionHtml = "<p>Remedial massage by a recognised therapist.</p>", HasCriteria = true },
             new ClaimForm { ModalityId = 4, Name = "Pharmacy", FormType = ClaimFormType.Pharmacy, DisplayOrder = 4, DescriptionHtml = "<p>Prescriptions not on the PBS.</p>", UploadDescription = "Your pharmacy receipt" },
             new ClaimForm { ModalityId = 5, Name = "Doctor visit", FormType = ClaimFormType.DomesticMedical, DisplayOrder = 5, DescriptionHtml = "<p>The gap after Medicare for a GP or specialist.</p>", UploadDescription = "Your doctor's invoice and Medicare statement" },
@@ -92,13 +75,15 @@ namespace Stubs.Server
             },
         };
 
-        public List<HealthProvider> Providers { get; } = new List<HealthProvider>
+        /// <summary>The providers claims name (those of find-a-provider under the same provider numbers, and more).</summary>
+        public List<HealthProvider> ClaimProviders { get; } = new List<HealthProvider>
         {
-            new HealthProvider { ProviderId = "2401234A", ProviderName = "Carlton Dental", Initials = "CD", Address1 = "101 Lygon Street", Address2 = "Carlton", State = "VIC", Postcode = "3053", ModalityIds = new long[] { 1 }, IsMemberFirst = true },
-            new HealthProvider { ProviderId = "2405678B", ProviderName = "Parkville Physio", Initials = "PP", Address1 = "8 Royal Parade", Address2 = "Parkville", State = "VIC", Postcode = "3052", ModalityIds = new long[] { 2 } },
+            new HealthProvider { ProviderId = "2401001A", ProviderName = "Harbour Dental", Initials = "MC", Address1 = "1 Sample Lane", Address2 = "Sydney", State = "NSW", Postcode = "2000", ModalityIds = new long[] { 1 }, IsMemberFirst = true },
+            new HealthProvider { ProviderId = "2401005E", ProviderName = "Surry Hills Physio", Initials = "JP", Address1 = "22 Example Street", Address2 = "Surry Hills", State = "NSW", Postcode = "2010", ModalityIds = new long[] { 2 } },
+            new HealthProvider { ProviderId = "2401006F", ProviderName = "Clearview Optical", Initials = "CO", Address1 = "5 Sample Arcade", Address2 = "Sydney", State = "NSW", Postcode = "2000", ModalityIds = new long[] { 9 } },
             new HealthProvider { ProviderId = "2409012C", ProviderName = "Fitzroy Remedial Massage", Initials = "FM", Address1 = "40 Brunswick Street", Address2 = "Fitzroy", State = "VIC", Postcode = "3065", ModalityIds = new long[] { 3 } },
             new HealthProvider { ProviderId = "2403456D", ProviderName = "Carlton Pharmacy", Initials = "CP", Address1 = "150 Elgin Street", Address2 = "Carlton", State = "VIC", Postcode = "3053", ModalityIds = new long[] { 4 } },
-            new HealthProvider { ProviderId = "2407890E", ProviderName = "Dr Jordan Lee", Initials = "JL", Address1 = "12 Grattan Street", Address2 = "Carlton", State = "VIC", Postcode = "3053", ModalityIds = new long[] { 5, 6 } },
+            new HealthProvider { ProviderId = "2401007G", ProviderName = "City Medical Centre", Initials = "PN", Address1 = "70 Example Street", Address2 = "Sydney", State = "NSW", Postcode = "2000", ModalityIds = new long[] { 5, 6 } },
         };
 
         /// <summary>The items each claim type takes, by modality id.</summary>
@@ -116,6 +101,7 @@ namespace Stubs.Server
                 new DentalProcedure { ItemId = 501, ProcedureCode = "500", Description = "Initial consultation", ModalityId = 2 },
                 new DentalProcedure { ItemId = 506, ProcedureCode = "505", Description = "Subsequent consultation", ModalityId = 2 },
             },
+            [9] = new[] { new DentalProcedure { ItemId = 901, ProcedureCode = "210", Description = "Single vision lenses and frame", ModalityId = 9 } },
             [3] = new[] { new DentalProcedure { ItemId = 301, ProcedureCode = "301", Description = "Remedial massage, 60 minutes", ModalityId = 3 } },
             [4] = new[] { new DentalProcedure { ItemId = 401, ProcedureCode = "PRES", Description = "Prescription medicine", ModalityId = 4 } },
             [5] = new[]
@@ -124,19 +110,6 @@ namespace Stubs.Server
                 new DentalProcedure { ItemId = 104, ProcedureCode = "104", Description = "Specialist, initial attendance", ModalityId = 5 },
             },
             [6] = new[] { new DentalProcedure { ItemId = 623, ProcedureCode = "23", Description = "GP consultation, level B", ModalityId = 6 } },
-        };
-
-        /// <summary>Each membership's extras benefits.</summary>
-        public Dictionary<long, List<ExtrasBenefit>> Benefits { get; } = new Dictionary<long, List<ExtrasBenefit>>
-        {
-            [TestMembershipNumber] = new List<ExtrasBenefit>
-            {
-                new ExtrasBenefit { Id = 9101, Code = "DEN", Name = "Dental", ModalityIds = new[] { 1 }, Rate = 0.60m, Limit = 1000m },
-                new ExtrasBenefit { Id = 9102, Code = "PHY", Name = "Physiotherapy", ModalityIds = new[] { 2 }, Rate = 0.70m, Limit = 600m },
-                new ExtrasBenefit { Id = 9103, Code = "MAS", Name = "Remedial massage", ModalityIds = new[] { 3 }, Rate = 0.50m, Limit = 300m },
-                new ExtrasBenefit { Id = 9104, Code = "PHA", Name = "Pharmacy", ModalityIds = new[] { 4 }, Rate = 1.00m, Limit = 400m },
-                new ExtrasBenefit { Id = 9105, Code = "MED", Name = "Medical gap", ModalityIds = new[] { 5 }, Rate = 1.00m, Limit = 500m },
-            },
         };
 
         public Dictionary<long, List<ClaimHeader>> Claims { get; } = new Dictionary<long, List<ClaimHeader>>();
@@ -149,7 +122,7 @@ namespace Stubs.Server
         public ClaimForm FindClaimType(int modalityId) => this.ClaimTypes.FirstOrDefault(c => c.ModalityId == modalityId);
 
         public HealthProvider FindProvider(string providerNumber) =>
-            this.Providers.FirstOrDefault(p => string.Equals(p.ProviderId, providerNumber, StringComparison.OrdinalIgnoreCase));
+            this.ClaimProviders.FirstOrDefault(p => string.Equals(p.ProviderId, providerNumber, StringComparison.OrdinalIgnoreCase));
 
         public List<ClaimHeader> ClaimsOf(long membershipNumber)
         {
@@ -221,38 +194,39 @@ namespace Stubs.Server
         }
 
         /// <summary>
-        /// The benefit of each item: the share of the fee the item's benefit pays (a doctor's fee less Medicare's
-        /// benefit, a prescription less its co-payment), no more than what is left of the person's annual limit.
-        /// An item no benefit takes, or past the limit, pays nothing. A claim paying something is paid, else rejected.
+        /// The benefit of each item: the product's share of the fee (its ExtraPaidBack) from the extras benefit the claim
+        /// type pays from, no more than what is left of its annual limit (the person's, or the membership's for a
+        /// combined one); nothing for a claim type the extras don't cover or a date in the benefit's waiting period.
+        /// What is paid is used of the limit. A claim paying something is paid, else rejected.
         /// </summary>
         public void Assess(long membershipNumber, ClaimHeader claim)
         {
-            var benefits = this.Benefits.GetValueOrDefault(membershipNumber) ?? new List<ExtrasBenefit>();
-            var benefit = benefits.FirstOrDefault(b => b.ModalityIds.Contains(claim.ModalityId.GetValueOrDefault()));
-            var type = this.FindClaimType(claim.ModalityId.GetValueOrDefault());
+            var membership = this.Memberships.GetValueOrDefault(membershipNumber);
+            var product = membership?.Cover?.ProductDetailsForCover?.AncillaryProduct;
+            var code = this.ClaimTypeBenefits.GetValueOrDefault(claim.ModalityId.GetValueOrDefault());
+            var benefit = product?.OptId != null && code != null && this.ExtrasBenefits.TryGetValue(product.OptId, out var benefits)
+                ? benefits.FirstOrDefault(b => b.Code == code)
+                : null;
+            decimal.TryParse(product?.ExtraPaidBack?.TrimEnd('%'), System.Globalization.NumberStyles.Number, System.Globalization.CultureInfo.InvariantCulture, out var percent);
             foreach (var item in claim.Items ?? new ClaimItem3[0])
             {
+                var person = membership?.PersonsCovered?.FirstOrDefault(p => p.PersonSuffix == item.Suffix);
                 decimal paid = 0;
                 string message;
-                if (benefit == null)
+                if (benefit == null || person == null)
                 {
                     message = "Not covered by your extras";
                 }
+                else if (item.DateOfService < new[] { membership.Cover.MembershipStartDate, person.DateOfBirth }.Max().GetValueOrDefault().AddMonths(benefit.WaitingMonths))
+                {
+                    message = "In the waiting period";
+                }
                 else
                 {
-                    var charge = item.BilledAmount.GetValueOrDefault();
-                    if (type?.FormType == ClaimFormType.DomesticMedical)
-                    {
-                        charge -= item.MedicareBenefit.GetValueOrDefault();
-                    }
-                    else if (type?.FormType == ClaimFormType.Pharmacy)
-                    {
-                        charge -= PharmacyCoPayment * Math.Max(1, item.Quantity.GetValueOrDefault(1));
-                    }
-
-                    paid = Math.Min(Math.Round(Math.Max(0, charge) * benefit.Rate, 2, MidpointRounding.AwayFromZero), benefit.Remaining(item.Suffix));
-                    benefit.Used[item.Suffix] = benefit.Used.GetValueOrDefault(item.Suffix) + paid;
-                    message = paid > 0 ? "Benefit paid" : benefit.Remaining(item.Suffix) == 0 ? "Annual limit reached" : "No benefit payable";
+                    var key = (membershipNumber, item.Suffix, benefit.Code);
+                    paid = Math.Min(Math.Round(item.BilledAmount.GetValueOrDefault() * percent / 100, 2, MidpointRounding.AwayFromZero), this.Remaining(membershipNumber, item.Suffix, benefit));
+                    this.ExtrasUsed[key] = this.ExtrasUsed.GetValueOrDefault(key) + paid;
+                    message = paid > 0 ? "Benefit paid" : "Annual limit reached";
                 }
 
                 item.BenefitPaid = paid;
@@ -270,6 +244,13 @@ namespace Stubs.Server
             claim.IsPending = false;
         }
 
+        /// <summary>What is used of a benefit's limit this year: the person's, or the membership's for a combined limit.</summary>
+        public decimal UsedOf(long membershipNumber, int suffix, ExtrasBenefit benefit) => benefit.LimitType == "Combined"
+            ? this.ExtrasUsed.Where(u => u.Key.Membership == membershipNumber && u.Key.Code == benefit.Code).Sum(u => u.Value)
+            : this.ExtrasUsed.GetValueOrDefault((membershipNumber, suffix, benefit.Code));
+
+        private decimal Remaining(long membershipNumber, int suffix, ExtrasBenefit benefit) => Math.Max(0, benefit.Limit - this.UsedOf(membershipNumber, suffix, benefit));
+
         private void SetPending(ClaimHeader claim, Status status, ClaimResultStatus result, string message)
         {
             claim.Status = status;
@@ -280,29 +261,47 @@ namespace Stubs.Server
             }
         }
 
+        // The year's paid claims, one for each use ExtrasStore seeds (so the history and the limits agree), and one claim
+        // still waiting for its receipts.
         private void SeedClaims(List<ClaimHeader> claims)
         {
             var today = DateTime.UtcNow.Date;
-            var dental = this.FindClaimType(1);
-            var physio = this.FindClaimType(2);
-            var line = new Func<int, int, string, string, decimal, ClaimLine>((suffix, daysAgo, code, description, billed) =>
-                new ClaimLine { Suffix = suffix, DateOfService = today.AddDays(-daysAgo), ProcedureCode = code, Description = description, Quantity = 1, Billed = billed });
-
-            // Oldest first: each is assessed against the limits as it comes, as on the day it was claimed.
-            foreach (var (type, provider, lines, daysAgo) in new[]
+            var rate = 0.70m;
+            var used = this.ExtrasUsed.Where(u => u.Key.Membership == TestMembershipNumber).OrderBy(u => u.Key.Suffix).ThenBy(u => u.Key.Code).ToList();
+            for (int i = 0; i < used.Count; i++)
             {
-                (dental, "2401234A", new[] { line(1, 120, "012", "Periodic oral examination", 95m), line(1, 120, "114", "Removal of calculus", 140m) }, 119),
-                (physio, "2405678B", new[] { line(2, 60, "500", "Initial consultation", 110m) }, 59),
-                (physio, "2405678B", new[] { line(2, 45, "505", "Subsequent consultation", 90m) }, 44),
-                (dental, "2401234A", new[] { line(3, 20, "012", "Periodic oral examination", 95m) }, 19),
-            })
-            {
-                var claim = this.AddClaim(TestMembershipNumber, type, this.FindProvider(provider), lines[0].Suffix, lines, TestUsername, false, false);
-                claim.SubmittedDate = today.AddDays(-daysAgo);
+                var (_, suffix, code) = used[i].Key;
+                var type = this.FindClaimType(this.ClaimTypeBenefits.First(t => t.Value == code).Key);
+                var item = this.TreatmentItems[type.ModalityId][0];
+                var date = new[] { today.AddDays(-20 * (used.Count - i)), new DateTime(today.Year, 1, 1) }.Max();
+                claims.Add(new ClaimHeader
+                {
+                    ClaimNumber = (++this.LastClaimNumber).ToString(System.Globalization.CultureInfo.InvariantCulture),
+                    ModalityId = type.ModalityId,
+                    SubmittedDate = date,
+                    ClaimType = ClaimType.Extras,
+                    Provider = this.ClaimProviders.First(p => p.ModalityIds.Contains(type.ModalityId)),
+                    ClaimantSuffix = suffix,
+                    Email = TestUsername,
+                    Status = Status.Paid,
+                    TotalFeeCharged = Math.Round(used[i].Value / rate, 2),
+                    TotalBenefitPaid = used[i].Value,
+                    Items = new[]
+                    {
+                        new ClaimItem3
+                        {
+                            ItemId = 1, ItemIdAsString = "1", Suffix = suffix, DateOfService = date, ProcedureCode = item.ProcedureCode,
+                            ProcedureDescription = item.Description, Quantity = 1, BilledAmount = Math.Round(used[i].Value / rate, 2), BenefitPaid = used[i].Value,
+                            NumberOfPatients = 1, PaymentMethod = ClaimPaymentMethod.Eft,
+                            Result = new ClaimResult { ResultCode = "P", ResultMessage = "Benefit paid", ResultStatus = ClaimResultStatus.Paid },
+                        },
+                    },
+                });
             }
 
-            // One still waiting for its receipts.
-            var waiting = this.AddClaim(TestMembershipNumber, physio, this.FindProvider("2405678B"), 1, new[] { line(1, 5, "500", "Initial consultation", 110m) }, TestUsername, true, false);
+            var optical = this.FindClaimType(9);
+            var line = new ClaimLine { Suffix = 1, DateOfService = today.AddDays(-5), ProcedureCode = "210", Description = "Single vision lenses and frame", Quantity = 1, Billed = 110m };
+            var waiting = this.AddClaim(TestMembershipNumber, optical, this.FindProvider("2401006F"), 1, new[] { line }, TestUsername, true, false);
             waiting.SubmittedDate = today.AddDays(-4);
             claims.Sort((a, b) => b.SubmittedDate.CompareTo(a.SubmittedDate));
         }
