@@ -36,7 +36,7 @@ namespace AppClaims.Tests
         {
             using var scope = ClaimScope();
             var editor = scope.Resolve<ClaimTreatmentsViewModel2>().AddEditTreatmentDetailsViewModel;
-            editor.AddItem(new HealthProvider { ProviderId = "2405678B" }, null, DateTime.Today);
+            editor.AddItem(new HealthProvider { ProviderId = "2401005E" }, null, DateTime.Today);
 
             Assert.False(editor.Validate());
             editor.TreatmentItem = new DentalProcedure { ItemId = 506, ProcedureCode = "505", ModalityId = 2 };

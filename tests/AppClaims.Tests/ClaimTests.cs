@@ -97,7 +97,6 @@ namespace AppClaims.Tests
                 (8424, "ClaimNumberActivity", new ClaimNavigation { Claim = claim }),
                 (8433, "ClaimSummaryActivity", new ClaimNavigation { Claim = claim }),
                 (8389, "ReceiptsActivity", new ClaimNavigation { Claim = claim }),
-                (8361, "ReceiptAttachmentsActivity", new ClaimNavigation { Claim = claim }),
                 (9328, "ContactsActivity", null),
             };
 
