@@ -259,7 +259,10 @@ def write(refs, placed, id_type):
                        ('xml', '<PreferenceScreen xmlns:android="http://schemas.android.com/apk/res/android" />\n'),
                        ('font', '<font-family xmlns:android="http://schemas.android.com/apk/res/android" />\n')):
         for n in refs[kind]:
-            put(os.path.join(HERE, kind, n.lower() + '.xml'), '<?xml version="1.0" encoding="utf-8"?>\n' + body)
+            path = os.path.join(HERE, kind, n.lower() + '.xml')
+            if kind == 'drawable' and os.path.exists(path):
+                continue  # kept: a drawable the code casts (a <rotate/> for RotateDrawable) is written by hand
+            put(path, '<?xml version="1.0" encoding="utf-8"?>\n' + body)
     for n in refs['raw']:
         put(os.path.join(HERE, 'raw', n.lower() + '.txt'), '')
     for n in s(refs['layout']):
@@ -405,9 +408,9 @@ def gen_ids():
 def gen_resx():
     """AppResources.resx of the .resx accessor AppResources (its pieces are under MyBravavel/ and GarvaRel/): the
     values its Designer's doc comments show ("Looks up a localized string similar to X."); a key hidden behind
-    StringTable3 keeps its placeholder as its value."""
+    StringTable3 keeps its placeholder as its value; a key whose accessor shows no value is its name (as in strings.xml)."""
     import html
-    entries = {}
+    entries, names = {}, []
     for p in sorted(glob.glob(os.path.join(SRC, 'Bravavel/Mobile/*/Core/Resources/*.cs'))):
         text = open(p, encoding='utf-8-sig').read()
         for m in re.finditer(r'similar to (.*)\.\n\s*/// </summary>\s*internal static string \w+\s*\{\s*get\s*\{\s*'
@@ -415,6 +418,10 @@ def gen_resx():
             entries[m.group(2)] = html.unescape(m.group(1))
         for m in re.finditer(r'GetString\((?:global::)?(?:App\.Claims\.)?StringTable3\.(?:Get|jvjmajyosmhh)\((\d+)\)', text):
             entries[m.group(1)] = m.group(1)
+        for m in re.finditer(r'GetString\("(\w+)"', text):
+            names.append(m.group(1))
+    for name in names:
+        entries.setdefault(name, name)
     with open(os.path.join(SRC, 'Bravavel/Mobile/MyBravavel/Core/Resources/AppResources.resx'), 'w') as f:
         f.write('<?xml version="1.0" encoding="utf-8"?>\n<root>\n'
                 '  <resheader name="resmimetype"><value>text/microsoft-resx</value></resheader>\n'

@@ -41,6 +41,7 @@ namespace App.Claims
             this.fallbackValue = fallbackValue;
             this.targetNullValue = targetNullValue;
             this.Observe();
+            this.ObserveDefaultTargetEvent();
             this.ForceUpdateValueFromSourceToTarget();
         }
 
@@ -113,6 +114,12 @@ namespace App.Claims
             }
 
             var value = this.Value;
+            if (this.sourceToTarget == null && value != null && value is not TTarget)
+            {
+                // Until its converter is set (the call after the constructor), a value of another type is not written.
+                return;
+            }
+
             object converted = this.sourceToTarget != null ? this.sourceToTarget(value) : value;
             SetMember(member, converted);
         }
@@ -235,6 +242,12 @@ namespace App.Claims
             }
 
             object value = Evaluate(this.targetBody);
+            if (this.targetToSource == null && value != null && value is not TSource)
+            {
+                // As from source to target: until its converter is set, a value of another type is not written back.
+                return;
+            }
+
             SetMember(member, this.targetToSource != null ? this.targetToSource((TTarget)value) : value);
         }
     }

@@ -121,6 +121,19 @@ namespace App.Claims
             return this;
         }
 
+        /// <summary>
+        /// A two-way binding to a view's Text or Checked (a view is not observable) follows the view's own change
+        /// event, TextChanged or CheckedChange, as the binding library does when no event is named.
+        /// </summary>
+        private void ObserveDefaultTargetEvent()
+        {
+            if (this.mode == ListStyle.Fourth && this.targetBody is MemberExpression { Member.Name: "Text" or "Checked" } member
+                && member.Expression != null && !typeof(System.ComponentModel.INotifyPropertyChanged).IsAssignableFrom(member.Expression.Type))
+            {
+                HookEvent(this.targetBody, member.Member.Name == "Text" ? "TextChanged" : "CheckedChange", this.OnTargetChanged);
+            }
+        }
+
         private static bool HookEvent(Expression body, string eventName, Action onRaised)
         {
             while (body is UnaryExpression unary)

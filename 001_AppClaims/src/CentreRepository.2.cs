@@ -224,7 +224,7 @@ namespace App.Claims
         {
             // Overwrites the cached option without taking the gate; LoadFrequencyAsync is the
             // gated path.
-            this.currentOption = await this.GetCurrentDirectDebitDetailsWithTokenAsync(cancellationToken);
+            this.currentOption = await this.UpdateCogAndPaymentMethodAsync(cancellationToken);
         }
 
         /// <summary>

@@ -83,7 +83,7 @@ namespace App.Claims
             this.gate.Wait();
             // Fire-and-forget: the constructor returns without waiting for this task. An exception
             // inside it is not seen by the caller.
-            Task.Run(this.ClearSelectionAsync);
+            Task.Run(this.LoadAccountAndReleaseAsync);
         }
 
         /// <summary>

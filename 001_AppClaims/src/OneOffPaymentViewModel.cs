@@ -41,7 +41,7 @@ namespace App.Claims
         private readonly Lazy<IDeviceService> deviceService;
         private readonly Lazy<ICreditCardValidator> creditCardValidator;
         private readonly SemaphoreSlim semaphore = new (1);
-        private readonly CultureInfo currencyCultureInstance = CultureInfo.GetCultureInfo(StringTable3.jvjmajyosmhh(23445));
+        private readonly CultureInfo currencyCultureInstance = CultureInfo.CurrentCulture;
 
         private bool isIssueDialogShown;
         private bool isRevertingSelectedDate;

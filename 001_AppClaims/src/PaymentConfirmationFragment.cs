@@ -66,7 +66,7 @@ namespace App.Claims
             this.RegisterBinding<string, string>(BindingExtensions.BindPropertyPair<string, string>(this, () => ViewModel.CatchupPaymentDetails, () => mCatchUpDDAmount.Text, ListStyle.First, null, null));
             this.RegisterBinding<string, string>(BindingExtensions.BindPropertyPair<string, string>(this, () => ViewModel.DirectDebitDetails, () => mDueDate.Text, ListStyle.First, null, null));
             // A null or empty DirectDebitDetails becomes an empty content description.
-            this.RegisterBinding<string, string>(BindingExtensions.BindPropertyPair<string, string>(this, () => ViewModel.DirectDebitDetails, () => mDueDate.ContentDescription, ListStyle.First, null, null).Convert(strInput => string.IsNullOrEmpty(strInput.ToString()) ? string.Empty : strInput));
+            this.RegisterBinding<string, string>(BindingExtensions.BindPropertyPair<string, string>(this, () => ViewModel.DirectDebitDetails, () => mDueDate.ContentDescription, ListStyle.First, null, null).Convert(strInput => string.IsNullOrEmpty(strInput?.ToString()) ? string.Empty : strInput));
 
             this.RegisterBinding<bool, bool>(BindingExtensions.BindProperty<bool>(this, () => ViewModel.IsFromOneOffPaymentScreen, ListStyle.First, false, false).WhenSourceChanges(HandleNextDirectDebitDate));
 
@@ -318,7 +318,7 @@ namespace App.Claims
 
         string HandleDirectDixConentDescription(string strInput)
         {
-            if (!string.IsNullOrEmpty(strInput.ToString()))
+            if (!string.IsNullOrEmpty(strInput?.ToString()))
             {
                 // The format string is filled with the processed date. An empty input returns an
                 // empty description.
@@ -330,7 +330,7 @@ namespace App.Claims
 
         string HandleDirectDexAmountConentDescription(string strInput)
         {
-            if (!string.IsNullOrEmpty(strInput.ToString()))
+            if (!string.IsNullOrEmpty(strInput?.ToString()))
             {
                 return string.Format(GetString(Resource.String.next_direct_debit_content_description), strInput);
             }

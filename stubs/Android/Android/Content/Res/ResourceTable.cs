@@ -122,9 +122,23 @@ namespace Android.Content.Res
         public static string Text(int id)
         {
             var e = Value(id);
-            if (e == null) return null;
+            if (e == null) return Unnamed(id);
             var text = e.Value;
             return text.StartsWith("@") && Resolve(text) is var r && r != 0 && r != id ? Text(r) : Unescape(text);
+        }
+
+        /// <summary>
+        /// A string id the app's code writes as a number that no Resource class names: the packaged string is not in the
+        /// tree, so it reads as a placeholder made from the id (its digits), as the app's hidden strings do.
+        /// </summary>
+        private static string Unnamed(int id)
+        {
+            lock (Ids)
+            {
+                return id >> 24 == 0x7f && !Names.ContainsKey(id) && Names.Any(n => n.Value.Kind == "string" && n.Key >> 16 == id >> 16)
+                    ? id.ToString(System.Globalization.CultureInfo.InvariantCulture)
+                    : null;
+            }
         }
 
         /// <summary>Resolves a literal or `@string/...` value of a layout attribute.</summary>
