@@ -72,6 +72,7 @@ namespace Stubs.Server
             SystemRoutes.Map(host.app);
             UserRoutes.Map(host.app);
             MembershipRoutes.Map(host.app);
+            PaymentRoutes.Map(host.app);
 
             await host.app.StartAsync();
             host.BaseUrl = host.app.Urls.First().TrimEnd('/');

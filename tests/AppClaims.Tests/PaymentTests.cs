@@ -1,0 +1,204 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Net.Http;
+using System.Net.Http.Headers;
+using System.Threading;
+using System.Threading.Tasks;
+using App.Claims;
+using Autofac;
+using Bravavel.Mobile.MyBravavel.Core.Networking.Interfaces;
+using Bravavel.Mobile.MyBravavel.Core.Networking.Models.Payment;
+using Bravavel.Mobile.MyBravavel.Core.Networking.Models.Payment.MakeAPayment;
+using Bravavel.Mobile.MyBravavel.Core.Networking.Models.Payment.UpdatePaymentMethod;
+using Bravavel.Mobile.MyBravavel.Core.Networking.Models.Payment.UpdatePaymentMethodFrequency;
+using Newtonsoft.Json;
+using Newtonsoft.Json.Linq;
+using Refit;
+using Stubs.Server;
+using Xunit;
+
+namespace AppClaims.Tests
+{
+    // The payment jobs. The app's payment service waits after sign-in (README, hidden strings 54907/54847), so each
+    // job runs the app's own view models as far as they go without it, and the server's part through the app's
+    // payment contract (IPaymentApi) and model types, with the requests as CentreRepository builds them.
+    [Collection("app")]
+    public class PaymentTests
+    {
+        private readonly AppFixture app;
+        private readonly Account member;
+        private readonly IPaymentApi api;
+
+        public PaymentTests(AppFixture app)
+        {
+            this.app = app;
+            member = app.Server.Store.FindAccount(MemoryStore.TestUsername, MemoryStore.TestPassword);
+            var client = new HttpClient { BaseAddress = new Uri(app.Server.BaseUrl) };
+            var token = app.Server.Tokens.Sign(new JObject { ["sub"] = member.Oid.ToString(), ["exp"] = DateTimeOffset.UtcNow.AddHours(1).ToUnixTimeSeconds() });
+            client.DefaultRequestHeaders.Authorization = new AuthenticationHeaderValue("Bearer", token);
+            api = RestService.For<IPaymentApi>(client, new RefitSettings { ContentSerializer = new NewtonsoftJsonContentSerializer() });
+        }
+
+        [Fact]
+        public async Task PaymentsMenuShowsThePremiumDuePaidToDateAndFrequencyOptionsFromTheServer()
+        {
+            var details = await api.GetCurrentPaymentDetailsAsync(member.MembershipNumber, CancellationToken.None);
+            var options = await api.GetPaymentFrequencyDetailsAsync(
+                new PaymentFrequencyOptions { MembershipId = member.MembershipNumber, PaymentFrequencies = new[] { PaymentFrequencyType.Fortnightly, PaymentFrequencyType.Monthly, PaymentFrequencyType.Annually } },
+                CancellationToken.None);
+
+            Assert.Equal(PaymentOption.DirectDebit, details.PaymentOption);
+            Assert.Equal(app.Server.Store.Payments[member.MembershipNumber].DatePaidTo, details.DatePaidTo);
+            Assert.True(details.NextPaymentDueDate > details.DatePaidTo);
+            Assert.Equal(options.Single(o => o.PaymentFrequency == details.PaymentFrequency).Amount, details.PremiumAmount);
+            Assert.Equal(new decimal?[] { 208.18m, 451.05m, 5412.60m }, options.Select(o => o.Amount));
+        }
+
+        [Fact]
+        public async Task OneOffPaymentByCardIsValidatedThenPaidAndMovesThePaidToDate()
+        {
+            // The card page's answer is handed to the app as the page's script does; the app's card tab then holds it.
+            var card = await EnterCardAsync("4111 1111 1111 1111");
+            var oneOff = ViewModelLocator.Instance.Resolve<OneOffPaymentViewModel>();
+            Assert.True(ContainerBootstrap.Container.Resolve<CreditCardInputViewModel>().ProcessCreditCardInput(card));
+            await oneOff.CreditCardViewModel.RefreshCardAsync();
+            Assert.EndsWith("1111", oneOff.CreditCardViewModel.CardNumberMasked);
+            Assert.Equal(CardType.VisaCard, oneOff.CreditCardViewModel.CreditCardType);
+
+            // The card is saved with the card token, then charged the amount the calculator gives for two weeks more.
+            var paidTo = (await api.GetCurrentPaymentDetailsAsync(member.MembershipNumber, CancellationToken.None)).DatePaidTo.Value;
+            var saved = await api.CreateUserPaymentMethodCreditCardAsync(member.MembershipNumber, member.PersonId, oneOff.CreditCardViewModel.ValidatedCardToken, oneOff.CreditCardViewModel.CardHolderName);
+            var amount = await CoverAmountAsync(paidTo.AddDays(1), paidTo.AddDays(14));
+            var result = await api.ProcessOneOffPaymentAsync(
+                new DirectDebitPayment { MembershipId = member.MembershipNumber, Amount = amount, PaymentDate = DateTime.Now, PaymentCardId = saved.PaymentCardId }, CancellationToken.None);
+
+            Assert.Equal(ServiceResponseStatus.Success, result.Status);
+            Assert.Null(result.Entity.PaymentStatus.RejectionReason);
+            Assert.Equal(paidTo.AddDays(14), (await api.GetCurrentPaymentDetailsAsync(member.MembershipNumber, CancellationToken.None)).DatePaidTo);
+        }
+
+        [Fact]
+        public async Task DirectDebitIsChangedToAnotherBankAccountAndFrequencyAndReadsBack()
+        {
+            var dates = await api.PostPaymentInformationWithDigitalOnboardingAsync(new PaymentWithDigitalOnboardingRequest { IndividualId = member.PersonId, IncludeChildren = true, DesiredPaymentDebitDate = DateTime.UtcNow.AddDays(10) });
+            var bank = new BankAccountDetails { AccountName = "A Sample", AccountNumber = "987654321", BsbNumber = "082001" };
+            var response = await api.PostPaymentTransactionDirectDebitAsync(new PaymentTransactionDirectDebitRequest
+            {
+                Cogid = member.MembershipNumber, IndividualId = member.PersonId, PaymentOption = PaymentOption.DirectDebit, PaymentFrequency = PaymentFrequencyType.Fortnightly,
+                DesiredDebitDate = dates.SelectedDate, DirectDebitEscalationOption = true, PaymentDetails = new PaymentDetails { BankAccount = bank },
+            });
+
+            var debit = await api.GetCurrentDirectDebitDetailsAsync(member.MembershipNumber, member.PersonId, CancellationToken.None);
+            Assert.Equal(ServiceResponseStatus.Success, response.Status);
+            Assert.Equal(("082001", "****4321", true), (debit.BankAccount.BsbNumber, debit.BankAccount.AccountNumber, debit.BankAccount.Escalation));
+            Assert.Equal(PaymentFrequencyType.Fortnightly, debit.PaymentFrequency);
+            Assert.Equal(dates.SelectedDate, debit.DirectDebitDate);
+            Assert.Equal("SAMPLE NATIONAL BANK", (await api.GetPaymentBankDetailsAsync("082001", CancellationToken.None)).Name);
+        }
+
+        [Fact]
+        public async Task UpliftedTopUpPaysTheAmountForTheChosenDateByBankAndCoversUntilThatDate()
+        {
+            var details = await api.GetCurrentPaymentDetailsAsync(member.MembershipNumber, CancellationToken.None);
+            var chosen = details.DatePaidTo.Value.AddDays(30);
+            var amount = await CoverAmountAsync(details.DatePaidTo.Value.AddDays(1), chosen);
+            var result = await api.PostPaymentTransactionAsync(new PaymentTransactionOneOffRequest
+            {
+                Cogid = member.MembershipNumber, IndividualId = member.PersonId, PaymentAmountBasic = amount, PaymentFrequencyType = PaymentFrequencyType.Monthly,
+                DesiredPaymentDebitDate = DateTime.UtcNow.Date,
+                PaymentDetails = new PaymentDetails { BankAccount = new BankAccountDetails { AccountName = "A Sample", AccountNumber = "12345678", BsbNumber = "063000" } },
+            });
+
+            Assert.Equal(ServiceResponseStatus.Success, result.Status);
+            Assert.Equal(chosen, result.Entity.NewDatePaidTo);
+            Assert.Equal(chosen, (await api.GetCurrentPaymentDetailsAsync(member.MembershipNumber, CancellationToken.None)).DatePaidTo);
+        }
+
+        [Theory]
+        [InlineData("secureTransactionToken")]
+        [InlineData("cardHolderName")]
+        [InlineData("lastFourDigits")]
+        [InlineData("expiryDate")]
+        [InlineData("creditCardBrand")]
+        public async Task CardDetailsMissingAFieldAreRefused(string field)
+        {
+            var card = JObject.Parse(await EnterCardAsync("5555 5555 5555 4444"));
+            card[field] = string.Empty;
+
+            Assert.False(ContainerBootstrap.Container.Resolve<CreditCardInputViewModel>().ProcessCreditCardInput(card.ToString()));
+        }
+
+        [Fact]
+        public async Task TheCardPageRefusesAnInvalidOrEmptyCardNumberAndTheGatewayDeclinesOverItsLimit()
+        {
+            Assert.Null(await EnterCardAsync("4111 1111 1111 1112"));
+            Assert.Null(await EnterCardAsync(string.Empty));
+
+            var token = JsonConvert.DeserializeObject<CardDetails>(await EnterCardAsync("4111 1111 1111 1111")).Token;
+            var card = await api.AddNewCreditCardAsync(new PaymentIdentity { MembershipId = member.MembershipNumber, PersonId = member.PersonId, SttToken = token }, CancellationToken.None);
+            var paidTo = app.Server.Store.Payments[member.MembershipNumber].DatePaidTo;
+            var result = await api.ProcessOneOffPaymentAsync(
+                new DirectDebitPayment { MembershipId = member.MembershipNumber, Amount = CardProcessor.DailyLimit + 1, PaymentDate = DateTime.Now, PaymentCardId = card.PaymentCardId }, CancellationToken.None);
+
+            Assert.NotNull(result.Entity.PaymentStatus.RejectionReason);
+            Assert.Equal(paidTo, app.Server.Store.Payments[member.MembershipNumber].DatePaidTo);
+        }
+
+        [Fact]
+        public void ReviewShowsACatchUpOnlyWithItsAmountDaysAndBothDates()
+        {
+            var review = ContainerBootstrap.Container.Resolve<PaymentReviewViewModel>();
+            var model = new PaymentDetails7
+            {
+                PaymentMethod = ConfigSource.Local, NextDirectDebitPaymentDate = DateTime.Today.AddDays(7), PaymentFrequency = PaymentFrequencyType.Monthly,
+                PaymentFrequencyPrice = 451.05m, CatchupPaymentPrice = 103.80m, CatchupPaymentDayGap = 7, CatchupPaymentGapStartDate = DateTime.Today, DatePaidTo = DateTime.Today,
+            };
+
+            review.LoadReviewModel(model);
+            Assert.False(review.HasCatchupPayment);
+            var plain = review.PaymentButtonText;
+
+            model.CatchupPaymentGapEndDate = DateTime.Today.AddDays(7);
+            review.LoadReviewModel(model);
+            Assert.True(review.HasCatchupPayment);
+            Assert.NotEqual(plain, review.PaymentButtonText);
+        }
+
+        [Fact]
+        public async Task DirectDebitToAnUnknownBranchOrAShortAccountNumberIsRefusedAndKeepsTheCurrentOne()
+        {
+            var before = await api.GetCurrentDirectDebitDetailsAsync(member.MembershipNumber, member.PersonId, CancellationToken.None);
+            var start = DateTime.UtcNow.Date.AddDays(3);
+            foreach (var bank in new[] { new BankAccountDetails { AccountName = "A Sample", AccountNumber = "12345678", BsbNumber = "999999" }, new BankAccountDetails { AccountName = "A Sample", AccountNumber = "123", BsbNumber = "063000" } })
+            {
+                var response = await api.ProcessDirectDebitDetailsAsync(
+                    new DirectDebitSchedule { MembershipId = member.MembershipNumber, BankAccount = bank, PaymentFrequency = PaymentFrequencyType.Monthly, ScheduledStartDate = start }, CancellationToken.None);
+                Assert.Equal(ServiceResponseStatus.Error, response.Status);
+                Assert.NotEmpty(response.Result);
+            }
+
+            var after = await api.GetCurrentDirectDebitDetailsAsync(member.MembershipNumber, member.PersonId, CancellationToken.None);
+            Assert.Equal((before.BankAccount.BsbNumber, before.DirectDebitDate), (after.BankAccount.BsbNumber, after.DirectDebitDate));
+        }
+
+        // The card page's form as the member submits it: the card details the page hands the app, or null when refused.
+        private async Task<string> EnterCardAsync(string number)
+        {
+            using var client = new HttpClient { BaseAddress = new Uri(app.Server.BaseUrl) };
+            var form = new FormUrlEncodedContent(new Dictionary<string, string>
+            {
+                ["cardNumber"] = number, ["cardHolderName"] = "Alex Sample", ["expiryMonth"] = "12", ["expiryYear"] = (DateTime.UtcNow.Year + 2).ToString(),
+            });
+            var response = await client.PostAsync("/card-processor/entry", form);
+            return response.IsSuccessStatusCode ? await response.Content.ReadAsStringAsync() : null;
+        }
+
+        // The amount the catch-up calculator gives for cover between two days, as the one-off screen asks it.
+        private async Task<decimal> CoverAmountAsync(DateTime from, DateTime to)
+        {
+            var balance = await api.PostCatchUpPaymentCalculatorAsync(new PaymentTransactionRequest { IndividualId = member.PersonId, EffectiveMonth = from, PaymentDueDate = to });
+            return decimal.Parse(balance.Amount, System.Globalization.CultureInfo.InvariantCulture);
+        }
+    }
+}
