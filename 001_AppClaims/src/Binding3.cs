@@ -114,13 +114,15 @@ namespace App.Claims
             }
 
             var value = this.Value;
-            if (this.sourceToTarget == null && value != null && value is not TTarget)
+            object converted = this.sourceToTarget != null ? this.sourceToTarget(value) : value;
+
+            // Before its converter is given (ConvertSourceToTarget follows the constructor), a value the target
+            // can't take is not written.
+            if (converted != null && !(member.Member is PropertyInfo p ? p.PropertyType : ((FieldInfo)member.Member).FieldType).IsInstanceOfType(converted))
             {
-                // Until its converter is set (the call after the constructor), a value of another type is not written.
                 return;
             }
 
-            object converted = this.sourceToTarget != null ? this.sourceToTarget(value) : value;
             SetMember(member, converted);
         }
 

@@ -72,10 +72,15 @@ namespace Stubs.Server
             SystemRoutes.Map(host.app);
             UserRoutes.Map(host.app);
             MembershipRoutes.Map(host.app);
+            PushRoutes.Map(host.app);
+            CoverRoutes.Map(host.app);
+            ExtrasRoutes.Map(host.app);
+            DigitalCardRoutes.Map(host.app);
             PaymentRoutes.Map(host.app);
 
             await host.app.StartAsync();
             host.BaseUrl = host.app.Urls.First().TrimEnd('/');
+            host.Store.PublishProductSheets(host.BaseUrl);
             return host;
         }
 
