@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Net.Http;
-using System.Net.Http.Headers;
 using System.Threading;
 using System.Threading.Tasks;
 using App.Claims;
@@ -14,7 +13,6 @@ using Bravavel.Mobile.MyBravavel.Core.Networking.Models.Payment.UpdatePaymentMet
 using Bravavel.Mobile.MyBravavel.Core.Networking.Models.Payment.UpdatePaymentMethodFrequency;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
-using Refit;
 using Stubs.Server;
 using Xunit;
 
@@ -22,7 +20,8 @@ namespace AppClaims.Tests
 {
     // The payment jobs. The app's payment service waits after sign-in (README, hidden strings 54907/54847), so each
     // job runs the app's own view models as far as they go without it, and the server's part through the app's
-    // payment contract (IPaymentApi) and model types, with the requests as CentreRepository builds them.
+    // payment contract (IPaymentApi) and model types: CentreRepository's requests, and for a card the given bodies
+    // (DirectDebitPayment, PaymentIdentity), the only ones that carry the card.
     [Collection("app")]
     public class PaymentTests
     {
@@ -34,10 +33,7 @@ namespace AppClaims.Tests
         {
             this.app = app;
             member = app.Server.Store.FindAccount(MemoryStore.TestUsername, MemoryStore.TestPassword);
-            var client = new HttpClient { BaseAddress = new Uri(app.Server.BaseUrl) };
-            var token = app.Server.Tokens.Sign(new JObject { ["sub"] = member.Oid.ToString(), ["exp"] = DateTimeOffset.UtcNow.AddHours(1).ToUnixTimeSeconds() });
-            client.DefaultRequestHeaders.Authorization = new AuthenticationHeaderValue("Bearer", token);
-            api = RestService.For<IPaymentApi>(client, new RefitSettings { ContentSerializer = new NewtonsoftJsonContentSerializer() });
+            api = ServerApi.For<IPaymentApi>(app);
         }
 
         [Fact]
@@ -163,6 +159,25 @@ namespace AppClaims.Tests
             review.LoadReviewModel(model);
             Assert.True(review.HasCatchupPayment);
             Assert.NotEqual(plain, review.PaymentButtonText);
+        }
+
+        [Fact]
+        public void BankTabNeedsTheNameNumberAndASixDigitBsbThatNamesABank()
+        {
+            var bank = ViewModelLocator.Instance.Resolve<DirectDebitSetupViewModel>().BankAccountViewModel;
+            bank.AccountName = "A Sample";
+            bank.AccountNumber = "12345678";
+            bank.BsbNumber = "06300";
+            bank.BankName = "EXAMPLE BANK";
+            Assert.False(bank.Validate());
+
+            // A six-digit BSB starts the bank lookup; the bank it names is set as the lookup sets it.
+            bank.BsbNumber = "063000";
+            bank.BankName = "EXAMPLE BANK";
+            Assert.True(bank.Validate());
+
+            bank.AccountNumber = string.Empty;
+            Assert.False(bank.Validate());
         }
 
         [Fact]
