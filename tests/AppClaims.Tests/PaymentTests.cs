@@ -56,15 +56,16 @@ namespace AppClaims.Tests
         {
             // The card page's answer is handed to the app as the page's script does; the app's card tab then holds it.
             var card = await EnterCardAsync("4111 1111 1111 1111");
-            var oneOff = ViewModelLocator.Instance.Resolve<OneOffPaymentViewModel>();
-            Assert.True(ContainerBootstrap.Container.Resolve<CreditCardInputViewModel>().ProcessCreditCardInput(card));
-            await oneOff.CreditCardViewModel.RefreshCardAsync();
-            Assert.EndsWith("1111", oneOff.CreditCardViewModel.CardNumberMasked);
-            Assert.Equal(CardType.VisaCard, oneOff.CreditCardViewModel.CreditCardType);
+            using var scope = TabScope();
+            var cardTab = scope.Resolve<CreditCardViewModel2>();
+            Assert.True(CardInput.Value.ProcessCreditCardInput(card));
+            await cardTab.RefreshCardAsync();
+            Assert.EndsWith("1111", cardTab.CardNumberMasked);
+            Assert.Equal(CardType.VisaCard, cardTab.CreditCardType);
 
             // The card is saved with the card token, then charged the amount the calculator gives for two weeks more.
             var paidTo = (await api.GetCurrentPaymentDetailsAsync(member.MembershipNumber, CancellationToken.None)).DatePaidTo.Value;
-            var saved = await api.CreateUserPaymentMethodCreditCardAsync(member.MembershipNumber, member.PersonId, oneOff.CreditCardViewModel.ValidatedCardToken, oneOff.CreditCardViewModel.CardHolderName);
+            var saved = await api.CreateUserPaymentMethodCreditCardAsync(member.MembershipNumber, member.PersonId, cardTab.ValidatedCardToken, cardTab.CardHolderName);
             var amount = await CoverAmountAsync(paidTo.AddDays(1), paidTo.AddDays(14));
             var result = await api.ProcessOneOffPaymentAsync(
                 new DirectDebitPayment { MembershipId = member.MembershipNumber, Amount = amount, PaymentDate = DateTime.Now, PaymentCardId = saved.PaymentCardId }, CancellationToken.None);
@@ -77,6 +78,7 @@ namespace AppClaims.Tests
         [Fact]
         public async Task DirectDebitIsChangedToAnotherBankAccountAndFrequencyAndReadsBack()
         {
+            var seeded = await api.GetCurrentDirectDebitDetailsAsync(member.MembershipNumber, member.PersonId, CancellationToken.None);
             var dates = await api.PostPaymentInformationWithDigitalOnboardingAsync(new PaymentWithDigitalOnboardingRequest { IndividualId = member.PersonId, IncludeChildren = true, DesiredPaymentDebitDate = DateTime.UtcNow.AddDays(10) });
             var bank = new BankAccountDetails { AccountName = "A Sample", AccountNumber = "987654321", BsbNumber = "082001" };
             var response = await api.PostPaymentTransactionDirectDebitAsync(new PaymentTransactionDirectDebitRequest
@@ -91,6 +93,13 @@ namespace AppClaims.Tests
             Assert.Equal(PaymentFrequencyType.Fortnightly, debit.PaymentFrequency);
             Assert.Equal(dates.SelectedDate, debit.DirectDebitDate);
             Assert.Equal("SAMPLE NATIONAL BANK", (await api.GetPaymentBankDetailsAsync("082001", CancellationToken.None)).Name);
+
+            // Back to the seeded direct debit, whose premium the other screens' tests read.
+            await api.PostPaymentTransactionDirectDebitAsync(new PaymentTransactionDirectDebitRequest
+            {
+                Cogid = member.MembershipNumber, PaymentFrequency = seeded.PaymentFrequency.Value, DesiredDebitDate = seeded.DirectDebitDate,
+                PaymentDetails = new PaymentDetails { BankAccount = new BankAccountDetails { AccountName = seeded.BankAccount.AccountName, AccountNumber = "12345678", BsbNumber = seeded.BankAccount.BsbNumber } },
+            });
         }
 
         [Fact]
@@ -122,7 +131,7 @@ namespace AppClaims.Tests
             var card = JObject.Parse(await EnterCardAsync("5555 5555 5555 4444"));
             card[field] = string.Empty;
 
-            Assert.False(ContainerBootstrap.Container.Resolve<CreditCardInputViewModel>().ProcessCreditCardInput(card.ToString()));
+            Assert.False(CardInput.Value.ProcessCreditCardInput(card.ToString()));
         }
 
         [Fact]
@@ -164,7 +173,8 @@ namespace AppClaims.Tests
         [Fact]
         public void BankTabNeedsTheNameNumberAndASixDigitBsbThatNamesABank()
         {
-            var bank = ViewModelLocator.Instance.Resolve<DirectDebitSetupViewModel>().BankAccountViewModel;
+            using var scope = TabScope();
+            var bank = scope.Resolve<DirectDebitViewModel>();
             bank.AccountName = "A Sample";
             bank.AccountNumber = "12345678";
             bank.BsbNumber = "06300";
@@ -196,6 +206,18 @@ namespace AppClaims.Tests
             var after = await api.GetCurrentDirectDebitDetailsAsync(member.MembershipNumber, member.PersonId, CancellationToken.None);
             Assert.Equal((before.BankAccount.BsbNumber, before.DirectDebitDate), (after.BankAccount.BsbNumber, after.DirectDebitDate));
         }
+
+        // The card screen's view model (its page can't load, README: hidden strings), made once: each shows the
+        // technical-issues dialog.
+        private static readonly Lazy<CreditCardInputViewModel> CardInput = new Lazy<CreditCardInputViewModel>(() => ContainerBootstrap.Container.Resolve<CreditCardInputViewModel>());
+
+        // The payment screens' bank and card tabs, made with the container's services as PaymentTabsViewModel makes
+        // them, without the screens' own loading.
+        private static ILifetimeScope TabScope() => ContainerBootstrap.Container.BeginLifetimeScope(b =>
+        {
+            b.RegisterType<DirectDebitViewModel>();
+            b.RegisterType<CreditCardViewModel2>();
+        });
 
         // The card page's form as the member submits it: the card details the page hands the app, or null when refused.
         private async Task<string> EnterCardAsync(string number)
