@@ -239,9 +239,17 @@ def values(name, items):
         '<?xml version="1.0" encoding="utf-8"?>\n<resources>\n' + ''.join('    %s\n' % i for i in items) + '</resources>\n')
 
 
+# Strings the code parses as numbers (int.Parse(GetString(...))): ids of views inside the map's own view, which
+# the map stand-in doesn't have.
+NUMERIC_STRINGS = {'google_map_gms_up_id': '1', 'google_map_gms_up_location_id': '2'}
+# Drawables the code casts to RotateDrawable (DatePickerBinding's progress icon, by its number 2131231610).
+ROTATE_DRAWABLES = {'sync_rotate'}
+ROTATE_DRAWABLE = '<rotate xmlns:android="http://schemas.android.com/apk/res/android" />\n'
+
+
 def write(refs, placed, id_type):
     s = sorted
-    values('strings', ['<string name="%s">%s</string>' % (n, escape(n)) for n in s(refs['string'])])
+    values('strings', ['<string name="%s">%s</string>' % (n, escape(NUMERIC_STRINGS.get(n, n))) for n in s(refs['string'])])
     values('colors', ['<color name="%s">#000000</color>' % n for n in s(refs['color'])])
     values('dimens', ['<dimen name="%s">0dp</dimen>' % n for n in s(refs['dimen'])])
     values('styles', ['<style name="%s" />' % n for n in s(refs['style'])])
@@ -261,10 +269,8 @@ def write(refs, placed, id_type):
                        ('xml', '<PreferenceScreen xmlns:android="http://schemas.android.com/apk/res/android" />\n'),
                        ('font', '<font-family xmlns:android="http://schemas.android.com/apk/res/android" />\n')):
         for n in refs[kind]:
-            path = os.path.join(HERE, kind, n.lower() + '.xml')
-            if kind == 'drawable' and os.path.exists(path):
-                continue  # kept: a drawable the code casts (a <rotate/> for RotateDrawable) is written by hand
-            put(path, '<?xml version="1.0" encoding="utf-8"?>\n' + body)
+            shape = ROTATE_DRAWABLE if kind == 'drawable' and n in ROTATE_DRAWABLES else body
+            put(os.path.join(HERE, kind, n.lower() + '.xml'), '<?xml version="1.0" encoding="utf-8"?>\n' + shape)
     for n in refs['raw']:
         put(os.path.join(HERE, 'raw', n.lower() + '.txt'), '')
     for n in s(refs['layout']):
