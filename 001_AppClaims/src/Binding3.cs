@@ -41,12 +41,7 @@ namespace App.Claims
             this.fallbackValue = fallbackValue;
             this.targetNullValue = targetNullValue;
             this.Observe();
-            if (mode == ListStyle.Fourth && this.targetBody is MemberExpression { Member.Name: "Text" })
-            {
-                // Two-way to a text box's text: its typing (TextChanged) writes back, as the binding library does.
-                HookEvent(this.targetBody, "TextChanged", this.OnTargetChanged);
-            }
-
+            this.ObserveDefaultTargetEvent();
             this.ForceUpdateValueFromSourceToTarget();
         }
 
@@ -249,6 +244,12 @@ namespace App.Claims
             }
 
             object value = Evaluate(this.targetBody);
+            if (this.targetToSource == null && value != null && value is not TSource)
+            {
+                // As from source to target: until its converter is set, a value of another type is not written back.
+                return;
+            }
+
             SetMember(member, this.targetToSource != null ? this.targetToSource((TTarget)value) : value);
         }
     }

@@ -79,6 +79,7 @@ namespace Stubs.Server
             ExtrasRoutes.Map(host.app);
             DigitalCardRoutes.Map(host.app);
             ClaimRoutes.Map(host.app);
+            PaymentRoutes.Map(host.app);
 
             await host.app.StartAsync();
             host.BaseUrl = host.app.Urls.First().TrimEnd('/');
