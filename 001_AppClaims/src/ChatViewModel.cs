@@ -62,7 +62,7 @@ namespace App.Claims
         {
             get => _loadingStatus;
             private set =>
-                SetProperty(ref _loadingStatus, value, "MyBravavel_Engagement_ChatViewModel_LoadingStatus");
+                SetProperty(ref _loadingStatus, value);
         }
 
         public RelayCommand<Func<CancellationToken, Task>> StartChatCommand

@@ -78,6 +78,7 @@ namespace Stubs.Server
             CoverRoutes.Map(host.app);
             ExtrasRoutes.Map(host.app);
             DigitalCardRoutes.Map(host.app);
+            ChatRoutes.Map(host.app);
 
             await host.app.StartAsync();
             host.BaseUrl = host.app.Urls.First().TrimEnd('/');
