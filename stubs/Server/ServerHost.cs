@@ -80,6 +80,7 @@ namespace Stubs.Server
             DigitalCardRoutes.Map(host.app);
             ClaimRoutes.Map(host.app);
             PaymentRoutes.Map(host.app);
+            ChatRoutes.Map(host.app);
 
             await host.app.StartAsync();
             host.BaseUrl = host.app.Urls.First().TrimEnd('/');
