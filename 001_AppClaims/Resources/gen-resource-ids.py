@@ -427,9 +427,9 @@ def gen_ids():
 def gen_resx():
     """AppResources.resx of the .resx accessor AppResources (its pieces are under MyBravavel/ and GarvaRel/): the
     values its Designer's doc comments show ("Looks up a localized string similar to X."); a key hidden behind
-    StringTable3 keeps its placeholder as its value."""
+    StringTable3 keeps its placeholder as its value; a key whose accessor shows no value is its name (as in strings.xml)."""
     import html
-    entries = {}
+    entries, names = {}, []
     for p in sorted(glob.glob(os.path.join(SRC, 'Bravavel/Mobile/*/Core/Resources/*.cs'))):
         text = open(p, encoding='utf-8-sig').read()
         for m in re.finditer(r'similar to (.*)\.\n\s*/// </summary>\s*internal static string \w+\s*\{\s*get\s*\{\s*'
@@ -437,6 +437,10 @@ def gen_resx():
             entries[m.group(2)] = html.unescape(m.group(1))
         for m in re.finditer(r'GetString\((?:global::)?(?:App\.Claims\.)?StringTable3\.(?:Get|jvjmajyosmhh)\((\d+)\)', text):
             entries[m.group(1)] = m.group(1)
+        for m in re.finditer(r'GetString\("(\w+)"', text):
+            names.append(m.group(1))
+    for name in names:
+        entries.setdefault(name, name)
     with open(os.path.join(SRC, 'Bravavel/Mobile/MyBravavel/Core/Resources/AppResources.resx'), 'w') as f:
         f.write('<?xml version="1.0" encoding="utf-8"?>\n<root>\n'
                 '  <resheader name="resmimetype"><value>text/microsoft-resx</value></resheader>\n'

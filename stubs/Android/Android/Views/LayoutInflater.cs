@@ -63,7 +63,7 @@ namespace Android.Views
             foreach (var child in parent.Elements())
             {
                 var name = child.Name.LocalName;
-                if (name == "requestFocus" || name == "tag" || name == "ViewStub") continue;
+                if (name == "requestFocus" || name == "tag") continue;
                 if (name == "include")
                 {
                     var layout = ResourceTable.Resolve((string)child.Attribute("layout"));
@@ -147,7 +147,8 @@ namespace Android.Views
                 if (ctor != null) return (View)Invoke(ctor, Context);
             }
 
-            return hasChildren ? new FrameLayout(Context) : new View(Context);
+            // A view group the layout names only by the abstract ViewGroup stands as the plainest one, a FrameLayout.
+            return hasChildren || name == nameof(ViewGroup) ? new FrameLayout(Context) : new View(Context);
         }
 
         private static object Invoke(ConstructorInfo ctor, params object[] args)
@@ -183,6 +184,7 @@ namespace Android.Views
             ApplyVisibility(view, attrs.Android("visibility"));
             if (attrs.Android("enabled") == "false") view.Enabled = false;
             if (attrs.Android("clickable") == "true") view.Clickable = true;
+            else if (attrs.Android("clickable") == "false") view.Clickable = false;
             if (attrs.Android("contentDescription") is string cd) view.ContentDescription = ResourceTable.TextOf(cd);
             if (attrs.Android("tag") is string tag) view.Tag = ResourceTable.TextOf(tag);
             if (attrs.Android("alpha") is string alpha && float.TryParse(alpha, System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out var a)) view.Alpha = a;
