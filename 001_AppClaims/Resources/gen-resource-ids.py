@@ -405,7 +405,7 @@ def gen_ids():
 def gen_resx():
     """AppResources.resx of the .resx accessor AppResources (its pieces are under MyBravavel/ and GarvaRel/): the
     values its Designer's doc comments show ("Looks up a localized string similar to X."); a key hidden behind
-    StringTable3 keeps its placeholder as its value."""
+    StringTable3 keeps its placeholder as its value; a key with no doc comment has its name as its value (as strings.xml)."""
     import html
     entries = {}
     for p in sorted(glob.glob(os.path.join(SRC, 'Bravavel/Mobile/*/Core/Resources/*.cs'))):
@@ -415,6 +415,8 @@ def gen_resx():
             entries[m.group(2)] = html.unescape(m.group(1))
         for m in re.finditer(r'GetString\((?:global::)?(?:App\.Claims\.)?StringTable3\.(?:Get|jvjmajyosmhh)\((\d+)\)', text):
             entries[m.group(1)] = m.group(1)
+        for m in re.finditer(r'GetString\("(\w+)"', text):
+            entries.setdefault(m.group(1), m.group(1))
     with open(os.path.join(SRC, 'Bravavel/Mobile/MyBravavel/Core/Resources/AppResources.resx'), 'w') as f:
         f.write('<?xml version="1.0" encoding="utf-8"?>\n<root>\n'
                 '  <resheader name="resmimetype"><value>text/microsoft-resx</value></resheader>\n'

@@ -19,7 +19,7 @@ namespace App.Claims
     /// </summary>
     internal sealed class AppLockManager : ActivityLifecycleBase, IAppLockService
     {
-        private const int AppLockFragmentRootId = 2131362731;
+        private const int AppLockFragmentRootId = Resource.Id.main;
         private static readonly TimeSpan BackgroundTimeThreshold = TimeSpan.FromMinutes(5);
         private static readonly object _appLockLock = new object();
         private static bool _isAppLockRegistered;

@@ -129,6 +129,7 @@ namespace App.Claims
             builder.RegisterType<PopupViewModel>();
             builder.RegisterType<PdfViewModel>();
             builder.RegisterType<SetPinViewModel>();
+            builder.RegisterType<SettingsChangePinViewModel>();
             builder.RegisterType<OnboardingViewModel>();
             builder.RegisterType<ErrorViewModel>();
             builder.RegisterType<UnderAgePolicyViewModel>();

@@ -41,6 +41,7 @@ namespace App.Claims
             this.fallbackValue = fallbackValue;
             this.targetNullValue = targetNullValue;
             this.Observe();
+            this.ObserveDefaultTargetEvent();
             this.ForceUpdateValueFromSourceToTarget();
         }
 
@@ -113,6 +114,12 @@ namespace App.Claims
             }
 
             var value = this.Value;
+            if (this.sourceToTarget == null && value is not null and not TTarget)
+            {
+                // No converter yet (the constructor runs before ConvertSourceToTarget): nothing to write.
+                return;
+            }
+
             object converted = this.sourceToTarget != null ? this.sourceToTarget(value) : value;
             SetMember(member, converted);
         }

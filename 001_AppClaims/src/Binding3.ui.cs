@@ -121,6 +121,36 @@ namespace App.Claims
             return this;
         }
 
+        /// <summary>
+        /// As the binding library does for a two-way binding to a view: an EditText's Text is read back on its
+        /// TextChanged event, a CompoundButton's Checked on its CheckedChange.
+        /// </summary>
+        private void ObserveDefaultTargetEvent()
+        {
+            if (this.mode != ListStyle.Fourth || this.targetBody is not MemberExpression member || member.Expression == null)
+            {
+                return;
+            }
+
+            object owner;
+            try
+            {
+                owner = Evaluate(member.Expression);
+            }
+            catch (TargetInvocationException)
+            {
+                return;
+            }
+
+            string eventName = owner is Android.Widget.EditText && member.Member.Name == nameof(Android.Widget.EditText.Text) ? nameof(Android.Widget.EditText.TextChanged)
+                : owner is Android.Widget.CompoundButton && member.Member.Name == nameof(Android.Widget.CompoundButton.Checked) ? nameof(Android.Widget.CompoundButton.CheckedChange)
+                : null;
+            if (eventName != null)
+            {
+                HookEvent(this.targetBody, eventName, this.OnTargetChanged);
+            }
+        }
+
         private static bool HookEvent(Expression body, string eventName, Action onRaised)
         {
             while (body is UnaryExpression unary)

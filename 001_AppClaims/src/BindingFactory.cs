@@ -87,8 +87,13 @@ namespace App.Claims
         /// </summary>
         public static void SetCommand<T>(View view, string eventName, ICommand command, T parameter)
         {
-            EventInfo info = view.GetType().GetEvent(eventName)
-                ?? throw new ArgumentException($"Event {eventName} not found on {view.GetType().Name}", nameof(eventName));
+            // An event name the view has not (a hidden one) binds nothing, as Binding3.ObserveEvent: that hop stops there.
+            EventInfo info = view.GetType().GetEvent(eventName);
+            if (info == null)
+            {
+                return;
+            }
+
             Action run = () =>
             {
                 if (command.CanExecute(parameter))

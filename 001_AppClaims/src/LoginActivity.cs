@@ -24,7 +24,7 @@ namespace App.Claims;
     Theme = "@style/BravavelTheme",
     ConfigurationChanges = ConfigChanges.KeyboardHidden | ConfigChanges.Orientation,
     ScreenOrientation = ScreenOrientation.Portrait)]
-public class ActivityHost : ViewModelActivity<PinLoginViewModel>,
+public class ActivityHost : ViewModelActivity<LockScreenViewModel>,
     IScreenLockPresenter
 {
     private const string PresentingScreenLockKey = "lock.presenting.screenLock";
@@ -32,7 +32,7 @@ public class ActivityHost : ViewModelActivity<PinLoginViewModel>,
     private readonly Lazy<ISharedMessenger> _messenger;
     private readonly Lazy<IAnalyticsService> _analytics;
 
-    private LoginPagerAdapter? _pagerAdapter;
+    private BiometricPagerAdapter? _pagerAdapter;
     private TabLayout? _tabs;
     private ViewPager? _viewPager;
     private TextView? _titleText;
@@ -87,7 +87,7 @@ public class ActivityHost : ViewModelActivity<PinLoginViewModel>,
         window?.SetSoftInputMode(SoftInput.StateAlwaysHidden);
         SetContentView(2131558591);
 
-        _pagerAdapter = new LoginPagerAdapter(this, SupportFragmentManager)
+        _pagerAdapter = new BiometricPagerAdapter(this, SupportFragmentManager)
         {
             ViewModel = ViewModel,
         };
@@ -170,7 +170,7 @@ public class ActivityHost : ViewModelActivity<PinLoginViewModel>,
         object? sender,
         PropertyChangedEventArgs e)
     {
-        if (e.PropertyName.Equals(nameof(PinLoginViewModel.FirstName)))
+        if (e.PropertyName.Equals(nameof(LockScreenViewModel.FirstName)))
         {
             // The property change can come from any thread, and adapter swaps must happen on the
             // UI thread.
@@ -182,7 +182,7 @@ public class ActivityHost : ViewModelActivity<PinLoginViewModel>,
                 _pagerAdapter?.Dispose();
                 _pagerAdapter = null;
 
-                _pagerAdapter = new LoginPagerAdapter(this, SupportFragmentManager) { ViewModel = ViewModel };
+                _pagerAdapter = new BiometricPagerAdapter(this, SupportFragmentManager) { ViewModel = ViewModel };
                 ContentViewPager.Adapter = _pagerAdapter;
             });
         }
@@ -249,8 +249,8 @@ public class ActivityHost : ViewModelActivity<PinLoginViewModel>,
         // one page, and index 1 when there are two.
         if (pageCount == 1 || (pageCount == 2 && _viewPager!.CurrentItem == 1))
         {
-            var fragment = ((PagerAdapter)_pagerAdapter!).InstantiateItem((ViewGroup)ContentViewPager, _viewPager!.CurrentItem) as PinFragment;
-            fragment?.HandleKeyPress(keyCode, e);
+            var fragment = ((PagerAdapter)_pagerAdapter!).InstantiateItem((ViewGroup)ContentViewPager, _viewPager!.CurrentItem) as PinEntryFragment;
+            fragment?.HandleKeyDown(keyCode, e);
         }
 
         return base.OnKeyUp(keyCode, e);
@@ -309,8 +309,8 @@ public class ActivityHost : ViewModelActivity<PinLoginViewModel>,
         ViewModel.RefreshBiometricState();
         // Handlers are added here and removed in OnPause, so each resume adds them exactly once
         // and a paused activity gets no results.
-        ViewModel.AuthenticationStatusChanged += OnAuthenticationCompleted;
-        ViewModel.FailedAttemptsReset += OnReauthenticationCancel;
+        ViewModel.PinValidated += OnAuthenticationCompleted;
+        ViewModel.Unlocked += OnReauthenticationCancel;
         // Page 0 is biometric and page 1 is PIN; without usable biometrics the pager opens on PIN.
         ContentViewPager.SetCurrentItem(!ViewModel.IsBiometricAvailableAndEnabled ? 1 : 0, true);
         // This flag is static, so it is shared by all instances; it is true only between OnResume
@@ -321,8 +321,8 @@ public class ActivityHost : ViewModelActivity<PinLoginViewModel>,
     protected override void OnPause()
     {
         IsShowing = false;
-        ViewModel.AuthenticationStatusChanged -= OnAuthenticationCompleted;
-        ViewModel.FailedAttemptsReset -= OnReauthenticationCancel;
+        ViewModel.PinValidated -= OnAuthenticationCompleted;
+        ViewModel.Unlocked -= OnReauthenticationCancel;
         // Biometric listening stops whenever the screen is not in the foreground.
         ViewModel.StopBiometricListening();
         base.OnPause();
@@ -337,14 +337,14 @@ public class ActivityHost : ViewModelActivity<PinLoginViewModel>,
 
     private void OnAuthenticationCompleted(
         object? sender,
-        LoginResultEventArgs e)
+        ModeResultEventArgs e)
     {
         // Any successful sign-in closes the screen, whatever the mode.
         if (e.IsSuccess)
         {
             Finish();
         }
-        else if (e.Mode == AuthMode.Biometric)
+        else if (e.Mode == Toggle.First)
         {
             if (!e.IsSuccess)
             {
@@ -360,7 +360,7 @@ public class ActivityHost : ViewModelActivity<PinLoginViewModel>,
 
     private void OnReauthenticationCancel(
         object? sender,
-        LogoutEventArgs e)
+        LoggedOutEventArgs e)
     {
         // Logout ends the whole task, not just this screen.
         if (e.IsLoggedOut)
@@ -438,11 +438,11 @@ public class ActivityHost : ViewModelActivity<PinLoginViewModel>,
         /// A weak reference keeps the listener from holding the view model alive; once it has been
         /// collected, tab changes are not logged.
         /// </summary>
-        private readonly WeakReference<PinLoginViewModel>? _viewModel;
+        private readonly WeakReference<LockScreenViewModel>? _viewModel;
 
-        public TabSelectedListener(PinLoginViewModel viewModel)
+        public TabSelectedListener(LockScreenViewModel viewModel)
         {
-            _viewModel = new WeakReference<PinLoginViewModel>(viewModel);
+            _viewModel = new WeakReference<LockScreenViewModel>(viewModel);
         }
 
         public TabSelectedListener(IntPtr handle, JniHandleOwnership transfer)

@@ -1,6 +1,6 @@
 // Stand-in for the Android device: reads the app's manifest, creates its Application and starts the launcher
 // activity on one main thread, follows browser tabs the app opens (Browser.cs), and takes typed commands on stdin:
-// screen, tap ID, type ID TEXT, item LIST-ID N, back, wait, open URI, start KEY=VALUE ..., quit.
+// screen, tap ID, type ID TEXT, item LIST-ID N, back, home, resume, wait, open URI, start KEY=VALUE ..., quit.
 using System;
 using System.Collections.Generic;
 using DiagnosticListener = System.Diagnostics.DiagnosticListener;
@@ -202,6 +202,14 @@ namespace Device
                 case "back":
                     ActivityThread.Back();
                     break;
+                case "home":
+                    // The home key: the app goes to the background (its top activity pauses and stops).
+                    ActivityThread.Leave();
+                    break;
+                case "resume":
+                    // The app's task is brought back from the background.
+                    ActivityThread.Return();
+                    break;
                 case "start":
                 {
                     // As `am start --es KEY VALUE ...`: an intent with string extras to the launcher activity,
@@ -234,7 +242,7 @@ namespace Device
                     ActivityThread.Deliver(new Intent(Intent.ActionView, uri).AddCategory(Intent.CategoryBrowsable));
                     break;
                 default:
-                    Console.WriteLine("error: unknown command '" + command + "' (screen, tap ID, type ID TEXT, item LIST-ID N, back, wait, open URI, start KEY=VALUE ..., quit)");
+                    Console.WriteLine("error: unknown command '" + command + "' (screen, tap ID, type ID TEXT, item LIST-ID N, back, home, resume, wait, open URI, start KEY=VALUE ..., quit)");
                     break;
             }
         }

@@ -365,11 +365,11 @@ namespace Android.Text
 
 namespace AndroidX.Core.Hardware.Fingerprint
 {
-    /// <summary>The device has no fingerprint hardware.</summary>
+    /// <summary>The device has a fingerprint sensor with one finger enrolled (AndroidX.Biometric's prompt asks for it).</summary>
     public partial class FingerprintManagerCompat : Java.Lang.Object
     {
         public static FingerprintManagerCompat From(Context context) => new FingerprintManagerCompat();
-        public bool IsHardwareDetected => false;
-        public bool HasEnrolledFingerprints => false;
+        public bool IsHardwareDetected => true;
+        public bool HasEnrolledFingerprints => true;
     }
 }

@@ -1,5 +1,6 @@
 // Stand-in for the smaller AndroidX libraries the app calls: Work (jobs run at once on the thread pool),
-// Browser custom tabs (open in the device's browser), Biometric (no hardware: reports none enrolled),
+// Browser custom tabs (open in the device's browser), Biometric (a fingerprint sensor with a finger enrolled; the
+// prompt is a system dialog waiting for that finger: back cancels it, its button2 is the negative button),
 // Transitions (changes apply at once), Interpolator.
 using System;
 using System.Collections.Generic;
@@ -294,9 +295,9 @@ namespace AndroidX.Biometric
 
         public static BiometricManager From(Context context) => new BiometricManager();
 
-        public int CanAuthenticate() => BiometricErrorNoHardware;
+        public int CanAuthenticate() => BiometricSuccess;
 
-        public int CanAuthenticate(int authenticators) => BiometricErrorNoHardware;
+        public int CanAuthenticate(int authenticators) => BiometricSuccess;
 
         public static partial class Authenticators
         {
@@ -316,13 +317,40 @@ namespace AndroidX.Biometric
         public const int ErrorNegativeButton = 13;
 
         private readonly AuthenticationCallback callback;
+        private readonly Context context;
+        private Dialog prompt;
 
-        public BiometricPrompt(AndroidX.Fragment.App.FragmentActivity activity, Java.Util.Concurrent.IExecutor executor, AuthenticationCallback callback) { this.callback = callback; }
-        public BiometricPrompt(AndroidX.Fragment.App.Fragment fragment, Java.Util.Concurrent.IExecutor executor, AuthenticationCallback callback) { this.callback = callback; }
+        public BiometricPrompt(AndroidX.Fragment.App.FragmentActivity activity, Java.Util.Concurrent.IExecutor executor, AuthenticationCallback callback) { this.callback = callback; context = activity; }
+        public BiometricPrompt(AndroidX.Fragment.App.Fragment fragment, Java.Util.Concurrent.IExecutor executor, AuthenticationCallback callback) { this.callback = callback; context = fragment.Activity; }
 
-        public void Authenticate(PromptInfo info) => Looper.MainLooper.Post(() => callback.OnAuthenticationError(ErrorHwNotPresent, new Android.Text.SpannableString("No biometric hardware")));
+        /// <summary>Shows the system prompt (title, negative button) until the finger, the negative button or back ends it.</summary>
+        public void Authenticate(PromptInfo info)
+        {
+            if (prompt != null) return;
+            var dialog = new Dialog(context ?? Application.Context);
+            var content = new Android.Widget.LinearLayout(dialog.Context);
+            content.AddView(new Android.Widget.TextView(dialog.Context) { Id = Android.Resource.Id.Title, Text = info.Title });
+            var negative = new Android.Widget.Button(dialog.Context) { Id = Android.Resource.Id.Button2, Text = info.NegativeButtonText };
+            negative.Click += (s, e) => End(ErrorNegativeButton, info.NegativeButtonText);
+            content.AddView(negative);
+            dialog.SetContentView(content);
+            dialog.CancelEvent += (s, e) => End(ErrorUserCanceled, "Authentication canceled by user.");
+            prompt = dialog;
+            dialog.Show();
+        }
+
         public void Authenticate(PromptInfo info, CryptoObject crypto) => Authenticate(info);
-        public void CancelAuthentication() { }
+
+        public void CancelAuthentication() => End(ErrorCanceled, "Authentication canceled.");
+
+        private void End(int errorCode, string message)
+        {
+            if (prompt == null) return;
+            var dialog = prompt;
+            prompt = null;
+            dialog.Dismiss();
+            callback.OnAuthenticationError(errorCode, new Android.Text.SpannableString(message ?? string.Empty));
+        }
 
         public abstract partial class AuthenticationCallback : Java.Lang.Object
         {
@@ -345,15 +373,20 @@ namespace AndroidX.Biometric
 
         public partial class PromptInfo : Java.Lang.Object
         {
+            public string Title { get; private set; }
+
+            public string NegativeButtonText { get; private set; }
+
             public partial class Builder : Java.Lang.Object
             {
-                public Builder SetTitle(string title) => this;
+                private readonly PromptInfo info = new PromptInfo();
+                public Builder SetTitle(string title) { info.Title = title; return this; }
                 public Builder SetSubtitle(string subtitle) => this;
                 public Builder SetDescription(string description) => this;
-                public Builder SetNegativeButtonText(string text) => this;
+                public Builder SetNegativeButtonText(string text) { info.NegativeButtonText = text; return this; }
                 public Builder SetAllowedAuthenticators(int authenticators) => this;
                 public Builder SetConfirmationRequired(bool required) => this;
-                public PromptInfo Build() => new PromptInfo();
+                public PromptInfo Build() => info;
             }
         }
     }

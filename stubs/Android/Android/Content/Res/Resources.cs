@@ -12,7 +12,10 @@ namespace Android.Content.Res
 
         public Configuration Configuration { get; } = new Configuration();
 
-        public virtual string GetString(int id) => ResourceTable.Text(id) ?? throw new NotFoundException("String resource ID #0x" + id.ToString("x"));
+        // An app id the code writes as a number that no Resource class names (its name isn't in this tree): a
+        // placeholder made from the number, as for the hidden strings.
+        public virtual string GetString(int id) => ResourceTable.Text(id)
+            ?? (id >> 24 == 0x7f && ResourceTable.NameOf(id) == null ? id.ToString() : throw new NotFoundException("String resource ID #0x" + id.ToString("x")));
 
         public virtual string GetString(int id, params Java.Lang.Object[] formatArgs) => ResourceTable.Format(GetString(id), formatArgs);
 
