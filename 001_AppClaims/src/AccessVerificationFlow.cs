@@ -182,7 +182,7 @@ namespace App.Claims
 
             fragmentManager
                 .BeginTransaction()
-                .Replace(2131362731, fragment)
+                .Replace(Resource.Id.main, fragment)
                 .AddToBackStack(StringTable3.Get(5648))
                 .CommitAllowingStateLoss();
         }

@@ -116,7 +116,8 @@ namespace App.Claims
 
         public const string HomeScreenDismissedPrefix = "app.homeScreenDismissedPrefix";
 
-        public const string LongRunCachedMemberships = "app.longRunCachedMemberships";
+        /// <summary>The account's policies as PolicyManager caches them (<see cref="CachedMemberships"/>), read back for a switch.</summary>
+        public const string LongRunCachedMemberships = CachedMemberships;
 
         public const string NotClearOnLogout = "app.notClearOnLogout";
 

@@ -97,8 +97,9 @@ namespace Stubs.Server
 
         public Account FindAccount(Guid oid) => Accounts.FirstOrDefault(a => a.Oid == oid);
 
+        // The account holds a row per linked policy (same Oid).
         public MembershipInfo FindMembership(Account account, long membershipNumber, int suffix) =>
-            account != null && account.MembershipNumber == membershipNumber && account.Suffix == suffix
+            account != null && Accounts.Any(a => a.Oid == account.Oid && a.MembershipNumber == membershipNumber && a.Suffix == suffix)
                 && Memberships.TryGetValue(membershipNumber, out var membership) ? membership : null;
 
         private void Seed()

@@ -72,6 +72,8 @@ namespace Stubs.Server
             SystemRoutes.Map(host.app);
             UserRoutes.Map(host.app);
             MembershipRoutes.Map(host.app);
+            ProfileRoutes.Map(host.app);
+            AccessVerificationRoutes.Map(host.app);
 
             await host.app.StartAsync();
             host.BaseUrl = host.app.Urls.First().TrimEnd('/');

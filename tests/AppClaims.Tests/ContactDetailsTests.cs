@@ -1,0 +1,73 @@
+using System.Net.Http;
+using System.Threading.Tasks;
+using App.Claims;
+using Autofac;
+using Bravavel.Mobile.MyBravavel.Core.Networking.Models.Contact;
+using Stubs.Server;
+using Xunit;
+
+namespace AppClaims.Tests
+{
+    // Contact details: the app's editors (PhoneNumberViewModel, RegisterEmailViewModel, ResidentialAddressViewModel)
+    // check a change before it is sent; the server keeps what IContactApi sends and reads it back.
+    [Collection("app")]
+    public class ContactDetailsTests
+    {
+        private const long PersonId = 700101;
+        private readonly AppFixture app;
+
+        public ContactDetailsTests(AppFixture app) => this.app = app;
+
+        [Fact]
+        public async Task MalformedMobileIsRefusedAndAValidOneIsKeptAndReadsBack()
+        {
+            var form = ContainerBootstrap.Container.Resolve<PhoneNumberViewModel>();
+            form.InitData(new ContactSelection<PhoneNumber2> { PersonId = PersonId, ContactPosition = Availability2.Available });
+            form.PhoneNumber = "0412 345";
+            Assert.False(form.Validate());
+            form.PhoneNumber = "0412 345 678";
+            Assert.True(form.Validate());
+
+            // What OnSaveAsync sends for the mobile position.
+            var phone = new PhoneNumber2 { ContactType = PersonContactType.Mobile, LocatorType = LocatorType.MobileNumber, CountryCode = form.CountryCode, CountryIsdCode = form.CountryIsdCode, PhoneNumber = form.PhoneNumber.Replace(" ", string.Empty), IsValid = true };
+            using var member = new Member(app.Server);
+            var saved = await member.SendAsync<ContactResponse>(HttpMethod.Put, $"/api/person/{PersonId}/phone", phone);
+            var contacts = await member.SendAsync<ContactInfo>(HttpMethod.Get, $"/api/contact/{PersonId}");
+
+            Assert.Equal(ContactResponseStatus.Success, saved.Status);
+            Assert.Equal("0412345678", contacts.PhoneNumbers.Mobile.PhoneNumber);
+        }
+
+        [Theory]
+        [InlineData("", false)]
+        [InlineData("alex.sample@", false)]
+        [InlineData("alex sample@insurer.example", false)]
+        [InlineData("alex.sample@insurer.example", true)]
+        public void EmailAddressMustBeWellFormed(string address, bool valid)
+        {
+            using var scope = ContainerBootstrap.Container.BeginLifetimeScope(b => b.RegisterType<RegisterEmailViewModel>());
+            var form = scope.Resolve<RegisterEmailViewModel>();
+            form.EmailAddress = address;
+
+            Assert.Equal(valid, form.Validate());
+        }
+
+        // The postcode is checked against the state's ranges only once a state is chosen (CodeRangeChecker's
+        // state names are hidden strings, see the README); with none chosen its format is what counts.
+        [Theory]
+        [InlineData("", "3053", false, true)]
+        [InlineData("12 Example Street", "0000", true, false)]
+        [InlineData("12 Example Street", "305", true, false)]
+        [InlineData("12 Example Street", "3053", true, true)]
+        public void AddressNeedsItsFirstLineAndAFourDigitPostcode(string line1, string postCode, bool line1Valid, bool postCodeValid)
+        {
+            var form = ContainerBootstrap.Container.Resolve<ResidentialAddressViewModel>();
+            var results = new System.Collections.Generic.Dictionary<string, bool>();
+            form.ValidationChanged += (sender, e) => results[e.Title] = e.IsSelected;
+            form.AddressLine1 = line1;
+            form.PostCode = postCode;
+
+            Assert.Equal((line1Valid, postCodeValid), (results[nameof(form.AddressLine1)], results[nameof(form.PostCode)]));
+        }
+    }
+}
