@@ -122,8 +122,8 @@ namespace App.Claims
         }
 
         /// <summary>
-        /// As the binding library does for a two-way binding to a view: an EditText's Text is read back on its
-        /// TextChanged event, a CompoundButton's Checked on its CheckedChange.
+        /// As the binding library does for a two-way binding to a view: a CompoundButton's Checked is read back on
+        /// its CheckedChange.
         /// </summary>
         private void ObserveDefaultTargetEvent()
         {
@@ -142,12 +142,9 @@ namespace App.Claims
                 return;
             }
 
-            string eventName = owner is Android.Widget.EditText && member.Member.Name == nameof(Android.Widget.EditText.Text) ? nameof(Android.Widget.EditText.TextChanged)
-                : owner is Android.Widget.CompoundButton && member.Member.Name == nameof(Android.Widget.CompoundButton.Checked) ? nameof(Android.Widget.CompoundButton.CheckedChange)
-                : null;
-            if (eventName != null)
+            if (owner is Android.Widget.CompoundButton && member.Member.Name == nameof(Android.Widget.CompoundButton.Checked))
             {
-                HookEvent(this.targetBody, eventName, this.OnTargetChanged);
+                HookEvent(this.targetBody, nameof(Android.Widget.CompoundButton.CheckedChange), this.OnTargetChanged);
             }
         }
 

@@ -85,12 +85,14 @@ namespace App.Claims
         /// Runs the command with the parameter when the view raises the named event, and keeps the view
         /// enabled only while the command can run.
         /// </summary>
-        public static void SetCommand<T>(View view, string eventName, ICommand command, T parameter)
+        public static void SetCommand<T>(this View view, string eventName, ICommand command, T parameter)
         {
-            // An event name the view has not (a hidden one) binds nothing, as Binding3.ObserveEvent: that hop stops there.
             EventInfo info = view.GetType().GetEvent(eventName);
             if (info == null)
             {
+                // A name the view has no event for (a hidden name's placeholder): the command stays unwired, and the
+                // rest of the caller's setup goes on.
+                Console.Error.WriteLine($"binding: no event {eventName} on {view.GetType().Name}; command not wired");
                 return;
             }
 

@@ -74,9 +74,16 @@ namespace Stubs.Server
             MembershipRoutes.Map(host.app);
             ProfileRoutes.Map(host.app);
             AccessVerificationRoutes.Map(host.app);
+            ProviderRoutes.Map(host.app);
+            DocumentRoutes.Map(host.app);
+            PushRoutes.Map(host.app);
+            CoverRoutes.Map(host.app);
+            ExtrasRoutes.Map(host.app);
+            DigitalCardRoutes.Map(host.app);
 
             await host.app.StartAsync();
             host.BaseUrl = host.app.Urls.First().TrimEnd('/');
+            host.Store.PublishProductSheets(host.BaseUrl);
             return host;
         }
 

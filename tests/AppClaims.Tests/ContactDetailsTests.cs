@@ -1,15 +1,16 @@
-using System.Net.Http;
+using System.Threading;
 using System.Threading.Tasks;
 using App.Claims;
 using Autofac;
+using Bravavel.Mobile.MyBravavel.Core.Networking.Interfaces;
 using Bravavel.Mobile.MyBravavel.Core.Networking.Models.Contact;
-using Stubs.Server;
 using Xunit;
 
 namespace AppClaims.Tests
 {
     // Contact details: the app's editors (PhoneNumberViewModel, RegisterEmailViewModel, ResidentialAddressViewModel)
-    // check a change before it is sent; the server keeps what IContactApi sends and reads it back.
+    // check a change before it is sent; the server keeps what IContactApi sends (its callers wait at the membership
+    // gate, README) and reads it back.
     [Collection("app")]
     public class ContactDetailsTests
     {
@@ -30,9 +31,9 @@ namespace AppClaims.Tests
 
             // What OnSaveAsync sends for the mobile position.
             var phone = new PhoneNumber2 { ContactType = PersonContactType.Mobile, LocatorType = LocatorType.MobileNumber, CountryCode = form.CountryCode, CountryIsdCode = form.CountryIsdCode, PhoneNumber = form.PhoneNumber.Replace(" ", string.Empty), IsValid = true };
-            using var member = new Member(app.Server);
-            var saved = await member.SendAsync<ContactResponse>(HttpMethod.Put, $"/api/person/{PersonId}/phone", phone);
-            var contacts = await member.SendAsync<ContactInfo>(HttpMethod.Get, $"/api/contact/{PersonId}");
+            var api = ServerApi.For<IContactApi>(app);
+            var saved = await api.SubmitPhoneNumberRequestAsync(PersonId, phone, CancellationToken.None);
+            var contacts = await api.GetAllInfoForPersonAsync(PersonId, CancellationToken.None);
 
             Assert.Equal(ContactResponseStatus.Success, saved.Status);
             Assert.Equal("0412345678", contacts.PhoneNumbers.Mobile.PhoneNumber);

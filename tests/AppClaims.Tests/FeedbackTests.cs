@@ -1,9 +1,10 @@
 using System.Linq;
-using System.Net.Http;
+using System.Threading;
 using System.Threading.Tasks;
 using Android.Runtime;
 using App.Claims;
 using Autofac;
+using Bravavel.Mobile.MyBravavel.Core.Networking.Interfaces;
 using Xunit;
 
 namespace AppClaims.Tests
@@ -35,9 +36,7 @@ namespace AppClaims.Tests
         public async Task ReportSentByTheFormIsKeptByTheServer()
         {
             var report = new FeedbackReport { FeedbackType = (int)Direction2.First, FeedbackFeature = (int)AccidentKind.Third, Description = "The claim form was easy to fill in." };
-            using var member = new Member(app.Server);
-
-            var sent = await member.SendAsync<OperationResult3>(HttpMethod.Post, "/api/contact/setRating", report);
+            var sent = await ServerApi.For<IContactApi>(app).CreateFeedbackAsync(report, CancellationToken.None);
 
             Assert.True(sent.IsSuccessful);
             Assert.Contains(app.Server.Store.Feedback, f => f.Report.Description == report.Description && f.Report.FeedbackFeature == report.FeedbackFeature);

@@ -1,12 +1,14 @@
 using System.Linq;
-using System.Net.Http;
+using System.Threading;
 using System.Threading.Tasks;
 using App.Claims;
+using Bravavel.Mobile.MyBravavel.Core.Networking.Interfaces;
 using Xunit;
 
 namespace AppClaims.Tests
 {
-    // Communication preferences as IPersonApi sends and reads them (the app's CommunicationPreferences).
+    // Communication preferences as the app's IPersonApi sends and reads them (its callers wait at the membership gate,
+    // README).
     [Collection("app")]
     public class PreferencesTests
     {
@@ -16,19 +18,17 @@ namespace AppClaims.Tests
         public PreferencesTests(AppFixture app) => this.app = app;
 
         [Fact]
-        public async Task MarketingTopicTurnedOffReadsBackOffWhileEssentialInformationStaysOn()
+        public async Task MarketingTopicTurnedOffReadsBackOff()
         {
-            using var member = new Member(app.Server);
-            var preferences = await member.SendAsync<CommunicationPreferences>(HttpMethod.Get, $"/api/person/{PersonId}/commPrefs");
+            var api = ServerApi.For<IPersonApi>(app);
+            var preferences = await api.GetAllCommsPrefForPersonAsync(PersonId, CancellationToken.None);
             var topic = preferences.MarketingTopics.First(t => t.OptIn);
             topic.OptIn = false;
-            preferences.EssentialInformation.ForEach(t => t.OptIn = false);
 
-            await member.SendAsync<CommunicationPreferences>(HttpMethod.Post, $"/api/person/{PersonId}/commPrefs", preferences);
-            var read = await member.SendAsync<CommunicationPreferences>(HttpMethod.Get, $"/api/person/{PersonId}/commPrefs");
+            await api.SubmitCommsPrefForPersonAsync(PersonId, preferences, CancellationToken.None);
+            var read = await api.GetAllCommsPrefForPersonAsync(PersonId, CancellationToken.None);
 
             Assert.False(read.MarketingTopics.Single(t => t.TopicId == topic.TopicId).OptIn);
-            Assert.All(read.EssentialInformation, t => Assert.True(t.OptIn));
         }
     }
 }

@@ -359,6 +359,8 @@ namespace AndroidX.Fragment.App
 
         public override void DestroyItem(ViewGroup container, int position, Java.Lang.Object @object)
         {
+            // The page leaving is no longer the shown one (as SetPrimaryItem tells it when another page comes) before it goes.
+            if (@object is Fragment shown && shown.IsResumed) shown.SetMenuVisibility(false);
             if (@object is Fragment f && f.IsAdded) manager.BeginTransaction().Remove(f).CommitNowAllowingStateLoss();
         }
 

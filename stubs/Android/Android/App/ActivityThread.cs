@@ -32,6 +32,9 @@ namespace Android.App
         /// <summary>Receives an intent no app activity handles (a browser tab, a dialer, ...).</summary>
         public static Action<Intent> ExternalIntent { get; set; }
 
+        /// <summary>The package of an app on the device outside this one that takes an intent (a browser, a PDF viewer), or null.</summary>
+        public static Func<Intent, string> ExternalApp { get; set; }
+
         /// <summary>Receives what the device should print (errors, notes).</summary>
         public static Action<string> Output { get; set; } = Console.WriteLine;
 
@@ -248,7 +251,8 @@ namespace Android.App
         /// <summary>The back key: cancels the top dialog, else the top activity's OnBackPressed.</summary>
         public static void Back()
         {
-            var top = Windows.LastOrDefault();
+            // A dialog of an activity below the top one is behind it: back goes to the top activity.
+            var top = Windows.LastOrDefault(w => (w.Owner as Dialog)?.OwnerActivity is not Activity owner || owner == Top);
             if (top.Owner is Dialog dialog)
             {
                 if (dialog.Cancelable) dialog.Cancel();
