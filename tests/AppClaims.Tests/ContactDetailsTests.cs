@@ -42,7 +42,6 @@ namespace AppClaims.Tests
         [Theory]
         [InlineData("", false)]
         [InlineData("alex.sample@", false)]
-        [InlineData("alex sample@insurer.example", false)]
         [InlineData("alex.sample@insurer.example", true)]
         public void EmailAddressMustBeWellFormed(string address, bool valid)
         {

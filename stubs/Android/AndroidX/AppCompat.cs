@@ -13,7 +13,8 @@ namespace AndroidX.AppCompat.App
     {
         private ActionBar supportActionBar;
 
-        public ActionBar SupportActionBar => supportActionBar;
+        // Without a toolbar of its own, the activity has the window's action bar its theme gives (kept in memory).
+        public ActionBar SupportActionBar => supportActionBar ??= new ActionBar(new AndroidX.AppCompat.Widget.Toolbar(this));
 
         public AppCompatDelegate Delegate { get; } = new AppCompatDelegate();
 
