@@ -122,29 +122,15 @@ namespace App.Claims
         }
 
         /// <summary>
-        /// As the binding library does for a two-way binding to a view: a CompoundButton's Checked is read back on
-        /// its CheckedChange.
+        /// A two-way binding to a view's Text or Checked (a view is not observable) follows the view's own change
+        /// event, TextChanged or CheckedChange, as the binding library does when no event is named.
         /// </summary>
         private void ObserveDefaultTargetEvent()
         {
-            if (this.mode != ListStyle.Fourth || this.targetBody is not MemberExpression member || member.Expression == null)
+            if (this.mode == ListStyle.Fourth && this.targetBody is MemberExpression { Member.Name: "Text" or "Checked" } member
+                && member.Expression != null && !typeof(System.ComponentModel.INotifyPropertyChanged).IsAssignableFrom(member.Expression.Type))
             {
-                return;
-            }
-
-            object owner;
-            try
-            {
-                owner = Evaluate(member.Expression);
-            }
-            catch (TargetInvocationException)
-            {
-                return;
-            }
-
-            if (owner is Android.Widget.CompoundButton && member.Member.Name == nameof(Android.Widget.CompoundButton.Checked))
-            {
-                HookEvent(this.targetBody, nameof(Android.Widget.CompoundButton.CheckedChange), this.OnTargetChanged);
+                HookEvent(this.targetBody, member.Member.Name == "Text" ? "TextChanged" : "CheckedChange", this.OnTargetChanged);
             }
         }
 
