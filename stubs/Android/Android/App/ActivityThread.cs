@@ -263,7 +263,8 @@ namespace Android.App
         /// <summary>The back key: cancels the top dialog, else the top activity's OnBackPressed.</summary>
         public static void Back()
         {
-            var top = Windows.LastOrDefault();
+            // A dialog of an activity below the top one is behind it: back goes to the top activity.
+            var top = Windows.LastOrDefault(w => (w.Owner as Dialog)?.OwnerActivity is not Activity owner || owner == Top);
             if (top.Owner is Dialog dialog)
             {
                 if (dialog.Cancelable) dialog.Cancel();
