@@ -11,7 +11,7 @@ namespace App.Claims
     /// <summary>
     /// Update Address details page.
     /// </summary>
-    public class AddressLookupFragment : AddressEditFragment<AddressLookupViewModel>
+    public partial class AddressLookupFragment : AddressEditFragment<AddressLookupViewModel>
     {
         /// <summary>
         /// Bundle key under which the navigation state is kept as JSON so it outlives a rebuild of
@@ -19,8 +19,8 @@ namespace App.Claims
         /// </summary>
         private const string UpdateAddressDetailKey = "settings.addresskey";
 
-        private readonly Lazy<IParameterExtractor> navigationHelper;
-        private ContactNavigationState<PostalAddress2> navigationData;
+        private readonly Lazy<IParameterStore> navigationHelper;
+        private ContactSelection<Address3> navigationData;
 
         /// <summary>
         /// Initializes a new instance of the <see cref="AddressLookupFragment"/> class.
@@ -29,7 +29,7 @@ namespace App.Claims
         {
             // Resolved on first use, not here, so building the fragment does not touch the
             // container.
-            this.navigationHelper = new Lazy<IParameterExtractor>(() => ContainerSetup.Container.Resolve<IParameterExtractor>());
+            this.navigationHelper = new Lazy<IParameterStore>(() => ContainerBootstrap.Container.Resolve<IParameterStore>());
         }
 
         /// <summary>
@@ -44,7 +44,7 @@ namespace App.Claims
         {
             // This constructor is used when the runtime rebuilds the wrapper from an existing Java
             // object, so it must set up the same lazy resolver.
-            this.navigationHelper = new Lazy<IParameterExtractor>(() => ContainerSetup.Container.Resolve<IParameterExtractor>());
+            this.navigationHelper = new Lazy<IParameterStore>(() => ContainerBootstrap.Container.Resolve<IParameterStore>());
         }
 
         /// <summary>
@@ -86,7 +86,7 @@ namespace App.Claims
             {
                 // Taken from the intent only on a first creation; the parameter is removed, so a
                 // later rebuild must rely on the saved bundle instead.
-                if (this.navigationHelper.Value.GetAndRemoveParameter(this.Activity is AppCompatActivity activity ? activity.Intent : null) is ContactNavigationState<PostalAddress2> updateAddressFieldData)
+                if (this.navigationHelper.Value.GetAndRemoveParameter(this.Activity is AppCompatActivity activity ? activity.Intent : null) is ContactSelection<Address3> updateAddressFieldData)
                 {
                     this.navigationData = updateAddressFieldData;
                 }
@@ -98,7 +98,7 @@ namespace App.Claims
                 // initialised.
                 var updateAddressetailTemp = string.IsNullOrEmpty(updateAddressFieldDataJson)
                     ? null
-                    : Newtonsoft.Json.JsonConvert.DeserializeObject<ContactNavigationState<PostalAddress2>>(updateAddressFieldDataJson);
+                    : Newtonsoft.Json.JsonConvert.DeserializeObject<ContactSelection<Address3>>(updateAddressFieldDataJson);
                 this.navigationData = updateAddressetailTemp;
             }
 

@@ -6,7 +6,7 @@ namespace App.Claims
     /// <summary>
     /// Confirmation errors.
     /// </summary>
-    internal static class ClaimResultMessages
+    internal static partial class ClaimResultMessages
     {
         /// <summary>
         /// Handles the claim record result errors.

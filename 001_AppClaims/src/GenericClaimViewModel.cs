@@ -17,7 +17,7 @@ using Newtonsoft.Json;
 
 namespace App.Claims
 {
-    internal sealed class GenericClaimViewModel2 : ClaimFlowBase2, IClaimFlowStep, IClaimFlowHost, IClaimAttachmentHandler, IClaimFlowSerializer, IClaimFlowSubmitter, ClaimSession, IClaimDetailsProvider
+    internal sealed class GenericClaimViewModel2 : ClaimFlowBase2, IAccidentStep, IClaimFlowHost, IClaimAttachmentHandler, IClaimFlowSerializer, IClaimFlowSubmitter, ClaimSession, IClaimDetailsProvider
     {
         private static readonly AsyncLockProvider _asyncLock = new AsyncLockProvider();
 
@@ -365,11 +365,11 @@ namespace App.Claims
                     if (response != null)
                     {
                         // This runs before the type check, so a non-null response that is not a
-                        // ClaimResponse2 is logged as missing and then gets no result screen.
-                        await LogMissingResponseAsync(response as ClaimResponse2);
+                        // ClaimEnvelope is logged as missing and then gets no result screen.
+                        await LogMissingResponseAsync(response as ClaimEnvelope);
                         await _alertService.Value.DismissWaitAsync();
 
-                        if (response is ClaimResponse2 claimResponse)
+                        if (response is ClaimEnvelope claimResponse)
                         {
                             await ShowClaimApiResult(
                                 onClaimSubmitted,
@@ -449,7 +449,7 @@ namespace App.Claims
             base.SaveState();
         }
 
-        private async Task LogMissingResponseAsync(ClaimResponse2 claimResponse)
+        private async Task LogMissingResponseAsync(ClaimEnvelope claimResponse)
         {
             try
             {
@@ -539,7 +539,7 @@ namespace App.Claims
             }
         }
 
-        private async Task ShowClaimApiResult(Action onClaimSubmitted, ClaimResponseStatus responseStatus, ClaimDetail claimDetail)
+        private async Task ShowClaimApiResult(Action onClaimSubmitted, ClaimResponse2 responseStatus, ClaimHeader claimDetail)
         {
             // The saved draft is discarded before the outcome is known, so both success and
             // failure end the saved progress.
@@ -683,11 +683,11 @@ namespace App.Claims
             };
         }
 
-        private ClaimSummary GetClaimScreenNavigationModel(string claimReference)
+        private ClaimSubmission GetClaimScreenNavigationModel(string claimReference)
         {
             var claimServiceName = CurrentModality.Name;
 
-            var result = new ClaimSummary(Attachments.Select(a => a.DisplayName).ToList())
+            var result = new ClaimSubmission(Attachments.Select(a => a.DisplayName).ToList())
             {
                 ReferenceNumber = claimReference,
                 ServiceTitle = claimServiceName
@@ -748,7 +748,7 @@ namespace App.Claims
             return claimDetails;
         }
 
-        private string ClaimStepsScreenGetAnswer(ClaimQuestion question)
+        private string ClaimStepsScreenGetAnswer(ClaimQuestion2 question)
         {
             if (!QuestionAnswers.TryGetValue(question.Id, out var answerString))
             {
@@ -840,7 +840,7 @@ namespace App.Claims
             }
         }
 
-        private async Task InvalidateExtrasUsageAsync(ClaimDetail claimDetail)
+        private async Task InvalidateExtrasUsageAsync(ClaimHeader claimDetail)
         {
             // A missing or empty item list means there is no usage to refresh.
             if (claimDetail?.Items == null || claimDetail.Items.Length == 0)

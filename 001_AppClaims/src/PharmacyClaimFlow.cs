@@ -20,7 +20,7 @@ namespace App.Claims
 
     #endregion
 
-    internal sealed class PharmacyClaimFlow : ClaimFlowBase2, ClaimFlowModel, ITreatmentItemsStep<ProcedureLine>, IClaimFlowHost, IClaimDetailsProvider, IClaimAttachmentHandler, SearchCriteria, IClaimFlowSerializer, IClaimFlowSubmitter
+    internal sealed partial class PharmacyClaimFlow : ClaimFlowBase2, ClaimFlowModel, ITreatmentStep<ProcedureLine>, IClaimFlowHost, IClaimDetailsProvider, IClaimAttachmentHandler, SearchCriteria, IClaimFlowSerializer, IClaimFlowSubmitter
     {
         private const string BsbTag = "P064501";
         private const string BankKey = "9913298";
@@ -32,7 +32,7 @@ namespace App.Claims
         private readonly Lazy<IClaimsStatisticsService> claimsService;
         private readonly Lazy<IClaimsCache> claimsCache;
         private readonly Lazy<IExtrasUsageService> extrasUsageService;
-        private readonly Lazy<IClaimNavigation> claimNavigationService;
+        private readonly Lazy<IClaimNavigation2> claimNavigationService;
         private readonly Lazy<ISharedMessenger> messenger;
         private ObservableCollection<ProcedureLine>? treatmentList;
         private ProviderDetails? selectedProvider;
@@ -76,7 +76,7 @@ namespace App.Claims
             Lazy<IClaimsStatisticsService> claimsService,
             Lazy<IClaimsCache> claimsCache,
             Lazy<IExtrasUsageService> extrasUsageService,
-            Lazy<IClaimNavigation> claimNavigationService,
+            Lazy<IClaimNavigation2> claimNavigationService,
             Lazy<ISharedMessenger> messenger
             )
             : base(claimFlowContext, claimUploadQueue, messageDisplayService, analyticsTracker, loggingService, jobQueue, jobQueueProcessor, messenger)
@@ -179,10 +179,10 @@ namespace App.Claims
             {
                 // Statistics are refreshed while the wait indicator is still showing, so the claim
                 // detail opens with current figures.
-                await this.RefreshStatisticsAsync(claimRes as ClaimResponse2, claimRequestWithReceiptsRetail);
+                await this.RefreshStatisticsAsync(claimRes as ClaimEnvelope, claimRequestWithReceiptsRetail);
                 await this.messageDisplayService.Value.DismissWaitAsync();
 
-                var claimResponse = claimRes as ClaimResponse2;
+                var claimResponse = claimRes as ClaimEnvelope;
                 if (claimResponse != null)
                 {
                     await this.ProcessRetailSubmissionResult(submitForSheildAction, claimResponse.RawClaimResponseStatus, claimResponse.RawClaimResponseBody);
@@ -341,7 +341,7 @@ namespace App.Claims
             {
                 try
                 {
-                    Membership2? membership = this.membershipService.Value.Membership;
+                    MembershipInfo? membership = this.membershipService.Value.Membership;
                     if (membership == null)
                     {
                         return;
@@ -370,7 +370,7 @@ namespace App.Claims
             }
         }
 
-        private async Task RefreshStatisticsAsync(ClaimResponse2? response, RetailClaimRequest request)
+        private async Task RefreshStatisticsAsync(ClaimEnvelope? response, RetailClaimRequest request)
         {
             try
             {
@@ -399,7 +399,7 @@ namespace App.Claims
                 // A procedure code that is not numeric gives ItemId 0. The code itself still
                 // travels in ProcedureCode and ItemIdAsString.
                 int.TryParse(item.Item.ProcedureCode, out var itemId);
-                return new TreatmentItem2
+                return new ClaimItem4
                 {
                     ItemId = itemId,
                     Suffix = item.Member.Suffix.GetValueOrDefault(),
@@ -442,7 +442,7 @@ namespace App.Claims
             return ret;
         }
 
-        private async Task ProcessRetailSubmissionResult(Action? submitForSheildAction, ClaimResponseStatus? rawClaimResponseStatus, ClaimDetail? rawClaimResponseBody)
+        private async Task ProcessRetailSubmissionResult(Action? submitForSheildAction, ClaimResponse2? rawClaimResponseStatus, ClaimHeader? rawClaimResponseBody)
         {
             // The saved draft is discarded on both acceptance and rejection. After a rejection the
             // member cannot resume this draft.
@@ -476,7 +476,7 @@ namespace App.Claims
             }
         }
 
-        private async Task InvalidateExtrasUsageAsync(ClaimDetail? claim)
+        private async Task InvalidateExtrasUsageAsync(ClaimHeader? claim)
         {
             // Nothing is invalidated when the claim has no items.
             if (claim?.Items == null || claim.Items.Length == 0)

@@ -161,7 +161,7 @@ namespace App.Claims
                 $"{StringExtensions.ToPascalCase(address.AddressLine1, false)}{(string.IsNullOrWhiteSpace(address.AddressLine2) ? string.Empty : StringTable3.jvjmajyosmhh(98263) + StringExtensions.ToPascalCase(address.AddressLine2, false))}{(string.IsNullOrWhiteSpace(address.AddressLine3) ? string.Empty : StringTable3.jvjmajyosmhh(98263) + StringExtensions.ToPascalCase(address.AddressLine3, false))}{(string.IsNullOrWhiteSpace(address.Suburb) ? string.Empty : StringTable3.jvjmajyosmhh(98263) + StringExtensions.ToPascalCase(address.Suburb, false))}{(string.IsNullOrWhiteSpace(address.State) ? string.Empty : StringTable3.jvjmajyosmhh(98263) + address.State.ToUpper())}{(string.IsNullOrWhiteSpace(address.PostCode) ? string.Empty : StringTable3.jvjmajyosmhh(97801) + address.PostCode)}";
         }
     }
-    internal static class ViewModelJsonExtensions
+    internal static partial class ViewModelJsonExtensions
     {
         public static void ApplyAttachments(this IClaimFlow flow, string json)
         {

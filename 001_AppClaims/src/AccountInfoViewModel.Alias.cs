@@ -1,0 +1,2 @@
+// The bank account of a claim request, as the other generation's claim flows name it.
+global using AccountInfoViewModel = App.Claims.BankAccount3;
