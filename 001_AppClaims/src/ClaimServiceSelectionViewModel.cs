@@ -15,6 +15,7 @@ using Bravavel.Mobile.MyBravavel.Core.Resources;
 using CommunityToolkit.Mvvm.Input;
 using Bravavel.Mobile.MyBravavel.Core.Services;
 using Bravavel.Mobile.MyBravavel.Core.Services.Configuration;
+using DialogService = Bravavel.Mobile.MyBravavel.Core.Services.DialogService;
 
 namespace App.Claims
 {
@@ -82,10 +83,10 @@ namespace App.Claims
             this.claimFlowService = claimFlowService;
             this.mainThreadDispatcher = mainThreadDispatcher;
             this.claimLocalStoreService = claimLocalStoreService;
-            AddValidation(vm => vm.CurrentService, vm => vm.CurrentService != null, AppResources.ClaimScreenEnsureServiceSelected);
+            this.AddValidationRule(vm => vm.CurrentService, vm => vm.CurrentService != null, AppResources.ClaimScreenEnsureServiceSelected);
             // Only services with HasCriteria need the criteria answer; a null answer counts as not
             // met, and every other service passes this rule.
-            AddValidation(vm => vm.IsClaimingCriteriaMet, vm => vm.CurrentService != null && vm.CurrentService.HasCriteria ? vm.IsClaimingCriteriaMet ?? false : true, string.Empty);
+            this.AddValidationRule(vm => vm.IsClaimingCriteriaMet, vm => vm.CurrentService != null && vm.CurrentService.HasCriteria ? vm.IsClaimingCriteriaMet ?? false : true, string.Empty);
             // Sets the DotLiquid naming convention before the first list load. It runs off the
             // constructor thread, so Services can still be empty when the screen first binds.
             Task.Run(this.InitializeDotLiquid);
@@ -179,7 +180,7 @@ namespace App.Claims
                 return Task.FromResult(false);
             }
 
-            this.navigationService.Value.NavigateTo<ShowClaimFlowViewModel, ClaimFlowDialogInput>(new ClaimFlowDialogInput());
+            this.navigationService.Value.NavigateTo(TabNavigationService.ClaimTabId);
             return Task.FromResult(true);
         }
 
@@ -337,7 +338,7 @@ namespace App.Claims
             bool? isClosingSafeWebView = await this.secureKeyStore.Value.GetBoolAsync(AppSettingsKeys.ExternalClaimScreenStatus);
             if (isClosingSafeWebView != true)
             {
-                bool leavingAppConfirmation = await userDialogService.Value.ShowMessage(AppResources.LeavingAppMessage, AppResources.LeavingAppMessageTitle, AppResources.Yes, AppResources.No);
+                bool leavingAppConfirmation = await userDialogService.Value.ShowMessage(AppResources.LeavingAppMessage, AppResources.LeavingAppMessageTitle, AppResources.Yes, AppResources.No, null);
                 // The flag is saved whatever the member answers, so the leaving-app prompt appears
                 // only once per device; a No cancels only this attempt.
                 await this.secureKeyStore.Value.SaveBoolAsync(AppSettingsKeys.ExternalClaimScreenStatus, true);
@@ -353,7 +354,7 @@ namespace App.Claims
                 // Example: ModalityId 12 gives "claims/claim-services?modality=12".
                 var url = string.Format(ModalityUrl, this.CurrentService.ModalityId);
 
-                didLaunch = await myBravavelUrlLauncher.Value.RedirectToMyBravavelUrlAsync(url, embeddedContent: true, authenticateIfNeeded: true, altLabeledLink: true);
+                didLaunch = await myBravavelUrlLauncher.Value.RedirectToMyBravavelUrlAsync(url, true, true, true);
             }
             catch (Exception)
             {
@@ -452,11 +453,11 @@ namespace App.Claims
                 // unknown names do nothing but are still logged.
                 if (popupName == Exclusions)
                 {
-                    this.navigationService.Value.NavigateTo<ClaimModalityPopupScreenViewModel>(DialogService.PopupScreenType.Exclusions);
+                    this.navigationService.Value.NavigateTo(TabNavigationService.GenericTabId, DialogService.PopupScreenType.Exclusions);
                 }
                 else if (popupName == CoPayment)
                 {
-                    this.navigationService.Value.NavigateTo<ClaimModalityPopupScreenViewModel>(DialogService.PopupScreenType.CoPayment);
+                    this.navigationService.Value.NavigateTo(TabNavigationService.GenericTabId, DialogService.PopupScreenType.CoPayment);
                 }
 
             }

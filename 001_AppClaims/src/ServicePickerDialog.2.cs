@@ -14,7 +14,7 @@ namespace App.Claims
     /// Bottom sheet listing claim services with a text filter; choosing a service sets it on the
     /// view model and closes the sheet.
     /// </summary>
-    public class ServicePickerDialog2 : SelectorDialogBase<ClaimServiceSelectionViewModel>
+    public class ServicePickerDialog2 : BaseDialogFragment<ClaimServiceSelectionViewModel>
     {
         private Button closeBottomSheetButton;
         private RecyclerView serviceRecyclerView;
@@ -116,9 +116,9 @@ namespace App.Claims
             base.AttachBindings();
             // Two-way, so typing filters the list and clearing the filter from the view model
             // empties the field.
-            this.AddBinding(BindingFactory2.CreateBinding(this, () => serviceFilter.Text, () => ViewModel.ServiceFilterText, BindingMode.TwoWay, null, null));
+            this.RegisterBinding(BindingFactory2.CreateBinding(this, () => serviceFilter.Text, () => ViewModel.ServiceFilterText, BindingMode.TwoWay, null, null));
             // Re-read whenever the adapter raises its selection event, not only when first bound.
-            this.AddBinding(BindingFactory2.CreateSourceBinding(this, () => serviceListAdapter.SelectedItem, BindingMode.Default, null, null)
+            this.RegisterBinding(BindingFactory2.CreateSourceBinding(this, () => serviceListAdapter.SelectedItem, BindingMode.Default, null, null)
                 .WhenSourceChanges(ConvertServiceSelectedItem)
                 .ObserveSourceEvent(ResourceStrings.GetString(28554)));
         }

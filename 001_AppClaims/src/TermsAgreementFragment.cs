@@ -10,7 +10,7 @@ namespace App.Claims
     /// Screen showing the terms and important information, allowing the flow to continue only once
     /// agreement is confirmed.
     /// </summary>
-    public class TermsAgreementFragment : BindableFragment3<TermsAgreementViewModel>
+    public class TermsAgreementFragment : FormStepFragment<TermsAgreementViewModel>
     {
         private TextView tvImportantInfo;
         private TextView tvTermsAndConditions;
@@ -36,7 +36,7 @@ namespace App.Claims
         /// <inheritdoc/>
         public override View OnCreateView(LayoutInflater inflater, ViewGroup container, Bundle savedInstanceState)
         {
-            this.ScreenTitle = StringTable.Text038;
+            this.ScreenName = StringTable.Text038;
             // Inflated with no parent, so the layout root's layout parameters from XML are not
             // applied.
             return inflater.Inflate(Resource.Layout.fragment_terms_agreement, null);
@@ -50,7 +50,7 @@ namespace App.Claims
             // ClaimFlow is passed back to the view model only on recreation.
             if (savedInstanceState != null)
             {
-                this.ViewModel.ClaimFlow = this.ClaimFlow;
+                this.ViewModel.ClaimFlow = this.ActiveFlow;
             }
         }
 
@@ -74,7 +74,7 @@ namespace App.Claims
             }
             else
             {
-                this.ViewModel.OnRequiredAcceptToTermsAndConditionsCommand();
+                this.ViewModel.RecordTermsView();
             }
         }
         #endregion
@@ -102,8 +102,8 @@ namespace App.Claims
         {
             // One-way bindings: the view model's text feeds the views, and edits to the views
             // never flow back.
-            this.AddBinding(BindingFactory2.CreateBinding<string, string>(this, () => this.ViewModel.TermsAndConditions, () => this.TvTermsAndConditions.Text, BindingMode.OneWay, null, null));
-            this.AddBinding(BindingFactory2.CreateBinding<string, string>(this, () => this.ViewModel.ImportantInformation, () => this.TvImportantInfo.Text, BindingMode.OneWay, null, null));
+            this.RegisterBinding(BindingFactory2.CreateBinding<string, string>(this, () => this.ViewModel.TermsAndConditions, () => this.TvTermsAndConditions.Text, BindingMode.OneWay, null, null));
+            this.RegisterBinding(BindingFactory2.CreateBinding<string, string>(this, () => this.ViewModel.ImportantInformation, () => this.TvImportantInfo.Text, BindingMode.OneWay, null, null));
         }
 
         #endregion
