@@ -8,9 +8,9 @@ using Bravavel.Mobile.MyBravavel.Core.Resources;
 
 namespace App.Claims
 {
-	internal sealed class ClaimItemEditor : AddEditTreatmentViewModel2<BillableItem>
+	internal sealed partial class ClaimItemEditor : TreatmentItemEditor2<BillableItem>
 	{
-		public ClaimItemEditor(Lazy<MembershipService> membershipService, Lazy<IAnalyticsTracker> analyticsTracker, Lazy<IExtendedDialogService> dialogService, Lazy<IClaimApi> claimApi, Lazy<IMainThreadDispatcher> mainThreadDispatcher, Lazy<ILoggingService> loggingService) : base(membershipService, analyticsTracker, dialogService)
+		public ClaimItemEditor(Lazy<IMembershipSession> membershipService, Lazy<IAnalyticsService> analyticsTracker, Lazy<IUserFeedbackService> dialogService, Lazy<IClaimApi> claimApi, Lazy<IMainThreadDispatcher> mainThreadDispatcher, Lazy<ILoggingService> loggingService) : base(membershipService, analyticsTracker, dialogService)
 		{
 			this.claimApi = claimApi;
 			this.mainThreadDispatcher = mainThreadDispatcher;

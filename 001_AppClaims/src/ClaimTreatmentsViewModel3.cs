@@ -9,7 +9,7 @@ using CommunityToolkit.Mvvm.Input;
 
 namespace App.Claims
 {
-    public sealed class ClaimTreatmentsViewModel3 : TreatmentListViewModelBase<ClaimTreatmentsViewModel3, ClaimItemViewModel, ClaimItemViewModel2>
+    public sealed partial class ClaimTreatmentsViewModel3 : TreatmentListViewModelBase<ClaimTreatmentsViewModel3, ClaimItemViewModel, ClaimItemViewModel2>
     {
         private const string invoiceSample = "invoice_sample";
         private const string medicareBenefitStatement = "medicare_benefit_statement";

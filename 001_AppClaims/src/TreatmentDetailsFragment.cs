@@ -30,7 +30,7 @@ using Java.Lang;
 
 namespace App.Claims
 {
-    public class TreatmentDetailsFragment : AddEditTreatmentFragmentBase<MedicalItemViewModel, ClaimItemViewModel, BillableItem>
+    public partial class TreatmentDetailsFragment : AddEditTreatmentFragmentBase<MedicalItemViewModel, ClaimItemViewModel, BillableItem>
     {
         /// <summary>
         /// Bundle key for the hint sheet state, saved and restored with the fragment.
@@ -214,7 +214,7 @@ namespace App.Claims
                 itemNameLabel.Visibility = ViewModel.IsDomesticMedical ? ViewStates.Visible : ViewStates.Gone;
             }
 
-            base.BindRow(grantFieldLabel, specialFeatureLabel, serviceTypeLabel, priceLabel, subservicesButton, divider, treatmentItem, itemNameLabel);
+            base.BindTreatmentRow(grantFieldLabel, specialFeatureLabel, serviceTypeLabel, priceLabel, subservicesButton, divider, treatmentItem, itemNameLabel);
         }
 
         protected override void SetupAddEditTreatmentLayout(View view)

@@ -98,7 +98,7 @@ namespace App.Claims
         public static bool IsLongText(string value) =>
             !string.IsNullOrEmpty(value) && value.Length > 15;
     }
-    internal static class ValidationExtensions
+    internal static partial class ValidationExtensions
     {
         /// <summary>
         /// The regex is built on first use and then shared.
