@@ -14,7 +14,7 @@ namespace App.Claims
     /// Fragment for choosing the treatment procedure from a searchable drop-down. The base class
     /// supplies the overlay, the validation callbacks and the row layout.
     /// </summary>
-    public class AddEditTreatmentDetailsFragment : AddEditTreatmentFragmentBase<TreatmentViewModel, TreatmentItemsViewModel, ProcedureService>
+    public partial class AddEditTreatmentDetailsFragment : AddEditTreatmentFragmentBase<ClaimTreatmentsViewModel2, TreatmentListViewModel, TreatmentItem3>
     {
         private TextInputLayout mTreatmentItemsTextInputLayout;
         private AutoCompleteTextView mTreatmentItemsAutoCompleteTextView;
@@ -111,7 +111,7 @@ namespace App.Claims
             base.OnPause();
         }
 
-        protected override void BindTreatmentItem(ItemViewHolder2 view, ProcedureService viewModel, int position)
+        protected override void BindTreatmentItem(ChoiceViewHolder view, TreatmentItem3 viewModel, int position)
         {
             var procedureCodeView = view.FindView<View>(2131362790);
             var treatmentTypeView = view.FindView<TextView>(2131362293);

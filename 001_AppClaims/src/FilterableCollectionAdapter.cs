@@ -8,7 +8,7 @@ namespace App.Claims
     /// Same pattern as the suburb adapter, over TreatmentItem2 results; the filter refreshes rows
     /// and the source's Results decides their content.
     /// </summary>
-    public class FilterableCollectionAdapter : BindableList<TreatmentItem2>, IFilterable
+    public partial class FilterableCollectionAdapter : BindableList<TreatmentItem2>, IFilterable
     {
         private ISearchableResults<TreatmentItem2> items;
         private CollectionItemFilter filter;
