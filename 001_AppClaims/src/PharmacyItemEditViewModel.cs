@@ -17,26 +17,26 @@ namespace App.Claims
    /// <summary>
     ///     PharmacyItemEditViewModel Class.
     /// </summary>
-    public sealed class PharmacyItemEditViewModel : TreatmentItemEditor2<ProcedureLine>
+    public sealed partial class PharmacyItemEditViewModel : TreatmentItemEditor2<ProcedureLine>
     {
         /// <summary>
         /// Upper cost bound per pharmacy item, applied through MaxItemCost by the base class.
         /// </summary>
         private const decimal MaxPharmacyItemCost = 20000;
 
-        private readonly Lazy<MembershipService> membershipService;
+        private readonly Lazy<IMembershipSession> membershipService;
 
         private readonly Lazy<IAzurePharmacySearchApi> pharmacySearchApi;
 
         private readonly Lazy<ILoggingService> loggingService;
 
-        private readonly Lazy<IExtendedDialogService> dialogService;
+        private readonly Lazy<IUserFeedbackService> dialogService;
 
         private readonly Lazy<IMainThreadDispatcher> mainThreadDispatcher;
 
         private readonly Lazy<IClaimsLookupService> claimsLookupService;
 
-        private readonly Lazy<IAnalyticsTracker> analyticsTracker;
+        private readonly Lazy<IAnalyticsService> analyticsTracker;
 
         /// <summary>
         /// Weak subscriptions let views listen without the view model keeping them alive.
@@ -71,9 +71,9 @@ namespace App.Claims
         ///     The PharmacyItemEditViewModel constructor.
         /// </summary>
         public PharmacyItemEditViewModel(
-            Lazy<MembershipService> membershipService,
-            Lazy<IAnalyticsTracker> analyticsTracker,
-            Lazy<IExtendedDialogService> dialogService,
+            Lazy<IMembershipSession> membershipService,
+            Lazy<IAnalyticsService> analyticsTracker,
+            Lazy<IUserFeedbackService> dialogService,
             Lazy<IAzurePharmacySearchApi> pharmacySearchApi,
             Lazy<ILoggingService> loggingService,
             Lazy<IMainThreadDispatcher> mainThreadDispatcher,
@@ -582,7 +582,7 @@ namespace App.Claims
         /// </summary>
         private async Task SearchAsync(string searchTerm, CancellationToken cancellationToken)
         {
-            List<NameSearchResult> items = null;
+            List<App.Claims.SearchResultItem> items = null;
             List<string> suggestions = null;
             SearchResultType responseType = SearchResultType.Item;
             SearchResultType trackedResponseType = SearchResultType.Item;
@@ -597,7 +597,7 @@ namespace App.Claims
                 // OperationCanceledException, which sets isCancelled and skips all UI updates.
                 await Task.Delay(TimeSpan.FromMilliseconds(500), cancellationToken);
                 cancellationToken.ThrowIfCancellationRequested();
-                var response = await pharmacySearchApi.Value.GetSearchResultsAsync(new NameSearchRequest(searchTerm), cancellationToken);
+                var response = await pharmacySearchApi.Value.GetSearchResultsAsync(new SearchRequest(searchTerm), cancellationToken);
 
                 items = response.Results;
                 // The response is checked again after the await because a newer search may have
@@ -615,7 +615,7 @@ namespace App.Claims
                     // actually come back.
                     trackedResponseType = SearchResultType.Suggestion;
 
-                    var results = await pharmacySearchApi.Value.GetSuggestionsResultsAsync(new AutoCompleteRequest(searchTerm), cancellationToken);
+                    var results = await pharmacySearchApi.Value.GetSuggestionsResultsAsync(new SuggestRequest(searchTerm), cancellationToken);
                     cancellationToken.ThrowIfCancellationRequested();
 
                     suggestions = results?.Results?.Select(x => x.Suggestion)?.ToList();
@@ -724,7 +724,7 @@ namespace App.Claims
                 {
                     string errorMessage = isConnectionError ? AppResources.ConnectToNetwork : AppResources.GenericErrorDialogMessage;
                     this.TrackSearchEvent(trackedResponseType, searchTerm, errorMessage);
-                    await MessageDialogExtensions.ShowSomethingWentWrongAsync(dialogService, isConnectionError);
+                    await AsyncDialogExtensions.ShowGenericErrorAsync(dialogService, isConnectionError);
                 }
             }
         }
