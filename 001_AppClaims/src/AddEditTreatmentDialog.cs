@@ -11,7 +11,7 @@ namespace App.Claims
     /// Treatment add/edit sheet for a claim; adds a searchable treatment field, a co-payment info
     /// button and the field's validation error.
     /// </summary>
-    public class AddEditTreatmentDialog : AddEditTreatmentFragmentBase<ClaimTreatmentsViewModel, PharmacyItemEditViewModel, ProcedureLine>
+    public partial class AddEditTreatmentDialog : AddEditTreatmentFragmentBase<ClaimTreatmentsViewModel4, PharmacyItemSearchViewModel, ProcedureLine>
     {
         private TextInputLayout searchTextLayout;
         private TextInputEditText searchTextEditText;
@@ -104,7 +104,7 @@ namespace App.Claims
             searchTextLayout = view.FindViewById<TextInputLayout>(2131363421);
         }
 
-        protected override void BindTreatmentItem(ItemViewHolder2 holder, ProcedureLine currentTreatment, int position)
+        protected override void BindTreatmentItem(ChoiceViewHolder holder, ProcedureLine currentTreatment, int position)
         {
             var detailsDataLayout = holder.FindViewById<View>(2131362790);
             var treatmentTextView = holder.FindViewById<TextView>(2131362293);

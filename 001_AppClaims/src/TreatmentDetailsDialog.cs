@@ -18,12 +18,12 @@ namespace App.Claims
         private readonly InsetsListener insetsListener;
         private readonly TaskCompletionSource<bool> taskCompletion;
         private RecyclerView recyclerView;
-        private PharmacyItemEditViewModel addTreatmentViewModel;
+        private PharmacyItemSearchViewModel addTreatmentViewModel;
         private SearchResultsAdapter listAdapter;
         private ItemSpacingDecoration decoration;
         private ImageButton closeButton;
 
-        public TreatmentDetailsDialog(PharmacyItemEditViewModel viewModel, TaskCompletionSource<bool> taskCompletion, Context context) : base(context)
+        public TreatmentDetailsDialog(PharmacyItemSearchViewModel viewModel, TaskCompletionSource<bool> taskCompletion, Context context) : base(context)
         {
             this.addTreatmentViewModel = viewModel;
             this.taskCompletion = taskCompletion;
@@ -36,14 +36,14 @@ namespace App.Claims
             this.insetsListener = new InsetsListener(this);
         }
 
-        private PharmacyItemEditViewModel AddTreatmentViewModel
+        private PharmacyItemSearchViewModel AddTreatmentViewModel
         {
             get
             {
                 // Resolved lazily because the JNI-handle constructor never sets the field. Gives
                 // null if no ClaimTreatmentsViewModel is registered, and later reads then see that
                 // null.
-                return this.addTreatmentViewModel ??= ServiceLocator.Current.Resolve<ClaimTreatmentsViewModel>(ProviderViewModelKey.ClaimTreatments)?.AddEditTreatmentDetailsViewModel;
+                return this.addTreatmentViewModel ??= ServiceLocator.Current.Resolve<ClaimTreatmentsViewModel4>(ProviderViewModelKey.ClaimTreatments)?.AddEditTreatmentDetailsViewModel;
             }
         }
 
