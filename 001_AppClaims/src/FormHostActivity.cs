@@ -14,7 +14,7 @@ namespace App.Claims
     /// Base for multi-page forms hosted in a ViewPager. Subclasses supply the page count, a
     /// fragment per page, the view model for each page and the step that runs after the last page.
     /// </summary>
-    public abstract class FormHostActivity<T> : ViewModelActivity<T>, IFragmentPageSource, View.IOnClickListener where T : ViewModelBase<T>
+    public abstract partial class FormHostActivity<T> : ViewModelActivity<T>, IFragmentPageSource, View.IOnClickListener where T : ViewModelBase<T>
     {
         private const string FormHostTitleBundleKey = "formhost.title";
         private const string FormHostButtonBarBundleKey = "formhost.buttonbar";

@@ -447,7 +447,7 @@ namespace App.Claims
             }
             else if (fragmentTag == ResourceStrings.GetString(23286))
             {
-                this.RunOnUi(() => this.GetAppropriateFragment<ProfileFragment>(fragmentTag), fragmentTag);
+                this.RunOnUi(() => this.GetAppropriateFragment<SetupFragment>(fragmentTag), fragmentTag);
             }
             else if (fragmentTag == ResourceStrings.GetString(26113))
             {
@@ -467,7 +467,7 @@ namespace App.Claims
             }
             else if (fragmentTag == ResourceStrings.GetString(25810))
             {
-                if (this.TryGetResult<NamedStream>(intent, out var stream))
+                if (this.TryGetResult<ContentSource>(intent, out var stream))
                 {
                     this.NavigateToFragment(() => this.CreateFragmentFromTag(fragmentTag, stream), fragmentTag, backStackTags, false, true);
                 }
@@ -523,7 +523,7 @@ namespace App.Claims
 
         private void SendAuthResult(string url)
         {
-            this.messageBusSubscriber.Value.Send(Outcome.Success(url));
+            this.messageBusSubscriber.Value.Send(Outcome2.Success(url));
         }
 
         private bool RestartFragments(Android.OS.Bundle savedInstanceState)
@@ -562,21 +562,21 @@ namespace App.Claims
 
                 if (target == ResourceStrings.GetString(30647))
                 {
-                    var login = this.GetAppropriateFragment<LoginFragment>(target);
+                    var login = this.GetAppropriateFragment<PopupScreenFragment>(target);
                     this.RunOnUi(() => login, login.FragmentTag);
                     return true;
                 }
 
                 if (target == ResourceStrings.GetString(30711))
                 {
-                    var residentialAddress = this.GetAppropriateFragment<ResidentialAddressFragment>(target);
+                    var residentialAddress = this.GetAppropriateFragment<ManageContactsFragment>(target);
                     this.RunOnUi(() => residentialAddress, residentialAddress.FragmentTag);
                     return true;
                 }
 
                 if (target == ResourceStrings.GetString(28688))
                 {
-                    var onboarding = this.GetAppropriateFragment<global::OnboardingFragment>(target);
+                    var onboarding = this.GetAppropriateFragment<DigitalCardFragment>(target);
                     this.RunOnUi(() => onboarding, onboarding.FragmentTag);
                     return true;
                 }
@@ -773,7 +773,7 @@ namespace App.Claims
             var correlationId = intent.GetStringExtra(ResourceStrings.GetString(22609));
             var categoryTag = intent.GetStringExtra(ResourceStrings.GetString(22624));
 
-            var notificationData = new PushNotificationData
+            var notificationData = new PushPayload
             {
                 CorrelationId = correlationId,
                 CategoryTag = categoryTag,
@@ -814,7 +814,7 @@ namespace App.Claims
                         case bool isEnabled:
                             return new OnboardingFragment(isEnabled);
 
-                        case ServiceCategory category:
+                        case BenefitType category:
                             return new OnboardingFragment(category);
 
                         default:
@@ -824,12 +824,12 @@ namespace App.Claims
 
                 if (fragmentTag == ResourceStrings.GetString(25569))
                 {
-                    return new ProviderMapFragment2();
+                    return new ProviderMapFragment();
                 }
 
                 if (fragmentTag == ResourceStrings.GetString(27669))
                 {
-                    return new DialogFragment();
+                    return new CardPreferenceFragment();
                 }
 
                 if (fragmentTag == ResourceStrings.GetString(27874))
@@ -844,7 +844,7 @@ namespace App.Claims
 
                 if (fragmentTag == ResourceStrings.GetString(27934))
                 {
-                    return new SurveyFragment();
+                    return new FeedbackFragment();
                 }
 
                 if (fragmentTag == ResourceStrings.GetString(27735))
@@ -877,9 +877,9 @@ namespace App.Claims
                     return new ChatFragment();
                 }
 
-                if (fragmentTag == ResourceStrings.GetString(27989) && vmParam is NamedStream stream)
+                if (fragmentTag == ResourceStrings.GetString(27989) && vmParam is ContentSource stream)
                 {
-                    return new ResultFragment(stream);
+                    return new PdfViewerFragment(stream);
                 }
 
                 if (fragmentTag == ResourceStrings.GetString(28142))
@@ -894,12 +894,12 @@ namespace App.Claims
 
                 if (fragmentTag == ResourceStrings.GetString(28121))
                 {
-                    return new NotificationsFragment();
+                    return new CommPrefToggleFragment();
                 }
 
                 if (fragmentTag == ResourceStrings.GetString(28189))
                 {
-                    return new HelpFragment();
+                    return new SectionsFragment();
                 }
 
                 if (fragmentTag == ResourceStrings.GetString(28248))
@@ -924,7 +924,7 @@ namespace App.Claims
 
                 if (fragmentTag == ResourceStrings.GetString(28292))
                 {
-                    return new global::OnboardingFragment();
+                    return new DigitalCardFragment();
                 }
 
                 if (fragmentTag == ResourceStrings.GetString(28371))
@@ -953,12 +953,12 @@ namespace App.Claims
 
                 if (fragmentTag == ResourceStrings.GetString(28419))
                 {
-                    return new ResidentialAddressFragment();
+                    return new ManageContactsFragment();
                 }
 
                 if (fragmentTag == ResourceStrings.GetString(28390))
                 {
-                    return new CardsFragment();
+                    return new CreditCardInputFragment();
                 }
 
                 if (fragmentTag == ResourceStrings.GetString(28527))
@@ -968,22 +968,22 @@ namespace App.Claims
 
                 if (fragmentTag == ResourceStrings.GetString(28494))
                 {
-                    return new AddressLookupFragment();
+                    return new AddressEntryFragment();
                 }
 
                 if (fragmentTag == ResourceStrings.GetString(26686))
                 {
-                    return new ProfileFragment();
+                    return new SetupFragment();
                 }
 
                 if (fragmentTag == ResourceStrings.GetString(26669))
                 {
-                    return new SplashFragment();
+                    return new AuthStartFragment();
                 }
 
                 if (fragmentTag == ResourceStrings.GetString(27056))
                 {
-                    return new RemindersFragment();
+                    return new CommPrefOptionsFragment();
                 }
 
                 if (fragmentTag == ResourceStrings.GetString(27105))
@@ -993,22 +993,22 @@ namespace App.Claims
 
                 if (fragmentTag == ResourceStrings.GetString(27276))
                 {
-                    return new SheetFragment();
+                    return new ConnectedCareFragment();
                 }
 
                 if (fragmentTag == ResourceStrings.GetString(27945))
                 {
-                    return new ClaimsFragment();
+                    return new HistoryFragment();
                 }
 
                 if (fragmentTag == ResourceStrings.GetString(27956))
                 {
-                    return new global::BenefitsFragment();
+                    return new MembersFragment();
                 }
 
                 if (fragmentTag == ResourceStrings.GetString(28444))
                 {
-                    return new FormsFragment();
+                    return new FeedbackFragment();
                 }
 
                 if (fragmentTag == ResourceStrings.GetString(28469))
@@ -1018,7 +1018,7 @@ namespace App.Claims
 
                 if (fragmentTag == ResourceStrings.GetString(28482))
                 {
-                    return new LoginFragment();
+                    return new PopupScreenFragment();
                 }
 
                 if (fragmentTag == ResourceStrings.GetString(26699))
@@ -1033,7 +1033,7 @@ namespace App.Claims
 
                 if (fragmentTag == ResourceStrings.GetString(27034))
                 {
-                    return new PaymentsFragment();
+                    return new UpliftedPaymentFragment();
                 }
 
                 if (fragmentTag == ResourceStrings.GetString(27311))

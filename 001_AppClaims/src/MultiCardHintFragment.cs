@@ -64,7 +64,7 @@ public sealed class MultiCardHintFragment : ViewModelFragment2<DigitalCardViewMo
         this.ScreenName = StringTable.Text089;
         if (!this.showTapHint)
         {
-            this.AnalyticsItems = new List<KeyValuePair<string, string>>
+            this.ScreenParameters = new List<KeyValuePair<string, string>>
             {
                 new KeyValuePair<string, string>(AnalyticsEvents.ContentId, ResourceStrings.GetString(24207))
             };
@@ -110,7 +110,7 @@ public sealed class MultiCardHintFragment : ViewModelFragment2<DigitalCardViewMo
         if (savedInstanceState != null && this.cardStack != null)
         {
             this.cardStack.RestoreState(savedInstanceState);
-            this.ViewModel.SelectedCard = this.cardStack.SelectedCard;
+            this.ViewModel.SelectedCard = this.cardStack.TopCard;
         }
 
         this.InitToolbar(activity, this.toolbar);
@@ -159,7 +159,7 @@ public sealed class MultiCardHintFragment : ViewModelFragment2<DigitalCardViewMo
         }
         if (this.cardStack != null)
         {
-            this.cardStack.SelectedCardChanged += this.OnSelectedCardChanged;
+            this.cardStack.TopCardChanged += this.OnSelectedCardChanged;
         }
         if (this.showCardButton != null)
         {
@@ -183,7 +183,7 @@ public sealed class MultiCardHintFragment : ViewModelFragment2<DigitalCardViewMo
         }
         if (this.cardStack != null)
         {
-            this.cardStack.SelectedCardChanged -= this.OnSelectedCardChanged;
+            this.cardStack.TopCardChanged -= this.OnSelectedCardChanged;
         }
         if (this.showCardButton != null)
         {
@@ -195,7 +195,7 @@ public sealed class MultiCardHintFragment : ViewModelFragment2<DigitalCardViewMo
         }
         // The pulse animation is stopped while paused; RefreshHintState starts it again on resume
         // when NFC is ready.
-        this.pulseView?.StopAnimation();
+        this.pulseView?.StopPulse();
         base.OnPause();
     }
 
@@ -331,7 +331,7 @@ public sealed class MultiCardHintFragment : ViewModelFragment2<DigitalCardViewMo
             {
                 this.pulseView.Visibility = ViewStates.Visible;
                 this.hintLabel.Visibility = ViewStates.Visible;
-                this.pulseView.StartAnimation();
+                this.pulseView.StartPulse();
             }
             else
             {
@@ -395,7 +395,7 @@ public sealed class MultiCardHintFragment : ViewModelFragment2<DigitalCardViewMo
             this.hintImage.Alpha = 0;
             this.hintImage.Visibility = ViewStates.Visible;
         }
-        this.pulseView.StopAnimation();
+        this.pulseView.StopPulse();
         var fadeOut = new AnimatorSet();
         fadeOut.PlayTogether(this.CreateFadeAnimator(this.pulseView, this.pulseView.Alpha, 0, FadeOutDuration), this.CreateFadeAnimator(this.hintLabel, this.hintLabel.Alpha, 0, FadeOutDuration));
         var sequence = new AnimatorSet();
@@ -437,18 +437,18 @@ public sealed class MultiCardHintFragment : ViewModelFragment2<DigitalCardViewMo
         {
             return;
         }
-        var dialog = new CardInfoDialog();
+        var dialog = new CardSizeDialogFragment();
 
         void OnDialogDismissed(object sender, EventArgs e)
         {
-            dialog.Closed -= OnDialogDismissed;
+            dialog.Dismissed -= OnDialogDismissed;
             // Clearing the view model flag on dismiss stops the binding from asking for the dialog
             // again.
             this.ViewModel.ShowMultiCardHint = false;
         }
 
         dialog.Show(this.ChildFragmentManager, ResourceStrings.GetString(24455));
-        dialog.Closed += OnDialogDismissed;
+        dialog.Dismissed += OnDialogDismissed;
         this.hasShownMultiCardHint = true;
     }
 
@@ -506,7 +506,7 @@ public sealed class MultiCardHintFragment : ViewModelFragment2<DigitalCardViewMo
         if (this.pulseView != null)
         {
             this.pulseView.Alpha = 1;
-            this.pulseView.StartAnimation();
+            this.pulseView.StartPulse();
         }
         if (this.hintLabel != null)
         {
@@ -542,7 +542,7 @@ public sealed class MultiCardHintFragment : ViewModelFragment2<DigitalCardViewMo
         if (this.pulseView != null)
         {
             this.pulseView.Alpha = 1;
-            this.pulseView.StartAnimation();
+            this.pulseView.StartPulse();
         }
     }
 
@@ -564,7 +564,7 @@ public sealed class MultiCardHintFragment : ViewModelFragment2<DigitalCardViewMo
         {
             this.hintLabel.Visibility = ViewStates.Visible;
             this.pulseView.Visibility = ViewStates.Visible;
-            this.pulseView?.StartAnimation();
+            this.pulseView?.StartPulse();
         }
         else
         {

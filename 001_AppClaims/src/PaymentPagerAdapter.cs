@@ -12,7 +12,7 @@ namespace App.Claims
         /// Both pages are built once in the constructor, and CreateFragment hands out these same
         /// instances.
         /// </summary>
-        private readonly PaymentSummaryFragment summaryFragment;
+        private readonly BankDetailsFragment summaryFragment;
         private readonly CreditCardFragment creditCardFragment;
 
         /// <inheritdoc/>
@@ -27,10 +27,10 @@ namespace App.Claims
         /// <param name="fragment">Fragment.</param>
         /// <param name="paymentNavigation">Payment navigation.</param>
         /// <param name="creditCardViewModel">Card View Model.</param>
-        public PaymentPagerAdapter(Fragment fragment, PaymentNavigation paymentNavigation, CreditCardViewModel2 creditCardViewModel)
+        public PaymentPagerAdapter(Fragment fragment, DirectDebitViewModel paymentNavigation, CreditCardViewModel2 creditCardViewModel)
             : base(fragment)
         {
-            this.summaryFragment = new PaymentSummaryFragment(paymentNavigation);
+            this.summaryFragment = new BankDetailsFragment(paymentNavigation);
             // The credit card page shares the view model passed in by the host, rather than
             // resolving its own.
             this.creditCardFragment = new CreditCardFragment(creditCardViewModel);

@@ -22,7 +22,7 @@ public class ProviderPagerAdapter3 : FragmentStateAdapter
 	/// </summary>
 	/// <param name="fragment">the fragment.</param>
 	/// <param name="viewModel">the viewModel.</param>
-	public ProviderPagerAdapter3(Fragment fragment, ISearchViewModel viewModel)
+	public ProviderPagerAdapter3(Fragment fragment, ProviderSearchViewModel2 viewModel)
 	 : base(fragment.ChildFragmentManager, fragment.RequireActivity().Lifecycle)
 	{
 		this.searchFragment = new ProviderDetailsFragment(viewModel.ProviderName);

@@ -19,7 +19,7 @@ namespace App.Claims
         /// Held weakly so this view does not keep the fragment alive after it is destroyed.
         /// </summary>
         private readonly WeakReference<Fragment> fragment;
-        private readonly ISearchViewModel viewModel;
+        private readonly ProviderSearchViewModel2 viewModel;
         private Button buttonProvidersOnlyToggle;
         private Button buttonClearSearch;
         private TabLayout tabLayout;
@@ -38,7 +38,7 @@ namespace App.Claims
         /// Order matters: InitializeComponents looks up the views that the tab and binding setup
         /// then use.
         /// </summary>
-        public SearchResultsView(Fragment fragment, ISearchViewModel viewModel, View view) : base(view)
+        public SearchResultsView(Fragment fragment, ProviderSearchViewModel2 viewModel, View view) : base(view)
         {
             this.fragment = new WeakReference<Fragment>(fragment);
             this.viewModel = viewModel;
@@ -134,9 +134,9 @@ namespace App.Claims
 
             // Default2 corresponds to tab 0, which is already selected, so only Providers needs a
             // selection; fireEvent is false so the view model's mode is not written back.
-            if (viewModel.SearchMode != SearchMode2.Default2)
+            if (viewModel.SearchMode != ProviderSearchKind.Third)
             {
-                TabLayoutSelectTab(viewModel.SearchMode == SearchMode2.Providers ? 1 : 0, false);
+                TabLayoutSelectTab(viewModel.SearchMode == ProviderSearchKind.Second ? 1 : 0, false);
             }
         }
 
@@ -268,7 +268,7 @@ namespace App.Claims
         {
             if (sender is TabLayout tabLayout)
             {
-                var searchMode = tabLayout.SelectedTabPosition == 0 ? SearchMode2.Default2 : SearchMode2.Providers;
+                var searchMode = tabLayout.SelectedTabPosition == 0 ? ProviderSearchKind.Third : ProviderSearchKind.Second;
                 viewModel.SearchMode = searchMode;
                 viewPager2.SetCurrentItem(tabLayout.SelectedTabPosition, false);
             }
@@ -276,7 +276,7 @@ namespace App.Claims
 
         private void ButtonProvidersOnlyToggle_Click(object sender, EventArgs e)
         {
-            var searchMode = tabLayout.SelectedTabPosition == 0 ? SearchMode2.Default2 : SearchMode2.Providers;
+            var searchMode = tabLayout.SelectedTabPosition == 0 ? ProviderSearchKind.Third : ProviderSearchKind.Second;
             viewModel.SearchCommand.Execute(searchMode);
         }
 
@@ -285,7 +285,7 @@ namespace App.Claims
         /// </summary>
         private void ButtonClearSearch_Click(object sender, EventArgs e)
         {
-            viewModel.SearchCommand.Execute(SearchMode2.Default2);
+            viewModel.SearchCommand.Execute(ProviderSearchKind.Third);
         }
     }
 }

@@ -30,22 +30,22 @@ namespace App.Claims
             {
                 return intercept;
             }
-            else if (fragment is SheetFragment fragment1)
+            else if (fragment is ConnectedCareFragment fragment1)
             {
                 try
                 {
-                    intercept = fragment1.IsFromTab;
+                    intercept = fragment1.ReferencesReleased;
                 }
                 catch (Exception)
                 {
                     intercept = true;
                 }
             }
-            else if (fragment is DialogFragment fragment2)
+            else if (fragment is CardPreferenceFragment fragment2)
             {
                 try
                 {
-                    intercept = fragment2.IsFromTab;
+                    intercept = fragment2.ReferencesReleased;
                 }
                 catch (Exception)
                 {

@@ -18,5 +18,10 @@ namespace App.Claims
         /// member style.
         /// </summary>
         public static bool IsControlMemberType(string value) => IsAllUpper(value);
+
+        /// <summary>
+        /// The other version's name of <see cref="ToCamelCase"/> (CommsPreferencesViewModel.2.cs formats a topic's title with it).
+        /// </summary>
+        public static string Format(string value) => ToCamelCase(value);
     }
 }
