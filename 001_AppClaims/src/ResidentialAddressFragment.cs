@@ -54,7 +54,7 @@ namespace App.Claims
         /// </summary>
         public ResidentialAddressFragment()
         {
-            this.navigationHelper = new Lazy<IParameterExtractor>(() => ContainerBootstrap.Container.Resolve<IParameterExtractor>());
+            this.navigationHelper = new Lazy<IParameterExtractor>(() => ContainerSetup.Container.Resolve<IParameterExtractor>());
             this.isInitialising = true;
         }
 
@@ -68,7 +68,7 @@ namespace App.Claims
             JniHandleOwnership transfer)
             : base(handle, transfer)
         {
-            this.navigationHelper = new Lazy<IParameterExtractor>(() => ContainerBootstrap.Container.Resolve<IParameterExtractor>());
+            this.navigationHelper = new Lazy<IParameterExtractor>(() => ContainerSetup.Container.Resolve<IParameterExtractor>());
             this.isInitialising = true;
         }
 
