@@ -23,7 +23,7 @@ namespace App.Claims;
     ConfigurationChanges = ConfigChanges.Orientation | ConfigChanges.KeyboardHidden,
     WindowSoftInputMode = SoftInput.AdjustResize | SoftInput.StateHidden)]
 
-public class ContactsActivity : KeyboardAwareActivity2
+public class ContactsActivity : ResultTrackingActivity, IWizardHost
 {
     private const string FlowKey = "claim.current.flow";
     private const string StepIndexKey = "claim.current.stepindex";
@@ -50,18 +50,20 @@ public class ContactsActivity : KeyboardAwareActivity2
     /// The view is looked up once after SetContentView and cached. OnDestroy disposes the cached
     /// view and clears the field.
     /// </summary>
-    internal Button NextButton
+    public Button NextButton
     {
         get
         {
             Button? view = this._nextButton;
             if (view is null)
             {
-                view = this._nextButton = FindViewById<Button>(Resource.Id.nextButton);
+                view = this._nextButton = FindViewById<Button>(Resource.Id.next_button);
             }
             return view!;
         }
     }
+    public Button PreviousButton => PrevButton;
+
     internal Button PrevButton
     {
         get
@@ -69,7 +71,7 @@ public class ContactsActivity : KeyboardAwareActivity2
             Button? view = this._prevButton;
             if (view is null)
             {
-                view = this._prevButton = FindViewById<Button>(Resource.Id.previousButton);
+                view = this._prevButton = FindViewById<Button>(Resource.Id.prev_button);
             }
             return view!;
         }
@@ -147,6 +149,8 @@ public class ContactsActivity : KeyboardAwareActivity2
 
     public bool IsRestoring => this._isRestoring;
 
+    public bool WaitingForCallbackOrResult => ResultReceived;
+
     public void ShowFragment(Fragment fragment, bool animate)
     {
         var tag = fragment.GetType().Name;
@@ -178,7 +182,7 @@ public class ContactsActivity : KeyboardAwareActivity2
         SupportFragmentManager.ExecutePendingTransactions();
     }
 
-    public Task PopBackStackAsync()
+    public Task GoBackAsync()
     {
         SupportFragmentManager.PopBackStackImmediate();
         return Task.CompletedTask;
@@ -188,7 +192,7 @@ public class ContactsActivity : KeyboardAwareActivity2
     /// The header views are cleared and the bar collapsed without animation. The scroll flags are
     /// reset so the bar collapses while scrolling and expands only back to its collapsed height.
     /// </summary>
-    public void ResetToolbarLayout()
+    public void ShowClaimActionBar()
     {
         ContentContainer.RemoveAllViews();
         AppBar.SetExpanded(false, false);
@@ -206,6 +210,23 @@ public class ContactsActivity : KeyboardAwareActivity2
         PrevButton.Visibility = ViewStates.Visible;
         NextButton.Text = GetString(Resource.String.next);
         NextButton.Visibility = ViewStates.Visible;
+    }
+
+    /// <summary>
+    /// Next is left to the step: it is the footer button whose text and visibility the step's
+    /// footer text sets.
+    /// </summary>
+    public void HideClaimActionBarButtons()
+    {
+        PrevButton.Visibility = ViewStates.Gone;
+    }
+
+    /// <summary>
+    /// Results already reach the step through OnActivityResult, which hands them to the top
+    /// fragment when it is an IActivityResultHandler.
+    /// </summary>
+    public void RegisterStep(IActivityResultHandler step)
+    {
     }
 
     public override void OnBackPressed() => PopViewModelOrTriggerBackPress();
@@ -431,7 +452,7 @@ public class ContactsActivity : KeyboardAwareActivity2
         fragment.OnNextPressed();
     }
 
-    private IPageNavigationHandler? GetActiveStepFragment()
+    private IWizardNavigationHandler? GetActiveStepFragment()
     {
         var currentFragment = GetTopFragment();
         if (currentFragment is null)
@@ -439,7 +460,7 @@ public class ContactsActivity : KeyboardAwareActivity2
             return null;
         }
 
-        return currentFragment as IPageNavigationHandler;
+        return currentFragment as IWizardNavigationHandler;
     }
 
     public void UpdateToolbar(Fragment fragment)

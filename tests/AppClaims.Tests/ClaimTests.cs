@@ -112,6 +112,37 @@ namespace AppClaims.Tests
         }
 
         [Fact]
+        public async Task ClaimWizardRunsTheClaimTypesFlowAndEachStepRefusesToGoOnEmpty()
+        {
+            var pictures = Path.Combine(Android.App.Application.DataDirectory, "Pictures");
+            Directory.CreateDirectory(pictures);
+            File.WriteAllBytes(Path.Combine(pictures, "physio.jpg"), new byte[] { 0xFF, 0xD8, 0xFF, 0xE0 });
+            string Step(params string[] lines) => app.Run(lines.Append("wait").Append("screen").ToArray());
+
+            // The claim host under its page key; the claim types come from a member request (the README's stop), so the
+            // start step's view model takes the server's type, as the type picker would set it.
+            ContainerBootstrap.Container.Resolve<INavigationService>().NavigateTo(StringTable3.Get(9328), null);
+            Assert.Contains("fragment: ClaimServiceFragment", Step("wait", "tap next_button"));
+            ViewModelLocator.Instance.Resolve<StartClaimViewModel>().CurrentService = app.Server.Store.FindClaimType(2);
+            Assert.Contains("serviceTitle TextView \"Physiotherapy\"", Step());
+
+            // Physiotherapy's flow: receipts first, then the provider, then the treatment items.
+            Assert.Contains("fragment: AttachmentsFragment", Step("tap next_button", "wait", "tap next_button"));
+            var screen = Step("tap primary_button", "wait", "tap attach_button");
+            Assert.Contains("attachmentTitle TextView \"physio.jpg\"", screen);
+            Assert.Contains("fragment: ProviderSearchFragment2", Step("tap next_button", "wait", "tap next_button"));
+            LifetimeScopeHolder.LifetimeScope.Resolve<ProviderSearchViewModel2>().SelectedProvider = app.Server.Store.FindProvider("2401005E");
+            screen = Step("tap next_button", "wait", "tap next_button");
+            Assert.Contains("fragment: AddEditTreatmentFragment2", screen);
+            Assert.Contains("message_text", screen);
+            Assert.DoesNotContain("error:", screen);
+
+            ContainerBootstrap.Container.Resolve<IClaimFlowService>().CloseClaim();
+            await ContainerBootstrap.Container.Resolve<ISavedClaimStore>().DeleteSavedClaimAsync();
+            app.Run("wait");
+        }
+
+        [Fact]
         public async Task ReceiptFromTheGalleryIsAddedAndTheServerKeepsReceiptsWithTheirClaim()
         {
             var pictures = Path.Combine(Android.App.Application.DataDirectory, "Pictures");

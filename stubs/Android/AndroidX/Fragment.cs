@@ -140,7 +140,7 @@ namespace AndroidX.Fragment.App
                 switch (State)
                 {
                     case FragmentState.Initializing:
-                        OnAttach(Host);
+                        OnAttach((Context)Host);
                         OnAttach((Android.App.Activity)Host);
                         Manager.NotifyAttached(this);
                         if (Manager.ParentFragment != null) Manager.ParentFragment.OnAttachFragment(this);

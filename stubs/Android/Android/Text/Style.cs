@@ -139,7 +139,11 @@ namespace Android.Views
     public partial class ViewStub : View
     {
         public ViewStub(Android.Content.Context context) : base(context) { Visibility = ViewStates.Gone; }
-        public ViewStub(Android.Content.Context context, Android.Util.IAttributeSet attrs) : base(context, attrs) { Visibility = ViewStates.Gone; }
+        public ViewStub(Android.Content.Context context, Android.Util.IAttributeSet attrs) : base(context, attrs)
+        {
+            Visibility = ViewStates.Gone;
+            if (attrs is Android.Util.AttributeSet set) LayoutResource = Android.Content.Res.ResourceTable.Resolve(set.Android("layout"));
+        }
         public int LayoutResource { get; set; }
         public int InflatedId { get; set; } = NoId;
 
