@@ -143,7 +143,7 @@ namespace App.Claims
 
         private bool HideBubbleIfShown()
         {
-            if (Microsoft.Maui.ApplicationModel.Platform.CurrentActivity is HostActivity hostActivity &&
+            if (Microsoft.Maui.ApplicationModel.Platform.CurrentActivity is MainActivity hostActivity &&
                      hostActivity.SupportFragmentManager.FindFragmentByTag("overlaySheet") is ChatFragment)
             {
                 return true;
@@ -183,7 +183,7 @@ namespace App.Claims
         private async void OnStatusUpdateCompleted(object sender, EventArgs e)
         {
             await this.HideBubbleInternalAsync();
-            this.OnBubbleClicked();
+            this.LaunchScreen();
         }
     }
 }

@@ -13,7 +13,8 @@ namespace AndroidX.AppCompat.App
     {
         private ActionBar supportActionBar;
 
-        public ActionBar SupportActionBar => supportActionBar;
+        // Without a toolbar of its own, the activity has the window's action bar its theme gives (kept in memory).
+        public ActionBar SupportActionBar => supportActionBar ??= new ActionBar(new AndroidX.AppCompat.Widget.Toolbar(this));
 
         public AppCompatDelegate Delegate { get; } = new AppCompatDelegate();
 
@@ -365,11 +366,11 @@ namespace Android.Text
 
 namespace AndroidX.Core.Hardware.Fingerprint
 {
-    /// <summary>The device has no fingerprint hardware.</summary>
+    /// <summary>The device has a fingerprint sensor with one finger enrolled (AndroidX.Biometric's prompt asks for it).</summary>
     public partial class FingerprintManagerCompat : Java.Lang.Object
     {
         public static FingerprintManagerCompat From(Context context) => new FingerprintManagerCompat();
-        public bool IsHardwareDetected => false;
-        public bool HasEnrolledFingerprints => false;
+        public bool IsHardwareDetected => true;
+        public bool HasEnrolledFingerprints => true;
     }
 }
