@@ -978,7 +978,7 @@ namespace App.Claims
 
                 if (fragmentTag == ResourceStrings.GetString(26669))
                 {
-                    return new AuthStartFragment();
+                    return new GetStartedPage();
                 }
 
                 if (fragmentTag == ResourceStrings.GetString(27056))
