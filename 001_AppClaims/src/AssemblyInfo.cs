@@ -186,7 +186,7 @@ namespace App.Claims
                 var messageCategoryTag = message.Details?.CategoryTag;
 
                 var appInstallTag = await this.appLifetimeSharedKeystore.Value.GetStringAsync(
-                        LifetimeSharedSecureKeysStore.AppInstallTag)
+                        StatusHubDataIdentifier.AppInstallTag)
                     .ConfigureAwait(false);
 
                 var data = new Dictionary<string, string>
@@ -210,7 +210,7 @@ namespace App.Claims
                     Data = data,
                 };
 
-                await this.pushNotificationApi.Value.UpdateStatusHubAsync(messageStatus, CancellationToken.None)
+                await this.pushNotificationApi.Value.UpdateStatusHubAsync(this.membershipService.Value.Membership.MembershipId.Value, this.membershipService.Value.Membership.LoggedInPerson.Suffix.Value, messageStatus, CancellationToken.None)
                     .ConfigureAwait(false);
 
                 await this.RecordLogEvent(message, isDataMessage).ConfigureAwait(false);

@@ -4,7 +4,7 @@ namespace App.Claims;
 /// Has no JsonProperty attributes, so serialized names follow the property names as the serializer
 /// settings resolve them.
 /// </summary>
-internal sealed class ServiceResponse
+internal sealed partial class ServiceResponse
 {
     public string Action { get; set; }
 
