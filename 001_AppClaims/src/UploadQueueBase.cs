@@ -13,7 +13,7 @@ namespace App.Claims
     /// Shared base for upload queues: subclasses run the worker and the queueing, while this class
     /// builds each upload's address and headers and wraps the record store.
     /// </summary>
-    internal abstract class UploadQueueBase : ISessionService
+    internal abstract class UploadQueueBase
     {
         private const string Tag = nameof(UploadQueueBase);
 
@@ -95,8 +95,8 @@ namespace App.Claims
 
             var headers = new Dictionary<string, string>
             {
-                { ResourceStrings.GetString(34914), session?.PolicyId?.ToString(ResourceStrings.GetString(34959)) },
-                { ResourceStrings.GetString(34995), Guid.NewGuid().ToString(ResourceStrings.GetString(34959)) },
+                { ResourceStrings.GetString(34914), session?.Identifier?.ToString() },
+                { ResourceStrings.GetString(34995), Guid.NewGuid().ToString() },
                 { "Authorization", string.Concat(ResourceStrings.GetString(35013), apiToken.AccessToken) }
             };
 
