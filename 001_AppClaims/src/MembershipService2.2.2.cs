@@ -177,4 +177,104 @@ namespace App.Claims
         }
         #endregion
     }
+
+    // The other version's SyncGate and MarkdownRenderer (repeats of SyncGate.cs and MarkdownRenderer.cs), moved here from bimwyxykEMQY.cs.
+	internal sealed class SyncGate
+	{
+		private readonly global::System.Threading.SemaphoreSlim semaphore;
+		private readonly global::System.Threading.CancellationTokenSource cancellationSource;
+
+		/// <summary>
+		/// Initializes a new instance of the <see cref="SyncGate" /> class.
+		/// </summary>
+		public SyncGate()
+		{
+			// An initial count of 1 lets only one caller hold the gate at a time.
+			semaphore = new global::System.Threading.SemaphoreSlim(1);
+			// One source per gate; callers share its token to cancel work guarded by this gate.
+			cancellationSource = new global::System.Threading.CancellationTokenSource();
+		}
+
+		/// <summary>
+		/// Gets the semaphore slim.
+		/// </summary>
+		/// <value>The semaphore slim.</value>
+		public global::System.Threading.SemaphoreSlim Semaphore => semaphore;
+
+		/// <summary>
+		/// Gets the cancellation token source.
+		/// </summary>
+		/// <value>The cancellation token source.</value>
+		public global::System.Threading.CancellationTokenSource CancellationSource => cancellationSource;
+	}
+
+	/// <inheritdoc/>
+	internal sealed class MarkdownRenderer : IHelpContentRenderer
+	{
+		private const string StylesheetLink = "<link rel=\"stylesheet\" type=\"text/css\" href=\"Markdown.css\" />";
+
+		/// <summary>
+		/// Returns the html from the given markdown (uses CommonMark)
+		/// </summary>
+		/// <param name="markdown">The markdown to convert.</param>
+		/// <param name="tokenReplacements">Dictionary of tokens to be replaced</param>
+		/// <returns>The generated html string.</returns>
+		public string GetRawHtml(string markdown, global::System.Collections.Generic.IDictionary<string, string> tokenReplacements = null)
+		{
+			// Tokens are replaced before conversion, so replacement values are parsed as markdown
+			// too.
+			return CommonMarkConverter.Convert(ReplaceTokens(markdown, tokenReplacements));
+		}
+
+		/// <summary>
+		/// Returns the styled html.
+		/// </summary>
+		/// <param name="markdown">The markdown to convert.</param>
+		/// <param name="tokenReplacements">Dictionary of tokens to be replaced</param>
+		/// <returns>The generated html string.</returns>
+		public string GetStyledHtml(string markdown, global::System.Collections.Generic.IDictionary<string, string> tokenReplacements = null)
+		{
+			// The extra resource text is appended after the converted HTML, not placed before it.
+			return GetRawHtml(markdown, tokenReplacements) + ResourceStrings.GetString(35138);
+		}
+
+		private string ReplaceTokens(string markdown, global::System.Collections.Generic.IDictionary<string, string> tokenReplacements)
+		{
+			// With no replacements the markdown is returned unchanged. With replacements, a null
+			// markdown throws on Replace.
+			if (tokenReplacements == null)
+			{
+				return markdown;
+			}
+			foreach (global::System.Collections.Generic.KeyValuePair<string, string> replacement in tokenReplacements)
+			{
+				// Each key is wrapped in the same prefix and suffix to form the token. Replace is
+				// ordinal and replaces every occurrence. Pairs are applied in enumeration order,
+				// so a value that itself contains a later token is replaced again.
+				string token = ResourceStrings.GetString(35196) + replacement.Key + ResourceStrings.GetString(35202);
+				markdown = markdown.Replace(token, replacement.Value);
+			}
+			return markdown;
+		}
+	}
+
+    // MembershipService2.2.cs's other IsReadyAsync and SetDataAsync (the same members as MembershipService2.7.cs and
+    // bimwyxykEMQY.cs have, there on the load lock as the running MembershipService has them), moved here.
+    internal sealed partial class MembershipService2
+    {
+        public async Task<bool> IsReadyAsync()
+        {
+            // One load task is kept per membership identifier, so concurrent callers await the
+            // same InitialiseAsync instead of starting another. A failed task stays cached until
+            // ClearAsync empties loadTasks.
+            await loadTasks.GetOrAdd(Membership.ToMembershipIdentifier(),
+                _ => InitialiseAsync(Membership));
+            return true;
+        }
+
+        public async Task SetDataAsync(Membership2 membershipDataModel)
+        {
+            await InitialiseAsync(membershipDataModel);
+        }
+    }
 }

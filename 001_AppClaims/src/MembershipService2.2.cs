@@ -11,7 +11,7 @@ using Bravavel.Mobile.GarvaRel.Droid.Features.ServiceLocator;
 
 namespace App.Claims
 {
-    internal sealed partial class MembershipService2 : MembershipService, IDisposable
+    internal sealed partial class MembershipService2 : IDisposable
     {
         public string ContributorType
         {
@@ -117,16 +117,6 @@ namespace App.Claims
             Membership?.ContactInformation?.Contacts?.FirstOrDefault(contact
                 => contact?.Type == ContactInformationContactTypes.OptInType);
 
-        public async Task<bool> IsReadyAsync()
-        {
-            // One load task is kept per membership identifier, so concurrent callers await the
-            // same InitialiseAsync instead of starting another. A failed task stays cached until
-            // ClearAsync empties loadTasks.
-            await loadTasks.GetOrAdd(Membership.ToMembershipIdentifier(),
-                _ => InitialiseAsync(Membership));
-            return true;
-        }
-
         public Task ClearAsync()
         {
             // Cancels in-flight loads before the caches are cleared so they cannot repopulate them
@@ -195,11 +185,6 @@ namespace App.Claims
 
             // Non-contributors get only the members they hold claims authority for.
             return MembersWithClaimsAuthorityFor;
-        }
-
-        public async Task SetDataAsync(Membership2 membershipDataModel)
-        {
-            await InitialiseAsync(membershipDataModel);
         }
 
         public int? GetAncillaryOptId()

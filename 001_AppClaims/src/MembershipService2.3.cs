@@ -8,7 +8,7 @@ using Bravavel.Mobile.MyBravavel.Core.Networking.Models.Membership;
 
 namespace App.Claims
 {
-    internal sealed partial class MembershipService2 : MembershipService, IDisposable
+    internal sealed partial class MembershipService2 : IDisposable
     {
         /// <summary>
         /// The tables are filled once, before the first use of the type, and every instance shares

@@ -8,7 +8,7 @@ using Bravavel.Mobile.MyBravavel.Core.Services.Configuration;
 
 namespace App.Claims;
 
-internal sealed partial class MembershipService2 : MembershipService, IDisposable
+internal sealed partial class MembershipService2 : IDisposable
 {
 	public async Task<int?> LoadEnrolmentYear(IMembershipIdentifier membershipIdentifier, CancellationToken cancellationToken)
 	{
@@ -71,7 +71,7 @@ internal sealed partial class MembershipService2 : MembershipService, IDisposabl
 		return null;
 	}
 
-	public async Task<CoverType> GetCoverTypeAsync(bool? isHighValue, int? birthYear, Organisation organisation)
+	public async Task<CoverType> GetCoverTypeAsync(bool? isHighValue, int? birthYear, OrganisationDetails organisation)
 	{
 		// The age and value checks run only when the value flag is known.
 		if (!isHighValue.HasValue)

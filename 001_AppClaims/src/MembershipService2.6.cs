@@ -9,7 +9,7 @@ using Newtonsoft.Json;
 
 namespace App.Claims
 {
-    internal sealed partial class MembershipService2 : MembershipService, IDisposable
+    internal sealed partial class MembershipService2 : IDisposable
     {
         private async Task<IList<PersonDetails>> FetchItemsAsync()
         {

@@ -7,7 +7,7 @@ using Bravavel.Mobile.Framework.Shared.Storage.Interfaces;
 
 namespace App.Claims
 {
-    internal sealed partial class MembershipService2 : MembershipService, IDisposable
+    internal sealed partial class MembershipService2 : IDisposable
     {
         #region Private Methods
 

@@ -7,7 +7,7 @@ using CommonMark;
 
 namespace App.Claims
 {
-	internal sealed partial class MembershipService2 : MembershipService, global::System.IDisposable
+	internal sealed partial class MembershipService2 : global::System.IDisposable
 	{
 		private enum AnalyticsCoverSubCategory
 		{
@@ -94,85 +94,6 @@ namespace App.Claims
 		}
 	}
 
-	internal sealed class SyncGate
-	{
-		private readonly global::System.Threading.SemaphoreSlim semaphore;
-		private readonly global::System.Threading.CancellationTokenSource cancellationSource;
-
-		/// <summary>
-		/// Initializes a new instance of the <see cref="SyncGate" /> class.
-		/// </summary>
-		public SyncGate()
-		{
-			// An initial count of 1 lets only one caller hold the gate at a time.
-			semaphore = new global::System.Threading.SemaphoreSlim(1);
-			// One source per gate; callers share its token to cancel work guarded by this gate.
-			cancellationSource = new global::System.Threading.CancellationTokenSource();
-		}
-
-		/// <summary>
-		/// Gets the semaphore slim.
-		/// </summary>
-		/// <value>The semaphore slim.</value>
-		public global::System.Threading.SemaphoreSlim Semaphore => semaphore;
-
-		/// <summary>
-		/// Gets the cancellation token source.
-		/// </summary>
-		/// <value>The cancellation token source.</value>
-		public global::System.Threading.CancellationTokenSource CancellationSource => cancellationSource;
-	}
-
-	/// <inheritdoc/>
-	internal sealed class MarkdownRenderer : IHelpContentRenderer
-	{
-		private const string StylesheetLink = "<link rel=\"stylesheet\" type=\"text/css\" href=\"Markdown.css\" />";
-
-		/// <summary>
-		/// Returns the html from the given markdown (uses CommonMark)
-		/// </summary>
-		/// <param name="markdown">The markdown to convert.</param>
-		/// <param name="tokenReplacements">Dictionary of tokens to be replaced</param>
-		/// <returns>The generated html string.</returns>
-		public string GetRawHtml(string markdown, global::System.Collections.Generic.IDictionary<string, string> tokenReplacements = null)
-		{
-			// Tokens are replaced before conversion, so replacement values are parsed as markdown
-			// too.
-			return CommonMarkConverter.Convert(ReplaceTokens(markdown, tokenReplacements));
-		}
-
-		/// <summary>
-		/// Returns the styled html.
-		/// </summary>
-		/// <param name="markdown">The markdown to convert.</param>
-		/// <param name="tokenReplacements">Dictionary of tokens to be replaced</param>
-		/// <returns>The generated html string.</returns>
-		public string GetStyledHtml(string markdown, global::System.Collections.Generic.IDictionary<string, string> tokenReplacements = null)
-		{
-			// The extra resource text is appended after the converted HTML, not placed before it.
-			return GetRawHtml(markdown, tokenReplacements) + ResourceStrings.GetString(35138);
-		}
-
-		private string ReplaceTokens(string markdown, global::System.Collections.Generic.IDictionary<string, string> tokenReplacements)
-		{
-			// With no replacements the markdown is returned unchanged. With replacements, a null
-			// markdown throws on Replace.
-			if (tokenReplacements == null)
-			{
-				return markdown;
-			}
-			foreach (global::System.Collections.Generic.KeyValuePair<string, string> replacement in tokenReplacements)
-			{
-				// Each key is wrapped in the same prefix and suffix to form the token. Replace is
-				// ordinal and replaces every occurrence. Pairs are applied in enumeration order,
-				// so a value that itself contains a later token is replaced again.
-				string token = ResourceStrings.GetString(35196) + replacement.Key + ResourceStrings.GetString(35202);
-				markdown = markdown.Replace(token, replacement.Value);
-			}
-			return markdown;
-		}
-	}
-
 	/// <summary>
 	/// End To End Journey Model.
 	/// </summary>
@@ -196,7 +117,7 @@ namespace App.Claims
 		/// Initializes a new instance of the <see cref="ClaimsSummary"/> class.
 		/// </summary>
 		/// <param name="claims">Claim for the member.</param>
-		public ClaimsSummary(ClaimsSnapshot claims)
+		public ClaimsSummary(ClaimSummary claims)
 		{
 			// A missing pending count from the snapshot is treated as zero claims.
 			PendingClaimsCount = claims.PendingClaimsCount ?? 0;
