@@ -13,7 +13,7 @@ using Bravavel.Mobile.MyBravavel.Core.ViewModels.Claims.Flows;
 
 namespace App.Claims
 {
-    internal sealed class ClaimSubmitJob : ClaimQueueItem, IBackgroundJobHandler
+    internal sealed partial class ClaimSubmitJob : ClaimQueueItem, IBackgroundJobHandler
     {
         private const string MaxAttemptsExceededMessage = "Status changed to 'Failed to submit' as the claim exceeded maximum attempts";
         private const string IncorrectResponseMessage = "Claim submission failed because of incorrect response";
@@ -22,12 +22,12 @@ namespace App.Claims
         private readonly System.Lazy<IClaimApi> claimApi;
         private readonly System.Lazy<IOshcApi> oshcApi;
         private readonly System.Lazy<IAnalyticsTracker> analyticsTracker;
-        private readonly System.Lazy<INotificationService> notificationService;
+        private readonly System.Lazy<ILocalNotifier> notificationService;
         private readonly System.Lazy<ILoggingService> loggingService;
         private readonly System.Lazy<IExtrasUsageService> extrasUsageService;
         private readonly System.Lazy<IClaimsCache> claimsCache;
         private readonly System.Lazy<ISharedMessenger> messenger;
-        public ClaimSubmitJob(System.Lazy<IClaimUploadQueue> claimUploadQueue, System.Lazy<IJobQueue> jobQueue, System.Lazy<IClaimApi> claimApi, System.Lazy<IOshcApi> oshcApi, System.Lazy<INotificationService> notificationService, System.Lazy<IAnalyticsTracker> analyticsTracker, System.Lazy<ILoggingService> loggingService, System.Lazy<IExtrasUsageService> extrasUsageService, System.Lazy<IClaimsCache> claimsCache, System.Lazy<ISharedMessenger> messenger)
+        public ClaimSubmitJob(System.Lazy<IClaimUploadQueue> claimUploadQueue, System.Lazy<IJobQueue> jobQueue, System.Lazy<IClaimApi> claimApi, System.Lazy<IOshcApi> oshcApi, System.Lazy<ILocalNotifier> notificationService, System.Lazy<IAnalyticsTracker> analyticsTracker, System.Lazy<ILoggingService> loggingService, System.Lazy<IExtrasUsageService> extrasUsageService, System.Lazy<IClaimsCache> claimsCache, System.Lazy<ISharedMessenger> messenger)
         {
             this.claimUploadQueue = claimUploadQueue;
             this.jobQueue = jobQueue;
@@ -224,7 +224,7 @@ namespace App.Claims
             return Task.FromResult(JobErrorKind.Permanent);
         }
 
-        private async Task UpdateCombinedCacheAsync(ClaimDetail claimResponse)
+        private async Task UpdateCombinedCacheAsync(ClaimHeader claimResponse)
         {
             // A null response body leaves the cache unchanged.
             if (claimResponse == null)
@@ -235,7 +235,7 @@ namespace App.Claims
             await this.claimsCache.Value.UpdateCacheWithCombinedClaimAsync(claimResponse).ConfigureAwait(false);
         }
 
-        private async Task InvalidateUsageAsync(ClaimDetail claimResponse)
+        private async Task InvalidateUsageAsync(ClaimHeader claimResponse)
         {
             if (claimResponse?.Items == null)
             {
@@ -340,7 +340,7 @@ namespace App.Claims
 
             // ClaimResponse2 comes from the claims API and ClaimResponse from the OSHC API. Any
             // other result, including null, falls through to the retry branch.
-            if (response is ClaimResponse2 claimResponse)
+            if (response is ClaimEnvelope claimResponse)
             {
                 // Exceptions after the send are logged and swallowed. The claim has already been
                 // removed by then, so a failure in notification or cache refresh must not cause a
@@ -355,7 +355,7 @@ namespace App.Claims
 
                     await this.NotifyClaimResultAsync(request, claimResponse.RawClaimResponseStatus?.ClaimResult).ConfigureAwait(false);
 
-                    this.messenger.Value.Send(new OptionedMessage(this, claimResponse.RawClaimResponseBody, response));
+                    this.messenger.Value.Send(new OptionedMessage(this, claimResponse.RawClaimResponseBody is { } body ? ClaimDetail.CopyFrom(body) : null, response));
 
                     if (!string.IsNullOrEmpty(request.BaseClaimRequest?.ModalityTitle))
                     {
@@ -414,7 +414,7 @@ namespace App.Claims
 
         private async Task NotifyClaimResultAsync(QueuedClaim2.QueuedClaim request, ClaimResult claimResult)
         {
-            ClaimResultMessages.GetMessages(claimResult, out var title, out var message);
+            ClaimErrorMessages.GetErrorMessages(claimResult, out var title, out var message);
 
             // If either the title or the message is empty for this result, nothing is notified or
             // logged.
