@@ -117,6 +117,16 @@ namespace App.Claims
             Membership?.ContactInformation?.Contacts?.FirstOrDefault(contact
                 => contact?.Type == ContactInformationContactTypes.OptInType);
 
+        public async Task<bool> IsReadyAsync()
+        {
+            // One load task is kept per membership identifier, so concurrent callers await the
+            // same InitialiseAsync instead of starting another. A failed task stays cached until
+            // ClearAsync empties loadTasks.
+            await loadTasks.GetOrAdd(Membership.ToMembershipIdentifier(),
+                _ => InitialiseAsync(Membership));
+            return true;
+        }
+
         public Task ClearAsync()
         {
             // Cancels in-flight loads before the caches are cleared so they cannot repopulate them
@@ -185,6 +195,11 @@ namespace App.Claims
 
             // Non-contributors get only the members they hold claims authority for.
             return MembersWithClaimsAuthorityFor;
+        }
+
+        public async Task SetDataAsync(Membership2 membershipDataModel)
+        {
+            await InitialiseAsync(membershipDataModel);
         }
 
         public int? GetAncillaryOptId()
