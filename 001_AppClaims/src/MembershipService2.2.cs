@@ -11,7 +11,7 @@ using Bravavel.Mobile.GarvaRel.Droid.Features.ServiceLocator;
 
 namespace App.Claims
 {
-    internal sealed partial class MembershipService2 : MembershipService, IDisposable
+    internal sealed partial class MembershipService2 : IDisposable
     {
         public string ContributorType
         {

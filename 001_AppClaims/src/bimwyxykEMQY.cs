@@ -7,7 +7,7 @@ using CommonMark;
 
 namespace App.Claims
 {
-	internal sealed partial class MembershipService2 : MembershipService, global::System.IDisposable
+	internal sealed partial class MembershipService2 : global::System.IDisposable
 	{
 		private enum AnalyticsCoverSubCategory
 		{
@@ -196,7 +196,7 @@ namespace App.Claims
 		/// Initializes a new instance of the <see cref="ClaimsSummary"/> class.
 		/// </summary>
 		/// <param name="claims">Claim for the member.</param>
-		public ClaimsSummary(ClaimsSnapshot claims)
+		public ClaimsSummary(ClaimSummary claims)
 		{
 			// A missing pending count from the snapshot is treated as zero claims.
 			PendingClaimsCount = claims.PendingClaimsCount ?? 0;
