@@ -90,8 +90,8 @@ namespace App.Claims
             this.ProviderTypes.Clear();
 
             var filterType = this.suburbs?.FirstOrDefault(providerType =>
-                                                              providerType.Type == ProviderType)
-                             ?.Types;
+                                                              providerType.Category == ProviderCategory)
+                             .Types;
 
             this.ProviderTypes.Add(Bravavel.Mobile.MyBravavel.Core.ViewModels.FindProvider.ProviderType.Empty);
 
@@ -197,7 +197,7 @@ namespace App.Claims
         {
             // The radius is half the corner-to-corner distance. For example, a 10 km diagonal
             // gives a 5 km search radius around the midpoint.
-            return this.BottomRightPosition.GetDistanceInKmsTo(this.TopLeftPosition) / 2;
+            return this.BottomRightPosition.DistanceTo(this.TopLeftPosition) / 2;
         }
 
         private static Position MidpointOf(Position topLeftPosition, Position bottomRightPosition)
@@ -242,21 +242,21 @@ namespace App.Claims
             // providers alongside the practice.
             var arguments = practice.IsPractice
                             && this.ProviderCategory == Bravavel.Mobile.MyBravavel.Core.ViewModels.FindProvider.ProviderCategory.ExtraProvider
-                ? new NavigationArguments(
+                ? new ProviderSearchCriteria(
                     this.IsLocatedInAustralia,
                     this.CurrentLocation,
                     practice,
                     ProviderCategory,
                     ProviderType,
                     this.practiceMap.Where(pra => !pra.Value.IsPractice).Select(prac => prac.Key).ToList())
-                : new NavigationArguments(
+                : new ProviderSearchCriteria(
                     this.IsLocatedInAustralia,
                     this.CurrentLocation,
                     practice,
                     ProviderCategory,
                     ProviderType);
 
-            this.suburbLookup.Value.NavigateTo(ViewRoute.FindPracticeResults, arguments);
+            this.suburbLookup.Value.NavigateTo(ViewModelLocator.FindProviderDetails, arguments);
             // The camera moves after navigation is requested, centring the map on the chosen
             // practice.
             this.CameraLocation = practice.Location;

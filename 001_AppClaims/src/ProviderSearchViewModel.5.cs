@@ -29,7 +29,7 @@ namespace App.Claims
                 suburbs = await boundaryService.Value.GetProviderFiltersAsync(membershipService.Value.IsOshcMember, cancellationToken);
                 // A cancelled load stops here, before sorting, leaving both lists empty.
                 cancellationToken.ThrowIfCancellationRequested();
-                suburbs = suburbs.OrderBy(filter => filter.SortOrder).ToList();
+                suburbs = suburbs.OrderBy(filter => filter.DisplayOrder).ToList();
 
                 await uiDispatcher.Value.InvokeOnMainThreadAsync(LoadProviderCategories);
             }

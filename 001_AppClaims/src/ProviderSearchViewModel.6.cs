@@ -50,7 +50,7 @@ namespace App.Claims
                     // This check runs again after the await so that results from a superseded
                     // search never overwrite the suggestions of a newer one.
                     cancellationToken.ThrowIfCancellationRequested();
-                    await this.uiDispatcher.Value.InvokeOnMainThreadAsync(() => this.suburbSuggestionsProvider.Value.ClearAndAddRange(searchResults));
+                    await this.uiDispatcher.Value.InvokeOnMainThreadAsync(() => this.CopyResults(searchResults));
                 }
                 catch (OperationCanceledException)
                 {
@@ -61,7 +61,7 @@ namespace App.Claims
                     /* Handle expection encountered while searching location*/
                     var dialogService = (IDialogService)this.practiceRepository.Value;
                     await dialogService.ShowMessage(AppResources.SomethingWentWrongDescription, AppResources.SomethingWentWrongTitle, AppResources.OkButton, null);
-                    this.HandleException(exception);
+                    this.LogException(exception);
                 }
             }
             finally
@@ -73,7 +73,7 @@ namespace App.Claims
 
         private async Task LoadPreferenceAsync(bool isNearbyFirstRun)
         {
-            if (await this.CanLoadMoreAsync())
+            if (await this.RequiresAdditionalFilterAsync())
             {
                 return;
             }

@@ -36,7 +36,7 @@ namespace App.Claims
         private readonly Lazy<IExtendedDialogService> practiceRepository;
         private readonly Lazy<LocationClassifier> locationClassifier;
         private readonly Lazy<ILoggingService> logger;
-        private readonly Lazy<ILocationService> locationProvider;
+        private readonly Lazy<ILocationService2> locationProvider;
         private readonly Lazy<IDeviceCapabilities> providerDirectory;
         private readonly Lazy<NavigationService> suburbLookup;
         private readonly Lazy<IAnalyticsTracker> analyticsTracker;
@@ -100,7 +100,7 @@ namespace App.Claims
             Lazy<MembershipService> membershipService,
             Lazy<IExtendedDialogService> dialogService,
             Lazy<LocationClassifier> locationClassifier,
-            Lazy<ILocationService> locationService,
+            Lazy<ILocationService2> locationService,
             Lazy<IDeviceCapabilities> deviceCapabilities,
             Lazy<NavigationService> navigationService,
             Lazy<ISecureKeyStore> secureKeyStore,
@@ -222,12 +222,12 @@ namespace App.Claims
         /// <summary>
         /// Gets the start location service command.
         /// </summary>
-        public RelayCommand StartLocationServiceCommand => this.startLocationCommand ??= new RelayCommand(ApplyFiltersAsync);
+        public RelayCommand StartLocationServiceCommand => this.startLocationCommand ??= new RelayCommand(StartLocationUpdates);
 
         /// <summary>
         /// Gets the stop location service command.
         /// </summary>
-        public RelayCommand StopLocationServiceCommand => this.stopLocationCommand ??= new RelayCommand(RefreshScrollPosition);
+        public RelayCommand StopLocationServiceCommand => this.stopLocationCommand ??= new RelayCommand(StopLocationUpdates);
 
         /// <summary>
         /// Gets the update map command.
@@ -265,7 +265,7 @@ namespace App.Claims
         /// <summary>
         /// Gets a value indicating whether has panned results.
         /// </summary>
-        public bool HasPannedResults => FilterProvidersBy(this.practiceMap.Values, this.ProviderFilter).Any();
+        public bool HasPannedResults => FilterPractices(this.practiceMap.Values, this.ProviderFilter).Any();
 
         /// <summary>
         /// Gets or sets the zoom level.
@@ -324,7 +324,7 @@ namespace App.Claims
                     // category that was picked rather than the reset value.
                     if (this.ProviderCategory == ProviderCategory.HealthShare)
                     {
-                        OpenHealthShare();
+                        NavigateToSearch();
 
                         // Assigning here re-enters this setter with NotDecided, which clears the
                         // cached practices, raises ResultsCleared and recalculates before control
@@ -448,7 +448,7 @@ namespace App.Claims
                     return;
                 }
 
-                CenterAndZoomMapOnSuburb();
+                ResetSearch();
             }
         }
 
@@ -599,7 +599,7 @@ namespace App.Claims
                     return true;
                 }
 
-                if (this.ProviderCategory != ProviderCategory.Hospital && this.ProviderType == ProviderType.NotDecided)
+                if (this.ProviderCategory != ProviderCategory.Hospital && this.ProviderType == ProviderType.Empty)
                 {
                     return true;
                 }
@@ -617,7 +617,7 @@ namespace App.Claims
         {
             // Distance is measured from the given position to each practice passing the current
             // filter; with no matching practices MinBy returns null.
-            return FilterProvidersBy(this.practiceMap.Values, this.ProviderFilter).MinBy(practice => position.GetDistanceTo(practice.Latitude.ToPosition(practice.Longitude)));
+            return FilterPractices(this.practiceMap.Values, this.ProviderFilter).MinBy(practice => position.DistanceTo(practice.Location));
         }
 
         /// <summary>
@@ -630,10 +630,10 @@ namespace App.Claims
             // A null condition returns every practice that passes the current provider filter.
             if (filterCondition != null)
             {
-                return FilterProvidersBy(this.practiceMap.Values, this.ProviderFilter).Where(filterCondition);
+                return FilterPractices(this.practiceMap.Values, this.ProviderFilter).Where(filterCondition);
             }
 
-            return FilterProvidersBy(this.practiceMap.Values, this.ProviderFilter);
+            return FilterPractices(this.practiceMap.Values, this.ProviderFilter);
         }
 
         /// <summary>
