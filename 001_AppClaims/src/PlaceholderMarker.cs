@@ -1,6 +1,6 @@
 namespace App.Claims
 {
-    public sealed class PlaceholderMarker
+    public sealed class PlaceholderMarker : Bravavel.Mobile.Framework.Shared.MessageBus.Interfaces.ISharedMessage
     {
     }
 }

@@ -1,5 +1,6 @@
 namespace App.Claims
 {
+    using Autofac;
     using System;
     using System.Collections.Generic;
     using System.Threading;
@@ -232,11 +233,11 @@ namespace App.Claims
             this.HighlightClusterColor = new Color(ContextCompat.GetColor(Application.Context, Resource.Color.provider_search_icon));
             this.PartnershipIcons = new Dictionary<PartnershipType, BitmapDescriptor>();
 
-            this.DefaultMarkerIcon = new Lazy<BitmapDescriptor>(() => PartnershipMarkerHelper.MakeLocationIcon());
+            this.DefaultMarkerIcon = new Lazy<BitmapDescriptor>(() => BitmapDescriptorFactory.FromResource(Resource.Drawable.ic_map_icon));
             // Services are resolved on first use rather than at construction, so a fragment can be
             // built before the service locator is ready.
-            this.LazyPresenter = new Lazy<IParameterExtractor>(() => ServiceLocator.Current.Resolve<IParameterExtractor>());
-            this.LazyMessenger = new Lazy<ISharedMessenger>(() => ServiceLocator.Current.Resolve<ISharedMessenger>());
+            this.LazyPresenter = new Lazy<IParameterExtractor>(() => ContainerBootstrap.Container.Resolve<IParameterExtractor>());
+            this.LazyMessenger = new Lazy<ISharedMessenger>(() => ContainerBootstrap.Container.Resolve<ISharedMessenger>());
 
             // The camera starts in collapsed mode. Both constructors set up the same colours,
             // icons and lazy services, so a change to one must be made to the other.
@@ -257,9 +258,9 @@ namespace App.Claims
             this.HighlightClusterColor = new Color(ContextCompat.GetColor(Application.Context, Resource.Color.provider_search_icon));
             this.PartnershipIcons = new Dictionary<PartnershipType, BitmapDescriptor>();
 
-            this.DefaultMarkerIcon = new Lazy<BitmapDescriptor>(() => PartnershipMarkerHelper.MakeLocationIcon());
-            this.LazyPresenter = new Lazy<IParameterExtractor>(() => ServiceLocator.Current.Resolve<IParameterExtractor>());
-            this.LazyMessenger = new Lazy<ISharedMessenger>(() => ServiceLocator.Current.Resolve<ISharedMessenger>());
+            this.DefaultMarkerIcon = new Lazy<BitmapDescriptor>(() => BitmapDescriptorFactory.FromResource(Resource.Drawable.ic_map_icon));
+            this.LazyPresenter = new Lazy<IParameterExtractor>(() => ContainerBootstrap.Container.Resolve<IParameterExtractor>());
+            this.LazyMessenger = new Lazy<ISharedMessenger>(() => ContainerBootstrap.Container.Resolve<ISharedMessenger>());
 
             this.MapCameraMode = BottomSheetState.Collapsed;
         }
@@ -437,7 +438,7 @@ namespace App.Claims
 
             // The list position is worked out before the cluster is selected, and the list then
             // scrolls to it. Returning true stops the map's default camera move and info window.
-            var position = ClusterHelper.GetItemPosition(cluster);
+            var position = ClusterExtensions.CountDistinctPractices(cluster);
             this.OnClusterClick2(cluster);
             this.ScrollToPosition(position);
 

@@ -49,8 +49,8 @@ namespace App.Claims
 
             if (ProviderTypeChoices is not null)
             {
-                ProviderTypeChoices.SelectionChanged = null;
-                ProviderTypeChoices.Items = null;
+                ProviderTypeChoices.ItemSelected = null;
+                ProviderTypeChoices.DataSource = null;
                 ProviderTypeChoices.Context = null;
                 SortSpinner.Adapter = null;
                 ProviderTypeChoices.Dispose();
@@ -67,8 +67,8 @@ namespace App.Claims
 
             if (SearchSuggestions is not null)
             {
-                SearchSuggestions.SelectionChanged = null;
-                SearchSuggestions.Items = null;
+                SearchSuggestions.ItemSelected = null;
+                SearchSuggestions.DataSource = null;
                 SearchSuggestions.Context = null;
                 ProviderTypeSpinner.Adapter = null;
                 SearchSuggestions.Dispose();
@@ -181,7 +181,7 @@ namespace App.Claims
 
             if (MarkerIcons is not null)
             {
-                MarkerIcons.LoadingChanged -= OnLoadingStateChanged;
+                MarkerIcons.ExpandedChanged -= OnLoadingStateChanged;
                 MarkerIcons.Dispose();
                 MarkerIcons = null;
             }
@@ -387,7 +387,7 @@ namespace App.Claims
             SearchAreaButton.Click += OnResultsRefreshed;
             SearchInput.Click += OnSheetToggleClicked;
             CollapsingToolbar.Click += OnMessageRequested;
-            MarkerIcons.LoadingChanged += OnLoadingStateChanged;
+            MarkerIcons.ExpandedChanged += OnLoadingStateChanged;
             StatusText.Click += OnFilterClicked;
             NavigationToolbar.NavigationClick += OnNavigationClicked;
             SearchInput.EditorAction += OnSuburbSearchAction;
@@ -429,7 +429,7 @@ namespace App.Claims
 
             if (MarkerIcons is not null)
             {
-                MarkerIcons.LoadingChanged -= OnLoadingStateChanged;
+                MarkerIcons.ExpandedChanged -= OnLoadingStateChanged;
             }
 
             if (StatusText is not null)

@@ -149,7 +149,7 @@ namespace App.Claims
 
             // The analytics event is logged only for a real search: a category chosen and a suburb
             // selected.
-            if (ViewModel.ProviderCategory != ProviderCategory.None && ViewModel.SelectedSuburb != null)
+            if (ViewModel.ProviderCategory != ProviderCategory.NotDecided && ViewModel.SelectedSuburb != null)
             {
                 ViewModel.LogAnalyticsEventCommand.Execute(AnalyticsEvents.SearchResultsLoaded);
             }
@@ -467,13 +467,13 @@ namespace App.Claims
             ViewStates visibility = ViewStates.Visible;
 
             // With no category there is nothing to search, so the button is hidden.
-            if (ViewModel.ProviderCategory == ProviderCategory.None)
+            if (ViewModel.ProviderCategory == ProviderCategory.NotDecided)
             {
                 visibility = ViewStates.Invisible;
             }
             else if (ViewModel.ProviderCategory != ProviderCategory.Doctor
                      && ViewModel.ProviderCategory != ProviderCategory.Hospital
-                     && ViewModel.ProviderType == ProviderType.None)
+                     && ViewModel.ProviderType == ProviderType.Empty)
             {
                 visibility = ViewStates.Invisible;
             }

@@ -26,7 +26,7 @@ namespace App.Claims
         {
             // An unknown provider type is shown as the shared placeholder view instead of an
             // inflated row.
-            if (value == ProviderType.Unknown)
+            if (value == ProviderType.Empty)
             {
                 return placeholderView;
             }
@@ -40,7 +40,7 @@ namespace App.Claims
 
             if (convertView is TextView viewText)
             {
-                viewText.Text = value.GetLabelByProviderType();
+                viewText.Text = ProviderTypeNames.GetLocalizedTypeName(value);
             }
 
             return convertView;
@@ -55,7 +55,7 @@ namespace App.Claims
 
             if (convertView is TextView viewText)
             {
-                viewText.Text = value.GetLabelByProviderType();
+                viewText.Text = ProviderTypeNames.GetLocalizedTypeName(value);
             }
 
             return convertView;
@@ -148,7 +148,7 @@ namespace App.Claims
                 // The label is visible for Unknown, Partner, MembersFirstUltimate and
                 // MembersFirst. It stays hidden for MembersFirstPlatinum, even though the switch
                 // below still sets its text and colour.
-                partnerLabel.Visibility = type == PartnershipType.Unknown ||
+                partnerLabel.Visibility = type == PartnershipType.None ||
                                           type == PartnershipType.Partner ||
                                           type == PartnershipType.MembersFirstUltimate ||
                                           type == PartnershipType.MembersFirst

@@ -109,7 +109,7 @@ namespace App.Claims
 
         private void ResolveAndShowMessage()
         {
-            using (var scope = ContainerSetup.Container.BeginLifetimeScope())
+            using (var scope = ContainerBootstrap.Container.BeginLifetimeScope())
             {
                 scope.Resolve<IExtendedDialogService>();
                 this.GetString(2131952762);

@@ -141,7 +141,7 @@ namespace App.Claims
 
             var dividerColour = new Color(ContextCompat.GetColor(this.Context, Resource.Color.colorSubtleGrey));
             this.ResultsList.AddItemDecoration(new LineItemDecoration(dividerColour, 1, this.SearchInput.PaddingLeft, this.SearchInput.PaddingRight, PopDirection.Up));
-            this.ResultsList.SetAdapter(ChoiceListAdapterFactory.CreateAdapter<Practice>(this.ViewModel.ListResults, this.BindPracticeView, Resource.Layout.item_provider_result, this.OnResultItemClick));
+            this.ResultsList.SetAdapter(RecyclerAdapterFactory.Create<Practice>(this.ViewModel.ListResults, this.BindPracticeView, Resource.Layout.item_provider_result, this.OnResultItemClick));
             this.MarkerIcons = new PracticeResultsHelper();
 
             this.SelectedBackgroundColor = new Color(ContextCompat.GetColor(this.Context, Resource.Color.accentPrimary));

@@ -50,7 +50,7 @@ namespace App.Claims
             // provider type to pick before searching.
             if (providerCategory == ProviderCategory.Hospital)
             {
-                this.LazyMessenger.Value.Send(new ProviderSearchMessage());
+                this.LazyMessenger.Value.Send(new PlaceholderMarker());
             }
         }
 
@@ -63,7 +63,7 @@ namespace App.Claims
         {
             // Categories with no type list keep their space as Invisible so the layout does not
             // shift, except for OSHC members, whose selector is Gone.
-            if (providerCategory == ProviderCategory.None || providerCategory == ProviderCategory.Hospital || providerCategory == ProviderCategory.Doctor)
+            if (providerCategory == ProviderCategory.NotDecided || providerCategory == ProviderCategory.Hospital || providerCategory == ProviderCategory.Doctor)
             {
                 return this.ViewModel.IsOshcMember ? ViewStates.Gone : ViewStates.Invisible;
             }
@@ -94,7 +94,7 @@ namespace App.Claims
 
             // Hospital and None have no type list, so the type is reset to Empty rather than read
             // by position.
-            if (this.ViewModel.ProviderCategory == ProviderCategory.Hospital || this.ViewModel.ProviderCategory == ProviderCategory.None)
+            if (this.ViewModel.ProviderCategory == ProviderCategory.Hospital || this.ViewModel.ProviderCategory == ProviderCategory.NotDecided)
             {
                 this.ViewModel.ProviderType = ProviderType.Empty;
             }
@@ -145,7 +145,7 @@ namespace App.Claims
         private ViewStates GetCategoryVisibility(ProviderCategory providerCategory)
         {
             // The argument is not read; visibility follows the view model's current category.
-            if (this.ViewModel.ProviderCategory == ProviderCategory.None)
+            if (this.ViewModel.ProviderCategory == ProviderCategory.NotDecided)
             {
                 return ViewStates.Gone;
             }
@@ -192,7 +192,7 @@ namespace App.Claims
 
         private void RefreshOnCategoryChange()
         {
-            if (this.ViewModel.ProviderCategory == ProviderCategory.None)
+            if (this.ViewModel.ProviderCategory == ProviderCategory.NotDecided)
             {
                 return;
             }

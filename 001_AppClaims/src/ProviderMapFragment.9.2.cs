@@ -156,7 +156,7 @@ namespace App.Claims
                 // the type picker is reset to its first entry.
                 var categoryIndex = 0;
                 // The None category clears the provider type and skips the map update.
-                if (this.Category == ProviderCategory.None)
+                if (this.Category == ProviderCategory.NotDecided)
                 {
                     this.Owner.ViewModel.ProviderType = ProviderType.Empty;
                 }
@@ -223,7 +223,7 @@ namespace App.Claims
                     return;
                 }
 
-                if (this.Category == ProviderCategory.Hospital || this.Category == ProviderCategory.None)
+                if (this.Category == ProviderCategory.Hospital || this.Category == ProviderCategory.NotDecided)
                 {
                     return;
                 }

@@ -498,7 +498,7 @@ namespace App.Claims
                 return DefaultLocation;
             }
 
-            private set
+            set
             {
                 // The lock is static, so every instance of this view model serialises camera
                 // updates against the others, not just against itself.
