@@ -1,5 +1,6 @@
 namespace App.Claims
 {
+    using System;
     using System.Collections.Generic;
     using System.Linq;
     using System.Threading;
@@ -37,9 +38,15 @@ namespace App.Claims
 
         private double GetDistanceFromCamera(Practice practice) => new DistanceSortClosure { owner = this }.GetDistanceFromCamera(practice);
 
+        // As the running FindProviderViewModel does around a suburb search: the first state as it starts,
+        // the second state and the results-cleared event when it ends.
         private void ProgressBarViewVisibility(bool visible)
         {
-            if (visible) NotifyStateChanged(); else ClearResultsAndNotify();
+            suburbChangedSource.Raise(this, new BottomSheetStateChangedEventArgs(visible ? BottomSheetState.Collapsed : BottomSheetState.Expanded));
+            if (!visible)
+            {
+                filtersChangedSource.Raise(this, EventArgs.Empty);
+            }
         }
 
         // The running search service answers with SuburbInfo, this screen lists PostcodeSuburb (the same fields).
