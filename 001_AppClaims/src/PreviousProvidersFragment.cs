@@ -5,7 +5,7 @@ namespace App.Claims;
 /// <summary>
 /// Fragment that lists the previously used providers.
 /// </summary>
-internal class PreviousProvidersFragment : ViewModelFragment3<ProviderViewModel>, IToolbarTitleProvider
+internal class PreviousProvidersFragment : ViewModelFragment3<ProviderSearchViewModel3>, IToolbarTitleProvider
 {
     private RecyclerView providersRecyclerView;
     private RecyclerView.Adapter providersAdapter;
@@ -50,7 +50,7 @@ internal class PreviousProvidersFragment : ViewModelFragment3<ProviderViewModel>
         // The claim flow is set before Reset and the load command run, so both use this screen's
         // flow.
         this.ViewModel.ClaimFlow = this.CurrentClaimFlow;
-        this.ViewModel.Reset();
+        this.ViewModel.CopyFromClaimFlow();
         this.ViewModel.DoLoadPreviousProvidersCommand.Execute(null);
         this.ScreenTitle = this.GetString(Bravavel.Mobile.MyBravavel.Droid.Resource.String.AddClaimToolbarTitle);
         this.providersAdapter = new ProviderListAdapter(this.ViewModel, this.Activity);
