@@ -56,7 +56,7 @@ public partial class DialogService2 : IExtendedDialogService, IDialogService, ID
     }
 
     /// <inheritdoc/>
-    public bool IsWaitShowing => LoadingOverlay.Instance.IsActive;
+    public bool IsWaitShowing => LoadingOverlay.Instance.IsVisible;
 
     private SnackbarService Snackbar
     {
@@ -96,7 +96,7 @@ public partial class DialogService2 : IExtendedDialogService, IDialogService, ID
         try
         {
             var activity = Platform.CurrentActivity;
-            return LoadingOverlay.Instance.ResetAsync(activity);
+            return LoadingOverlay.Instance.HideAsync(activity);
         }
         catch (Java.Lang.IllegalArgumentException)
         {
@@ -230,7 +230,7 @@ public partial class DialogService2 : IExtendedDialogService, IDialogService, ID
 
             // The array order sets the list positions: 0 is buttonTitle, 1 is neutralButtonTitle
             // and 2 is cancelTitle. The switch below depends on this order.
-            var adapter = ChoiceListAdapterFactory.Create<string>(
+            var adapter = RecyclerAdapterFactory.Create<string>(
                 new[] { buttonTitle, neutralButtonTitle, cancelTitle },
                 this.BindChoiceItem,
                 ChoiceItemLayoutId,
@@ -368,12 +368,12 @@ public partial class DialogService2 : IExtendedDialogService, IDialogService, ID
                         onOkDismissed).ConfigureAwait(false);
     }
 
-    private void BindAttachmentItem(ItemViewHolder2 holder, AttachmentSource source, int position)
+    private void BindAttachmentItem(ChoiceViewHolder holder, AttachmentSource source, int position)
     {
         var iconView = holder.FindView<ImageView>(AttachmentIconId);
         var promptView = holder.FindView<Button>(AttachmentPromptId);
 
-        if (source is IconSource<Drawable> iconSource)
+        if (source is IIconFileSource<Drawable> iconSource)
         {
             iconView.SetImageDrawable(iconSource.Icon);
         }
@@ -517,14 +517,14 @@ public partial class DialogService2 : IExtendedDialogService, IDialogService, ID
 
         this.mainThread.Value.BeginInvokeOnMainThread(() =>
         {
-            this.Snackbar.Show3(title, message, icon, confirmAction, cancelAction, allowCancel);
+            this.Snackbar.ShowMessage(title, message, icon, confirmAction, cancelAction, allowCancel);
             // The snackbar is shown again if needed after new content is set, all in the same
             // main-thread callback.
-            this.Snackbar.ReshowIfNeeded();
+            this.Snackbar.ShowIfEnabled();
         });
     }
 
-    private void BindChoiceItem(ItemViewHolder2 holder, string text, int position)
+    private void BindChoiceItem(ChoiceViewHolder holder, string text, int position)
     {
         holder.FindView<Button>(ChoiceItemTextId).Text = text;
     }
