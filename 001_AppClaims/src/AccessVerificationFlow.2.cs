@@ -6,6 +6,7 @@ using Bravavel.Mobile.Framework.Shared.Storage.Interfaces;
 using Bravavel.Mobile.MyBravavel.Core.Model.Auth;
 using Newtonsoft.Json;
 using Refit;
+using Microsoft.Maui.Networking;
 
 namespace App.Claims
 {
@@ -93,11 +94,11 @@ namespace App.Claims
                 // Failed.
                 if(ex is ApiException hexc)
                 {
-                    return new LookupResult(null, LookupOutcome.ApiFailed);
+                    return new LookupResult(null, PermissionStatus2.Fourth);
                 }
             }
 
-            return new LookupResult(null, LookupOutcome.Failed);
+            return new LookupResult(null, PermissionStatus2.Fifth);
         }
 
         /// <summary>

@@ -1,3 +1,4 @@
+using ArrayHelper = App.Claims.CollectionExtensions2;
 using System;
 using System.Collections.Generic;
 using System.Linq;

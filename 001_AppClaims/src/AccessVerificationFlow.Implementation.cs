@@ -132,7 +132,7 @@ namespace App.Claims
         /// <returns>True if user is logged in.</returns>
         public async Task<bool> IsLoggedInAsync()
         {
-            return await this.settingsCache.Value.IsSignedInAsync();
+            return await this.HasSessionIdAsync();
         }
 
         /// <summary>
@@ -308,7 +308,7 @@ namespace App.Claims
         public async Task SwitchToFirstActivePolicyOnLaunchAsync()
         {
             // Without a stored current membership, no policy is chosen on launch.
-            if (!(await this.secureKeyStore.Value.GetCurrentAsync() is Policy2 currentMembership))
+            if (!(await this.GetCurrentMembershipAsync() is Policy2 currentMembership))
             {
                 return;
             }
@@ -387,7 +387,7 @@ namespace App.Claims
         /// </summary>
         private PolicyApplyResult? ToPolicySwitchResult(LookupResult result)
         {
-            var status = result?.Status;
+            var status = result?.Context;
             if (!status.HasValue)
             {
                 return null;
@@ -395,14 +395,14 @@ namespace App.Claims
 
             switch (status.Value)
             {
-                case LookupOutcome.Accepted:
+                case PermissionStatus2.First:
                     return PolicyApplyResult.Accepted;
-                case LookupOutcome.Pending:
+                case PermissionStatus2.Second:
                     return PolicyApplyResult.Pending;
-                case LookupOutcome.Completed:
-                case LookupOutcome.Expired:
+                case PermissionStatus2.Third:
+                case PermissionStatus2.Fourth:
                     return PolicyApplyResult.Completed2;
-                case LookupOutcome.Unauthorised:
+                case PermissionStatus2.Fifth:
                     return PolicyApplyResult.Unauthorised;
             }
 

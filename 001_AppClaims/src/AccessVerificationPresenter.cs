@@ -171,7 +171,7 @@ public class AccessVerificationPresenter : AccessVerificationFlow2
         }
 
         var redirectPath = Android.App.Application.Context.Resources?.GetString(Resource.String.FeatureBack_AccessVerificationURLPath);
-        var baseUrl = AccessVerificationFlow.BaseUri.AbsoluteUri;
+        var baseUrl = ServiceUri.AbsoluteUri;
         // Created before StartActivity so that a result message arriving quickly after launch
         // still finds a source to complete.
         this.whatsNewClose = new TaskCompletionSource<bool>();

@@ -23,7 +23,7 @@ namespace App.Claims
 
             var isListed = policies.Any(batch.MatchesNullableTarget);
             var lookup = await PrepareUserAsync(batch.target);
-            var isPrepared = lookup != null && lookup.Status == LookupOutcome.Success;
+            var isPrepared = lookup != null && lookup.Context == PermissionStatus2.First;
 
             // Stops here only when the current policy is missing from the list yet its user lookup
             // succeeded.

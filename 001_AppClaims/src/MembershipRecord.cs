@@ -10,7 +10,7 @@ namespace App.Claims
 	/// Against another MembershipRecord, all five properties count, and GetHashCode follows that
 	/// stricter rule.
 	/// </summary>
-	public sealed class MembershipRecord
+	public sealed partial class MembershipRecord
 		: System.IEquatable<MembershipRecord>, IMemberIdentity, System.IEquatable<IMemberIdentity>
 	{
 		[JsonProperty("packageName")]

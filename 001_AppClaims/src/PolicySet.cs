@@ -9,7 +9,7 @@ namespace App.Claims
     /// <remarks>
     /// A feature may be available under several plans/policies.
     /// </remarks>
-    public sealed class PolicySet
+    public sealed partial class PolicySet
     {
         private readonly MembershipRecord[] policies;
         private readonly AccessVerificationStatus? verificationStatus;
