@@ -41,7 +41,7 @@ namespace App.Claims
         private readonly System.Lazy<INotificationService2> deviceRegistrar;
         private readonly System.Lazy<ILoggingService> logger;
         private readonly System.Lazy<IRemoteConfiguration> accountStateStore;
-        private readonly System.Lazy<ISessionService> sessionTimer;
+        private readonly System.Lazy<IUploadQueue> sessionTimer;
         private readonly System.Lazy<IRetryableQueue<SyncRecord>> requestHandler;
         private readonly System.Lazy<IDeviceCapabilities> loginCoordinator;
         private readonly System.Lazy<IInsecureKeyStore> insecureKeyStore;
@@ -103,7 +103,7 @@ namespace App.Claims
             System.Lazy<INotificationService2> localNotificationManager,
             System.Lazy<ILoggingService> loggingService,
             System.Lazy<IRemoteConfiguration> appLifecycleHandler,
-            System.Lazy<ISessionService> nonFatalExceptionService,
+            System.Lazy<IUploadQueue> nonFatalExceptionService,
             System.Lazy<IRetryableQueue<SyncRecord>>
                 fatalExceptionService,
             System.Lazy<IDeviceCapabilities> dataMigrationManager,
@@ -255,7 +255,7 @@ namespace App.Claims
         /// <param name="resourceServerIndex">Indicates the resource server index
         /// whose session infomation should be generated.</param>
         /// <param name="cancellationToken">The cancellation token to link.</param>
-        private System.Threading.Tasks.Task<LookupOutcome> FetchSessionByIdAsync(
+        private System.Threading.Tasks.Task<PermissionStatus2> FetchSessionByIdAsync(
             long constituentId,
             int resourceServerIndex,
             System.Threading.CancellationToken cancellationToken)
@@ -292,8 +292,8 @@ namespace App.Claims
             // has this constituent ID and resource server index. The scan is linear in the number
             // of stored keys.
             var task = this.cancellationSources.Keys.FirstOrDefault(
-                pair => pair.ConstituentId == constituentId &&
-                        pair.ResourceServerIndex == resourceServerIndex) ??
+                pair => pair.MembershipId == constituentId &&
+                        pair.Suffix == resourceServerIndex) ??
                        new MembershipKey(
                            constituentId,
                            resourceServerIndex);

@@ -20,7 +20,7 @@ namespace App.Claims
         {
             // Reuses a key instance already in the cache when one matches, so lookups go through
             // an existing key rather than a fresh one.
-            var parameters = sessionCache.Keys.FirstOrDefault(r => r.MembershipId == membershipId && r.PersonId == personId)
+            var parameters = sessionCache.Keys.FirstOrDefault(r => r.MembershipId == membershipId && r.Suffix == personId)
                              ?? new MembershipKey(membershipId, personId);
 
             return sessionCache.GetOrAdd(parameters, _ => new AsyncLockProvider());

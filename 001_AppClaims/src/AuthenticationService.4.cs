@@ -12,7 +12,7 @@ namespace App.Claims
         {
             try
             {
-                var request = new SessionRequest
+                var request = new ClientInfo
                 {
                     MemberNumber = membershipNumber,
                     Suffix = suffix,
@@ -55,19 +55,19 @@ namespace App.Claims
             }
         }
 
-        public async Task<LookupOutcome> ResolveLoginAsync(Policy2 selectedMember, CancellationToken cancellationToken)
+        public async Task<PermissionStatus2> ResolveLoginAsync(Policy2 selectedMember, CancellationToken cancellationToken)
         {
             // Without both parts of the membership, no token is requested.
             if (!selectedMember.MembershipNumber.HasValue || !selectedMember.Suffix.HasValue)
             {
-                return LookupOutcome.MembershipMismatch;
+                return PermissionStatus2.Third;
             }
 
             var authToken = await this.RequestApiTokenAsync();
 
             if (authToken == null)
             {
-                return LookupOutcome.TokenUnavailable;
+                return PermissionStatus2.Fourth;
             }
 
             var membershipNumber = selectedMember.MembershipNumber;
@@ -81,25 +81,25 @@ namespace App.Claims
             // rather than reported as mismatched.
             if (this.IsUnderAgeMember(sessionResponse))
             {
-                return LookupOutcome.UnderAge;
+                return PermissionStatus2.Second;
             }
 
             if (!this.MatchesMembership(sessionResponse, membershipNumber, suffix))
             {
-                return LookupOutcome.MembershipMismatch;
+                return PermissionStatus2.Third;
             }
 
             await this.HandleMembershipAsync(sessionResponse.Membership);
-            return LookupOutcome.Success;
+            return PermissionStatus2.First;
         }
 
-        public async Task<LookupOutcome> FetchSessionAsync(Policy2[] availablePolicies, Policy2 policy, CancellationToken cancellationToken)
+        public async Task<PermissionStatus2> FetchSessionAsync(Policy2[] availablePolicies, Policy2 policy, CancellationToken cancellationToken)
         {
             var status = await this.ResolveLoginAsync(policy, cancellationToken);
 
             cancellationToken.ThrowIfCancellationRequested();
 
-            if (status == LookupOutcome.UnderAge)
+            if (status == PermissionStatus2.Second)
             {
                 // Walks to the next policy in the array. If the policy is not in the array,
                 // IndexOf gives -1, so the first element is tried next. For example, with three

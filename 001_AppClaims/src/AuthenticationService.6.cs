@@ -33,10 +33,10 @@ namespace App.Claims
             {
                 if (!await loginStateStore.Value.IsLoggedInAsync().ConfigureAwait(false))
                 {
-                    return new LookupResult(default(Guid?), LookupOutcome.Unauthenticated);
+                    return new LookupResult(default(Guid?), PermissionStatus2.Fifth);
                 }
 
-                LookupOutcome accessStatus = LookupOutcome.Authenticated;
+                PermissionStatus2 accessStatus = PermissionStatus2.First;
                 CancellationToken cancellation = GetOrCreateCancellationToken(membershipId, suffix);
 
                 try
@@ -87,15 +87,15 @@ namespace App.Claims
             }
 
             var reason = OnboardingErrorViewModel.ErrorReason.GetMembershipsApi;
-            if (!verification.HasMembershipsError)
+            if (verification.Policies != null)
             {
                 reason = OnboardingErrorViewModel.ErrorReason.NoActivePolicies;
             }
 
             // This status check runs last, so an error or too many attempts overrides both earlier
             // reasons.
-            if (verification.Status == AccessVerificationStatus.Error
-                || verification.Status == AccessVerificationStatus.ExceededVerificationAttempts)
+            if (verification.VerificationStatus == AccessVerificationStatus.Error
+                || verification.VerificationStatus == AccessVerificationStatus.ExceededVerificationAttempts)
             {
                 reason = OnboardingErrorViewModel.ErrorReason.LoadingAccessVerification;
             }

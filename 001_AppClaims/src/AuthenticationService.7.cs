@@ -26,7 +26,7 @@ namespace App.Claims
                     LookupResult session = await GetSessionAsync(false).ConfigureAwait(false);
                     // A missing session or policy id still lets logout go ahead, with an empty
                     // policy id in the message.
-                    string policyId = session?.PolicyId?.ToString() ?? string.Empty;
+                    string policyId = session?.Identifier?.ToString() ?? string.Empty;
 
                     messenger.Value.Send<LogoutRequestedMessage>(new LogoutRequestedMessage(this, policyId));
 
@@ -70,7 +70,7 @@ namespace App.Claims
             }
         }
 
-        private async Task HandleMembershipAsync(Membership2 membership)
+        private async Task HandleMembershipAsync(MembershipInfo membership)
         {
             // These four writes run concurrently, so none of them may depend on another having
             // finished.

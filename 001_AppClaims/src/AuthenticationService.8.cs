@@ -26,7 +26,7 @@ namespace App.Claims
                 // The early return below still runs the finally block, so the wait indicator is
                 // dismissed and the lock released on every path.
                 var pendingUser = await this.GetPendingUserAsync(isForced);
-                if (!pendingUser.IsEmpty)
+                if (!pendingUser.IsNumeric)
                 {
                     await this.ApplyUserAsync(pendingUser);
                     return;
@@ -64,19 +64,19 @@ namespace App.Claims
 
             // A null or unverified state is handed to SaveUserAsync as is; no policy is set and
             // the home screen is not opened from here.
-            if (currentState == null || !currentState.IsVerified)
+            if (currentState == null || !currentState.HasActivePolicy)
             {
                 await this.SaveUserAsync(currentState, forceReset);
                 return;
             }
 
-            var currentPolicy = currentState.SelectedPolicy;
+            var currentPolicy = currentState.FirstPolicy;
             await this.loginStateStore.Value.SetCurrentPolicyAsync(currentPolicy, true);
 
             var outcome = await this.FetchSessionAsync(currentState.Policies, currentPolicy, timeoutSource.Token);
             // Only the default outcome means there is nothing left to process; any other outcome
             // is handled instead of navigating.
-            if (outcome != default(LookupOutcome))
+            if (outcome != default(PermissionStatus2))
             {
                 await this.ProcessUserAsync(outcome);
                 return;

@@ -13,7 +13,7 @@ namespace App.Claims
         /// Returns Valid only when the fetched record matches this membership. Every other path
         /// first stores the session for this customer and suffix.
         /// </summary>
-        public async Task<LookupOutcome> RefreshPolicySessionAsync(long customerId, int suffix, CancellationToken cancellationToken = default(CancellationToken))
+        public async Task<PermissionStatus2> RefreshPolicySessionAsync(long customerId, int suffix, CancellationToken cancellationToken = default(CancellationToken))
         {
             PolicyRecord policyRecord = await FetchPolicyRecordAsync(customerId, suffix, cancellationToken);
 
@@ -31,7 +31,7 @@ namespace App.Claims
 
             if (MatchesMembership(policyRecord, customerId, suffix))
             {
-                return LookupOutcome.Valid;
+                return PermissionStatus2.First;
             }
 
             await StoreSessionAsync(customerId, suffix);
@@ -44,7 +44,7 @@ namespace App.Claims
                 messenger.Value.Send(new MembershipChangedMessage(customerId, suffix, true));
             }
 
-            return isUnderAgeMember ? LookupOutcome.Refreshed : LookupOutcome.HealthCheckValidationFailed;
+            return isUnderAgeMember ? PermissionStatus2.Second : PermissionStatus2.Third;
         }
 
         public async Task UpdateLastUsedSession(Guid sessionId, DateTime timestamp)

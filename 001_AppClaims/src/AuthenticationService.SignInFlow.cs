@@ -7,9 +7,9 @@ namespace App.Claims {
             await WaitForIdleAsync();
             // A null session and the Created state both end up as Archived, so a missing result is
             // reported and handled like a failed sign-in.
-            InboxItemState? state = session?.State == InboxItemState.Created ? InboxItemState.Archived : session?.State;
+            LoadMode? state = session?.Kind == LoadMode.Cancelled ? LoadMode.Failed : session?.Kind;
             if (!state.HasValue) {
-                state = InboxItemState.Archived;
+                state = LoadMode.Failed;
             }
             var analytics = analyticsService.Value;
             var eventName = AnalyticsEvents.SignInResult;
@@ -19,17 +19,17 @@ namespace App.Claims {
             analytics.LogEvent(eventName, parameters, false, false, null);
             // The error dialog is awaited, so navigation below only runs after the member closes
             // it.
-            if (state == InboxItemState.Archived) {
+            if (state == LoadMode.Failed) {
                 await ((IDialogService)policyLinker.Value).ShowMessage(Bravavel.Mobile.MyBravavel.Core.Resources.AppResources.SignInErrorDescription, Bravavel.Mobile.MyBravavel.Core.Resources.AppResources.SignInErrorTitle, Bravavel.Mobile.MyBravavel.Core.Resources.AppResources.OkButton, default(System.Action));
             }
             navigationService.Value.NavigateTo(ResourceStrings.GetString(57739), false);
         }
 
-        private async Task ProcessUserStateAsync(LookupOutcome outcome) {
+        private async Task ProcessUserStateAsync(PermissionStatus2 outcome) {
             // The wait indicator is dismissed before either navigation so it doesn't stay over the
             // next screen.
             await policyLinker.Value.DismissWaitAsync();
-            if (outcome == LookupOutcome.Success) {
+            if (outcome == PermissionStatus2.Second) {
                 LogSessionEvent(StringTable.Text088, null, null);
                 navigationService.Value.NavigateTo(ResourceStrings.GetString(58113));
             }
@@ -50,7 +50,7 @@ namespace App.Claims {
 
         private async Task RestoreCachedEntriesAsync() {
             try {
-                var json = await ((Bravavel.Mobile.Framework.Shared.Storage.Interfaces.IDataStore)secureKeyStore.Value).GetStringAsync(ResourceStrings.GetString(58195));
+                var json = await ((IDataStore)secureKeyStore.Value).GetStringAsync(ResourceStrings.GetString(58195));
                 // Missing or empty storage leaves the in-memory entries untouched.
                 if (string.IsNullOrEmpty(json)) {
                     return;
