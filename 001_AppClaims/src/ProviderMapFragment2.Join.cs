@@ -5,6 +5,7 @@ namespace App.Claims
     using System.Globalization;
     using System.Linq;
     using System.Runtime.CompilerServices;
+    using System.Threading;
     using System.Threading.Tasks;
     using Android.Gms.Maps;
     using Android.Gms.Maps.Model;
@@ -36,17 +37,29 @@ namespace App.Claims
             return machine.Builder.Task;
         }
 
-        private Task UpdateLocationAsync()
+        // As the running ProviderMapFragment's RefreshAsync: the newest camera move wins, then a refresh is posted.
+        private async Task UpdateLocationAsync()
+        {
+            this.LocationCancellation?.Cancel();
+            this.LocationCancellation = new CancellationTokenSource();
+            var token = this.LocationCancellation.Token;
+            try
+            {
+                await Task.Delay(200, token);
+                token.ThrowIfCancellationRequested();
+                this.RequestRefresh();
+            }
+            catch (OperationCanceledException)
+            {
+            }
+        }
+
+        // As the running ProviderMapFragment's LoadProvidersAsync: the visible region goes into the view model.
+        private Task LoadPracticesAsync()
         {
             var machine = new UpdateStateMachine { Builder = AsyncTaskMethodBuilder.Create(), Owner = this, State = -1 };
             machine.Builder.Start(ref machine);
             return machine.Builder.Task;
-        }
-
-        private Task LoadPracticesAsync()
-        {
-            this.UpdateVisiblePractices();
-            return Task.CompletedTask;
         }
 
         private void BindPracticeView(ChoiceViewHolder holder, Practice item, int index) => this.BindPracticeView((ItemViewHolder2)holder, item, index);
