@@ -178,7 +178,7 @@ namespace App.Claims {
             );
         }
     }
-    public sealed class PaymentDetails3 : IEquatable<PaymentDetails3> {
+    public sealed partial class PaymentDetails3 : IEquatable<PaymentDetails3> {
         private decimal premiumAmount;
         private PaymentFrequencyType? paymentFrequency;
         private PaymentOption? paymentOption;

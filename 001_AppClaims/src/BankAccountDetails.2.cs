@@ -5,7 +5,7 @@ namespace App.Claims;
 /// <summary>
 /// Class representing Financial Institution.
 /// </summary>
-public sealed class BankAccountDetails : IEquatable<BankAccountDetails>
+public sealed partial class BankAccountDetails : IEquatable<BankAccountDetails>
 {
     /// <summary>
     /// Gets or sets financial institution.

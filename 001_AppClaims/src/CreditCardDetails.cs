@@ -7,7 +7,7 @@ namespace App.Claims
     /// <summary>
     /// Represents a card.
     /// </summary>
-    public sealed class CreditCardDetails : IEquatable<CreditCardDetails>
+    public sealed partial class CreditCardDetails : IEquatable<CreditCardDetails>
     {
         /// <summary>
         /// Nullable because a card entered in the app has no service-side id until it is saved.

@@ -4,7 +4,7 @@ namespace App.Claims {
   /// <summary>
   /// No check ties SelectedDate to lie between MinimumDate and MaximumDate.
   /// </summary>
-  public sealed class DatePickerState {
+  public sealed partial class DatePickerState {
 
     public DateTime MaximumDate {get;set;}
     public DateTime MinimumDate {get;set;}

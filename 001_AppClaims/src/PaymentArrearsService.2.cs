@@ -19,7 +19,7 @@ internal sealed partial class PaymentArrearsService : CoverMembershipService, ID
         DateTime? barrearsPaymentDate,
         DateTime blastDueDate,
         DateTime? bnextDueDate,
-        DatePicker2 binternalView)
+        DatePickerState binternalView)
     {
         if (bnextDueDate >= blastDueDate)
         {
@@ -65,7 +65,7 @@ internal sealed partial class PaymentArrearsService : CoverMembershipService, ID
         DateTime? barrearsPaymentDate,
         DateTime bnewLastDueDate,
         DateTime? bnextDueDate,
-        DatePicker2 binternalView)
+        DatePickerState binternalView)
     {
         // A null arrears date makes this false and falls through to the Value read below.
         if (barrearsPaymentDate < bnewLastDueDate)
@@ -117,7 +117,7 @@ internal sealed partial class PaymentArrearsService : CoverMembershipService, ID
     /// <param name="sttToken">Secure token of the card.</param>
     /// <param name="cardHolderName">Name of the card holder.</param>
     /// <returns>The added credit card details.</returns>
-    public async Task<CreditCardDetails> AddNewCreditCardAsync(
+    public async Task<CreditCard> AddNewCreditCardAsync(
         long membershipId,
         long? personId,
         string sttToken,
@@ -129,7 +129,7 @@ internal sealed partial class PaymentArrearsService : CoverMembershipService, ID
         this.cancelAddCreditCard = new System.Threading.CancellationTokenSource();
 
         var token = this.cancelAddCreditCard.Token;
-        var request = new SecureTokenRequest
+        var request = new PaymentIdentity
         {
             MembershipId = membershipId,
             PersonId = personId,

@@ -7,21 +7,21 @@ namespace App.Claims
     using Bravavel.Mobile.GarvaRel.Core.Resources;
     internal sealed partial class PaymentArrearsService : CoverMembershipService, IDisposable
     {
-        private async Task<DatePicker2?> GetPaymentDateSelectionAsync()
+        private async Task<DatePickerState?> GetPaymentDateSelectionAsync()
         {
-            PaymentPlan? paymentDetails = await this.GetCurrentPaymentDetailsAsync();
+            PaymentDetails3? paymentDetails = await this.GetCurrentPaymentDetailsAsync();
             if (paymentDetails == null || paymentDetails.DatePaidTo == null)
             {
                 return null;
             }
 
-            var newSelection = new DatePicker2();
+            var newSelection = new DatePickerState();
             // AddMonths clamps to month end, so 31 January plus one month gives February's last
             // day.
             newSelection.MaximumDate = DateTime.Now.Date.AddMonths(this.MaximumSelectableMonths);
             newSelection.MinimumDate = DateTime.Now.Date;
             newSelection.SelectedDate = DateTime.Now.Date;
-            DatePicker2 selection = newSelection;
+            DatePickerState selection = newSelection;
             DateTime? paidToDate = paymentDetails.DatePaidTo?.Date;
             DateTime? nextDueDate = paymentDetails.NextPaymentDueDate?.Date;
             DateTime today = DateTime.Now.Date;

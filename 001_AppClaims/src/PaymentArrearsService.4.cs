@@ -6,7 +6,7 @@ using Bravavel.Mobile.MyBravavel.Core.Resources;
 
 namespace App.Claims
 {
-    internal sealed partial class PaymentArrearsService : ArrearsServiceBase, IDisposable
+    internal sealed partial class PaymentArrearsService : CoverMembershipService, IDisposable
     {
         private async Task<bool> CheckDirectDebitDateIsInFutureAsync(bool combineWithAnd)
         {
@@ -33,7 +33,7 @@ namespace App.Claims
                 : dueDateGreaterThanOrEqualTodaysDate || paidTillDateGreaterThanOrEqualTodaysDate;
         }
 
-        private async Task<bool> CheckUserDirectDebitDetailsAsync()
+        private async Task<bool> CheckUserDirectDebitDetailsAsync2()
         {
             
             var cachedCurrentPaymentDetailsResponse = await GetCurrentPaymentDetailsAsync();
@@ -135,7 +135,7 @@ namespace App.Claims
             // keeps a live token.
             cancelCatchupCalculator?.Cancel();
             cancelCatchupCalculator = new System.Threading.CancellationTokenSource();
-            var catchupPaymentCalculatorRequest = new ScheduledPaymentDates()
+            var catchupPaymentCalculatorRequest = new PaymentDateChange()
             {
                CatchupPaymentDate = catchupPaymentDate,
                NewScheduledPaymentDate = newScheduledpaymentDate,

@@ -11,7 +11,7 @@ namespace App.Claims
     internal sealed partial class PaymentArrearsService : CoverMembershipService, IDisposable
     {
         /// <inheritdoc/>
-        public async Task<RecurringPaymentRequest[]> GetPaymentFrequencyDetailsAsync(
+        public async Task<ScheduledPaymentAmount[]> GetPaymentFrequencyDetailsAsync(
             CancellationToken cancelToken)
         {
             // Cancel any earlier reload so only the latest one finishes; the earlier caller still
@@ -37,7 +37,7 @@ namespace App.Claims
         }
 
         /// <inheritdoc/>
-        public async Task<BankPaymentRequest[]> GetPendingSinglePaymentTransactionsAsync()
+        public async Task<StatusResponse[]> GetPendingSinglePaymentTransactionsAsync()
         {
             var membershipId = this.lazyProfileService.Value.MembershipId;
             // Without a membership id no request is made, and callers get null rather than an
@@ -54,7 +54,7 @@ namespace App.Claims
         }
 
         /// <inheritdoc/>
-        public async Task<PaymentDetailsResponse> ProcessDirectDebitDetailsAsync(
+        public async Task<PaymentResponse> ProcessDirectDebitDetailsAsync(
             long membershipId,
             decimal amount,
             DateTime paymentDate,
@@ -76,7 +76,7 @@ namespace App.Claims
             this.cancelDirectDebitProcessing = new CancellationTokenSource();
             cancelToken = this.cancelDirectDebitProcessing.Token;
 
-            var requestModel = new ScheduledPaymentRequest
+            var requestModel = new DirectDebitSchedule
             {
                 BankAccount = bankAccount,
                 MembershipId = membershipId,
@@ -110,7 +110,7 @@ namespace App.Claims
             this.cancelOneOffPayment = new CancellationTokenSource();
             cancelToken = this.cancelOneOffPayment.Token;
 
-            var requestModel = new PaymentRequest
+            var requestModel = new DirectDebitPayment
             {
                 MembershipId = membershipId,
                 Amount = amount,
@@ -134,7 +134,7 @@ namespace App.Claims
             );
         }
 
-        private async Task<bool> IsPaymentFeatureOnAsync()
+        private async Task<bool> IsPaymentFeatureOnAsync2()
         {
             return await this.lazyCustomerService.Value.IsFeatureOnAsync(CardFeature.Flag128, true);
         }

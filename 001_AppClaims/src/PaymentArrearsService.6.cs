@@ -17,7 +17,7 @@ namespace App.Claims
 
             cancellationToken.ThrowIfCancellationRequested();
 
-            var details = await this.lazyDateService.Value.GetAsync<PaymentPlan>(ResourceStrings.GetString(33186), this.GetCurrentPaymentDetailsAsync2, cancellationToken);
+            var details = await this.lazyDateService.Value.GetAsync<PaymentDetails3>(ResourceStrings.GetString(33186), this.GetCurrentPaymentDetailsAsync2, cancellationToken);
 
             // A null cache counts as changed only when the fetch returned something, so null to
             // null sends no message.
@@ -43,7 +43,7 @@ namespace App.Claims
 
             cancellationToken.ThrowIfCancellationRequested();
 
-            var details = await this.lazyDateService.Value.GetAsync<PaymentTransaction>(ResourceStrings.GetString(33086), this.GetCurrentDirectDebitDetailsAsync2, cancellationToken);
+            var details = await this.lazyDateService.Value.GetAsync<PaymentDetails2>(ResourceStrings.GetString(33086), this.GetCurrentDirectDebitDetailsAsync2, cancellationToken);
 
             var changed = this.arrearsInfo != null
                 ? !this.arrearsInfo.Equals(details)
@@ -59,7 +59,7 @@ namespace App.Claims
         public async Task RefreshPaymentOptionsAsync(CancellationToken cancellationToken)
         {
             cancellationToken.ThrowIfCancellationRequested();
-            var options = await this.lazyDateService.Value.GetAsync<RecurringPaymentRequest[]>(ResourceStrings.GetString(33289), this.GetPaymentOptionsAsync, TimeSpan.FromSeconds(30), cancellationToken);
+            var options = await this.lazyDateService.Value.GetAsync<ScheduledPaymentAmount[]>(ResourceStrings.GetString(33289), this.GetPaymentOptionsAsync, TimeSpan.FromSeconds(30), cancellationToken);
 
             // Array Equals compares references, so any newly fetched array replaces the cache.
             // Unlike the other refreshes, this sends no message.

@@ -40,11 +40,11 @@ internal sealed partial class PaymentArrearsService : CoverMembershipService, ID
     CancellationTokenSource cancelAddCreditCard = new();
     CancellationTokenSource cancelDirectDebitChecks = new();
 
-    PaymentPlan cachedPaymentDetails = null!;
+    PaymentDetails3 cachedPaymentDetails = null!;
 
-    PaymentTransaction arrearsInfo = null!;
+    PaymentDetails2 arrearsInfo = null!;
 
-    RecurringPaymentRequest[] cachedFrequencyDetails = null!;
+    ScheduledPaymentAmount[] cachedFrequencyDetails = null!;
 
     /// <summary>
     /// Initializes a new instance of the <see cref="PaymentArrearsService" /> class.
@@ -109,22 +109,22 @@ internal sealed partial class PaymentArrearsService : CoverMembershipService, ID
     /// Gets the current payment details.
     /// </summary>
     /// <returns></returns>
-    public async Task<PaymentPlan?> GetCurrentPaymentDetailsAsync()
+    public async Task<PaymentDetails3?> GetCurrentPaymentDetailsAsync()
     {
         // The ??= recreates the token source if it has been set to null, so the call always gets a
         // live token.
         cancelPaymentFeature ??= new CancellationTokenSource();
-        return await paymentApi.Value.GetCurrentPaymentDetailsAsync(cancelPaymentFeature.Token);
+        return await paymentApi.Value.GetCurrentPaymentDetailsAsync(MemberNumber, cancelPaymentFeature.Token);
     }
 
     /// <summary>
     /// Gets the current direct debit details.
     /// </summary>
     /// <returns></returns>
-    public async Task<PaymentTransaction?> GetCurrentDirectDebitDetailsAsync()
+    public async Task<PaymentDetails2?> GetCurrentDirectDebitDetailsAsync()
     {
         arrearsCts ??= new CancellationTokenSource();
-        return await paymentApi.Value.GetCurrentDirectDebitDetailsAsync(arrearsCts.Token);
+        return await paymentApi.Value.GetCurrentDirectDebitDetailsAsync(MemberNumber, PersonNumber, arrearsCts.Token);
     }
 
     /// <summary>
@@ -166,10 +166,10 @@ internal sealed partial class PaymentArrearsService : CoverMembershipService, ID
     /// <returns>
     /// A list of transactions.
     /// </returns>
-    public async Task<BankPaymentRequest[]> GetPendingSinglePaymentTransactionsAsync()
+    public async Task<StatusResponse[]> GetPendingSinglePaymentTransactionsAsync2()
     {
         cancelCatchupCalculator ??= new CancellationTokenSource();
-        return await paymentApi.Value.GetPendingSinglePaymentTransactionsAsync(cancelCatchupCalculator.Token);
+        return await paymentApi.Value.GetPendingSinglePaymentTransactionsAsync(MemberNumber, cancelCatchupCalculator.Token);
     }
 
     /// <summary>
@@ -179,15 +179,15 @@ internal sealed partial class PaymentArrearsService : CoverMembershipService, ID
     /// <returns>
     /// The current payment details.
     /// </returns>
-    public async Task<PaymentPlan?> GetCurrentPaymentDetailsAsync2(CancellationToken cancellationToken)
+    public async Task<PaymentDetails3?> GetCurrentPaymentDetailsAsync2(CancellationToken cancellationToken)
     {
         cancelDirectDebitProcessing ??= new CancellationTokenSource();
         // The call stops if either the caller's token or this service's token source is cancelled.
         using var cts = CancellationTokenSource.CreateLinkedTokenSource(cancellationToken, cancelDirectDebitProcessing.Token);
-        PaymentPlan? data = null;
+        PaymentDetails3? data = null;
         try
         {
-            data = await paymentApi.Value.GetCurrentPaymentDetailsAsync(cts.Token);
+            data = await paymentApi.Value.GetCurrentPaymentDetailsAsync(MemberNumber, cts.Token);
         }
         catch (TaskCanceledException ex)
         {
@@ -207,14 +207,14 @@ internal sealed partial class PaymentArrearsService : CoverMembershipService, ID
     /// <returns>
     /// The current direct debit details.
     /// </returns>
-    public async Task<PaymentTransaction?> GetCurrentDirectDebitDetailsAsync2(CancellationToken cancellationToken)
+    public async Task<PaymentDetails2?> GetCurrentDirectDebitDetailsAsync2(CancellationToken cancellationToken)
     {
         cancelOneOffPayment ??= new CancellationTokenSource();
         using var cts = CancellationTokenSource.CreateLinkedTokenSource(cancellationToken, cancelOneOffPayment.Token);
-        PaymentTransaction? data = null;
+        PaymentDetails2? data = null;
         try
         {
-            data = await paymentApi.Value.GetCurrentDirectDebitDetailsAsync(cts.Token);
+            data = await paymentApi.Value.GetCurrentDirectDebitDetailsAsync(MemberNumber, PersonNumber, cts.Token);
         }
         catch (TaskCanceledException ex)
         {
@@ -233,7 +233,7 @@ internal sealed partial class PaymentArrearsService : CoverMembershipService, ID
     /// </returns>
     public async Task<bool> IsPaymentFeatureOnAsync()
     {
-        var result = await lazyDateService.Value.IsPaymentFeatureOnAsync();
+        var result = await IsPaymentFeatureOnAsync2();
 
         return result;
     }
@@ -244,7 +244,7 @@ internal sealed partial class PaymentArrearsService : CoverMembershipService, ID
     /// <returns>
     /// The list of available frequencies.
     /// </returns>
-    public async Task<RecurringPaymentRequest[]> GetPaymentFrequencyDetailsAsync()
+    public async Task<ScheduledPaymentAmount[]> GetPaymentFrequencyDetailsAsync()
     {
         var result = await GetPaymentFrequencyDetailsAsync(false);
 
@@ -258,14 +258,14 @@ internal sealed partial class PaymentArrearsService : CoverMembershipService, ID
     /// <returns>
     /// The list of available frequencies.
     /// </returns>
-    async Task<RecurringPaymentRequest[]> GetPaymentFrequencyDetailsAsync(bool forceSync)
+    async Task<ScheduledPaymentAmount[]> GetPaymentFrequencyDetailsAsync(bool forceSync)
     {
         cancelFrequencyDetails ??= new CancellationTokenSource();
         // The cached array is reused until forceSync is set. An empty array counts as cached,
         // because only null triggers a fetch.
         if (!forceSync && cachedFrequencyDetails != null)
             return cachedFrequencyDetails;
-        cachedFrequencyDetails = await paymentApi.Value.GetPaymentFrequencyDetailsAsync(cancelFrequencyDetails.Token);
+        cachedFrequencyDetails = await paymentApi.Value.GetPaymentFrequencyDetailsAsync(new PaymentFrequencyOptions { MembershipId = MemberNumber, PaymentFrequencies = GetAvailableFrequencies() }, cancelFrequencyDetails.Token);
 
         return cachedFrequencyDetails;
     }
@@ -286,7 +286,7 @@ internal sealed partial class PaymentArrearsService : CoverMembershipService, ID
         CatchUpBalance? data;
         try
         {
-            data = await paymentApi.Value.GetCatchupPaymentCalculatorAsync(nextPayment, referenceDate, cts.Token);
+            data = await paymentApi.Value.CatchupPaymentCalculatorAsync(MemberNumber, new PaymentDateChange { CatchupPaymentDate = nextPayment, NewScheduledPaymentDate = referenceDate }, cts.Token);
         }
         catch (TaskCanceledException ex)
         {
@@ -314,7 +314,7 @@ internal sealed partial class PaymentArrearsService : CoverMembershipService, ID
     /// <returns>
     /// A list of direct debit process option.
     /// </returns>
-    public async Task<PaymentDetailsResponse> ProcessDirectDebitDetailsAsync(
+    public async Task<PaymentResponse> ProcessDirectDebitDetailsAsync(
         long applicationId,
         BankAccountDetails bankAccount,
         PaymentFrequencyType frequencyType,
@@ -368,7 +368,7 @@ internal sealed partial class PaymentArrearsService : CoverMembershipService, ID
     /// <returns>
     /// The payment status.
     /// </returns>
-    public async Task<PaymentStatusResponse> ProcessOneOffPaymentAsync(
+    public async Task<PaymentStatusResponse> ProcessOneOffPaymentAsync2(
         long applicationId,
         decimal newAmount,
         DateTime nextPaymentDate,
@@ -433,7 +433,7 @@ internal sealed partial class PaymentArrearsService : CoverMembershipService, ID
     /// <returns>
     /// The added credit card.
     /// </returns>
-    public async Task<CreditCardDetails?> AddNewCreditCardAsync(
+    public async Task<CreditCard> AddNewCreditCardAsync2(
         long applicationId,
         long? membershipIndividualPartyAccountId,
         string number,
@@ -485,8 +485,8 @@ internal sealed partial class PaymentArrearsService : CoverMembershipService, ID
     public async Task<bool> CheckUserDirectDebitDateInBetweenToday()
     {
         var currentDDDetails = await GetCurrentDirectDebitDetailsAsync();
-        // This returns false when the details, the bank account or the selected date is missing.
-        if (currentDDDetails is not { BankAccount.SelectedDate: not null })
+        // This returns false when the details or the bank account is missing.
+        if (currentDDDetails is not { BankAccount: not null })
             return false;
 
         // SpecifyKind relabels the stored value as UTC without shifting it, and the result is
@@ -544,7 +544,7 @@ internal sealed partial class PaymentArrearsService : CoverMembershipService, ID
     /// <returns>
     /// Direct debit dates.
     /// </returns>
-    public async Task<DatePicker2?> AssignDirectDebitDatesAsync()
+    public async Task<DatePickerState?> AssignDirectDebitDatesAsync()
     {
         // Two schedules share one shape. The DPT branch puts the second payment 10 days after
         // PaymentDate. The other branch puts it 28 days after. Every later payment follows 28 days
@@ -667,7 +667,7 @@ internal sealed partial class PaymentArrearsService : CoverMembershipService, ID
                 }
             }
 
-            var assignedDates = new DatePicker2
+            var assignedDates = new DatePickerState
             {
                 Payment2Date = payment2.Date.AddDays(payment2DateDiff.Days).AddDays(-10),
                 Payment3Date = payment3.Date.AddDays(payment3DateDiff.Days).AddDays(-10),
@@ -788,7 +788,7 @@ internal sealed partial class PaymentArrearsService : CoverMembershipService, ID
                 }
             }
 
-            var assignedDates = new DatePicker2
+            var assignedDates = new DatePickerState
             {
                 Payment2Date = payment2.Date.AddDays(payment2DateDiff.Days),
                 Payment3Date = payment3.Date.AddDays(payment3DateDiff.Days),

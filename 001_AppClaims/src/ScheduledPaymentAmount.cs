@@ -6,7 +6,7 @@ namespace App.Claims
     /// <summary>
     /// Request to Update Amount.
     /// </summary>
-    public sealed class ScheduledPaymentAmount
+    public sealed partial class ScheduledPaymentAmount
     {
         /// <summary>
         /// Gets or sets the amount.

@@ -8,6 +8,7 @@ namespace Bravavel.Mobile.MyBravavel.Core.Networking.Models.Payment
         Unknown = 0,
         DirectDebit = 1,
         AgentBranch = 2,
-        Pds = 3
+        Pds = 3,
+        OneOffPayment = 4
     }
 }
