@@ -2,7 +2,7 @@ using Bravavel.Mobile.Framework.Shared.MessageBus.Interfaces;
 
 namespace App.Claims
 {
-    public sealed class ChatReadyMessage : ISharedMessage
+    public sealed partial class ChatReadyMessage : ISharedMessage
     {
         public ChatReadyMessage(object sender, Policy2 oldPolicy, Policy2 changedPolicy)
         {

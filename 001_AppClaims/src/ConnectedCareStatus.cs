@@ -7,7 +7,7 @@ namespace App.Claims
     /// <summary>
     /// Connected care eligibility compared by value across all three mapped fields.
     /// </summary>
-    public sealed class ConnectedCareStatus : IEquatable<ConnectedCareStatus>
+    public sealed partial class ConnectedCareStatus : IEquatable<ConnectedCareStatus>
     {
         /// <summary>
         /// Nullable so that an absent type compares equal only to another absent type.

@@ -13,5 +13,16 @@ namespace App.Claims
         Ancillary,
         Travel,
         Other,
+
+        // The other version's names, by the values the running MembershipService gives them.
+        Unknown = Travel,
+        AgeLimitReached = Other,
+        HighValue = Hospital,
+        ExemptStandard = Extras,
+        ExemptEnhanced = Combined,
+        OrganisationStandard = Basic,
+        OrganisationEnhanced = Premium,
+        IndividualEnhanced = Ancillary,
+        IndividualStandard = Travel,
     }
 }

@@ -9,7 +9,7 @@ namespace App.Claims
     /// <summary>
     /// Membership Object.
     /// </summary>
-    public sealed class Membership2 : IEquatable<Membership2>, IMembershipIdentifier, IEquatable<IMembershipIdentifier>
+    public sealed partial class Membership2 : IEquatable<Membership2>, IMembershipIdentifier, IEquatable<IMembershipIdentifier>
     {
         /// <summary>
         /// Gets or sets Membership Id.

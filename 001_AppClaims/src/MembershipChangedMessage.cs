@@ -2,7 +2,7 @@ namespace App.Claims
 {
     using Bravavel.Mobile.Framework.Shared.MessageBus.Interfaces;
 
-    public sealed class MembershipChangedMessage : ISharedMessage
+    public sealed partial class MembershipChangedMessage : ISharedMessage
     {
         public MembershipChangedMessage(long membershipId, int suffix, bool isChanged)
         {

@@ -7,7 +7,7 @@ namespace App.Claims
     /// Two identities are equal only when both membership number and suffix match; GetHashCode
     /// combines the same two fields, so they must change together.
     /// </summary>
-    internal sealed class MembershipComparer : IEqualityComparer<IMemberIdentity>
+    internal sealed partial class MembershipComparer : IEqualityComparer<IMemberIdentity>
     {
         private static MembershipComparer instance;
 

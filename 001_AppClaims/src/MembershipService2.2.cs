@@ -158,7 +158,7 @@ namespace App.Claims
                 await IsReadyAsync();
                 // Throws if no authority entry exists for this membership; the catch reports it
                 // and answers false rather than failing the caller.
-                return authorityEntries[Membership.ToMembershipIdentifier()].Persons
+                return claimMembersCache[Membership.ToMembershipIdentifier()]
                     .Any(c => c.PersonId == personId);
             }
             catch (Exception ex)

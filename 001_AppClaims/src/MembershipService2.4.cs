@@ -38,7 +38,7 @@ namespace App.Claims
             // Service call.
             long integerMembershipNumber = membershipIdentifier.MembershipNumber.Value;
             int integerSuffix = membershipIdentifier.Suffix.Value;
-            PaymentCard2 digitalCard = await this.membershipApi.Value.GetDigitalCardAsync(
+            CardDetails2 digitalCard = await this.membershipApi.Value.GetDigitalCardAsync(
                 integerMembershipNumber, integerSuffix, cancellationToken);
 
             // Cancellation is checked after the fetch, before the cache is read and the card is

@@ -15,7 +15,7 @@ namespace App.Claims
         /// Checks if the current membership is cached with both an id and a suffix.
         /// </summary>
         /// <returns>Boolean value to determine if the membership is ready.</returns>
-        private async Task<bool> IsReadyAsync()
+        private async Task<bool> IsReadyAsync2()
         {
             try
             {

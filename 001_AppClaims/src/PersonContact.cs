@@ -7,7 +7,7 @@ namespace App.Claims
     /// <summary>
     /// UpdatePersonContactMethod for deserialisation only
     /// </summary>
-    public sealed class PersonContact : IEquatable<PersonContact>
+    public sealed partial class PersonContact : IEquatable<PersonContact>
     {
         /// <summary>
         /// Gets or sets the Person Contact type

@@ -7,7 +7,7 @@ namespace App.Claims
     /// Member details. Equality is by value, so two deserialized copies of the same person compare
     /// equal.
     /// </summary>
-    public sealed class PersonDetails : IEquatable<PersonDetails>
+    public sealed partial class PersonDetails : IEquatable<PersonDetails>
     {
         [JsonProperty("personSuffix")]
         public int? PersonSuffix { get; set; }

@@ -7,7 +7,7 @@ namespace App.Claims
     /// Equality and hashing use only the three product references; options, excess and flags are
     /// ignored, so two selections differing only in those compare equal.
     /// </summary>
-    public sealed class ProductSelection : IEquatable<ProductSelection>
+    public sealed partial class ProductSelection : IEquatable<ProductSelection>
     {
         [JsonProperty("hospitalProduct")]
         public MembershipDetails HospitalProduct { get; set; }

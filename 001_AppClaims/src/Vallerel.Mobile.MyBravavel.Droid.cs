@@ -65,7 +65,7 @@ namespace App.Claims
             // If another caller stored a task for this identifier after the lookup,
             // ContinueWithPending decides what is kept, so callers may get a different task than
             // the one just started.
-            return loadTasks.AddOrUpdate(identifier, _ => pendingTask, ContinueWithPending);
+            return loadTasks.AddOrUpdate(identifier, _ => pendingTask, (_, _) => pendingTask);
         }
 
         private void ForgetMembershipTask(IMembershipIdentifier identifier)
@@ -105,7 +105,7 @@ namespace App.Claims
 
             CoveredPerson coveredPerson = Membership.PersonsCovered.FirstOrDefault(p => p.PersonId == person.PersonId);
 
-            if (coveredPerson?.Relation is RelationType.Policyholder or RelationType.Partner or RelationType.Spouse or RelationType.DeFacto)
+            if (coveredPerson?.Relation is RelationType.Unknown or RelationType.Partner or RelationType.Husband or RelationType.Wife)
             {
                 return 1;
             }

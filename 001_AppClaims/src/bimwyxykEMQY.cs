@@ -62,7 +62,7 @@ namespace App.Claims
 			}
 		}
 
-		public async Task SetDataAsync(Membership2 record)
+		public async Task InitialiseAsync(Membership2 record)
 		{
 			if (record == null)
 			{
@@ -94,6 +94,7 @@ namespace App.Claims
 		}
 	}
 
+#if OTHER_VERSION_REPEAT // SyncGate and MarkdownRenderer are repeats of SyncGate.cs (Semaphore/CancellationSource: its Gate/StopSignal) and MarkdownRenderer.cs; each is built once there
 	internal sealed class SyncGate
 	{
 		private readonly global::System.Threading.SemaphoreSlim semaphore;
@@ -173,6 +174,7 @@ namespace App.Claims
 		}
 	}
 
+#endif
 	/// <summary>
 	/// End To End Journey Model.
 	/// </summary>

@@ -10,6 +10,9 @@ namespace Bravavel.Mobile.MyBravavel.Core.Networking.Models.Membership
         [EnumMember(Value = "DomesticGp")]
         DomesticGp,
         [EnumMember(Value = "InternationalGp")]
-        InternationalGp
+        InternationalGp,
+        Wellnessandprevention,
+        HealthCoachingandsupport,
+        ChemistDelivery
     }
 }
