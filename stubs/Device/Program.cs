@@ -60,7 +60,6 @@ namespace Device
             messagingService = FindTypes(app).FirstOrDefault(t => typeof(Firebase.Messaging.FirebaseMessagingService).IsAssignableFrom(t)
                 && t.GetCustomAttributes<IntentFilterAttribute>(false).Any(f => f.Actions.Contains("com.google.firebase.MESSAGING_EVENT")));
 
-            if (System.Environment.GetEnvironmentVariable("DEVICE_TRACE") != null) AppDomain.CurrentDomain.FirstChanceException += (s, e) => Console.Error.WriteLine("first-chance: " + e.Exception.GetType().Name + ": " + e.Exception.Message + " @ " + e.Exception.StackTrace?.Split('\n').FirstOrDefault());
             DiagnosticListener.AllListeners.Subscribe(new HttpWatch());
             var looper = Looper.StartMainThread(Crash);
             ActivityThread.Output = Console.WriteLine;
