@@ -43,5 +43,22 @@ namespace Stubs.Server
                 return store.FindAccount(oid);
             }
         }
+
+        // Runs the route under the store's lock for the signed-in account on a membership it holds (by default its own):
+        // 401 without a signed-in account, 403 for a membership it doesn't hold.
+        public static IResult ForMembership(HttpContext context, MemoryStore store, long? memberNumber, int? suffix, Func<Account, Models.MembershipInfo, IResult> route)
+        {
+            var account = SignedIn(context);
+            if (account == null)
+            {
+                return Results.Unauthorized();
+            }
+
+            lock (store)
+            {
+                var membership = store.FindMembership(account, memberNumber ?? account.MembershipNumber, suffix ?? account.Suffix);
+                return membership == null ? Results.StatusCode(StatusCodes.Status403Forbidden) : route(account, membership);
+            }
+        }
     }
 }

@@ -13,42 +13,27 @@ namespace Stubs.Server.Routes
         public static void Map(WebApplication app)
         {
             app.MapGet("/api/liveperson/accessJWT", (HttpContext context, MemoryStore store, TokenIssuer issuer) =>
-            {
-                var account = Api.SignedIn(context);
-                return account == null ? Results.Unauthorized() : Jwt(context, store, issuer, account, account.MembershipNumber, account.Suffix);
-            });
+                Api.ForMembership(context, store, null, null, (account, membership) => Jwt(context, issuer, account, membership, account.MembershipNumber, account.Suffix)));
 
             app.MapGet("/api/liveperson/accessJWT/membership/{memberNumber:long}/suffix/{suffix:int}", (long memberNumber, int suffix, HttpContext context, MemoryStore store, TokenIssuer issuer) =>
-            {
-                var account = Api.SignedIn(context);
-                return account == null ? Results.Unauthorized() : Jwt(context, store, issuer, account, memberNumber, suffix);
-            });
+                Api.ForMembership(context, store, memberNumber, suffix, (account, membership) => Jwt(context, issuer, account, membership, memberNumber, suffix)));
         }
 
         // A JWT naming the member, signed by the server's key, for the SDK to authenticate the conversation with.
-        private static IResult Jwt(HttpContext context, MemoryStore store, TokenIssuer issuer, Account account, long memberNumber, int suffix)
+        private static IResult Jwt(HttpContext context, TokenIssuer issuer, Account account, Models.MembershipInfo membership, long memberNumber, int suffix)
         {
-            lock (store)
+            var now = DateTimeOffset.UtcNow;
+            return Results.Text(issuer.Sign(new JObject
             {
-                var membership = store.FindMembership(account, memberNumber, suffix);
-                if (membership == null)
-                {
-                    return Results.StatusCode(StatusCodes.Status403Forbidden);
-                }
-
-                var now = DateTimeOffset.UtcNow;
-                return Results.Text(issuer.Sign(new JObject
-                {
-                    ["iss"] = context.Request.Scheme + "://" + context.Request.Host,
-                    ["sub"] = account.Oid.ToString(),
-                    ["iat"] = now.ToUnixTimeSeconds(),
-                    ["exp"] = (now + issuer.AccessTokenLifetime).ToUnixTimeSeconds(),
-                    ["name"] = membership.LoggedInPerson?.FullName,
-                    ["email"] = account.Email,
-                    ["memberNumber"] = memberNumber.ToString(),
-                    ["memberSuffix"] = suffix.ToString(),
-                }));
-            }
+                ["iss"] = context.Request.Scheme + "://" + context.Request.Host,
+                ["sub"] = account.Oid.ToString(),
+                ["iat"] = now.ToUnixTimeSeconds(),
+                ["exp"] = (now + issuer.AccessTokenLifetime).ToUnixTimeSeconds(),
+                ["name"] = membership.LoggedInPerson?.FullName,
+                ["email"] = account.Email,
+                ["memberNumber"] = memberNumber.ToString(),
+                ["memberSuffix"] = suffix.ToString(),
+            }));
         }
     }
 }

@@ -59,20 +59,8 @@ namespace Stubs.Server.Routes
         }
 
         /// <summary>Runs the route for the signed-in account, on its own membership when the route names one.</summary>
-        private static IResult Member(HttpContext context, MemoryStore store, long? memberNumber, Func<Account, Models.MembershipInfo, IResult> route)
-        {
-            var account = Api.SignedIn(context);
-            if (account == null)
-            {
-                return Results.Unauthorized();
-            }
-
-            lock (store)
-            {
-                var membership = store.FindMembership(account, memberNumber ?? account.MembershipNumber, account.Suffix);
-                return membership == null ? Results.StatusCode(StatusCodes.Status403Forbidden) : route(account, membership);
-            }
-        }
+        private static IResult Member(HttpContext context, MemoryStore store, long? memberNumber, Func<Account, Models.MembershipInfo, IResult> route) =>
+            Api.ForMembership(context, store, memberNumber, null, route);
 
         private static IResult BadRequest(string message) => Json(new { message }, StatusCodes.Status400BadRequest);
 

@@ -24,24 +24,9 @@ namespace Stubs.Server.Routes
             app.MapMethods("/products/{optId}/sheet.pdf", new[] { "GET", "HEAD" }, ProductSheet);
         }
 
-        private static IResult HomeMessages(long memberNumber, int suffix, HttpContext context, MemoryStore store)
-        {
-            var account = Api.SignedIn(context);
-            if (account == null)
-            {
-                return Results.Unauthorized();
-            }
-
-            lock (store)
-            {
-                if (store.FindMembership(account, memberNumber, suffix) == null)
-                {
-                    return Results.StatusCode(StatusCodes.Status403Forbidden);
-                }
-
-                return Api.Json(store.Notices.GetValueOrDefault(memberNumber) ?? new List<MembershipNotice>());
-            }
-        }
+        private static IResult HomeMessages(long memberNumber, int suffix, HttpContext context, MemoryStore store) =>
+            Api.ForMembership(context, store, memberNumber, suffix, (account, membership) =>
+                Api.Json(store.Notices.GetValueOrDefault(memberNumber) ?? new List<MembershipNotice>()));
 
         private static async Task<IResult> IssueSsoTokenAsync(HttpContext context, MemoryStore store)
         {

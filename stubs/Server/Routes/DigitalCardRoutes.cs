@@ -13,23 +13,8 @@ namespace Stubs.Server.Routes
         public static void Map(WebApplication app)
         {
             app.MapGet("/api/membership/{memberNumber:long}/suffix/{suffix:int}/digitalCard", (long memberNumber, int suffix, HttpContext context, MemoryStore store) =>
-            {
-                var account = Api.SignedIn(context);
-                if (account == null)
-                {
-                    return Results.Unauthorized();
-                }
-
-                lock (store)
-                {
-                    if (store.FindMembership(account, memberNumber, suffix) == null)
-                    {
-                        return Results.StatusCode(StatusCodes.Status403Forbidden);
-                    }
-
-                    return store.DigitalCards.TryGetValue((memberNumber, suffix), out var card) ? Api.Json(card) : Results.NotFound();
-                }
-            });
+                Api.ForMembership(context, store, memberNumber, suffix, (account, membership) =>
+                    store.DigitalCards.TryGetValue((memberNumber, suffix), out var card) ? Api.Json(card) : Results.NotFound()));
 
             app.MapGet("/api/person/{personId:long}/cardPreference", (long personId, HttpContext context, MemoryStore store) =>
             {

@@ -9,19 +9,7 @@ namespace Stubs.Server.Routes
         public static void Map(WebApplication app)
         {
             app.MapGet("/api/membership/{memberNumber:long}/suffix/{suffix:int}/snapshot", (long memberNumber, int suffix, HttpContext context, MemoryStore store) =>
-            {
-                var account = Api.SignedIn(context);
-                if (account == null)
-                {
-                    return Results.Unauthorized();
-                }
-
-                lock (store)
-                {
-                    var membership = store.FindMembership(account, memberNumber, suffix);
-                    return membership == null ? Results.StatusCode(StatusCodes.Status403Forbidden) : Api.Json(membership);
-                }
-            });
+                Api.ForMembership(context, store, memberNumber, suffix, (account, membership) => Api.Json(membership)));
         }
     }
 }

@@ -89,28 +89,15 @@ namespace Stubs.Server.Routes
         }
 
         // Runs the change on the member's devices, under lock, for a signed-in account that is that member.
-        private static IResult WithMember(HttpContext context, MemoryStore store, long memberNumber, int suffix, Func<List<DeviceRegistration>, IResult> change)
-        {
-            var account = Api.SignedIn(context);
-            if (account == null)
+        private static IResult WithMember(HttpContext context, MemoryStore store, long memberNumber, int suffix, Func<List<DeviceRegistration>, IResult> change) =>
+            Api.ForMembership(context, store, memberNumber, suffix, (account, membership) =>
             {
-                return Results.Unauthorized();
-            }
-
-            lock (store)
-            {
-                if (store.FindMembership(account, memberNumber, suffix) == null)
-                {
-                    return Results.StatusCode(StatusCodes.Status403Forbidden);
-                }
-
                 if (!store.PushRegistrations.TryGetValue((memberNumber, suffix), out var devices))
                 {
                     store.PushRegistrations[(memberNumber, suffix)] = devices = new List<DeviceRegistration>();
                 }
 
                 return change(devices);
-            }
-        }
+            });
     }
 }
