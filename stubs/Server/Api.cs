@@ -44,8 +44,8 @@ namespace Stubs.Server
             }
         }
 
-        // Runs the route under the store's lock for the signed-in account on a membership it holds (by default its own):
-        // 401 without a signed-in account, 403 for a membership it doesn't hold.
+        // Runs the route under the store's lock for the signed-in account on a membership it holds (by default its first;
+        // with no suffix, its row on that membership): 401 without a signed-in account, 403 for a membership it doesn't hold.
         public static IResult ForMembership(HttpContext context, MemoryStore store, long? memberNumber, int? suffix, Func<Account, Models.MembershipInfo, IResult> route)
         {
             var account = SignedIn(context);
@@ -56,7 +56,9 @@ namespace Stubs.Server
 
             lock (store)
             {
-                var membership = store.FindMembership(account, memberNumber ?? account.MembershipNumber, suffix ?? account.Suffix);
+                var membership = memberNumber == null
+                    ? store.FindMembership(account, account.MembershipNumber, account.Suffix)
+                    : store.FindMembership(account, memberNumber.Value, suffix);
                 return membership == null ? Results.StatusCode(StatusCodes.Status403Forbidden) : route(account, membership);
             }
         }

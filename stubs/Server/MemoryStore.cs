@@ -1,5 +1,6 @@
 // The server's state, in memory: accounts that can sign in, memberships, sessions and sign-in grants.
-// Seeded with one membership of three people; routes read and change it under lock (store).
+// Seeded with a member who holds two memberships (their own of three people, and a partner's) and an account that holds
+// none yet (ProfileStore: access verification links one); routes read and change it under lock (store).
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -21,6 +22,7 @@ namespace Stubs.Server
 
         public long PersonId { get; set; }
 
+        // 0 (with Suffix 0) on the row of an account that holds no membership yet.
         public long MembershipNumber { get; set; }
 
         public int Suffix { get; set; }
@@ -72,6 +74,10 @@ namespace Stubs.Server
         public const string TestPassword = "Sample-Pass1";
         public const long TestMembershipNumber = 40012345;
         public const int TestSuffix = 1;
+        public const long SecondMembershipNumber = 40067890;
+        public const int SecondSuffix = 2;
+        public const string UnlinkedUsername = "jamie.new@insurer.example";
+        public const string UnlinkedPassword = "Sample-Pass2";
 
         public List<Account> Accounts { get; } = new List<Account>();
 
@@ -97,9 +103,9 @@ namespace Stubs.Server
 
         public Account FindAccount(Guid oid) => Accounts.FirstOrDefault(a => a.Oid == oid);
 
-        // The account holds a row per linked policy (same Oid).
-        public MembershipInfo FindMembership(Account account, long membershipNumber, int suffix) =>
-            account != null && Accounts.Any(a => a.Oid == account.Oid && a.MembershipNumber == membershipNumber && a.Suffix == suffix)
+        // The account holds a row per linked policy (same Oid); no suffix: the account's row on that membership.
+        public MembershipInfo FindMembership(Account account, long membershipNumber, int? suffix) =>
+            account != null && Accounts.Any(a => a.Oid == account.Oid && a.MembershipNumber == membershipNumber && (suffix == null || a.Suffix == suffix))
                 && Memberships.TryGetValue(membershipNumber, out var membership) ? membership : null;
 
         private void Seed()
@@ -108,20 +114,33 @@ namespace Stubs.Server
             var joined = new DateTime(2015, 7, 1, 0, 0, 0, DateTimeKind.Utc);
             var paidTo = new DateTime(today.Year, today.Month, 1, 0, 0, 0, DateTimeKind.Utc).AddMonths(1);
 
-            var member = new PersonDetails { PersonSuffix = 1, PersonId = 700101, FullName = "Alex Sample", Gender = "Female", IsOver17 = true, DateOfBirth = new DateTime(1984, 3, 12, 0, 0, 0, DateTimeKind.Utc) };
-            var partner = new PersonDetails { PersonSuffix = 2, PersonId = 700102, FullName = "Sam Sample", Gender = "Male", IsOver17 = true, DateOfBirth = new DateTime(1982, 11, 2, 0, 0, 0, DateTimeKind.Utc) };
-            var child = new PersonDetails { PersonSuffix = 3, PersonId = 700103, FullName = "Riley Sample", Gender = "Female", IsOver17 = false, DateOfBirth = new DateTime(2016, 5, 20, 0, 0, 0, DateTimeKind.Utc) };
+            var member = Person(1, 700101, "Alex", "Sample", "Female", new DateTime(1984, 3, 12), "CONTRIBUTOR", true, true);
+            var partner = Person(2, 700102, "Sam", "Sample", "Male", new DateTime(1982, 11, 2), "PARTNER", true, false);
+            var child = Person(3, 700103, "Riley", "Sample", "Female", new DateTime(2016, 5, 20), "DAUGHTER", false, false);
+
+            foreach (var (personId, number, suffix) in new[] { (member.PersonId.Value, TestMembershipNumber, TestSuffix), (700201L, SecondMembershipNumber, SecondSuffix) })
+            {
+                Accounts.Add(new Account
+                {
+                    Oid = new Guid("6b0d1c52-3f7e-4a8e-9a53-2d5c1e7f4b10"),
+                    Username = TestUsername,
+                    Password = TestPassword,
+                    Email = TestUsername,
+                    Mobile = "0491570110",
+                    PersonId = personId,
+                    MembershipNumber = number,
+                    Suffix = suffix,
+                });
+            }
 
             Accounts.Add(new Account
             {
-                Oid = new Guid("6b0d1c52-3f7e-4a8e-9a53-2d5c1e7f4b10"),
-                Username = TestUsername,
-                Password = TestPassword,
-                Email = TestUsername,
-                Mobile = "0491570110",
-                PersonId = member.PersonId.Value,
-                MembershipNumber = TestMembershipNumber,
-                Suffix = TestSuffix,
+                Oid = new Guid("0f4e8a27-91c3-4d65-b8a2-7e3d5c19a604"),
+                Username = UnlinkedUsername,
+                Password = UnlinkedPassword,
+                Email = UnlinkedUsername,
+                Mobile = "0491570220",
+                PersonId = 700301,
             });
 
             Memberships[TestMembershipNumber] = new MembershipInfo
@@ -240,6 +259,23 @@ namespace Stubs.Server
                 ConnectedCareItems = new ConnectedCare[0],
             };
 
+            // The member's second membership: a partner's, where the member is covered as the partner.
+            var secondMember = Person(2, 700201, "Alex", "Sample", "Female", new DateTime(1984, 3, 12), "PARTNER", true, true);
+            Memberships[SecondMembershipNumber] = new MembershipInfo
+            {
+                MembershipId = SecondMembershipNumber,
+                MembershipSuffix = SecondSuffix,
+                HashedMembershipIdentifier = "c2FtcGxlLW1lbWJlcnNoaXAtNDAwNjc4OTA=",
+                LoggedInPersonId = 700201,
+                ContributorPersonId = 700200,
+                LoggedInPerson = secondMember,
+                PersonsCovered = new[] { Person(1, 700200, "Jordan", "Example", "Male", new DateTime(1980, 8, 30), "CONTRIBUTOR", true, false), secondMember },
+                MembershipStatus = "COVERED",
+                Permissions = new[] { "AccessClaims", "AccessPeopleCovered", "UpdateContactDetails", "FindProvider" },
+                Cover = new PolicyDetails { PackageName = "Silver Extras", FamilyType = "COUPLE", State = "NSW", PackageCode = "SXE", FundId = 1 },
+                ConnectedCareItems = new ConnectedCare[0],
+            };
+
             Configuration = new CardConfiguration
             {
                 Metadata = new KeyValueItem[0],
@@ -249,5 +285,12 @@ namespace Stubs.Server
 
             Pinning = new PinningConfiguration { PinningKeys = new KeyValueItem[0] };
         }
+
+        private static CoveredPerson Person(int suffix, long personId, string firstName, string lastName, string gender, DateTime dateOfBirth, string relation, bool onlineAuthority, bool loggedIn) =>
+            new CoveredPerson
+            {
+                Suffix = suffix, PersonId = personId, FirstName = firstName, LastName = lastName, Gender = gender, Relation = relation,
+                DateOfBirth = DateTime.SpecifyKind(dateOfBirth, DateTimeKind.Utc), OnlineAuthority = onlineAuthority, LoggedIn = loggedIn,
+            };
     }
 }

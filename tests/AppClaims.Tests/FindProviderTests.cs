@@ -6,10 +6,12 @@ using System.Threading;
 using System.Threading.Tasks;
 using App.Claims;
 using Autofac;
+using Bravavel.Mobile.MyBravavel.Core.Networking.Interfaces;
 using Bravavel.Mobile.MyBravavel.Core.Networking.Models.FindProvider;
 using Bravavel.Mobile.MyBravavel.Core.Services.NearestBravavelCentre;
 using CommunityToolkit.Mvvm.Messaging;
 using Newtonsoft.Json;
+using Refit;
 using Xunit;
 using Position = Bravavel.Mobile.MyBravavel.Core.Services.DeviceCapabilities.Position;
 
@@ -57,6 +59,32 @@ namespace AppClaims.Tests
 
             Assert.Equal(new[] { "2050", "2060", "2010", "2000" }, byPostcode.Results.Select(SuburbInfo.FromLocality).Select(s => s.PostCode));
             Assert.Equal(new[] { "SYDNEY", "NORTH SYDNEY" }, byName.Results.Select(SuburbInfo.FromLocality).Select(s => s.SuburbName));
+        }
+
+        [Fact]
+        public async Task OshcDoctorsNearAPointAndASuburbsBoundaryComeFromTheSearchIndex()
+        {
+            // The app's provider search with the search API its factory can't build (README) aimed at the server.
+            var index = RestService.For<IAzureFindProviderApi>(new HttpClient { BaseAddress = new Uri(app.Server.BaseUrl + "/search") }, new RefitSettings { ContentSerializer = new NewtonsoftJsonContentSerializer() });
+            using var scope = ContainerBootstrap.Container.BeginLifetimeScope(b => b.RegisterInstance(index).As<IAzureFindProviderApi>());
+            var search = scope.Resolve<IProviderSearch>();
+
+            Assert.Equal(new[] { "City medical centre" }, (await search.GetDoctorsAsync(Device, 5)).Select(p => p.Name));
+            Assert.Equal("Carlton family doctors", (await search.GetDoctorsAsync(new Position(-37.8136, 144.9631), 0.1)).First().Name);
+            var boundary = (await search.SearchForBoundariesAsync("2000-SYDNEY")).Single();
+            Assert.Equal(boundary.First(), boundary.Last());
+            Assert.All(boundary, p => Assert.True(Math.Abs(p.Latitude + 33.8688) < 0.02 && Math.Abs(p.Longitude - 151.2093) < 0.02));
+        }
+
+        [Fact]
+        public async Task ClaimProviderIsFoundByNumberOrByNameAtItsPostcodeForTheClaimType()
+        {
+            var api = ServerApi.For<IProviderApi>(app);
+
+            Assert.Equal("Harbour Dental", (await api.GetProviderByIdAsync("2401001A", default)).ProviderName);
+            Assert.Null(await api.GetProviderByIdAsync("0009999", default));
+            Assert.Equal(new[] { "2401001A" }, (await api.GetProvidersByNameAsync("harbour", "2000", 1, default)).Select(p => p.ProviderId));
+            Assert.Empty(await api.GetProvidersByNameAsync("harbour", "2000", 2, default));
         }
 
         [Fact]

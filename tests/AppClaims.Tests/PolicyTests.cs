@@ -2,19 +2,23 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Net.Http;
+using System.Net.Http.Headers;
 using System.Threading;
 using System.Threading.Tasks;
 using App.Claims;
 using Autofac;
 using Bravavel.Mobile.MyBravavel.Core.Networking.Interfaces;
 using Bravavel.Mobile.MyBravavel.Core.Networking.Models.User;
+using Newtonsoft.Json.Linq;
+using Refit;
 using Stubs.Server;
 using Xunit;
 
 namespace AppClaims.Tests
 {
-    // Policies: access verification through the app's IIdentityManagementApi (the member answers the verification
-    // page as the web view would show it), then the policy service (AccessVerificationFlow) lists and switches to it.
+    // Policies: the policy service (AccessVerificationFlow) lists the member's two policies and switches to the second;
+    // an account that holds none gets no memberships (so SessionManager starts access verification), and its member
+    // answers the verification page as the web view would show it, through the app's IIdentityManagementApi.
     [Collection("app")]
     public class PolicyTests
     {
@@ -23,54 +27,83 @@ namespace AppClaims.Tests
         public PolicyTests(AppFixture app) => this.app = app;
 
         [Fact]
-        public async Task PolicyLinkedThroughAccessVerificationIsListedAndBecomesTheCurrentOne()
+        public async Task MembersSecondPolicyIsListedAndBecomesTheCurrentOne()
         {
             app.SignIn();
-            var identity = ContainerBootstrap.Container.Resolve<IIdentityManagementApi>();
             var policies = ContainerBootstrap.Container.Resolve<IPolicyService>();
             using var timeout = new CancellationTokenSource(TimeSpan.FromSeconds(60));
             var original = await policies.GetCurrentPolicyAsync(timeout.Token);
             try
             {
-                var session = await identity.InitiateAccessVerificationAsync("healthmember://app/verification", timeout.Token);
+                var second = (await policies.GetAllLinkedPoliciesAsync(true, timeout.Token)).Single(p => p.MembershipNumber == MemoryStore.SecondMembershipNumber);
+
+                await policies.SetCurrentPolicyAsync(second);
+                Assert.Equal(MemoryStore.SecondMembershipNumber, (await policies.GetCurrentPolicyAsync(timeout.Token)).MembershipNumber);
+                Assert.Contains(app.Server.Store.Sessions.Values, s => s.MembershipNumber == MemoryStore.SecondMembershipNumber);
+            }
+            finally
+            {
+                await policies.SetCurrentPolicyAsync(original);
+                lock (app.Server.Store)
+                {
+                    foreach (var id in app.Server.Store.Sessions.Values.Where(s => s.MembershipNumber == MemoryStore.SecondMembershipNumber).Select(s => s.Id).ToList())
+                    {
+                        app.Server.Store.Sessions.Remove(id);
+                    }
+                }
+            }
+        }
+
+        [Fact]
+        public async Task AccountWithNoPolicyLinksTheOneItsMemberProvesOnTheVerificationPage()
+        {
+            var identity = this.IdentityApiOf(app.Server.Store.FindAccount(MemoryStore.UnlinkedUsername, MemoryStore.UnlinkedPassword));
+            try
+            {
+                Assert.Null(await identity.GetMembershipsAsync(default));
+
+                var session = await identity.InitiateAccessVerificationAsync("healthmember://app/verification", default);
                 using (var page = new HttpClient(new HttpClientHandler { AllowAutoRedirect = false }))
                 {
                     await page.PostAsync(session.AccessVerificationURL, new FormUrlEncodedContent(new Dictionary<string, string>
                     {
                         ["membershipNumber"] = MemoryStore.LinkableMembershipNumber.ToString(),
-                        ["dateOfBirth"] = "1984-03-12",
+                        ["dateOfBirth"] = "1991-09-04",
                     }));
                 }
 
-                Assert.Equal(AccessVerificationStatus.Completed, await identity.CompleteAccessVerificationAsync(session.SessionId, timeout.Token));
-                var linked = (await policies.GetAllLinkedPoliciesAsync(true, timeout.Token)).Single(p => p.MembershipNumber == MemoryStore.LinkableMembershipNumber);
-
-                await policies.SetCurrentPolicyAsync(linked);
-                Assert.Equal(MemoryStore.LinkableMembershipNumber, (await policies.GetCurrentPolicyAsync(timeout.Token)).MembershipNumber);
+                Assert.Equal(AccessVerificationStatus.Completed, await identity.CompleteAccessVerificationAsync(session.SessionId, default));
+                Assert.Equal(MemoryStore.LinkableMembershipNumber, (await identity.GetMembershipsAsync(default)).Single().MembershipNumber);
             }
             finally
             {
-                await policies.SetCurrentPolicyAsync(original);
                 Unlink(app.Server.Store);
             }
         }
 
-        // The server as it was: the policy linkable again, no session on it.
+        // The server as it was: the policy linkable again, its account holding none.
         private static void Unlink(MemoryStore store)
         {
             lock (store)
             {
                 if (store.Memberships.Remove(MemoryStore.LinkableMembershipNumber, out var membership))
                 {
-                    store.Accounts.RemoveAll(a => a.MembershipNumber == MemoryStore.LinkableMembershipNumber);
-                    store.LinkablePolicies.Add(new LinkablePolicy { Membership = membership, PersonId = membership.LoggedInPersonId.Value, DateOfBirth = new DateTime(1984, 3, 12) });
-                }
+                    foreach (var row in store.Accounts.Where(a => a.MembershipNumber == MemoryStore.LinkableMembershipNumber))
+                    {
+                        (row.MembershipNumber, row.Suffix) = (0, 0);
+                    }
 
-                foreach (var id in store.Sessions.Values.Where(s => s.MembershipNumber == MemoryStore.LinkableMembershipNumber).Select(s => s.Id).ToList())
-                {
-                    store.Sessions.Remove(id);
+                    store.LinkablePolicies.Add(new LinkablePolicy { Membership = membership, PersonId = membership.LoggedInPersonId.Value, DateOfBirth = new DateTime(1991, 9, 4) });
                 }
             }
+        }
+
+        private IIdentityManagementApi IdentityApiOf(Account account)
+        {
+            var token = app.Server.Tokens.Sign(new JObject { ["sub"] = account.Oid.ToString(), ["exp"] = DateTimeOffset.UtcNow.AddMinutes(10).ToUnixTimeSeconds() });
+            var client = new HttpClient { BaseAddress = new Uri(app.Server.BaseUrl) };
+            client.DefaultRequestHeaders.Authorization = new AuthenticationHeaderValue("Bearer", token);
+            return RestService.For<IIdentityManagementApi>(client, new RefitSettings { ContentSerializer = new NewtonsoftJsonContentSerializer() });
         }
     }
 }

@@ -25,11 +25,12 @@ namespace AppClaims.Tests
             Assert.Equal(0, app.SessionsAfterWrongPassword);
 
             // The sign-in goes on to load the membership, where it waits (see the README's hidden strings): the
-            // session on the server and the policy the app stored are what it has done by then.
+            // session on the server, the policy the app stored and the snapshot naming the member are what it has done by then.
             var account = app.Server.Store.FindAccount(MemoryStore.TestUsername, MemoryStore.TestPassword);
             var policy = await ContainerBootstrap.Container.Resolve<IPolicyService>().GetCurrentPolicyAsync();
             Assert.Equal(account.MembershipNumber, app.Server.Store.Sessions.Values.Single().MembershipNumber);
             Assert.Equal(account.MembershipNumber, policy.MembershipNumber);
+            Assert.Equal("Alex", ContainerBootstrap.Container.Resolve<IMembershipSession>().GreetingName);
         }
     }
 }

@@ -26,7 +26,7 @@ namespace Stubs.Server.Models
         public ContactDetails ContactInformation { get; set; }
 
         [JsonProperty("personsCovered")]
-        public PersonDetails[] PersonsCovered { get; set; }
+        public CoveredPerson[] PersonsCovered { get; set; }
 
         [JsonProperty("cover")]
         public PolicyDetails Cover { get; set; }
@@ -45,7 +45,7 @@ namespace Stubs.Server.Models
         public bool? IsOverseasMembership { get; set; }
 
         [JsonProperty("loggedInPerson")]
-        public PersonDetails LoggedInPerson { get; set; }
+        public CoveredPerson LoggedInPerson { get; set; }
 
         // Names of SecurityPermissions flags.
         [JsonProperty("loggedInPermissions")]
@@ -70,25 +70,51 @@ namespace Stubs.Server.Models
         public ConnectedCare[] ConnectedCareItems { get; set; }
     }
 
-    public sealed class PersonDetails
+    public sealed class CoveredPerson
     {
-        [JsonProperty("personSuffix")]
-        public int? PersonSuffix { get; set; }
-
-        [JsonProperty("fullName")]
-        public string FullName { get; set; }
-
-        [JsonProperty("isOver17")]
-        public bool? IsOver17 { get; set; }
-
         [JsonProperty("personId")]
         public long? PersonId { get; set; }
 
-        [JsonProperty("dob")]
+        [JsonProperty("dateOfBirth")]
         public DateTime? DateOfBirth { get; set; }
 
+        [JsonProperty("firstName")]
+        public string FirstName { get; set; }
+
+        [JsonProperty("lastName")]
+        public string LastName { get; set; }
+
+        [JsonProperty("loggedIn")]
+        public bool? LoggedIn { get; set; }
+
+        [JsonProperty("suffix")]
+        public int? Suffix { get; set; }
+
+        // A RelationType value: CONTRIBUTOR, PARTNER, DAUGHTER, SON, ...
+        [JsonProperty("relation")]
+        public string Relation { get; set; }
+
+        [JsonProperty("onlineAuthority")]
+        public bool? OnlineAuthority { get; set; }
+
+        // Whole years on today's date.
+        [JsonProperty("age")]
+        public int Age
+        {
+            get
+            {
+                var today = DateTime.UtcNow.Date;
+                var born = DateOfBirth.GetValueOrDefault(today).Date;
+                return today.Year - born.Year - (born > today.AddYears(born.Year - today.Year) ? 1 : 0);
+            }
+        }
+
+        // Female, Male or Unknown.
         [JsonProperty("gender")]
         public string Gender { get; set; }
+
+        [JsonIgnore]
+        public string FullName => (FirstName + " " + LastName).Trim();
     }
 
     public sealed class ContactDetails

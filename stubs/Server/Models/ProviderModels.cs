@@ -1,6 +1,6 @@
 // JSON shapes of the app's find-a-provider models: ProviderCategory2 and ProviderSearchRequest/FacilityResponse/
 // FacilityLocation (the backend's provider search), and the search index documents of IAzureFindProviderApi
-// (AddressRecord, ProviderLocation, in a {"value": [...]} collection), by their JSON names.
+// (AddressRecord, ProviderLocation, GapCoverProvider, GeometryShape, in a {"value": [...]} collection), by their JSON names.
 using System.Collections.Generic;
 using Newtonsoft.Json;
 
@@ -148,5 +148,37 @@ namespace Stubs.Server.Models
         public string Phone { get; set; }
 
         public IndexPoint LocationPoint { get; set; }
+    }
+
+    public sealed class OshcDoctor
+    {
+        public string Id { get; set; }
+
+        public string OrgName { get; set; }
+
+        public string Address1 { get; set; }
+
+        public string Address2 { get; set; }
+
+        public string Suburb { get; set; }
+
+        public string StateAbbr { get; set; }
+
+        public string PostCode { get; set; }
+
+        public string Phone { get; set; }
+
+        public string Web { get; set; }
+
+        public IndexPoint LocationPoint { get; set; }
+    }
+
+    public sealed class SuburbBoundary
+    {
+        // The ids of the localities (Locality.Id) it bounds.
+        public string[] PostcodeIds { get; set; }
+
+        // Base64 WKB.
+        public string Shape { get; set; }
     }
 }

@@ -36,9 +36,9 @@ namespace Stubs.Server.Routes
             app.MapGet("/api/claim/membership/{memberNumber:long}/person/{personId:long}/claimHistory", History);
             app.MapGet("/api/claim/{claimNumber}", Detail);
             app.MapGet("/api/claim/membership/{memberNumber:long}/suffix/{suffix:int}/peopleByClaimsAuthority", (long memberNumber, int suffix, HttpContext context, MemoryStore store) =>
-                Member(context, store, memberNumber, (account, membership) => Json(membership.PersonsCovered)));
+                Member(context, store, memberNumber, (account, membership) => Json(membership.PersonsCovered.Select(Summary).ToArray())));
             app.MapGet("/api/claim/membership/{memberNumber:long}/suffix/{suffix:int}/peopleByOnlineAuthority", (long memberNumber, int suffix, HttpContext context, MemoryStore store) =>
-                Member(context, store, memberNumber, (account, membership) => Json(membership.PersonsCovered.Where(p => p.IsOver17 == true).ToArray())));
+                Member(context, store, memberNumber, (account, membership) => Json(membership.PersonsCovered.Where(p => p.OnlineAuthority == true).Select(Summary).ToArray())));
             app.MapGet("/api/estimate/membership/{memberNumber:long}/person/{personId:long}/estimatePerson/{estimatePersonId:long}/pendingClaimEstimate", Statistics);
             app.MapGet("/api/claim/membership/{memberNumber:long}/pharmacyCoPaymentlist", (long memberNumber, HttpContext context, MemoryStore store) =>
                 Member(context, store, memberNumber, (account, membership) => Json(new CoPaymentSummary
@@ -100,7 +100,14 @@ namespace Stubs.Server.Routes
         }
 
         private static int? SuffixOf(Models.MembershipInfo membership, long personId) =>
-            membership.PersonsCovered.FirstOrDefault(p => p.PersonId == personId)?.PersonSuffix;
+            membership.PersonsCovered.FirstOrDefault(p => p.PersonId == personId)?.Suffix;
+
+        // A covered person as the people routes send them (as the app's CoveredPerson.ToPersonSummary makes one).
+        private static PersonDetails Summary(Models.CoveredPerson person) => new PersonDetails
+        {
+            PersonSuffix = person.Suffix, PersonId = person.PersonId, FullName = person.FullName, DateOfBirth = person.DateOfBirth,
+            IsOver17 = person.Age >= 17, Gender = person.Gender,
+        };
 
         // The history of one person of the membership, newest first, within the dates when the app gives them.
         private static IResult History(long memberNumber, long personId, HttpContext context, MemoryStore store)
@@ -240,7 +247,7 @@ namespace Stubs.Server.Routes
 
             foreach (var line in lines)
             {
-                if (membership.PersonsCovered.All(p => p.PersonSuffix != line.Suffix))
+                if (membership.PersonsCovered.All(p => p.Suffix != line.Suffix))
                 {
                     return "The patient is not covered by this membership";
                 }

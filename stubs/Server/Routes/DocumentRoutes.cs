@@ -68,7 +68,7 @@ namespace Stubs.Server.Routes
 
             lock (store)
             {
-                var membership = store.FindMembership(account, memberNumber, account.Suffix);
+                var membership = store.FindMembership(account, memberNumber, null);
                 if (membership == null || !membership.PersonsCovered.Any(p => p.PersonId == personId))
                 {
                     return Results.StatusCode(StatusCodes.Status403Forbidden);
@@ -93,7 +93,7 @@ namespace Stubs.Server.Routes
             var grant = await Api.ReadJsonAsync<DocumentGrant>(context.Request);
             lock (store)
             {
-                if (grant == null || store.FindMembership(account, grant.MembershipNumber, account.Suffix) == null
+                if (grant == null || store.FindMembership(account, grant.MembershipNumber, null) == null
                     || !store.Documents.Any(d => d.Id == grant.DocumentId && d.MembershipNumber == grant.MembershipNumber && d.PersonId == grant.PersonId))
                 {
                     return Results.NotFound();

@@ -22,12 +22,13 @@ namespace Stubs.Server.Routes
 
                 lock (store)
                 {
-                    if (account.MembershipNumber != memberNumber || !store.Memberships.TryGetValue(memberNumber, out var membership))
+                    var membership = store.FindMembership(account, memberNumber, null);
+                    if (membership == null)
                     {
                         return Results.StatusCode(StatusCodes.Status403Forbidden);
                     }
 
-                    var person = membership.PersonsCovered?.FirstOrDefault(p => p.PersonSuffix == suffix);
+                    var person = membership.PersonsCovered?.FirstOrDefault(p => p.Suffix == suffix);
                     return person == null ? Results.NotFound() : Api.Json(store.Entitlements(membership, person, DateTime.UtcNow.Date));
                 }
             });

@@ -1,9 +1,11 @@
-// Backend routes of IFindProviderApi (provider type codes; providers of a type within a radius of a point), and the search
+// Backend routes of IFindProviderApi (provider type codes; providers of a type within a radius of a point) and IProviderApi
+// (the claim flow's provider types, a provider by number, providers by name, postcode and claim type), and the search
 // index queries of IAzureFindProviderApi that stand in for the outside search service under /search (localities by
-// postcode or suburb prefix, the fund's branches nearest a point). The app is pointed at /search by its AzureSearchUrl
-// setting.
+// postcode or suburb prefix, OSHC doctors and the fund's branches nearest a point, a locality's boundary). The app is
+// pointed at /search by its AzureSearchUrl setting.
 using System;
 using System.Globalization;
+using System.IO;
 using System.Linq;
 using System.Text.RegularExpressions;
 using System.Threading.Tasks;
@@ -16,6 +18,8 @@ namespace Stubs.Server.Routes
     public static class ProviderRoutes
     {
         private static readonly Regex PointLiteral = new Regex(@"POINT\(\s*(-?[\d.]+)\s+(-?[\d.]+)\s*\)");
+        private static readonly Regex DistanceAtMost = new Regex(@"\)\s+le\s+([\d.]+)");
+        private static readonly Regex AnyIdEquals = new Regex(@"^PostcodeIds/any\((\w+):\1 eq '([^']*)'\)$");
 
         public static void Map(WebApplication app)
         {
@@ -30,6 +34,17 @@ namespace Stubs.Server.Routes
             app.MapPost("/api/FindProvider/PersonAtLocation", (HttpContext context, MemoryStore store) => SearchAsync(context, store, true));
             app.MapGet("/search/postalcode/docs", FindLocalities);
             app.MapGet("/search/branches/docs", FindBranches);
+            app.MapGet("/search/oshc/docs", FindOshcDoctors);
+            app.MapGet("/search/suburbboundary/docs", FindBoundaries);
+
+            app.MapGet("/api/provider/providerTypes", (HttpContext context, MemoryStore store) => SignedIn(context, store, () =>
+                Api.Json(store.ClaimTypes.Where(c => store.ClaimTypeBenefits.ContainsKey(c.ModalityId)).OrderBy(c => c.DisplayOrder)
+                    .Select(c => new App.Claims.CatalogItem { ItemNumber = c.ModalityId.ToString(CultureInfo.InvariantCulture), ItemDescription = c.Name }).ToArray())));
+            app.MapGet("/api/provider/search", SearchByName);
+
+            // An unknown number: no content (the app reads a null provider as none found).
+            app.MapGet("/api/provider/{providerNumber}", (string providerNumber, HttpContext context, MemoryStore store) => SignedIn(context, store, () =>
+                store.FindProvider(providerNumber) is App.Claims.HealthProvider provider ? Api.Json(provider) : Results.NoContent()));
         }
 
         /// <summary>Great-circle distance in kilometres.</summary>
@@ -107,6 +122,97 @@ namespace Stubs.Server.Routes
                     .OrderBy(b => DistanceKm(latitude, longitude, b.LocationPoint.Coordinates[1], b.LocationPoint.Coordinates[0]))
                     .Take(Top(context));
                 return Api.Json(new SearchIndexResponse<Branch> { Results = found.ToList() });
+            }
+        }
+
+        // Providers whose name holds the name (ignoring case), at the postcode, that take claims of the type (modality).
+        private static IResult SearchByName(HttpContext context, MemoryStore store)
+        {
+            var query = context.Request.Query;
+            string name = query["name"], postcode = query["postcode"];
+            if (string.IsNullOrWhiteSpace(name) || string.IsNullOrWhiteSpace(postcode) || !long.TryParse(query["modality"], out var modality))
+            {
+                return Results.BadRequest();
+            }
+
+            return SignedIn(context, store, () => Api.Json(store.ClaimProviders
+                .Where(p => p.ProviderName.Contains(name.Trim(), StringComparison.OrdinalIgnoreCase) && p.Postcode == postcode.Trim() && p.ModalityIds?.Contains(modality) == true)
+                .ToArray()));
+        }
+
+        // The doctors (the medical providers) nearest the point of $orderby=geo.distance(...); with $filter=geo.distance(...)
+        // le RADIUS, only those within RADIUS kilometres (the search service's unit). At most $top.
+        private static IResult FindOshcDoctors(HttpContext context, MemoryStore store)
+        {
+            var query = context.Request.Query;
+            var point = PointLiteral.Match(query["$orderby"].ToString());
+            var radius = DistanceAtMost.Match(query["$filter"].ToString());
+            if (!point.Success || (query.ContainsKey("$filter") && !radius.Success))
+            {
+                return Results.BadRequest();
+            }
+
+            var longitude = double.Parse(point.Groups[1].Value, CultureInfo.InvariantCulture);
+            var latitude = double.Parse(point.Groups[2].Value, CultureInfo.InvariantCulture);
+            var within = radius.Success ? double.Parse(radius.Groups[1].Value, CultureInfo.InvariantCulture) : double.MaxValue;
+            lock (store)
+            {
+                var found = store.Providers.Where(p => p.Category == "MedicalProvider")
+                    .Select(p => (Provider: p, Km: DistanceKm(latitude, longitude, p.Location.Latitude, p.Location.Longitude)))
+                    .Where(p => p.Km <= within)
+                    .OrderBy(p => p.Km)
+                    .Take(Top(context))
+                    .Select(p => new OshcDoctor
+                    {
+                        Id = p.Provider.ProviderNumber, OrgName = p.Provider.FacilityName, Address1 = p.Provider.StreetAddress1, Suburb = p.Provider.Suburb,
+                        StateAbbr = p.Provider.State, PostCode = p.Provider.Postcode, Phone = p.Provider.FacilityPhone, Web = p.Provider.FacilityWebsite,
+                        LocationPoint = new IndexPoint { Coordinates = new[] { p.Provider.Location.Longitude, p.Provider.Location.Latitude } },
+                    });
+                return Api.Json(new SearchIndexResponse<OshcDoctor> { Results = found.ToList() });
+            }
+        }
+
+        // $filter=PostcodeIds/any(t:t eq 'ID'): the boundary of the locality ID, a square of about 2 km around its point,
+        // as base64 WKB (a polygon of one ring, longitude then latitude).
+        private static IResult FindBoundaries(HttpContext context, MemoryStore store)
+        {
+            var match = AnyIdEquals.Match(context.Request.Query["$filter"].ToString());
+            if (!match.Success)
+            {
+                return Results.BadRequest();
+            }
+
+            lock (store)
+            {
+                var found = store.Localities.Where(l => l.Id == match.Groups[2].Value).Select(l =>
+                {
+                    using var wkb = new BinaryWriter(new MemoryStream());
+                    wkb.Write((byte)1);
+                    wkb.Write(3u);
+                    wkb.Write(1u);
+                    wkb.Write(5u);
+                    foreach (var (east, north) in new[] { (-1, -1), (1, -1), (1, 1), (-1, 1), (-1, -1) })
+                    {
+                        wkb.Write(l.LocationPoint.Coordinates[0] + (east * 0.01));
+                        wkb.Write(l.LocationPoint.Coordinates[1] + (north * 0.01));
+                    }
+
+                    return new SuburbBoundary { PostcodeIds = new[] { l.Id }, Shape = Convert.ToBase64String(((MemoryStream)wkb.BaseStream).ToArray()) };
+                });
+                return Api.Json(new SearchIndexResponse<SuburbBoundary> { Results = found.ToList() });
+            }
+        }
+
+        private static IResult SignedIn(HttpContext context, MemoryStore store, Func<IResult> route)
+        {
+            if (Api.SignedIn(context) == null)
+            {
+                return Results.Unauthorized();
+            }
+
+            lock (store)
+            {
+                return route();
             }
         }
 

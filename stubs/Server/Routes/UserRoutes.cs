@@ -76,7 +76,9 @@ namespace Stubs.Server.Routes
                         Status = "Active",
                     })
                     .ToArray();
-                return Api.Json(records);
+
+                // None: no content (the app reads a null list, and verifies the account's access to a policy).
+                return records.Length == 0 ? Results.NoContent() : Api.Json(records);
             }
         }
 

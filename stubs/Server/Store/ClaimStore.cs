@@ -210,7 +210,7 @@ namespace Stubs.Server
             decimal.TryParse(product?.ExtraPaidBack?.TrimEnd('%'), System.Globalization.NumberStyles.Number, System.Globalization.CultureInfo.InvariantCulture, out var percent);
             foreach (var item in claim.Items ?? new ClaimItem3[0])
             {
-                var person = membership?.PersonsCovered?.FirstOrDefault(p => p.PersonSuffix == item.Suffix);
+                var person = membership?.PersonsCovered?.FirstOrDefault(p => p.Suffix == item.Suffix);
                 decimal paid = 0;
                 string message;
                 if (benefit == null || person == null)

@@ -61,7 +61,7 @@ namespace Stubs.Server
 
         // What one person on the membership can claim on its extras product: each service group with its services,
         // each service's waiting period and limit, what has been used of it this year and what remains.
-        public ServiceBenefits Entitlements(MembershipInfo membership, PersonDetails person, DateTime today)
+        public ServiceBenefits Entitlements(MembershipInfo membership, CoveredPerson person, DateTime today)
         {
             var optId = membership.Cover?.ProductDetailsForCover?.AncillaryProduct?.OptId;
             if (optId == null || !ExtrasBenefits.TryGetValue(optId, out var benefits))
@@ -87,7 +87,7 @@ namespace Stubs.Server
                     {
                         var used = b.LimitType == "Combined"
                             ? ExtrasUsed.Where(u => u.Key.Membership == membership.MembershipId && u.Key.Code == b.Code).Sum(u => u.Value)
-                            : ExtrasUsed.GetValueOrDefault((membership.MembershipId ?? 0, person.PersonSuffix ?? 0, b.Code));
+                            : ExtrasUsed.GetValueOrDefault((membership.MembershipId ?? 0, person.Suffix ?? 0, b.Code));
                         var served = joined.AddMonths(b.WaitingMonths);
                         return new ExtrasService
                         {

@@ -1,6 +1,6 @@
 // The server's profile state: each person's contact details and communication preferences, the feedback members
-// sent, and access verification (a policy the seeded member holds elsewhere, linked to the account once the member
-// proves it on the verification page). Seeded for the seeded member; routes change it under lock (store).
+// sent, and access verification (a policy the seeded account with no membership is on, linked to that account once
+// its member proves it on the verification page). Seeded for the seeded member; routes change it under lock (store).
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -17,8 +17,8 @@ namespace Stubs.Server
         public DateTimeOffset Received { get; set; }
     }
 
-    // A membership the seeded member is on but whose account link is not made yet: linked when the member gives
-    // its number and their date of birth on the verification page.
+    // A membership whose account link is not made yet: linked when the member gives its number and their date of birth
+    // on the verification page.
     public sealed class LinkablePolicy
     {
         public MembershipInfo Membership { get; set; }
@@ -44,8 +44,8 @@ namespace Stubs.Server
 
     public sealed partial class MemoryStore
     {
-        public const long LinkableMembershipNumber = 40067890;
-        public const int LinkableSuffix = 2;
+        public const long LinkableMembershipNumber = 40055501;
+        public const int LinkableSuffix = 1;
         public const int VerificationAttempts = 3;
 
         public Dictionary<long, ContactInfo> Contacts { get; } = new Dictionary<long, ContactInfo>
@@ -105,28 +105,26 @@ namespace Stubs.Server
 
         public Dictionary<string, Verification> Verifications { get; } = new Dictionary<string, Verification>();
 
+        private static readonly CoveredPerson LinkableMember = Person(1, 700301, "Jamie", "Newman", "Male", new DateTime(1991, 9, 4), "CONTRIBUTOR", true, true);
+
         public List<LinkablePolicy> LinkablePolicies { get; } = new List<LinkablePolicy>
         {
             new LinkablePolicy
             {
-                PersonId = 700201,
-                DateOfBirth = new DateTime(1984, 3, 12),
+                PersonId = 700301,
+                DateOfBirth = new DateTime(1991, 9, 4),
                 Membership = new MembershipInfo
                 {
                     MembershipId = LinkableMembershipNumber,
                     MembershipSuffix = LinkableSuffix,
-                    HashedMembershipIdentifier = "c2FtcGxlLW1lbWJlcnNoaXAtNDAwNjc4OTA=",
-                    LoggedInPersonId = 700201,
-                    ContributorPersonId = 700200,
-                    LoggedInPerson = new PersonDetails { PersonSuffix = 2, PersonId = 700201, FullName = "Alex Sample", Gender = "Female", IsOver17 = true, DateOfBirth = new DateTime(1984, 3, 12, 0, 0, 0, DateTimeKind.Utc) },
-                    PersonsCovered = new[]
-                    {
-                        new PersonDetails { PersonSuffix = 1, PersonId = 700200, FullName = "Jordan Example", Gender = "Male", IsOver17 = true, DateOfBirth = new DateTime(1980, 8, 30, 0, 0, 0, DateTimeKind.Utc) },
-                        new PersonDetails { PersonSuffix = 2, PersonId = 700201, FullName = "Alex Sample", Gender = "Female", IsOver17 = true, DateOfBirth = new DateTime(1984, 3, 12, 0, 0, 0, DateTimeKind.Utc) },
-                    },
+                    HashedMembershipIdentifier = "c2FtcGxlLW1lbWJlcnNoaXAtNDAwNTU1MDE=",
+                    LoggedInPersonId = 700301,
+                    ContributorPersonId = 700301,
+                    LoggedInPerson = LinkableMember,
+                    PersonsCovered = new[] { LinkableMember },
                     MembershipStatus = "COVERED",
                     Permissions = new[] { "AccessClaims", "AccessPeopleCovered", "UpdateContactDetails", "FindProvider" },
-                    Cover = new PolicyDetails { PackageName = "Silver Extras", FamilyType = "COUPLE", State = "NSW", PackageCode = "SXE", FundId = 1 },
+                    Cover = new PolicyDetails { PackageName = "Basic Extras", FamilyType = "SINGLE", State = "NSW", PackageCode = "BXE", FundId = 1 },
                     ConnectedCareItems = new ConnectedCare[0],
                 },
             },
@@ -153,17 +151,17 @@ namespace Stubs.Server
 
             LinkablePolicies.Remove(policy);
             Memberships[membershipNumber] = policy.Membership;
-            Accounts.Add(new Account
+
+            // An account that held none takes the policy on its own row; one that holds others gets a row for it.
+            var row = Accounts.FirstOrDefault(a => a.Oid == oid && a.MembershipNumber == 0);
+            if (row == null)
             {
-                Oid = account.Oid,
-                Username = account.Username,
-                Password = account.Password,
-                Email = account.Email,
-                Mobile = account.Mobile,
-                PersonId = policy.PersonId,
-                MembershipNumber = membershipNumber,
-                Suffix = policy.Membership.MembershipSuffix ?? 0,
-            });
+                Accounts.Add(row = new Account { Oid = account.Oid, Username = account.Username, Password = account.Password, Email = account.Email, Mobile = account.Mobile });
+            }
+
+            row.PersonId = policy.PersonId;
+            row.MembershipNumber = membershipNumber;
+            row.Suffix = policy.Membership.MembershipSuffix ?? 0;
             return true;
         }
     }

@@ -28,6 +28,7 @@ namespace Stubs.Server
             ProviderAt("ExtraProvider", "Physiotherapist", "Jordan Park", "Surry Hills Physio", "22 Example Street", "Surry Hills", "NSW", "2010", -33.8861, 151.2111, "2401005E", "80"),
             ProviderAt("ExtraProvider", "Optician", null, "Clearview Optical", "5 Sample Arcade", "Sydney", "NSW", "2000", -33.8732, 151.2069, "2401006F", "88"),
             ProviderAt("MedicalProvider", "GeneralPractitioner", "Dr Priya Nair", "City Medical Centre", "70 Example Street", "Sydney", "NSW", "2000", -33.8700, 151.2060, "2401007G"),
+            ProviderAt("MedicalProvider", "GeneralPractitioner", "Dr Sean Doyle", "Carlton Family Doctors", "88 Sample Street", "Carlton", "VIC", "3053", -37.8010, 144.9660, "2401008H"),
             ProviderAt("Hospital", string.Empty, null, "Sample Private Hospital", "100 Example Road", "Camperdown", "NSW", "2050", -33.8890, 151.1870, "H0001"),
         };
 
