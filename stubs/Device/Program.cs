@@ -45,6 +45,11 @@ namespace Device
                 else if (args[i] == "--server") Application.ServerUrl = args[++i];
             }
 
+            // The device's time zone is its users' (Australia): .NET's local zone, which java.util and java.text
+            // take as their default, as on Android.
+            System.Environment.SetEnvironmentVariable("TZ", "Australia/Sydney");
+            TimeZoneInfo.ClearCachedData();
+
             Directory.CreateDirectory(data);
             Application.DataDirectory = data;
             // The app's personal folders (.NET's $HOME and $HOME/Documents) lie in its data folder, as on Android.

@@ -5,7 +5,10 @@ using System.Net.Http;
 using System.Threading;
 using System.Threading.Tasks;
 using App.Claims;
+using Android.App;
+using Android.OS;
 using Autofac;
+using Bravavel.Mobile.MyBravavel.Core.Resources;
 using Bravavel.Mobile.MyBravavel.Core.Networking.Interfaces;
 using Bravavel.Mobile.MyBravavel.Core.Networking.Models.Payment;
 using Bravavel.Mobile.MyBravavel.Core.Networking.Models.Payment.MakeAPayment;
@@ -54,8 +57,8 @@ namespace AppClaims.Tests
         [Fact]
         public async Task OneOffPaymentByCardIsValidatedThenPaidAndMovesThePaidToDate()
         {
-            // The card page's answer is handed to the app as the page's script does; the app's card tab then holds it.
-            var card = await EnterCardAsync("4111 1111 1111 1111");
+            // The card page hands its answer to the card web view's bridge; the app's card tab then holds it.
+            var (card, _) = await EnterCardAsync("4111 1111 1111 1111");
             using var scope = TabScope();
             var cardTab = scope.Resolve<CreditCardViewModel2>();
             Assert.True(CardInput.Value.ProcessCreditCardInput(card));
@@ -78,6 +81,11 @@ namespace AppClaims.Tests
         [Fact]
         public async Task DirectDebitIsChangedToAnotherBankAccountAndFrequencyAndReadsBack()
         {
+            // The next debit date typed on the direct debit screen stays as typed (read in the device's time zone).
+            var typed = DateTime.Today.AddDays(10).ToString("dd MMM yyyy");
+            Assert.Contains("next_direct_date_edittext TextInputEditText \"" + typed + "\"",
+                app.Run("start route=direct-debit", "wait", "type next_direct_date_edittext " + typed, "wait", "screen"));
+
             var seeded = await api.GetCurrentDirectDebitDetailsAsync(member.MembershipNumber, member.PersonId, CancellationToken.None);
             var dates = await api.PostPaymentInformationWithDigitalOnboardingAsync(new PaymentWithDigitalOnboardingRequest { IndividualId = member.PersonId, IncludeChildren = true, DesiredPaymentDebitDate = DateTime.UtcNow.AddDays(10) });
             var bank = new BankAccountDetails { AccountName = "A Sample", AccountNumber = "987654321", BsbNumber = "082001" };
@@ -123,7 +131,7 @@ namespace AppClaims.Tests
         [Fact]
         public async Task CardDetailsMissingAFieldAreRefused()
         {
-            var card = JObject.Parse(await EnterCardAsync("5555 5555 5555 4444"));
+            var card = JObject.Parse((await EnterCardAsync("5555 5555 5555 4444")).Card);
             card["secureTransactionToken"] = string.Empty;
 
             Assert.False(CardInput.Value.ProcessCreditCardInput(card.ToString()));
@@ -132,10 +140,12 @@ namespace AppClaims.Tests
         [Fact]
         public async Task TheCardPageRefusesAnInvalidOrEmptyCardNumberAndTheGatewayDeclinesOverItsLimit()
         {
-            Assert.Null(await EnterCardAsync("4111 1111 1111 1112"));
-            Assert.Null(await EnterCardAsync(string.Empty));
+            var refused = await EnterCardAsync("4111 1111 1111 1112");
+            Assert.Null(refused.Card);
+            Assert.Contains("The card number is not valid.", refused.Error);
+            Assert.Null((await EnterCardAsync(string.Empty)).Card);
 
-            var token = JsonConvert.DeserializeObject<CardDetails>(await EnterCardAsync("4111 1111 1111 1111")).Token;
+            var token = JsonConvert.DeserializeObject<CardDetails>((await EnterCardAsync("4111 1111 1111 1111")).Card).Token;
             var card = await api.AddNewCreditCardAsync(new PaymentIdentity { MembershipId = member.MembershipNumber, PersonId = member.PersonId, SttToken = token }, CancellationToken.None);
             var paidTo = app.Server.Store.Payments[member.MembershipNumber].DatePaidTo;
             var result = await api.ProcessOneOffPaymentAsync(
@@ -202,8 +212,8 @@ namespace AppClaims.Tests
             Assert.Equal((before.BankAccount.BsbNumber, before.DirectDebitDate), (after.BankAccount.BsbNumber, after.DirectDebitDate));
         }
 
-        // The card screen's view model (its page can't load, README: hidden strings), made once: each shows the
-        // technical-issues dialog.
+        // The card screen's view model (it gets no member token for its page here, README: hidden strings), made once:
+        // each shows the technical-issues dialog.
         private static readonly Lazy<CreditCardInputViewModel> CardInput = new Lazy<CreditCardInputViewModel>(() => ContainerBootstrap.Container.Resolve<CreditCardInputViewModel>());
 
         // The payment screens' bank and card tabs, made with the container's services as PaymentTabsViewModel makes
@@ -214,16 +224,26 @@ namespace AppClaims.Tests
             b.RegisterType<CreditCardViewModel2>();
         });
 
-        // The card page's form as the member submits it: the card details the page hands the app, or null when refused.
-        private async Task<string> EnterCardAsync(string number)
+        // The card page in the app's card web view, at the address the card screen builds, its form sent as the member
+        // sends it: the card details or the refusal that the page hands the web view's bridge.
+        private async Task<(string Card, string Error)> EnterCardAsync(string number)
         {
-            using var client = new HttpClient { BaseAddress = new Uri(app.Server.BaseUrl) };
-            var form = new FormUrlEncodedContent(new Dictionary<string, string>
+            var answer = new TaskCompletionSource<(string, string)>(TaskCreationOptions.RunContinuationsAsynchronously);
+            CreditCardWebView web = null;
+            Looper.MainLooper.Invoke(() =>
+            {
+                web = new CreditCardWebView(Application.Context);
+                web.TokenReceived += (s, card) => answer.TrySetResult((card, null));
+                web.ErrorOccurred += (s, error) => answer.TrySetResult((null, error));
+                web.Url = new Uri(string.Format(AppResources.PaymentsCreditCardInputUrl, new Uri(app.Server.BaseUrl), "member-token"));
+            });
+            Assert.True(SpinWait.SpinUntil(() => web.Html != null, TimeSpan.FromSeconds(30)));
+            var form = await new FormUrlEncodedContent(new Dictionary<string, string>
             {
                 ["cardNumber"] = number, ["cardHolderName"] = "Alex Sample", ["expiryMonth"] = "12", ["expiryYear"] = (DateTime.UtcNow.Year + 2).ToString(),
-            });
-            var response = await client.PostAsync("/card-processor/entry", form);
-            return response.IsSuccessStatusCode ? await response.Content.ReadAsStringAsync() : null;
+            }).ReadAsByteArrayAsync();
+            Looper.MainLooper.Invoke(() => web.PostUrl(web.Url.AbsoluteUri, form));
+            return await answer.Task.WaitAsync(TimeSpan.FromSeconds(30));
         }
 
         // The amount the catch-up calculator gives for cover between two days, as the one-off screen asks it.

@@ -201,8 +201,16 @@ namespace Android.App
 
     public partial class ActivityManager : Java.Lang.Object
     {
-        /// <summary>The app is in the foreground while one of its activities is shown.</summary>
-        public static void GetMyMemoryState(RunningAppProcessInfo outState) => outState.Importance = ActivityThread.Stack.Count > 0 ? Importance.Foreground : Importance.Cached;
+        /// <summary>
+        /// The app is in the foreground while one of its activities is started or resumed, visible while one is only
+        /// paused, and cached when all are stopped (the home key, another app) or none runs.
+        /// </summary>
+        public static void GetMyMemoryState(RunningAppProcessInfo outState)
+        {
+            var states = ActivityThread.Stack.ToArray().Select(a => a.State).ToList();
+            outState.Importance = states.Any(s => s == ActivityState.Started || s == ActivityState.Resumed) ? Importance.Foreground
+                : states.Contains(ActivityState.Paused) ? Importance.Visible : Importance.Cached;
+        }
 
         public partial class RunningAppProcessInfo : Java.Lang.Object
         {

@@ -1,6 +1,7 @@
 // Stand-in for Mono.Android's java.text bindings (DateFormat, SimpleDateFormat, DecimalFormatSymbols) and
 // Android.Text.Format.DateFormat, handed on to
 // .NET formatting with the current culture. Java patterns are turned into .NET ones where the two differ (a, E, S).
+// Dates are formatted and parsed in the default time zone, the device's (TimeZoneInfo.Local, as on Android).
 using System;
 using System.Globalization;
 using System.Text;
@@ -77,12 +78,13 @@ namespace Java.Text
 
         public void ApplyLocalizedPattern(string pattern) { this.pattern = pattern; }
 
-        public override string Format(Java.Util.Date date) => date.ToDateTime().ToString(ToNetPattern(pattern), CultureInfo.CurrentCulture);
+        public override string Format(Java.Util.Date date) => TimeZoneInfo.ConvertTimeFromUtc(date.ToDateTime(), TimeZoneInfo.Local).ToString(ToNetPattern(pattern), CultureInfo.CurrentCulture);
 
+        // The text is a time of the default zone; the date is its instant, which may lie before .NET's year 1.
         public override Java.Util.Date Parse(string source)
         {
-            var value = DateTime.ParseExact(source.Trim(), ToNetPattern(pattern), CultureInfo.CurrentCulture, DateTimeStyles.AllowWhiteSpaces | DateTimeStyles.AssumeUniversal | DateTimeStyles.AdjustToUniversal);
-            return new Java.Util.Date((long)(value - DateTime.UnixEpoch).TotalMilliseconds);
+            var value = DateTime.ParseExact(source.Trim(), ToNetPattern(pattern), CultureInfo.CurrentCulture, DateTimeStyles.AllowWhiteSpaces);
+            return new Java.Util.Date((long)(value - DateTime.UnixEpoch - TimeZoneInfo.Local.GetUtcOffset(value)).TotalMilliseconds);
         }
     }
 

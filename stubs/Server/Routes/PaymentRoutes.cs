@@ -109,7 +109,7 @@ namespace Stubs.Server.Routes
             app.MapPost("/api/payment/{cogId:long}/CreditCard", (long cogId, long? creditCardNumber, string expiryMonth, string expiryYear, HttpContext context, MemoryStore store) =>
                 WithPayments(context, store, cogId, p => Card(store.SaveCard(p, creditCardNumber, expiryMonth, expiryYear))));
 
-            // The card gateway's card page: a form, and its answer, the card details the page hands the app.
+            // The card gateway's card page: a form, and its answer, a page that hands the card details or the refusal to the app.
             app.MapGet("/card-processor/entry", () => Results.Content(
                 "<html><body><form method=\"post\"><input name=\"cardNumber\"/><input name=\"cardHolderName\"/><input name=\"expiryMonth\"/>"
                 + "<input name=\"expiryYear\"/><input type=\"submit\" name=\"submit\"/></form></body></html>", "text/html"));
@@ -121,7 +121,7 @@ namespace Stubs.Server.Routes
                 lock (store)
                 {
                     var card = store.CardProcessor.Tokenise(form["cardNumber"], form["cardHolderName"], month, year < 100 ? 2000 + year : year, out var problem);
-                    return card == null ? Api.Json(new ServiceMessage { Severity = ServiceSeverity.Error, Message = problem }, StatusCodes.Status400BadRequest) : Api.Json(card);
+                    return Results.Content(CardProcessor.AnswerPage(card, problem), "text/html");
                 }
             });
         }

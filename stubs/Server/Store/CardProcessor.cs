@@ -1,7 +1,8 @@
 // Stand-in for the card gateway behind the app's card page and card payments. It tokenises a card that passes its
 // checks (13 to 19 digits passing the Luhn check, a holder name, an expiry month not yet past) and authorises a charge
 // against a token by its own rule: at most DailyLimit a card a day, and not after the card's expiry. It only records
-// what it authorised; it never charges anything.
+// what it authorised; it never charges anything. Its card page answers the card form with a page whose script hands
+// the card details, or the refusal, to the app's card web view (AnswerPage).
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -61,6 +62,19 @@ namespace Stubs.Server
                 Brand = card.Brand switch { CardBrand.VisaCard => "visa", CardBrand.MasterCard => "mastercard", CardBrand.Amex => "amex", _ => card.Brand.ToString().ToLowerInvariant() },
             };
         }
+
+        // The page the card form is answered with, as the hosted card page's: its script calls the app's JavaScript
+        // interface ("android") with the card details (submitToAndroid) or the refusal (errorReceived, as the app's
+        // ErrorResponse: {"data":{"error":{"message":...}}}).
+        public static string AnswerPage(CardEntryResult card, string problem)
+        {
+            var call = card != null ? "submitToAndroid(" + Literal(JsonConvert.SerializeObject(card))
+                : "errorReceived(" + Literal(JsonConvert.SerializeObject(new { data = new { error = new { message = problem } } }));
+            return "<html><body><script>android." + call + ");</script></body></html>";
+        }
+
+        // A JavaScript string literal, safe inside a script element.
+        private static string Literal(string text) => System.Text.Json.JsonSerializer.Serialize(text);
 
         // The card a token stands for, or null for a token it didn't issue.
         public SavedCard Redeem(string token) => token != null && tokens.TryGetValue(token, out var card) ? card : null;

@@ -1,9 +1,12 @@
 // Stand-in for Android.Webkit: a WebView that loads pages with HttpClient (following redirects, asking its
 // WebViewClient about each new URL as a real one would), keeps the URL, title and page text; nothing is rendered.
+// No script engine runs: of a page's scripts, only calls of the app's JavaScript interfaces with a string are made.
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using System.Net;
 using System.Net.Http;
+using System.Reflection;
 using System.Text.RegularExpressions;
 using System.Threading;
 using System.Threading.Tasks;
@@ -175,6 +178,7 @@ namespace Android.Webkit
     {
         private static readonly HttpClient Http = new HttpClient(new HttpClientHandler { AllowAutoRedirect = false }) { Timeout = TimeSpan.FromSeconds(30) };
         private readonly List<string> history = new List<string>();
+        private readonly Dictionary<string, Java.Lang.Object> interfaces = new Dictionary<string, Java.Lang.Object>();
         private WebViewClient client = new WebViewClient();
         private WebChromeClient chrome;
         private int loadId;
@@ -208,8 +212,8 @@ namespace Android.Webkit
 
         public void SetWebViewClient(WebViewClient value) => client = value ?? new WebViewClient();
         public void SetWebChromeClient(WebChromeClient value) => chrome = value;
-        public void AddJavascriptInterface(Java.Lang.Object @object, string name) { }
-        public void RemoveJavascriptInterface(string name) { }
+        public void AddJavascriptInterface(Java.Lang.Object @object, string name) => interfaces[name] = @object;
+        public void RemoveJavascriptInterface(string name) => interfaces.Remove(name);
         public void EvaluateJavascript(string script, IValueCallback resultCallback) => Post(() => resultCallback?.OnReceiveValue(null));
         // A javascript: URL runs in the page shown and loads nothing; no script runs here.
         public void LoadUrl(string url) { if (url?.StartsWith("javascript:") != true) Load(url, null); }
@@ -346,7 +350,40 @@ namespace Android.Webkit
             Progress = 100;
             chrome?.OnReceivedTitle(this, Title);
             chrome?.OnProgressChanged(this, 100);
+            if (Settings.JavaScriptEnabled) CallInterfaces(html);
             client.OnPageFinished(this, url);
+        }
+
+        /// <summary>
+        /// Makes the page's calls of an added JavaScript interface, <c>name.method("text");</c> in a script (the
+        /// string as a JSON/JavaScript literal in double quotes), as Android does: the object's [JavascriptInterface]
+        /// method of that (exported) name, on a thread of the web view's, in the page's order.
+        /// </summary>
+        private void CallInterfaces(string html)
+        {
+            var calls = new List<(Java.Lang.Object Target, MethodInfo Method, string Argument)>();
+            foreach (Match script in Regex.Matches(html ?? string.Empty, "<script[^>]*>(.*?)</script>", RegexOptions.IgnoreCase | RegexOptions.Singleline))
+            {
+                foreach (Match call in Regex.Matches(script.Groups[1].Value, "(\\w+)\\.(\\w+)\\(\\s*(\"(?:[^\"\\\\]|\\\\.)*\")\\s*\\)"))
+                {
+                    if (!interfaces.TryGetValue(call.Groups[1].Value, out var target)) continue;
+                    var method = target.GetType().GetMethods().FirstOrDefault(m => m.IsDefined(typeof(JavascriptInterfaceAttribute))
+                        && (m.GetCustomAttribute<Java.Interop.ExportAttribute>()?.Name ?? m.Name) == call.Groups[2].Value);
+                    if (method != null) calls.Add((target, method, System.Text.Json.JsonSerializer.Deserialize<string>(call.Groups[3].Value)));
+                }
+            }
+
+            if (calls.Count == 0) return;
+            Interlocked.Increment(ref Android.OS.Looper.PendingOperations);
+            Task.Run(() =>
+            {
+                foreach (var (target, method, argument) in calls)
+                {
+                    // As in a page: the method's exception is the script's error, written to the console.
+                    try { method.Invoke(target, new object[] { argument }); }
+                    catch (TargetInvocationException e) { Android.App.ActivityThread.Output?.Invoke("web console: Uncaught Error: " + e.InnerException?.Message); }
+                }
+            }).ContinueWith(_ => Interlocked.Decrement(ref Android.OS.Looper.PendingOperations));
         }
     }
 
