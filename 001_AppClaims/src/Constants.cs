@@ -19,10 +19,10 @@ namespace App.Claims
         public const string MyBravavelClaimContactNumberPreference = "MyBravavelClaimContactNumberPreference";
         public const string MyDetailsContactDetailScreen = "contact-details";
         public const string NonBreakingSpace = "\u00A0";
-        public const string NotificationActionResumeApp = "NotificationActionResumeApp";
-        public const string NotificationCategoryId = "NotificationCategoryId";
-        public const string NotificationCorrelationId = "NotificationCorrelationId";
-        public const string NotificationDeeplinkingData = "NotificationDeeplinkingData";
+        public const string NotificationActionResumeApp = Android.Content.Intent.ActionView;
+        public const string NotificationCategoryId = "categoryTag";
+        public const string NotificationCorrelationId = "correlationId";
+        public const string NotificationDeeplinkingData = "url";
         public const string NotificationReceivedDate = "NotificationReceivedDate";
         public const string NumberRegex = "^[0-9]*$";
         public const string OshcClaimContactNumberPreference = "OshcClaimContactNumberPreference";

@@ -158,9 +158,9 @@ namespace App.Claims {
 				// Work runs on a thread-pool thread and is not awaited, so the command returns
 				// immediately and exceptions outside the try block are unobserved.
 				System.Threading.Tasks.Task.Run(async ( )=> {
-					// Only a false result from the duplicate or pre-save check stops the save
-					// here; neither path shows a message in this method.
-					if (await this.CheckDuplicateAsync()) {
+					// A duplicate found (true from the duplicate check) or a false pre-save check
+					// stops the save here; neither path shows a message in this method.
+					if (!await this.CheckDuplicateAsync()) {
 						if (await this.DoPreSaveCheckAsync()) {
 							var success = true;
 							try {

@@ -2,6 +2,6 @@ namespace App.Claims
 {
     internal static class SettingsService
     {
-        public const string EnableBiometricId = "EnableBiometricId";
+        public const string EnableBiometricId = PreferenceKeys.AllowTouchId;
     }
 }

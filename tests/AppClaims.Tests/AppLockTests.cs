@@ -56,6 +56,31 @@ namespace AppClaims.Tests
         }
 
         [Fact]
+        public async Task LockStillShowsAfterThePinIsChangedWithBiometricsOn()
+        {
+            var appLock = ContainerBootstrap.Container.Resolve<IAppLockService>();
+            try
+            {
+                // Biometrics on, as the settings row saves it, and a PIN set with them.
+                await Storage.SaveBoolAsync(SettingsService.EnableBiometricId, true);
+                await appLock.SetAuthAsync("123456", true);
+                app.Run("start route=change-pin", "wait", "type existing_pin_edit_text 123456", "type new_pin 654321", "type confirm_new_pin 654321", "tap updatePinButton", "wait", "home", "wait");
+
+                await Storage.SaveDateTimeAsync(LocalSettingKeys.AppBackgroundTime, DateTime.UtcNow.AddMinutes(-2));
+                Assert.Contains("activity: ActivityHost", app.Run("resume", "wait", "tap button2", "wait", "screen"));
+            }
+            finally
+            {
+                await Storage.DeleteItemAsync(SettingsService.EnableBiometricId);
+                await Storage.DeleteItemAsync(LocalSettingKeys.HCIdentityId);
+                await Storage.DeleteItemAsync(LocalSettingKeys.IsAuthenticated);
+                await Storage.SaveBoolAsync(LocalSettingKeys.IsAutoLockRequired, false);
+                Android.OS.Looper.MainLooper.Invoke(() => (Android.App.ActivityThread.Top as ActivityHost)?.Finish());
+                app.Run("wait");
+            }
+        }
+
+        [Fact]
         public async Task PinChangesOnlyWithTheCurrentPin()
         {
             var appLock = ContainerBootstrap.Container.Resolve<IAppLockService>();

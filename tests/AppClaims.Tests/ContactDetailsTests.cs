@@ -1,3 +1,4 @@
+using System;
 using System.Threading;
 using System.Threading.Tasks;
 using App.Claims;
@@ -37,6 +38,21 @@ namespace AppClaims.Tests
 
             Assert.Equal(ContactResponseStatus.Success, saved.Status);
             Assert.Equal("0412345678", contacts.PhoneNumbers.Mobile.PhoneNumber);
+        }
+
+        [Fact]
+        public void NewNumberThatMatchesNoOtherIsSaved()
+        {
+            // The editor's save decision, with its API through ServerApi: the app's own chain waits at the membership
+            // gate (README), so from the device a save reaches only that stop.
+            using var scope = ContainerBootstrap.Container.BeginLifetimeScope(b => b.RegisterInstance(ServerApi.For<IContactApi>(app)));
+            var form = scope.Resolve<PhoneNumberViewModel>();
+            form.InitData(new ContactSelection<PhoneNumber2> { PersonId = PersonId, ContactPosition = Availability2.Available });
+            form.PhoneNumber = "0412 777 111";
+            form.SaveCommand.Execute(null);
+
+            var api = ServerApi.For<IContactApi>(app);
+            Assert.True(SpinWait.SpinUntil(() => api.GetAllInfoForPersonAsync(PersonId, CancellationToken.None).Result.PhoneNumbers.Mobile.PhoneNumber == "0412777111", TimeSpan.FromSeconds(10)));
         }
 
         [Theory]

@@ -21,7 +21,7 @@ namespace AppClaims.Tests
         public CoverTests(AppFixture app) => this.app = app;
 
         [Fact]
-        public async Task ViewCoverShowsTheMembersCoverAndEachProductsSheet()
+        public async Task ViewCoverShowsTheMembersCoverItsDatesAndEachProductsSheet()
         {
             app.SignIn();
             app.Run("start route=view-cover", "wait");
@@ -29,6 +29,8 @@ namespace AppClaims.Tests
             string screen = null;
             Assert.True(SpinWait.SpinUntil(() => (screen = app.Run("wait", "screen")).Contains("cover_label TextView \"Gold Hospital and Extras\""), TimeSpan.FromSeconds(30)), screen);
             Assert.Contains("premium_label TextView \"$451.05\"", screen);
+            // Each date in view cover's Medium style (DateFormatter2's "dd MMM yy").
+            Assert.All(new[] { "member_since_label", "cover_until_label", "last_payment_label" }, label => Assert.Matches(label + @" TextView ""\d\d \w{3} \d\d""", screen));
 
             // The hospital section hands out the hospital product's sheet, the extras section the extras product's.
             var hospital = Regex.Match(app.Run("tap hospital_cover_layout", "wait"), @"http://\S+/sheet\.pdf").Value;

@@ -2,6 +2,7 @@ using System;
 using System.Linq;
 using System.Threading;
 using Android.App;
+using Android.Content;
 using Android.OS;
 using App.Claims;
 using Autofac;
@@ -43,6 +44,18 @@ namespace AppClaims.Tests
             Assert.Contains("notification: \"Yours\" \"Claim\"", app.Run("push title=Yours body=Claim is_targeted_to_user=true member_hash=" + hash, "wait", "screen"));
             Assert.DoesNotContain("\"Theirs\"", app.Run("push title=Theirs body=Claim is_targeted_to_user=true member_hash=other", "wait", "screen"));
             Assert.DoesNotContain("\"Quiet\"", app.Run("push title=Quiet body=Claim is_silent_notification=true", "wait", "screen"));
+        }
+
+        [Fact]
+        public void NotificationTheAppShowedOpensMainActivityWithItsStatusAndLink()
+        {
+            app.SignIn();
+            var shown = app.Run("push title=Moved body=Claim correlation_id=c-2 category_tag=claims app_redirect_to_schema=claims/history", "wait", "screen").Split('\n').Where(l => l.StartsWith("notification:")).ToList();
+            app.Run("notification " + shown.FindIndex(l => l.Contains("\"Moved\" \"Claim\"")), "wait");
+
+            // The tap's intent as MainActivity.ProcessIntent reads it: the status to log and, for a view action, the link.
+            var intent = ActivityThread.Stack.OfType<MainActivity>().Last().Intent;
+            Assert.Equal((Intent.ActionView, "c-2", "claims", "claims/history"), (intent.Action, intent.GetStringExtra("correlationId"), intent.GetStringExtra("categoryTag"), intent.GetStringExtra("url")));
         }
 
         [Fact]
