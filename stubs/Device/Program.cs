@@ -1,7 +1,7 @@
 // Stand-in for the Android device: reads the app's manifest, creates its Application and starts the launcher
 // activity on one main thread, follows browser tabs the app opens (Browser.cs), and takes typed commands on stdin:
-// screen, tap ID, type ID TEXT, item LIST-ID N, back, home, resume, wait, open URI, start KEY=VALUE ..., push KEY=VALUE ...,
-// notification N, sdk, nfc HEX, quit.
+// screen, tap ID, type ID TEXT, item LIST-ID N (a list's item or a tab layout's tab), back, home, resume, wait, open URI,
+// start KEY=VALUE ..., push KEY=VALUE ..., notification N, sdk, nfc HEX, quit.
 using System;
 using System.Collections.Generic;
 using DiagnosticListener = System.Diagnostics.DiagnosticListener;
@@ -205,6 +205,12 @@ namespace Device
                     else if (list is AutoCompleteTextView auto)
                     {
                         auto.ClickItem(n);
+                    }
+                    else if (list is Google.Android.Material.Tabs.TabLayout tabs)
+                    {
+                        // A tap on a tab selects it, which tells the listeners the app added.
+                        if (tabs.GetTabAt(n) is { } tab) tab.Select();
+                        else Console.WriteLine("error: tab layout '" + p[0] + "' has no tab " + n);
                     }
                     else if (list != null)
                     {
@@ -447,6 +453,15 @@ namespace Device
             else if (!string.IsNullOrEmpty(view.ContentDescription))
             {
                 line += " (" + view.ContentDescription + ")";
+            }
+
+            // A text field's layout shows the error the app gave it, under its field.
+            if (view is Google.Android.Material.TextField.TextInputLayout { Error: { Length: > 0 } layoutError }) line += " error=\"" + layoutError + "\"";
+            if (view is Google.Android.Material.Tabs.TabLayout tabs)
+            {
+                // Its tabs by their position, for item; the selected one is marked.
+                line += " tabs:" + string.Concat(Enumerable.Range(0, tabs.TabCount).Select(tabs.GetTabAt).Select(t =>
+                    " " + t.Position + " \"" + (t.Text ?? (t.CustomView as TextView)?.Text) + "\"" + (t.IsSelected ? " [selected]" : string.Empty)));
             }
 
             if (view is ICheckable { Checked: true }) line += " [checked]";

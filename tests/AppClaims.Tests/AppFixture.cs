@@ -2,6 +2,9 @@ using System;
 using System.IO;
 using System.Linq;
 using System.Threading;
+using Android.App;
+using Android.OS;
+using Android.Widget;
 using App.Claims;
 using Autofac;
 using Stubs.Server;
@@ -26,6 +29,9 @@ namespace AppClaims.Tests
             // The launcher activity asked first (the first-run route); asked again before any test runs.
             FirstDestination = ContainerBootstrap.Container.Resolve<IStartupDestinationProvider>().GetStartupDestinationAsync().GetAwaiter().GetResult();
         }
+
+        /// <summary>How long a test waits for the app to show what it expects: the tests run on a busy machine, side by side.</summary>
+        public static readonly TimeSpan Patience = TimeSpan.FromMinutes(2);
 
         public ServerHost Server { get; }
 
@@ -52,6 +58,30 @@ namespace AppClaims.Tests
             return output.ToString();
         }
 
+        /// <summary>
+        /// Brings the device back to MainActivity with nothing over it, whatever an earlier test left there: a browser tab
+        /// is closed with back, the dialogs and popups shown are dismissed, the activities over MainActivity finished.
+        /// </summary>
+        public void Reset()
+        {
+            if (Run("screen").StartsWith("browser:"))
+            {
+                Run("back");
+            }
+
+            Looper.MainLooper.Invoke(() =>
+            {
+                foreach (var (owner, _, _) in ActivityThread.Windows.ToList())
+                {
+                    (owner as Dialog)?.Dismiss();
+                    (owner as PopupWindow)?.Dismiss();
+                }
+
+                ActivityThread.Stack.Where(a => a is not MainActivity).ToList().ForEach(a => a.Finish());
+            });
+            Run("wait");
+        }
+
         /// <summary>What the sign-in form showed after a wrong password, and the sessions the server had then.</summary>
         public string WrongPasswordScreen { get; private set; }
 
@@ -59,8 +89,8 @@ namespace AppClaims.Tests
 
         /// <summary>
         /// Signs the seeded member in from the onboarding screen, once a process: a wrong password first, then the
-        /// right one. Sign-in then waits at a hidden string while it loads the membership (see the README), so the
-        /// app can't sign in again in this process.
+        /// right one, until the member's membership is in the app's session. Sign-in then waits at a hidden string while
+        /// it loads the membership (see the README), so the app can't sign in again in this process.
         /// </summary>
         public void SignIn()
         {
@@ -71,12 +101,14 @@ namespace AppClaims.Tests
                     return;
                 }
 
+                Reset();
                 Run("start route=onboarding", "wait", "tap btn_get_started", "wait", "item multi_option_listview 0", "wait",
                     "type username " + MemoryStore.TestUsername, "type password wrong", "tap submit", "wait");
                 WrongPasswordScreen = Run("screen");
                 SessionsAfterWrongPassword = Server.Store.Sessions.Count;
                 Run("type password " + MemoryStore.TestPassword, "tap submit", "wait");
-                SpinWait.SpinUntil(() => Server.Store.Sessions.Any(), TimeSpan.FromSeconds(30));
+                var session = ContainerBootstrap.Container.Resolve<IMembershipSession>();
+                SpinWait.SpinUntil(() => session.Membership != null, Patience);
             }
         }
 

@@ -1,4 +1,3 @@
-using System;
 using System.Linq;
 using System.Threading;
 using System.Threading.Tasks;
@@ -22,13 +21,14 @@ namespace AppClaims.Tests
         public void HomeShowsTheMembersCoverTileAndOpensItsMenu()
         {
             app.SignIn();
+            app.Reset();
             app.Run("start route=home", "wait");
 
             string screen = null;
-            Assert.True(SpinWait.SpinUntil(() => (screen = app.Run("wait", "screen")).Contains("\"Gold Hospital and Extras\""), TimeSpan.FromSeconds(30)), screen);
+            Assert.True(SpinWait.SpinUntil(() => (screen = app.Run("wait", "screen")).Contains("\"Gold Hospital and Extras\""), AppFixture.Patience), screen);
             Assert.Contains("fragment: HomeMenuFragment", screen);
 
-            var menu = app.Run("tap settings_actionBar", "screen");
+            var menu = app.Run("tap settings_actionBar", "wait", "screen");
             Assert.Contains("dialog views (PopupWindow)", menu);
             Assert.Contains("signoutDivider_overlay", menu);
             app.Run("back");
