@@ -14,7 +14,7 @@ namespace AppClaims.Tests
     {
         private readonly AppFixture app;
 
-        public AnalyticsTests(AppFixture app) => this.app = app;
+        public AnalyticsTests(AppFixture app) => (this.app = app).Reset();
 
         [Fact]
         public void OnboardingPageViewReachesTheSdksTrackCall()

@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Threading;
@@ -9,26 +10,53 @@ using App.Claims;
 using Autofac;
 using Stubs.Server;
 using Xunit;
+using Xunit.Abstractions;
+using Xunit.Sdk;
+
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+[assembly: TestCollectionOrderer("AppClaims.Tests.SessionChangingLast", "AppClaims.Tests")]
 
 namespace AppClaims.Tests
 {
     // The app as the device runs it, against the server in-process on a loopback port. The device and the app's
-    // container are one per process, so every test that uses them is in this collection and they run one by one.
+    // container are one per process, so every test that uses them is in these collections and they run one by one. The
+    // tests that change the member's session for good are in the second, which runs after every other: the app clears it
+    // before its update prompt, and a policy switch's refresh may key it to the other policy after the switch back;
+    // it can't load again while sign-in waits at the membership stop (see the README).
     [CollectionDefinition("app")]
     public class AppCollection : ICollectionFixture<AppFixture>
     {
     }
 
-    public sealed class AppFixture : IDisposable
+    [CollectionDefinition("app, session changing")]
+    public class SessionChangingCollection : ICollectionFixture<AppFixture>
     {
-        public AppFixture()
+    }
+
+    public sealed class SessionChangingLast : ITestCollectionOrderer
+    {
+        public IEnumerable<ITestCollection> OrderTestCollections(IEnumerable<ITestCollection> testCollections)
+            => testCollections.OrderBy(c => c.DisplayName == "app, session changing");
+    }
+
+    public sealed class AppFixture
+    {
+        // Started once a process, for both collections.
+        private static readonly Lazy<(ServerHost Server, NamedValue FirstDestination)> Started = new(() =>
         {
-            Server = ServerHost.StartAsync(0, TextWriter.Null).GetAwaiter().GetResult();
-            Device.Program.Start(new[] { "--data", Directory.CreateTempSubdirectory("app-claims-").FullName, "--server", Server.BaseUrl });
+            var server = ServerHost.StartAsync(0, TextWriter.Null).GetAwaiter().GetResult();
+            AppDomain.CurrentDomain.ProcessExit += (_, _) => server.Dispose();
+            Device.Program.Start(new[] { "--data", Directory.CreateTempSubdirectory("app-claims-").FullName, "--server", server.BaseUrl });
 
             // The launcher activity asked first (the first-run route); asked again before any test runs.
-            FirstDestination = ContainerBootstrap.Container.Resolve<IStartupDestinationProvider>().GetStartupDestinationAsync().GetAwaiter().GetResult();
-        }
+            return (server, ContainerBootstrap.Container.Resolve<IStartupDestinationProvider>().GetStartupDestinationAsync().GetAwaiter().GetResult());
+        });
+
+        private static readonly object SignInLock = new object();
+        private static string wrongPasswordScreen;
+        private static int sessionsAfterWrongPassword;
+
+        public AppFixture() => (Server, FirstDestination) = Started.Value;
 
         /// <summary>How long a test waits for the app to show what it expects: the tests run on a busy machine, side by side.</summary>
         public static readonly TimeSpan Patience = TimeSpan.FromMinutes(2);
@@ -83,9 +111,9 @@ namespace AppClaims.Tests
         }
 
         /// <summary>What the sign-in form showed after a wrong password, and the sessions the server had then.</summary>
-        public string WrongPasswordScreen { get; private set; }
+        public string WrongPasswordScreen => wrongPasswordScreen;
 
-        public int SessionsAfterWrongPassword { get; private set; }
+        public int SessionsAfterWrongPassword => sessionsAfterWrongPassword;
 
         /// <summary>
         /// Signs the seeded member in from the onboarding screen, once a process: a wrong password first, then the
@@ -94,9 +122,9 @@ namespace AppClaims.Tests
         /// </summary>
         public void SignIn()
         {
-            lock (this)
+            lock (SignInLock)
             {
-                if (WrongPasswordScreen != null)
+                if (wrongPasswordScreen != null)
                 {
                     return;
                 }
@@ -104,14 +132,13 @@ namespace AppClaims.Tests
                 Reset();
                 Run("start route=onboarding", "wait", "tap btn_get_started", "wait", "item multi_option_listview 0", "wait",
                     "type username " + MemoryStore.TestUsername, "type password wrong", "tap submit", "wait");
-                WrongPasswordScreen = Run("screen");
-                SessionsAfterWrongPassword = Server.Store.Sessions.Count;
+                wrongPasswordScreen = Run("screen");
+                sessionsAfterWrongPassword = Server.Store.Sessions.Count;
                 Run("type password " + MemoryStore.TestPassword, "tap submit", "wait");
                 var session = ContainerBootstrap.Container.Resolve<IMembershipSession>();
                 SpinWait.SpinUntil(() => session.Membership != null, Patience);
+                Reset();
             }
         }
-
-        public void Dispose() => Server.Dispose();
     }
 }

@@ -15,7 +15,7 @@ namespace AppClaims.Tests
     {
         private readonly AppFixture app;
 
-        public AppLockTests(AppFixture app) => this.app = app;
+        public AppLockTests(AppFixture app) => (this.app = app).Reset();
 
         private static IStorageService Storage => ContainerBootstrap.Container.Resolve<IStorageService>();
 

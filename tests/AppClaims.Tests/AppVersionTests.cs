@@ -12,13 +12,13 @@ namespace AppClaims.Tests
 {
     // The version checks: the server's expiry for this version (VersionCheckService, asked at each resume) and the
     // store's in-app update (InAppUpdateManager on Play Core, asked when the app comes to the foreground). Both
-    // answer "current" unless the test says otherwise.
-    [Collection("app")]
+    // answer "current" unless the test says otherwise. The expired version clears the member's session: these run last.
+    [Collection("app, session changing")]
     public class AppVersionTests
     {
         private readonly AppFixture app;
 
-        public AppVersionTests(AppFixture app) => this.app = app;
+        public AppVersionTests(AppFixture app) => (this.app = app).Reset();
 
         [Fact]
         public async Task VersionTheServerHasExpiredShowsTheUpdateMessageAtTheNextResume()

@@ -15,7 +15,7 @@ namespace AppClaims.Tests
     {
         private readonly AppFixture app;
 
-        public ChatTests(AppFixture app) => this.app = app;
+        public ChatTests(AppFixture app) => (this.app = app).Reset();
 
         [Fact]
         public void ChatStartsTheSdkWithTheAppsAccountAndEndingItLogsOut()

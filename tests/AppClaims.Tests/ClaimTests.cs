@@ -23,7 +23,7 @@ namespace AppClaims.Tests
         private const long SamPersonId = 700102;
         private readonly AppFixture app;
 
-        public ClaimTests(AppFixture app) => this.app = app;
+        public ClaimTests(AppFixture app) => (this.app = app).Reset();
 
         [Fact]
         public async Task HistoryOpensAndTheServerKeepsEachPersonsClaims()

@@ -18,7 +18,7 @@ namespace AppClaims.Tests
     {
         private readonly AppFixture app;
 
-        public CoverTests(AppFixture app) => this.app = app;
+        public CoverTests(AppFixture app) => (this.app = app).Reset();
 
         [Fact]
         public async Task ViewCoverShowsTheMembersCoverItsDatesAndEachProductsSheet()

@@ -11,7 +11,7 @@ namespace AppClaims.Tests
     {
         private readonly AppFixture app;
 
-        public DeepLinkTests(AppFixture app) => this.app = app;
+        public DeepLinkTests(AppFixture app) => (this.app = app).Reset();
 
         [Fact]
         public void AppLinkIsTakenByTheAppAndLeavesTheScreenAsItWas()

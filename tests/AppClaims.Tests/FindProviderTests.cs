@@ -28,7 +28,7 @@ namespace AppClaims.Tests
 
         private readonly AppFixture app;
 
-        public FindProviderTests(AppFixture app) => this.app = app;
+        public FindProviderTests(AppFixture app) => (this.app = app).Reset();
 
         [Fact]
         public async Task ProviderSearchFindsTheTypesProvidersAroundTheDevice()

@@ -15,13 +15,12 @@ namespace AppClaims.Tests
     {
         private readonly AppFixture app;
 
-        public HomeTests(AppFixture app) => this.app = app;
+        public HomeTests(AppFixture app) => (this.app = app).Reset();
 
         [Fact]
         public void HomeShowsTheMembersCoverTileAndOpensItsMenu()
         {
             app.SignIn();
-            app.Reset();
             app.Run("start route=home", "wait");
 
             string screen = null;

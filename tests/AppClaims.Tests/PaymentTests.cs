@@ -34,7 +34,7 @@ namespace AppClaims.Tests
 
         public PaymentTests(AppFixture app)
         {
-            this.app = app;
+            (this.app = app).Reset();
             member = app.Server.Store.FindAccount(MemoryStore.TestUsername, MemoryStore.TestPassword);
             api = ServerApi.For<IPaymentApi>(app);
         }

@@ -18,8 +18,9 @@ namespace AppClaims.Tests
 {
     // Policies: the policy service (AccessVerificationFlow) lists the member's two policies and switches to the second;
     // an account that holds none gets no memberships (so SessionManager starts access verification), and its member
-    // answers the verification page as the web view would show it, through the app's IIdentityManagementApi.
-    [Collection("app")]
+    // answers the verification page as the web view would show it, through the app's IIdentityManagementApi. The switch
+    // changes the member's session: these run last.
+    [Collection("app, session changing")]
     public class PolicyTests
     {
         private readonly AppFixture app;

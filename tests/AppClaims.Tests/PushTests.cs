@@ -13,20 +13,21 @@ using Xunit;
 namespace AppClaims.Tests
 {
     // Push messages as Firebase delivers them (the device's push command): a data message to the app's
-    // PushMessagingService, which shows its notification; a notification message while the app is closed, shown by
-    // the system, whose tap starts MainActivity with the message's data; the device token Firebase gives at start.
+    // PushMessagingService, which shows its notification; a notification message while the app is in the background,
+    // shown by the system, whose tap starts MainActivity with the message's data; the device token Firebase gives.
     [Collection("app")]
     public class PushTests
     {
         private readonly AppFixture app;
 
-        public PushTests(AppFixture app) => this.app = app;
+        public PushTests(AppFixture app) => (this.app = app).Reset();
 
         [Fact]
         public void NotificationTappedWhileTheAppIsClosedOpensTheScreenItNames()
         {
+            // It comes while the app is in the background; the system closes the app before the tap.
+            app.Run("start route=home", "wait", "home", "push gcm.notification.title=Offer gcm.notification.body=Inside fromNotification=popup", "wait");
             Looper.MainLooper.Invoke(() => ActivityThread.Stack.ToList().ForEach(a => a.Finish()));
-            app.Run("wait", "push gcm.notification.title=Offer gcm.notification.body=Inside fromNotification=popup", "wait");
 
             var shown = app.Run("screen").Split('\n').Where(l => l.StartsWith("notification:")).ToList();
             app.Run("notification " + shown.FindIndex(l => l.Contains("\"Offer\" \"Inside\"")), "wait");

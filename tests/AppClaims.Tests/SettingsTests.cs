@@ -14,7 +14,7 @@ namespace AppClaims.Tests
     {
         private readonly AppFixture app;
 
-        public SettingsTests(AppFixture app) => this.app = app;
+        public SettingsTests(AppFixture app) => (this.app = app).Reset();
 
         [Fact]
         public async Task BiometricRowTurnsTheStoredChoiceOffAndLicencesOpenFromTheirPageKey()

@@ -9,7 +9,7 @@ namespace AppClaims.Tests
     {
         private readonly AppFixture app;
 
-        public SupportScreenTests(AppFixture app) => this.app = app;
+        public SupportScreenTests(AppFixture app) => (this.app = app).Reset();
 
         [Fact]
         public void LocalAndOverseasNumbersOpenTheDialler()
