@@ -32,6 +32,8 @@ namespace App.Claims
 
             foreach (IHomeViewModel viewModel in ItemsLazy.Value)
             {
+                // Subscribed before IsVisible is read, so a change an item makes meanwhile on another thread is heard.
+                viewModel.PropertyChanged += OnItemPropertyChanged;
                 if (viewModel.HomeScreenItem != null)
                 {
                     if (viewModel.IsVisible)
@@ -54,8 +56,6 @@ namespace App.Claims
                 {
                     tasks.Add(AddItemAsync(alert));
                 }
-
-                viewModel.PropertyChanged += OnItemPropertyChanged;
             }
 
             HomeScreenItems = items;
