@@ -47,11 +47,7 @@ namespace AppClaims.Tests
             }
             finally
             {
-                await Storage.DeleteItemAsync(LocalSettingKeys.HCIdentityId);
-                await Storage.DeleteItemAsync(LocalSettingKeys.IsAuthenticated);
-                await Storage.SaveBoolAsync(LocalSettingKeys.IsAutoLockRequired, false);
-                Android.OS.Looper.MainLooper.Invoke(() => (Android.App.ActivityThread.Top as ActivityHost)?.Finish());
-                app.Run("wait");
+                await UnlockAsync();
             }
         }
 
@@ -72,12 +68,18 @@ namespace AppClaims.Tests
             finally
             {
                 await Storage.DeleteItemAsync(SettingsService.EnableBiometricId);
-                await Storage.DeleteItemAsync(LocalSettingKeys.HCIdentityId);
-                await Storage.DeleteItemAsync(LocalSettingKeys.IsAuthenticated);
-                await Storage.SaveBoolAsync(LocalSettingKeys.IsAutoLockRequired, false);
-                Android.OS.Looper.MainLooper.Invoke(() => (Android.App.ActivityThread.Top as ActivityHost)?.Finish());
-                app.Run("wait");
+                await UnlockAsync();
             }
+        }
+
+        // The app as it was: no PIN, no lock due, the lock screen closed.
+        private async Task UnlockAsync()
+        {
+            await Storage.DeleteItemAsync(LocalSettingKeys.HCIdentityId);
+            await Storage.DeleteItemAsync(LocalSettingKeys.IsAuthenticated);
+            await Storage.SaveBoolAsync(LocalSettingKeys.IsAutoLockRequired, false);
+            Android.OS.Looper.MainLooper.Invoke(() => (Android.App.ActivityThread.Top as ActivityHost)?.Finish());
+            app.Run("wait");
         }
 
         [Fact]

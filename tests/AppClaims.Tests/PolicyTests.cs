@@ -2,15 +2,12 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Net.Http;
-using System.Net.Http.Headers;
 using System.Threading;
 using System.Threading.Tasks;
 using App.Claims;
 using Autofac;
 using Bravavel.Mobile.MyBravavel.Core.Networking.Interfaces;
 using Bravavel.Mobile.MyBravavel.Core.Networking.Models.User;
-using Newtonsoft.Json.Linq;
-using Refit;
 using Stubs.Server;
 using Xunit;
 
@@ -58,7 +55,7 @@ namespace AppClaims.Tests
         [Fact]
         public async Task AccountWithNoPolicyLinksTheOneItsMemberProvesOnTheVerificationPage()
         {
-            var identity = this.IdentityApiOf(app.Server.Store.FindAccount(MemoryStore.UnlinkedUsername, MemoryStore.UnlinkedPassword));
+            var identity = ServerApi.For<IIdentityManagementApi>(app, app.Server.Store.FindAccount(MemoryStore.UnlinkedUsername, MemoryStore.UnlinkedPassword));
             try
             {
                 Assert.Null(await identity.GetMembershipsAsync(default));
@@ -97,14 +94,6 @@ namespace AppClaims.Tests
                     store.LinkablePolicies.Add(new LinkablePolicy { Membership = membership, PersonId = membership.LoggedInPersonId.Value, DateOfBirth = new DateTime(1991, 9, 4) });
                 }
             }
-        }
-
-        private IIdentityManagementApi IdentityApiOf(Account account)
-        {
-            var token = app.Server.Tokens.Sign(new JObject { ["sub"] = account.Oid.ToString(), ["exp"] = DateTimeOffset.UtcNow.AddMinutes(10).ToUnixTimeSeconds() });
-            var client = new HttpClient { BaseAddress = new Uri(app.Server.BaseUrl) };
-            client.DefaultRequestHeaders.Authorization = new AuthenticationHeaderValue("Bearer", token);
-            return RestService.For<IIdentityManagementApi>(client, new RefitSettings { ContentSerializer = new NewtonsoftJsonContentSerializer() });
         }
     }
 }

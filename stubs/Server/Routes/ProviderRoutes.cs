@@ -5,12 +5,13 @@
 // pointed at /search by its AzureSearchUrl setting.
 using System;
 using System.Globalization;
-using System.IO;
 using System.Linq;
 using System.Text.RegularExpressions;
 using System.Threading.Tasks;
 using Microsoft.AspNetCore.Builder;
 using Microsoft.AspNetCore.Http;
+using NetTopologySuite.Geometries;
+using NetTopologySuite.IO;
 using Stubs.Server.Models;
 
 namespace Stubs.Server.Routes
@@ -186,18 +187,9 @@ namespace Stubs.Server.Routes
             {
                 var found = store.Localities.Where(l => l.Id == match.Groups[2].Value).Select(l =>
                 {
-                    using var wkb = new BinaryWriter(new MemoryStream());
-                    wkb.Write((byte)1);
-                    wkb.Write(3u);
-                    wkb.Write(1u);
-                    wkb.Write(5u);
-                    foreach (var (east, north) in new[] { (-1, -1), (1, -1), (1, 1), (-1, 1), (-1, -1) })
-                    {
-                        wkb.Write(l.LocationPoint.Coordinates[0] + (east * 0.01));
-                        wkb.Write(l.LocationPoint.Coordinates[1] + (north * 0.01));
-                    }
-
-                    return new SuburbBoundary { PostcodeIds = new[] { l.Id }, Shape = Convert.ToBase64String(((MemoryStream)wkb.BaseStream).ToArray()) };
+                    var square = new GeometryFactory().CreatePolygon(new[] { (-1, -1), (1, -1), (1, 1), (-1, 1), (-1, -1) }
+                        .Select(c => new Coordinate(l.LocationPoint.Coordinates[0] + (c.Item1 * 0.01), l.LocationPoint.Coordinates[1] + (c.Item2 * 0.01))).ToArray());
+                    return new SuburbBoundary { PostcodeIds = new[] { l.Id }, Shape = Convert.ToBase64String(new WKBWriter().Write(square)) };
                 });
                 return Api.Json(new SearchIndexResponse<SuburbBoundary> { Results = found.ToList() });
             }
