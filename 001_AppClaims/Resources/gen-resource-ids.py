@@ -9,9 +9,10 @@ Re-run (from anywhere; needs Debian's aapt and android-framework-res: apt-get in
 
 Step 1 (files)
 Scans 001_AppClaims/src/**/*.cs for Resource.<Kind>.<name> (any qualifier except Android.Resource, the
-framework's) and for "@type/name" in attributes, and writes under 001_AppClaims/Resources/:
+framework's) and for "@type/name" in attributes (also in the layouts), and writes under 001_AppClaims/Resources/:
   values/strings.xml colors.xml dimens.xml styles.xml integers.xml arrays.xml ids.xml attrs.xml
-      (values from the names: a string is its name, a colour #000000, a dimen 0dp, a style empty)
+      (values from the names: a string is its name, a colour #000000, a dimen 0dp, a style empty; a styleable empty,
+      unless attrs.xml declares its attributes, which are kept)
   drawable/, mipmap/: blank <shape/> placeholders; anim/, transition/, menu/, xml/, raw/, font/: minimal files
   File names are lower case (as Xamarin names them): Resource.Layout.Main is layout/main.xml.
   layout/<name>.xml: root LinearLayout + one view per id the inflating class looks up (type from
@@ -19,10 +20,12 @@ framework's) and for "@type/name" in attributes, and writes under 001_AppClaims/
       e.g. App.Claims.PinButton2), for each layout that has no file yet. Layouts already there (written by hand) are kept.
 
 Step 2 (ids) runs aapt on these files and Properties/AndroidManifest.xml, with a values/public.xml (in a temporary
-copy) that pins every id: those the src/**/Resource*.Designer.cs files already give keep their numbers, new names are
-numbered in their kind's type past every number the Designer files and the code (ids written as numbers) use. It writes
+copy) that pins every id: those the src/**/Resource*.Designer.cs files already give keep their numbers, and so do those of
+the last run's output; new names are numbered in their kind's type past every number the Designer files, the code (ids
+written as numbers) and the last output use. It writes
 001_AppClaims/src/Resource.Ids.g.cs: the kinds and names the Designer files lack, as partial nested classes of
-  App.Claims.Resource            - every resource (the bare `Resource.` of the files in namespace App.Claims)
+  App.Claims.Resource            - every resource (the bare `Resource.` of the files in namespace App.Claims), and the
+                                   attributes of the styleables
   the other Resource classes the code names (Bravavel.Mobile.MyBravavel.Droid.Resource, ...): the names used through them.
 The same name has the same id in every class.
 
@@ -162,6 +165,10 @@ def scan():
                              else m.group(0), text)) for p, text in files() if p != OUT and 'Designer' not in os.path.basename(p)]
     for (t, n) in literals(by_value):
         refs[t].add(n)
+    # Resources that the layouts written by hand name (e.g. a button bar's titles).
+    for p in glob.glob(os.path.join(HERE, 'layout', '*.xml')):
+        for m in ATTR.finditer(open(p).read()):
+            refs[m.group(1)].add(m.group(2))
     for p, text in texts:
         for m in re.finditer(r'\bclass (\w+)\s*(?:<[^>]*>)?\s*:\s*([\w.]+)', text):
             if re.search(r'(View|Layout|Button|TextView|Group|Spinner|Bar|Picker|Image\w*|EditText|Toolbar|WebView|Pager)$', m.group(2)):
@@ -247,6 +254,13 @@ ROTATE_DRAWABLES = {'sync_rotate'}
 ROTATE_DRAWABLE = '<rotate xmlns:android="http://schemas.android.com/apk/res/android" />\n'
 
 
+def declared_styleables():
+    """{name: element} for the styleables whose attributes attrs.xml declares (written by hand; kept as they are)."""
+    path = os.path.join(HERE, 'values', 'attrs.xml')
+    text = open(path).read() if os.path.exists(path) else ''
+    return {m.group(1): m.group(0) for m in re.finditer(r'<declare-styleable name="(\w+)">.*?</declare-styleable>', text, re.S)}
+
+
 def write(refs, placed, id_type):
     s = sorted
     values('strings', ['<string name="%s">%s</string>' % (n, escape(NUMERIC_STRINGS.get(n, n))) for n in s(refs['string'])])
@@ -258,7 +272,8 @@ def write(refs, placed, id_type):
     values('bools', ['<bool name="%s">false</bool>' % n for n in s(refs['bool'])])
     values('plurals', ['<plurals name="%s"><item quantity="other">%s</item></plurals>' % (n, n) for n in s(refs['plurals'])])
     values('ids', ['<item type="id" name="%s" />' % n for n in s(refs['id'])])
-    values('attrs', ['<declare-styleable name="%s" />' % n for n in s(refs['styleable'])])
+    declared = declared_styleables()
+    values('attrs', [declared.get(n, '<declare-styleable name="%s" />' % n) for n in s(refs['styleable'])])
     for kind, body in (('drawable', '<shape xmlns:android="http://schemas.android.com/apk/res/android" />\n'),
                        ('mipmap', '<shape xmlns:android="http://schemas.android.com/apk/res/android" />\n'),
                        ('anim', '<set xmlns:android="http://schemas.android.com/apk/res/android" />\n'),
@@ -346,6 +361,9 @@ def run_aapt(refs, known):
     # under its kind's type number (the numbering the Designer files and the numbers in the code show), past the
     # highest entry that the Designer files or the code's numbers use, so no number means two resources.
     have = {t: sorted({android_name(t, n) for n in names}) for t, names in refs.items()}
+    # The declared styleables' attributes in their order: a styleable's array lists its attributes by id.
+    have['attr'] = have.get('attr', []) + [a for body in declared_styleables().values()
+                                           for a in re.findall(r'<attr name="(\w+)"', body) if a not in have.get('attr', [])]
     pins = {}
     for cls in sorted(known):
         for kind, names in known[cls].items():
@@ -356,6 +374,18 @@ def run_aapt(refs, known):
     pins.update(literals({v for cls in known for names in known[cls].values() for v in names.values()}))
     used = {v for cls in known for names in known[cls].values() for v in names.values()}
     used |= {int(m.group(0)) for p, text in files() if p != OUT for m in LITERAL.finditer(text)}
+    # The last run's numbers stay with their names, so that a new name doesn't renumber the others.
+    previous = open(OUT).read() if os.path.exists(OUT) else ''
+    pinned = set(pins.values())
+    for block in re.finditer(r'public partial class (\w+)\s*\{([^{}]*)\}', previous):
+        t = KINDS.get(block.group(1))
+        names = {a.replace('.', '_'): a for a in have.get(t, ())}
+        for n, v in re.findall(r'const int (\w+) = (\d+);', block.group(2)):
+            a = names.get(android_name(t, n))
+            if a and (t, a) not in pins and int(v) not in pinned:
+                pins[(t, a)] = int(v)
+                pinned.add(int(v))
+            used.add(int(v))
     for t, names in have.items():
         if t == 'styleable':
             continue
@@ -389,6 +419,10 @@ def gen_ids():
     ids, arrays = run_aapt(refs, known)
     targets = {'App.Claims.Resource': {CS_KIND[t]: {n.replace('.', '_') for n in names}
                                        for t, names in refs.items() if t in CS_KIND}}
+    # The attributes of the declared styleables (by their ids in the styleable arrays), so their names are known.
+    attr_names = {v: n for n, v in ids['attr'].items()}
+    targets['App.Claims.Resource'].setdefault('Attribute', set()).update(
+        attr_names[v] for n in refs['styleable'] for v in arrays[n] if v in attr_names)
     for cls, kinds in used.items():
         if cls != 'App.Claims.Resource':
             targets[cls] = kinds

@@ -27,6 +27,13 @@ namespace App.Claims
 			public const int r7f030009 = 2130903049;
 			public const int r7f03000a = 2130903050;
 		}
+		public partial class Attribute
+		{
+			public const int buttonBarType = 2130968576;
+			public const int imageVariant = 2130968579;
+			public const int primaryText = 2130968577;
+			public const int secondaryActionText = 2130968578;
+		}
 		public partial class Color
 		{
 			public const int BravavelBlue = 2131100803;
@@ -2845,6 +2852,7 @@ namespace App.Claims
 			public const int toolbar_item_title = 2131559061;
 			public const int toolbar_item_title_large = 2131559062;
 			public const int treatment_item_benefit_limit = 2131559063;
+			public const int treatments_bottom_bar = 2131559079;
 			public const int view_attachment = 2131559064;
 			public const int view_contact_details = 2131559065;
 			public const int view_contact_details_address = 2131559066;
@@ -3073,6 +3081,8 @@ namespace App.Claims
 			public const int cancel = 2131953845;
 			public const int cardPreference_toolbarTitle = 2131953846;
 			public const int card_label = 2131953847;
+			public const int card_preference_digital_card = 2131954134;
+			public const int card_preference_paper_card = 2131954135;
 			public const int card_preference_save_notification_text = 2131953848;
 			public const int chat_status_subtitle_default = 2131953849;
 			public const int chat_status_subtitle_third = 2131953850;
@@ -3104,6 +3114,7 @@ namespace App.Claims
 			public const int communication_preferences_title = 2131953876;
 			public const int confirm_identity_android = 2131953877;
 			public const int confirm_identity_face_android = 2131953878;
+			public const int connected_care_learn_more = 2131954136;
 			public const int connected_care_title = 2131953879;
 			public const int contactUs_infoItemLiveChatCloseTimeLabel = 2131953880;
 			public const int contactUs_infoItemLiveChatOpenTimeLabel = 2131953881;
@@ -3240,6 +3251,8 @@ namespace App.Claims
 			public const int more_info_members_first_ultimate = 2131954012;
 			public const int more_info_members_first_with_glasses = 2131954013;
 			public const int msg_nav_payment_title = 2131954014;
+			public const int my_account_back_to_home = 2131954137;
+			public const int my_account_delete_account = 2131954138;
 			public const int my_bravavel_feature_onboarding_title = 2131954015;
 			public const int my_bravavel_feature_onlinemed_confirm_pin_for_call_title = 2131954016;
 			public const int my_bravavel_feature_onlinemed_verification_pin = 2131954017;
@@ -3664,7 +3677,7 @@ namespace App.Claims
 			public static int[] DropDownSpinner = new int[] { };
 			public static int[] FittingTextView = new int[] { };
 			public static int[] PinButton = new int[] { };
-			public static int[] PrimaryButton = new int[] { };
+			public static int[] PrimaryButton = new int[] { 2130968576, 2130968577, 2130968578, 2130968579, };
 			public static int[] PulsingCircleImageView = new int[] { };
 			public static int[] StepIndicator = new int[] { };
 			public static int[] WaitSpinner = new int[] { };

@@ -1,6 +1,7 @@
 // The server's state, in memory: accounts that can sign in, memberships, sessions and sign-in grants.
-// Seeded with a member who holds two memberships (their own of three people, and a partner's) and an account that holds
-// none yet (ProfileStore: access verification links one); routes read and change it under lock (store).
+// Seeded with a member who holds two memberships (their own of three people, with a domestic GP connected-care item, and
+// a partner's) and an account that holds none yet (ProfileStore: access verification links one); routes read and change
+// it under lock (store).
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -96,6 +97,17 @@ namespace Stubs.Server
         public MemoryStore()
         {
             Seed();
+        }
+
+        // The learn-more page of the domestic GP service (connectedCareUrl in the membership), served by MembershipRoutes.
+        public const string DomesticGpPagePath = "/connected-care/domestic-gp";
+
+        public void PublishConnectedCarePages(string baseUrl)
+        {
+            foreach (var item in Memberships.Values.SelectMany(m => m.ConnectedCareItems ?? new ConnectedCare[0]).Where(c => c.ConnectedCareType == "DomesticGp"))
+            {
+                item.ConnectedCareUrl = baseUrl + DomesticGpPagePath;
+            }
         }
 
         public Account FindAccount(string username, string password) =>
@@ -256,7 +268,9 @@ namespace Stubs.Server
                     CertifiedEntryAgeOfPartner = "33",
                     Premium = 451.05m,
                 },
-                ConnectedCareItems = new ConnectedCare[0],
+                // The member's domestic GP service (connected care): its learn-more page is on this server
+                // (PublishConnectedCarePages, once the server's address is known).
+                ConnectedCareItems = new[] { new ConnectedCare { ConnectedCareType = "DomesticGp", IsConnectedCareEligible = true } },
             };
 
             // The member's second membership: a partner's, where the member is covered as the partner.

@@ -87,6 +87,7 @@ namespace Stubs.Server
             await host.app.StartAsync();
             host.BaseUrl = host.app.Urls.First().TrimEnd('/');
             host.Store.PublishProductSheets(host.BaseUrl);
+            host.Store.PublishConnectedCarePages(host.BaseUrl);
             return host;
         }
 

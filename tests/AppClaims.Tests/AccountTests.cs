@@ -8,14 +8,27 @@ using Xunit;
 
 namespace AppClaims.Tests
 {
+    // Account (route account): its button bar takes its style and titles from its layout, and back home leaves it.
     // Account management: the sign-in server's web flow (AuthenticationService) reports a finished action through the
     // messenger; AccountManagementViewModel shows its banner only for the email or mobile change it started. The web
     // flow itself goes to AccountMessages' own host, which no setting points here (README).
     [Collection("app")]
     public class AccountTests
     {
-        public AccountTests(AppFixture app)
+        private readonly AppFixture app;
+
+        public AccountTests(AppFixture app) => (this.app = app).Reset();
+
+        [Fact]
+        public void LayoutStyledButtonBarsSecondaryButtonGoesBackHome()
         {
+            app.SignIn();
+            var account = app.Run("start route=home", "wait", "start route=account", "wait", "screen");
+
+            var home = app.Run("tap secondary_button", "wait", "screen");
+
+            Assert.Contains("secondary_button Button \"my_account_back_to_home\"", account);
+            Assert.Contains("fragment: HomeMenuFragment", home);
         }
 
         [Fact]

@@ -24,13 +24,13 @@ namespace Android.Content.Res
     {
         public partial class Theme
         {
-            public TypedArray ObtainStyledAttributes(IAttributeSet set, int[] attrs, int defStyleAttr, int defStyleRes) => new TypedArray(set);
+            public TypedArray ObtainStyledAttributes(IAttributeSet set, int[] attrs, int defStyleAttr, int defStyleRes) => new TypedArray(set, attrs);
         }
     }
 
     public partial class TypedArray
     {
-        public Android.Graphics.Color GetColor(int index, Android.Graphics.Color defValue) => defValue;
+        public Android.Graphics.Color GetColor(int index, Android.Graphics.Color defValue) => HasValue(index) ? GetColor(index, 0) : defValue;
     }
 }
 

@@ -1,6 +1,7 @@
 // Stand-in for Android.Content.Context's services: resources, strings, preferences, starting activities, permissions.
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using Android.Content.PM;
 using Android.Content.Res;
 
@@ -117,9 +118,9 @@ namespace Android.Content
             lock (Services) Services[name] = service;
         }
 
-        public Android.Content.Res.TypedArray ObtainStyledAttributes(Android.Util.IAttributeSet set, int[] attrs) => new TypedArray(set);
+        public Android.Content.Res.TypedArray ObtainStyledAttributes(Android.Util.IAttributeSet set, int[] attrs) => new TypedArray(set, attrs);
 
-        public Android.Content.Res.TypedArray ObtainStyledAttributes(Android.Util.IAttributeSet set, int[] attrs, int defStyleAttr, int defStyleRes) => new TypedArray(set);
+        public Android.Content.Res.TypedArray ObtainStyledAttributes(Android.Util.IAttributeSet set, int[] attrs, int defStyleAttr, int defStyleRes) => new TypedArray(set, attrs);
 
         public Android.Content.Res.TypedArray ObtainStyledAttributes(int[] attrs) => new TypedArray(null);
     }
@@ -154,23 +155,46 @@ namespace Android.Content
 
 namespace Android.Content.Res
 {
+    /// <summary>The values a layout element sets for a styleable's attributes (the app's own, by index in the styleable's
+    /// array); an attribute it doesn't set answers the default.</summary>
     public partial class TypedArray : Java.Lang.Object
     {
         private readonly Android.Util.IAttributeSet set;
-        internal TypedArray(Android.Util.IAttributeSet set) { this.set = set; }
-        public string GetString(int index) => null;
-        public bool GetBoolean(int index, bool defValue) => defValue;
-        public int GetInt(int index, int defValue) => defValue;
-        public int GetInteger(int index, int defValue) => defValue;
-        public float GetDimension(int index, float defValue) => defValue;
-        public int GetDimensionPixelSize(int index, int defValue) => defValue;
-        public int GetResourceId(int index, int defValue) => defValue;
-        public Android.Graphics.Color GetColor(int index, int defValue) => new Android.Graphics.Color(defValue);
-        public float GetFloat(int index, float defValue) => defValue;
-        public bool HasValue(int index) => false;
+        private readonly int[] attrs;
+        internal TypedArray(Android.Util.IAttributeSet set, int[] attrs = null) { this.set = set; this.attrs = attrs; }
+
+        /// <summary>The attribute's value as the layout writes it (a literal, an enum name or an `@kind/name` reference).</summary>
+        private string Raw(int index) =>
+            set is Android.Util.AttributeSet element && attrs != null && index >= 0 && index < attrs.Length
+            && ResourceTable.NameOf(attrs[index]) is string name ? element.App(name) : null;
+
+        /// <summary>The value, with a reference followed to its text and an enum's name read as its number.</summary>
+        private string Value(int index)
+        {
+            var raw = Raw(index);
+            if (raw == null || raw.StartsWith("@")) return ResourceTable.TextOf(raw);
+            var named = ResourceTable.Value(attrs[index])?.Elements("enum").FirstOrDefault(e => (string)e.Attribute("name") == raw);
+            return named == null ? raw : (string)named.Attribute("value");
+        }
+
+        private static bool ParseInt(string text, out int value) =>
+            text != null && text.StartsWith("0x")
+                ? int.TryParse(text.Substring(2), System.Globalization.NumberStyles.HexNumber, null, out value)
+                : int.TryParse(text, System.Globalization.NumberStyles.Integer, System.Globalization.CultureInfo.InvariantCulture, out value);
+
+        public string GetString(int index) => Value(index);
+        public bool GetBoolean(int index, bool defValue) => Value(index) is string v ? v == "true" : defValue;
+        public int GetInt(int index, int defValue) => ParseInt(Value(index), out var v) ? v : defValue;
+        public int GetInteger(int index, int defValue) => GetInt(index, defValue);
+        public float GetDimension(int index, float defValue) => Value(index) is string v ? Resources.ParseDimension(v) : defValue;
+        public int GetDimensionPixelSize(int index, int defValue) => Value(index) is string v ? (int)Math.Round(Resources.ParseDimension(v)) : defValue;
+        public int GetResourceId(int index, int defValue) => ResourceTable.Resolve(Raw(index)) is var id && id != 0 ? id : defValue;
+        public Android.Graphics.Color GetColor(int index, int defValue) => Value(index) is string v ? Android.Graphics.Color.ParseColor(v) : new Android.Graphics.Color(defValue);
+        public float GetFloat(int index, float defValue) => float.TryParse(Value(index), System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out var v) ? v : defValue;
+        public bool HasValue(int index) => Raw(index) != null;
         public void Recycle() { }
-        public int Length() => 0;
-        public Android.Graphics.Drawables.Drawable GetDrawable(int index) => null;
+        public int Length() => attrs?.Length ?? 0;
+        public Android.Graphics.Drawables.Drawable GetDrawable(int index) => GetResourceId(index, 0) is var id && id != 0 ? Resources.System.GetDrawable(id) : null;
     }
 }
 

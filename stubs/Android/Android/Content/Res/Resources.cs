@@ -36,7 +36,7 @@ namespace Android.Content.Res
 
         public int GetInteger(int id) => id == Android.Resource.Integer.ConfigShortAnimTime ? 200 : int.TryParse(ResourceTable.Text(id), out var v) ? v : 0;
 
-        public TypedArray ObtainAttributes(Android.Util.IAttributeSet set, int[] attrs) => new TypedArray(set);
+        public TypedArray ObtainAttributes(Android.Util.IAttributeSet set, int[] attrs) => new TypedArray(set, attrs);
 
         public TypedArray ObtainTypedArray(int id) => new TypedArray(null);
 
