@@ -99,7 +99,7 @@ namespace Stubs.Server
             Seed();
         }
 
-        // The learn-more page of the domestic GP service (connectedCareUrl in the membership), served by MembershipRoutes.
+        // The learn-more page of the domestic GP service (connectedCareUrl in the membership), served by CoverRoutes.
         public const string DomesticGpPagePath = "/connected-care/domestic-gp";
 
         public void PublishConnectedCarePages(string baseUrl)

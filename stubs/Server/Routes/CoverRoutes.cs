@@ -1,6 +1,6 @@
 // Backend routes of the home and cover screens: the home screen's notices (IMembershipApi), the single sign-on token
-// for the member website (IIdentityManagementApi.GetWebSsoTokenAsync) and the website's page that takes it, and the
-// product sheets the membership snapshot links to.
+// for the member website (IIdentityManagementApi.GetWebSsoTokenAsync) and the website's page that takes it, the
+// product sheets the membership snapshot links to, and the learn-more page of its domestic GP service (connected care).
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -22,6 +22,7 @@ namespace Stubs.Server.Routes
             app.MapPost("/api/user/blueKeySso", IssueSsoTokenAsync);
             app.MapGet("/sso", SignInWithToken);
             app.MapMethods("/products/{optId}/sheet.pdf", new[] { "GET", "HEAD" }, ProductSheet);
+            app.MapGet(MemoryStore.DomesticGpPagePath, () => Page(StatusCodes.Status200OK, "Domestic GP", "See a GP by phone or video, as part of your cover."));
         }
 
         private static IResult HomeMessages(long memberNumber, int suffix, HttpContext context, MemoryStore store) =>

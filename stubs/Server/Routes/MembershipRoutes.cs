@@ -1,6 +1,4 @@
-// Backend routes of IMembershipApi: the membership snapshot; and the learn-more page of the member's domestic GP service
-// (the connected-care item's connectedCareUrl), which the app opens in a browser tab.
-using System.Text;
+// Backend routes of IMembershipApi: the membership snapshot.
 using Microsoft.AspNetCore.Builder;
 using Microsoft.AspNetCore.Http;
 
@@ -12,10 +10,6 @@ namespace Stubs.Server.Routes
         {
             app.MapGet("/api/membership/{memberNumber:long}/suffix/{suffix:int}/snapshot", (long memberNumber, int suffix, HttpContext context, MemoryStore store) =>
                 Api.ForMembership(context, store, memberNumber, suffix, (account, membership) => Api.Json(membership)));
-
-            app.MapGet(MemoryStore.DomesticGpPagePath, () => Results.Content(
-                "<!DOCTYPE html><html><head><title>Domestic GP</title></head><body><p>See a GP by phone or video, as part of your"
-                + " cover.</p></body></html>", "text/html", Encoding.UTF8));
         }
     }
 }

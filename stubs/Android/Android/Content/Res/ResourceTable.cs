@@ -49,7 +49,7 @@ namespace Android.Content.Res
             {
                 foreach (var file in Directory.GetFiles(values, "*.xml"))
                 {
-                    // A styleable's attributes (with their enum and flag values) are read as attr resources too.
+                    // A styleable's attributes (with their enum values) are read as attr resources too.
                     foreach (var e in XDocument.Load(file).Root.Elements().SelectMany(r => r.Elements("attr").Prepend(r)))
                     {
                         var name = (string)e.Attribute("name");
