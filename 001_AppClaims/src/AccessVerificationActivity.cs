@@ -103,9 +103,9 @@ namespace App.Claims
             base.OnSaveInstanceState(outState);
             outState.PutString(ResourceStrings.GetString(30534), sessionId);
             outState.PutString(ResourceStrings.GetString(30450), token);
-            // Only the path is saved, not the full address, so on restore it does not parse as an
-            // absolute Uri, returnUri stays null and the close-on-return check no longer fires.
-            outState.PutString(ResourceStrings.GetString(30490), returnUri.AbsolutePath);
+            // The full address is saved so that on restore it parses as an absolute Uri and the
+            // close-on-return check still fires; when there is none, null is saved.
+            outState.PutString(ResourceStrings.GetString(30490), returnUri?.AbsoluteUri);
         }
 
         /// <summary>
