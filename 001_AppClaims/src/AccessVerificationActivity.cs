@@ -171,9 +171,10 @@ namespace App.Claims
 
         protected override byte[]? GetPostRequestBody()
         {
-            // The body is the session id and token joined by fixed strings, encoded as UTF-8; a
-            // null id or token adds nothing to the text.
-            return Encoding.UTF8.GetBytes(ResourceStrings.GetString(30585) + sessionId + ResourceStrings.GetString(30703) + token);
+            // The body is the session id and token joined by fixed strings, encoded as UTF-8; the
+            // values are URL-encoded, so a '&', '=' or '+' inside them stays part of its form field.
+            // A null id or token adds nothing to the text.
+            return Encoding.UTF8.GetBytes(ResourceStrings.GetString(30585) + System.Uri.EscapeDataString(sessionId ?? string.Empty) + ResourceStrings.GetString(30703) + System.Uri.EscapeDataString(token ?? string.Empty));
         }
 
         private bool IsReturnUrl(string url)

@@ -180,10 +180,9 @@ namespace App.Claims
 
         protected override byte[] GetPostRequestBody()
         {
-            // The values are concatenated without URL-encoding, so a '&' or '=' inside the session
-            // id or token would split the form fields differently. A null value becomes empty
-            // text.
-            return Encoding.UTF8.GetBytes("SessionId=" + this.sessionId + "&Token=" + this.token);
+            // The values are URL-encoded, so a '&', '=' or '+' inside the session id or token stays
+            // part of its form field. A null value becomes empty text.
+            return Encoding.UTF8.GetBytes("SessionId=" + Uri.EscapeDataString(this.sessionId ?? string.Empty) + "&Token=" + Uri.EscapeDataString(this.token ?? string.Empty));
         }
 
         private bool IsRedirectUri(string url)
