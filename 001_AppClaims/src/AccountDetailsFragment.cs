@@ -131,6 +131,8 @@ namespace App.Claims {
         /// </summary>
         public override void OnActivityCreated(Bundle savedInstanceState) {
             base.OnActivityCreated(savedInstanceState);
+            ViewModel.BankDetailsChanged -= OnBankDetailsChanged;
+            ViewModel.BankDetailsChanged += OnBankDetailsChanged;
             ViewModel.LoadFromClaimFlow();
         }
 

@@ -141,6 +141,8 @@ public class BankAccountFragment : ViewModelFragment3<BankAccountViewModel2>
     public override void OnActivityCreated(Bundle savedInstanceState)
     {
         base.OnActivityCreated(savedInstanceState);
+        ViewModel.BankDetailsChanged -= OnViewModelFieldValidated;
+        ViewModel.BankDetailsChanged += OnViewModelFieldValidated;
 
         // Initialize runs only after the base class has set up the activity, and after the views
         // exist, so bindings can see its values.
