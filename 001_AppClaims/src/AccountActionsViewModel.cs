@@ -149,6 +149,10 @@ namespace App.Claims
             {
                 // Do nothing here
             }
+            catch (Exception ex)
+            {
+                await this.exceptionLoggingServiceLazy.Value.LogHandledExceptionAsync(ex);
+            }
         }
 
         /// <summary>

@@ -129,6 +129,10 @@ namespace App.Claims
             {
                 // Continue
             }
+            catch (Exception e)
+            {
+                await this.lazyLoggingService.Value.LogHandledExceptionAsync(e);
+            }
             finally
             {
                 if (isSemaphoreAcquired)
