@@ -755,7 +755,7 @@ namespace App.Claims
 
                 if (visibility == ViewStates.Visible)
                 {
-                    ViewModel.NavigateToTreatmentList();
+                    nhsNumberView.RequestFocus();
                 }
             });
         }
