@@ -461,6 +461,7 @@ namespace App.Claims
                 // Hiding resets the sheet to collapsed with the answer invisible, so showing it
                 // again never starts expanded.
                 webView.Visibility = ViewStates.Invisible;
+                _hintState = BottomSheetBehavior.StateCollapsed;
                 var behavior = BottomSheetBehavior.From(hintBottomSheetView);
                 try
                 {
@@ -722,7 +723,13 @@ namespace App.Claims
         {
             // Writing the label back raises a text change, which DetermineToothVisibility resolves
             // to the same item again.
-            this.autoCompleteTextView.Text = ViewModel.AddEditTreatmentDetailsViewModel.TreatmentItem == null ? string.Empty : $"{ViewModel.AddEditTreatmentDetailsViewModel.TreatmentItem.ProcedureCode} - {ViewModel.AddEditTreatmentDetailsViewModel.TreatmentItem.Description}";
+            // With no item, text that is no item's label is the user's own typing and is kept;
+            // a label left from an earlier item (a new item was started) is cleared.
+            var label = autoCompleteTextView.Text?.Trim();
+            if (ViewModel.AddEditTreatmentDetailsViewModel.TreatmentItem != null || ViewModel.AddEditTreatmentDetailsViewModel.TreatmentItemViewModel.Data.Any(item => $"{item.ProcedureCode} - {item.Description}".Equals(label)))
+            {
+                this.autoCompleteTextView.Text = ViewModel.AddEditTreatmentDetailsViewModel.TreatmentItem == null ? string.Empty : $"{ViewModel.AddEditTreatmentDetailsViewModel.TreatmentItem.ProcedureCode} - {ViewModel.AddEditTreatmentDetailsViewModel.TreatmentItem.Description}";
+            }
             // The tooth ID field and help sheet are shown only when a treatment is chosen and it
             // requires a tooth ID.
             ViewStates viewStates = ViewModel.AddEditTreatmentDetailsViewModel.TreatmentItem == null || !ViewModel.AddEditTreatmentDetailsViewModel.TreatmentItem.ToothIdRequired ? ViewStates.Gone : ViewStates.Visible;
