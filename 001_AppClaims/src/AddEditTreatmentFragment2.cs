@@ -216,6 +216,13 @@ namespace App.Claims
 
             activity.RunOnUiThread(() =>
             {
+                // With no item, text that names no item is the user's own typing and is kept.
+                string text = this.codeAutoCompleteTextView.Text?.Trim();
+                if (this.ViewModel.AddEditTreatmentDetailsViewModel.TreatmentItem == null && !this.ViewModel.AddEditTreatmentDetailsViewModel.TreatmentItemViewModel.Data.Any(t => (t.ProcedureCode + ", " + t.Description).Equals(text) || t.ProcedureCode.Equals(text)))
+                {
+                    return;
+                }
+
                 // The text written here is "code, description", the exact form the lookup below
                 // matches against, so a round trip through the text field finds the same item
                 // again.
