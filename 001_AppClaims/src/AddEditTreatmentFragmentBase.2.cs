@@ -543,7 +543,11 @@ namespace App.Claims
         /// </summary>
         protected override void ReleaseAndroidReferences()
         {
-            this.arrearsStub.InflateEvent -= this.OnArrearsStubInflated;
+            if (this.arrearsStub != null)
+            {
+                this.arrearsStub.InflateEvent -= this.OnArrearsStubInflated;
+            }
+
             this.DetachBannerBindings();
 
             if (this.membersAdapter != null)
@@ -892,8 +896,7 @@ namespace App.Claims
             }
 
             var trashButton = treatmentViewHolder.FindCachedView<ImageButton>(2131362792);
-            trashButton.Click -= this.OnDeleteButtonClick;
-            trashButton.Dispose();
+            trashButton.Tag = null;
         }
 
         /// <summary>
@@ -948,8 +951,8 @@ namespace App.Claims
         }
 
         /// <summary>
-        /// Each new holder wires the delete button once. OnTreatmentViewRecycled removes the
-        /// handler again.
+        /// Each new holder wires the delete button once. The handler stays for the holder's life,
+        /// since recycled holders are reused.
         /// </summary>
         private ItemViewHolder CreateTreatmentViewHolder(ViewGroup parent, int viewType)
         {
