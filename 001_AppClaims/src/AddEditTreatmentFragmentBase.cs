@@ -1417,6 +1417,11 @@ namespace App.Claims
 
         private void UpdateBannerStubVisibility()
         {
+            if (this.bannerStub == null)
+            {
+                return;
+            }
+
             this.bannerStub.Visibility = (this.ViewModel.ShowArrearsMessage && this.ViewModel.CanAccessPayments).ToGoneIfFalse();
         }
 
