@@ -85,12 +85,13 @@ namespace App.Claims
                     return;
                 }
 
-                this.spinnerAdapter?.Dispose();
+                var oldAdapter = this.spinnerAdapter;
 
-                // A fresh adapter is built over the new list. It is stored in the field but never
-                // assigned to the spinner here, so the spinner keeps whichever adapter it already
-                // holds.
+                // A fresh adapter is built over the new list and handed to the spinner before the
+                // old one is disposed.
                 this.spinnerAdapter = BindingExtensions.BindStringItems(value, this.CreateItemView);
+                ((AutoCompleteTextView)this.spinner).Adapter = this.spinnerAdapter;
+                oldAdapter.Dispose();
 
                 this.spinnerAdapter?.NotifyDataSetChanged();
             }
