@@ -301,6 +301,7 @@ namespace App.Claims
 
                 if (string.IsNullOrEmpty(this.Address))
                 {
+                    this.AddressId = flow.AddressId;
                     this.Address = flow.Address;
                 }
 
@@ -316,8 +317,6 @@ namespace App.Claims
                 }
 
                 this.EmailAddress = flow.EmailAddress;
-                // This is set after Address, so the flow's AddressId was not refreshed by the
-                // Address write above.
                 this.AddressId = flow.AddressId;
                 this.HasInvoice = flow.HasInvoice;
                 return;
