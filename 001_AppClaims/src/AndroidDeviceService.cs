@@ -195,7 +195,7 @@ namespace App.Claims
             }
             else
             {
-                var sendIntent = new Intent(Intent.ActionSend, Android.Net.Uri.Parse(uri.AbsoluteUri));
+                var sendIntent = new Intent(Intent.ActionView, Android.Net.Uri.Parse(uri.AbsoluteUri));
                 var activity = MauiPlatform.CurrentActivity ?? Android.App.Application.Context;
                 var manager = activity.PackageManager;
                 var isHttpOrHttps = uri.Scheme == "http" || uri.Scheme == "https";
@@ -641,7 +641,7 @@ namespace App.Claims
 
         private string GetPowerMode()
         {
-            var languageIntent = new IntentFilter(Intent.ActionLocaleChanged);
+            var languageIntent = new IntentFilter(Intent.ActionBatteryChanged);
 #pragma warning disable CA1422
             var batteryStatus = Android.App.Application.Context.RegisterReceiver(null, languageIntent);
 #pragma warning restore CA1422

@@ -32,8 +32,9 @@ namespace AppClaims.Tests
             // Each date in view cover's Medium style (DateFormatter2's "dd MMM yy").
             Assert.All(new[] { "member_since_label", "cover_until_label", "last_payment_label" }, label => Assert.Matches(label + @" TextView ""\d\d \w{3} \d\d""", screen));
 
-            // The hospital section hands out the hospital product's sheet, the extras section the extras product's.
-            var hospital = Regex.Match(app.Run("tap hospital_cover_layout", "wait"), @"http://\S+/sheet\.pdf").Value;
+            // The hospital section hands out the hospital product's sheet, the extras section the extras product's; each
+            // opens in the device's browser, which back closes.
+            var hospital = Regex.Match(app.Run("tap hospital_cover_layout", "wait", "back", "wait"), @"http://\S+/sheet\.pdf").Value;
             var extras = Regex.Match(app.Run("tap extras_cover_layout", "wait"), @"http://\S+/sheet\.pdf").Value;
             Assert.EndsWith("/products/H100/sheet.pdf", hospital);
             Assert.EndsWith("/products/A200/sheet.pdf", extras);

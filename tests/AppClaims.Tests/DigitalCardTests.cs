@@ -31,5 +31,14 @@ namespace AppClaims.Tests
             Assert.Equal(System.Net.HttpStatusCode.Forbidden, other.StatusCode);
             Assert.Equal(app.Server.Store.DigitalCards[(MemoryStore.TestMembershipNumber, MemoryStore.TestSuffix)].CardNumber, card.CardNumber);
         }
+
+        [Fact]
+        public void LearnMoreOpensTheCardPageInTheBrowser()
+        {
+            app.Reset();
+            app.Run("start route=digital-card", "wait", "tap learn_more_button", "wait");
+
+            Assert.StartsWith("browser: https://www.insurer.example/membership-card/title", app.Run("screen"));
+        }
     }
 }

@@ -40,7 +40,7 @@ namespace Android.Content
     public partial class Intent : IParcelable
     {
         public const string ActionMain = "android.intent.action.MAIN";
-        public const string ActionLocaleChanged = "android.intent.action.LOCALE_CHANGED";
+        public const string ActionBatteryChanged = "android.intent.action.BATTERY_CHANGED";
         public const string ActionView = "android.intent.action.VIEW";
         public const string ActionSend = "android.intent.action.SEND";
         public const string ActionSendto = "android.intent.action.SENDTO";
