@@ -107,9 +107,15 @@ public class ProviderListAdapter : BindingRecyclerAdapter<HealthProvider, Choice
 		firstUnavailableView.Visibility = visibility;
 		choiceViewHolder.ItemView.SetBackgroundColor(flag ? selectableBackgroundColor : unavailableBackgroundColor);
 		choiceViewHolder.ItemView.Enabled = flag;
-		// Disabled rows keep whatever checked state they had before; only enabled rows are
-		// updated.
-		if (radioButton.Enabled)
+		// Disabled rows are always shown unchecked; only enabled rows are compared with the
+		// selection.
+		if (!radioButton.Enabled)
+		{
+			addressView.Checked = false;
+			nameView.Checked = false;
+			radioButton.Checked = false;
+		}
+		else
 		{
 			// Provider IDs are compared case-insensitively here, but IsSelectedProvider uses an
 			// exact match.
@@ -204,16 +210,10 @@ public class ProviderListAdapter : BindingRecyclerAdapter<HealthProvider, Choice
 		}
 		else if (e.PropertyName == "SearchResults")
 		{
-			if (viewModel.SearchMode == PharmacySearchScope.Second)
-			{
-				// Switching to the Second mode removes the result rows from the list.
-				NotifyItemRangeRemoved(1, viewModel.SearchResults.Count);
-				return;
-			}
-			if (viewModel.SearchResults.Any())
-			{
-				NotifyItemRangeInserted(1, viewModel.SearchResults.Count);
-			}
+			// The results list may be a new collection, so the data source is rebound and every
+			// row redrawn; in the Second mode ItemCount leaves only the panel row.
+			BindDataSource();
+			NotifyDataSetChanged();
 		}
 	}
 
