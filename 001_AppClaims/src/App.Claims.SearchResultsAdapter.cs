@@ -141,13 +141,13 @@ public class SearchResultsAdapter : RecyclerView.Adapter
 			{
 				if (e.OldItems != null)
 				{
-					// Old items are removed before new ones are inserted, both counted from
-					// position 1.
-					NotifyItemRangeRemoved(1, e.OldItems.Count);
+					// Old items are removed before new ones are inserted, both shifted by one
+					// past the header row.
+					NotifyItemRangeRemoved(e.OldStartingIndex + 1, e.OldItems.Count);
 				}
 				if (e.NewItems != null)
 				{
-					NotifyItemRangeInserted(1, e.NewItems.Count);
+					NotifyItemRangeInserted(e.NewStartingIndex + 1, e.NewItems.Count);
 				}
 				break;
 			}
