@@ -37,6 +37,17 @@ namespace App.Claims
 				alternate = value;
 			}
 		}
+
+		public override bool Equals(object obj)
+		{
+			EmailGroup other = obj as EmailGroup;
+			return other != null && object.Equals(Primary,other.Primary) && object.Equals(Alternate,other.Alternate);
+		}
+
+		public override int GetHashCode()
+		{
+			return System.HashCode.Combine(Primary,Alternate);
+		}
 	}
 
 	/// <summary>
@@ -197,9 +208,8 @@ namespace App.Claims
 				return false;
 			}
 			// object.Equals treats two nulls as equal and a single null as unequal, so groups set
-			// to null by JSON still compare without throwing. EmailGroup and PhoneGroup declare no
-			// Equals of their own, so these two checks pass only when both sides hold the same
-			// instances.
+			// to null by JSON still compare without throwing. EmailGroup and PhoneGroup compare
+			// their members by value.
 			if (!object.Equals(EmailAddresses,other.EmailAddresses))
 			{
 				return false;
@@ -265,6 +275,17 @@ namespace App.Claims
 			{
 				alternate = value;
 			}
+		}
+
+		public override bool Equals(object obj)
+		{
+			PhoneGroup other = obj as PhoneGroup;
+			return other != null && object.Equals(Mobile,other.Mobile) && object.Equals(Home,other.Home) && object.Equals(Alternate,other.Alternate);
+		}
+
+		public override int GetHashCode()
+		{
+			return System.HashCode.Combine(Mobile,Home,Alternate);
 		}
 	}
 }
