@@ -17,8 +17,8 @@ namespace App.Claims
             // Check for collapsing.
             int offset = instance.Height - instance.Bottom;
             // Height minus Bottom is zero only when the bar's bottom edge equals its height, i.e.
-            // its top sits at 0. For example, Height 200 and Bottom 200 gives 0 and returns true.
-            if (offset == 0)
+            // its top sits at 0. For example, Height 200 and Bottom 200 gives 0 and returns false.
+            if (offset != 0)
             {
                 return true;
             }
