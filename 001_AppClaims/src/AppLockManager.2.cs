@@ -347,8 +347,9 @@ namespace App.Claims
 
         private async Task ShowLockScreenAsync(Activity activity, bool isNewTask)
         {
-            if (this.IsExcludedActivity(activity) || this.HasExcludedFragment(activity))
+            if (activity != null && (this.IsExcludedActivity(activity) || this.HasExcludedFragment(activity)))
             {
+                this.desiredActivityStarted?.TrySetResult(false);
                 return;
             }
 
@@ -380,6 +381,7 @@ namespace App.Claims
                     this.sharedMessenger.Value.Send(new WrappedMessage(this));
                 }
 
+                this.desiredActivityStarted?.TrySetResult(false);
                 return;
             }
 
@@ -388,6 +390,7 @@ namespace App.Claims
             if (isLockScreenRequested.GetValueOrDefault() &&
                 Microsoft.Maui.ApplicationModel.Platform.CurrentActivity is LoginActivity)
             {
+                this.desiredActivityStarted?.TrySetResult(false);
                 return;
             }
 

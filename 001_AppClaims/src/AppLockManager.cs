@@ -391,8 +391,9 @@ namespace App.Claims
 
         private async Task ShowLockScreenAsync(Activity activity, bool animate)
         {
-            if (IsActivityIgnored(activity) || IsFragmentIgnored(activity))
+            if (activity != null && (IsActivityIgnored(activity) || IsFragmentIgnored(activity)))
             {
+                _taskCompletionSource?.TrySetResult(false);
                 return;
             }
 
@@ -421,6 +422,7 @@ namespace App.Claims
                     _messenger.Value.Send(new ObjectNotice(this));
                 }
 
+                _taskCompletionSource?.TrySetResult(false);
                 return;
             }
 
@@ -428,6 +430,7 @@ namespace App.Claims
             if (isAutoLockRequired.GetValueOrDefault() &&
                 Microsoft.Maui.ApplicationModel.Platform.CurrentActivity is ActivityHost)
             {
+                _taskCompletionSource?.TrySetResult(false);
                 return;
             }
 
