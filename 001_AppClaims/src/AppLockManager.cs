@@ -313,7 +313,7 @@ namespace App.Claims
             {
                 // Cancels a callback still waiting from an earlier request, so at most one
                 // callback is pending.
-                _taskCompletionSource?.SetCanceled();
+                _taskCompletionSource?.TrySetCanceled();
 
                 // Already locked with the lock screen in front: the callback runs at once and no
                 // second lock screen opens.
