@@ -164,7 +164,7 @@ namespace App.Claims
             builder.RegisterType<ExternalApiFactory>().WithAttributeFiltering();
             builder.RegisterType<OidcClientFactory>().As<IOidcClientProvider>();
             builder.RegisterType<RetryPolicyFactory>().As<IRetryPolicyFactory>();
-            builder.RegisterType<RateLimitPolicyProvider>().As<IRetryPolicyFactory>();
+            builder.RegisterType<RateLimitPolicyProvider>().As<IRetryPolicyFactory>().PreserveExistingDefaults();
             builder.RegisterType<PinningKeyService>().As<IPinningService>();
             builder.RegisterType<IdentityTokenService>().As<ISiblingTokenIssuer>();
 
