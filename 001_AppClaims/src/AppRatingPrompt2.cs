@@ -173,7 +173,7 @@ namespace App.Claims
         /// Feedback alert result.
         /// </summary>
         /// <param name="isYesClicked">if set to <c>true</c> [is yes clicked].</param>
-        private async void OnFeedbackAnswered(bool isYesClicked)
+        private void OnFeedbackAnswered(bool isYesClicked)
         {
             if (isYesClicked)
             {
@@ -188,7 +188,7 @@ namespace App.Claims
             {
                 this.analyticsService.Value.LogEvent(AnalyticsEvents.UserDoesNotEnjoyApp);
                 // A "no" answer opens the Obvetra form instead of the store rating flow.
-                await this.obvetraService.Value.ShowFormAsync(true, null, this.obvetraService.Value.GetValueForPageRating());
+                TaskExtensions.ObserveFaultsWithLogging(this.obvetraService.Value.ShowFormAsync(true, null, this.obvetraService.Value.GetValueForPageRating()), this.loggingService);
             }
         }
 

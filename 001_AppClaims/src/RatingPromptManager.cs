@@ -160,11 +160,7 @@ namespace App.Claims
                 OnRatingAlertResponse);
         }
 
-        /// <summary>
-        /// This is async void because it is passed as the dialog callback; errors in ShowFormAsync
-        /// are not observed by any caller.
-        /// </summary>
-        private async void OnFeedbackResponse(bool wasAccepted)
+        private void OnFeedbackResponse(bool wasAccepted)
         {
             if (wasAccepted)
             {
@@ -176,7 +172,7 @@ namespace App.Claims
             }
 
             analyticsService.Value.LogEvent(StringTable.Text260, null, false, false, null);
-            await this.ratingService.Value.ShowFormAsync(true, null, this.ratingService.Value.GetValueForPageRating());
+            TaskExtensions.ObserveExceptions(this.ratingService.Value.ShowFormAsync(true, null, this.ratingService.Value.GetValueForPageRating()), exceptionLogger);
         }
 
         private void OnRatingAlertResponse(bool wasAccepted)
