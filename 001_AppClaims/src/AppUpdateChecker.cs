@@ -264,7 +264,14 @@ namespace App.Claims
                 // total.
                 await Task.Delay(TimeSpan.FromSeconds(2));
 
-                await appUpdater.CheckForUpdateAsync();
+                try
+                {
+                    await appUpdater.CheckForUpdateAsync();
+                }
+                catch (Exception e)
+                {
+                    appUpdater.loggingServiceField.Value.LogHandledException(e);
+                }
             }
         }
     }

@@ -238,7 +238,14 @@ public class InAppUpdateManager : UpdateCheckerBase
                 await Task.Delay(TimeSpan.FromSeconds(2));
 
                 // Check to see if there is a downloaded update waiting
-                await versionUpdate.CheckForUpdateAsync();
+                try
+                {
+                    await versionUpdate.CheckForUpdateAsync();
+                }
+                catch (Exception e)
+                {
+                    versionUpdate.loggingHandler.Value.LogHandledException(e);
+                }
             }
         }
     }
