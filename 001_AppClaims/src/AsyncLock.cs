@@ -47,10 +47,15 @@ namespace App.Claims
                 return;
             }
 
-            action();
-            // Not reached if action throws, which leaves isRunning at 1 and skips every later
-            // call.
-            Interlocked.Exchange(ref isRunning, 0);
+            try
+            {
+                action();
+            }
+            finally
+            {
+                // Runs even if action throws, so isRunning returns to 0 for later calls.
+                Interlocked.Exchange(ref isRunning, 0);
+            }
         }
 
         public Task<Releaser> LockAsync()
