@@ -187,10 +187,7 @@ namespace App.Claims
                 }
                 else
                 {
-                    var oldItems = e.OldItems.Cast<AttachmentItem>();
-                    addedAttachments =
-                        newItems.Where(na => oldItems.Any(oa =>
-                            oa.Id.Equals(na.Id)));
+                    addedAttachments = newItems.ToList();
                 }
 
                 // Waits 100 ms before queueing. By the time this runs, the handler has already
@@ -212,9 +209,14 @@ namespace App.Claims
                 }
                 else
                 {
-                    var newItems = e.NewItems.Cast<AttachmentItem>();
-                    originalAttachment = removedAttachments.Where(oa => newItems.Any(na =>
-                        !oa.Id.Equals(na.Id))).FirstOrDefault();
+                    foreach (var removedAttachment in removedAttachments.Skip(1).ToList())
+                    {
+                        _claimAttachments.Remove(removedAttachment);
+                        removedAttachment.CancellationToken?.Cancel();
+                        await _ahClaimSubmitterPlugin.Value.RemoveAsync(removedAttachment.UploadQueueItem);
+                    }
+
+                    originalAttachment = removedAttachments.ElementAt(0);
                 }
 
                 if (_claimAttachments.Contains(originalAttachment))
