@@ -181,7 +181,7 @@ public class AuthErrorFragment : ViewModelFragment2<OnboardingErrorViewModel>, I
         switch (ViewModel.Reason)
         {
             case OnboardingErrorViewModel.ErrorReason.TechnicalError:
-                _accordion.ReportType = ReportType.Option3;
+                _accordion.ReportType = ReportType.Option1;
                 _accordion.CallToActionButton1Text = GetString(Resource.String.authentication_error_technical_default_popup_button_contact_us);
                 _accordion.Action1 = new ActionCommand(() => ViewModel.ContactCommand.Execute(null), false);
                 break;

@@ -174,11 +174,11 @@ public class AuthErrorFragment : BaseFragment<ErrorViewModel>, IBackPressHandler
         _titleLabel!.Text = ViewModel.Title;
         _messageLabel!.Text = ViewModel.Message;
 
-        // Three button layouts: TechnicalError offers only contact; a retryable reason offers
-        // retry first and contact second; otherwise contact alone at lowest emphasis.
+        // TechnicalError offers only contact, in the one-button (lowest) style; a retryable reason
+        // offers retry first and contact second; otherwise contact alone at lowest emphasis.
         if (ViewModel.Reason == ErrorViewModel.ErrorReason.TechnicalError)
         {
-            _messageWithButtonsLayout!.Style = Priority2.Normal;
+            _messageWithButtonsLayout!.Style = Priority2.Lowest;
             _messageWithButtonsLayout.PrimaryText = base.GetString(2131951722);
             _messageWithButtonsLayout.PrimaryClick = new ActionCommand(this.OnContactUsClicked, false);
         }
