@@ -56,17 +56,23 @@ namespace App.Claims
             }
             finally
             {
-                // These stores are cleared, unlocked and announced even when the steps above
-                // threw, so the member still ends up signed out.
-                await ((IDataStore)secureKeyStore.Value).ClearAsync();
-                await configurationProvider.Value.ClearAsync();
-                await startupTracker.Value.SetUnlockedAsync();
+                try
+                {
+                    // These stores are cleared, unlocked and announced even when the steps above
+                    // threw, so the member still ends up signed out.
+                    await ((IDataStore)secureKeyStore.Value).ClearAsync();
+                    await configurationProvider.Value.ClearAsync();
+                    await startupTracker.Value.SetUnlockedAsync();
 
-                messenger.Value.Send<AuthorityChangedMessage>(new AuthorityChangedMessage(this));
-                // Releasing the lock before resetting the flag means a new logout can only begin
-                // once the lock is free.
-                refreshLock.Release();
-                Interlocked.Exchange(ref lazyInitCount, 0);
+                    messenger.Value.Send<AuthorityChangedMessage>(new AuthorityChangedMessage(this));
+                }
+                finally
+                {
+                    // Releasing the lock before resetting the flag means a new logout can only begin
+                    // once the lock is free.
+                    refreshLock.Release();
+                    Interlocked.Exchange(ref lazyInitCount, 0);
+                }
             }
         }
 

@@ -49,15 +49,21 @@ internal sealed partial class SessionManager : ISessionService, IPolicyLinking
         }
         finally
         {
-            // These steps run whether or not the teardown above threw.
-            await lazyStorageService.Value.ClearAsync();
-            await lazyAccountService.Value.ClearAsync();
-            await lazyFeatureFlags.Value.SetUnlockedAsync();
-            lazyMessenger.Value.Send(new PlainWrapper(this));
-            sessionLock.Release();
-            // The flag is cleared last, after the lock is released, so a new logout can only start
-            // once this one has fully finished.
-            Interlocked.Exchange(ref loginAttemptCount, 0);
+            try
+            {
+                // These steps run whether or not the teardown above threw.
+                await lazyStorageService.Value.ClearAsync();
+                await lazyAccountService.Value.ClearAsync();
+                await lazyFeatureFlags.Value.SetUnlockedAsync();
+                lazyMessenger.Value.Send(new PlainWrapper(this));
+            }
+            finally
+            {
+                sessionLock.Release();
+                // The flag is cleared last, after the lock is released, so a new logout can only
+                // start once this one has fully finished.
+                Interlocked.Exchange(ref loginAttemptCount, 0);
+            }
         }
     }
 
