@@ -221,10 +221,10 @@ namespace App.Claims
             }
             else
             {
-                while (measuredHeight > height)
+                while (measuredHeight > height && size > 0)
                 {
                     // The size is clamped at 0. The shrink stops at the first size whose height is
-                    // no more than the target.
+                    // no more than the target, or at 0.
                     size = Math.Max(0, size - 2);
                     measuredHeight = MeasureHeight(value, paint, width, size);
                 }
@@ -239,7 +239,7 @@ namespace App.Claims
             // startSize. Shrinking continues down from the height-based size.
             float size = paint.TextSize;
             bool fits = FitsOnOneLine(value, paint, width, startSize);
-            while (!fits)
+            while (!fits && size > 0)
             {
                 size = Math.Max(0, size - 2);
                 fits = FitsOnOneLine(value, paint, width, size);

@@ -307,8 +307,8 @@ namespace App.Claims
                 else
                 {
                     // Shrinks until the height fits; e.g. starting at 30px it tries 28, 26, ...
-                    // until the layout is no taller than maxHeight.
-                    while (fittedHeight > maxHeight)
+                    // until the layout is no taller than maxHeight, or the size reaches 0.
+                    while (fittedHeight > maxHeight && currentSize > 0)
                     {
                         // Reduce two units at a time
                         currentSize = Math.Max(0, currentSize - 2);
