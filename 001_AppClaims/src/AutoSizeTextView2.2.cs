@@ -196,9 +196,12 @@ namespace App.Claims
                 return;
             }
 
-            // Stored before measuring, so a later call at the same height returns early and skips
-            // the size search.
-            componentHeight = height;
+            // Stored only once both texts are set, so a later call at the same height returns early
+            // and skips the size search.
+            if (!string.IsNullOrEmpty(Text) && MaxTextSize.HasValue)
+            {
+                componentHeight = height;
+            }
             BeginMeasureText(height);
 
             if (!invalidate)
@@ -257,7 +260,7 @@ namespace App.Claims
             {
                 // Shrinks in steps of 2 until the laid-out height fits, clamping at zero so the
                 // size never goes negative.
-                while (measuredHeight > height)
+                while (measuredHeight > height && textSize > 0)
                 {
                     textSize = Math.Max(0, textSize - 2);
                     measuredHeight = MeasureTextHeight(measuredText, textPaint, int.MaxValue, textSize);
