@@ -221,7 +221,11 @@ namespace App.Claims
                 return;
             }
 
-            lastHeight = availableHeight;
+            if (!string.IsNullOrEmpty(Text) && Value.HasValue)
+            {
+                lastHeight = availableHeight;
+            }
+
             FitTextSize(availableHeight);
 
             if (!invalidate)
