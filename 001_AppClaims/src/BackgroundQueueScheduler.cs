@@ -59,9 +59,9 @@ namespace App.Claims
         }
 
         /// <summary>
-        /// Cancels all work known to this app's WorkManager, not only the requests built here.
+        /// Cancels the pending unique refresh request enqueued by this scheduler.
         /// </summary>
-        private static void CancelScheduledProcessAttempt() => WorkManager.GetInstance(Application.Context).CancelAllWork();
+        private static void CancelScheduledProcessAttempt() => WorkManager.GetInstance(Application.Context).CancelUniqueWork(BackgroundRefreshWorker.WorkerName);
 
         /// <summary>
         /// One-shot request that runs the refresh worker once, after the given delay, and only when

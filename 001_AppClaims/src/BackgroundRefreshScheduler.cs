@@ -19,15 +19,15 @@ namespace App.Claims
 
         public override void NotifyQueueEmpty()
         {
-            CancelAllWork();
+            CancelScheduledWork();
             base.NotifyQueueEmpty();
         }
 
         protected override void SetProcessingInterval(TimeSpan delay)
         {
-            // All app work is cancelled before enqueuing, so the Keep policy below never finds an
-            // earlier request under the same name and the new delay always applies.
-            CancelAllWork();
+            // The pending request is cancelled before enqueuing, so the Keep policy below never
+            // finds an earlier request under the same name and the new delay always applies.
+            CancelScheduledWork();
 
             var activeWork = CreateWorkRequest(delay);
 
@@ -39,12 +39,11 @@ namespace App.Claims
         }
 
         /// <summary>
-        /// Cancels every WorkManager request of the application context, not only those this class
-        /// enqueued.
+        /// Cancels the pending unique request this class enqueued, and no other work.
         /// </summary>
-        private static void CancelAllWork()
+        private static void CancelScheduledWork()
         {
-            WorkManager.GetInstance(Android.App.Application.Context).CancelAllWork();
+            WorkManager.GetInstance(Android.App.Application.Context).CancelUniqueWork(StringTable3.jvjmajyosmhh(4679));
         }
 
         /// <summary>

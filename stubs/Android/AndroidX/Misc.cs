@@ -196,7 +196,7 @@ namespace AndroidX.Work
         {
             lock (pending)
             {
-                if (unique.TryGetValue(name, out var existing) && pending.Contains(existing))
+                if (unique.TryGetValue(name, out var existing) && pending.Contains(existing) && !cancelled.Contains(existing))
                 {
                     if (keep) return new Operation();
                     cancelled.Add(existing);
