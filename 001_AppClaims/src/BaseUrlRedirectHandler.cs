@@ -41,9 +41,9 @@ namespace App.Claims
                 try
                 {
                     Uri configUri = await configurationService.Value.GetUriAsync(ConfigurationKeys.BffApiBaseUrl);
-                    this.configuredUri = configUri.AbsoluteUri;
-
                     Uri uri = await configurationService.Value.GetUriAsync(ConfigurationKeys.Redirect_BffApiBaseUrl);
+
+                    this.configuredUri = configUri.AbsoluteUri;
                     this.overriddenUri = uri.AbsoluteUri;
                 }
                 finally
@@ -92,9 +92,10 @@ namespace App.Claims
 
         private bool IsBffResource(HttpRequestMessage httpRequest)
         {
-            // A request with no address is never treated as a backend request.
+            // A request with no address, or sent when the base addresses could not be loaded,
+            // is never treated as a backend request.
             string? uri = httpRequest.RequestUri?.AbsoluteUri;
-            if (uri is null)
+            if (uri is null || this.configuredUri is null)
             {
                 return false;
             }
