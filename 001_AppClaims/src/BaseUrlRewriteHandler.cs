@@ -105,7 +105,7 @@ internal sealed class BaseUrlRewriteHandler : MessageHandler
         var absoluteUri = httpRequest.RequestUri?.AbsoluteUri;
         // This is a plain prefix test, so any address that begins with the base address counts,
         // including longer host names.
-        return absoluteUri != null && absoluteUri.StartsWith(_bffApiUrl!);
+        return absoluteUri != null && _bffApiUrl != null && _redirect_bffApiUrl != null && absoluteUri.StartsWith(_bffApiUrl);
     }
 
     private Uri GetRedirectedUri(HttpRequestMessage httpRequest)
