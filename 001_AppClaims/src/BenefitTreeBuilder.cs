@@ -22,7 +22,7 @@ namespace App.Claims
             }
 
             var serviceViewModel = CreateViewModel(service, parent);
-            foreach (var item in service.Services)
+            foreach (var item in service.Services ?? Enumerable.Empty<ClaimDetails>())
             {
                 BuildBenefitTree(item, serviceViewModel.Items, serviceViewModel, useTotalAndTotalWaitingGroupViewModel);
             }
