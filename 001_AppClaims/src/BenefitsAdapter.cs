@@ -274,7 +274,7 @@ namespace App.Claims
 
         /// <summary>
         /// Opens the options menu for a row's more button. The button's Tag holds the item index
-        /// written by BindLimited, not the adapter position.
+        /// written by BindItemViewHolder, not the adapter position.
         /// </summary>
         private void MoreButtonOnClick(object sender, EventArgs e)
         {
@@ -341,6 +341,16 @@ namespace App.Claims
 
         private void BindItemViewHolder(ChoiceViewHolder holder, BenefitViewModel item, int position)
         {
+            // The item index is stored on the more button for the menu click, for every row kind,
+            // so a recycled view never keeps another item's index. When Items is null the Tag is
+            // cleared.
+            var menuButton = holder.FindViewById<ImageButton>(Resource.Id.imagebutton_service_limit_main_image);
+            if (menuButton != null)
+            {
+                var itemIndex = this.Services.Items?.IndexOf(item);
+                menuButton.Tag = itemIndex.HasValue ? (Java.Lang.Object)itemIndex.Value : null;
+            }
+
             // Top-up and lifetime items use their own layouts and fields, so they are bound
             // separately and skip the generic row setup below.
             if (item is TopUpBonusLimit topUpBonusLimit)
@@ -479,7 +489,11 @@ namespace App.Claims
             }
 
             progressBar.Direction = TextAlignment.Start;
-            progressBar.AddSegmentFromResource(0f, Resource.Color.benefits_progress_blue);
+            if (progressBar.SegmentCount < 3)
+            {
+                progressBar.AddSegmentFromResource(0f, Resource.Color.benefits_progress_blue);
+            }
+
             progressBar.SetProgresses(new[] { vm.RemainingPercent, vm.WaitingPercent }, false);
         }
 
@@ -525,12 +539,6 @@ namespace App.Claims
             var serviceLimitUsedText = holder.FindViewById<TextView>(Resource.Id.textview_service_limit_sub_title);
             var thisHolderUsedText = holder.FindViewById<TextView>(Resource.Id.textview_service_limit_expand);
             var progressBar = holder.FindViewById<MultiSegmentCircleView>(Resource.Id.progressbar_service_limits_reimbursement);
-            var moreButton = holder.FindViewById<ImageButton>(Resource.Id.imagebutton_service_limit_main_image);
-
-            // The item index is stored on the button for the menu click. When Items is null the
-            // Tag is cleared.
-            var position = this.Services.Items?.IndexOf(item);
-            moreButton.Tag = position.HasValue ? (Java.Lang.Object)position.Value : null;
 
             thisHolderUsedText.TextFormatted = DensityExtensions.ToCharSequence(benefitsSummary.TotalBenefitUsed);
 
