@@ -375,14 +375,14 @@ namespace App.Claims
 
         private void UpdateLimitsBenefitsProgress(decimal benefitsTotal, decimal benefitsRemaining, bool isUnlimited)
         {
-            // An unlimited benefit fills the bar completely with 1.0. Otherwise the raw total is
-            // passed to the bar as given.
-            this.mLimitProgressView.AdditionalClaimsPercentage = isUnlimited ? 1.0f : (float)benefitsTotal;
+            // An unlimited benefit fills the bar completely with 1.0. Otherwise the bar starts
+            // full at 1.0, which stands for the whole total.
+            this.mLimitProgressView.AdditionalClaimsPercentage = 1.0f;
             // The start point is set first, so the animation below runs from the total towards the
             // remaining value.
             this.mLimitProgressView.SetPercentageViewed(this.mLimitProgressView.AdditionalClaimsPercentage);
 
-            float percentage = isUnlimited ? 1.0f : (float)benefitsRemaining;
+            float percentage = isUnlimited ? 1.0f : (benefitsTotal == decimal.Zero ? 0f : (float)(benefitsRemaining / benefitsTotal));
             if (this.shouldAnimateProgress)
             {
                 // The animation runs for 1500 ms.
