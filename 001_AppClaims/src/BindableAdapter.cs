@@ -18,6 +18,8 @@ public class BindableAdapter<h, p> : RecyclerItemList<h, p> where h : class wher
     /// </summary>
     public override System.Action<object, System.Collections.Specialized.NotifyCollectionChangedEventArgs> DataSourceChanged => OnCollectionChanged;
 
+    private readonly System.Collections.Generic.List<System.ComponentModel.INotifyPropertyChanged> subscribedItems = new System.Collections.Generic.List<System.ComponentModel.INotifyPropertyChanged>();
+
     /// <summary>
     /// Attaches the item handler to every current item. Items that do not implement
     /// INotifyPropertyChanged are skipped and are never redrawn on value changes.
@@ -37,6 +39,7 @@ public class BindableAdapter<h, p> : RecyclerItemList<h, p> where h : class wher
                 if (item != null)
                 {
                     item.PropertyChanged += new System.ComponentModel.PropertyChangedEventHandler(OnItemPropertyChanged);
+                    subscribedItems.Add(item);
                 }
             }
         }
@@ -85,6 +88,7 @@ public class BindableAdapter<h, p> : RecyclerItemList<h, p> where h : class wher
                     // Removal works with a fresh delegate because delegates compare equal when
                     // they have the same target and method.
                     item.PropertyChanged -= new System.ComponentModel.PropertyChangedEventHandler(OnItemPropertyChanged);
+                    subscribedItems.Remove(item);
                 }
             }
         }
@@ -117,6 +121,7 @@ public class BindableAdapter<h, p> : RecyclerItemList<h, p> where h : class wher
                         if (added != null)
                         {
                             added.PropertyChanged += new System.ComponentModel.PropertyChangedEventHandler(OnItemPropertyChanged);
+                            subscribedItems.Add(added);
                         }
                     }
                     return;
@@ -124,9 +129,9 @@ public class BindableAdapter<h, p> : RecyclerItemList<h, p> where h : class wher
                     int oldCount = args.OldItems.Count;
                     for (int index = 0; index < oldCount; index++)
                     {
-                        // Every removed row is announced at OldStartingIndex + index. For example,
-                        // 3 items removed at 4 notify rows 4, 5 and 6.
-                        NotifyItemRemoved(args.OldStartingIndex + index);
+                        // Every removed row is announced at OldStartingIndex, as later rows shift up.
+                        // For example, 3 items removed at 4 notify row 4 three times.
+                        NotifyItemRemoved(args.OldStartingIndex);
                         object removedItem = args.OldItems[index];
                         // Selection is cleared by equality, so an equal item that is not the same
                         // instance also clears it.
@@ -138,6 +143,7 @@ public class BindableAdapter<h, p> : RecyclerItemList<h, p> where h : class wher
                         if (removed != null)
                         {
                             removed.PropertyChanged -= new System.ComponentModel.PropertyChangedEventHandler(OnItemPropertyChanged);
+                            subscribedItems.Remove(removed);
                         }
                     }
                     return;
@@ -153,6 +159,7 @@ public class BindableAdapter<h, p> : RecyclerItemList<h, p> where h : class wher
                             if (oldItem != null)
                             {
                                 oldItem.PropertyChanged -= new System.ComponentModel.PropertyChangedEventHandler(OnItemPropertyChanged);
+                                subscribedItems.Remove(oldItem);
                             }
                         }
                     }
@@ -173,6 +180,7 @@ public class BindableAdapter<h, p> : RecyclerItemList<h, p> where h : class wher
                             if (newItem != null)
                             {
                                 newItem.PropertyChanged += new System.ComponentModel.PropertyChangedEventHandler(OnItemPropertyChanged);
+                                subscribedItems.Add(newItem);
                             }
                         }
                     }
@@ -187,9 +195,9 @@ public class BindableAdapter<h, p> : RecyclerItemList<h, p> where h : class wher
                     NotifyDataSetChanged();
                     return;
                 case System.Collections.Specialized.NotifyCollectionChangedAction.Reset:
-                    // This walks DataSource as it stands when the event arrives, not the items
-                    // that were there before the reset.
-                    System.Collections.Generic.IEnumerator<h> items = DataSource.GetEnumerator();
+                    // This walks every item that holds the handler, including items the reset took
+                    // out, and then subscribes DataSource as it stands when the event arrives.
+                    System.Collections.Generic.IEnumerator<System.ComponentModel.INotifyPropertyChanged> items = subscribedItems.GetEnumerator();
                     try
                     {
                         while (items.MoveNext())
@@ -208,6 +216,8 @@ public class BindableAdapter<h, p> : RecyclerItemList<h, p> where h : class wher
                             items.Dispose();
                         }
                     }
+                    subscribedItems.Clear();
+                    SubscribeToItems();
                     NotifyDataSetChanged();
                     return;
                 // Move and any other action falls back to a full refresh without touching
