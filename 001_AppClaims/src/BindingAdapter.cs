@@ -403,7 +403,7 @@ namespace App.Claims
                             for (var currentOldItemIndex = 0; currentOldItemIndex < oldItemsCount; currentOldItemIndex++)
                             {
                                 oldItem = (TDataSource)e.OldItems[currentOldItemIndex];
-                                this.NotifyItemRemoved(e.OldStartingIndex + currentOldItemIndex);
+                                this.NotifyItemRemoved(e.OldStartingIndex);
 
                                 // if the selected item was removed, then remove it from the selected item.
                                 var isSelectedItemAtIndex = object.Equals(this.SelectedItem, oldItem);
