@@ -72,6 +72,7 @@ public class BiometricSettingsFragment : BindableActivity<LockScreenViewModel>
         hintText = null;
         enrollText = null;
         useBiometricLabel = null;
+        lastWindowInsets = null;
     }
 
     public override void OnResume()
