@@ -324,8 +324,8 @@ namespace App.Claims
                 }
 
                 this.isPrimaryButtonEnabled = value;
-                // The enabled state is applied only to the current primary button; a later style
-                // change rebuilds it without reapplying this state.
+                // The enabled state is applied to the current primary button; a later style
+                // change reapplies it to the rebuilt button.
                 this.SetPrimaryButtonState();
             }
         }
@@ -555,6 +555,10 @@ namespace App.Claims
             {
                 this.primaryButton.Text = this.primaryButtonTitle;
                 this.primaryButton.Click += this.OnPrimaryActionButtonClicked;
+                if (!this.isPrimaryButtonEnabled)
+                {
+                    this.SetPrimaryButtonState();
+                }
             }
 
             // Only these three styles look for a secondary Button; Highest uses the image button
