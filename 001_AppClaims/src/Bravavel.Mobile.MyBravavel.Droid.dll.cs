@@ -80,7 +80,7 @@ namespace App.Claims
 		protected override void AddChildValidationRules()
 		{
 			this.AddValidationRule(viewModel => (viewModel as ClaimItemEditor).ClaimItem, viewModel => (viewModel as ClaimItemEditor).ClaimItem != null, AppResources.ClaimScreenAddTreatmentListItemNotSelectedError);
-			this.AddValidationRule(viewModel => (viewModel as ClaimItemEditor).ClaimItem, viewModel => !StringChecks.HasValue((viewModel as ClaimItemEditor).ItemInputText) || StringChecks.IsBlank((viewModel as ClaimItemEditor).ItemInputText), AppResources.ClaimScreenAddTreatmentListItemNotSelectedError);
+			this.AddValidationRule(viewModel => (viewModel as ClaimItemEditor).ClaimItem, viewModel => !StringChecks.HasValue((viewModel as ClaimItemEditor).ItemInputText) || StringChecks.IsBlank((viewModel as ClaimItemEditor).ItemInputText) || (viewModel as ClaimItemEditor).ClaimItem != null, AppResources.ClaimScreenAddTreatmentListItemNotSelectedError);
 		}
 
 		public override void EditItem(ProviderDetails provider, BillableItem item)
