@@ -167,10 +167,9 @@ namespace Bravavel.Mobile.MyBravavel.Core.Model
         /// <inheritdoc/>
         public override int GetHashCode()
         {
-            // Hashes name and address only, never the ID, since two entries can be equal by ID
-            // while their names differ. Falls back to OrganizationName when Name is null or empty.
-            var value = string.IsNullOrEmpty(this.Name) ? this.OrganizationName : this.Name;
-            return HashCode.Combine(value, this.Address);
+            // Hashes the address only, never the ID or name, since two entries can be equal by ID
+            // while their names differ, or equal by name while their IDs differ.
+            return HashCode.Combine(this.Address);
         }
 
         /// <summary>
