@@ -138,7 +138,7 @@ namespace Bravavel.Mobile.MyBravavel.Core.Services.Claims
         /// <returns>A hash code for this instance, suitable for use in hashing algorithms and data structures like a hash table.</returns>
         public override int GetHashCode()
         {
-            return HashCode.Combine(Number, ProviderName, DateSubmitted, ClaimType, FormType, ModalityId);
+            return HashCode.Combine(ProviderName, DateSubmitted.Date, ModalityId, TotalFeeCharged);
         }
 
         /// <summary>
