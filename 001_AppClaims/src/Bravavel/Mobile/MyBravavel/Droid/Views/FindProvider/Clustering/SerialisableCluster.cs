@@ -53,7 +53,7 @@ namespace Bravavel.Mobile.MyBravavel.Droid.Views.FindProvider.Clustering
         /// </summary>
         [JsonProperty(PropertyName = "pos")]
         [JsonConverter(typeof(LatLngJsonConverter))]
-        public LatLng Position { get; }
+        public LatLng Position { get; private set; }
 
         /// <summary>
         /// Gets the collection of <see cref="ProviderClusterItem"/>.
@@ -98,7 +98,7 @@ namespace Bravavel.Mobile.MyBravavel.Droid.Views.FindProvider.Clustering
         /// <returns>Object's hashcode.</returns>
         public override int GetHashCode()
         {
-            return Position.GetHashCode() + Items.GetHashCode();
+            return Position.GetHashCode() + Items.Aggregate(17, (hash, item) => (hash * 31) + (item?.GetHashCode() ?? 0));
         }
 
         /// <summary>
@@ -120,6 +120,11 @@ namespace Bravavel.Mobile.MyBravavel.Droid.Views.FindProvider.Clustering
 
         private void Dispose(bool disposing)
         {
+            if (!disposing)
+            {
+                return;
+            }
+
             if (Items != null)
             {
                 foreach (var clusterItem in Items)
