@@ -61,9 +61,9 @@ namespace App.Claims
                 FloatViewManager.Instance.Show(bubbleSize);
             });
 
-            // Awaiting this keeps the method pending through the whole idle cycle, so the
-            // announcement below only happens after the cycle is cancelled or finishes.
-            await this.FadeBubbleWithDelayedAsync();
+            // The idle cycle runs on without being awaited, so the announcement below is not
+            // delayed by it.
+            _ = this.FadeBubbleWithDelayedAsync();
 
             if (!announce)
             {
