@@ -70,13 +70,13 @@ namespace App.Claims
                 return;
             }
 
-            var context = Platform.CurrentActivity.ApplicationContext;
+            var context = Platform.CurrentActivity?.ApplicationContext;
             // The second string is used only for the first announcement from this presenter; every
             // later announcement uses the first.
             var accessbilityAnomuncement = context?.Resources?.GetString(this.shownAccessbilityMessage ? 2131952855 : 2131952438);
             await MainThread.InvokeOnMainThreadAsync(() =>
             {
-                Android.Views.ViewGroup rootView = Platform.CurrentActivity.GetContentView();
+                Android.Views.ViewGroup rootView = Platform.CurrentActivity?.GetContentView();
                 if (rootView is null)
                 {
                     return;

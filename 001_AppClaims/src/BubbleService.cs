@@ -69,17 +69,17 @@ namespace App.Claims
             }
 
             await MainThread.InvokeOnMainThreadAsync(() => FloatViewManager.Instance.Show(text));
-            // Awaited before the announcement, so when hasToBeCalledBack is true the announcement
-            // is only read after the full fade sequence has finished or been cancelled.
-            await this.KeepBubbleAliveAsync();
+            // Started before the announcement and awaited after it, so when hasToBeCalledBack is
+            // true the announcement is read while the bubble is still shown.
+            Task keepAliveTask = this.KeepBubbleAliveAsync();
             if (hasToBeCalledBack)
             {
                 // The first announcement uses one string resource and every later one the other,
                 // because the flag below is set after the first announcement.
-                string announcement = Microsoft.Maui.ApplicationModel.Platform.CurrentActivity.ApplicationContext?.Resources?.GetString(this.hasShownTooltipForAlterNotification ? 2131952894 : 2131952465);
+                string announcement = Microsoft.Maui.ApplicationModel.Platform.CurrentActivity?.ApplicationContext?.Resources?.GetString(this.hasShownTooltipForAlterNotification ? 2131952894 : 2131952465);
                 await MainThread.InvokeOnMainThreadAsync(() =>
                 {
-                    Android.Views.ViewGroup floatingRootView = ActivityUtils.GetBubbleRootView(Microsoft.Maui.ApplicationModel.Platform.CurrentActivity);
+                    Android.Views.ViewGroup floatingRootView = Microsoft.Maui.ApplicationModel.Platform.CurrentActivity?.GetBubbleRootView();
                     if (floatingRootView == null)
                     {
                         return;
@@ -89,6 +89,8 @@ namespace App.Claims
                 });
                 this.hasShownTooltipForAlterNotification = true;
             }
+
+            await keepAliveTask;
         }
 
         /// <inheritdoc/>
