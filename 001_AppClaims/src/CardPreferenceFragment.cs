@@ -116,9 +116,8 @@ private AndroidX.AppCompat.Widget.Toolbar toolbar;
 					return;
 				}
 
-				// Flag 1 is inclusive pop: with a null name this pops the top entry, and it runs
-				// immediately rather than being queued.
-				fragmentManager.PopBackStackImmediate(null, 1);
+				// Pops only this overlay's entry, and it runs immediately rather than being queued.
+				fragmentManager.PopBackStackImmediate();
 			}
 			}
 			}
