@@ -83,10 +83,10 @@ namespace App.Claims
                 // after minimumDate, e.g. minimumDate 10 March gives 11 March.
                 e.SelectedDate = e.MinimumDate = minimumDate.AddDays(1);
             }
-            else
+            else if (firstDayOfNextMonth != null)
             {
-                // Reached whenever the first branch fails, including when firstDayOfNextMonth is
-                // null; both the selected and minimum dates then become the first of next month.
+                // Reached whenever the first branch fails and firstDayOfNextMonth has a value;
+                // both the selected and minimum dates then become the first of next month.
                 e.SelectedDate = e.MinimumDate = firstDayOfNextMonth.Value.Date;
             }
         }
