@@ -9,7 +9,16 @@ namespace App.Claims
     {
         private async Task<PaymentDetails2> FetchDirectDebitDetailsAsync(CancellationToken cancellationToken, TaskCompletionSource<PaymentDetails2> completionSource)
         {
-            PaymentDetails2 details = await GetCurrentDirectDebitDetailsWithTokenAsync(cancellationToken);
+            PaymentDetails2 details;
+            try
+            {
+                details = await GetCurrentDirectDebitDetailsWithTokenAsync(cancellationToken);
+            }
+            catch (Exception ex)
+            {
+                completionSource.TrySetException(ex);
+                throw;
+            }
             // The token is checked after the fetch returns, so a refresh that a newer call has
             // replaced reports cancellation to its waiters instead of handing them stale details.
             if (cancellationToken.IsCancellationRequested)
@@ -32,7 +41,7 @@ namespace App.Claims
             cancelPendingTransactions = new CancellationTokenSource();
             try
             {
-                await RefreshOptionsAsync(bankCancelSource.Token);
+                await RefreshOptionsAsync(cancelPendingTransactions.Token);
             }
             catch (OperationCanceledException)
             {
@@ -54,7 +63,16 @@ namespace App.Claims
 
         private async Task<PaymentDetails3> FetchPaymentDetailsAsync(CancellationToken cancellationToken, TaskCompletionSource<PaymentDetails3> completionSource)
         {
-            PaymentDetails3 details = await GetCurrentPaymentDetailsWithTokenAsync(cancellationToken);
+            PaymentDetails3 details;
+            try
+            {
+                details = await GetCurrentPaymentDetailsWithTokenAsync(cancellationToken);
+            }
+            catch (Exception ex)
+            {
+                completionSource.TrySetException(ex);
+                throw;
+            }
             // The same rule as for direct debit details applies here: waiters see a cancellation
             // once the token is cancelled, and a completed fetch otherwise.
             if (cancellationToken.IsCancellationRequested)
