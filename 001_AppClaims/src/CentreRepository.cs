@@ -410,9 +410,9 @@ namespace App.Claims
         public async Task<bool> CheckUserDirectDebitDateInBetweenToday()
         {
             await this.EnsureTokenValidationOrRefreshAsync();
-            // Only the day of the month is compared. For example, a debit date of 15 March matches
-            // any 15th, such as 15 June, and month and year are ignored.
-            return this.currentAccount.DirectDebitDate.Day == this.dateCalculator.Value.UtcNow.Day;
+            // The whole date is compared, so a debit date on the same day number in another month
+            // or year does not match.
+            return this.currentAccount.DirectDebitDate.Date == this.dateCalculator.Value.UtcNow.Date;
         }
 
         /// <summary>
@@ -425,12 +425,11 @@ namespace App.Claims
             {
                 // The flag chooses which cache is read. With true, currentOption must be loaded,
                 // or this throws.
-                return this.currentOption.DirectDebitDate.Day >= this.dateCalculator.Value.UtcNow.Day;
+                return this.currentOption.DirectDebitDate.Date >= this.dateCalculator.Value.UtcNow.Date;
             }
 
-            // This is a day-of-month comparison only. A date on the 20th is "in future" on the
-            // 10th of any month and not on the 25th.
-            return this.currentAccount.DirectDebitDate.Day >= this.dateCalculator.Value.UtcNow.Day;
+            // Whole dates are compared, so month and year are taken into account.
+            return this.currentAccount.DirectDebitDate.Date >= this.dateCalculator.Value.UtcNow.Date;
         }
 
         /// <summary>
@@ -439,10 +438,11 @@ namespace App.Claims
         public async Task<bool> CheckDptDateInPastAndNextDdDateInFutureAsync()
         {
             await this.EnsureTokenValidationOrRefreshAsync();
-            // Both parts compare fields separately. For example, a date of 20 January is not after
-            // the 10 December month (1 > 12 is false), so the year boundary is not crossed.
+            // The day is compared on its own, and the month is compared together with the year,
+            // so a date in January of the next year counts as a later month than December.
             return this.currentAccount.DirectDebitDate.Day >= this.dateCalculator.Value.UtcNow.Day &&
-                this.currentAccount.DirectDebitDate.Month > this.dateCalculator.Value.UtcNow.Month;
+                (this.currentAccount.DirectDebitDate.Year * 12 + this.currentAccount.DirectDebitDate.Month) >
+                (this.dateCalculator.Value.UtcNow.Year * 12 + this.dateCalculator.Value.UtcNow.Month);
         }
 
         /// <summary>
@@ -460,7 +460,7 @@ namespace App.Claims
             {
                 IndividualId = user.IndividualId,
                 IncludeChildren = true,
-                DesiredPaymentDebitDate = this.CheckUserDirectDebitDateInBetweenToday().Result
+                DesiredPaymentDebitDate = await this.CheckUserDirectDebitDateInBetweenToday()
                     ? this.dateCalculator.Value.UtcNow
                     : this.currentAccount.DirectDebitDate,
             };
