@@ -1,5 +1,6 @@
 using System;
 using System.Security;
+using System.Threading;
 using System.Threading.Tasks;
 using Bravavel.Mobile.MyBravavel.Core.Resources;
 using CommunityToolkit.Mvvm.Messaging;
@@ -140,8 +141,8 @@ namespace App.Claims
         private void Cleanup()
         {
             messenger.Value.Unregister<EmptyMessage>(this);
-            // Clears the static so reports after disposal are ignored.
-            instance = null;
+            // Clears the static, if it still refers to this monitor, so reports after disposal are ignored.
+            Interlocked.CompareExchange(ref instance, null, this);
         }
 
         private async Task LogoutOnMainThread()
