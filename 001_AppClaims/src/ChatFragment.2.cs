@@ -178,7 +178,7 @@ namespace App.Claims
 		/// <inheritdoc />
 		public void BackPressed()
 		{
-			EndSessionAsync();
+			CloseConversation();
 		}
 
 		/// <inheritdoc />
