@@ -171,7 +171,7 @@ namespace App.Claims
 
         public void BackPressed()
         {
-            PopBackStack();
+            NavigateBack();
         }
 
         protected override void AttachBindings()
