@@ -110,9 +110,16 @@ namespace App.Claims {
         {
             // The service is resolved before the open-chat step, which may navigate away first.
             IConversationService service = this.conversationService.Value;
-            // Unlike ending the chat, this step is outside the try, so an exception here skips
-            // both GoBackAsync and the analytics event.
-            await this.OpenChatAsync(chatAction);
+            // A failure in this step is logged, and GoBackAsync and the analytics event still run.
+            try
+            {
+                await this.OpenChatAsync(chatAction);
+            }
+            catch (Exception ex)
+            {
+                await this.loggingService.Value.LogHandledExceptionAsync(ex);
+            }
+
             try
             {
                 await service.GoBackAsync();

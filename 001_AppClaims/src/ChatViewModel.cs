@@ -218,9 +218,16 @@ namespace App.Claims
         {
             var messagingService = _messagingService.Value;
 
-            // Leaving navigates first, then tells the service; a GoBackAsync failure is logged and
-            // does not undo the navigation.
-            await SetupEndCallback(movePageAction);
+            // Leaving navigates first, then tells the service; a failure in either step is logged
+            // and does not stop the steps after it.
+            try
+            {
+                await SetupEndCallback(movePageAction);
+            }
+            catch (Exception ex)
+            {
+                await _exceptionService.Value.LogHandledExceptionAsync(ex);
+            }
 
             try
             {
