@@ -48,10 +48,10 @@ namespace App.Claims
             _exceptionService = exceptionService;
             _mainThreadDispatcher = mainThreadDispatcher;
             _messenger = messenger;
-            // Registration for PairHolder happens right after this send, so a PairHolder that
-            // arrives in response to it will not reach this instance.
-            _messenger.Value.Send(new ObjectRequest(this));
+            // Registration for PairHolder happens right before this send, so a PairHolder that
+            // arrives in response to it reaches this instance.
             _messenger.Value.Register<PairHolder>(this, HandleViewStateChange);
+            _messenger.Value.Send(new ObjectRequest(this));
         }
 
         public string Title => AppResources.MessagingTitle;
@@ -149,6 +149,10 @@ namespace App.Claims
             catch (OperationCanceledException)
             {
                 // do nothing
+            }
+            catch (Exception ex)
+            {
+                await _exceptionService.Value.LogHandledExceptionAsync(ex);
             }
         }
 
