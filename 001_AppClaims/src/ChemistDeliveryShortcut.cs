@@ -50,12 +50,14 @@ namespace App.Claims
             _updatingCancellationTokenSource = new CancellationTokenSource();
 
             var cancellationToken = _updatingCancellationTokenSource.Token;
+            bool semaphoreAcquired = false;
 
             try
             {
                 // A caller whose token was cancelled by a newer call leaves here through the
                 // OperationCanceledException handler below.
                 await _updatingSemaphore.WaitAsync(cancellationToken).ConfigureAwait(false);
+                semaphoreAcquired = true;
 
                 // Checks again after getting the semaphore, because a newer call may have
                 // cancelled this one while it waited.
@@ -83,7 +85,10 @@ namespace App.Claims
             }
             finally
             {
-                _updatingSemaphore.Release();
+                if (semaphoreAcquired)
+                {
+                    _updatingSemaphore.Release();
+                }
             }
         }
 

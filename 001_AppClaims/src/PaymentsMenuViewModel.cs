@@ -92,12 +92,14 @@ internal sealed class PaymentsMenuViewModel : HomeItemViewModelBase, IHomeViewMo
         this.updateCancellation?.Cancel();
         this.updateCancellation = new CancellationTokenSource();
         var cancellationToken = this.updateCancellation.Token;
+        bool semaphoreAcquired = false;
 
         try
         {
             // Only one update writes the tile and its alert at a time. A newer call waits here,
             // and its token is honoured while it waits.
             await this.updateSemaphore.WaitAsync(cancellationToken);
+            semaphoreAcquired = true;
 
             var hasPaymentAccess = this.lazyDataService.Value.Permissions.HasFlag(SecurityPermissions.AccessPayment);
             var isPaymentFeatureOn = await this.paymentService.Value.IsPaymentFeatureOnAsync();
@@ -166,7 +168,10 @@ internal sealed class PaymentsMenuViewModel : HomeItemViewModelBase, IHomeViewMo
         }
         finally
         {
-            this.updateSemaphore.Release();
+            if (semaphoreAcquired)
+            {
+                this.updateSemaphore.Release();
+            }
         }
     }
 

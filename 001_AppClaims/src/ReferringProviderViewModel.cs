@@ -613,6 +613,7 @@ namespace App.Claims
             this.cancellationTokenSource?.Cancel();
             this.cancellationTokenSource = new CancellationTokenSource();
             CancellationToken cancellationToken = this.cancellationTokenSource.Token;
+            bool guardTaken = false;
 
             try
             {
@@ -621,6 +622,7 @@ namespace App.Claims
                     // Waiting here with the token means a newer request can abandon this load
                     // before it takes the gate.
                     await this.guard.WaitAsync(cancellationToken);
+                    guardTaken = true;
 
                     await this.uiDispatcher.Value.InvokeOnMainThreadAsync(() =>
                     {
@@ -664,9 +666,12 @@ namespace App.Claims
                     claimFlow.SearchReferringMode = ProviderSearchKind.Third;
                 }
 
-                // Release runs even when the wait was cancelled before acquiring the gate, which
-                // lets the count exceed one.
-                this.guard.Release();
+                // Released only when the wait took the gate; a wait cancelled before that holds
+                // nothing to release.
+                if (guardTaken)
+                {
+                    this.guard.Release();
+                }
             }
         }
 
