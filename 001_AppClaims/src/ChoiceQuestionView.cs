@@ -219,7 +219,7 @@ namespace App.Claims
             // selection is then reset below.
             this.onChangeValue();
 
-            if(previousValue == currentValue)
+            if(previousValue == null || previousValue == currentValue)
             {
                 return;
             }
