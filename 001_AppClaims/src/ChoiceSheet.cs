@@ -116,7 +116,8 @@ namespace App.Claims
         private void TrySetResultAndDismiss()
         {
             // Fallback only when no option was picked; the first completion wins.
-            if (_tcs.Task.IsCompleted == false)
+            // A sheet rebuilt by the platform has no task source to complete.
+            if (_tcs != null && _tcs.Task.IsCompleted == false)
             {
                 _tcs.TrySetResult(_iOSDevice);
             }
