@@ -437,9 +437,9 @@ namespace App.Claims
             // Example: a 100 square with width 4 gives radius 48, and the stroke spans 46 to 50.
             borderRadius = Math.Min((borderRect.Height() - borderWidth) / 2f, (borderRect.Width() - borderWidth) / 2f);
             drawableRect.Set(borderRect);
-            // With overlay on and a border set, the picture shrinks by width−1 on each side.
+            // With overlay off and a border set, the picture shrinks by width−1 on each side.
             // Example: width 4 on a 100 square gives a 94 square, radius 47.
-            if (borderOverlay)
+            if (!borderOverlay)
             {
                 if (borderWidth > 0)
                 {
