@@ -111,6 +111,7 @@ namespace App.Claims
 
         public override void OnDestroyView()
         {
+            hintOverlay?.Animate().Cancel();
             isAccidentErrorText = null;
             accidentTypeErrorText = null;
             claimManagerErrorText = null;

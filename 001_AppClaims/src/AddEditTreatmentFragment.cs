@@ -330,6 +330,7 @@ namespace App.Claims
             questionTextView = null;
 
             tapToCloseHintView?.ClearAnimation();
+            tapToCloseHintView?.Animate()?.Cancel();
             tapToCloseHintView?.Dispose();
             tapToCloseHintView = null;
 

@@ -345,6 +345,7 @@ namespace App.Claims
             this.questionTitleText = null;
 
             this.popupTransparentView?.ClearAnimation();
+            this.popupTransparentView?.Animate()?.Cancel();
             this.popupTransparentView?.Dispose();
             this.popupTransparentView = null;
 

@@ -99,6 +99,7 @@ namespace App.Claims
 
         public override void OnDestroyView()
         {
+            header?.Animate().Cancel();
             dragHandle = null;
             header = null;
             dropdownIcon = null;

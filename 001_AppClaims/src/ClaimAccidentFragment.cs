@@ -99,6 +99,7 @@ namespace App.Claims
 
 		public override void OnDestroyView()
 		{
+			backgroundViewWatcher?.Animate().Cancel();
 			hintTitleView = null;
 			hintDetailView = null;
 			stateLegalText = null;

@@ -119,6 +119,7 @@ namespace App.Claims
 
         public override void OnDestroyView()
         {
+            this.vHintShadow?.Animate().Cancel();
             this.vHintArrow = null;
             this.vHintShadow = null;
             this.ivBackArrow = null;

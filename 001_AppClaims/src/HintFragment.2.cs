@@ -153,6 +153,7 @@ namespace App.Claims
         /// <inheritdoc/>
         public override void OnDestroyView()
         {
+            this.closeView?.Animate().Cancel();
             this.searchResultsRecyclerView = null;
             this.arrow = null;
             this.closeView = null;

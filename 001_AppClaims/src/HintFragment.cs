@@ -106,6 +106,7 @@ public class HintFragment : FormStepFragment<ReferringProviderViewModel>
 
     public override void OnDestroyView()
     {
+        overlayView?.Animate()!.Cancel();
         recyclerView = null;
         arrowView = null;
         overlayView = null;

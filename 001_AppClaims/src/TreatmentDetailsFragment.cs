@@ -362,6 +362,7 @@ namespace App.Claims
             if (this.hintOverlay != null)
             {
                 this.hintOverlay.ClearAnimation();
+                this.hintOverlay.Animate()?.Cancel();
             }
 
             if (this.hintOverlay != null)
