@@ -184,6 +184,11 @@ namespace App.Claims
                 return;
             }
 
+            if (maxFileSize == 0)
+            {
+                await ValidateTotalSizeAsync();
+            }
+
             if (!IsValidExtension(file.djejebuptnef))
             {
                 await dialogService.Value.ShowMessage(AppResources.InvalidFileOrImageFormatDescription, AppResources.InvalidFileFormatTitle, AppResources.OkButton);
@@ -408,6 +413,11 @@ namespace App.Claims
             try
             {
                 await LoadUploadLimitsAsync();
+            }
+            catch (Exception)
+            {
+                // The limits stay unloaded; AddFileAsync tries the load again.
+                return;
             }
             finally
             {

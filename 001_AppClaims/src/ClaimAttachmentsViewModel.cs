@@ -81,10 +81,11 @@ public sealed class ClaimAttachmentsViewModel : WizardStepBase<ClaimAttachmentsV
     };
 
     /// <summary>
-    /// PDF and TIFF files are stored as picked and never passed to the image resizer.
+    /// PDF, Word and TIFF files are stored as picked and never passed to the image resizer.
     /// </summary>
     protected IEnumerable<string> UnResizableExtensions => new[]
     {
+        "doc",
         "pdf",
         "tif",
         "tiff",
@@ -148,6 +149,11 @@ public sealed class ClaimAttachmentsViewModel : WizardStepBase<ClaimAttachmentsV
         if (pickedFile == null)
         {
             return;
+        }
+
+        if (_maxFileSize == 0)
+        {
+            await RefreshSizeLimitsAsync();
         }
 
         if (!IsValidFileType(pickedFile.Path))
@@ -261,6 +267,11 @@ public sealed class ClaimAttachmentsViewModel : WizardStepBase<ClaimAttachmentsV
         try
         {
             await LoadSizeLimitsAsync();
+        }
+        catch (Exception)
+        {
+            // The limits stay unloaded; AddPickedFileAsync tries the load again.
+            return;
         }
         finally
         {
