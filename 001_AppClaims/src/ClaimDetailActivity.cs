@@ -528,11 +528,15 @@ namespace App.Claims
                 : item.ProcedureDescription ?? "";
 
             // Consultation items never show a charge, and when no billed amount is given the
-            // charge text is left untouched, so a recycled holder may keep an earlier value.
+            // charge text is cleared.
             if (item.ProcedureCode != FormatWithShared.ConsultationCode && item.BilledAmount.HasValue)
             {
                 chargeAmountView.Text =
                     $"{item.BilledAmount.Value.ToString(FormatWithShared.CurrencyFormat, Culture)}";
+            }
+            else
+            {
+                chargeAmountView.Text = string.Empty;
             }
 
             // Benefit paid is shown only by the hospital layout, which is selected by a subclass
