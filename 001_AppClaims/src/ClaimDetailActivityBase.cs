@@ -435,8 +435,8 @@ namespace App.Claims
                     ? $"{claimTreatment.ProcedureCode}{ClaimItemLabel.Separator}{claimTreatment.ProcedureDescription}" :
                     claimTreatment.ProcedureDescription ?? string.Empty;
 
-                // Content-free rows and rows without a billed amount leave the benefit text
-                // unchanged.
+                // Content-free rows and rows without a billed amount show an empty benefit text.
+                benefitTextView.Text = string.Empty;
                 if (claimTreatment.ProcedureCode != ClaimItemLabel.ContetFree)
                 {
                     if (claimTreatment.BilledAmount != null)
