@@ -687,8 +687,8 @@ namespace App.Claims
             string treatmentDate;
 
             // DateOfService must match this exact pattern, or ParseExact throws FormatException.
-            // The null provider means the current culture is used.
-            dateTime = DateTime.ParseExact(medicalTreatment.DateOfService, "yyyy-MM-dd'T'HH:mm:ss", null);
+            // The invariant culture is used so the separators in the pattern match on every device.
+            dateTime = DateTime.ParseExact(medicalTreatment.DateOfService, "yyyy-MM-dd'T'HH:mm:ss", CultureInfo.InvariantCulture);
             treatmentDate = dateTime.ToShortDateString();
 
             textViewProvider!.Text = medicalTreatment.Member is null ? string.Empty : string.Format(isFor, medicalTreatment.Member.DisplayName, treatmentDate);
