@@ -334,6 +334,7 @@ namespace App.Claims
             if (this.lastSelectedMemberIndex != -1)
             {
                 this.MembersSpinner.SetSelection(this.lastSelectedMemberIndex);
+                this.lastSelectedMemberIndex = -1;
             }
         }
 
