@@ -133,8 +133,8 @@ namespace App.Claims
                 // cached value to false.
                 if (this.claimFlowServiceRefinedInstance.Value.CurrentFlow is MedicalDoctorClaimViewModel2 medicalDoctorClaim && medicalDoctorClaim.IsInpatient.HasValue)
                 {
-                    // ShowReferral leaves the field unchanged for inpatients, so an inpatient
-                    // claim returns whatever value was stored on an earlier read.
+                    // ShowReferral clears the field for inpatients, so an inpatient claim
+                    // returns false.
                     this.ShowReferral(medicalDoctorClaim);
                 }
                 else
@@ -535,9 +535,10 @@ namespace App.Claims
             }
 
             // Inpatient stays are never flagged for referral by this method. The stored value is
-            // left unchanged rather than cleared.
+            // cleared.
             if (medicalDoctorClaim.IsInpatient == true)
             {
+                this.isReferralRequired = false;
                 return;
             }
 
