@@ -205,12 +205,12 @@ namespace App.Claims
         /// <param name="isClaimComplete">If set to <c>true</c>, a claim submition is completed</param>
         protected override async void FinishClaim(bool isClaimComplete = false)
         {
-            if (!isClaimComplete)
+            if (!isClaimComplete && ClaimActivity is Context context)
             {
                 // Start the main activity with the NEW_TASK flag, in case the claim activity is slow to close
-                var intent = new Intent((Context)ClaimActivity, typeof(MainActivity));
+                var intent = new Intent(context, typeof(MainActivity));
                 intent.AddFlags(ActivityFlags.ClearTop | ActivityFlags.ReorderToFront | ActivityFlags.NewTask);
-                ((Context)ClaimActivity)?.StartActivity(intent);
+                context.StartActivity(intent);
             }
 
             // The main activity is started before the claim activity finishes, so the task is not
