@@ -296,8 +296,8 @@ namespace App.Claims
 
             // Uses CancellationToken.None and no refresh. A missing list starts empty.
             var cachedHeaderClaims = await this.GetCachedHeaderClaimsAsync(personId, CancellationToken.None, false) ?? new List<CachedHeaderClaim>();
-            // Appended without checking for an entry with the same claim number, so an existing
-            // summary stays beside the new one.
+            // Any entry with the same claim number is replaced by the new summary.
+            cachedHeaderClaims.RemoveAll(claim => claim?.Number == cachedHeaderClaim.Number);
             cachedHeaderClaims.Add(cachedHeaderClaim);
 
             var cacheKey = string.Format(ClaimHeaderKey, personId);
@@ -373,7 +373,7 @@ namespace App.Claims
             // The expiries run at the same time, and the method waits for all of them.
             var expireTasks = new List<Task>();
 
-            foreach (var claim in cachedHeaderClaims)
+            foreach (var claim in cachedHeaderClaims ?? new List<CachedHeaderClaim>())
             {
                 // Null entries in the list are skipped.
                 if (claim != null)

@@ -246,9 +246,10 @@ namespace App.Claims
             cachedClaim.UpdateFrom(claimDetail);
 
             // This reads the history through the cache and may load it from the API first, so the
-            // new header is appended to the fetched list rather than to an empty one. No duplicate
-            // check is made, so saving the same claim twice adds two entries.
+            // new header is appended to the fetched list rather than to an empty one. Any entry
+            // with the same claim number is replaced by the new header.
             var cachedClaims = await this.RefreshClaimHistoryAsync(memberPersonId, CancellationToken.None, false) ?? new List<CachedHeaderClaim>();
+            cachedClaims.RemoveAll(claim => claim?.Number == cachedClaim.Number);
             cachedClaims.Add(cachedClaim);
 
             var personPrefix = string.Format(CombinedClaimCacheKeyPrefix, memberPersonId);
@@ -265,7 +266,7 @@ namespace App.Claims
         {
             var tasks = new List<Task>();
 
-            foreach (var claim in claims)
+            foreach (var claim in claims ?? new List<CachedHeaderClaim>())
             {
                 if (claim != null)
                 {
