@@ -105,7 +105,7 @@ namespace App.Claims
                     return 0;
                 }
 
-                return 100 / (float)benefitPaid;
+                return 100;
             }
         }
 
