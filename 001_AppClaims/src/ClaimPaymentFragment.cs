@@ -193,6 +193,10 @@ public class ClaimPaymentFragment : FormStepFragment<OrthodonticClaimViewModel>
             this.humanSubmitBackgroundView!.Visibility = ViewStateExtensions.ToGoneIfFalse(isExpectedToShowText);
             this.finalQuoteTextView!.Visibility = ViewStateExtensions.ToGoneIfFalse(isExpectedToShowText);
             this.finalQuoteRadioMyBravavelGroup!.Visibility = ViewStateExtensions.ToGoneIfFalse(isExpectedToShowText);
+            if (!isExpectedToShowText)
+            {
+                this.finalQuoteTextValidationTextView!.Visibility = ViewStates.Gone;
+            }
 
             this.finalQuoteBackgroundView!.Visibility = ViewStateExtensions.ToGoneIfFalse(isExpectedToShowEditableText);
             this.finalQuoteEdit!.Visibility = ViewStateExtensions.ToGoneIfFalse(isExpectedToShowEditableText);

@@ -277,6 +277,11 @@ namespace App.Claims
             typeOfHospitalizationErrorIV.Visibility = ViewStateExtensions.ToVisibilityGoneWhenFalse(isNotPaidInFull);
             typeOfCareLabelTV.Visibility = ViewStateExtensions.ToVisibilityGoneWhenFalse(isNotPaidInFull);
             finalClaimRadioGroup.Visibility = ViewStateExtensions.ToVisibilityGoneWhenFalse(isNotPaidInFull);
+            if (!isNotPaidInFull)
+            {
+                finalClaimErrorTV.Visibility = ViewStates.Gone;
+            }
+
             finalClaimErrorIV.Visibility = ViewStateExtensions.ToVisibilityGoneWhenFalse(isfinalClaim);
             finalCostLabelTV.Visibility = ViewStateExtensions.ToVisibilityGoneWhenFalse(isfinalClaim);
             costErrorContainer.Visibility = ViewStateExtensions.ToVisibilityGoneWhenFalse(isfinalClaim);
