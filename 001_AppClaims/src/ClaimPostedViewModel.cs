@@ -115,7 +115,14 @@ namespace App.Claims
         /// </summary>
         private async void ExecuteDownloadClaimForm()
         {
-            await this.DownloadClaimFormCommandImplementation();
+            try
+            {
+                await this.DownloadClaimFormCommandImplementation();
+            }
+            catch (Exception ex)
+            {
+                System.Diagnostics.Debug.WriteLine(ex);
+            }
         }
 
         private async Task DownloadClaimFormCommandImplementation()
