@@ -106,7 +106,7 @@ public sealed class ClaimPaidViewModel : ClaimDetailBase<ClaimPaidViewModel>
                 return 0;
             }
 
-            return 100 / (float)benefitPaid;
+            return 100;
         }
     }
 
