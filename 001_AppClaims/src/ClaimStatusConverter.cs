@@ -35,7 +35,7 @@ namespace App.Claims
 
         /// <summary>
         /// Text written here does not always read back to the same value: "Rejected Finalised" and
-        /// "Processed Finalised" read as Unknown, and Paid is written as "Submitted".
+        /// "Processed Finalised" read as Unknown.
         /// </summary>
         public override void WriteJson(JsonWriter writer, object value, JsonSerializer serializer)
         {
@@ -50,7 +50,7 @@ namespace App.Claims
                     writer.WriteValue("Receipts Requested");
                     break;
                 case Status.Paid:
-                    writer.WriteValue("Submitted");
+                    writer.WriteValue("Paid");
                     break;
                 case Status.Rejected:
                     writer.WriteValue("Rejected Finalised");

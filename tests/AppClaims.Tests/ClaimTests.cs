@@ -9,6 +9,7 @@ using Bravavel.Mobile.MyBravavel.Core.Networking.Interfaces;
 using Bravavel.Mobile.MyBravavel.Core.Networking.Models.Claim;
 using Bravavel.Mobile.MyBravavel.Core.Services.Claims;
 using Bravavel.Mobile.MyBravavel.Core.ViewModels.Claims.Flows;
+using Newtonsoft.Json;
 using Refit;
 using Stubs.Server;
 using Xunit;
@@ -161,6 +162,15 @@ namespace AppClaims.Tests
             Assert.Equal(Bravavel.Mobile.MyBravavel.Core.Networking.Models.Claim.UploadStatus.Success, report.OverallStatus);
             Assert.Single(app.Server.Store.Receipts[waiting.ClaimNumber]);
             Assert.Equal(Status.Paid, waiting.Status);
+        }
+
+        [Fact]
+        public void PaidClaimReadsBackAsPaidFromTheCachedJson()
+        {
+            // The claim caches keep a claim as JSON through its own status converter and read it back from there.
+            var claim = new ClaimHeader { ClaimNumber = "5100042", SubmittedDate = DateTime.Today, ClaimantSuffix = 1, Status = Status.Paid };
+            var cached = JsonConvert.DeserializeObject<ClaimHeader>(JsonConvert.SerializeObject(claim));
+            Assert.Equal(Status.Paid, cached.Status);
         }
 
         [Fact]
