@@ -100,6 +100,8 @@ namespace App.Claims
 
                     await this.SubmitClaimAsync(request, status, cancellationToken).ConfigureAwait(false);
 
+                    request = null;
+
                     request = await this.claimUploadQueue.Value.PopAsync(isForeground).ConfigureAwait(false);
                 }
             }

@@ -103,6 +103,7 @@ namespace App.Claims
                         claim.RetryIntervalCount++;
                         statusText = GetStatusText(claim);
                         await ProcessClaimAsync(claim, statusText, token).ConfigureAwait(false);
+                        claim = null;
                         claim = await claimSubmissionBackgroundJobRepository.Value.PopAsync(isForegroudJob).ConfigureAwait(false);
                     }
                 }
