@@ -99,9 +99,9 @@ namespace App.Claims
                     TreatmentList.Add(treatmentItemModel);
                 }
 
-                // This sums Cost alone, while CalculateTotalCost multiplies by Qty; two lines
-                // costing 10 with Qty 3 and 1 give 20 here but 40 there.
-                TotalCost = TreatmentList.Sum(x => x.Cost);
+                // The total is worked out by CalculateTotalCost, so each line's Cost is
+                // multiplied by its Qty.
+                TotalCost = CalculateTotalCost(TreatmentList);
                 // One warning is shown for the whole list, however many items have invalid dates.
                 if (TreatmentList.Any(x=>!x.IsDateValid))
                 {
