@@ -133,7 +133,7 @@ namespace App.Claims
                     TreatmentList.Add(savedItem);
                 }
 
-                TotalCost = TreatmentList.Sum(item => item.Cost);
+                TotalCost = CalculateTotalCost(TreatmentList);
                 // Restored items can hold dates that are no longer valid, so the member is warned
                 // once rather than once per item.
                 if (TreatmentList.Any(item => !item.IsDateValid))
@@ -144,7 +144,7 @@ namespace App.Claims
             finally
             {
                 isLoadingSavedItems = false;
-                SuppressAnalytics = true;
+                SuppressAnalytics = false;
             }
         }
 
