@@ -77,7 +77,7 @@ namespace App.Claims
                             TreatmentList.Add(item);
                         }
 
-                        TotalCost = TreatmentList.Sum(x => x.Cost);
+                        TotalCost = CalculateTotalCost(TreatmentList);
 
                         if (TreatmentList.Any(x => !x.IsDateValid))
                         {

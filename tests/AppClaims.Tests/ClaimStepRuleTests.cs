@@ -54,6 +54,20 @@ namespace AppClaims.Tests
         }
 
         [Fact]
+        public void RestoredTreatmentItemsTotalEachCostTimesItsQuantity()
+        {
+            using var scope = ClaimScope();
+            var flow = scope.Resolve<RetailClaimWithReceiptsViewModel>();
+            flow.TreatmentList.Add(new TreatmentItem3 { Item = new DentalProcedure { ItemId = 506, ProcedureCode = "505", ModalityId = 2 }, DateOfTreatment = DateTime.Today, Cost = 40m, Qty = 3 });
+            var step = scope.Resolve<ClaimTreatmentsViewModel2>();
+            step.ClaimFlow = flow;
+
+            step.LoadSavedItems();
+
+            Assert.Equal(120m, step.TotalCost);
+        }
+
+        [Fact]
         public async Task ProviderAttachmentAndAccidentStepsRefuseToGoOnEmpty()
         {
             using var scope = ClaimScope();
