@@ -156,7 +156,7 @@ namespace App.Claims
                         this.TreatmentList.Add(treatment);
                     }
 
-                    this.TotalCost = this.TreatmentList.Sum(_ => _.Cost);
+                    this.TotalCost = this.CalculateTotalCost(this.TreatmentList);
 
                     if (this.TreatmentList.Any(_ => !_.IsDateValid))
                     {
