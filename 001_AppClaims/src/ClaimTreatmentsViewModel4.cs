@@ -88,7 +88,7 @@ public sealed class ClaimTreatmentsViewModel4 : TreatmentListViewModelBase<Claim
                     TreatmentList.Add(treatment);
                 }
 
-                TotalCost = TreatmentList.Sum(t => t.Cost);
+                TotalCost = CalculateTotalCost(TreatmentList);
                 // One snackbar covers all items with invalid dates, however many there are.
                 if (TreatmentList.Any(t => !t.IsDateValid))
                 {
@@ -100,7 +100,7 @@ public sealed class ClaimTreatmentsViewModel4 : TreatmentListViewModelBase<Claim
                 // Resetting in finally keeps the flag from staying set if adding an item throws;
                 // otherwise later edits would never reach the flow.
                 isLoadingSavedItems = false;
-                SuppressAnalytics = true;
+                SuppressAnalytics = false;
             }
         }
     }
