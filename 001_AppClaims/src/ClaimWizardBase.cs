@@ -277,11 +277,10 @@ namespace App.Claims
             // This falls back to the stored claim only when no cached data exists. If
             // DiscardSavedClaimAsync left an empty dictionary here, nothing is reloaded and an
             // empty state is restored.
-            if (claimData == null)
+            if (claimData == null && persistedClaim?.ClaimData != null)
             {
-                // When there is no stored claim, the argument is null and the ConcurrentDictionary
-                // constructor throws.
-                claimData = new ConcurrentDictionary<string, string>(persistedClaim?.ClaimData);
+                // When there is no stored claim, the cache stays null and no state is restored.
+                claimData = new ConcurrentDictionary<string, string>(persistedClaim.ClaimData);
             }
 
             // Restore the offline state from caching

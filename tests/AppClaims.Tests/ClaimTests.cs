@@ -144,6 +144,27 @@ namespace AppClaims.Tests
         }
 
         [Fact]
+        public async Task ClaimScreenRecreatedWithNoClaimCachedOrSavedComesBackAtItsStep()
+        {
+            // As the claim host restores its flow after the app's process was ended, with no draft saved.
+            var wizard = ContainerBootstrap.Container.Resolve<ClaimFlowController>();
+            await ContainerBootstrap.Container.Resolve<ISavedClaimStore>().DeleteSavedClaimAsync();
+            wizard.SetSavedClaimData(null);
+
+            try
+            {
+                await wizard.ResumeClaimAsync(LifetimeScopeHolder.LifetimeScope, ClaimFlowType.RetailStandard, 1);
+
+                Assert.IsType<RetailClaimWithReceiptsViewModel>(wizard.CurrentFlow);
+                Assert.Equal(1, wizard.CurrentStepIndex);
+            }
+            finally
+            {
+                wizard.CloseClaim();
+            }
+        }
+
+        [Fact]
         public async Task ReceiptFromTheGalleryIsAddedAndTheServerKeepsReceiptsWithTheirClaim()
         {
             var pictures = Path.Combine(Android.App.Application.DataDirectory, "Pictures");
