@@ -270,10 +270,9 @@ namespace App.Claims
             {
                 if (claim != null)
                 {
-                    // Only keys of this form are expired here; the detail entries written by
-                    // SaveClaimDetailAsync use the "mybupa.history.detail" format, so a forced
-                    // history refresh leaves those entries as they are.
-                    tasks.Add(this.localCache.Value.SetExpiredAsync($"personsuffix-{memberPersonId}-{claim.Number}"));
+                    // The keys match the detail entries written by SaveClaimDetailAsync, so a
+                    // forced history refresh expires those entries too.
+                    tasks.Add(this.localCache.Value.SetExpiredAsync(string.Format(CombinedClaimCacheKeyPrefixWithClaimantSuffix, claim.Number, memberPersonId)));
                 }
             }
 
