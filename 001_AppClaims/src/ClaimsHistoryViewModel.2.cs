@@ -237,6 +237,8 @@ namespace App.Claims
                     return;
                 }
 
+                this.refreshCommand?.NotifyCanExecuteChanged();
+
                 // The event is logged when either the old or the new person has a positive suffix,
                 // so moving between two suffix-zero people logs nothing.
                 if (personSuffixChanged || this.SelectedPerson?.PersonSuffix > 0)
@@ -263,7 +265,13 @@ namespace App.Claims
         public bool HasClaimsAuthority
         {
             get => this.hasClaimsAuthority;
-            private set => this.SetProperty(ref this.hasClaimsAuthority, value, nameof(this.HasClaimsAuthority));
+            private set
+            {
+                if (this.SetProperty(ref this.hasClaimsAuthority, value, nameof(this.HasClaimsAuthority)))
+                {
+                    this.InvokeOnMainThread(() => this.refreshCommand?.NotifyCanExecuteChanged());
+                }
+            }
         }
 
         public ObservableCollection<BaseClaim> Claims => this.claims;
@@ -561,6 +569,16 @@ namespace App.Claims
             // Uses the logged-in person, not the selected one, because deep links arrive without a
             // person selection.
             var claim = await this.claimsService.Value.GetClaimDetailAsync(claimNumber, personId.Value, false);
+            if (claim is null)
+            {
+                await this.userDialogs.Value.ShowMessage(
+                    AppResources.CouldntLoadClaimDescription,
+                    AppResources.CouldntLoadClaimTitle,
+                    AppResources.OkButton,
+                    null);
+                return;
+            }
+
             // Builds the back stack through HealthHub before pushing the detail page.
             await this.nativeNavigationService.Value.NavigateToWithBackstackAsync(FeatureKeys.HealthHub, this.ActionsPages, null, null);
             await this.claimNavigation.Value.NavigateToClaimDetailAsync(claim, loggedInPerson.Suffix, true);
@@ -692,13 +710,20 @@ namespace App.Claims
 
             // Read before any await, so a later change of person does not affect the suffix used.
             var personSuffix = this.SelectedPerson.PersonSuffix;
-            if (claim.IsUnSubmitted)
+            try
             {
-                await this.GoToUnSubmittedClaimAsync(claim);
-                return;
-            }
+                if (claim.IsUnSubmitted)
+                {
+                    await this.GoToUnSubmittedClaimAsync(claim);
+                    return;
+                }
 
-            await this.GoToClaimDetailAsync(claim, personSuffix);
+                await this.GoToClaimDetailAsync(claim, personSuffix);
+            }
+            catch (Exception ex)
+            {
+                await this.loggingService.Value.LogHandledExceptionAsync(ex);
+            }
         }
 
         private async Task GoToClaimDetailAsync(BaseClaim claim, int? personSuffix)
@@ -797,7 +822,7 @@ namespace App.Claims
         }
 
         /// <summary>
-        /// Also needs claims authority, but the command is not re-queried when this changes.
+        /// Also needs claims authority; the command is re-queried when the person or authority changes.
         /// </summary>
         private bool CanFetchClaims()
             => this.SelectedPerson is not null && this.HasClaimsAuthority;
