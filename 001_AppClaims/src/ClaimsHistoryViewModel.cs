@@ -274,6 +274,7 @@ namespace App.Claims
                     this.analyticsService.Value.LogEvent(StringTable.Text084, null, false, false, null);
                 }
 
+                this.refreshCommand?.NotifyCanExecuteChanged();
                 this.LoadClaims();
             }
         }
@@ -302,7 +303,13 @@ namespace App.Claims
         public bool HasClaimsAuthority
         {
             get => this.hasClaimsAuthority;
-            private set => this.SetProperty(ref this.hasClaimsAuthority, value);
+            private set
+            {
+                if (this.SetProperty(ref this.hasClaimsAuthority, value))
+                {
+                    this.OnUIThread(() => this.refreshCommand?.NotifyCanExecuteChanged());
+                }
+            }
         }
 
         /// <summary>
@@ -691,7 +698,7 @@ namespace App.Claims
 
         private async Task ProcessUnsubmittedClaimUrlAsync(string claimId)
         {
-            var logonPerson = this.membershipSession.Value.Membership.LoggedInPerson;
+            var logonPerson = this.membershipSession.Value.Membership?.LoggedInPerson;
             if (logonPerson?.PersonId == null)
             {
                 return;
@@ -725,7 +732,7 @@ namespace App.Claims
 
         private async Task ProcessClaimUrlAsync(string claimNumber)
         {
-            var logonPerson = this.membershipSession.Value.Membership.LoggedInPerson;
+            var logonPerson = this.membershipSession.Value.Membership?.LoggedInPerson;
             var personId = logonPerson?.PersonId;
             if (!personId.HasValue)
             {
