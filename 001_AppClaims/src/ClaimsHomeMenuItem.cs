@@ -124,6 +124,10 @@ namespace App.Claims
                     {
                         this.HomeScreenItem.HideSubInformation = true;
                     }
+                    else
+                    {
+                        this.HomeScreenItem.HideSubInformation = false;
+                    }
                 }
 
                 this.IsVisible = true;
