@@ -124,12 +124,9 @@ namespace App.Claims
                 this.HomeScreenItem.SubText = this.GetStatisticsText();
 
                 // Hide badge if there are no pending claims.
-                if (localRecordsCount is null or 0)
-                {
-                    // This flag is only ever set to true here and never reset in this class. A
-                    // later refresh with pending claims therefore does not clear it.
-                    this.HomeScreenItem.HideSubInformation = true;
-                }
+                // This flag is set on every refresh, so a later refresh with pending claims
+                // shows the sub information again.
+                this.HomeScreenItem.HideSubInformation = localRecordsCount is null or 0;
 
                 // Show the home screen item.
                 this.IsVisible = true;
