@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.Linq;
 
 using Android.Gms.Maps.Model;
@@ -286,7 +287,7 @@ namespace App.Claims
             }
 
             // Stored as a single string "lat,lng", for example "51.5,-0.12".
-            writer.WriteValue($"{v.Latitude},{v.Longitude}");
+            writer.WriteValue(FormattableString.Invariant($"{v.Latitude},{v.Longitude}"));
         }
 
         public override object ReadJson(JsonReader reader, Type objectType, object existingValue,
@@ -303,7 +304,8 @@ namespace App.Claims
 
             var parts = s.Split(',');
 
-            if (double.TryParse(parts[0], out var lat) && double.TryParse(parts[1], out var lng))
+            if (double.TryParse(parts[0], NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.InvariantCulture, out var lat)
+                && double.TryParse(parts[1], NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.InvariantCulture, out var lng))
             {
                 return new LatLng(lat, lng);
             }
