@@ -10,6 +10,7 @@ namespace App.Claims {
     /// the selection.
     /// </summary>
     public class CollectionAdapter<TItem, TViewHolder> : SelectableAdapter<TItem, TViewHolder> where TItem : class where TViewHolder : CartItemViewHolder {
+        private readonly System.Collections.Generic.List<INotifyPropertyChanged> subscribedItems = new System.Collections.Generic.List<INotifyPropertyChanged>();
         public CollectionAdapter()
         {
             return;
@@ -37,6 +38,7 @@ namespace App.Claims {
                 INotifyPropertyChanged notifyPropertyChanged = item as INotifyPropertyChanged;
                 if (notifyPropertyChanged != null) {
                     notifyPropertyChanged.PropertyChanged += this.OnItemPropertyChanged;
+                    this.subscribedItems.Add(notifyPropertyChanged);
                 }
             }
         }
@@ -67,6 +69,7 @@ namespace App.Claims {
                 INotifyPropertyChanged notifyPropertyChanged = item as INotifyPropertyChanged;
                 if (notifyPropertyChanged != null) {
                     notifyPropertyChanged.PropertyChanged -= this.OnItemPropertyChanged;
+                    this.subscribedItems.Remove(notifyPropertyChanged);
                 }
             }
         }
@@ -126,6 +129,7 @@ namespace App.Claims {
                             INotifyPropertyChanged added = this.Owner.GetItemAt(this.ChangeArgs.NewStartingIndex + offset) as INotifyPropertyChanged;
                             if (added != null) {
                                 added.PropertyChanged += this.Owner.OnItemPropertyChanged;
+                                this.Owner.subscribedItems.Add(added);
                             }
                         }
                         return;
@@ -133,9 +137,9 @@ namespace App.Claims {
                     case NotifyCollectionChangedAction.Remove:
                         int removedCount = this.ChangeArgs.OldItems.Count;
                         for (int i = 0; i < removedCount; i++) {
-                            // Indexes run forward from OldStartingIndex. For example, two items
-                            // removed at 2 notify 2 and then 3.
-                            this.Owner.NotifyItemRemoved(this.ChangeArgs.OldStartingIndex + i);
+                            // Each removal shifts later rows up, so every row is notified at
+                            // OldStartingIndex. For example, two items removed at 2 notify 2 twice.
+                            this.Owner.NotifyItemRemoved(this.ChangeArgs.OldStartingIndex);
                             
                             object removedItem = this.ChangeArgs.OldItems[i];
                             // If the selected item is removed, the selection is cleared so it
@@ -147,6 +151,7 @@ namespace App.Claims {
                             INotifyPropertyChanged removed = removedItem as INotifyPropertyChanged;
                             if (removed != null) {
                                 removed.PropertyChanged -= this.Owner.OnItemPropertyChanged;
+                                this.Owner.subscribedItems.Remove(removed);
                             }
                         }
                         return;
@@ -158,12 +163,14 @@ namespace App.Claims {
                             INotifyPropertyChanged oldNotifier = oldItem as INotifyPropertyChanged;
                             if (oldNotifier != null) {
                                 oldNotifier.PropertyChanged -= this.Owner.OnItemPropertyChanged;
+                                this.Owner.subscribedItems.Remove(oldNotifier);
                             }
                         }
                         foreach (object newItem in this.ChangeArgs.NewItems) {
                             INotifyPropertyChanged newNotifier = newItem as INotifyPropertyChanged;
                             if (newNotifier != null) {
                                 newNotifier.PropertyChanged += this.Owner.OnItemPropertyChanged;
+                                this.Owner.subscribedItems.Add(newNotifier);
                             }
                         }
                         // A replace redraws the whole list rather than only the affected range.
@@ -171,14 +178,15 @@ namespace App.Claims {
                         return;
                     
                     case NotifyCollectionChangedAction.Reset:
-                        // Reset carries no old items, so handlers are detached from whatever the
-                        // data source holds when this runs.
-                        foreach (TItem item in this.Owner.DataSource) {
-                            INotifyPropertyChanged notifier = item as INotifyPropertyChanged;
+                        // Reset carries no old items, so handlers are detached from every item
+                        // they were attached to, then attached to the items the source holds now.
+                        foreach (INotifyPropertyChanged notifier in this.Owner.subscribedItems) {
                             if (notifier != null) {
                                 notifier.PropertyChanged -= this.Owner.OnItemPropertyChanged;
                             }
                         }
+                        this.Owner.subscribedItems.Clear();
+                        this.Owner.SubscribeToItems();
                         this.Owner.NotifyDataSetChanged();
                         return;
                     
