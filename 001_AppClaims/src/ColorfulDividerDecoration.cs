@@ -56,7 +56,7 @@ namespace App.Claims
 
 				// Skips rows whose adapter position is out of range for the current item count,
 				// for example while removals are still animating.
-				if (layoutChildAdapterPosition >= state.ItemCount)
+				if (layoutChildAdapterPosition < 0 || layoutChildAdapterPosition >= state.ItemCount)
 				{
 					continue;
 				}
