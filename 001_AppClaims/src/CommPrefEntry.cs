@@ -205,7 +205,7 @@ public sealed class
 
             await this.commsPrefApi.Value.SubmitCommsPrefAsync(request);
         }
-        catch (Refit.ApiException)
+        catch (Exception)
         {
             successful = false;
         }

@@ -100,8 +100,8 @@ public sealed class CommPrefEssentialSetting : SelectionSetting<CommPrefContactT
     }
 
     /// <summary>
-    /// Runs on a background task started by the Value setter, so an exception other than
-    /// ApiException escapes unobserved.
+    /// Runs on a background task started by the Value setter, so any exception is caught here
+    /// rather than left unobserved.
     /// </summary>
     protected override async Task SaveValueAsync(CommPrefContactType? value)
     {
@@ -125,7 +125,7 @@ public sealed class CommPrefEssentialSetting : SelectionSetting<CommPrefContactT
 
             await this.peopleApi.Value.SubmitCommsPrefAsync(apiModel);
         }
-        catch (ApiException)
+        catch (Exception)
         {
             success = false;
         }
@@ -137,8 +137,7 @@ public sealed class CommPrefEssentialSetting : SelectionSetting<CommPrefContactT
 
             if (!success)
             {
-                // Only Refit's ApiException reaches this point; the user sees a generic message,
-                // and the local value is not rolled back.
+                // The user sees a generic message, and the local value is not rolled back.
                 this.standardSnackBar.Value.ShowSnackBar(AppResources.GenericServerError, SnackBarStyle.Default, null, null, false);
             }
         }

@@ -72,14 +72,13 @@ public sealed class OtherTopicsPreference : SelectionSetting<bool>, IEquatable<O
             },
         };
 
-        // Tracks whether the submit succeeded; only ApiException clears it, so any other exception
-        // escapes after the finally block runs.
+        // Tracks whether the submit succeeded; any exception clears it.
         bool flag = true;
         try
         {
             await _commsPrefServerClient.Value.SubmitCommsPrefAsync(request);
         }
-        catch (ApiException)
+        catch (Exception)
         {
             flag = false;
         }
