@@ -522,11 +522,11 @@ namespace App.Claims
                 case System.Collections.Specialized.NotifyCollectionChangedAction.Remove:
                 case System.Collections.Specialized.NotifyCollectionChangedAction.Replace:
                 case System.Collections.Specialized.NotifyCollectionChangedAction.Reset:
-                    // This goes through the property setter, so after any collection change every
-                    // topic is forced to the computed value, which it already holds. An empty list
-                    // gives true, because All is true for an empty sequence.
-                    IsSubscribedToAllMarketingTopics =
-                        MarketingTopics.All(d => d.IsSubscribed);
+                    // This updates the field through SetProperty rather than the property setter,
+                    // so the topics keep their own values. An empty list gives true, because All
+                    // is true for an empty sequence.
+                    SetProperty(ref isSubscribedToAllMarketingTopics,
+                        MarketingTopics.All(d => d.IsSubscribed), ResourceStrings.GetString(7026));
                     break;
             }
         }
@@ -668,9 +668,9 @@ namespace App.Claims
                 }
 
                 // After a failure the lists are reloaded from stored preferences so the switches
-                // show what the server holds. isSubmitting is still true at this point, which
-                // makes ReloadAsync return without loading.
-                await ReloadAsync();
+                // show what the server holds. LoadTopicsAsync is called directly because
+                // isSubmitting is still true at this point.
+                await LoadTopicsAsync();
                 // Any tick queued by toggles made during the failed submit is cancelled, so those
                 // changes are not retried automatically.
                 submitTimer.Change(System.Threading.Timeout.InfiniteTimeSpan,
