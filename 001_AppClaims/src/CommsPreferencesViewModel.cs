@@ -299,7 +299,7 @@ namespace App.Claims
             var marketing = new List<MarketingPreference>();
             var essentials = new List<CommPrefEssentialSetting>();
             var others = new List<OtherTopicsPreference>();
-            var shouldApply = true;
+            var shouldApply = false;
 
             try
             {
@@ -342,6 +342,8 @@ namespace App.Claims
                         }
                     }
                 }
+
+                shouldApply = true;
             }
             finally
             {
@@ -368,7 +370,7 @@ namespace App.Claims
                         {
                             // Clearing and refilling the marketing topics raises
                             // CollectionChanged, which recomputes the "all subscribed" flag
-                            // through its setter.
+                            // through its backing field.
                             this.MarketingTopics.Clear();
                             foreach (var topic in marketing)
                             {
@@ -531,7 +533,7 @@ namespace App.Claims
                 || e.Action == NotifyCollectionChangedAction.Replace
                 || e.Action == NotifyCollectionChangedAction.Reset)
             {
-                this.IsSubscribedToAllMarketingTopics = this.MarketingTopics.All(x => x.IsSubscribed);
+                this.SetProperty(ref this.isSubscribedToAllMarketingTopics, this.MarketingTopics.All(x => x.IsSubscribed), StringTable3.Get(22871));
             }
         }
 
