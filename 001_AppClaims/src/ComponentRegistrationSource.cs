@@ -78,14 +78,14 @@ namespace App.Claims
                     return component;
                 });
 
-            // One instance per lifetime scope; the scope owns it and disposes it when the scope
-            // ends, even though the instance comes from the shared sub-component.
+            // One instance per lifetime scope; the scope does not dispose it when the scope
+            // ends, because the instance comes from the shared sub-component.
             ComponentRegistration registration = new(
                 guid,
                 activator,
                 new CurrentScopeLifetime(),
                 InstanceSharing.None,
-                InstanceOwnership.Owned,
+                InstanceOwnership.ExternallyOwned,
                 new[] { service },
                 new Dictionary<string, object>());
 
