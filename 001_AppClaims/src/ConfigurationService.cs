@@ -473,7 +473,14 @@ namespace App.Claims
         /// </summary>
         private async void HandleAsync(object recipient, ValueHolder message)
         {
-            await this.SaveConfigurationAsync(message.Value).ConfigureAwait(false);
+            try
+            {
+                await this.SaveConfigurationAsync(message.Value).ConfigureAwait(false);
+            }
+            catch (Exception exception)
+            {
+                this.loggingService.Value.LogHandledException(exception);
+            }
         }
 
         private async Task<CardFlags> GetFeatureToggleValueAsync()
