@@ -186,10 +186,9 @@ namespace App.Claims
 
         private Task PopBackStackAsync()
         {
-            // Pops with a null name and the inclusive flag, which removes every entry on the back
-            // stack rather than only this screen's. This is a no-op once the fragment is detached,
-            // because Activity is then null.
-            this.Activity?.SupportFragmentManager.PopBackStack(null, global::AndroidX.Fragment.App.FragmentManager.PopBackStackInclusive);
+            // Pops only the top entry on the back stack, which is this screen's. This is a no-op
+            // once the fragment is detached, because Activity is then null.
+            this.Activity?.SupportFragmentManager.PopBackStack();
 
             // Popping is synchronous, so an already completed task satisfies the async callback.
             return Task.CompletedTask;
