@@ -139,7 +139,7 @@ namespace App.Claims
 
         protected override byte[] GetPostRequestBody()
         {
-            return System.Text.Encoding.UTF8.GetBytes($"customerAddressLookupSessionBoundContextId={this.sessionId}&token={this.token}");
+            return System.Text.Encoding.UTF8.GetBytes($"customerAddressLookupSessionBoundContextId={Uri.EscapeDataString(this.sessionId ?? string.Empty)}&token={Uri.EscapeDataString(this.token ?? string.Empty)}");
         }
 
         // Helper method to determine whether the given URL
