@@ -29,8 +29,8 @@ namespace App.Claims
 
             // Both arrays must hold equal elements in the same order. A reordered array counts as
             // a change. Each element's own Equals decides the element match.
-            return (Addresses?.SequenceEqual(other.Addresses) ?? null) == true &&
-                   (Contacts?.SequenceEqual(other.Contacts) ?? null) == true;
+            return (other.Addresses != null && Addresses?.SequenceEqual(other.Addresses) == true) &&
+                   (other.Contacts != null && Contacts?.SequenceEqual(other.Contacts) == true);
         }
 
         public override bool Equals(object obj)
@@ -56,7 +56,18 @@ namespace App.Claims
 
         public override int GetHashCode()
         {
-            return HashCode.Combine(Addresses, Contacts);
+            return HashCode.Combine(SequenceHash(Addresses), SequenceHash(Contacts));
+        }
+
+        private static int SequenceHash<T>(T[] items)
+        {
+            var hash = new HashCode();
+            foreach (var item in items ?? Array.Empty<T>())
+            {
+                hash.Add(item);
+            }
+
+            return hash.ToHashCode();
         }
     }
 }

@@ -44,8 +44,8 @@ namespace App.Claims
             // different order are not equal. The bool? & operator evaluates both sides. If this
             // instance's Addresses or Contacts is null, the result is null or false, and == true
             // turns that into false.
-            return (Addresses?.SequenceEqual(other.Addresses)
-                & Contacts?.SequenceEqual(other.Contacts)) == true;
+            return ((other.Addresses == null ? false : Addresses?.SequenceEqual(other.Addresses))
+                & (other.Contacts == null ? false : Contacts?.SequenceEqual(other.Contacts))) == true;
         }
 
         /// <summary>
@@ -80,6 +80,20 @@ namespace App.Claims
         /// Gets the hash code value.
         /// </summary>
         /// <returns>Returns the hash code value.</returns>
-        public override int GetHashCode() => HashCode.Combine(Addresses, Contacts);
+        public override int GetHashCode() => HashCode.Combine(SequenceHash(Addresses), SequenceHash(Contacts));
+
+        private static int SequenceHash<T>(T[] items)
+        {
+            var hash = new HashCode();
+            if (items != null)
+            {
+                foreach (var item in items)
+                {
+                    hash.Add(item);
+                }
+            }
+
+            return hash.ToHashCode();
+        }
     }
 }
