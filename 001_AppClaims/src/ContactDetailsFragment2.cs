@@ -241,10 +241,10 @@ namespace App.Claims
                     PhoneNumberLayout.Error = validationError ? null : message;
                     ScrollWhenLaidOut(validationError, isFocused, PhoneNumberInput);
                     break;
-                case nameof(OshcClaimViewModel2.PhoneNumberType):
+                case nameof(OshcClaimViewModel2.HasInvoice):
                     InvoiceErrorText.Text = validationError ? null : message;
                     InvoiceErrorText.Visibility = validationError ? ViewStates.Gone : ViewStates.Visible;
-                    ScrollWhenLaidOut(validationError, isFocused, InvoiceErrorText);
+                    ScrollWhenLaidOut(validationError, isFocused, InvoiceCheckBox);
                     break;
                 // Properties this step does not show are ignored.
                 default:
