@@ -18,7 +18,7 @@ namespace App.Claims
         /// <summary>
         /// The reg ex email.
         /// </summary>
-        private static readonly Lazy<Regex> RegExEmail = new Lazy<Regex>(() => new Regex(@"^[a-z0-9!#$%&'*+/=?^_`{|}~-]+(?:\.[a-z0-9!#$%&'*+/=?^_`{|}~-]+)*@(?:[a-z0-9](?:[a-z0-9-]*[a-z0-9])?\.)+[a-z0-9](?:[a-z0-9-]*[a-z0-9])?", RegexOptions.IgnoreCase));
+        private static readonly Lazy<Regex> RegExEmail = new Lazy<Regex>(() => new Regex(@"^[a-z0-9!#$%&'*+/=?^_`{|}~-]+(?:\.[a-z0-9!#$%&'*+/=?^_`{|}~-]+)*@(?:[a-z0-9](?:[a-z0-9-]*[a-z0-9])?\.)+[a-z0-9](?:[a-z0-9-]*[a-z0-9])?$", RegexOptions.IgnoreCase));
 
         /// <summary>
         /// The contacts service lazy.
@@ -191,7 +191,7 @@ namespace App.Claims
                 return;
             }
 
-            // Marked cleared before the request; if the request fails the flag stays set on the
+            // Marked cleared before the request; if the request fails the flag is reset on the
             // in-memory contact.
             this.Contact.IsCleared = true;
             this.analyticsService.Value.LogEvent(AnalyticsEvents.EditEmailAddressDelete, null);
@@ -203,7 +203,9 @@ namespace App.Claims
             }
             catch (Exception e)
             {
+                this.Contact.IsCleared = false;
                 await this.loggingService.Value.LogHandledExceptionAsync(e);
+                throw;
             }
         }
 

@@ -139,8 +139,8 @@ namespace App.Claims
             // nothing happens.
             if (this.Contact.ContactId != null)
             {
-                // The record is marked cleared before the call and stays marked even if the call
-                // fails.
+                // The record is marked cleared before the call; if the call fails the mark is
+                // reset.
                 this.Contact.IsCleared = true;
                 this.analyticsService.Value.LogEvent(StringTable.Text231);
                 try
@@ -151,9 +151,11 @@ namespace App.Claims
                 }
                 catch (Exception exception)
                 {
-                    // Failures are logged and swallowed, so the caller gets no exception and the
+                    // Failures are logged and passed on, so the caller shows its error and the
                     // after-delete step is skipped.
+                    this.Contact.IsCleared = false;
                     await this.exceptionService.Value.LogHandledExceptionAsync(exception);
+                    throw;
                 }
             }
         }
