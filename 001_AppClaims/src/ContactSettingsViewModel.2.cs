@@ -277,9 +277,9 @@ namespace App.Claims {
 				{
 					return;
 				}
-				// Unlike the primary email, the editor is created even when the new value is null
-				// or empty, so after any change AlternateEmailViewModel is never null.
-				if (AlternateEmailViewModel == null)
+				// Unlike the primary email, the editor is created even when the new value is
+				// empty, but not when it is null.
+				if (AlternateEmailViewModel == null && value != null)
 				{
 					AlternateEmailViewModel = new ContactEmailEditor(contactApi, contactDetails, dialogService, loggingService, membershipService, analyticsTracker, mainThreadDispatcher);
 					AlternateEmailViewModel.InitData(new ContactNavigationState<EmailDetails>
@@ -292,7 +292,10 @@ namespace App.Claims {
 						PersonId = selectedPerson?.PersonId ?? 0L
 					});
 				}
-				AlternateEmailViewModel.EmailAddress = value;
+				if (AlternateEmailViewModel != null)
+				{
+					AlternateEmailViewModel.EmailAddress = value;
+				}
 			}
 		}
 
@@ -1081,12 +1084,16 @@ namespace App.Claims {
 		private async Task UpdateAccountAsync(AccountManageAction action, bool accepted)
 		{
 			// The prompt result is logged before anything else. When accepted is false, the
-			// account management flow still starts.
+			// account management flow does not start.
 			analyticsTracker.Value.LogEvent(AnalyticsEvents.AccountManagementPrompt, new List<KeyValuePair<string, string>>
 			{
 				new KeyValuePair<string, string>(AnalyticsEvents.ActionKey, action.ToString()),
 				new KeyValuePair<string, string>(AnalyticsEvents.ResultKey, accepted ? "Accept" : "Cancel")
 			});
+			if (!accepted)
+			{
+				return;
+			}
 			bool succeeded = true;
 			try
 			{

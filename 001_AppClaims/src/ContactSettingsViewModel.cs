@@ -280,9 +280,8 @@ namespace App.Claims
                 }
 
                 // Unlike the primary email, the alternate view model is created even when the
-                // value is null or empty. Setting AlternateEmail to null therefore leaves a view
-                // model in place.
-                if (this.AlternateEmailViewModel == null)
+                // value is empty, but not when it is null.
+                if (this.AlternateEmailViewModel == null && value != null)
                 {
                     this.AlternateEmailViewModel = new RegisterEmailViewModel(
                         this.apiService,
@@ -300,7 +299,10 @@ namespace App.Claims
                     });
                 }
 
-                this.AlternateEmailViewModel.EmailAddress = value;
+                if (this.AlternateEmailViewModel != null)
+                {
+                    this.AlternateEmailViewModel.EmailAddress = value;
+                }
             }
         }
 
@@ -992,9 +994,8 @@ namespace App.Claims
 
             if (alternate == null)
             {
-                // Same order as the primary email, but the AlternateEmail setter will create a
-                // fresh view model for null. After this branch AlternateEmailViewModel ends up
-                // non-null again, holding an empty address.
+                // Same order as the primary email: the AlternateEmail setter then finds no view
+                // model and, because the value is null, does not create a new one.
                 this.AlternateEmailViewModel = null;
                 this.AlternateEmail = null;
             }
