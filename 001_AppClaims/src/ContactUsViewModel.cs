@@ -296,6 +296,7 @@ namespace App.Claims
             _ = Task.Run(
                 async () =>
                 {
+                    var acquired = false;
                     try
                     {
                         try
@@ -303,6 +304,7 @@ namespace App.Claims
                             // Loads run one at a time. A newer load waits here until the previous
                             // one has left the finally block.
                             await this.semaphoreSlim.WaitAsync(this.cancellationTokenSource.Token);
+                            acquired = true;
                             this.cancellationTokenSource.Token.ThrowIfCancellationRequested();
                             await this.LoadData();
                             // This check keeps a load cancelled during LoadData from being treated
@@ -322,7 +324,10 @@ namespace App.Claims
                     }
                     finally
                     {
-                        this.semaphoreSlim.Release();
+                        if (acquired)
+                        {
+                            this.semaphoreSlim.Release();
+                        }
                     }
                 },
                 this.cancellationTokenSource.Token);
@@ -352,13 +357,13 @@ namespace App.Claims
                 this.NearestBravavelCentre = this.nearestBranchService.Value.LastFoundNearestCentre;
                 var googleEmail = await googleEmailTask;
                 this.GoogleEmailAddress = googleEmail;
+                var coverType = await this.membershipSession.Value.GetCoverTypeAsync();
+                this.InfoType = coverType;
                 // Location must be set before the numbers are looked up, because the health advice
                 // key depends on it.
                 this.IsLocatedInAustralia = this.locationService.Value.IsLocatedInAustralia(this.nearestBranchService.Value.LastKnownLocation);
                 this.IsOshc = this.membershipSession.Value.IsOshcMember;
-                var coverType = await this.membershipSession.Value.GetCoverTypeAsync();
-                this.InfoType = coverType;
-                // InfoType is set just above, so the numbers are chosen for the cover type that
+                // InfoType is set above, so the numbers are chosen for the cover type that
                 // was just loaded.
                 this.UpdatePhoneNumbersOnMainThread();
             });
