@@ -62,16 +62,16 @@ namespace App.Claims
             }
         }
         /// <summary>
-        /// The two number lookups and the chat switch-off run in parallel; WhenAll waits for all
-        /// three. If any one throws, the gate still opens and the exception stays on the discarded
-        /// task.
+        /// The two number lookups and the chat switch-off run in parallel; WhenAll waits for the
+        /// two lookups only, so the gate never waits on the main thread. If any one throws, the
+        /// gate still opens and the exception stays on the discarded task.
         /// </summary>
         async Task RunSetupAsync()
         {
             var localNumberTask = Task.Run(LoadLocalNumberAsync);
             var overseasNumberTask = Task.Run(LoadOverseasNumberAsync);
             var stopMessagingTask = Task.Run(StopMessagingAsync);
-            await Task.WhenAll(localNumberTask, overseasNumberTask, stopMessagingTask);
+            await Task.WhenAll(localNumberTask, overseasNumberTask);
         }
         async Task LoadLocalNumberAsync()
         {
