@@ -179,7 +179,7 @@ namespace App.Claims
             // is marshalled back, because it raises change notifications for the UI.
             var isAlive = await featureService.Value.IsFeatureOnAsync();
 
-            await mainThreadDispatcher.Value.InvokeOnMainThreadAsync(() => IsMessagingAlive = isAlive);
+            _ = mainThreadDispatcher.Value.InvokeOnMainThreadAsync(() => IsMessagingAlive = isAlive);
         }
 
         /// <summary>

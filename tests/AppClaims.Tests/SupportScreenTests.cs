@@ -1,3 +1,7 @@
+using System.Threading.Tasks;
+using Android.OS;
+using App.Claims;
+using Autofac;
 using Xunit;
 
 namespace AppClaims.Tests
@@ -21,6 +25,17 @@ namespace AppClaims.Tests
             Assert.Contains("local_number TextView \"+611300555003\"", screen);
             Assert.Contains("act=android.intent.action.DIAL dat=tel:+611300555003", local);
             Assert.Contains("act=android.intent.action.DIAL dat=tel:+61355500004", overseas);
+        }
+
+        [Fact]
+        public void ANumberTappedBeforeTheScreensNumbersHaveLoadedDoesNotHangTheApp()
+        {
+            // The screen's view model made and its local number tapped in one go on the main thread, before its
+            // numbers have loaded.
+            var tapped = Task.Run(() => Looper.MainLooper.Invoke(() => ContainerBootstrap.Container.Resolve<ContactViewModel>().CallCommand.Execute(Outcome.First)));
+
+            Assert.True(tapped.Wait(AppFixture.Patience));
+            Assert.Null(tapped.Result);
         }
     }
 }
