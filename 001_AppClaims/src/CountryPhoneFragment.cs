@@ -98,6 +98,10 @@ namespace App.Claims
             // CountrySpinnerCountryLayoutCreated renders each dropdown row with its flag.
             var adapter = BindingFactory.CreateAdapter<CountryDialCode>(CountryPhoneData.CountryPhoneList, CountrySpinnerTextLayoutCreated, CountrySpinnerCountryLayoutCreated);
             this.countrySpinner.Adapter = (ISpinnerAdapter)adapter;
+            if (bundle != null)
+            {
+                this.countrySpinner.SetSelection(bundle.GetInt(SettingsPhoneCountry, 0));
+            }
         }
 
         public override void OnResume()
