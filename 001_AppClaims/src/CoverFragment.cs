@@ -923,7 +923,7 @@ namespace App.Claims
             if (ViewModel.IsPackagedProduct)
             {
                 UpdateSingleCoverLabel(coverLayoutType);
-                ShowSeparateCoverRows();
+                ShowSingleCoverRow();
                 return;
             }
 
@@ -1383,6 +1383,10 @@ namespace App.Claims
 
             public void OnTransitionEnd(Transition transition)
             {
+                // Runs whether or not the fragment is still alive, so the listener fires only once
+                // and does not keep the transition referenced.
+                transition.RemoveListener(this);
+
                 if (fragmentReference.TryGetTarget(out CoverFragment coverFragment))
                 {
                     // The flag is cleared first; otherwise ReleaseAndroidReferences and Dispose
@@ -1391,10 +1395,6 @@ namespace App.Claims
                     coverFragment.ReleaseAndroidReferences();
                     coverFragment.Dispose();
                 }
-
-                // Runs whether or not the fragment is still alive, so the listener fires only once
-                // and does not keep the transition referenced.
-                transition.RemoveListener(this);
             }
 
             public void OnTransitionPause(Transition transition)
