@@ -104,7 +104,9 @@ namespace App.Claims
 
             // The page address is built on a background task, so PageUrl is still null when
             // construction returns; bindings must handle a null URL until LoadPageAsync sets it.
-            Task.Run(this.LoadPageAsync);
+            Task.Run(this.LoadPageAsync).ContinueWith(
+                t => this.HandleError(t.Exception?.GetBaseException(), null, null),
+                TaskContinuationOptions.OnlyOnFaulted);
         }
 
         /// <summary>
@@ -170,9 +172,9 @@ namespace App.Claims
             // If there is an error, handle it and return false.
             if (!string.IsNullOrEmpty(validationErrorMessage))
             {
-                // Validation failures pass the raw JSON as the message, so the logged exception
-                // text and the tracked error event carry the card result payload.
-                this.HandleError(null, creditCardJsonData, null);
+                // Validation failures pass the validation message, so the logged exception
+                // text and the tracked error event carry no card result payload.
+                this.HandleError(null, validationErrorMessage, null);
                 return false;
             }
 
