@@ -367,6 +367,10 @@ public sealed class CreditCardViewModel2
         // Clears the validator's stored card, so a later LoadCardDetailsAsync finds no model and
         // does not bring the expired card back.
         cardValidator.Value.UpdateValidation(null);
+        HasCreditCardDetails = false;
+        ValidatedCardToken = null;
+        CardHolderName = null;
+        CardExpiry = null;
         CreditCardType = null;
         CardNumberMasked = null;
         string separator = ResourceStrings.GetString(12148);

@@ -376,6 +376,10 @@ public sealed class CreditCardViewModel2 : DialogViewModelBase<CreditCardViewMod
 
         // Clears the stored validation so a later RefreshCardAsync finds no validated card.
         this.creditCardValidatorFactory.Value.UpdateValidation(null);
+        this.HasCreditCardDetails = false;
+        this.ValidatedCardToken = null;
+        this.CardHolderName = null;
+        this.CardExpiry = null;
         this.CreditCardType = null;
         this.CardNumberMasked = null;
         var separator = StringTable3.jvjmajyosmhh(24156);

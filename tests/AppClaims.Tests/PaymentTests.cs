@@ -129,6 +129,29 @@ namespace AppClaims.Tests
         }
 
         [Fact]
+        public async Task ACardWhoseVerificationTimeHasRunOutIsNoLongerHeldForPayment()
+        {
+            // The card tab's 15-minute verification window, started 16 minutes ago.
+            var (card, _) = await EnterCardAsync("4111 1111 1111 1111");
+            var store = ContainerBootstrap.Container.Resolve<IStorageService>();
+            var started = await store.GetDateTimeAsync(DatePrefKeyConstants.CreditCardcountdownExpires);
+            await store.SaveDateTimeAsync(DatePrefKeyConstants.CreditCardcountdownExpires, DateTime.UtcNow.AddMinutes(-16));
+            try
+            {
+                using var scope = TabScope();
+                var cardTab = scope.Resolve<CreditCardViewModel2>();
+                Assert.True(CardInput.Value.ProcessCreditCardInput(card));
+                await cardTab.RefreshCardAsync();
+
+                Assert.Equal((false, null), (cardTab.HasCreditCardDetails, cardTab.ValidatedCardToken));
+            }
+            finally
+            {
+                await store.SaveDateTimeAsync(DatePrefKeyConstants.CreditCardcountdownExpires, started);
+            }
+        }
+
+        [Fact]
         public async Task CardDetailsMissingAFieldAreRefused()
         {
             var card = JObject.Parse((await EnterCardAsync("5555 5555 5555 4444")).Card);
