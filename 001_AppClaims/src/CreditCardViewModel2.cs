@@ -216,7 +216,7 @@ public sealed class CreditCardViewModel2 : DialogViewModelBase<CreditCardViewMod
     /// </summary>
     public void RegisterValidationRules()
     {
-        this.AddRule(x => x.CreditCardType, x => x != null, AppResources.DirectDebitDateRequiredText);
+        this.AddRule(x => x.CreditCardType, x => x.CreditCardType != null, AppResources.DirectDebitDateRequiredText);
         this.AddRule(x => x.CardNumberMasked, x => !string.IsNullOrEmpty(x.CardNumberMasked), AppResources.DirectDebitDateRequiredText);
     }
 
