@@ -300,7 +300,7 @@ namespace App.Claims
             {
                 HttpStatusCode statusCode = (HttpStatusCode)errorResponse!.StatusCode;
 
-                if (!HttpStatusChecks.IsServerError(statusCode) && !string.IsNullOrEmpty(errorResponse.ReasonPhrase))
+                if (HttpStatusChecks.IsServerError(statusCode) && !string.IsNullOrEmpty(errorResponse.ReasonPhrase))
                 {
                     this.notifyError($"Status Code: {errorResponse.ReasonPhrase} for {request!.Url}");
                 }
