@@ -307,8 +307,14 @@ namespace App.Claims
             }
 
             // This is invoked when a general error has occurred in the web view
-            public override void OnReceivedError(WebView? view, IWebResourceRequest? request, WebResourceError? error) =>
-            this.notifyError($"Status Code: {error?.Description} for {request!.Url}");
+            public override void OnReceivedError(WebView? view, IWebResourceRequest? request, WebResourceError? error)
+            {
+                // A failed icon or script does not stop the page, so only the page itself counts.
+                if (request?.IsForMainFrame == true)
+                {
+                    this.notifyError($"Status Code: {error?.Description} for {request.Url}");
+                }
+            }
 
             private void notifyError(string message)
             {

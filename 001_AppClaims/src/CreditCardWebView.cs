@@ -244,6 +244,7 @@ namespace App.Claims
 
 			public override void OnReceivedHttpError(WebView view, IWebResourceRequest request, WebResourceResponse errorResponse)
 			{
+				if (request == null || !request.IsForMainFrame) return;
 				if (HttpStatusCodeExtensions.IsSuccessStatusCode((HttpStatusCode)errorResponse.StatusCode) || string.IsNullOrEmpty(errorResponse.ReasonPhrase)) return;
 
 				var errorInformation = $"{errorResponse.ReasonPhrase} - Url: {request.Url}";
@@ -251,6 +252,7 @@ namespace App.Claims
 			}
             public override void OnReceivedError(WebView view, IWebResourceRequest request, WebResourceError error)
 			{
+				if (request == null || !request.IsForMainFrame) return;
                 var errorInformation = $"Error Description: {error?.Description} - Url: {request.Url}";
 				HandleLoadError(errorInformation);
 			}
