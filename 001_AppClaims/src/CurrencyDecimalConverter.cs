@@ -35,13 +35,15 @@ namespace App.Claims
                 return decimal.Zero;
             }
 
-            // Only the currency symbol is stripped, and parsing uses the current culture.
-            // "$1,234.50" becomes 1234.50 when the current culture uses "," for groups; any
+            // Only the currency symbol is stripped, and parsing uses the en-AU culture.
+            // "$1,234.50" becomes 1234.50, whatever the device culture; any
             // unparsable text reads as zero.
             return decimal.TryParse(
                        value.Replace(
                            CultureInfo.Value.NumberFormat.CurrencySymbol,
                            string.Empty),
+                       NumberStyles.Number,
+                       CultureInfo.Value,
                        out var amount)
                        ? amount
                        : decimal.Zero;
