@@ -15,7 +15,7 @@ namespace App.Claims
 		/// <summary>
 		/// The date format code for dates such as 08/13.
 		/// </summary>
-		protected const string CardExpiryFormat = "MM/YY";
+		protected const string CardExpiryFormat = "MM/yy";
 
 		/// <summary>
 		/// The date format code for dates such as May 01, 2013.
