@@ -34,6 +34,16 @@ namespace App.Claims
         /// </summary>
         private static readonly Dictionary<EditText, DateRangeBinding> TimerDictionary = new();
 
+        private static readonly Dictionary<EditText, ObjectAnimator> IconAnimators = new();
+
+        private static void CancelIconAnimation(EditText source)
+        {
+            if (IconAnimators.Remove(source, out var running))
+            {
+                running.Cancel();
+            }
+        }
+
         public static void AttachDatePicker(this EditText source, Func<DateTime?> getDate, bool areFormFieldsEnabled, DateTime? minDate, DateTime? maxDate = default) => source.AddDatePicker(getDate, areFormFieldsEnabled, minDate, maxDate);
 
         public static void AddDatePicker(this EditText source, Func<DateTime?> getDate, bool areFormFieldsEnabled, DateTime? minDate, DateTime? maxDate = default)
@@ -146,12 +156,14 @@ namespace App.Claims
 
                 // Level runs from 0 to 10000, the full drawable level range, giving one full turn
                 // per second that repeats indefinitely.
+                CancelIconAnimation(source);
                 var animator = ObjectAnimator.OfInt(progress, StringTable3.jvjmajyosmhh(27989), new int[] { 0, 10000 });
                 animator.RepeatCount = -1;
                 animator.RepeatMode = ValueAnimatorRepeatMode.Restart;
                 animator.SetInterpolator(new LinearInterpolator());
                 animator.SetDuration(1000L);
                 animator.Start();
+                IconAnimators[source] = animator;
 
                 td.ResetTransition();
 
@@ -170,6 +182,7 @@ namespace App.Claims
         {
             activity.RunOnUiThread(() =>
             {
+                CancelIconAnimation(source);
                 var errorIcon = ContextCompat.GetDrawable(activity, ErrorIconDrawableId);
                 var arrow = ContextCompat.GetDrawable(activity, ArrowDrawableId);
 
@@ -202,6 +215,7 @@ namespace App.Claims
             activity.RunOnUiThread(() =>
             {
                 // Index 2 is the right slot in the left, top, right, bottom order.
+                CancelIconAnimation(source);
                 var td = (TransitionDrawable)source.GetCompoundDrawables().ElementAtOrDefault(RightDrawableIndex);
 
                 if (td != null)
@@ -401,7 +415,8 @@ namespace App.Claims
 
             public Java.Lang.ICharSequence FilterFormatted(Java.Lang.ICharSequence source, int start, int end, ISpanned dest, int destStart, int destEnd)
             {
-                var inputAmount = source.ToString();
+                var existing = dest.ToString();
+                var inputAmount = existing.Substring(0, destStart) + source.ToString().Substring(start, end - start) + existing.Substring(destEnd);
 
                 if (!inputAmount.Contains(currencySeparator))
                 {
@@ -410,12 +425,12 @@ namespace App.Claims
                 }
 
                 // This is the index just after the separator. For example, "12.345" has the
-                // separator at 2, giving 3. The three characters after it exceed two, so the last
-                // character is dropped and "12.34" is returned.
+                // separator at 2, giving 3. The three characters after it exceed two, so the
+                // inserted text loses its last extra character and "12.34" results.
                 var desiredNumberOfDigits = inputAmount.IndexOf(currencySeparator) + 1;
                 var charactersToTakeFrom = inputAmount.Length - desiredNumberOfDigits;
 
-                return inputAmount.Substring(desiredNumberOfDigits, charactersToTakeFrom).Length > 2 ? new Java.Lang.String(inputAmount.Substring(0, inputAmount.Length - 1)) : null;
+                return end > start && inputAmount.Substring(desiredNumberOfDigits, charactersToTakeFrom).Length > 2 ? new Java.Lang.String(source.ToString().Substring(start, Math.Max(0, end - start - (charactersToTakeFrom - 2)))) : null;
             }
         }
     }
