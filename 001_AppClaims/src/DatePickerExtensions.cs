@@ -30,6 +30,11 @@ namespace App.Claims
         private static readonly Dictionary<EditText, PickerArguments> CalendarButtons = new Dictionary<EditText, PickerArguments>();
 
         /// <summary>
+        /// The running loading animation of each field, kept so it can be stopped when the icon changes.
+        /// </summary>
+        private static readonly Dictionary<EditText, ObjectAnimator> LoadingAnimators = new Dictionary<EditText, ObjectAnimator>();
+
+        /// <summary>
         /// Link this Android EditText to trigger a datepicker when touched.
         /// </summary>
         /// <param name="editText"><see cref="EditText"/> that will trigger the datepicker when touched.</param>
@@ -117,6 +122,7 @@ namespace App.Claims
                 && editText.GetFilters()?.FirstOrDefault(x => x is DecimalLimitFilter)
                     is DecimalLimitFilter currencyInputFilter)
             {
+                editText.SetFilters(editText.GetFilters().Where(x => !(x is DecimalLimitFilter)).ToArray());
                 currencyInputFilter.Dispose();
             }
         }
@@ -150,6 +156,8 @@ namespace App.Claims
                 objectAnimator.RepeatMode = ValueAnimatorRepeatMode.Restart;
                 objectAnimator.SetInterpolator(new LinearInterpolator());
                 objectAnimator.SetDuration(1000);
+                StopLoadingAnimation(editText);
+                LoadingAnimators[editText] = objectAnimator;
                 objectAnimator.Start();
 
                 // Resetting first makes the cross-fade always start from the first layer.
@@ -183,6 +191,7 @@ namespace App.Claims
                 TransitionDrawable transition = new TransitionDrawable(new[] { arrowDown, arrowUp });
                 transition.SetBounds(0, 0, (int)editText.TextSize, (int)editText.TextSize);
                 transition.CrossFadeEnabled = true;
+                StopLoadingAnimation(editText);
                 transition.ResetTransition();
                 editText.SetCompoundDrawables(null, null, transition, null);
                 transition.StartTransition(100);
@@ -209,9 +218,19 @@ namespace App.Claims
                     // Waits as long as the 100 ms reverse fade, so the drawables are removed only
                     // after it has finished.
                     await Task.Delay(100);
+                    StopLoadingAnimation(editText);
                     editText.SetCompoundDrawables(null, null, null, null);
                 }
             });
+        }
+
+        private static void StopLoadingAnimation(EditText editText)
+        {
+            if (LoadingAnimators.TryGetValue(editText, out var animator))
+            {
+                animator.Cancel();
+                LoadingAnimators.Remove(editText);
+            }
         }
 
         /// <summary>
@@ -463,25 +482,27 @@ namespace App.Claims
 
             public Java.Lang.ICharSequence FilterFormatted(Java.Lang.ICharSequence source, int start, int end, ISpanned spanned, int dstart, int dend)
             {
-                var sourceString = source.ToString();
-                // Returning null keeps the input as typed. Text without the separator always
-                // passes.
-                if (!sourceString.Contains(decimalSeparator))
+                var sourceString = source.ToString().Substring(start, end - start);
+                var destString = spanned.ToString();
+                var resultString = destString.Substring(0, dstart) + sourceString + destString.Substring(dend);
+                // Returning null keeps the input as typed. A resulting text without the separator
+                // always passes.
+                if (!resultString.Contains(decimalSeparator))
                 {
                     return null;
                 }
 
-                // For example, "12.345" puts the position at 3 with 3 digits after it, so "12.34"
-                // is returned. Only the inserted source text is checked, not the text already in
-                // the field, and at most one trailing character is dropped.
-                var decimalPosition = sourceString.IndexOf(decimalSeparator) + 1;
-                var digitsCount = sourceString.Length - decimalPosition;
-                if (sourceString.Substring(decimalPosition, digitsCount).Length <= 2)
+                // For example, "12.345" puts the position at 3 with 3 digits after it, so the
+                // inserted text loses its last extra digit and "12.34" results. The whole resulting
+                // text is checked, and as many trailing inserted characters as needed are dropped.
+                var decimalPosition = resultString.IndexOf(decimalSeparator) + decimalSeparator.Length;
+                var digitsCount = resultString.Length - decimalPosition;
+                if (resultString.Substring(decimalPosition, digitsCount).Length <= 2)
                 {
                     return null;
                 }
 
-                return new Java.Lang.String(sourceString.Substring(0, sourceString.Length - 1));
+                return new Java.Lang.String(sourceString.Substring(0, Math.Max(0, sourceString.Length - (digitsCount - 2))));
             }
         }
     }
