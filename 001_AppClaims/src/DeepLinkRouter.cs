@@ -364,7 +364,7 @@ namespace App.Claims
             // A tracked link carries the real target in a query parameter. That target replaces
             // the URL only if it parses and has the expected host; otherwise the whole link is
             // rejected.
-            if (queryParams.HasKeys() && queryParams.AllKeys.Any(t => t.Equals(ResourceStrings.GetString(187750),
+            if (queryParams.HasKeys() && queryParams.AllKeys.Any(t => string.Equals(t, ResourceStrings.GetString(187750),
                                                                          StringComparison.InvariantCultureIgnoreCase)))
             {
                 // The parameter checked for presence and the one read may differ; a missing or
@@ -431,7 +431,7 @@ namespace App.Claims
                 return null;
             }
 
-            string? targetPageKey = queryParams.AllKeys.FirstOrDefault(t => t.Equals(ResourceStrings.GetString(187755),
+            string? targetPageKey = queryParams.AllKeys.FirstOrDefault(t => string.Equals(t, ResourceStrings.GetString(187755),
                                                                   StringComparison.InvariantCultureIgnoreCase));
 
             if (string.IsNullOrEmpty(targetPageKey))

@@ -329,7 +329,7 @@ internal sealed class UrlClickHandler : IUrlClickRouter, IDisposable
         {
             // When an lp_rd parameter is present, the link is accepted only if it forwards to that
             // single host. Otherwise the whole link is rejected, not just the parameter.
-            if (parsedQuery.AllKeys.Any(ak => ak.Equals("lp_rd", StringComparison.InvariantCultureIgnoreCase)))
+            if (parsedQuery.AllKeys.Any(ak => string.Equals(ak, "lp_rd", StringComparison.InvariantCultureIgnoreCase)))
             {
                 if (Uri.TryCreate(parsedQuery.Get("lp_rd"), UriKind.Absolute, out var forwardUri) && forwardUri.Host.Equals("bravavel.oneapp.mobi", StringComparison.InvariantCultureIgnoreCase))
                 {
@@ -384,7 +384,7 @@ internal sealed class UrlClickHandler : IUrlClickRouter, IDisposable
             return default;
         }
 
-        var goToKey = parsedQuery.AllKeys.FirstOrDefault(ak => ak.Equals("goto", StringComparison.InvariantCultureIgnoreCase));
+        var goToKey = parsedQuery.AllKeys.FirstOrDefault(ak => string.Equals(ak, "goto", StringComparison.InvariantCultureIgnoreCase));
         if (string.IsNullOrEmpty(goToKey))
         {
             return default;
