@@ -214,8 +214,10 @@ public partial class DialogService2 : IExtendedDialogService, IDialogService, ID
             builder.SetTitle(title);
             builder.SetOnDismissListener(new DismissListener(() =>
             {
-                dialogClickTask.TrySetResult(false);
-                onDismissed?.Invoke(false);
+                if (dialogClickTask.TrySetResult(false))
+                {
+                    onDismissed?.Invoke(false);
+                }
             }));
 
             var view = activity.LayoutInflater.Inflate(ChoiceDialogLayoutId, null);
