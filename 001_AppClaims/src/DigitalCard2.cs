@@ -448,7 +448,8 @@ namespace App.Claims
             // When the height from the width would overflow the parent height, the card is sized
             // from the height instead, keeping the same ratio. With the debug border attribute
             // set, the width always drives the size, even if the card overflows.
-            if (!_addDebugBorder && calculatedWidth > parentHeight)
+            if (!_addDebugBorder && MeasureSpec.GetMode(heightMeasureSpec) != MeasureSpecMode.Unspecified
+                && calculatedWidth > parentHeight)
             {
                 // Inverse of the width ratio; e.g. a 400 px tall parent gives a card about 634 px
                 // wide.
@@ -1332,8 +1333,9 @@ namespace App.Claims
 
             var displayedChild = flipper.DisplayedChild;
 
-            // The progress bar's maximum is left at its default, and the value is the 1-based
+            // The progress bar's maximum is the page count, and the value is the 1-based
             // index of the page now shown.
+            progressBar.Max = flipper.ChildCount;
             progressBar.SetProgress(displayedChild + 1, true);
         }
     }
