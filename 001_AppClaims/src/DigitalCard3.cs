@@ -79,7 +79,7 @@ namespace App.Claims
                 // A null memberSince shows an empty value rather than hiding the label.
                 this.SecondaryValue = memberSince is null
                     ? string.Empty
-                    : memberSince.Value.ToString("d MMM yyyy");
+                    : memberSince.Value.ToString();
             }
         }
 
@@ -123,7 +123,8 @@ namespace App.Claims
                 CoverType == other.CoverType &&
                 MembershipId == other.MembershipId &&
                 Suffix == other.Suffix &&
-                Equals(Suffixes, other.Suffixes) &&
+                (ReferenceEquals(Suffixes, other.Suffixes) ||
+                    (Suffixes is not null && other.Suffixes is not null && Suffixes.SequenceEqual(other.Suffixes))) &&
                 IsDefault == other.IsDefault &&
                 SecondaryLabel == other.SecondaryLabel &&
                 SecondaryValue == other.SecondaryValue &&
@@ -154,7 +155,7 @@ namespace App.Claims
                 (int)CoverType,
                 MembershipId,
                 Suffix,
-                Suffixes,
+                Suffixes?.Count,
                 IsDefault,
                 SecondaryLabel,
                 SecondaryValue,
