@@ -122,7 +122,7 @@ public abstract class DigitalCardManager : DigitalCardService2, IDisposable
     // Returns null both when nothing is known and on failure; callers cannot tell these apart.
     if (!await this.membershipService.Value.IsReadyAsync())
       return null;
-    long? personId = this.membershipService.Value.Membership.LoggedInPersonId;
+    long? personId = this.membershipService.Value.Membership?.LoggedInPersonId;
     if (!personId.HasValue)
       return null;
     try
@@ -147,7 +147,7 @@ public abstract class DigitalCardManager : DigitalCardService2, IDisposable
   {
     if (!await this.membershipService.Value.IsReadyAsync())
       return;
-    // Unlike GetCardPreferenceAsync, Membership is null-checked here, so a ready service with no
+    // As in GetCardPreferenceAsync, Membership is null-checked here, so a ready service with no
     // membership simply returns.
     long? personId = this.membershipService.Value.Membership?.LoggedInPersonId;
     if (!personId.HasValue)

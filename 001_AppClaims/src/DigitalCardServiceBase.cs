@@ -116,7 +116,7 @@ namespace App.Claims
                 return null;
             }
 
-            var loggedInPersonId = _membershipSession.Value.Membership.LoggedInPersonId;
+            var loggedInPersonId = _membershipSession.Value.Membership?.LoggedInPersonId;
             if (loggedInPersonId == null)
             {
                 return null;
