@@ -166,10 +166,17 @@ namespace App.Claims
         {
             // The lock serialises taps, so a second tap waits until the first open or install
             // finishes instead of running alongside it. As an async void method, an exception here
-            // is not observed by the caller.
-            using (await this.navigationLock.LockAsync())
+            // is not observed by the caller, so it is logged here.
+            try
             {
-                await this.OpenOrInstallCardAsync().ConfigureAwait(false);
+                using (await this.navigationLock.LockAsync())
+                {
+                    await this.OpenOrInstallCardAsync().ConfigureAwait(false);
+                }
+            }
+            catch (Exception error)
+            {
+                await this.exceptionLogger.Value.LogHandledExceptionAsync(error).ConfigureAwait(false);
             }
         }
 
