@@ -351,8 +351,15 @@ namespace App.Claims
         /// </summary>
         private async void OpenLearnMore()
         {
-            Uri uri = await this.configurationService.Value.GetUriAsync(ConfigurationKeys.LearnMoreCardUrl);
-            this.deviceService.Value.ShowWebPage(uri, false);
+            try
+            {
+                Uri uri = await this.configurationService.Value.GetUriAsync(ConfigurationKeys.LearnMoreCardUrl);
+                this.deviceService.Value.ShowWebPage(uri, false);
+            }
+            catch (Exception exception)
+            {
+                await this.exceptionLogger.Value.LogHandledExceptionAsync(exception);
+            }
         }
 
         /// <summary>
@@ -361,7 +368,14 @@ namespace App.Claims
         /// </summary>
         private async void OnAddDigitalCard(Task lyxrpuowvtsl)
         {
-            await this.AddToWalletAsync(lyxrpuowvtsl);
+            try
+            {
+                await this.AddToWalletAsync(lyxrpuowvtsl);
+            }
+            catch (Exception exception)
+            {
+                await this.exceptionLogger.Value.LogHandledExceptionAsync(exception);
+            }
         }
 
         private async void OnDigitalCardTap(Task lyxrpuowvtsl)
