@@ -103,7 +103,7 @@ namespace App.Claims
 
                 // A different array holding the same cards in the same order keeps the current
                 // stack and its rotated order.
-                if (currentCards != null && currentCards.SequenceEqual(value))
+                if (currentCards != null && value != null && currentCards.SequenceEqual(value))
                 {
                     // Still no effective change
                     return;
@@ -277,19 +277,24 @@ namespace App.Claims
             // animate into place.
             LayoutTransition?.DisableTransitionType(LayoutTransitionType.Changing);
 
+            foreach (CardSlot slot in cardSlots)
+            {
+                RemoveView(slot.SlotView);
+            }
+
             DisposeViewHolders();
             if (ArrayUtil.IsNullOrEmpty(Cards))
             {
                 return;
             }
 
-            // With no default card this is null and it is passed on to InflateViewHolder as such.
+            // With no default card the first card is used as the top card.
             DigitalCard2 defaultCard =
-                Cards.FirstOrDefault(x => x.IsDefault);
+                Cards.FirstOrDefault(x => x.IsDefault) ?? Cards.First();
             View defaultView = InflateViewHolder(defaultCard, false);
             cardSlots.Add(new CardSlot(defaultCard, defaultView));
             // Non-default cards keep their input order below the default card.
-            DigitalCard2[] restCards = Cards.Where(x => !x.IsDefault).ToArray();
+            DigitalCard2[] restCards = Cards.Where(x => !x.IsDefault && x != defaultCard).ToArray();
             for (int i = 0; i < restCards.Length; i++)
             {
                 DigitalCard2 card = restCards.ElementAt(i);
