@@ -80,10 +80,9 @@ public class DigitalCardStack : ConstraintLayout, LayoutTransition.ITransitionLi
             }
 
             // Equal contents count as no change, which avoids rebuilding and re-flipping the
-            // stack. Assigning null while items is non-null reaches SequenceEqual with a null
-            // argument.
+            // stack.
             if (items == value ||
-                items != null && items.SequenceEqual(value))
+                items != null && value != null && items.SequenceEqual(value))
             {
                 return;
             }
@@ -278,12 +277,12 @@ public class DigitalCardStack : ConstraintLayout, LayoutTransition.ITransitionLi
         }
 
         // Create new views
-        var selectedItem = items.FirstOrDefault(x => x.IsDefault);
+        var selectedItem = items.FirstOrDefault(x => x.IsDefault) ?? items.First();
         var selectedChild = MakeCard(selectedItem, false);
 
         childViews.Add(new CardEntry(selectedItem, selectedChild));
 
-        var unselectedItems = items.Where(x => !x.IsDefault).ToArray();
+        var unselectedItems = items.Where(x => !x.IsDefault && !ReferenceEquals(x, selectedItem)).ToArray();
         var index = 0;
 
         while (index < unselectedItems.Length)
@@ -344,6 +343,7 @@ public class DigitalCardStack : ConstraintLayout, LayoutTransition.ITransitionLi
         {
             var view = item.View;
             view.Click -= OnChildClicked;
+            RemoveView(view);
             view.Dispose();
         }
 

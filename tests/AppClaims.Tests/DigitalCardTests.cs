@@ -1,5 +1,9 @@
+using System.Linq;
 using System.Threading;
 using System.Threading.Tasks;
+using Android.App;
+using Android.OS;
+using App.Claims;
 using Bravavel.Mobile.MyBravavel.Core.Networking.Interfaces;
 using Bravavel.Mobile.MyBravavel.Core.Networking.Models.Person;
 using Refit;
@@ -30,6 +34,25 @@ namespace AppClaims.Tests
             Assert.Equal(CardPreference.PlasticCard, await person.GetCardPreferencesAsync(Sam, CancellationToken.None));
             Assert.Equal(System.Net.HttpStatusCode.Forbidden, other.StatusCode);
             Assert.Equal(app.Server.Store.DigitalCards[(MemoryStore.TestMembershipNumber, MemoryStore.TestSuffix)].CardNumber, card.CardNumber);
+        }
+
+        [Fact]
+        public void AStackWithNoDefaultCardShowsTheFirstOnTopAndANewListReplacesTheShownCards()
+        {
+            var first = new DigitalCard3 { MembershipId = MemoryStore.TestMembershipNumber, Suffix = 1, CardNumber = "1111" };
+            var second = new DigitalCard3 { MembershipId = MemoryStore.TestMembershipNumber, Suffix = 3, CardNumber = "3333" };
+            DigitalCardStack stack = null;
+            int Shown() => Enumerable.Range(0, stack.ChildCount).Count(i => stack.GetChildAt(i).FindViewById(App.Claims.Resource.Id.digital_card_enforced) != null);
+
+            Assert.Null(Looper.MainLooper.Invoke(() => (stack = new DigitalCardStack(Application.Context)).Cards = new[] { first, second }));
+            Assert.Same(first, stack.TopCard);
+            Assert.Equal(2, Shown());
+
+            Assert.Null(Looper.MainLooper.Invoke(() => stack.Cards = new[] { second }));
+            Assert.Equal(1, Shown());
+
+            Assert.Null(Looper.MainLooper.Invoke(() => stack.Cards = null));
+            Assert.Equal(0, Shown());
         }
 
         [Fact]
