@@ -1499,6 +1499,7 @@ namespace App.Claims
                 return;
             }
 
+            progressBar.Max = membershipTransitionView.ChildCount;
             var position = membershipTransitionView.DisplayedChild;
             // DisplayedChild is zero-based and progress is one-based: the first page shows 1, the
             // second shows 2.
