@@ -247,8 +247,8 @@ namespace App.Claims
                 AnalyticsEvents.DigitalCardAction,
                 new List<KeyValuePair<string, string>> { new KeyValuePair<string, string>(AnalyticsEvents.ActionParameter, action) });
 
-            // Installation failures propagate through the async void command handler, where they
-            // cannot be awaited by the command's caller.
+            // Installation failures propagate to the async void command handler, which logs them;
+            // they cannot be awaited by the command's caller.
             await digitalCardService.Value.InstallDigitalCardAsync();
 
             // A null task means the caller has nothing to wait for; otherwise it is awaited only
@@ -337,7 +337,14 @@ namespace App.Claims
         /// <param name="task">A task to await afterwards.</param>
         private async void AddDigitalCard(Task task)
         {
-            await AddDigitalCardAsync(task);
+            try
+            {
+                await AddDigitalCardAsync(task);
+            }
+            catch (Exception ex)
+            {
+                await loggingService.Value.LogHandledExceptionAsync(ex);
+            }
         }
 
         /// <summary>
