@@ -213,7 +213,7 @@ public sealed class DigitalCardViewModel : MembershipCardViewModelBase
 
                 // SetCurrentPolicyAsync is only called when the selected card differs from the
                 // current policy in number or suffix. This avoids a needless switch.
-                if (currentPolicy.MembershipNumber != this.SelectedCard.MembershipId || currentPolicy.Suffix != this.SelectedCard.Suffix)
+                if (this.SelectedCard != null && (currentPolicy.MembershipNumber != this.SelectedCard.MembershipId || currentPolicy.Suffix != this.SelectedCard.Suffix))
                 {
                     var membership = new MembershipRecord
                     {
