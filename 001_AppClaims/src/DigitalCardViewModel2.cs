@@ -288,8 +288,9 @@ namespace App.Claims
                     // The policy is written only when the selected card differs from the current
                     // policy in membership number or suffix, so an unchanged choice causes no
                     // save.
-                    if (currentPolicy.MembershipNumber != this.SelectedCard.MembershipId
-                        || currentPolicy.Suffix != this.SelectedCard.Suffix)
+                    if (this.SelectedCard != null
+                        && (currentPolicy.MembershipNumber != this.SelectedCard.MembershipId
+                        || currentPolicy.Suffix != this.SelectedCard.Suffix))
                     {
                         var selectedPolicy = new Policy2()
                         {
