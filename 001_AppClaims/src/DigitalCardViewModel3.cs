@@ -154,7 +154,14 @@ namespace App.Claims
             // install the card twice at the same time.
             using (await navigationLock.LockAsync())
             {
-                await RefreshCardAsync().ConfigureAwait(false);
+                try
+                {
+                    await RefreshCardAsync().ConfigureAwait(false);
+                }
+                catch (Exception e)
+                {
+                    await LazyLoggingService.Value.LogHandledExceptionAsync(e).ConfigureAwait(false);
+                }
             }
         }
 
