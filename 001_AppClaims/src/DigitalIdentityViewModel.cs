@@ -110,11 +110,18 @@ namespace App.Claims
 
         /// <summary>
         /// async void because RelayCommand takes a synchronous action; an exception from
-        /// RegisterAsync is not caught here and surfaces on the calling context.
+        /// RegisterAsync is caught here so it does not surface on the calling context.
         /// </summary>
         private async void Continue()
         {
-            await this.RunAuthFlowAsync();
+            try
+            {
+                await this.RunAuthFlowAsync();
+            }
+            catch (Exception)
+            {
+                // The flow has already cleared the loading state, so the user can tap continue again.
+            }
         }
     }
 }
