@@ -264,12 +264,10 @@ namespace App.Claims
 
         private View GetFrequencyOptionsDropdownView(int position, RecurringPaymentRequest item, View convertView)
         {
-            if (convertView is not null)
+            if (convertView is null)
             {
-                return convertView;
+                convertView = this.LayoutInflater.Inflate(Resource.Layout.layout_cell_dropdown, this.View as ViewGroup, false);
             }
-
-            convertView = this.LayoutInflater.Inflate(Resource.Layout.layout_cell_dropdown, this.View as ViewGroup, false);
 
             var leftText = convertView?.FindViewById<TextView>(Resource.Id.reason_left_textView);
             if (leftText is not null)
@@ -423,7 +421,7 @@ namespace App.Claims
 
         private void SetToolBarTitle()
         {
-            this.toolbar.SetTitle(this.ViewModel.HasDirectDebitSetup ? Resource.String.payments_add_add_direct_debit_button : Resource.String.payments_edit_edit_direct_debit_title);
+            this.toolbar.SetTitle(this.ViewModel.HasDirectDebitSetup ? Resource.String.payments_edit_edit_direct_debit_title : Resource.String.payments_add_add_direct_debit_button);
         }
 
         private string GetFormattedDateString(DateTime? nextBillingDate)
