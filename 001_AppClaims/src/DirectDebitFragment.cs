@@ -140,10 +140,8 @@ using System.Linq;
                 ViewModel.ApplyDirectDebitState(savedInstanceState.GetBoolean(StringTable3.Get(12915)));
                 ScreenName = ViewModel.AnalyticsPageStateId;
                 ViewModel.SelectedFrequency = (Bravavel.Mobile.MyBravavel.Core.Networking.Models.Payment.PaymentFrequencyType)savedInstanceState.GetInt(StringTable3.Get(12946));
-                // If parsing fails, TryParse leaves dateTime as DateTime.MinValue, and that value
-                // is assigned below.
-                System.DateTime.TryParse(savedInstanceState.GetString(StringTable3.Get(12887)), out dateTime);
-                ViewModel.NextDebitDate = dateTime;
+                // If parsing fails, no date is restored and the next debit date is left empty.
+                ViewModel.NextDebitDate = System.DateTime.TryParse(savedInstanceState.GetString(StringTable3.Get(12887)), out dateTime) ? dateTime : (System.DateTime?)null;
             }
 
             SetupToolbar();
@@ -194,6 +192,7 @@ using System.Linq;
         {
             if(!(ViewModel is null))
             {
+                savedInstanceState.PutBoolean(StringTable3.Get(12915), ViewModel.HasDirectDebitSetup);
                 savedInstanceState.PutInt(StringTable3.Get(13749), (int)ViewModel.SelectedFrequency);
                 savedInstanceState.PutString(StringTable3.Get(13718), ViewModel.NextDebitDate.ToString());
             }
@@ -267,14 +266,11 @@ using System.Linq;
         /// <returns>View.</returns>
         private Android.Views.View CreateFrequencyCheckedView(int index, ScheduledPaymentAmount? item, Android.Views.View? convertView)
         {
-            // A recycled view is returned as it is, so its text still belongs to the item it was
-            // first inflated for.
-            if(!(convertView is null))
+            // A recycled view is reused, and its text is set again for the current item.
+            if(convertView is null)
             {
-                return convertView;
+                convertView = LayoutInflater.Inflate(2131558461, (ViewGroup)View, false);
             }
-
-            convertView = LayoutInflater.Inflate(2131558461, (ViewGroup)View, false);
             var textView = convertView?.FindViewById<CheckedTextView>(2131363707);
 
             if (!(textView is null))
@@ -294,13 +290,11 @@ using System.Linq;
         /// <returns>View.</returns>
         private Android.Views.View CreateFrequencyAmountView(int index, ScheduledPaymentAmount? item, Android.Views.View? convertView)
         {
-            // Same reuse rule as the checked view: text is only set when a new row is inflated.
-            if (!(convertView is null))
+            // Same reuse rule as the checked view: a new row is inflated only when none is recycled.
+            if (convertView is null)
             {
-                return convertView;
+                convertView = LayoutInflater.Inflate(2131558459, (ViewGroup)View, false);
             }
-
-            convertView = LayoutInflater.Inflate(2131558459, (ViewGroup)View, false);
             var textView = convertView?.FindViewById<TextView>(2131363492);
 
             if (!(textView is null))
