@@ -264,6 +264,11 @@ namespace App.Claims
         private bool isReady = true;
 
         /// <summary>
+        /// Number of catch up runs that are queued or running.
+        /// </summary>
+        private int queuedCatchUpRuns;
+
+        /// <summary>
         /// Initializes a new instance of the <see cref="DirectDebitSetupViewModel"/> class.
         /// </summary>
         /// <param name="exceptionLogger">The exception logging service.</param>
@@ -314,7 +319,24 @@ namespace App.Claims
             // Loading starts on a thread-pool task as soon as the view model is built, so every
             // property below may still hold its default until the load finishes, and setters raise
             // change notifications off the main thread.
-            Task.Run(this.LoadPaymentDetailsAsync);
+            Task.Run(this.LoadPaymentDetailsWithErrorHandlingAsync);
+        }
+
+        /// <summary>
+        /// Loads the payment details and shows the technical issues dialog when loading fails.
+        /// </summary>
+        /// <returns>Task.</returns>
+        private async Task LoadPaymentDetailsWithErrorHandlingAsync()
+        {
+            try
+            {
+                await this.LoadPaymentDetailsAsync();
+            }
+            catch (Exception ex)
+            {
+                await this.ShowTechnicalIssuesDialogAsync();
+                await this.exceptionLogger.Value.LogHandledExceptionAsync(ex);
+            }
         }
 
         /// <summary>
@@ -1020,6 +1042,7 @@ namespace App.Claims
 
             // isReady is cleared before waiting on the lock, so review stays blocked while a run
             // is queued as well as while it runs.
+            Interlocked.Increment(ref this.queuedCatchUpRuns);
             this.isReady = false;
             this.catchUpFailed = false;
 
@@ -1030,6 +1053,7 @@ namespace App.Claims
                     // The lock is acquired inside the try, but the finally always releases it; if
                     // the wait itself throws, Release is still called.
                     await this.catchUpLock.WaitAsync();
+                    this.isReady = false;
 
                     if (this.NextDebitDate.HasValue)
                     {
@@ -1069,9 +1093,9 @@ namespace App.Claims
             }
             finally
             {
-                // isReady is set back even when this run failed, so the next run or review attempt
-                // is not blocked.
-                this.isReady = true;
+                // isReady is set back once no other run is queued, even when this run failed, so the
+                // next run or review attempt is not blocked.
+                this.isReady = Interlocked.Decrement(ref this.queuedCatchUpRuns) == 0;
                 this.catchUpLock.Release();
             }
         }
