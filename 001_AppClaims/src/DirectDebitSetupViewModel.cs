@@ -653,12 +653,11 @@ namespace App.Claims
                 // when the member already has a known frequency; otherwise it stays selectable.
                 if (this.currentPaymentDetails.PaymentFrequency != PaymentFrequencyType.Unknown)
                 {
-                    // This assumes both frequency arrays were loaded; if loading failed they are
-                    // still null here.
-                    this.bankAccountFrequencies = this.bankAccountFrequencies.Where(x =>
+                    // If loading failed the frequency arrays are still null here, and stay null.
+                    this.bankAccountFrequencies = this.bankAccountFrequencies?.Where(x =>
                         x.PaymentFrequency != PaymentFrequencyType.Unknown).ToArray();
 
-                    this.creditCardFrequencies = this.creditCardFrequencies
+                    this.creditCardFrequencies = this.creditCardFrequencies?
                     .Where(x => x.PaymentFrequency != PaymentFrequencyType.Unknown).ToArray();
                 }
 
@@ -987,8 +986,8 @@ namespace App.Claims
         private PaymentDetails7 BuildDirectDebitRequest()
         {
             // The gap end date is the next debit date plus the catch-up days; for example a debit
-            // on the 10th with 6 catch-up days ends the gap on the 16th. datePaidTo.Value assumes
-            // the payment details supplied a paid-to date.
+            // on the 10th with 6 catch-up days ends the gap on the 16th. A missing paid-to date is
+            // passed on as null.
             PaymentDetails7 request = new PaymentDetails7()
             {
                 NextDirectDebitPaymentDate = this.NextDebitDate.Value,
@@ -999,7 +998,7 @@ namespace App.Claims
                 CatchupPaymentGapStartDate = this.NextDebitDate.Value,
                 CatchupPaymentGapEndDate =
                     this.NextDebitDate.Value.AddDays(this.catchUpDays),
-                DatePaidTo = this.datePaidTo.Value,
+                DatePaidTo = this.datePaidTo,
                 HasDirectDebitSetup = this.HasDirectDebitSetup,
             };
 

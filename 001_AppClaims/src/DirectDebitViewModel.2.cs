@@ -44,6 +44,8 @@ public sealed class DirectDebitViewModel : PaymentBaseViewModel<DirectDebitViewM
 	private bool _isDialogShowing;
 	private bool _isCatchUpPaymentEnabled;
 	private bool _isNextDebitDateUpdating;
+	private int _pendingDateSaves;
+	private int _pendingCatchUpCount;
 	private PaymentFrequencyType? _previousPaymentFrequency;
 	private bool _isFortnightlyReplaced;
 	private DateTime? _previousNextDebitDate;
@@ -103,7 +105,7 @@ public sealed class DirectDebitViewModel : PaymentBaseViewModel<DirectDebitViewM
 		_chatService = chatService;
 		// Loading starts in the background and is not awaited, so bindings can read fields that
 		// are still null or default until InitialiseAsync finishes.
-		Task.Run(InitialiseAsync);
+		Task.Run(InitialiseSafelyAsync);
 	}
 
 	#region Bindable Properties
@@ -146,8 +148,9 @@ public sealed class DirectDebitViewModel : PaymentBaseViewModel<DirectDebitViewM
 				{
 					// Set before the background save starts. ValidateChangesAsync refuses review
 					// while it stays true, and SaveNextDebitDateAsync clears it only after the
-					// catch-up recalculation ends.
+					// last pending catch-up recalculation ends.
 					_isNextDebitDateUpdating = true;
+					Interlocked.Increment(ref _pendingDateSaves);
 					// This runs without being awaited. Any later date change starts another run,
 					// and those runs are serialised only by _catchUpSemaphore inside
 					// CalculateCatchUpPaymentAsync.
@@ -270,6 +273,20 @@ public sealed class DirectDebitViewModel : PaymentBaseViewModel<DirectDebitViewM
 	#region Private Methods
 	#region [Setup]
 
+	private async Task InitialiseSafelyAsync()
+	{
+		try
+		{
+			await InitialiseAsync();
+		}
+		catch (Exception exception)
+		{
+			_isInitialising = false;
+			await ShowTechnicalIssuesAsync();
+			await _loggingService.Value.LogHandledExceptionAsync(exception);
+		}
+	}
+
 	private async Task InitialiseAsync()
 	{
 		_pendingTransactions = await _paymentService.Value
@@ -375,10 +392,10 @@ public sealed class DirectDebitViewModel : PaymentBaseViewModel<DirectDebitViewM
 				// When the plan already has a real frequency, the Unknown placeholder is dropped
 				// so it cannot be picked again. A plan whose frequency is Unknown keeps the
 				// placeholder, so its current value stays selectable.
-				_bankFrequencyOptions = _bankFrequencyOptions
+				_bankFrequencyOptions = _bankFrequencyOptions?
 					.Where(option => option.PaymentFrequency != PaymentFrequencyType.Unknown)
 					.ToArray();
-				_cardFrequencyOptions = _cardFrequencyOptions
+				_cardFrequencyOptions = _cardFrequencyOptions?
 					.Where(option => option.PaymentFrequency != PaymentFrequencyType.Unknown)
 					.ToArray();
 			}
@@ -730,10 +747,11 @@ public sealed class DirectDebitViewModel : PaymentBaseViewModel<DirectDebitViewM
 		}
 
 		// This stays false for the whole calculation, including the wait for the semaphore, so a
-		// review tapped during that time is rejected. The finally block always restores it, even
-		// after a failure.
+		// review tapped during that time is rejected. The finally block restores it once no other
+		// calculation is pending, even after a failure.
 		_isCatchUpCalculated = false;
 		_catchUpFailed = false;
+		Interlocked.Increment(ref _pendingCatchUpCount);
 		try
 		{
 			try
@@ -777,7 +795,7 @@ public sealed class DirectDebitViewModel : PaymentBaseViewModel<DirectDebitViewM
 		}
 		finally
 		{
-			_isCatchUpCalculated = true;
+			_isCatchUpCalculated = Interlocked.Decrement(ref _pendingCatchUpCount) == 0;
 			_catchUpSemaphore.Release();
 		}
 	}
@@ -821,7 +839,10 @@ public sealed class DirectDebitViewModel : PaymentBaseViewModel<DirectDebitViewM
 	private async Task SaveNextDebitDateAsync()
 	{
 		await UpdateNextDebitDateAsync(_nextDebitDate);
-		_isNextDebitDateUpdating = false;
+		if (Interlocked.Decrement(ref _pendingDateSaves) == 0)
+		{
+			_isNextDebitDateUpdating = false;
+		}
 	}
 
 	private async Task UpdateNextDebitDateAsync(DateTime? date)
@@ -934,8 +955,8 @@ public sealed class DirectDebitViewModel : PaymentBaseViewModel<DirectDebitViewM
 
 	private PaymentDetails4 CreateReviewPayload()
 	{
-		// NextDebitDate and _datePaidTo are read with .Value. ValidateChangesAsync has already
-		// rejected a null NextDebitDate, but it never checks _datePaidTo.
+		// NextDebitDate is read with .Value, and ValidateChangesAsync has already rejected a null
+		// NextDebitDate. A missing _datePaidTo is passed on as null.
 		var directDebitReviewPayload = new PaymentDetails4
 		{
 			NextDirectDebitPaymentDate = NextDebitDate.Value,
@@ -945,7 +966,7 @@ public sealed class DirectDebitViewModel : PaymentBaseViewModel<DirectDebitViewM
 			CatchupPaymentDayGap = _catchUpDays,
 			CatchupPaymentGapStartDate = NextDebitDate.Value,
 			CatchupPaymentGapEndDate = NextDebitDate.Value.AddDays(_catchUpDays),
-			DatePaidTo = _datePaidTo.Value,
+			DatePaidTo = _datePaidTo,
 			HasDirectDebitSetup = HasDirectDebitSetup
 		};
 
