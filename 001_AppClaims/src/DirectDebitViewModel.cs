@@ -156,8 +156,11 @@ public sealed class DirectDebitViewModel : DialogViewModelBase<DirectDebitViewMo
             // A cancelled lookup is swallowed without clearing the bank name or logging; the outer
             // finally still resets progress and revalidates.
             try {
-                string resolvedBankName = await paymentService.Value.GetPaymentBankDetailsAsync(BsbNumber);
+                string requestedBsb = BsbNumber;
+                string resolvedBankName = await paymentService.Value.GetPaymentBankDetailsAsync(requestedBsb);
                 await mainThreadDispatcher.Value.InvokeOnMainThreadAsync(() => {
+                    // A result for a BSB that has since been changed is ignored.
+                    if (BsbNumber != requestedBsb) return;
                     // The result is used only if the BSB still passes its rules at the time it
                     // arrives; otherwise BankName is emptied so a stale bank is never shown
                     // against an invalid BSB.
