@@ -75,7 +75,6 @@ namespace App.Claims
         private async void OnLearnMore(OptOutPrompt obj)
         {
             this.analyticsLogger.Value.LogEvent(StringTable.Text157, this.GetAnalyticsLogEventProperties(), false, true, null);
-            await this.StopLoadingAsync(obj);
 
             try
             {
