@@ -233,6 +233,7 @@ namespace App.Claims
                     case MotionEventActions.Up:
                         {
                             checkBox.AnimateScale(enabledCheckBoxOpacity);
+                            var isClick = System.Math.Abs(view.GetX() - StartX) <= 16f && System.Math.Abs(view.GetY() - StartY) <= 16f;
 
                             switch (_snapEdge)
                             {
@@ -242,7 +243,7 @@ namespace App.Claims
                                 {
                                     if (e.RawX >= middlePointX)
                                 {
-                                        if (_animationDisabled)
+                                        if (!_animationDisabled)
                                         {
                                             view.Animate()?.X(minX)?.SetDuration(defaultAnimationDuration)?.Start();
                                         }
@@ -253,7 +254,7 @@ namespace App.Claims
                                     }
                                     else
                                     {
-                                        if (_animationDisabled)
+                                        if (!_animationDisabled)
                                         {
                                             view.Animate()?.X(_minX)?.SetDuration(defaultAnimationDuration)?.Start();
                                         }
@@ -274,7 +275,7 @@ namespace App.Claims
                                 {
                                     if (e.RawY >= middlePointY)
                                     {
-                                        if (_animationDisabled)
+                                        if (!_animationDisabled)
                                         {
                                             view.Animate()?.Y(minY)?.SetDuration(defaultAnimationDuration)?.Start();
                                         }
@@ -285,7 +286,7 @@ namespace App.Claims
                                     }
                                     else
                                     {
-                                        if (_animationDisabled)
+                                        if (!_animationDisabled)
                                         {
                                             view.Animate()?.Y(_maxY)?.SetDuration(defaultAnimationDuration)?.Start();
                                         }
@@ -303,7 +304,7 @@ namespace App.Claims
                                 {
                                     if (e.RawX >= middlePointX)
                                     {
-                                        if (_animationDisabled)
+                                        if (!_animationDisabled)
                                         {
                                             view.Animate()?.X(minX)?.SetDuration(defaultAnimationDuration)?.Start();
                                         }
@@ -315,7 +316,7 @@ namespace App.Claims
 
                                     if (e.RawY >= middlePointY)
                                     {
-                                        if (_animationDisabled)
+                                        if (!_animationDisabled)
                                         {
                                             view.Animate()?.Y(minY)?.SetDuration(defaultAnimationDuration)?.Start();
                                         }
@@ -326,7 +327,7 @@ namespace App.Claims
                                     }
                                     else
                                     {
-                                        if (_animationDisabled)
+                                        if (!_animationDisabled)
                                         {
                                             view.Animate()?.Y(_maxY)?.SetDuration(defaultAnimationDuration)?.Start();
                                         }
@@ -341,10 +342,10 @@ namespace App.Claims
 
                             }
 
-                            // Counts as a click when the view is within 16 px of its Down position
-                            // on both axes. An animated snap has not moved the view yet when this
-                            // is read.
-                            if (System.Math.Abs(view.GetX() - StartX) <= 16f && System.Math.Abs(view.GetY() - StartY) <= 16f)
+                            // Counts as a click when the view was within 16 px of its Down position
+                            // on both axes at release. The position is read before any snap moves
+                            // the view.
+                            if (isClick)
                             {
                                 view.PerformClick();
                             }
