@@ -292,16 +292,18 @@ namespace App.Claims
             }
 
             // A touch release toggles the list, which mimics a spinner. The flag is only cleared
-            // here by item clicks, so a dismissal by other means can leave it set.
+            // by item clicks and by this toggle, so a dismissal by other means can leave it set.
             if (e.Action == MotionEventActions.Up)
             {
                 if (!this.dropDownShown)
                 {
                     this.ShowDropDown();
+                    this.dropDownShown = true;
                 }
                 else
                 {
                     this.DismissDropDown();
+                    this.dropDownShown = false;
                 }
             }
 
