@@ -210,17 +210,19 @@ namespace App.Claims
                 return false;
             }
 
-            // Toggles on finger up; isDropDownShown is only cleared here by an item click, so the
-            // flag may not track an outside dismissal.
+            // Toggles on finger up; isDropDownShown is cleared only by a second touch or an item
+            // click, so the flag may not track an outside dismissal.
             if (e.Action == MotionEventActions.Up)
             {
                 if (!this.isDropDownShown)
                 {
                     this.ShowDropDown();
+                    this.isDropDownShown = true;
                 }
                 else
                 {
                     this.DismissDropDown();
+                    this.isDropDownShown = false;
                 }
             }
 
