@@ -227,9 +227,9 @@ namespace App.Claims
 
                     // Wait for the height to properly update
                     await Task.Delay(100);
-                    // Script calls window.resize, which reaches Resize through the JavaScript
-                    // bridge.
-                    view.LoadUrl("javascript:(function(){window.resize(document.body.getBoundingClientRect().height);})()");
+                    // Script calls resize on the bridge object registered under the class name,
+                    // which reaches Resize through the JavaScript bridge.
+                    view.LoadUrl("javascript:(function(){window." + nameof(DynamicSizedWebView) + ".resize(document.body.getBoundingClientRect().height);})()");
                     base.OnPageFinished(view, url);
                     this.PageLoaded();
                 }
