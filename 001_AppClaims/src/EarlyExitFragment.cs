@@ -138,7 +138,7 @@ namespace App.Claims
         /// </summary>
         private async void OnExitTapped()
         {
-            IDialogService dialogService = _dialogService.Value;
+            IDialogService dialogService = _dialogService?.Value ?? ContainerBootstrap.Container.Resolve<IDialogService>();
             // A null Context turns each text into null, which is passed to the dialog as it
             // stands.
             var confirmed = await dialogService.ShowMessage(
