@@ -98,7 +98,7 @@ namespace App.Claims
         public string Title
         {
             get { return this.title; }
-            private set { this.title = value; }
+            private set { this.SetProperty(ref this.title, value); }
         }
 
         /// <summary>
@@ -108,7 +108,7 @@ namespace App.Claims
         public string Message
         {
             get { return this.message; }
-            private set { this.message = value; }
+            private set { this.SetProperty(ref this.message, value); }
         }
 
         /// <summary>
@@ -118,7 +118,7 @@ namespace App.Claims
         public bool CanRetry
         {
             get { return this.canRetry; }
-            private set { this.canRetry = value; }
+            private set { this.SetProperty(ref this.canRetry, value); }
         }
 
         /// <summary>
