@@ -29,6 +29,7 @@ namespace App.Claims
         {
             this.messengerInstance = new Lazy<IMessenger>(() => ContainerBootstrap.Container.Resolve<IMessenger>());
             this.weakActionPerformedEvent = new WeakEventSource<ItemEventArgs>();
+            this.userFeedbackService = new Lazy<IUserFeedbackService>(() => ContainerBootstrap.Container.Resolve<IUserFeedbackService>());
         }
 
         /// <summary>
@@ -47,6 +48,7 @@ namespace App.Claims
         {
             this.messengerInstance = new Lazy<IMessenger>(() => ContainerBootstrap.Container.Resolve<IMessenger>());
             this.weakActionPerformedEvent = new WeakEventSource<ItemEventArgs>();
+            this.userFeedbackService = new Lazy<IUserFeedbackService>(() => ContainerBootstrap.Container.Resolve<IUserFeedbackService>());
         }
 
         /// <summary>
