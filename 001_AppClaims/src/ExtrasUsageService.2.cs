@@ -17,7 +17,7 @@ namespace App.Claims
         private readonly Lazy<MembershipService> membershipServiceLazy;
         private readonly Lazy<ILoggingService> loggingServiceLazy;
         private readonly Lazy<ISharedMessenger> sharedMessengerLazy;
-        private readonly CancellationTokenSource instanceCancelTokenSource = new CancellationTokenSource();
+        private CancellationTokenSource instanceCancelTokenSource = new CancellationTokenSource();
 
         public ExtrasUsageService(
             Lazy<ICacheService> claimsAccessorLazy,
@@ -69,8 +69,9 @@ namespace App.Claims
             var completion = new TaskCompletionSource<ExtendedServiceInfo>();
             var instanceToken = this.instanceCancelTokenSource.Token;
 
-            // Cancelled or failed background work never sets the completion, so the caller only
-            // gets an answer through the timeout path (null), or through its own token.
+            // Cancelled background work never sets the completion, so the caller only gets an
+            // answer through the timeout path (null), or through its own token; a failure is
+            // passed on to the caller.
             Task.Run(
                 async () =>
                 {
@@ -100,6 +101,7 @@ namespace App.Claims
                     }
                     catch (Exception ex)
                     {
+                        completion.TrySetException(ex);
                         await this.loggingServiceLazy.Value.LogHandledExceptionAsync(ex);
                     }
                 },
@@ -177,6 +179,7 @@ namespace App.Claims
                     }
                     catch (Exception ex)
                     {
+                        completion.TrySetException(ex);
                         await this.loggingServiceLazy.Value.LogHandledExceptionAsync(ex);
                     }
                 },
@@ -236,6 +239,7 @@ namespace App.Claims
             var membershipId = this.membershipServiceLazy.Value.MembershipId;
             if (!membershipId.HasValue)
             {
+                request.Completion?.TrySetResult(null);
                 return null;
             }
 
@@ -263,12 +267,13 @@ namespace App.Claims
         }
 
         /// <summary>
-        /// Cancelling the shared source stops every pending lookup; the source is never replaced,
-        /// so lookups started afterwards are cancelled at once.
+        /// Cancelling the shared source stops every pending lookup; a fresh source replaces it,
+        /// so lookups started afterwards run normally.
         /// </summary>
         private void OnAuthorityChanged(object recipient, AuthorityChangedMessage message)
         {
-            this.instanceCancelTokenSource.Cancel();
+            var previous = Interlocked.Exchange(ref this.instanceCancelTokenSource, new CancellationTokenSource());
+            previous.Cancel();
         }
 
         private Entitlements mapIconsAndDescriptions(Entitlements entitlements, IList<ServiceDefinition> limitData)
