@@ -116,6 +116,7 @@ internal sealed class ExtrasUsageService : IExtrasUsageService, IDisposable
                 }
                 catch (Exception e)
                 {
+                    completionSource.TrySetException(e);
                     await this.exceptionLoggingService.Value.LogHandledExceptionAsync(e);
                 }
             },
@@ -228,6 +229,7 @@ internal sealed class ExtrasUsageService : IExtrasUsageService, IDisposable
                 }
                 catch (Exception e)
                 {
+                    completionSource.TrySetException(e);
                     await this.exceptionLoggingService.Value.LogHandledExceptionAsync(e);
                 }
             },
@@ -287,6 +289,7 @@ internal sealed class ExtrasUsageService : IExtrasUsageService, IDisposable
 
         if (!response.HasValue)
         {
+            param.Completion?.TrySetResult(null);
             return null;
         }
 
