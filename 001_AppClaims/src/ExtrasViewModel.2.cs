@@ -76,7 +76,13 @@ namespace App.Claims
         public ServiceBenefit ExtrasService
         {
             get => this.extrasService;
-            private set => this.SetProperty(ref this.extrasService, value);
+            private set
+            {
+                if (this.SetProperty(ref this.extrasService, value))
+                {
+                    this.OnPropertyChanged(nameof(this.Items));
+                }
+            }
         }
 
         /// <summary>
