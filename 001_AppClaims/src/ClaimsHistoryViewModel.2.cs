@@ -571,11 +571,7 @@ namespace App.Claims
             var claim = await this.claimsService.Value.GetClaimDetailAsync(claimNumber, personId.Value, false);
             if (claim is null)
             {
-                await this.userDialogs.Value.ShowMessage(
-                    AppResources.CouldntLoadClaimDescription,
-                    AppResources.CouldntLoadClaimTitle,
-                    AppResources.OkButton,
-                    null);
+                await this.ShowClaimNotLoadedAsync();
                 return;
             }
 
@@ -749,11 +745,7 @@ namespace App.Claims
 
                 if (claimDetail is null)
                 {
-                    await this.userDialogs.Value.ShowMessage(
-                        AppResources.CouldntLoadClaimDescription,
-                        AppResources.CouldntLoadClaimTitle,
-                        AppResources.OkButton,
-                        null);
+                    await this.ShowClaimNotLoadedAsync();
                     return;
                 }
 
@@ -820,6 +812,16 @@ namespace App.Claims
                 this.SelectedPerson = this.Members.FirstOrDefault();
             }
         }
+
+        /// <summary>
+        /// Tells the member that a claim's details could not be loaded.
+        /// </summary>
+        private Task ShowClaimNotLoadedAsync()
+            => this.userDialogs.Value.ShowMessage(
+                AppResources.CouldntLoadClaimDescription,
+                AppResources.CouldntLoadClaimTitle,
+                AppResources.OkButton,
+                null);
 
         /// <summary>
         /// Also needs claims authority; the command is re-queried when the person or authority changes.
