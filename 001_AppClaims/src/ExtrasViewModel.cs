@@ -488,12 +488,14 @@ namespace App.Claims
             }
 
             var hasAuthority = false;
+            var semaphoreHeld = false;
 
             try
             {
                 try
                 {
                     await this.reloadSemaphore.WaitAsync(cancellationToken);
+                    semaphoreHeld = true;
 
                     cancellationToken.ThrowIfCancellationRequested();
 
@@ -518,6 +520,7 @@ namespace App.Claims
                         finally
                         {
                             this.reloadSemaphore.Release();
+                            semaphoreHeld = false;
                         }
                     });
 
@@ -535,6 +538,7 @@ namespace App.Claims
                         this.serviceSelectionMessageSeen = false;
 
                         await this.reloadSemaphore.WaitAsync(cancellationToken);
+                        semaphoreHeld = true;
 
                         await this.mainThreadDispatcher.Value.InvokeOnMainThreadAsync(() =>
                         {
@@ -548,6 +552,7 @@ namespace App.Claims
                             finally
                             {
                                 this.reloadSemaphore.Release();
+                                semaphoreHeld = false;
                             }
                         });
 
@@ -614,8 +619,11 @@ namespace App.Claims
             {
                 // Releases once more after the try, so a path that returns while still holding the
                 // semaphore gives it back before the wait below. If the inner releases already
-                // ran, this raises the count above one and later waits stop excluding each other.
-                this.reloadSemaphore.Release();
+                // ran, nothing is released here.
+                if (semaphoreHeld)
+                {
+                    this.reloadSemaphore.Release();
+                }
 
                 // Waiting with a cancelled token throws OperationCanceledException out of the
                 // finally block, skipping the final UI update. The caller gets a faulted task,
@@ -641,12 +649,15 @@ namespace App.Claims
                         }
                         finally
                         {
-                            // The semaphore acquired before the banner lookup is released only
-                            // inside the dispatched action. If that action never runs, the
-                            // semaphore stays taken.
+                            // The semaphore acquired before the banner lookup is released inside
+                            // the dispatched action, or below when the load was cancelled.
                             this.reloadSemaphore.Release();
                         }
                     });
+                }
+                else
+                {
+                    this.reloadSemaphore.Release();
                 }
             }
         }
@@ -807,6 +818,7 @@ namespace App.Claims
                 // This allows the seen command, which stores the flag only while the message type
                 // is Sixth.
                 this.serviceSelectionMessageSeen = true;
+                await this.mainThreadDispatcher.Value.InvokeOnMainThreadAsync(() => this.serviceSelectionMessageSeenCommand.NotifyCanExecuteChanged());
                 return;
             }
 
@@ -876,7 +888,7 @@ namespace App.Claims
             {
                 // Opening the document is skipped quietly when the link is missing or not an
                 // absolute URI.
-                var url = this.memberService.Value.Membership.Cover?.ProductDetailsForCover?.AncillaryProduct?.UrlToPdf;
+                var url = this.memberService.Value.Membership?.Cover?.ProductDetailsForCover?.AncillaryProduct?.UrlToPdf;
 
                 if (Uri.TryCreate(url, UriKind.Absolute, out var documentUri))
                 {

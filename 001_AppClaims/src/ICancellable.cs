@@ -857,7 +857,7 @@ internal sealed class ICancellable : MessengerViewModel, IActivatable, INotifyPr
             await refreshDataSemaphore.WaitAsync();
 
             // A missing or non-absolute PDF address opens nothing.
-            var url = productsHelper.Value.Membership.Cover?.ProductDetailsForCover?.AncillaryProduct?.UrlToPdf;
+            var url = productsHelper.Value.Membership?.Cover?.ProductDetailsForCover?.AncillaryProduct?.UrlToPdf;
             if (Uri.TryCreate(url, UriKind.Absolute, out var uri))
             {
                 await mediaService.Value.DownloadAndViewPdfAsync(uri, AppResources.GenericDownloadFailMessage);
