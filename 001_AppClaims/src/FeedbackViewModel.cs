@@ -399,7 +399,7 @@ namespace App.Claims
         var freeTextFieldRegex = await _configurationService.Value
           .GetStringAsync(ConfigurationKeys.FreeTextValidationRegex);
         // The pattern comes from remote configuration. If the fetch or Regex construction throws,
-        // this field stays null and the free-text rules that read it will throw when evaluated.
+        // this field stays null and the free-text rules that read it pass without a pattern check.
         _freeTextFieldRegex = new Lazy<Regex>(new Regex(freeTextFieldRegex));
       }
       finally
@@ -447,16 +447,17 @@ namespace App.Claims
       using (await _asyncLock.LockAsync())
       {
         var isSent = false;
-        // The report is built before the wait indicator and before waiting on the diagnostics
-        // semaphore, so SystemData reads DiagnosticInfo as it stands at this point, which may
-        // still be null while loading.
+        // The report is built before the wait indicator but after waiting on the diagnostics
+        // semaphore, so SystemData reads DiagnosticInfo once loading has ended; it is empty if
+        // that load failed.
+        await WaitForDiagnosticInfoAsync();
         var feedback = new FeedbackReport
         {
           FeedbackType = (int)FeedbackTypes.FirstOrDefault(x => x.Value == TypeSelected).Key,
           FeedbackFeature = (int)FeedbackFeatures.FirstOrDefault(x => x.Value == FeatureSelected).Key,
           Description = DescriptionText,
           SystemData = IncludeSystemData
-            ? DiagnosticInfo.ToDetailsDictionary()
+            ? DiagnosticInfo?.ToDetailsDictionary() ?? new Dictionary<string, string>()
             : new Dictionary<string, string>(),
           ContactData = GetContactData()
         };
@@ -602,7 +603,7 @@ namespace App.Claims
     {
       // A null description is matched as the empty string, so this rule alone does not fail on
       // null; the presence rule covers that.
-      return _freeTextFieldRegex.Value.IsMatch(model.DescriptionText ?? string.Empty);
+      return _freeTextFieldRegex == null || _freeTextFieldRegex.Value.IsMatch(model.DescriptionText ?? string.Empty);
     }
 
     private bool IsContactNameProvided(FeedbackViewModel model)
@@ -614,7 +615,8 @@ namespace App.Claims
 
     private bool IsContactNameValid(FeedbackViewModel model)
     {
-      return !ShareContactDetails || _freeTextFieldRegex.Value.IsMatch(model.ContactName ?? string.Empty);
+      return !ShareContactDetails || _freeTextFieldRegex == null ||
+             _freeTextFieldRegex.Value.IsMatch(model.ContactName ?? string.Empty);
     }
 
     private bool IsContactEmailProvided(FeedbackViewModel model)
