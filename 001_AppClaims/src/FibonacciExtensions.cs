@@ -15,8 +15,8 @@ namespace App.Claims
             // Both seeds equal value, so value 1 gives 1, 1, 2, 3, 5: index 5 returns 5.
             double previous = value,
                 current = value;
-            // Index 0 or 1 (or negative) skips the loop and returns value itself.
-            for (var step = 0; step < index - 1; step++) {
+            // Index 2 or below (or negative) skips the loop and returns value itself.
+            for (var step = 0; step < index - 2; step++) {
                 var next = previous + current;
                 previous = current;
                 current = next;
@@ -36,7 +36,7 @@ namespace App.Claims
                 current = value;
             // Unchecked int addition wraps to a negative number once the sum passes int.MaxValue,
             // e.g. value 1 past index 46.
-            for (var step = 0; step < index - 1; step++) {
+            for (var step = 0; step < index - 2; step++) {
                 var next = previous + current;
                 previous = current;
                 current = next;
