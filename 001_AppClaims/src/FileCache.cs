@@ -391,6 +391,7 @@ namespace App.Claims
                 else
                 {
                     itemsToRemove.Add(cacheItem);
+                    _ = this.cacheEntries.Remove(cacheItem.Value);
                 }
             }
 
@@ -445,6 +446,7 @@ namespace App.Claims
                 Key = fileName,
                 LastAccessed = now,
                 Created = now,
+                Size = new FileInfo(Path.Combine(this.cachePath, fileName)).Length,
             };
 
             this.cacheEntries[identifier] = newFileDetails;
@@ -456,25 +458,40 @@ namespace App.Claims
             // Each handler gets its own decrypted stream from a separate open.
             if (this.pendingRequests.TryGetValue(identifier, out ConcurrentBag<WriteHandlers<T>>? actionList))
             {
-                _ = this.pendingRequests.Remove(identifier);
+                lock (this.pendingRequests)
+                {
+                    _ = this.pendingRequests.Remove(identifier);
+                }
+
                 await Task.WhenAll(actionList
                     .Select(async action =>
                     {
                         Action<T, Stream> writeAction = action.WriteAction;
-                        Stream cachedStream = await this.OpenCachedFileAsync(fileName);
-                        writeAction(identifier, cachedStream);
+                        try
+                        {
+                            Stream cachedStream = await this.OpenCachedFileAsync(fileName);
+                            writeAction(identifier, cachedStream);
+                        }
+                        catch (Exception e)
+                        {
+                            action.ErrorAction(identifier, e);
+                        }
                     }));
             }
         }
 
         private void NotifyRequestFailed(T identifier, Exception exception)
         {
-            if (!this.pendingRequests.TryGetValue(identifier, out ConcurrentBag<WriteHandlers<T>>? actionList))
+            ConcurrentBag<WriteHandlers<T>>? actionList;
+            lock (this.pendingRequests)
             {
-                return;
-            }
+                if (!this.pendingRequests.TryGetValue(identifier, out actionList))
+                {
+                    return;
+                }
 
-            _ = this.pendingRequests.Remove(identifier);
+                _ = this.pendingRequests.Remove(identifier);
+            }
 
             foreach (WriteHandlers<T> action in actionList)
             {

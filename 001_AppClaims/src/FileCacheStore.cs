@@ -510,8 +510,8 @@ internal sealed class FileCacheStore<T> : IFileCache<T>, IDisposable
         }
 
         // Entries are kept youngest first until the running total would exceed the limit; with a
-        // limit of 100 and sizes 60, 50, 30 in that order, 60 and 30 are kept and 50 is queued.
-        // These entries stay in the index even though their files are deleted.
+        // limit of 100 and sizes 60, 50, 30 in that order, 60 and 30 are kept and 50 is queued
+        // and removed from the index.
         var entries = this.index.Values.OrderBy(e => e.Age);
         long totalAllocated = 0;
 
@@ -527,6 +527,7 @@ internal sealed class FileCacheStore<T> : IFileCache<T>, IDisposable
             else
             {
                 queue.Add(entry);
+                this.index.Remove(entry.Value);
             }
         }
 
