@@ -96,7 +96,7 @@ namespace App.Claims
         {
             await this.WaitForInitializationAsync();
 
-            TaskCompletionSource<Stream> taskCompletionSource = new TaskCompletionSource<Stream>();
+            TaskCompletionSource<Stream> taskCompletionSource = new TaskCompletionSource<Stream>(TaskCreationOptions.RunContinuationsAsynchronously);
             // This bridges the callback API to a task. TrySet is used so a second callback,
             // whether success or error, cannot throw.
             this.RequestFile(identifier, (_, stream) => taskCompletionSource.TrySetResult(stream), (_, e) => taskCompletionSource.TrySetException(e));

@@ -124,7 +124,7 @@ internal sealed class FileCacheStore<T> : IFileCache<T>, IDisposable
     {
         await this.WaitForInitializationAsync();
 
-        var taskCompletionSource = new TaskCompletionSource<Stream>();
+        var taskCompletionSource = new TaskCompletionSource<Stream>(TaskCreationOptions.RunContinuationsAsynchronously);
 
         this.RequestFile(
             identifier,
@@ -578,6 +578,7 @@ internal sealed class FileCacheStore<T> : IFileCache<T>, IDisposable
             Key = filename,
             LastAccessed = dateTime,
             Created = dateTime,
+            Size = new FileInfo(Path.Combine(this.directory, filename)).Length,
         };
 
         // Add index entry.
@@ -586,22 +587,33 @@ internal sealed class FileCacheStore<T> : IFileCache<T>, IDisposable
         this.indexChanged = true;
 
         // Determine the requests we need to fulfill.
-        if (!this.requestQueue.TryGetValue(identifier, out var requestQueue))
+        ConcurrentBag<StreamCallbacks<T>>? requestQueue;
+        lock (this.requestQueue)
         {
-            return;
-        }
+            if (!this.requestQueue.TryGetValue(identifier, out requestQueue))
+            {
+                return;
+            }
 
-        // Stop queueing requests for this file.
-        this.requestQueue.Remove(identifier);
+            // Stop queueing requests for this file.
+            this.requestQueue.Remove(identifier);
+        }
 
         var tasks = requestQueue.Select(
             async pair =>
             {
                 // Each waiting caller gets its own decrypted stream, so callers never share read
                 // positions.
-                var decrypted = await this.OpenFileAsync(filename);
+                try
+                {
+                    var decrypted = await this.OpenFileAsync(filename);
 
-                pair.StreamHandler(identifier, decrypted);
+                    pair.StreamHandler(identifier, decrypted);
+                }
+                catch (Exception ex)
+                {
+                    pair.ErrorHandler(identifier, ex);
+                }
             });
 
         // Execute all tasks.
@@ -610,12 +622,16 @@ internal sealed class FileCacheStore<T> : IFileCache<T>, IDisposable
 
     private void FailQueuedRequests(T identifier, Exception exception)
     {
-        if (!this.requestQueue.TryGetValue(identifier, out var requestQueue))
+        ConcurrentBag<StreamCallbacks<T>>? requestQueue;
+        lock (this.requestQueue)
         {
-            return;
-        }
+            if (!this.requestQueue.TryGetValue(identifier, out requestQueue))
+            {
+                return;
+            }
 
-        this.requestQueue.Remove(identifier);
+            this.requestQueue.Remove(identifier);
+        }
 
         foreach (var pair in requestQueue)
         {
