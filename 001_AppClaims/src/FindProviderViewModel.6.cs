@@ -91,7 +91,7 @@ namespace App.Claims
                 var searchTerms = StringExtensions.SplitOnPunctuation(SearchTerm).ToArray();
                 var lastSearchedTerm = searchTerms.FirstOrDefault(term => !string.IsNullOrWhiteSpace(term));
                 var otherPostcodes = string.Join(Constants.Symbols.SpaceChar.ToString(),
-                    searchTerms.Where(term => string.IsNullOrWhiteSpace(term)));
+                    searchTerms.Where(term => !string.IsNullOrWhiteSpace(term)).Skip(1));
 
                 var nearbyLocations = await lazyClock.Value.SearchForSuburbAsync(lastSearchedTerm, otherPostcodes, cancelToken);
                 cancelToken.ThrowIfCancellationRequested();
