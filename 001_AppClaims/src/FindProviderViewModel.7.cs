@@ -107,9 +107,11 @@ namespace App.Claims
 
         private async Task RefreshSuburbBoundary(CancellationToken cancellationToken = default)
         {
+            bool gateHeld = false;
             try
             {
                 await refreshGate.WaitAsync(cancellationToken);
+                gateHeld = true;
                 // A suburb lookup that completes after cancellation is thrown away, so an outdated
                 // boundary never replaces a newer one.
                 cancellationToken.ThrowIfCancellationRequested();
@@ -134,7 +136,10 @@ namespace App.Claims
             }
             finally
             {
-                refreshGate.Release(1);
+                if (gateHeld)
+                {
+                    refreshGate.Release(1);
+                }
             }
         }
 
