@@ -70,6 +70,7 @@ namespace App.Claims
             : base(context, attrs, defStyle, defStyleRes)
         {
             InitializeAttributes(attrs);
+            this.SetMaxLines(this.maxLines);
         }
 
         /// <summary>
@@ -216,10 +217,14 @@ namespace App.Claims
             if (this.MaxHeight != 0 && expectedHeight > this.MaxHeight)
             {
                 var textSize = this.FindFittingTextSize(this.Text, width, this.MaxHeight, this.BaseTextSize);
-                // The fitted size stays on the view after this pass, so the next measure starts
-                // from the new size, not the base.
+                // The fitted size stays on the view until a later pass finds the text fits at the
+                // base size.
                 this.SetTextSize(ComplexUnitType.Px, textSize);
                 expectedHeight = this.GetTextHeight(this.Text, width, textSize);
+            }
+            else if (this.BaseTextSize != 0)
+            {
+                this.SetTextSize(ComplexUnitType.Px, this.BaseTextSize);
             }
 
             // Both specs are forced to Exactly so TextView takes the computed height instead of

@@ -92,6 +92,7 @@ namespace App.Claims
             // Runs after the base constructor has applied the XML styles, so values read here
             // override them.
             this.Init(attrs);
+            this.SetMaxLines(this.mLineLimit);
         }
 
         /// <summary>
