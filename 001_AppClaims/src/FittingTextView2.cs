@@ -227,6 +227,10 @@ namespace App.Claims
                 this.SetTextSize(ComplexUnitType.Px, textSize);
                 viewWidth = this.CalculateHeight(this.FittingText, widthSize, textSize);
             }
+            else if (this.BaseTextSize != 0)
+            {
+                this.SetTextSize(ComplexUnitType.Px, this.BaseTextSize);
+            }
 
             // Measure the Text View with updated measure spec
             base.OnMeasure(
