@@ -79,6 +79,7 @@ namespace App.Claims
             if (id != -1 && (id == this.CheckedId))
                 return;
 
+            this.passThroughListener = true;
             if (this.CheckedId != -1)
                 this.SetCheckedStateForView(this.CheckedId, false);
 
@@ -86,6 +87,7 @@ namespace App.Claims
             if (id != -1)
                 this.SetCheckedStateForView(id, true);
 
+            this.passThroughListener = false;
             this.SetCheckedId(id);
         }
 
