@@ -40,6 +40,7 @@ public class FloatView : global::Android.Widget.Button
     private global::System.Nullable<global::Android.Graphics.Color> badgeColor;
     private global::System.Nullable<global::Android.Graphics.Color> textColor;
     private global::Android.Graphics.Path shapePath;
+    private int scaleTranslation;
 
     public FloatView(global::Android.Content.Context context) : this(context, null)
     {
@@ -150,6 +151,7 @@ public class FloatView : global::Android.Widget.Button
                 this.ContentDescription += $" , {tapToOpen}";
             }
 
+            this.InvalidateOutline();
             this.PostInvalidate();
             this.OnPropertyChanged(nameof(BadgeText));
         }
@@ -501,10 +503,13 @@ public class FloatView : global::Android.Widget.Button
         // mode by 5dp.
         int translation = global::System.Math.Abs(scale - 1f) < float.Epsilon ? 0 : this.Mode == ViewDensity.Docked ? DensityExtensions.ToPixels(-2) : DensityExtensions.ToPixels(5);
 
+        int delta = translation - this.scaleTranslation;
+        this.scaleTranslation = translation;
+
         global::Android.Views.ViewPropertyAnimator animator = this.Animate();
-        // TranslationXBy is relative to the current position, so each call adds its shift on top
-        // of earlier ones. Each ?. stops the chain if a step returns null.
-        animator?.TranslationXBy(translation)?.ScaleX(scale)?.ScaleY(scale)?.SetDuration(100)?.SetStartDelay(0)?.Start();
+        // TranslationXBy is relative to the current position, so only the difference from the
+        // shift already applied is added. Each ?. stops the chain if a step returns null.
+        animator?.TranslationXBy(delta)?.ScaleX(scale)?.ScaleY(scale)?.SetDuration(100)?.SetStartDelay(0)?.Start();
     }
 
     public void OnDraggingChanged(bool isDragging)
