@@ -273,10 +273,11 @@ namespace App.Claims
             {
                 var location = new int[2];
                 this.successView.GetLocationInWindow(location);
-                // The Y offset is in window coordinates, not relative to the scroll content, so
-                // the scroll target only approximates the card's position; Math.Max keeps it from
-                // going negative.
-                this.layout?.SmoothScrollTo(0, (int)Math.Max(0f, location[1]));
+                var layoutLocation = new int[2];
+                this.layout?.GetLocationInWindow(layoutLocation);
+                // The window Y is turned into an offset in the scroll content; Math.Max keeps it
+                // from going negative.
+                this.layout?.SmoothScrollTo(0, (int)Math.Max(0f, location[1] - layoutLocation[1] + (this.layout?.ScrollY ?? 0)));
             }
         }
     }

@@ -204,12 +204,15 @@ namespace App.Claims
             child.GetLocationInWindow(offsetViewBounds);
 
             var viewToScroll = this.ScrollRootView;
+            var scrollBounds = new int[2];
+            viewToScroll?.GetLocationInWindow(scrollBounds);
+            offsetViewBounds[1] += (viewToScroll?.ScrollY ?? 0) - scrollBounds[1];
 
             // The scroll root may be either kind; any other view type is left unscrolled.
             if (viewToScroll is ScrollView scrollView)
             {
-                // Window Y clamped at 0 so a field above the top cannot give a negative scroll
-                // target.
+                // The field's Y in the scroll content, clamped at 0 so it cannot give a negative
+                // scroll target.
                 scrollView.SmoothScrollTo(0, (int)Math.Max(0f, (float)offsetViewBounds[1]));
                 return;
             }

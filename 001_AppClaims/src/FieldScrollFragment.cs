@@ -245,11 +245,15 @@ namespace App.Claims
 
                 int[] offsetViewBounds = new int[2];
                 child.GetLocationInWindow(offsetViewBounds);
+                View scrollContainer = (View)ParentScrollView ?? NestedScrollView;
+                int[] scrollBounds = new int[2];
+                scrollContainer?.GetLocationInWindow(scrollBounds);
+                offsetViewBounds[1] += (scrollContainer?.ScrollY ?? 0) - scrollBounds[1];
 
                 if (ParentScrollView != null)
                 {
-                    // Scrolls to the field's window Y, clamped at 0 so a field above the window
-                    // top never gives a negative scroll; a field at Y = -40 scrolls to 0.
+                    // Scrolls to the field's Y in the scroll content, clamped at 0 so it never
+                    // gives a negative scroll; a field at Y = -40 scrolls to 0.
                     ParentScrollView.SmoothScrollTo(0, (int)Math.Max(0f, (float)offsetViewBounds[1]));
                 }
                 else if (NestedScrollView != null)

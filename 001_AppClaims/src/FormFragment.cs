@@ -201,12 +201,14 @@ namespace App.Claims
 
             int[] location = new int[2];
             field.GetLocationInWindow(location);
+            int[] containerLocation = new int[2];
             
             if (ScrollContainer != null)
             {
-                // The y position in the window is clamped at zero so a field above the window top
-                // never gives a negative scroll.
-                ScrollContainer.SmoothScrollTo(0, (int) Math.Max(0, location[1]));
+                // The y position within the scroll content is clamped at zero so the scroll is
+                // never negative.
+                ScrollContainer.GetLocationInWindow(containerLocation);
+                ScrollContainer.SmoothScrollTo(0, (int) Math.Max(0, location[1] - containerLocation[1] + ScrollContainer.ScrollY));
             }
             else
             {
@@ -215,7 +217,8 @@ namespace App.Claims
                     return;
                 }
 
-                NestedScrollContainer.SmoothScrollTo(0, (int) Math.Max(0, location[1]));
+                NestedScrollContainer.GetLocationInWindow(containerLocation);
+                NestedScrollContainer.SmoothScrollTo(0, (int) Math.Max(0, location[1] - containerLocation[1] + NestedScrollContainer.ScrollY));
             }
         }
 

@@ -179,6 +179,11 @@ namespace App.Claims
             focusedView.GetLocationInWindow(location);
 
             var content = ContentView;
+            // The window y becomes an offset in the scroll content: the distance below the
+            // container's top plus what the container has already scrolled.
+            var contentLocation = new int[2];
+            content?.GetLocationInWindow(contentLocation);
+            location[1] += (content?.ScrollY ?? 0) - contentLocation[1];
             var plainScroll = content as ScrollView;
             if (plainScroll != null)
             {

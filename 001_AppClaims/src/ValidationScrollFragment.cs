@@ -212,8 +212,8 @@ namespace App.Claims
         }
 
         /// <summary>
-        /// Focuses the field's EditText, then scrolls so the field's top, in window coordinates, is
-        /// the scroll target, clamped at 0 when above the window.
+        /// Focuses the field's EditText, then scrolls so the field's top, as an offset in the scroll
+        /// content, is the scroll target, clamped at 0.
         /// </summary>
         private void DoTheSmoothScrollOfDeath(View focusedView)
         {
@@ -222,6 +222,10 @@ namespace App.Claims
 
             var location = new int[2];
             focusedView.GetLocationInWindow(location);
+            View container = (View)ScrollView ?? NestedScroll;
+            var containerLocation = new int[2];
+            container?.GetLocationInWindow(containerLocation);
+            location[1] += (container?.ScrollY ?? 0) - containerLocation[1];
             
             if (ScrollView != null)
             {
