@@ -125,10 +125,10 @@ namespace App.Claims
 
             var decoreView = this.Window.DecorView;
             var uiOptions = (SystemUiFlags)decoreView.SystemUiVisibility;
-            // Combining with &= keeps only flags that are already set, so these two lines can
-            // clear flags but never add LayoutFullscreen or LayoutStable.
-            uiOptions &= SystemUiFlags.LayoutFullscreen;
-            uiOptions &= SystemUiFlags.LayoutStable;
+            // Combining with |= keeps the flags that are already set and adds LayoutFullscreen
+            // and LayoutStable.
+            uiOptions |= SystemUiFlags.LayoutFullscreen;
+            uiOptions |= SystemUiFlags.LayoutStable;
 
             decoreView.SystemUiVisibility = (StatusBarVisibility)uiOptions;
 
