@@ -389,18 +389,22 @@ namespace App.Claims
 
             view = this.FindTextInputLayout(view);
             var position = new int[2];
-            // The window y coordinate is used as the scroll target and clamped to zero, so a view
-            // above the window top scrolls to the start.
+            // The window y coordinate is converted to a content offset and clamped to zero, so a
+            // view above the content top scrolls to the start.
             view.GetLocationInWindow(position);
+            var scrollPosition = new int[2];
+            Android.Views.View scrollContainer = (Android.Views.View)this.ContentScroll ?? this.ContentNestedScroll;
+            scrollContainer.GetLocationInWindow(scrollPosition);
+            var target = position[1] - scrollPosition[1] + scrollContainer.ScrollY;
 
             // Scroll to the invalidated spot.
             if (this.ContentScroll != null)
             {
-                this.ContentScroll.SmoothScrollTo(0, (int)Math.Max(0f, position[1]));
+                this.ContentScroll.SmoothScrollTo(0, (int)Math.Max(0f, target));
                 return;
             }
 
-            this.ContentNestedScroll?.SmoothScrollTo(0, (int)Math.Max(0f, position[1]));
+            this.ContentNestedScroll?.SmoothScrollTo(0, (int)Math.Max(0f, target));
         }
 
         private void RequestEditableFocus(Android.Views.View view)
