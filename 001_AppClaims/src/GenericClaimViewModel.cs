@@ -385,9 +385,17 @@ namespace App.Claims
                 }
                 catch (Exception exception)
                 {
-                    // Any failure is only logged. The wait indicator is not dismissed on this
-                    // path.
+                    // Any failure is logged, the wait indicator is dismissed and a generic network
+                    // error is shown.
                     await _loggingServiceLazy.Value.LogHandledExceptionAsync(exception);
+                    await _alertService.Value.DismissWaitAsync();
+
+                    IDialogService dialogService = _alertService.Value;
+                    await dialogService.ShowMessage(
+                        AppResources.NetworkErrorDescription,
+                        AppResources.NetworkErrorTitle,
+                        AppResources.OkButton,
+                        null);
                 }
             }
         }
