@@ -525,7 +525,7 @@ public class GeolocationService : ILocationService2, IDisposable
 
         void OnAcceptButtonPressed(object sender, DialogClickEventArgs e)
         {
-            var myAppSettingsIntentt = new Intent(Android.Provider.Settings.ActionApplicationDetailsSettings);
+            var myAppSettingsIntentt = new Intent(Android.Provider.Settings.ActionApplicationDetailsSettings, Android.Net.Uri.FromParts("package", activity.PackageName, null));
             activity.StartActivity(myAppSettingsIntentt);
         }
 
