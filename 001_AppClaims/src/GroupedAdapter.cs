@@ -330,9 +330,10 @@ namespace App.Claims
 
                             removed.Rows.CollectionChanged -= ApplySectionCollectionChange;
                             var count = removed.Rows.Count + (removed.HasHeader ? 1 : 0);
-                            // The flat position is taken from where the section sits in Sections
-                            // when the handler runs, after the change is raised.
-                            var offset = GetSectionPosition(removed);
+                            // The flat position is taken from the index the section had in Sections,
+                            // counting the headers and rows of the sections that were before it.
+                            var before = _sections.Take(args.OldStartingIndex);
+                            var offset = before.Count((previous) => previous.HasHeader) + before.Sum((previous) => previous.Rows.Count);
                             _itemCount -= count;
                             NotifyItemRangeRemoved(offset, count);
                         }
@@ -347,6 +348,22 @@ namespace App.Claims
 
                         // The count is zeroed, but no section handlers are attached again here.
                         _itemCount = 0;
+                        NotifyDataSetChanged();
+                        break;
+                    case NotifyCollectionChangedAction.Replace:
+                        foreach (var item in args.OldItems)
+                        {
+                            if (item is TSection oldSection)
+                                oldSection.Rows.CollectionChanged -= ApplySectionCollectionChange;
+                        }
+
+                        foreach (var item in args.NewItems)
+                        {
+                            if (item is TSection newSection)
+                                newSection.Rows.CollectionChanged += ApplySectionCollectionChange;
+                        }
+
+                        _itemCount = _sections.Sum((current) => current.Rows.Count) + _sections.Count((current) => current.HasHeader);
                         NotifyDataSetChanged();
                         break;
                     default:
