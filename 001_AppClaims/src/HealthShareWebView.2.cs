@@ -156,7 +156,13 @@ namespace App.Claims
                         ClearCache(true);
                         // Reads Source when the callback runs, so a later assignment made before
                         // it runs wins.
-                        LoadUrl(Source.AbsoluteUri);
+                        var current = Source;
+                        if (current == null || !current.IsAbsoluteUri)
+                        {
+                            return;
+                        }
+
+                        LoadUrl(current.AbsoluteUri);
                     });
                 }
                 finally

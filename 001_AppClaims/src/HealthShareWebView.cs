@@ -188,7 +188,11 @@ namespace App.Claims
                             // True also clears disk cached files, so every assigned address loads
                             // from the network.
                             ClearCache(true);
-                            LoadUrl(_url
+                            // Read when the action runs: a later null or relative address
+                            // loads nothing.
+                            var current = _url;
+                            if (current == null || !current.IsAbsoluteUri) return;
+                            LoadUrl(current
                                 .AbsoluteUri);
                         }
                     );
