@@ -606,18 +606,20 @@ namespace App.Claims
                     .TryGetTarget(
                         out ProviderWebView webView) &&
                 view != null &&
-                request != null)
+                request != null &&
+                !string.IsNullOrEmpty(view.Url) &&
+                request.Url != null)
             {
-                // A null result means no filter is set, and the default WebView handling applies.
-                // Any value from the filter is returned directly, and in Android's contract true
-                // stops the WebView from loading the target itself.
+                // A null result means no filter is set, and the default WebView handling applies,
+                // as it does when either address is missing. Any value from the filter is returned
+                // directly, and in Android's contract true stops the WebView from loading the
+                // target itself.
                 bool?
                     shouldContinueLoading =
                         webView
                             .ShouldStartNavigation(
                                 new Uri(view
-                                    .Url ??
-                                    string.Empty),
+                                    .Url),
                                 new Uri(
                                     request
                                         .Url
