@@ -647,10 +647,10 @@ namespace App.Claims
                 WebResourceResponse
                     errorResponse)
         {
-            // Only non-success statuses that carry a reason phrase count as failures. Android
-            // calls this for every resource on the page, not just the main document, so a failing
-            // subresource also fails the whole page.
+            // Only non-success statuses of the main document that carry a reason phrase count as
+            // failures; Android calls this for every resource on the page.
             if (errorResponse == null ||
+                request?.IsForMainFrame == false ||
                 HttpStatusCodeExtensions
                     .IsSuccessStatusCode(
                         (HttpStatusCode)errorResponse
@@ -672,7 +672,9 @@ namespace App.Claims
                 WebResourceError
                     error)
         {
-            // Network level failures are reported even when the description is null.
+            // Network level failures of the main document are reported even when the description
+            // is null.
+            if (request?.IsForMainFrame == false) return;
             ReportError(
                 error?
                     .Description);

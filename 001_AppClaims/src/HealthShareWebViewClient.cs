@@ -82,10 +82,10 @@ namespace App.Claims
                 {
                     if (weakReference.TryGetTarget(out HealthShareWebView healthShareWebView))
                     {
-                        if (view != null && request != null)
+                        if (view != null && request != null && !string.IsNullOrEmpty(view.Url) && request.Url != null)
                         {
-                            // A missing current or requested address becomes an empty string, from
-                            // which new Uri throws; this happens before the filter is reached.
+                            // The filter is only reached when both the current and requested
+                            // addresses are present.
                             bool? overridingUrl = healthShareWebView.OnShouldOverrideUrlLoading(new Uri(view.Url ?? string.Empty), new Uri(request.Url?.ToString() ?? string.Empty), request.IsForMainFrame);
 
                             if (overridingUrl.HasValue)
@@ -96,7 +96,7 @@ namespace App.Claims
                     }
                 }
 
-                // With no filter, or when either argument is null, default handling applies.
+                // With no filter, or when either argument or address is null, default handling applies.
                 return base.ShouldOverrideUrlLoading(view, request);
             }
 
@@ -104,9 +104,9 @@ namespace App.Claims
             {
                 if (errorResponse != null)
                 {
-                    // Server error statuses are ignored here; only other errors with a non-empty
-                    // reason phrase are reported, for any subresource as well as the main page.
-                    if (!HttpStatusChecks.IsServerError((HttpStatusCode)errorResponse.StatusCode) && !string.IsNullOrEmpty(errorResponse.ReasonPhrase))
+                    // Only errors of the main page with a non-empty reason phrase are reported,
+                    // server error statuses included; subresource errors are ignored.
+                    if (request != null && request.IsForMainFrame && !string.IsNullOrEmpty(errorResponse.ReasonPhrase))
                     {
                         SetLoadError(errorResponse.ReasonPhrase);
                     }
@@ -115,9 +115,11 @@ namespace App.Claims
 
             public override void OnReceivedError(WebView view, IWebResourceRequest request, WebResourceError error)
             {
-                // Raised for every failed request, so a single page may report several errors and
-                // reload the blank page each time.
-                SetLoadError(error?.Description);
+                // Raised for every failed request; only a failure of the main page is reported.
+                if (request == null || request.IsForMainFrame)
+                {
+                    SetLoadError(error?.Description);
+                }
             }
 
             private void SetLoadError(string errorReason)
