@@ -110,12 +110,12 @@ public override global::Android.Views.View OnCreateView(LayoutInflater inflater,
 
 			private void LoadHelpContents()
 			{
-			// The base URL text is prepended to the HTML itself, so it ends up as content in the
-			// page rather than acting as a base.
-			string html = BaseUrl + ViewModel.HelpContentsHtml;
+			// The stylesheet link is prepended to the HTML itself, so the page picks up its
+			// styles.
+			string html = StylesheetLink + ViewModel.HelpContentsHtml;
 			// Relative references in the HTML resolve against this base URL; the web view may be
 			// null if the layout lacked it.
-			webView?.LoadDataWithBaseURL("file://android_asset/DigitalCard/", html, "text/html", "utf-8", null);
+			webView?.LoadDataWithBaseURL(BaseUrl, html, "text/html", "utf-8", null);
 			}
 
 			private void OnUrlTapped(object? sender, string url)
