@@ -259,6 +259,11 @@ namespace App.Claims
                 .WithEndAction(new Java.Lang.Runnable(
                     () =>
                     {
+                        if (this.vHintShadow == null || this.questionAnswerWebView == null || this.llHintContainer == null)
+                        {
+                            return;
+                        }
+
                         if (desiredExpand)
                         {
                             this.vHintShadow.Clickable = true;
@@ -299,7 +304,7 @@ namespace App.Claims
                 this.tvTitle.Text = first;
                 this.questionAnswerWebView.LoadDataWithBaseURL(
                     string.Empty, 
-                    "<!DOCTYPE html><html lang=\"en-EN\"><head><meta name =\"viewport\" content = \"initial-scale=1.0\" ><style type=\text/css\">body{font-size:1.2em;font-weight:lighter; font-family: Arial, Verdana; color: #323232;}@font-face{font-family:Arial;src:url(file:///android_res/font/arial_regular_nunitosans_bold.ttf); font-family:Verdana;src:url(file:///android_res/font/courier_new_normal_nunitosans_lite.ttf);</style></head><body>" + answer + "</body></html>", 
+                    "<!DOCTYPE html><html lang=\"en-EN\"><head><meta name =\"viewport\" content = \"initial-scale=1.0\" ><style type=\"text/css\">body{font-size:1.2em;font-weight:lighter; font-family: Arial, Verdana; color: #323232;}@font-face{font-family:Arial;src:url(file:///android_res/font/arial_regular_nunitosans_bold.ttf); font-family:Verdana;src:url(file:///android_res/font/courier_new_normal_nunitosans_lite.ttf);}</style></head><body>" + answer + "</body></html>", 
                     "text/html", 
                     ResourceStrings.GetString(27254), 
                     null);
