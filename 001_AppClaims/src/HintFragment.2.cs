@@ -251,7 +251,7 @@ namespace App.Claims
             {
                 // Stops any pending fade before disposing, so its start and end actions do not
                 // touch released views.
-                this.closeView.ClearAnimation();
+                this.closeView.Animate().Cancel();
                 this.closeView.Dispose();
                 this.closeView = null;
             }

@@ -190,7 +190,7 @@ public class HintFragment : FormStepFragment<ReferringProviderViewModel>
         arrowView = null;
         if (overlayView != null)
         {
-            overlayView.ClearAnimation();
+            overlayView.Animate()!.Cancel();
             overlayView.Dispose();
             overlayView = null;
         }
