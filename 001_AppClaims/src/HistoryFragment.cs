@@ -283,7 +283,7 @@ public class HistoryFragment : BaseFragment<ClaimsHistoryViewModel>, IOnClickLis
                     ListStyle.Third,
                     false,
                     false)
-                .WithConverter(v => v ? ViewStates.Invisible : ViewStates.Visible));
+                .WithConverter(v => v ? ViewStates.Visible : ViewStates.Invisible));
     }
 
     /// <inheritdoc />
