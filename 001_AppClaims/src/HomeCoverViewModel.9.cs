@@ -49,9 +49,11 @@ namespace App.Claims
 					}
 
 					// Hidden cards stay subscribed so new alerts on them still reach the home
-					// list; each reload adds the same handlers again.
+					// list; each reload replaces any earlier subscription rather than adding another.
+					widget.Alerts.CollectionChanged -= OnHomeScreenItemsChanged;
 					widget.Alerts.CollectionChanged += OnHomeScreenItemsChanged;
 					ebusAlerts.AddRange(widget.Alerts.Select(AddItemAsync));
+					widget.PropertyChanged -= OnPropertyChanged;
 					widget.PropertyChanged += OnPropertyChanged;
 				}
 
