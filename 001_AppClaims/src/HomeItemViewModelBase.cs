@@ -239,7 +239,7 @@ namespace App.Claims
             {
                 // The refresh runs on the thread pool, so the messenger callback returns without
                 // waiting for UpdateDetailsAsync. The task is not awaited.
-                _ = Task.Run(RefreshDetailsAsync);
+                TaskExtensions.ObserveExceptions(Task.Run(RefreshDetailsAsync), lazyTaskTracker);
             }
         }
 
