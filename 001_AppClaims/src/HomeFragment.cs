@@ -221,6 +221,7 @@ namespace App.Claims
         {
             // Results are forwarded to Essentials so its pending permission requests complete.
             Microsoft.Maui.ApplicationModel.Platform.OnRequestPermissionsResult(requestCode, permissions, grandResults);
+            this.permissionCallback?.Invoke(requestCode, permissions, grandResults);
             base.OnRequestPermissionsResult(requestCode, permissions, grandResults);
         }
         #endregion

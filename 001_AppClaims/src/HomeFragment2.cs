@@ -219,6 +219,7 @@ namespace App.Claims
         {
             // For Maui Permission
             Platform.OnRequestPermissionsResult(requestCode, permissions, grantResults);
+            this.PermissionCallback?.Invoke(requestCode, permissions, grantResults);
             base.OnRequestPermissionsResult(requestCode, permissions, grantResults);
         }
 

@@ -258,6 +258,7 @@ namespace App.Claims
             // Forwards the result to MAUI Essentials so permission requests it started can
             // complete.
             Platform.OnRequestPermissionsResult(requestCode, permissions, grantResults);
+            _requestPermissionsResultHandler?.Invoke(requestCode, permissions, grantResults);
 
             base.OnRequestPermissionsResult(requestCode, permissions, grantResults);
         }
