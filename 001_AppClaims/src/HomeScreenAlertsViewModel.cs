@@ -30,6 +30,8 @@ namespace App.Claims
 
         private readonly SemaphoreSlim semaphoreSlimLockForTask = new SemaphoreSlim(1);
 
+        private readonly object alertsLock = new object();
+
         private readonly HomeScreenItem DefaultBanner = new HomeScreenItem(HomeScreenItemType.Caution)
         {
             AttachedScreenItem = new HomeScreenItem(HomeScreenItemType.Standard)
@@ -67,7 +69,18 @@ namespace App.Claims
 
         public override HomeScreenItem HomeScreenItem => this.DefaultBanner;
 
-        public Dictionary<string, HomeScreenItem> AlertHomeScreenItems => this.alertsHomeScreenItems;
+        public Dictionary<string, HomeScreenItem> AlertHomeScreenItems
+        {
+            get
+            {
+                // A copy taken under the lock, so a reader never enumerates the dictionary while
+                // a message handler or refresh changes or replaces it.
+                lock (this.alertsLock)
+                {
+                    return new Dictionary<string, HomeScreenItem>(this.alertsHomeScreenItems);
+                }
+            }
+        }
 
         protected override string PrimaryNavigationPath => this.primaryNavigationPath;
 
@@ -206,7 +219,10 @@ namespace App.Claims
                 var itemViewModel = this.AddCloseActionToHomeScreenItem(globalMessage, notice);
                 // TryAdd keeps an entry already stored under this key, such as one added from a
                 // ResourceMessage. A repeated notice adds nothing.
-                this.alertsHomeScreenItems.TryAdd(itemViewModel.Id?.ToString(), itemViewModel);
+                lock (this.alertsLock)
+                {
+                    this.alertsHomeScreenItems.TryAdd(itemViewModel.Id?.ToString(), itemViewModel);
+                }
             }
         }
 
@@ -220,11 +236,12 @@ namespace App.Claims
                 {
                     if (!string.IsNullOrEmpty(notification.Action))
                     {
-                        // The page opens only for an absolute URL that passes this host or scheme
+                        // The page opens only for an absolute URL that passes this host and scheme
                         // test. The click is logged even when no page opens.
                         if (Uri.TryCreate(notification.Action, UriKind.Absolute, out var actionUrl)
-                            && (actionUrl.Host.EndsWith(ExternalDomain)
-                                || actionUrl.Scheme == Uri.UriSchemeHttps))
+                            && (string.Equals(actionUrl.Host, ExternalDomain, StringComparison.OrdinalIgnoreCase)
+                                || actionUrl.Host.EndsWith("." + ExternalDomain, StringComparison.OrdinalIgnoreCase))
+                            && actionUrl.Scheme == Uri.UriSchemeHttps)
                         {
                             this.deviceCapabilitiesLazy.Value.ShowWebPage(actionUrl, false);
                         }
@@ -262,13 +279,16 @@ namespace App.Claims
         {
             var homeScreenItem = message.Resource;
 
-            // Check if dictionary contains any item with same id
-            if (this.alertsHomeScreenItems.ContainsKey(homeScreenItem.Id.ToString()))
+            lock (this.alertsLock)
             {
-                return;
-            }
+                // Check if dictionary contains any item with same id
+                if (this.alertsHomeScreenItems.ContainsKey(homeScreenItem.Id.ToString()))
+                {
+                    return;
+                }
 
-            this.alertsHomeScreenItems.Add(homeScreenItem.Id.ToString(), homeScreenItem);
+                this.alertsHomeScreenItems.Add(homeScreenItem.Id.ToString(), homeScreenItem);
+            }
 
             // The flag makes the next refresh raise NotifyContentChanged for the pushed item.
             this.isStateUpdatedForPush = true;
@@ -280,14 +300,17 @@ namespace App.Claims
         private void OnReceiveDismissMessage(object recipient, AlertRemovedMessage message)
         {
             var globalBannerkeyLazy = message.homeScreenItemViewModel;
-            if (!this.alertsHomeScreenItems.ContainsKey(globalBannerkeyLazy.Id.ToString()))
+            lock (this.alertsLock)
             {
-                return;
-            }
+                if (!this.alertsHomeScreenItems.ContainsKey(globalBannerkeyLazy.Id.ToString()))
+                {
+                    return;
+                }
 
-            // The alert is removed before the date is saved, so the next refresh no longer shows
-            // it.
-            this.alertsHomeScreenItems.Remove(globalBannerkeyLazy.Id.ToString());
+                // The alert is removed before the date is saved, so the next refresh no longer shows
+                // it.
+                this.alertsHomeScreenItems.Remove(globalBannerkeyLazy.Id.ToString());
+            }
 
             // Ensure that our id is present in order to save our date dismissed under its dismiss key
             if (globalBannerkeyLazy.Id.HasValue)
@@ -316,14 +339,17 @@ namespace App.Claims
 
             // Sorting by a bool in descending order puts Urgent items (true) first.
             // OrderByDescending is stable, so other items keep their current relative order.
-            var sortedBanners = this.alertsHomeScreenItems.ToList()
-                                    .OrderByDescending(e => e.Value.ItemType == HomeScreenItemType.Urgent)
-                                    .ToList();
+            lock (this.alertsLock)
+            {
+                var sortedBanners = this.alertsHomeScreenItems.ToList()
+                                        .OrderByDescending(e => e.Value.ItemType == HomeScreenItemType.Urgent)
+                                        .ToList();
 
-            // The dictionary is rebuilt so that enumerating it gives the sorted order. The keys
-            // are unchanged, so ToDictionary cannot meet a duplicate.
-            this.alertsHomeScreenItems = sortedBanners
-                .ToDictionary(e => e.Key, e => e.Value);
+                // The dictionary is rebuilt so that enumerating it gives the sorted order. The keys
+                // are unchanged, so ToDictionary cannot meet a duplicate.
+                this.alertsHomeScreenItems = sortedBanners
+                    .ToDictionary(e => e.Key, e => e.Value);
+            }
         }
     }
 }
