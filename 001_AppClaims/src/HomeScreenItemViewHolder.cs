@@ -823,10 +823,25 @@ public class HomeScreenItemViewHolder : ChoiceViewHolder
 
         this.bindings.Clear();
 
-        this.backgroundView.Click -= this.PrimaryContainerTapped;
-        this.subHeading.Click -= this.SubContainerTapped;
-        this.attachedContainer.Click -= this.AttachedPrimaryContainerTapped;
-        this.attachedHeading.Click -= this.AttachedSubContainerTapped;
+        if (this.backgroundView != null)
+        {
+            this.backgroundView.Click -= this.PrimaryContainerTapped;
+        }
+
+        if (this.subHeading != null)
+        {
+            this.subHeading.Click -= this.SubContainerTapped;
+        }
+
+        if (this.attachedContainer != null)
+        {
+            this.attachedContainer.Click -= this.AttachedPrimaryContainerTapped;
+        }
+
+        if (this.attachedHeading != null)
+        {
+            this.attachedHeading.Click -= this.AttachedSubContainerTapped;
+        }
     }
 
     private string OnSubTextUpdated(string value)
@@ -860,21 +875,31 @@ public class HomeScreenItemViewHolder : ChoiceViewHolder
 
     private ViewStates OnOverlaySubValueUpdated(string value)
     {
-        return this.UpdateSubTextViewVisibility();
+        return this.GetAttachedActionOverlayVisibility();
     }
 
     /// <summary>
-    /// Unlike the other converters, this one uses the incoming value, with whitespace-only text
-    /// counting as empty.
+    /// All overlay converters share one rule read from the model, with whitespace-only sub-text
+    /// or value counting as empty.
     /// </summary>
     private ViewStates OnOverlaySubTextUpdated(string value)
     {
-        return this.UpdateSubValueTextVisibility(string.IsNullOrWhiteSpace(value));
+        return this.GetAttachedActionOverlayVisibility();
     }
 
     private ViewStates OnOverlaySubValueTextUpdated(string value)
     {
-        return this.UpdateSubValueTextVisibility(string.IsNullOrWhiteSpace(value));
+        return this.GetAttachedActionOverlayVisibility();
+    }
+
+    private ViewStates GetAttachedActionOverlayVisibility()
+    {
+        if (string.IsNullOrWhiteSpace(this.itemModel.SubText) || string.IsNullOrWhiteSpace(this.itemModel.SubValue))
+        {
+            return ViewStates.Gone;
+        }
+
+        return this.UpdateSubTextViewVisibility();
     }
 
     private ViewStates OnGradientOverlayVisibilityUpdated(string value)
