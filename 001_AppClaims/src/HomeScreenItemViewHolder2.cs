@@ -230,11 +230,11 @@ namespace App.Claims
 
             AddBinding(
                 BindingFactory.SetBinding(this, () => this.homeScreenModel.SubText, () => footerTopDivider.Visibility, BindingMode.OneWay)
-                    .ConvertSourceToTarget(value => GetAttachedItemViewState(string.IsNullOrWhiteSpace(value))));
+                    .ConvertSourceToTarget(value => string.IsNullOrWhiteSpace(value) ? ViewStates.Gone : SetAttachedScreenItemSubTextVisibility()));
 
             AddBinding(
                 BindingFactory.SetBinding(this, () => this.homeScreenModel.SubValue, () => footerTopDivider.Visibility, BindingMode.OneWay)
-                    .ConvertSourceToTarget(value => GetAttachedItemViewState(string.IsNullOrWhiteSpace(value))));
+                    .ConvertSourceToTarget(value => string.IsNullOrWhiteSpace(value) ? ViewStates.Gone : SetAttachedScreenItemSubTextVisibility()));
 
             // AttachedScreenItem was replaced with an empty item when it was null, so ItemType has
             // no value and the attached block collapses to Gone.
