@@ -33,6 +33,7 @@ namespace App.Claims
             foreach (IHomeViewModel viewModel in ItemsLazy.Value)
             {
                 // Subscribed before IsVisible is read, so a change an item makes meanwhile on another thread is heard.
+                viewModel.PropertyChanged -= OnItemPropertyChanged;
                 viewModel.PropertyChanged += OnItemPropertyChanged;
                 if (viewModel.HomeScreenItem != null)
                 {
@@ -40,7 +41,10 @@ namespace App.Claims
                     {
                         // Inserted before the last entry, keeping the final item at the end of the
                         // list.
-                        items.Insert(items.Count - 1, viewModel.HomeScreenItem);
+                        if (!items.Contains(viewModel.HomeScreenItem))
+                        {
+                            items.Insert(items.Count - 1, viewModel.HomeScreenItem);
+                        }
                     }
                     else
                     {
@@ -48,8 +52,9 @@ namespace App.Claims
                     }
                 }
 
-                // Handlers are added on every reset without being removed first, so each call adds
-                // another subscription per view model.
+                // Handlers are removed before being added on every reset, so each view model keeps
+                // a single subscription.
+                viewModel.Alerts.CollectionChanged -= OnItemsCollectionChanged;
                 viewModel.Alerts.CollectionChanged += OnItemsCollectionChanged;
 
                 foreach (HomeScreenItem alert in viewModel.Alerts)
