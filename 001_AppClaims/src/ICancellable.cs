@@ -582,7 +582,6 @@ internal sealed class ICancellable : MessengerViewModel, IActivatable, INotifyPr
         }
         finally
         {
-            refreshDataSemaphore.Release();
             await refreshDataSemaphore.WaitAsync(cancellationToken);
 
             // The banner is chosen from the Items just built, so it only matches benefits that are
@@ -609,6 +608,10 @@ internal sealed class ICancellable : MessengerViewModel, IActivatable, INotifyPr
                         refreshDataSemaphore.Release();
                     }
                 });
+            }
+            else
+            {
+                refreshDataSemaphore.Release();
             }
         }
     }
@@ -644,6 +647,7 @@ internal sealed class ICancellable : MessengerViewModel, IActivatable, INotifyPr
             // This enables ServiceSelectionMessageSeenCommand, whose handler stores the displayed
             // flag.
             serviceSelectionSeenComplete = true;
+            await invokeMainThread.Value.InvokeOnMainThreadAsync(() => serviceSelectionMessageSeenCommand.NotifyCanExecuteChanged());
 
             return;
         }
