@@ -9,13 +9,13 @@ namespace App.Claims
     {
         string GetDateFormat(DateFormat2 format);
 
-        string FormatDate(DateTime date, DateFormat2 format = DateFormat2.Default);
+        string FormatDate(DateTime date, DateFormat2 format = default);
 
-        string FormatTime(DateTime time, TimeFormat format = TimeFormat.TwentyFourHour);
+        string FormatTime(DateTime time, TimeFormat format = default);
 
         /// <summary>
         /// Returns null rather than a date when the text cannot be read.
         /// </summary>
-        DateTime? ToDateTime(string value, DateFormat2 format = DateFormat2.Default);
+        DateTime? ToDateTime(string value, DateFormat2 format = default);
     }
 }
