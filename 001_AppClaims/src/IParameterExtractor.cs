@@ -5,7 +5,7 @@ namespace App.Claims
     /// <summary>
     /// Extracts navigation parameters from intents.
     /// </summary>
-    public interface IParameterExtractor : INavigationService, NavigationService
+    public interface IParameterExtractor : INavigationService
     {
         /// <summary>
         /// Gets and removes the parameter.
