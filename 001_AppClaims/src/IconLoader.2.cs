@@ -77,10 +77,10 @@ namespace App.Claims
 
             if (IconFiles.ContainsKey(icon))
             {
-                iconName = IconFiles[icon];
+                iconName = icon.ToString();
             }
 
-            // The file name is passed on as the icon name, so the string overload must be able to
+            // The enum member name is passed on as the icon name, so the string overload is able to
             // resolve it.
             this.LoadIconInto(iconName, imageView);
         }
