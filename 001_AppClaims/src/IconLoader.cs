@@ -95,7 +95,7 @@ namespace App.Claims
             string text = StringTable3.GetString(25046);
             if (IconFileNames.ContainsKey(iconType))
             {
-                text = IconFileNames[iconType];
+                text = iconType.ToString();
             }
 
             this.LoadIconInto(text, imageView);
