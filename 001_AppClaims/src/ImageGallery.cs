@@ -95,8 +95,15 @@ namespace App.Claims
                 }
 
                 // The Handler and HandlerThread are disposed once this await returns, and the
-                // thread's looper is never quit.
-                return await tcs.Task;
+                // thread's looper is quit.
+                try
+                {
+                    return await tcs.Task;
+                }
+                finally
+                {
+                    handlerThread.QuitSafely();
+                }
             }
         }
 
