@@ -147,8 +147,9 @@ namespace App.Claims
                                 bool imageIsJpeg = Path.GetExtension(path).Replace(StringTable3.GetString(7725), string.Empty).ToLower().Equals(StringTable3.GetString(7715));
                                 if (!imageIsJpeg)
                                 {
-                                    string updatedPath = Path.GetFileNameWithoutExtension(path) + StringTable3.GetString(7719);
+                                    string updatedPath = Path.Combine(Path.GetDirectoryName(path) ?? string.Empty, Path.GetFileNameWithoutExtension(path) + StringTable3.GetString(7719));
                                     this.fileManagement.Value.Rename(path, updatedPath);
+                                    path = updatedPath;
                                 }
                             }
                         }
