@@ -121,9 +121,9 @@ namespace App.Claims
                             // Always re-encodes as JPEG at quality 80, whatever the source format
                             // was.
                             bitmap.Compress(Android.Graphics.Bitmap.CompressFormat.Jpeg, 80 /* Adjust quality if needed */, memoryStream);
-                            // OpenOrCreate does not truncate the file, so any bytes past the new
-                            // length stay in place.
-                            using (FileStream fileStream = new FileStream(filePath, FileMode.OpenOrCreate, FileAccess.ReadWrite, FileShare.None))
+                            // Create truncates an existing file, so no bytes past the new length
+                            // stay in place.
+                            using (FileStream fileStream = new FileStream(filePath, FileMode.Create, FileAccess.ReadWrite, FileShare.None))
                             {
                                 memoryStream.WriteTo(fileStream);
                                 fileStream.Close();
@@ -131,8 +131,9 @@ namespace App.Claims
                                 // match the new JPEG content.
                                 if (Path.GetExtension(filePath).Replace(ResourceStrings.GetString(32434), string.Empty).ToLower().Equals(ResourceStrings.GetString(32573)))
                                 {
-                                    string newName = string.Concat(Path.GetFileNameWithoutExtension(filePath), ResourceStrings.GetString(32595));
+                                    string newName = Path.Combine(Path.GetDirectoryName(filePath) ?? string.Empty, string.Concat(Path.GetFileNameWithoutExtension(filePath), ResourceStrings.GetString(32595)));
                                     this.fileService.Value.Rename(filePath, newName);
+                                    filePath = newName;
                                 }
                             }
                         }
@@ -153,7 +154,7 @@ namespace App.Claims
                     this.DeleteFileIfExists(tempPath);
                 }
 
-                // The same path is returned, because the file is overwritten in place.
+                // The file is overwritten in place; its path changes only when it was renamed.
                 return filePath;
             });
         }
