@@ -145,14 +145,17 @@ public class InAppUpdateManager : UpdateCheckerBase
     private class UpdateFlowCompleteListener : Java.Lang.Object, IOnCompleteListener
     {
         /// <summary>
-        /// Held weakly so the Java-side listener does not keep the awaiting caller alive; if it has
-        /// been collected, the result is dropped.
+        /// The completion source is also held strongly so the awaiting caller stays alive until
+        /// the Java-side task completes.
         /// </summary>
         private readonly WeakReference<TaskCompletionSource<bool>>? weakTcs;
+
+        private readonly TaskCompletionSource<bool>? strongTcs;
 
         public UpdateFlowCompleteListener(TaskCompletionSource<bool> tcs)
         {
             this.weakTcs = new WeakReference<TaskCompletionSource<bool>>(tcs);
+            this.strongTcs = tcs;
         }
 
         public UpdateFlowCompleteListener(IntPtr handle, JniHandleOwnership transfer)
