@@ -82,16 +82,23 @@ namespace App.Claims
             // Fresh data is needed when the caller forces it or nothing is cached yet.
             var data = new InboxFetchRequest(inboxId, membershipId, bypassCache || !hasCachedValue);
 
+            var fetched = false;
             var documents = await this.ephemeralCache.Value.GetAsync(
                 key,
                 data,
-                this.GetInboxItemsFromServiceAsync,
+                (request, cancellationToken) =>
+                {
+                    fetched = true;
+                    return this.GetInboxItemsFromServiceAsync(request, cancellationToken);
+                },
                 token);
 
-            // When a fresh fetch was asked for, the answer is taken from the completion that the
-            // fetch delegate settles, not from the cache's return value. Callers waiting on the
-            // same request therefore get the same result or the same exception.
-            if (data.Completion != null)
+            // When a fresh fetch was asked for and the fetch delegate ran, the answer is taken
+            // from the completion that the delegate settles, not from the cache's return value.
+            // Callers waiting on the same request therefore get the same result or the same
+            // exception. When the delegate did not run, nothing settles it, so the cache's value
+            // is returned.
+            if (data.Completion != null && fetched)
             {
                 return await data.Completion.Task;
             }
@@ -166,9 +173,10 @@ namespace App.Claims
         /// <returns>Async task.</returns>
         private async Task<StatementDocument[]> GetInboxItemsFromServiceAsync(InboxFetchRequest data, CancellationToken token)
         {
+            StatementDocument[] result = null;
             try
             {
-                var result = await this.documentApi.Value.GetDocumentsAsync(data.MembershipId, data.InboxId, token);
+                result = await this.documentApi.Value.GetDocumentsAsync(data.MembershipId, data.InboxId, token);
 
                 // A null response becomes an empty array, so callers and the cache never receive
                 // null.
@@ -196,7 +204,7 @@ namespace App.Claims
                 throw;
             }
 
-            return new StatementDocument[0];
+            return result;
         }
 
         /// <summary>

@@ -52,12 +52,17 @@ internal sealed class InboxDocumentService : IInboxClient
         // A missing membership id becomes 0, so the query still runs for a signed-out session with
         // membership 0.
         var inboxQuery = new InboxQuery(personId, loggedInUserMembershipId ?? 0, forceRefresh || !hasValue);
-        var list = await this.cacheProvider.Value.GetAsync<InboxQuery, StatementDocument[]>(inboxKey, inboxQuery, this.LoadDocumentsAsync, cancellationToken);
-        // When the cache already holds a fresh value, the cache service may return it without
-        // calling the loader. In that case no one completes this source, so awaiting it could
-        // block. It is only created when a load is expected (forced or nothing cached), and then
-        // the awaited result supersedes whatever GetAsync returned.
-        if (inboxQuery.Completion != null)
+        var loaded = false;
+        var list = await this.cacheProvider.Value.GetAsync<InboxQuery, StatementDocument[]>(inboxKey, inboxQuery, (query, token) =>
+        {
+            loaded = true;
+            return this.LoadDocumentsAsync(query, token);
+        }, cancellationToken);
+        // The cache service may return a saved value without calling the loader (offline, or a
+        // load for the key is already pending). In that case no one completes this source, so it
+        // is awaited only when the loader ran, and then the awaited result supersedes whatever
+        // GetAsync returned.
+        if (inboxQuery.Completion != null && loaded)
         {
             list = await inboxQuery.Completion.Task;
         }

@@ -7,7 +7,10 @@ using System.Net.Http.Headers;
 using System.Text;
 using System.Threading.Tasks;
 using App.Claims;
+using Autofac;
+using Bravavel.Mobile.MyBravavel.Core.Networking.Interfaces;
 using Bravavel.Mobile.MyBravavel.Core.Networking.Models.Document;
+using Microsoft.Maui.Networking;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 using Stubs.Server;
@@ -58,6 +61,33 @@ namespace AppClaims.Tests
             var token = JsonConvert.DeserializeObject<string>(await this.PostAsync("/api/document/generateDocumentDownloadToken", new DocumentLookup { DocumentId = 910002, MembershipNumber = Member, PersonId = Person }));
             await Assert.ThrowsAsync<HttpRequestException>(() => this.DownloadAsync(910003, token));
             await Assert.ThrowsAsync<HttpRequestException>(() => this.DownloadAsync(910002, token));
+        }
+
+        // A pull to refresh without a network: the cache gives the saved list without calling the loader.
+        [Fact]
+        public async Task InboxRefreshedWithoutANetworkGivesTheSavedListInsteadOfWaiting()
+        {
+            app.SignIn();
+            var container = ContainerBootstrap.Container;
+            var inbox = new InboxDocumentService(
+                new Lazy<ICacheService2>(container.Resolve<ICacheService2>),
+                new Lazy<IFileCache<InboxDocumentService.FileKey>>(container.Resolve<IFileCache<InboxDocumentService.FileKey>>),
+                new Lazy<IMembershipSession>(container.Resolve<IMembershipSession>),
+                new Lazy<IDocumentApi>(ServerApi.For<IDocumentApi>(app)));
+            var saved = await inbox.GetInboxItemsAsync(Person);
+            Assert.NotEmpty(saved);
+
+            Connectivity.SetNetworkAccess(NetworkAccess.None);
+            try
+            {
+                var refresh = inbox.GetInboxItemsAsync(Person, true);
+                Assert.Same(refresh, await Task.WhenAny(refresh, Task.Delay(AppFixture.Patience)));
+                Assert.Equal(saved.Select(d => d.Id), (await refresh).Select(d => d.Id));
+            }
+            finally
+            {
+                Connectivity.SetNetworkAccess(NetworkAccess.Internet);
+            }
         }
 
         private async Task<StatementDocument[]> GetDocumentsAsync(long person, int type) =>
