@@ -115,6 +115,8 @@ internal sealed class InboxDocumentService : IInboxClient
                 query.Completion.TrySetResult(list.ToArray());
                 return list;
             }
+
+            return list;
         }
         catch (Exception exception)
         {

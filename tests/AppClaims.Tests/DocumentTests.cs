@@ -5,6 +5,7 @@ using System.Net;
 using System.Net.Http;
 using System.Net.Http.Headers;
 using System.Text;
+using System.Threading;
 using System.Threading.Tasks;
 using App.Claims;
 using Autofac;
@@ -88,6 +89,28 @@ namespace AppClaims.Tests
             {
                 Connectivity.SetNetworkAccess(NetworkAccess.Internet);
             }
+        }
+
+        // Once the saved list's time is up, the app shows it and loads the list again behind it, for the next visit.
+        [Fact]
+        public async Task InboxLoadedAgainAfterItsSavedListExpiresStillListsTheDocuments()
+        {
+            app.SignIn();
+            var container = ContainerBootstrap.Container;
+            var cache = container.Resolve<ICacheService2>();
+            var inbox = new InboxDocumentService(
+                new Lazy<ICacheService2>(cache),
+                new Lazy<IFileCache<InboxDocumentService.FileKey>>(container.Resolve<IFileCache<InboxDocumentService.FileKey>>),
+                new Lazy<IMembershipSession>(container.Resolve<IMembershipSession>),
+                new Lazy<IDocumentApi>(ServerApi.For<IDocumentApi>(app)));
+            var saved = await inbox.GetInboxItemsAsync(Person, true);
+            Assert.NotEmpty(saved);
+
+            await cache.SetExpiredAsync($"INBOX_ITEM_{Person}");
+            await inbox.GetInboxItemsAsync(Person);
+            Assert.True(SpinWait.SpinUntil(() => !cache.CheckHasExpiredAsync($"INBOX_ITEM_{Person}").GetAwaiter().GetResult(), AppFixture.Patience));
+
+            Assert.Equal(saved.Select(d => d.Id), (await inbox.GetInboxItemsAsync(Person)).Select(d => d.Id));
         }
 
         private async Task<StatementDocument[]> GetDocumentsAsync(long person, int type) =>
