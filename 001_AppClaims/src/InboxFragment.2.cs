@@ -116,6 +116,10 @@ namespace App.Claims
                     {
                         viewReceived.Text = DateTimeExtensions.ToRelativeDateText(item.ReceivedDate.Value);
                     }
+                    else
+                    {
+                        viewReceived.Text = string.Empty;
+                    }
 
                     // A document without a type gets no type label. A type other than RateReview
                     // or TaxStatement shows the generic "other" label.
@@ -133,6 +137,10 @@ namespace App.Claims
                                 viewType.Text = GetString(Resource.String.inbox_other);
                                 break;
                         }
+                    }
+                    else
+                    {
+                        viewType.Text = string.Empty;
                     }
                 },
                 (itemView, _) =>

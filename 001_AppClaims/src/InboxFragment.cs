@@ -432,9 +432,14 @@ public class InboxFragment : BaseFragment<InboxViewModel>
         {
             dateLabel.Text = DateTimeExtensions.ToRelativeDateText(inboxItem.ReceivedDate.Value);
         }
+        else
+        {
+            dateLabel.Text = string.Empty;
+        }
 
         if (inboxItem.Type is null)
         {
+            subtitleLabel.Text = string.Empty;
             return;
         }
 
