@@ -347,7 +347,7 @@ namespace App.Claims
                     {
                         // The full unfiltered results are kept in inboxItems, so a later change of
                         // filter or order can rebuild the visible list without fetching again.
-                        this.inboxItems.AddRange(items);
+                        await this.mainThreadDispatcher.Value.InvokeOnMainThreadAsync(() => this.inboxItems.AddRange(items));
 
                         cancellationToken.ThrowIfCancellationRequested();
 
@@ -515,9 +515,10 @@ namespace App.Claims
         {
             // The method returns early when there is no token source or its token is cancelled.
             // This return path skips the finally block, so the semaphore taken in RefreshMembers
-            // is not released here.
+            // is released here before returning.
             if (this.memberRefreshCancellationTokenSource?.IsCancellationRequested != false)
             {
+                this.memberUpdateSemaphoreSlim.Release();
                 return;
             }
 

@@ -307,9 +307,10 @@ namespace App.Claims
         private async Task ReloadPersonsAsync(bool showWaiting = true)
         {
             // A null or cancelled source means a newer reload replaced this one, or the page was
-            // deactivated.
+            // deactivated. This return skips the finally block, so the semaphore is released here.
             if (this.cancellationToken == null || this.cancellationToken.IsCancellationRequested)
             {
+                this.updateSemaphore.Release();
                 return;
             }
 
@@ -417,7 +418,7 @@ namespace App.Claims
                     {
                         // realInboxItems keeps the unfiltered result so that later filter and
                         // order changes can be applied without fetching again.
-                        this.realInboxItems.AddRange(items);
+                        await this.mainThreadServiceLazy.Value.InvokeOnMainThreadAsync(() => this.realInboxItems.AddRange(items));
                         token.ThrowIfCancellationRequested();
                         await this.mainThreadServiceLazy.Value.InvokeOnMainThreadAsync(() => this.ShowItems(items));
                         token.ThrowIfCancellationRequested();
