@@ -809,9 +809,13 @@ namespace App.Claims
             }
 
             IList<StatementDocument>? inboxItems = await this.documentServiceLazy.Value.GetInboxItemsAsync(personId.Value, true);
-            // Takes the newest document of the requested type by received date. First throws when
+            // Takes the newest document of the requested type by received date. Returns false when
             // there is none of that type.
-            StatementDocument? item = inboxItems?.Where(d => d.Type == documentType).OrderByDescending(d => d.ReceivedDate).First();
+            StatementDocument? item = inboxItems?.Where(d => d.Type == documentType).OrderByDescending(d => d.ReceivedDate).FirstOrDefault();
+            if (item == null)
+            {
+                return false;
+            }
 
             this.refreshCancellationToken?.Cancel();
             this.refreshCancellationToken = new CancellationTokenSource();
