@@ -219,8 +219,8 @@ namespace App.Claims
             }
 
             // This handler must be removed in OnViewHolderDisposing, or the adapter and button
-            // keep references to each other. The click reads button.Tag as the list index, and
-            // only BindProgressLayout sets that tag.
+            // keep references to each other. The click reads button.Tag as the list index, which
+            // is set when the item is bound.
             if (view?.FindViewById<ImageButton>(Resource.Id.benefitItemMenuButton) is { } menuButton)
             {
                 menuButton.Click += this.OnPopupMenuShown;
@@ -414,6 +414,8 @@ namespace App.Claims
             // two are never visible together.
             lastView.Visibility = item.HasChildren ? Visible : Gone;
             menuButton.Visibility = item.HasChildren ? Gone : Visible;
+            var menuIndex = this.Source?.Items?.IndexOf(item);
+            menuButton.Tag = menuIndex.HasValue ? (Java.Lang.Object)menuIndex.GetValueOrDefault() : null;
 
             if (string.IsNullOrEmpty(item.Icon) == false)
             {
@@ -600,7 +602,7 @@ namespace App.Claims
             // IndexOf gives -1 when the item is not in the list, and that -1 is still stored as
             // the tag.
             int? itemsIndex = listItems?.IndexOf(item);
-            // This is the only place the menu button's tag is set, and OnPopupMenuShown depends on
+            // The menu button's tag is set here for progress rows, and OnPopupMenuShown depends on
             // it being present.
             button.Tag = itemsIndex.HasValue ? (Java.Lang.Object)itemsIndex.GetValueOrDefault() : null;
 
