@@ -137,13 +137,17 @@ namespace App.Claims
                     this.loadingDialog.ShowWindow(completionSource);
                 }
 
-                // When a dialog still exists here, nothing completes the completion source and the
-                // await below does not return.
+                // When a dialog still exists here, the completion source is completed at once so the
+                // await below returns.
                 if (this.loadingDialog == null)
                 {
                     // Send blocks until ShowOverlay has run on the UI thread, so the dialog and
                     // its completion source exist before the await below.
                     Application.SynchronizationContext.Send(_ => ShowOverlay(), null);
+                }
+                else
+                {
+                    completionSource.TrySetResult(true);
                 }
 
                 // Completes when the dialog raises its show event, or at once when no context can
