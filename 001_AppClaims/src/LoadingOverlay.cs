@@ -163,9 +163,13 @@ namespace App.Claims
                         dialog.ShowAnimated(taskCompletionSource);
                     }, null);
                 }
+                else
+                {
+                    _ = taskCompletionSource.TrySetResult(true);
+                }
 
                 // Completes only once the dialog's show event has fired, or at once when there is
-                // no live context to show on.
+                // no live context to show on or a dialog already exists.
                 await taskCompletionSource.Task;
             }
             finally
