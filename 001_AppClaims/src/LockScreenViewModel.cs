@@ -559,7 +559,7 @@ namespace App.Claims
 
             // The timer disposes itself once the countdown reaches zero. Biometrics are then
             // re-enabled and listening resumes if it was requested.
-            this.biometricTimeoutTimer!.Dispose();
+            this.biometricTimeoutTimer?.Dispose();
             this.biometricTimeoutTimer = null;
             this.mainThreadService.Value.InvokeOnMainThreadAsync(() =>
             {
