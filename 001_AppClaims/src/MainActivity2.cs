@@ -34,7 +34,7 @@ namespace App.Claims
 
             // The extras key only gates the detail path; which page opens is decided by a separate
             // extra in ShowDetailView.
-            if (intent?.Extras?.ContainsKey(AppKeys.NavigationDetailView) == true)
+            if (savedInstanceState == null && intent?.Extras?.ContainsKey(AppKeys.NavigationDetailView) == true)
             {
                 this.ShowDetailView(this.Intent);
             }
