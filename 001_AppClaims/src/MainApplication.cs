@@ -123,7 +123,7 @@ public class MainApplication : AndroidApplication, AndroidApplication.IActivityL
         base.OnCreate();
 
         // CheckVersion reads this flag, so the first resume after process start is reported to the
-        // version checker as such; OnActivityResumed clears it.
+        // version checker as such; CheckVersion clears it once read.
         this.isFirstResume = true;
 
         // Must precede appLockService and pushTokenRegistrar use, since their Lazy factories
@@ -192,9 +192,6 @@ public class MainApplication : AndroidApplication, AndroidApplication.IActivityL
 
         // Do the version check in the background
         _ = Task.Run(this.CheckVersion).ConfigureAwait(false);
-        // Cleared after the task starts, so CheckVersion may already see false; the value it reads
-        // depends on thread timing.
-        this.isFirstResume = false;
     }
 
     /// <inheritdoc />
@@ -376,7 +373,10 @@ public class MainApplication : AndroidApplication, AndroidApplication.IActivityL
         {
             try
             {
-                var isUpdateRequired = await this.versionChecker.Value.CheckVersionAsync(this.isFirstResume);
+                // Read and cleared while the check lock is held, so only one thread touches the flag.
+                var isFirst = this.isFirstResume;
+                this.isFirstResume = false;
+                var isUpdateRequired = await this.versionChecker.Value.CheckVersionAsync(isFirst);
                 if (!isUpdateRequired)
                 {
                     return;
