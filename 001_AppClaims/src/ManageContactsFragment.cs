@@ -214,7 +214,7 @@ namespace App.Claims
 
         private void VisibilityOfViews()
         {
-            if (_viewModelAccess.IsResidentialSameAsPostal == false && _viewModelAccess.CanCopyFromPostal)
+            if (_viewModelAccess.IsResidentialSameAsPostal == true && _viewModelAccess.CanCopyFromPostal)
             {
                 DisableEditing();
             }

@@ -254,9 +254,9 @@ namespace App.Claims
 
         private void CheckCopyFromPostal()
         {
-            // Copying is allowed but not chosen, so the position-specific state applies; in every
+            // Copying is allowed and chosen, so the position-specific state applies; in every
             // other case the fields stay editable.
-            if (this.AddressDetailViewModel.IsResidentialSameAsPostal == false
+            if (this.AddressDetailViewModel.IsResidentialSameAsPostal == true
                 && this.AddressDetailViewModel.CanCopyFromPostal)
             {
                 this.ApplyContactPositionState();
