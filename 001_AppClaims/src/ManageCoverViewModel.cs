@@ -254,18 +254,17 @@ namespace App.Claims
             this.exceptionLogger = exceptionLogger;
             this.mainThreadDispatcher = mainThreadDispatcher;
 
-            // Resolved once, on first use. Every later redirect awaits the same task, so the
-            // loyalty callback URL is fetched at most once per view model, and a faulted task
-            // stays faulted for its whole life.
+            // Resolved once, on first use, and a faulted task stays faulted for its whole life.
+            // Redirects read the loyalty callback URL from configuration each time.
             this.loyaltyUrl = new Lazy<Task<string>>(() =>
                 this.configurationService.Value.GetStringAsync(ConfigurationKeys.LoyaltyCallbackUrl));
 
             this.IsBusy = true;
 
-            // Loading runs off the calling thread, so the constructor returns before any data
-            // exists. IsBusy is set first, so taps on rows are ignored until AsyncUpdateUi clears
-            // it in its finally block.
-            Task.Run(() => this.AsyncUpdateUi());
+            // Loading is dispatched to the main thread and runs asynchronously, so the constructor
+            // returns before any data exists. IsBusy is set first, so taps on rows are ignored until
+            // AsyncUpdateUi clears it in its finally block.
+            _ = this.mainThreadDispatcher.Value.InvokeOnMainThreadAsync(this.AsyncUpdateUi);
         }
 
         /// <inheritdoc />
@@ -754,9 +753,9 @@ namespace App.Claims
                 try
                 {
                     this.IsBusy = true;
-                    // The cached loyalty URL task is awaited inside the try, so a failed
+                    // The loyalty URL is looked up inside the try, so a failed
                     // configuration lookup is logged like any other failed redirect.
-                    string loyaltyCallbackUrl = await this.loyaltyUrl.Value;
+                    string loyaltyCallbackUrl = await this.configurationService.Value.GetStringAsync(ConfigurationKeys.LoyaltyCallbackUrl);
                     if (url == loyaltyCallbackUrl)
                     {
                         redirected = await this.redirectService.Value.RedirectToLoyaltyAsync(url, title, true);
