@@ -17,7 +17,7 @@ namespace App.Claims
         {
             // The 0,0 coordinates are there only to form the URI; the query text drives the
             // search.
-            var geoUri = Android.Net.Uri.Parse($"geo:0,0?q={address}");
+            var geoUri = Android.Net.Uri.Parse($"geo:0,0?q={Android.Net.Uri.Encode(address)}");
             var mapIntent = new Intent(Intent.ActionView, geoUri);
             var currentActivityContext = Microsoft.Maui.ApplicationModel.Platform.CurrentActivity;
 

@@ -155,5 +155,27 @@ namespace AppClaims.Tests
             response.EnsureSuccessStatusCode();
             return JsonConvert.DeserializeObject<T>(await response.Content.ReadAsStringAsync());
         }
+
+        [Fact]
+        public void MapIsAskedForTheWholeAddress()
+        {
+            // As the provider's and the centre's directions buttons hand an address to the maps app.
+            const string address = "Shop 2 & 3, 10 King St, Sydney NSW 2000";
+            var asked = new TaskCompletionSource<Android.Content.Intent>();
+            var outside = Android.App.ActivityThread.ExternalIntent;
+            Android.App.ActivityThread.ExternalIntent = intent => asked.TrySetResult(intent);
+            try
+            {
+                Android.OS.Looper.MainLooper.Invoke(() => ContainerBootstrap.Container.Resolve<IMapNavigator>().NavigateTo(address));
+                app.Run("wait");
+            }
+            finally
+            {
+                Android.App.ActivityThread.ExternalIntent = outside;
+            }
+
+            Assert.True(asked.Task.Wait(AppFixture.Patience));
+            Assert.Equal(address, asked.Task.Result.Data.GetQueryParameter("q"));
+        }
     }
 }
