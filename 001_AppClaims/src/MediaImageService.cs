@@ -91,6 +91,7 @@ namespace App.Claims
                                 }
                             }
 
+                            handlerThread.QuitSafely();
                             tcs.TrySetResult(result);
                         });
                     }
