@@ -981,7 +981,7 @@ namespace App.Claims
 
                     // The request is built inside the try block, so a missing provider, modality
                     // or membership surfaces here as an exception. That exception is logged and
-                    // never shown to the user.
+                    // the user is offered a retry.
                     var claimRequest = this.GenerateMedicalDoctorClaimRequest();
 
                     var claimResult = await this.SubmitRequestAsync(claimRequest);
@@ -1007,9 +1007,10 @@ namespace App.Claims
                 }
                 catch (Exception e)
                 {
-                    // The wait dialog is dismissed only on the paths above, so an exception thrown
-                    // before dismissal leaves nothing here that closes it.
+                    // The wait dialog is closed here as well, and the user is offered a retry.
                     await this.logHandler.Value.LogHandledExceptionAsync(e);
+                    await this.dialogService.Value.DismissWaitAsync();
+                    this.dialogService.Value.ShowSnackBar(AppResources.ClaimSubmissionError, SnackBarStyle.Default, AppResources.ClaimSubmissionRetryButton, () => this.RetrySubmitClaim(whenFinished), false);
                 }
             }
         }
