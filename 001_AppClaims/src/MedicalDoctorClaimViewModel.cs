@@ -1375,22 +1375,24 @@ namespace App.Claims
 
                         // The last-used account is copied only when name, BSB and number are all
                         // still empty. Any value typed or restored by the user is therefore never
-                        // overwritten, even though the fetch completes later on a background
-                        // thread.
-                        if (string.IsNullOrEmpty(this.AccountName) && string.IsNullOrEmpty(this.AccountBsb) &&
-                            string.IsNullOrEmpty(this.AccountNumber) && lastClaimBankDetails != null)
+                        // overwritten; the check and the copy run on the main thread.
+                        await this.mainThreadDispatcher.Value.InvokeOnMainThreadAsync(() =>
                         {
-                            this.AccountName = lastClaimBankDetails.AccountName;
-                            this.AccountNumber = lastClaimBankDetails.AccountNumber;
-                            // BankName is the institution name and branch name, both Pascal-cased
-                            // and joined by SplitString. When the institution name is empty,
-                            // BankName is set to an empty string and the branch is ignored.
-                            this.BankName = !string.IsNullOrEmpty(lastClaimBankDetails.FinancialInstitutionName) ?
-                                lastClaimBankDetails.FinancialInstitutionName?.ToPascalCase(false) +
-                                this.SplitString + lastClaimBankDetails.BranchName?.ToPascalCase(false) :
-                                string.Empty;
-                            this.AccountBsb = lastClaimBankDetails.BsbNumber;
-                        }
+                            if (string.IsNullOrEmpty(this.AccountName) && string.IsNullOrEmpty(this.AccountBsb) &&
+                                string.IsNullOrEmpty(this.AccountNumber) && lastClaimBankDetails != null)
+                            {
+                                this.AccountName = lastClaimBankDetails.AccountName;
+                                this.AccountNumber = lastClaimBankDetails.AccountNumber;
+                                // BankName is the institution name and branch name, both Pascal-cased
+                                // and joined by SplitString. When the institution name is empty,
+                                // BankName is set to an empty string and the branch is ignored.
+                                this.BankName = !string.IsNullOrEmpty(lastClaimBankDetails.FinancialInstitutionName) ?
+                                    lastClaimBankDetails.FinancialInstitutionName?.ToPascalCase(false) +
+                                    this.SplitString + lastClaimBankDetails.BranchName?.ToPascalCase(false) :
+                                    string.Empty;
+                                this.AccountBsb = lastClaimBankDetails.BsbNumber;
+                            }
+                        });
                     }
                 }
                 catch (Exception exception)

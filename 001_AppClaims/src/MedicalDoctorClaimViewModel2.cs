@@ -606,6 +606,8 @@ namespace App.Claims
                 catch (Exception ex)
                 {
                     await _exceptionLogger.Value.LogHandledExceptionAsync(ex);
+                    await _userFeedbackService.Value.DismissWaitAsync();
+                    _userFeedbackService.Value.ShowSnackBar(AppResources.ClaimSubmissionError, SnackBarStyle.Default, AppResources.ClaimSubmissionRetryButton, () => RetryClaim(onSuccess), false);
                 }
             }
         }
@@ -923,23 +925,26 @@ namespace App.Claims
                         CancellationToken.None);
                     // Prefill applies only when name, BSB and number are all empty. Values typed
                     // or restored by the user are never overwritten.
-                    var isEmpty = string.IsNullOrEmpty(AccountName)
-                        && string.IsNullOrEmpty(AccountBsb)
-                        && string.IsNullOrEmpty(AccountNumber);
-                    if (bankAccount != null && isEmpty)
+                    await _mainThreadDispatcher.Value.InvokeOnMainThreadAsync(() =>
                     {
-                        AccountName = bankAccount.AccountName;
-                        AccountNumber = bankAccount.AccountNumber;
-                        // The bank name is the institution name, a separator, then the branch,
-                        // both Pascal-cased. A null branch adds nothing after the separator. With
-                        // no institution name the bank name is empty.
-                        BankName = !string.IsNullOrEmpty(bankAccount.FinancialInstitutionName)
-                            ? StringExtensions.ToPascalCase(bankAccount.FinancialInstitutionName, false)
-                              + StringTable3.GetString(36481)
-                              + (bankAccount.BranchName == null ? null : StringExtensions.ToPascalCase(bankAccount.BranchName, false))
-                            : string.Empty;
-                        AccountBsb = bankAccount.BsbNumber;
-                    }
+                        var isEmpty = string.IsNullOrEmpty(AccountName)
+                            && string.IsNullOrEmpty(AccountBsb)
+                            && string.IsNullOrEmpty(AccountNumber);
+                        if (bankAccount != null && isEmpty)
+                        {
+                            AccountName = bankAccount.AccountName;
+                            AccountNumber = bankAccount.AccountNumber;
+                            // The bank name is the institution name, a separator, then the branch,
+                            // both Pascal-cased. A null branch adds nothing after the separator. With
+                            // no institution name the bank name is empty.
+                            BankName = !string.IsNullOrEmpty(bankAccount.FinancialInstitutionName)
+                                ? StringExtensions.ToPascalCase(bankAccount.FinancialInstitutionName, false)
+                                  + StringTable3.GetString(36481)
+                                  + (bankAccount.BranchName == null ? null : StringExtensions.ToPascalCase(bankAccount.BranchName, false))
+                                : string.Empty;
+                            AccountBsb = bankAccount.BsbNumber;
+                        }
+                    });
                 }
                 catch (Exception ex)
                 {
