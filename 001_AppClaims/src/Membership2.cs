@@ -234,9 +234,12 @@ namespace App.Claims
             hashCode.Add(HashedMembershipIdentifier);
             hashCode.Add(LoggedInPersonId);
             hashCode.Add(ContactInformation);
-            // PersonsCovered goes in the hash as the array object itself, not as its elements in
-            // sequence.
-            hashCode.Add(PersonsCovered);
+            // PersonsCovered goes in the hash as its elements in sequence, not as the array object
+            // itself.
+            foreach (var person in PersonsCovered ?? Array.Empty<CoveredPerson>())
+            {
+                hashCode.Add(person);
+            }
             hashCode.Add(Cover);
             hashCode.Add(MembershipStatus);
             hashCode.Add(Organisation);
