@@ -198,10 +198,10 @@ namespace App.Claims
 
             // Shared by the in-flight join path below.
             TReturn result;
+            // If available, this semaphore will be not be locked
+            await semaphoreSlim.WaitAsync(cancellationToken);
             try
             {
-                // If available, this semaphore will be not be locked
-                await semaphoreSlim.WaitAsync(cancellationToken);
                 // The lookup happens while holding the per-key semaphore, so it cannot interleave
                 // with another caller that holds the same semaphore around its own RetrieverTasks
                 // checks for this key.
@@ -233,13 +233,13 @@ namespace App.Claims
             {
                 this.loggingService.Value.LogInformation($"Getting value for {key}...");
 
+                // ConnectivityLock is static and shared by every key, so only one fallback
+                // fetch runs at a time across the whole cache. It is always taken before the
+                // per-key semaphore; keep that order everywhere to avoid two callers each
+                // holding one lock and waiting on the other.
+                await ConnectivityLock.WaitAsync(cancellationToken).ConfigureAwait(false);
                 try
                 {
-                    // ConnectivityLock is static and shared by every key, so only one fallback
-                    // fetch runs at a time across the whole cache. It is always taken before the
-                    // per-key semaphore; keep that order everywhere to avoid two callers each
-                    // holding one lock and waiting on the other.
-                    await ConnectivityLock.WaitAsync(cancellationToken).ConfigureAwait(false);
                     await semaphoreSlim.WaitAsync(cancellationToken);
                     // The pattern match only joins a task whose result type is TReturn. A task for
                     // the same key with a different result type does not match, and this caller
@@ -257,10 +257,17 @@ namespace App.Claims
                         // We pass the cancellation token from Cache so
                         // it can cancel it if not connected to internet,
                         // which will produce an exception, and we can return default
-                        task = fallbackFunc(arg, cancellationToken);
-                        // The per-key semaphore is released as soon as the fetch task exists, so
-                        // later callers are not blocked for the whole remote call.
-                        semaphoreSlim.Release();
+                        try
+                        {
+                            task = fallbackFunc(arg, cancellationToken);
+                        }
+                        finally
+                        {
+                            // The per-key semaphore is released as soon as the fetch task exists
+                            // or the call fails, so later callers are not blocked for the whole
+                            // remote call.
+                            semaphoreSlim.Release();
+                        }
                         RetrieverTasks.TryAdd(privateKey, task);
                         // The cast holds because the task came from a fallbackFunc that returns
                         // Task<TReturn>.
@@ -421,10 +428,10 @@ namespace App.Claims
             semaphoreSlim = SemaphoreSlims.GetOrAdd(privateKey, _ => new SemaphoreSlim(1));
 
             TReturn result;
+            // If available, this semaphore will be not be locked
+            await semaphoreSlim.WaitAsync(cancellationToken);
             try
             {
-                // If available, this semaphore will be not be locked
-                await semaphoreSlim.WaitAsync(cancellationToken);
                 // Someone's already fetching it; return their result if it's the right type
                 RetrieverTasks.TryGetValue(privateKey, out task);
             }
@@ -453,9 +460,9 @@ namespace App.Claims
             {
                 this.loggingService.Value.LogInformation($"Getting value for {key}...");
 
+                await ConnectivityLock.WaitAsync(cancellationToken).ConfigureAwait(false);
                 try
                 {
-                    await ConnectivityLock.WaitAsync(cancellationToken).ConfigureAwait(false);
                     await semaphoreSlim.WaitAsync(cancellationToken);
                     // This uses the same join rule as GetAsync: only a Task<TReturn> for this key
                     // is awaited.
@@ -472,8 +479,14 @@ namespace App.Claims
                         // We pass the cancellation token from Cache so
                         // it can cancel it if not connected to internet,
                         // which will produce an exception, and we can return default
-                        task = fallbackFunc(arg, cancellationToken);
-                        semaphoreSlim.Release();
+                        try
+                        {
+                            task = fallbackFunc(arg, cancellationToken);
+                        }
+                        finally
+                        {
+                            semaphoreSlim.Release();
+                        }
                         RetrieverTasks.TryAdd(privateKey, task);
                         value = await ((Task<TReturn>)task).ConfigureAwait(false);
                     }
