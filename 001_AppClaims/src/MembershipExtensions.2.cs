@@ -50,11 +50,11 @@ namespace App.Claims
                 return true;
             }
 
-            // True when any one of hospital, ancillary or pharmacy product is present, not only
-            // hospital.
+            // True when a hospital product is present and neither an ancillary nor a pharmacy
+            // product is.
             return checkStatus.ProductDetailsForCover.HospitalProduct != null
-            || checkStatus.ProductDetailsForCover.AncillaryProduct != null
-            || checkStatus.ProductDetailsForCover.PharmacyProduct != null;
+            && checkStatus.ProductDetailsForCover.AncillaryProduct == null
+            && checkStatus.ProductDetailsForCover.PharmacyProduct == null;
         }
 
         /// <summary>
