@@ -178,7 +178,10 @@ namespace App.Claims
             hashCode.Add(this.HashedMembershipIdentifier);
             hashCode.Add(this.LoggedInPersonId);
             hashCode.Add(this.ContactInformation);
-            hashCode.Add(this.PersonsCovered);
+            foreach (var person in this.PersonsCovered ?? Array.Empty<CoveredPerson>())
+            {
+                hashCode.Add(person);
+            }
             hashCode.Add(this.Cover);
             hashCode.Add(this.MembershipStatus);
             hashCode.Add(this.Organisation);
