@@ -45,7 +45,7 @@ namespace App.Claims
 			if (currentNotificationData != null)
 			{
 				// Hash the membership number, if its text is empty return null
-				var membershipNumber = currentNotificationData.HashValue.MembershipNumber;
+				var membershipNumber = currentNotificationData.HashValue?.MembershipNumber;
 				// Only the membership number's text is hashed, and empty text gives null instead
 				// of the hash of an empty string.
 				return string.IsNullOrEmpty(membershipNumber.ToString()) ? null : StringExtensions2.ToSha256Base64(membershipNumber.ToString());

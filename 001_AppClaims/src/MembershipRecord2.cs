@@ -47,7 +47,7 @@ internal sealed class MembershipRecord2
             return null;
         }
 
-        long membershipNumber = whatsNewForMembership.Membership.MembershipNumber;
+        long? membershipNumber = whatsNewForMembership.Membership?.MembershipNumber;
 
         if (string.IsNullOrEmpty(membershipNumber.ToString()))
         {
