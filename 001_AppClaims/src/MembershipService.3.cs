@@ -49,9 +49,8 @@ namespace App.Claims
                 return person.Age < 17;
             }
             DateTime now = DateTime.Now;
-            // The cut-off is 1 July of the current local calendar year, even when today is before
-            // July.
-            DateTime cutoff = new DateTime(now.Year, 7, 1);
+            // The cut-off is 1 July at the start of the current local financial year.
+            DateTime cutoff = new DateTime(now.Month < 7 ? now.Year - 1 : now.Year, 7, 1);
             // A missing birth date becomes DateTime.MinValue, so the child never counts as turning
             // 17 after the cut-off.
             bool turnsSeventeenAfterCutoff = person.DateOfBirth.GetValueOrDefault().AddYears(17) > cutoff;

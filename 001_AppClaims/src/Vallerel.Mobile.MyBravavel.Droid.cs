@@ -81,11 +81,11 @@ namespace App.Claims
             }
             else if (isExcludingLastSixMonths)
             {
-                DateTime januaryFirst = new DateTime(DateTime.Now.Year, 7, 01);
+                DateTime januaryFirst = new DateTime(DateTime.Now.Month < 7 ? DateTime.Now.Year - 1 : DateTime.Now.Year, 7, 01);
 
-                // Counts only people whose seventeenth birthday falls after 1 July of the current
-                // year and who are under 18. A missing date of birth becomes DateTime.MinValue, so
-                // that person never counts here.
+                // Counts only people whose seventeenth birthday falls after 1 July at the start of
+                // the current financial year and who are under 18. A missing date of birth becomes
+                // DateTime.MinValue, so that person never counts here.
                 return (personCovered.DateOfBirth.GetValueOrDefault().AddYears(17) > januaryFirst) && (personCovered.Age < 18);
             }
             else
