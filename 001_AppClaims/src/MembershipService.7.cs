@@ -87,9 +87,10 @@ public sealed partial class MembershipService : IMembershipSession, IDisposable
             // ConfigureAwait(false) lets the rest, including the Send, run off the original
             // context.
             await RefreshAsync(true).ConfigureAwait(false);
+            membershipCache.TryGetValue(currentMembershipKey, out membership);
         }
-        // When the key was not cached, membership stays null even after the refresh, so the
-        // message carries null; a cached key sends the cached value.
+        // When the key was not cached, membership is read again after the refresh; a cached key
+        // sends the cached value.
         messenger.Value.Send(new MembershipState(this, true, membership));
     }
 
