@@ -307,10 +307,10 @@ public sealed partial class MembershipService : IMembershipSession, IDisposable
                 return new List<CoveredPerson>();
             }
 
-            // A null OnlineAuthority is handled apart from false. Only the first non-contributor
-            // covered person is returned, and First throws when every covered person is a
-            // contributor.
-            if (Membership.LoggedInPerson.OnlineAuthority is null)
+            // For a non-contributor, a null OnlineAuthority is handled apart from false. Only the
+            // first non-contributor covered person is returned.
+            if (Membership.LoggedInPerson.OnlineAuthority is null
+                && Membership.LoggedInPerson.Relation != Bravavel.Mobile.MyBravavel.Core.Networking.Models.Membership.RelationType.Contributor)
             {
                 var loggedInUserWithoutOnlineAuthority = Membership.PersonsCovered.First(person => person.Relation != Bravavel.Mobile.MyBravavel.Core.Networking.Models.Membership.RelationType.Contributor);
                 return new List<CoveredPerson> { loggedInUserWithoutOnlineAuthority };
