@@ -81,6 +81,7 @@ namespace App.Claims
             if (!this.membershipCache.TryGetValue(this.membershipIdentifier, out Membership2 membership))
             {
                 await this.SyncMembershipAsync(true).ConfigureAwait(false);
+                this.membershipCache.TryGetValue(message.Identifier, out membership);
             }
 
             this.messenger.Value.Send(new RefreshRequestedMessage(this, true, membership));
