@@ -170,17 +170,17 @@ namespace App.Claims
                 return new List<IAsyncPolicy<HttpResponseMessage>>();
             }
 
-            var configuredPolicies = new ConcurrentBag<IAsyncPolicy<HttpResponseMessage>>();
+            var configuredPolicies = new IAsyncPolicy<HttpResponseMessage>[policies.Length];
 
             // The factories run concurrently on the thread pool. If one CreateAsync throws, this
             // await throws, and the configuration task faults for every later send.
             await Task.WhenAll(policies.Select(
-                policy => Task.Run(
+                (policy, index) => Task.Run(
                     async () =>
                     {
                         var configuredPolicy = await policy.CreateAsync().ConfigureAwait(false);
 
-                        configuredPolicies.Add(configuredPolicy);
+                        configuredPolicies[index] = configuredPolicy;
                     })));
 
             return configuredPolicies.ToList();

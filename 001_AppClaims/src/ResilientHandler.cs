@@ -102,8 +102,8 @@ namespace App.Claims
                     policy = policies[0];
                     break;
                 default:
-                    // The policies come from an unordered bag, so their nesting order in the wrap
-                    // does not follow the order of the factories.
+                    // The policies keep the order of the factories, so the first one is
+                    // outermost in the wrap.
                     policy = Policy.WrapAsync(policies.ToArray());
                     break;
             }
@@ -117,17 +117,17 @@ namespace App.Claims
                     return new List<IAsyncPolicy<HttpResponseMessage>>();
                 }
 
-                // The factories run concurrently on the thread pool, so their results need a
-                // thread-safe collection.
-                var policies = new ConcurrentBag<IAsyncPolicy<HttpResponseMessage>>();
+                // The factories run concurrently on the thread pool; each result goes to its
+                // factory's slot, so the order of the factories is kept.
+                var policies = new IAsyncPolicy<HttpResponseMessage>[factories.Length];
 
                 await Task.WhenAll(factories.Select(RunCreatorAsync));
 
                 return policies.ToList();
 
-                Task RunCreatorAsync(IRetryPolicyFactory factory) =>
+                Task RunCreatorAsync(IRetryPolicyFactory factory, int index) =>
                     Task.Run(async () =>
-                        policies.Add(await factory.CreateAsync().ConfigureAwait(false)));
+                        policies[index] = await factory.CreateAsync().ConfigureAwait(false));
             }
         }
 
