@@ -359,8 +359,9 @@ namespace App.Claims
             this.fullCircleAnimator?.Dispose();
             var animationSet = new AnimatorSet();
 
-            // Segments updated without animation have a null Animator and are left out of the set.
-            var animations = this.segments.Where(seg => seg.Animator != null).Select(seg => seg.Animator).ToArray(); 
+            // Segments updated without animation have a null Animator and are left out of the set,
+            // as are segments whose animator has already run to its end.
+            var animations = this.segments.Where(seg => seg.Animator is ValueAnimator animator && animator.AnimatedFraction < 1).Select(seg => seg.Animator).ToArray(); 
             animationSet.PlayTogether(animations);
             animationSet.SetDuration(1500);
             animationSet.SetInterpolator(new AccelerateDecelerateInterpolator());

@@ -324,6 +324,7 @@ namespace Android.Animation
         public const int Infinite = -1;
         public Java.Lang.Object AnimatedValue { get; private set; }
         public int RepeatCount { get; set; }
+        public float AnimatedFraction { get; private set; }
         public ValueAnimatorRepeatMode RepeatMode { get; set; }
         public event EventHandler<AnimatorUpdateEventArgs> Update;
         public static ValueAnimator OfFloat(params float[] values) => new ValueAnimator { floats = values };
@@ -335,6 +336,7 @@ namespace Android.Animation
 
         internal override void OnEnd()
         {
+            AnimatedFraction = 1;
             if (floats.Length > 0) AnimatedValue = new Java.Lang.Float(floats[floats.Length - 1]);
             else if (ints.Length > 0) AnimatedValue = ints[ints.Length - 1];
             foreach (var l in updateListeners.ToArray()) l.OnAnimationUpdate(this);
