@@ -332,7 +332,7 @@ namespace App.Claims
                 _ = intent.PutExtra(PathKey, pageKey);
                 var storageKey = Guid.NewGuid().ToString();
                 Parameters.Add(storageKey, parameters);
-                _ = intent.PutExtra(BackStackKey, storageKey);
+                _ = intent.PutExtra(ParameterKey, storageKey);
             }
             else if (!isDismissOtherModals)
             {
