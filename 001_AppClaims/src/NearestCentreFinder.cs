@@ -25,6 +25,9 @@ namespace App.Claims
         private readonly SemaphoreSlim _semaphoreSlim = new SemaphoreSlim(1);
         private BravavelCentre _lastFoundNearestCentre;
         private Position _lastKnownLocation;
+        // Where the last lookup succeeded; moves are measured from here, so a failed lookup is
+        // tried again for the same place.
+        private Position _lookedUpLocation;
 
         public NearestCentreFinder(Lazy<ILocationService2> phoneLocationService, Lazy<IStorageService> storageService, Lazy<IAzureFindProviderApi> azureFindProviderApi, Lazy<ILocationService> azureMapUtility, Lazy<IMessenger> messenger)
         {
@@ -81,11 +84,9 @@ namespace App.Claims
                 await _semaphoreSlim.WaitAsync(cancellationToken);
                 isLockTaken = true;
 
-                Position oldLocation = LastKnownLocation;
                 LastKnownLocation = await _phoneLocationService.Value.GetCurrentLocationAsync();
                 cancellationToken.ThrowIfCancellationRequested();
-                // With no fix, the cached centre is returned, but the stored location is now null,
-                // so the next fix counts as a move.
+                // With no fix, the cached centre is returned, and the stored location is now null.
                 if (LastKnownLocation == null)
                 {
                     return LastFoundNearestCentre;
@@ -99,9 +100,9 @@ namespace App.Claims
                     return null;
                 }
 
-                // The provider API is queried only after a real move; otherwise the cached centre
-                // is returned.
-                if (!HasLocationChanged(oldLocation, LastKnownLocation))
+                // The provider API is queried when no centre is held or after a real move from
+                // where the last lookup succeeded; otherwise the cached centre is returned.
+                if (LastFoundNearestCentre != null && !HasLocationChanged(_lookedUpLocation, LastKnownLocation))
                 {
                     return LastFoundNearestCentre;
                 }
@@ -115,6 +116,7 @@ namespace App.Claims
 
                 var firstNearestBranch = branches.Results.FirstOrDefault();
                 LastFoundNearestCentre = new BravavelCentre(firstNearestBranch);
+                _lookedUpLocation = LastKnownLocation;
             }
             catch (OperationCanceledException)
             {

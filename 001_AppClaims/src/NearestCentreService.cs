@@ -25,6 +25,8 @@ namespace App.Claims
         private readonly Lazy<ISharedMessenger> _messageBus;
         private BravavelCentre _lastFoundNearestCentre;
         private Position _lastKnownLocation;
+        // Where the last lookup succeeded, so a failed lookup is tried again for the same place.
+        private Position _lookedUpLocation;
         private readonly SemaphoreSlim _semaphore = new SemaphoreSlim(1);
 
         /// <summary>
@@ -210,8 +212,8 @@ namespace App.Claims
                     return null;
                 }
 
-                // skip if user has not moved significantly from last know location
-                if (this.HasMovedSignificantly(lastKnownPosition, position) == false)
+                // skip if user has not moved significantly from where the last lookup succeeded
+                if (LastFoundNearestCentre != null && this.HasMovedSignificantly(_lookedUpLocation, position) == false)
                 {
                     // Below the movement threshold the previous centre is kept and no lookup
                     // request is made.
@@ -231,6 +233,7 @@ namespace App.Claims
 
                 var nearestBranch = findNearestBranchApiResponse.Results.FirstOrDefault();
                 LastFoundNearestCentre = new BravavelCentre(nearestBranch);
+                _lookedUpLocation = position;
             }
             catch (OperationCanceledException)
             {
