@@ -629,8 +629,8 @@ namespace App.Claims
                     .ConvertSourceToTarget(nearestBravavelCentre => GetCentreVisibility(this.ViewModel.IsLocatedInAustralia, nearestBravavelCentre)));
 
             this.AddBinding(
-                BindingFactory.SetBinding(this, () => this.ViewModel.IsLocatedInAustralia, () => this.mapFragment.View.Visibility, BindingMode.OneWay, false, false)
-                    .ConvertSourceToTarget(isLocatedInAustralia => GetCentreVisibility(isLocatedInAustralia, this.ViewModel.NearestBravavelCentre)));
+                BindingFactory.SetBinding(this, () => this.ViewModel.NearestBravavelCentre, () => this.mapFragment.View.Visibility, BindingMode.OneWay, null, null)
+                    .ConvertSourceToTarget(nearestBravavelCentre => GetCentreVisibility(this.ViewModel.IsLocatedInAustralia, nearestBravavelCentre)));
 
             this.AddBinding(
                 BindingFactory.SetBinding(this, () => this.ViewModel.IsLocatedInAustralia, () => this.locationHintText.Visibility, BindingMode.OneWay, false, false)
