@@ -423,8 +423,8 @@ namespace App.Claims
                 .ConvertSourceToTarget(bravavelCentre => ToggleVisibility(ViewModel.IsLocatedInAustralia, bravavelCentre)));
             RegisterBinding(BindingExtensions.BindPropertyPair(this, () => ViewModel.NearestBravavelCentre, () => btnChatWithUs.Visibility, ListStyle.Third, null, null)
                 .ConvertSourceToTarget(bravavelCentre => ToggleVisibility(ViewModel.IsLocatedInAustralia, bravavelCentre)));
-            RegisterBinding(BindingExtensions.BindPropertyPair(this, () => ViewModel.IsLocatedInAustralia, () => mapFragment.View.Visibility, ListStyle.Third, false, false)
-                .ConvertSourceToTarget(isLocatedInAustralia => ToggleVisibility(isLocatedInAustralia, ViewModel.NearestBravavelCentre)));
+            RegisterBinding(BindingExtensions.BindPropertyPair(this, () => ViewModel.NearestBravavelCentre, () => mapFragment.View.Visibility, ListStyle.Third, null, null)
+                .ConvertSourceToTarget(bravavelCentre => ToggleVisibility(ViewModel.IsLocatedInAustralia, bravavelCentre)));
             RegisterBinding(BindingExtensions.BindPropertyPair(this, () => ViewModel.IsLocatedInAustralia, () => txtVisitUsHeader.Visibility, ListStyle.Third, false, false)
                 .ConvertSourceToTarget(isLocatedInAustralia => ToggleVisibility(isLocatedInAustralia, ViewModel.NearestBravavelCentre)));
             // A new nearest centre redraws the marker and moves the camera.
