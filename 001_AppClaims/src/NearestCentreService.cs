@@ -179,9 +179,11 @@ namespace App.Claims
         /// <returns>The result of operation</returns>
         public async Task<BravavelCentre> FindNearestBranchAsync(CancellationToken cancellationToken)
         {
+            bool acquired = false;
             try
             {
                 await _semaphore.WaitAsync(cancellationToken);
+                acquired = true;
 
                 cancellationToken.ThrowIfCancellationRequested();
 
@@ -215,8 +217,9 @@ namespace App.Claims
                 // skip if user has not moved significantly from where the last lookup succeeded
                 if (LastFoundNearestCentre != null && this.HasMovedSignificantly(_lookedUpLocation, position) == false)
                 {
-                    // Below the movement threshold the previous centre is kept and no lookup
-                    // request is made.
+                    // Below the movement threshold the previous centre and location are kept and
+                    // no lookup request is made.
+                    LastKnownLocation = lastKnownPosition;
                     return LastFoundNearestCentre;
                 }
 
@@ -246,7 +249,10 @@ namespace App.Claims
             }
             finally
             {
-                _semaphore.Release();
+                if (acquired)
+                {
+                    _semaphore.Release();
+                }
             }
 
             // Runs after the semaphore is released, so it saves whatever the properties hold when
