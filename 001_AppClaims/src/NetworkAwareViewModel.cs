@@ -31,9 +31,9 @@ public abstract class NetworkAwareViewModel : DeactivatableBase
 	{
 		if (message.ForceShow)
 		{
-			// A forced notice resets the throttle, so the next unforced notice shows regardless of
-			// elapsed time.
-			_lastMessageShownUtc = DateTime.MinValue;
+			// A forced notice always shows and restarts the throttle, so unforced notices within
+			// the interval are suppressed.
+			_lastMessageShownUtc = DateTime.UtcNow;
 			await ((IDialogService)_dialogService.Value).ShowMessage(AppResources.NoInternetConnectionDescription, AppResources.NoInternetConnectionTitle, AppResources.OkButton);
 		}
 		else
