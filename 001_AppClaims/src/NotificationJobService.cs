@@ -75,7 +75,7 @@ namespace App.Claims
                 {
                     // Past-due entries are shown now; the rest are scheduled for their Delay time
                     // in local clock.
-                    if (notification.Delay < DateTime.Now) await NotificationPublisher.Value.PublishNotificationAsync(notification.Id, notification.NotificationBody, notification.NotificationTitle).ConfigureAwait(false); else await NotificationPublisher.Value.PublishDelayedNotificationAsync(notification.Id, notification.Delay, notification.NotificationBody, notification.NotificationTitle).ConfigureAwait(false);
+                    if (notification.Delay < DateTime.Now) await NotificationPublisher.Value.PublishNotificationAsync(notification.Id, notification.NotificationTitle, notification.NotificationBody).ConfigureAwait(false); else await NotificationPublisher.Value.PublishDelayedNotificationAsync(notification.Id, notification.Delay, notification.NotificationTitle, notification.NotificationBody).ConfigureAwait(false);
                 }
 
                 // Saves an empty list rather than removing the key, so the next run deserializes
