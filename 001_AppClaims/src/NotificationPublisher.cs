@@ -151,18 +151,24 @@ namespace App.Claims
         }
 
         /// <inheritdoc/>
-        public Task CancelNotificationsAsync()
+        public async Task CancelNotificationsAsync()
         {
             // This intent has no action, so it matches only an alarm scheduled without one; alarms
-            // from PublishDelayedNotificationAsync carry a per-id action.
+            // from PublishDelayedNotificationAsync carry a per-id action and are cancelled below,
+            // one for each saved notification.
             var intent = new Intent(Application.Context, typeof(LocalNotificationReceiver));
             var flags = PendingIntentExtensions.WithImmutableFlag(PendingIntentFlags.CancelCurrent);
             var pendingIntent = PendingIntent.GetBroadcast(Application.Context, 0, intent, flags);
 
             GetAlarmManager().Cancel(pendingIntent);
-            NotificationManagerCompat.From(Application.Context).CancelAll();
 
-            return Task.CompletedTask;
+            var storedNotifications = await ((IPreferenceStore)this.storageService.Value).GetStringAsync(StringTable3.Get(6416)).ConfigureAwait(false);
+            foreach (var notification in NotificationSerializer.DeserializeList(storedNotifications))
+            {
+                await CancelNotificationAsync(notification.Id).ConfigureAwait(false);
+            }
+
+            NotificationManagerCompat.From(Application.Context).CancelAll();
         }
 
         /// <inheritdoc/>
