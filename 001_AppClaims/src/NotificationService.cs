@@ -118,17 +118,23 @@ public class NotificationService : INotificationService2
     }
 
     /// <summary>
-    /// The receiver intent here has no per-id action, so it matches only an alarm armed with that
-    /// same plain intent, not the per-id alarms from PublishDelayedNotificationAsync; shown
+    /// The plain receiver intent here matches only an alarm armed with that same intent, so the
+    /// per-id alarms of the items saved in history are cancelled as well; shown
     /// notifications are all removed.
     /// </summary>
-    public Task CancelNotificationsAsync()
+    public async Task CancelNotificationsAsync()
     {
         Intent intent = new Intent(Application.Context, typeof(LocalNotificationReceiver));
         PendingIntent broadcast = PendingIntent.GetBroadcast(Application.Context, 0, intent, PendingIntentExtensions.WithImmutableFlagIfNeeded(PendingIntentFlags.CancelCurrent));
         GetAlarmManager().Cancel(broadcast);
+        string text = await secureKeyStore.Value.GetStringAsync(ResourceStrings.GetString(29313)).ConfigureAwait(continueOnCapturedContext: false);
+        foreach (PendingNotification item in NotificationSerializer.DeserializeList(text))
+        {
+            PendingIntent itemBroadcast = PendingIntent.GetBroadcast(Application.Context, 0, CreateReceiverIntent(item.Id), PendingIntentExtensions.WithImmutableFlagIfNeeded(PendingIntentFlags.CancelCurrent));
+            GetAlarmManager().Cancel(itemBroadcast);
+        }
+
         NotificationManagerCompat.From(Application.Context).CancelAll();
-        return Task.CompletedTask;
     }
 
     /// <summary>
