@@ -117,7 +117,7 @@ namespace App.Claims
                 new LoginRequest
                 {
                     BrowserTimeout = (int)this.timeoutUserCanceled.TotalSeconds,
-                    BrowserDisplayMode = DisplayMode.Hidden,
+                    BrowserDisplayMode = DisplayMode.Visible,
                     FrontChannelExtraParameters = parameters,
                 },
                 cancellationToken).ConfigureAwait(false);

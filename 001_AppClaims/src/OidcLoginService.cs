@@ -85,7 +85,7 @@ namespace App.Claims
             var request = new LoginRequest
             {
                 BrowserTimeout = (int)this.browserTimeout.TotalSeconds,
-                BrowserDisplayMode = DisplayMode.Hidden,
+                BrowserDisplayMode = DisplayMode.Visible,
                 FrontChannelExtraParameters = extraParameters
             };
 
