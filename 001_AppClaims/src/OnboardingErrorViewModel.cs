@@ -52,7 +52,7 @@ internal sealed class OnboardingErrorViewModel : DeactivatableBase
 
         private set
         {
-            _title = value;
+            SetProperty(ref _title, value, nameof(Title));
         }
     }
 
@@ -65,7 +65,7 @@ internal sealed class OnboardingErrorViewModel : DeactivatableBase
 
         private set
         {
-            _message = value;
+            SetProperty(ref _message, value, nameof(Message));
         }
     }
 
@@ -78,7 +78,7 @@ internal sealed class OnboardingErrorViewModel : DeactivatableBase
 
         private set
         {
-            _canRetry = value;
+            SetProperty(ref _canRetry, value, nameof(CanRetry));
         }
     }
 
