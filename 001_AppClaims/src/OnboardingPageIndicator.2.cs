@@ -32,7 +32,7 @@ namespace App.Claims
         public View ContainerView => container;
 
         /// <summary>
-        /// Calling this twice adds a second set of dots to the list without removing the first.
+        /// Calling this again replaces the previous set of dots in the list.
         /// </summary>
         public void Initialize(int count, Context context)
         {
@@ -44,6 +44,7 @@ namespace App.Claims
             unselectedColor = DefaultUnselectedColor;
 
             container = (LinearLayout)View.Inflate(context, 2131558753, null);
+            dots.Clear();
 
             for (var i = 0; i < this.count; i++)
             {
