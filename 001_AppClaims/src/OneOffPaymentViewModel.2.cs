@@ -508,7 +508,7 @@ namespace App.Claims
                 // been replaced is dropped and never applied.
                 cancellationToken.ThrowIfCancellationRequested();
             }
-            catch (OperationCanceledException)
+            catch (Exception e) when (e is OperationCanceledException || cancellationToken.IsCancellationRequested)
             {
                 cancelled = true;
             }
@@ -651,8 +651,10 @@ namespace App.Claims
                 DateTime catchuPaymentCalculatorDateTo = this.SelectedDate.Date;
 
                 catchUpBalance = await this.coverMembershipService.Value.GetCatchupPaymentCalculatorAsync(catchupPaymentCalculatorDateFrom, catchuPaymentCalculatorDateTo);
+
+                cancellationToken.ThrowIfCancellationRequested();
             }
-            catch (OperationCanceledException)
+            catch (Exception e) when (e is OperationCanceledException || cancellationToken.IsCancellationRequested)
             {
                 cancelled = true;
             }
@@ -754,9 +756,9 @@ namespace App.Claims
 
             this.SuggestedAmountTitle = this.SelectedDate == isDirectDebitPaymentSelectedDateWithinRange ? AppResources.OneOffPaymentSuggestedAmountLabel : AppResources.OneOffPaymentAmountLabel;
 
-            this.suggestedAmountValue = decimal.Parse(catchUpBalance.Amount);
-            this.SuggestedAmount = string.Format(this.displayCulture, CurrencyFormat, decimal.Parse(catchUpBalance.Amount));
-            this.PaymentAmount = string.Format(this.displayCulture, CurrencyFormat, decimal.Parse(catchUpBalance.Amount));
+            this.suggestedAmountValue = decimal.Parse(catchUpBalance.Amount, CultureInfo.InvariantCulture);
+            this.SuggestedAmount = string.Format(this.displayCulture, CurrencyFormat, decimal.Parse(catchUpBalance.Amount, CultureInfo.InvariantCulture));
+            this.PaymentAmount = string.Format(this.displayCulture, CurrencyFormat, decimal.Parse(catchUpBalance.Amount, CultureInfo.InvariantCulture));
 
             this.PaymentDetailsAccessibilityText = this.BuildAccessibilityText();
 

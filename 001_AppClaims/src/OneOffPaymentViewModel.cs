@@ -672,7 +672,7 @@ namespace App.Claims
                     // was picked.
                     cancellationToken.ThrowIfCancellationRequested();
                 }
-                catch (OperationCanceledException)
+                catch (Exception e) when (e is OperationCanceledException || cancellationToken.IsCancellationRequested)
                 {
                     isCancelled = true;
                 }
@@ -863,7 +863,7 @@ namespace App.Claims
                     // dropped here.
                     result = await this.paymentService.Value.GetCatchupPaymentCalculatorAsync(dateFrom, dateTo);
                 }
-                catch (OperationCanceledException)
+                catch (Exception e) when (e is OperationCanceledException || cancellationToken.IsCancellationRequested)
                 {
                     isCancelled = true;
                 }
