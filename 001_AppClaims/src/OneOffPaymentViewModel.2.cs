@@ -465,7 +465,7 @@ namespace App.Claims
                     this.SelectedDate = this.PaymentDate!.Value;
                     // The payment-done alert is shown later only if cover already reached the next
                     // due date when the page loaded.
-                    this.isCoveredBeforePayment = this.IsCoveredUntilBeforePayment();
+                    this.isCoveredBeforePayment = paymentPlan != null && this.IsCoveredUntilBeforePayment();
                 }
 
                 this.SaveSelectedDate();

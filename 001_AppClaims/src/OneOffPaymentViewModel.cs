@@ -627,7 +627,7 @@ namespace App.Claims
                     // counts as covered when the covered-until date is on or after that due date.
                     this.PaymentDate = paymentDetails?.NextPaymentDueDate ?? DateTime.MinValue;
                     this.SelectedDate = this.PaymentDate.Value;
-                    this.isPaymentCovered = this.IsPaymentCoveredAfterDate();
+                    this.isPaymentCovered = paymentDetails != null && this.IsPaymentCoveredAfterDate();
                 }
 
                 this.StoreSelectedDate();
@@ -859,9 +859,11 @@ namespace App.Claims
                     // we want to check arrears until selected date
                     DateTime dateTo = this.SelectedDate.Date;
 
-                    // Unlike the arrears path, a response arriving after cancellation is not
+                    // As in the arrears path, a response arriving after cancellation is
                     // dropped here.
                     result = await this.paymentService.Value.GetCatchupPaymentCalculatorAsync(dateFrom, dateTo);
+
+                    cancellationToken.ThrowIfCancellationRequested();
                 }
                 catch (Exception e) when (e is OperationCanceledException || cancellationToken.IsCancellationRequested)
                 {
@@ -996,11 +998,11 @@ namespace App.Claims
                     ? AppResources.OneOffPaymentSuggestedAmountLabel
                     : AppResources.OneOffPaymentAmountLabel;
 
-            // Amount is parsed with the current thread culture, whereas the display uses the
+            // Amount is parsed with the invariant culture, whereas the display uses the
             // currency culture; the same value fills the suggested and pay-today amounts.
-            this.suggestedAmountRaw = decimal.Parse(calculatorResult.Amount);
-            this.SuggestedAmount = string.Format(this.currencyCultureInstance, AmountCurrencyFormat, decimal.Parse(calculatorResult.Amount));
-            this.PaymentAmount = string.Format(this.currencyCultureInstance, AmountCurrencyFormat, decimal.Parse(calculatorResult.Amount));
+            this.suggestedAmountRaw = decimal.Parse(calculatorResult.Amount, CultureInfo.InvariantCulture);
+            this.SuggestedAmount = string.Format(this.currencyCultureInstance, AmountCurrencyFormat, decimal.Parse(calculatorResult.Amount, CultureInfo.InvariantCulture));
+            this.PaymentAmount = string.Format(this.currencyCultureInstance, AmountCurrencyFormat, decimal.Parse(calculatorResult.Amount, CultureInfo.InvariantCulture));
             this.PaymentDetailsAccessibilityText = this.GetPaymentDetailsAccessibleText();
             this.StoreSelectedDate();
 
