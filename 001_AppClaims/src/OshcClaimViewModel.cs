@@ -413,7 +413,7 @@ namespace App.Claims {
 			get => this.membersIncludedInTheCover;
 			// Assigning here replaces the reference. LoadFromClaimFlow uses this to share the
 			// flow's member collection.
-			set => this.membersIncludedInTheCover = value;
+			set => this.SetProperty(ref this.membersIncludedInTheCover, value);
 		}
 
 		/// <summary>
