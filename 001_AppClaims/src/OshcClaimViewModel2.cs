@@ -260,6 +260,7 @@ namespace App.Claims
             // The claim-flow address is used only when this step has none yet.
             if (string.IsNullOrEmpty(this.Address))
             {
+                this.AddressId = vm.AddressId;
                 this.Address = vm.Address;
             }
 
