@@ -582,9 +582,11 @@ namespace App.Claims
                 }
                 catch (Exception exception)
                 {
-                    // After an exception is logged here, the wait indicator may still be showing,
-                    // because it is only dismissed in the branches above.
+                    // After an exception is logged here, the wait indicator is dismissed and the
+                    // failure screen is shown.
                     await this.exceptionLogger.Value.LogHandledExceptionAsync(exception);
+                    await this.userFeedbackService.Value.DismissWaitAsync();
+                    this.navService.Value.NavigateTo(NavigationConstants.ClaimFailed, this.MapSubmitClaimFailure(exception));
                 }
             }
         }
@@ -719,25 +721,28 @@ namespace App.Claims
                     {
                         var details = await this.membershipApi.Value.LastAncillaryClaimBankAsync(membership.MembershipId ?? default, membership.MembershipSuffix ?? default, CancellationToken.None);
 
-                        // Bank details from the last claim are applied only if the name, BSB and
-                        // number are all empty, so nothing the member entered or restored is
-                        // overwritten.
-                        var hasNoBankDetails = string.IsNullOrEmpty(this.AccountName) &&
-                            string.IsNullOrEmpty(this.AccountBsb) &&
-                            string.IsNullOrEmpty(this.AccountNumber);
-
-                        if (details != null && hasNoBankDetails)
+                        await this.mainThreadDispatcher.Value.InvokeOnMainThreadAsync(() =>
                         {
-                            this.AccountName = details.AccountName;
-                            this.AccountNumber = details.AccountNumber;
-                            // BankName is built as "Institution - Branch", with each part in
-                            // Pascal case. If the institution name is empty, BankName is empty. A
-                            // null branch name leaves only "Institution - ".
-                            this.BankName = string.IsNullOrEmpty(details.FinancialInstitutionName)
-                                ? string.Empty
-                                : $"{(details.FinancialInstitutionName == null ? null : StringExtensions.ToPascalCase(details.FinancialInstitutionName, false))} - {(details.BranchName == null ? null : StringExtensions.ToPascalCase(details.BranchName, false))}";
-                            this.AccountBsb = details.BsbNumber;
-                        }
+                            // Bank details from the last claim are applied only if the name, BSB and
+                            // number are all empty, so nothing the member entered or restored is
+                            // overwritten.
+                            var hasNoBankDetails = string.IsNullOrEmpty(this.AccountName) &&
+                                string.IsNullOrEmpty(this.AccountBsb) &&
+                                string.IsNullOrEmpty(this.AccountNumber);
+
+                            if (details != null && hasNoBankDetails)
+                            {
+                                this.AccountName = details.AccountName;
+                                this.AccountNumber = details.AccountNumber;
+                                // BankName is built as "Institution - Branch", with each part in
+                                // Pascal case. If the institution name is empty, BankName is empty. A
+                                // null branch name leaves only "Institution - ".
+                                this.BankName = string.IsNullOrEmpty(details.FinancialInstitutionName)
+                                    ? string.Empty
+                                    : $"{(details.FinancialInstitutionName == null ? null : StringExtensions.ToPascalCase(details.FinancialInstitutionName, false))} - {(details.BranchName == null ? null : StringExtensions.ToPascalCase(details.BranchName, false))}";
+                                this.AccountBsb = details.BsbNumber;
+                            }
+                        });
                     }
                 }
                 catch (Exception exception)

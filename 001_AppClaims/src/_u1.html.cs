@@ -559,6 +559,8 @@ namespace App.Claims
                 catch (Exception exception)
                 {
                     await this.errorLogHandler.Value.LogHandledExceptionAsync(exception);
+                    await this.dialogBox.Value.DismissWaitAsync();
+                    this.dialogBox.Value.ShowSnackBar(AppResources.ClaimSubmissionError, SnackBarStyle.Default, AppResources.ClaimSubmissionRetryButton, () => this.RetrySubmit(continueWithSuccess), false);
                 }
             }
         }
@@ -713,25 +715,28 @@ namespace App.Claims
                     // A missing membership id or suffix is sent as 0.
                     BankAccountDetails? last = await this.membershipApi.Value.LastAncillaryClaimBankAsync(membership.MembershipId ?? 0, membership.MembershipSuffix ?? 0, CancellationToken.None);
 
-                    // The last bank account is copied only when name, BSB and number are all
-                    // empty, so details typed by the member or restored from saved state are never
-                    // overwritten.
-                    bool hasNoBankAccount = string.IsNullOrEmpty(this.AccountName) && string.IsNullOrEmpty(this.AccountBsb) && string.IsNullOrEmpty(this.AccountNumber);
-                    if (last != null && hasNoBankAccount)
+                    await this.mainThreadDispatcher.Value.InvokeOnMainThreadAsync(() =>
                     {
-                        this.AccountName = last.AccountName;
-                        this.AccountNumber = last.AccountNumber;
-                        // The bank name joins the institution and the branch with a space. A null
-                        // branch still leaves the trailing space. An empty institution name gives
-                        // an empty bank name even when a branch is known.
-                        this.BankName = !string.IsNullOrEmpty(last.FinancialInstitutionName)
-                            ? string.Concat(
-                                StringExtensions.ToPascalCase(last.FinancialInstitutionName, false),
-                                " ",
-                                last.BranchName == null ? null : StringExtensions.ToPascalCase(last.BranchName, false))
-                            : string.Empty;
-                        this.AccountBsb = last.BsbNumber;
-                    }
+                        // The last bank account is copied only when name, BSB and number are all
+                        // empty, so details typed by the member or restored from saved state are never
+                        // overwritten.
+                        bool hasNoBankAccount = string.IsNullOrEmpty(this.AccountName) && string.IsNullOrEmpty(this.AccountBsb) && string.IsNullOrEmpty(this.AccountNumber);
+                        if (last != null && hasNoBankAccount)
+                        {
+                            this.AccountName = last.AccountName;
+                            this.AccountNumber = last.AccountNumber;
+                            // The bank name joins the institution and the branch with a space. A null
+                            // branch still leaves the trailing space. An empty institution name gives
+                            // an empty bank name even when a branch is known.
+                            this.BankName = !string.IsNullOrEmpty(last.FinancialInstitutionName)
+                                ? string.Concat(
+                                    StringExtensions.ToPascalCase(last.FinancialInstitutionName, false),
+                                    " ",
+                                    last.BranchName == null ? null : StringExtensions.ToPascalCase(last.BranchName, false))
+                                : string.Empty;
+                            this.AccountBsb = last.BsbNumber;
+                        }
+                    });
                 }
                 catch (Exception otherException)
                 {
