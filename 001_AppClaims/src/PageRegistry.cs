@@ -28,7 +28,7 @@ internal sealed class PageRegistry : IDictionary<string, ConfigurationGroup>
         // names throw before anything changes.
         set
         {
-            if (reservedKeys.Any((item) => key == item))
+            if (reservedKeys.Any((item) => string.Equals(key, item, StringComparison.OrdinalIgnoreCase)))
             {
                 throw new ArgumentException(StringTable3.jvjmajyosmhh(63740) + key + StringTable3.jvjmajyosmhh(63552));
             }
@@ -50,7 +50,7 @@ internal sealed class PageRegistry : IDictionary<string, ConfigurationGroup>
     /// </summary>
     public void Add(string key, ConfigurationGroup value)
     {
-        if (reservedKeys.Any((item) => key == item))
+        if (reservedKeys.Any((item) => string.Equals(key, item, StringComparison.OrdinalIgnoreCase)))
         {
             throw new ArgumentException(StringTable3.jvjmajyosmhh(63492) + key + StringTable3.jvjmajyosmhh(64410));
         }
@@ -63,7 +63,7 @@ internal sealed class PageRegistry : IDictionary<string, ConfigurationGroup>
     /// </summary>
     public void Add(KeyValuePair<string, ConfigurationGroup> item)
     {
-        if (reservedKeys.Any((reservedKey) => item.Key == reservedKey))
+        if (reservedKeys.Any((reservedKey) => string.Equals(item.Key, reservedKey, StringComparison.OrdinalIgnoreCase)))
         {
             throw new ArgumentException(StringTable3.jvjmajyosmhh(64290) + item.Key + StringTable3.jvjmajyosmhh(64284));
         }
