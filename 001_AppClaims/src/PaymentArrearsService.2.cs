@@ -67,7 +67,7 @@ internal sealed partial class PaymentArrearsService : CoverMembershipService, ID
         DateTime? bnextDueDate,
         DatePickerState binternalView)
     {
-        // A null arrears date makes this false and falls through to the Value read below.
+        // A null arrears date makes this false and falls through to the guarded update below.
         if (barrearsPaymentDate < bnewLastDueDate)
         {
             if (bnextDueDate != null && bnewLastDueDate <= bnextDueDate)
@@ -81,7 +81,10 @@ internal sealed partial class PaymentArrearsService : CoverMembershipService, ID
         }
 
         // Update the date in the arrears date selector
-        binternalView.SelectedDate = binternalView.MinimumDate = barrearsPaymentDate.Value.Date;
+        if (barrearsPaymentDate != null)
+        {
+            binternalView.SelectedDate = binternalView.MinimumDate = barrearsPaymentDate.Value.Date;
+        }
     }
 
     /// <summary>
