@@ -86,7 +86,7 @@ namespace App.Claims
             {
                 if(this.IsFromOneOffPaymentScreen)
                 {
-                    return this.HasCatchupPaymentError? AppResources.PaymentConfirmationOneOffSuccessfulLabel : AppResources.PaymentConfirmationOneOffSuccessfulLabel;
+                    return this.HasCatchupPaymentError? AppResources.PaymentConfirmationCatchupErrorLabel : AppResources.PaymentConfirmationOneOffSuccessfulLabel;
                 }
 
                 return this.HasCatchupPaymentError? AppResources.PaymentConfirmationCatchupErrorLabel : AppResources.PaymentConfirmationSuccessfulLabel;
