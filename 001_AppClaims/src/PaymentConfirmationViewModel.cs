@@ -126,7 +126,7 @@ namespace App.Claims
 		public string StatusMessage
 		{
 			get => this.IsFromOneOffPaymentScreen ?
-					this.HasCatchupPaymentError ? AppResources.PaymentConfirmationOneOffSuccessfulLabel :
+					this.HasCatchupPaymentError ? AppResources.PaymentConfirmationCatchupErrorLabel :
 											      AppResources.PaymentConfirmationOneOffSuccessfulLabel :
 					this.HasCatchupPaymentError ? AppResources.PaymentConfirmationCatchupErrorLabel :
 												  AppResources.PaymentConfirmationSuccessfulLabel;
