@@ -556,38 +556,46 @@ namespace App.Claims
 				return;
 			}
 
-			// Without a direct debit, the date check is skipped and the method goes straight to
-			// navigation.
-			var isDirectDebitDateValid = this.HasDirectDebitSetup;
-			if (isDirectDebitDateValid)
+			try
 			{
-				isDirectDebitDateValid = await this.paymentService.Value.CheckDptDateInPastAndNextDdDateInFutureAsync();
-			}
-
-			if (isDirectDebitDateValid)
-			{
-				var transactions = await this.paymentService.Value.GetPendingSinglePaymentTransactionsAsync();
-				if (!EnumerableExtensions.IsNullOrEmpty(transactions))
+				// Without a direct debit, the date check is skipped and the method goes straight to
+				// navigation.
+				var isDirectDebitDateValid = this.HasDirectDebitSetup;
+				if (isDirectDebitDateValid)
 				{
-					// isPendingPaymentDialogShown stops the dialog from stacking. It is cleared
-					// only inside the dialog callback.
-					if (this.isPendingPaymentDialogShown)
+					isDirectDebitDateValid = await this.paymentService.Value.CheckDptDateInPastAndNextDdDateInFutureAsync();
+				}
+
+				if (isDirectDebitDateValid)
+				{
+					var transactions = await this.paymentService.Value.GetPendingSinglePaymentTransactionsAsync();
+					if (!EnumerableExtensions.IsNullOrEmpty(transactions))
 					{
+						// isPendingPaymentDialogShown stops the dialog from stacking. It is cleared
+						// only inside the dialog callback.
+						if (this.isPendingPaymentDialogShown)
+						{
+							this.isLoading = false;
+							return;
+						}
+
+						this.isPendingPaymentDialogShown = true;
+						await this.ShowFailedPayment(false);
 						this.isLoading = false;
 						return;
 					}
-
-					this.isPendingPaymentDialogShown = true;
-					await this.ShowFailedPayment(false);
-					this.isLoading = false;
-					return;
 				}
-			}
 
-			// The delay runs on the main thread before navigating, and isLoading stays set until
-			// it completes.
-			await this.mainThreadDispatcher.Value.InvokeOnMainThreadAsync(this.NavigateAfterDelayAsync);
-			this.isLoading = false;
+				// The delay runs on the main thread before navigating, and isLoading stays set until
+				// it completes.
+				await this.mainThreadDispatcher.Value.InvokeOnMainThreadAsync(this.NavigateAfterDelayAsync);
+				this.isLoading = false;
+			}
+			catch (Exception e)
+			{
+				this.isLoading = false;
+				await this.apiExceptionService.Value.LogHandledExceptionAsync(e);
+			}
 		}
 
 		private async void PerformOneOffLayoutPaymentCommandAction()
@@ -604,69 +612,77 @@ namespace App.Claims
 				return;
 			}
 
-			var transactions = await this.paymentService.Value.GetPendingSinglePaymentTransactionsAsync();
-			if (!EnumerableExtensions.IsNullOrEmpty(transactions))
+			try
 			{
-				if (this.isPendingPaymentDialogShown)
+				var transactions = await this.paymentService.Value.GetPendingSinglePaymentTransactionsAsync();
+				if (!EnumerableExtensions.IsNullOrEmpty(transactions))
+				{
+					if (this.isPendingPaymentDialogShown)
+					{
+						this.isLoading = false;
+						return;
+					}
+
+					this.isPendingPaymentDialogShown = true;
+					await this.ShowFailedPayment(true);
+					this.isLoading = false;
+					return;
+				}
+
+				// When a direct debit exists and its date check passes, the command ends without
+				// navigating or showing anything.
+				var isValidDate = this.HasDirectDebitSetup;
+				if (isValidDate)
+				{
+					isValidDate = await this.paymentService.Value.CheckUserDirectDebitDateInBetweenToday();
+				}
+
+				if (isValidDate)
 				{
 					this.isLoading = false;
 					return;
 				}
 
-				this.isPendingPaymentDialogShown = true;
-				await this.ShowFailedPayment(true);
-				this.isLoading = false;
-				return;
-			}
-
-			// When a direct debit exists and its date check passes, the command ends without
-			// navigating or showing anything.
-			var isValidDate = this.HasDirectDebitSetup;
-			if (isValidDate)
-			{
-				isValidDate = await this.paymentService.Value.CheckUserDirectDebitDateInBetweenToday();
-			}
-
-			if (isValidDate)
-			{
-				this.isLoading = false;
-				return;
-			}
-
-			SystemStatus paymentStatus = null;
-			try
-			{
-				await this.dialogService.Value.ShowWaitAsync();
-				paymentStatus = await this.paymentApi.Value.CheckPaymentSystemStatusAsync(CancellationToken.None);
-			}
-			catch (ApiException e)
-			{
-				await this.apiExceptionService.Value.LogHandledExceptionAsync(e);
-			}
-			finally
-			{
-				// This runs in finally, so an ApiException leaves paymentStatus null and the else
-				// branch opens the one-off payment screen.
-				var featureEnabled = await this.paymentService.Value.IsPaymentFeatureOnAsync();
-				await this.dialogService.Value.DismissWaitAsync();
-
-				// If the system is available and the feature is on, the direct-debit screen opens
-				// only when the user's details are valid. Otherwise nothing opens.
-				if (paymentStatus != null && paymentStatus.SystemAvailable && featureEnabled)
+				SystemStatus paymentStatus = null;
+				try
 				{
-					var validUserDirectDebit = await this.paymentService.Value.CheckUserDirectDebitDetailsAsync();
-					if (validUserDirectDebit)
+					await this.dialogService.Value.ShowWaitAsync();
+					paymentStatus = await this.paymentApi.Value.CheckPaymentSystemStatusAsync(CancellationToken.None);
+				}
+				catch (ApiException e)
+				{
+					await this.apiExceptionService.Value.LogHandledExceptionAsync(e);
+				}
+				finally
+				{
+					// This runs in finally, so an ApiException leaves paymentStatus null and the else
+					// branch opens the one-off payment screen.
+					var featureEnabled = await this.paymentService.Value.IsPaymentFeatureOnAsync();
+					await this.dialogService.Value.DismissWaitAsync();
+
+					// If the system is available and the feature is on, the direct-debit screen opens
+					// only when the user's details are valid. Otherwise nothing opens.
+					if (paymentStatus != null && paymentStatus.SystemAvailable && featureEnabled)
 					{
-						this.navigationService.Value.NavigateTo(NavigationKey.ManageDirectDebit);
+						var validUserDirectDebit = await this.paymentService.Value.CheckUserDirectDebitDetailsAsync();
+						if (validUserDirectDebit)
+						{
+							this.navigationService.Value.NavigateTo(NavigationKey.ManageDirectDebit);
+						}
+					}
+					else
+					{
+						this.navigationService.Value.NavigateTo(NavigationKey.OneOffPaymentScreen);
 					}
 				}
-				else
-				{
-					this.navigationService.Value.NavigateTo(NavigationKey.OneOffPaymentScreen);
-				}
-			}
 
-			this.isLoading = false;
+				this.isLoading = false;
+			}
+			catch (Exception e)
+			{
+				this.isLoading = false;
+				await this.apiExceptionService.Value.LogHandledExceptionAsync(e);
+			}
 		}
 
 		private void PerformPayNowCommandAction()
