@@ -527,14 +527,21 @@ namespace App.Claims
         }
 
         /// <summary>
-        /// Views are only ever hidden here: Remote hides the bank-account rows and Local hides the
-        /// card rows. Neither branch makes rows visible again, so switching method after a change
-        /// leaves both groups hidden.
+        /// Remote hides the bank-account rows and shows the card rows; Local hides the card rows
+        /// and shows the bank-account rows, so switching method shows the matching group.
         /// </summary>
         private void OnPaymentMethodChanged()
         {
             if (ViewModel.PaymentMethod == ConfigSource.Remote)
             {
+                _lblCardHolderName.Visibility = ViewStates.Visible;
+                _lblCardHolderNameField.Visibility = ViewStates.Visible;
+                _lblCardNumber.Visibility = ViewStates.Visible;
+                _lblCardNumberField.Visibility = ViewStates.Visible;
+                _lblCardType.Visibility = ViewStates.Visible;
+                _lblCardTypeField.Visibility = ViewStates.Visible;
+                _lblCardExpiryDate.Visibility = ViewStates.Visible;
+                _lblCardExpiryDateField.Visibility = ViewStates.Visible;
                 _lblAccountName.Visibility = ViewStates.Gone;
                 _lblAccountFirstName.Visibility = ViewStates.Gone;
                 _lblAccountNumber.Visibility = ViewStates.Gone;
@@ -545,6 +552,13 @@ namespace App.Claims
             }
             else if (ViewModel.PaymentMethod == ConfigSource.Local)
             {
+                _lblAccountName.Visibility = ViewStates.Visible;
+                _lblAccountFirstName.Visibility = ViewStates.Visible;
+                _lblAccountNumber.Visibility = ViewStates.Visible;
+                _lblAccountNumberField.Visibility = ViewStates.Visible;
+                _lblBsb.Visibility = ViewStates.Visible;
+                _lblBsbField.Visibility = ViewStates.Visible;
+                _lblAccountBsb.Visibility = ViewStates.Visible;
                 _lblCardHolderName.Visibility = ViewStates.Gone;
                 _lblCardHolderNameField.Visibility = ViewStates.Gone;
                 _lblCardNumber.Visibility = ViewStates.Gone;
