@@ -638,9 +638,8 @@ public sealed class PaymentViewModel : DeactivatableBase, INavigable, IAccountSe
 
     private void UpdateDates(PaymentDetails3 paymentOptions, PaymentDetails2 directDebitDetails)
     {
-        // This starts as DateTime.MinValue, not null. When there is no plan, or neither date is
-        // usable, that value is what gets formatted.
-        DateTime? paymentDate = new DateTime();
+        // This starts as null. When there is no plan, or neither date is usable, N/A is shown.
+        DateTime? paymentDate = null;
         if (paymentOptions != null)
         {
             if (paymentOptions.NextPaymentDueDate.HasValue && paymentOptions.DatePaidTo.HasValue)
@@ -752,45 +751,56 @@ public sealed class PaymentViewModel : DeactivatableBase, INavigable, IAccountSe
         }
 
         this.isCheckingNetworkAvailability = true;
-        bool isNetworkAvailable = await this.lazyInternetConnectivityService.Value
-            .CheckNetworkAvailabilityWithErrorDialogAsync();
-        if (!isNetworkAvailable)
+        try
         {
-            this.isCheckingNetworkAvailability = false;
-            return;
-        }
-
-        // The pending-payment check only happens when direct debit is set up and the service
-        // confirms its date condition. Otherwise the flow goes straight to navigation.
-        var whenInFuture = this.HasDirectDebitSetup;
-        if (whenInFuture)
-        {
-            whenInFuture = await this.paymentQueryService.Value.CheckDptDateInPastAndNextDdDateInFutureAsync();
-        }
-
-        if (whenInFuture)
-        {
-            var lastPaymentTransactionsForExistingUsers =
-                await this.paymentQueryService.Value.GetPendingSinglePaymentTransactionsAsync();
-            if (!ArrayUtil.IsNullOrEmpty(lastPaymentTransactionsForExistingUsers))
+            bool isNetworkAvailable = await this.lazyInternetConnectivityService.Value
+                .CheckNetworkAvailabilityWithErrorDialogAsync();
+            if (!isNetworkAvailable)
             {
-                // A pending-payment dialog is already open, so no second one is shown.
-                if (this.isServiceCallInProgress)
-                {
-                    this.isCheckingNetworkAvailability = false;
-                    return;
-                }
-
-                this.isServiceCallInProgress = true;
-                await this.ShowPendingPaymentAlertAndLoadNativeChat();
                 this.isCheckingNetworkAvailability = false;
                 return;
             }
-        }
 
-        // Navigation runs on the main thread after NavigateToDirectDebitAsync's delay.
-        await this.lazyDispatcherService.Value.InvokeOnMainThreadAsync(this.NavigateToDirectDebitAsync);
-        this.isCheckingNetworkAvailability = false;
+            // The pending-payment check only happens when direct debit is set up and the service
+            // confirms its date condition. Otherwise the flow goes straight to navigation.
+            var whenInFuture = this.HasDirectDebitSetup;
+            if (whenInFuture)
+            {
+                whenInFuture = await this.paymentQueryService.Value.CheckDptDateInPastAndNextDdDateInFutureAsync();
+            }
+
+            if (whenInFuture)
+            {
+                var lastPaymentTransactionsForExistingUsers =
+                    await this.paymentQueryService.Value.GetPendingSinglePaymentTransactionsAsync();
+                if (!ArrayUtil.IsNullOrEmpty(lastPaymentTransactionsForExistingUsers))
+                {
+                    // A pending-payment dialog is already open, so no second one is shown.
+                    if (this.isServiceCallInProgress)
+                    {
+                        this.isCheckingNetworkAvailability = false;
+                        return;
+                    }
+
+                    this.isServiceCallInProgress = true;
+                    await this.ShowPendingPaymentAlertAndLoadNativeChat();
+                    this.isCheckingNetworkAvailability = false;
+                    return;
+                }
+            }
+
+            // Navigation runs on the main thread after NavigateToDirectDebitAsync's delay.
+            await this.lazyDispatcherService.Value.InvokeOnMainThreadAsync(this.NavigateToDirectDebitAsync);
+            this.isCheckingNetworkAvailability = false;
+        }
+        catch (Exception exception)
+        {
+            await this.lazyLoggingService.Value.LogHandledExceptionAsync(exception);
+        }
+        finally
+        {
+            this.isCheckingNetworkAvailability = false;
+        }
     }
 
     /// <summary>
@@ -806,85 +816,96 @@ public sealed class PaymentViewModel : DeactivatableBase, INavigable, IAccountSe
         }
 
         this.isCheckingNetworkAvailability = true;
-        bool isNetworkAvailable = await this.lazyInternetConnectivityService.Value
-            .CheckNetworkAvailabilityWithErrorDialogAsync();
-        if (!isNetworkAvailable)
+        try
         {
-            this.isCheckingNetworkAvailability = false;
-            return;
-        }
-
-        var lastPaymentTransactions =
-            await this.paymentQueryService.Value.GetPendingSinglePaymentTransactionsAsync();
-        // Pending payments are checked before any direct debit condition, unlike in Navigate. The
-        // dialog here offers assistance.
-        if (!ArrayUtil.IsNullOrEmpty(lastPaymentTransactions))
-        {
-            if (this.isServiceCallInProgress)
+            bool isNetworkAvailable = await this.lazyInternetConnectivityService.Value
+                .CheckNetworkAvailabilityWithErrorDialogAsync();
+            if (!isNetworkAvailable)
             {
                 this.isCheckingNetworkAvailability = false;
                 return;
             }
 
-            this.isServiceCallInProgress = true;
-            await this.ShowPendingPaymentAlertAndLoadNativeChat(true);
+            var lastPaymentTransactions =
+                await this.paymentQueryService.Value.GetPendingSinglePaymentTransactionsAsync();
+            // Pending payments are checked before any direct debit condition, unlike in Navigate. The
+            // dialog here offers assistance.
+            if (!ArrayUtil.IsNullOrEmpty(lastPaymentTransactions))
+            {
+                if (this.isServiceCallInProgress)
+                {
+                    this.isCheckingNetworkAvailability = false;
+                    return;
+                }
+
+                this.isServiceCallInProgress = true;
+                await this.ShowPendingPaymentAlertAndLoadNativeChat(true);
+                this.isCheckingNetworkAvailability = false;
+                return;
+            }
+
+            var isDirectDebitDateToday = this.HasDirectDebitSetup;
+            if (isDirectDebitDateToday)
+            {
+                isDirectDebitDateToday = await this.paymentQueryService.Value.CheckUserDirectDebitDateInBetweenToday();
+            }
+
+            // When the direct debit date falls today, the method ends with no dialog and no
+            // navigation.
+            if (isDirectDebitDateToday)
+            {
+                this.isCheckingNetworkAvailability = false;
+                return;
+            }
+
+            // It stays null when the status call throws an ApiException, which sends the user to
+            // UpdateDirectDebitView.
+            SystemStatus paymentSystemStatus = null;
+            try
+            {
+                await this.lazyUserDialogService.Value.ShowWaitAsync();
+                paymentSystemStatus = await this.paymentApiService.Value.CheckPaymentSystemStatusAsync(
+                    CancellationToken.None);
+            }
+            catch (ApiException apiException)
+            {
+                await this.lazyLoggingService.Value.LogHandledExceptionAsync(apiException);
+            }
+            finally
+            {
+                // The decision runs in finally, so it happens whether or not the status call failed.
+                var isPaymentFeatureOn = await this.paymentQueryService.Value.IsPaymentFeatureOnAsync();
+                await this.lazyUserDialogService.Value.DismissWaitAsync();
+
+                // ManageDirectDebitView needs the system to be available, the feature to be on and
+                // CheckUserDirectDebitDetailsAsync to return true. If only the last check fails,
+                // nothing happens.
+                if (paymentSystemStatus is not null
+                    && paymentSystemStatus.SystemAvailable
+                    && isPaymentFeatureOn)
+                {
+                    var paymentDetails = await this.paymentQueryService.Value.CheckUserDirectDebitDetailsAsync();
+                    if (paymentDetails)
+                    {
+                        this.navigationService.Value.NavigateTo(ViewNames.ManageDirectDebitView);
+                    }
+                }
+                else
+                {
+                    this.navigationService.Value.NavigateTo(ViewNames.UpdateDirectDebitView);
+                }
+            }
+
             this.isCheckingNetworkAvailability = false;
-            return;
         }
-
-        var isDirectDebitDateToday = this.HasDirectDebitSetup;
-        if (isDirectDebitDateToday)
+        catch (Exception exception)
         {
-            isDirectDebitDateToday = await this.paymentQueryService.Value.CheckUserDirectDebitDateInBetweenToday();
-        }
-
-        // When the direct debit date falls today, the method ends with no dialog and no
-        // navigation.
-        if (isDirectDebitDateToday)
-        {
-            this.isCheckingNetworkAvailability = false;
-            return;
-        }
-
-        // It stays null when the status call throws an ApiException, which sends the user to
-        // UpdateDirectDebitView.
-        SystemStatus paymentSystemStatus = null;
-        try
-        {
-            await this.lazyUserDialogService.Value.ShowWaitAsync();
-            paymentSystemStatus = await this.paymentApiService.Value.CheckPaymentSystemStatusAsync(
-                CancellationToken.None);
-        }
-        catch (ApiException apiException)
-        {
-            await this.lazyLoggingService.Value.LogHandledExceptionAsync(apiException);
+            await this.lazyLoggingService.Value.LogHandledExceptionAsync(exception);
         }
         finally
         {
-            // The decision runs in finally, so it happens whether or not the status call failed.
-            var isPaymentFeatureOn = await this.paymentQueryService.Value.IsPaymentFeatureOnAsync();
-            await this.lazyUserDialogService.Value.DismissWaitAsync();
-
-            // ManageDirectDebitView needs the system to be available, the feature to be on and
-            // CheckUserDirectDebitDetailsAsync to return true. If only the last check fails,
-            // nothing happens.
-            if (paymentSystemStatus is not null
-                && paymentSystemStatus.SystemAvailable
-                && isPaymentFeatureOn)
-            {
-                var paymentDetails = await this.paymentQueryService.Value.CheckUserDirectDebitDetailsAsync();
-                if (paymentDetails)
-                {
-                    this.navigationService.Value.NavigateTo(ViewNames.ManageDirectDebitView);
-                }
-            }
-            else
-            {
-                this.navigationService.Value.NavigateTo(ViewNames.UpdateDirectDebitView);
-            }
+            this.isCheckingNetworkAvailability = false;
         }
-
-        this.isCheckingNetworkAvailability = false;
     }
 
     /// <summary>
