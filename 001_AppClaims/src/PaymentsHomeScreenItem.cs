@@ -280,6 +280,11 @@ namespace App.Claims
                     // The alert is both removed from Alerts and nulled, so the next arrears
                     // refresh builds a new one instead of editing one that is detached.
                     this.Alerts.Remove(this.outstandingBillAlert);
+                    if (ReferenceEquals(this.HomeScreenItem.AlertInformation, this.outstandingBillAlert))
+                    {
+                        this.HomeScreenItem.AlertInformation = null;
+                    }
+
                     this.outstandingBillAlert = null;
                 }
             }
@@ -493,14 +498,20 @@ namespace App.Claims
             try
             {
                 // The wait indicator is dismissed before any navigation or dialog. If the feature
-                // check throws, the dismiss is skipped and the exception is only logged.
+                // check throws, the wait indicator is still dismissed and the exception is logged.
                 await this.dialogViewModelService.Value.ShowWaitAsync().ConfigureAwait(false);
 
                 // This await does not use ConfigureAwait(false), unlike the surrounding calls, so
                 // it resumes on the captured context.
-                var hasPaymentFeature = await this.paymentService.Value.IsPaymentFeatureOnAsync();
-
-                await this.dialogViewModelService.Value.DismissWaitAsync().ConfigureAwait(false);
+                bool hasPaymentFeature;
+                try
+                {
+                    hasPaymentFeature = await this.paymentService.Value.IsPaymentFeatureOnAsync();
+                }
+                finally
+                {
+                    await this.dialogViewModelService.Value.DismissWaitAsync().ConfigureAwait(false);
+                }
 
                 if (hasPaymentFeature)
                 {

@@ -248,6 +248,11 @@ internal sealed class PaymentsMenuViewModel : HomeItemViewModelBase, IHomeViewMo
             if (this.arrearsAlert is not null)
             {
                 this.Alerts.Remove(this.arrearsAlert);
+                if (ReferenceEquals(this.HomeScreenItem.AlertInformation, this.arrearsAlert))
+                {
+                    this.HomeScreenItem.AlertInformation = null;
+                }
+
                 this.arrearsAlert = null;
             }
         }
@@ -325,10 +330,17 @@ internal sealed class PaymentsMenuViewModel : HomeItemViewModelBase, IHomeViewMo
         try
         {
             await this.userFeedbackService.Value.ShowWaitAsync();
-            var isPaymentFeatureOn = await this.paymentService.Value.IsPaymentFeatureOnAsync();
-            // The wait dialog is dismissed before any navigation or dialog, so it never stays over
-            // the next screen.
-            await this.userFeedbackService.Value.DismissWaitAsync();
+            bool isPaymentFeatureOn;
+            try
+            {
+                isPaymentFeatureOn = await this.paymentService.Value.IsPaymentFeatureOnAsync();
+            }
+            finally
+            {
+                // The wait dialog is dismissed before any navigation or dialog, so it never stays
+                // over the next screen, and also when the feature check throws.
+                await this.userFeedbackService.Value.DismissWaitAsync();
+            }
 
             if (isPaymentFeatureOn)
             {
