@@ -166,11 +166,15 @@ namespace App.Claims
         public override void OnDestroyView()
         {
             // After back navigation the cache and stream are kept; any other exit clears the
-            // cached pages and disposes the file stream.
+            // cached pages and, unless the activity is being recreated for a configuration change
+            // (the recreated fragment reads the same static content), disposes the file stream.
             if (!isBackPressed)
             {
                 this._pdfFileViewer?.ClearCache();
-                contentForFragment.Content?.Dispose();
+                if (Activity?.IsChangingConfigurations != true)
+                {
+                    contentForFragment.Content?.Dispose();
+                }
             }
 
             ViewCompat.SetOnApplyWindowInsetsListener(View, null);
@@ -277,6 +281,7 @@ namespace App.Claims
             }
 
             this._cancelStream = new CancellationTokenSource();
+            var loadStarted = false;
 
             try
             {
@@ -287,7 +292,9 @@ namespace App.Claims
 
                 // The token is passed to Task.Run, so a load cancelled before it starts never
                 // runs.
-                _ = Task.Run(this.PrepareDataForPager, this._cancelStream.Token); // run only when cancellation is not requested
+                _ = Task.Run(this.PrepareDataForPager, this._cancelStream.Token) // run only when cancellation is not requested
+                    .ContinueWith(_ => this._dispatcher.Value.BeginInvokeOnMainThread(this.DismissWaitScreen));
+                loadStarted = true;
             }
             catch (System.OperationCanceledException)
             {
@@ -296,8 +303,11 @@ namespace App.Claims
             finally
             {
                 // Runs on every path, so each dismiss request is posted after the matching show
-                // request.
-                this._dispatcher.Value.BeginInvokeOnMainThread(this.DismissWaitScreen);
+                // request; a started load posts its dismiss when it completes.
+                if (!loadStarted)
+                {
+                    this._dispatcher.Value.BeginInvokeOnMainThread(this.DismissWaitScreen);
+                }
             }
         }
 
