@@ -24,9 +24,9 @@ namespace App.Claims
             // Overflow wraps instead of throwing in a checked build context.
             unchecked
             {
-                // Throws NullReferenceException when NotificationBody, NotificationTitle or
-                // Payload is null, though Equals accepts nulls.
-                return (((((17 * 31 + Id.GetHashCode()) * 31 + NotificationBody.GetHashCode()) * 31 + NotificationTitle.GetHashCode()) * 31 + Category.GetHashCode()) * 31 + Delay.GetHashCode()) * 31 + Payload.GetHashCode();
+                // A null NotificationBody, NotificationTitle or Payload hashes as zero,
+                // since Equals accepts nulls.
+                return (((((17 * 31 + Id.GetHashCode()) * 31 + (NotificationBody?.GetHashCode() ?? 0)) * 31 + (NotificationTitle?.GetHashCode() ?? 0)) * 31 + Category.GetHashCode()) * 31 + Delay.GetHashCode()) * 31 + (Payload?.GetHashCode() ?? 0);
             }
         }
 
