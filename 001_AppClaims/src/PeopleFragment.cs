@@ -634,6 +634,12 @@ namespace App.Claims
 
             try
             {
+                // A queued update may run after ReleaseAndroidReferences has nulled the views.
+                if (swipeRefreshLayout == null || coverNotStartedUnavailableTexView == null)
+                {
+                    return;
+                }
+
                 if (isBusy)
                 {
                     coverNotStartedUnavailableTexView.Visibility = ViewStates.Gone;
