@@ -24,7 +24,7 @@ namespace App.Claims
             }
 
             string firstName = name.FirstName ?? string.Empty;
-            return (firstName.Equals(OnlyNameMarker, StringComparison.InvariantCultureIgnoreCase) ? name.LastName : firstName + StringTable3.GetString(93921) + name.LastName).Trim();
+            return (firstName.Equals(OnlyNameMarker, StringComparison.InvariantCultureIgnoreCase) ? name.LastName : firstName + StringTable3.GetString(93921) + name.LastName)?.Trim();
         }
 
         public static string GetFirstNameOrLastName(this CoveredPerson name)
