@@ -322,7 +322,11 @@ internal sealed class ContactDetailsViewModel : IPersonContactInfo, IDisposable
 				return false;
 			}
 			MembershipInfo membership = _membershipSession.Value.Membership;
-			CoveredPerson loggedInPerson = membership.LoggedInPerson;
+			CoveredPerson loggedInPerson = membership?.LoggedInPerson;
+			if (loggedInPerson == null)
+			{
+				return false;
+			}
 			if (loggedInPerson.Relation == RelationType.Contributor && membership.PersonsCovered.Any((CoveredPerson item) => item.Suffix != loggedInPerson.Suffix && (item.OnlineAuthority ?? false)))
 			{
 				return true;
@@ -569,13 +573,18 @@ internal sealed class ContactDetailsViewModel : IPersonContactInfo, IDisposable
 	}
 
 	/// <summary>
-	/// Assumes preferences are already loaded when the incoming lists are non-empty. Null or empty
-	/// incoming lists leave the held ones untouched.
+	/// With no preferences held, the incoming ones are adopted whole. Null or empty incoming lists
+	/// leave the held ones untouched.
 	/// </summary>
 	private void MergePreferences(CommunicationPreferences? preferences)
 	{
 		if (preferences == null)
 		{
+			return;
+		}
+		if (_communicationPreferences == null)
+		{
+			_communicationPreferences = preferences;
 			return;
 		}
 		if (preferences.EssentialInformation != null && preferences.EssentialInformation.Any())
@@ -663,8 +672,14 @@ internal sealed class ContactDetailsViewModel : IPersonContactInfo, IDisposable
 		{
 			// The gate is taken here and released inside ResetAsync, matching the constructor's
 			// pairing.
-			await _semaphore.WaitAsync().ConfigureAwait(continueOnCapturedContext: false);
-			await ResetAsync().ConfigureAwait(continueOnCapturedContext: false);
+			try
+			{
+				await _semaphore.WaitAsync().ConfigureAwait(continueOnCapturedContext: false);
+				await ResetAsync().ConfigureAwait(continueOnCapturedContext: false);
+			}
+			catch (Exception)
+			{
+			}
 		}
 	}
 

@@ -466,7 +466,12 @@ internal sealed class PersonPreferences : IContactDetails, System.IDisposable
             }
 
             Membership2 membership = _membershipService.Value.Membership;
-            CoveredPerson loggedInPerson = membership.LoggedInPerson;
+            CoveredPerson loggedInPerson = membership?.LoggedInPerson;
+            if (loggedInPerson == null)
+            {
+                return false;
+            }
+
             RelationType? relationType = loggedInPerson.Relation;
             RelationType relationType2 = RelationType.Contributor;
             // The message shows for a contributor when some other covered person, with a different
@@ -763,13 +768,19 @@ internal sealed class PersonPreferences : IContactDetails, System.IDisposable
     /// <summary>
     /// The merge is keyed per list: essential and marketing items by TopicId, service settings by
     /// SettingType. A matching entry has its fields overwritten, and an unmatched one is appended.
-    /// A null or empty incoming list leaves that section untouched. The method assumes
-    /// _communicationPreferences has already been loaded.
+    /// A null or empty incoming list leaves that section untouched. When no preferences are
+    /// loaded, the incoming ones are adopted whole.
     /// </summary>
     private void MergeCommunicationPreferences(CommunicationPreferences? preferences)
     {
         if (preferences == null)
         {
+            return;
+        }
+
+        if (_communicationPreferences == null)
+        {
+            _communicationPreferences = preferences;
             return;
         }
 
@@ -876,8 +887,14 @@ internal sealed class PersonPreferences : IContactDetails, System.IDisposable
         // A refresh takes the semaphore itself, and InitializeAsync's finally hands it back. The
         // pair therefore acts as one acquire/release, and a refresh waits behind any submit that
         // is in progress.
-        await _semaphore.WaitAsync().ConfigureAwait(continueOnCapturedContext: false);
-        await InitializeAsync().ConfigureAwait(continueOnCapturedContext: false);
+        try
+        {
+            await _semaphore.WaitAsync().ConfigureAwait(continueOnCapturedContext: false);
+            await InitializeAsync().ConfigureAwait(continueOnCapturedContext: false);
+        }
+        catch (Exception)
+        {
+        }
     }
 
     private void OnAuthorityChanged(object sender, AuthorityChangedMessage message)
