@@ -548,7 +548,7 @@ namespace App.Claims
 
         /// <summary>
         /// Called on every SearchText change. It always cancels and clears first, so a term under 3
-        /// characters leaves an empty list with IsBusy still true from ResetSearch.
+        /// characters leaves an empty list with IsBusy false from ResetSearch.
         /// </summary>
         private void StartSearch(string searchTerm)
         {
@@ -771,7 +771,7 @@ namespace App.Claims
             SearchStateText = string.Empty;
             IsShowingResults = false;
             SearchState = null;
-            IsBusy = true;
+            IsBusy = false;
         }
 
         private void ClearSearchResults()
