@@ -527,7 +527,7 @@ namespace App.Claims
         /// <summary>
         /// Every text change, including clearing it, first cancels any running search and empties
         /// the list. A new search starts only for three or more characters; shorter text leaves
-        /// IsBusy true from ResetSearch.
+        /// IsBusy false from ResetSearch.
         /// </summary>
         private void OnSearchTextChanged(string text)
         {
@@ -758,7 +758,7 @@ namespace App.Claims
 
             this.SearchState = null;
             this.SearchStateText = string.Empty;
-            this.IsBusy = true;
+            this.IsBusy = false;
             this.IsShowingResults = false;
         }
 
