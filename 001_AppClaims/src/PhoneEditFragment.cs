@@ -60,8 +60,8 @@ namespace App.Claims
             this.inputSpinnerError = view.FindViewById<TextView>(Resource.Id.input_error);
             this.buttonSave = view.FindViewById<Button>(Resource.Id.save_button);
             this.buttonDelete = view.FindViewById<Button>(Resource.Id.delete_button);
-            // Runs before AttachBindings, so on recreation the restored spinner position and text
-            // are already in the views when bindings start.
+            // Runs before AttachBindings, so on recreation the restored text is already in the
+            // view when bindings start. The spinner position is applied again once its adapter is set.
             this.RestoreState(savedInstanceState);
             return view;
         }
@@ -156,6 +156,11 @@ namespace App.Claims
 
                 return convertView;
             });
+
+            if (savedInstanceState != null)
+            {
+                this.inputSpinner.SetSelection(savedInstanceState.GetInt(PhoneCountryState, 0));
+            }
         }
 
         public override void OnResume()
