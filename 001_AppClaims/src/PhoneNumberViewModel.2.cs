@@ -21,7 +21,7 @@ public sealed class PhoneNumberViewModel : ContactEditorBase<PhoneNumberViewMode
     private const string AUCODE = "61";
     /// <summary>
     /// Mobile screen (Option1) validates against this pattern; home screen (Option2) uses the
-    /// mobile pattern below, so the names do not match the positions they serve.
+    /// lenient pattern below.
     /// </summary>
     private static readonly Lazy<Regex> InvalidMobileRegex = new Lazy<Regex>(() => new Regex(RegexExpression.MobileNumberPattern));
     private static readonly Lazy<Regex> InvalidDonCareRegex = new Lazy<Regex>(() => new Regex(RegexExpression.MobileNumberDonTCarePattern));
@@ -409,7 +409,7 @@ public sealed class PhoneNumberViewModel : ContactEditorBase<PhoneNumberViewMode
             return true;
         }
 
-        var regex = instance.ContactPosition == PaymentMode.Option1 ? InvalidDonCareRegex : InvalidMobileRegex;
+        var regex = instance.ContactPosition == PaymentMode.Option1 ? InvalidMobileRegex : InvalidDonCareRegex;
         // The prefix is removed from the number before matching, so the pattern sees digits only.
         return regex.Value.IsMatch(instance.PhoneNumber.Replace(ConstantStrings.WHATSNEXT_PREFIX, ""));
     }
