@@ -130,17 +130,14 @@ namespace App.Claims
 
 		private void Initialize (Android.Util.IAttributeSet? attrs)
 		{
-			// With no attributes, textPaint and the paddings are never set, so OnLayout and OnDraw
-			// depend on them being set some other way.
-			if (attrs == null) {
-				return;
-			}
-
-			var b = this.Resources.ObtainAttributes (attrs, Bravavel.Mobile.MyBravavel.Droid.Resource.Styleable.PinButton);
-			Text = b.GetString (1);
-			TextColor = b.GetColor (0, Android.Graphics.Color.White.ToArgb ());
-			if (b.HasValue (2)) {
-				TextSize = b.GetDimension (2, 41f);
+			// With no attributes, the text, colour and size keep their defaults.
+			if (attrs != null) {
+				var b = this.Resources.ObtainAttributes (attrs, Bravavel.Mobile.MyBravavel.Droid.Resource.Styleable.PinButton);
+				Text = b.GetString (1);
+				TextColor = b.GetColor (0, Android.Graphics.Color.White.ToArgb ());
+				if (b.HasValue (2)) {
+					TextSize = b.GetDimension (2, 41f);
+				}
 			}
 
 			textPaint = new Android.Graphics.Paint ();
