@@ -145,21 +145,19 @@ namespace App.Claims
 
         private void Initialize(IAttributeSet attrs)
         {
-            if (attrs == null)
+            if (attrs != null)
             {
-                return;
-            }
+                // The numeric indexes below follow the order of the PinButton styleable attributes: 0
+                // is colour, 1 is text, 2 is size.
+                var styledAttrs = this.Resources.ObtainAttributes(attrs, Bravavel.Mobile.MyBravavel.Droid.Resource.Styleable.PinButton);
 
-            // The numeric indexes below follow the order of the PinButton styleable attributes: 0
-            // is colour, 1 is text, 2 is size.
-            var styledAttrs = this.Resources.ObtainAttributes(attrs, Bravavel.Mobile.MyBravavel.Droid.Resource.Styleable.PinButton);
+                Text = styledAttrs.GetString(1);
+                TextColor = styledAttrs.GetColor(0, (int)Color.White);
 
-            Text = styledAttrs.GetString(1);
-            TextColor = styledAttrs.GetColor(0, (int)Color.White);
-
-            if (styledAttrs.HasValue(2))
-            {
-                TextSize = styledAttrs.GetDimension(2, 41);
+                if (styledAttrs.HasValue(2))
+                {
+                    TextSize = styledAttrs.GetDimension(2, 41);
+                }
             }
 
             textPaint = new Paint();
