@@ -120,6 +120,7 @@ public class PinEntryFragment : BindableActivity<LockScreenViewModel>
         zeroButton = null;
         backspaceButton = null;
         pinDisplayLayout = null;
+        lastInsets = null;
     }
 
     public override void OnResume()
