@@ -181,6 +181,7 @@ namespace App.Claims
             btnZero = null;
             btnBackpace = null;
             joinCreateTopContainer = null;
+            _lastInsets = null;
         }
 
         /// <summary>
