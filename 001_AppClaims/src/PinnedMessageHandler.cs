@@ -94,6 +94,8 @@ namespace App.Claims
                 // network outage from a pinning failure.
                 if (e is ApiSecurityException ||
                     e is UnknownHostException ||
+                    e.InnerException is UnknownHostException ||
+                    e.InnerException is SocketTimeoutException ||
                     e.InnerException is SocketException)
                 {
                     throw;

@@ -119,4 +119,10 @@ namespace Java.Net
     {
         public UnknownHostException(string message) : base(message) { }
     }
+
+    [Register("java/net/SocketTimeoutException", DoNotGenerateAcw = true)]
+    public partial class SocketTimeoutException : Java.IO.IOException
+    {
+        public SocketTimeoutException(string message) : base(message) { }
+    }
 }
