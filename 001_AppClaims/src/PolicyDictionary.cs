@@ -39,10 +39,15 @@ namespace App.Claims
                     existingValue = new PolicyDictionary();
                 }
 
-                // Reads until the input ends. Items with missing or unreadable parts are skipped
+                // Reads until the end of the array. Items with missing or unreadable parts are skipped
                 // rather than failing the whole load.
                 while (jsonReader.Read())
                 {
+                    if (jsonReader.TokenType == JsonToken.EndArray)
+                    {
+                        break;
+                    }
+
                     if (jsonReader.TokenType == JsonToken.StartObject)
                     {
                         // Loading the whole object consumes its nested tokens, so the inner key
