@@ -408,7 +408,14 @@ namespace App.Claims
                 // Runs in finally so the status is resolved, and a timed-out switch is rolled
                 // back, even after an exception. This happens before the lock is released, so a
                 // queued selection never sees this one's half-reset state.
-                selectStatus = await GetSelectPolicyStatus(selectStatus);
+                try
+                {
+                    selectStatus = await GetSelectPolicyStatus(selectStatus);
+                }
+                catch (Exception ex)
+                {
+                    exception = ex;
+                }
 
                 // Hide wait indicator
                 await _dialogServiceLazy.Value.DismissWaitAsync();
@@ -482,7 +489,7 @@ namespace App.Claims
                 // Inside finally, so the wait state is cleared even when the revert call throws.
                 // The next selection then starts with no identifier and no pending source.
                 _sharedMessengerLazy.Value.Unregister<MembershipChangedMessage2>(this);
-                _sharedMessengerLazy.Value.Unregister<ChatReadyMessage>(this);
+                _sharedMessengerLazy.Value.Unregister<RefreshRequestedMessage>(this);
                 _selectedMembershipIdentifier = null;
                 _membershipIntializationResponseSource = null;
             }
