@@ -93,7 +93,7 @@ namespace App.Claims
 
                 if (switchLock.CurrentCount == 0)
                 {
-                    switchLock.Release();
+                    await WaitForPolicySwitchAsync();
                 }
 
                 var policyStatus = await SetCurrentPolicyAsync(policy, false);

@@ -596,7 +596,7 @@ public abstract class PolicyManager : IPolicyService, IDisposable, ICurrentUserP
     /// <param name="e">The event args.</param>
     private void AccountSecurityValueChanged(object sender, CacheChangedEventArgs e)
     {
-        if (e.Key != StorageKeys.CachedPolicySwitched)
+        if (e.Key != StorageKeys.CachedMemberships)
         {
             return;
         }
@@ -822,7 +822,7 @@ public abstract class PolicyManager : IPolicyService, IDisposable, ICurrentUserP
 
             if (this.semaphore.CurrentCount == 0)
             {
-                this.semaphore.Release();
+                await this.WaitForPolicyUpdateAsync();
             }
 
             if (await this.SetCurrentPolicyAsync(policy, false) == PolicyChangeResult.Pending)

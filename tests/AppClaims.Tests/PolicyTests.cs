@@ -95,5 +95,43 @@ namespace AppClaims.Tests
                 }
             }
         }
+
+        [Fact]
+        public async Task CurrentPolicyNoLongerLinkedIsSwitchedAwayFromAtTheNextRefresh()
+        {
+            app.SignIn();
+            var policies = ContainerBootstrap.Container.Resolve<IPolicyService>();
+            using var timeout = new CancellationTokenSource(TimeSpan.FromSeconds(60));
+            var original = await policies.GetCurrentPolicyAsync(timeout.Token);
+            var second = (await policies.GetAllLinkedPoliciesAsync(true, timeout.Token)).Single(p => p.MembershipNumber == MemoryStore.SecondMembershipNumber);
+            await policies.SetCurrentPolicyAsync(second);
+            var link = app.Server.Store.Accounts.Single(a => a.Username == MemoryStore.TestUsername && a.MembershipNumber == MemoryStore.SecondMembershipNumber);
+            try
+            {
+                // The second policy's link ends on the server.
+                lock (app.Server.Store)
+                {
+                    app.Server.Store.Accounts.Remove(link);
+                }
+
+                await policies.GetAllLinkedPoliciesAsync(true, timeout.Token);
+
+                Assert.True(SpinWait.SpinUntil(() => policies.GetCurrentPolicyAsync(timeout.Token).Result?.MembershipNumber == original.MembershipNumber, TimeSpan.FromSeconds(30)));
+            }
+            finally
+            {
+                // The link comes back; the second policy's session stays on the server, as the app keeps it.
+                lock (app.Server.Store)
+                {
+                    if (!app.Server.Store.Accounts.Contains(link))
+                    {
+                        app.Server.Store.Accounts.Add(link);
+                    }
+                }
+
+                await policies.GetAllLinkedPoliciesAsync(true, CancellationToken.None);
+                await policies.SetCurrentPolicyAsync(original);
+            }
+        }
     }
 }
