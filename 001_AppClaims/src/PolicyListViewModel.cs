@@ -472,11 +472,10 @@ namespace App.Claims
                 // membership response arrived within the wait. The previous policy is then
                 // restored, the member is signed out, and Completed2 is returned, which lands in
                 // the default branch and shows the generic error.
-                if ((result == default(PolicyApplyResult) || result == PolicyApplyResult.Pending) && !_membershipIntializationResponseSource.Task.IsCompleted)
+                // Cancelling the source makes a late membership response a no-op, because the
+                // handler completes it only through TrySetResult.
+                if ((result == default(PolicyApplyResult) || result == PolicyApplyResult.Pending) && _membershipIntializationResponseSource.TrySetCanceled())
                 {
-                    // Cancelling the source makes a late membership response a no-op, because the
-                    // handler completes it only through TrySetResult.
-                    _membershipIntializationResponseSource.SetCanceled();
                     // CurrentPolicy still holds the earlier policy here, since only the Accepted
                     // branch assigns it.
                     await _policyServiceLazy.Value.SetCurrentPolicyAsync(CurrentPolicy, false).ConfigureAwait(false);

@@ -359,6 +359,7 @@ public sealed class PolicyViewModel : ViewModelBase
 
         Exception? changeException = null;
         var result = PolicyChangeResult.Unknown;
+        var previousPolicy = this.CurrentPolicy;
 
         try
         {
@@ -390,7 +391,7 @@ public sealed class PolicyViewModel : ViewModelBase
             // This runs even when SetCurrentPolicyAsync throws. It must run before the semaphore
             // is released, so that a refresh cannot start while the listener and result task are
             // still set.
-            result = await this.FinishPolicyChangeAsync(result);
+            result = await this.FinishPolicyChangeAsync(result, previousPolicy);
             await this.initLoaderLazy.Value.DismissWaitAsync();
             this.semaphore.Release();
             this.tealiumServiceLazy.Value.LogEvent(StringTable.Text213, null, false, true, null);
@@ -413,8 +414,9 @@ public sealed class PolicyViewModel : ViewModelBase
     /// Stops waiting for the membership state, reverting the policy change if no state arrived in time.
     /// </summary>
     /// <param name="result">The result of the policy change.</param>
+    /// <param name="previousPolicy">The policy current before the change.</param>
     /// <returns>The final result of the policy change.</returns>
-    private async Task<PolicyChangeResult> FinishPolicyChangeAsync(PolicyChangeResult result)
+    private async Task<PolicyChangeResult> FinishPolicyChangeAsync(PolicyChangeResult result, MembershipRecord? previousPolicy)
     {
         try
         {
@@ -422,14 +424,12 @@ public sealed class PolicyViewModel : ViewModelBase
             // Cancelling first means a late message can no longer complete the task, because its
             // handler uses TrySetResult.
             if ((result == default || result == PolicyChangeResult.AwaitingResponse) &&
-                !this.resultTask!.Task.IsCompleted)
+                this.resultTask!.TrySetCanceled())
             {
-                this.resultTask.SetCanceled();
-                // Sets the current policy back to CurrentPolicy. CurrentPolicy is only changed to
-                // the new policy later, in HandleOutcomeAsync, so this is the policy in use before
-                // the switch.
+                // Sets the current policy back to the one in use before the switch. CurrentPolicy
+                // may already hold the new policy, because the service announces the switch.
                 await this.policyServiceLazy.Value
-                    .SetCurrentPolicyAsync(this.CurrentPolicy, false)
+                    .SetCurrentPolicyAsync(previousPolicy, false)
                     .ConfigureAwait(false);
                 this.messengerLazy.Value.Send(new SequencePair(null, null));
                 // Accepted has no case in HandleOutcomeAsync, so a timed-out change ends in the
@@ -439,9 +439,9 @@ public sealed class PolicyViewModel : ViewModelBase
         }
         finally
         {
-            // UnregisterAll removes every registration this instance holds. That includes the
-            // PairHolder registration made in the constructor, not just the MembershipState one.
-            this.messengerLazy.Value.UnregisterAll(this);
+            // Only the MembershipState registration is removed. The PairHolder registration made
+            // in the constructor stays.
+            this.messengerLazy.Value.Unregister<MembershipState>(this);
             this.healthCheckPolicy = null;
             // Clearing these fields makes OnMembershipStateReceived ignore any messages that
             // arrive after the wait has ended.
@@ -486,13 +486,14 @@ public sealed class PolicyViewModel : ViewModelBase
 
         switch (result)
         {
-            // CurrentPolicy is updated only for Pending. In every other outcome it keeps the
-            // policy that was current before the switch.
+            // CurrentPolicy is updated only for Pending and AwaitingResponse. In every other
+            // outcome it keeps the policy that was current before the switch.
             case PolicyChangeResult.Pending:
                 this.CurrentPolicy = policy;
                 ((INavigationService)this.navigationServiceLazy.Value).NavigateTo(HomeViewModel.HealthCheckPresenter);
                 break;
             case PolicyChangeResult.AwaitingResponse:
+                this.CurrentPolicy = policy;
                 ((INavigationService)this.navigationServiceLazy.Value).NavigateTo(HomeViewModel.MedicalOverviewPresenter);
                 break;
             case PolicyChangeResult.Cancelled:
