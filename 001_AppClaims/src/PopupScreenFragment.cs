@@ -17,8 +17,8 @@ namespace App.Claims
     public class PopupScreenFragment : BaseFragment<PopupViewModel>, Android.Views.View.IOnClickListener
     {
         /// <summary>
-        /// Base URL handed to LoadDataWithBaseURL in UpdateWebView; relative resources in the
-        /// content resolve against this string, not against a real location.
+        /// Prepended by UpdateWebView to every non-empty content string so the Markdown stylesheet
+        /// link comes before the markup.
         /// </summary>
         private const string UniqueTag = "<link rel=\"stylesheet\" type=\"text/css\" href=\"Markdown.css\" />";
         /// <summary>
@@ -273,9 +273,9 @@ namespace App.Claims
         private void UpdateWebView()
         {
             // Empty content loads an empty page with no stylesheet; otherwise, for example,
-            // "<p>x</p>" becomes the Table link followed by "<p>x</p>".
-            var popupScreenContent = string.IsNullOrEmpty(this.ViewModel.PopupScreenContent) ? string.Empty : Table + this.ViewModel.PopupScreenContent;
-            this.popupWebview.LoadDataWithBaseURL(UniqueTag, popupScreenContent, "text/html", "UTF-8", string.Empty);
+            // "<p>x</p>" becomes the Markdown and Table links followed by "<p>x</p>".
+            var popupScreenContent = string.IsNullOrEmpty(this.ViewModel.PopupScreenContent) ? string.Empty : UniqueTag + Table + this.ViewModel.PopupScreenContent;
+            this.popupWebview.LoadDataWithBaseURL("file:///android_asset/", popupScreenContent, "text/html", "UTF-8", string.Empty);
         }
     }
 }
