@@ -339,6 +339,7 @@ namespace App.Claims
             {
                 _map.Dispose();
                 _map = null;
+                _mapReady = false;
             }
 
             if (_specialtyName != null)
