@@ -95,11 +95,15 @@ namespace App.Claims {
         
         /// <summary>
         /// This is async void because RelayCommand takes a plain Action. Unlike SetPreferenceAsync,
-        /// SaveAndExit catches nothing, so a failed clear is not logged here and navigation is
+        /// SaveAndExit catches nothing, so a failed clear is logged here and navigation is
         /// skipped.
         /// </summary>
         private async void Close(global::System.Action onClose) {
-            await this.SaveAndExit(onClose);
+            try {
+                await this.SaveAndExit(onClose);
+            } catch (global::System.Exception exception) {
+                await this.exceptionLogger.Value.LogHandledExceptionAsync(exception);
+            }
         }
         
         private async void OnSetPreference(CardPreferenceChange preference) {
