@@ -495,7 +495,7 @@ namespace App.Claims
 
         void OnOtherTopicChanged(object sender, ItemPropertyChangedEventArgs e)
         {
-            essentialTopicsAdapter?.NotifyDataSetChanged();
+            otherTopicsAdapter?.NotifyDataSetChanged();
         }
 
         AView GetMemberView(int position, PersonDetails person, AView convertView)
