@@ -204,17 +204,22 @@ internal sealed class PropertyChangedManager
 	{
 		DeliveryContext context = new DeliveryContext();
 		context.Sender = sender;
-		// Only named properties are delivered; a null name never matches an entry.
-		if (e.PropertyName == null || !listeners.ContainsKey(e.PropertyName))
+		List<ListenerEntry> targets;
+		lock (syncRoot)
 		{
-			return;
+			// Only named properties are delivered; a null name never matches an entry.
+			if (e.PropertyName == null || !listeners.ContainsKey(e.PropertyName))
+			{
+				return;
+			}
+			List<ListenerEntry> source = listeners[e.PropertyName];
+			if (source == null)
+			{
+				return;
+			}
+			targets = source.Where(new Func<ListenerEntry, bool>(context.IsLiveListenerForSender)).ToList();
 		}
-		List<ListenerEntry> source = listeners[e.PropertyName];
-		if (source == null)
-		{
-			return;
-		}
-		using List<ListenerEntry>.Enumerator enumerator = source.Where(new Func<ListenerEntry, bool>(context.IsLiveListenerForSender)).ToList().GetEnumerator();
+		using List<ListenerEntry>.Enumerator enumerator = targets.GetEnumerator();
 		while (enumerator.MoveNext())
 		{
 			enumerator.Current.Listener.ReceiveWeakEvent(GetType(), context.Sender, e);
@@ -254,7 +259,7 @@ internal sealed class PropertyChangedManager
 			// subscription.
 			if (entry.Source != null && entry.Source.IsAlive && entry.Source.Target != null)
 			{
-				return entry.Source.Target.Equals(Source);
+				return ReferenceEquals(entry.Source.Target, Source);
 			}
 			return false;
 		}
@@ -275,7 +280,7 @@ internal sealed class PropertyChangedManager
 		{
 			if (entry.Source != null && entry.Source.IsAlive && entry.Source.Target != null)
 			{
-				return entry.Source.Target.Equals(Entry.Source.Target);
+				return ReferenceEquals(entry.Source.Target, Entry.Source.Target);
 			}
 			return false;
 		}
@@ -287,8 +292,7 @@ internal sealed class PropertyChangedManager
 
 		internal bool IsLiveListenerForSender(ListenerEntry entry)
 		{
-			// Compared by reference to the sender, while add and remove compare sources with
-			// Equals.
+			// Compared by reference to the sender, as add and remove compare sources.
 			if (entry.Source != null && entry.Source.IsAlive && entry.Source.Target == Sender)
 			{
 				return entry.Listener != null;
