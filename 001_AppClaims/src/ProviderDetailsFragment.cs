@@ -181,14 +181,14 @@ namespace App.Claims
             readonly Regex regex = new Regex("[!§$%&/=?#+*°_{}\\[\\]<>]", RegexOptions.Compiled);
 
             /// <summary>
-            /// A chunk containing any listed symbol returns null, which keeps the input as typed.
-            /// Any other chunk is replaced with the empty string.
+            /// A chunk containing any listed symbol is replaced with the empty string.
+            /// Any other chunk returns null, which keeps the input as typed.
             /// </summary>
             public Java.Lang.ICharSequence FilterFormatted(Java.Lang.ICharSequence source, int start, int end, ISpanned dest, int dstart, int dend)
             {
                 var s = source.ToString();
 
-                if (this.regex.IsMatch(s))
+                if (!this.regex.IsMatch(s))
                 {
                     return null;
                 }
