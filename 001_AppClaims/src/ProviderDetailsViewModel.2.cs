@@ -262,8 +262,8 @@ namespace App.Claims
         {
             // Clears any travel time left from a previous provider before the new lookup, so a
             // failed or skipped lookup shows nothing rather than a stale value. This assignment
-            // runs on the thread-pool thread started by the setter.
-            Duration = string.Empty;
+            // is made through the main-thread dispatcher because Duration is bound to the view.
+            await _mainThreadDispatcher.Value.InvokeOnMainThreadAsync(() => Duration = string.Empty);
             if (ProviderParameter == null)
             {
                 return;
