@@ -218,7 +218,7 @@ namespace App.Claims
         {
             // Cleared first so a duration from the previous provider never shows while the new
             // request is pending or after it fails.
-            Duration = string.Empty;
+            await _mainThreadDispatcher.Value.InvokeOnMainThreadAsync(() => Duration = string.Empty);
             // Directions are requested only when both ends are known and the search is inside
             // Australia; otherwise Duration stays empty.
             if (ProviderParameter != null && ProviderParameter.Practice != null && ProviderParameter.Practice.Location != null && ProviderParameter.CurrentLocation != null && ProviderParameter.IsLocatedInAustralia)
