@@ -217,7 +217,6 @@ namespace App.Claims
             // This runs on the thread pool and is not awaited. CheckVerionAsync's own guard stops
             // checks from running at the same time when resumes come quickly.
             Task.Run(() => this.CheckVerionAsync()).ConfigureAwait(false);
-            this.isFirstResume = false;
         }
 
         public void OnActivitySaveInstanceState(AndroidActivity activity, Bundle outState)
@@ -376,7 +375,9 @@ namespace App.Claims
             {
                 try
                 {
-                    bool showUpdateMessage = await this.lazyVersionChecker.Value.CheckVersionAsync(this.isFirstResume);
+                    bool isFirst = this.isFirstResume;
+                    this.isFirstResume = false;
+                    bool showUpdateMessage = await this.lazyVersionChecker.Value.CheckVersionAsync(isFirst);
 
                     if (!showUpdateMessage)
                     {
