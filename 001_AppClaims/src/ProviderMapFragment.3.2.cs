@@ -415,6 +415,7 @@ namespace App.Claims
             {
                 SearchInput.ItemClick -= OnSuburbItemClicked;
                 SearchInput.Click -= OnSheetToggleClicked;
+                SearchInput.EditorAction -= OnSuburbSearchAction;
             }
 
             if (SearchAreaButton is not null)
@@ -443,10 +444,12 @@ namespace App.Claims
             ViewModel.FiltersChanged -= OnSuburbDataChanged;
             ViewModel.PracticeSelected -= OnPracticeLocated;
             ViewModel.ListResults.CollectionChanged -= OnResultsCollectionChanged;
-            SearchInput.EditorAction -= OnSuburbSearchAction;
             SortSpinner?.SetOnTouchListener(null);
             ProviderTypeSpinner?.SetOnTouchListener(null);
-            NavigationToolbar.NavigationClick -= OnNavigationClicked;
+            if (NavigationToolbar is not null)
+            {
+                NavigationToolbar.NavigationClick -= OnNavigationClicked;
+            }
 
             // Reading ViewTreeObserver can throw ObjectDisposedException once the root's native
             // peer is gone. That case is ignored so release can continue.

@@ -400,10 +400,12 @@ namespace App.Claims
             ViewModel.SearchCleared -= new EventHandler<EventArgs>(this.OnResultsChanged);
             ViewModel.PracticeSelected -= new EventHandler<Practice>(this.OnPracticeSelected);
             ViewModel.ListResults.CollectionChanged -= new NotifyCollectionChangedEventHandler(this.OnResultsCollectionChanged);
-            ((Android.Widget.TextView)this.suburbInput).EditorAction -= new EventHandler<Android.Widget.TextView.EditorActionEventArgs>(this.OnSuburbEditorAction);
+            if ((object)this.suburbInput != null)
+                ((Android.Widget.TextView)this.suburbInput).EditorAction -= new EventHandler<Android.Widget.TextView.EditorActionEventArgs>(this.OnSuburbEditorAction);
             this.providerTypeSpinner?.SetOnTouchListener((View.IOnTouchListener)null);
             this.positionSpinner?.SetOnTouchListener((View.IOnTouchListener)null);
-            this.toolbar.NavigationClick -= new EventHandler<AndroidX.AppCompat.Widget.Toolbar.NavigationClickEventArgs>(this.OnNavigationClicked);
+            if ((object)this.toolbar != null)
+                this.toolbar.NavigationClick -= new EventHandler<AndroidX.AppCompat.Widget.Toolbar.NavigationClickEventArgs>(this.OnNavigationClicked);
             // ObjectDisposedException is swallowed because the root view's managed peer may
             // already be disposed by the time this runs, and a dead observer cannot fire the
             // handler anyway.
