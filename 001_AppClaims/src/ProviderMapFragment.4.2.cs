@@ -227,8 +227,8 @@ namespace App.Claims
 
             var location = new int[2];
             MapBackgroundView.GetLocationOnScreen(location);
-            MapBackgroundView.Measure(ViewGroup.LayoutParams.MatchParent, ViewGroup.LayoutParams.WrapContent);
-            ProviderFilterSpinner.Measure(ViewGroup.LayoutParams.MatchParent, ViewGroup.LayoutParams.WrapContent);
+            MapBackgroundView.Measure(View.MeasureSpec.MakeMeasureSpec(ContentRoot.Width, MeasureSpecMode.Exactly), View.MeasureSpec.MakeMeasureSpec(0, MeasureSpecMode.Unspecified));
+            ProviderFilterSpinner.Measure(View.MeasureSpec.MakeMeasureSpec(ContentRoot.Width, MeasureSpecMode.Exactly), View.MeasureSpec.MakeMeasureSpec(0, MeasureSpecMode.Unspecified));
 
             // Bottom edge of the map area in screen coordinates; the space from there to the
             // root's bottom is what the sheet may fill.
@@ -261,7 +261,7 @@ namespace App.Claims
                 }
             }
 
-            SearchAreaButton.Measure(ViewGroup.LayoutParams.MatchParent, ViewGroup.LayoutParams.WrapContent);
+            SearchAreaButton.Measure(View.MeasureSpec.MakeMeasureSpec(ContentRoot.Width, MeasureSpecMode.Exactly), View.MeasureSpec.MakeMeasureSpec(0, MeasureSpecMode.Unspecified));
             // The button's measured height is the amount the list and map padding move when the
             // button shows or hides.
             DefaultPeekHeight = SearchAreaButton.MeasuredHeight;

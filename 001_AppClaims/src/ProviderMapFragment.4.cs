@@ -109,8 +109,8 @@ namespace App.Claims
 
 			var location = new int[2];
 			MapOverlayView.GetLocationOnScreen(location);
-			MapOverlayView.Measure(ViewGroup.LayoutParams.MatchParent, ViewGroup.LayoutParams.WrapContent);
-			filterSpinner.Measure(ViewGroup.LayoutParams.MatchParent, ViewGroup.LayoutParams.WrapContent);
+			MapOverlayView.Measure(View.MeasureSpec.MakeMeasureSpec(contentRoot.Width, MeasureSpecMode.Exactly), View.MeasureSpec.MakeMeasureSpec(0, MeasureSpecMode.Unspecified));
+			filterSpinner.Measure(View.MeasureSpec.MakeMeasureSpec(contentRoot.Width, MeasureSpecMode.Exactly), View.MeasureSpec.MakeMeasureSpec(0, MeasureSpecMode.Unspecified));
 
 			// Heights come from the overlay's on-screen position. For example, an overlay at y=200
 			// measuring 150 high under a root whose bottom is 1800 gives mapBottomOffset 1450.
@@ -136,7 +136,7 @@ namespace App.Claims
 				}
 			}
 
-			mapToggleButton.Measure(ViewGroup.LayoutParams.MatchParent, ViewGroup.LayoutParams.WrapContent);
+			mapToggleButton.Measure(View.MeasureSpec.MakeMeasureSpec(contentRoot.Width, MeasureSpecMode.Exactly), View.MeasureSpec.MakeMeasureSpec(0, MeasureSpecMode.Unspecified));
 			mapPaddingBottom = mapToggleButton.MeasuredHeight;
 			ApplyBottomMargin(mapToggleButton.Visibility == ViewStates.Visible ? mapPaddingBottom : 0);
 
