@@ -158,10 +158,9 @@ namespace App.Claims
             {
                 var partnerType = item.Type;
 
-                // Visibility and text come from separate checks. MembersFirstPlatinum gets text
-                // and colour in the switch but stays hidden. The default PartnershipType is shown
-                // but falls to the default case, giving an empty transparent label.
-                memberFirstLabel.Visibility = partnerType == default(PartnershipType) || partnerType == PartnershipType.Partner || partnerType == PartnershipType.MembersFirstUltimate || partnerType == PartnershipType.MembersFirst
+                // Visibility and text come from separate checks. Only the partner types that get
+                // text and colour in the switch are shown.
+                memberFirstLabel.Visibility = partnerType == PartnershipType.MembersFirstPlatinum || partnerType == PartnershipType.Partner || partnerType == PartnershipType.MembersFirstUltimate || partnerType == PartnershipType.MembersFirst
                     ? ViewStates.Visible
                     : ViewStates.Gone;
 
