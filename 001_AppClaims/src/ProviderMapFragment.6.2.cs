@@ -387,17 +387,17 @@ namespace App.Claims
             var practice = pinDropFormatting.Item;
             var options = pinDropFormatting.MarkerOptions;
 
-            // The default icon and bottom anchor are set first. When the pin has a practice, the
-            // switch below overrides both. Anchor values are fractions of the icon size, so (0.28,
-            // 1) places the map point on the bottom edge, 28% of the width from the left.
+            // The default icon and bottom anchor are set for every pin outside ExtraProvider. An
+            // ExtraProvider pin with a practice is styled by the switch below instead. Anchor values
+            // are fractions of the icon size, so (0.28, 1) places the map point on the bottom edge,
+            // 28% of the width from the left.
             if (practice is null || practice.Practice is null || this.ViewModel is null ||
                 this.ViewModel.ProviderCategory != ProviderCategory.ExtraProvider)
             {
                 options.SetIcon(this.DefaultMarkerIcon.Value);
                 options.Anchor(0.28f, 1f);
             }
-
-            if (practice?.Practice is not null)
+            else
             {
                 var icon = this.GetPartnershipMarker(practice.Practice.Type);
 

@@ -351,13 +351,13 @@ namespace App.Claims
             var item = context.Item;
             var options = context.Options;
 
-            // This resets the icon and anchor to the default for every category other than
-            // ExtraProvider. Because nothing returns here, items that have a Practice still reach
-            // the partnership switch below and get restyled.
+            // This sets the icon and anchor to the default for every category other than
+            // ExtraProvider, and those items are not restyled by the partnership switch below.
             if (item?.Practice is null || ViewModel is null || ViewModel.ProviderCategory != ProviderCategory.ExtraProvider)
             {
                 options.SetIcon(DefaultMarkerIcon.Value);
                 options.Anchor(0.28f, 1f);
+                return;
             }
 
             if (item?.Practice is null)
@@ -399,10 +399,9 @@ namespace App.Claims
             if (ViewModel.ProviderType == ProviderType.Dentist)
             {
                 Android.Graphics.Color marker = DefaultClusterColor;
-                // Only Ultimate and Platinum are looked for, and FirstOrDefault takes whichever of
-                // the two comes first in the cluster. An Ultimate item listed after a Platinum one
-                // is therefore not reported here.
-                var highestLevelOfProvider = clusterItems.Select(x => x.Practice.Type).FirstOrDefault(x => x == PartnershipType.MembersFirstPlatinum || x == PartnershipType.MembersFirstUltimate);
+                // Only Ultimate and Platinum are looked for. Ultimate is reported whenever any item
+                // in the cluster has it, otherwise Platinum if present.
+                var highestLevelOfProvider = clusterItems.Any(x => x.Practice.Type == PartnershipType.MembersFirstUltimate) ? PartnershipType.MembersFirstUltimate : clusterItems.Select(x => x.Practice.Type).FirstOrDefault(x => x == PartnershipType.MembersFirstPlatinum);
 
                 // A result of default means neither top tier was found. In that case the cluster
                 // gets AccentColor below, while a cluster holding only Platinum keeps
