@@ -193,8 +193,8 @@ namespace App.Claims
                 }
 
                 // The saved text is either a serialized PostcodeSuburb or a plain search term. A
-                // null result is treated as a plain term. A parse exception leaves both view model
-                // values unchanged.
+                // null result is treated as a plain term. A parse exception also treats the text as
+                // a plain term.
                 this.SearchText = savedInstanceState.GetString(ResourceStrings.GetString(23238), string.Empty);
                 if (string.IsNullOrEmpty(this.SearchText) == false)
                 {
@@ -212,6 +212,7 @@ namespace App.Claims
                     }
                     catch (Exception)
                     {
+                        this.ViewModel.SearchTerm = this.SearchText;
                     }
                 }
 

@@ -241,8 +241,7 @@ namespace App.Claims
 
                 if (!string.IsNullOrEmpty(searchText))
                 {
-                    // Any deserialisation failure is swallowed, leaving both the selected suburb
-                    // and the search term unchanged.
+                    // A deserialisation failure also treats the text as a plain search term.
                     try
                     {
                         var deserialisedLocation = JsonConvert.DeserializeObject<SuburbInfo>(searchText);
@@ -258,6 +257,7 @@ namespace App.Claims
                     }
                     catch (Exception)
                     {
+                        ViewModel.SearchTerm = searchText;
                     }
                 }
 
