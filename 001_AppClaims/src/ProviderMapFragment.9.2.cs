@@ -141,7 +141,7 @@ namespace App.Claims
             internal void CheckPositionInBounds()
             {
                 var bounds = this.Owner.Map?.Projection.VisibleRegion.LatLngBounds;
-                this.Result.TrySetResult(bounds.Contains(PositionExtensions.ToLatLng(this.Position)));
+                this.Result.TrySetResult(bounds != null && bounds.Contains(PositionExtensions.ToLatLng(this.Position)));
             }
         }
 
