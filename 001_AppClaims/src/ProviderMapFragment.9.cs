@@ -336,6 +336,11 @@ namespace App.Claims
                 // the fitted bounds looks the same on every device.
                 var padding = (int)DensityExtensions.ToPixels(100f);
 
+                if (owner.googleMap == null)
+                {
+                    return;
+                }
+
                 var cameraCenter = new Position(
                     owner.googleMap.CameraPosition.Target.Latitude,
                     owner.googleMap.CameraPosition.Target.Longitude);

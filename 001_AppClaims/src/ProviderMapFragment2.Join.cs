@@ -226,6 +226,11 @@ namespace App.Claims
             internal void AnimateToFitBounds()
             {
                 var map = this.Owner.Map;
+                if (map == null)
+                {
+                    return;
+                }
+
                 var target = map.CameraPosition.Target;
                 var nearest = this.Owner.ViewModel.FindNearestPractice(new Position { Latitude = target.Latitude, Longitude = target.Longitude });
                 if (nearest == null)
