@@ -256,9 +256,9 @@ namespace App.Claims
             // The filter spinner index is saved under FilterSelectedIndexKey and the category
             // spinner index under CategoryKey, so a restore has to read the same keys back in this
             // pairing. When a spinner is null, the index captured in OnPause is saved instead.
-            outState.PutInt(FilterSelectedIndexKey, this.positionSpinner?.SelectedItemPosition ?? this.savedProviderTypeIndex);
+            outState.PutInt(FilterSelectedIndexKey, this.filterSpinner?.SelectedItemPosition ?? this.savedFilterIndex);
             outState.PutInt(TypeKey, (int)this.ViewModel.ProviderType);
-            outState.PutInt(CategoryKey, this.filterSpinner?.SelectedItemPosition ?? this.savedFilterIndex);
+            outState.PutInt(CategoryKey, this.positionSpinner?.SelectedItemPosition ?? this.savedProviderTypeIndex);
             outState.PutInt(FilterKey, (int)this.ViewModel.ProviderFilter);
 
             // Map bounds are saved only when both corners are known. Otherwise the camera centre
@@ -352,9 +352,9 @@ namespace App.Claims
             this.HideKeyboard();
 
             // The spinner indexes are kept so that OnSaveInstanceState can still save them if a
-            // spinner is null by then. This line assumes both spinners are non-null when the
-            // fragment pauses.
-            this.savedProviderTypeIndex = this.positionSpinner.SelectedItemPosition;
+            // spinner is null by then. If the category spinner is null, the last captured index
+            // is kept.
+            this.savedProviderTypeIndex = this.positionSpinner?.SelectedItemPosition ?? this.savedProviderTypeIndex;
             this.savedFilterIndex = this.filterSpinner.SelectedItemPosition;
 
             base.OnPause();
