@@ -108,10 +108,10 @@ public class ProviderSearchAdapter : BindingAdapter<ProviderDetails, ItemViewHol
 		viewHolder.ItemView.SetBackgroundColor(isDisabled ? this.providerBackground : this.addProviderBackground);
 		viewHolder.ItemView.Enabled = !isDisabled;
 
-		// Disabled rows keep whatever checked state the recycled view last had; only enabled rows
-		// are rechecked.
+		// Disabled rows are always shown unchecked; only enabled rows are rechecked.
 		if (!radio.Enabled)
 		{
+			radio.Checked = itemText.Checked = addressText.Checked = false;
 			return;
 		}
 

@@ -158,10 +158,10 @@ namespace App.Claims
                 itemViewHolder.ItemView.SetBackgroundColor(isRowEnabled ? this.enabledColour : this.disabledColour);
                 itemViewHolder.ItemView.Enabled = isRowEnabled;
 
-                // Disabled rows keep whatever checked state the recycled view last had. Only
-                // enabled rows reset it.
+                // Disabled rows are always shown unchecked. Only enabled rows are rechecked.
                 if (!radioButtonView.Enabled)
                 {
+                    radioButtonView.Checked = addressTextView.Checked = nameTextView.Checked = false;
                     return;
                 }
 
