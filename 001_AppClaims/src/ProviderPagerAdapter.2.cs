@@ -23,7 +23,7 @@ public class ProviderPagerAdapter3 : FragmentStateAdapter
 	/// <param name="fragment">the fragment.</param>
 	/// <param name="viewModel">the viewModel.</param>
 	public ProviderPagerAdapter3(Fragment fragment, ProviderSearchViewModel2 viewModel)
-	 : base(fragment.ChildFragmentManager, fragment.RequireActivity().Lifecycle)
+	 : base(fragment.ChildFragmentManager, fragment.Lifecycle)
 	{
 		this.searchFragment = new ProviderDetailsFragment(viewModel.ProviderName);
 		this.mapFragment = new ProviderNumberFragment(viewModel.ProviderNumber);

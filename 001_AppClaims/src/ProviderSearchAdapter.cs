@@ -119,6 +119,12 @@ namespace App.Claims
 					selectedPosition = position;
 				}
 			}
+			else
+			{
+				providerAddress.Checked = false;
+				providerName.Checked = false;
+				selection.Checked = false;
+			}
 		}
 
 		protected override void Dispose(bool disposing)
@@ -216,7 +222,7 @@ namespace App.Claims
 		readonly ProviderDetailsFragment findNearbyTabFragment;
 		readonly ProviderNumberFragment2 recentProvidersTabFragment;
 
-		public ProviderPagerAdapter2(Fragment fragment, ProviderSearchViewModel2 viewModel) : base(fragment.ChildFragmentManager, fragment.RequireActivity().Lifecycle)
+		public ProviderPagerAdapter2(Fragment fragment, ProviderSearchViewModel2 viewModel) : base(fragment.ChildFragmentManager, fragment.Lifecycle)
 		{
 			findNearbyTabFragment = new ProviderDetailsFragment(viewModel.ProviderName);
 			recentProvidersTabFragment = new ProviderNumberFragment2(viewModel.ProviderNumber);
