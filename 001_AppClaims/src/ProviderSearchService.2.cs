@@ -848,9 +848,9 @@ internal sealed class ProviderSearchService : BoundaryService
     {
         var providerFilters = new List<ProviderFilter2>();
 
-        // A null list from the cache would throw here. That happens when the type-code request
+        // A null list from the cache is treated as empty. That happens when the type-code request
         // fails or returns nothing.
-        foreach (var providerType in providerTypes)
+        foreach (var providerType in providerTypes ?? Enumerable.Empty<ProviderCode>())
         {
             var isOpticalServiceType = OpticalServiceType.Any(
                 code => code.Equals(providerType.Code, StringComparison.InvariantCultureIgnoreCase));

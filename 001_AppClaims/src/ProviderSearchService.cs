@@ -651,9 +651,9 @@ namespace App.Claims
         {
             var providerCategories = new List<ProviderFilter2>();
 
-            // Throws if the cached value is null. InternalGetProviderTypesAsync returns null when
-            // the API gives nothing or raises an ApiException.
-            foreach (var providerType in allProviderTypes)
+            // A null cached value is treated as empty. InternalGetProviderTypesAsync returns null
+            // when the API gives nothing or raises an ApiException.
+            foreach (var providerType in allProviderTypes ?? Enumerable.Empty<ProviderCategory2>())
             {
                 // Type codes matching "NT" or "ACT", compared without regard to case, are skipped
                 // only when the feature flag is on. With the flag off they pass through to the
