@@ -402,7 +402,7 @@ namespace App.Claims
                     // This runs before the practitioner itself is added. The synthetic practice
                     // therefore appears ahead of the first practitioner of that organisation in
                     // the list.
-                    if (!result.Any(x => x.IsPractice && x.Name == practitionerFacility.OrganizationName))
+                    if (!result.Any(x => x.IsPractice && x.Name == practitionerFacility.Name))
                     {
                         result.Add(practitionerFacility);
                     }

@@ -9,6 +9,7 @@ using Autofac;
 using Bravavel.Mobile.MyBravavel.Core.Networking.Interfaces;
 using Bravavel.Mobile.MyBravavel.Core.Networking.Models.FindProvider;
 using Bravavel.Mobile.MyBravavel.Core.Services.NearestBravavelCentre;
+using Bravavel.Mobile.MyBravavel.Core.ViewModels.FindProvider;
 using CommunityToolkit.Mvvm.Messaging;
 using Newtonsoft.Json;
 using Refit;
@@ -120,6 +121,16 @@ namespace AppClaims.Tests
             Assert.True(location.IsLocatedInAustralia(Device));
             Assert.False(location.IsLocatedInAustralia(new Position(-36.8485, 174.7633)));
             Assert.False(location.IsLocatedInAustralia(null));
+        }
+
+        [Fact]
+        public async Task ExtrasSearchListsAClinicOnceWhateverTheNumberOfItsPractitioners()
+        {
+            // The app's provider search with its BFF search API (README) aimed at the server: two dentists work at Harbour Dental.
+            using var scope = ContainerBootstrap.Container.BeginLifetimeScope(b => b.RegisterInstance(ServerApi.For<IFindProviderApi>(app)).As<IFindProviderApi>());
+            var found = await scope.Resolve<IProviderSearch>().GetProvidersAsync(ProviderCategory.ExtraProvider, ProviderType.Dentist, Device, 10000, 1000);
+
+            Assert.Equal(new[] { "Harbour Dental", "Dr Mia Chen", "Dr Omar Haddad" }, found.Select(p => p.Name));
         }
 
         private static string DistanceTo(ContactUsViewModel contact, Position location)
