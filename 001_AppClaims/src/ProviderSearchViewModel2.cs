@@ -349,6 +349,7 @@ namespace App.Claims
             });
 
             var status = OperationResult.ResultStatus.Pending;
+            var faulted = false;
             IEnumerable<HealthProvider> providers = null;
             string error = null;
             // Any search still running is cancelled before a new token source is created, so a
@@ -378,12 +379,21 @@ namespace App.Claims
                 error = result.Error;
                 providers = result.Providers;
             }
+            catch (OperationCanceledException)
+            {
+                status = OperationResult.ResultStatus.None;
+            }
+            catch (Exception ex)
+            {
+                faulted = true;
+                await exceptionLogger.Value.LogHandledExceptionAsync(ex);
+            }
             finally
             {
                 // Pending is treated as the successful outcome here. The results are applied, the
                 // selection is reset and the mode is saved to the flow. None skips both the error
                 // dialog and the outcome log.
-                if (status == OperationResult.ResultStatus.Pending)
+                if (status == OperationResult.ResultStatus.Pending && !faulted)
                 {
                     await mainThreadDispatcher.Value.InvokeOnMainThreadAsync(() =>
                     {
@@ -487,12 +497,12 @@ namespace App.Claims
             }
             finally
             {
-                // History results are appended and never cleared first. This load is only enabled
-                // while the list is empty.
+                // History results replace any rows already in the list.
                 await mainThreadDispatcher.Value.InvokeOnMainThreadAsync(() =>
                 {
                     if (providers != null)
                     {
+                        SearchResults.Clear();
                         foreach (var provider in providers)
                         {
                             SearchResults.Add(provider);
