@@ -68,12 +68,8 @@ public sealed class ProviderSearchViewModel4 : WizardStepBase<ProviderSearchView
         // Validation is suppressed while the fields are blanked so clearing them raises no
         // required-field errors.
         this.ValidationDisabled = true;
-        if (this.claimsModuleVmReference.TryGetTarget(out var vm) &&
-            vm is ProviderSearchViewModel3 clvm)
-        {
-            clvm.ProviderPharmacy = string.Empty;
-            clvm.PostCode = string.Empty;
-        }
+        this.ProviderPharmacy = string.Empty;
+        this.PostCode = string.Empty;
 
         this.ValidationDisabled = false;
     }
