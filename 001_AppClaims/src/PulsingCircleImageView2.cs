@@ -133,6 +133,8 @@ namespace App.Claims
                 pulseHandler.Dispose();
                 pulseHandler = null;
             }
+
+            this.Invalidate();
         }
 
         protected override void Dispose(bool disposing)
