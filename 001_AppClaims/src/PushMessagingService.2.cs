@@ -33,6 +33,9 @@ namespace App.Claims
 
         private const string SchemeSeparator = "://";
 
+        // Gives every tap intent its own request code, so notifications never share one.
+        private static int pendingIntentRequestCode;
+
         /// <summary>
         /// Gets the Notification ID
         /// </summary>
@@ -415,8 +418,8 @@ namespace App.Claims
         {
             // OneShot makes the tap intent usable once. The helper adds the immutable flag where
             // the platform requires it.
-            var flags = PendingIntentExtensions.WithImmutableFlagIfNeeded(PendingIntentFlags.OneShot);
-            return PendingIntent.GetActivity(this, 0, intent, flags);
+            var flags = PendingIntentExtensions.WithImmutableFlagIfNeeded(PendingIntentFlags.OneShot | PendingIntentFlags.UpdateCurrent);
+            return PendingIntent.GetActivity(this, Interlocked.Increment(ref pendingIntentRequestCode), intent, flags);
         }
 
         // Nothing is awaited inside, so despite async void the body runs synchronously on the
