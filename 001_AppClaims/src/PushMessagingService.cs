@@ -337,10 +337,10 @@ namespace App.Claims
             intent.PutExtra(Constants.NotificationReceivedDate, DateTime.UtcNow.ToString(CultureInfo.InvariantCulture));
 
             // Need to use PendingIntent.FLAG_IMMUTABLE due to on Android 31 or higher app can be crashed.
-            PendingIntentFlags pendingIntentFlags = PendingIntentExtensions.WithImmutableFlag(PendingIntentFlags.OneShot);
+            PendingIntentFlags pendingIntentFlags = PendingIntentExtensions.WithImmutableFlag(PendingIntentFlags.OneShot | PendingIntentFlags.UpdateCurrent);
             // Request code 0 and the same target activity are used for every notification. With
-            // equal action and data, PendingIntents match each other, so a new OneShot intent may
-            // stand in for an older one that has not been tapped yet.
+            // equal action and data, PendingIntents match each other, so UpdateCurrent replaces the
+            // extras of an older one that has not been tapped yet.
             PendingIntent pendingIntent = PendingIntent.GetActivity(this, 0, intent, pendingIntentFlags);
 
             SendNotification(notification.SecondaryDependency?.Title ?? string.Empty, notification.SecondaryDependency?.Body ?? string.Empty, pendingIntent);
