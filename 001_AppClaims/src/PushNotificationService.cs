@@ -153,6 +153,7 @@ namespace App.Claims
         {
             try
             {
+                await PnsHandleRegistrationSyncLock.WaitAsync().ConfigureAwait(false);
                 // With no installation ID there is nothing to register against, so the stored
                 // handle is never read.
                 var installationId = await this.GetInstallationIdAsync().ConfigureAwait(false);
@@ -161,7 +162,6 @@ namespace App.Claims
                     return;
                 }
 
-                await PnsHandleRegistrationSyncLock.WaitAsync().ConfigureAwait(false);
                 var pnsHandle = await ((IPreferenceStore)this.preferencesService.Value).GetStringAsync(StringTable3.jvjmajyosmhh(40755)).ConfigureAwait(false);
                 var pnsHandleHash = await ((IPreferenceStore)this.preferencesService.Value).GetStringAsync(StringTable3.jvjmajyosmhh(40706)).ConfigureAwait(false);
                 // Both the handle and its hash must be stored before a registration is attempted.
@@ -254,7 +254,7 @@ namespace App.Claims
                 return;
             }
 
-            await this.RegisterHandleIfNeededAsync(record.Title, record.Url, record.Category).ConfigureAwait(false);
+            await this.TryRegisterDeviceAsync(record).ConfigureAwait(false);
         }
 
         private async Task ScheduleCleanupAsync()
