@@ -124,7 +124,7 @@ namespace App.Claims
 
                 // The home-screen entry is hidden whenever no alerts remain, including after the
                 // last one is dismissed.
-                this.IsVisible = this.AlertHomeScreenItems.Count > 0;
+                this.IsVisible = this.alertsHomeScreenItems.Count > 0;
 
                 // Make sure does not process unwanted changes to the banner
                 if (this.IsVisible
@@ -332,7 +332,7 @@ namespace App.Claims
         // Sort alerts so that urgent ones come first
         private void TransformUpdatedBanners()
         {
-            if (this.AlertHomeScreenItems == null || this.AlertHomeScreenItems.Count <= 0)
+            if (this.alertsHomeScreenItems == null || this.alertsHomeScreenItems.Count <= 0)
             {
                 return;
             }

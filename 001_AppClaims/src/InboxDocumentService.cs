@@ -113,7 +113,6 @@ internal sealed class InboxDocumentService : IInboxClient
             if (query.Completion != null)
             {
                 query.Completion.TrySetResult(list.ToArray());
-                return list;
             }
 
             return list;
@@ -130,8 +129,6 @@ internal sealed class InboxDocumentService : IInboxClient
 
             throw;
         }
-
-        return new StatementDocument[0];
     }
 
     /// <summary>

@@ -178,11 +178,6 @@ namespace App.Claims
         private readonly Lazy<IMainThreadDispatcher> mainThreadDispatcher;
 
         /// <summary>
-        /// A lazily-initialised dependency injection service.
-        /// </summary>
-        private readonly Lazy<Task<string>> loyaltyUrl;
-
-        /// <summary>
         ///  The isBusy variable.
         /// </summary>
         private bool isBusy;
@@ -253,11 +248,6 @@ namespace App.Claims
             this.securityService = securityService;
             this.exceptionLogger = exceptionLogger;
             this.mainThreadDispatcher = mainThreadDispatcher;
-
-            // Resolved once, on first use, and a faulted task stays faulted for its whole life.
-            // Redirects read the loyalty callback URL from configuration each time.
-            this.loyaltyUrl = new Lazy<Task<string>>(() =>
-                this.configurationService.Value.GetStringAsync(ConfigurationKeys.LoyaltyCallbackUrl));
 
             this.IsBusy = true;
 

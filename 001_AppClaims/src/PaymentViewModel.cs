@@ -795,11 +795,8 @@ public sealed class PaymentViewModel : DeactivatableBase, INavigable, IAccountSe
         }
         catch (Exception exception)
         {
-            await this.lazyLoggingService.Value.LogHandledExceptionAsync(exception);
-        }
-        finally
-        {
             this.isCheckingNetworkAvailability = false;
+            await this.lazyLoggingService.Value.LogHandledExceptionAsync(exception);
         }
     }
 
@@ -900,11 +897,8 @@ public sealed class PaymentViewModel : DeactivatableBase, INavigable, IAccountSe
         }
         catch (Exception exception)
         {
-            await this.lazyLoggingService.Value.LogHandledExceptionAsync(exception);
-        }
-        finally
-        {
             this.isCheckingNetworkAvailability = false;
+            await this.lazyLoggingService.Value.LogHandledExceptionAsync(exception);
         }
     }
 
