@@ -79,8 +79,8 @@ public sealed class QuestionPage : ViewModelBase2<QuestionPage>, IClaimFlowHost
     }
 
     /// <summary>
-    /// Replaces all stored answers with only the visible ones, so answers to questions now hidden
-    /// are dropped from the session.
+    /// Replaces this page's stored answers with only its visible ones, so answers to questions now
+    /// hidden are dropped from the session.
     /// </summary>
     private void SaveAnswers()
     {
@@ -89,7 +89,11 @@ public sealed class QuestionPage : ViewModelBase2<QuestionPage>, IClaimFlowHost
             return;
         }
 
-        session.QuestionAnswers.Clear();
+        foreach (var question in Questions)
+        {
+            session.QuestionAnswers.Remove(question.Id!);
+        }
+
         foreach (var question in Questions)
         {
             if (question.IsVisible)
