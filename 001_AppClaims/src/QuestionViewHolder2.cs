@@ -14,7 +14,7 @@ namespace App.Claims
     /// <summary>
     /// Shows one ClaimQuestion as single-choice radio buttons, plus an optional free-text "other"
     /// input and an error line. Views are built once, on the first Bind, and then reused for later
-    /// questions bound to this holder.
+    /// questions bound to this holder; they are built again when the options differ.
     /// </summary>
     public class QuestionViewHolder2 : RecyclerView.ViewHolder, IErrorViewProvider
     {
@@ -37,6 +37,7 @@ namespace App.Claims
         private LinearLayout contentLayout;
         private View rootView;
         private Boolean isInitialized;
+        private String[] boundOptions;
 
         public readonly QuestionHeaderView resourceIds;
 
@@ -74,8 +75,21 @@ namespace App.Claims
             Single? buttonPadding = rootView?.Resources?.GetDimension(Resource.Dimension.twenty_dp);
             String otherLabelText = rootView?.Context?.GetString(Resource.String.RadioButtonOptionOther);
 
-            // The child views are created only on the first Bind. Later binds reuse the same
-            // buttons, so the options of a rebound question are not redrawn.
+            // The child views are created on the first Bind, and again when the options of the
+            // rebound question differ. Other binds reuse the same buttons.
+            if (isInitialized && !(boundOptions ?? Array.Empty<String>()).SequenceEqual(options ?? Array.Empty<String>()))
+            {
+                contentLayout.RemoveView(radioGroup);
+                contentLayout.RemoveView(otherLabel);
+                contentLayout.RemoveView(otherInputLayout);
+                contentLayout.RemoveView(errorView);
+                otherEditText = null;
+                otherInputLayout = null;
+                otherLabel = null;
+                isInitialized = false;
+            }
+
+            boundOptions = options;
             if (!isInitialized)
             {
                 contentLayout = resourceIds.ContentLayout;
@@ -95,8 +109,8 @@ namespace App.Claims
             if (!String.IsNullOrEmpty(response))
             {
                 // Selecting a button here fires OnCheckedChange. On the first Bind
-                // otherInputLayout is still null at this point, so that handler returns early and
-                // question.Response is left unchanged.
+                // otherInputLayout is still null at this point, so that handler returns early for
+                // the "other" button; any other button stores its label, which equals the response.
                 RadioGroupExtensions.SelectByText(radioGroup, response);
                 hasCustomResponse = RadioGroupExtensions.GetCheckedText(radioGroup) == null;
             }
@@ -127,7 +141,7 @@ namespace App.Claims
 
             // On a rebind AddOtherInput is not called again, so a custom response is restored here
             // instead. On the first Bind this repeats what AddOtherInput already did.
-            if (hasCustomResponse)
+            if (hasCustomResponse && otherEditText != null)
             {
                 RadioGroupExtensions.SelectByText(radioGroup, otherText);
                 otherEditText.Text = response;
@@ -218,7 +232,7 @@ namespace App.Claims
         private void AddOtherInput(String[] options, String labelText, Single? topMargin, Boolean isSelected, String response)
         {
             // Without the OtherInputKey option, otherLabel, otherEditText and otherInputLayout
-            // stay null. OnCheckedChange then returns early, so selections are never written to
+            // stay null. OnCheckedChange then only writes the checked button label to
             // question.Response.
             if (!(options?.Contains(OtherInputKey) ?? false))
             {
@@ -292,7 +306,7 @@ namespace App.Claims
             // reports as checked.
             AppCompatRadioButton checkedButton = radioGroup?.FindViewById<AppCompatRadioButton>(e.CheckedId);
 
-            if (checkedButton == null || otherInputLayout == null)
+            if (checkedButton == null || (otherInputLayout == null && checkedButton.Text == otherText))
             {
                 return;
             }
@@ -324,7 +338,7 @@ namespace App.Claims
             }
             else
             {
-                if (otherInputLayout.Visibility != ViewStates.Gone)
+                if (otherInputLayout != null && otherInputLayout.Visibility != ViewStates.Gone)
                 {
                     otherLabel.Visibility = ViewStates.Gone;
                     otherInputLayout.Visibility = ViewStates.Gone;

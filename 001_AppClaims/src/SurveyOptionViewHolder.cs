@@ -34,6 +34,7 @@ namespace App.Claims
         private LinearLayout? optionsContainer;
         private View? rootView;
         private bool isInitialized;
+        private string[]? boundOptions;
 
         public readonly TextQuestionView Ids;
 
@@ -154,8 +155,21 @@ namespace App.Claims
             float? num2 = this.rootView.Resources?.GetDimension(2131166212);
             string? hint = this.rootView.Context?.GetString(2131953336);
 
-            // Views are built once per holder; later binds only refresh state, so the option list
-            // built by the first question is reused for every question bound afterwards.
+            // Views are built on the first bind, and again when the options of the rebound question
+            // differ; other binds only refresh state.
+            if (this.isInitialized && !(this.boundOptions ?? Array.Empty<string>()).SequenceEqual(options ?? Array.Empty<string>()))
+            {
+                this.optionsContainer.RemoveView(this.radioGroup);
+                this.optionsContainer.RemoveView(this.otherLabelTextView);
+                this.optionsContainer.RemoveView(this.otherInputLayout);
+                this.optionsContainer.RemoveView(this.errorTextView);
+                this.otherEditText = null;
+                this.otherInputLayout = null;
+                this.otherLabelTextView = null;
+                this.isInitialized = false;
+            }
+
+            this.boundOptions = options;
             if (!this.isInitialized)
             {
                 // Replaces the container found in the constructor with the one held directly by
