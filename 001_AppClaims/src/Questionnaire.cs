@@ -132,9 +132,13 @@ namespace App.Claims
                 return;
             }
 
-            // The stored answers are rebuilt from scratch, so the answers of questions that are
-            // now hidden are dropped. Answers keyed to other pages are dropped as well.
-            claimFlow.QuestionAnswers.Clear();
+            // The stored answers of this page are rebuilt, so the answers of questions that are
+            // now hidden are dropped. Answers keyed to other pages are kept.
+            foreach (var question in this.Questions)
+            {
+                claimFlow.QuestionAnswers.Remove(question.Id);
+            }
+
             foreach (var question in this.Questions)
             {
                 if (question.IsVisible)
