@@ -41,7 +41,7 @@ namespace App.Claims
             var claimRequestJsonValue = jsonObject[StringTable3.jvjmajyosmhh(63830)];
             // Without both a flow type and a request, there is no type to build, so the bare
             // queued claim is returned.
-            if (claimFlowType == null || claimRequestJsonValue == null)
+            if (claimFlowType == null || claimRequestJsonValue == null || claimRequestJsonValue.Type == global::Newtonsoft.Json.Linq.JTokenType.Null)
             {
                 return result;
             }
