@@ -199,7 +199,7 @@ namespace App.Claims
 
             // For example, a previous No with Yes now picked gives false against true, so No is
             // checked again.
-            if (isNoAnswerChecked == valueInRadioGroup)
+            if (isNoAnswerChecked == null || isNoAnswerChecked == valueInRadioGroup)
             {
                 return;
             }
