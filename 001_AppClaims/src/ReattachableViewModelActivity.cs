@@ -18,7 +18,9 @@ namespace App.Claims
         /// stays until a disposing Dispose clears the whole map.
         /// </summary>
         private static readonly IDictionary<Guid, TViewModel> RetainedViewModels = new Dictionary<Guid, TViewModel>();
+        private static readonly IDictionary<Guid, ILifetimeScope> RetainedScopes = new Dictionary<Guid, ILifetimeScope>();
         private ILifetimeScope lifetimeScope;
+        private bool scopeRetained;
         private TViewModel viewModel;
         private readonly IList<Binding2> bindings =
             new List<Binding2>();
@@ -60,6 +62,11 @@ namespace App.Claims
                     {
                         viewModel = RetainedViewModels[guid];
                         RetainedViewModels.Remove(guid);
+                        if (RetainedScopes.TryGetValue(guid, out var scope))
+                        {
+                            lifetimeScope = scope;
+                            RetainedScopes.Remove(guid);
+                        }
                     }
                 }
             }
@@ -73,6 +80,8 @@ namespace App.Claims
                 // A new Guid per save means repeated saves never collide in the map.
                 var guid = Guid.NewGuid();
                 RetainedViewModels.Add(guid, viewModel);
+                RetainedScopes.Add(guid, lifetimeScope);
+                scopeRetained = true;
                 outState.PutString(StringTable3.jvjmajyosmhh(8813),
                                    guid.ToString());
             }
@@ -120,7 +129,12 @@ namespace App.Claims
             viewModel = null;
             if (lifetimeScope is not null)
             {
-                lifetimeScope.Dispose();
+                // A scope handed to the saved state belongs to the instance that restores it,
+                // which may already use it when this one is disposed.
+                if (!scopeRetained)
+                {
+                    lifetimeScope.Dispose();
+                }
                 lifetimeScope = null;
             }
             if (disposing)
@@ -128,6 +142,7 @@ namespace App.Claims
                 // Clears every retained entry, including those saved by other live instances of
                 // this activity type, since the map is shared per closed generic type.
                 RetainedViewModels.Clear();
+                RetainedScopes.Clear();
             }
 
             base.Dispose(disposing);
