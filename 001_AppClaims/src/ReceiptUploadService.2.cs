@@ -158,9 +158,13 @@ namespace App.Claims
             }
             catch (ApiException exc)
             {
-                // An ApiException is reported as Failed and a WebException as ServerDown. Other
-                // exceptions propagate after the finally block has run.
+                // An ApiException is reported as Failed and a WebException as ServerDown. An
+                // IOException is logged. Other exceptions propagate after the finally block has run.
                 this.SendUploadMessage(uploadRequest, UploadStatus.Failed);
+                await this.loggingService.LogHandledExceptionAsync(exc).ConfigureAwait(false);
+            }
+            catch (System.IO.IOException exc)
+            {
                 await this.loggingService.LogHandledExceptionAsync(exc).ConfigureAwait(false);
             }
             catch (System.Net.WebException exc)
@@ -204,7 +208,23 @@ namespace App.Claims
 
                 // The stream keeps the record and the file reference as state, so progress events
                 // can be traced back to their request.
-                var content = PayloadStream<Tuple<SyncRecord, AppFileReference>>.Create(File.OpenRead(uploadFile.FullPath), new Tuple<SyncRecord, AppFileReference>(request, uploadFile));
+                Stream fileStream;
+                try
+                {
+                    fileStream = File.OpenRead(uploadFile.FullPath);
+                }
+                catch
+                {
+                    foreach (var opened in partContents)
+                    {
+                        opened.ProgressReport -= this.OnUploadProgress;
+                        opened.Dispose();
+                    }
+
+                    throw;
+                }
+
+                var content = PayloadStream<Tuple<SyncRecord, AppFileReference>>.Create(fileStream, new Tuple<SyncRecord, AppFileReference>(request, uploadFile));
                 content.ProgressReport += this.OnUploadProgress;
 
                 partContents.Add(content);
