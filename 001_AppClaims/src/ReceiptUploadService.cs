@@ -164,6 +164,10 @@ namespace App.Claims
                 MarkQueueItemAs(queueItem, Bravavel.Mobile.MyBravavel.Core.Messages.UploadStatus.ServerDown);
                 await _logger.LogHandledExceptionAsync(webException).ConfigureAwait(false);
             }
+            catch (System.IO.IOException ioException)
+            {
+                await _logger.LogHandledExceptionAsync(ioException).ConfigureAwait(false);
+            }
             finally
             {
                 // Runs on every path, including the early return and exceptions that are not
@@ -236,9 +240,25 @@ namespace App.Claims
                 // Collapses a doubled extension in the encoded name. For example, "a.pdf.jpg"
                 // becomes "a.jpg".
                 var sanitizedFilename = urlEncodedfileName.Replace(".jpg.jpg", ".jpg").Replace(".pdf.jpg", ".jpg");
-                // The stream is opened from the bare file name, not AbsolutePath. The tag carries
+                // The stream is opened from AbsolutePath, not the bare file name. The tag carries
                 // the claim and the file so progress can be reported per file.
-                var readStream = TaggedStream<Tuple<ClaimItem2, FileSource>>.Create(System.IO.File.OpenRead(filename), new Tuple<ClaimItem2, FileSource>(queueItem, fileSource));
+                System.IO.Stream fileStream;
+                try
+                {
+                    fileStream = System.IO.File.OpenRead(fileSource.AbsolutePath);
+                }
+                catch
+                {
+                    foreach (var opened in readStreamList)
+                    {
+                        opened.BytesWritten -= OnUploadProgress;
+                        opened.Dispose();
+                    }
+
+                    throw;
+                }
+
+                var readStream = TaggedStream<Tuple<ClaimItem2, FileSource>>.Create(fileStream, new Tuple<ClaimItem2, FileSource>(queueItem, fileSource));
                 readStream.BytesWritten += OnUploadProgress;
                 readStreamList.Add(readStream);
                 streams.Add(new StreamPart(readStream, sanitizedFilename, OctetStream, ReceiptImage));
