@@ -63,9 +63,9 @@ namespace App.Claims
                             obj.PropertyChanged -= HandlePropertyChanged;
                         }
 
-                        // Each removal is reported at OldStartingIndex + i against the positions
-                        // before the change.
-                        NotifyItemRemoved(e.OldStartingIndex + i);
+                        // Each removal is reported at OldStartingIndex, as earlier notices have
+                        // already shifted the following rows down.
+                        NotifyItemRemoved(e.OldStartingIndex);
                     }
 
                     break;
@@ -101,6 +101,7 @@ namespace App.Claims
                         if (item is INotifyPropertyChanged obj)
                         {
                             obj.PropertyChanged -= HandlePropertyChanged;
+                            obj.PropertyChanged += HandlePropertyChanged;
                         }
                     }
 
