@@ -261,7 +261,13 @@ namespace App.Claims
                 await Task.Delay(TimeSpan.FromMilliseconds(2500), cancellationToken);
                 if (!cancellationToken.IsCancellationRequested)
                 {
-                    this.RemoveItem(item);
+                    Android.App.Application.SynchronizationContext.Post(_ =>
+                    {
+                        if (!cancellationToken.IsCancellationRequested)
+                        {
+                            this.RemoveItem(item);
+                        }
+                    }, null);
                 }
             }
             catch (OperationCanceledException)
@@ -276,8 +282,8 @@ namespace App.Claims
                 this.pendingItems.Remove(item);
             }
 
-            // RemoveItem can run on a thread-pool thread from RemoveAfterDelay, so the data-source
-            // change is always marshalled to the main thread's synchronization context.
+            // The data-source change is always posted to the main thread's synchronization
+            // context.
             this.PostToMainThread(new Action<TItem>(this.RemoveFromDataSource), item);
         }
 
