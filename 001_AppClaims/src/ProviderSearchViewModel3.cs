@@ -656,7 +656,8 @@ namespace App.Claims
 
         private async void OnSearchRequested()
         {
-            await this.RunSearchAsync();
+            if (this.CanLoadPreviousProviders())
+                await this.RunSearchAsync();
         }
 
         private bool CanLoadPreviousProviders()

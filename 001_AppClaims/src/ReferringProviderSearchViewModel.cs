@@ -408,7 +408,8 @@ public sealed class ReferringProviderSearchViewModel : ViewModelBase2<ReferringP
             try
             {
                 var result = await this.FetchResultsByModeAsync(mode);
-                status = result.Status;
+                // A cancelled lookup is handled as None, so it leaves the screen as it is.
+                status = result.Status == ResultStatus.Cancelled ? ResultStatus.None : result.Status;
                 error = result.Error;
                 providers = result.Providers;
             }
@@ -562,6 +563,7 @@ public sealed class ReferringProviderSearchViewModel : ViewModelBase2<ReferringP
     private async Task LoadPreviousProvidersAsync()
     {
         IEnumerable<ProviderDetails>? providers = null;
+        var semaphoreTaken = false;
         this.searchCancellation?.Cancel();
         this.searchCancellation = new CancellationTokenSource();
         var cancellationToken = this.searchCancellation.Token;
@@ -573,6 +575,7 @@ public sealed class ReferringProviderSearchViewModel : ViewModelBase2<ReferringP
                 // The wait uses the new token, so a later search that cancels this one also
                 // releases it while it is still waiting for the semaphore.
                 await this.searchSemaphore.WaitAsync(cancellationToken);
+                semaphoreTaken = true;
                 await this.mainThreadDispatcher.Value.InvokeOnMainThreadAsync(() => this.IsBusy = true);
                 var result = await this.FetchPreviousProvidersAsync(cancellationToken);
                 // A search started while this load ran cancels the token, so its results are
@@ -613,9 +616,12 @@ public sealed class ReferringProviderSearchViewModel : ViewModelBase2<ReferringP
                 referringFlow.SearchReferringMode = SearchMode2.Default2;
             }
 
-            // If the semaphore wait itself was cancelled, the semaphore was never taken, yet it is
-            // released here anyway.
-            this.searchSemaphore.Release();
+            // If the semaphore wait itself was cancelled, the semaphore was never taken, so it is
+            // released here only when it was taken.
+            if (semaphoreTaken)
+            {
+                this.searchSemaphore.Release();
+            }
         }
     }
 
@@ -907,13 +913,16 @@ public sealed class ReferringProviderSearchViewModel : ViewModelBase2<ReferringP
 
     private async void DoLoadPreviousProviders()
     {
-        await this.LoadPreviousProvidersAsync();
+        if (this.CanSearch())
+        {
+            await this.LoadPreviousProvidersAsync();
+        }
     }
 
     private bool CanSearch()
     {
-        // The load command is enabled only while the list exists and is empty; its enabled state
-        // is not refreshed here when the list changes.
+        // The load command runs only while the list exists and is empty, since its results are
+        // appended; callers execute it without asking CanExecute.
         return this.SearchReferringResults is { } && !this.SearchReferringResults.Any();
     }
 
