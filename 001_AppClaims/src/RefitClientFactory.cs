@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using System.Net;
 using System.Net.Http;
 using System.Threading.Tasks;
@@ -196,8 +197,8 @@ namespace App.Claims
         {
             var seconds = await _configurationService.Value.GetStringAsync(MyBravavelConfigurationKeys.PollyHttpRequestAttemptDelaySeconds).ConfigureAwait(false);
             // If the value is missing or cannot be parsed, the 2 second default is used. The parse
-            // uses the current culture, so the decimal separator depends on the device locale.
-            if (!string.IsNullOrEmpty(seconds) && float.TryParse(seconds, out var f))
+            // uses the invariant culture, so the decimal separator is a point on every device.
+            if (!string.IsNullOrEmpty(seconds) && float.TryParse(seconds, NumberStyles.Float, CultureInfo.InvariantCulture, out var f))
             {
                 return f;
             }
