@@ -48,10 +48,10 @@ namespace App.Claims
         {
             this.ClearBindings();
             this.pageChangedListener.PageChanged -= this.OnPageChanged;
-            this.tabLayout.TabSelected -= this.OnTabSelected;
-            this.searchResultsPager.UnregisterOnPageChangeCallback(this.pageChangedListener);
-            this.searchButton.Click -= this.OnSearchButtonClicked;
-            this.clearAllButton.Click -= this.OnClearAllClicked;
+            if (this.tabLayout != null) this.tabLayout.TabSelected -= this.OnTabSelected;
+            this.searchResultsPager?.UnregisterOnPageChangeCallback(this.pageChangedListener);
+            if (this.searchButton != null) this.searchButton.Click -= this.OnSearchButtonClicked;
+            if (this.clearAllButton != null) this.clearAllButton.Click -= this.OnClearAllClicked;
             this.clearAllButton?.Dispose();
             this.clearAllButton = null;
             this.searchButton?.Dispose();
