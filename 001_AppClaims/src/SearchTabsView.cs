@@ -59,12 +59,24 @@ namespace App.Claims
             // are about to be released.
             this.Clear();
 
-            this.viewPager.UnregisterOnPageChangeCallback(this.pageStateChangeCallback);
+            this.viewPager?.UnregisterOnPageChangeCallback(this.pageStateChangeCallback);
 
-            this.resultsButton.Click -= this.ApplyButtonClicked;
-            this.searchTabLayout.TabSelected -= this.OnSearchTabSelected;
+            if (this.resultsButton != null)
+            {
+                this.resultsButton.Click -= this.ApplyButtonClicked;
+            }
+
+            if (this.searchTabLayout != null)
+            {
+                this.searchTabLayout.TabSelected -= this.OnSearchTabSelected;
+            }
+
             this.pageStateChangeCallback.PageChanged -= this.OnPageChanged;
-            this.clearButton.Click -= this.OnClearButtonClicked;
+
+            if (this.clearButton != null)
+            {
+                this.clearButton.Click -= this.OnClearButtonClicked;
+            }
 
             this.resultsButton?.Dispose();
             this.resultsButton = null;
