@@ -65,7 +65,7 @@ namespace App.Claims
         {
             // The view only writes to the view model. The search text is pushed on every
             // TextChanged event, and SearchText is never read back into the box.
-            this.AddBinding(BindingFactory.SetBinding(this, () => this.viewModel.SearchText, () => this.searchTwo.Text, BindingMode.OneWayToSource).ObserveSourceEvent<TextChangedEventArgs>(nameof(EditText.TextChanged)));
+            this.AddBinding(BindingFactory.SetBinding(this, () => this.viewModel.SearchText, () => this.searchTwo.Text, BindingMode.OneWayToSource).ObserveTargetEvent<TextChangedEventArgs>(nameof(EditText.TextChanged)));
             this.AddBinding(BindingFactory.SetBinding(this, () => this.viewModel.SearchStateText, () => this.resultsHeader.Text, BindingMode.OneWay));
             this.AddBinding(BindingFactory.SetBinding(this, () => this.viewModel.SearchState, () => this.selectedResult.Text, BindingMode.OneWay).WithConversion(this.GetSearchStateText));
             // The selection message and the clear button container always have opposite
