@@ -98,13 +98,27 @@ public sealed class SearchViewModel : MessengerViewModelBase, ISearchableResults
 
             // Results is bound to the view, so it is only changed through the main-thread
             // dispatcher.
-            await mainThreadDispatcher.Value.InvokeOnMainThreadAsync(ClearResults);
+            await mainThreadDispatcher.Value.InvokeOnMainThreadAsync(
+                () =>
+                {
+                    if (!token.IsCancellationRequested)
+                    {
+                        ClearResults();
+                    }
+                });
             // Enumerating here runs the filter. Each match is added in its own main-thread call,
             // so the list fills item by item and a cancelled search stops partway.
             foreach (var item in filtered)
             {
+                token.ThrowIfCancellationRequested();
                 await mainThreadDispatcher.Value.InvokeOnMainThreadAsync(
-                    () => Results.Add(item));
+                    () =>
+                    {
+                        if (!token.IsCancellationRequested)
+                        {
+                            Results.Add(item);
+                        }
+                    });
             }
         }
         catch (OperationCanceledException)
