@@ -21,10 +21,15 @@ public class ServiceDetailFragment :
     BaseFragment<ExtrasIntermediateViewModel>
 {
     /// <summary>
-    /// Static, so the chosen service is shared by every instance of this fragment and outlives the
-    /// instance that read it.
+    /// The chosen service, held per instance so each fragment keeps the service it read.
     /// </summary>
-    private static BookingRequest? serviceModel;
+    private BookingRequest? serviceModel;
+
+    /// <summary>
+    /// The last service read by any instance, for an instance the system recreates after the
+    /// parameter was taken.
+    /// </summary>
+    private static BookingRequest? lastServiceModel;
     private readonly Lazy<IParameterStore> pageFactory;
     private RecyclerView? weblinkListView;
     private ServiceItemAdapter? weblinkAdapter;
@@ -208,8 +213,8 @@ public class ServiceDetailFragment :
     private void OnInitialise()
     {
         // The view model gets the stored service even when no new parameter arrived, so a
-        // recreated fragment reuses the last one.
-        this.ViewModel.Initialize(serviceModel);
+        // re-initialised fragment reuses the one it last read, and a recreated one the last one read.
+        this.ViewModel.Initialize(serviceModel ??= lastServiceModel);
         if (this.Activity is AndroidX.AppCompat.App.AppCompatActivity activity)
         {
             activity.SetSupportActionBar(this.toolbar);
@@ -253,7 +258,7 @@ public class ServiceDetailFragment :
         // A null or non-BookingRequest result never overwrites the stored service.
         if (parameter is not null)
         {
-            serviceModel = parameter;
+            serviceModel = lastServiceModel = parameter;
         }
     }
 }
