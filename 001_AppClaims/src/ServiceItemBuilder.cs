@@ -38,11 +38,14 @@ namespace App.Claims
             // its parent and add into its Items list.
             var currentRoot = CreateBranch(service, parent);
 
-            foreach (var item in itemsToFlatten)
+            if (itemsToFlatten != null)
             {
-                // The addCurrent flag passes unchanged to every level, so lifetime entries can
-                // appear at any depth.
-                this.CollectItems(item, currentRoot.Items, currentRoot, addCurrent);
+                foreach (var item in itemsToFlatten)
+                {
+                    // The addCurrent flag passes unchanged to every level, so lifetime entries can
+                    // appear at any depth.
+                    this.CollectItems(item, currentRoot.Items, currentRoot, addCurrent);
+                }
             }
 
             if (currentRoot != null)

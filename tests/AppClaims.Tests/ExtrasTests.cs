@@ -40,5 +40,21 @@ namespace AppClaims.Tests
             Assert.Equal(490m, Limit(riley, "PHY-TRT").AmountRemaining);
             Assert.Contains(metadata, m => m.Codes == null);
         }
+
+        [Fact]
+        public async Task ExtrasListHoldsEachGroupWithItsServices()
+        {
+            // The extras screen flattens the entitlements as ExtrasViewModel.AddServices does; a service has no
+            // services of its own.
+            var alex = await ServerApi.For<IClaimApi>(app).GetEntitlementsAsync(MemoryStore.TestMembershipNumber, 1, CancellationToken.None);
+            var items = new System.Collections.Generic.List<App.Claims.BenefitViewModel>();
+            foreach (var group in alex.Services)
+            {
+                new App.Claims.ServiceItemBuilder().CollectItems(group, items, null, true);
+            }
+
+            Assert.Equal(new[] { "Dental", "Optical", "Physiotherapy" }, items.Select(i => i.ExtrasTitle));
+            Assert.Equal(new[] { "General dental", "Major dental" }, items[0].Items.Select(i => i.ExtrasTitle));
+        }
     }
 }
