@@ -89,8 +89,8 @@ namespace App.Claims
 		private void Unregister()
 		{
 			this.messenger.Value.Unregister<EmptyMessage>(this);
-			// Clears the shared instance even if a newer monitor replaced it.
-			SessionMonitor.instance = null;
+			// Clears the shared instance only if no newer monitor replaced it.
+			System.Threading.Interlocked.CompareExchange(ref SessionMonitor.instance, null, this);
 		}
 
 		private async System.Threading.Tasks.Task ForceLogoutAsync(ServiceCategory reason)
