@@ -114,6 +114,7 @@ namespace App.Claims
 				&& session.Context is PermissionStatus2.First or PermissionStatus2.Fifth
 				&& session.Identifier.HasValue)
 			{
+				request.Headers.Remove(StringTable3.jvjmajyosmhh(55728));
 				request.Headers.Add(
 					StringTable3.jvjmajyosmhh(55728),
 					session.Identifier.Value.ToString(StringTable3.jvjmajyosmhh(55670)));
