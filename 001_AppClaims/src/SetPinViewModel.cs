@@ -256,7 +256,14 @@ namespace App.Claims
         /// </summary>
         private async void OnProceed(Action onComplete)
         {
-            await this.ProceedAsync(onComplete);
+            try
+            {
+                await this.ProceedAsync(onComplete);
+            }
+            catch (Exception ex)
+            {
+                System.Diagnostics.Debug.WriteLine(ex);
+            }
         }
 
         /// <summary>
