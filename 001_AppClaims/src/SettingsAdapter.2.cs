@@ -48,7 +48,10 @@ namespace App.Claims
 
         protected override void Dispose(bool disposing)
         {
-            this._viewModel.PropertyChanged -= this.ViewModelOnPropertyChanged;
+            if (this._viewModel != null)
+            {
+                this._viewModel.PropertyChanged -= this.ViewModelOnPropertyChanged;
+            }
             this.SelectionChanged -= this.OnSelectionChanged;
             base.Dispose(disposing);
         }
@@ -81,6 +84,10 @@ namespace App.Claims
             if (string.IsNullOrEmpty(section.Title) || !section.HasHeader)
             {
                 titleLabel.Visibility = ViewStates.Gone;
+            }
+            else
+            {
+                titleLabel.Visibility = ViewStates.Visible;
             }
 
             this.SetTitleLayoutParams(titleLabel, position);
