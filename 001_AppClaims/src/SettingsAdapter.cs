@@ -50,7 +50,10 @@ namespace App.Claims
 
         protected override void Dispose(bool disposing)
         {
-            viewModel.PropertyChanged -= OnViewModelPropertyChanged;
+            if (viewModel != null)
+            {
+                viewModel.PropertyChanged -= OnViewModelPropertyChanged;
+            }
             SelectionChanged -= OnSelectionChanged;
             base.Dispose(disposing);
         }
@@ -83,6 +86,10 @@ namespace App.Claims
             if (string.IsNullOrEmpty(section.Title) || !section.HasHeader)
             {
                 headerTextView.Visibility = ViewStates.Gone;
+            }
+            else
+            {
+                headerTextView.Visibility = ViewStates.Visible;
             }
 
             ApplyHeaderLayoutParams(headerTextView, position);
