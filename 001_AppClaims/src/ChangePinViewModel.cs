@@ -78,12 +78,12 @@ namespace App.Claims {
 			}
 		}
 
-		private void Reset ()
+		private async void Reset ()
 		{
-			// Blocks the calling thread until no reload is running. The semaphore is released only
-			// in ReloadAttemptsAsync's finally block, even if the load fails.
-			_semaphore.Wait ();
-			Task.Run (ReloadAttemptsAsync);
+			// Waits, without blocking the calling thread, until no reload is running. The semaphore
+			// is released only in ReloadAttemptsAsync's finally block, even if the load fails.
+			await _semaphore.WaitAsync ();
+			_ = Task.Run (ReloadAttemptsAsync);
 		}
 
 		private async Task ReloadAttemptsAsync ()

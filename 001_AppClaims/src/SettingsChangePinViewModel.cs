@@ -152,13 +152,13 @@ namespace App.Claims
             this.measurement.Value.LogEvent(StringTable.Text211, null, false, false, null);
         });
 
-        public RelayCommand ResetCommand => this.resetCommand ??= new RelayCommand(() =>
+        public RelayCommand ResetCommand => this.resetCommand ??= new RelayCommand(async () =>
         {
-            // Taken synchronously before the background task starts, so an UpdatePinCommand issued
-            // straight after a reset always waits for it; ResetFailedEntries releases it in its
-            // finally block.
-            this.semaphore.Wait();
-            Task.Run(this.ResetFailedEntries);
+            // Taken before the background task starts (synchronously when free), so an
+            // UpdatePinCommand issued straight after a reset always waits for it; ResetFailedEntries
+            // releases it in its finally block.
+            await this.semaphore.WaitAsync();
+            _ = Task.Run(this.ResetFailedEntries);
         });
 
         public string ExistingPin
