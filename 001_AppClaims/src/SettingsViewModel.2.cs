@@ -287,7 +287,10 @@ public sealed class SettingsViewModel : ViewModelBase<SettingsViewModel>
             var value = await this.secureKeyStore.Value.GetBoolAsync(ResourceStrings.GetString(8083));
             // With no stored value the toggle defaults to on. Because the field starts false, this
             // default goes through the setter and is saved.
-            this.EnableBiometricId = value ?? true;
+            await this.mainThreadDispatcher.Value.InvokeOnMainThreadAsync(() =>
+            {
+                this.EnableBiometricId = value ?? true;
+            });
         }
         catch (System.Exception)
         {

@@ -349,7 +349,11 @@ namespace App.Claims
                 var hasBiometricId = await this.settingsService.Value.GetBoolAsync(SettingsService.EnableBiometricId);
                 // A missing stored value (null) counts as enabled, so a fresh install shows
                 // biometric sign-in switched on.
-                this.EnableBiometricId = hasBiometricId ?? true;
+                var enabled = hasBiometricId ?? true;
+                await this.mainThreadDispatcher.Value.InvokeOnMainThreadAsync(() =>
+                {
+                    this.EnableBiometricId = enabled;
+                });
             }
             catch (Exception)
             {
