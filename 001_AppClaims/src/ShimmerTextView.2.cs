@@ -48,6 +48,11 @@ namespace App.Claims
         private bool isStopped;
 
         /// <summary>
+        /// True when the view left its window while shimmering, so the sweep resumes on attach.
+        /// </summary>
+        private bool isResumePending;
+
+        /// <summary>
         /// The current relative position of the shimmer.
         /// </summary>
         private float shimmerOffset = -1f;
@@ -131,6 +136,7 @@ namespace App.Claims
         public void StopShimmer()
         {
             this.isStartPending = false;
+            this.isResumePending = false;
 
             var animator = this.animator;
             if (animator == null) return;
@@ -207,6 +213,30 @@ namespace App.Claims
             {
                 canvas.Restore();
             }
+        }
+
+        /// <inheritdoc/>
+        protected override void OnAttachedToWindow()
+        {
+            base.OnAttachedToWindow();
+
+            if (this.isResumePending)
+            {
+                this.isResumePending = false;
+                this.StartShimmer();
+            }
+        }
+
+        /// <inheritdoc/>
+        protected override void OnDetachedFromWindow()
+        {
+            if (this.animator != null && !this.isStopped)
+            {
+                this.StopShimmer();
+                this.isResumePending = true;
+            }
+
+            base.OnDetachedFromWindow();
         }
 
         /// <inheritdoc/>

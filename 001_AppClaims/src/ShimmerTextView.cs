@@ -30,6 +30,10 @@ namespace App.Claims
         /// </summary>
         private bool stopped;
         /// <summary>
+        /// Set when the view leaves its window while shimmering, so the loop resumes on attach.
+        /// </summary>
+        private bool resumeOnAttach;
+        /// <summary>
         /// Animated from -1 to 1; the drawable is shifted by this fraction of twice the canvas
         /// width.
         /// </summary>
@@ -132,6 +136,7 @@ namespace App.Claims
         public void StopShimmer()
         {
             this.pendingPlay = false;
+            this.resumeOnAttach = false;
 
             var animator = this.shimmerAnimator;
 
@@ -212,6 +217,30 @@ namespace App.Claims
                 // Restore pairs with SaveLayer, popping both the layer and the translation.
                 canvas!.Restore();
             }
+        }
+
+        /// <inheritdoc/>
+        protected override void OnAttachedToWindow()
+        {
+            base.OnAttachedToWindow();
+
+            if (this.resumeOnAttach)
+            {
+                this.resumeOnAttach = false;
+                this.StartShimmer();
+            }
+        }
+
+        /// <inheritdoc/>
+        protected override void OnDetachedFromWindow()
+        {
+            if (this.shimmerAnimator != null && !this.stopped)
+            {
+                this.StopShimmer();
+                this.resumeOnAttach = true;
+            }
+
+            base.OnDetachedFromWindow();
         }
 
         /// <inheritdoc/>
