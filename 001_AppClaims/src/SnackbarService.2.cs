@@ -310,6 +310,14 @@ namespace App.Claims
         /// </summary>
         private void ShowSnackbarInActivity()
         {
+            // A bar that is still up is dropped before the new one is built.
+            if (this.snack_bar_view_ != null)
+            {
+                this.snack_bar_view_.StateChanged -= this.OnSnackbarStateChangedListener;
+                this.snack_bar_view_.Dismiss();
+                this.ReleaseResources();
+            }
+
             // Show the snackbar without a title link.
             if (this.SnackbarActionAvailable == false)
             {
@@ -372,7 +380,12 @@ namespace App.Claims
         {
             // The view is only dismissed here, not disposed. It is released later on an action
             // click or when the next notice is prepared.
-            this.snack_bar_view_?.Dismiss();
+            if (this.snack_bar_view_ != null)
+            {
+                this.snack_bar_view_.StateChanged -= this.OnSnackbarStateChangedListener;
+                this.snack_bar_view_.Dismiss();
+                this.on_dismiss_action_?.Invoke();
+            }
 
             // Reset variables back to default.
             this.isShowing = false;

@@ -421,7 +421,11 @@ namespace App.Claims {
         /// back when the user returns to the screen.
         /// </summary>
         private void DismissSnackbar() {
-            _snackbar?.Dismiss();
+            if (_snackbar != null) {
+                _snackbar.Dismissed -= OnSnackbarStateChanged;
+                _snackbar.Dismiss();
+                _dismissedAction?.Invoke();
+            }
             _isShown = false;
             _shouldRestore = false;
             _closeAction = null;
