@@ -332,7 +332,7 @@ namespace App.Claims {
                 return;
             }
             if (message.Callback == AnimationDirection.Backward) {
-                if (_activity.TryGetTarget(out Android.App.Activity shownActivity)) {
+                if (_activity != null && _activity.TryGetTarget(out Android.App.Activity shownActivity)) {
                     // This is the only place a restore is armed. It happens when the screen going
                     // backward is the one that showed the bar, the bar is on screen, it is
                     // persistent, and its duration is LengthIndefinite. A timed or one-off bar is
@@ -343,7 +343,7 @@ namespace App.Claims {
             }
             // A message about the screen that already holds the bar changes nothing, so the bar is
             // not recreated over itself.
-            if (_activity.TryGetTarget(out Android.App.Activity currentActivity) && currentActivity == message.Activity) {
+            if (_activity != null && _activity.TryGetTarget(out Android.App.Activity currentActivity) && currentActivity == message.Activity) {
                 return;
             }
             // ActivityHost screens never get a restored bar, even when a restore is armed.
@@ -433,6 +433,11 @@ namespace App.Claims {
             _actionText = null;
         }
         private void CreateAndShowSnackbar() {
+            if (_snackbar != null) {
+                _snackbar.Dismissed -= OnSnackbarStateChanged;
+                _snackbar.Dismiss();
+            }
+            ReleaseSnackbar();
             // HasAction requires both a non-empty action text and a callback. If either is
             // missing, the text-only bar is used.
             if (HasAction) {
