@@ -379,7 +379,7 @@ namespace App.Claims
                 // A cleared selection keeps the last rendered description and the last NextText.
                 if (this.CurrentService != null)
                 {
-                    this.UpdateNextText();
+                    await this.mainThreadDispatcher.Value.InvokeOnMainThreadAsync(() => this.UpdateNextText());
 
                     var nearestCentre = this.nearestBravavelCentreService.Value.LastFoundNearestCentre;
                     // The centre disclaimer is chosen only when a nearest centre was found

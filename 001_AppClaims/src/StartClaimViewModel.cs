@@ -617,7 +617,7 @@ public sealed class StartClaimViewModel : WizardStepBase<StartClaimViewModel>, I
                 return;
             }
 
-            this.SetNextButtonText_CurrentService();
+            await this.mainThreadDispatcher.Value.InvokeOnMainThreadAsync(() => this.SetNextButtonText_CurrentService());
 
             var nearestBravavelCentre = this.nearestBravavelCentreService.Value.LastFoundNearestCentre;
             // The phone number key depends on whether a nearest centre has already been found;
