@@ -104,7 +104,14 @@ namespace App.Claims
         {
             // async void is required by the RelayCommand callback; an exception escaping here is
             // not returned to the caller.
-            await RunStartupAsync();
+            try
+            {
+                await RunStartupAsync();
+            }
+            catch (Exception ex)
+            {
+                System.Diagnostics.Debug.WriteLine(ex);
+            }
         }
     }
 }
