@@ -18,7 +18,7 @@ namespace App.Claims
         /// <summary>
         /// Secure PAN minimum length
         /// </summary>
-        private const string SecurePANMinimumLength = "{0:0000 0000 0000 0000 000}";
+        private const string SecurePANMinimumLength = "{0:#### #### #### #### ###}";
 
         /// <summary>
         /// Secure phone number short format
@@ -383,8 +383,8 @@ namespace App.Claims
             {
                 if (long.TryParse(value, out long n))
                 {
-                    // The zero placeholders pad short numbers with leading zeros, so TrimStart
-                    // removes only whitespace and keeps those zeros.
+                    // The digit placeholders add no leading zeros, so TrimStart removes the
+                    // group spaces left in front of a shorter number.
                     return string.Format(SecurePANMinimumLength, n).TrimStart();
                 }
             }
@@ -401,7 +401,7 @@ namespace App.Claims
         {
             address = address.Trim();
             const string PerthWASunshineHospitalPOBoxAddress = "601";
-            var invalidPrefix = PerthWASunshineHospitalPOBoxAddress;
+            var invalidPrefix = string.Empty;
 
             // Remove any additional prefix from the address that does not form a part of the address location, before using it for geocoding.
             if (address.Trim().StartsWith(PerthWASunshineHospitalPOBoxAddress) == true)
