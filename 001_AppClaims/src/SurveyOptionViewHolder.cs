@@ -76,7 +76,7 @@ namespace App.Claims
             AppCompatRadioButton? appCompatRadioButton =
                 this.radioGroup.FindViewById<AppCompatRadioButton>(e.CheckedId);
 
-            if (appCompatRadioButton == null || this.otherInputLayout == null)
+            if (appCompatRadioButton == null)
             {
                 return;
             }
@@ -87,7 +87,7 @@ namespace App.Claims
 
             if (flag)
             {
-                if (this.otherInputLayout.Visibility != ViewStates.Visible)
+                if (this.otherInputLayout != null && this.otherInputLayout.Visibility != ViewStates.Visible)
                 {
                     this.otherLabelTextView.Visibility = ViewStates.Visible;
                     this.otherInputLayout.Visibility = ViewStates.Visible;
@@ -111,7 +111,7 @@ namespace App.Claims
             }
             else
             {
-                if (this.otherInputLayout.Visibility != ViewStates.Gone)
+                if (this.otherInputLayout != null && this.otherInputLayout.Visibility != ViewStates.Gone)
                 {
                     this.otherLabelTextView.Visibility = ViewStates.Gone;
                     this.otherInputLayout.Visibility = ViewStates.Gone;
@@ -227,7 +227,7 @@ namespace App.Claims
 
             // Runs on every bind where the response matched no button, which also covers holders
             // already initialized when the "other" views exist.
-            if (flag)
+            if (flag && this.otherEditText != null)
             {
                 RadioGroupExtensions.SelectByText(this.radioGroup, this.otherOptionText);
                 this.otherEditText.Text = response;
