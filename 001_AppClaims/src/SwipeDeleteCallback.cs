@@ -273,7 +273,7 @@ namespace App.Claims
             List<BillableItem> costItems = items.Where(item => item.Cost > decimal.Zero).ToList();
 
             // This blocks removal of the single benefit item while other items remain. The title
-            // and message depend on the cost of the second item.
+            // and message depend on whether the other items carry no cost.
             if (medicareItems.Count == 1
                 && items.Count > 1
                 && medicareItems.FirstOrDefault() == items[position]
@@ -281,8 +281,9 @@ namespace App.Claims
                 && medicareContext.Resources != null)
             {
                 IDialogService dialogService = ContainerBootstrap.Container.Resolve<IDialogService>();
-                string title = items[1].Cost == decimal.Zero ? medicareContext.Resources.GetString(2131952520) : medicareContext.Resources.GetString(2131952526);
-                string message = items[1].Cost == decimal.Zero ? medicareContext.Resources.GetString(2131952519) : medicareContext.Resources.GetString(2131952527);
+                bool othersHaveNoCost = items.Where(item => !ReferenceEquals(item, items[position])).All(item => item.Cost == decimal.Zero);
+                string title = othersHaveNoCost ? medicareContext.Resources.GetString(2131952520) : medicareContext.Resources.GetString(2131952526);
+                string message = othersHaveNoCost ? medicareContext.Resources.GetString(2131952519) : medicareContext.Resources.GetString(2131952527);
                 dialogService.ShowMessage(title, message);
                 // The item is rebound so the swiped view returns to its place instead of staying
                 // off screen.

@@ -266,12 +266,14 @@ namespace App.Claims
                     if (context.Resources != null)
                     {
                         var userDialogueService = Autofac.ResolutionExtensions.Resolve<IDialogService>(ContainerBootstrap.Container);
-                        // The title and body depend on claimItems[1] regardless of which item was
-                        // swiped.
-                        var messageTitle = claimItems[1].Cost == 0
+                        // The title and body depend on whether the items other than the swiped one
+                        // carry no cost.
+                        var swipedItem = claimItems[position];
+                        var othersHaveNoCost = claimItems.Where(x => !ReferenceEquals(x, swipedItem)).All(x => x.Cost == 0);
+                        var messageTitle = othersHaveNoCost
                                            ? context.Resources.GetString(Resource.String.MyBravavel_Benefits_InformationOnly)
                                            : context.Resources.GetString(Resource.String.MyBravavel_Benefits_CoPayment);
-                        var messageBody = claimItems[1].Cost == 0
+                        var messageBody = othersHaveNoCost
                                           ? context.Resources.GetString(Resource.String.MyBravavel_Benefits_InformationOnlyMessage)
                                           : context.Resources.GetString(Resource.String.MyBravavel_Benefits_CoPaymentMessage);
 

@@ -671,14 +671,11 @@ namespace App.Claims
                 List<T3> withCost = _treatmentList?.Where(x => x.Cost > decimal.Zero).ToList();
 
                 // Deleting the only item with a Medicare benefit, while other items remain, is
-                // refused with an alert instead of a delete. The alert text depends on whether the
-                // item at index 1 has a cost.
+                // refused with an alert instead of a delete. The alert text depends on whether any
+                // other item has a cost.
                 if (_treatmentList is {Count: > 1} && withMedicareBenefit is {Count: 1} && ReferenceEquals(withMedicareBenefit[0], treatment))
                 {
-                    // This takes index 1 as the next item, whatever the position of the item being
-                    // deleted.
-                    T3 nextTreatment = _treatmentList[1];
-                    await ShowInvalidMedicareAlertAsync(nextTreatment.Cost > decimal.Zero);
+                    await ShowInvalidMedicareAlertAsync(_treatmentList.Any(x => !ReferenceEquals(x, treatment) && x.Cost > decimal.Zero));
                     return;
                 }
 
