@@ -139,6 +139,8 @@ namespace App.Claims
             // Jumps without animation to the stored tab before the mediator attaches, so the
             // restored selection shows immediately.
             vmHolder.SetCurrentItem(ViewModel.SelectedTabIndex, false);
+            tabs?.Detach();
+            tabs?.Dispose();
             tabs = new TabLayoutMediator(tabLayout, vmHolder, new TabTitleStrategy(ViewModel.TabTitles));
             tabs.Attach();
         }
