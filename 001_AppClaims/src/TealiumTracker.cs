@@ -60,6 +60,7 @@ namespace App.Claims
                         // check runs while the lock is held, so two concurrent first calls cannot
                         // both run platform init.
                         await PlatformInitAsync().ConfigureAwait(false);
+                        AddSessionDataToLayer();
                     }
 
                     await LogEventAsync(eventName, eventData, isView, injectTealiumHeaderData).ConfigureAwait(false);
@@ -83,9 +84,9 @@ namespace App.Claims
         {
             try
             {
-                // The event name is passed through as the visitor id parameter of the enrichment
-                // lookup.
-                var dataDictionary = await GetMembershipDataAsync(eventName, isView, injectTealiumHeaderData);
+                // The Tealium visitor id is passed through as the visitor id parameter of the
+                // enrichment lookup.
+                var dataDictionary = await GetMembershipDataAsync(GetVisitorId(), isView, injectTealiumHeaderData);
 
                 if (eventData is { Count: > 0 })
                 {
