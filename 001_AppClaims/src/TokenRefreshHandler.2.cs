@@ -88,9 +88,9 @@ namespace App.Claims
                 // an empty bearer.
                 if (accessTokenDetails is NoTokenDetails)
                 {
-                    // Returning a null response skips the inner handler entirely, so callers must
-                    // tolerate a null HttpResponseMessage.
-                    return null;
+                    // With token handling disabled the request is not sent, and the caller
+                    // receives an unauthorized response rather than an exception.
+                    return new HttpResponseMessage(HttpStatusCode.Unauthorized) { RequestMessage = request };
                 }
 
                 if (accessTokenDetails is null)
