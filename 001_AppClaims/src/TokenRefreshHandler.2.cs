@@ -96,7 +96,7 @@ namespace App.Claims
                 if (accessTokenDetails is null)
                 {
                     await this.ClearSessionAsync().ConfigureAwait(false);
-                    return null;
+                    return new HttpResponseMessage(HttpStatusCode.Unauthorized) { RequestMessage = request };
                 }
 
                 request.Headers.Authorization = new AuthenticationHeaderValue("Bearer", accessTokenDetails.AccessToken);
@@ -433,9 +433,10 @@ namespace App.Claims
 
             try
             {
-                // Logout is forced only when a token had been cached. With nothing cached, the
-                // request just returns null.
-                if (this.cachedTokenDetails != null)
+                // Logout is forced when a token had been cached or the stored flag is set. With
+                // neither, the request just returns an unauthorized response.
+                var isEnabled = await this.secureKeyStore.Value.GetBoolAsync(ResourceStrings.GetString(48019)).ConfigureAwait(false);
+                if (this.cachedTokenDetails != null || isEnabled.GetValueOrDefault())
                 {
                     await this.logoutService.Value.ForceLogoutAsync(ServiceCategory.Option4).ConfigureAwait(false);
                 }

@@ -104,15 +104,15 @@ namespace App.Claims
 
             if (token is AnonymousTokenDetails)
             {
-                // Requests from signed-out users are not sent, and the caller receives a null
-                // response rather than an exception.
-                return null;
+                // Requests from signed-out users are not sent, and the caller receives an
+                // unauthorized response rather than an exception.
+                return new HttpResponseMessage(HttpStatusCode.Unauthorized) { RequestMessage = request };
             }
 
             if (token == null)
             {
                 await LogoutAsync().ConfigureAwait(false);
-                return null;
+                return new HttpResponseMessage(HttpStatusCode.Unauthorized) { RequestMessage = request };
             }
 
             request.Headers.Authorization = new AuthenticationHeaderValue("Bearer", token.AccessToken);
@@ -321,9 +321,11 @@ namespace App.Claims
             await _logoutLock.WaitAsync().ConfigureAwait(false);
             try
             {
-                // With no cached token there is no session to end, which also keeps a burst of
-                // failing requests from forcing logout repeatedly.
-                if (_accessTokenDetails == null)
+                // With no cached token and no stored login flag there is no session to end, which
+                // also keeps a burst of failing requests from forcing logout repeatedly.
+                var isLoggedIn = await ((IPreferenceStore)_settingsStorageService.Value)
+                    .GetBoolAsync(StringTable3.GetString(55418)).ConfigureAwait(false);
+                if (_accessTokenDetails == null && !isLoggedIn.GetValueOrDefault(false))
                 {
                     return;
                 }
