@@ -45,12 +45,12 @@ namespace App.Claims
             if (_imageDrawable is null)
                 return;
 
-            // Example: Width 200 and image width 40 give offset 100 - 40 = 60, so the image's
-            // right edge sits at the horizontal centre, not centred on it.
+            // Example: Width 200 and image width 40 give offset 100 - 20 = 80, so the image is
+            // centred horizontally.
             var viewWidth = Width / 2;
             var imageWidth = _imageDrawable.Bounds.Width();
             var imageBottom = _imageDrawable.Bounds.Bottom;
-            var newOffset = viewWidth - imageWidth;
+            var newOffset = viewWidth - imageWidth / 2;
             // Top is forced to 0 while the old bottom is kept, so the image is pinned to the top
             // edge.
             _imageDrawable.SetBounds(newOffset, 0, newOffset + imageWidth, imageBottom);
