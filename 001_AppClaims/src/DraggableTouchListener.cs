@@ -69,9 +69,9 @@ namespace App.Claims
                     var x2 = e2.EventTime;
 
                     // Projects where the fling would end from the time between events and the
-                    // horizontal velocity. Example: RawX 300, events 100 apart, velocityX -6000
-                    // gives -600000 and an end of -599700, which is a left swipe.
-                    distance = (x2 - x1) * velocityX;
+                    // horizontal velocity. Example: RawX 300, events 100 ms apart, velocityX -6000
+                    // px/s gives -600 and an end of -300, which is a left swipe.
+                    distance = (x2 - x1) / 1000f * velocityX;
                     rawXEndEvent = e1.RawX + distance;
 
                     var leftSwipe = rawXEndEvent < 0;

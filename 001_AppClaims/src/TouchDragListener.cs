@@ -320,7 +320,7 @@ namespace App.Claims
                 long downTime = e1.EventTime;
                 // Projects the horizontal travel from the fling's elapsed time multiplied by the
                 // horizontal velocity, starting from the first touch's raw X.
-                float distance = (e2.EventTime - downTime) * velocityX;
+                float distance = (e2.EventTime - downTime) / 1000f * velocityX;
                 float projectedX = e1.RawX + distance;
                 // Both conditions are required: a slow fling past the edge, or a fast one that
                 // stays inside, does not dismiss.
