@@ -690,7 +690,7 @@ namespace App.Claims
 
             // The answer is wrapped in a body so it renders as a page, and relative links and
             // images in it resolve against the policy help base URL.
-            this.hintWebView.LoadDataWithBaseURL(ViewModel.PolicyHelpBaseUrl, $"<html><body>{answer}</body></html>", "text/html", "base64", null);
+            this.hintWebView.LoadDataWithBaseURL(ViewModel.PolicyHelpBaseUrl, $"<html><body>{answer}</body></html>", "text/html", "UTF-8", null);
 
             this.hintWebView.SetBackgroundColor(Color.Transparent);
 
