@@ -623,6 +623,10 @@ namespace App.Claims
                     await LoadArrearsBannerAsync();
                 }
             }
+            catch (Exception ex)
+            {
+                await exceptionLogger.Value.LogHandledExceptionAsync(ex);
+            }
             finally
             {
                 // The semaphore is released before the main-thread update and before the wait
