@@ -647,8 +647,8 @@ namespace App.Claims
             foreach (var answer in answers)
             {
                 ClaimQuestion? question = null;
-                questionSections.ToList().ForEach(
-                    section => question = section.Questions.First(item => item.Id.ToLower() == answer.Key.ToLower()));
+                question = questionSections.SelectMany(section => section.Questions)
+                    .FirstOrDefault(item => item.Id.ToLower() == answer.Key.ToLower());
 
                 if (question == null)
                 {
