@@ -751,7 +751,7 @@ public sealed class UnsubmittedClaimDetailsViewModel : ValidatableModel<Unsubmit
             claim.RetryIntervalCount = 0;
             claim.IsLocalNotificationShown = false;
             claim.RetryExceededDate = DateTime.MinValue;
-            claim.DeletedAt = DateTime.UtcNow;
+            claim.DeletedAt = default;
             await this.claimQueue.Value.PushAsync(claim);
 
             // A push job is queued and the background processor is run at once, so the retried
