@@ -316,7 +316,7 @@ namespace App.Claims
             DatePickerBinding.AttachDatePickerWithFormat(
                 this.AdmissionDateEdit,
                 () => this.ViewModel.AdmissionDate,
-                DateFormat2.DayMonthYear,
+                DateFormat2.Full,
                 false,
                 DateTime.Now.Date,
                 null);
@@ -324,7 +324,7 @@ namespace App.Claims
             DatePickerBinding.AttachDatePickerWithFormat(
                 this.DischargeDateEdit,
                 () => this.ViewModel.DischargeDate,
-                DateFormat2.DayMonthYear,
+                DateFormat2.Full,
                 false,
                 DateTime.Now.Date,
                 null);

@@ -121,7 +121,7 @@ public class UpliftedPaymentFragment : TabbedFragment<OneOffPaymentViewModel>
         // The picker's lower bound is PaymentDate. The upper bound is the day after
         // CoveredUntilDate, e.g. covered until 2024-03-31 gives a bound of 2024-04-01. It is null
         // when there is no covered-until date.
-        DatePickerBinding.AttachDatePickerWithFormat(this.topUpEditSelectedDate, this.SetDatePickerDefault, DateFormat2.DayMonthYearLong, false, this.ViewModel.PaymentDate, this.ViewModel.CoveredUntilDate != null ? this.ViewModel.CoveredUntilDate?.AddDays(1) : null);
+        DatePickerBinding.AttachDatePickerWithFormat(this.topUpEditSelectedDate, this.SetDatePickerDefault, DateFormat2.Iso, false, this.ViewModel.PaymentDate, this.ViewModel.CoveredUntilDate != null ? this.ViewModel.CoveredUntilDate?.AddDays(1) : null);
     }
 
     /// <summary>
