@@ -85,6 +85,7 @@ namespace App.Claims
 
                 if (handler != null)
                 {
+                    handler.RemoveCallbacksAndMessages(null);
                     handler.Dispose();
                 }
 
