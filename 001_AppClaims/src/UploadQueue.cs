@@ -148,7 +148,7 @@ namespace App.Claims
             {
                 { RequestHeaders.SequenceId, session?.Identifier?.ToString() },
                 { RequestHeaders.CorrelationId, Guid.NewGuid().ToString() },
-                { HttpRequestHeader.Authorization.ToString(), $"{SecurityConstants.BearerHeaderPrefix}{authDetails.AccessToken}" }
+                { HttpRequestHeader.Authorization.ToString(), $"{SecurityConstants.BearerHeaderPrefix}{authDetails?.AccessToken}" }
             };
         }
 
