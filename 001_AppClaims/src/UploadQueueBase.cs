@@ -97,7 +97,7 @@ namespace App.Claims
             {
                 { ResourceStrings.GetString(34914), session?.Identifier?.ToString() },
                 { ResourceStrings.GetString(34995), Guid.NewGuid().ToString() },
-                { "Authorization", string.Concat(ResourceStrings.GetString(35013), apiToken.AccessToken) }
+                { "Authorization", string.Concat(ResourceStrings.GetString(35013), apiToken?.AccessToken) }
             };
 
             return headers;
