@@ -20,7 +20,7 @@ namespace App.Claims
         public static string GetFileName(this Uri uri, Context context)
         {
             // Only the Data column is requested; many content providers do not supply it, and then
-            // the result is null or empty.
+            // the column value is null or empty.
             string[] projection = { Android.Provider.MediaStore.Images.Media.InterfaceConsts.Data };
             ICursor cursor = context.ContentResolver.Query(uri, projection, null, null, null);
 
@@ -29,7 +29,7 @@ namespace App.Claims
             {
                 try
                 {
-                    // An empty cursor leaves the path as an empty string.
+                    // An empty cursor leaves the path empty, and the last segment is returned.
                     if (cursor.MoveToFirst())
                     {
                         path = cursor.GetString(0);
@@ -43,11 +43,11 @@ namespace App.Claims
             }
             else
             {
-                // The last segment is used only when the query returns no cursor at all.
+                // The last segment is used when the query returns no cursor or no usable path.
                 path = uri.LastPathSegment;
             }
 
-            return path;
+            return string.IsNullOrEmpty(path) ? uri.LastPathSegment : path;
         }
     }
 }
