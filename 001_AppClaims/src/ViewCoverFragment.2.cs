@@ -67,6 +67,7 @@ namespace App.Claims
         private AndroidX.AppCompat.Widget.Toolbar toolbar;
         private bool popupWindowDisplayed;
         private bool isDisposed;
+        private EventHandler coverPackageClickHandler;
         /// <summary>
         /// The resolved formatter is passed in as a ready value, so the container is queried when
         /// the fragment is constructed, not on first use of Value.
@@ -188,13 +189,15 @@ namespace App.Claims
             this.membershipIdButton.Click += this.ShowMembershipsAndServicesActivity;
             this.viewCoverScrollView.ScrollChange += this.DismissCardInfoButtonTipPopup;
 
-            // The target is chosen from the view model flags at subscribe time. OnPause builds the
-            // matching delegate from the same flags, so those flags must not change between resume
-            // and pause or the wrong handler stays attached.
+            // The target is chosen from the view model flags at subscribe time. The delegate is
+            // kept so OnPause removes exactly the one attached here.
             if (this.coverPackageLayout != null)
-                this.coverPackageLayout.Click += this.ViewModel.IsPackagedProduct || this.ViewModel.IsHospitalOnlyCover
+            {
+                this.coverPackageClickHandler = this.ViewModel.IsPackagedProduct || this.ViewModel.IsHospitalOnlyCover
                     ? new EventHandler(this.ShowHospitalProductSheet)
                     : new EventHandler(this.ShowAncillaryProductSheet);
+                this.coverPackageLayout.Click += this.coverPackageClickHandler;
+            }
 
             if (this.hospitalCover != null)
                 this.hospitalCover.Click += this.ShowHospitalProductSheet;
@@ -215,13 +218,12 @@ namespace App.Claims
             this.membershipIdButton.Click -= this.ShowMembershipsAndServicesActivity;
             this.viewCoverScrollView.ScrollChange -= this.DismissCardInfoButtonTipPopup;
 
-            // A delegate built from the same method on the same instance compares equal, so this
-            // removes the handler added in OnResume as long as the flags still give the same
-            // branch.
-            if (this.coverPackageLayout != null)
-                this.coverPackageLayout.Click -= this.ViewModel.IsPackagedProduct || this.ViewModel.IsHospitalOnlyCover
-                    ? new EventHandler(this.ShowHospitalProductSheet)
-                    : new EventHandler(this.ShowAncillaryProductSheet);
+            // Removes the delegate stored in OnResume, whatever the flags are now.
+            if (this.coverPackageLayout != null && this.coverPackageClickHandler != null)
+            {
+                this.coverPackageLayout.Click -= this.coverPackageClickHandler;
+                this.coverPackageClickHandler = null;
+            }
 
             if (this.hospitalCover != null)
                 this.hospitalCover.Click -= this.ShowHospitalProductSheet;

@@ -50,6 +50,7 @@ namespace App.Claims
         private View hospitalSectionView;
         private View extrasSectionView;
         private View coverSummaryView;
+        private EventHandler coverSummaryClickHandler;
         private View singleCoverSectionView;
         private WifiBarView2 hospitalBenefitView;
         private WifiBarView2 extrasBenefitView;
@@ -285,12 +286,12 @@ namespace App.Claims
 
             if (this.coverSummaryView != null)
             {
-                // The handler is picked from the view model state at resume. OnPause removes it
-                // using the same test, so a change to the state while resumed would leave the
-                // first delegate attached.
-                this.coverSummaryView.Click += this.ViewModel.IsPackagedProduct || this.ViewModel.IsHospitalOnlyCover
+                // The handler is picked from the view model state at resume and kept, so OnPause
+                // removes exactly the one attached here.
+                this.coverSummaryClickHandler = this.ViewModel.IsPackagedProduct || this.ViewModel.IsHospitalOnlyCover
                                                    ? new EventHandler(this.MedicalCoverTapped)
                                                    : new EventHandler(this.AncillaryCoverTapped);
+                this.coverSummaryView.Click += this.coverSummaryClickHandler;
             }
 
             if (this.hospitalSectionView != null)
@@ -318,9 +319,7 @@ namespace App.Claims
 
             if (this.coverSummaryView != null)
             {
-                this.coverSummaryView.Click -= this.ViewModel.IsPackagedProduct || this.ViewModel.IsHospitalOnlyCover
-                                                   ? new EventHandler(this.MedicalCoverTapped)
-                                                   : new EventHandler(this.AncillaryCoverTapped);
+                this.coverSummaryView.Click -= this.coverSummaryClickHandler;
             }
 
             if (this.hospitalSectionView != null)
