@@ -206,13 +206,15 @@ namespace App.Claims
                 // ToList copies the matches first, so entries can be removed while looping.
                 foreach (var viewModel in this.viewModels.Where(vm => vm.Key != typeof(TViewModel)).ToList())
                 {
-                    // Only disposable view models are removed; the others stay in the cache and
-                    // are not deactivated.
+                    // Every view model is deactivated and removed; disposable ones are also disposed.
+                    viewModel.Value.IsActive = false;
+
                     if (viewModel.Value is IDisposable disposable)
                     {
                         disposable.Dispose();
-                        this.viewModels.Remove(viewModel.Key);
                     }
+
+                    this.viewModels.Remove(viewModel.Key);
                 }
             }
         }
