@@ -237,6 +237,7 @@ namespace App.Claims
             outState.PutString(TitleExtraKey, this.title);
             outState.PutString(DestinationExtraKey, this.destination);
             outState.PutInt(ContentTypeExtraKey, (int)this.contentType);
+            outState.PutBoolean(ExternalLinksExtraKey, this.allowExternalLinks);
             if (this.headersDictionary != null)
             {
                 // Headers are written only when present. A missing key deserialises back to null
@@ -733,7 +734,10 @@ namespace App.Claims
 
                 // Every progress tick is reported through OnPageLoading, so PageLoading fires many
                 // times per page, not once.
-                target.OnPageLoading(view?.Url, view?.Favicon, newProgress);
+                if (view?.Url != null)
+                {
+                    target.OnPageLoading(view.Url, view.Favicon, newProgress);
+                }
             }
         }
     }
