@@ -257,6 +257,7 @@ namespace App.Claims
             outState.PutString(TitleExtra, this._title);
             outState.PutString(DestinationExtra, this.Destination);
             outState.PutInt(ContentTypeExtra, (int)this._contentType);
+            outState.PutBoolean(ExternalLinksExtra, this._externalLinks);
 
             // Headers are stored as JSON and read back through GetHeaders. No key is written when
             // there are none, which restores them as null.
@@ -823,7 +824,10 @@ namespace App.Claims
 
                 // Progress updates go through the same loading hook as page starts, so subscribers
                 // receive each progress value as well.
-                activity.OnPageLoading(view?.Url, view?.Favicon, progress);
+                if (view?.Url != null)
+                {
+                    activity.OnPageLoading(view.Url, view.Favicon, progress);
+                }
             }
         }
 
