@@ -298,8 +298,8 @@ namespace App.Claims
         {
             // The first bar gets maxBarHeight and each later bar grows by an equal step, so the
             // last bar reaches the full Height. For example, Height 100, BarCount 4 and MaxValue 0
-            // give 25, 50, 75, 100. A BarCount of 1 divides by zero here and throws.
-            var dif = (Height - maxBarHeight) / (BarCount - 1.0M);
+            // give 25, 50, 75, 100. A BarCount of 1 has no step.
+            var dif = BarCount > 1 ? (Height - maxBarHeight) / (BarCount - 1.0M) : 0M;
             return (int)Math.Floor(maxBarHeight + dif * num);
         }
 
