@@ -266,10 +266,15 @@ namespace App.Claims
         /// <summary>
         /// Heights grow linearly from yIntercept at index 0 to the full Height at the last index.
         /// Example: Height 100, 4 bars, yIntercept 25 gives a step of 25, so heights 25, 50, 75,
-        /// 100. With a single bar the divisor is zero and decimal division throws.
+        /// 100. With a single bar the height is yIntercept.
         /// </summary>
         private int GetYPositionFromLinearEquation(int x, int yIntercept)
         {
+            if (this.BarCount == 1)
+            {
+                return yIntercept;
+            }
+
             var h1 = ((decimal)this.Height - yIntercept) / ((decimal)this.BarCount - 1);
             return (int)Math.Floor(yIntercept + (h1 * x));
         }
