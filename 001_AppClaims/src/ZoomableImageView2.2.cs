@@ -67,12 +67,14 @@ namespace App.Claims
         }
 
         /// <summary>
-        /// This is used when the runtime wraps an existing Java object. No detector is created
-        /// here, so touch handling relies on the other constructors.
+        /// This is used when the runtime wraps an existing Java object. The detector is created
+        /// here too, so touch handling works for the wrapped view.
         /// </summary>
         public ZoomableImageView2(IntPtr javaReference, JniHandleOwnership transfer)
             : base(javaReference, transfer)
-        { }
+        {
+            scaleDetector = new ScaleGestureDetector(Context, this);
+        }
 
         protected override void OnMeasure(int widthMeasureSpec, int heightMeasureSpec)
         {
@@ -99,6 +101,7 @@ namespace App.Claims
             {
                 if (Drawable is not { } drawable || drawable.IntrinsicWidth == 0 || drawable.IntrinsicHeight == 0)
                 {
+                    oldMeasuredWidth = 0;
                     return;
                 }
 
