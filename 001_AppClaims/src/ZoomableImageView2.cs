@@ -62,6 +62,8 @@ namespace App.Claims
         public ZoomableImageView2(nint handle, JniHandleOwnership transfer)
             : base(handle, transfer)
         {
+            this.scaleGestureDetector = new ScaleGestureDetector(Context, this);
+            this.Init(Context, null);
         }
 
         protected override void OnMeasure(int widthMeasureSpec, int heightMeasureSpec)
@@ -95,6 +97,8 @@ namespace App.Claims
                 var drawable = Drawable;
                 if (drawable == null || drawable.IntrinsicWidth == 0 || drawable.IntrinsicHeight == 0)
                 {
+                    prevViewWidth = 0;
+                    prevViewHeight = 0;
                     return;
                 }
 
