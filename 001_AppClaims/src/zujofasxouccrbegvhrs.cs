@@ -422,6 +422,7 @@ namespace App.Claims
             if (missing == 0)
             {
                 // The tint is applied to the drawable before it is set on the view.
+                drawable = drawable.Mutate();
                 drawable.SetTint(tint);
             }
             return drawable;
