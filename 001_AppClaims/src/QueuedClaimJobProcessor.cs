@@ -109,9 +109,9 @@ namespace App.Claims
                 }
                 catch (Exception ex)
                 {
-                    // A claim is set only if the failure happened after a pop. The claim being
-                    // processed is pushed back for a retry, and the claims screen is told to
-                    // refresh.
+                    // A claim is set only if the failure happened while a popped claim was
+                    // processed. The claim being processed is pushed back for a retry, and the
+                    // claims screen is told to refresh.
                     if (claim != null)
                     {
                         await ScheduleRetry(claim).ConfigureAwait(false);
