@@ -105,13 +105,10 @@ namespace App.Claims
                 // sections with an accident set, that is 7 steps.
                 _steps.Add(ClaimStep.AttachmentsStep);
 
-                // Add each dynamic question set
+                // Add each dynamic question set; pages of an earlier modality are always cleared.
+                _questionPages.Clear();
                 if (CurrentModality.HasQuestions)
                 {
-                    // Question pages are cleared only when the new modality has questions. A
-                    // modality without questions leaves the previous pages in place, though none
-                    // of its steps point at them.
-                    _questionPages.Clear();
                     foreach (var questionSection in CurrentModality.QuestionSections)
                     {
                         // Each ClaimQuestions step pairs by position with the page added beside

@@ -187,14 +187,11 @@ namespace App.Claims
                 }
 
                 this.claimSteps.Add(ClaimStep.AttachmentsStep);
+                // Question pages from an earlier form are always cleared, so a form without
+                // questions has no pages.
+                this.questionPages.Clear();
                 if (CurrentModality.HasQuestions)
                 {
-                    // Question pages are cleared only when the new form has questions. For a form
-                    // without them, pages from an earlier form are kept here. SetAnswerSection and
-                    // GetGenericClaimAnswers ignore those kept pages because they check
-                    // HasQuestions first.
-                    this.questionPages.Clear();
-
                     // Each question section adds one ClaimQuestions step, in the same order as
                     // QuestionPages, so the nth ClaimQuestions step matches the nth page. For
                     // example, two sections plus an accident set give seven steps: Attachments,
