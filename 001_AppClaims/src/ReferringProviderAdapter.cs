@@ -108,10 +108,10 @@ namespace App.Claims
             viewHolder.ItemView.SetBackgroundColor(isAvailable ? _availableBackgroundColor : _unavailableBackgroundColor);
             viewHolder.ItemView.Enabled = isAvailable;
 
-            // Lapsed providers return before the checked state is set, so a recycled row can keep
-            // the checked state of the provider it showed before.
+            // Unavailable providers are always shown unchecked, whatever the recycled row showed before.
             if (!selectButton.Enabled)
             {
+                nameView.Checked = addressView.Checked = selectButton.Checked = false;
                 return;
             }
 
