@@ -646,8 +646,8 @@ namespace App.Claims
             }
             finally
             {
-                // Results are appended without clearing, so the command is only enabled while the
-                // list is empty.
+                // Results are appended without clearing, so the command only runs while the list
+                // is empty.
                 await this.uiDispatcher.Value.InvokeOnMainThreadAsync(() =>
                 {
                     if (providers is not null)
@@ -942,7 +942,10 @@ namespace App.Claims
 
         private async void DoStartLoadPreviousProvidersCommand()
         {
-            await this.LoadPreviousProviders();
+            if (this.CanLoadPreviousProviders())
+            {
+                await this.LoadPreviousProviders();
+            }
         }
 
         private bool CanLoadPreviousProviders()
