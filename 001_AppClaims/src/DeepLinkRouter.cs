@@ -479,12 +479,13 @@ namespace App.Claims
 
                 this.cancellationTokenSource = new CancellationTokenSource();
 
-                await this.TryOpenLinkAsync(this.deferredDeepLinkContext.Value, true,
-                     this.cancellationTokenSource.Token).ConfigureAwait(continueOnCapturedContext: true);
-
-                // The stored link is cleared after one attempt, whatever the result, so it is
-                // replayed at most once. A link stored again during this attempt is also cleared.
+                // The stored link is cleared before the attempt, so it is replayed at most once. A
+                // link stored again during this attempt is kept for the next resume.
+                LinkInfo link = this.deferredDeepLinkContext.Value;
                 this.deferredDeepLinkContext = default;
+
+                await this.TryOpenLinkAsync(link, true,
+                     this.cancellationTokenSource.Token).ConfigureAwait(continueOnCapturedContext: true);
             }
         }
 

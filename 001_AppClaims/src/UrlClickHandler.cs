@@ -197,10 +197,11 @@ internal sealed class UrlClickHandler : IUrlClickRouter, IDisposable
         {
             this.cancellationTokenSource?.Cancel();
             this.cancellationTokenSource = new ();
+            var route = this.defferedRoute.Value;
+            this.defferedRoute = null;
             // A fresh token lets a later click cancel this replay in the same way as a normal
             // click.
-            await this.ProcessUrlAsync(this.defferedRoute.Value, true, this.cancellationTokenSource.Token);
-            this.defferedRoute = null;
+            await this.ProcessUrlAsync(route, true, this.cancellationTokenSource.Token);
         }
     }
 
