@@ -20,7 +20,7 @@ namespace App.Claims
                 // The save comes before the banner is cleared, so a failed save leaves the banner
                 // showing.
                 await MembersServiceLazy.Value.SaveDateTimeAsync(
-                    StringTable3.jvjmajyosmhh(45713) + bannerMessage.BannerMessageId.ToString(StringTable3.jvjmajyosmhh(45715)),
+                    StringTable3.jvjmajyosmhh(45713) + bannerMessage.BannerMessageId.ToString(),
                     DateTime.UtcNow);
                 BannerMessage = null;
                 await Task.Delay(TimeSpan.FromMilliseconds(500));

@@ -117,7 +117,7 @@ namespace App.Claims
 				request.Headers.Remove(StringTable3.jvjmajyosmhh(55728));
 				request.Headers.Add(
 					StringTable3.jvjmajyosmhh(55728),
-					session.Identifier.Value.ToString(StringTable3.jvjmajyosmhh(55670)));
+					session.Identifier.Value.ToString());
 			}
 		}
 
