@@ -2,7 +2,6 @@ namespace App.Claims
 {
     using System;
     using System.ComponentModel;
-    using System.Linq;
     using Android.Views;
     using Android.Widget;
     using AndroidX.Core.View;
@@ -62,17 +61,15 @@ namespace App.Claims
                 this.Initialise();
             }
 
-            // With no alert items the container is returned unchanged, with no views added.
-            var alertItems = this.alertsViewModel?.AlertHomeScreenItems;
+            // With no alert items the container is returned unchanged, with no views added. The
+            // getter returns a copy, so changes made to the source collection while views are
+            // built do not affect this loop.
+            var items = this.alertsViewModel?.AlertHomeScreenItems;
 
-            if (alertItems == null)
+            if (items == null)
             {
                 return container;
             }
-
-            // The items are copied first, so changes made to the source collection while views are
-            // built do not affect this loop.
-            var items = alertItems.ToDictionary(pair => pair.Key, pair => pair.Value);
 
             if (items.Count > 0)
             {

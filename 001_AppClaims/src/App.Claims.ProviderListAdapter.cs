@@ -108,27 +108,17 @@ public class ProviderListAdapter : BindingRecyclerAdapter<HealthProvider, Choice
 		choiceViewHolder.ItemView.SetBackgroundColor(flag ? selectableBackgroundColor : unavailableBackgroundColor);
 		choiceViewHolder.ItemView.Enabled = flag;
 		// Disabled rows are always shown unchecked; only enabled rows are compared with the
-		// selection.
-		if (!radioButton.Enabled)
+		// selection. Provider IDs are compared case-insensitively here, but IsSelectedProvider
+		// uses an exact match.
+		bool isChecked = flag && string.Equals(viewModel.SelectedProvider?.ProviderId, provider.ProviderId, StringComparison.OrdinalIgnoreCase);
+		addressView.Checked = isChecked;
+		nameView.Checked = isChecked;
+		radioButton.Checked = isChecked;
+		if (isChecked)
 		{
-			addressView.Checked = false;
-			nameView.Checked = false;
-			radioButton.Checked = false;
-		}
-		else
-		{
-			// Provider IDs are compared case-insensitively here, but IsSelectedProvider uses an
-			// exact match.
-			bool isChecked = string.Equals(viewModel.SelectedProvider?.ProviderId, provider.ProviderId, StringComparison.OrdinalIgnoreCase);
-			addressView.Checked = isChecked;
-			nameView.Checked = isChecked;
-			radioButton.Checked = isChecked;
-			if (radioButton.Checked)
-			{
-				// Remembered so the next selection change can redraw this row to show it
-				// unchecked.
-				selectedPosition = position;
-			}
+			// Remembered so the next selection change can redraw this row to show it
+			// unchecked.
+			selectedPosition = position;
 		}
 	}
 

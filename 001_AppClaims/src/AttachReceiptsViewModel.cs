@@ -178,17 +178,8 @@ namespace App.Claims
             var action = e.Action;
             if (action == NotifyCollectionChangedAction.Add)
             {
-                IEnumerable<AttachmentItem> addedAttachments;
                 IEnumerable<AttachmentItem> newItems = e.NewItems.Cast<AttachmentItem>();
-
-                if (e.NewItems.Count == 1)
-                {
-                    addedAttachments = new List<AttachmentItem> { newItems.ElementAt(0) };
-                }
-                else
-                {
-                    addedAttachments = newItems.ToList();
-                }
+                IEnumerable<AttachmentItem> addedAttachments = newItems.ToList();
 
                 // Waits 100 ms before queueing. By the time this runs, the handler has already
                 // returned control to the code that added the items.

@@ -178,31 +178,21 @@ public class AuthErrorFragment : ViewModelFragment2<OnboardingErrorViewModel>, I
 
         // Technical errors offer contact only; other reasons add a retry button first when
         // CanRetry is true, and otherwise use a single contact button.
-        switch (ViewModel.Reason)
+        if (ViewModel.Reason != OnboardingErrorViewModel.ErrorReason.TechnicalError && ViewModel.CanRetry)
         {
-            case OnboardingErrorViewModel.ErrorReason.TechnicalError:
-                _accordion.ReportType = ReportType.Option1;
-                _accordion.CallToActionButton1Text = GetString(Resource.String.authentication_error_technical_default_popup_button_contact_us);
-                _accordion.Action1 = new ActionCommand(() => ViewModel.ContactCommand.Execute(null), false);
-                break;
-            default:
-                if (ViewModel.CanRetry)
-                {
-                    _accordion.ReportType = ReportType.Option3;
-                    _accordion.CallToActionButton1Text = GetString(Resource.String.authentication_error_technical_default_popup_last_try_title);
-                    _accordion.CallToActionButton2Text = GetString(Resource.String.authentication_error_technical_default_popup_button_contact_us);
-                    // Retry passes HandleClose so the view model can decide afterwards whether to
-                    // send the member back to sign-in.
-                    _accordion.Action1 = new ActionCommand(() => ViewModel.RetryCommand.Execute(new Action<bool>(HandleClose)), false);
-                    _accordion.Action2 = new ActionCommand(() => ViewModel.ContactCommand.Execute(null), false);
-                }
-                else
-                {
-                    _accordion.ReportType = ReportType.Option1;
-                    _accordion.CallToActionButton1Text = GetString(Resource.String.authentication_error_technical_default_popup_button_contact_us);
-                    _accordion.Action1 = new ActionCommand(() => ViewModel.ContactCommand.Execute(null), false);
-                }
-                break;
+            _accordion.ReportType = ReportType.Option3;
+            _accordion.CallToActionButton1Text = GetString(Resource.String.authentication_error_technical_default_popup_last_try_title);
+            _accordion.CallToActionButton2Text = GetString(Resource.String.authentication_error_technical_default_popup_button_contact_us);
+            // Retry passes HandleClose so the view model can decide afterwards whether to
+            // send the member back to sign-in.
+            _accordion.Action1 = new ActionCommand(() => ViewModel.RetryCommand.Execute(new Action<bool>(HandleClose)), false);
+            _accordion.Action2 = new ActionCommand(() => ViewModel.ContactCommand.Execute(null), false);
+        }
+        else
+        {
+            _accordion.ReportType = ReportType.Option1;
+            _accordion.CallToActionButton1Text = GetString(Resource.String.authentication_error_technical_default_popup_button_contact_us);
+            _accordion.Action1 = new ActionCommand(() => ViewModel.ContactCommand.Execute(null), false);
         }
     }
 

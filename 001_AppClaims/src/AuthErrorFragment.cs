@@ -176,13 +176,7 @@ public class AuthErrorFragment : BaseFragment<ErrorViewModel>, IBackPressHandler
 
         // TechnicalError offers only contact, in the one-button (lowest) style; a retryable reason
         // offers retry first and contact second; otherwise contact alone at lowest emphasis.
-        if (ViewModel.Reason == ErrorViewModel.ErrorReason.TechnicalError)
-        {
-            _messageWithButtonsLayout!.Style = Priority2.Lowest;
-            _messageWithButtonsLayout.PrimaryText = base.GetString(2131951722);
-            _messageWithButtonsLayout.PrimaryClick = new ActionCommand(this.OnContactUsClicked, false);
-        }
-        else if (ViewModel.CanRetry)
+        if (ViewModel.Reason != ErrorViewModel.ErrorReason.TechnicalError && ViewModel.CanRetry)
         {
             _messageWithButtonsLayout!.Style = Priority2.Normal;
             _messageWithButtonsLayout.PrimaryText = base.GetString(2131951727);

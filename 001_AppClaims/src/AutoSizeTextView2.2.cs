@@ -196,12 +196,6 @@ namespace App.Claims
                 return;
             }
 
-            // Stored only once both texts are set, so a later call at the same height returns early
-            // and skips the size search.
-            if (!string.IsNullOrEmpty(Text) && MaxTextSize.HasValue)
-            {
-                componentHeight = height;
-            }
             BeginMeasureText(height);
 
             if (!invalidate)
@@ -236,6 +230,10 @@ namespace App.Claims
             {
                 return;
             }
+
+            // Stored only once both texts are set, so a later call at the same height returns early
+            // and skips the size search.
+            componentHeight = height;
 
             // Measures the number and the label together as one string, so one size is found that
             // suits both texts.

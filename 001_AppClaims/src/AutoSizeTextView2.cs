@@ -221,11 +221,6 @@ namespace App.Claims
                 return;
             }
 
-            if (!string.IsNullOrEmpty(Text) && Value.HasValue)
-            {
-                lastHeight = availableHeight;
-            }
-
             FitTextSize(availableHeight);
 
             if (!invalidate)
@@ -262,6 +257,8 @@ namespace App.Claims
             {
                 return;
             }
+
+            lastHeight = availableHeight;
 
             var content = Value?.ToString(StringTable3.jvjmajyosmhh(31598)) + StringTable3.jvjmajyosmhh(31561) + Text;
             var paint = textPaint;

@@ -367,7 +367,6 @@ namespace App.Claims
 
             var icon = holder.FindViewById<ImageView>(Resource.Id.imageview_service_limit_main_image);
             var serviceLimitText = holder.FindViewById<TextView>(Resource.Id.textview_service_limit_title);
-            var imageButton = holder.FindViewById<ImageButton>(Resource.Id.imagebutton_service_limit_main_image);
             var imageView = holder.FindViewById<ImageView>(Resource.Id.imageview_serviceitem_expand);
             var layoutReimbursement = holder.FindViewById<LinearLayout>(Resource.Id.linear_layout_service_limit_reimbursement);
             var servicesPayable = holder.FindViewById<TextView>(Resource.Id.textview_service_limit_message);
@@ -379,7 +378,7 @@ namespace App.Claims
             // The expand arrow and the more button never show together. Rows with children expand,
             // and leaf rows get the options menu.
             imageView.Visibility = item.HasChildren ? ViewStates.Visible : ViewStates.Gone;
-            imageButton.Visibility = item.HasChildren ? ViewStates.Gone : ViewStates.Visible;
+            menuButton.Visibility = item.HasChildren ? ViewStates.Gone : ViewStates.Visible;
 
             if (!string.IsNullOrEmpty(item.Icon))
             {

@@ -9,7 +9,16 @@ namespace App.Claims
     {
         private async Task<PaymentDetails2> FetchDirectDebitDetailsAsync(CancellationToken cancellationToken, TaskCompletionSource<PaymentDetails2> completionSource)
         {
-            PaymentDetails2 details = await FailWaitersOnErrorAsync(GetCurrentDirectDebitDetailsWithTokenAsync(cancellationToken), completionSource);
+            PaymentDetails2 details;
+            try
+            {
+                details = await GetCurrentDirectDebitDetailsWithTokenAsync(cancellationToken);
+            }
+            catch (Exception ex)
+            {
+                completionSource.TrySetException(ex);
+                throw;
+            }
             // The token is checked after the fetch returns, so a refresh that a newer call has
             // replaced reports cancellation to its waiters instead of handing them stale details.
             if (cancellationToken.IsCancellationRequested)
@@ -23,23 +32,6 @@ namespace App.Claims
             // The details are returned even when cancelled, so the direct caller still gets what
             // was fetched while waiters see the cancellation.
             return details;
-        }
-
-        /// <summary>
-        /// Awaits a fetch; when it fails, its waiters on the completion source get the failure too
-        /// before it is rethrown.
-        /// </summary>
-        private static async Task<T> FailWaitersOnErrorAsync<T>(Task<T> fetch, TaskCompletionSource<T> completionSource)
-        {
-            try
-            {
-                return await fetch;
-            }
-            catch (Exception ex)
-            {
-                completionSource.TrySetException(ex);
-                throw;
-            }
         }
 
         public async Task<PaymentDetails3> GetCurrentPaymentDetailsAsync()
@@ -71,7 +63,16 @@ namespace App.Claims
 
         private async Task<PaymentDetails3> FetchPaymentDetailsAsync(CancellationToken cancellationToken, TaskCompletionSource<PaymentDetails3> completionSource)
         {
-            PaymentDetails3 details = await FailWaitersOnErrorAsync(GetCurrentPaymentDetailsWithTokenAsync(cancellationToken), completionSource);
+            PaymentDetails3 details;
+            try
+            {
+                details = await GetCurrentPaymentDetailsWithTokenAsync(cancellationToken);
+            }
+            catch (Exception ex)
+            {
+                completionSource.TrySetException(ex);
+                throw;
+            }
             // The same rule as for direct debit details applies here: waiters see a cancellation
             // once the token is cancelled, and a completed fetch otherwise.
             if (cancellationToken.IsCancellationRequested)

@@ -224,16 +224,9 @@ namespace App.Claims
                 return;
             }
 
-            // Re-selecting or clearing the group raises CheckedChange again. Clearing returns
-            // early through the -1 id check.
-            if(previousValue != null)
-            {
-                var textToCheck = previousValue is true ? this.YesLabel : this.NoLabel;
-                this.OptionGroup.SelectByText(textToCheck);
-            }
-            else {
-                this.OptionGroup.ClearCheck();
-            }
+            // Re-selecting the group raises CheckedChange again.
+            var textToCheck = previousValue is true ? this.YesLabel : this.NoLabel;
+            this.OptionGroup.SelectByText(textToCheck);
             this.onChangeValue();
         }
         

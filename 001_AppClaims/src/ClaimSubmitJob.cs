@@ -107,7 +107,7 @@ namespace App.Claims
             }
             catch (Exception ex)
             {
-                // If the failure happened before the first pop returned, request is null and
+                // If the failure happened in a pop, the first or a later one, request is null and
                 // nothing is rescheduled. In every case the exception is rethrown, and the error
                 // handlers report it as Permanent.
                 if (request != null)

@@ -120,14 +120,7 @@ namespace App.Claims
                     // A null count (fetch gave nothing) and a zero count both hide the sub
                     // information, matching the empty text GetClaimsPendingCountText returns for
                     // them.
-                    if (this.pendingClaimsCount == null || this.pendingClaimsCount == 0)
-                    {
-                        this.HomeScreenItem.HideSubInformation = true;
-                    }
-                    else
-                    {
-                        this.HomeScreenItem.HideSubInformation = false;
-                    }
+                    this.HomeScreenItem.HideSubInformation = this.pendingClaimsCount is null or 0;
                 }
 
                 this.IsVisible = true;

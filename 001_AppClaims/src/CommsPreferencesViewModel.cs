@@ -313,7 +313,6 @@ namespace App.Claims
                 // cleared.
                 if (metadata == null || !metadata.Any())
                 {
-                    shouldApply = false;
                     return;
                 }
 

@@ -70,7 +70,7 @@ namespace App.Claims
         {
             var localNumberTask = Task.Run(LoadLocalNumberAsync);
             var overseasNumberTask = Task.Run(LoadOverseasNumberAsync);
-            var stopMessagingTask = Task.Run(StopMessagingAsync);
+            _ = Task.Run(StopMessagingAsync);
             await Task.WhenAll(localNumberTask, overseasNumberTask);
         }
         async Task LoadLocalNumberAsync()

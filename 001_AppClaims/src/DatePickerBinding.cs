@@ -430,7 +430,7 @@ namespace App.Claims
                 var desiredNumberOfDigits = inputAmount.IndexOf(currencySeparator) + 1;
                 var charactersToTakeFrom = inputAmount.Length - desiredNumberOfDigits;
 
-                return end > start && inputAmount.Substring(desiredNumberOfDigits, charactersToTakeFrom).Length > 2 ? new Java.Lang.String(source.ToString().Substring(start, Math.Max(0, end - start - (charactersToTakeFrom - 2)))) : null;
+                return end > start && charactersToTakeFrom > 2 ? new Java.Lang.String(source.ToString().Substring(start, Math.Max(0, end - start - (charactersToTakeFrom - 2)))) : null;
             }
         }
     }

@@ -497,7 +497,7 @@ namespace App.Claims
                 // text is checked, and as many trailing inserted characters as needed are dropped.
                 var decimalPosition = resultString.IndexOf(decimalSeparator) + decimalSeparator.Length;
                 var digitsCount = resultString.Length - decimalPosition;
-                if (resultString.Substring(decimalPosition, digitsCount).Length <= 2)
+                if (digitsCount <= 2)
                 {
                     return null;
                 }

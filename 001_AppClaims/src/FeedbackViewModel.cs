@@ -464,12 +464,11 @@ namespace App.Claims
 
         try
         {
-          // The inner catch logs any failure from the wait or the API call, leaving isSent false
-          // so the outer finally shows the error snack bar.
+          // The inner catch logs any failure from showing the wait indicator or the API call,
+          // leaving isSent false so the outer finally shows the error snack bar.
           try
           {
             await _snackBarService.Value.ShowWaitAsync();
-            await WaitForDiagnosticInfoAsync();
 
             // A null result or one with IsSuccessful false both count as not sent.
             var result = await _contactApiService.Value.CreateFeedbackAsync(feedback, CancellationToken.None);

@@ -70,7 +70,7 @@ namespace App.Claims
                     // The item count is every row plus one extra position for each section that
                     // has a header. For example, sections with 3 rows plus a header and 2 rows
                     // without one give 6.
-                    _itemCount = _sections.Sum((section) => section.Rows.Count) + _sections.Count((section) => section.HasHeader);
+                    _itemCount = CountItems();
                 }
                 else
                 {
@@ -205,10 +205,19 @@ namespace App.Claims
         /// </summary>
         protected int GetSectionPosition(TSection section)
         {
-            var r = Sections.IndexOf(section);
-            return Sections.Take(r)
-                .Count((previous) => previous.HasHeader) + Sections.Take(r)
+            return GetPositionOfSectionAt(Sections.IndexOf(section));
+        }
+
+        private int GetPositionOfSectionAt(int index)
+        {
+            return Sections.Take(index)
+                .Count((previous) => previous.HasHeader) + Sections.Take(index)
                 .Sum((previous) => previous.Rows.Count);
+        }
+
+        private int CountItems()
+        {
+            return _sections.Sum((section) => section.Rows.Count) + _sections.Count((section) => section.HasHeader);
         }
 
         /// <summary>
@@ -332,8 +341,7 @@ namespace App.Claims
                             var count = removed.Rows.Count + (removed.HasHeader ? 1 : 0);
                             // The flat position is taken from the index the section had in Sections,
                             // counting the headers and rows of the sections that were before it.
-                            var before = _sections.Take(args.OldStartingIndex);
-                            var offset = before.Count((previous) => previous.HasHeader) + before.Sum((previous) => previous.Rows.Count);
+                            var offset = GetPositionOfSectionAt(args.OldStartingIndex);
                             _itemCount -= count;
                             NotifyItemRangeRemoved(offset, count);
                         }
@@ -363,7 +371,7 @@ namespace App.Claims
                                 newSection.Rows.CollectionChanged += ApplySectionCollectionChange;
                         }
 
-                        _itemCount = _sections.Sum((current) => current.Rows.Count) + _sections.Count((current) => current.HasHeader);
+                        _itemCount = CountItems();
                         NotifyDataSetChanged();
                         break;
                     default:
@@ -406,7 +414,7 @@ namespace App.Claims
                     case NotifyCollectionChangedAction.Reset:
                         // A reset of one section's rows recounts every section instead of
                         // adjusting by a difference, because the old row count is no longer known.
-                        _itemCount = Sections.Sum((current) => current.Rows.Count) + Sections.Count((current) => current.HasHeader);
+                        _itemCount = CountItems();
                         NotifyDataSetChanged();
                         break;
                     default:

@@ -86,7 +86,7 @@ namespace App.Claims
                         {
                             // The filter is only reached when both the current and requested
                             // addresses are present.
-                            bool? overridingUrl = healthShareWebView.OnShouldOverrideUrlLoading(new Uri(view.Url ?? string.Empty), new Uri(request.Url?.ToString() ?? string.Empty), request.IsForMainFrame);
+                            bool? overridingUrl = healthShareWebView.OnShouldOverrideUrlLoading(new Uri(view.Url), new Uri(request.Url.ToString() ?? string.Empty), request.IsForMainFrame);
 
                             if (overridingUrl.HasValue)
                             {

@@ -122,10 +122,6 @@ public class HomeScreenItemViewHolder : ChoiceViewHolder
                 .ConvertSourceToTarget(this.OnOverlaySubTextUpdated));
 
         this.AddBinding(
-            BindingExtensions.BindPropertyPair(this, () => this.itemModel.SubValue, () => this.attachedActionOverlay.Visibility, ListStyle.Third, null, null)
-                .ConvertSourceToTarget(this.OnOverlaySubValueTextUpdated));
-
-        this.AddBinding(
             BindingExtensions.BindPropertyPair(this, () => this.itemModel.AttachedScreenItem.ItemType, () => this.divider.Visibility, ListStyle.Third, null, null)
                 .ConvertSourceToTarget((HomeScreenItemType? val) => ViewStateExtensions.ToGoneIfFalse(val.HasValue)));
 
@@ -883,11 +879,6 @@ public class HomeScreenItemViewHolder : ChoiceViewHolder
     /// or value counting as empty.
     /// </summary>
     private ViewStates OnOverlaySubTextUpdated(string value)
-    {
-        return this.GetAttachedActionOverlayVisibility();
-    }
-
-    private ViewStates OnOverlaySubValueTextUpdated(string value)
     {
         return this.GetAttachedActionOverlayVisibility();
     }

@@ -145,16 +145,13 @@ public class InAppUpdateManager : UpdateCheckerBase
     private class UpdateFlowCompleteListener : Java.Lang.Object, IOnCompleteListener
     {
         /// <summary>
-        /// The completion source is also held strongly so the awaiting caller stays alive until
-        /// the Java-side task completes.
+        /// The completion source is held strongly so the awaiting caller stays alive until the
+        /// Java-side task completes.
         /// </summary>
-        private readonly WeakReference<TaskCompletionSource<bool>>? weakTcs;
-
         private readonly TaskCompletionSource<bool>? strongTcs;
 
         public UpdateFlowCompleteListener(TaskCompletionSource<bool> tcs)
         {
-            this.weakTcs = new WeakReference<TaskCompletionSource<bool>>(tcs);
             this.strongTcs = tcs;
         }
 
@@ -165,11 +162,8 @@ public class InAppUpdateManager : UpdateCheckerBase
 
         public void OnComplete(Com.Google.Android.Play.Core.Tasks.Task? p0)
         {
-            if (this.weakTcs != null && this.weakTcs.TryGetTarget(out var tcs))
-            {
-                // A null task counts as unsuccessful.
-                tcs.SetResult(p0 != null && p0.IsSuccessful);
-            }
+            // A null task counts as unsuccessful.
+            this.strongTcs?.SetResult(p0 != null && p0.IsSuccessful);
         }
     }
 

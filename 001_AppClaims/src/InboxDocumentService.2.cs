@@ -173,10 +173,9 @@ namespace App.Claims
         /// <returns>Async task.</returns>
         private async Task<StatementDocument[]> GetInboxItemsFromServiceAsync(InboxFetchRequest data, CancellationToken token)
         {
-            StatementDocument[] result = null;
             try
             {
-                result = await this.documentApi.Value.GetDocumentsAsync(data.MembershipId, data.InboxId, token);
+                StatementDocument[] result = await this.documentApi.Value.GetDocumentsAsync(data.MembershipId, data.InboxId, token);
 
                 // A null response becomes an empty array, so callers and the cache never receive
                 // null.
@@ -190,9 +189,9 @@ namespace App.Claims
                     // ToArray copies the array, so the completion's awaiter and the cache hold
                     // separate arrays.
                     data.Completion.TrySetResult(result.ToArray());
-
-                    return result;
                 }
+
+                return result;
             }
             catch (Exception ex)
             {
@@ -203,8 +202,6 @@ namespace App.Claims
 
                 throw;
             }
-
-            return result;
         }
 
         /// <summary>

@@ -596,15 +596,6 @@ namespace App.Claims
             var waitingPeriodLimitTextView = viewHolder.FindView<TextView>(Resource.Id.benefitItemWaitingPeriodLimitTextView);
             var usedValueTextView = viewHolder.FindView<TextView>(Resource.Id.benefitItemUsedValueTextView);
             var progressView = viewHolder.FindView<MultiSegmentCircleView>(Resource.Id.benefitItemIndicatorView);
-            var button = viewHolder.FindView<ImageButton>(Resource.Id.benefitItemMenuButton);
-
-            var listItems = this.Source!.Items;
-            // IndexOf gives -1 when the item is not in the list, and that -1 is still stored as
-            // the tag.
-            int? itemsIndex = listItems?.IndexOf(item);
-            // The menu button's tag is set here for progress rows, and OnPopupMenuShown depends on
-            // it being present.
-            button.Tag = itemsIndex.HasValue ? (Java.Lang.Object)itemsIndex.GetValueOrDefault() : null;
 
             usedValueTextView.TextFormatted = DisplayExtensions.FormatDecimalSpanned(benefit.TotalBenefitUsed);
 

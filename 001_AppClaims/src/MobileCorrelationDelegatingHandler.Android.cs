@@ -1,5 +1,4 @@
 using System;
-using System.Collections.Concurrent;
 using System.Collections.Generic;
 using System.Linq;
 using System.Net.Http;
@@ -170,18 +169,9 @@ namespace App.Claims
                 return new List<IAsyncPolicy<HttpResponseMessage>>();
             }
 
-            var configuredPolicies = new IAsyncPolicy<HttpResponseMessage>[policies.Length];
-
             // The factories run concurrently on the thread pool. If one CreateAsync throws, this
             // await throws, and the configuration task faults for every later send.
-            await Task.WhenAll(policies.Select(
-                (policy, index) => Task.Run(
-                    async () =>
-                    {
-                        var configuredPolicy = await policy.CreateAsync().ConfigureAwait(false);
-
-                        configuredPolicies[index] = configuredPolicy;
-                    })));
+            var configuredPolicies = await Task.WhenAll(policies.Select(policy => Task.Run(() => policy.CreateAsync())));
 
             return configuredPolicies.ToList();
         }

@@ -187,14 +187,15 @@ namespace App.Claims
 
                 cancellationToken.ThrowIfCancellationRequested();
 
-                // Captured before LastKnownLocation is overwritten, because the movement check
-                // compares the old reading with the new one.
+                // Captured before LastKnownLocation is overwritten, so it can be put back when the
+                // move from where the last lookup succeeded is below the threshold.
                 Position lastKnownPosition = LastKnownLocation;
 
                 Position position = await this._deviceCapabiltiesService.Value.GetCurrentLocationAsync();
 
-                // Stored even when null. A null reading clears the previous location, so the next
-                // non-null reading always counts as a significant move.
+                // Stored even when null; with no fix the cached centre is returned and the stored
+                // location is now null. The movement check measures from _lookedUpLocation, which
+                // a null reading leaves unchanged.
                 LastKnownLocation = position;
 
                 cancellationToken.ThrowIfCancellationRequested();

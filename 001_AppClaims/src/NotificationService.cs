@@ -130,8 +130,7 @@ public class NotificationService : INotificationService2
         string text = await secureKeyStore.Value.GetStringAsync(ResourceStrings.GetString(29313)).ConfigureAwait(continueOnCapturedContext: false);
         foreach (PendingNotification item in NotificationSerializer.DeserializeList(text))
         {
-            PendingIntent itemBroadcast = PendingIntent.GetBroadcast(Application.Context, 0, CreateReceiverIntent(item.Id), PendingIntentExtensions.WithImmutableFlagIfNeeded(PendingIntentFlags.CancelCurrent));
-            GetAlarmManager().Cancel(itemBroadcast);
+            await CancelNotificationAsync(item.Id).ConfigureAwait(continueOnCapturedContext: false);
         }
 
         NotificationManagerCompat.From(Application.Context).CancelAll();

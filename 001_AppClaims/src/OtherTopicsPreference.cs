@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Threading.Tasks;
 using Bravavel.Mobile.MyBravavel.Core.Resources;
-using Refit;
 
 namespace App.Claims;
 

@@ -281,7 +281,6 @@ namespace App.Claims
             }
 
             this._cancelStream = new CancellationTokenSource();
-            var loadStarted = false;
 
             try
             {
@@ -294,20 +293,13 @@ namespace App.Claims
                 // runs.
                 _ = Task.Run(this.PrepareDataForPager, this._cancelStream.Token) // run only when cancellation is not requested
                     .ContinueWith(_ => this._dispatcher.Value.BeginInvokeOnMainThread(this.DismissWaitScreen));
-                loadStarted = true;
             }
             catch (System.OperationCanceledException)
             {
-                return;
-            }
-            finally
-            {
-                // Runs on every path, so each dismiss request is posted after the matching show
+                // A load cancelled before it starts posts its dismiss here, after the matching show
                 // request; a started load posts its dismiss when it completes.
-                if (!loadStarted)
-                {
-                    this._dispatcher.Value.BeginInvokeOnMainThread(this.DismissWaitScreen);
-                }
+                this._dispatcher.Value.BeginInvokeOnMainThread(this.DismissWaitScreen);
+                return;
             }
         }
 

@@ -360,11 +360,6 @@ namespace App.Claims
                 return;
             }
 
-            if (item?.Practice is null)
-            {
-                return;
-            }
-
             // Each partnership tier uses its own anchor so that the point of its icon sits on the
             // provider's coordinates. Changing an icon image means the matching anchor pair must
             // change with it.

@@ -349,7 +349,6 @@ namespace App.Claims
             });
 
             var status = OperationResult.ResultStatus.Pending;
-            var faulted = false;
             IEnumerable<HealthProvider> providers = null;
             string error = null;
             // Any search still running is cancelled before a new token source is created, so a
@@ -385,7 +384,7 @@ namespace App.Claims
             }
             catch (Exception ex)
             {
-                faulted = true;
+                status = OperationResult.ResultStatus.Failed;
                 await exceptionLogger.Value.LogHandledExceptionAsync(ex);
             }
             finally
@@ -393,7 +392,7 @@ namespace App.Claims
                 // Pending is treated as the successful outcome here. The results are applied, the
                 // selection is reset and the mode is saved to the flow. None skips both the error
                 // dialog and the outcome log.
-                if (status == OperationResult.ResultStatus.Pending && !faulted)
+                if (status == OperationResult.ResultStatus.Pending)
                 {
                     await mainThreadDispatcher.Value.InvokeOnMainThreadAsync(() =>
                     {

@@ -215,12 +215,7 @@ namespace App.Claims
                 }
                 catch
                 {
-                    foreach (var opened in partContents)
-                    {
-                        opened.ProgressReport -= this.OnUploadProgress;
-                        opened.Dispose();
-                    }
-
+                    this.ReleaseContents(partContents);
                     throw;
                 }
 
@@ -306,11 +301,16 @@ namespace App.Claims
 
             if (this.contents.TryRemove(request.CorrelationId, out IList<PayloadStream<Tuple<SyncRecord, AppFileReference>>> streamContent))
             {
-                foreach (var content in streamContent)
-                {
-                    content.ProgressReport -= this.OnUploadProgress;
-                    content.Dispose();
-                }
+                this.ReleaseContents(streamContent);
+            }
+        }
+
+        private void ReleaseContents(IEnumerable<PayloadStream<Tuple<SyncRecord, AppFileReference>>> streamContent)
+        {
+            foreach (var content in streamContent)
+            {
+                content.ProgressReport -= this.OnUploadProgress;
+                content.Dispose();
             }
         }
 

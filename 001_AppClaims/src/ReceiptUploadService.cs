@@ -194,7 +194,12 @@ namespace App.Claims
                 return;
             }
 
-            foreach (var readStream in readStreamList)
+            ReleaseStreams(readStreamList);
+        }
+
+        private void ReleaseStreams(IEnumerable<TaggedStream<Tuple<ClaimItem2, FileSource>>> readStreams)
+        {
+            foreach (var readStream in readStreams)
             {
                 readStream.BytesWritten -= OnUploadProgress;
                 readStream.Dispose();
@@ -249,12 +254,7 @@ namespace App.Claims
                 }
                 catch
                 {
-                    foreach (var opened in readStreamList)
-                    {
-                        opened.BytesWritten -= OnUploadProgress;
-                        opened.Dispose();
-                    }
-
+                    ReleaseStreams(readStreamList);
                     throw;
                 }
 

@@ -1,7 +1,6 @@
 namespace App.Claims
 {
     using System;
-    using System.Collections.Concurrent;
     using System.Collections.Generic;
     using System.Linq;
     using System.Net.Http;
@@ -117,17 +116,11 @@ namespace App.Claims
                     return new List<IAsyncPolicy<HttpResponseMessage>>();
                 }
 
-                // The factories run concurrently on the thread pool; each result goes to its
-                // factory's slot, so the order of the factories is kept.
-                var policies = new IAsyncPolicy<HttpResponseMessage>[factories.Length];
-
-                await Task.WhenAll(factories.Select(RunCreatorAsync));
+                // The factories run concurrently on the thread pool; Task.WhenAll returns the
+                // results in the order of the factories.
+                var policies = await Task.WhenAll(factories.Select(factory => Task.Run(() => factory.CreateAsync())));
 
                 return policies.ToList();
-
-                Task RunCreatorAsync(IRetryPolicyFactory factory, int index) =>
-                    Task.Run(async () =>
-                        policies[index] = await factory.CreateAsync().ConfigureAwait(false));
             }
         }
 

@@ -41,12 +41,8 @@ namespace App.Claims
                     cursor.Close();
                 }
             }
-            else
-            {
-                // The last segment is used when the query returns no cursor or no usable path.
-                path = uri.LastPathSegment;
-            }
 
+            // The last segment is used when the query returns no cursor or no usable path.
             return string.IsNullOrEmpty(path) ? uri.LastPathSegment : path;
         }
     }
