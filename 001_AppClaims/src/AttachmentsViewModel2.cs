@@ -324,7 +324,7 @@ namespace App.Claims
                 using var stream = fileService.Value.GetFileContentStream(path);
                 var detector = new FileTypeDetector();
                 var fileType = detector.Detect(stream);
-                extension = fileType.aebtuwgrgoau.Replace(".", string.Empty).ToLowerInvariant();
+                extension = fileType.Extension.Replace(".", string.Empty).ToLowerInvariant();
             }
 
             var canResize = !UnResizableExtensions.Contains(extension);
@@ -342,7 +342,7 @@ namespace App.Claims
                 using var stream = fileService.Value.GetFileContentStream(path);
                 var detector = new FileTypeDetector();
                 var fileType = detector.Detect(stream);
-                extension = fileType.aebtuwgrgoau.Replace(".", string.Empty).ToLowerInvariant();
+                extension = fileType.Extension.Replace(".", string.Empty).ToLowerInvariant();
             }
 
             var isValid = ValidExtensions.Contains(extension);

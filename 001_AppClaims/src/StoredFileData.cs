@@ -32,8 +32,6 @@ namespace App.Claims
 
         public string Extension => this.Name;
 
-        public string aebtuwgrgoau => this.Extension;
-
         /// <summary>
         /// Gets the value for FullPath.
         /// </summary>
