@@ -77,7 +77,7 @@ namespace App.Claims
             this.mainThread = mainThread;
 
             Attachments = new ObservableCollection<AttachmentItem>();
-            this.knocedlhxtch(py => py.Attachments, im => im.Attachments.Count > 0, AppResources.OshcClaimScreenNoAttachmentsErrorText);
+            this.AddValidationRule(py => py.Attachments, im => im.Attachments.Count > 0, AppResources.OshcClaimScreenNoAttachmentsErrorText);
 #pragma warning disable CA2012
             // Limits come from remote configuration, so they are loaded in the background and the
             // constructor does not block on network access.
@@ -426,7 +426,7 @@ namespace App.Claims
 
             // This rule is registered only after the limits are loaded, so totalSizeError already
             // holds the formatted maximum when it is used.
-            this.knocedlhxtch(py => py.Attachments, im => im.IsWithinSizeLimit(), totalSizeError);
+            this.AddValidationRule(py => py.Attachments, im => im.IsWithinSizeLimit(), totalSizeError);
         }
 
         private bool IsWithinSizeLimit()
@@ -462,7 +462,7 @@ namespace App.Claims
                 analyticsTracker.Value.LogEvent(AnalyticsEvents.kfwxcpmcrwnn);
             }
 
-            this.knocedlhxtck(m => m.Attachments, false);
+            this.ValidatePropertyWithNotify(m => m.Attachments, false);
 
             if (ClaimFlow is not IClaimAttachmentHandler flow)
             {
