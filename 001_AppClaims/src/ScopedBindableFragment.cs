@@ -12,7 +12,7 @@ public abstract class ScopedBindableFragment<TViewModel> : KeyboardAwareActivity
 	/// <summary>
 	/// Looked up through ServiceLocator on every access rather than cached on this instance.
 	/// </summary>
-	protected TViewModel ViewModel => ServiceLocator.Current.qgalrfuiuyir<TViewModel>();
+	protected TViewModel ViewModel => ServiceLocator.Current.Resolve<TViewModel>();
 
 	protected ScopedBindableFragment()
 	{
@@ -57,7 +57,7 @@ public abstract class ScopedBindableFragment<TViewModel> : KeyboardAwareActivity
 	{
 		// Runs before base.Dispose, while the locator can still be reached for this view model
 		// type.
-		ServiceLocator.Current.qgalrfuiuyiv<TViewModel>();
+		ServiceLocator.Current.Release<TViewModel>();
 		base.Dispose(disposing);
 	}
 

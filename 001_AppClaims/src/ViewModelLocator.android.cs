@@ -71,14 +71,6 @@ namespace App.Claims
             return this.ResolveCore<TViewModel>(null, null);
         }
 
-        public TViewModel qgalrfuiuyir<TViewModel>()
-            where TViewModel : MessengerViewModelBase
-            => this.Resolve<TViewModel>();
-
-        public void qgalrfuiuyiv<TViewModel>()
-            where TViewModel : MessengerViewModelBase
-            => this.Release<TViewModel>();
-
         public void Reset<TViewModel>()
             where TViewModel : MessengerViewModelBase
             => this.Release<TViewModel>();
