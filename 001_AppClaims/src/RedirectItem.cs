@@ -9,33 +9,33 @@ namespace App.Claims
         /// Fields are plain backing stores with no validation, so null titles or addresses and both
         /// flags are accepted in any combination.
         /// </summary>
-        private string lgxinmhioefp;
-        private string lgxinmhioefq;
-        private bool lgxinmhioefr;
-        private bool lgxinmhioefs;
+        private string title;
+        private string webRedirectUrl;
+        private bool isGarvaRelUrl;
+        private bool isGarvaRelWebSso;
 
         public string Title
         {
-            get { return lgxinmhioefp; }
-            set { lgxinmhioefp = value; }
+            get { return title; }
+            set { title = value; }
         }
 
         public string WebRedirectUrl
         {
-            get { return lgxinmhioefq; }
-            set { lgxinmhioefq = value; }
+            get { return webRedirectUrl; }
+            set { webRedirectUrl = value; }
         }
  
         public bool IsGarvaRelUrl
         {
-            get { return lgxinmhioefr; }
-            set { lgxinmhioefr = value; }
+            get { return isGarvaRelUrl; }
+            set { isGarvaRelUrl = value; }
         }
 
         public bool IsGarvaRelWebSso
         {
-            get { return lgxinmhioefs; }
-            set { lgxinmhioefs = value; }
+            get { return isGarvaRelWebSso; }
+            set { isGarvaRelWebSso = value; }
         }
     }
 }

@@ -12,14 +12,14 @@ namespace App.Claims
         /// <summary>
         /// Title, type and icon are fixed at construction; only the row list can change afterwards.
         /// </summary>
-        private readonly string myllnrcyvpho;
-        private readonly RedirectSectionTypes myllnrcyvphq;
-        private readonly FormStep myllnrcyvphr;
+        private readonly string title;
+        private readonly RedirectSectionTypes sectionType;
+        private readonly FormStep icon;
         /// <summary>
         /// Created once and never replaced, so observers bound to Rows keep seeing the same
         /// collection as entries are added or removed.
         /// </summary>
-        private readonly ObservableCollection<RedirectItem> myllnrcyvphp = new ObservableCollection<RedirectItem>();
+        private readonly ObservableCollection<RedirectItem> rows = new ObservableCollection<RedirectItem>();
 
         /// <summary>
         /// The constructor for <see cref="RedirectSection" />.
@@ -31,9 +31,9 @@ namespace App.Claims
 		{
 			// Arguments are stored as given with no null checks, so a null title or icon passes
 			// straight through to the getters.
-			this.myllnrcyvpho = title;
-			this.myllnrcyvphq = sectionType;
-			this.myllnrcyvphr = icon;
+			this.title = title;
+			this.sectionType = sectionType;
+			this.icon = icon;
 		}
 
         /// <summary>
@@ -43,7 +43,7 @@ namespace App.Claims
         {
             get
             {
-                return myllnrcyvpho;
+                return title;
             }
         }
 
@@ -67,7 +67,7 @@ namespace App.Claims
         {
             get
             {
-                return this.myllnrcyvphp;
+                return this.rows;
             }
         }
 
@@ -78,7 +78,7 @@ namespace App.Claims
         {
             get
             {
-                return myllnrcyvphq;
+                return sectionType;
             }
         }
 
@@ -89,7 +89,7 @@ namespace App.Claims
         {
             get
             {
-                return this.myllnrcyvphr;
+                return this.icon;
             }
         }
     }
