@@ -4,16 +4,16 @@ using System.Diagnostics.CodeAnalysis;
 using Android.Runtime;
 using Java.Interop;
 
-namespace Com.Torvarel.Core
+namespace Com.Tealium.Core
 {
     public partial interface IEncoder
     {
-        string? Encode (global::Com.Torvarel.Core.TorvarelConfig? config);
-        string? Encode (global::Com.Torvarel.Dispatcher.IDispatch? dispatch);
+        string? Encode (global::Com.Tealium.Core.TealiumConfig? config);
+        string? Encode (global::Com.Tealium.Dispatcher.IDispatch? dispatch);
     }
 }
 
-namespace Com.Torvarel.Core
+namespace Com.Tealium.Core
 {
     public partial interface ILoader
     {
@@ -23,7 +23,7 @@ namespace Com.Torvarel.Core
     }
 }
 
-namespace Com.Torvarel.Core
+namespace Com.Tealium.Core
 {
     public partial interface ILogging
     {

@@ -6,14 +6,14 @@ using System.Diagnostics;
 using Android.Runtime;
 using Java.Interop;
 
-namespace Com.Torvarel.Internal.Listeners
+namespace Com.Tealium.Internal.Listeners
 {
     public partial interface IBackgroundListener
     {
     }
 }
 
-namespace Com.Torvarel.Internal.Listeners
+namespace Com.Tealium.Internal.Listeners
 {
     public partial interface IBatteryUpdateListener
     {
@@ -21,7 +21,7 @@ namespace Com.Torvarel.Internal.Listeners
     }
 }
 
-namespace Com.Torvarel.Internal.Listeners
+namespace Com.Tealium.Internal.Listeners
 {
     public partial interface ICollectHttpErrorListener
     {
@@ -29,7 +29,7 @@ namespace Com.Torvarel.Internal.Listeners
     }
 }
 
-namespace Com.Torvarel.Internal.Listeners
+namespace Com.Tealium.Internal.Listeners
 {
     public partial interface ICollectHttpResponseListener
     {
@@ -37,18 +37,18 @@ namespace Com.Torvarel.Internal.Listeners
     }
 }
 
-namespace Com.Torvarel.Internal.Listeners
+namespace Com.Tealium.Internal.Listeners
 {
     public partial interface IDisableListener
     {
-        void OnDisable(Com.Torvarel.Library.Torvarel p0);
+        void OnDisable(Com.Tealium.Library.Tealium p0);
     }
 }
 
-namespace Com.Torvarel.Internal.Listeners
+namespace Com.Tealium.Internal.Listeners
 {
     public partial interface IDispatchPopulatedListener
     {
-        void OnDispatchPopulated(Com.Torvarel.Internal.Data.Dispatch p0);
+        void OnDispatchPopulated(Com.Tealium.Internal.Data.Dispatch p0);
     }
 }

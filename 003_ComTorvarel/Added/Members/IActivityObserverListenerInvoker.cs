@@ -3,7 +3,7 @@ using System;
 using Android.Runtime;
 using Java.Interop;
 
-namespace Com.Torvarel.Core.Messaging
+namespace Com.Tealium.Core.Messaging
 {
     public partial interface IActivityObserverListener
     {

@@ -4,11 +4,11 @@ using System.Text;
 using Android.Runtime;
 using Java.Interop;
 
-namespace Com.Torvarel.Core.Messaging
+namespace Com.Tealium.Core.Messaging
 {
     public partial interface IAfterDispatchSendCallbacks
     {
         void OnEvaluateJavascript (string? js);
-        void SendRemoteCommand (global::Com.Torvarel.Remotecommands.RemoteCommandRequest? request);
+        void SendRemoteCommand (global::Com.Tealium.Remotecommands.RemoteCommandRequest? request);
     }
 }

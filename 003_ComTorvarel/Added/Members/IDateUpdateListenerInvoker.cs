@@ -2,10 +2,10 @@
 using System;
 using Android.Runtime;
 
-namespace Com.Torvarel.Collect.Listeners
+namespace Com.Tealium.Collect.Listeners
 {
     public partial interface IDateUpdateListener
     {
-        void OnDateUpdate (global::Com.Torvarel.Collect.Attribute.DateAttribute p0, global::Com.Torvarel.Collect.Attribute.DateAttribute p1);
+        void OnDateUpdate (global::Com.Tealium.Collect.Attribute.DateAttribute p0, global::Com.Tealium.Collect.Attribute.DateAttribute p1);
     }
 }

@@ -4,7 +4,7 @@ using System.Runtime.CompilerServices;
 using Android.Runtime;
 using Java.Interop;
 
-namespace Com.Torvarel.Core.Persistence
+namespace Com.Tealium.Core.Persistence
 {
     public partial interface IDeserializer
     {

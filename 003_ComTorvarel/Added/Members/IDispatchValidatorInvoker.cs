@@ -1,17 +1,17 @@
 // Members of binding interfaces that are not in src/, as their invokers in src/Core/Validation/IDispatchValidatorInvoker.cs implement them.
 using System;
 using Android.Runtime;
-using Com.Torvarel.Core;
-using Com.Torvarel.Dispatcher;
+using Com.Tealium.Core;
+using Com.Tealium.Dispatcher;
 using Java.Interop;
 using Java.Lang;
 
-namespace Com.Torvarel.Core.Validation
+namespace Com.Tealium.Core.Validation
 {
     public partial interface IDispatchValidator
     {
-        bool ShouldDrop (global::Com.Torvarel.Dispatcher.IDispatch? dispatch);
-        bool ShouldQueue (global::Com.Torvarel.Dispatcher.IDispatch? dispatch);
+        bool ShouldDrop (global::Com.Tealium.Dispatcher.IDispatch? dispatch);
+        bool ShouldQueue (global::Com.Tealium.Dispatcher.IDispatch? dispatch);
         bool Enabled { get; set; }
         string? Name { get; }
     }

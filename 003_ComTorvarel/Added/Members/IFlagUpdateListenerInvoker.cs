@@ -2,10 +2,10 @@
 using System;
 using Android.Runtime;
 
-namespace Com.Torvarel.Collect.Listeners
+namespace Com.Tealium.Collect.Listeners
 {
     public partial interface IFlagUpdateListener
     {
-        void OnFlagUpdate (global::Com.Torvarel.Collect.Attribute.FlagAttribute p0, global::Com.Torvarel.Collect.Attribute.FlagAttribute p1);
+        void OnFlagUpdate (global::Com.Tealium.Collect.Attribute.FlagAttribute p0, global::Com.Tealium.Collect.Attribute.FlagAttribute p1);
     }
 }

@@ -2,10 +2,10 @@
 using System;
 using Android.Runtime;
 
-namespace Com.Torvarel.Collect.Listeners
+namespace Com.Tealium.Collect.Listeners
 {
     public partial interface IMetricUpdateListener
     {
-        void OnMetricUpdate (global::Com.Torvarel.Collect.Attribute.MetricAttribute p0, global::Com.Torvarel.Collect.Attribute.MetricAttribute p1);
+        void OnMetricUpdate (global::Com.Tealium.Collect.Attribute.MetricAttribute p0, global::Com.Tealium.Collect.Attribute.MetricAttribute p1);
     }
 }

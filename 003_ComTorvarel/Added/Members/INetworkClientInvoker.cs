@@ -4,12 +4,12 @@ using System.Text;
 using Android.Runtime;
 using Java.Interop;
 
-namespace Com.Torvarel.Core.Network
+namespace Com.Tealium.Core.Network
 {
     public partial interface INetworkClient
     {
-        global::Com.Torvarel.Core.Network.IConnectivity Connectivity { get; set; }
-        global::Com.Torvarel.Core.Network.INetworkClientListener NetworkClientListener { get; set; }
+        global::Com.Tealium.Core.Network.IConnectivity Connectivity { get; set; }
+        global::Com.Tealium.Core.Network.INetworkClientListener NetworkClientListener { get; set; }
         global::Java.Lang.Object Get (string urlString, global::Kotlin.Coroutines.IContinuation p1);
         global::Java.Lang.Object IfModified (string urlString, long timestamp, global::Kotlin.Coroutines.IContinuation p2);
         global::Java.Lang.Object Post (string payload, string urlString, bool gzip, global::Kotlin.Coroutines.IContinuation p3);
@@ -17,7 +17,7 @@ namespace Com.Torvarel.Core.Network
     }
 }
 
-namespace Com.Torvarel.Core.Network
+namespace Com.Tealium.Core.Network
 {
     public partial interface INetworkClientListener
     {

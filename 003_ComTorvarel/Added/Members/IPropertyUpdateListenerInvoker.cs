@@ -2,10 +2,10 @@
 using System;
 using Android.Runtime;
 
-namespace Com.Torvarel.Collect.Listeners
+namespace Com.Tealium.Collect.Listeners
 {
     public partial interface IPropertyUpdateListener
     {
-        void OnPropertyUpdate (global::Com.Torvarel.Collect.Attribute.PropertyAttribute p0, global::Com.Torvarel.Collect.Attribute.PropertyAttribute p1);
+        void OnPropertyUpdate (global::Com.Tealium.Collect.Attribute.PropertyAttribute p0, global::Com.Tealium.Collect.Attribute.PropertyAttribute p1);
     }
 }

@@ -3,7 +3,7 @@ using System;
 using Android.Runtime;
 using Java.Interop;
 
-namespace Com.Torvarel.Core.Persistence
+namespace Com.Tealium.Core.Persistence
 {
     public partial interface IQueueingDao
     {

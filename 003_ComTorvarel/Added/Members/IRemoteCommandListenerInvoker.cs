@@ -3,11 +3,11 @@ using System;
 using Android.Runtime;
 using Java.Interop;
 
-namespace Com.Torvarel.Core.Messaging
+namespace Com.Tealium.Core.Messaging
 {
     public partial interface IRemoteCommandListener
     {
-        void OnProcessRemoteCommand (global::Com.Torvarel.Dispatcher.IDispatch? dispatch);
-        void OnRemoteCommandSend (global::Com.Torvarel.Remotecommands.RemoteCommandRequest? request);
+        void OnProcessRemoteCommand (global::Com.Tealium.Dispatcher.IDispatch? dispatch);
+        void OnRemoteCommandSend (global::Com.Tealium.Remotecommands.RemoteCommandRequest? request);
     }
 }

@@ -3,11 +3,11 @@ using System;
 using Android.Runtime;
 using Java.Interop;
 
-namespace Com.Torvarel.Core.Persistence
+namespace Com.Tealium.Core.Persistence
 {
     public partial interface ISerde
     {
-        global::Com.Torvarel.Core.Persistence.IDeserializer? Deserializer { get; }
-        global::Com.Torvarel.Core.Persistence.ISerializer? Serializer { get; }
+        global::Com.Tealium.Core.Persistence.IDeserializer? Deserializer { get; }
+        global::Com.Tealium.Core.Persistence.ISerializer? Serializer { get; }
     }
 }

@@ -3,11 +3,11 @@ using System;
 using Android.Runtime;
 using Java.Interop;
 
-namespace Com.Torvarel.Core.Messaging
+namespace Com.Tealium.Core.Messaging
 {
     public partial interface ISubscribable
     {
-        void Subscribe (global::Com.Torvarel.Core.Messaging.IListener listener);
-        void Unsubscribe (global::Com.Torvarel.Core.Messaging.IListener listener);
+        void Subscribe (global::Com.Tealium.Core.Messaging.IListener listener);
+        void Unsubscribe (global::Com.Tealium.Core.Messaging.IListener listener);
     }
 }

@@ -3,10 +3,10 @@ using System;
 using Android.Runtime;
 using Java.Interop;
 
-namespace Com.Torvarel.Core.Messaging
+namespace Com.Tealium.Core.Messaging
 {
     public partial interface IUserConsentPreferencesUpdatedListener
     {
-        void OnUserConsentPreferencesUpdated (global::Com.Torvarel.Core.Consent.UserConsentPreferences userConsentPreferences, global::Com.Torvarel.Core.Consent.IConsentManagementPolicy policy);
+        void OnUserConsentPreferencesUpdated (global::Com.Tealium.Core.Consent.UserConsentPreferences userConsentPreferences, global::Com.Tealium.Core.Consent.IConsentManagementPolicy policy);
     }
 }

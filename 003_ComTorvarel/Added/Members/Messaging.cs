@@ -2,7 +2,7 @@
 using System.Collections.Generic;
 using Android.Runtime;
 
-namespace Com.Torvarel.Core
+namespace Com.Tealium.Core
 {
     public partial interface IModule
     {
@@ -11,23 +11,23 @@ namespace Com.Torvarel.Core
     }
 }
 
-namespace Com.Torvarel.Core.Messaging
+namespace Com.Tealium.Core.Messaging
 {
     public partial interface IValidationChangedListener
     {
-        [Register("onRevalidate", "(Ljava/lang/Class;)V", "GetOnRevalidate_Ljava_lang_Class_Handler:Com.Torvarel.Core.Messaging.IValidationChangedListenerInvoker")]
+        [Register("onRevalidate", "(Ljava/lang/Class;)V", "GetOnRevalidate_Ljava_lang_Class_Handler:Com.Tealium.Core.Messaging.IValidationChangedListenerInvoker")]
         void OnRevalidate(Java.Lang.Class @override);
     }
 
     public partial interface IDispatchSendListener
     {
-        [Register("onDispatchSend", "(Lcom/torvarel/dispatcher/Dispatch;Lkotlin/coroutines/Continuation;)Ljava/lang/Object;", "")]
-        Java.Lang.Object OnDispatchSend(Com.Torvarel.Dispatcher.IDispatch dispatch, Kotlin.Coroutines.IContinuation _completion);
+        [Register("onDispatchSend", "(Lcom/tealium/dispatcher/Dispatch;Lkotlin/coroutines/Continuation;)Ljava/lang/Object;", "")]
+        Java.Lang.Object OnDispatchSend(Com.Tealium.Dispatcher.IDispatch dispatch, Kotlin.Coroutines.IContinuation _completion);
     }
 
     public partial interface IBatchDispatchSendListener
     {
         [Register("onBatchDispatchSend", "(Ljava/util/List;Lkotlin/coroutines/Continuation;)Ljava/lang/Object;", "")]
-        Java.Lang.Object OnBatchDispatchSend(IList<Com.Torvarel.Dispatcher.IDispatch> dispatches, Kotlin.Coroutines.IContinuation _completion);
+        Java.Lang.Object OnBatchDispatchSend(IList<Com.Tealium.Dispatcher.IDispatch> dispatches, Kotlin.Coroutines.IContinuation _completion);
     }
 }

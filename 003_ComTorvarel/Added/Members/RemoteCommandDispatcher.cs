@@ -9,7 +9,7 @@ using Java.Util;
 using Kotlin.Coroutines;
 using Kotlin.Jvm.Internal;
 
-namespace Com.Torvarel.Dispatcher
+namespace Com.Tealium.Dispatcher
 {
     public partial interface IDispatcherListener
     {

@@ -4,15 +4,15 @@ using Android.Runtime;
 using Java.Interop;
 
 
-namespace Com.Torvarel.Core {
-	// Metadata.xml XPath interface reference: path="/api/package[@name='com.torvarel.core']/interface[@name='Encoder']"
-	[Register ("com/torvarel/core/Encoder", DoNotGenerateAcw=true)]
-	internal class IEncoderInvoker : global::Java.Lang.Object, global::Com.Torvarel.Core.IEncoder {
+namespace Com.Tealium.Core {
+	// Metadata.xml XPath interface reference: path="/api/package[@name='com.tealium.core']/interface[@name='Encoder']"
+	[Register ("com/tealium/core/Encoder", DoNotGenerateAcw=true)]
+	internal class IEncoderInvoker : global::Java.Lang.Object, global::Com.Tealium.Core.IEncoder {
 		/// <summary>
 		/// Peer metadata is keyed by the Java interface name. This string must match the name in
 		/// the Register attribute above, or member lookups resolve against the wrong type.
 		/// </summary>
-		static readonly global::Java.Interop.JniPeerMembers _members = new global::Android.Runtime.XAPeerMembers ("com/torvarel/core/Encoder", typeof (IEncoderInvoker));
+		static readonly global::Java.Interop.JniPeerMembers _members = new global::Android.Runtime.XAPeerMembers ("com/tealium/core/Encoder", typeof (IEncoderInvoker));
 
 		/// <summary>
 		/// This is the interface's own class reference, owned by _members. It is used only for the
@@ -43,9 +43,9 @@ namespace Com.Torvarel.Core {
 		/// The transfer value says whether the caller's handle passes to the returned peer. With
 		/// DoNotTransfer, the caller keeps its reference.
 		/// </summary>
-		public static global::Com.Torvarel.Core.IEncoder? GetObject (nint handle, global::Android.Runtime.JniHandleOwnership transfer)
+		public static global::Com.Tealium.Core.IEncoder? GetObject (nint handle, global::Android.Runtime.JniHandleOwnership transfer)
 		{
-			return global::Java.Lang.Object.GetObject<global::Com.Torvarel.Core.IEncoder> (handle, transfer);
+			return global::Java.Lang.Object.GetObject<global::Com.Tealium.Core.IEncoder> (handle, transfer);
 		}
 
 		/// <summary>
@@ -55,7 +55,7 @@ namespace Com.Torvarel.Core {
 		static nint Validate (nint handle)
 		{
 			if (!JNIEnv.IsInstanceOf (handle, java_class_ref)) {
-				throw new InvalidCastException ($"Unable to convert instance of type '{JNIEnv.GetClassNameFromInstance (handle)}' to type 'com.torvarel.core.Encoder'.");
+				throw new InvalidCastException ($"Unable to convert instance of type '{JNIEnv.GetClassNameFromInstance (handle)}' to type 'com.tealium.core.Encoder'.");
 			}
 			return handle;
 		}
@@ -88,13 +88,13 @@ namespace Com.Torvarel.Core {
 		/// The handler delegate is built once and kept in a static field, which stays reachable, so
 		/// the garbage collector cannot free it while native code may still call through it.
 		/// </summary>
-		static Delegate? cb_encode_Lcom_torvarel_core_TorvarelConfig_;
+		static Delegate? cb_encode_Lcom_tealium_core_TealiumConfig_;
 #pragma warning disable 0169
-		static Delegate GetEncode_Lcom_torvarel_core_TorvarelConfig_Handler ()
+		static Delegate GetEncode_Lcom_tealium_core_TealiumConfig_Handler ()
 		{
-			if (cb_encode_Lcom_torvarel_core_TorvarelConfig_ == null)
-				cb_encode_Lcom_torvarel_core_TorvarelConfig_ = JNINativeWrapper.CreateDelegate ((_JniMarshal_PPL_L) n_Encode_Lcom_torvarel_core_TorvarelConfig_);
-			return cb_encode_Lcom_torvarel_core_TorvarelConfig_;
+			if (cb_encode_Lcom_tealium_core_TealiumConfig_ == null)
+				cb_encode_Lcom_tealium_core_TealiumConfig_ = JNINativeWrapper.CreateDelegate ((_JniMarshal_PPL_L) n_Encode_Lcom_tealium_core_TealiumConfig_);
+			return cb_encode_Lcom_tealium_core_TealiumConfig_;
 		}
 
 		/// <summary>
@@ -102,10 +102,10 @@ namespace Com.Torvarel.Core {
 		/// string returned by NewString becomes a local reference handed back to Java, and a null
 		/// result becomes a null reference.
 		/// </summary>
-		static IntPtr n_Encode_Lcom_torvarel_core_TorvarelConfig_ (IntPtr jnienv, IntPtr native__this, IntPtr native_config)
+		static IntPtr n_Encode_Lcom_tealium_core_TealiumConfig_ (IntPtr jnienv, IntPtr native__this, IntPtr native_config)
 		{
-			global::Com.Torvarel.Core.IEncoder __this = global::Java.Lang.Object.GetObject<global::Com.Torvarel.Core.IEncoder> (jnienv, native__this, JniHandleOwnership.DoNotTransfer)!;
-			global::Com.Torvarel.Core.TorvarelConfig? config = global::Java.Lang.Object.GetObject<global::Com.Torvarel.Core.TorvarelConfig> (native_config, JniHandleOwnership.DoNotTransfer);
+			global::Com.Tealium.Core.IEncoder __this = global::Java.Lang.Object.GetObject<global::Com.Tealium.Core.IEncoder> (jnienv, native__this, JniHandleOwnership.DoNotTransfer)!;
+			global::Com.Tealium.Core.TealiumConfig? config = global::Java.Lang.Object.GetObject<global::Com.Tealium.Core.TealiumConfig> (native_config, JniHandleOwnership.DoNotTransfer);
 			return JNIEnv.NewString (__this.Encode (config));
 		}
 #pragma warning restore 0169
@@ -114,62 +114,62 @@ namespace Com.Torvarel.Core {
 		/// Zero means not looked up yet. The ID is fetched on first use and cached per instance,
 		/// because class_ref differs per instance.
 		/// </summary>
-		IntPtr id_encode_Lcom_torvarel_core_TorvarelConfig_;
-		public unsafe string? Encode (global::Com.Torvarel.Core.TorvarelConfig? config)
+		IntPtr id_encode_Lcom_tealium_core_TealiumConfig_;
+		public unsafe string? Encode (global::Com.Tealium.Core.TealiumConfig? config)
 		{
-			if (id_encode_Lcom_torvarel_core_TorvarelConfig_ == IntPtr.Zero)
-				id_encode_Lcom_torvarel_core_TorvarelConfig_ = JNIEnv.GetMethodID (class_ref, "encode", "(Lcom/torvarel/core/TorvarelConfig;)Ljava/lang/String;");
+			if (id_encode_Lcom_tealium_core_TealiumConfig_ == IntPtr.Zero)
+				id_encode_Lcom_tealium_core_TealiumConfig_ = JNIEnv.GetMethodID (class_ref, "encode", "(Lcom/tealium/core/TealiumConfig;)Ljava/lang/String;");
 			// The argument block lives on the stack and is valid only for the call below.
 			JValue* __args = stackalloc JValue [1];
 			__args [0] = new JValue (config);
 			// The call goes through the peer's own handle, so class_ref must already have been set
 			// by the constructor.
-			var __rm = JNIEnv.CallObjectMethod  (((global::Java.Lang.Object) this).Handle, id_encode_Lcom_torvarel_core_TorvarelConfig_, __args);
+			var __rm = JNIEnv.CallObjectMethod  (((global::Java.Lang.Object) this).Handle, id_encode_Lcom_tealium_core_TealiumConfig_, __args);
 			// TransferLocalRef copies the Java string and frees the returned local reference. A
 			// null Java result gives null.
 			return JNIEnv.GetString (__rm, JniHandleOwnership.TransferLocalRef);
 		}
 
-		static Delegate? cb_encode_Lcom_torvarel_dispatcher_Dispatch_;
+		static Delegate? cb_encode_Lcom_tealium_dispatcher_Dispatch_;
 #pragma warning disable 0169
-		static Delegate GetEncode_Lcom_torvarel_dispatcher_Dispatch_Handler ()
+		static Delegate GetEncode_Lcom_tealium_dispatcher_Dispatch_Handler ()
 		{
-			if (cb_encode_Lcom_torvarel_dispatcher_Dispatch_ == null)
-				cb_encode_Lcom_torvarel_dispatcher_Dispatch_ = JNINativeWrapper.CreateDelegate ((_JniMarshal_PPL_L) n_Encode_Lcom_torvarel_dispatcher_Dispatch_);
-			return cb_encode_Lcom_torvarel_dispatcher_Dispatch_;
+			if (cb_encode_Lcom_tealium_dispatcher_Dispatch_ == null)
+				cb_encode_Lcom_tealium_dispatcher_Dispatch_ = JNINativeWrapper.CreateDelegate ((_JniMarshal_PPL_L) n_Encode_Lcom_tealium_dispatcher_Dispatch_);
+			return cb_encode_Lcom_tealium_dispatcher_Dispatch_;
 		}
 
-		static IntPtr n_Encode_Lcom_torvarel_dispatcher_Dispatch_ (IntPtr jnienv, IntPtr native__this, IntPtr native_dispatch)
+		static IntPtr n_Encode_Lcom_tealium_dispatcher_Dispatch_ (IntPtr jnienv, IntPtr native__this, IntPtr native_dispatch)
 		{
-			global::Com.Torvarel.Core.IEncoder __this = global::Java.Lang.Object.GetObject<global::Com.Torvarel.Core.IEncoder> (jnienv, native__this, JniHandleOwnership.DoNotTransfer)!;
-			global::Com.Torvarel.Dispatcher.IDispatch dispatch = global::Java.Lang.Object.GetObject<global::Com.Torvarel.Dispatcher.IDispatch> (native_dispatch, JniHandleOwnership.DoNotTransfer)!;
+			global::Com.Tealium.Core.IEncoder __this = global::Java.Lang.Object.GetObject<global::Com.Tealium.Core.IEncoder> (jnienv, native__this, JniHandleOwnership.DoNotTransfer)!;
+			global::Com.Tealium.Dispatcher.IDispatch dispatch = global::Java.Lang.Object.GetObject<global::Com.Tealium.Dispatcher.IDispatch> (native_dispatch, JniHandleOwnership.DoNotTransfer)!;
 			return JNIEnv.NewString (__this.Encode (dispatch));
 		}
 #pragma warning restore 0169
 
-		IntPtr id_encode_Lcom_torvarel_dispatcher_Dispatch_;
-		public unsafe string? Encode (global::Com.Torvarel.Dispatcher.IDispatch? dispatch)
+		IntPtr id_encode_Lcom_tealium_dispatcher_Dispatch_;
+		public unsafe string? Encode (global::Com.Tealium.Dispatcher.IDispatch? dispatch)
 		{
-			if (id_encode_Lcom_torvarel_dispatcher_Dispatch_ == IntPtr.Zero)
-				id_encode_Lcom_torvarel_dispatcher_Dispatch_ = JNIEnv.GetMethodID (class_ref, "encode", "(Lcom/torvarel/dispatcher/Dispatch;)Ljava/lang/String;");
+			if (id_encode_Lcom_tealium_dispatcher_Dispatch_ == IntPtr.Zero)
+				id_encode_Lcom_tealium_dispatcher_Dispatch_ = JNIEnv.GetMethodID (class_ref, "encode", "(Lcom/tealium/dispatcher/Dispatch;)Ljava/lang/String;");
 			JValue* __args = stackalloc JValue [1];
 			__args [0] = new JValue (dispatch);
-			var __rm = JNIEnv.CallObjectMethod  (((global::Java.Lang.Object) this).Handle, id_encode_Lcom_torvarel_dispatcher_Dispatch_, __args);
+			var __rm = JNIEnv.CallObjectMethod  (((global::Java.Lang.Object) this).Handle, id_encode_Lcom_tealium_dispatcher_Dispatch_, __args);
 			return JNIEnv.GetString (__rm, JniHandleOwnership.TransferLocalRef);
 		}
 
 	}
 }
 
-namespace Com.Torvarel.Core {
-	// Metadata.xml XPath interface reference: path="/api/package[@name='com.torvarel.core']/interface[@name='Loader']"
-	[Register ("com/torvarel/core/Loader", DoNotGenerateAcw=true)]
-	internal class ILoaderInvoker : global::Java.Lang.Object, global::Com.Torvarel.Core.ILoader {
+namespace Com.Tealium.Core {
+	// Metadata.xml XPath interface reference: path="/api/package[@name='com.tealium.core']/interface[@name='Loader']"
+	[Register ("com/tealium/core/Loader", DoNotGenerateAcw=true)]
+	internal class ILoaderInvoker : global::Java.Lang.Object, global::Com.Tealium.Core.ILoader {
 		/// <summary>
-		/// Peer metadata is keyed by com/torvarel/core/Loader, matching the Register attribute
+		/// Peer metadata is keyed by com/tealium/core/Loader, matching the Register attribute
 		/// above.
 		/// </summary>
-		static readonly global::Java.Interop.JniPeerMembers _members = new global::Android.Runtime.XAPeerMembers ("com/torvarel/core/Loader", typeof (ILoaderInvoker));
+		static readonly global::Java.Interop.JniPeerMembers _members = new global::Android.Runtime.XAPeerMembers ("com/tealium/core/Loader", typeof (ILoaderInvoker));
 
 		static nint java_class_ref => _members.JniPeerType.PeerReference.Handle;
 
@@ -187,15 +187,15 @@ namespace Com.Torvarel.Core {
 
 		nint class_ref;
 
-		public static global::Com.Torvarel.Core.ILoader? GetObject (nint handle, global::Android.Runtime.JniHandleOwnership transfer)
+		public static global::Com.Tealium.Core.ILoader? GetObject (nint handle, global::Android.Runtime.JniHandleOwnership transfer)
 		{
-			return global::Java.Lang.Object.GetObject<global::Com.Torvarel.Core.ILoader> (handle, transfer);
+			return global::Java.Lang.Object.GetObject<global::Com.Tealium.Core.ILoader> (handle, transfer);
 		}
 
 		static nint Validate (nint handle)
 		{
 			if (!JNIEnv.IsInstanceOf (handle, java_class_ref)) {
-				throw new InvalidCastException ($"Unable to convert instance of type '{JNIEnv.GetClassNameFromInstance (handle)}' to type 'com.torvarel.core.Loader'.");
+				throw new InvalidCastException ($"Unable to convert instance of type '{JNIEnv.GetClassNameFromInstance (handle)}' to type 'com.tealium.core.Loader'.");
 			}
 			return handle;
 		}
@@ -226,7 +226,7 @@ namespace Com.Torvarel.Core {
 
 		static IntPtr n_LoadFromAsset_Ljava_lang_String_ (IntPtr jnienv, IntPtr native__this, IntPtr native_fileName)
 		{
-			global::Com.Torvarel.Core.ILoader __this = global::Java.Lang.Object.GetObject<global::Com.Torvarel.Core.ILoader> (jnienv, native__this, JniHandleOwnership.DoNotTransfer)!;
+			global::Com.Tealium.Core.ILoader __this = global::Java.Lang.Object.GetObject<global::Com.Tealium.Core.ILoader> (jnienv, native__this, JniHandleOwnership.DoNotTransfer)!;
 			// The file name is copied to a managed string. The Java caller keeps and frees its own
 			// reference.
 			string? fileName = JNIEnv.GetString (native_fileName, JniHandleOwnership.DoNotTransfer);
@@ -263,7 +263,7 @@ namespace Com.Torvarel.Core {
 
 		static IntPtr n_LoadFromFile_Ljava_io_File_ (IntPtr jnienv, IntPtr native__this, IntPtr native_file)
 		{
-			global::Com.Torvarel.Core.ILoader __this = global::Java.Lang.Object.GetObject<global::Com.Torvarel.Core.ILoader> (jnienv, native__this, JniHandleOwnership.DoNotTransfer)!;
+			global::Com.Tealium.Core.ILoader __this = global::Java.Lang.Object.GetObject<global::Com.Tealium.Core.ILoader> (jnienv, native__this, JniHandleOwnership.DoNotTransfer)!;
 			// The File peer is looked up without taking the caller's reference. A null argument
 			// gives null.
 			global::Java.IO.File? file = global::Java.Lang.Object.GetObject<global::Java.IO.File> (native_file, JniHandleOwnership.DoNotTransfer);
@@ -295,7 +295,7 @@ namespace Com.Torvarel.Core {
 
 		static IntPtr n_LoadFromUrl_Ljava_net_URL_ (IntPtr jnienv, IntPtr native__this, IntPtr native_url)
 		{
-			global::Com.Torvarel.Core.ILoader __this = global::Java.Lang.Object.GetObject<global::Com.Torvarel.Core.ILoader> (jnienv, native__this, JniHandleOwnership.DoNotTransfer)!;
+			global::Com.Tealium.Core.ILoader __this = global::Java.Lang.Object.GetObject<global::Com.Tealium.Core.ILoader> (jnienv, native__this, JniHandleOwnership.DoNotTransfer)!;
 			global::Java.Net.URL? url = global::Java.Lang.Object.GetObject<global::Java.Net.URL> (native_url, JniHandleOwnership.DoNotTransfer);
 			// The result is an arbitrary Java object, not a string, so a local reference to its
 			// handle is returned instead of a new string.
@@ -323,15 +323,15 @@ namespace Com.Torvarel.Core {
 	}
 }
 
-namespace Com.Torvarel.Core {
-	// Metadata.xml XPath interface reference: path="/api/package[@name='com.torvarel.core']/interface[@name='Logging']"
-	[Register ("com/torvarel/core/Logging", DoNotGenerateAcw=true)]
-	internal class ILoggingInvoker : global::Java.Lang.Object, global::Com.Torvarel.Core.ILogging {
+namespace Com.Tealium.Core {
+	// Metadata.xml XPath interface reference: path="/api/package[@name='com.tealium.core']/interface[@name='Logging']"
+	[Register ("com/tealium/core/Logging", DoNotGenerateAcw=true)]
+	internal class ILoggingInvoker : global::Java.Lang.Object, global::Com.Tealium.Core.ILogging {
 		/// <summary>
-		/// Peer metadata is keyed by com/torvarel/core/Logging. This must stay in step with the
+		/// Peer metadata is keyed by com/tealium/core/Logging. This must stay in step with the
 		/// Register attribute above.
 		/// </summary>
-		static readonly global::Java.Interop.JniPeerMembers _members = new global::Android.Runtime.XAPeerMembers ("com/torvarel/core/Logging", typeof (ILoggingInvoker));
+		static readonly global::Java.Interop.JniPeerMembers _members = new global::Android.Runtime.XAPeerMembers ("com/tealium/core/Logging", typeof (ILoggingInvoker));
 
 		static nint java_class_ref => _members.JniPeerType.PeerReference.Handle;
 
@@ -349,15 +349,15 @@ namespace Com.Torvarel.Core {
 
 		nint class_ref;
 
-		public static global::Com.Torvarel.Core.ILogging? GetObject (nint handle, global::Android.Runtime.JniHandleOwnership transfer)
+		public static global::Com.Tealium.Core.ILogging? GetObject (nint handle, global::Android.Runtime.JniHandleOwnership transfer)
 		{
-			return global::Java.Lang.Object.GetObject<global::Com.Torvarel.Core.ILogging> (handle, transfer);
+			return global::Java.Lang.Object.GetObject<global::Com.Tealium.Core.ILogging> (handle, transfer);
 		}
 
 		static nint Validate (nint handle)
 		{
 			if (!JNIEnv.IsInstanceOf (handle, java_class_ref)) {
-				throw new InvalidCastException ($"Unable to convert instance of type '{JNIEnv.GetClassNameFromInstance (handle)}' to type 'com.torvarel.core.Logging'.");
+				throw new InvalidCastException ($"Unable to convert instance of type '{JNIEnv.GetClassNameFromInstance (handle)}' to type 'com.tealium.core.Logging'.");
 			}
 			return handle;
 		}
@@ -396,7 +396,7 @@ namespace Com.Torvarel.Core {
 		/// </summary>
 		static void n_Dev_Ljava_lang_String_Ljava_lang_String_ (IntPtr jnienv, IntPtr native__this, IntPtr native_tag, IntPtr native_msg)
 		{
-			global::Com.Torvarel.Core.ILogging __this = global::Java.Lang.Object.GetObject<global::Com.Torvarel.Core.ILogging> (jnienv, native__this, JniHandleOwnership.DoNotTransfer)!;
+			global::Com.Tealium.Core.ILogging __this = global::Java.Lang.Object.GetObject<global::Com.Tealium.Core.ILogging> (jnienv, native__this, JniHandleOwnership.DoNotTransfer)!;
 			string? tag = JNIEnv.GetString (native_tag, JniHandleOwnership.DoNotTransfer);
 			string? msg = JNIEnv.GetString (native_msg, JniHandleOwnership.DoNotTransfer);
 			__this.Dev (tag, msg);
@@ -432,7 +432,7 @@ namespace Com.Torvarel.Core {
 
 		static void n_Prod_Ljava_lang_String_Ljava_lang_String_ (IntPtr jnienv, IntPtr native__this, IntPtr native_tag, IntPtr native_msg)
 		{
-			global::Com.Torvarel.Core.ILogging __this = global::Java.Lang.Object.GetObject<global::Com.Torvarel.Core.ILogging> (jnienv, native__this, JniHandleOwnership.DoNotTransfer)!;
+			global::Com.Tealium.Core.ILogging __this = global::Java.Lang.Object.GetObject<global::Com.Tealium.Core.ILogging> (jnienv, native__this, JniHandleOwnership.DoNotTransfer)!;
 			string? tag = JNIEnv.GetString (native_tag, JniHandleOwnership.DoNotTransfer);
 			string? msg = JNIEnv.GetString (native_msg, JniHandleOwnership.DoNotTransfer);
 			__this.Prod (tag, msg);
@@ -466,7 +466,7 @@ namespace Com.Torvarel.Core {
 
 		static void n_Qa_Ljava_lang_String_Ljava_lang_String_ (IntPtr jnienv, IntPtr native__this, IntPtr native_tag, IntPtr native_msg)
 		{
-			global::Com.Torvarel.Core.ILogging __this = global::Java.Lang.Object.GetObject<global::Com.Torvarel.Core.ILogging> (jnienv, native__this, JniHandleOwnership.DoNotTransfer)!;
+			global::Com.Tealium.Core.ILogging __this = global::Java.Lang.Object.GetObject<global::Com.Tealium.Core.ILogging> (jnienv, native__this, JniHandleOwnership.DoNotTransfer)!;
 			string? tag = JNIEnv.GetString (native_tag, JniHandleOwnership.DoNotTransfer);
 			string? msg = JNIEnv.GetString (native_msg, JniHandleOwnership.DoNotTransfer);
 			__this.Qa (tag, msg);

@@ -4,10 +4,10 @@ using System.Collections.Generic;
 using Android.Runtime;
 using Java.Interop;
 
-namespace Com.Torvarel.Dispatcher
+namespace Com.Tealium.Dispatcher
 {
-	// Metadata.xml XPath interface reference: path="/api/package[@name='com.torvarel.dispatcher']/interface[@name='Dispatcher']"
-	[global::Android.Runtime.Register ("com/torvarel/dispatcher/Dispatcher", DoNotGenerateAcw=true)]
+	// Metadata.xml XPath interface reference: path="/api/package[@name='com.tealium.dispatcher']/interface[@name='Dispatcher']"
+	[global::Android.Runtime.Register ("com/tealium/dispatcher/Dispatcher", DoNotGenerateAcw=true)]
 	internal class IDispatcherInvoker : global::Java.Lang.Object, IDispatcher {
 		static IntPtr java_class_ref {
 			get { return _members.JniPeerType.PeerReference.Handle; }
@@ -50,9 +50,9 @@ namespace Com.Torvarel.Dispatcher
 			get { return _members.ManagedPeerType; }
 		}
 
-		public static global::Com.Torvarel.Dispatcher.IDispatcher GetObject (IntPtr handle, JniHandleOwnership transfer)
+		public static global::Com.Tealium.Dispatcher.IDispatcher GetObject (IntPtr handle, JniHandleOwnership transfer)
 		{
-			return global::Java.Lang.Object.GetObject<global::Com.Torvarel.Dispatcher.IDispatcher> (handle, transfer);
+			return global::Java.Lang.Object.GetObject<global::Com.Tealium.Dispatcher.IDispatcher> (handle, transfer);
 		}
 
 		static IntPtr Validate (IntPtr handle)
@@ -61,7 +61,7 @@ namespace Com.Torvarel.Dispatcher
 			// before any wrapper is created around it.
 			if (!JNIEnv.IsInstanceOf (handle, java_class_ref))
 				throw new InvalidCastException (String.Format ("Unable to convert instance of type '{0}' to type '{1}'.",
-						JNIEnv.GetClassNameFromInstance (handle), "com.torvarel.dispatcher.Dispatcher"));
+						JNIEnv.GetClassNameFromInstance (handle), "com.tealium.dispatcher.Dispatcher"));
 			return handle;
 		}
 
@@ -102,10 +102,10 @@ namespace Com.Torvarel.Dispatcher
 		{
 			// DoNotTransfer is used because the handle belongs to the Java caller's frame and must
 			// not be released here.
-			global::Com.Torvarel.Dispatcher.IDispatcher __this = global::Java.Lang.Object.GetObject<global::Com.Torvarel.Dispatcher.IDispatcher> (jnienv, native__this, JniHandleOwnership.DoNotTransfer);
+			global::Com.Tealium.Dispatcher.IDispatcher __this = global::Java.Lang.Object.GetObject<global::Com.Tealium.Dispatcher.IDispatcher> (jnienv, native__this, JniHandleOwnership.DoNotTransfer);
 			// The call goes through IModule, the interface this property is reached through, so an
 			// explicit IModule implementation is honored.
-			return ((global::Com.Torvarel.Core.IModule) __this).Enabled;
+			return ((global::Com.Tealium.Core.IModule) __this).Enabled;
 		}
 #pragma warning restore 0169
 
@@ -120,8 +120,8 @@ namespace Com.Torvarel.Dispatcher
 
 		static void n_SetEnabled_Z (IntPtr jnienv, IntPtr native__this, bool value)
 		{
-			global::Com.Torvarel.Dispatcher.IDispatcher __this = global::Java.Lang.Object.GetObject<global::Com.Torvarel.Dispatcher.IDispatcher> (jnienv, native__this, JniHandleOwnership.DoNotTransfer);
-			((global::Com.Torvarel.Core.IModule) __this).Enabled = value;
+			global::Com.Tealium.Dispatcher.IDispatcher __this = global::Java.Lang.Object.GetObject<global::Com.Tealium.Dispatcher.IDispatcher> (jnienv, native__this, JniHandleOwnership.DoNotTransfer);
+			((global::Com.Tealium.Core.IModule) __this).Enabled = value;
 		}
 #pragma warning restore 0169
 
@@ -136,10 +136,10 @@ namespace Com.Torvarel.Dispatcher
 
 		static IntPtr n_GetName (IntPtr jnienv, IntPtr native__this)
 		{
-			global::Com.Torvarel.Dispatcher.IDispatcher __this = global::Java.Lang.Object.GetObject<global::Com.Torvarel.Dispatcher.IDispatcher> (jnienv, native__this, JniHandleOwnership.DoNotTransfer);
+			global::Com.Tealium.Dispatcher.IDispatcher __this = global::Java.Lang.Object.GetObject<global::Com.Tealium.Dispatcher.IDispatcher> (jnienv, native__this, JniHandleOwnership.DoNotTransfer);
 			// NewString returns a new local ref, which passes to the Java caller as the return
 			// value.
-			return JNIEnv.NewString (((global::Com.Torvarel.Core.IModule) __this).Name);
+			return JNIEnv.NewString (((global::Com.Tealium.Core.IModule) __this).Name);
 		}
 #pragma warning restore 0169
 
@@ -165,12 +165,12 @@ namespace Com.Torvarel.Dispatcher
 
 		static IntPtr n_OnBatchDispatchSend_Ljava_util_List_Lkotlin_coroutines_Continuation_ (IntPtr jnienv, IntPtr native__this, IntPtr native_dispatches, IntPtr native_p1)
 		{
-			global::Com.Torvarel.Dispatcher.IDispatcher __this = global::Java.Lang.Object.GetObject<global::Com.Torvarel.Dispatcher.IDispatcher> (jnienv, native__this, JniHandleOwnership.DoNotTransfer);
-			global::System.Collections.Generic.IList<global::Com.Torvarel.Dispatcher.IDispatch> dispatches = global::Android.Runtime.JavaList<global::Com.Torvarel.Dispatcher.IDispatch>.FromJniHandle (native_dispatches, JniHandleOwnership.DoNotTransfer)!;
+			global::Com.Tealium.Dispatcher.IDispatcher __this = global::Java.Lang.Object.GetObject<global::Com.Tealium.Dispatcher.IDispatcher> (jnienv, native__this, JniHandleOwnership.DoNotTransfer);
+			global::System.Collections.Generic.IList<global::Com.Tealium.Dispatcher.IDispatch> dispatches = global::Android.Runtime.JavaList<global::Com.Tealium.Dispatcher.IDispatch>.FromJniHandle (native_dispatches, JniHandleOwnership.DoNotTransfer)!;
 			global::Kotlin.Coroutines.IContinuation p1 = global::Java.Lang.Object.GetObject<global::Kotlin.Coroutines.IContinuation> (native_p1, JniHandleOwnership.DoNotTransfer)!;
 			// The result is handed back as a new local ref owned by the Java caller; a null result
 			// becomes a JNI null.
-			return JNIEnv.ToLocalJniHandle ( ((global::Com.Torvarel.Core.Messaging.IBatchDispatchSendListener) __this).OnBatchDispatchSend (dispatches, p1));
+			return JNIEnv.ToLocalJniHandle ( ((global::Com.Tealium.Core.Messaging.IBatchDispatchSendListener) __this).OnBatchDispatchSend (dispatches, p1));
 		}
 #pragma warning restore 0169
 
@@ -180,13 +180,13 @@ namespace Com.Torvarel.Dispatcher
 		/// convention. The return is either the result or a marker that the work suspended and will
 		/// resume through p1.
 		/// </summary>
-		public unsafe global::Java.Lang.Object OnBatchDispatchSend (global::System.Collections.Generic.IList<global::Com.Torvarel.Dispatcher.IDispatch> dispatches, global::Kotlin.Coroutines.IContinuation p1)
+		public unsafe global::Java.Lang.Object OnBatchDispatchSend (global::System.Collections.Generic.IList<global::Com.Tealium.Dispatcher.IDispatch> dispatches, global::Kotlin.Coroutines.IContinuation p1)
 		{
 			if (id_onBatchDispatchSend_Ljava_util_List_Lkotlin_coroutines_Continuation_ == IntPtr.Zero)
 				id_onBatchDispatchSend_Ljava_util_List_Lkotlin_coroutines_Continuation_ = JNIEnv.GetMethodID (class_ref, "onBatchDispatchSend", "(Ljava/util/List;Lkotlin/coroutines/Continuation;)Ljava/lang/Object;");
 			// The managed list is copied into a new local Java list. It is deleted only after the
 			// call has returned and the result has been wrapped.
-			IntPtr native_dispatches = global::Android.Runtime.JavaList<global::Com.Torvarel.Dispatcher.IDispatch>.ToLocalJniHandle (dispatches);
+			IntPtr native_dispatches = global::Android.Runtime.JavaList<global::Com.Tealium.Dispatcher.IDispatch>.ToLocalJniHandle (dispatches);
 			JValue* __args = stackalloc JValue [2];
 			__args [0] = new JValue (native_dispatches);
 			// A null managed argument becomes a JNI null reference.
@@ -196,40 +196,40 @@ namespace Com.Torvarel.Dispatcher
 			return __ret;
 		}
 
-		static Delegate cb_onDispatchSend_Lcom_torvarel_dispatcher_Dispatch_Lkotlin_coroutines_Continuation_;
+		static Delegate cb_onDispatchSend_Lcom_tealium_dispatcher_Dispatch_Lkotlin_coroutines_Continuation_;
 #pragma warning disable 0169
-		static Delegate GetOnDispatchSend_Lcom_torvarel_dispatcher_Dispatch_Lkotlin_coroutines_Continuation_Handler ()
+		static Delegate GetOnDispatchSend_Lcom_tealium_dispatcher_Dispatch_Lkotlin_coroutines_Continuation_Handler ()
 		{
-			if (cb_onDispatchSend_Lcom_torvarel_dispatcher_Dispatch_Lkotlin_coroutines_Continuation_ == null)
-				cb_onDispatchSend_Lcom_torvarel_dispatcher_Dispatch_Lkotlin_coroutines_Continuation_ = JNINativeWrapper.CreateDelegate ((_JniMarshal_PPLL_L) n_OnDispatchSend_Lcom_torvarel_dispatcher_Dispatch_Lkotlin_coroutines_Continuation_);
-			return cb_onDispatchSend_Lcom_torvarel_dispatcher_Dispatch_Lkotlin_coroutines_Continuation_;
+			if (cb_onDispatchSend_Lcom_tealium_dispatcher_Dispatch_Lkotlin_coroutines_Continuation_ == null)
+				cb_onDispatchSend_Lcom_tealium_dispatcher_Dispatch_Lkotlin_coroutines_Continuation_ = JNINativeWrapper.CreateDelegate ((_JniMarshal_PPLL_L) n_OnDispatchSend_Lcom_tealium_dispatcher_Dispatch_Lkotlin_coroutines_Continuation_);
+			return cb_onDispatchSend_Lcom_tealium_dispatcher_Dispatch_Lkotlin_coroutines_Continuation_;
 		}
 
-		static IntPtr n_OnDispatchSend_Lcom_torvarel_dispatcher_Dispatch_Lkotlin_coroutines_Continuation_ (IntPtr jnienv, IntPtr native__this, IntPtr native_dispatch, IntPtr native_p1)
+		static IntPtr n_OnDispatchSend_Lcom_tealium_dispatcher_Dispatch_Lkotlin_coroutines_Continuation_ (IntPtr jnienv, IntPtr native__this, IntPtr native_dispatch, IntPtr native_p1)
 		{
-			global::Com.Torvarel.Dispatcher.IDispatcher __this = global::Java.Lang.Object.GetObject<global::Com.Torvarel.Dispatcher.IDispatcher> (jnienv, native__this, JniHandleOwnership.DoNotTransfer);
-			global::Com.Torvarel.Dispatcher.IDispatch dispatch = global::Java.Lang.Object.GetObject<global::Com.Torvarel.Dispatcher.IDispatch> (native_dispatch, JniHandleOwnership.DoNotTransfer)!;
+			global::Com.Tealium.Dispatcher.IDispatcher __this = global::Java.Lang.Object.GetObject<global::Com.Tealium.Dispatcher.IDispatcher> (jnienv, native__this, JniHandleOwnership.DoNotTransfer);
+			global::Com.Tealium.Dispatcher.IDispatch dispatch = global::Java.Lang.Object.GetObject<global::Com.Tealium.Dispatcher.IDispatch> (native_dispatch, JniHandleOwnership.DoNotTransfer)!;
 			global::Kotlin.Coroutines.IContinuation p1 = global::Java.Lang.Object.GetObject<global::Kotlin.Coroutines.IContinuation> (native_p1, JniHandleOwnership.DoNotTransfer)!;
-			return JNIEnv.ToLocalJniHandle ( ((global::Com.Torvarel.Core.Messaging.IDispatchSendListener) __this).OnDispatchSend (dispatch, p1));
+			return JNIEnv.ToLocalJniHandle ( ((global::Com.Tealium.Core.Messaging.IDispatchSendListener) __this).OnDispatchSend (dispatch, p1));
 		}
 #pragma warning restore 0169
 
-		IntPtr id_onDispatchSend_Lcom_torvarel_dispatcher_Dispatch_Lkotlin_coroutines_Continuation_;
-		public unsafe global::Java.Lang.Object OnDispatchSend (global::Com.Torvarel.Dispatcher.IDispatch dispatch, global::Kotlin.Coroutines.IContinuation p1)
+		IntPtr id_onDispatchSend_Lcom_tealium_dispatcher_Dispatch_Lkotlin_coroutines_Continuation_;
+		public unsafe global::Java.Lang.Object OnDispatchSend (global::Com.Tealium.Dispatcher.IDispatch dispatch, global::Kotlin.Coroutines.IContinuation p1)
 		{
-			if (id_onDispatchSend_Lcom_torvarel_dispatcher_Dispatch_Lkotlin_coroutines_Continuation_ == IntPtr.Zero)
-				id_onDispatchSend_Lcom_torvarel_dispatcher_Dispatch_Lkotlin_coroutines_Continuation_ = JNIEnv.GetMethodID (class_ref, "onDispatchSend", "(Lcom/torvarel/dispatcher/Dispatch;Lkotlin/coroutines/Continuation;)Ljava/lang/Object;");
+			if (id_onDispatchSend_Lcom_tealium_dispatcher_Dispatch_Lkotlin_coroutines_Continuation_ == IntPtr.Zero)
+				id_onDispatchSend_Lcom_tealium_dispatcher_Dispatch_Lkotlin_coroutines_Continuation_ = JNIEnv.GetMethodID (class_ref, "onDispatchSend", "(Lcom/tealium/dispatcher/Dispatch;Lkotlin/coroutines/Continuation;)Ljava/lang/Object;");
 			JValue* __args = stackalloc JValue [2];
 			__args [0] = new JValue (dispatch == null ? IntPtr.Zero : ((global::Java.Lang.Object) dispatch).Handle);
 			__args [1] = new JValue (p1 == null ? IntPtr.Zero : ((global::Java.Lang.Object) p1).Handle);
-			return global::Java.Lang.Object.GetObject<global::Java.Lang.Object> (JNIEnv.CallObjectMethod  (Handle, id_onDispatchSend_Lcom_torvarel_dispatcher_Dispatch_Lkotlin_coroutines_Continuation_, __args), JniHandleOwnership.TransferLocalRef);
+			return global::Java.Lang.Object.GetObject<global::Java.Lang.Object> (JNIEnv.CallObjectMethod  (Handle, id_onDispatchSend_Lcom_tealium_dispatcher_Dispatch_Lkotlin_coroutines_Continuation_, __args), JniHandleOwnership.TransferLocalRef);
 		}
 
 		/// <summary>
 		/// Binds this type to the Java interface name. java_class_ref, used by Validate, is
 		/// resolved from here.
 		/// </summary>
-		static readonly JniPeerMembers _members = new XAPeerMembers ("com/torvarel/dispatcher/Dispatcher", typeof (IDispatcherInvoker));
+		static readonly JniPeerMembers _members = new XAPeerMembers ("com/tealium/dispatcher/Dispatcher", typeof (IDispatcherInvoker));
 	}
 
 }

@@ -9,34 +9,34 @@ using IntPtr = System.IntPtr;
 using Android.Runtime;
 using Java.Interop;
 using Android.Content;
-using Com.Torvarel.Internal.Data;
+using Com.Tealium.Internal.Data;
 
-namespace Com.Torvarel.Library
+namespace Com.Tealium.Library
 {
-	// Metadata.xml XPath class reference: path="/api/package[@name='com.torvarel.library']/class[@name='DataSources']"
-	[global::Android.Runtime.Register ("com/torvarel/library/DataSources", DoNotGenerateAcw=true)]
+	// Metadata.xml XPath class reference: path="/api/package[@name='com.tealium.library']/class[@name='DataSources']"
+	[global::Android.Runtime.Register ("com/tealium/library/DataSources", DoNotGenerateAcw=true)]
 	public sealed class DataSources : global::Java.Lang.Object {
-		// Metadata.xml XPath class reference: path="/api/package[@name='com.torvarel.library']/class[@name='DataSources.EventTypeValue']"
-		[global::Android.Runtime.Register ("com/torvarel/library/DataSources$EventTypeValue", DoNotGenerateAcw=true)]
+		// Metadata.xml XPath class reference: path="/api/package[@name='com.tealium.library']/class[@name='DataSources.EventTypeValue']"
+		[global::Android.Runtime.Register ("com/tealium/library/DataSources$EventTypeValue", DoNotGenerateAcw=true)]
 		public class EventTypeValue : global::Java.Lang.Object {
 
-			// Metadata.xml XPath field reference: path="/api/package[@name='com.torvarel.library']/class[@name='DataSources.EventTypeValue']/field[@name='ACTIVITY_EVENT_TYPE']"
+			// Metadata.xml XPath field reference: path="/api/package[@name='com.tealium.library']/class[@name='DataSources.EventTypeValue']/field[@name='ACTIVITY_EVENT_TYPE']"
 			[Register ("ACTIVITY_EVENT_TYPE")]
 			public const string ActivityEventType = (string) "activity";
 
-			// Metadata.xml XPath field reference: path="/api/package[@name='com.torvarel.library']/class[@name='DataSources.EventTypeValue']/field[@name='CONVERSION_EVENT_TYPE']"
+			// Metadata.xml XPath field reference: path="/api/package[@name='com.tealium.library']/class[@name='DataSources.EventTypeValue']/field[@name='CONVERSION_EVENT_TYPE']"
 			[Register ("CONVERSION_EVENT_TYPE")]
 			public const string ConversionEventType = (string) "conversion";
 
-			// Metadata.xml XPath field reference: path="/api/package[@name='com.torvarel.library']/class[@name='DataSources.EventTypeValue']/field[@name='DERIVED_EVENT_TYPE']"
+			// Metadata.xml XPath field reference: path="/api/package[@name='com.tealium.library']/class[@name='DataSources.EventTypeValue']/field[@name='DERIVED_EVENT_TYPE']"
 			[Register ("DERIVED_EVENT_TYPE")]
 			public const string DerivedEventType = (string) "derived";
 
-			// Metadata.xml XPath field reference: path="/api/package[@name='com.torvarel.library']/class[@name='DataSources.EventTypeValue']/field[@name='INTERACTION_EVENT_TYPE']"
+			// Metadata.xml XPath field reference: path="/api/package[@name='com.tealium.library']/class[@name='DataSources.EventTypeValue']/field[@name='INTERACTION_EVENT_TYPE']"
 			[Register ("INTERACTION_EVENT_TYPE")]
 			public const string InteractionEventType = (string) "interaction";
 
-			// Metadata.xml XPath field reference: path="/api/package[@name='com.torvarel.library']/class[@name='DataSources.EventTypeValue']/field[@name='VIEW_EVENT_TYPE']"
+			// Metadata.xml XPath field reference: path="/api/package[@name='com.tealium.library']/class[@name='DataSources.EventTypeValue']/field[@name='VIEW_EVENT_TYPE']"
 			[Register ("VIEW_EVENT_TYPE")]
 			public const string ViewEventType = (string) "view";
 			/// <summary>
@@ -87,7 +87,7 @@ namespace Com.Torvarel.Library
 			{
 			}
 
-			// Metadata.xml XPath method reference: path="/api/package[@name='com.torvarel.library']/class[@name='DataSources.EventTypeValue']/method[@name='checkEventTypeValue' and count(parameter)=1 and parameter[1][@type='java.lang.String']]"
+			// Metadata.xml XPath method reference: path="/api/package[@name='com.tealium.library']/class[@name='DataSources.EventTypeValue']/method[@name='checkEventTypeValue' and count(parameter)=1 and parameter[1][@type='java.lang.String']]"
 			[Register ("checkEventTypeValue", "(Ljava/lang/String;)Ljava/lang/String;", "")]
 			public static unsafe string CheckEventTypeValue (string eventType)
 			{
@@ -119,430 +119,430 @@ namespace Com.Torvarel.Library
 			/// Static field initializer; the JNI class name here must match the Register attribute
 			/// on the type, including the '$' used for the nested class.
 			/// </summary>
-			private static readonly global::Java.Interop.JniPeerMembers _members = new XAPeerMembers ("com/torvarel/library/DataSources$EventTypeValue", typeof (EventTypeValue));
+			private static readonly global::Java.Interop.JniPeerMembers _members = new XAPeerMembers ("com/tealium/library/DataSources$EventTypeValue", typeof (EventTypeValue));
 		}
 		
-		// Metadata.xml XPath class reference: path="/api/package[@name='com.torvarel.library']/class[@name='DataSources.Key']"
-		[global::Android.Runtime.Register ("com/torvarel/library/DataSources$Key", DoNotGenerateAcw=true)]
+		// Metadata.xml XPath class reference: path="/api/package[@name='com.tealium.library']/class[@name='DataSources.Key']"
+		[global::Android.Runtime.Register ("com/tealium/library/DataSources$Key", DoNotGenerateAcw=true)]
 		public class Key : global::Java.Lang.Object {
 
-			// Metadata.xml XPath field reference: path="/api/package[@name='com.torvarel.library']/class[@name='DataSources.Key']/field[@name='APP_BUILD']"
+			// Metadata.xml XPath field reference: path="/api/package[@name='com.tealium.library']/class[@name='DataSources.Key']/field[@name='APP_BUILD']"
 			[Register ("APP_BUILD")]
 			public const string AppBuild = (string) "app_build";
 
-			// Metadata.xml XPath field reference: path="/api/package[@name='com.torvarel.library']/class[@name='DataSources.Key']/field[@name='APP_MEMORY_USAGE']"
+			// Metadata.xml XPath field reference: path="/api/package[@name='com.tealium.library']/class[@name='DataSources.Key']/field[@name='APP_MEMORY_USAGE']"
 			[Register ("APP_MEMORY_USAGE")]
 			public const string AppMemoryUsage = (string) "app_memory_usage";
 
-			// Metadata.xml XPath field reference: path="/api/package[@name='com.torvarel.library']/class[@name='DataSources.Key']/field[@name='APP_NAME']"
+			// Metadata.xml XPath field reference: path="/api/package[@name='com.tealium.library']/class[@name='DataSources.Key']/field[@name='APP_NAME']"
 			[Register ("APP_NAME")]
 			public const string AppName = (string) "app_name";
 
-			// Metadata.xml XPath field reference: path="/api/package[@name='com.torvarel.library']/class[@name='DataSources.Key']/field[@name='APP_RDNS']"
+			// Metadata.xml XPath field reference: path="/api/package[@name='com.tealium.library']/class[@name='DataSources.Key']/field[@name='APP_RDNS']"
 			[Register ("APP_RDNS")]
 			public const string AppRdns = (string) "app_rdns";
 			
-			// Metadata.xml XPath field reference: path="/api/package[@name='com.torvarel.library']/class[@name='DataSources.Key']/field[@name='APP_UUID']"
+			// Metadata.xml XPath field reference: path="/api/package[@name='com.tealium.library']/class[@name='DataSources.Key']/field[@name='APP_UUID']"
 			[Register ("APP_UUID")]
 			public const string AppUuid = (string) "app_uuid";
 			
-			// Metadata.xml XPath field reference: path="/api/package[@name='com.torvarel.library']/class[@name='DataSources.Key']/field[@name='APP_VERSION']"
+			// Metadata.xml XPath field reference: path="/api/package[@name='com.tealium.library']/class[@name='DataSources.Key']/field[@name='APP_VERSION']"
 			[Register ("APP_VERSION")]
 			public const string AppVersion = (string) "app_version";
 
-			// Metadata.xml XPath field reference: path="/api/package[@name='com.torvarel.library']/class[@name='DataSources.Key']/field[@name='ASSOCIATED_SCREEN_TITLE']"
+			// Metadata.xml XPath field reference: path="/api/package[@name='com.tealium.library']/class[@name='DataSources.Key']/field[@name='ASSOCIATED_SCREEN_TITLE']"
 			[Register ("ASSOCIATED_SCREEN_TITLE")]
 			public const string AssociatedScreenTitle = (string) "associated_screen_title";
 
-			// Metadata.xml XPath field reference: path="/api/package[@name='com.torvarel.library']/class[@name='DataSources.Key']/field[@name='AUTOTRACKED']"
+			// Metadata.xml XPath field reference: path="/api/package[@name='com.tealium.library']/class[@name='DataSources.Key']/field[@name='AUTOTRACKED']"
 			[Register ("AUTOTRACKED")]
 			public const string Autotracked = (string) "autotracked";
 
-			// Metadata.xml XPath field reference: path="/api/package[@name='com.torvarel.library']/class[@name='DataSources.Key']/field[@name='CALL_TYPE']"
+			// Metadata.xml XPath field reference: path="/api/package[@name='com.tealium.library']/class[@name='DataSources.Key']/field[@name='CALL_TYPE']"
 			[Register ("CALL_TYPE")]
 			public const string CallType = (string) "call_type";
 			
-			// Metadata.xml XPath field reference: path="/api/package[@name='com.torvarel.library']/class[@name='DataSources.Key']/field[@name='CARRIER']"
+			// Metadata.xml XPath field reference: path="/api/package[@name='com.tealium.library']/class[@name='DataSources.Key']/field[@name='CARRIER']"
 			[Register ("CARRIER")]
 			public const string Carrier = (string) "carrier";
 			
-			// Metadata.xml XPath field reference: path="/api/package[@name='com.torvarel.library']/class[@name='DataSources.Key']/field[@name='CARRIER_ISO']"
+			// Metadata.xml XPath field reference: path="/api/package[@name='com.tealium.library']/class[@name='DataSources.Key']/field[@name='CARRIER_ISO']"
 			[Register ("CARRIER_ISO")]
 			public const string CarrierIso = (string) "carrier_iso";
 			
-			// Metadata.xml XPath field reference: path="/api/package[@name='com.torvarel.library']/class[@name='DataSources.Key']/field[@name='CARRIER_MCC']"
+			// Metadata.xml XPath field reference: path="/api/package[@name='com.tealium.library']/class[@name='DataSources.Key']/field[@name='CARRIER_MCC']"
 			[Register ("CARRIER_MCC")]
 			public const string CarrierMcc = (string) "carrier_mcc";
 			
-			// Metadata.xml XPath field reference: path="/api/package[@name='com.torvarel.library']/class[@name='DataSources.Key']/field[@name='CARRIER_MNC']"
+			// Metadata.xml XPath field reference: path="/api/package[@name='com.tealium.library']/class[@name='DataSources.Key']/field[@name='CARRIER_MNC']"
 			[Register ("CARRIER_MNC")]
 			public const string CarrierMnc = (string) "carrier_mnc";
 
-			// Metadata.xml XPath field reference: path="/api/package[@name='com.torvarel.library']/class[@name='DataSources.Key']/field[@name='CONNECTION_TYPE']"
+			// Metadata.xml XPath field reference: path="/api/package[@name='com.tealium.library']/class[@name='DataSources.Key']/field[@name='CONNECTION_TYPE']"
 			[Register ("CONNECTION_TYPE")]
 			public const string ConnectionType = (string) "connection_type";
 
-			// Metadata.xml XPath field reference: path="/api/package[@name='com.torvarel.library']/class[@name='DataSources.Key']/field[@name='CONSENT_CATEGORIES']"
+			// Metadata.xml XPath field reference: path="/api/package[@name='com.tealium.library']/class[@name='DataSources.Key']/field[@name='CONSENT_CATEGORIES']"
 			[Register ("CONSENT_CATEGORIES")]
 			public const string ConsentCategories = (string) "consent_categories";
 			
-			// Metadata.xml XPath field reference: path="/api/package[@name='com.torvarel.library']/class[@name='DataSources.Key']/field[@name='CONSENT_STATUS']"
+			// Metadata.xml XPath field reference: path="/api/package[@name='com.tealium.library']/class[@name='DataSources.Key']/field[@name='CONSENT_STATUS']"
 			[Register ("CONSENT_STATUS")]
 			public const string ConsentStatus = (string) "consent_status";
 			
-			// Metadata.xml XPath field reference: path="/api/package[@name='com.torvarel.library']/class[@name='DataSources.Key']/field[@name='CRASH_BUILD_ID']"
+			// Metadata.xml XPath field reference: path="/api/package[@name='com.tealium.library']/class[@name='DataSources.Key']/field[@name='CRASH_BUILD_ID']"
 			[Register ("CRASH_BUILD_ID")]
 			public const string CrashBuildId = (string) "crash_build_id";
 
-			// Metadata.xml XPath field reference: path="/api/package[@name='com.torvarel.library']/class[@name='DataSources.Key']/field[@name='CRASH_COUNT']"
+			// Metadata.xml XPath field reference: path="/api/package[@name='com.tealium.library']/class[@name='DataSources.Key']/field[@name='CRASH_COUNT']"
 			[Register ("CRASH_COUNT")]
 			public const string CrashCount = (string) "crash_count";
 
-			// Metadata.xml XPath field reference: path="/api/package[@name='com.torvarel.library']/class[@name='DataSources.Key']/field[@name='CRASH_EXCEPTION_CAUSE']"
+			// Metadata.xml XPath field reference: path="/api/package[@name='com.tealium.library']/class[@name='DataSources.Key']/field[@name='CRASH_EXCEPTION_CAUSE']"
 			[Register ("CRASH_EXCEPTION_CAUSE")]
 			public const string CrashExceptionCause = (string) "crash_cause";
 			
-			// Metadata.xml XPath field reference: path="/api/package[@name='com.torvarel.library']/class[@name='DataSources.Key']/field[@name='CRASH_EXCEPTION_NAME']"
+			// Metadata.xml XPath field reference: path="/api/package[@name='com.tealium.library']/class[@name='DataSources.Key']/field[@name='CRASH_EXCEPTION_NAME']"
 			[Register ("CRASH_EXCEPTION_NAME")]
 			public const string CrashExceptionName = (string) "crash_name";
 			
-			// Metadata.xml XPath field reference: path="/api/package[@name='com.torvarel.library']/class[@name='DataSources.Key']/field[@name='CRASH_THREADS']"
+			// Metadata.xml XPath field reference: path="/api/package[@name='com.tealium.library']/class[@name='DataSources.Key']/field[@name='CRASH_THREADS']"
 			[Register ("CRASH_THREADS")]
 			public const string CrashThreads = (string) "crash_threads";
 
-			// Metadata.xml XPath field reference: path="/api/package[@name='com.torvarel.library']/class[@name='DataSources.Key']/field[@name='CRASH_UUID']"
+			// Metadata.xml XPath field reference: path="/api/package[@name='com.tealium.library']/class[@name='DataSources.Key']/field[@name='CRASH_UUID']"
 			[Register ("CRASH_UUID")]
 			public const string CrashUuid = (string) "crash_uuid";
 			
-			// Metadata.xml XPath field reference: path="/api/package[@name='com.torvarel.library']/class[@name='DataSources.Key']/field[@name='DEVICE']"
+			// Metadata.xml XPath field reference: path="/api/package[@name='com.tealium.library']/class[@name='DataSources.Key']/field[@name='DEVICE']"
 			[Register ("DEVICE")]
 			public const string Device = (string) "device";
 			
-			// Metadata.xml XPath field reference: path="/api/package[@name='com.torvarel.library']/class[@name='DataSources.Key']/field[@name='DEVICE_ARCHITECTURE']"
+			// Metadata.xml XPath field reference: path="/api/package[@name='com.tealium.library']/class[@name='DataSources.Key']/field[@name='DEVICE_ARCHITECTURE']"
 			[Register ("DEVICE_ARCHITECTURE")]
 			public const string DeviceArchitecture = (string) "device_architecture";
 
-			// Metadata.xml XPath field reference: path="/api/package[@name='com.torvarel.library']/class[@name='DataSources.Key']/field[@name='DEVICE_AVAILABLE_EXTERNAL_STORAGE']"
+			// Metadata.xml XPath field reference: path="/api/package[@name='com.tealium.library']/class[@name='DataSources.Key']/field[@name='DEVICE_AVAILABLE_EXTERNAL_STORAGE']"
 			[Register ("DEVICE_AVAILABLE_EXTERNAL_STORAGE")]
 			public const string DeviceAvailableExternalStorage = (string) "device_free_external_storage";
 			
-			// Metadata.xml XPath field reference: path="/api/package[@name='com.torvarel.library']/class[@name='DataSources.Key']/field[@name='DEVICE_AVAILABLE_SYSTEM_STORAGE']"
+			// Metadata.xml XPath field reference: path="/api/package[@name='com.tealium.library']/class[@name='DataSources.Key']/field[@name='DEVICE_AVAILABLE_SYSTEM_STORAGE']"
 			[Register ("DEVICE_AVAILABLE_SYSTEM_STORAGE")]
 			public const string DeviceAvailableSystemStorage = (string) "device_free_system_storage";
 
-			// Metadata.xml XPath field reference: path="/api/package[@name='com.torvarel.library']/class[@name='DataSources.Key']/field[@name='DEVICE_BATTERY_PERCENT']"
+			// Metadata.xml XPath field reference: path="/api/package[@name='com.tealium.library']/class[@name='DataSources.Key']/field[@name='DEVICE_BATTERY_PERCENT']"
 			[Register ("DEVICE_BATTERY_PERCENT")]
 			public const string DeviceBatteryPercent = (string) "device_battery_percent";
 			
-			// Metadata.xml XPath field reference: path="/api/package[@name='com.torvarel.library']/class[@name='DataSources.Key']/field[@name='DEVICE_CPUTYPE']"
+			// Metadata.xml XPath field reference: path="/api/package[@name='com.tealium.library']/class[@name='DataSources.Key']/field[@name='DEVICE_CPUTYPE']"
 			[Register ("DEVICE_CPUTYPE")]
 			public const string DeviceCputype = (string) "device_cputype";
 			
-			// Metadata.xml XPath field reference: path="/api/package[@name='com.torvarel.library']/class[@name='DataSources.Key']/field[@name='DEVICE_ISCHARGING']"
+			// Metadata.xml XPath field reference: path="/api/package[@name='com.tealium.library']/class[@name='DataSources.Key']/field[@name='DEVICE_ISCHARGING']"
 			[Register ("DEVICE_ISCHARGING")]
 			public const string DeviceIscharging = (string) "device_ischarging";
 			
-			// Metadata.xml XPath field reference: path="/api/package[@name='com.torvarel.library']/class[@name='DataSources.Key']/field[@name='DEVICE_LANGUAGE']"
+			// Metadata.xml XPath field reference: path="/api/package[@name='com.tealium.library']/class[@name='DataSources.Key']/field[@name='DEVICE_LANGUAGE']"
 			[Register ("DEVICE_LANGUAGE")]
 			public const string DeviceLanguage = (string) "device_language";
 
-			// Metadata.xml XPath field reference: path="/api/package[@name='com.torvarel.library']/class[@name='DataSources.Key']/field[@name='DEVICE_ORIENTATION']"
+			// Metadata.xml XPath field reference: path="/api/package[@name='com.tealium.library']/class[@name='DataSources.Key']/field[@name='DEVICE_ORIENTATION']"
 			[Register ("DEVICE_ORIENTATION")]
 			public const string DeviceOrientation = (string) "device_orientation";
 			
-			// Metadata.xml XPath field reference: path="/api/package[@name='com.torvarel.library']/class[@name='DataSources.Key']/field[@name='DEVICE_OS_BUILD']"
+			// Metadata.xml XPath field reference: path="/api/package[@name='com.tealium.library']/class[@name='DataSources.Key']/field[@name='DEVICE_OS_BUILD']"
 			[Register ("DEVICE_OS_BUILD")]
 			public const string DeviceOsBuild = (string) "device_os_build";
 			
-			// Metadata.xml XPath field reference: path="/api/package[@name='com.torvarel.library']/class[@name='DataSources.Key']/field[@name='DEVICE_OS_VERSION']"
+			// Metadata.xml XPath field reference: path="/api/package[@name='com.tealium.library']/class[@name='DataSources.Key']/field[@name='DEVICE_OS_VERSION']"
 			[Register ("DEVICE_OS_VERSION")]
 			public const string DeviceOsVersion = (string) "device_os_version";
 			
-			// Metadata.xml XPath field reference: path="/api/package[@name='com.torvarel.library']/class[@name='DataSources.Key']/field[@name='DEVICE_PUSH_TOKEN']"
+			// Metadata.xml XPath field reference: path="/api/package[@name='com.tealium.library']/class[@name='DataSources.Key']/field[@name='DEVICE_PUSH_TOKEN']"
 			[Register ("DEVICE_PUSH_TOKEN")]
 			public const string DevicePushToken = (string) "device_push_token";
 
-			// Metadata.xml XPath field reference: path="/api/package[@name='com.torvarel.library']/class[@name='DataSources.Key']/field[@name='DEVICE_RESOLUTION']"
+			// Metadata.xml XPath field reference: path="/api/package[@name='com.tealium.library']/class[@name='DataSources.Key']/field[@name='DEVICE_RESOLUTION']"
 			[Register ("DEVICE_RESOLUTION")]
 			public const string DeviceResolution = (string) "device_resolution";
 			
-			// Metadata.xml XPath field reference: path="/api/package[@name='com.torvarel.library']/class[@name='DataSources.Key']/field[@name='DEVICE_RUNTIME']"
+			// Metadata.xml XPath field reference: path="/api/package[@name='com.tealium.library']/class[@name='DataSources.Key']/field[@name='DEVICE_RUNTIME']"
 			[Register ("DEVICE_RUNTIME")]
 			public const string DeviceRuntime = (string) "device_android_runtime";
 			
-			// Metadata.xml XPath field reference: path="/api/package[@name='com.torvarel.library']/class[@name='DataSources.Key']/field[@name='EVENT_NAME']"
+			// Metadata.xml XPath field reference: path="/api/package[@name='com.tealium.library']/class[@name='DataSources.Key']/field[@name='EVENT_NAME']"
 			[Register ("EVENT_NAME")]
 			public const string EventName = (string) "event_name";
 
-			// Metadata.xml XPath field reference: path="/api/package[@name='com.torvarel.library']/class[@name='DataSources.Key']/field[@name='EXCEPTION_NAME']"
+			// Metadata.xml XPath field reference: path="/api/package[@name='com.tealium.library']/class[@name='DataSources.Key']/field[@name='EXCEPTION_NAME']"
 			[Register ("EXCEPTION_NAME")]
 			public const string ExceptionName = (string) "exception_name";
 
-			// Metadata.xml XPath field reference: path="/api/package[@name='com.torvarel.library']/class[@name='DataSources.Key']/field[@name='EXCEPTION_REASON']"
+			// Metadata.xml XPath field reference: path="/api/package[@name='com.tealium.library']/class[@name='DataSources.Key']/field[@name='EXCEPTION_REASON']"
 			[Register ("EXCEPTION_REASON")]
 			public const string ExceptionReason = (string) "exception_reason";
 
-			// Metadata.xml XPath field reference: path="/api/package[@name='com.torvarel.library']/class[@name='DataSources.Key']/field[@name='EXCEPTION_TOTALCRASHCOUNT']"
+			// Metadata.xml XPath field reference: path="/api/package[@name='com.tealium.library']/class[@name='DataSources.Key']/field[@name='EXCEPTION_TOTALCRASHCOUNT']"
 			[Register ("EXCEPTION_TOTALCRASHCOUNT")]
 			public const string ExceptionTotalcrashcount = (string) "exception_totalcrashcount";
 
-			// Metadata.xml XPath field reference: path="/api/package[@name='com.torvarel.library']/class[@name='DataSources.Key']/field[@name='EXCEPTION_TRACE']"
+			// Metadata.xml XPath field reference: path="/api/package[@name='com.tealium.library']/class[@name='DataSources.Key']/field[@name='EXCEPTION_TRACE']"
 			[Register ("EXCEPTION_TRACE")]
 			public const string ExceptionTrace = (string) "exception_trace";
 
-			// Metadata.xml XPath field reference: path="/api/package[@name='com.torvarel.library']/class[@name='DataSources.Key']/field[@name='LIBRARY_VERSION']"
+			// Metadata.xml XPath field reference: path="/api/package[@name='com.tealium.library']/class[@name='DataSources.Key']/field[@name='LIBRARY_VERSION']"
 			[Register ("LIBRARY_VERSION")]
 			public const string LibraryVersion = (string) "library_version";
 
-			// Metadata.xml XPath field reference: path="/api/package[@name='com.torvarel.library']/class[@name='DataSources.Key']/field[@name='LIFECYCLE_DAYOFWEEK_LOCAL']"
+			// Metadata.xml XPath field reference: path="/api/package[@name='com.tealium.library']/class[@name='DataSources.Key']/field[@name='LIFECYCLE_DAYOFWEEK_LOCAL']"
 			[Register ("LIFECYCLE_DAYOFWEEK_LOCAL")]
 			public const string LifecycleDayofweekLocal = (string) "lifecycle_dayofweek_local";
 
-			// Metadata.xml XPath field reference: path="/api/package[@name='com.torvarel.library']/class[@name='DataSources.Key']/field[@name='LIFECYCLE_DAYSSINCELASTWAKE']"
+			// Metadata.xml XPath field reference: path="/api/package[@name='com.tealium.library']/class[@name='DataSources.Key']/field[@name='LIFECYCLE_DAYSSINCELASTWAKE']"
 			[Register ("LIFECYCLE_DAYSSINCELASTWAKE")]
 			public const string LifecycleDayssincelastwake = (string) "lifecycle_dayssincelastwake";
 
-			// Metadata.xml XPath field reference: path="/api/package[@name='com.torvarel.library']/class[@name='DataSources.Key']/field[@name='LIFECYCLE_DAYSSINCELAUNCH']"
+			// Metadata.xml XPath field reference: path="/api/package[@name='com.tealium.library']/class[@name='DataSources.Key']/field[@name='LIFECYCLE_DAYSSINCELAUNCH']"
 			[Register ("LIFECYCLE_DAYSSINCELAUNCH")]
 			public const string LifecycleDayssincelaunch = (string) "lifecycle_dayssincelaunch";
 
-			// Metadata.xml XPath field reference: path="/api/package[@name='com.torvarel.library']/class[@name='DataSources.Key']/field[@name='LIFECYCLE_DAYSSINCEUPDATE']"
+			// Metadata.xml XPath field reference: path="/api/package[@name='com.tealium.library']/class[@name='DataSources.Key']/field[@name='LIFECYCLE_DAYSSINCEUPDATE']"
 			[Register ("LIFECYCLE_DAYSSINCEUPDATE")]
 			public const string LifecycleDayssinceupdate = (string) "lifecycle_dayssinceupdate";
 
-			// Metadata.xml XPath field reference: path="/api/package[@name='com.torvarel.library']/class[@name='DataSources.Key']/field[@name='LIFECYCLE_DIDDETECTCRASH']"
+			// Metadata.xml XPath field reference: path="/api/package[@name='com.tealium.library']/class[@name='DataSources.Key']/field[@name='LIFECYCLE_DIDDETECTCRASH']"
 			[Register ("LIFECYCLE_DIDDETECTCRASH")]
 			public const string LifecycleDiddetectcrash = (string) "lifecycle_diddetectcrash";
 
-			// Metadata.xml XPath field reference: path="/api/package[@name='com.torvarel.library']/class[@name='DataSources.Key']/field[@name='LIFECYCLE_FIRSTLAUNCHDATE']"
+			// Metadata.xml XPath field reference: path="/api/package[@name='com.tealium.library']/class[@name='DataSources.Key']/field[@name='LIFECYCLE_FIRSTLAUNCHDATE']"
 			[Register ("LIFECYCLE_FIRSTLAUNCHDATE")]
 			public const string LifecycleFirstlaunchdate = (string) "lifecycle_firstlaunchdate";
 
-			// Metadata.xml XPath field reference: path="/api/package[@name='com.torvarel.library']/class[@name='DataSources.Key']/field[@name='LIFECYCLE_FIRSTLAUNCHDATE_MMDDYYYY']"
+			// Metadata.xml XPath field reference: path="/api/package[@name='com.tealium.library']/class[@name='DataSources.Key']/field[@name='LIFECYCLE_FIRSTLAUNCHDATE_MMDDYYYY']"
 			[Register ("LIFECYCLE_FIRSTLAUNCHDATE_MMDDYYYY")]
 			public const string LifecycleFirstlaunchdateMmddyyyy = (string) "lifecycle_firstlaunchdate_MMDDYYYY";
 
-			// Metadata.xml XPath field reference: path="/api/package[@name='com.torvarel.library']/class[@name='DataSources.Key']/field[@name='LIFECYCLE_HOUROFDAY_LOCAL']"
+			// Metadata.xml XPath field reference: path="/api/package[@name='com.tealium.library']/class[@name='DataSources.Key']/field[@name='LIFECYCLE_HOUROFDAY_LOCAL']"
 			[Register ("LIFECYCLE_HOUROFDAY_LOCAL")]
 			public const string LifecycleHourofdayLocal = (string) "lifecycle_hourofday_local";
 
-			// Metadata.xml XPath field reference: path="/api/package[@name='com.torvarel.library']/class[@name='DataSources.Key']/field[@name='LIFECYCLE_ISFIRSTLAUNCH']"
+			// Metadata.xml XPath field reference: path="/api/package[@name='com.tealium.library']/class[@name='DataSources.Key']/field[@name='LIFECYCLE_ISFIRSTLAUNCH']"
 			[Register ("LIFECYCLE_ISFIRSTLAUNCH")]
 			public const string LifecycleIsfirstlaunch = (string) "lifecycle_isfirstlaunch";
 
-			// Metadata.xml XPath field reference: path="/api/package[@name='com.torvarel.library']/class[@name='DataSources.Key']/field[@name='LIFECYCLE_ISFIRSTLAUNCHUPDATE']"
+			// Metadata.xml XPath field reference: path="/api/package[@name='com.tealium.library']/class[@name='DataSources.Key']/field[@name='LIFECYCLE_ISFIRSTLAUNCHUPDATE']"
 			[Register ("LIFECYCLE_ISFIRSTLAUNCHUPDATE")]
 			public const string LifecycleIsfirstlaunchupdate = (string) "lifecycle_isfirstlaunchupdate";
 
-			// Metadata.xml XPath field reference: path="/api/package[@name='com.torvarel.library']/class[@name='DataSources.Key']/field[@name='LIFECYCLE_ISFIRSTWAKEMONTH']"
+			// Metadata.xml XPath field reference: path="/api/package[@name='com.tealium.library']/class[@name='DataSources.Key']/field[@name='LIFECYCLE_ISFIRSTWAKEMONTH']"
 			[Register ("LIFECYCLE_ISFIRSTWAKEMONTH")]
 			public const string LifecycleIsfirstwakemonth = (string) "lifecycle_isfirstwakemonth";
 
-			// Metadata.xml XPath field reference: path="/api/package[@name='com.torvarel.library']/class[@name='DataSources.Key']/field[@name='LIFECYCLE_ISFIRSTWAKETODAY']"
+			// Metadata.xml XPath field reference: path="/api/package[@name='com.tealium.library']/class[@name='DataSources.Key']/field[@name='LIFECYCLE_ISFIRSTWAKETODAY']"
 			[Register ("LIFECYCLE_ISFIRSTWAKETODAY")]
 			public const string LifecycleIsfirstwaketoday = (string) "lifecycle_isfirstwaketoday";
 
-			// Metadata.xml XPath field reference: path="/api/package[@name='com.torvarel.library']/class[@name='DataSources.Key']/field[@name='LIFECYCLE_LASTLAUNCHDATE']"
+			// Metadata.xml XPath field reference: path="/api/package[@name='com.tealium.library']/class[@name='DataSources.Key']/field[@name='LIFECYCLE_LASTLAUNCHDATE']"
 			[Register ("LIFECYCLE_LASTLAUNCHDATE")]
 			public const string LifecycleLastlaunchdate = (string) "lifecycle_lastlaunchdate";
 
-			// Metadata.xml XPath field reference: path="/api/package[@name='com.torvarel.library']/class[@name='DataSources.Key']/field[@name='LIFECYCLE_LASTSLEEPDATE']"
+			// Metadata.xml XPath field reference: path="/api/package[@name='com.tealium.library']/class[@name='DataSources.Key']/field[@name='LIFECYCLE_LASTSLEEPDATE']"
 			[Register ("LIFECYCLE_LASTSLEEPDATE")]
 			public const string LifecycleLastsleepdate = (string) "lifecycle_lastsleepdate";
 
-			// Metadata.xml XPath field reference: path="/api/package[@name='com.torvarel.library']/class[@name='DataSources.Key']/field[@name='LIFECYCLE_LASTWAKEDATE']"
+			// Metadata.xml XPath field reference: path="/api/package[@name='com.tealium.library']/class[@name='DataSources.Key']/field[@name='LIFECYCLE_LASTWAKEDATE']"
 			[Register ("LIFECYCLE_LASTWAKEDATE")]
 			public const string LifecycleLastwakedate = (string) "lifecycle_lastwakedate";
 
-			// Metadata.xml XPath field reference: path="/api/package[@name='com.torvarel.library']/class[@name='DataSources.Key']/field[@name='LIFECYCLE_LAUNCHCOUNT']"
+			// Metadata.xml XPath field reference: path="/api/package[@name='com.tealium.library']/class[@name='DataSources.Key']/field[@name='LIFECYCLE_LAUNCHCOUNT']"
 			[Register ("LIFECYCLE_LAUNCHCOUNT")]
 			public const string LifecycleLaunchcount = (string) "lifecycle_launchcount";
 
-			// Metadata.xml XPath field reference: path="/api/package[@name='com.torvarel.library']/class[@name='DataSources.Key']/field[@name='LIFECYCLE_PRIORSECONDSAWAKE']"
+			// Metadata.xml XPath field reference: path="/api/package[@name='com.tealium.library']/class[@name='DataSources.Key']/field[@name='LIFECYCLE_PRIORSECONDSAWAKE']"
 			[Register ("LIFECYCLE_PRIORSECONDSAWAKE")]
 			public const string LifecyclePriorsecondsawake = (string) "lifecycle_priorsecondsawake";
 
-			// Metadata.xml XPath field reference: path="/api/package[@name='com.torvarel.library']/class[@name='DataSources.Key']/field[@name='LIFECYCLE_SECONDSAWAKE']"
+			// Metadata.xml XPath field reference: path="/api/package[@name='com.tealium.library']/class[@name='DataSources.Key']/field[@name='LIFECYCLE_SECONDSAWAKE']"
 			[Register ("LIFECYCLE_SECONDSAWAKE")]
 			public const string LifecycleSecondsawake = (string) "lifecycle_secondsawake";
 
-			// Metadata.xml XPath field reference: path="/api/package[@name='com.torvarel.library']/class[@name='DataSources.Key']/field[@name='LIFECYCLE_SLEEPCOUNT']"
+			// Metadata.xml XPath field reference: path="/api/package[@name='com.tealium.library']/class[@name='DataSources.Key']/field[@name='LIFECYCLE_SLEEPCOUNT']"
 			[Register ("LIFECYCLE_SLEEPCOUNT")]
 			public const string LifecycleSleepcount = (string) "lifecycle_sleepcount";
 
-			// Metadata.xml XPath field reference: path="/api/package[@name='com.torvarel.library']/class[@name='DataSources.Key']/field[@name='LIFECYCLE_TOTALCRASHCOUNT']"
+			// Metadata.xml XPath field reference: path="/api/package[@name='com.tealium.library']/class[@name='DataSources.Key']/field[@name='LIFECYCLE_TOTALCRASHCOUNT']"
 			[Register ("LIFECYCLE_TOTALCRASHCOUNT")]
 			public const string LifecycleTotalcrashcount = (string) "lifecycle_totalcrashcount";
 
-			// Metadata.xml XPath field reference: path="/api/package[@name='com.torvarel.library']/class[@name='DataSources.Key']/field[@name='LIFECYCLE_TOTALLAUNCHCOUNT']"
+			// Metadata.xml XPath field reference: path="/api/package[@name='com.tealium.library']/class[@name='DataSources.Key']/field[@name='LIFECYCLE_TOTALLAUNCHCOUNT']"
 			[Register ("LIFECYCLE_TOTALLAUNCHCOUNT")]
 			public const string LifecycleTotallaunchcount = (string) "lifecycle_totallaunchcount";
 
-			// Metadata.xml XPath field reference: path="/api/package[@name='com.torvarel.library']/class[@name='DataSources.Key']/field[@name='LIFECYCLE_TOTALSECONDSAWAKE']"
+			// Metadata.xml XPath field reference: path="/api/package[@name='com.tealium.library']/class[@name='DataSources.Key']/field[@name='LIFECYCLE_TOTALSECONDSAWAKE']"
 			[Register ("LIFECYCLE_TOTALSECONDSAWAKE")]
 			public const string LifecycleTotalsecondsawake = (string) "lifecycle_totalsecondsawake";
 
-			// Metadata.xml XPath field reference: path="/api/package[@name='com.torvarel.library']/class[@name='DataSources.Key']/field[@name='LIFECYCLE_TOTALSLEEPCOUNT']"
+			// Metadata.xml XPath field reference: path="/api/package[@name='com.tealium.library']/class[@name='DataSources.Key']/field[@name='LIFECYCLE_TOTALSLEEPCOUNT']"
 			[Register ("LIFECYCLE_TOTALSLEEPCOUNT")]
 			public const string LifecycleTotalsleepcount = (string) "lifecycle_totalsleepcount";
 
-			// Metadata.xml XPath field reference: path="/api/package[@name='com.torvarel.library']/class[@name='DataSources.Key']/field[@name='LIFECYCLE_TOTALWAKECOUNT']"
+			// Metadata.xml XPath field reference: path="/api/package[@name='com.tealium.library']/class[@name='DataSources.Key']/field[@name='LIFECYCLE_TOTALWAKECOUNT']"
 			[Register ("LIFECYCLE_TOTALWAKECOUNT")]
 			public const string LifecycleTotalwakecount = (string) "lifecycle_totalwakecount";
 
-			// Metadata.xml XPath field reference: path="/api/package[@name='com.torvarel.library']/class[@name='DataSources.Key']/field[@name='LIFECYCLE_TYPE']"
+			// Metadata.xml XPath field reference: path="/api/package[@name='com.tealium.library']/class[@name='DataSources.Key']/field[@name='LIFECYCLE_TYPE']"
 			[Register ("LIFECYCLE_TYPE")]
 			public const string LifecycleType = (string) "lifecycle_type";
 
-			// Metadata.xml XPath field reference: path="/api/package[@name='com.torvarel.library']/class[@name='DataSources.Key']/field[@name='LIFECYCLE_UPDATELAUNCHDATE']"
+			// Metadata.xml XPath field reference: path="/api/package[@name='com.tealium.library']/class[@name='DataSources.Key']/field[@name='LIFECYCLE_UPDATELAUNCHDATE']"
 			[Register ("LIFECYCLE_UPDATELAUNCHDATE")]
 			public const string LifecycleUpdatelaunchdate = (string) "lifecycle_updatelaunchdate";
 
-			// Metadata.xml XPath field reference: path="/api/package[@name='com.torvarel.library']/class[@name='DataSources.Key']/field[@name='LIFECYCLE_WAKECOUNT']"
+			// Metadata.xml XPath field reference: path="/api/package[@name='com.tealium.library']/class[@name='DataSources.Key']/field[@name='LIFECYCLE_WAKECOUNT']"
 			[Register ("LIFECYCLE_WAKECOUNT")]
 			public const string LifecycleWakecount = (string) "lifecycle_wakecount";
 
-			// Metadata.xml XPath field reference: path="/api/package[@name='com.torvarel.library']/class[@name='DataSources.Key']/field[@name='LINK_ID']"
+			// Metadata.xml XPath field reference: path="/api/package[@name='com.tealium.library']/class[@name='DataSources.Key']/field[@name='LINK_ID']"
 			[Register ("LINK_ID")]
 			public const string LinkId = (string) "link_id";
 
-			// Metadata.xml XPath field reference: path="/api/package[@name='com.torvarel.library']/class[@name='DataSources.Key']/field[@name='OBJECT_CLASS']"
+			// Metadata.xml XPath field reference: path="/api/package[@name='com.tealium.library']/class[@name='DataSources.Key']/field[@name='OBJECT_CLASS']"
 			[Register ("OBJECT_CLASS")]
 			public const string ObjectClass = (string) "object_class";
 
-			// Metadata.xml XPath field reference: path="/api/package[@name='com.torvarel.library']/class[@name='DataSources.Key']/field[@name='ORIENTATION']"
+			// Metadata.xml XPath field reference: path="/api/package[@name='com.tealium.library']/class[@name='DataSources.Key']/field[@name='ORIENTATION']"
 			[Register ("ORIENTATION")]
 			public const string Orientation = (string) "orientation";
 
-			// Metadata.xml XPath field reference: path="/api/package[@name='com.torvarel.library']/class[@name='DataSources.Key']/field[@name='ORIGIN']"
+			// Metadata.xml XPath field reference: path="/api/package[@name='com.tealium.library']/class[@name='DataSources.Key']/field[@name='ORIGIN']"
 			[Register ("ORIGIN")]
 			public const string Origin = (string) "origin";
 
-			// Metadata.xml XPath field reference: path="/api/package[@name='com.torvarel.library']/class[@name='DataSources.Key']/field[@name='OS_VERSION']"
+			// Metadata.xml XPath field reference: path="/api/package[@name='com.tealium.library']/class[@name='DataSources.Key']/field[@name='OS_VERSION']"
 			[Register ("OS_VERSION")]
 			public const string OsVersion = (string) "os_version";
 
-			// Metadata.xml XPath field reference: path="/api/package[@name='com.torvarel.library']/class[@name='DataSources.Key']/field[@name='PAGE_TYPE']"
+			// Metadata.xml XPath field reference: path="/api/package[@name='com.tealium.library']/class[@name='DataSources.Key']/field[@name='PAGE_TYPE']"
 			[Register ("PAGE_TYPE")]
 			public const string PageType = (string) "page_type";
 
-			// Metadata.xml XPath field reference: path="/api/package[@name='com.torvarel.library']/class[@name='DataSources.Key']/field[@name='PLATFORM']"
+			// Metadata.xml XPath field reference: path="/api/package[@name='com.tealium.library']/class[@name='DataSources.Key']/field[@name='PLATFORM']"
 			[Register ("PLATFORM")]
 			public const string Platform = (string) "platform";
 			
-			// Metadata.xml XPath field reference: path="/api/package[@name='com.torvarel.library']/class[@name='DataSources.Key']/field[@name='POLICY']"
+			// Metadata.xml XPath field reference: path="/api/package[@name='com.tealium.library']/class[@name='DataSources.Key']/field[@name='POLICY']"
 			[Register ("POLICY")]
 			public const string Policy = (string) "policy";
 			
-			// Metadata.xml XPath field reference: path="/api/package[@name='com.torvarel.library']/class[@name='DataSources.Key']/field[@name='SCREEN_TITLE']"
+			// Metadata.xml XPath field reference: path="/api/package[@name='com.tealium.library']/class[@name='DataSources.Key']/field[@name='SCREEN_TITLE']"
 			[Register ("SCREEN_TITLE")]
 			public const string ScreenTitle = (string) "screen_title";
 
-			// Metadata.xml XPath field reference: path="/api/package[@name='com.torvarel.library']/class[@name='DataSources.Key']/field[@name='SELECTED_ROW']"
+			// Metadata.xml XPath field reference: path="/api/package[@name='com.tealium.library']/class[@name='DataSources.Key']/field[@name='SELECTED_ROW']"
 			[Register ("SELECTED_ROW")]
 			public const string SelectedRow = (string) "selected_row";
 
-			// Metadata.xml XPath field reference: path="/api/package[@name='com.torvarel.library']/class[@name='DataSources.Key']/field[@name='SELECTED_TITLE']"
+			// Metadata.xml XPath field reference: path="/api/package[@name='com.tealium.library']/class[@name='DataSources.Key']/field[@name='SELECTED_TITLE']"
 			[Register ("SELECTED_TITLE")]
 			public const string SelectedTitle = (string) "selected_title";
 			
-			// Metadata.xml XPath field reference: path="/api/package[@name='com.torvarel.library']/class[@name='DataSources.Key']/field[@name='SELECTED_VALUE']"
+			// Metadata.xml XPath field reference: path="/api/package[@name='com.tealium.library']/class[@name='DataSources.Key']/field[@name='SELECTED_VALUE']"
 			[Register ("SELECTED_VALUE")]
 			public const string SelectedValue = (string) "selected_value";
 
-			// Metadata.xml XPath field reference: path="/api/package[@name='com.torvarel.library']/class[@name='DataSources.Key']/field[@name='TORVAREL_ACCOUNT']"
-			[Register ("TORVAREL_ACCOUNT")]
-			public const string TorvarelAccount = (string) "torvarel_account";
+			// Metadata.xml XPath field reference: path="/api/package[@name='com.tealium.library']/class[@name='DataSources.Key']/field[@name='TEALIUM_ACCOUNT']"
+			[Register ("TEALIUM_ACCOUNT")]
+			public const string TealiumAccount = (string) "tealium_account";
 
-			// Metadata.xml XPath field reference: path="/api/package[@name='com.torvarel.library']/class[@name='DataSources.Key']/field[@name='TORVAREL_DATASOURCE_ID']"
-			[Register ("TORVAREL_DATASOURCE_ID")]
-			public const string TorvarelDatasourceId = (string) "torvarel_datasource";
+			// Metadata.xml XPath field reference: path="/api/package[@name='com.tealium.library']/class[@name='DataSources.Key']/field[@name='TEALIUM_DATASOURCE_ID']"
+			[Register ("TEALIUM_DATASOURCE_ID")]
+			public const string TealiumDatasourceId = (string) "tealium_datasource";
 
-			// Metadata.xml XPath field reference: path="/api/package[@name='com.torvarel.library']/class[@name='DataSources.Key']/field[@name='TORVAREL_ENVIRONMENT']"
-			[Register ("TORVAREL_ENVIRONMENT")]
-			public const string TorvarelEnvironment = (string) "torvarel_environment";
+			// Metadata.xml XPath field reference: path="/api/package[@name='com.tealium.library']/class[@name='DataSources.Key']/field[@name='TEALIUM_ENVIRONMENT']"
+			[Register ("TEALIUM_ENVIRONMENT")]
+			public const string TealiumEnvironment = (string) "tealium_environment";
 
-			// Metadata.xml XPath field reference: path="/api/package[@name='com.torvarel.library']/class[@name='DataSources.Key']/field[@name='TORVAREL_EVENT']"
-			[Register ("TORVAREL_EVENT")]
-			public const string TorvarelEvent = (string) "torvarel_event";
+			// Metadata.xml XPath field reference: path="/api/package[@name='com.tealium.library']/class[@name='DataSources.Key']/field[@name='TEALIUM_EVENT']"
+			[Register ("TEALIUM_EVENT")]
+			public const string TealiumEvent = (string) "tealium_event";
 			
-			// Metadata.xml XPath field reference: path="/api/package[@name='com.torvarel.library']/class[@name='DataSources.Key']/field[@name='TORVAREL_EVENT_TYPE']"
-			[Register ("TORVAREL_EVENT_TYPE")]
-			public const string TorvarelEventType = (string) "torvarel_event_type";
+			// Metadata.xml XPath field reference: path="/api/package[@name='com.tealium.library']/class[@name='DataSources.Key']/field[@name='TEALIUM_EVENT_TYPE']"
+			[Register ("TEALIUM_EVENT_TYPE")]
+			public const string TealiumEventType = (string) "tealium_event_type";
 			
-			// Metadata.xml XPath field reference: path="/api/package[@name='com.torvarel.library']/class[@name='DataSources.Key']/field[@name='TORVAREL_ID']"
-			[Register ("TORVAREL_ID")]
-			public const string TorvarelId = (string) "torvarel_id";
+			// Metadata.xml XPath field reference: path="/api/package[@name='com.tealium.library']/class[@name='DataSources.Key']/field[@name='TEALIUM_ID']"
+			[Register ("TEALIUM_ID")]
+			public const string TealiumId = (string) "tealium_id";
 
-			// Metadata.xml XPath field reference: path="/api/package[@name='com.torvarel.library']/class[@name='DataSources.Key']/field[@name='TORVAREL_LIBRARY_NAME']"
-			[Register ("TORVAREL_LIBRARY_NAME")]
-			public const string TorvarelLibraryName = (string) "torvarel_library_name";
+			// Metadata.xml XPath field reference: path="/api/package[@name='com.tealium.library']/class[@name='DataSources.Key']/field[@name='TEALIUM_LIBRARY_NAME']"
+			[Register ("TEALIUM_LIBRARY_NAME")]
+			public const string TealiumLibraryName = (string) "tealium_library_name";
 
-			// Metadata.xml XPath field reference: path="/api/package[@name='com.torvarel.library']/class[@name='DataSources.Key']/field[@name='TORVAREL_LIBRARY_VERSION']"
-			[Register ("TORVAREL_LIBRARY_VERSION")]
-			public const string TorvarelLibraryVersion = (string) "torvarel_library_version";
+			// Metadata.xml XPath field reference: path="/api/package[@name='com.tealium.library']/class[@name='DataSources.Key']/field[@name='TEALIUM_LIBRARY_VERSION']"
+			[Register ("TEALIUM_LIBRARY_VERSION")]
+			public const string TealiumLibraryVersion = (string) "tealium_library_version";
 
-			// Metadata.xml XPath field reference: path="/api/package[@name='com.torvarel.library']/class[@name='DataSources.Key']/field[@name='TORVAREL_PROFILE']"
-			[Register ("TORVAREL_PROFILE")]
-			public const string TorvarelProfile = (string) "torvarel_profile";
+			// Metadata.xml XPath field reference: path="/api/package[@name='com.tealium.library']/class[@name='DataSources.Key']/field[@name='TEALIUM_PROFILE']"
+			[Register ("TEALIUM_PROFILE")]
+			public const string TealiumProfile = (string) "tealium_profile";
 
-			// Metadata.xml XPath field reference: path="/api/package[@name='com.torvarel.library']/class[@name='DataSources.Key']/field[@name='TORVAREL_RANDOM']"
-			[Register ("TORVAREL_RANDOM")]
-			public const string TorvarelRandom = (string) "torvarel_random";
+			// Metadata.xml XPath field reference: path="/api/package[@name='com.tealium.library']/class[@name='DataSources.Key']/field[@name='TEALIUM_RANDOM']"
+			[Register ("TEALIUM_RANDOM")]
+			public const string TealiumRandom = (string) "tealium_random";
 			
-			// Metadata.xml XPath field reference: path="/api/package[@name='com.torvarel.library']/class[@name='DataSources.Key']/field[@name='TORVAREL_SESSION_ID']"
-			[Register ("TORVAREL_SESSION_ID")]
-			public const string TorvarelSessionId = (string) "torvarel_session_id";
+			// Metadata.xml XPath field reference: path="/api/package[@name='com.tealium.library']/class[@name='DataSources.Key']/field[@name='TEALIUM_SESSION_ID']"
+			[Register ("TEALIUM_SESSION_ID")]
+			public const string TealiumSessionId = (string) "tealium_session_id";
 
-			// Metadata.xml XPath field reference: path="/api/package[@name='com.torvarel.library']/class[@name='DataSources.Key']/field[@name='TORVAREL_TIMESTAMP_EPOCH']"
-			[Register ("TORVAREL_TIMESTAMP_EPOCH")]
-			public const string TorvarelTimestampEpoch = (string) "torvarel_timestamp_epoch";
+			// Metadata.xml XPath field reference: path="/api/package[@name='com.tealium.library']/class[@name='DataSources.Key']/field[@name='TEALIUM_TIMESTAMP_EPOCH']"
+			[Register ("TEALIUM_TIMESTAMP_EPOCH")]
+			public const string TealiumTimestampEpoch = (string) "tealium_timestamp_epoch";
 
-			// Metadata.xml XPath field reference: path="/api/package[@name='com.torvarel.library']/class[@name='DataSources.Key']/field[@name='TORVAREL_VISITOR_ID']"
-			[Register ("TORVAREL_VISITOR_ID")]
-			public const string TorvarelVisitorId = (string) "torvarel_visitor_id";
+			// Metadata.xml XPath field reference: path="/api/package[@name='com.tealium.library']/class[@name='DataSources.Key']/field[@name='TEALIUM_VISITOR_ID']"
+			[Register ("TEALIUM_VISITOR_ID")]
+			public const string TealiumVisitorId = (string) "tealium_visitor_id";
 
-			// Metadata.xml XPath field reference: path="/api/package[@name='com.torvarel.library']/class[@name='DataSources.Key']/field[@name='TIMESTAMP']"
+			// Metadata.xml XPath field reference: path="/api/package[@name='com.tealium.library']/class[@name='DataSources.Key']/field[@name='TIMESTAMP']"
 			[Register ("TIMESTAMP")]
 			public const string Timestamp = (string) "timestamp";
 			
-			// Metadata.xml XPath field reference: path="/api/package[@name='com.torvarel.library']/class[@name='DataSources.Key']/field[@name='TIMESTAMP_LOCAL']"
+			// Metadata.xml XPath field reference: path="/api/package[@name='com.tealium.library']/class[@name='DataSources.Key']/field[@name='TIMESTAMP_LOCAL']"
 			[Register ("TIMESTAMP_LOCAL")]
 			public const string TimestampLocal = (string) "timestamp_local";
 			
-			// Metadata.xml XPath field reference: path="/api/package[@name='com.torvarel.library']/class[@name='DataSources.Key']/field[@name='TIMESTAMP_OFFSET']"
+			// Metadata.xml XPath field reference: path="/api/package[@name='com.tealium.library']/class[@name='DataSources.Key']/field[@name='TIMESTAMP_OFFSET']"
 			[Register ("TIMESTAMP_OFFSET")]
 			public const string TimestampOffset = (string) "timestamp_offset";
 
-			// Metadata.xml XPath field reference: path="/api/package[@name='com.torvarel.library']/class[@name='DataSources.Key']/field[@name='TIMESTAMP_UNIX']"
+			// Metadata.xml XPath field reference: path="/api/package[@name='com.tealium.library']/class[@name='DataSources.Key']/field[@name='TIMESTAMP_UNIX']"
 			[Register ("TIMESTAMP_UNIX")]
 			public const string TimestampUnix = (string) "timestamp_unix";
 
-			// Metadata.xml XPath field reference: path="/api/package[@name='com.torvarel.library']/class[@name='DataSources.Key']/field[@name='UUID']"
+			// Metadata.xml XPath field reference: path="/api/package[@name='com.tealium.library']/class[@name='DataSources.Key']/field[@name='UUID']"
 			[Register ("UUID")]
 			public const string Uuid = (string) "uuid";
 			
-			// Metadata.xml XPath field reference: path="/api/package[@name='com.torvarel.library']/class[@name='DataSources.Key']/field[@name='VIEW_HEIGHT']"
+			// Metadata.xml XPath field reference: path="/api/package[@name='com.tealium.library']/class[@name='DataSources.Key']/field[@name='VIEW_HEIGHT']"
 			[Register ("VIEW_HEIGHT")]
 			public const string ViewHeight = (string) "view_height";
 			
-			// Metadata.xml XPath field reference: path="/api/package[@name='com.torvarel.library']/class[@name='DataSources.Key']/field[@name='VIEW_WIDTH']"
+			// Metadata.xml XPath field reference: path="/api/package[@name='com.tealium.library']/class[@name='DataSources.Key']/field[@name='VIEW_WIDTH']"
 			[Register ("VIEW_WIDTH")]
 			public const string ViewWidth = (string) "view_width";
 
-			// Metadata.xml XPath field reference: path="/api/package[@name='com.torvarel.library']/class[@name='DataSources.Key']/field[@name='VISITOR_ID']"
+			// Metadata.xml XPath field reference: path="/api/package[@name='com.tealium.library']/class[@name='DataSources.Key']/field[@name='VISITOR_ID']"
 			[Register ("VISITOR_ID")]
 			public const string VisitorId = (string) "visitor_id";
 
-			// Metadata.xml XPath field reference: path="/api/package[@name='com.torvarel.library']/class[@name='DataSources.Key']/field[@name='WAS_QUEUED']"
+			// Metadata.xml XPath field reference: path="/api/package[@name='com.tealium.library']/class[@name='DataSources.Key']/field[@name='WAS_QUEUED']"
 			[Register ("WAS_QUEUED")]
 			public const string WasQueued = (string) "was_queued";
 			
-			// Metadata.xml XPath field reference: path="/api/package[@name='com.torvarel.library']/class[@name='DataSources.Key']/field[@name='WEBVIEW_SERVICETYPE']"
+			// Metadata.xml XPath field reference: path="/api/package[@name='com.tealium.library']/class[@name='DataSources.Key']/field[@name='WEBVIEW_SERVICETYPE']"
 			[Register ("WEBVIEW_SERVICETYPE")]
 			public const string WebviewServicetype = (string) "webview_servicetype";
 			
-			// Metadata.xml XPath field reference: path="/api/package[@name='com.torvarel.library']/class[@name='DataSources.Key']/field[@name='WEBVIEW_URL']"
+			// Metadata.xml XPath field reference: path="/api/package[@name='com.tealium.library']/class[@name='DataSources.Key']/field[@name='WEBVIEW_URL']"
 			[Register ("WEBVIEW_URL")]
 			public const string WebviewUrl = (string) "webview_url";
 			/// <summary>
@@ -596,7 +596,7 @@ namespace Com.Torvarel.Library
 			/// The JNI name uses '$' because Key is a nested Java class; a '.' here would fail to
 			/// resolve.
 			/// </summary>
-			private static readonly global::Java.Interop.JniPeerMembers _members = new XAPeerMembers ("com/torvarel/library/DataSources$Key", typeof (Key));
+			private static readonly global::Java.Interop.JniPeerMembers _members = new XAPeerMembers ("com/tealium/library/DataSources$Key", typeof (Key));
 		}
 
 		/// <summary>
@@ -648,9 +648,9 @@ namespace Com.Torvarel.Library
 		/// Must match the Register name on the class; the properties below find their Java methods
 		/// by name through this table.
 		/// </summary>
-		private static readonly global::Java.Interop.JniPeerMembers _members = new XAPeerMembers ("com/torvarel/library/DataSources", typeof (DataSources));
+		private static readonly global::Java.Interop.JniPeerMembers _members = new XAPeerMembers ("com/tealium/library/DataSources", typeof (DataSources));
 
-		// Metadata.xml XPath method reference: path="/api/package[@name='com.torvarel.library']/class[@name='DataSources']/method[@name='getLastTrackEvent' and count(parameter)=0]"
+		// Metadata.xml XPath method reference: path="/api/package[@name='com.tealium.library']/class[@name='DataSources']/method[@name='getLastTrackEvent' and count(parameter)=0]"
 		public unsafe long LastTrackEvent {
 			// The getter and setter map to separate Java methods, and each Register attribute must
 			// name its own method and descriptor.
@@ -675,7 +675,7 @@ namespace Com.Torvarel.Library
 			}
 		}
 
-		// Metadata.xml XPath method reference: path="/api/package[@name='com.torvarel.library']/class[@name='DataSources']/method[@name='getMinutesBetweenSessionId' and count(parameter)=0]"
+		// Metadata.xml XPath method reference: path="/api/package[@name='com.tealium.library']/class[@name='DataSources']/method[@name='getMinutesBetweenSessionId' and count(parameter)=0]"
 		public unsafe long MinutesBetweenSessionId {
 			// Same getter and setter pattern as LastTrackEvent, bound to a different pair of Java
 			// methods.
@@ -697,7 +697,7 @@ namespace Com.Torvarel.Library
 			}
 		}
 
-		// Metadata.xml XPath method reference: path="/api/package[@name='com.torvarel.library']/class[@name='DataSources']/method[@name='getPersistentDataSources' and count(parameter)=0]"
+		// Metadata.xml XPath method reference: path="/api/package[@name='com.tealium.library']/class[@name='DataSources']/method[@name='getPersistentDataSources' and count(parameter)=0]"
 		public unsafe ISharedPreferences PersistentDataSources {
 			// Read-only: no setter is bound, so the preferences object can be read and edited but
 			// not replaced.
@@ -710,7 +710,7 @@ namespace Com.Torvarel.Library
 			}
 		}
 
-		// Metadata.xml XPath method reference: path="/api/package[@name='com.torvarel.library']/class[@name='DataSources']/method[@name='getVisitorId' and count(parameter)=0]"
+		// Metadata.xml XPath method reference: path="/api/package[@name='com.tealium.library']/class[@name='DataSources']/method[@name='getVisitorId' and count(parameter)=0]"
 		public unsafe string VisitorId {
 			// Read-only on the managed side because only the Java getter is bound.
 			[Register ("getVisitorId", "()Ljava/lang/String;", "")]
@@ -722,7 +722,7 @@ namespace Com.Torvarel.Library
 			}
 		}
 
-		// Metadata.xml XPath method reference: path="/api/package[@name='com.torvarel.library']/class[@name='DataSources']/method[@name='getVolatileDataSources' and count(parameter)=0]"
+		// Metadata.xml XPath method reference: path="/api/package[@name='com.tealium.library']/class[@name='DataSources']/method[@name='getVolatileDataSources' and count(parameter)=0]"
 		public unsafe global::System.Collections.Generic.IDictionary<string, global::Java.Lang.Object> VolatileDataSources {
 			// Read-only property: the map can be read through the returned dictionary, but the
 			// property cannot be set.
@@ -735,7 +735,7 @@ namespace Com.Torvarel.Library
 			}
 		}
 
-		// Metadata.xml XPath method reference: path="/api/package[@name='com.torvarel.library']/class[@name='DataSources']/method[@name='refreshSessionIdIfNeeded' and count(parameter)=0]"
+		// Metadata.xml XPath method reference: path="/api/package[@name='com.tealium.library']/class[@name='DataSources']/method[@name='refreshSessionIdIfNeeded' and count(parameter)=0]"
 		[Register ("refreshSessionIdIfNeeded", "()V", "")]
 		public unsafe void RefreshSessionIdIfNeeded ()
 		{

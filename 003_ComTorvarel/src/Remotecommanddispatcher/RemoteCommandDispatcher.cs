@@ -10,17 +10,17 @@ using Java.Util;
 using Kotlin.Coroutines;
 using Kotlin.Jvm.Internal;
 
-namespace Com.Torvarel.Remotecommanddispatcher {
-	// Metadata.xml XPath interface reference: path="/api/package[@name='com.torvarel.remotecommanddispatcher']/interface[@name='RemoteCommandDispatcherListener']"
-	[Register ("com/torvarel/remotecommanddispatcher/RemoteCommandDispatcherListener", "", "Com.Torvarel.Remotecommanddispatcher.IRemoteCommandDispatcherListenerInvoker")]
-	internal interface IRemoteCommandDispatcherListener : global::Com.Torvarel.Dispatcher.IDispatcherListener {
+namespace Com.Tealium.Remotecommanddispatcher {
+	// Metadata.xml XPath interface reference: path="/api/package[@name='com.tealium.remotecommanddispatcher']/interface[@name='RemoteCommandDispatcherListener']"
+	[Register ("com/tealium/remotecommanddispatcher/RemoteCommandDispatcherListener", "", "Com.Tealium.Remotecommanddispatcher.IRemoteCommandDispatcherListenerInvoker")]
+	internal interface IRemoteCommandDispatcherListener : global::Com.Tealium.Dispatcher.IDispatcherListener {
 	}
 
 	/// <summary>
 	/// Managed proxy for Java objects that implement the listener interface. The runtime creates it
 	/// when such an object crosses into .NET.
 	/// </summary>
-	[global::Android.Runtime.Register ("com/torvarel/remotecommanddispatcher/RemoteCommandDispatcherListener", DoNotGenerateAcw=true)]
+	[global::Android.Runtime.Register ("com/tealium/remotecommanddispatcher/RemoteCommandDispatcherListener", DoNotGenerateAcw=true)]
 	internal class IRemoteCommandDispatcherListenerInvoker : global::Java.Lang.Object, IRemoteCommandDispatcherListener {
 		static IntPtr java_class_ref {
 			get { return _members.JniPeerType.PeerReference.Handle; }
@@ -69,7 +69,7 @@ namespace Com.Torvarel.Remotecommanddispatcher {
 		{
 			if (!JNIEnv.IsInstanceOf (handle, java_class_ref))
 				throw new InvalidCastException (string.Format ("Unable to convert instance of type '{0}' to type '{1}'.",
-							JNIEnv.GetClassNameFromInstance (handle), "com.torvarel.remotecommanddispatcher.RemoteCommandDispatcherListener"));
+							JNIEnv.GetClassNameFromInstance (handle), "com.tealium.remotecommanddispatcher.RemoteCommandDispatcherListener"));
 			return handle;
 		}
 
@@ -155,15 +155,15 @@ namespace Com.Torvarel.Remotecommanddispatcher {
 			JNIEnv.DeleteLocalRef (native_message);
 		}
 
-		static readonly JniPeerMembers _members = new XAPeerMembers ("com/torvarel/remotecommanddispatcher/RemoteCommandDispatcherListener", typeof (IRemoteCommandDispatcherListenerInvoker));
+		static readonly JniPeerMembers _members = new XAPeerMembers ("com/tealium/remotecommanddispatcher/RemoteCommandDispatcherListener", typeof (IRemoteCommandDispatcherListenerInvoker));
 	}
 
-	// Metadata.xml XPath class reference: path="/api/package[@name='com.torvarel.remotecommanddispatcher']/class[@name='RemoteCommandDispatcher']"
-	[global::Android.Runtime.Register ("com/torvarel/remotecommanddispatcher/RemoteCommandDispatcher", DoNotGenerateAcw=true)]
-	public sealed class RemoteCommandDispatcher : global::Java.Lang.Object, global::Com.Torvarel.Core.ICollector, global::Com.Torvarel.Core.IModule, global::Com.Torvarel.Core.Messaging.IRemoteCommandListener, global::Com.Torvarel.Dispatcher.IDispatcher {
-		// Metadata.xml XPath class reference: path="/api/package[@name='com.torvarel.remotecommanddispatcher']/class[@name='RemoteCommandDispatcher']/class[@name='RemoteCommandDispatcher.Companion']"
-		[global::Android.Runtime.Register ("com/torvarel/remotecommanddispatcher/RemoteCommandDispatcher$Companion", DoNotGenerateAcw=true)]
-		public sealed class Companion : global::Java.Lang.Object, global::Com.Torvarel.Core.IDispatcherFactory {
+	// Metadata.xml XPath class reference: path="/api/package[@name='com.tealium.remotecommanddispatcher']/class[@name='RemoteCommandDispatcher']"
+	[global::Android.Runtime.Register ("com/tealium/remotecommanddispatcher/RemoteCommandDispatcher", DoNotGenerateAcw=true)]
+	public sealed class RemoteCommandDispatcher : global::Java.Lang.Object, global::Com.Tealium.Core.ICollector, global::Com.Tealium.Core.IModule, global::Com.Tealium.Core.Messaging.IRemoteCommandListener, global::Com.Tealium.Dispatcher.IDispatcher {
+		// Metadata.xml XPath class reference: path="/api/package[@name='com.tealium.remotecommanddispatcher']/class[@name='RemoteCommandDispatcher']/class[@name='RemoteCommandDispatcher.Companion']"
+		[global::Android.Runtime.Register ("com/tealium/remotecommanddispatcher/RemoteCommandDispatcher$Companion", DoNotGenerateAcw=true)]
+		public sealed class Companion : global::Java.Lang.Object, global::Com.Tealium.Core.IDispatcherFactory {
 
 			/// <summary>
 			/// JNI handle of the Companion's Java class, taken from the static peer members.
@@ -207,9 +207,9 @@ namespace Com.Torvarel.Remotecommanddispatcher {
 			/// <summary>
 			/// Binds to the nested Java class. The name uses "$" for the nesting, not ".".
 			/// </summary>
-			static readonly JniPeerMembers _members = new XAPeerMembers ("com/torvarel/remotecommanddispatcher/RemoteCommandDispatcher$Companion", typeof (Companion));
+			static readonly JniPeerMembers _members = new XAPeerMembers ("com/tealium/remotecommanddispatcher/RemoteCommandDispatcher$Companion", typeof (Companion));
 
-			// Metadata.xml XPath constructor reference: path="/api/package[@name='com.torvarel.remotecommanddispatcher']/class[@name='RemoteCommandDispatcher']/class[@name='RemoteCommandDispatcher.Companion']/constructor[@name='RemoteCommandDispatcher.Companion' and count(parameter)=1 and parameter[1][@type='kotlin.jvm.internal.DefaultConstructorMarker']]"
+			// Metadata.xml XPath constructor reference: path="/api/package[@name='com.tealium.remotecommanddispatcher']/class[@name='RemoteCommandDispatcher']/class[@name='RemoteCommandDispatcher.Companion']/constructor[@name='RemoteCommandDispatcher.Companion' and count(parameter)=1 and parameter[1][@type='kotlin.jvm.internal.DefaultConstructorMarker']]"
 			[global::System.Diagnostics.CodeAnalysis.SuppressMessage("Trimming", "IL2026:RequiresUnreferencedCode", Justification = "It is not possible to know statically which overload will be used.")]
 			[global::System.Diagnostics.CodeAnalysis.UnconditionalSuppressMessageAttribute ("Trimming", "IL2026:RequiresUnreferencedCode", Justification = "Constructor requires dynamic invoke.")]
 			[global::Android.Runtime.Register (".ctor", "(Lkotlin/jvm/internal/DefaultConstructorMarker;)V", "")]
@@ -233,13 +233,13 @@ namespace Com.Torvarel.Remotecommanddispatcher {
 				}
 			}
 
-			// Metadata.xml XPath method reference: path="/api/package[@name='com.torvarel.remotecommanddispatcher']/class[@name='RemoteCommandDispatcher']/class[@name='RemoteCommandDispatcher.Companion']/method[@name='create' and count(parameter)=2 and parameter[1][@type='com.torvarel.core.TorvarelContext'] and parameter[2][@type='com.torvarel.core.messaging.AfterDispatchSendCallbacks']]"
+			// Metadata.xml XPath method reference: path="/api/package[@name='com.tealium.remotecommanddispatcher']/class[@name='RemoteCommandDispatcher']/class[@name='RemoteCommandDispatcher.Companion']/method[@name='create' and count(parameter)=2 and parameter[1][@type='com.tealium.core.TealiumContext'] and parameter[2][@type='com.tealium.core.messaging.AfterDispatchSendCallbacks']]"
 			[global::System.Diagnostics.CodeAnalysis.SuppressMessage("Trimming", "IL2026:RequiresUnreferencedCode", Justification = "It is not possible to know statically which overload will be used.")]
 			[global::System.Diagnostics.CodeAnalysis.UnconditionalSuppressMessageAttribute ("Trimming", "IL2026:RequiresUnreferencedCode", Justification = "Methods can only be registered to JNI-valid *overridable* types.")]
-			[global::Android.Runtime.Register ("create", "(Lcom/torvarel/core/TorvarelContext;Lcom/torvarel/core/messaging/AfterDispatchSendCallbacks;)Lcom/torvarel/dispatcher/Dispatcher;", "")]
-			public unsafe global::Com.Torvarel.Dispatcher.IDispatcher Create (global::Com.Torvarel.Core.TorvarelContext? context, global::Com.Torvarel.Core.Messaging.IAfterDispatchSendCallbacks? callbacks)
+			[global::Android.Runtime.Register ("create", "(Lcom/tealium/core/TealiumContext;Lcom/tealium/core/messaging/AfterDispatchSendCallbacks;)Lcom/tealium/dispatcher/Dispatcher;", "")]
+			public unsafe global::Com.Tealium.Dispatcher.IDispatcher Create (global::Com.Tealium.Core.TealiumContext? context, global::Com.Tealium.Core.Messaging.IAfterDispatchSendCallbacks? callbacks)
 			{
-				const string __id = "create.(Lcom/torvarel/core/TorvarelContext;Lcom/torvarel/core/messaging/AfterDispatchSendCallbacks;)Lcom/torvarel/dispatcher/Dispatcher;";
+				const string __id = "create.(Lcom/tealium/core/TealiumContext;Lcom/tealium/core/messaging/AfterDispatchSendCallbacks;)Lcom/tealium/dispatcher/Dispatcher;";
 				try {
 					var __args = stackalloc JniArgumentValue [2];
 					__args [0] = new JniArgumentValue (context == null ? IntPtr.Zero : ((global::Java.Lang.Object) context).Handle);
@@ -247,7 +247,7 @@ namespace Com.Torvarel.Remotecommanddispatcher {
 					// Called as a virtual method on the Companion instance. The factory result is
 					// read as a Dispatcher, which matches the return type in the JNI signature.
 					var __rm = _members.InstanceMethods.InvokeAbstractObjectMethod (__id, this, __args);
-					return global::Java.Lang.Object.GetObject<global::Com.Torvarel.Dispatcher.IDispatcher> (__rm.Handle, JniHandleOwnership.TransferLocalRef);
+					return global::Java.Lang.Object.GetObject<global::Com.Tealium.Dispatcher.IDispatcher> (__rm.Handle, JniHandleOwnership.TransferLocalRef);
 				} finally {
 					// Both arguments are kept alive until Java has finished using their handles.
 					global::System.GC.KeepAlive (context);
@@ -257,15 +257,15 @@ namespace Com.Torvarel.Remotecommanddispatcher {
 
 		}
 
-		// Metadata.xml XPath field reference: path="/api/package[@name='com.torvarel.remotecommanddispatcher']/class[@name='RemoteCommandDispatcher']/field[@name='Companion']"
+		// Metadata.xml XPath field reference: path="/api/package[@name='com.tealium.remotecommanddispatcher']/class[@name='RemoteCommandDispatcher']/field[@name='Companion']"
 		[Register ("Companion")]
-		public static global::Com.Torvarel.Remotecommanddispatcher.RemoteCommandDispatcher.Companion CompanionInstance {
+		public static global::Com.Tealium.Remotecommanddispatcher.RemoteCommandDispatcher.Companion CompanionInstance {
 			// Reads the static Companion field through JNI on every access. Each read builds a
 			// wrapper for the same Java singleton rather than caching one in .NET.
 			get {
-				const string __id = "Companion.Lcom/torvarel/remotecommanddispatcher/RemoteCommandDispatcher$Companion;";
+				const string __id = "Companion.Lcom/tealium/remotecommanddispatcher/RemoteCommandDispatcher$Companion;";
 				var __v = _members.StaticFields.GetObjectValue (__id);
-				return global::Java.Lang.Object.GetObject<global::Com.Torvarel.Remotecommanddispatcher.RemoteCommandDispatcher.Companion> (__v.Handle, JniHandleOwnership.TransferLocalRef);
+				return global::Java.Lang.Object.GetObject<global::Com.Tealium.Remotecommanddispatcher.RemoteCommandDispatcher.Companion> (__v.Handle, JniHandleOwnership.TransferLocalRef);
 			}
 		}
 
@@ -313,9 +313,9 @@ namespace Com.Torvarel.Remotecommanddispatcher {
 		/// </summary>
 		internal RemoteCommandDispatcher (IntPtr javaReference, JniHandleOwnership transfer) : base (javaReference, transfer) {}
 
-		static readonly JniPeerMembers _members = new XAPeerMembers ("com/torvarel/remotecommanddispatcher/RemoteCommandDispatcher", typeof (RemoteCommandDispatcher));
+		static readonly JniPeerMembers _members = new XAPeerMembers ("com/tealium/remotecommanddispatcher/RemoteCommandDispatcher", typeof (RemoteCommandDispatcher));
 
-		// Metadata.xml XPath method reference: path="/api/package[@name='com.torvarel.remotecommanddispatcher']/class[@name='RemoteCommandDispatcher']/method[@name='getEnabled' and count(parameter)=0]"
+		// Metadata.xml XPath method reference: path="/api/package[@name='com.tealium.remotecommanddispatcher']/class[@name='RemoteCommandDispatcher']/method[@name='getEnabled' and count(parameter)=0]"
 		public unsafe bool Enabled {
 			[global::System.Diagnostics.CodeAnalysis.SuppressMessage("Trimming", "IL2026:RequiresUnreferencedCode", Justification = "It is not possible to know statically which overload will be used.")]
 			[global::System.Diagnostics.CodeAnalysis.UnconditionalSuppressMessageAttribute ("Trimming", "IL2026:RequiresUnreferencedCode", Justification = "Methods can only be registered to JNI-valid *overridable* types.")]
@@ -339,7 +339,7 @@ namespace Com.Torvarel.Remotecommanddispatcher {
 			}
 		}
 
-		// Metadata.xml XPath method reference: path="/api/package[@name='com.torvarel.remotecommanddispatcher']/class[@name='RemoteCommandDispatcher']/method[@name='getName' and count(parameter)=0]"
+		// Metadata.xml XPath method reference: path="/api/package[@name='com.tealium.remotecommanddispatcher']/class[@name='RemoteCommandDispatcher']/method[@name='getName' and count(parameter)=0]"
 		public unsafe string? Name {
 			[global::System.Diagnostics.CodeAnalysis.SuppressMessage("Trimming", "IL2026:RequiresUnreferencedCode", Justification = "It is not possible to know statically which overload will be used.")]
 			[global::System.Diagnostics.CodeAnalysis.UnconditionalSuppressMessageAttribute ("Trimming", "IL2026:RequiresUnreferencedCode", Justification = "Methods can only be registered to JNI-valid *overridable* types.")]
@@ -352,13 +352,13 @@ namespace Com.Torvarel.Remotecommanddispatcher {
 			}
 		}
 
-		// Metadata.xml XPath method reference: path="/api/package[@name='com.torvarel.remotecommanddispatcher']/class[@name='RemoteCommandDispatcher']/method[@name='add' and count(parameter)=3 and parameter[1][@type='com.torvarel.remotecommands.RemoteCommand'] and parameter[2][@type='java.lang.String'] and parameter[3][@type='java.lang.String']]"
+		// Metadata.xml XPath method reference: path="/api/package[@name='com.tealium.remotecommanddispatcher']/class[@name='RemoteCommandDispatcher']/method[@name='add' and count(parameter)=3 and parameter[1][@type='com.tealium.remotecommands.RemoteCommand'] and parameter[2][@type='java.lang.String'] and parameter[3][@type='java.lang.String']]"
 		[global::System.Diagnostics.CodeAnalysis.SuppressMessage("Trimming", "IL2026:RequiresUnreferencedCode", Justification = "It is not possible to know statically which overload will be used.")]
 		[global::System.Diagnostics.CodeAnalysis.UnconditionalSuppressMessageAttribute ("Trimming", "IL2026:RequiresUnreferencedCode", Justification = "Methods can only be registered to JNI-valid *overridable* types.")]
-		[global::Android.Runtime.Register ("add", "(Lcom/torvarel/remotecommands/RemoteCommand;Ljava/lang/String;Ljava/lang/String;)V", "")]
-		public unsafe void Add (global::Com.Torvarel.Remotecommands.RemoteCommand? remoteCommand, string? filename, string? remoteUrl)
+		[global::Android.Runtime.Register ("add", "(Lcom/tealium/remotecommands/RemoteCommand;Ljava/lang/String;Ljava/lang/String;)V", "")]
+		public unsafe void Add (global::Com.Tealium.Remotecommands.RemoteCommand? remoteCommand, string? filename, string? remoteUrl)
 		{
-			const string __id = "add.(Lcom/torvarel/remotecommands/RemoteCommand;Ljava/lang/String;Ljava/lang/String;)V";
+			const string __id = "add.(Lcom/tealium/remotecommands/RemoteCommand;Ljava/lang/String;Ljava/lang/String;)V";
 			// Both strings become local references before the try block. The finally block frees
 			// both, even when Java throws.
 			IntPtr native_filename = global::Android.Runtime.JNIEnv.NewString (filename);
@@ -379,7 +379,7 @@ namespace Com.Torvarel.Remotecommanddispatcher {
 			}
 		}
 
-		// Metadata.xml XPath method reference: path="/api/package[@name='com.torvarel.remotecommanddispatcher']/class[@name='RemoteCommandDispatcher']/method[@name='collect' and count(parameter)=1 and parameter[1][@type='kotlin.coroutines.Continuation']]"
+		// Metadata.xml XPath method reference: path="/api/package[@name='com.tealium.remotecommanddispatcher']/class[@name='RemoteCommandDispatcher']/method[@name='collect' and count(parameter)=1 and parameter[1][@type='kotlin.coroutines.Continuation']]"
 		[global::System.Diagnostics.CodeAnalysis.SuppressMessage("Trimming", "IL2026:RequiresUnreferencedCode", Justification = "It is not possible to know statically which overload will be used.")]
 		[global::System.Diagnostics.CodeAnalysis.UnconditionalSuppressMessageAttribute ("Trimming", "IL2026:RequiresUnreferencedCode", Justification = "Methods can only be registered to JNI-valid *overridable* types.")]
 		[global::Android.Runtime.Register ("collect", "(Lkotlin/coroutines/Continuation;)Ljava/lang/Object;", "")]
@@ -400,16 +400,16 @@ namespace Com.Torvarel.Remotecommanddispatcher {
 			}
 		}
 
-		// Metadata.xml XPath method reference: path="/api/package[@name='com.torvarel.remotecommanddispatcher']/class[@name='RemoteCommandDispatcher']/method[@name='onBatchDispatchSend' and count(parameter)=2 and parameter[1][@type='java.util.List&lt;com.torvarel.dispatcher.Dispatch&gt;'] and parameter[2][@type='kotlin.coroutines.Continuation']]"
+		// Metadata.xml XPath method reference: path="/api/package[@name='com.tealium.remotecommanddispatcher']/class[@name='RemoteCommandDispatcher']/method[@name='onBatchDispatchSend' and count(parameter)=2 and parameter[1][@type='java.util.List&lt;com.tealium.dispatcher.Dispatch&gt;'] and parameter[2][@type='kotlin.coroutines.Continuation']]"
 		[global::System.Diagnostics.CodeAnalysis.SuppressMessage("Trimming", "IL2026:RequiresUnreferencedCode", Justification = "It is not possible to know statically which overload will be used.")]
 		[global::System.Diagnostics.CodeAnalysis.UnconditionalSuppressMessageAttribute ("Trimming", "IL2026:RequiresUnreferencedCode", Justification = "Methods can only be registered to JNI-valid *overridable* types.")]
 		[global::Android.Runtime.Register ("onBatchDispatchSend", "(Ljava/util/List;Lkotlin/coroutines/Continuation;)Ljava/lang/Object;", "")]
-		public unsafe global::Java.Lang.Object? OnBatchDispatchSend (global::System.Collections.Generic.IList<global::Com.Torvarel.Dispatcher.IDispatch?>? dispatches, global::Kotlin.Coroutines.IContinuation? _completion)
+		public unsafe global::Java.Lang.Object? OnBatchDispatchSend (global::System.Collections.Generic.IList<global::Com.Tealium.Dispatcher.IDispatch?>? dispatches, global::Kotlin.Coroutines.IContinuation? _completion)
 		{
 			const string __id = "onBatchDispatchSend.(Ljava/util/List;Lkotlin/coroutines/Continuation;)Ljava/lang/Object;";
 			// Copies the managed list into a new Java list local reference. Changes that Java
 			// makes to that list do not flow back into the managed list.
-			IntPtr native_dispatches = global::Android.Runtime.JavaList<global::Com.Torvarel.Dispatcher.IDispatch>.ToLocalJniHandle (dispatches);
+			IntPtr native_dispatches = global::Android.Runtime.JavaList<global::Com.Tealium.Dispatcher.IDispatch>.ToLocalJniHandle (dispatches);
 			try {
 				var __args = stackalloc JniArgumentValue [2];
 				__args [0] = new JniArgumentValue (native_dispatches);
@@ -425,14 +425,14 @@ namespace Com.Torvarel.Remotecommanddispatcher {
 			}
 		}
 
-		// Metadata.xml XPath method reference: path="/api/package[@name='com.torvarel.remotecommanddispatcher']/class[@name='RemoteCommandDispatcher']/method[@name='onDispatchSend' and count(parameter)=2 and parameter[1][@type='com.torvarel.dispatcher.Dispatch'] and parameter[2][@type='kotlin.coroutines.Continuation']]"
+		// Metadata.xml XPath method reference: path="/api/package[@name='com.tealium.remotecommanddispatcher']/class[@name='RemoteCommandDispatcher']/method[@name='onDispatchSend' and count(parameter)=2 and parameter[1][@type='com.tealium.dispatcher.Dispatch'] and parameter[2][@type='kotlin.coroutines.Continuation']]"
 		[global::System.Diagnostics.CodeAnalysis.SuppressMessage("Trimming", "IL2026:RequiresUnreferencedCode", Justification = "It is not possible to know statically which overload will be used.")]
 		[global::System.Diagnostics.CodeAnalysis.UnconditionalSuppressMessageAttribute ("Trimming", "IL2026:RequiresUnreferencedCode", Justification = "Methods can only be registered to JNI-valid *overridable* types.")]
-		[global::Android.Runtime.Register ("onDispatchSend", "(Lcom/torvarel/dispatcher/Dispatch;Lkotlin/coroutines/Continuation;)Ljava/lang/Object;", "")]
-		public unsafe global::Java.Lang.Object? OnDispatchSend (global::Com.Torvarel.Dispatcher.IDispatch? dispatch, global::Kotlin.Coroutines.IContinuation? _completion)
+		[global::Android.Runtime.Register ("onDispatchSend", "(Lcom/tealium/dispatcher/Dispatch;Lkotlin/coroutines/Continuation;)Ljava/lang/Object;", "")]
+		public unsafe global::Java.Lang.Object? OnDispatchSend (global::Com.Tealium.Dispatcher.IDispatch? dispatch, global::Kotlin.Coroutines.IContinuation? _completion)
 		{
 			// Suspend function: the continuation receives the result if the call suspends.
-			const string __id = "onDispatchSend.(Lcom/torvarel/dispatcher/Dispatch;Lkotlin/coroutines/Continuation;)Ljava/lang/Object;";
+			const string __id = "onDispatchSend.(Lcom/tealium/dispatcher/Dispatch;Lkotlin/coroutines/Continuation;)Ljava/lang/Object;";
 			try {
 				var __args = stackalloc JniArgumentValue [2];
 				__args [0] = new JniArgumentValue (dispatch == null ? IntPtr.Zero : ((global::Java.Lang.Object) dispatch).Handle);
@@ -447,15 +447,15 @@ namespace Com.Torvarel.Remotecommanddispatcher {
 			}
 		}
 
-		// Metadata.xml XPath method reference: path="/api/package[@name='com.torvarel.remotecommanddispatcher']/class[@name='RemoteCommandDispatcher']/method[@name='onProcessRemoteCommand' and count(parameter)=1 and parameter[1][@type='com.torvarel.dispatcher.Dispatch']]"
+		// Metadata.xml XPath method reference: path="/api/package[@name='com.tealium.remotecommanddispatcher']/class[@name='RemoteCommandDispatcher']/method[@name='onProcessRemoteCommand' and count(parameter)=1 and parameter[1][@type='com.tealium.dispatcher.Dispatch']]"
 		[global::System.Diagnostics.CodeAnalysis.SuppressMessage("Trimming", "IL2026:RequiresUnreferencedCode", Justification = "It is not possible to know statically which overload will be used.")]
 		[global::System.Diagnostics.CodeAnalysis.UnconditionalSuppressMessageAttribute ("Trimming", "IL2026:RequiresUnreferencedCode", Justification = "Methods can only be registered to JNI-valid *overridable* types.")]
-		[global::Android.Runtime.Register ("onProcessRemoteCommand", "(Lcom/torvarel/dispatcher/Dispatch;)V", "")]
-		public unsafe void OnProcessRemoteCommand (global::Com.Torvarel.Dispatcher.IDispatch? dispatch)
+		[global::Android.Runtime.Register ("onProcessRemoteCommand", "(Lcom/tealium/dispatcher/Dispatch;)V", "")]
+		public unsafe void OnProcessRemoteCommand (global::Com.Tealium.Dispatcher.IDispatch? dispatch)
 		{
 			// A null dispatch is passed to Java as a null reference. How null is handled is left
 			// entirely to the Java side.
-			const string __id = "onProcessRemoteCommand.(Lcom/torvarel/dispatcher/Dispatch;)V";
+			const string __id = "onProcessRemoteCommand.(Lcom/tealium/dispatcher/Dispatch;)V";
 			try {
 				var __args = stackalloc JniArgumentValue [1];
 				__args [0] = new JniArgumentValue (dispatch == null ? IntPtr.Zero : ((global::Java.Lang.Object) dispatch).Handle);
@@ -465,14 +465,14 @@ namespace Com.Torvarel.Remotecommanddispatcher {
 			}
 		}
 
-		// Metadata.xml XPath method reference: path="/api/package[@name='com.torvarel.remotecommanddispatcher']/class[@name='RemoteCommandDispatcher']/method[@name='onRemoteCommandSend' and count(parameter)=1 and parameter[1][@type='com.torvarel.remotecommands.RemoteCommandRequest']]"
+		// Metadata.xml XPath method reference: path="/api/package[@name='com.tealium.remotecommanddispatcher']/class[@name='RemoteCommandDispatcher']/method[@name='onRemoteCommandSend' and count(parameter)=1 and parameter[1][@type='com.tealium.remotecommands.RemoteCommandRequest']]"
 		[global::System.Diagnostics.CodeAnalysis.SuppressMessage("Trimming", "IL2026:RequiresUnreferencedCode", Justification = "It is not possible to know statically which overload will be used.")]
 		[global::System.Diagnostics.CodeAnalysis.UnconditionalSuppressMessageAttribute ("Trimming", "IL2026:RequiresUnreferencedCode", Justification = "Methods can only be registered to JNI-valid *overridable* types.")]
-		[global::Android.Runtime.Register ("onRemoteCommandSend", "(Lcom/torvarel/remotecommands/RemoteCommandRequest;)V", "")]
-		public unsafe void OnRemoteCommandSend (global::Com.Torvarel.Remotecommands.RemoteCommandRequest? request)
+		[global::Android.Runtime.Register ("onRemoteCommandSend", "(Lcom/tealium/remotecommands/RemoteCommandRequest;)V", "")]
+		public unsafe void OnRemoteCommandSend (global::Com.Tealium.Remotecommands.RemoteCommandRequest? request)
 		{
 			// Hands the request to Java. The request wrapper stays alive until the call returns.
-			const string __id = "onRemoteCommandSend.(Lcom/torvarel/remotecommands/RemoteCommandRequest;)V";
+			const string __id = "onRemoteCommandSend.(Lcom/tealium/remotecommands/RemoteCommandRequest;)V";
 			try {
 				var __args = stackalloc JniArgumentValue [1];
 				__args [0] = new JniArgumentValue (request == null ? IntPtr.Zero : ((global::Java.Lang.Object) request).Handle);
@@ -482,7 +482,7 @@ namespace Com.Torvarel.Remotecommanddispatcher {
 			}
 		}
 
-		// Metadata.xml XPath method reference: path="/api/package[@name='com.torvarel.remotecommanddispatcher']/class[@name='RemoteCommandDispatcher']/method[@name='remove' and count(parameter)=1 and parameter[1][@type='java.lang.String']]"
+		// Metadata.xml XPath method reference: path="/api/package[@name='com.tealium.remotecommanddispatcher']/class[@name='RemoteCommandDispatcher']/method[@name='remove' and count(parameter)=1 and parameter[1][@type='java.lang.String']]"
 		[global::System.Diagnostics.CodeAnalysis.SuppressMessage("Trimming", "IL2026:RequiresUnreferencedCode", Justification = "It is not possible to know statically which overload will be used.")]
 		[global::System.Diagnostics.CodeAnalysis.UnconditionalSuppressMessageAttribute ("Trimming", "IL2026:RequiresUnreferencedCode", Justification = "Methods can only be registered to JNI-valid *overridable* types.")]
 		[global::Android.Runtime.Register ("remove", "(Ljava/lang/String;)V", "")]
@@ -501,7 +501,7 @@ namespace Com.Torvarel.Remotecommanddispatcher {
 			}
 		}
 
-		// Metadata.xml XPath method reference: path="/api/package[@name='com.torvarel.remotecommanddispatcher']/class[@name='RemoteCommandDispatcher']/method[@name='removeAll' and count(parameter)=0]"
+		// Metadata.xml XPath method reference: path="/api/package[@name='com.tealium.remotecommanddispatcher']/class[@name='RemoteCommandDispatcher']/method[@name='removeAll' and count(parameter)=0]"
 		[global::System.Diagnostics.CodeAnalysis.SuppressMessage("Trimming", "IL2026:RequiresUnreferencedCode", Justification = "It is not possible to know statically which overload will be used.")]
 		[global::System.Diagnostics.CodeAnalysis.UnconditionalSuppressMessageAttribute ("Trimming", "IL2026:RequiresUnreferencedCode", Justification = "Methods can only be registered to JNI-valid *overridable* types.")]
 		[global::Android.Runtime.Register ("removeAll", "()V", "")]

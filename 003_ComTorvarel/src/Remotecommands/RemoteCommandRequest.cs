@@ -7,13 +7,13 @@ using Java.Interop;
 using Java.Lang;
 using Org.Json;
 
-namespace Com.Torvarel.Remotecommands {
-	// Metadata.xml XPath class reference: path="/api/package[@name='com.torvarel.remotecommands']/class[@name='RemoteCommandRequest']"
-	[global::Android.Runtime.Register ("com/torvarel/remotecommands/RemoteCommandRequest", DoNotGenerateAcw=true)]
+namespace Com.Tealium.Remotecommands {
+	// Metadata.xml XPath class reference: path="/api/package[@name='com.tealium.remotecommands']/class[@name='RemoteCommandRequest']"
+	[global::Android.Runtime.Register ("com/tealium/remotecommands/RemoteCommandRequest", DoNotGenerateAcw=true)]
 	public sealed class RemoteCommandRequest : global::Java.Lang.Object {
 		/// <summary>The REMOTE_COMMAND_REQUEST_PREFIX field</summary>
 		[Register ("REMOTE_COMMAND_REQUEST_PREFIX")]
-		public const string RemoteCommandRequestPrefix = (string) "torvarel://";
+		public const string RemoteCommandRequestPrefix = (string) "tealium://";
 
 		/// <summary>
 		/// Handle of the Java class object, shared by every instance; it comes from the static peer
@@ -59,13 +59,13 @@ namespace Com.Torvarel.Remotecommands {
 		/// Binds this managed type to its Java class by JNI name. Every method and field lookup in
 		/// this class goes through this one table, so the name has to match the Java class exactly.
 		/// </summary>
-		static readonly JniPeerMembers _members = new XAPeerMembers ("com/torvarel/remotecommands/RemoteCommandRequest", typeof (RemoteCommandRequest));
+		static readonly JniPeerMembers _members = new XAPeerMembers ("com/tealium/remotecommands/RemoteCommandRequest", typeof (RemoteCommandRequest));
 
-		// Metadata.xml XPath constructor reference: path="/api/package[@name='com.torvarel.remotecommands']/class[@name='RemoteCommandRequest']/constructor[@name='RemoteCommandRequest' and count(parameter)=2 and parameter[1][@type='com.torvarel.remotecommands.RemoteCommand.ResponseHandler'] and parameter[2][@type='java.lang.String']]"
+		// Metadata.xml XPath constructor reference: path="/api/package[@name='com.tealium.remotecommands']/class[@name='RemoteCommandRequest']/constructor[@name='RemoteCommandRequest' and count(parameter)=2 and parameter[1][@type='com.tealium.remotecommands.RemoteCommand.ResponseHandler'] and parameter[2][@type='java.lang.String']]"
 		[global::System.Diagnostics.CodeAnalysis.SuppressMessage("Trimming", "IL2026:RequiresUnreferencedCode", Justification = "It is not possible to know statically which overload will be used.")]
 		[global::System.Diagnostics.CodeAnalysis.UnconditionalSuppressMessageAttribute ("Trimming", "IL2026:RequiresUnreferencedCode", Justification = "Constructor requires dynamic invoke.")]
-		[global::Android.Runtime.Register (".ctor", "(Lcom/torvarel/remotecommands/RemoteCommand$ResponseHandler;Ljava/lang/String;)V", "")]
-		public unsafe RemoteCommandRequest (global::Com.Torvarel.Remotecommands.RemoteCommand.IResponseHandler? responseHandler, string? request) : base (IntPtr.Zero, JniHandleOwnership.DoNotTransfer)
+		[global::Android.Runtime.Register (".ctor", "(Lcom/tealium/remotecommands/RemoteCommand$ResponseHandler;Ljava/lang/String;)V", "")]
+		public unsafe RemoteCommandRequest (global::Com.Tealium.Remotecommands.RemoteCommand.IResponseHandler? responseHandler, string? request) : base (IntPtr.Zero, JniHandleOwnership.DoNotTransfer)
 		{
 			// A subclass or an activation path can arrive here with the Java peer already created.
 			// In that case this constructor returns without building a second one.
@@ -80,11 +80,11 @@ namespace Com.Torvarel.Remotecommands {
 				__args [1] = new JniArgumentValue (native_request);
 				// The JNI signature string has to match the Java constructor exactly. If it
 				// drifts, the lookup fails when the code runs, not when it compiles.
-				var __r = _members.InstanceMethods.StartCreateInstance ("(Lcom/torvarel/remotecommands/RemoteCommand$ResponseHandler;Ljava/lang/String;)V", ((object) this).GetType (), __args);
+				var __r = _members.InstanceMethods.StartCreateInstance ("(Lcom/tealium/remotecommands/RemoteCommand$ResponseHandler;Ljava/lang/String;)V", ((object) this).GetType (), __args);
 				// The handle is set before FinishCreateInstance runs, so that any callbacks into
 				// managed code during construction can find this wrapper.
 				SetHandle (__r.Handle, JniHandleOwnership.TransferLocalRef);
-				_members.InstanceMethods.FinishCreateInstance ("(Lcom/torvarel/remotecommands/RemoteCommand$ResponseHandler;Ljava/lang/String;)V", this, __args);
+				_members.InstanceMethods.FinishCreateInstance ("(Lcom/tealium/remotecommands/RemoteCommand$ResponseHandler;Ljava/lang/String;)V", this, __args);
 			} finally {
 				global::Android.Runtime.JNIEnv.DeleteLocalRef (native_request);
 				// Keeps the managed handler alive until the Java call has returned. Without this,
@@ -94,7 +94,7 @@ namespace Com.Torvarel.Remotecommands {
 			}
 		}
 
-		// Metadata.xml XPath constructor reference: path="/api/package[@name='com.torvarel.remotecommands']/class[@name='RemoteCommandRequest']/constructor[@name='RemoteCommandRequest' and count(parameter)=2 and parameter[1][@type='java.lang.String'] and parameter[2][@type='org.json.JSONObject']]"
+		// Metadata.xml XPath constructor reference: path="/api/package[@name='com.tealium.remotecommands']/class[@name='RemoteCommandRequest']/constructor[@name='RemoteCommandRequest' and count(parameter)=2 and parameter[1][@type='java.lang.String'] and parameter[2][@type='org.json.JSONObject']]"
 		[global::System.Diagnostics.CodeAnalysis.SuppressMessage("Trimming", "IL2026:RequiresUnreferencedCode", Justification = "It is not possible to know statically which overload will be used.")]
 		[global::System.Diagnostics.CodeAnalysis.UnconditionalSuppressMessageAttribute ("Trimming", "IL2026:RequiresUnreferencedCode", Justification = "Constructor requires dynamic invoke.")]
 		[global::Android.Runtime.Register (".ctor", "(Ljava/lang/String;Lorg/json/JSONObject;)V", "")]
@@ -121,7 +121,7 @@ namespace Com.Torvarel.Remotecommands {
 			}
 		}
 
-		// Metadata.xml XPath method reference: path="/api/package[@name='com.torvarel.remotecommands']/class[@name='RemoteCommandRequest']/method[@name='getCommandId' and count(parameter)=0]"
+		// Metadata.xml XPath method reference: path="/api/package[@name='com.tealium.remotecommands']/class[@name='RemoteCommandRequest']/method[@name='getCommandId' and count(parameter)=0]"
 		public unsafe string? CommandId {
 			[global::System.Diagnostics.CodeAnalysis.SuppressMessage("Trimming", "IL2026:RequiresUnreferencedCode", Justification = "It is not possible to know statically which overload will be used.")]
 			[global::System.Diagnostics.CodeAnalysis.UnconditionalSuppressMessageAttribute ("Trimming", "IL2026:RequiresUnreferencedCode", Justification = "Methods can only be registered to JNI-valid *overridable* types.")]
@@ -135,7 +135,7 @@ namespace Com.Torvarel.Remotecommands {
 			}
 		}
 
-		// Metadata.xml XPath method reference: path="/api/package[@name='com.torvarel.remotecommands']/class[@name='RemoteCommandRequest']/method[@name='getPayload' and count(parameter)=0]"
+		// Metadata.xml XPath method reference: path="/api/package[@name='com.tealium.remotecommands']/class[@name='RemoteCommandRequest']/method[@name='getPayload' and count(parameter)=0]"
 		public unsafe global::Org.Json.JSONObject? Payload {
 			[global::System.Diagnostics.CodeAnalysis.SuppressMessage("Trimming", "IL2026:RequiresUnreferencedCode", Justification = "It is not possible to know statically which overload will be used.")]
 			[global::System.Diagnostics.CodeAnalysis.UnconditionalSuppressMessageAttribute ("Trimming", "IL2026:RequiresUnreferencedCode", Justification = "Methods can only be registered to JNI-valid *overridable* types.")]
@@ -149,21 +149,21 @@ namespace Com.Torvarel.Remotecommands {
 			}
 		}
 
-		// Metadata.xml XPath method reference: path="/api/package[@name='com.torvarel.remotecommands']/class[@name='RemoteCommandRequest']/method[@name='getResponse' and count(parameter)=0]"
-		public unsafe global::Com.Torvarel.Remotecommands.RemoteCommand.Response? Response {
+		// Metadata.xml XPath method reference: path="/api/package[@name='com.tealium.remotecommands']/class[@name='RemoteCommandRequest']/method[@name='getResponse' and count(parameter)=0]"
+		public unsafe global::Com.Tealium.Remotecommands.RemoteCommand.Response? Response {
 			[global::System.Diagnostics.CodeAnalysis.SuppressMessage("Trimming", "IL2026:RequiresUnreferencedCode", Justification = "It is not possible to know statically which overload will be used.")]
 			[global::System.Diagnostics.CodeAnalysis.UnconditionalSuppressMessageAttribute ("Trimming", "IL2026:RequiresUnreferencedCode", Justification = "Methods can only be registered to JNI-valid *overridable* types.")]
-			[global::Android.Runtime.Register ("getResponse", "()Lcom/torvarel/remotecommands/RemoteCommand$Response;", "")]
+			[global::Android.Runtime.Register ("getResponse", "()Lcom/tealium/remotecommands/RemoteCommand$Response;", "")]
 			get {
-				const string __id = "getResponse.()Lcom/torvarel/remotecommands/RemoteCommand$Response;";
+				const string __id = "getResponse.()Lcom/tealium/remotecommands/RemoteCommand$Response;";
 				var __rm = _members.InstanceMethods.InvokeAbstractObjectMethod (__id, this, null);
 				// The response object lives in Java. Changes made through this wrapper act on the
 				// same Java object.
-				return global::Java.Lang.Object.GetObject<global::Com.Torvarel.Remotecommands.RemoteCommand.Response> (__rm.Handle, JniHandleOwnership.TransferLocalRef);
+				return global::Java.Lang.Object.GetObject<global::Com.Tealium.Remotecommands.RemoteCommand.Response> (__rm.Handle, JniHandleOwnership.TransferLocalRef);
 			}
 		}
 
-		// Metadata.xml XPath method reference: path="/api/package[@name='com.torvarel.remotecommands']/class[@name='RemoteCommandRequest']/method[@name='isRequest' and count(parameter)=1 and parameter[1][@type='java.lang.String']]"
+		// Metadata.xml XPath method reference: path="/api/package[@name='com.tealium.remotecommands']/class[@name='RemoteCommandRequest']/method[@name='isRequest' and count(parameter)=1 and parameter[1][@type='java.lang.String']]"
 		[global::System.Diagnostics.CodeAnalysis.SuppressMessage("Trimming", "IL2026:RequiresUnreferencedCode", Justification = "It is not possible to know statically which overload will be used.")]
 		[global::System.Diagnostics.CodeAnalysis.UnconditionalSuppressMessageAttribute ("Trimming", "IL2026:RequiresUnreferencedCode", Justification = "Methods can only be registered to JNI-valid *overridable* types.")]
 		[global::Android.Runtime.Register ("isRequest", "(Ljava/lang/String;)Z", "")]

@@ -1,16 +1,16 @@
 using System;
 using Android.Runtime;
 
-namespace Com.Torvarel.Collect.Listeners {
+namespace Com.Tealium.Collect.Listeners {
 	/// <summary>
 	/// Binds to the existing Java interface; DoNotGenerateAcw means no Java wrapper class is
 	/// generated for this type.
 	/// </summary>
-	[global::Android.Runtime.Register ("com/torvarel/collect/listeners/MetricUpdateListener", DoNotGenerateAcw=true)]
-	internal class IMetricUpdateListenerInvoker : global::Java.Lang.Object, IMetricUpdateListener, global::Com.Torvarel.Collect.Listeners.ICollectUpdateListener, global::Com.Torvarel.Internal.Listeners.IMainListener, global::Java.Util.IEventListener {
+	[global::Android.Runtime.Register ("com/tealium/collect/listeners/MetricUpdateListener", DoNotGenerateAcw=true)]
+	internal class IMetricUpdateListenerInvoker : global::Java.Lang.Object, IMetricUpdateListener, global::Com.Tealium.Collect.Listeners.ICollectUpdateListener, global::Com.Tealium.Internal.Listeners.IMainListener, global::Java.Util.IEventListener {
 		IntPtr class_ref;
 
-		static readonly global::Java.Interop.JniPeerMembers _members = new XAPeerMembers ("com/torvarel/collect/listeners/MetricUpdateListener", typeof (IMetricUpdateListenerInvoker));
+		static readonly global::Java.Interop.JniPeerMembers _members = new XAPeerMembers ("com/tealium/collect/listeners/MetricUpdateListener", typeof (IMetricUpdateListenerInvoker));
 
 		/// <summary>
 		/// This is the interface class, used only by Validate. It is not the per-instance runtime
@@ -49,7 +49,7 @@ namespace Com.Torvarel.Collect.Listeners {
 		{
 			if (!Android.Runtime.JNIEnv.IsInstanceOf (handle, java_class_ref))
 				throw new InvalidCastException (string.Format ("Unable to convert instance of type '{0}' to type '{1}'.",
-						Android.Runtime.JNIEnv.GetClassNameFromInstance (handle), "com.torvarel.collect.listeners.MetricUpdateListener"));
+						Android.Runtime.JNIEnv.GetClassNameFromInstance (handle), "com.tealium.collect.listeners.MetricUpdateListener"));
 			return handle;
 		}
 
@@ -79,43 +79,43 @@ namespace Com.Torvarel.Collect.Listeners {
 			Android.Runtime.JNIEnv.DeleteLocalRef (local_ref);
 		}
 
-		static Delegate cb_onMetricUpdate_Lcom_torvarel_collect_attribute_MetricAttribute_Lcom_torvarel_collect_attribute_MetricAttribute_;
+		static Delegate cb_onMetricUpdate_Lcom_tealium_collect_attribute_MetricAttribute_Lcom_tealium_collect_attribute_MetricAttribute_;
 #pragma warning disable 0169
 		/// <summary>
 		/// The delegate is kept in a static field so it stays alive while native code may call it.
 		/// </summary>
-		static Delegate GetOnMetricUpdate_Lcom_torvarel_collect_attribute_MetricAttribute_Lcom_torvarel_collect_attribute_MetricAttribute_Handler ()
+		static Delegate GetOnMetricUpdate_Lcom_tealium_collect_attribute_MetricAttribute_Lcom_tealium_collect_attribute_MetricAttribute_Handler ()
 		{
-			if (cb_onMetricUpdate_Lcom_torvarel_collect_attribute_MetricAttribute_Lcom_torvarel_collect_attribute_MetricAttribute_ == null)
-				cb_onMetricUpdate_Lcom_torvarel_collect_attribute_MetricAttribute_Lcom_torvarel_collect_attribute_MetricAttribute_ = JNINativeWrapper.CreateDelegate ((_JniMarshal_PPLL_V) n_OnMetricUpdate_Lcom_torvarel_collect_attribute_MetricAttribute_Lcom_torvarel_collect_attribute_MetricAttribute_);
-			return cb_onMetricUpdate_Lcom_torvarel_collect_attribute_MetricAttribute_Lcom_torvarel_collect_attribute_MetricAttribute_;
+			if (cb_onMetricUpdate_Lcom_tealium_collect_attribute_MetricAttribute_Lcom_tealium_collect_attribute_MetricAttribute_ == null)
+				cb_onMetricUpdate_Lcom_tealium_collect_attribute_MetricAttribute_Lcom_tealium_collect_attribute_MetricAttribute_ = JNINativeWrapper.CreateDelegate ((_JniMarshal_PPLL_V) n_OnMetricUpdate_Lcom_tealium_collect_attribute_MetricAttribute_Lcom_tealium_collect_attribute_MetricAttribute_);
+			return cb_onMetricUpdate_Lcom_tealium_collect_attribute_MetricAttribute_Lcom_tealium_collect_attribute_MetricAttribute_;
 		}
 
-		static void n_OnMetricUpdate_Lcom_torvarel_collect_attribute_MetricAttribute_Lcom_torvarel_collect_attribute_MetricAttribute_ (IntPtr jnienv, IntPtr native__this, IntPtr native_p0, IntPtr native_p1)
+		static void n_OnMetricUpdate_Lcom_tealium_collect_attribute_MetricAttribute_Lcom_tealium_collect_attribute_MetricAttribute_ (IntPtr jnienv, IntPtr native__this, IntPtr native_p0, IntPtr native_p1)
 		{
 			// Java still owns these references, so DoNotTransfer leaves them untouched. The `!`
 			// only silences the nullable warning, so a null Java argument arrives as null.
-			global::Com.Torvarel.Collect.Listeners.IMetricUpdateListener __this = global::Java.Lang.Object.GetObject<global::Com.Torvarel.Collect.Listeners.IMetricUpdateListener> (jnienv, native__this, global::Android.Runtime.JniHandleOwnership.DoNotTransfer);
-			global::Com.Torvarel.Collect.Attribute.MetricAttribute p0 = global::Java.Lang.Object.GetObject<global::Com.Torvarel.Collect.Attribute.MetricAttribute> (native_p0, global::Android.Runtime.JniHandleOwnership.DoNotTransfer)!;
-			global::Com.Torvarel.Collect.Attribute.MetricAttribute p1 = global::Java.Lang.Object.GetObject<global::Com.Torvarel.Collect.Attribute.MetricAttribute> (native_p1, global::Android.Runtime.JniHandleOwnership.DoNotTransfer)!;
+			global::Com.Tealium.Collect.Listeners.IMetricUpdateListener __this = global::Java.Lang.Object.GetObject<global::Com.Tealium.Collect.Listeners.IMetricUpdateListener> (jnienv, native__this, global::Android.Runtime.JniHandleOwnership.DoNotTransfer);
+			global::Com.Tealium.Collect.Attribute.MetricAttribute p0 = global::Java.Lang.Object.GetObject<global::Com.Tealium.Collect.Attribute.MetricAttribute> (native_p0, global::Android.Runtime.JniHandleOwnership.DoNotTransfer)!;
+			global::Com.Tealium.Collect.Attribute.MetricAttribute p1 = global::Java.Lang.Object.GetObject<global::Com.Tealium.Collect.Attribute.MetricAttribute> (native_p1, global::Android.Runtime.JniHandleOwnership.DoNotTransfer)!;
 			__this.OnMetricUpdate (p0, p1);
 		}
 #pragma warning restore 0169
 
-		IntPtr id_onMetricUpdate_Lcom_torvarel_collect_attribute_MetricAttribute_Lcom_torvarel_collect_attribute_MetricAttribute_;
-		public unsafe void OnMetricUpdate (global::Com.Torvarel.Collect.Attribute.MetricAttribute p0, global::Com.Torvarel.Collect.Attribute.MetricAttribute p1)
+		IntPtr id_onMetricUpdate_Lcom_tealium_collect_attribute_MetricAttribute_Lcom_tealium_collect_attribute_MetricAttribute_;
+		public unsafe void OnMetricUpdate (global::Com.Tealium.Collect.Attribute.MetricAttribute p0, global::Com.Tealium.Collect.Attribute.MetricAttribute p1)
 		{
 			// The method ID is resolved lazily against the instance's runtime class and cached per
 			// instance. The signature string must match the Java method exactly, or the lookup
 			// fails.
-			if (id_onMetricUpdate_Lcom_torvarel_collect_attribute_MetricAttribute_Lcom_torvarel_collect_attribute_MetricAttribute_ == IntPtr.Zero)
-				id_onMetricUpdate_Lcom_torvarel_collect_attribute_MetricAttribute_Lcom_torvarel_collect_attribute_MetricAttribute_ = JNIEnv.GetMethodID (class_ref, "onMetricUpdate", "(Lcom/torvarel/collect/attribute/MetricAttribute;Lcom/torvarel/collect/attribute/MetricAttribute;)V");
+			if (id_onMetricUpdate_Lcom_tealium_collect_attribute_MetricAttribute_Lcom_tealium_collect_attribute_MetricAttribute_ == IntPtr.Zero)
+				id_onMetricUpdate_Lcom_tealium_collect_attribute_MetricAttribute_Lcom_tealium_collect_attribute_MetricAttribute_ = JNIEnv.GetMethodID (class_ref, "onMetricUpdate", "(Lcom/tealium/collect/attribute/MetricAttribute;Lcom/tealium/collect/attribute/MetricAttribute;)V");
 			// There is one JValue slot per Java parameter, in signature order: old metric first,
 			// then new metric.
 			JValue* __args = stackalloc JValue [2];
 			__args [0] = new JValue (p0);
 			__args [1] = new JValue (p1);
-			JNIEnv.CallVoidMethod (((global::Java.Lang.Object) this).Handle, id_onMetricUpdate_Lcom_torvarel_collect_attribute_MetricAttribute_Lcom_torvarel_collect_attribute_MetricAttribute_, __args);
+			JNIEnv.CallVoidMethod (((global::Java.Lang.Object) this).Handle, id_onMetricUpdate_Lcom_tealium_collect_attribute_MetricAttribute_Lcom_tealium_collect_attribute_MetricAttribute_, __args);
 		}
 
 	}

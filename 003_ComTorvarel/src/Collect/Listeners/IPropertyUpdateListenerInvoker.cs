@@ -1,16 +1,16 @@
 using System;
 using Android.Runtime;
 
-namespace Com.Torvarel.Collect.Listeners {
+namespace Com.Tealium.Collect.Listeners {
 	/// <summary>
 	/// Binds to the existing Java interface; DoNotGenerateAcw means no Java wrapper class is
 	/// generated for this type.
 	/// </summary>
-	[global::Android.Runtime.Register ("com/torvarel/collect/listeners/PropertyUpdateListener", DoNotGenerateAcw=true)]
-	internal class IPropertyUpdateListenerInvoker : global::Java.Lang.Object, IPropertyUpdateListener, global::Com.Torvarel.Collect.Listeners.ICollectUpdateListener, global::Com.Torvarel.Internal.Listeners.IMainListener, global::Java.Util.IEventListener {
+	[global::Android.Runtime.Register ("com/tealium/collect/listeners/PropertyUpdateListener", DoNotGenerateAcw=true)]
+	internal class IPropertyUpdateListenerInvoker : global::Java.Lang.Object, IPropertyUpdateListener, global::Com.Tealium.Collect.Listeners.ICollectUpdateListener, global::Com.Tealium.Internal.Listeners.IMainListener, global::Java.Util.IEventListener {
 		IntPtr class_ref;
 
-		static readonly global::Java.Interop.JniPeerMembers _members = new XAPeerMembers ("com/torvarel/collect/listeners/PropertyUpdateListener", typeof (IPropertyUpdateListenerInvoker));
+		static readonly global::Java.Interop.JniPeerMembers _members = new XAPeerMembers ("com/tealium/collect/listeners/PropertyUpdateListener", typeof (IPropertyUpdateListenerInvoker));
 
 		/// <summary>
 		/// This is the interface class, used only by Validate. It is not the per-instance runtime
@@ -49,7 +49,7 @@ namespace Com.Torvarel.Collect.Listeners {
 		{
 			if (!Android.Runtime.JNIEnv.IsInstanceOf (handle, java_class_ref))
 				throw new InvalidCastException (string.Format ("Unable to convert instance of type '{0}' to type '{1}'.",
-						Android.Runtime.JNIEnv.GetClassNameFromInstance (handle), "com.torvarel.collect.listeners.PropertyUpdateListener"));
+						Android.Runtime.JNIEnv.GetClassNameFromInstance (handle), "com.tealium.collect.listeners.PropertyUpdateListener"));
 			return handle;
 		}
 
@@ -79,43 +79,43 @@ namespace Com.Torvarel.Collect.Listeners {
 			Android.Runtime.JNIEnv.DeleteLocalRef (local_ref);
 		}
 
-		static Delegate cb_onPropertyUpdate_Lcom_torvarel_collect_attribute_PropertyAttribute_Lcom_torvarel_collect_attribute_PropertyAttribute_;
+		static Delegate cb_onPropertyUpdate_Lcom_tealium_collect_attribute_PropertyAttribute_Lcom_tealium_collect_attribute_PropertyAttribute_;
 #pragma warning disable 0169
 		/// <summary>
 		/// The delegate is kept in a static field so it stays alive while native code may call it.
 		/// </summary>
-		static Delegate GetOnPropertyUpdate_Lcom_torvarel_collect_attribute_PropertyAttribute_Lcom_torvarel_collect_attribute_PropertyAttribute_Handler ()
+		static Delegate GetOnPropertyUpdate_Lcom_tealium_collect_attribute_PropertyAttribute_Lcom_tealium_collect_attribute_PropertyAttribute_Handler ()
 		{
-			if (cb_onPropertyUpdate_Lcom_torvarel_collect_attribute_PropertyAttribute_Lcom_torvarel_collect_attribute_PropertyAttribute_ == null)
-				cb_onPropertyUpdate_Lcom_torvarel_collect_attribute_PropertyAttribute_Lcom_torvarel_collect_attribute_PropertyAttribute_ = JNINativeWrapper.CreateDelegate ((_JniMarshal_PPLL_V) n_OnPropertyUpdate_Lcom_torvarel_collect_attribute_PropertyAttribute_Lcom_torvarel_collect_attribute_PropertyAttribute_);
-			return cb_onPropertyUpdate_Lcom_torvarel_collect_attribute_PropertyAttribute_Lcom_torvarel_collect_attribute_PropertyAttribute_;
+			if (cb_onPropertyUpdate_Lcom_tealium_collect_attribute_PropertyAttribute_Lcom_tealium_collect_attribute_PropertyAttribute_ == null)
+				cb_onPropertyUpdate_Lcom_tealium_collect_attribute_PropertyAttribute_Lcom_tealium_collect_attribute_PropertyAttribute_ = JNINativeWrapper.CreateDelegate ((_JniMarshal_PPLL_V) n_OnPropertyUpdate_Lcom_tealium_collect_attribute_PropertyAttribute_Lcom_tealium_collect_attribute_PropertyAttribute_);
+			return cb_onPropertyUpdate_Lcom_tealium_collect_attribute_PropertyAttribute_Lcom_tealium_collect_attribute_PropertyAttribute_;
 		}
 
-		static void n_OnPropertyUpdate_Lcom_torvarel_collect_attribute_PropertyAttribute_Lcom_torvarel_collect_attribute_PropertyAttribute_ (IntPtr jnienv, IntPtr native__this, IntPtr native_p0, IntPtr native_p1)
+		static void n_OnPropertyUpdate_Lcom_tealium_collect_attribute_PropertyAttribute_Lcom_tealium_collect_attribute_PropertyAttribute_ (IntPtr jnienv, IntPtr native__this, IntPtr native_p0, IntPtr native_p1)
 		{
 			// Java still owns these references, so DoNotTransfer leaves them untouched. The `!`
 			// only silences the nullable warning, so a null Java argument arrives as null.
-			global::Com.Torvarel.Collect.Listeners.IPropertyUpdateListener __this = global::Java.Lang.Object.GetObject<global::Com.Torvarel.Collect.Listeners.IPropertyUpdateListener> (jnienv, native__this, global::Android.Runtime.JniHandleOwnership.DoNotTransfer);
-			global::Com.Torvarel.Collect.Attribute.PropertyAttribute p0 = global::Java.Lang.Object.GetObject<global::Com.Torvarel.Collect.Attribute.PropertyAttribute> (native_p0, global::Android.Runtime.JniHandleOwnership.DoNotTransfer)!;
-			global::Com.Torvarel.Collect.Attribute.PropertyAttribute p1 = global::Java.Lang.Object.GetObject<global::Com.Torvarel.Collect.Attribute.PropertyAttribute> (native_p1, global::Android.Runtime.JniHandleOwnership.DoNotTransfer)!;
+			global::Com.Tealium.Collect.Listeners.IPropertyUpdateListener __this = global::Java.Lang.Object.GetObject<global::Com.Tealium.Collect.Listeners.IPropertyUpdateListener> (jnienv, native__this, global::Android.Runtime.JniHandleOwnership.DoNotTransfer);
+			global::Com.Tealium.Collect.Attribute.PropertyAttribute p0 = global::Java.Lang.Object.GetObject<global::Com.Tealium.Collect.Attribute.PropertyAttribute> (native_p0, global::Android.Runtime.JniHandleOwnership.DoNotTransfer)!;
+			global::Com.Tealium.Collect.Attribute.PropertyAttribute p1 = global::Java.Lang.Object.GetObject<global::Com.Tealium.Collect.Attribute.PropertyAttribute> (native_p1, global::Android.Runtime.JniHandleOwnership.DoNotTransfer)!;
 			__this.OnPropertyUpdate (p0, p1);
 		}
 #pragma warning restore 0169
 
-		IntPtr id_onPropertyUpdate_Lcom_torvarel_collect_attribute_PropertyAttribute_Lcom_torvarel_collect_attribute_PropertyAttribute_;
-		public unsafe void OnPropertyUpdate (global::Com.Torvarel.Collect.Attribute.PropertyAttribute p0, global::Com.Torvarel.Collect.Attribute.PropertyAttribute p1)
+		IntPtr id_onPropertyUpdate_Lcom_tealium_collect_attribute_PropertyAttribute_Lcom_tealium_collect_attribute_PropertyAttribute_;
+		public unsafe void OnPropertyUpdate (global::Com.Tealium.Collect.Attribute.PropertyAttribute p0, global::Com.Tealium.Collect.Attribute.PropertyAttribute p1)
 		{
 			// The method ID is resolved lazily against the instance's runtime class and cached per
 			// instance. The signature string must match the Java method exactly, or the lookup
 			// fails.
-			if (id_onPropertyUpdate_Lcom_torvarel_collect_attribute_PropertyAttribute_Lcom_torvarel_collect_attribute_PropertyAttribute_ == IntPtr.Zero)
-				id_onPropertyUpdate_Lcom_torvarel_collect_attribute_PropertyAttribute_Lcom_torvarel_collect_attribute_PropertyAttribute_ = JNIEnv.GetMethodID (class_ref, "onPropertyUpdate", "(Lcom/torvarel/collect/attribute/PropertyAttribute;Lcom/torvarel/collect/attribute/PropertyAttribute;)V");
+			if (id_onPropertyUpdate_Lcom_tealium_collect_attribute_PropertyAttribute_Lcom_tealium_collect_attribute_PropertyAttribute_ == IntPtr.Zero)
+				id_onPropertyUpdate_Lcom_tealium_collect_attribute_PropertyAttribute_Lcom_tealium_collect_attribute_PropertyAttribute_ = JNIEnv.GetMethodID (class_ref, "onPropertyUpdate", "(Lcom/tealium/collect/attribute/PropertyAttribute;Lcom/tealium/collect/attribute/PropertyAttribute;)V");
 			// There is one JValue slot per Java parameter, in signature order: old property first,
 			// then new property.
 			JValue* __args = stackalloc JValue [2];
 			__args [0] = new JValue (p0);
 			__args [1] = new JValue (p1);
-			JNIEnv.CallVoidMethod (((global::Java.Lang.Object) this).Handle, id_onPropertyUpdate_Lcom_torvarel_collect_attribute_PropertyAttribute_Lcom_torvarel_collect_attribute_PropertyAttribute_, __args);
+			JNIEnv.CallVoidMethod (((global::Java.Lang.Object) this).Handle, id_onPropertyUpdate_Lcom_tealium_collect_attribute_PropertyAttribute_Lcom_tealium_collect_attribute_PropertyAttribute_, __args);
 		}
 
 	}

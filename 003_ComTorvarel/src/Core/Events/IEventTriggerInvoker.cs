@@ -4,16 +4,16 @@ using Java.Interop;
 
 #pragma warning disable 1591
 
-namespace Com.Torvarel.Core.Events {
+namespace Com.Tealium.Core.Events {
 
-	// Metadata.xml XPath interface reference: path="/api/package[@name='com.torvarel.core.events']/interface[@name='EventTrigger']"
-	[global::Android.Runtime.Register ("com/torvarel/core/events/EventTrigger", DoNotGenerateAcw=true)]
+	// Metadata.xml XPath interface reference: path="/api/package[@name='com.tealium.core.events']/interface[@name='EventTrigger']"
+	[global::Android.Runtime.Register ("com/tealium/core/events/EventTrigger", DoNotGenerateAcw=true)]
 	internal partial class IEventTriggerInvoker : global::Java.Lang.Object, IEventTrigger {
 		/// <summary>
 		/// Keyed to the interface name so an invoker can wrap any Java object implementing
 		/// EventTrigger.
 		/// </summary>
-		static readonly JniPeerMembers _members = new XAPeerMembers ("com/torvarel/core/events/EventTrigger", typeof (IEventTriggerInvoker));
+		static readonly JniPeerMembers _members = new XAPeerMembers ("com/tealium/core/events/EventTrigger", typeof (IEventTriggerInvoker));
 
 		static IntPtr java_class_ref {
 			get { return _members.JniPeerType.PeerReference.Handle; }
@@ -35,7 +35,7 @@ namespace Com.Torvarel.Core.Events {
 
 		public static new IEventTrigger? GetObject (IntPtr handle, global::Android.Runtime.JniHandleOwnership transfer)
 		{
-			return global::Java.Lang.Object.GetObject<Com.Torvarel.Core.Events.IEventTrigger> (handle, transfer);
+			return global::Java.Lang.Object.GetObject<Com.Tealium.Core.Events.IEventTrigger> (handle, transfer);
 		}
 
 		/// <summary>
@@ -46,7 +46,7 @@ namespace Com.Torvarel.Core.Events {
 		{
 			if (!JNIEnv.IsInstanceOf (handle, java_class_ref))
 				throw new InvalidCastException (string.Format ("Unable to convert instance of type '{0}' to type '{1}'.",
-						JNIEnv.GetClassNameFromInstance (handle), "com.torvarel.core.events.EventTrigger"));
+						JNIEnv.GetClassNameFromInstance (handle), "com.tealium.core.events.EventTrigger"));
 			return handle;
 		}
 
@@ -92,7 +92,7 @@ namespace Com.Torvarel.Core.Events {
 		/// </summary>
 		static IntPtr n_GetEventName (IntPtr jnienv, IntPtr native__this)
 		{
-			var __this = global::Java.Lang.Object.GetObject<Com.Torvarel.Core.Events.IEventTrigger> (jnienv, native__this, JniHandleOwnership.DoNotTransfer)!;
+			var __this = global::Java.Lang.Object.GetObject<Com.Tealium.Core.Events.IEventTrigger> (jnienv, native__this, JniHandleOwnership.DoNotTransfer)!;
 			return JNIEnv.NewString (__this.EventName);
 		}
 #pragma warning restore 0169
@@ -109,75 +109,75 @@ namespace Com.Torvarel.Core.Events {
 			}
 		}
 
-		static Delegate? cb_shouldStart_Lcom_torvarel_dispatcher_Dispatch_;
+		static Delegate? cb_shouldStart_Lcom_tealium_dispatcher_Dispatch_;
 #pragma warning disable 0169
-		static Delegate GetShouldStart_Lcom_torvarel_dispatcher_Dispatch_Handler ()
+		static Delegate GetShouldStart_Lcom_tealium_dispatcher_Dispatch_Handler ()
 		{
-			if (cb_shouldStart_Lcom_torvarel_dispatcher_Dispatch_ is null)
-				cb_shouldStart_Lcom_torvarel_dispatcher_Dispatch_ = JNINativeWrapper.CreateDelegate ((_JniMarshal_PPL_Z) n_ShouldStart_Lcom_torvarel_dispatcher_Dispatch_);
-			return cb_shouldStart_Lcom_torvarel_dispatcher_Dispatch_;
+			if (cb_shouldStart_Lcom_tealium_dispatcher_Dispatch_ is null)
+				cb_shouldStart_Lcom_tealium_dispatcher_Dispatch_ = JNINativeWrapper.CreateDelegate ((_JniMarshal_PPL_Z) n_ShouldStart_Lcom_tealium_dispatcher_Dispatch_);
+			return cb_shouldStart_Lcom_tealium_dispatcher_Dispatch_;
 		}
 
 		/// <summary>
 		/// Dispatch is wrapped without taking ownership because Java still owns the reference for
 		/// the call's duration.
 		/// </summary>
-		static bool n_ShouldStart_Lcom_torvarel_dispatcher_Dispatch_ (IntPtr jnienv, IntPtr native__this, IntPtr native_dispatch)
+		static bool n_ShouldStart_Lcom_tealium_dispatcher_Dispatch_ (IntPtr jnienv, IntPtr native__this, IntPtr native_dispatch)
 		{
-			var __this = global::Java.Lang.Object.GetObject<Com.Torvarel.Core.Events.IEventTrigger> (jnienv, native__this, JniHandleOwnership.DoNotTransfer)!;
-			var dispatch = global::Java.Lang.Object.GetObject<Com.Torvarel.Dispatcher.IDispatch> (native_dispatch, JniHandleOwnership.DoNotTransfer);
+			var __this = global::Java.Lang.Object.GetObject<Com.Tealium.Core.Events.IEventTrigger> (jnienv, native__this, JniHandleOwnership.DoNotTransfer)!;
+			var dispatch = global::Java.Lang.Object.GetObject<Com.Tealium.Dispatcher.IDispatch> (native_dispatch, JniHandleOwnership.DoNotTransfer);
 			bool __ret = __this.ShouldStart (dispatch);
 			return __ret;
 		}
 #pragma warning restore 0169
 
-		IntPtr id_shouldStart_Lcom_torvarel_dispatcher_Dispatch_;
+		IntPtr id_shouldStart_Lcom_tealium_dispatcher_Dispatch_;
 		/// <summary>
 		/// Method ID looked up on first use and cached per instance; a null dispatch is sent as a
 		/// Java null.
 		/// </summary>
-		public unsafe bool ShouldStart (global::Com.Torvarel.Dispatcher.IDispatch? dispatch)
+		public unsafe bool ShouldStart (global::Com.Tealium.Dispatcher.IDispatch? dispatch)
 		{
-			if (id_shouldStart_Lcom_torvarel_dispatcher_Dispatch_ == IntPtr.Zero)
-				id_shouldStart_Lcom_torvarel_dispatcher_Dispatch_ = JNIEnv.GetMethodID (class_ref, "shouldStart", "(Lcom/torvarel/dispatcher/Dispatch;)Z");
+			if (id_shouldStart_Lcom_tealium_dispatcher_Dispatch_ == IntPtr.Zero)
+				id_shouldStart_Lcom_tealium_dispatcher_Dispatch_ = JNIEnv.GetMethodID (class_ref, "shouldStart", "(Lcom/tealium/dispatcher/Dispatch;)Z");
 			JValue* __args = stackalloc JValue[1];
 			__args [0] = new JValue ((dispatch == null) ? IntPtr.Zero : ((global::Java.Lang.Object) dispatch).Handle);
-			bool __ret = JNIEnv.CallBooleanMethod (((global::Java.Lang.Object) this).Handle, id_shouldStart_Lcom_torvarel_dispatcher_Dispatch_, __args);
+			bool __ret = JNIEnv.CallBooleanMethod (((global::Java.Lang.Object) this).Handle, id_shouldStart_Lcom_tealium_dispatcher_Dispatch_, __args);
 			return __ret;
 		}
 
-		static Delegate? cb_shouldStop_Lcom_torvarel_dispatcher_Dispatch_;
+		static Delegate? cb_shouldStop_Lcom_tealium_dispatcher_Dispatch_;
 #pragma warning disable 0169
-		static Delegate GetShouldStop_Lcom_torvarel_dispatcher_Dispatch_Handler ()
+		static Delegate GetShouldStop_Lcom_tealium_dispatcher_Dispatch_Handler ()
 		{
-			if (cb_shouldStop_Lcom_torvarel_dispatcher_Dispatch_ is null)
-				cb_shouldStop_Lcom_torvarel_dispatcher_Dispatch_ = JNINativeWrapper.CreateDelegate ((_JniMarshal_PPL_Z) n_ShouldStop_Lcom_torvarel_dispatcher_Dispatch_);
-			return cb_shouldStop_Lcom_torvarel_dispatcher_Dispatch_;
+			if (cb_shouldStop_Lcom_tealium_dispatcher_Dispatch_ is null)
+				cb_shouldStop_Lcom_tealium_dispatcher_Dispatch_ = JNINativeWrapper.CreateDelegate ((_JniMarshal_PPL_Z) n_ShouldStop_Lcom_tealium_dispatcher_Dispatch_);
+			return cb_shouldStop_Lcom_tealium_dispatcher_Dispatch_;
 		}
 
 		/// <summary>
 		/// Same marshalling as ShouldStart, routed to ShouldStop on the managed implementation.
 		/// </summary>
-		static bool n_ShouldStop_Lcom_torvarel_dispatcher_Dispatch_ (IntPtr jnienv, IntPtr native__this, IntPtr native_dispatch)
+		static bool n_ShouldStop_Lcom_tealium_dispatcher_Dispatch_ (IntPtr jnienv, IntPtr native__this, IntPtr native_dispatch)
 		{
-			var __this = global::Java.Lang.Object.GetObject<Com.Torvarel.Core.Events.IEventTrigger> (jnienv, native__this, JniHandleOwnership.DoNotTransfer)!;
-			var dispatch = global::Java.Lang.Object.GetObject<Com.Torvarel.Dispatcher.IDispatch> (native_dispatch, JniHandleOwnership.DoNotTransfer);
+			var __this = global::Java.Lang.Object.GetObject<Com.Tealium.Core.Events.IEventTrigger> (jnienv, native__this, JniHandleOwnership.DoNotTransfer)!;
+			var dispatch = global::Java.Lang.Object.GetObject<Com.Tealium.Dispatcher.IDispatch> (native_dispatch, JniHandleOwnership.DoNotTransfer);
 			bool __ret = __this.ShouldStop (dispatch);
 			return __ret;
 		}
 #pragma warning restore 0169
 
-		IntPtr id_shouldStop_Lcom_torvarel_dispatcher_Dispatch_;
+		IntPtr id_shouldStop_Lcom_tealium_dispatcher_Dispatch_;
 		/// <summary>
 		/// Mirrors ShouldStart with a separate cached method ID for shouldStop.
 		/// </summary>
-		public unsafe bool ShouldStop (global::Com.Torvarel.Dispatcher.IDispatch? dispatch)
+		public unsafe bool ShouldStop (global::Com.Tealium.Dispatcher.IDispatch? dispatch)
 		{
-			if (id_shouldStop_Lcom_torvarel_dispatcher_Dispatch_ == IntPtr.Zero)
-				id_shouldStop_Lcom_torvarel_dispatcher_Dispatch_ = JNIEnv.GetMethodID (class_ref, "shouldStop", "(Lcom/torvarel/dispatcher/Dispatch;)Z");
+			if (id_shouldStop_Lcom_tealium_dispatcher_Dispatch_ == IntPtr.Zero)
+				id_shouldStop_Lcom_tealium_dispatcher_Dispatch_ = JNIEnv.GetMethodID (class_ref, "shouldStop", "(Lcom/tealium/dispatcher/Dispatch;)Z");
 			JValue* __args = stackalloc JValue[1];
 			__args [0] = new JValue ((dispatch == null) ? IntPtr.Zero : ((global::Java.Lang.Object) dispatch).Handle);
-			bool __ret = JNIEnv.CallBooleanMethod (((global::Java.Lang.Object) this).Handle, id_shouldStop_Lcom_torvarel_dispatcher_Dispatch_, __args);
+			bool __ret = JNIEnv.CallBooleanMethod (((global::Java.Lang.Object) this).Handle, id_shouldStop_Lcom_tealium_dispatcher_Dispatch_, __args);
 			return __ret;
 		}
 	}

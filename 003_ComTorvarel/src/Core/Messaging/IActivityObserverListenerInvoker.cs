@@ -2,14 +2,14 @@ using System;
 using Android.Runtime;
 using Java.Interop;
 
-namespace Com.Torvarel.Core.Messaging {
+namespace Com.Tealium.Core.Messaging {
 	/// <summary>
 	/// Wraps a Java object that implements the listener interface, so managed code can call it
 	/// through the managed interface.
 	/// </summary>
-	[global::Android.Runtime.Register ("com/torvarel/core/messaging/ActivityObserverListener", DoNotGenerateAcw=true)]
+	[global::Android.Runtime.Register ("com/tealium/core/messaging/ActivityObserverListener", DoNotGenerateAcw=true)]
 	internal class IActivityObserverListenerInvoker : global::Java.Lang.Object, IActivityObserverListener {
-		static readonly JniPeerMembers _members = new XAPeerMembers ("com/torvarel/core/messaging/ActivityObserverListener", typeof (IActivityObserverListenerInvoker));
+		static readonly JniPeerMembers _members = new XAPeerMembers ("com/tealium/core/messaging/ActivityObserverListener", typeof (IActivityObserverListenerInvoker));
 
 		/// <summary>
 		/// The interface class from the shared cache, used only for the type check in Validate.
@@ -41,9 +41,9 @@ namespace Com.Torvarel.Core.Messaging {
 		/// Returns an existing managed peer for the handle when there is one, rather than always
 		/// building a new invoker.
 		/// </summary>
-		public static new global::Com.Torvarel.Core.Messaging.IActivityObserverListener? GetObject (IntPtr handle, JniHandleOwnership transfer)
+		public static new global::Com.Tealium.Core.Messaging.IActivityObserverListener? GetObject (IntPtr handle, JniHandleOwnership transfer)
 		{
-			return global::Java.Lang.Object.GetObject<global::Com.Torvarel.Core.Messaging.IActivityObserverListener> (handle, transfer);
+			return global::Java.Lang.Object.GetObject<global::Com.Tealium.Core.Messaging.IActivityObserverListener> (handle, transfer);
 		}
 
 		/// <summary>
@@ -54,7 +54,7 @@ namespace Com.Torvarel.Core.Messaging {
 		{
 			if (!JNIEnv.IsInstanceOf (handle, java_class_ref))
 				throw new InvalidCastException (string.Format ("Unable to convert instance of type '{0}' to type '{1}'.",
-						JNIEnv.GetClassNameFromInstance (handle), "com.torvarel.core.messaging.ActivityObserverListener"));
+						JNIEnv.GetClassNameFromInstance (handle), "com.tealium.core.messaging.ActivityObserverListener"));
 			return handle;
 		}
 
@@ -104,7 +104,7 @@ namespace Com.Torvarel.Core.Messaging {
 		{
 			// DoNotTransfer is used because JNI owns both references for the length of the
 			// callback, and the wrappers must not free them.
-			global::Com.Torvarel.Core.Messaging.IActivityObserverListener __this = global::Java.Lang.Object.GetObject<global::Com.Torvarel.Core.Messaging.IActivityObserverListener> (jnienv, native__this, JniHandleOwnership.DoNotTransfer)!;
+			global::Com.Tealium.Core.Messaging.IActivityObserverListener __this = global::Java.Lang.Object.GetObject<global::Com.Tealium.Core.Messaging.IActivityObserverListener> (jnienv, native__this, JniHandleOwnership.DoNotTransfer)!;
 			global::Android.App.Activity? activity = global::Java.Lang.Object.GetObject<global::Android.App.Activity> (native_activity, JniHandleOwnership.DoNotTransfer)!;
 			__this.OnActivityPaused (activity);
 		}
@@ -137,7 +137,7 @@ namespace Com.Torvarel.Core.Messaging {
 
 		static void n_OnActivityResumed_Landroid_app_Activity_ (IntPtr jnienv, IntPtr native__this, IntPtr native_activity)
 		{
-			global::Com.Torvarel.Core.Messaging.IActivityObserverListener __this = global::Java.Lang.Object.GetObject<global::Com.Torvarel.Core.Messaging.IActivityObserverListener> (jnienv, native__this, JniHandleOwnership.DoNotTransfer)!;
+			global::Com.Tealium.Core.Messaging.IActivityObserverListener __this = global::Java.Lang.Object.GetObject<global::Com.Tealium.Core.Messaging.IActivityObserverListener> (jnienv, native__this, JniHandleOwnership.DoNotTransfer)!;
 			global::Android.App.Activity? activity = global::Java.Lang.Object.GetObject<global::Android.App.Activity> (native_activity, JniHandleOwnership.DoNotTransfer)!;
 			__this.OnActivityResumed (activity);
 		}
@@ -169,7 +169,7 @@ namespace Com.Torvarel.Core.Messaging {
 		/// </summary>
 		static void n_OnActivityStopped_Landroid_app_Activity_Z (IntPtr jnienv, IntPtr native__this, IntPtr native_activity, bool isChangingConfiguration)
 		{
-			global::Com.Torvarel.Core.Messaging.IActivityObserverListener __this = global::Java.Lang.Object.GetObject<global::Com.Torvarel.Core.Messaging.IActivityObserverListener> (jnienv, native__this, JniHandleOwnership.DoNotTransfer)!;
+			global::Com.Tealium.Core.Messaging.IActivityObserverListener __this = global::Java.Lang.Object.GetObject<global::Com.Tealium.Core.Messaging.IActivityObserverListener> (jnienv, native__this, JniHandleOwnership.DoNotTransfer)!;
 			global::Android.App.Activity? activity = global::Java.Lang.Object.GetObject<global::Android.App.Activity> (native_activity, JniHandleOwnership.DoNotTransfer)!;
 			__this.OnActivityStopped (activity, isChangingConfiguration);
 		}

@@ -3,14 +3,14 @@ using System.Text;
 using Android.Runtime;
 using Java.Interop;
 
-namespace Com.Torvarel.Core.Messaging {
+namespace Com.Tealium.Core.Messaging {
 	/// <summary>
 	/// Invoker for a Java object that implements the after-dispatch callback interface. It follows
 	/// the same reference rules as the activity listener invoker.
 	/// </summary>
-	[global::Android.Runtime.Register ("com/torvarel/core/messaging/AfterDispatchSendCallbacks", DoNotGenerateAcw=true)]
+	[global::Android.Runtime.Register ("com/tealium/core/messaging/AfterDispatchSendCallbacks", DoNotGenerateAcw=true)]
 	internal class IAfterDispatchSendCallbacksInvoker : global::Java.Lang.Object, IAfterDispatchSendCallbacks {
-		static readonly JniPeerMembers _members = new XAPeerMembers ("com/torvarel/core/messaging/AfterDispatchSendCallbacks", typeof (IAfterDispatchSendCallbacksInvoker));
+		static readonly JniPeerMembers _members = new XAPeerMembers ("com/tealium/core/messaging/AfterDispatchSendCallbacks", typeof (IAfterDispatchSendCallbacksInvoker));
 
 		static IntPtr java_class_ref {
 			get { return _members.JniPeerType.PeerReference.Handle; }
@@ -34,9 +34,9 @@ namespace Com.Torvarel.Core.Messaging {
 		/// </summary>
 		IntPtr class_ref;
 
-		public static new global::Com.Torvarel.Core.Messaging.IAfterDispatchSendCallbacks? GetObject (IntPtr handle, JniHandleOwnership transfer)
+		public static new global::Com.Tealium.Core.Messaging.IAfterDispatchSendCallbacks? GetObject (IntPtr handle, JniHandleOwnership transfer)
 		{
-			return global::Java.Lang.Object.GetObject<global::Com.Torvarel.Core.Messaging.IAfterDispatchSendCallbacks> (handle, transfer);
+			return global::Java.Lang.Object.GetObject<global::Com.Tealium.Core.Messaging.IAfterDispatchSendCallbacks> (handle, transfer);
 		}
 
 		/// <summary>
@@ -47,7 +47,7 @@ namespace Com.Torvarel.Core.Messaging {
 		{
 			if (!JNIEnv.IsInstanceOf (handle, java_class_ref))
 				throw new InvalidCastException (string.Format ("Unable to convert instance of type '{0}' to type '{1}'.",
-						JNIEnv.GetClassNameFromInstance (handle), "com.torvarel.core.messaging.AfterDispatchSendCallbacks"));
+						JNIEnv.GetClassNameFromInstance (handle), "com.tealium.core.messaging.AfterDispatchSendCallbacks"));
 			return handle;
 		}
 
@@ -86,7 +86,7 @@ namespace Com.Torvarel.Core.Messaging {
 		/// </summary>
 		static void n_OnEvaluateJavascript_Ljava_lang_String_ (IntPtr jnienv, IntPtr native__this, IntPtr native_js)
 		{
-			global::Com.Torvarel.Core.Messaging.IAfterDispatchSendCallbacks __this = global::Java.Lang.Object.GetObject<global::Com.Torvarel.Core.Messaging.IAfterDispatchSendCallbacks> (jnienv, native__this, JniHandleOwnership.DoNotTransfer)!;
+			global::Com.Tealium.Core.Messaging.IAfterDispatchSendCallbacks __this = global::Java.Lang.Object.GetObject<global::Com.Tealium.Core.Messaging.IAfterDispatchSendCallbacks> (jnienv, native__this, JniHandleOwnership.DoNotTransfer)!;
 			// Copies the Java string into a managed string without freeing the incoming reference.
 			// A null Java string yields null.
 			string? js = Android.Runtime.JNIEnv.GetString (native_js, JniHandleOwnership.DoNotTransfer);
@@ -109,40 +109,40 @@ namespace Com.Torvarel.Core.Messaging {
 			JNIEnv.DeleteLocalRef (native_js);
 		}
 
-		static Delegate? cb_sendRemoteCommand_Lcom_torvarel_remotecommands_RemoteCommandRequest_;
+		static Delegate? cb_sendRemoteCommand_Lcom_tealium_remotecommands_RemoteCommandRequest_;
 #pragma warning disable 0169
-		static Delegate GetSendRemoteCommand_Lcom_torvarel_remotecommands_RemoteCommandRequest_Handler ()
+		static Delegate GetSendRemoteCommand_Lcom_tealium_remotecommands_RemoteCommandRequest_Handler ()
 		{
-			if (cb_sendRemoteCommand_Lcom_torvarel_remotecommands_RemoteCommandRequest_ == null)
-				cb_sendRemoteCommand_Lcom_torvarel_remotecommands_RemoteCommandRequest_ = JNINativeWrapper.CreateDelegate ((_JniMarshal_PPL_V) n_SendRemoteCommand_Lcom_torvarel_remotecommands_RemoteCommandRequest_);
-			return cb_sendRemoteCommand_Lcom_torvarel_remotecommands_RemoteCommandRequest_;
+			if (cb_sendRemoteCommand_Lcom_tealium_remotecommands_RemoteCommandRequest_ == null)
+				cb_sendRemoteCommand_Lcom_tealium_remotecommands_RemoteCommandRequest_ = JNINativeWrapper.CreateDelegate ((_JniMarshal_PPL_V) n_SendRemoteCommand_Lcom_tealium_remotecommands_RemoteCommandRequest_);
+			return cb_sendRemoteCommand_Lcom_tealium_remotecommands_RemoteCommandRequest_;
 		}
 
 		/// <summary>
 		/// The request wrapper is looked up with DoNotTransfer, so the Java caller keeps ownership
 		/// of the request reference.
 		/// </summary>
-		static void n_SendRemoteCommand_Lcom_torvarel_remotecommands_RemoteCommandRequest_ (IntPtr jnienv, IntPtr native__this, IntPtr native_request)
+		static void n_SendRemoteCommand_Lcom_tealium_remotecommands_RemoteCommandRequest_ (IntPtr jnienv, IntPtr native__this, IntPtr native_request)
 		{
-			global::Com.Torvarel.Core.Messaging.IAfterDispatchSendCallbacks __this = global::Java.Lang.Object.GetObject<global::Com.Torvarel.Core.Messaging.IAfterDispatchSendCallbacks> (jnienv, native__this, JniHandleOwnership.DoNotTransfer)!;
-			global::Com.Torvarel.Remotecommands.RemoteCommandRequest? request = global::Java.Lang.Object.GetObject<global::Com.Torvarel.Remotecommands.RemoteCommandRequest> (native_request, JniHandleOwnership.DoNotTransfer)!;
+			global::Com.Tealium.Core.Messaging.IAfterDispatchSendCallbacks __this = global::Java.Lang.Object.GetObject<global::Com.Tealium.Core.Messaging.IAfterDispatchSendCallbacks> (jnienv, native__this, JniHandleOwnership.DoNotTransfer)!;
+			global::Com.Tealium.Remotecommands.RemoteCommandRequest? request = global::Java.Lang.Object.GetObject<global::Com.Tealium.Remotecommands.RemoteCommandRequest> (native_request, JniHandleOwnership.DoNotTransfer)!;
 			__this.SendRemoteCommand (request);
 		}
 #pragma warning restore 0169
 
-		IntPtr id_sendRemoteCommand_Lcom_torvarel_remotecommands_RemoteCommandRequest_;
+		IntPtr id_sendRemoteCommand_Lcom_tealium_remotecommands_RemoteCommandRequest_;
 		[global::System.Diagnostics.CodeAnalysis.SuppressMessage ("Trimming", "IL2026", Justification = "Implementation of 'sendRemoteCommand'")]
 		[global::System.Diagnostics.CodeAnalysis.SuppressMessage ("AOT", "IL3050", Justification = "Implementation of 'sendRemoteCommand'")]
-		public unsafe void SendRemoteCommand (global::Com.Torvarel.Remotecommands.RemoteCommandRequest? request)
+		public unsafe void SendRemoteCommand (global::Com.Tealium.Remotecommands.RemoteCommandRequest? request)
 		{
 			// The method id is resolved against the runtime class once, then reused for later
 			// calls on this instance.
-			if (id_sendRemoteCommand_Lcom_torvarel_remotecommands_RemoteCommandRequest_ == IntPtr.Zero)
-				id_sendRemoteCommand_Lcom_torvarel_remotecommands_RemoteCommandRequest_ = JNIEnv.GetMethodID (class_ref, "sendRemoteCommand", "(Lcom/torvarel/remotecommands/RemoteCommandRequest;)V");
+			if (id_sendRemoteCommand_Lcom_tealium_remotecommands_RemoteCommandRequest_ == IntPtr.Zero)
+				id_sendRemoteCommand_Lcom_tealium_remotecommands_RemoteCommandRequest_ = JNIEnv.GetMethodID (class_ref, "sendRemoteCommand", "(Lcom/tealium/remotecommands/RemoteCommandRequest;)V");
 			JValue* __args = stackalloc JValue [1];
 			// A null request is passed to Java as a null reference.
 			__args [0] = new JValue (request == null ? IntPtr.Zero : ((global::Java.Lang.Object) request).Handle);
-			JNIEnv.CallVoidMethod (Handle, id_sendRemoteCommand_Lcom_torvarel_remotecommands_RemoteCommandRequest_, __args);
+			JNIEnv.CallVoidMethod (Handle, id_sendRemoteCommand_Lcom_tealium_remotecommands_RemoteCommandRequest_, __args);
 		}
 
 	}

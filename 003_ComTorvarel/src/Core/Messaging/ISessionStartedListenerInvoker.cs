@@ -2,12 +2,12 @@ using System;
 using Android.Runtime;
 using Java.Interop;
 
-namespace Com.Torvarel.Core.Messaging {
+namespace Com.Tealium.Core.Messaging {
 	/// <summary>
 	/// Managed wrapper for a Java SessionStartedListener instance; calls go to Java through JNI.
 	/// </summary>
-	[global::Android.Runtime.Register ("com/torvarel/core/messaging/SessionStartedListener", DoNotGenerateAcw=true)]
-	internal class ISessionStartedListenerInvoker : global::Java.Lang.Object, global::Com.Torvarel.Core.Messaging.ISessionStartedListener {
+	[global::Android.Runtime.Register ("com/tealium/core/messaging/SessionStartedListener", DoNotGenerateAcw=true)]
+	internal class ISessionStartedListenerInvoker : global::Java.Lang.Object, global::Com.Tealium.Core.Messaging.ISessionStartedListener {
 
 		static IntPtr java_class_ref {
 			get { return _members.JniPeerType.PeerReference.Handle; }
@@ -29,14 +29,14 @@ namespace Com.Torvarel.Core.Messaging {
 
 		public static new ISessionStartedListener GetObject (IntPtr handle, JniHandleOwnership transfer)
 		{
-			return global::Java.Lang.Object.GetObject<global::Com.Torvarel.Core.Messaging.ISessionStartedListener> (handle, transfer);
+			return global::Java.Lang.Object.GetObject<global::Com.Tealium.Core.Messaging.ISessionStartedListener> (handle, transfer);
 		}
 
 		static IntPtr Validate (IntPtr handle)
 		{
 			if (!JNIEnv.IsInstanceOf (handle, java_class_ref))
 				throw new InvalidCastException (string.Format ("Unable to convert instance of type '{0}' to type '{1}'.",
-						JNIEnv.GetClassNameFromInstance (handle), "com.torvarel.core.messaging.SessionStartedListener"));
+						JNIEnv.GetClassNameFromInstance (handle), "com.tealium.core.messaging.SessionStartedListener"));
 			return handle;
 		}
 
@@ -74,7 +74,7 @@ namespace Com.Torvarel.Core.Messaging {
 		/// </summary>
 		static void n_OnSessionStarted_J (IntPtr jnienv, IntPtr native__this, long sessionId)
 		{
-			global::Java.Lang.Object.GetObject<global::Com.Torvarel.Core.Messaging.ISessionStartedListener> (jnienv, native__this, JniHandleOwnership.DoNotTransfer)!.OnSessionStarted (sessionId);
+			global::Java.Lang.Object.GetObject<global::Com.Tealium.Core.Messaging.ISessionStartedListener> (jnienv, native__this, JniHandleOwnership.DoNotTransfer)!.OnSessionStarted (sessionId);
 		}
 #pragma warning restore 0169
 
@@ -91,6 +91,6 @@ namespace Com.Torvarel.Core.Messaging {
 			JNIEnv.CallVoidMethod  (Handle, id_onSessionStarted_J, __args);
 		}
 
-		static readonly JniPeerMembers _members = new XAPeerMembers ("com/torvarel/core/messaging/SessionStartedListener", typeof (ISessionStartedListenerInvoker));
+		static readonly JniPeerMembers _members = new XAPeerMembers ("com/tealium/core/messaging/SessionStartedListener", typeof (ISessionStartedListenerInvoker));
 	}
 }

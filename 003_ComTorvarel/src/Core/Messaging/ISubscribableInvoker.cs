@@ -2,13 +2,13 @@ using System;
 using Android.Runtime;
 using Java.Interop;
 
-namespace Com.Torvarel.Core.Messaging {
+namespace Com.Tealium.Core.Messaging {
 	/// <summary>
 	/// Managed wrapper over a Java Subscribable that forwards subscribe and unsubscribe through
 	/// JNI.
 	/// </summary>
-	[global::Android.Runtime.Register ("com/torvarel/core/messaging/Subscribable", DoNotGenerateAcw=true)]
-	internal class ISubscribableInvoker : global::Java.Lang.Object, global::Com.Torvarel.Core.Messaging.ISubscribable {
+	[global::Android.Runtime.Register ("com/tealium/core/messaging/Subscribable", DoNotGenerateAcw=true)]
+	internal class ISubscribableInvoker : global::Java.Lang.Object, global::Com.Tealium.Core.Messaging.ISubscribable {
 
 		static IntPtr java_class_ref {
 			get { return _members.JniPeerType.PeerReference.Handle; }
@@ -30,7 +30,7 @@ namespace Com.Torvarel.Core.Messaging {
 
 		public static new ISubscribable GetObject (IntPtr handle, JniHandleOwnership transfer)
 		{
-			return global::Java.Lang.Object.GetObject<global::Com.Torvarel.Core.Messaging.ISubscribable> (handle, transfer);
+			return global::Java.Lang.Object.GetObject<global::Com.Tealium.Core.Messaging.ISubscribable> (handle, transfer);
 		}
 
 		/// <summary>
@@ -41,7 +41,7 @@ namespace Com.Torvarel.Core.Messaging {
 		{
 			if (!JNIEnv.IsInstanceOf (handle, java_class_ref))
 				throw new InvalidCastException (string.Format ("Unable to convert instance of type '{0}' to type '{1}'.",
-						JNIEnv.GetClassNameFromInstance (handle), "com.torvarel.core.messaging.Subscribable"));
+						JNIEnv.GetClassNameFromInstance (handle), "com.tealium.core.messaging.Subscribable"));
 			return handle;
 		}
 
@@ -64,69 +64,69 @@ namespace Com.Torvarel.Core.Messaging {
 			JNIEnv.DeleteLocalRef (local_ref);
 		}
 
-		static Delegate cb_subscribe_Lcom_torvarel_core_messaging_Listener_;
+		static Delegate cb_subscribe_Lcom_tealium_core_messaging_Listener_;
 #pragma warning disable 0169
-		static Delegate GetSubscribe_Lcom_torvarel_core_messaging_Listener_Handler ()
+		static Delegate GetSubscribe_Lcom_tealium_core_messaging_Listener_Handler ()
 		{
-			if (cb_subscribe_Lcom_torvarel_core_messaging_Listener_ == null)
-				cb_subscribe_Lcom_torvarel_core_messaging_Listener_ = JNINativeWrapper.CreateDelegate ((_JniMarshal_PPL_V) n_Subscribe_Lcom_torvarel_core_messaging_Listener_);
-			return cb_subscribe_Lcom_torvarel_core_messaging_Listener_;
+			if (cb_subscribe_Lcom_tealium_core_messaging_Listener_ == null)
+				cb_subscribe_Lcom_tealium_core_messaging_Listener_ = JNINativeWrapper.CreateDelegate ((_JniMarshal_PPL_V) n_Subscribe_Lcom_tealium_core_messaging_Listener_);
+			return cb_subscribe_Lcom_tealium_core_messaging_Listener_;
 		}
 
 		/// <summary>
 		/// Java calls in with borrowed references; the listener handle is wrapped without taking
 		/// ownership.
 		/// </summary>
-		static void n_Subscribe_Lcom_torvarel_core_messaging_Listener_ (IntPtr jnienv, IntPtr native__this, IntPtr native_listener)
+		static void n_Subscribe_Lcom_tealium_core_messaging_Listener_ (IntPtr jnienv, IntPtr native__this, IntPtr native_listener)
 		{
-			global::Com.Torvarel.Core.Messaging.ISubscribable __this = global::Java.Lang.Object.GetObject<global::Com.Torvarel.Core.Messaging.ISubscribable> (jnienv, native__this, JniHandleOwnership.DoNotTransfer)!;
-			global::Com.Torvarel.Core.Messaging.IListener listener = global::Java.Lang.Object.GetObject<global::Com.Torvarel.Core.Messaging.IListener> (native_listener, JniHandleOwnership.DoNotTransfer)!;
+			global::Com.Tealium.Core.Messaging.ISubscribable __this = global::Java.Lang.Object.GetObject<global::Com.Tealium.Core.Messaging.ISubscribable> (jnienv, native__this, JniHandleOwnership.DoNotTransfer)!;
+			global::Com.Tealium.Core.Messaging.IListener listener = global::Java.Lang.Object.GetObject<global::Com.Tealium.Core.Messaging.IListener> (native_listener, JniHandleOwnership.DoNotTransfer)!;
 			__this.Subscribe (listener);
 		}
 #pragma warning restore 0169
 
-		IntPtr id_subscribe_Lcom_torvarel_core_messaging_Listener_;
-		public unsafe void Subscribe (global::Com.Torvarel.Core.Messaging.IListener listener)
+		IntPtr id_subscribe_Lcom_tealium_core_messaging_Listener_;
+		public unsafe void Subscribe (global::Com.Tealium.Core.Messaging.IListener listener)
 		{
-			if (id_subscribe_Lcom_torvarel_core_messaging_Listener_ == IntPtr.Zero)
-				id_subscribe_Lcom_torvarel_core_messaging_Listener_ = JNIEnv.GetMethodID (class_ref, "subscribe", "(Lcom/torvarel/core/messaging/Listener;)V");
+			if (id_subscribe_Lcom_tealium_core_messaging_Listener_ == IntPtr.Zero)
+				id_subscribe_Lcom_tealium_core_messaging_Listener_ = JNIEnv.GetMethodID (class_ref, "subscribe", "(Lcom/tealium/core/messaging/Listener;)V");
 			JValue* __args = stackalloc JValue [1];
 			// A null listener becomes a Java null; what the Java side does with null is up to its
 			// implementation.
 			__args [0] = new JValue (listener == null ? IntPtr.Zero : ((global::Java.Lang.Object) listener).Handle);
-			JNIEnv.CallVoidMethod  (Handle, id_subscribe_Lcom_torvarel_core_messaging_Listener_, __args);
+			JNIEnv.CallVoidMethod  (Handle, id_subscribe_Lcom_tealium_core_messaging_Listener_, __args);
 		}
 
-		static Delegate cb_unsubscribe_Lcom_torvarel_core_messaging_Listener_;
+		static Delegate cb_unsubscribe_Lcom_tealium_core_messaging_Listener_;
 #pragma warning disable 0169
-		static Delegate GetUnsubscribe_Lcom_torvarel_core_messaging_Listener_Handler ()
+		static Delegate GetUnsubscribe_Lcom_tealium_core_messaging_Listener_Handler ()
 		{
-			if (cb_unsubscribe_Lcom_torvarel_core_messaging_Listener_ == null)
-				cb_unsubscribe_Lcom_torvarel_core_messaging_Listener_ = JNINativeWrapper.CreateDelegate ((_JniMarshal_PPL_V) n_Unsubscribe_Lcom_torvarel_core_messaging_Listener_);
-			return cb_unsubscribe_Lcom_torvarel_core_messaging_Listener_;
+			if (cb_unsubscribe_Lcom_tealium_core_messaging_Listener_ == null)
+				cb_unsubscribe_Lcom_tealium_core_messaging_Listener_ = JNINativeWrapper.CreateDelegate ((_JniMarshal_PPL_V) n_Unsubscribe_Lcom_tealium_core_messaging_Listener_);
+			return cb_unsubscribe_Lcom_tealium_core_messaging_Listener_;
 		}
 
-		static void n_Unsubscribe_Lcom_torvarel_core_messaging_Listener_ (IntPtr jnienv, IntPtr native__this, IntPtr native_listener)
+		static void n_Unsubscribe_Lcom_tealium_core_messaging_Listener_ (IntPtr jnienv, IntPtr native__this, IntPtr native_listener)
 		{
-			global::Com.Torvarel.Core.Messaging.ISubscribable __this = global::Java.Lang.Object.GetObject<global::Com.Torvarel.Core.Messaging.ISubscribable> (jnienv, native__this, JniHandleOwnership.DoNotTransfer)!;
-			global::Com.Torvarel.Core.Messaging.IListener listener = global::Java.Lang.Object.GetObject<global::Com.Torvarel.Core.Messaging.IListener> (native_listener, JniHandleOwnership.DoNotTransfer)!;
+			global::Com.Tealium.Core.Messaging.ISubscribable __this = global::Java.Lang.Object.GetObject<global::Com.Tealium.Core.Messaging.ISubscribable> (jnienv, native__this, JniHandleOwnership.DoNotTransfer)!;
+			global::Com.Tealium.Core.Messaging.IListener listener = global::Java.Lang.Object.GetObject<global::Com.Tealium.Core.Messaging.IListener> (native_listener, JniHandleOwnership.DoNotTransfer)!;
 			__this.Unsubscribe (listener);
 		}
 #pragma warning restore 0169
 
-		IntPtr id_unsubscribe_Lcom_torvarel_core_messaging_Listener_;
+		IntPtr id_unsubscribe_Lcom_tealium_core_messaging_Listener_;
 		/// <summary>
 		/// Uses the same signature as Subscribe but caches its own separate method ID.
 		/// </summary>
-		public unsafe void Unsubscribe (global::Com.Torvarel.Core.Messaging.IListener listener)
+		public unsafe void Unsubscribe (global::Com.Tealium.Core.Messaging.IListener listener)
 		{
-			if (id_unsubscribe_Lcom_torvarel_core_messaging_Listener_ == IntPtr.Zero)
-				id_unsubscribe_Lcom_torvarel_core_messaging_Listener_ = JNIEnv.GetMethodID (class_ref, "unsubscribe", "(Lcom/torvarel/core/messaging/Listener;)V");
+			if (id_unsubscribe_Lcom_tealium_core_messaging_Listener_ == IntPtr.Zero)
+				id_unsubscribe_Lcom_tealium_core_messaging_Listener_ = JNIEnv.GetMethodID (class_ref, "unsubscribe", "(Lcom/tealium/core/messaging/Listener;)V");
 			JValue* __args = stackalloc JValue [1];
 			__args [0] = new JValue (listener == null ? IntPtr.Zero : ((global::Java.Lang.Object) listener).Handle);
-			JNIEnv.CallVoidMethod  (Handle, id_unsubscribe_Lcom_torvarel_core_messaging_Listener_, __args);
+			JNIEnv.CallVoidMethod  (Handle, id_unsubscribe_Lcom_tealium_core_messaging_Listener_, __args);
 		}
 
-		static readonly JniPeerMembers _members = new XAPeerMembers ("com/torvarel/core/messaging/Subscribable", typeof (ISubscribableInvoker));
+		static readonly JniPeerMembers _members = new XAPeerMembers ("com/tealium/core/messaging/Subscribable", typeof (ISubscribableInvoker));
 	}
 }

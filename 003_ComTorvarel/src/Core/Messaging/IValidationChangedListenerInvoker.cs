@@ -2,13 +2,13 @@ using System;
 using Android.Runtime;
 using Java.Interop;
 
-namespace Com.Torvarel.Core.Messaging {
+namespace Com.Tealium.Core.Messaging {
 	/// <summary>
 	/// Managed wrapper for a Java ValidationChangedListener whose single callback takes a
 	/// java.lang.Class.
 	/// </summary>
-	[global::Android.Runtime.Register ("com/torvarel/core/messaging/ValidationChangedListener", DoNotGenerateAcw=true)]
-	internal class IValidationChangedListenerInvoker : global::Java.Lang.Object, global::Com.Torvarel.Core.Messaging.IValidationChangedListener {
+	[global::Android.Runtime.Register ("com/tealium/core/messaging/ValidationChangedListener", DoNotGenerateAcw=true)]
+	internal class IValidationChangedListenerInvoker : global::Java.Lang.Object, global::Com.Tealium.Core.Messaging.IValidationChangedListener {
 
 		static IntPtr java_class_ref {
 			get { return _members.JniPeerType.PeerReference.Handle; }
@@ -30,14 +30,14 @@ namespace Com.Torvarel.Core.Messaging {
 
 		public static new IValidationChangedListener GetObject (IntPtr handle, JniHandleOwnership transfer)
 		{
-			return global::Java.Lang.Object.GetObject<global::Com.Torvarel.Core.Messaging.IValidationChangedListener> (handle, transfer);
+			return global::Java.Lang.Object.GetObject<global::Com.Tealium.Core.Messaging.IValidationChangedListener> (handle, transfer);
 		}
 
 		static IntPtr Validate (IntPtr handle)
 		{
 			if (!JNIEnv.IsInstanceOf (handle, java_class_ref))
 				throw new InvalidCastException (string.Format ("Unable to convert instance of type '{0}' to type '{1}'.",
-						JNIEnv.GetClassNameFromInstance (handle), "com.torvarel.core.messaging.ValidationChangedListener"));
+						JNIEnv.GetClassNameFromInstance (handle), "com.tealium.core.messaging.ValidationChangedListener"));
 			return handle;
 		}
 
@@ -67,7 +67,7 @@ namespace Com.Torvarel.Core.Messaging {
 
 		static void n_OnRevalidate_Ljava_lang_Class_ (IntPtr jnienv, IntPtr native__this, IntPtr native__override)
 		{
-			global::Com.Torvarel.Core.Messaging.IValidationChangedListener __this = global::Java.Lang.Object.GetObject<global::Com.Torvarel.Core.Messaging.IValidationChangedListener> (jnienv, native__this, JniHandleOwnership.DoNotTransfer)!;
+			global::Com.Tealium.Core.Messaging.IValidationChangedListener __this = global::Java.Lang.Object.GetObject<global::Com.Tealium.Core.Messaging.IValidationChangedListener> (jnienv, native__this, JniHandleOwnership.DoNotTransfer)!;
 			global::Java.Lang.Class @override = global::Java.Lang.Object.GetObject<global::Java.Lang.Class> (native__override, JniHandleOwnership.DoNotTransfer)!;
 			__this.OnRevalidate (@override);
 		}
@@ -86,6 +86,6 @@ namespace Com.Torvarel.Core.Messaging {
 			JNIEnv.CallVoidMethod  (Handle, id_onRevalidate_Ljava_lang_Class_, __args);
 		}
 
-		static readonly JniPeerMembers _members = new XAPeerMembers ("com/torvarel/core/messaging/ValidationChangedListener", typeof (IValidationChangedListenerInvoker));
+		static readonly JniPeerMembers _members = new XAPeerMembers ("com/tealium/core/messaging/ValidationChangedListener", typeof (IValidationChangedListenerInvoker));
 	}
 }

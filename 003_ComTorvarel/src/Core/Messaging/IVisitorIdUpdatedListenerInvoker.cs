@@ -4,18 +4,18 @@ using Java.Interop;
 
 #pragma warning disable 1591
 
-namespace Com.Torvarel.Core.Messaging
+namespace Com.Tealium.Core.Messaging
 {
 
-	// Metadata.xml XPath interface reference: path="/api/package[@name='com.torvarel.core.messaging']/interface[@name='VisitorIdUpdatedListener']"
-	[global::Android.Runtime.Register ("com/torvarel/core/messaging/VisitorIdUpdatedListener", DoNotGenerateAcw=true)]
+	// Metadata.xml XPath interface reference: path="/api/package[@name='com.tealium.core.messaging']/interface[@name='VisitorIdUpdatedListener']"
+	[global::Android.Runtime.Register ("com/tealium/core/messaging/VisitorIdUpdatedListener", DoNotGenerateAcw=true)]
 	internal partial class IVisitorIdUpdatedListenerInvoker : global::Java.Lang.Object, IVisitorIdUpdatedListener {
 
 		/// <summary>
 		/// Binds this invoker to the Java interface so member lookups resolve against
 		/// VisitorIdUpdatedListener rather than a concrete class.
 		/// </summary>
-		static readonly JniPeerMembers _members = new XAPeerMembers ("com/torvarel/core/messaging/VisitorIdUpdatedListener", typeof (IVisitorIdUpdatedListenerInvoker));
+		static readonly JniPeerMembers _members = new XAPeerMembers ("com/tealium/core/messaging/VisitorIdUpdatedListener", typeof (IVisitorIdUpdatedListenerInvoker));
 
 		static IntPtr java_class_ref {
 			get { return _members.JniPeerType.PeerReference.Handle; }
@@ -47,7 +47,7 @@ namespace Com.Torvarel.Core.Messaging
 		static IntPtr Validate (IntPtr handle)
 		{
 			if (!JNIEnv.IsInstanceOf (handle, java_class_ref))
-				throw new InvalidCastException ($"Unable to convert instance of type '{JNIEnv.GetClassNameFromInstance (handle)}' to type 'com.torvarel.core.messaging.VisitorIdUpdatedListener'.");
+				throw new InvalidCastException ($"Unable to convert instance of type '{JNIEnv.GetClassNameFromInstance (handle)}' to type 'com.tealium.core.messaging.VisitorIdUpdatedListener'.");
 			return handle;
 		}
 
@@ -93,7 +93,7 @@ namespace Com.Torvarel.Core.Messaging
 		/// </summary>
 		static void n_OnVisitorIdUpdated_Ljava_lang_String_ (IntPtr jnienv, IntPtr native__this, IntPtr native_visitorId)
 		{
-			var __this = global::Java.Lang.Object.GetObject<Com.Torvarel.Core.Messaging.IVisitorIdUpdatedListener> (jnienv, native__this, JniHandleOwnership.DoNotTransfer)!;
+			var __this = global::Java.Lang.Object.GetObject<Com.Tealium.Core.Messaging.IVisitorIdUpdatedListener> (jnienv, native__this, JniHandleOwnership.DoNotTransfer)!;
 			string? visitorId = JNIEnv.GetString (native_visitorId, JniHandleOwnership.DoNotTransfer);
 			__this.OnVisitorIdUpdated (visitorId!);
 		}

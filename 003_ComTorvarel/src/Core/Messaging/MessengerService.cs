@@ -4,16 +4,16 @@ using Java.Interop;
 
 #pragma warning disable 1591
 
-namespace Com.Torvarel.Core.Messaging
+namespace Com.Tealium.Core.Messaging
 {
 
-	// Metadata.xml XPath class reference: path="/api/package[@name='com.torvarel.core.messaging']/class[@name='MessengerService']"
-	[global::Android.Runtime.Register ("com/torvarel/core/messaging/MessengerService", DoNotGenerateAcw=true)]
-	public sealed partial class MessengerService : global::Java.Lang.Object, global::Com.Torvarel.Core.Messaging.ISubscribable {
+	// Metadata.xml XPath class reference: path="/api/package[@name='com.tealium.core.messaging']/class[@name='MessengerService']"
+	[global::Android.Runtime.Register ("com/tealium/core/messaging/MessengerService", DoNotGenerateAcw=true)]
+	public sealed partial class MessengerService : global::Java.Lang.Object, global::Com.Tealium.Core.Messaging.ISubscribable {
 		/// <summary>
 		/// Handle of the Java MessengerService class, shared by every instance for method dispatch.
 		/// </summary>
-		static readonly JniPeerMembers _members = new XAPeerMembers ("com/torvarel/core/messaging/MessengerService", typeof (MessengerService));
+		static readonly JniPeerMembers _members = new XAPeerMembers ("com/tealium/core/messaging/MessengerService", typeof (MessengerService));
 
 		internal new static IntPtr class_ref {
 			get {
@@ -43,10 +43,10 @@ namespace Com.Torvarel.Core.Messaging
 		{
 		}
 
-		[global::Android.Runtime.Register ("subscribe", "(Lcom/torvarel/core/messaging/Listener;)V", "")]
-		public unsafe void Subscribe (global::Com.Torvarel.Core.Messaging.IListener listener)
+		[global::Android.Runtime.Register ("subscribe", "(Lcom/tealium/core/messaging/Listener;)V", "")]
+		public unsafe void Subscribe (global::Com.Tealium.Core.Messaging.IListener listener)
 		{
-			const string __id = "subscribe.(Lcom/torvarel/core/messaging/Listener;)V";
+			const string __id = "subscribe.(Lcom/tealium/core/messaging/Listener;)V";
 			try {
 				JniArgumentValue* __args = stackalloc JniArgumentValue [1];
 				__args [0] = new JniArgumentValue ((listener == null) ? IntPtr.Zero : ((global::Java.Lang.Object) listener).Handle);
@@ -58,10 +58,10 @@ namespace Com.Torvarel.Core.Messaging
 			}
 		}
 
-		[global::Android.Runtime.Register ("unsubscribe", "(Lcom/torvarel/core/messaging/Listener;)V", "")]
-		public unsafe void Unsubscribe (global::Com.Torvarel.Core.Messaging.IListener listener)
+		[global::Android.Runtime.Register ("unsubscribe", "(Lcom/tealium/core/messaging/Listener;)V", "")]
+		public unsafe void Unsubscribe (global::Com.Tealium.Core.Messaging.IListener listener)
 		{
-			const string __id = "unsubscribe.(Lcom/torvarel/core/messaging/Listener;)V";
+			const string __id = "unsubscribe.(Lcom/tealium/core/messaging/Listener;)V";
 			try {
 				JniArgumentValue* __args = stackalloc JniArgumentValue [1];
 				__args [0] = new JniArgumentValue ((listener == null) ? IntPtr.Zero : ((global::Java.Lang.Object) listener).Handle);

@@ -3,7 +3,7 @@ using System.Text;
 using Android.Runtime;
 using Java.Interop;
 
-namespace Com.Torvarel.Core.Network
+namespace Com.Tealium.Core.Network
 {
 	// event args
 public class NetworkErrorEventArgs : EventArgs {
@@ -52,9 +52,9 @@ public class NetworkResponseEventArgs : EventArgs {
 					}
 				}
 	
-	[global::Android.Runtime.Register ("com/torvarel/core/network/NetworkClient", DoNotGenerateAcw=true)]
+	[global::Android.Runtime.Register ("com/tealium/core/network/NetworkClient", DoNotGenerateAcw=true)]
 	internal class INetworkClientInvoker : global::Java.Lang.Object, INetworkClient {
-		// Metadata.xml XPath class reference: path="/api/package[@name='com.torvarel.core.network']/interface[@name='NetworkClient']"
+		// Metadata.xml XPath class reference: path="/api/package[@name='com.tealium.core.network']/interface[@name='NetworkClient']"
 		#pragma warning disable 0169
 		static IntPtr java_class_ref {
 			get { return _members.JniPeerType.PeerReference.Handle; }
@@ -72,17 +72,17 @@ public class NetworkResponseEventArgs : EventArgs {
 		#pragma warning restore 0169, 0649
 		IntPtr id_getConnectivity;
 		#pragma warning disable 0169, 0649
-				static Delegate cb_setConnectivity_Lcom_torvarel_core_network_Connectivity_;
+				static Delegate cb_setConnectivity_Lcom_tealium_core_network_Connectivity_;
 		#pragma warning restore 0169, 0649
-		IntPtr id_setConnectivity_Lcom_torvarel_core_network_Connectivity_;
+		IntPtr id_setConnectivity_Lcom_tealium_core_network_Connectivity_;
 		#pragma warning disable 0169, 0649
 				static Delegate cb_getNetworkClientListener;
 		#pragma warning restore 0169, 0649
 		IntPtr id_getNetworkClientListener;
 		#pragma warning disable 0169, 0649
-				static Delegate cb_setNetworkClientListener_Lcom_torvarel_core_network_NetworkClientListener_;
+				static Delegate cb_setNetworkClientListener_Lcom_tealium_core_network_NetworkClientListener_;
 		#pragma warning restore 0169, 0649
-		IntPtr id_setNetworkClientListener_Lcom_torvarel_core_network_NetworkClientListener_;
+		IntPtr id_setNetworkClientListener_Lcom_tealium_core_network_NetworkClientListener_;
 		#pragma warning disable 0169, 0649
 				static Delegate cb_get_Ljava_lang_String_Lkotlin_coroutines_Continuation_;
 		#pragma warning restore 0169, 0649
@@ -104,7 +104,7 @@ public class NetworkResponseEventArgs : EventArgs {
 		/// Shared JNI member table for the NetworkClient interface type. java_class_ref and
 		/// ThresholdType both read from it.
 		/// </summary>
-		static readonly JniPeerMembers _members = new XAPeerMembers ("com/torvarel/core/network/NetworkClient", typeof (INetworkClientInvoker));
+		static readonly JniPeerMembers _members = new XAPeerMembers ("com/tealium/core/network/NetworkClient", typeof (INetworkClientInvoker));
 
 		[global::System.Diagnostics.DebuggerBrowsable (global::System.Diagnostics.DebuggerBrowsableState.Never)]
 		[global::System.ComponentModel.EditorBrowsable (global::System.ComponentModel.EditorBrowsableState.Never)]
@@ -137,7 +137,7 @@ public class NetworkResponseEventArgs : EventArgs {
 		{
 			if (!JNIEnv.IsInstanceOf (handle, java_class_ref))
 				throw new InvalidCastException (string.Format ("Unable to convert instance of type '{0}' to type '{1}'.",
-						                          JNIEnv.GetClassNameFromInstance (handle), "com.torvarel.core.network.NetworkClient"));
+						                          JNIEnv.GetClassNameFromInstance (handle), "com.tealium.core.network.NetworkClient"));
 			return handle;
 		}
 
@@ -187,44 +187,44 @@ public class NetworkResponseEventArgs : EventArgs {
 		/// </summary>
 		static IntPtr n_GetConnectivity (IntPtr jnienv, IntPtr native__this)
 		{
-			global::Com.Torvarel.Core.Network.INetworkClient __this = global::Java.Lang.Object.GetObject<global::Com.Torvarel.Core.Network.INetworkClient> (jnienv, native__this, JniHandleOwnership.DoNotTransfer);
+			global::Com.Tealium.Core.Network.INetworkClient __this = global::Java.Lang.Object.GetObject<global::Com.Tealium.Core.Network.INetworkClient> (jnienv, native__this, JniHandleOwnership.DoNotTransfer);
 			return JNIEnv.ToLocalJniHandle (__this.Connectivity);
 		}
 
-		static Delegate GetSetConnectivity_Lcom_torvarel_core_network_Connectivity_Handler ()
+		static Delegate GetSetConnectivity_Lcom_tealium_core_network_Connectivity_Handler ()
 		{
-			if (cb_setConnectivity_Lcom_torvarel_core_network_Connectivity_ == null)
-				cb_setConnectivity_Lcom_torvarel_core_network_Connectivity_ = JNINativeWrapper.CreateDelegate ((_JniMarshal_PPL_V) n_SetConnectivity_Lcom_torvarel_core_network_Connectivity_);
-			return cb_setConnectivity_Lcom_torvarel_core_network_Connectivity_;
+			if (cb_setConnectivity_Lcom_tealium_core_network_Connectivity_ == null)
+				cb_setConnectivity_Lcom_tealium_core_network_Connectivity_ = JNINativeWrapper.CreateDelegate ((_JniMarshal_PPL_V) n_SetConnectivity_Lcom_tealium_core_network_Connectivity_);
+			return cb_setConnectivity_Lcom_tealium_core_network_Connectivity_;
 		}
 
-		static void n_SetConnectivity_Lcom_torvarel_core_network_Connectivity_ (IntPtr jnienv, IntPtr native__this, IntPtr native_value)
+		static void n_SetConnectivity_Lcom_tealium_core_network_Connectivity_ (IntPtr jnienv, IntPtr native__this, IntPtr native_value)
 		{
-			global::Com.Torvarel.Core.Network.INetworkClient __this = global::Java.Lang.Object.GetObject<global::Com.Torvarel.Core.Network.INetworkClient> (jnienv, native__this, JniHandleOwnership.DoNotTransfer);
-			global::Com.Torvarel.Core.Network.IConnectivity value = global::Java.Lang.Object.GetObject<global::Com.Torvarel.Core.Network.IConnectivity> (native_value, JniHandleOwnership.DoNotTransfer);
+			global::Com.Tealium.Core.Network.INetworkClient __this = global::Java.Lang.Object.GetObject<global::Com.Tealium.Core.Network.INetworkClient> (jnienv, native__this, JniHandleOwnership.DoNotTransfer);
+			global::Com.Tealium.Core.Network.IConnectivity value = global::Java.Lang.Object.GetObject<global::Com.Tealium.Core.Network.IConnectivity> (native_value, JniHandleOwnership.DoNotTransfer);
 			__this.Connectivity = value;
 		}
 
-		public unsafe global::Com.Torvarel.Core.Network.IConnectivity Connectivity {
+		public unsafe global::Com.Tealium.Core.Network.IConnectivity Connectivity {
 			get {
 				// Method IDs are looked up once per invoker and cached; a zero value means not yet
 				// resolved.
 				if (id_getConnectivity == IntPtr.Zero)
-					id_getConnectivity = JNIEnv.GetMethodID (class_ref, "getConnectivity", "()Lcom/torvarel/core/network/Connectivity;");
+					id_getConnectivity = JNIEnv.GetMethodID (class_ref, "getConnectivity", "()Lcom/tealium/core/network/Connectivity;");
 				// CallObjectMethod returns a local reference; TransferLocalRef hands it to the
 				// wrapper, which releases it, so it is not deleted here.
-				return global::Java.Lang.Object.GetObject<global::Com.Torvarel.Core.Network.IConnectivity> (JNIEnv.CallObjectMethod (((global::Java.Lang.Object) this).Handle, id_getConnectivity), JniHandleOwnership.TransferLocalRef);
+				return global::Java.Lang.Object.GetObject<global::Com.Tealium.Core.Network.IConnectivity> (JNIEnv.CallObjectMethod (((global::Java.Lang.Object) this).Handle, id_getConnectivity), JniHandleOwnership.TransferLocalRef);
 			}
 			set {
-				if (id_setConnectivity_Lcom_torvarel_core_network_Connectivity_ == IntPtr.Zero)
-					id_setConnectivity_Lcom_torvarel_core_network_Connectivity_ = JNIEnv.GetMethodID (class_ref, "setConnectivity", "(Lcom/torvarel/core/network/Connectivity;)V");
+				if (id_setConnectivity_Lcom_tealium_core_network_Connectivity_ == IntPtr.Zero)
+					id_setConnectivity_Lcom_tealium_core_network_Connectivity_ = JNIEnv.GetMethodID (class_ref, "setConnectivity", "(Lcom/tealium/core/network/Connectivity;)V");
 				// JValue arguments live on the stack for the duration of the call only; no heap
 				// allocation or pinning is needed.
 				JValue* __args = stackalloc JValue [1];
 				// A null managed value is passed to Java as a null reference (IntPtr.Zero) rather
 				// than dereferenced.
 				__args [0] = new JValue (value == null ? IntPtr.Zero : ((global::Java.Lang.Object) value).Handle);
-				JNIEnv.CallVoidMethod  (((global::Java.Lang.Object) this).Handle, id_setConnectivity_Lcom_torvarel_core_network_Connectivity_, __args);
+				JNIEnv.CallVoidMethod  (((global::Java.Lang.Object) this).Handle, id_setConnectivity_Lcom_tealium_core_network_Connectivity_, __args);
 			}
 		}
 
@@ -237,36 +237,36 @@ public class NetworkResponseEventArgs : EventArgs {
 
 		static IntPtr n_GetNetworkClientListener (IntPtr jnienv, IntPtr native__this)
 		{
-			global::Com.Torvarel.Core.Network.INetworkClient __this = global::Java.Lang.Object.GetObject<global::Com.Torvarel.Core.Network.INetworkClient> (jnienv, native__this, JniHandleOwnership.DoNotTransfer);
+			global::Com.Tealium.Core.Network.INetworkClient __this = global::Java.Lang.Object.GetObject<global::Com.Tealium.Core.Network.INetworkClient> (jnienv, native__this, JniHandleOwnership.DoNotTransfer);
 			return JNIEnv.ToLocalJniHandle (__this.NetworkClientListener);
 		}
 
-		static Delegate GetSetNetworkClientListener_Lcom_torvarel_core_network_NetworkClientListener_Handler ()
+		static Delegate GetSetNetworkClientListener_Lcom_tealium_core_network_NetworkClientListener_Handler ()
 		{
-			if (cb_setNetworkClientListener_Lcom_torvarel_core_network_NetworkClientListener_ == null)
-				cb_setNetworkClientListener_Lcom_torvarel_core_network_NetworkClientListener_ = JNINativeWrapper.CreateDelegate ((_JniMarshal_PPL_V) n_SetNetworkClientListener_Lcom_torvarel_core_network_NetworkClientListener_);
-			return cb_setNetworkClientListener_Lcom_torvarel_core_network_NetworkClientListener_;
+			if (cb_setNetworkClientListener_Lcom_tealium_core_network_NetworkClientListener_ == null)
+				cb_setNetworkClientListener_Lcom_tealium_core_network_NetworkClientListener_ = JNINativeWrapper.CreateDelegate ((_JniMarshal_PPL_V) n_SetNetworkClientListener_Lcom_tealium_core_network_NetworkClientListener_);
+			return cb_setNetworkClientListener_Lcom_tealium_core_network_NetworkClientListener_;
 		}
 
-		static void n_SetNetworkClientListener_Lcom_torvarel_core_network_NetworkClientListener_ (IntPtr jnienv, IntPtr native__this, IntPtr native_value)
+		static void n_SetNetworkClientListener_Lcom_tealium_core_network_NetworkClientListener_ (IntPtr jnienv, IntPtr native__this, IntPtr native_value)
 		{
-			global::Com.Torvarel.Core.Network.INetworkClient __this = global::Java.Lang.Object.GetObject<global::Com.Torvarel.Core.Network.INetworkClient> (jnienv, native__this, JniHandleOwnership.DoNotTransfer);
-			global::Com.Torvarel.Core.Network.INetworkClientListener value = global::Java.Lang.Object.GetObject<global::Com.Torvarel.Core.Network.INetworkClientListener> (native_value, JniHandleOwnership.DoNotTransfer);
+			global::Com.Tealium.Core.Network.INetworkClient __this = global::Java.Lang.Object.GetObject<global::Com.Tealium.Core.Network.INetworkClient> (jnienv, native__this, JniHandleOwnership.DoNotTransfer);
+			global::Com.Tealium.Core.Network.INetworkClientListener value = global::Java.Lang.Object.GetObject<global::Com.Tealium.Core.Network.INetworkClientListener> (native_value, JniHandleOwnership.DoNotTransfer);
 			__this.NetworkClientListener = value;
 		}
 
-		public unsafe global::Com.Torvarel.Core.Network.INetworkClientListener NetworkClientListener {
+		public unsafe global::Com.Tealium.Core.Network.INetworkClientListener NetworkClientListener {
 			get {
 				if (id_getNetworkClientListener == IntPtr.Zero)
-					id_getNetworkClientListener = JNIEnv.GetMethodID (class_ref, "getNetworkClientListener", "()Lcom/torvarel/core/network/NetworkClientListener;");
-				return global::Java.Lang.Object.GetObject<global::Com.Torvarel.Core.Network.INetworkClientListener> (JNIEnv.CallObjectMethod (((global::Java.Lang.Object) this).Handle, id_getNetworkClientListener), JniHandleOwnership.TransferLocalRef);
+					id_getNetworkClientListener = JNIEnv.GetMethodID (class_ref, "getNetworkClientListener", "()Lcom/tealium/core/network/NetworkClientListener;");
+				return global::Java.Lang.Object.GetObject<global::Com.Tealium.Core.Network.INetworkClientListener> (JNIEnv.CallObjectMethod (((global::Java.Lang.Object) this).Handle, id_getNetworkClientListener), JniHandleOwnership.TransferLocalRef);
 			}
 			set {
-				if (id_setNetworkClientListener_Lcom_torvarel_core_network_NetworkClientListener_ == IntPtr.Zero)
-					id_setNetworkClientListener_Lcom_torvarel_core_network_NetworkClientListener_ = JNIEnv.GetMethodID (class_ref, "setNetworkClientListener", "(Lcom/torvarel/core/network/NetworkClientListener;)V");
+				if (id_setNetworkClientListener_Lcom_tealium_core_network_NetworkClientListener_ == IntPtr.Zero)
+					id_setNetworkClientListener_Lcom_tealium_core_network_NetworkClientListener_ = JNIEnv.GetMethodID (class_ref, "setNetworkClientListener", "(Lcom/tealium/core/network/NetworkClientListener;)V");
 				JValue* __args = stackalloc JValue [1];
 				__args [0] = new JValue (value == null ? IntPtr.Zero : ((global::Java.Lang.Object) value).Handle);
-				JNIEnv.CallVoidMethod  (((global::Java.Lang.Object) this).Handle, id_setNetworkClientListener_Lcom_torvarel_core_network_NetworkClientListener_, __args);
+				JNIEnv.CallVoidMethod  (((global::Java.Lang.Object) this).Handle, id_setNetworkClientListener_Lcom_tealium_core_network_NetworkClientListener_, __args);
 			}
 		}
 
@@ -284,7 +284,7 @@ public class NetworkResponseEventArgs : EventArgs {
 		/// </summary>
 		static IntPtr n_Get_Ljava_lang_String_Lkotlin_coroutines_Continuation_ (IntPtr jnienv, IntPtr native__this, IntPtr native_urlString, IntPtr native_p1)
 		{
-			global::Com.Torvarel.Core.Network.INetworkClient __this = global::Java.Lang.Object.GetObject<global::Com.Torvarel.Core.Network.INetworkClient> (jnienv, native__this, JniHandleOwnership.DoNotTransfer);
+			global::Com.Tealium.Core.Network.INetworkClient __this = global::Java.Lang.Object.GetObject<global::Com.Tealium.Core.Network.INetworkClient> (jnienv, native__this, JniHandleOwnership.DoNotTransfer);
 			string urlString = JNIEnv.GetString (native_urlString, JniHandleOwnership.DoNotTransfer);
 			global::Kotlin.Coroutines.IContinuation p1 = global::Java.Lang.Object.GetObject<global::Kotlin.Coroutines.IContinuation> (native_p1, JniHandleOwnership.DoNotTransfer);
 			return JNIEnv.ToLocalJniHandle (__this.Get (urlString, p1));
@@ -320,7 +320,7 @@ public class NetworkResponseEventArgs : EventArgs {
 		/// </summary>
 		static IntPtr n_IfModified_Ljava_lang_String_JLkotlin_coroutines_Continuation_ (IntPtr jnienv, IntPtr native__this, IntPtr native_urlString, long timestamp, IntPtr native_p2)
 		{
-			global::Com.Torvarel.Core.Network.INetworkClient __this = global::Java.Lang.Object.GetObject<global::Com.Torvarel.Core.Network.INetworkClient> (jnienv, native__this, JniHandleOwnership.DoNotTransfer);
+			global::Com.Tealium.Core.Network.INetworkClient __this = global::Java.Lang.Object.GetObject<global::Com.Tealium.Core.Network.INetworkClient> (jnienv, native__this, JniHandleOwnership.DoNotTransfer);
 			string urlString = JNIEnv.GetString (native_urlString, JniHandleOwnership.DoNotTransfer);
 			global::Kotlin.Coroutines.IContinuation p2 = global::Java.Lang.Object.GetObject<global::Kotlin.Coroutines.IContinuation> (native_p2, JniHandleOwnership.DoNotTransfer);
 			return JNIEnv.ToLocalJniHandle (__this.IfModified (urlString, timestamp, p2));
@@ -353,7 +353,7 @@ public class NetworkResponseEventArgs : EventArgs {
 
 		static IntPtr n_Post_Ljava_lang_String_Ljava_lang_String_ZLkotlin_coroutines_Continuation_ (IntPtr jnienv, IntPtr native__this, IntPtr native_payload, IntPtr native_urlString, bool gzip, IntPtr native_p3)
 		{
-			global::Com.Torvarel.Core.Network.INetworkClient __this = global::Java.Lang.Object.GetObject<global::Com.Torvarel.Core.Network.INetworkClient> (jnienv, native__this, JniHandleOwnership.DoNotTransfer);
+			global::Com.Tealium.Core.Network.INetworkClient __this = global::Java.Lang.Object.GetObject<global::Com.Tealium.Core.Network.INetworkClient> (jnienv, native__this, JniHandleOwnership.DoNotTransfer);
 			string payload = JNIEnv.GetString (native_payload, JniHandleOwnership.DoNotTransfer);
 			string urlString = JNIEnv.GetString (native_urlString, JniHandleOwnership.DoNotTransfer);
 			global::Kotlin.Coroutines.IContinuation p3 = global::Java.Lang.Object.GetObject<global::Kotlin.Coroutines.IContinuation> (native_p3, JniHandleOwnership.DoNotTransfer);
@@ -396,7 +396,7 @@ public class NetworkResponseEventArgs : EventArgs {
 		/// </summary>
 		static bool n_ValidUrl_Ljava_lang_String_ (IntPtr jnienv, IntPtr native__this, IntPtr native_urlString)
 		{
-			global::Com.Torvarel.Core.Network.INetworkClient __this = global::Java.Lang.Object.GetObject<global::Com.Torvarel.Core.Network.INetworkClient> (jnienv, native__this, JniHandleOwnership.DoNotTransfer);
+			global::Com.Tealium.Core.Network.INetworkClient __this = global::Java.Lang.Object.GetObject<global::Com.Tealium.Core.Network.INetworkClient> (jnienv, native__this, JniHandleOwnership.DoNotTransfer);
 			string urlString = JNIEnv.GetString (native_urlString, JniHandleOwnership.DoNotTransfer);
 			bool __ret = __this.ValidUrl (urlString);
 			return __ret;
@@ -422,9 +422,9 @@ public class NetworkResponseEventArgs : EventArgs {
 	/// Invoker for the listener interface. It uses the same class_ref ownership and Validate rules
 	/// as INetworkClientInvoker.
 	/// </summary>
-	[global::Android.Runtime.Register ("com/torvarel/core/network/NetworkClientListener", DoNotGenerateAcw=true)]
+	[global::Android.Runtime.Register ("com/tealium/core/network/NetworkClientListener", DoNotGenerateAcw=true)]
 	internal class INetworkClientListenerInvoker : global::Java.Lang.Object, INetworkClientListener {
-		// Metadata.xml XPath class reference: path="/api/package[@name='com.torvarel.core.network']/interface[@name='NetworkClientListener']"
+		// Metadata.xml XPath class reference: path="/api/package[@name='com.tealium.core.network']/interface[@name='NetworkClientListener']"
 		#pragma warning disable 0169
 		static IntPtr java_class_ref {
 			get { return _members.JniPeerType.PeerReference.Handle; }
@@ -442,7 +442,7 @@ public class NetworkResponseEventArgs : EventArgs {
 		#pragma warning restore 0169, 0649
 		IntPtr id_onNetworkResponse_ILjava_lang_String_;
 
-		static readonly JniPeerMembers _members = new XAPeerMembers ("com/torvarel/core/network/NetworkClientListener", typeof (INetworkClientListenerInvoker));
+		static readonly JniPeerMembers _members = new XAPeerMembers ("com/tealium/core/network/NetworkClientListener", typeof (INetworkClientListenerInvoker));
 
 		[global::System.Diagnostics.DebuggerBrowsable (global::System.Diagnostics.DebuggerBrowsableState.Never)]
 		[global::System.ComponentModel.EditorBrowsable (global::System.ComponentModel.EditorBrowsableState.Never)]
@@ -471,7 +471,7 @@ public class NetworkResponseEventArgs : EventArgs {
 		{
 			if (!JNIEnv.IsInstanceOf (handle, java_class_ref))
 				throw new InvalidCastException (string.Format ("Unable to convert instance of type '{0}' to type '{1}'.",
-						                          JNIEnv.GetClassNameFromInstance (handle), "com.torvarel.core.network.NetworkClientListener"));
+						                          JNIEnv.GetClassNameFromInstance (handle), "com.tealium.core.network.NetworkClientListener"));
 			return handle;
 		}
 
@@ -503,7 +503,7 @@ public class NetworkResponseEventArgs : EventArgs {
 		/// </summary>
 		static void n_OnNetworkError_Ljava_lang_String_ (IntPtr jnienv, IntPtr native__this, IntPtr native_message)
 		{
-			global::Com.Torvarel.Core.Network.INetworkClientListener __this = global::Java.Lang.Object.GetObject<global::Com.Torvarel.Core.Network.INetworkClientListener> (jnienv, native__this, JniHandleOwnership.DoNotTransfer);
+			global::Com.Tealium.Core.Network.INetworkClientListener __this = global::Java.Lang.Object.GetObject<global::Com.Tealium.Core.Network.INetworkClientListener> (jnienv, native__this, JniHandleOwnership.DoNotTransfer);
 			string message = JNIEnv.GetString (native_message, JniHandleOwnership.DoNotTransfer);
 			__this.OnNetworkError (message);
 		}
@@ -534,7 +534,7 @@ public class NetworkResponseEventArgs : EventArgs {
 		/// </summary>
 		static void n_OnNetworkResponse_ILjava_lang_String_ (IntPtr jnienv, IntPtr native__this, int status, IntPtr native_response)
 		{
-			global::Com.Torvarel.Core.Network.INetworkClientListener __this = global::Java.Lang.Object.GetObject<global::Com.Torvarel.Core.Network.INetworkClientListener> (jnienv, native__this, JniHandleOwnership.DoNotTransfer);
+			global::Com.Tealium.Core.Network.INetworkClientListener __this = global::Java.Lang.Object.GetObject<global::Com.Tealium.Core.Network.INetworkClientListener> (jnienv, native__this, JniHandleOwnership.DoNotTransfer);
 			string response = JNIEnv.GetString (native_response, JniHandleOwnership.DoNotTransfer);
 			__this.OnNetworkResponse (status, response);
 		}

@@ -1,18 +1,18 @@
 using System;
 using Android.Runtime;
 
-namespace Com.Torvarel.Core.Network
+namespace Com.Tealium.Core.Network
 {
-	// This class cannot be derived in Java code.  Use Com.Torvarel.Core.Network.INetworkClientListenerInvoker if you need to access it in Java code.
-	[global::Android.Runtime.Register ("mono/com/torvarel/core/network/NetworkClientListenerImplementor")]
-	sealed class INetworkClientListenerImplementor : global::Java.Lang.Object, global::Com.Torvarel.Core.Network.INetworkClientListener {
+	// This class cannot be derived in Java code.  Use Com.Tealium.Core.Network.INetworkClientListenerInvoker if you need to access it in Java code.
+	[global::Android.Runtime.Register ("mono/com/tealium/core/network/NetworkClientListenerImplementor")]
+	sealed class INetworkClientListenerImplementor : global::Java.Lang.Object, global::Com.Tealium.Core.Network.INetworkClientListener {
 		/// <summary>
 		/// The Java peer is started and then finished around the base constructor, which must own
 		/// the new local reference before FinishCreateInstance runs its Java constructor.
 		/// </summary>
 		public INetworkClientListenerImplementor (object sender)
 			: base (
-				global::Android.Runtime.JNIEnv.StartCreateInstance ("mono/com/torvarel/core/network/NetworkClientListenerImplementor", "()V"),
+				global::Android.Runtime.JNIEnv.StartCreateInstance ("mono/com/tealium/core/network/NetworkClientListenerImplementor", "()V"),
 				JniHandleOwnership.TransferLocalRef)
 		{
 			global::Android.Runtime.JNIEnv.FinishCreateInstance (((global::Java.Lang.Object) this).Handle, "()V");

@@ -2,20 +2,20 @@ using System;
 using Android.Runtime;
 using Java.Interop;
 
-namespace Com.Torvarel.Core.Network {
+namespace Com.Tealium.Core.Network {
 
 	/// <summary>
 	/// The Java class already exists, so no Java-side wrapper is emitted for it. The class path
 	/// must match the Java class exactly, or every JNI lookup below fails at run time.
 	/// </summary>
-	[global::Android.Runtime.Register ("com/torvarel/core/network/ResourceRetriever", DoNotGenerateAcw=true)]
+	[global::Android.Runtime.Register ("com/tealium/core/network/ResourceRetriever", DoNotGenerateAcw=true)]
 	public sealed class ResourceRetriever : global::Java.Lang.Object {
 		/// <summary>
 		/// One cache of JNI class and method ids shared by all instances. Each member below looks
 		/// up its Java method here by name plus JNI signature, so a typo in an __id string only
 		/// shows up when that member is first called.
 		/// </summary>
-		static readonly JniPeerMembers _members = new XAPeerMembers ("com/torvarel/core/network/ResourceRetriever", typeof (ResourceRetriever));
+		static readonly JniPeerMembers _members = new XAPeerMembers ("com/tealium/core/network/ResourceRetriever", typeof (ResourceRetriever));
 
 		/// <summary>
 		/// This is the Java class handle itself, not a per-instance reference. The shared cache
@@ -49,12 +49,12 @@ namespace Com.Torvarel.Core.Network {
 		{
 		}
 
-		// Metadata.xml XPath constructor reference: path="/api/package[@name='com.torvarel.core.network']/class[@name='ResourceRetriever']/constructor[@name='ResourceRetriever' and count(parameter)=3 and parameter[1][@type='com.torvarel.core.TorvarelConfig'] and parameter[2][@type='java.lang.String'] and parameter[3][@type='com.torvarel.core.network.NetworkClient']]"
+		// Metadata.xml XPath constructor reference: path="/api/package[@name='com.tealium.core.network']/class[@name='ResourceRetriever']/constructor[@name='ResourceRetriever' and count(parameter)=3 and parameter[1][@type='com.tealium.core.TealiumConfig'] and parameter[2][@type='java.lang.String'] and parameter[3][@type='com.tealium.core.network.NetworkClient']]"
 		[global::System.Diagnostics.CodeAnalysis.SuppressMessage ("Trimming", "IL2026", Justification = "The base class is annotated as preserving all members that are being reported by the XPath below.")]
 		[global::System.Diagnostics.CodeAnalysis.SuppressMessage ("AOT", "IL3050", Justification = "The base class is annotated as preserving all members that are being reported by the XPath below.")]
 		[global::System.Diagnostics.CodeAnalysis.SuppressMessage ("Trimming", "IL2067", Justification = "The base class is annotated as preserving all members that are being reported by the XPath below.")]
-		[global::Android.Runtime.Register (".ctor", "(Lcom/torvarel/core/TorvarelConfig;Ljava/lang/String;Lcom/torvarel/core/network/NetworkClient;)V", "")]
-		public unsafe ResourceRetriever (global::Com.Torvarel.Core.TorvarelConfig? config, string resourceUrlString, global::Com.Torvarel.Core.Network.INetworkClient? networkClient)
+		[global::Android.Runtime.Register (".ctor", "(Lcom/tealium/core/TealiumConfig;Ljava/lang/String;Lcom/tealium/core/network/NetworkClient;)V", "")]
+		public unsafe ResourceRetriever (global::Com.Tealium.Core.TealiumConfig? config, string resourceUrlString, global::Com.Tealium.Core.Network.INetworkClient? networkClient)
 			: base (IntPtr.Zero, JniHandleOwnership.DoNotTransfer)
 		{
 			// The handle is already set when Java itself created the object and is only activating
@@ -67,7 +67,7 @@ namespace Com.Torvarel.Core.Network {
 			// path, because local references are limited per native frame.
 			var native_resourceUrlString = global::Android.Runtime.JNIEnv.NewString (resourceUrlString);
 			try {
-				const string __id = "(Lcom/torvarel/core/TorvarelConfig;Ljava/lang/String;Lcom/torvarel/core/network/NetworkClient;)V";
+				const string __id = "(Lcom/tealium/core/TealiumConfig;Ljava/lang/String;Lcom/tealium/core/network/NetworkClient;)V";
 				var __args = stackalloc JniArgumentValue [3];
 				// A null managed argument is passed to Java as a null reference.
 				__args [0] = new JniArgumentValue ((config == null) ? IntPtr.Zero : ((global::Java.Lang.Object) config).Handle);
@@ -91,12 +91,12 @@ namespace Com.Torvarel.Core.Network {
 			}
 		}
 
-		// Metadata.xml XPath constructor reference: path="/api/package[@name='com.torvarel.core.network']/class[@name='ResourceRetriever']/constructor[@name='ResourceRetriever' and count(parameter)=5 and parameter[1][@type='com.torvarel.core.TorvarelConfig'] and parameter[2][@type='java.lang.String'] and parameter[3][@type='com.torvarel.core.network.NetworkClient'] and parameter[4][@type='int'] and parameter[5][@type='kotlin.jvm.internal.DefaultConstructorMarker']]"
+		// Metadata.xml XPath constructor reference: path="/api/package[@name='com.tealium.core.network']/class[@name='ResourceRetriever']/constructor[@name='ResourceRetriever' and count(parameter)=5 and parameter[1][@type='com.tealium.core.TealiumConfig'] and parameter[2][@type='java.lang.String'] and parameter[3][@type='com.tealium.core.network.NetworkClient'] and parameter[4][@type='int'] and parameter[5][@type='kotlin.jvm.internal.DefaultConstructorMarker']]"
 		[global::System.Diagnostics.CodeAnalysis.SuppressMessage ("Trimming", "IL2026", Justification = "The base class is annotated as preserving all members that are being reported by the XPath below.")]
 		[global::System.Diagnostics.CodeAnalysis.SuppressMessage ("AOT", "IL3050", Justification = "The base class is annotated as preserving all members that are being reported by the XPath below.")]
 		[global::System.Diagnostics.CodeAnalysis.SuppressMessage ("Trimming", "IL2067", Justification = "The base class is annotated as preserving all members that are being reported by the XPath below.")]
-		[global::Android.Runtime.Register (".ctor", "(Lcom/torvarel/core/TorvarelConfig;Ljava/lang/String;Lcom/torvarel/core/network/NetworkClient;ILkotlin/jvm/internal/DefaultConstructorMarker;)V", "")]
-		public unsafe ResourceRetriever (global::Com.Torvarel.Core.TorvarelConfig? p0, string p1, global::Com.Torvarel.Core.Network.INetworkClient? p2, int p3, global::Kotlin.Jvm.Internal.DefaultConstructorMarker? p4)
+		[global::Android.Runtime.Register (".ctor", "(Lcom/tealium/core/TealiumConfig;Ljava/lang/String;Lcom/tealium/core/network/NetworkClient;ILkotlin/jvm/internal/DefaultConstructorMarker;)V", "")]
+		public unsafe ResourceRetriever (global::Com.Tealium.Core.TealiumConfig? p0, string p1, global::Com.Tealium.Core.Network.INetworkClient? p2, int p3, global::Kotlin.Jvm.Internal.DefaultConstructorMarker? p4)
 			: base (IntPtr.Zero, JniHandleOwnership.DoNotTransfer)
 		{
 			// Kotlin's synthetic default-arguments constructor. p3 is a bitmask in which each set
@@ -108,7 +108,7 @@ namespace Com.Torvarel.Core.Network {
 
 			var native_p1 = global::Android.Runtime.JNIEnv.NewString (p1);
 			try {
-				const string __id = "(Lcom/torvarel/core/TorvarelConfig;Ljava/lang/String;Lcom/torvarel/core/network/NetworkClient;ILkotlin/jvm/internal/DefaultConstructorMarker;)V";
+				const string __id = "(Lcom/tealium/core/TealiumConfig;Ljava/lang/String;Lcom/tealium/core/network/NetworkClient;ILkotlin/jvm/internal/DefaultConstructorMarker;)V";
 				var __args = stackalloc JniArgumentValue [5];
 				__args [0] = new JniArgumentValue ((p0 == null) ? IntPtr.Zero : ((global::Java.Lang.Object) p0).Handle);
 				__args [1] = new JniArgumentValue (native_p1);
@@ -130,7 +130,7 @@ namespace Com.Torvarel.Core.Network {
 			}
 		}
 
-		// Metadata.xml XPath method reference: path="/api/package[@name='com.torvarel.core.network']/class[@name='ResourceRetriever']/method[@name='getMaxRetries' and count(parameter)=0]"
+		// Metadata.xml XPath method reference: path="/api/package[@name='com.tealium.core.network']/class[@name='ResourceRetriever']/method[@name='getMaxRetries' and count(parameter)=0]"
 		[global::System.Diagnostics.CodeAnalysis.SuppressMessage ("Trimming", "IL2026", Justification = "The base class is annotated as preserving all members that are being reported by the XPath below.")]
 		[global::System.Diagnostics.CodeAnalysis.SuppressMessage ("AOT", "IL3050", Justification = "The base class is annotated as preserving all members that are being reported by the XPath below.")]
 		[global::System.Diagnostics.CodeAnalysis.SuppressMessage ("Trimming", "IL2067", Justification = "The base class is annotated as preserving all members that are being reported by the XPath below.")]
@@ -156,24 +156,24 @@ namespace Com.Torvarel.Core.Network {
 			}
 		}
 
-		// Metadata.xml XPath method reference: path="/api/package[@name='com.torvarel.core.network']/class[@name='ResourceRetriever']/method[@name='getNetworkClient' and count(parameter)=0]"
+		// Metadata.xml XPath method reference: path="/api/package[@name='com.tealium.core.network']/class[@name='ResourceRetriever']/method[@name='getNetworkClient' and count(parameter)=0]"
 		[global::System.Diagnostics.CodeAnalysis.SuppressMessage ("Trimming", "IL2026", Justification = "The base class is annotated as preserving all members that are being reported by the XPath below.")]
 		[global::System.Diagnostics.CodeAnalysis.SuppressMessage ("AOT", "IL3050", Justification = "The base class is annotated as preserving all members that are being reported by the XPath below.")]
 		[global::System.Diagnostics.CodeAnalysis.SuppressMessage ("Trimming", "IL2067", Justification = "The base class is annotated as preserving all members that are being reported by the XPath below.")]
-		public unsafe global::Com.Torvarel.Core.Network.INetworkClient? NetworkClient {
-			[global::Android.Runtime.Register ("getNetworkClient", "()Lcom/torvarel/core/network/NetworkClient;", "")]
+		public unsafe global::Com.Tealium.Core.Network.INetworkClient? NetworkClient {
+			[global::Android.Runtime.Register ("getNetworkClient", "()Lcom/tealium/core/network/NetworkClient;", "")]
 			get {
-				const string __id = "getNetworkClient.()Lcom/torvarel/core/network/NetworkClient;";
+				const string __id = "getNetworkClient.()Lcom/tealium/core/network/NetworkClient;";
 				// The returned local reference is handed to the wrapper, which frees it. A null
 				// Java result comes back as null.
-				return global::Java.Lang.Object.GetObject<global::Com.Torvarel.Core.Network.INetworkClient> (_members.InstanceMethods.InvokeNonvirtualObjectMethod (__id, this, null).Handle, JniHandleOwnership.TransferLocalRef);
+				return global::Java.Lang.Object.GetObject<global::Com.Tealium.Core.Network.INetworkClient> (_members.InstanceMethods.InvokeNonvirtualObjectMethod (__id, this, null).Handle, JniHandleOwnership.TransferLocalRef);
 			}
 			[global::System.Diagnostics.CodeAnalysis.SuppressMessage ("Trimming", "IL2026", Justification = "The base class is annotated as preserving all members that are being reported by the XPath below.")]
 			[global::System.Diagnostics.CodeAnalysis.SuppressMessage ("AOT", "IL3050", Justification = "The base class is annotated as preserving all members that are being reported by the XPath below.")]
 			[global::System.Diagnostics.CodeAnalysis.SuppressMessage ("Trimming", "IL2067", Justification = "The base class is annotated as preserving all members that are being reported by the XPath below.")]
-			[global::Android.Runtime.Register ("setNetworkClient", "(Lcom/torvarel/core/network/NetworkClient;)V", "")]
+			[global::Android.Runtime.Register ("setNetworkClient", "(Lcom/tealium/core/network/NetworkClient;)V", "")]
 			set {
-				const string __id = "setNetworkClient.(Lcom/torvarel/core/network/NetworkClient;)V";
+				const string __id = "setNetworkClient.(Lcom/tealium/core/network/NetworkClient;)V";
 				try {
 					var __args = stackalloc JniArgumentValue [1];
 					// Setting null passes a null Java reference to the setter.
@@ -187,7 +187,7 @@ namespace Com.Torvarel.Core.Network {
 			}
 		}
 
-		// Metadata.xml XPath method reference: path="/api/package[@name='com.torvarel.core.network']/class[@name='ResourceRetriever']/method[@name='getRefreshInterval' and count(parameter)=0]"
+		// Metadata.xml XPath method reference: path="/api/package[@name='com.tealium.core.network']/class[@name='ResourceRetriever']/method[@name='getRefreshInterval' and count(parameter)=0]"
 		[global::System.Diagnostics.CodeAnalysis.SuppressMessage ("Trimming", "IL2026", Justification = "The base class is annotated as preserving all members that are being reported by the XPath below.")]
 		[global::System.Diagnostics.CodeAnalysis.SuppressMessage ("AOT", "IL3050", Justification = "The base class is annotated as preserving all members that are being reported by the XPath below.")]
 		[global::System.Diagnostics.CodeAnalysis.SuppressMessage ("Trimming", "IL2067", Justification = "The base class is annotated as preserving all members that are being reported by the XPath below.")]
@@ -210,7 +210,7 @@ namespace Com.Torvarel.Core.Network {
 			}
 		}
 
-		// Metadata.xml XPath method reference: path="/api/package[@name='com.torvarel.core.network']/class[@name='ResourceRetriever']/method[@name='getUseIfModifed' and count(parameter)=0]"
+		// Metadata.xml XPath method reference: path="/api/package[@name='com.tealium.core.network']/class[@name='ResourceRetriever']/method[@name='getUseIfModifed' and count(parameter)=0]"
 		[global::System.Diagnostics.CodeAnalysis.SuppressMessage ("Trimming", "IL2026", Justification = "The base class is annotated as preserving all members that are being reported by the XPath below.")]
 		[global::System.Diagnostics.CodeAnalysis.SuppressMessage ("AOT", "IL3050", Justification = "The base class is annotated as preserving all members that are being reported by the XPath below.")]
 		[global::System.Diagnostics.CodeAnalysis.SuppressMessage ("Trimming", "IL2067", Justification = "The base class is annotated as preserving all members that are being reported by the XPath below.")]
@@ -234,7 +234,7 @@ namespace Com.Torvarel.Core.Network {
 			}
 		}
 
-		// Metadata.xml XPath method reference: path="/api/package[@name='com.torvarel.core.network']/class[@name='ResourceRetriever']/method[@name='fetch' and count(parameter)=1 and parameter[1][@type='kotlin.coroutines.Continuation']]"
+		// Metadata.xml XPath method reference: path="/api/package[@name='com.tealium.core.network']/class[@name='ResourceRetriever']/method[@name='fetch' and count(parameter)=1 and parameter[1][@type='kotlin.coroutines.Continuation']]"
 		[global::System.Diagnostics.CodeAnalysis.SuppressMessage ("Trimming", "IL2026", Justification = "The base class is annotated as preserving all members that are being reported by the XPath below.")]
 		[global::System.Diagnostics.CodeAnalysis.SuppressMessage ("AOT", "IL3050", Justification = "The base class is annotated as preserving all members that are being reported by the XPath below.")]
 		[global::System.Diagnostics.CodeAnalysis.SuppressMessage ("Trimming", "IL2067", Justification = "The base class is annotated as preserving all members that are being reported by the XPath below.")]
@@ -258,7 +258,7 @@ namespace Com.Torvarel.Core.Network {
 			}
 		}
 
-		// Metadata.xml XPath method reference: path="/api/package[@name='com.torvarel.core.network']/class[@name='ResourceRetriever']/method[@name='shouldFetchFromTimestamp' and count(parameter)=1 and parameter[1][@type='java.lang.Long']]"
+		// Metadata.xml XPath method reference: path="/api/package[@name='com.tealium.core.network']/class[@name='ResourceRetriever']/method[@name='shouldFetchFromTimestamp' and count(parameter)=1 and parameter[1][@type='java.lang.Long']]"
 		[global::System.Diagnostics.CodeAnalysis.SuppressMessage ("Trimming", "IL2026", Justification = "The base class is annotated as preserving all members that are being reported by the XPath below.")]
 		[global::System.Diagnostics.CodeAnalysis.SuppressMessage ("AOT", "IL3050", Justification = "The base class is annotated as preserving all members that are being reported by the XPath below.")]
 		[global::System.Diagnostics.CodeAnalysis.SuppressMessage ("Trimming", "IL2067", Justification = "The base class is annotated as preserving all members that are being reported by the XPath below.")]
@@ -277,7 +277,7 @@ namespace Com.Torvarel.Core.Network {
 			}
 		}
 
-		// Metadata.xml XPath method reference: path="/api/package[@name='com.torvarel.core.network']/class[@name='ResourceRetriever']/method[@name='shouldFetchIfModified' and count(parameter)=1 and parameter[1][@type='kotlin.coroutines.Continuation']]"
+		// Metadata.xml XPath method reference: path="/api/package[@name='com.tealium.core.network']/class[@name='ResourceRetriever']/method[@name='shouldFetchIfModified' and count(parameter)=1 and parameter[1][@type='kotlin.coroutines.Continuation']]"
 		[global::System.Diagnostics.CodeAnalysis.SuppressMessage ("Trimming", "IL2026", Justification = "The base class is annotated as preserving all members that are being reported by the XPath below.")]
 		[global::System.Diagnostics.CodeAnalysis.SuppressMessage ("AOT", "IL3050", Justification = "The base class is annotated as preserving all members that are being reported by the XPath below.")]
 		[global::System.Diagnostics.CodeAnalysis.SuppressMessage ("Trimming", "IL2067", Justification = "The base class is annotated as preserving all members that are being reported by the XPath below.")]

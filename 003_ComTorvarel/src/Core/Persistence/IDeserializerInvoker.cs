@@ -4,14 +4,14 @@ using Android.Runtime;
 using Java.Interop;
 
 
-namespace Com.Torvarel.Core.Persistence {
+namespace Com.Tealium.Core.Persistence {
 	/// <summary>
 	/// Wraps a Java object that implements the Deserializer interface so managed code can call it;
 	/// DoNotGenerateAcw means no Java callable wrapper is generated for this type.
 	/// </summary>
-	[global::Android.Runtime.RegisterAttribute ("com/torvarel/core/persistence/Deserializer", DoNotGenerateAcw=true)]
-	internal class IDeserializerInvoker : global::Java.Lang.Object, global::Com.Torvarel.Core.Persistence.IDeserializer {
-		static readonly JniPeerMembers _members = new XAPeerMembers ("com/torvarel/core/persistence/Deserializer", typeof (IDeserializerInvoker));
+	[global::Android.Runtime.RegisterAttribute ("com/tealium/core/persistence/Deserializer", DoNotGenerateAcw=true)]
+	internal class IDeserializerInvoker : global::Java.Lang.Object, global::Com.Tealium.Core.Persistence.IDeserializer {
+		static readonly JniPeerMembers _members = new XAPeerMembers ("com/tealium/core/persistence/Deserializer", typeof (IDeserializerInvoker));
 
 		static IntPtr java_class_ref {
 			get {
@@ -33,9 +33,9 @@ namespace Com.Torvarel.Core.Persistence {
 
 		IntPtr class_ref;
 
-		public static global::Com.Torvarel.Core.Persistence.IDeserializer? GetObject (IntPtr handle, JniHandleOwnership transfer)
+		public static global::Com.Tealium.Core.Persistence.IDeserializer? GetObject (IntPtr handle, JniHandleOwnership transfer)
 		{
-			return global::Java.Lang.Object.GetObject<global::Com.Torvarel.Core.Persistence.IDeserializer> (handle, transfer);
+			return global::Java.Lang.Object.GetObject<global::Com.Tealium.Core.Persistence.IDeserializer> (handle, transfer);
 		}
 
 		static IntPtr Validate (IntPtr handle)
@@ -44,7 +44,7 @@ namespace Com.Torvarel.Core.Persistence {
 			// handle fails here with a cast error rather than on a later method call.
 			if (!JNIEnv.IsInstanceOf (handle, java_class_ref))
 				throw new InvalidCastException (string.Format ("Unable to convert instance of type '{0}' to type '{1}'.",
-						JNIEnv.GetClassNameFromInstance (handle), "com.torvarel.core.persistence.Deserializer"));
+						JNIEnv.GetClassNameFromInstance (handle), "com.tealium.core.persistence.Deserializer"));
 			return handle;
 		}
 
@@ -82,7 +82,7 @@ namespace Com.Torvarel.Core.Persistence {
 		static IntPtr n_Deserialize_Ljava_lang_String_ (IntPtr jnienv, IntPtr native__this, IntPtr native_value)
 		{
 			// DoNotTransfer because the Java caller still owns the reference passed in.
-			global::Com.Torvarel.Core.Persistence.IDeserializer? __this = global::Java.Lang.Object.GetObject<global::Com.Torvarel.Core.Persistence.IDeserializer> (jnienv, native__this, JniHandleOwnership.DoNotTransfer)!;
+			global::Com.Tealium.Core.Persistence.IDeserializer? __this = global::Java.Lang.Object.GetObject<global::Com.Tealium.Core.Persistence.IDeserializer> (jnienv, native__this, JniHandleOwnership.DoNotTransfer)!;
 			string? value = Android.Runtime.JNIEnv.GetString (native_value, JniHandleOwnership.DoNotTransfer);
 			// A null value from Java reaches Deserialize as null despite the non-null assertion.
 			return JNIEnv.ToLocalJniHandle (__this.Deserialize (value!));

@@ -4,13 +4,13 @@ using Android.Runtime;
 using Java.Interop;
 
 
-namespace Com.Torvarel.Core.Persistence {
+namespace Com.Tealium.Core.Persistence {
 	/// <summary>
 	/// Wraps a Java HashingProvider so managed code can hash input with a named algorithm.
 	/// </summary>
-	[global::Android.Runtime.RegisterAttribute ("com/torvarel/core/persistence/HashingProvider", DoNotGenerateAcw=true)]
-	internal class IHashingProviderInvoker : global::Java.Lang.Object, global::Com.Torvarel.Core.Persistence.IHashingProvider {
-		static readonly JniPeerMembers _members = new XAPeerMembers ("com/torvarel/core/persistence/HashingProvider", typeof (IHashingProviderInvoker));
+	[global::Android.Runtime.RegisterAttribute ("com/tealium/core/persistence/HashingProvider", DoNotGenerateAcw=true)]
+	internal class IHashingProviderInvoker : global::Java.Lang.Object, global::Com.Tealium.Core.Persistence.IHashingProvider {
+		static readonly JniPeerMembers _members = new XAPeerMembers ("com/tealium/core/persistence/HashingProvider", typeof (IHashingProviderInvoker));
 
 		static IntPtr java_class_ref {
 			get {
@@ -32,16 +32,16 @@ namespace Com.Torvarel.Core.Persistence {
 
 		IntPtr class_ref;
 
-		public static global::Com.Torvarel.Core.Persistence.IHashingProvider? GetObject (IntPtr handle, JniHandleOwnership transfer)
+		public static global::Com.Tealium.Core.Persistence.IHashingProvider? GetObject (IntPtr handle, JniHandleOwnership transfer)
 		{
-			return global::Java.Lang.Object.GetObject<global::Com.Torvarel.Core.Persistence.IHashingProvider> (handle, transfer);
+			return global::Java.Lang.Object.GetObject<global::Com.Tealium.Core.Persistence.IHashingProvider> (handle, transfer);
 		}
 
 		static IntPtr Validate (IntPtr handle)
 		{
 			if (!JNIEnv.IsInstanceOf (handle, java_class_ref))
 				throw new InvalidCastException (string.Format ("Unable to convert instance of type '{0}' to type '{1}'.",
-						JNIEnv.GetClassNameFromInstance (handle), "com.torvarel.core.persistence.HashingProvider"));
+						JNIEnv.GetClassNameFromInstance (handle), "com.tealium.core.persistence.HashingProvider"));
 			return handle;
 		}
 
@@ -71,7 +71,7 @@ namespace Com.Torvarel.Core.Persistence {
 
 		static IntPtr n_Hash_Ljava_lang_String_Ljava_lang_String_ (IntPtr jnienv, IntPtr native__this, IntPtr native_algorithm, IntPtr native_input)
 		{
-			global::Com.Torvarel.Core.Persistence.IHashingProvider? __this = global::Java.Lang.Object.GetObject<global::Com.Torvarel.Core.Persistence.IHashingProvider> (jnienv, native__this, JniHandleOwnership.DoNotTransfer)!;
+			global::Com.Tealium.Core.Persistence.IHashingProvider? __this = global::Java.Lang.Object.GetObject<global::Com.Tealium.Core.Persistence.IHashingProvider> (jnienv, native__this, JniHandleOwnership.DoNotTransfer)!;
 			string? algorithm = Android.Runtime.JNIEnv.GetString (native_algorithm, JniHandleOwnership.DoNotTransfer);
 			string? input = Android.Runtime.JNIEnv.GetString (native_input, JniHandleOwnership.DoNotTransfer);
 			// The managed result becomes a new Java string local reference that Java receives as

@@ -6,15 +6,15 @@ using Android.Runtime;
 using Java.Interop;
 
 
-namespace Com.Torvarel.Core.Persistence {
+namespace Com.Tealium.Core.Persistence {
 
 	/// <summary>
 	/// Wraps a Java KeyValueDao so managed code can drive the key-value store; each operation
 	/// resolves its Java method by name and signature on first use.
 	/// </summary>
-	[global::Android.Runtime.RegisterAttribute ("com/torvarel/core/persistence/KeyValueDao", DoNotGenerateAcw=true)]
-	internal class IKeyValueDaoInvoker : global::Java.Lang.Object, global::Com.Torvarel.Core.Persistence.IKeyValueDao {
-		static readonly JniPeerMembers _members = new XAPeerMembers ("com/torvarel/core/persistence/KeyValueDao", typeof (IKeyValueDaoInvoker));
+	[global::Android.Runtime.RegisterAttribute ("com/tealium/core/persistence/KeyValueDao", DoNotGenerateAcw=true)]
+	internal class IKeyValueDaoInvoker : global::Java.Lang.Object, global::Com.Tealium.Core.Persistence.IKeyValueDao {
+		static readonly JniPeerMembers _members = new XAPeerMembers ("com/tealium/core/persistence/KeyValueDao", typeof (IKeyValueDaoInvoker));
 
 		static IntPtr java_class_ref {
 			get {
@@ -36,16 +36,16 @@ namespace Com.Torvarel.Core.Persistence {
 
 		IntPtr class_ref;
 
-		public static global::Com.Torvarel.Core.Persistence.IKeyValueDao? GetObject (IntPtr handle, JniHandleOwnership transfer)
+		public static global::Com.Tealium.Core.Persistence.IKeyValueDao? GetObject (IntPtr handle, JniHandleOwnership transfer)
 		{
-			return global::Java.Lang.Object.GetObject<global::Com.Torvarel.Core.Persistence.IKeyValueDao> (handle, transfer);
+			return global::Java.Lang.Object.GetObject<global::Com.Tealium.Core.Persistence.IKeyValueDao> (handle, transfer);
 		}
 
 		static IntPtr Validate (IntPtr handle)
 		{
 			if (!JNIEnv.IsInstanceOf (handle, java_class_ref))
 				throw new InvalidCastException (string.Format ("Unable to convert instance of type '{0}' to type '{1}'.",
-						JNIEnv.GetClassNameFromInstance (handle), "com.torvarel.core.persistence.KeyValueDao"));
+						JNIEnv.GetClassNameFromInstance (handle), "com.tealium.core.persistence.KeyValueDao"));
 			return handle;
 		}
 
@@ -79,7 +79,7 @@ namespace Com.Torvarel.Core.Persistence {
 
 		static IntPtr n_GetAll (IntPtr jnienv, IntPtr native__this)
 		{
-			global::Com.Torvarel.Core.Persistence.IKeyValueDao? __this = global::Java.Lang.Object.GetObject<global::Com.Torvarel.Core.Persistence.IKeyValueDao> (jnienv, native__this, JniHandleOwnership.DoNotTransfer)!;
+			global::Com.Tealium.Core.Persistence.IKeyValueDao? __this = global::Java.Lang.Object.GetObject<global::Com.Tealium.Core.Persistence.IKeyValueDao> (jnienv, native__this, JniHandleOwnership.DoNotTransfer)!;
 			// The managed dictionary is turned into a Java Map local reference that Java receives
 			// as the return value.
 			return JavaDictionary.ToLocalJniHandle (__this.All);
@@ -108,7 +108,7 @@ namespace Com.Torvarel.Core.Persistence {
 
 		static void n_Clear (IntPtr jnienv, IntPtr native__this)
 		{
-			global::Com.Torvarel.Core.Persistence.IKeyValueDao? __this = global::Java.Lang.Object.GetObject<global::Com.Torvarel.Core.Persistence.IKeyValueDao> (jnienv, native__this, JniHandleOwnership.DoNotTransfer)!;
+			global::Com.Tealium.Core.Persistence.IKeyValueDao? __this = global::Java.Lang.Object.GetObject<global::Com.Tealium.Core.Persistence.IKeyValueDao> (jnienv, native__this, JniHandleOwnership.DoNotTransfer)!;
 			__this.Clear ();
 		}
 #pragma warning restore 0169
@@ -133,7 +133,7 @@ namespace Com.Torvarel.Core.Persistence {
 
 		static bool n_Contains_Ljava_lang_Object_ (IntPtr jnienv, IntPtr native__this, IntPtr native_key)
 		{
-			global::Com.Torvarel.Core.Persistence.IKeyValueDao? __this = global::Java.Lang.Object.GetObject<global::Com.Torvarel.Core.Persistence.IKeyValueDao> (jnienv, native__this, JniHandleOwnership.DoNotTransfer)!;
+			global::Com.Tealium.Core.Persistence.IKeyValueDao? __this = global::Java.Lang.Object.GetObject<global::Com.Tealium.Core.Persistence.IKeyValueDao> (jnienv, native__this, JniHandleOwnership.DoNotTransfer)!;
 			// A null key from Java is handed on as null even though the result is asserted
 			// non-null.
 			var key = global::Java.Lang.Object.GetObject<global::Java.Lang.Object> (native_key, JniHandleOwnership.DoNotTransfer)!;
@@ -168,7 +168,7 @@ namespace Com.Torvarel.Core.Persistence {
 
 		static int n_Count (IntPtr jnienv, IntPtr native__this)
 		{
-			global::Com.Torvarel.Core.Persistence.IKeyValueDao? __this = global::Java.Lang.Object.GetObject<global::Com.Torvarel.Core.Persistence.IKeyValueDao> (jnienv, native__this, JniHandleOwnership.DoNotTransfer)!;
+			global::Com.Tealium.Core.Persistence.IKeyValueDao? __this = global::Java.Lang.Object.GetObject<global::Com.Tealium.Core.Persistence.IKeyValueDao> (jnienv, native__this, JniHandleOwnership.DoNotTransfer)!;
 			// The count is a Java int, so it is limited to the 32-bit range.
 			return __this.Count ();
 		}
@@ -193,7 +193,7 @@ namespace Com.Torvarel.Core.Persistence {
 
 		static void n_Delete_Ljava_lang_Object_ (IntPtr jnienv, IntPtr native__this, IntPtr native_key)
 		{
-			global::Com.Torvarel.Core.Persistence.IKeyValueDao? __this = global::Java.Lang.Object.GetObject<global::Com.Torvarel.Core.Persistence.IKeyValueDao> (jnienv, native__this, JniHandleOwnership.DoNotTransfer)!;
+			global::Com.Tealium.Core.Persistence.IKeyValueDao? __this = global::Java.Lang.Object.GetObject<global::Com.Tealium.Core.Persistence.IKeyValueDao> (jnienv, native__this, JniHandleOwnership.DoNotTransfer)!;
 			var key = global::Java.Lang.Object.GetObject<global::Java.Lang.Object> (native_key, JniHandleOwnership.DoNotTransfer)!;
 			__this.Delete (key);
 		}
@@ -224,7 +224,7 @@ namespace Com.Torvarel.Core.Persistence {
 
 		static IntPtr n_Get_Ljava_lang_Object_ (IntPtr jnienv, IntPtr native__this, IntPtr native_key)
 		{
-			global::Com.Torvarel.Core.Persistence.IKeyValueDao? __this = global::Java.Lang.Object.GetObject<global::Com.Torvarel.Core.Persistence.IKeyValueDao> (jnienv, native__this, JniHandleOwnership.DoNotTransfer)!;
+			global::Com.Tealium.Core.Persistence.IKeyValueDao? __this = global::Java.Lang.Object.GetObject<global::Com.Tealium.Core.Persistence.IKeyValueDao> (jnienv, native__this, JniHandleOwnership.DoNotTransfer)!;
 			var key = global::Java.Lang.Object.GetObject<global::Java.Lang.Object> (native_key, JniHandleOwnership.DoNotTransfer)!;
 			return JNIEnv.ToLocalJniHandle (__this.Get (key));
 		}
@@ -256,7 +256,7 @@ namespace Com.Torvarel.Core.Persistence {
 
 		static void n_Insert_Ljava_lang_Object_ (IntPtr jnienv, IntPtr native__this, IntPtr native_item)
 		{
-			global::Com.Torvarel.Core.Persistence.IKeyValueDao? __this = global::Java.Lang.Object.GetObject<global::Com.Torvarel.Core.Persistence.IKeyValueDao> (jnienv, native__this, JniHandleOwnership.DoNotTransfer)!;
+			global::Com.Tealium.Core.Persistence.IKeyValueDao? __this = global::Java.Lang.Object.GetObject<global::Com.Tealium.Core.Persistence.IKeyValueDao> (jnienv, native__this, JniHandleOwnership.DoNotTransfer)!;
 			// The item reaches the managed Insert as a plain Java.Lang.Object; its concrete type
 			// is not checked here.
 			var item = global::Java.Lang.Object.GetObject<global::Java.Lang.Object> (native_item, JniHandleOwnership.DoNotTransfer)!;
@@ -287,7 +287,7 @@ namespace Com.Torvarel.Core.Persistence {
 
 		static IntPtr n_Keys (IntPtr jnienv, IntPtr native__this)
 		{
-			global::Com.Torvarel.Core.Persistence.IKeyValueDao? __this = global::Java.Lang.Object.GetObject<global::Com.Torvarel.Core.Persistence.IKeyValueDao> (jnienv, native__this, JniHandleOwnership.DoNotTransfer)!;
+			global::Com.Tealium.Core.Persistence.IKeyValueDao? __this = global::Java.Lang.Object.GetObject<global::Com.Tealium.Core.Persistence.IKeyValueDao> (jnienv, native__this, JniHandleOwnership.DoNotTransfer)!;
 			// The managed list is turned into a Java List local reference that Java receives as
 			// the return value.
 			return JavaList.ToLocalJniHandle (__this.Keys ());
@@ -315,7 +315,7 @@ namespace Com.Torvarel.Core.Persistence {
 
 		static void n_PurgeExpired (IntPtr jnienv, IntPtr native__this)
 		{
-			global::Com.Torvarel.Core.Persistence.IKeyValueDao? __this = global::Java.Lang.Object.GetObject<global::Com.Torvarel.Core.Persistence.IKeyValueDao> (jnienv, native__this, JniHandleOwnership.DoNotTransfer)!;
+			global::Com.Tealium.Core.Persistence.IKeyValueDao? __this = global::Java.Lang.Object.GetObject<global::Com.Tealium.Core.Persistence.IKeyValueDao> (jnienv, native__this, JniHandleOwnership.DoNotTransfer)!;
 			__this.PurgeExpired ();
 		}
 #pragma warning restore 0169
@@ -340,7 +340,7 @@ namespace Com.Torvarel.Core.Persistence {
 
 		static void n_Update_Ljava_lang_Object_ (IntPtr jnienv, IntPtr native__this, IntPtr native_item)
 		{
-			global::Com.Torvarel.Core.Persistence.IKeyValueDao? __this = global::Java.Lang.Object.GetObject<global::Com.Torvarel.Core.Persistence.IKeyValueDao> (jnienv, native__this, JniHandleOwnership.DoNotTransfer)!;
+			global::Com.Tealium.Core.Persistence.IKeyValueDao? __this = global::Java.Lang.Object.GetObject<global::Com.Tealium.Core.Persistence.IKeyValueDao> (jnienv, native__this, JniHandleOwnership.DoNotTransfer)!;
 			var item = global::Java.Lang.Object.GetObject<global::Java.Lang.Object> (native_item, JniHandleOwnership.DoNotTransfer)!;
 			__this.Update (item);
 		}
@@ -369,7 +369,7 @@ namespace Com.Torvarel.Core.Persistence {
 
 		static void n_Upsert_Ljava_lang_Object_ (IntPtr jnienv, IntPtr native__this, IntPtr native_item)
 		{
-			global::Com.Torvarel.Core.Persistence.IKeyValueDao? __this = global::Java.Lang.Object.GetObject<global::Com.Torvarel.Core.Persistence.IKeyValueDao> (jnienv, native__this, JniHandleOwnership.DoNotTransfer)!;
+			global::Com.Tealium.Core.Persistence.IKeyValueDao? __this = global::Java.Lang.Object.GetObject<global::Com.Tealium.Core.Persistence.IKeyValueDao> (jnienv, native__this, JniHandleOwnership.DoNotTransfer)!;
 			var item = global::Java.Lang.Object.GetObject<global::Java.Lang.Object> (native_item, JniHandleOwnership.DoNotTransfer)!;
 			__this.Upsert (item);
 		}

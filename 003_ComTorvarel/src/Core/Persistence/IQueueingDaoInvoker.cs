@@ -2,19 +2,19 @@ using System;
 using Android.Runtime;
 using Java.Interop;
 
-namespace Com.Torvarel.Core.Persistence {
+namespace Com.Tealium.Core.Persistence {
 	/// <summary>
 	/// Wraps a Java object that implements the QueueingDao interface so managed code can call it
 	/// through IQueueingDao. DoNotGenerateAcw means no Java-side class is generated for this
 	/// wrapper.
 	/// </summary>
-	[Android.Runtime.Register ("com/torvarel/core/persistence/QueueingDao", DoNotGenerateAcw=true)]
-	internal class IQueueingDaoInvoker : global::Java.Lang.Object, global::Com.Torvarel.Core.Persistence.IQueueingDao {
+	[Android.Runtime.Register ("com/tealium/core/persistence/QueueingDao", DoNotGenerateAcw=true)]
+	internal class IQueueingDaoInvoker : global::Java.Lang.Object, global::Com.Tealium.Core.Persistence.IQueueingDao {
 		/// <summary>
 		/// Keyed by the interface's JNI name. java_class_ref is therefore the interface class,
 		/// which Validate uses for the instance check.
 		/// </summary>
-		static readonly JniPeerMembers _members = new XAPeerMembers ("com/torvarel/core/persistence/QueueingDao", typeof (IQueueingDaoInvoker));
+		static readonly JniPeerMembers _members = new XAPeerMembers ("com/tealium/core/persistence/QueueingDao", typeof (IQueueingDaoInvoker));
 		static IntPtr java_class_ref {
 			get { return _members.JniPeerType.PeerReference.Handle; }
 		}
@@ -41,9 +41,9 @@ namespace Com.Torvarel.Core.Persistence {
 		/// </summary>
 		IntPtr class_ref;
 
-		public static new global::Com.Torvarel.Core.Persistence.IQueueingDao GetObject (IntPtr handle, global::Android.Runtime.JniHandleOwnership transfer)
+		public static new global::Com.Tealium.Core.Persistence.IQueueingDao GetObject (IntPtr handle, global::Android.Runtime.JniHandleOwnership transfer)
 		{
-			return global::Java.Lang.Object.GetObject<global::Com.Torvarel.Core.Persistence.IQueueingDao> (handle, transfer);
+			return global::Java.Lang.Object.GetObject<global::Com.Tealium.Core.Persistence.IQueueingDao> (handle, transfer);
 		}
 
 		/// <summary>
@@ -54,7 +54,7 @@ namespace Com.Torvarel.Core.Persistence {
 		{
 			if (!JNIEnv.IsInstanceOf (handle, java_class_ref))
 				throw new InvalidCastException (string.Format ("Unable to convert instance of type '{0}' to type '{1}'.",
-				                            JNIEnv.GetClassNameFromInstance (handle), "com.torvarel.core.persistence.QueueingDao"));
+				                            JNIEnv.GetClassNameFromInstance (handle), "com.tealium.core.persistence.QueueingDao"));
 			return handle;
 		}
 
@@ -102,7 +102,7 @@ namespace Com.Torvarel.Core.Persistence {
 		/// </summary>
 		static IntPtr n_Dequeue (IntPtr jnienv, IntPtr native__this)
 		{
-			return JNIEnv.ToLocalJniHandle (global::Java.Lang.Object.GetObject<global::Com.Torvarel.Core.Persistence.IQueueingDao> (jnienv, native__this, JniHandleOwnership.DoNotTransfer)!.Dequeue ());
+			return JNIEnv.ToLocalJniHandle (global::Java.Lang.Object.GetObject<global::Com.Tealium.Core.Persistence.IQueueingDao> (jnienv, native__this, JniHandleOwnership.DoNotTransfer)!.Dequeue ());
 		}
 
 		public global::Java.Lang.Object Dequeue ()
@@ -128,7 +128,7 @@ namespace Com.Torvarel.Core.Persistence {
 		IntPtr id_dequeue_I;
 		static IntPtr n_Dequeue_I (IntPtr jnienv, IntPtr native__this, int count)
 		{
-			return global::Android.Runtime.JavaList.ToLocalJniHandle (global::Java.Lang.Object.GetObject<global::Com.Torvarel.Core.Persistence.IQueueingDao> (jnienv, native__this, JniHandleOwnership.DoNotTransfer)!.Dequeue (count));
+			return global::Android.Runtime.JavaList.ToLocalJniHandle (global::Java.Lang.Object.GetObject<global::Com.Tealium.Core.Persistence.IQueueingDao> (jnienv, native__this, JniHandleOwnership.DoNotTransfer)!.Dequeue (count));
 		}
 
 		/// <summary>
@@ -158,7 +158,7 @@ namespace Com.Torvarel.Core.Persistence {
 		IntPtr id_enqueue_Ljava_util_List_;
 		static void n_Enqueue_Ljava_util_List_ (IntPtr jnienv, IntPtr native__this, IntPtr native_items)
 		{
-			global::Com.Torvarel.Core.Persistence.IQueueingDao __this = global::Java.Lang.Object.GetObject<global::Com.Torvarel.Core.Persistence.IQueueingDao> (jnienv, native__this, JniHandleOwnership.DoNotTransfer)!;
+			global::Com.Tealium.Core.Persistence.IQueueingDao __this = global::Java.Lang.Object.GetObject<global::Com.Tealium.Core.Persistence.IQueueingDao> (jnienv, native__this, JniHandleOwnership.DoNotTransfer)!;
 			// DoNotTransfer because the JNI caller still owns native_items. The wrapper must not
 			// release it.
 			var items = global::Android.Runtime.JavaList.FromJniHandle (native_items, JniHandleOwnership.DoNotTransfer);
@@ -190,7 +190,7 @@ namespace Com.Torvarel.Core.Persistence {
 		IntPtr id_enqueue_Ljava_lang_Object_;
 		static void n_Enqueue_Ljava_lang_Object_ (IntPtr jnienv, IntPtr native__this, IntPtr native_item)
 		{
-			global::Com.Torvarel.Core.Persistence.IQueueingDao __this = global::Java.Lang.Object.GetObject<global::Com.Torvarel.Core.Persistence.IQueueingDao> (jnienv, native__this, JniHandleOwnership.DoNotTransfer)!;
+			global::Com.Tealium.Core.Persistence.IQueueingDao __this = global::Java.Lang.Object.GetObject<global::Com.Tealium.Core.Persistence.IQueueingDao> (jnienv, native__this, JniHandleOwnership.DoNotTransfer)!;
 			var item = global::Java.Lang.Object.GetObject<global::Java.Lang.Object> (native_item, JniHandleOwnership.DoNotTransfer);
 			__this.Enqueue (item);
 		}
@@ -223,7 +223,7 @@ namespace Com.Torvarel.Core.Persistence {
 		IntPtr id_resize_I;
 		static void n_Resize_I (IntPtr jnienv, IntPtr native__this, int size)
 		{
-			global::Java.Lang.Object.GetObject<global::Com.Torvarel.Core.Persistence.IQueueingDao> (jnienv, native__this, JniHandleOwnership.DoNotTransfer)!.Resize (size);
+			global::Java.Lang.Object.GetObject<global::Com.Tealium.Core.Persistence.IQueueingDao> (jnienv, native__this, JniHandleOwnership.DoNotTransfer)!.Resize (size);
 		}
 
 		/// <summary>
@@ -253,7 +253,7 @@ namespace Com.Torvarel.Core.Persistence {
 		{
 			// The managed implementation's All is converted to a new java.util.Map local reference
 			// for the Java caller.
-			return global::Android.Runtime.JavaDictionary.ToLocalJniHandle (global::Java.Lang.Object.GetObject<global::Com.Torvarel.Core.Persistence.IQueueingDao> (jnienv, native__this, JniHandleOwnership.DoNotTransfer)!.All);
+			return global::Android.Runtime.JavaDictionary.ToLocalJniHandle (global::Java.Lang.Object.GetObject<global::Com.Tealium.Core.Persistence.IQueueingDao> (jnienv, native__this, JniHandleOwnership.DoNotTransfer)!.All);
 		}
 
 		/// <summary>
@@ -279,7 +279,7 @@ namespace Com.Torvarel.Core.Persistence {
 		IntPtr id_clear;
 		static void n_Clear (IntPtr jnienv, IntPtr native__this)
 		{
-			global::Java.Lang.Object.GetObject<global::Com.Torvarel.Core.Persistence.IQueueingDao> (jnienv, native__this, JniHandleOwnership.DoNotTransfer)!.Clear ();
+			global::Java.Lang.Object.GetObject<global::Com.Tealium.Core.Persistence.IQueueingDao> (jnienv, native__this, JniHandleOwnership.DoNotTransfer)!.Clear ();
 		}
 
 		public void Clear ()
@@ -301,7 +301,7 @@ namespace Com.Torvarel.Core.Persistence {
 		IntPtr id_contains_Ljava_lang_Object_;
 		static bool n_Contains_Ljava_lang_Object_ (IntPtr jnienv, IntPtr native__this, IntPtr native_key)
 		{
-			global::Com.Torvarel.Core.Persistence.IQueueingDao __this = global::Java.Lang.Object.GetObject<global::Com.Torvarel.Core.Persistence.IQueueingDao> (jnienv, native__this, JniHandleOwnership.DoNotTransfer)!;
+			global::Com.Tealium.Core.Persistence.IQueueingDao __this = global::Java.Lang.Object.GetObject<global::Com.Tealium.Core.Persistence.IQueueingDao> (jnienv, native__this, JniHandleOwnership.DoNotTransfer)!;
 			var key = global::Java.Lang.Object.GetObject<global::Java.Lang.Object> (native_key, JniHandleOwnership.DoNotTransfer);
 			// The jboolean from the managed implementation is returned straight to the JNI caller.
 			bool __ret = __this.Contains (key);
@@ -333,7 +333,7 @@ namespace Com.Torvarel.Core.Persistence {
 		IntPtr id_count;
 		static int n_Count (IntPtr jnienv, IntPtr native__this)
 		{
-			global::Com.Torvarel.Core.Persistence.IQueueingDao __this = global::Java.Lang.Object.GetObject<global::Com.Torvarel.Core.Persistence.IQueueingDao> (jnienv, native__this, JniHandleOwnership.DoNotTransfer)!;
+			global::Com.Tealium.Core.Persistence.IQueueingDao __this = global::Java.Lang.Object.GetObject<global::Com.Tealium.Core.Persistence.IQueueingDao> (jnienv, native__this, JniHandleOwnership.DoNotTransfer)!;
 			int __ret = __this.Count ();
 			return __ret;
 		}
@@ -358,7 +358,7 @@ namespace Com.Torvarel.Core.Persistence {
 		IntPtr id_delete_Ljava_lang_Object_;
 		static void n_Delete_Ljava_lang_Object_ (IntPtr jnienv, IntPtr native__this, IntPtr native_key)
 		{
-			global::Com.Torvarel.Core.Persistence.IQueueingDao __this = global::Java.Lang.Object.GetObject<global::Com.Torvarel.Core.Persistence.IQueueingDao> (jnienv, native__this, JniHandleOwnership.DoNotTransfer)!;
+			global::Com.Tealium.Core.Persistence.IQueueingDao __this = global::Java.Lang.Object.GetObject<global::Com.Tealium.Core.Persistence.IQueueingDao> (jnienv, native__this, JniHandleOwnership.DoNotTransfer)!;
 			var key = global::Java.Lang.Object.GetObject<global::Java.Lang.Object> (native_key, JniHandleOwnership.DoNotTransfer);
 			__this.Delete (key);
 		}
@@ -389,7 +389,7 @@ namespace Com.Torvarel.Core.Persistence {
 		IntPtr id_get_Ljava_lang_Object_;
 		static IntPtr n_Get_Ljava_lang_Object_ (IntPtr jnienv, IntPtr native__this, IntPtr native_key)
 		{
-			global::Com.Torvarel.Core.Persistence.IQueueingDao __this = global::Java.Lang.Object.GetObject<global::Com.Torvarel.Core.Persistence.IQueueingDao> (jnienv, native__this, JniHandleOwnership.DoNotTransfer)!;
+			global::Com.Tealium.Core.Persistence.IQueueingDao __this = global::Java.Lang.Object.GetObject<global::Com.Tealium.Core.Persistence.IQueueingDao> (jnienv, native__this, JniHandleOwnership.DoNotTransfer)!;
 			var key = global::Java.Lang.Object.GetObject<global::Java.Lang.Object> (native_key, JniHandleOwnership.DoNotTransfer);
 			return JNIEnv.ToLocalJniHandle (__this.Get (key));
 		}
@@ -423,7 +423,7 @@ namespace Com.Torvarel.Core.Persistence {
 		IntPtr id_insert_Ljava_lang_Object_;
 		static void n_Insert_Ljava_lang_Object_ (IntPtr jnienv, IntPtr native__this, IntPtr native_item)
 		{
-			global::Com.Torvarel.Core.Persistence.IQueueingDao __this = global::Java.Lang.Object.GetObject<global::Com.Torvarel.Core.Persistence.IQueueingDao> (jnienv, native__this, JniHandleOwnership.DoNotTransfer)!;
+			global::Com.Tealium.Core.Persistence.IQueueingDao __this = global::Java.Lang.Object.GetObject<global::Com.Tealium.Core.Persistence.IQueueingDao> (jnienv, native__this, JniHandleOwnership.DoNotTransfer)!;
 			var item = global::Java.Lang.Object.GetObject<global::Java.Lang.Object> (native_item, JniHandleOwnership.DoNotTransfer);
 			__this.Insert (item);
 		}
@@ -451,7 +451,7 @@ namespace Com.Torvarel.Core.Persistence {
 		IntPtr id_keys;
 		static IntPtr n_Keys (IntPtr jnienv, IntPtr native__this)
 		{
-			global::Com.Torvarel.Core.Persistence.IQueueingDao __this = global::Java.Lang.Object.GetObject<global::Com.Torvarel.Core.Persistence.IQueueingDao> (jnienv, native__this, JniHandleOwnership.DoNotTransfer)!;
+			global::Com.Tealium.Core.Persistence.IQueueingDao __this = global::Java.Lang.Object.GetObject<global::Com.Tealium.Core.Persistence.IQueueingDao> (jnienv, native__this, JniHandleOwnership.DoNotTransfer)!;
 			var __ret = __this.Keys ();
 			return global::Android.Runtime.JavaList.ToLocalJniHandle (__ret);
 		}
@@ -477,7 +477,7 @@ namespace Com.Torvarel.Core.Persistence {
 		IntPtr id_purgeExpired;
 		static void n_PurgeExpired (IntPtr jnienv, IntPtr native__this)
 		{
-			global::Com.Torvarel.Core.Persistence.IQueueingDao __this = global::Java.Lang.Object.GetObject<global::Com.Torvarel.Core.Persistence.IQueueingDao> (jnienv, native__this, JniHandleOwnership.DoNotTransfer)!;
+			global::Com.Tealium.Core.Persistence.IQueueingDao __this = global::Java.Lang.Object.GetObject<global::Com.Tealium.Core.Persistence.IQueueingDao> (jnienv, native__this, JniHandleOwnership.DoNotTransfer)!;
 			__this.PurgeExpired ();
 		}
 
@@ -504,7 +504,7 @@ namespace Com.Torvarel.Core.Persistence {
 		IntPtr id_update_Ljava_lang_Object_;
 		static void n_Update_Ljava_lang_Object_ (IntPtr jnienv, IntPtr native__this, IntPtr native_item)
 		{
-			global::Com.Torvarel.Core.Persistence.IQueueingDao __this = global::Java.Lang.Object.GetObject<global::Com.Torvarel.Core.Persistence.IQueueingDao> (jnienv, native__this, JniHandleOwnership.DoNotTransfer)!;
+			global::Com.Tealium.Core.Persistence.IQueueingDao __this = global::Java.Lang.Object.GetObject<global::Com.Tealium.Core.Persistence.IQueueingDao> (jnienv, native__this, JniHandleOwnership.DoNotTransfer)!;
 			var item = global::Java.Lang.Object.GetObject<global::Java.Lang.Object> (native_item, JniHandleOwnership.DoNotTransfer);
 			__this.Update (item);
 		}
@@ -536,7 +536,7 @@ namespace Com.Torvarel.Core.Persistence {
 		IntPtr id_upsert_Ljava_lang_Object_;
 		static void n_Upsert_Ljava_lang_Object_ (IntPtr jnienv, IntPtr native__this, IntPtr native_item)
 		{
-			global::Com.Torvarel.Core.Persistence.IQueueingDao __this = global::Java.Lang.Object.GetObject<global::Com.Torvarel.Core.Persistence.IQueueingDao> (jnienv, native__this, JniHandleOwnership.DoNotTransfer)!;
+			global::Com.Tealium.Core.Persistence.IQueueingDao __this = global::Java.Lang.Object.GetObject<global::Com.Tealium.Core.Persistence.IQueueingDao> (jnienv, native__this, JniHandleOwnership.DoNotTransfer)!;
 			var item = global::Java.Lang.Object.GetObject<global::Java.Lang.Object> (native_item, JniHandleOwnership.DoNotTransfer);
 			__this.Upsert (item);
 		}

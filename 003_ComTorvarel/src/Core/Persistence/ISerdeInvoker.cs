@@ -2,14 +2,14 @@ using System;
 using Android.Runtime;
 using Java.Interop;
 
-namespace Com.Torvarel.Core.Persistence {
+namespace Com.Tealium.Core.Persistence {
 	/// <summary>
 	/// Wraps a Java object implementing the Serde interface. The wrapped object hands out its
 	/// serializer and deserializer as separate objects.
 	/// </summary>
-	[Android.Runtime.Register ("com/torvarel/core/persistence/Serde", DoNotGenerateAcw=true)]
-	internal class ISerdeInvoker : global::Java.Lang.Object, global::Com.Torvarel.Core.Persistence.ISerde {
-		static readonly JniPeerMembers _members = new XAPeerMembers ("com/torvarel/core/persistence/Serde", typeof (ISerdeInvoker));
+	[Android.Runtime.Register ("com/tealium/core/persistence/Serde", DoNotGenerateAcw=true)]
+	internal class ISerdeInvoker : global::Java.Lang.Object, global::Com.Tealium.Core.Persistence.ISerde {
+		static readonly JniPeerMembers _members = new XAPeerMembers ("com/tealium/core/persistence/Serde", typeof (ISerdeInvoker));
 		static IntPtr java_class_ref {
 			get { return _members.JniPeerType.PeerReference.Handle; }
 		}
@@ -28,9 +28,9 @@ namespace Com.Torvarel.Core.Persistence {
 
 		IntPtr class_ref;
 
-		public static new global::Com.Torvarel.Core.Persistence.ISerde? GetObject (IntPtr handle, global::Android.Runtime.JniHandleOwnership transfer)
+		public static new global::Com.Tealium.Core.Persistence.ISerde? GetObject (IntPtr handle, global::Android.Runtime.JniHandleOwnership transfer)
 		{
-			return global::Java.Lang.Object.GetObject<global::Com.Torvarel.Core.Persistence.ISerde> (handle, transfer);
+			return global::Java.Lang.Object.GetObject<global::Com.Tealium.Core.Persistence.ISerde> (handle, transfer);
 		}
 
 		/// <summary>
@@ -41,7 +41,7 @@ namespace Com.Torvarel.Core.Persistence {
 		{
 			if (!JNIEnv.IsInstanceOf (handle, java_class_ref))
 				throw new InvalidCastException (string.Format ("Unable to convert instance of type '{0}' to type '{1}'.",
-				                            JNIEnv.GetClassNameFromInstance (handle), "com.torvarel.core.persistence.Serde"));
+				                            JNIEnv.GetClassNameFromInstance (handle), "com.tealium.core.persistence.Serde"));
 			return handle;
 		}
 
@@ -80,20 +80,20 @@ namespace Com.Torvarel.Core.Persistence {
 		/// </summary>
 		static IntPtr n_GetDeserializer (IntPtr jnienv, IntPtr native__this)
 		{
-			global::Com.Torvarel.Core.Persistence.ISerde __this = global::Java.Lang.Object.GetObject<global::Com.Torvarel.Core.Persistence.ISerde> (jnienv, native__this, JniHandleOwnership.DoNotTransfer)!;
+			global::Com.Tealium.Core.Persistence.ISerde __this = global::Java.Lang.Object.GetObject<global::Com.Tealium.Core.Persistence.ISerde> (jnienv, native__this, JniHandleOwnership.DoNotTransfer)!;
 			return JNIEnv.ToLocalJniHandle (__this.Deserializer);
 		}
 
 		/// <summary>
 		/// Can be null. Each read makes a fresh JNI call.
 		/// </summary>
-		public global::Com.Torvarel.Core.Persistence.IDeserializer? Deserializer {
+		public global::Com.Tealium.Core.Persistence.IDeserializer? Deserializer {
 			get {
 				if (id_getDeserializer == IntPtr.Zero)
-					id_getDeserializer = JNIEnv.GetMethodID (class_ref, "getDeserializer", "()Lcom/torvarel/core/persistence/Deserializer;");
+					id_getDeserializer = JNIEnv.GetMethodID (class_ref, "getDeserializer", "()Lcom/tealium/core/persistence/Deserializer;");
 				// TransferLocalRef lets the wrapper own the returned reference, so it is not
 				// deleted here.
-				return global::Java.Lang.Object.GetObject<global::Com.Torvarel.Core.Persistence.IDeserializer> (JNIEnv.CallObjectMethod  (Handle, id_getDeserializer), JniHandleOwnership.TransferLocalRef);
+				return global::Java.Lang.Object.GetObject<global::Com.Tealium.Core.Persistence.IDeserializer> (JNIEnv.CallObjectMethod  (Handle, id_getDeserializer), JniHandleOwnership.TransferLocalRef);
 			}
 		}
 
@@ -109,15 +109,15 @@ namespace Com.Torvarel.Core.Persistence {
 		IntPtr id_getSerializer;
 		static IntPtr n_GetSerializer (IntPtr jnienv, IntPtr native__this)
 		{
-			global::Com.Torvarel.Core.Persistence.ISerde __this = global::Java.Lang.Object.GetObject<global::Com.Torvarel.Core.Persistence.ISerde> (jnienv, native__this, JniHandleOwnership.DoNotTransfer)!;
+			global::Com.Tealium.Core.Persistence.ISerde __this = global::Java.Lang.Object.GetObject<global::Com.Tealium.Core.Persistence.ISerde> (jnienv, native__this, JniHandleOwnership.DoNotTransfer)!;
 			return JNIEnv.ToLocalJniHandle (__this.Serializer);
 		}
 
-		public global::Com.Torvarel.Core.Persistence.ISerializer? Serializer {
+		public global::Com.Tealium.Core.Persistence.ISerializer? Serializer {
 			get {
 				if (id_getSerializer == IntPtr.Zero)
-					id_getSerializer = JNIEnv.GetMethodID (class_ref, "getSerializer", "()Lcom/torvarel/core/persistence/Serializer;");
-				return global::Java.Lang.Object.GetObject<global::Com.Torvarel.Core.Persistence.ISerializer> (JNIEnv.CallObjectMethod  (Handle, id_getSerializer), JniHandleOwnership.TransferLocalRef);
+					id_getSerializer = JNIEnv.GetMethodID (class_ref, "getSerializer", "()Lcom/tealium/core/persistence/Serializer;");
+				return global::Java.Lang.Object.GetObject<global::Com.Tealium.Core.Persistence.ISerializer> (JNIEnv.CallObjectMethod  (Handle, id_getSerializer), JniHandleOwnership.TransferLocalRef);
 			}
 		}
 

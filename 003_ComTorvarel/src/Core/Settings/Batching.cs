@@ -4,10 +4,10 @@ using Android.Runtime;
 using Java.Interop;
 using Java.Lang;
 
-namespace Com.Torvarel.Core.Settings
+namespace Com.Tealium.Core.Settings
 {
-	// Metadata.xml XPath class reference: path="/api/package[@name='com.torvarel.core.settings']/class[@name='Batching']"
-	[global::Android.Runtime.Register ("com/torvarel/core/settings/Batching", DoNotGenerateAcw=true)]
+	// Metadata.xml XPath class reference: path="/api/package[@name='com.tealium.core.settings']/class[@name='Batching']"
+	[global::Android.Runtime.Register ("com/tealium/core/settings/Batching", DoNotGenerateAcw=true)]
 	public sealed class Batching : global::Java.Lang.Object {
 		internal static IntPtr class_ref {
 			get {
@@ -21,7 +21,7 @@ namespace Com.Torvarel.Core.Settings
 		/// </summary>
 		internal Batching (IntPtr javaReference, JniHandleOwnership transfer) : base (javaReference, transfer) {}
 
-		// Metadata.xml XPath constructor reference: path="/api/package[@name='com.torvarel.core.settings']/class[@name='Batching']/constructor[@name='Batching' and count(parameter)=0]"
+		// Metadata.xml XPath constructor reference: path="/api/package[@name='com.tealium.core.settings']/class[@name='Batching']/constructor[@name='Batching' and count(parameter)=0]"
 		[Register (".ctor", "()V", "")]
 		public unsafe Batching () : base (IntPtr.Zero, JniHandleOwnership.DoNotTransfer)
 		{
@@ -43,7 +43,7 @@ namespace Com.Torvarel.Core.Settings
 			}
 		}
 
-		// Metadata.xml XPath constructor reference: path="/api/package[@name='com.torvarel.core.settings']/class[@name='Batching']/constructor[@name='Batching' and count(parameter)=3 and parameter[1][@type='int'] and parameter[2][@type='int'] and parameter[3][@type='int']]"
+		// Metadata.xml XPath constructor reference: path="/api/package[@name='com.tealium.core.settings']/class[@name='Batching']/constructor[@name='Batching' and count(parameter)=3 and parameter[1][@type='int'] and parameter[2][@type='int'] and parameter[3][@type='int']]"
 		[Register (".ctor", "(III)V", "")]
 		public unsafe Batching (int batchSize, int maxQueueSize, int expiration) : base (IntPtr.Zero, JniHandleOwnership.DoNotTransfer)
 		{
@@ -64,7 +64,7 @@ namespace Com.Torvarel.Core.Settings
 			}
 		}
 
-		// Metadata.xml XPath constructor reference: path="/api/package[@name='com.torvarel.core.settings']/class[@name='Batching']/constructor[@name='Batching' and count(parameter)=5 and parameter[1][@type='int'] and parameter[2][@type='int'] and parameter[3][@type='int'] and parameter[4][@type='int'] and parameter[5][@type='kotlin.jvm.internal.DefaultConstructorMarker']]"
+		// Metadata.xml XPath constructor reference: path="/api/package[@name='com.tealium.core.settings']/class[@name='Batching']/constructor[@name='Batching' and count(parameter)=5 and parameter[1][@type='int'] and parameter[2][@type='int'] and parameter[3][@type='int'] and parameter[4][@type='int'] and parameter[5][@type='kotlin.jvm.internal.DefaultConstructorMarker']]"
 		[Register (".ctor", "(IIIILkotlin/jvm/internal/DefaultConstructorMarker;)V", "")]
 		public unsafe Batching (int p0, int p1, int p2, int p3, global::Kotlin.Jvm.Internal.DefaultConstructorMarker? p4) : base (IntPtr.Zero, JniHandleOwnership.DoNotTransfer)
 		{
@@ -97,8 +97,8 @@ namespace Com.Torvarel.Core.Settings
 		/// it appears below them. MaxBatchSize below is a C# const, so its value is copied into
 		/// calling assemblies at their compile time; a changed value needs them rebuilt.
 		/// </summary>
-		static readonly JniPeerMembers _members = new XAPeerMembers ("com/torvarel/core/settings/Batching", typeof (Batching));
-		// Metadata.xml XPath field reference: path="/api/package[@name='com.torvarel.core.settings']/class[@name='Batching']/field[@name='maxBatchSize']"
+		static readonly JniPeerMembers _members = new XAPeerMembers ("com/tealium/core/settings/Batching", typeof (Batching));
+		// Metadata.xml XPath field reference: path="/api/package[@name='com.tealium.core.settings']/class[@name='Batching']/field[@name='maxBatchSize']"
 		[Register ("maxBatchSize")]
 		public const int MaxBatchSize = (int) 10;
 
@@ -122,7 +122,7 @@ namespace Com.Torvarel.Core.Settings
 			get { return _members.ManagedPeerType; }
 		}
 
-		// Metadata.xml XPath method reference: path="/api/package[@name='com.torvarel.core.settings']/class[@name='Batching']/method[@name='getBatchSize' and count(parameter)=0]"
+		// Metadata.xml XPath method reference: path="/api/package[@name='com.tealium.core.settings']/class[@name='Batching']/method[@name='getBatchSize' and count(parameter)=0]"
 		public unsafe int BatchSize {
 			[Register ("getBatchSize", "()I", "")]
 			get {
@@ -143,7 +143,7 @@ namespace Com.Torvarel.Core.Settings
 			}
 		}
 
-		// Metadata.xml XPath method reference: path="/api/package[@name='com.torvarel.core.settings']/class[@name='Batching']/method[@name='getExpiration' and count(parameter)=0]"
+		// Metadata.xml XPath method reference: path="/api/package[@name='com.tealium.core.settings']/class[@name='Batching']/method[@name='getExpiration' and count(parameter)=0]"
 		public unsafe int Expiration {
 			[Register ("getExpiration", "()I", "")]
 			get {
@@ -160,7 +160,7 @@ namespace Com.Torvarel.Core.Settings
 			}
 		}
 
-		// Metadata.xml XPath method reference: path="/api/package[@name='com.torvarel.core.settings']/class[@name='Batching']/method[@name='getMaxQueueSize' and count(parameter)=0]"
+		// Metadata.xml XPath method reference: path="/api/package[@name='com.tealium.core.settings']/class[@name='Batching']/method[@name='getMaxQueueSize' and count(parameter)=0]"
 		public unsafe int MaxQueueSize {
 			[Register ("getMaxQueueSize", "()I", "")]
 			get {
@@ -177,7 +177,7 @@ namespace Com.Torvarel.Core.Settings
 			}
 		}
 
-		// Metadata.xml XPath method reference: path="/api/package[@name='com.torvarel.core.settings']/class[@name='Batching']/method[@name='component1' and count(parameter)=0]"
+		// Metadata.xml XPath method reference: path="/api/package[@name='com.tealium.core.settings']/class[@name='Batching']/method[@name='component1' and count(parameter)=0]"
 		[Register ("component1", "()I", "")]
 		public unsafe int Component1 ()
 		{
@@ -189,7 +189,7 @@ namespace Com.Torvarel.Core.Settings
 			return __rm;
 		}
 
-		// Metadata.xml XPath method reference: path="/api/package[@name='com.torvarel.core.settings']/class[@name='Batching']/method[@name='component2' and count(parameter)=0]"
+		// Metadata.xml XPath method reference: path="/api/package[@name='com.tealium.core.settings']/class[@name='Batching']/method[@name='component2' and count(parameter)=0]"
 		[Register ("component2", "()I", "")]
 		public unsafe int Component2 ()
 		{
@@ -199,7 +199,7 @@ namespace Com.Torvarel.Core.Settings
 			return __rm;
 		}
 
-		// Metadata.xml XPath method reference: path="/api/package[@name='com.torvarel.core.settings']/class[@name='Batching']/method[@name='component3' and count(parameter)=0]"
+		// Metadata.xml XPath method reference: path="/api/package[@name='com.tealium.core.settings']/class[@name='Batching']/method[@name='component3' and count(parameter)=0]"
 		[Register ("component3", "()I", "")]
 		public unsafe int Component3 ()
 		{
@@ -209,19 +209,19 @@ namespace Com.Torvarel.Core.Settings
 			return __rm;
 		}
 
-		// Metadata.xml XPath method reference: path="/api/package[@name='com.torvarel.core.settings']/class[@name='Batching']/method[@name='copy' and count(parameter)=3 and parameter[1][@type='int'] and parameter[2][@type='int'] and parameter[3][@type='int']]"
-		[Register ("copy", "(III)Lcom/torvarel/core/settings/Batching;", "")]
-		public unsafe global::Com.Torvarel.Core.Settings.Batching? Copy (int batchSize, int maxQueueSize, int expiration)
+		// Metadata.xml XPath method reference: path="/api/package[@name='com.tealium.core.settings']/class[@name='Batching']/method[@name='copy' and count(parameter)=3 and parameter[1][@type='int'] and parameter[2][@type='int'] and parameter[3][@type='int']]"
+		[Register ("copy", "(III)Lcom/tealium/core/settings/Batching;", "")]
+		public unsafe global::Com.Tealium.Core.Settings.Batching? Copy (int batchSize, int maxQueueSize, int expiration)
 		{
 			// Returns a separate wrapper around the object Java returns. TransferLocalRef hands
 			// the local ref to that wrapper, and a null result gives null.
-			const global::System.String __id = "copy.(III)Lcom/torvarel/core/settings/Batching;";
+			const global::System.String __id = "copy.(III)Lcom/tealium/core/settings/Batching;";
 			JniArgumentValue* __args = stackalloc JniArgumentValue [3];
 			__args [0] = new JniArgumentValue (batchSize);
 			__args [1] = new JniArgumentValue (maxQueueSize);
 			__args [2] = new JniArgumentValue (expiration);
 			var __rm = _members.InstanceMethods.InvokeNonvirtualObjectMethod (__id, this, __args);
-			return global::Java.Lang.Object.GetObject<global::Com.Torvarel.Core.Settings.Batching> (__rm.Handle, JniHandleOwnership.TransferLocalRef);
+			return global::Java.Lang.Object.GetObject<global::Com.Tealium.Core.Settings.Batching> (__rm.Handle, JniHandleOwnership.TransferLocalRef);
 		}
 	}
 }

@@ -1,23 +1,23 @@
 using System;
 using Android.Runtime;
-using Com.Torvarel.Core;
-using Com.Torvarel.Dispatcher;
+using Com.Tealium.Core;
+using Com.Tealium.Dispatcher;
 using Java.Interop;
 using Java.Lang;
 
-namespace Com.Torvarel.Core.Validation
+namespace Com.Tealium.Core.Validation
 {
 	/// <summary>
 	/// DoNotGenerateAcw means no Java wrapper class is produced for this type. It only wraps Java
 	/// objects that already implement DispatchValidator.
 	/// </summary>
-	[global::Android.Runtime.Register ("com/torvarel/core/validation/DispatchValidator", DoNotGenerateAcw=true)]
-	internal class IDispatchValidatorInvoker : global::Java.Lang.Object, global::Com.Torvarel.Core.Validation.IDispatchValidator, global::Com.Torvarel.Core.IModule {
+	[global::Android.Runtime.Register ("com/tealium/core/validation/DispatchValidator", DoNotGenerateAcw=true)]
+	internal class IDispatchValidatorInvoker : global::Java.Lang.Object, global::Com.Tealium.Core.Validation.IDispatchValidator, global::Com.Tealium.Core.IModule {
 		/// <summary>
 		/// This describes the interface type, not the object's own class. Validate uses it only for
 		/// the instance check.
 		/// </summary>
-		static readonly JniPeerMembers _members = new XAPeerMembers ("com/torvarel/core/validation/DispatchValidator", typeof (IDispatchValidatorInvoker));
+		static readonly JniPeerMembers _members = new XAPeerMembers ("com/tealium/core/validation/DispatchValidator", typeof (IDispatchValidatorInvoker));
 
 		static IntPtr java_class_ref {
 			get { return _members.JniPeerType.PeerReference.Handle; }
@@ -52,7 +52,7 @@ namespace Com.Torvarel.Core.Validation
 		{
 			// Reuses a managed peer already registered for this handle if one exists. The transfer
 			// argument decides who frees the handle.
-			return global::Java.Lang.Object.GetObject<global::Com.Torvarel.Core.Validation.IDispatchValidator> (handle, transfer);
+			return global::Java.Lang.Object.GetObject<global::Com.Tealium.Core.Validation.IDispatchValidator> (handle, transfer);
 		}
 
 		static IntPtr Validate (IntPtr handle)
@@ -61,7 +61,7 @@ namespace Com.Torvarel.Core.Validation
 			// does not implement the interface throws InvalidCastException and is never wrapped.
 			if (!JNIEnv.IsInstanceOf (handle, java_class_ref))
 				throw new InvalidCastException (string.Format ("Unable to convert instance of type '{0}' to type '{1}'.",
-						JNIEnv.GetClassNameFromInstance (handle), "com.torvarel.core.validation.DispatchValidator"));
+						JNIEnv.GetClassNameFromInstance (handle), "com.tealium.core.validation.DispatchValidator"));
 			return handle;
 		}
 
@@ -88,23 +88,23 @@ namespace Com.Torvarel.Core.Validation
 		/// Kept in a static field so the delegate stays reachable while Java holds its native entry
 		/// point. It is built once, on first request.
 		/// </summary>
-		static Delegate? cb_shouldDrop_Lcom_torvarel_dispatcher_Dispatch_;
+		static Delegate? cb_shouldDrop_Lcom_tealium_dispatcher_Dispatch_;
 #pragma warning disable 0169
-		static Delegate GetShouldDrop_Lcom_torvarel_dispatcher_Dispatch_Handler ()
+		static Delegate GetShouldDrop_Lcom_tealium_dispatcher_Dispatch_Handler ()
 		{
-			if (cb_shouldDrop_Lcom_torvarel_dispatcher_Dispatch_ is null)
-				cb_shouldDrop_Lcom_torvarel_dispatcher_Dispatch_ = JNINativeWrapper.CreateDelegate ((_JniMarshal_PPL_Z) n_ShouldDrop_Lcom_torvarel_dispatcher_Dispatch_);
-			return cb_shouldDrop_Lcom_torvarel_dispatcher_Dispatch_;
+			if (cb_shouldDrop_Lcom_tealium_dispatcher_Dispatch_ is null)
+				cb_shouldDrop_Lcom_tealium_dispatcher_Dispatch_ = JNINativeWrapper.CreateDelegate ((_JniMarshal_PPL_Z) n_ShouldDrop_Lcom_tealium_dispatcher_Dispatch_);
+			return cb_shouldDrop_Lcom_tealium_dispatcher_Dispatch_;
 		}
 
 		/// <summary>
 		/// Java calls into a managed implementation through this entry. Both refs belong to the
 		/// Java caller's frame, so they are wrapped with DoNotTransfer and never freed here.
 		/// </summary>
-		static bool n_ShouldDrop_Lcom_torvarel_dispatcher_Dispatch_ (IntPtr jnienv, IntPtr native__this, IntPtr native_dispatch)
+		static bool n_ShouldDrop_Lcom_tealium_dispatcher_Dispatch_ (IntPtr jnienv, IntPtr native__this, IntPtr native_dispatch)
 		{
-			var __this = global::Java.Lang.Object.GetObject<global::Com.Torvarel.Core.Validation.IDispatchValidator> (jnienv, native__this, JniHandleOwnership.DoNotTransfer)!;
-			var dispatch = global::Java.Lang.Object.GetObject<global::Com.Torvarel.Dispatcher.IDispatch> (native_dispatch, JniHandleOwnership.DoNotTransfer)!;
+			var __this = global::Java.Lang.Object.GetObject<global::Com.Tealium.Core.Validation.IDispatchValidator> (jnienv, native__this, JniHandleOwnership.DoNotTransfer)!;
+			var dispatch = global::Java.Lang.Object.GetObject<global::Com.Tealium.Dispatcher.IDispatch> (native_dispatch, JniHandleOwnership.DoNotTransfer)!;
 			bool __ret = __this.ShouldDrop (dispatch);
 			return __ret;
 		}
@@ -114,45 +114,45 @@ namespace Com.Torvarel.Core.Validation
 		/// Looked up on the first call against this instance's class_ref, then cached for the
 		/// instance's lifetime.
 		/// </summary>
-		IntPtr id_shouldDrop_Lcom_torvarel_dispatcher_Dispatch_;
-		public unsafe bool ShouldDrop (global::Com.Torvarel.Dispatcher.IDispatch? dispatch)
+		IntPtr id_shouldDrop_Lcom_tealium_dispatcher_Dispatch_;
+		public unsafe bool ShouldDrop (global::Com.Tealium.Dispatcher.IDispatch? dispatch)
 		{
-			if (id_shouldDrop_Lcom_torvarel_dispatcher_Dispatch_ == IntPtr.Zero)
-				id_shouldDrop_Lcom_torvarel_dispatcher_Dispatch_ = JNIEnv.GetMethodID (class_ref, "shouldDrop", "(Lcom/torvarel/dispatcher/Dispatch;)Z");
+			if (id_shouldDrop_Lcom_tealium_dispatcher_Dispatch_ == IntPtr.Zero)
+				id_shouldDrop_Lcom_tealium_dispatcher_Dispatch_ = JNIEnv.GetMethodID (class_ref, "shouldDrop", "(Lcom/tealium/dispatcher/Dispatch;)Z");
 			JValue* __args = stackalloc JValue [1];
 			// A null dispatch reaches Java as a null reference. The Java implementation decides
 			// what that means.
 			__args [0] = new JValue (dispatch == null ? IntPtr.Zero : ((global::Java.Lang.Object) dispatch).Handle);
-			var __rm = JNIEnv.CallBooleanMethod (((global::Java.Lang.Object) this).Handle, id_shouldDrop_Lcom_torvarel_dispatcher_Dispatch_, __args);
+			var __rm = JNIEnv.CallBooleanMethod (((global::Java.Lang.Object) this).Handle, id_shouldDrop_Lcom_tealium_dispatcher_Dispatch_, __args);
 			return __rm;
 		}
 
-		static Delegate? cb_shouldQueue_Lcom_torvarel_dispatcher_Dispatch_;
+		static Delegate? cb_shouldQueue_Lcom_tealium_dispatcher_Dispatch_;
 #pragma warning disable 0169
-		static Delegate GetShouldQueue_Lcom_torvarel_dispatcher_Dispatch_Handler ()
+		static Delegate GetShouldQueue_Lcom_tealium_dispatcher_Dispatch_Handler ()
 		{
-			if (cb_shouldQueue_Lcom_torvarel_dispatcher_Dispatch_ is null)
-				cb_shouldQueue_Lcom_torvarel_dispatcher_Dispatch_ = JNINativeWrapper.CreateDelegate ((_JniMarshal_PPL_Z) n_ShouldQueue_Lcom_torvarel_dispatcher_Dispatch_);
-			return cb_shouldQueue_Lcom_torvarel_dispatcher_Dispatch_;
+			if (cb_shouldQueue_Lcom_tealium_dispatcher_Dispatch_ is null)
+				cb_shouldQueue_Lcom_tealium_dispatcher_Dispatch_ = JNINativeWrapper.CreateDelegate ((_JniMarshal_PPL_Z) n_ShouldQueue_Lcom_tealium_dispatcher_Dispatch_);
+			return cb_shouldQueue_Lcom_tealium_dispatcher_Dispatch_;
 		}
 
-		static bool n_ShouldQueue_Lcom_torvarel_dispatcher_Dispatch_ (IntPtr jnienv, IntPtr native__this, IntPtr native_dispatch)
+		static bool n_ShouldQueue_Lcom_tealium_dispatcher_Dispatch_ (IntPtr jnienv, IntPtr native__this, IntPtr native_dispatch)
 		{
-			var __this = global::Java.Lang.Object.GetObject<global::Com.Torvarel.Core.Validation.IDispatchValidator> (jnienv, native__this, JniHandleOwnership.DoNotTransfer)!;
-			var dispatch = global::Java.Lang.Object.GetObject<global::Com.Torvarel.Dispatcher.IDispatch> (native_dispatch, JniHandleOwnership.DoNotTransfer)!;
+			var __this = global::Java.Lang.Object.GetObject<global::Com.Tealium.Core.Validation.IDispatchValidator> (jnienv, native__this, JniHandleOwnership.DoNotTransfer)!;
+			var dispatch = global::Java.Lang.Object.GetObject<global::Com.Tealium.Dispatcher.IDispatch> (native_dispatch, JniHandleOwnership.DoNotTransfer)!;
 			bool __ret = __this.ShouldQueue (dispatch);
 			return __ret;
 		}
 #pragma warning restore 0169
 
-		IntPtr id_shouldQueue_Lcom_torvarel_dispatcher_Dispatch_;
-		public unsafe bool ShouldQueue (global::Com.Torvarel.Dispatcher.IDispatch? dispatch)
+		IntPtr id_shouldQueue_Lcom_tealium_dispatcher_Dispatch_;
+		public unsafe bool ShouldQueue (global::Com.Tealium.Dispatcher.IDispatch? dispatch)
 		{
-			if (id_shouldQueue_Lcom_torvarel_dispatcher_Dispatch_ == IntPtr.Zero)
-				id_shouldQueue_Lcom_torvarel_dispatcher_Dispatch_ = JNIEnv.GetMethodID (class_ref, "shouldQueue", "(Lcom/torvarel/dispatcher/Dispatch;)Z");
+			if (id_shouldQueue_Lcom_tealium_dispatcher_Dispatch_ == IntPtr.Zero)
+				id_shouldQueue_Lcom_tealium_dispatcher_Dispatch_ = JNIEnv.GetMethodID (class_ref, "shouldQueue", "(Lcom/tealium/dispatcher/Dispatch;)Z");
 			JValue* __args = stackalloc JValue [1];
 			__args [0] = new JValue (dispatch == null ? IntPtr.Zero : ((global::Java.Lang.Object) dispatch).Handle);
-			var __rm = JNIEnv.CallBooleanMethod (((global::Java.Lang.Object) this).Handle, id_shouldQueue_Lcom_torvarel_dispatcher_Dispatch_, __args);
+			var __rm = JNIEnv.CallBooleanMethod (((global::Java.Lang.Object) this).Handle, id_shouldQueue_Lcom_tealium_dispatcher_Dispatch_, __args);
 			return __rm;
 		}
 
@@ -167,8 +167,8 @@ namespace Com.Torvarel.Core.Validation
 
 		static bool n_GetEnabled (IntPtr jnienv, IntPtr native__this)
 		{
-			var __this = global::Java.Lang.Object.GetObject<global::Com.Torvarel.Core.Validation.IDispatchValidator> (jnienv, native__this, JniHandleOwnership.DoNotTransfer)!;
-			bool __ret = ((global::Com.Torvarel.Core.IModule) __this).Enabled;
+			var __this = global::Java.Lang.Object.GetObject<global::Com.Tealium.Core.Validation.IDispatchValidator> (jnienv, native__this, JniHandleOwnership.DoNotTransfer)!;
+			bool __ret = ((global::Com.Tealium.Core.IModule) __this).Enabled;
 			return __ret;
 		}
 #pragma warning restore 0169
@@ -184,8 +184,8 @@ namespace Com.Torvarel.Core.Validation
 
 		static void n_SetEnabled_Z (IntPtr jnienv, IntPtr native__this, bool value)
 		{
-			var __this = global::Java.Lang.Object.GetObject<global::Com.Torvarel.Core.Validation.IDispatchValidator> (jnienv, native__this, JniHandleOwnership.DoNotTransfer)!;
-			((global::Com.Torvarel.Core.IModule) __this).Enabled = value;
+			var __this = global::Java.Lang.Object.GetObject<global::Com.Tealium.Core.Validation.IDispatchValidator> (jnienv, native__this, JniHandleOwnership.DoNotTransfer)!;
+			((global::Com.Tealium.Core.IModule) __this).Enabled = value;
 		}
 #pragma warning restore 0169
 
@@ -222,8 +222,8 @@ namespace Com.Torvarel.Core.Validation
 
 		static IntPtr n_GetName (IntPtr jnienv, IntPtr native__this)
 		{
-			var __this = global::Java.Lang.Object.GetObject<global::Com.Torvarel.Core.Validation.IDispatchValidator> (jnienv, native__this, JniHandleOwnership.DoNotTransfer)!;
-			var __ret = ((global::Com.Torvarel.Core.IModule) __this).Name;
+			var __this = global::Java.Lang.Object.GetObject<global::Com.Tealium.Core.Validation.IDispatchValidator> (jnienv, native__this, JniHandleOwnership.DoNotTransfer)!;
+			var __ret = ((global::Com.Tealium.Core.IModule) __this).Name;
 			return JNIEnv.NewString (__ret);
 		}
 #pragma warning restore 0169

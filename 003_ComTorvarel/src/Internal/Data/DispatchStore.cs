@@ -3,43 +3,43 @@ using Android.Runtime;
 using Java.Interop;
 
 #pragma warning disable CA1416
-namespace Com.Torvarel.Internal.Data {
-	// Metadata.xml XPath interface reference: path="/api/package[@name='com.torvarel.internal.data']/interface[@name='DispatchStore']"
-	[Register ("com/torvarel/internal/data/DispatchStore", "", "Com.Torvarel.Internal.Data.IDispatchStoreInvoker")]
+namespace Com.Tealium.Internal.Data {
+	// Metadata.xml XPath interface reference: path="/api/package[@name='com.tealium.internal.data']/interface[@name='DispatchStore']"
+	[Register ("com/tealium/internal/data/DispatchStore", "", "Com.Tealium.Internal.Data.IDispatchStoreInvoker")]
 	public partial interface IDispatchStore : IJavaObject {
-		// Metadata.xml XPath method reference: path="/api/package[@name='com.torvarel.internal.data']/interface[@name='DispatchStore']/method[@name='getCount' and count(parameter)=0]"
+		// Metadata.xml XPath method reference: path="/api/package[@name='com.tealium.internal.data']/interface[@name='DispatchStore']/method[@name='getCount' and count(parameter)=0]"
 		int Count {
-			[Register ("getCount", "()I", "GetGetCountHandler:Com.Torvarel.Internal.Data.IDispatchStoreInvoker, Torvarel.Platform.Droid")]
+			[Register ("getCount", "()I", "GetGetCountHandler:Com.Tealium.Internal.Data.IDispatchStoreInvoker, Tealium.Platform.Droid")]
 			get;
 		}
 
-		// Metadata.xml XPath method reference: path="/api/package[@name='com.torvarel.internal.data']/interface[@name='DispatchStore']/method[@name='dequeueDispatches' and count(parameter)=0]"
-		[Register ("dequeueDispatches", "()[Lcom/torvarel/internal/data/Dispatch;", "GetDequeueDispatchesHandler:Com.Torvarel.Internal.Data.IDispatchStoreInvoker, Torvarel.Platform.Droid")]
-		Com.Torvarel.Internal.Data.Dispatch[] DequeueDispatches ();
+		// Metadata.xml XPath method reference: path="/api/package[@name='com.tealium.internal.data']/interface[@name='DispatchStore']/method[@name='dequeueDispatches' and count(parameter)=0]"
+		[Register ("dequeueDispatches", "()[Lcom/tealium/internal/data/Dispatch;", "GetDequeueDispatchesHandler:Com.Tealium.Internal.Data.IDispatchStoreInvoker, Tealium.Platform.Droid")]
+		Com.Tealium.Internal.Data.Dispatch[] DequeueDispatches ();
 
-		// Metadata.xml XPath method reference: path="/api/package[@name='com.torvarel.internal.data']/interface[@name='DispatchStore']/method[@name='enqueueDispatch' and count(parameter)=1 and parameter[1][@type='com.torvarel.internal.data.Dispatch']]"
-		[Register ("enqueueDispatch", "(Lcom/torvarel/internal/data/Dispatch;)V", "GetEnqueueDispatch_Lcom_torvarel_internal_data_Dispatch_Handler:Com.Torvarel.Internal.Data.IDispatchStoreInvoker, Torvarel.Platform.Droid")]
-		void EnqueueDispatch (Com.Torvarel.Internal.Data.Dispatch p0);
+		// Metadata.xml XPath method reference: path="/api/package[@name='com.tealium.internal.data']/interface[@name='DispatchStore']/method[@name='enqueueDispatch' and count(parameter)=1 and parameter[1][@type='com.tealium.internal.data.Dispatch']]"
+		[Register ("enqueueDispatch", "(Lcom/tealium/internal/data/Dispatch;)V", "GetEnqueueDispatch_Lcom_tealium_internal_data_Dispatch_Handler:Com.Tealium.Internal.Data.IDispatchStoreInvoker, Tealium.Platform.Droid")]
+		void EnqueueDispatch (Com.Tealium.Internal.Data.Dispatch p0);
 
-		// Metadata.xml XPath method reference: path="/api/package[@name='com.torvarel.internal.data']/interface[@name='DispatchStore']/method[@name='purgeUserNotConsented' and count(parameter)=1 and parameter[1][@type='com.torvarel.internal.data.Dispatch']]"
-		[Register ("purgeUserNotConsented", "(Lcom/torvarel/internal/data/Dispatch;)V", "GetPurgeUserNotConsented_Lcom_torvarel_internal_data_Dispatch_Handler:Com.Torvarel.Internal.Data.IDispatchStoreInvoker, Torvarel.Platform.Droid")]
-		void PurgeUserNotConsented (Com.Torvarel.Internal.Data.Dispatch p0);
+		// Metadata.xml XPath method reference: path="/api/package[@name='com.tealium.internal.data']/interface[@name='DispatchStore']/method[@name='purgeUserNotConsented' and count(parameter)=1 and parameter[1][@type='com.tealium.internal.data.Dispatch']]"
+		[Register ("purgeUserNotConsented", "(Lcom/tealium/internal/data/Dispatch;)V", "GetPurgeUserNotConsented_Lcom_tealium_internal_data_Dispatch_Handler:Com.Tealium.Internal.Data.IDispatchStoreInvoker, Tealium.Platform.Droid")]
+		void PurgeUserNotConsented (Com.Tealium.Internal.Data.Dispatch p0);
 
-		// Metadata.xml XPath method reference: path="/api/package[@name='com.torvarel.internal.data']/interface[@name='DispatchStore']/method[@name='update' and count(parameter)=2 and parameter[1][@type='int'] and parameter[2][@type='float']]"
-		[Register ("update", "(IF)V", "GetUpdate_IFHandler:Com.Torvarel.Internal.Data.IDispatchStoreInvoker, Torvarel.Platform.Droid")]
+		// Metadata.xml XPath method reference: path="/api/package[@name='com.tealium.internal.data']/interface[@name='DispatchStore']/method[@name='update' and count(parameter)=2 and parameter[1][@type='int'] and parameter[2][@type='float']]"
+		[Register ("update", "(IF)V", "GetUpdate_IFHandler:Com.Tealium.Internal.Data.IDispatchStoreInvoker, Tealium.Platform.Droid")]
 		void Update (int p0, float p1);
 
 	}
 
 
 	
-	[global::Android.Runtime.Register ("com/torvarel/internal/data/DispatchStore", DoNotGenerateAcw=true)]
-	internal partial class IDispatchStoreInvoker : global::Java.Lang.Object, global::Com.Torvarel.Internal.Data.IDispatchStore {
+	[global::Android.Runtime.Register ("com/tealium/internal/data/DispatchStore", DoNotGenerateAcw=true)]
+	internal partial class IDispatchStoreInvoker : global::Java.Lang.Object, global::Com.Tealium.Internal.Data.IDispatchStore {
 		/// <summary>
 		/// Peer members are keyed by the Java interface name. java_class_ref comes from this entry
 		/// and is used only by Validate.
 		/// </summary>
-		static readonly JniPeerMembers _members = new XAPeerMembers ("com/torvarel/internal/data/DispatchStore", typeof (IDispatchStoreInvoker));
+		static readonly JniPeerMembers _members = new XAPeerMembers ("com/tealium/internal/data/DispatchStore", typeof (IDispatchStoreInvoker));
 
 		static IntPtr java_class_ref {
 			get { return _members.JniPeerType.PeerReference.Handle; }
@@ -64,9 +64,9 @@ namespace Com.Torvarel.Internal.Data {
 		/// </summary>
 		IntPtr class_ref;
 
-		public static new Com.Torvarel.Internal.Data.IDispatchStore? GetObject (IntPtr handle, JniHandleOwnership transfer)
+		public static new Com.Tealium.Internal.Data.IDispatchStore? GetObject (IntPtr handle, JniHandleOwnership transfer)
 		{
-			return global::Java.Lang.Object.GetObject<Com.Torvarel.Internal.Data.IDispatchStore> (handle, transfer);
+			return global::Java.Lang.Object.GetObject<Com.Tealium.Internal.Data.IDispatchStore> (handle, transfer);
 		}
 
 		/// <summary>
@@ -77,7 +77,7 @@ namespace Com.Torvarel.Internal.Data {
 		{
 			if (!JNIEnv.IsInstanceOf (handle, java_class_ref))
 				throw new InvalidCastException (string.Format ("Unable to convert instance of type '{0}' to type '{1}'.",
-						JNIEnv.GetClassNameFromInstance (handle), "com.torvarel.internal.data.DispatchStore"));
+						JNIEnv.GetClassNameFromInstance (handle), "com.tealium.internal.data.DispatchStore"));
 			return handle;
 		}
 
@@ -123,7 +123,7 @@ namespace Com.Torvarel.Internal.Data {
 		/// </summary>
 		static int n_GetCount (IntPtr jnienv, IntPtr native__this)
 		{
-			global::Com.Torvarel.Internal.Data.IDispatchStore __this = global::Java.Lang.Object.GetObject<global::Com.Torvarel.Internal.Data.IDispatchStore> (jnienv, native__this, JniHandleOwnership.DoNotTransfer)!;
+			global::Com.Tealium.Internal.Data.IDispatchStore __this = global::Java.Lang.Object.GetObject<global::Com.Tealium.Internal.Data.IDispatchStore> (jnienv, native__this, JniHandleOwnership.DoNotTransfer)!;
 			return __this.Count;
 		}
 #pragma warning restore 0169
@@ -152,7 +152,7 @@ namespace Com.Torvarel.Internal.Data {
 
 		static IntPtr n_DequeueDispatches (IntPtr jnienv, IntPtr native__this)
 		{
-			global::Com.Torvarel.Internal.Data.IDispatchStore __this = global::Java.Lang.Object.GetObject<global::Com.Torvarel.Internal.Data.IDispatchStore> (jnienv, native__this, JniHandleOwnership.DoNotTransfer)!;
+			global::Com.Tealium.Internal.Data.IDispatchStore __this = global::Java.Lang.Object.GetObject<global::Com.Tealium.Internal.Data.IDispatchStore> (jnienv, native__this, JniHandleOwnership.DoNotTransfer)!;
 			// NewArray builds a new Java array from the managed result and hands it back to the
 			// Java caller as a local reference.
 			return JNIEnv.NewArray (__this.DequeueDispatches ());
@@ -160,70 +160,70 @@ namespace Com.Torvarel.Internal.Data {
 #pragma warning restore 0169
 
 		IntPtr id_dequeueDispatches;
-		public Com.Torvarel.Internal.Data.Dispatch[] DequeueDispatches ()
+		public Com.Tealium.Internal.Data.Dispatch[] DequeueDispatches ()
 		{
 			if (id_dequeueDispatches == IntPtr.Zero)
-				id_dequeueDispatches = JNIEnv.GetMethodID (class_ref, "dequeueDispatches", "()[Lcom/torvarel/internal/data/Dispatch;");
+				id_dequeueDispatches = JNIEnv.GetMethodID (class_ref, "dequeueDispatches", "()[Lcom/tealium/internal/data/Dispatch;");
 			// TransferLocalRef gives the returned local reference to GetArray, which releases it
 			// after building the managed array of Dispatch peers.
-			return (Com.Torvarel.Internal.Data.Dispatch[]) JNIEnv.GetArray (JNIEnv.CallObjectMethod  (Handle, id_dequeueDispatches), JniHandleOwnership.TransferLocalRef, typeof (global::Com.Torvarel.Internal.Data.Dispatch))!;
+			return (Com.Tealium.Internal.Data.Dispatch[]) JNIEnv.GetArray (JNIEnv.CallObjectMethod  (Handle, id_dequeueDispatches), JniHandleOwnership.TransferLocalRef, typeof (global::Com.Tealium.Internal.Data.Dispatch))!;
 		}
 
-		static Delegate? cb_enqueueDispatch_Lcom_torvarel_internal_data_Dispatch_;
+		static Delegate? cb_enqueueDispatch_Lcom_tealium_internal_data_Dispatch_;
 #pragma warning disable 0169
-		static Delegate GetEnqueueDispatch_Lcom_torvarel_internal_data_Dispatch_Handler ()
+		static Delegate GetEnqueueDispatch_Lcom_tealium_internal_data_Dispatch_Handler ()
 		{
-			if (cb_enqueueDispatch_Lcom_torvarel_internal_data_Dispatch_ == null)
-				cb_enqueueDispatch_Lcom_torvarel_internal_data_Dispatch_ = JNINativeWrapper.CreateDelegate ((_JniMarshal_PPL_V) n_EnqueueDispatch_Lcom_torvarel_internal_data_Dispatch_);
-			return cb_enqueueDispatch_Lcom_torvarel_internal_data_Dispatch_;
+			if (cb_enqueueDispatch_Lcom_tealium_internal_data_Dispatch_ == null)
+				cb_enqueueDispatch_Lcom_tealium_internal_data_Dispatch_ = JNINativeWrapper.CreateDelegate ((_JniMarshal_PPL_V) n_EnqueueDispatch_Lcom_tealium_internal_data_Dispatch_);
+			return cb_enqueueDispatch_Lcom_tealium_internal_data_Dispatch_;
 		}
 
-		static void n_EnqueueDispatch_Lcom_torvarel_internal_data_Dispatch_ (IntPtr jnienv, IntPtr native__this, IntPtr native_p0)
+		static void n_EnqueueDispatch_Lcom_tealium_internal_data_Dispatch_ (IntPtr jnienv, IntPtr native__this, IntPtr native_p0)
 		{
-			global::Com.Torvarel.Internal.Data.IDispatchStore __this = global::Java.Lang.Object.GetObject<global::Com.Torvarel.Internal.Data.IDispatchStore> (jnienv, native__this, JniHandleOwnership.DoNotTransfer)!;
+			global::Com.Tealium.Internal.Data.IDispatchStore __this = global::Java.Lang.Object.GetObject<global::Com.Tealium.Internal.Data.IDispatchStore> (jnienv, native__this, JniHandleOwnership.DoNotTransfer)!;
 			// A null Dispatch from Java arrives here as null and is passed on unchanged.
-			global::Com.Torvarel.Internal.Data.Dispatch? p0 = global::Java.Lang.Object.GetObject<global::Com.Torvarel.Internal.Data.Dispatch> (native_p0, JniHandleOwnership.DoNotTransfer);
+			global::Com.Tealium.Internal.Data.Dispatch? p0 = global::Java.Lang.Object.GetObject<global::Com.Tealium.Internal.Data.Dispatch> (native_p0, JniHandleOwnership.DoNotTransfer);
 			__this.EnqueueDispatch (p0);
 		}
 #pragma warning restore 0169
 
-		IntPtr id_enqueueDispatch_Lcom_torvarel_internal_data_Dispatch_;
-		public unsafe void EnqueueDispatch (Com.Torvarel.Internal.Data.Dispatch? p0)
+		IntPtr id_enqueueDispatch_Lcom_tealium_internal_data_Dispatch_;
+		public unsafe void EnqueueDispatch (Com.Tealium.Internal.Data.Dispatch? p0)
 		{
-			if (id_enqueueDispatch_Lcom_torvarel_internal_data_Dispatch_ == IntPtr.Zero)
-				id_enqueueDispatch_Lcom_torvarel_internal_data_Dispatch_ = JNIEnv.GetMethodID (class_ref, "enqueueDispatch", "(Lcom/torvarel/internal/data/Dispatch;)V");
+			if (id_enqueueDispatch_Lcom_tealium_internal_data_Dispatch_ == IntPtr.Zero)
+				id_enqueueDispatch_Lcom_tealium_internal_data_Dispatch_ = JNIEnv.GetMethodID (class_ref, "enqueueDispatch", "(Lcom/tealium/internal/data/Dispatch;)V");
 			// The argument buffer lives on the stack only for this call. A null p0 is sent to Java
 			// as a null reference.
 			JValue* __args = stackalloc JValue [1];
 			__args [0] = new JValue (p0);
-			JNIEnv.CallVoidMethod (Handle, id_enqueueDispatch_Lcom_torvarel_internal_data_Dispatch_, __args);
+			JNIEnv.CallVoidMethod (Handle, id_enqueueDispatch_Lcom_tealium_internal_data_Dispatch_, __args);
 		}
 
-		static Delegate? cb_purgeUserNotConsented_Lcom_torvarel_internal_data_Dispatch_;
+		static Delegate? cb_purgeUserNotConsented_Lcom_tealium_internal_data_Dispatch_;
 #pragma warning disable 0169
-		static Delegate GetPurgeUserNotConsented_Lcom_torvarel_internal_data_Dispatch_Handler ()
+		static Delegate GetPurgeUserNotConsented_Lcom_tealium_internal_data_Dispatch_Handler ()
 		{
-			if (cb_purgeUserNotConsented_Lcom_torvarel_internal_data_Dispatch_ == null)
-				cb_purgeUserNotConsented_Lcom_torvarel_internal_data_Dispatch_ = JNINativeWrapper.CreateDelegate ((_JniMarshal_PPL_V) n_PurgeUserNotConsented_Lcom_torvarel_internal_data_Dispatch_);
-			return cb_purgeUserNotConsented_Lcom_torvarel_internal_data_Dispatch_;
+			if (cb_purgeUserNotConsented_Lcom_tealium_internal_data_Dispatch_ == null)
+				cb_purgeUserNotConsented_Lcom_tealium_internal_data_Dispatch_ = JNINativeWrapper.CreateDelegate ((_JniMarshal_PPL_V) n_PurgeUserNotConsented_Lcom_tealium_internal_data_Dispatch_);
+			return cb_purgeUserNotConsented_Lcom_tealium_internal_data_Dispatch_;
 		}
 
-		static void n_PurgeUserNotConsented_Lcom_torvarel_internal_data_Dispatch_ (IntPtr jnienv, IntPtr native__this, IntPtr native_p0)
+		static void n_PurgeUserNotConsented_Lcom_tealium_internal_data_Dispatch_ (IntPtr jnienv, IntPtr native__this, IntPtr native_p0)
 		{
-			global::Com.Torvarel.Internal.Data.IDispatchStore __this = global::Java.Lang.Object.GetObject<global::Com.Torvarel.Internal.Data.IDispatchStore> (jnienv, native__this, JniHandleOwnership.DoNotTransfer)!;
-			global::Com.Torvarel.Internal.Data.Dispatch? p0 = global::Java.Lang.Object.GetObject<global::Com.Torvarel.Internal.Data.Dispatch> (native_p0, JniHandleOwnership.DoNotTransfer);
+			global::Com.Tealium.Internal.Data.IDispatchStore __this = global::Java.Lang.Object.GetObject<global::Com.Tealium.Internal.Data.IDispatchStore> (jnienv, native__this, JniHandleOwnership.DoNotTransfer)!;
+			global::Com.Tealium.Internal.Data.Dispatch? p0 = global::Java.Lang.Object.GetObject<global::Com.Tealium.Internal.Data.Dispatch> (native_p0, JniHandleOwnership.DoNotTransfer);
 			__this.PurgeUserNotConsented (p0);
 		}
 #pragma warning restore 0169
 
-		IntPtr id_purgeUserNotConsented_Lcom_torvarel_internal_data_Dispatch_;
-		public unsafe void PurgeUserNotConsented (Com.Torvarel.Internal.Data.Dispatch? p0)
+		IntPtr id_purgeUserNotConsented_Lcom_tealium_internal_data_Dispatch_;
+		public unsafe void PurgeUserNotConsented (Com.Tealium.Internal.Data.Dispatch? p0)
 		{
-			if (id_purgeUserNotConsented_Lcom_torvarel_internal_data_Dispatch_ == IntPtr.Zero)
-				id_purgeUserNotConsented_Lcom_torvarel_internal_data_Dispatch_ = JNIEnv.GetMethodID (class_ref, "purgeUserNotConsented", "(Lcom/torvarel/internal/data/Dispatch;)V");
+			if (id_purgeUserNotConsented_Lcom_tealium_internal_data_Dispatch_ == IntPtr.Zero)
+				id_purgeUserNotConsented_Lcom_tealium_internal_data_Dispatch_ = JNIEnv.GetMethodID (class_ref, "purgeUserNotConsented", "(Lcom/tealium/internal/data/Dispatch;)V");
 			JValue* __args = stackalloc JValue [1];
 			__args [0] = new JValue (p0);
-			JNIEnv.CallVoidMethod (Handle, id_purgeUserNotConsented_Lcom_torvarel_internal_data_Dispatch_, __args);
+			JNIEnv.CallVoidMethod (Handle, id_purgeUserNotConsented_Lcom_tealium_internal_data_Dispatch_, __args);
 		}
 
 		static Delegate? cb_update_IF;
@@ -240,7 +240,7 @@ namespace Com.Torvarel.Internal.Data {
 		/// </summary>
 		static void n_Update_IF (IntPtr jnienv, IntPtr native__this, int p0, float p1)
 		{
-			global::Com.Torvarel.Internal.Data.IDispatchStore __this = global::Java.Lang.Object.GetObject<global::Com.Torvarel.Internal.Data.IDispatchStore> (jnienv, native__this, JniHandleOwnership.DoNotTransfer)!;
+			global::Com.Tealium.Internal.Data.IDispatchStore __this = global::Java.Lang.Object.GetObject<global::Com.Tealium.Internal.Data.IDispatchStore> (jnienv, native__this, JniHandleOwnership.DoNotTransfer)!;
 			__this.Update (p0, p1);
 		}
 #pragma warning restore 0169

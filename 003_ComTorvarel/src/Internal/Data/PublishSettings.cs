@@ -3,14 +3,14 @@ using Android.Runtime;
 using Java.Interop;
 
 #pragma warning disable CA1416
-namespace Com.Torvarel.Internal.Data {
-	// Metadata.xml XPath class reference: path="/api/package[@name='com.torvarel.internal.data']/class[@name='PublishSettings']"
-	[global::Android.Runtime.Register ("com/torvarel/internal/data/PublishSettings", DoNotGenerateAcw=true)]
+namespace Com.Tealium.Internal.Data {
+	// Metadata.xml XPath class reference: path="/api/package[@name='com.tealium.internal.data']/class[@name='PublishSettings']"
+	[global::Android.Runtime.Register ("com/tealium/internal/data/PublishSettings", DoNotGenerateAcw=true)]
 	public sealed partial class PublishSettings : global::Java.Lang.Object {
-		// Metadata.xml XPath class reference: path="/api/package[@name='com.torvarel.internal.data']/class[@name='PublishSettings.DisabledLibraryException']"
-		[global::Android.Runtime.Register ("com/torvarel/internal/data/PublishSettings$DisabledLibraryException", DoNotGenerateAcw=true)]
+		// Metadata.xml XPath class reference: path="/api/package[@name='com.tealium.internal.data']/class[@name='PublishSettings.DisabledLibraryException']"
+		[global::Android.Runtime.Register ("com/tealium/internal/data/PublishSettings$DisabledLibraryException", DoNotGenerateAcw=true)]
 		public partial class DisabledLibraryException : global::Java.Lang.Exception {
-			// Metadata.xml XPath constructor reference: path="/api/package[@name='com.torvarel.internal.data']/class[@name='PublishSettings.DisabledLibraryException']/constructor[@name='PublishSettings.DisabledLibraryException' and count(parameter)=0]"
+			// Metadata.xml XPath constructor reference: path="/api/package[@name='com.tealium.internal.data']/class[@name='PublishSettings.DisabledLibraryException']/constructor[@name='PublishSettings.DisabledLibraryException' and count(parameter)=0]"
 			[Register (".ctor", "()V", "")]
 			public unsafe DisabledLibraryException () : base (IntPtr.Zero, JniHandleOwnership.DoNotTransfer)
 			{
@@ -35,7 +35,7 @@ namespace Com.Torvarel.Internal.Data {
 			/// The "$" in the name is the JVM binary name of the nested class. The nested exception
 			/// needs its own peer members because it maps to a separate Java class.
 			/// </summary>
-			static readonly JniPeerMembers _members = new XAPeerMembers ("com/torvarel/internal/data/PublishSettings$DisabledLibraryException", typeof (PublishSettings.DisabledLibraryException));
+			static readonly JniPeerMembers _members = new XAPeerMembers ("com/tealium/internal/data/PublishSettings$DisabledLibraryException", typeof (PublishSettings.DisabledLibraryException));
 			/// <summary>
 			/// The new modifier hides Java.Lang.Exception's class_ref, so this member resolves to
 			/// the nested exception's own class.
@@ -64,7 +64,7 @@ namespace Com.Torvarel.Internal.Data {
 		/// Sealed, DoNotGenerateAcw and an internal handle constructor: managed code cannot create
 		/// or subclass this type. Instances come only from the static From overloads or from Java.
 		/// </summary>
-		static readonly JniPeerMembers _members = new XAPeerMembers ("com/torvarel/internal/data/PublishSettings", typeof (PublishSettings));
+		static readonly JniPeerMembers _members = new XAPeerMembers ("com/tealium/internal/data/PublishSettings", typeof (PublishSettings));
 		internal static new IntPtr class_ref {
 			get {
 				return _members.JniPeerType.PeerReference.Handle;
@@ -93,65 +93,65 @@ namespace Com.Torvarel.Internal.Data {
 		/// </summary>
 		const string _js0 = @"battery_saver";
 
-		// Metadata.xml XPath field reference: path="/api/package[@name='com.torvarel.internal.data']/class[@name='PublishSettings']/field[@name='KEY_BATTERY_SAVER']"
+		// Metadata.xml XPath field reference: path="/api/package[@name='com.tealium.internal.data']/class[@name='PublishSettings']/field[@name='KEY_BATTERY_SAVER']"
 		[Register ("KEY_BATTERY_SAVER")]
 		public const string KeyBatterySaver = (string) _js0;
 
 		const string _js1 = @"enable_collect";
 
-		// Metadata.xml XPath field reference: path="/api/package[@name='com.torvarel.internal.data']/class[@name='PublishSettings']/field[@name='KEY_COLLECT_ENABLED']"
+		// Metadata.xml XPath field reference: path="/api/package[@name='com.tealium.internal.data']/class[@name='PublishSettings']/field[@name='KEY_COLLECT_ENABLED']"
 		[Register ("KEY_COLLECT_ENABLED")]
 		public const string KeyCollectEnabled = (string) _js1;
 
 		const string _js2 = @"dispatch_expiration";
 
-		// Metadata.xml XPath field reference: path="/api/package[@name='com.torvarel.internal.data']/class[@name='PublishSettings']/field[@name='KEY_DISPATCH_EXPIRATION']"
+		// Metadata.xml XPath field reference: path="/api/package[@name='com.tealium.internal.data']/class[@name='PublishSettings']/field[@name='KEY_DISPATCH_EXPIRATION']"
 		[Register ("KEY_DISPATCH_EXPIRATION")]
 		public const string KeyDispatchExpiration = (string) _js2;
 
 		const string _js3 = @"event_batch_size";
 
-		// Metadata.xml XPath field reference: path="/api/package[@name='com.torvarel.internal.data']/class[@name='PublishSettings']/field[@name='KEY_EVENT_BATCH_SIZE']"
+		// Metadata.xml XPath field reference: path="/api/package[@name='com.tealium.internal.data']/class[@name='PublishSettings']/field[@name='KEY_EVENT_BATCH_SIZE']"
 		[Register ("KEY_EVENT_BATCH_SIZE")]
 		public const string KeyEventBatchSize = (string) _js3;
 
 		const string _js4 = @"minutes_between_refresh";
 
-		// Metadata.xml XPath field reference: path="/api/package[@name='com.torvarel.internal.data']/class[@name='PublishSettings']/field[@name='KEY_MINUTES_BETWEEN_REFRESH']"
+		// Metadata.xml XPath field reference: path="/api/package[@name='com.tealium.internal.data']/class[@name='PublishSettings']/field[@name='KEY_MINUTES_BETWEEN_REFRESH']"
 		[Register ("KEY_MINUTES_BETWEEN_REFRESH")]
 		public const string KeyMinutesBetweenRefresh = (string) _js4;
 
 		const string _js5 = @"offline_dispatch_limit";
 
-		// Metadata.xml XPath field reference: path="/api/package[@name='com.torvarel.internal.data']/class[@name='PublishSettings']/field[@name='KEY_OFFLINE_DISPATCH_LIMIT']"
+		// Metadata.xml XPath field reference: path="/api/package[@name='com.tealium.internal.data']/class[@name='PublishSettings']/field[@name='KEY_OFFLINE_DISPATCH_LIMIT']"
 		[Register ("KEY_OFFLINE_DISPATCH_LIMIT")]
 		public const string KeyOfflineDispatchLimit = (string) _js5;
 
 		const string _js6 = @"override_log";
 
-		// Metadata.xml XPath field reference: path="/api/package[@name='com.torvarel.internal.data']/class[@name='PublishSettings']/field[@name='KEY_OVERRIDE_LOG']"
+		// Metadata.xml XPath field reference: path="/api/package[@name='com.tealium.internal.data']/class[@name='PublishSettings']/field[@name='KEY_OVERRIDE_LOG']"
 		[Register ("KEY_OVERRIDE_LOG")]
 		public const string KeyOverrideLog = (string) _js6;
 
 		const string _js7 = @"enable_s2s_legacy";
 
-		// Metadata.xml XPath field reference: path="/api/package[@name='com.torvarel.internal.data']/class[@name='PublishSettings']/field[@name='KEY_S2S_LEGACY_ENABLED']"
+		// Metadata.xml XPath field reference: path="/api/package[@name='com.tealium.internal.data']/class[@name='PublishSettings']/field[@name='KEY_S2S_LEGACY_ENABLED']"
 		[Register ("KEY_S2S_LEGACY_ENABLED")]
 		public const string KeyS2sLegacyEnabled = (string) _js7;
 
 		const string _js8 = @"enable_tag_management";
 
-		// Metadata.xml XPath field reference: path="/api/package[@name='com.torvarel.internal.data']/class[@name='PublishSettings']/field[@name='KEY_TAG_MANAGEMENT_ENABLED']"
+		// Metadata.xml XPath field reference: path="/api/package[@name='com.tealium.internal.data']/class[@name='PublishSettings']/field[@name='KEY_TAG_MANAGEMENT_ENABLED']"
 		[Register ("KEY_TAG_MANAGEMENT_ENABLED")]
 		public const string KeyTagManagementEnabled = (string) _js8;
 
 		const string _js9 = @"wifi_only_sending";
 
-		// Metadata.xml XPath field reference: path="/api/package[@name='com.torvarel.internal.data']/class[@name='PublishSettings']/field[@name='KEY_WIFI_ONLY_SENDING']"
+		// Metadata.xml XPath field reference: path="/api/package[@name='com.tealium.internal.data']/class[@name='PublishSettings']/field[@name='KEY_WIFI_ONLY_SENDING']"
 		[Register ("KEY_WIFI_ONLY_SENDING")]
 		public const string KeyWifiOnlySending = (string) _js9;
 
-		// Metadata.xml XPath method reference: path="/api/package[@name='com.torvarel.internal.data']/class[@name='PublishSettings']/method[@name='getDispatchExpiration' and count(parameter)=0]"
+		// Metadata.xml XPath method reference: path="/api/package[@name='com.tealium.internal.data']/class[@name='PublishSettings']/method[@name='getDispatchExpiration' and count(parameter)=0]"
 		public unsafe float DispatchExpiration {
 			// The connector is empty because the sealed class cannot be overridden from managed
 			// code, so Java never needs to call back into this getter.
@@ -168,7 +168,7 @@ namespace Com.Torvarel.Internal.Data {
 			}
 		}
 
-		// Metadata.xml XPath method reference: path="/api/package[@name='com.torvarel.internal.data']/class[@name='PublishSettings']/method[@name='getEventBatchSize' and count(parameter)=0]"
+		// Metadata.xml XPath method reference: path="/api/package[@name='com.tealium.internal.data']/class[@name='PublishSettings']/method[@name='getEventBatchSize' and count(parameter)=0]"
 		public unsafe int EventBatchSize {
 			[Register ("getEventBatchSize", "()I", "")]
 			get {
@@ -183,7 +183,7 @@ namespace Com.Torvarel.Internal.Data {
 			}
 		}
 
-		// Metadata.xml XPath method reference: path="/api/package[@name='com.torvarel.internal.data']/class[@name='PublishSettings']/method[@name='isBatterySaver' and count(parameter)=0]"
+		// Metadata.xml XPath method reference: path="/api/package[@name='com.tealium.internal.data']/class[@name='PublishSettings']/method[@name='isBatterySaver' and count(parameter)=0]"
 		public unsafe bool IsBatterySaver {
 			[Register ("isBatterySaver", "()Z", "")]
 			get {
@@ -198,7 +198,7 @@ namespace Com.Torvarel.Internal.Data {
 			}
 		}
 
-		// Metadata.xml XPath method reference: path="/api/package[@name='com.torvarel.internal.data']/class[@name='PublishSettings']/method[@name='isCollectEnabled' and count(parameter)=0]"
+		// Metadata.xml XPath method reference: path="/api/package[@name='com.tealium.internal.data']/class[@name='PublishSettings']/method[@name='isCollectEnabled' and count(parameter)=0]"
 		public unsafe bool IsCollectEnabled {
 			[Register ("isCollectEnabled", "()Z", "")]
 			get {
@@ -211,7 +211,7 @@ namespace Com.Torvarel.Internal.Data {
 			}
 		}
 
-		// Metadata.xml XPath method reference: path="/api/package[@name='com.torvarel.internal.data']/class[@name='PublishSettings']/method[@name='isS2SLegacyEnabled' and count(parameter)=0]"
+		// Metadata.xml XPath method reference: path="/api/package[@name='com.tealium.internal.data']/class[@name='PublishSettings']/method[@name='isS2SLegacyEnabled' and count(parameter)=0]"
 		public unsafe bool IsS2SLegacyEnabled {
 			[Register ("isS2SLegacyEnabled", "()Z", "")]
 			get {
@@ -224,7 +224,7 @@ namespace Com.Torvarel.Internal.Data {
 			}
 		}
 
-		// Metadata.xml XPath method reference: path="/api/package[@name='com.torvarel.internal.data']/class[@name='PublishSettings']/method[@name='isTagManagementEnabled' and count(parameter)=0]"
+		// Metadata.xml XPath method reference: path="/api/package[@name='com.tealium.internal.data']/class[@name='PublishSettings']/method[@name='isTagManagementEnabled' and count(parameter)=0]"
 		public unsafe bool IsTagManagementEnabled {
 			[Register ("isTagManagementEnabled", "()Z", "")]
 			get {
@@ -237,7 +237,7 @@ namespace Com.Torvarel.Internal.Data {
 			}
 		}
 
-		// Metadata.xml XPath method reference: path="/api/package[@name='com.torvarel.internal.data']/class[@name='PublishSettings']/method[@name='isWifiOnlySending' and count(parameter)=0]"
+		// Metadata.xml XPath method reference: path="/api/package[@name='com.tealium.internal.data']/class[@name='PublishSettings']/method[@name='isWifiOnlySending' and count(parameter)=0]"
 		public unsafe bool IsWifiOnlySending {
 			[Register ("isWifiOnlySending", "()Z", "")]
 			get {
@@ -250,7 +250,7 @@ namespace Com.Torvarel.Internal.Data {
 			}
 		}
 
-		// Metadata.xml XPath method reference: path="/api/package[@name='com.torvarel.internal.data']/class[@name='PublishSettings']/method[@name='getMinutesBetweenRefresh' and count(parameter)=0]"
+		// Metadata.xml XPath method reference: path="/api/package[@name='com.tealium.internal.data']/class[@name='PublishSettings']/method[@name='getMinutesBetweenRefresh' and count(parameter)=0]"
 		public unsafe float MinutesBetweenRefresh {
 			[Register ("getMinutesBetweenRefresh", "()F", "")]
 			get {
@@ -263,7 +263,7 @@ namespace Com.Torvarel.Internal.Data {
 			}
 		}
 
-		// Metadata.xml XPath method reference: path="/api/package[@name='com.torvarel.internal.data']/class[@name='PublishSettings']/method[@name='getOfflineDispatchLimit' and count(parameter)=0]"
+		// Metadata.xml XPath method reference: path="/api/package[@name='com.tealium.internal.data']/class[@name='PublishSettings']/method[@name='getOfflineDispatchLimit' and count(parameter)=0]"
 		public unsafe int OfflineDispatchLimit {
 			[Register ("getOfflineDispatchLimit", "()I", "")]
 			get {
@@ -276,7 +276,7 @@ namespace Com.Torvarel.Internal.Data {
 			}
 		}
 
-		// Metadata.xml XPath method reference: path="/api/package[@name='com.torvarel.internal.data']/class[@name='PublishSettings']/method[@name='getOverrideLog' and count(parameter)=0]"
+		// Metadata.xml XPath method reference: path="/api/package[@name='com.tealium.internal.data']/class[@name='PublishSettings']/method[@name='getOverrideLog' and count(parameter)=0]"
 		public unsafe string? OverrideLog {
 			[Register ("getOverrideLog", "()Ljava/lang/String;", "")]
 			get {
@@ -291,7 +291,7 @@ namespace Com.Torvarel.Internal.Data {
 			}
 		}
 
-		// Metadata.xml XPath method reference: path="/api/package[@name='com.torvarel.internal.data']/class[@name='PublishSettings']/method[@name='getSource' and count(parameter)=0]"
+		// Metadata.xml XPath method reference: path="/api/package[@name='com.tealium.internal.data']/class[@name='PublishSettings']/method[@name='getSource' and count(parameter)=0]"
 		public unsafe string? Source {
 			[Register ("getSource", "()Ljava/lang/String;", "")]
 			get {
@@ -306,9 +306,9 @@ namespace Com.Torvarel.Internal.Data {
 			}
 		}
 
-		// Metadata.xml XPath method reference: path="/api/package[@name='com.torvarel.internal.data']/class[@name='PublishSettings']/method[@name='from' and count(parameter)=1 and parameter[1][@type='java.lang.String']]"
-		[Register ("from", "(Ljava/lang/String;)Lcom/torvarel/internal/data/PublishSettings;", "")]
-		public static unsafe global::Com.Torvarel.Internal.Data.PublishSettings? From (string? source)
+		// Metadata.xml XPath method reference: path="/api/package[@name='com.tealium.internal.data']/class[@name='PublishSettings']/method[@name='from' and count(parameter)=1 and parameter[1][@type='java.lang.String']]"
+		[Register ("from", "(Ljava/lang/String;)Lcom/tealium/internal/data/PublishSettings;", "")]
+		public static unsafe global::Com.Tealium.Internal.Data.PublishSettings? From (string? source)
 		{
 			// The local Java string created here is deleted in the finally block even if the
 			// static call throws.
@@ -316,25 +316,25 @@ namespace Com.Torvarel.Internal.Data {
 			try {
 				JniArgumentValue* __args = stackalloc JniArgumentValue [1];
 				__args [0] = new JniArgumentValue (native_source);
-				var __rm = _members.StaticMethods.InvokeObjectMethod ("from.(Ljava/lang/String;)Lcom/torvarel/internal/data/PublishSettings;", __args);
+				var __rm = _members.StaticMethods.InvokeObjectMethod ("from.(Ljava/lang/String;)Lcom/tealium/internal/data/PublishSettings;", __args);
 				// Returns the already registered peer if one exists, otherwise wraps the returned
 				// reference. The result is null when Java returns null.
-				return global::Java.Lang.Object.GetObject<global::Com.Torvarel.Internal.Data.PublishSettings> (__rm.Handle, JniHandleOwnership.TransferLocalRef);
+				return global::Java.Lang.Object.GetObject<global::Com.Tealium.Internal.Data.PublishSettings> (__rm.Handle, JniHandleOwnership.TransferLocalRef);
 			} finally {
 				JNIEnv.DeleteLocalRef (native_source);
 			}
 		}
 
-		// Metadata.xml XPath method reference: path="/api/package[@name='com.torvarel.internal.data']/class[@name='PublishSettings']/method[@name='from' and count(parameter)=1 and parameter[1][@type='org.json.JSONObject']]"
-		[Register ("from", "(Lorg/json/JSONObject;)Lcom/torvarel/internal/data/PublishSettings;", "")]
-		public static unsafe global::Com.Torvarel.Internal.Data.PublishSettings? From (global::Org.Json.JSONObject? source)
+		// Metadata.xml XPath method reference: path="/api/package[@name='com.tealium.internal.data']/class[@name='PublishSettings']/method[@name='from' and count(parameter)=1 and parameter[1][@type='org.json.JSONObject']]"
+		[Register ("from", "(Lorg/json/JSONObject;)Lcom/tealium/internal/data/PublishSettings;", "")]
+		public static unsafe global::Com.Tealium.Internal.Data.PublishSettings? From (global::Org.Json.JSONObject? source)
 		{
 			try {
 				JniArgumentValue* __args = stackalloc JniArgumentValue [1];
 				// A null JSONObject is passed to Java as a null reference, not as an empty object.
 				__args [0] = new JniArgumentValue ((source == null) ? IntPtr.Zero : ((global::Java.Lang.Object) source).Handle);
-				var __rm = _members.StaticMethods.InvokeObjectMethod ("from.(Lorg/json/JSONObject;)Lcom/torvarel/internal/data/PublishSettings;", __args);
-				return global::Java.Lang.Object.GetObject<global::Com.Torvarel.Internal.Data.PublishSettings> (__rm.Handle, JniHandleOwnership.TransferLocalRef);
+				var __rm = _members.StaticMethods.InvokeObjectMethod ("from.(Lorg/json/JSONObject;)Lcom/tealium/internal/data/PublishSettings;", __args);
+				return global::Java.Lang.Object.GetObject<global::Com.Tealium.Internal.Data.PublishSettings> (__rm.Handle, JniHandleOwnership.TransferLocalRef);
 			} finally {
 				// Keeps the managed wrapper reachable until the JNI call returns, so its finalizer
 				// cannot release the handle while Java still uses it.
@@ -342,7 +342,7 @@ namespace Com.Torvarel.Internal.Data {
 			}
 		}
 
-		// Metadata.xml XPath method reference: path="/api/package[@name='com.torvarel.internal.data']/class[@name='PublishSettings']/method[@name='toString' and count(parameter)=1 and parameter[1][@type='java.lang.String']]"
+		// Metadata.xml XPath method reference: path="/api/package[@name='com.tealium.internal.data']/class[@name='PublishSettings']/method[@name='toString' and count(parameter)=1 and parameter[1][@type='java.lang.String']]"
 		[Register ("toString", "(Ljava/lang/String;)Ljava/lang/String;", "")]
 		public unsafe string? ToString (string? indentation)
 		{

@@ -4,15 +4,15 @@ using Android.Runtime;
 using Java.Interop;
 
 #pragma warning disable CA1416
-namespace Com.Torvarel.Internal.Data {
-	// Metadata.xml XPath class reference: path="/api/package[@name='com.torvarel.internal.data']/class[@name='UserConsentPreferences']"
-	[global::Android.Runtime.Register ("com/torvarel/internal/data/UserConsentPreferences", DoNotGenerateAcw=true)]
+namespace Com.Tealium.Internal.Data {
+	// Metadata.xml XPath class reference: path="/api/package[@name='com.tealium.internal.data']/class[@name='UserConsentPreferences']"
+	[global::Android.Runtime.Register ("com/tealium/internal/data/UserConsentPreferences", DoNotGenerateAcw=true)]
 	public sealed partial class UserConsentPreferences : global::Java.Lang.Object {
 		/// <summary>
 		/// Peer members are keyed by the Java class name. The method IDs used by all members below
 		/// are resolved from this entry.
 		/// </summary>
-		static readonly JniPeerMembers _members = new XAPeerMembers ("com/torvarel/internal/data/UserConsentPreferences", typeof (UserConsentPreferences));
+		static readonly JniPeerMembers _members = new XAPeerMembers ("com/tealium/internal/data/UserConsentPreferences", typeof (UserConsentPreferences));
 		internal static new IntPtr class_ref {
 			get {
 				return _members.JniPeerType.PeerReference.Handle;
@@ -33,9 +33,9 @@ namespace Com.Torvarel.Internal.Data {
 
 		internal UserConsentPreferences (IntPtr javaReference, JniHandleOwnership transfer) : base (javaReference, transfer) {}
 
-		// Metadata.xml XPath constructor reference: path="/api/package[@name='com.torvarel.internal.data']/class[@name='UserConsentPreferences']/constructor[@name='UserConsentPreferences' and count(parameter)=1 and parameter[1][@type='com.torvarel.library.Torvarel.Config']]"
-		[Register (".ctor", "(Lcom/torvarel/library/Torvarel$Config;)V", "")]
-		public unsafe UserConsentPreferences (global::Com.Torvarel.Library.Torvarel.Config? config) : base (IntPtr.Zero, JniHandleOwnership.DoNotTransfer)
+		// Metadata.xml XPath constructor reference: path="/api/package[@name='com.tealium.internal.data']/class[@name='UserConsentPreferences']/constructor[@name='UserConsentPreferences' and count(parameter)=1 and parameter[1][@type='com.tealium.library.Tealium.Config']]"
+		[Register (".ctor", "(Lcom/tealium/library/Tealium$Config;)V", "")]
+		public unsafe UserConsentPreferences (global::Com.Tealium.Library.Tealium.Config? config) : base (IntPtr.Zero, JniHandleOwnership.DoNotTransfer)
 		{
 			// A handle is already set when the runtime builds this peer for an existing Java
 			// object, so no new Java instance is created.
@@ -48,17 +48,17 @@ namespace Com.Torvarel.Internal.Data {
 				__args [0] = new JniArgumentValue ((config == null) ? IntPtr.Zero : ((global::Java.Lang.Object) config).Handle);
 				// Start, SetHandle, then Finish: the peer must be registered before the Java
 				// constructor body runs.
-				var __r = _members.InstanceMethods.StartCreateInstance ("(Lcom/torvarel/library/Torvarel$Config;)V", GetType (), __args);
+				var __r = _members.InstanceMethods.StartCreateInstance ("(Lcom/tealium/library/Tealium$Config;)V", GetType (), __args);
 				SetHandle (__r.Handle, JniHandleOwnership.TransferLocalRef);
-				_members.InstanceMethods.FinishCreateInstance ("(Lcom/torvarel/library/Torvarel$Config;)V", this, __args);
+				_members.InstanceMethods.FinishCreateInstance ("(Lcom/tealium/library/Tealium$Config;)V", this, __args);
 			} finally {
 				// Keeps config alive until the Java constructor has returned.
 				GC.KeepAlive (config);
 			}
 		}
 
-		// Metadata.xml XPath method reference: path="/api/package[@name='com.torvarel.internal.data']/class[@name='UserConsentPreferences']/method[@name='getConsentStatus' and count(parameter)=0]"
-		// Metadata.xml XPath method reference: path="/api/package[@name='com.torvarel.internal.data']/class[@name='UserConsentPreferences']/method[@name='setConsentStatus' and count(parameter)=1 and parameter[1][@type='java.lang.String']]"
+		// Metadata.xml XPath method reference: path="/api/package[@name='com.tealium.internal.data']/class[@name='UserConsentPreferences']/method[@name='getConsentStatus' and count(parameter)=0]"
+		// Metadata.xml XPath method reference: path="/api/package[@name='com.tealium.internal.data']/class[@name='UserConsentPreferences']/method[@name='setConsentStatus' and count(parameter)=1 and parameter[1][@type='java.lang.String']]"
 		public unsafe string? ConsentStatus {
 			[Register ("getConsentStatus", "()Ljava/lang/String;", "")]
 			get {
@@ -85,7 +85,7 @@ namespace Com.Torvarel.Internal.Data {
 			}
 		}
 
-		// Metadata.xml XPath method reference: path="/api/package[@name='com.torvarel.internal.data']/class[@name='UserConsentPreferences']/method[@name='getConsentedCategories' and count(parameter)=0]"
+		// Metadata.xml XPath method reference: path="/api/package[@name='com.tealium.internal.data']/class[@name='UserConsentPreferences']/method[@name='getConsentedCategories' and count(parameter)=0]"
 		public unsafe global::System.Collections.Generic.ICollection<string>? ConsentedCategories {
 			[Register ("getConsentedCategories", "()Ljava/util/Set;", "")]
 			get {
@@ -100,23 +100,23 @@ namespace Com.Torvarel.Internal.Data {
 			}
 		}
 
-		// Metadata.xml XPath method reference: path="/api/package[@name='com.torvarel.internal.data']/class[@name='UserConsentPreferences']/method[@name='create' and count(parameter)=1 and parameter[1][@type='com.torvarel.library.Torvarel.Config']]"
-		[Register ("create", "(Lcom/torvarel/library/Torvarel$Config;)Lcom/torvarel/internal/data/UserConsentPreferences;", "")]
-		public static unsafe global::Com.Torvarel.Internal.Data.UserConsentPreferences? Create (global::Com.Torvarel.Library.Torvarel.Config? config)
+		// Metadata.xml XPath method reference: path="/api/package[@name='com.tealium.internal.data']/class[@name='UserConsentPreferences']/method[@name='create' and count(parameter)=1 and parameter[1][@type='com.tealium.library.Tealium.Config']]"
+		[Register ("create", "(Lcom/tealium/library/Tealium$Config;)Lcom/tealium/internal/data/UserConsentPreferences;", "")]
+		public static unsafe global::Com.Tealium.Internal.Data.UserConsentPreferences? Create (global::Com.Tealium.Library.Tealium.Config? config)
 		{
 			try {
 				JniArgumentValue* __args = stackalloc JniArgumentValue [1];
 				__args [0] = new JniArgumentValue ((config == null) ? IntPtr.Zero : ((global::Java.Lang.Object) config).Handle);
-				var __rm = _members.StaticMethods.InvokeObjectMethod ("create.(Lcom/torvarel/library/Torvarel$Config;)Lcom/torvarel/internal/data/UserConsentPreferences;", __args);
+				var __rm = _members.StaticMethods.InvokeObjectMethod ("create.(Lcom/tealium/library/Tealium$Config;)Lcom/tealium/internal/data/UserConsentPreferences;", __args);
 				// Static factory that returns an existing peer when one is registered. It returns
 				// null if Java returns null.
-				return global::Java.Lang.Object.GetObject<global::Com.Torvarel.Internal.Data.UserConsentPreferences> (__rm.Handle, JniHandleOwnership.TransferLocalRef);
+				return global::Java.Lang.Object.GetObject<global::Com.Tealium.Internal.Data.UserConsentPreferences> (__rm.Handle, JniHandleOwnership.TransferLocalRef);
 			} finally {
 				GC.KeepAlive (config);
 			}
 		}
 
-		// Metadata.xml XPath method reference: path="/api/package[@name='com.torvarel.internal.data']/class[@name='UserConsentPreferences']/method[@name='resetConsentPreferences' and count(parameter)=0]"
+		// Metadata.xml XPath method reference: path="/api/package[@name='com.tealium.internal.data']/class[@name='UserConsentPreferences']/method[@name='resetConsentPreferences' and count(parameter)=0]"
 		[Register ("resetConsentPreferences", "()V", "")]
 		public unsafe void ResetConsentPreferences ()
 		{
@@ -129,7 +129,7 @@ namespace Com.Torvarel.Internal.Data {
 			}
 		}
 
-		// Metadata.xml XPath method reference: path="/api/package[@name='com.torvarel.internal.data']/class[@name='UserConsentPreferences']/method[@name='setConsentCategories' and count(parameter)=1 and parameter[1][@type='java.util.Set']]"
+		// Metadata.xml XPath method reference: path="/api/package[@name='com.tealium.internal.data']/class[@name='UserConsentPreferences']/method[@name='setConsentCategories' and count(parameter)=1 and parameter[1][@type='java.util.Set']]"
 		[Register ("setConsentCategories", "(Ljava/util/Set;)V", "")]
 		public unsafe void SetConsentCategories (global::System.Collections.Generic.ICollection<string>? categories)
 		{

@@ -5,14 +5,14 @@ using System.Diagnostics;
 using Android.Runtime;
 using Java.Interop;
 
-namespace Com.Torvarel.Internal.Listeners {
+namespace Com.Tealium.Internal.Listeners {
     /// <summary>
     /// This class wraps a Java BackgroundListener for managed callers. It declares no callback
     /// methods of its own.
     /// </summary>
-    [Register("com/torvarel/internal/listeners/BackgroundListener", DoNotGenerateAcw = true)]
+    [Register("com/tealium/internal/listeners/BackgroundListener", DoNotGenerateAcw = true)]
     internal class IBackgroundListenerInvoker : Java.Lang.Object, IBackgroundListener {
-        static readonly JniPeerMembers _members = new XAPeerMembers("com/torvarel/internal/listeners/BackgroundListener", typeof(IBackgroundListenerInvoker));
+        static readonly JniPeerMembers _members = new XAPeerMembers("com/tealium/internal/listeners/BackgroundListener", typeof(IBackgroundListenerInvoker));
 
         IntPtr class_ref;
 
@@ -60,7 +60,7 @@ namespace Com.Torvarel.Internal.Listeners {
         static IntPtr Validate(IntPtr handle)
         {
             if (!JNIEnv.IsInstanceOf(handle, java_class_ref))
-                throw new InvalidCastException("Unable to convert instance of type '" + JNIEnv.GetClassNameFromInstance(handle) + "' to type 'com.torvarel.internal.listeners.BackgroundListener'.");
+                throw new InvalidCastException("Unable to convert instance of type '" + JNIEnv.GetClassNameFromInstance(handle) + "' to type 'com.tealium.internal.listeners.BackgroundListener'.");
             return handle;
         }
 
@@ -96,9 +96,9 @@ namespace Com.Torvarel.Internal.Listeners {
     /// calls are forwarded to Java, and Java calls reach managed code through the static n_
     /// methods.
     /// </summary>
-    [Register("com/torvarel/internal/listeners/BatteryUpdateListener", DoNotGenerateAcw = true)]
+    [Register("com/tealium/internal/listeners/BatteryUpdateListener", DoNotGenerateAcw = true)]
     internal class IBatteryUpdateListenerInvoker : Java.Lang.Object, IBatteryUpdateListener {
-        static readonly JniPeerMembers _members = new XAPeerMembers("com/torvarel/internal/listeners/BatteryUpdateListener", typeof(IBatteryUpdateListenerInvoker));
+        static readonly JniPeerMembers _members = new XAPeerMembers("com/tealium/internal/listeners/BatteryUpdateListener", typeof(IBatteryUpdateListenerInvoker));
 
         IntPtr class_ref;
 
@@ -136,7 +136,7 @@ namespace Com.Torvarel.Internal.Listeners {
         static IntPtr Validate(IntPtr handle)
         {
             if (!JNIEnv.IsInstanceOf(handle, java_class_ref))
-                throw new InvalidCastException("Unable to convert instance of type '" + JNIEnv.GetClassNameFromInstance(handle) + "' to type 'com.torvarel.internal.listeners.BatteryUpdateListener'.");
+                throw new InvalidCastException("Unable to convert instance of type '" + JNIEnv.GetClassNameFromInstance(handle) + "' to type 'com.tealium.internal.listeners.BatteryUpdateListener'.");
             return handle;
         }
 
@@ -196,9 +196,9 @@ namespace Com.Torvarel.Internal.Listeners {
         }
     }
 
-    [Register("com/torvarel/internal/listeners/CollectHttpErrorListener", DoNotGenerateAcw = true)]
+    [Register("com/tealium/internal/listeners/CollectHttpErrorListener", DoNotGenerateAcw = true)]
     internal class ICollectHttpErrorListenerInvoker : Java.Lang.Object, ICollectHttpErrorListener {
-        static readonly JniPeerMembers _members = new XAPeerMembers("com/torvarel/internal/listeners/CollectHttpErrorListener", typeof(ICollectHttpErrorListenerInvoker));
+        static readonly JniPeerMembers _members = new XAPeerMembers("com/tealium/internal/listeners/CollectHttpErrorListener", typeof(ICollectHttpErrorListenerInvoker));
 
         IntPtr class_ref;
 
@@ -232,7 +232,7 @@ namespace Com.Torvarel.Internal.Listeners {
         static IntPtr Validate(IntPtr handle)
         {
             if (!JNIEnv.IsInstanceOf(handle, java_class_ref))
-                throw new InvalidCastException("Unable to convert instance of type '" + JNIEnv.GetClassNameFromInstance(handle) + "' to type 'com.torvarel.internal.listeners.CollectHttpErrorListener'.");
+                throw new InvalidCastException("Unable to convert instance of type '" + JNIEnv.GetClassNameFromInstance(handle) + "' to type 'com.tealium.internal.listeners.CollectHttpErrorListener'.");
             return handle;
         }
 
@@ -292,9 +292,9 @@ namespace Com.Torvarel.Internal.Listeners {
         }
     }
 
-    [Register("com/torvarel/internal/listeners/CollectHttpResponseListener", DoNotGenerateAcw = true)]
+    [Register("com/tealium/internal/listeners/CollectHttpResponseListener", DoNotGenerateAcw = true)]
     internal class ICollectHttpResponseListenerInvoker : Java.Lang.Object, ICollectHttpResponseListener {
-        static readonly JniPeerMembers _members = new XAPeerMembers("com/torvarel/internal/listeners/CollectHttpResponseListener", typeof(ICollectHttpResponseListenerInvoker));
+        static readonly JniPeerMembers _members = new XAPeerMembers("com/tealium/internal/listeners/CollectHttpResponseListener", typeof(ICollectHttpResponseListenerInvoker));
 
         IntPtr class_ref;
 
@@ -328,7 +328,7 @@ namespace Com.Torvarel.Internal.Listeners {
         static IntPtr Validate(IntPtr handle)
         {
             if (!JNIEnv.IsInstanceOf(handle, java_class_ref))
-                throw new InvalidCastException("Unable to convert instance of type '" + JNIEnv.GetClassNameFromInstance(handle) + "' to type 'com.torvarel.internal.listeners.CollectHttpResponseListener'.");
+                throw new InvalidCastException("Unable to convert instance of type '" + JNIEnv.GetClassNameFromInstance(handle) + "' to type 'com.tealium.internal.listeners.CollectHttpResponseListener'.");
             return handle;
         }
 
@@ -418,9 +418,9 @@ namespace Com.Torvarel.Internal.Listeners {
         }
     }
 
-    [Register("com/torvarel/internal/listeners/DisableListener", DoNotGenerateAcw = true)]
+    [Register("com/tealium/internal/listeners/DisableListener", DoNotGenerateAcw = true)]
     internal class IDisableListenerInvoker : Java.Lang.Object, IDisableListener {
-        static readonly JniPeerMembers _members = new XAPeerMembers("com/torvarel/internal/listeners/DisableListener", typeof(IDisableListenerInvoker));
+        static readonly JniPeerMembers _members = new XAPeerMembers("com/tealium/internal/listeners/DisableListener", typeof(IDisableListenerInvoker));
 
         IntPtr class_ref;
 
@@ -454,7 +454,7 @@ namespace Com.Torvarel.Internal.Listeners {
         static IntPtr Validate(IntPtr handle)
         {
             if (!JNIEnv.IsInstanceOf(handle, java_class_ref))
-                throw new InvalidCastException("Unable to convert instance of type '" + JNIEnv.GetClassNameFromInstance(handle) + "' to type 'com.torvarel.internal.listeners.DisableListener'.");
+                throw new InvalidCastException("Unable to convert instance of type '" + JNIEnv.GetClassNameFromInstance(handle) + "' to type 'com.tealium.internal.listeners.DisableListener'.");
             return handle;
         }
 
@@ -473,40 +473,40 @@ namespace Com.Torvarel.Internal.Listeners {
             JNIEnv.DeleteLocalRef(localClass);
         }
 
-        static Delegate cb_onDisable_Lcom_torvarel_library_Torvarel_;
+        static Delegate cb_onDisable_Lcom_tealium_library_Tealium_;
 
-        static Delegate GetOnDisable_Lcom_torvarel_library_Torvarel_Handler()
+        static Delegate GetOnDisable_Lcom_tealium_library_Tealium_Handler()
         {
-            if (cb_onDisable_Lcom_torvarel_library_Torvarel_ == null)
-                cb_onDisable_Lcom_torvarel_library_Torvarel_ = JNINativeWrapper.CreateDelegate((_JniMarshal_PPL_V) n_OnDisable_Lcom_torvarel_library_Torvarel_);
-            return cb_onDisable_Lcom_torvarel_library_Torvarel_;
+            if (cb_onDisable_Lcom_tealium_library_Tealium_ == null)
+                cb_onDisable_Lcom_tealium_library_Tealium_ = JNINativeWrapper.CreateDelegate((_JniMarshal_PPL_V) n_OnDisable_Lcom_tealium_library_Tealium_);
+            return cb_onDisable_Lcom_tealium_library_Tealium_;
         }
 
-        static void n_OnDisable_Lcom_torvarel_library_Torvarel_(IntPtr jnienv, IntPtr native__this, IntPtr native_p0)
+        static void n_OnDisable_Lcom_tealium_library_Tealium_(IntPtr jnienv, IntPtr native__this, IntPtr native_p0)
         {
             var listener = GetObject<IDisableListener>(jnienv, native__this, JniHandleOwnership.DoNotTransfer);
             // The library instance argument is wrapped without taking ownership, and a Java null
             // becomes a managed null.
-            var instance = GetObject<Com.Torvarel.Library.Torvarel>(native_p0, JniHandleOwnership.DoNotTransfer);
+            var instance = GetObject<Com.Tealium.Library.Tealium>(native_p0, JniHandleOwnership.DoNotTransfer);
             listener.OnDisable(instance);
         }
 
-        IntPtr id_onDisable_Lcom_torvarel_library_Torvarel_;
+        IntPtr id_onDisable_Lcom_tealium_library_Tealium_;
 
-        public unsafe void OnDisable(Com.Torvarel.Library.Torvarel p0)
+        public unsafe void OnDisable(Com.Tealium.Library.Tealium p0)
         {
-            if (id_onDisable_Lcom_torvarel_library_Torvarel_ == IntPtr.Zero)
-                id_onDisable_Lcom_torvarel_library_Torvarel_ = JNIEnv.GetMethodID(class_ref, "onDisable", "(Lcom/torvarel/library/Torvarel;)V");
+            if (id_onDisable_Lcom_tealium_library_Tealium_ == IntPtr.Zero)
+                id_onDisable_Lcom_tealium_library_Tealium_ = JNIEnv.GetMethodID(class_ref, "onDisable", "(Lcom/tealium/library/Tealium;)V");
             JValue* args = stackalloc JValue[1];
             // A null library instance is sent to Java as a null reference.
             args[0] = new JValue(p0 == null ? IntPtr.Zero : p0.Handle);
-            JNIEnv.CallVoidMethod(Handle, id_onDisable_Lcom_torvarel_library_Torvarel_, args);
+            JNIEnv.CallVoidMethod(Handle, id_onDisable_Lcom_tealium_library_Tealium_, args);
         }
     }
 
-    [Register("com/torvarel/internal/listeners/DispatchPopulatedListener", DoNotGenerateAcw = true)]
+    [Register("com/tealium/internal/listeners/DispatchPopulatedListener", DoNotGenerateAcw = true)]
     internal class IDispatchPopulatedListenerInvoker : Java.Lang.Object, IDispatchPopulatedListener {
-        static readonly JniPeerMembers _members = new XAPeerMembers("com/torvarel/internal/listeners/DispatchPopulatedListener", typeof(IDispatchPopulatedListenerInvoker));
+        static readonly JniPeerMembers _members = new XAPeerMembers("com/tealium/internal/listeners/DispatchPopulatedListener", typeof(IDispatchPopulatedListenerInvoker));
 
         IntPtr class_ref;
 
@@ -540,7 +540,7 @@ namespace Com.Torvarel.Internal.Listeners {
         static IntPtr Validate(IntPtr handle)
         {
             if (!JNIEnv.IsInstanceOf(handle, java_class_ref))
-                throw new InvalidCastException("Unable to convert instance of type '" + JNIEnv.GetClassNameFromInstance(handle) + "' to type 'com.torvarel.internal.listeners.DispatchPopulatedListener'.");
+                throw new InvalidCastException("Unable to convert instance of type '" + JNIEnv.GetClassNameFromInstance(handle) + "' to type 'com.tealium.internal.listeners.DispatchPopulatedListener'.");
             return handle;
         }
 
@@ -559,34 +559,34 @@ namespace Com.Torvarel.Internal.Listeners {
             JNIEnv.DeleteLocalRef(localClass);
         }
 
-        static Delegate cb_onDispatchPopulated_Lcom_torvarel_internal_data_Dispatch_;
+        static Delegate cb_onDispatchPopulated_Lcom_tealium_internal_data_Dispatch_;
 
-        static Delegate GetOnDispatchPopulated_Lcom_torvarel_internal_data_Dispatch_Handler()
+        static Delegate GetOnDispatchPopulated_Lcom_tealium_internal_data_Dispatch_Handler()
         {
-            if (cb_onDispatchPopulated_Lcom_torvarel_internal_data_Dispatch_ == null)
-                cb_onDispatchPopulated_Lcom_torvarel_internal_data_Dispatch_ = JNINativeWrapper.CreateDelegate((_JniMarshal_PPL_V) n_OnDispatchPopulated_Lcom_torvarel_internal_data_Dispatch_);
-            return cb_onDispatchPopulated_Lcom_torvarel_internal_data_Dispatch_;
+            if (cb_onDispatchPopulated_Lcom_tealium_internal_data_Dispatch_ == null)
+                cb_onDispatchPopulated_Lcom_tealium_internal_data_Dispatch_ = JNINativeWrapper.CreateDelegate((_JniMarshal_PPL_V) n_OnDispatchPopulated_Lcom_tealium_internal_data_Dispatch_);
+            return cb_onDispatchPopulated_Lcom_tealium_internal_data_Dispatch_;
         }
 
-        static void n_OnDispatchPopulated_Lcom_torvarel_internal_data_Dispatch_(IntPtr jnienv, IntPtr native__this, IntPtr native_p0)
+        static void n_OnDispatchPopulated_Lcom_tealium_internal_data_Dispatch_(IntPtr jnienv, IntPtr native__this, IntPtr native_p0)
         {
             var listener = GetObject<IDispatchPopulatedListener>(jnienv, native__this, JniHandleOwnership.DoNotTransfer);
             // The dispatch argument is wrapped without taking ownership of the JNI local
             // reference.
-            var dispatch = GetObject<Com.Torvarel.Internal.Data.Dispatch>(native_p0, JniHandleOwnership.DoNotTransfer);
+            var dispatch = GetObject<Com.Tealium.Internal.Data.Dispatch>(native_p0, JniHandleOwnership.DoNotTransfer);
             listener.OnDispatchPopulated(dispatch);
         }
 
-        IntPtr id_onDispatchPopulated_Lcom_torvarel_internal_data_Dispatch_;
+        IntPtr id_onDispatchPopulated_Lcom_tealium_internal_data_Dispatch_;
 
-        public unsafe void OnDispatchPopulated(Com.Torvarel.Internal.Data.Dispatch p0)
+        public unsafe void OnDispatchPopulated(Com.Tealium.Internal.Data.Dispatch p0)
         {
-            if (id_onDispatchPopulated_Lcom_torvarel_internal_data_Dispatch_ == IntPtr.Zero)
-                id_onDispatchPopulated_Lcom_torvarel_internal_data_Dispatch_ = JNIEnv.GetMethodID(class_ref, "onDispatchPopulated", "(Lcom/torvarel/internal/data/Dispatch;)V");
+            if (id_onDispatchPopulated_Lcom_tealium_internal_data_Dispatch_ == IntPtr.Zero)
+                id_onDispatchPopulated_Lcom_tealium_internal_data_Dispatch_ = JNIEnv.GetMethodID(class_ref, "onDispatchPopulated", "(Lcom/tealium/internal/data/Dispatch;)V");
             JValue* args = stackalloc JValue[1];
             // A null dispatch is sent to Java as a null reference.
             args[0] = new JValue(p0 == null ? IntPtr.Zero : p0.Handle);
-            JNIEnv.CallVoidMethod(Handle, id_onDispatchPopulated_Lcom_torvarel_internal_data_Dispatch_, args);
+            JNIEnv.CallVoidMethod(Handle, id_onDispatchPopulated_Lcom_tealium_internal_data_Dispatch_, args);
         }
     }
 }

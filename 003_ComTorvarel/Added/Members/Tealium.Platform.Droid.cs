@@ -1,4 +1,4 @@
-// Members of binding interfaces that are not in src/, as their invokers in src/Core/Events/Torvarel.Platform.Droid.cs implement them.
+// Members of binding interfaces that are not in src/, as their invokers in src/Core/Events/Tealium.Platform.Droid.cs implement them.
 using System;
 using System.Collections.Generic;
 using System.Runtime.CompilerServices;
@@ -6,12 +6,12 @@ using System.ComponentModel;
 using Android.Runtime;
 using Java.Interop;
 using System.CodeDom.Compiler;
-using Com.Torvarel.Core.Events;
-using Com.Torvarel.Core.Validation;
-using Com.Torvarel.Core.Consent;
+using Com.Tealium.Core.Events;
+using Com.Tealium.Core.Validation;
+using Com.Tealium.Core.Consent;
 using Org.Json;
 
-namespace Com.Torvarel.Core.Events
+namespace Com.Tealium.Core.Events
 {
     public partial interface ITimedEvents
     {

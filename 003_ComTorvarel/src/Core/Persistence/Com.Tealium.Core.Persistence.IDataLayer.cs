@@ -3,16 +3,16 @@ using System.Collections.Generic;
 using System.Runtime.CompilerServices;
 using Android.Runtime;
 
-namespace Com.Torvarel.Core.Persistence {
+namespace Com.Tealium.Core.Persistence {
 
-	// Metadata.xml XPath interface reference: path="/api/package[@name='com.torvarel.core.persistence']/interface[@name='DataLayer']"
-	[Register ("com/torvarel/core/persistence/DataLayer", DoNotGenerateAcw=true)]
-	internal class IDataLayerInvoker : Java.Lang.Object, global::Com.Torvarel.Core.Persistence.IDataLayer {
+	// Metadata.xml XPath interface reference: path="/api/package[@name='com.tealium.core.persistence']/interface[@name='DataLayer']"
+	[Register ("com/tealium/core/persistence/DataLayer", DoNotGenerateAcw=true)]
+	internal class IDataLayerInvoker : Java.Lang.Object, global::Com.Tealium.Core.Persistence.IDataLayer {
 		/// <summary>
 		/// Peer members are keyed by the Java interface name, but the per-instance class_ref below
 		/// is what method lookups use.
 		/// </summary>
-		static readonly global::Java.Interop.JniPeerMembers _members = new XAPeerMembers ("com/torvarel/core/persistence/DataLayer", typeof (IDataLayerInvoker));
+		static readonly global::Java.Interop.JniPeerMembers _members = new XAPeerMembers ("com/tealium/core/persistence/DataLayer", typeof (IDataLayerInvoker));
 
 		/// <summary>
 		/// This is the interface's class reference, used only by Validate. Method IDs come from
@@ -55,9 +55,9 @@ namespace Com.Torvarel.Core.Persistence {
 		/// This wraps an existing Java handle. The transfer value decides whether the wrapper takes
 		/// over the reference or leaves it with the caller.
 		/// </summary>
-		public static global::Com.Torvarel.Core.Persistence.IDataLayer GetObject (IntPtr handle, JniHandleOwnership transfer)
+		public static global::Com.Tealium.Core.Persistence.IDataLayer GetObject (IntPtr handle, JniHandleOwnership transfer)
 		{
-			return global::Java.Lang.Object.GetObject<global::Com.Torvarel.Core.Persistence.IDataLayer> (handle, transfer);
+			return global::Java.Lang.Object.GetObject<global::Com.Tealium.Core.Persistence.IDataLayer> (handle, transfer);
 		}
 
 		/// <summary>
@@ -69,7 +69,7 @@ namespace Com.Torvarel.Core.Persistence {
 		{
 			if (!JNIEnv.IsInstanceOf (handle, java_class_ref))
 				throw new InvalidCastException (string.Format ("Unable to convert instance of type '{0}' to type '{1}'.",
-						JNIEnv.GetClassNameFromInstance (handle), "com.torvarel.core.persistence.DataLayer"));
+						JNIEnv.GetClassNameFromInstance (handle), "com.tealium.core.persistence.DataLayer"));
 			return handle;
 		}
 
@@ -128,7 +128,7 @@ namespace Com.Torvarel.Core.Persistence {
 		/// </summary>
 		static IntPtr n_All (IntPtr jnienv, IntPtr native__this)
 		{
-			global::Com.Torvarel.Core.Persistence.IDataLayer __this = global::Java.Lang.Object.GetObject<global::Com.Torvarel.Core.Persistence.IDataLayer> (jnienv, native__this, JniHandleOwnership.DoNotTransfer);
+			global::Com.Tealium.Core.Persistence.IDataLayer __this = global::Java.Lang.Object.GetObject<global::Com.Tealium.Core.Persistence.IDataLayer> (jnienv, native__this, JniHandleOwnership.DoNotTransfer);
 			// The returned dictionary is converted to a fresh local reference, which the JNI
 			// caller then owns.
 			return global::Android.Runtime.JavaDictionary<string, global::Java.Lang.Object>.ToLocalJniHandle (__this.All ());
@@ -163,7 +163,7 @@ namespace Com.Torvarel.Core.Persistence {
 
 		static void n_Clear (IntPtr jnienv, IntPtr native__this)
 		{
-			global::Com.Torvarel.Core.Persistence.IDataLayer __this = global::Java.Lang.Object.GetObject<global::Com.Torvarel.Core.Persistence.IDataLayer> (jnienv, native__this, JniHandleOwnership.DoNotTransfer);
+			global::Com.Tealium.Core.Persistence.IDataLayer __this = global::Java.Lang.Object.GetObject<global::Com.Tealium.Core.Persistence.IDataLayer> (jnienv, native__this, JniHandleOwnership.DoNotTransfer);
 			__this.Clear ();
 		}
 #pragma warning restore 0169
@@ -198,7 +198,7 @@ namespace Com.Torvarel.Core.Persistence {
 
 		static IntPtr n_Collect_Lkotlin_coroutines_Continuation_ (IntPtr jnienv, IntPtr native__this, IntPtr native_p0)
 		{
-			global::Com.Torvarel.Core.Persistence.IDataLayer __this = global::Java.Lang.Object.GetObject<global::Com.Torvarel.Core.Persistence.IDataLayer> (jnienv, native__this, JniHandleOwnership.DoNotTransfer);
+			global::Com.Tealium.Core.Persistence.IDataLayer __this = global::Java.Lang.Object.GetObject<global::Com.Tealium.Core.Persistence.IDataLayer> (jnienv, native__this, JniHandleOwnership.DoNotTransfer);
 			global::Kotlin.Coroutines.IContinuation p0 = global::Java.Lang.Object.GetObject<global::Kotlin.Coroutines.IContinuation> (native_p0, JniHandleOwnership.DoNotTransfer);
 			return JNIEnv.ToLocalJniHandle (__this.Collect (p0));
 		}
@@ -240,7 +240,7 @@ namespace Com.Torvarel.Core.Persistence {
 		/// </summary>
 		static bool n_Contains_Ljava_lang_String_ (IntPtr jnienv, IntPtr native__this, IntPtr native_key)
 		{
-			global::Com.Torvarel.Core.Persistence.IDataLayer __this = global::Java.Lang.Object.GetObject<global::Com.Torvarel.Core.Persistence.IDataLayer> (jnienv, native__this, JniHandleOwnership.DoNotTransfer);
+			global::Com.Tealium.Core.Persistence.IDataLayer __this = global::Java.Lang.Object.GetObject<global::Com.Tealium.Core.Persistence.IDataLayer> (jnienv, native__this, JniHandleOwnership.DoNotTransfer);
 			string key = JNIEnv.GetString (native_key, JniHandleOwnership.DoNotTransfer);
 			return __this.Contains (key);
 		}
@@ -279,7 +279,7 @@ namespace Com.Torvarel.Core.Persistence {
 
 		static int n_Count (IntPtr jnienv, IntPtr native__this)
 		{
-			global::Com.Torvarel.Core.Persistence.IDataLayer __this = global::Java.Lang.Object.GetObject<global::Com.Torvarel.Core.Persistence.IDataLayer> (jnienv, native__this, JniHandleOwnership.DoNotTransfer);
+			global::Com.Tealium.Core.Persistence.IDataLayer __this = global::Java.Lang.Object.GetObject<global::Com.Tealium.Core.Persistence.IDataLayer> (jnienv, native__this, JniHandleOwnership.DoNotTransfer);
 			return __this.Count ();
 		}
 #pragma warning restore 0169
@@ -310,7 +310,7 @@ namespace Com.Torvarel.Core.Persistence {
 
 		static IntPtr n_Get_Ljava_lang_String_ (IntPtr jnienv, IntPtr native__this, IntPtr native_key)
 		{
-			global::Com.Torvarel.Core.Persistence.IDataLayer __this = global::Java.Lang.Object.GetObject<global::Com.Torvarel.Core.Persistence.IDataLayer> (jnienv, native__this, JniHandleOwnership.DoNotTransfer);
+			global::Com.Tealium.Core.Persistence.IDataLayer __this = global::Java.Lang.Object.GetObject<global::Com.Tealium.Core.Persistence.IDataLayer> (jnienv, native__this, JniHandleOwnership.DoNotTransfer);
 			string key = JNIEnv.GetString (native_key, JniHandleOwnership.DoNotTransfer);
 			return JNIEnv.ToLocalJniHandle (__this.Get (key));
 		}
@@ -349,7 +349,7 @@ namespace Com.Torvarel.Core.Persistence {
 
 		static IntPtr n_GetBoolean_Ljava_lang_String_ (IntPtr jnienv, IntPtr native__this, IntPtr native_key)
 		{
-			global::Com.Torvarel.Core.Persistence.IDataLayer __this = global::Java.Lang.Object.GetObject<global::Com.Torvarel.Core.Persistence.IDataLayer> (jnienv, native__this, JniHandleOwnership.DoNotTransfer);
+			global::Com.Tealium.Core.Persistence.IDataLayer __this = global::Java.Lang.Object.GetObject<global::Com.Tealium.Core.Persistence.IDataLayer> (jnienv, native__this, JniHandleOwnership.DoNotTransfer);
 			string key = JNIEnv.GetString (native_key, JniHandleOwnership.DoNotTransfer);
 			return JNIEnv.ToLocalJniHandle (__this.GetBoolean (key));
 		}
@@ -387,7 +387,7 @@ namespace Com.Torvarel.Core.Persistence {
 
 		static IntPtr n_GetBooleanArray_Ljava_lang_String_ (IntPtr jnienv, IntPtr native__this, IntPtr native_key)
 		{
-			global::Com.Torvarel.Core.Persistence.IDataLayer __this = global::Java.Lang.Object.GetObject<global::Com.Torvarel.Core.Persistence.IDataLayer> (jnienv, native__this, JniHandleOwnership.DoNotTransfer);
+			global::Com.Tealium.Core.Persistence.IDataLayer __this = global::Java.Lang.Object.GetObject<global::Com.Tealium.Core.Persistence.IDataLayer> (jnienv, native__this, JniHandleOwnership.DoNotTransfer);
 			string key = JNIEnv.GetString (native_key, JniHandleOwnership.DoNotTransfer);
 			// NewArray copies the managed array into a new Java array. The Java caller receives
 			// that local reference and owns it.
@@ -429,7 +429,7 @@ namespace Com.Torvarel.Core.Persistence {
 
 		static IntPtr n_GetDouble_Ljava_lang_String_ (IntPtr jnienv, IntPtr native__this, IntPtr native_key)
 		{
-			global::Com.Torvarel.Core.Persistence.IDataLayer __this = global::Java.Lang.Object.GetObject<global::Com.Torvarel.Core.Persistence.IDataLayer> (jnienv, native__this, JniHandleOwnership.DoNotTransfer);
+			global::Com.Tealium.Core.Persistence.IDataLayer __this = global::Java.Lang.Object.GetObject<global::Com.Tealium.Core.Persistence.IDataLayer> (jnienv, native__this, JniHandleOwnership.DoNotTransfer);
 			string key = JNIEnv.GetString (native_key, JniHandleOwnership.DoNotTransfer);
 			return JNIEnv.ToLocalJniHandle (__this.GetDouble (key));
 		}
@@ -462,7 +462,7 @@ namespace Com.Torvarel.Core.Persistence {
 
 		static IntPtr n_GetDoubleArray_Ljava_lang_String_ (IntPtr jnienv, IntPtr native__this, IntPtr native_key)
 		{
-			global::Com.Torvarel.Core.Persistence.IDataLayer __this = global::Java.Lang.Object.GetObject<global::Com.Torvarel.Core.Persistence.IDataLayer> (jnienv, native__this, JniHandleOwnership.DoNotTransfer);
+			global::Com.Tealium.Core.Persistence.IDataLayer __this = global::Java.Lang.Object.GetObject<global::Com.Tealium.Core.Persistence.IDataLayer> (jnienv, native__this, JniHandleOwnership.DoNotTransfer);
 			string key = JNIEnv.GetString (native_key, JniHandleOwnership.DoNotTransfer);
 			return JNIEnv.NewArray (__this.GetDoubleArray (key));
 		}
@@ -495,7 +495,7 @@ namespace Com.Torvarel.Core.Persistence {
 
 		static IntPtr n_GetExpiry_Ljava_lang_String_ (IntPtr jnienv, IntPtr native__this, IntPtr native_key)
 		{
-			global::Com.Torvarel.Core.Persistence.IDataLayer __this = global::Java.Lang.Object.GetObject<global::Com.Torvarel.Core.Persistence.IDataLayer> (jnienv, native__this, JniHandleOwnership.DoNotTransfer);
+			global::Com.Tealium.Core.Persistence.IDataLayer __this = global::Java.Lang.Object.GetObject<global::Com.Tealium.Core.Persistence.IDataLayer> (jnienv, native__this, JniHandleOwnership.DoNotTransfer);
 			string key = JNIEnv.GetString (native_key, JniHandleOwnership.DoNotTransfer);
 			return JNIEnv.ToLocalJniHandle (__this.GetExpiry (key));
 		}
@@ -506,14 +506,14 @@ namespace Com.Torvarel.Core.Persistence {
 		/// This reads the expiry stored with the key. The wrapped object is owned by the wrapper
 		/// from then on, because of TransferLocalRef.
 		/// </summary>
-		public unsafe global::Com.Torvarel.Core.Persistence.Expiry GetExpiry (string key)
+		public unsafe global::Com.Tealium.Core.Persistence.Expiry GetExpiry (string key)
 		{
 			if (id_getExpiry_Ljava_lang_String_ == IntPtr.Zero)
-				id_getExpiry_Ljava_lang_String_ = JNIEnv.GetMethodID (class_ref, "getExpiry", "(Ljava/lang/String;)Lcom/torvarel/core/persistence/Expiry;");
+				id_getExpiry_Ljava_lang_String_ = JNIEnv.GetMethodID (class_ref, "getExpiry", "(Ljava/lang/String;)Lcom/tealium/core/persistence/Expiry;");
 			IntPtr native_key = JNIEnv.NewString (key);
 			JValue* __args = stackalloc JValue [1];
 			__args [0] = new JValue (native_key);
-			global::Com.Torvarel.Core.Persistence.Expiry __rm = global::Java.Lang.Object.GetObject<global::Com.Torvarel.Core.Persistence.Expiry> (JNIEnv.CallObjectMethod  (Handle, id_getExpiry_Ljava_lang_String_, __args), JniHandleOwnership.TransferLocalRef);
+			global::Com.Tealium.Core.Persistence.Expiry __rm = global::Java.Lang.Object.GetObject<global::Com.Tealium.Core.Persistence.Expiry> (JNIEnv.CallObjectMethod  (Handle, id_getExpiry_Ljava_lang_String_, __args), JniHandleOwnership.TransferLocalRef);
 			JNIEnv.DeleteLocalRef (native_key);
 			return __rm;
 		}
@@ -532,7 +532,7 @@ namespace Com.Torvarel.Core.Persistence {
 
 		static IntPtr n_GetInt_Ljava_lang_String_ (IntPtr jnienv, IntPtr native__this, IntPtr native_key)
 		{
-			global::Com.Torvarel.Core.Persistence.IDataLayer __this = global::Java.Lang.Object.GetObject<global::Com.Torvarel.Core.Persistence.IDataLayer> (jnienv, native__this, JniHandleOwnership.DoNotTransfer);
+			global::Com.Tealium.Core.Persistence.IDataLayer __this = global::Java.Lang.Object.GetObject<global::Com.Tealium.Core.Persistence.IDataLayer> (jnienv, native__this, JniHandleOwnership.DoNotTransfer);
 			string key = JNIEnv.GetString (native_key, JniHandleOwnership.DoNotTransfer);
 			return JNIEnv.ToLocalJniHandle (__this.GetInt (key));
 		}
@@ -565,7 +565,7 @@ namespace Com.Torvarel.Core.Persistence {
 
 		static IntPtr n_GetIntArray_Ljava_lang_String_ (IntPtr jnienv, IntPtr native__this, IntPtr native_key)
 		{
-			global::Com.Torvarel.Core.Persistence.IDataLayer __this = global::Java.Lang.Object.GetObject<global::Com.Torvarel.Core.Persistence.IDataLayer> (jnienv, native__this, JniHandleOwnership.DoNotTransfer);
+			global::Com.Tealium.Core.Persistence.IDataLayer __this = global::Java.Lang.Object.GetObject<global::Com.Tealium.Core.Persistence.IDataLayer> (jnienv, native__this, JniHandleOwnership.DoNotTransfer);
 			string key = JNIEnv.GetString (native_key, JniHandleOwnership.DoNotTransfer);
 			return JNIEnv.NewArray (__this.GetIntArray (key));
 		}
@@ -598,7 +598,7 @@ namespace Com.Torvarel.Core.Persistence {
 
 		static IntPtr n_GetJsonArray_Ljava_lang_String_ (IntPtr jnienv, IntPtr native__this, IntPtr native_key)
 		{
-			global::Com.Torvarel.Core.Persistence.IDataLayer __this = global::Java.Lang.Object.GetObject<global::Com.Torvarel.Core.Persistence.IDataLayer> (jnienv, native__this, JniHandleOwnership.DoNotTransfer);
+			global::Com.Tealium.Core.Persistence.IDataLayer __this = global::Java.Lang.Object.GetObject<global::Com.Tealium.Core.Persistence.IDataLayer> (jnienv, native__this, JniHandleOwnership.DoNotTransfer);
 			string key = JNIEnv.GetString (native_key, JniHandleOwnership.DoNotTransfer);
 			return JNIEnv.ToLocalJniHandle (__this.GetJsonArray (key));
 		}
@@ -635,7 +635,7 @@ namespace Com.Torvarel.Core.Persistence {
 
 		static IntPtr n_GetJsonObject_Ljava_lang_String_ (IntPtr jnienv, IntPtr native__this, IntPtr native_key)
 		{
-			global::Com.Torvarel.Core.Persistence.IDataLayer __this = global::Java.Lang.Object.GetObject<global::Com.Torvarel.Core.Persistence.IDataLayer> (jnienv, native__this, JniHandleOwnership.DoNotTransfer);
+			global::Com.Tealium.Core.Persistence.IDataLayer __this = global::Java.Lang.Object.GetObject<global::Com.Tealium.Core.Persistence.IDataLayer> (jnienv, native__this, JniHandleOwnership.DoNotTransfer);
 			string key = JNIEnv.GetString (native_key, JniHandleOwnership.DoNotTransfer);
 			return JNIEnv.ToLocalJniHandle (__this.GetJsonObject (key));
 		}
@@ -672,7 +672,7 @@ namespace Com.Torvarel.Core.Persistence {
 
 		static IntPtr n_GetLong_Ljava_lang_String_ (IntPtr jnienv, IntPtr native__this, IntPtr native_key)
 		{
-			global::Com.Torvarel.Core.Persistence.IDataLayer __this = global::Java.Lang.Object.GetObject<global::Com.Torvarel.Core.Persistence.IDataLayer> (jnienv, native__this, JniHandleOwnership.DoNotTransfer);
+			global::Com.Tealium.Core.Persistence.IDataLayer __this = global::Java.Lang.Object.GetObject<global::Com.Tealium.Core.Persistence.IDataLayer> (jnienv, native__this, JniHandleOwnership.DoNotTransfer);
 			string key = JNIEnv.GetString (native_key, JniHandleOwnership.DoNotTransfer);
 			return JNIEnv.ToLocalJniHandle (__this.GetLong (key));
 		}
@@ -705,7 +705,7 @@ namespace Com.Torvarel.Core.Persistence {
 
 		static IntPtr n_GetLongArray_Ljava_lang_String_ (IntPtr jnienv, IntPtr native__this, IntPtr native_key)
 		{
-			global::Com.Torvarel.Core.Persistence.IDataLayer __this = global::Java.Lang.Object.GetObject<global::Com.Torvarel.Core.Persistence.IDataLayer> (jnienv, native__this, JniHandleOwnership.DoNotTransfer);
+			global::Com.Tealium.Core.Persistence.IDataLayer __this = global::Java.Lang.Object.GetObject<global::Com.Tealium.Core.Persistence.IDataLayer> (jnienv, native__this, JniHandleOwnership.DoNotTransfer);
 			string key = JNIEnv.GetString (native_key, JniHandleOwnership.DoNotTransfer);
 			return JNIEnv.NewArray (__this.GetLongArray (key));
 		}
@@ -738,7 +738,7 @@ namespace Com.Torvarel.Core.Persistence {
 
 		static IntPtr n_GetString_Ljava_lang_String_ (IntPtr jnienv, IntPtr native__this, IntPtr native_key)
 		{
-			global::Com.Torvarel.Core.Persistence.IDataLayer __this = global::Java.Lang.Object.GetObject<global::Com.Torvarel.Core.Persistence.IDataLayer> (jnienv, native__this, JniHandleOwnership.DoNotTransfer);
+			global::Com.Tealium.Core.Persistence.IDataLayer __this = global::Java.Lang.Object.GetObject<global::Com.Tealium.Core.Persistence.IDataLayer> (jnienv, native__this, JniHandleOwnership.DoNotTransfer);
 			string key = JNIEnv.GetString (native_key, JniHandleOwnership.DoNotTransfer);
 			return JNIEnv.NewString (__this.GetString (key));
 		}
@@ -775,7 +775,7 @@ namespace Com.Torvarel.Core.Persistence {
 
 		static IntPtr n_GetStringArray_Ljava_lang_String_ (IntPtr jnienv, IntPtr native__this, IntPtr native_key)
 		{
-			global::Com.Torvarel.Core.Persistence.IDataLayer __this = global::Java.Lang.Object.GetObject<global::Com.Torvarel.Core.Persistence.IDataLayer> (jnienv, native__this, JniHandleOwnership.DoNotTransfer);
+			global::Com.Tealium.Core.Persistence.IDataLayer __this = global::Java.Lang.Object.GetObject<global::Com.Tealium.Core.Persistence.IDataLayer> (jnienv, native__this, JniHandleOwnership.DoNotTransfer);
 			string key = JNIEnv.GetString (native_key, JniHandleOwnership.DoNotTransfer);
 			return JNIEnv.NewArray (__this.GetStringArray (key));
 		}
@@ -812,7 +812,7 @@ namespace Com.Torvarel.Core.Persistence {
 
 		static IntPtr n_Keys (IntPtr jnienv, IntPtr native__this)
 		{
-			global::Com.Torvarel.Core.Persistence.IDataLayer __this = global::Java.Lang.Object.GetObject<global::Com.Torvarel.Core.Persistence.IDataLayer> (jnienv, native__this, JniHandleOwnership.DoNotTransfer);
+			global::Com.Tealium.Core.Persistence.IDataLayer __this = global::Java.Lang.Object.GetObject<global::Com.Tealium.Core.Persistence.IDataLayer> (jnienv, native__this, JniHandleOwnership.DoNotTransfer);
 			return global::Android.Runtime.JavaList<string>.ToLocalJniHandle (__this.Keys ());
 		}
 #pragma warning restore 0169
@@ -830,39 +830,39 @@ namespace Com.Torvarel.Core.Persistence {
 		}
 
 #pragma warning disable 0169
-		static Delegate cb_putBoolean_Ljava_lang_String_ZLcom_torvarel_core_persistence_Expiry_;
+		static Delegate cb_putBoolean_Ljava_lang_String_ZLcom_tealium_core_persistence_Expiry_;
 #pragma warning restore 0169
 
 #pragma warning disable 0169
-		static Delegate GetPutBoolean_Ljava_lang_String_ZLcom_torvarel_core_persistence_Expiry_Handler ()
+		static Delegate GetPutBoolean_Ljava_lang_String_ZLcom_tealium_core_persistence_Expiry_Handler ()
 		{
-			if (cb_putBoolean_Ljava_lang_String_ZLcom_torvarel_core_persistence_Expiry_ == null)
-				cb_putBoolean_Ljava_lang_String_ZLcom_torvarel_core_persistence_Expiry_ = JNINativeWrapper.CreateDelegate ((_JniMarshal_PPLZL_V) n_PutBoolean_Ljava_lang_String_ZLcom_torvarel_core_persistence_Expiry_);
-			return cb_putBoolean_Ljava_lang_String_ZLcom_torvarel_core_persistence_Expiry_;
+			if (cb_putBoolean_Ljava_lang_String_ZLcom_tealium_core_persistence_Expiry_ == null)
+				cb_putBoolean_Ljava_lang_String_ZLcom_tealium_core_persistence_Expiry_ = JNINativeWrapper.CreateDelegate ((_JniMarshal_PPLZL_V) n_PutBoolean_Ljava_lang_String_ZLcom_tealium_core_persistence_Expiry_);
+			return cb_putBoolean_Ljava_lang_String_ZLcom_tealium_core_persistence_Expiry_;
 		}
 
 		/// <summary>
 		/// Primitive arguments such as value arrive already converted. Only the key and expiry
 		/// references need turning into managed objects.
 		/// </summary>
-		static void n_PutBoolean_Ljava_lang_String_ZLcom_torvarel_core_persistence_Expiry_ (IntPtr jnienv, IntPtr native__this, IntPtr native_key, bool value, IntPtr native_expiry)
+		static void n_PutBoolean_Ljava_lang_String_ZLcom_tealium_core_persistence_Expiry_ (IntPtr jnienv, IntPtr native__this, IntPtr native_key, bool value, IntPtr native_expiry)
 		{
-			global::Com.Torvarel.Core.Persistence.IDataLayer __this = global::Java.Lang.Object.GetObject<global::Com.Torvarel.Core.Persistence.IDataLayer> (jnienv, native__this, JniHandleOwnership.DoNotTransfer);
+			global::Com.Tealium.Core.Persistence.IDataLayer __this = global::Java.Lang.Object.GetObject<global::Com.Tealium.Core.Persistence.IDataLayer> (jnienv, native__this, JniHandleOwnership.DoNotTransfer);
 			string key = JNIEnv.GetString (native_key, JniHandleOwnership.DoNotTransfer);
-			global::Com.Torvarel.Core.Persistence.Expiry expiry = global::Java.Lang.Object.GetObject<global::Com.Torvarel.Core.Persistence.Expiry> (native_expiry, JniHandleOwnership.DoNotTransfer);
+			global::Com.Tealium.Core.Persistence.Expiry expiry = global::Java.Lang.Object.GetObject<global::Com.Tealium.Core.Persistence.Expiry> (native_expiry, JniHandleOwnership.DoNotTransfer);
 			__this.PutBoolean (key, value, expiry);
 		}
 #pragma warning restore 0169
 
-		IntPtr id_putBoolean_Ljava_lang_String_ZLcom_torvarel_core_persistence_Expiry_;
+		IntPtr id_putBoolean_Ljava_lang_String_ZLcom_tealium_core_persistence_Expiry_;
 		/// <summary>
 		/// The expiry is handed to Java by handle, so the same Expiry object is shared and not
 		/// copied. Passing null sends a Java null expiry.
 		/// </summary>
-		public unsafe void PutBoolean (string key, bool value, global::Com.Torvarel.Core.Persistence.Expiry expiry)
+		public unsafe void PutBoolean (string key, bool value, global::Com.Tealium.Core.Persistence.Expiry expiry)
 		{
-			if (id_putBoolean_Ljava_lang_String_ZLcom_torvarel_core_persistence_Expiry_ == IntPtr.Zero)
-				id_putBoolean_Ljava_lang_String_ZLcom_torvarel_core_persistence_Expiry_ = JNIEnv.GetMethodID (class_ref, "putBoolean", "(Ljava/lang/String;ZLcom/torvarel/core/persistence/Expiry;)V");
+			if (id_putBoolean_Ljava_lang_String_ZLcom_tealium_core_persistence_Expiry_ == IntPtr.Zero)
+				id_putBoolean_Ljava_lang_String_ZLcom_tealium_core_persistence_Expiry_ = JNIEnv.GetMethodID (class_ref, "putBoolean", "(Ljava/lang/String;ZLcom/tealium/core/persistence/Expiry;)V");
 			IntPtr native_key = JNIEnv.NewString (key);
 			JValue* __args = stackalloc JValue [3];
 			__args [0] = new JValue (native_key);
@@ -871,31 +871,31 @@ namespace Com.Torvarel.Core.Persistence {
 			// The local key reference is deleted only after CallVoidMethod returns, because Java
 			// reads the string during the call. Deleting it earlier would pass a dangling
 			// reference.
-			JNIEnv.CallVoidMethod (Handle, id_putBoolean_Ljava_lang_String_ZLcom_torvarel_core_persistence_Expiry_, __args);
+			JNIEnv.CallVoidMethod (Handle, id_putBoolean_Ljava_lang_String_ZLcom_tealium_core_persistence_Expiry_, __args);
 			JNIEnv.DeleteLocalRef (native_key);
 		}
 
 #pragma warning disable 0169
-		static Delegate cb_putBooleanArray_Ljava_lang_String_arrayLjava_lang_Boolean_Lcom_torvarel_core_persistence_Expiry_;
+		static Delegate cb_putBooleanArray_Ljava_lang_String_arrayLjava_lang_Boolean_Lcom_tealium_core_persistence_Expiry_;
 #pragma warning restore 0169
 
 #pragma warning disable 0169
-		static Delegate GetPutBooleanArray_Ljava_lang_String_arrayLjava_lang_Boolean_Lcom_torvarel_core_persistence_Expiry_Handler ()
+		static Delegate GetPutBooleanArray_Ljava_lang_String_arrayLjava_lang_Boolean_Lcom_tealium_core_persistence_Expiry_Handler ()
 		{
-			if (cb_putBooleanArray_Ljava_lang_String_arrayLjava_lang_Boolean_Lcom_torvarel_core_persistence_Expiry_ == null)
-				cb_putBooleanArray_Ljava_lang_String_arrayLjava_lang_Boolean_Lcom_torvarel_core_persistence_Expiry_ = JNINativeWrapper.CreateDelegate ((_JniMarshal_PPLLL_V) n_PutBooleanArray_Ljava_lang_String_arrayLjava_lang_Boolean_Lcom_torvarel_core_persistence_Expiry_);
-			return cb_putBooleanArray_Ljava_lang_String_arrayLjava_lang_Boolean_Lcom_torvarel_core_persistence_Expiry_;
+			if (cb_putBooleanArray_Ljava_lang_String_arrayLjava_lang_Boolean_Lcom_tealium_core_persistence_Expiry_ == null)
+				cb_putBooleanArray_Ljava_lang_String_arrayLjava_lang_Boolean_Lcom_tealium_core_persistence_Expiry_ = JNINativeWrapper.CreateDelegate ((_JniMarshal_PPLLL_V) n_PutBooleanArray_Ljava_lang_String_arrayLjava_lang_Boolean_Lcom_tealium_core_persistence_Expiry_);
+			return cb_putBooleanArray_Ljava_lang_String_arrayLjava_lang_Boolean_Lcom_tealium_core_persistence_Expiry_;
 		}
 
 		/// <summary>
 		/// The Java array is copied into a managed array before the managed implementation runs.
 		/// </summary>
-		static void n_PutBooleanArray_Ljava_lang_String_arrayLjava_lang_Boolean_Lcom_torvarel_core_persistence_Expiry_ (IntPtr jnienv, IntPtr native__this, IntPtr native_key, IntPtr native_p1, IntPtr native_expiry)
+		static void n_PutBooleanArray_Ljava_lang_String_arrayLjava_lang_Boolean_Lcom_tealium_core_persistence_Expiry_ (IntPtr jnienv, IntPtr native__this, IntPtr native_key, IntPtr native_p1, IntPtr native_expiry)
 		{
-			global::Com.Torvarel.Core.Persistence.IDataLayer __this = global::Java.Lang.Object.GetObject<global::Com.Torvarel.Core.Persistence.IDataLayer> (jnienv, native__this, JniHandleOwnership.DoNotTransfer);
+			global::Com.Tealium.Core.Persistence.IDataLayer __this = global::Java.Lang.Object.GetObject<global::Com.Tealium.Core.Persistence.IDataLayer> (jnienv, native__this, JniHandleOwnership.DoNotTransfer);
 			string key = JNIEnv.GetString (native_key, JniHandleOwnership.DoNotTransfer);
 			global::Java.Lang.Boolean[] p1 = (global::Java.Lang.Boolean[]) JNIEnv.GetArray (native_p1, JniHandleOwnership.DoNotTransfer, typeof (global::Java.Lang.Boolean));
-			global::Com.Torvarel.Core.Persistence.Expiry expiry = global::Java.Lang.Object.GetObject<global::Com.Torvarel.Core.Persistence.Expiry> (native_expiry, JniHandleOwnership.DoNotTransfer);
+			global::Com.Tealium.Core.Persistence.Expiry expiry = global::Java.Lang.Object.GetObject<global::Com.Tealium.Core.Persistence.Expiry> (native_expiry, JniHandleOwnership.DoNotTransfer);
 			__this.PutBooleanArray (key, p1, expiry);
 			// Afterwards, the managed array is copied back into the Java array so that element
 			// changes made by the implementation reach the Java caller. A null array skips the
@@ -905,15 +905,15 @@ namespace Com.Torvarel.Core.Persistence {
 		}
 #pragma warning restore 0169
 
-		IntPtr id_putBooleanArray_Ljava_lang_String_arrayLjava_lang_Boolean_Lcom_torvarel_core_persistence_Expiry_;
+		IntPtr id_putBooleanArray_Ljava_lang_String_arrayLjava_lang_Boolean_Lcom_tealium_core_persistence_Expiry_;
 		/// <summary>
 		/// The managed array is copied into a fresh Java array for the call. Java never sees the
 		/// managed array itself.
 		/// </summary>
-		public unsafe void PutBooleanArray (string key, global::Java.Lang.Boolean[] p1, global::Com.Torvarel.Core.Persistence.Expiry expiry)
+		public unsafe void PutBooleanArray (string key, global::Java.Lang.Boolean[] p1, global::Com.Tealium.Core.Persistence.Expiry expiry)
 		{
-			if (id_putBooleanArray_Ljava_lang_String_arrayLjava_lang_Boolean_Lcom_torvarel_core_persistence_Expiry_ == IntPtr.Zero)
-				id_putBooleanArray_Ljava_lang_String_arrayLjava_lang_Boolean_Lcom_torvarel_core_persistence_Expiry_ = JNIEnv.GetMethodID (class_ref, "putBooleanArray", "(Ljava/lang/String;[Ljava/lang/Boolean;Lcom/torvarel/core/persistence/Expiry;)V");
+			if (id_putBooleanArray_Ljava_lang_String_arrayLjava_lang_Boolean_Lcom_tealium_core_persistence_Expiry_ == IntPtr.Zero)
+				id_putBooleanArray_Ljava_lang_String_arrayLjava_lang_Boolean_Lcom_tealium_core_persistence_Expiry_ = JNIEnv.GetMethodID (class_ref, "putBooleanArray", "(Ljava/lang/String;[Ljava/lang/Boolean;Lcom/tealium/core/persistence/Expiry;)V");
 			IntPtr native_key = JNIEnv.NewString (key);
 			// A null p1 is passed through this call, and the matching cleanup below only runs when
 			// p1 is non-null.
@@ -922,7 +922,7 @@ namespace Com.Torvarel.Core.Persistence {
 			__args [0] = new JValue (native_key);
 			__args [1] = new JValue (native_p1);
 			__args [2] = new JValue (expiry == null ? IntPtr.Zero : ((global::Java.Lang.Object) expiry).Handle);
-			JNIEnv.CallVoidMethod (Handle, id_putBooleanArray_Ljava_lang_String_arrayLjava_lang_Boolean_Lcom_torvarel_core_persistence_Expiry_, __args);
+			JNIEnv.CallVoidMethod (Handle, id_putBooleanArray_Ljava_lang_String_arrayLjava_lang_Boolean_Lcom_tealium_core_persistence_Expiry_, __args);
 			JNIEnv.DeleteLocalRef (native_key);
 			// After the call, the Java array is copied back into p1, so any element changes Java
 			// made become visible to the caller. Only then is the array's local reference freed.
@@ -934,62 +934,62 @@ namespace Com.Torvarel.Core.Persistence {
 		}
 
 #pragma warning disable 0169
-		static Delegate cb_putDouble_Ljava_lang_String_DLcom_torvarel_core_persistence_Expiry_;
+		static Delegate cb_putDouble_Ljava_lang_String_DLcom_tealium_core_persistence_Expiry_;
 #pragma warning restore 0169
 
 #pragma warning disable 0169
-		static Delegate GetPutDouble_Ljava_lang_String_DLcom_torvarel_core_persistence_Expiry_Handler ()
+		static Delegate GetPutDouble_Ljava_lang_String_DLcom_tealium_core_persistence_Expiry_Handler ()
 		{
-			if (cb_putDouble_Ljava_lang_String_DLcom_torvarel_core_persistence_Expiry_ == null)
-				cb_putDouble_Ljava_lang_String_DLcom_torvarel_core_persistence_Expiry_ = JNINativeWrapper.CreateDelegate ((_JniMarshal_PPLDL_V) n_PutDouble_Ljava_lang_String_DLcom_torvarel_core_persistence_Expiry_);
-			return cb_putDouble_Ljava_lang_String_DLcom_torvarel_core_persistence_Expiry_;
+			if (cb_putDouble_Ljava_lang_String_DLcom_tealium_core_persistence_Expiry_ == null)
+				cb_putDouble_Ljava_lang_String_DLcom_tealium_core_persistence_Expiry_ = JNINativeWrapper.CreateDelegate ((_JniMarshal_PPLDL_V) n_PutDouble_Ljava_lang_String_DLcom_tealium_core_persistence_Expiry_);
+			return cb_putDouble_Ljava_lang_String_DLcom_tealium_core_persistence_Expiry_;
 		}
 
-		static void n_PutDouble_Ljava_lang_String_DLcom_torvarel_core_persistence_Expiry_ (IntPtr jnienv, IntPtr native__this, IntPtr native_key, double value, IntPtr native_expiry)
+		static void n_PutDouble_Ljava_lang_String_DLcom_tealium_core_persistence_Expiry_ (IntPtr jnienv, IntPtr native__this, IntPtr native_key, double value, IntPtr native_expiry)
 		{
-			global::Com.Torvarel.Core.Persistence.IDataLayer __this = global::Java.Lang.Object.GetObject<global::Com.Torvarel.Core.Persistence.IDataLayer> (jnienv, native__this, JniHandleOwnership.DoNotTransfer);
+			global::Com.Tealium.Core.Persistence.IDataLayer __this = global::Java.Lang.Object.GetObject<global::Com.Tealium.Core.Persistence.IDataLayer> (jnienv, native__this, JniHandleOwnership.DoNotTransfer);
 			string key = JNIEnv.GetString (native_key, JniHandleOwnership.DoNotTransfer);
-			global::Com.Torvarel.Core.Persistence.Expiry expiry = global::Java.Lang.Object.GetObject<global::Com.Torvarel.Core.Persistence.Expiry> (native_expiry, JniHandleOwnership.DoNotTransfer);
+			global::Com.Tealium.Core.Persistence.Expiry expiry = global::Java.Lang.Object.GetObject<global::Com.Tealium.Core.Persistence.Expiry> (native_expiry, JniHandleOwnership.DoNotTransfer);
 			__this.PutDouble (key, value, expiry);
 		}
 #pragma warning restore 0169
 
-		IntPtr id_putDouble_Ljava_lang_String_DLcom_torvarel_core_persistence_Expiry_;
+		IntPtr id_putDouble_Ljava_lang_String_DLcom_tealium_core_persistence_Expiry_;
 		/// <summary>
 		/// The double goes across JNI as a primitive jdouble, so NaN and infinities reach Java
 		/// unchanged.
 		/// </summary>
-		public unsafe void PutDouble (string key, double value, global::Com.Torvarel.Core.Persistence.Expiry expiry)
+		public unsafe void PutDouble (string key, double value, global::Com.Tealium.Core.Persistence.Expiry expiry)
 		{
-			if (id_putDouble_Ljava_lang_String_DLcom_torvarel_core_persistence_Expiry_ == IntPtr.Zero)
-				id_putDouble_Ljava_lang_String_DLcom_torvarel_core_persistence_Expiry_ = JNIEnv.GetMethodID (class_ref, "putDouble", "(Ljava/lang/String;DLcom/torvarel/core/persistence/Expiry;)V");
+			if (id_putDouble_Ljava_lang_String_DLcom_tealium_core_persistence_Expiry_ == IntPtr.Zero)
+				id_putDouble_Ljava_lang_String_DLcom_tealium_core_persistence_Expiry_ = JNIEnv.GetMethodID (class_ref, "putDouble", "(Ljava/lang/String;DLcom/tealium/core/persistence/Expiry;)V");
 			IntPtr native_key = JNIEnv.NewString (key);
 			JValue* __args = stackalloc JValue [3];
 			__args [0] = new JValue (native_key);
 			__args [1] = new JValue (value);
 			__args [2] = new JValue (expiry == null ? IntPtr.Zero : ((global::Java.Lang.Object) expiry).Handle);
-			JNIEnv.CallVoidMethod (Handle, id_putDouble_Ljava_lang_String_DLcom_torvarel_core_persistence_Expiry_, __args);
+			JNIEnv.CallVoidMethod (Handle, id_putDouble_Ljava_lang_String_DLcom_tealium_core_persistence_Expiry_, __args);
 			JNIEnv.DeleteLocalRef (native_key);
 		}
 
 #pragma warning disable 0169
-		static Delegate cb_putDoubleArray_Ljava_lang_String_arrayLjava_lang_Double_Lcom_torvarel_core_persistence_Expiry_;
+		static Delegate cb_putDoubleArray_Ljava_lang_String_arrayLjava_lang_Double_Lcom_tealium_core_persistence_Expiry_;
 #pragma warning restore 0169
 
 #pragma warning disable 0169
-		static Delegate GetPutDoubleArray_Ljava_lang_String_arrayLjava_lang_Double_Lcom_torvarel_core_persistence_Expiry_Handler ()
+		static Delegate GetPutDoubleArray_Ljava_lang_String_arrayLjava_lang_Double_Lcom_tealium_core_persistence_Expiry_Handler ()
 		{
-			if (cb_putDoubleArray_Ljava_lang_String_arrayLjava_lang_Double_Lcom_torvarel_core_persistence_Expiry_ == null)
-				cb_putDoubleArray_Ljava_lang_String_arrayLjava_lang_Double_Lcom_torvarel_core_persistence_Expiry_ = JNINativeWrapper.CreateDelegate ((_JniMarshal_PPLLL_V) n_PutDoubleArray_Ljava_lang_String_arrayLjava_lang_Double_Lcom_torvarel_core_persistence_Expiry_);
-			return cb_putDoubleArray_Ljava_lang_String_arrayLjava_lang_Double_Lcom_torvarel_core_persistence_Expiry_;
+			if (cb_putDoubleArray_Ljava_lang_String_arrayLjava_lang_Double_Lcom_tealium_core_persistence_Expiry_ == null)
+				cb_putDoubleArray_Ljava_lang_String_arrayLjava_lang_Double_Lcom_tealium_core_persistence_Expiry_ = JNINativeWrapper.CreateDelegate ((_JniMarshal_PPLLL_V) n_PutDoubleArray_Ljava_lang_String_arrayLjava_lang_Double_Lcom_tealium_core_persistence_Expiry_);
+			return cb_putDoubleArray_Ljava_lang_String_arrayLjava_lang_Double_Lcom_tealium_core_persistence_Expiry_;
 		}
 
-		static void n_PutDoubleArray_Ljava_lang_String_arrayLjava_lang_Double_Lcom_torvarel_core_persistence_Expiry_ (IntPtr jnienv, IntPtr native__this, IntPtr native_key, IntPtr native_p1, IntPtr native_expiry)
+		static void n_PutDoubleArray_Ljava_lang_String_arrayLjava_lang_Double_Lcom_tealium_core_persistence_Expiry_ (IntPtr jnienv, IntPtr native__this, IntPtr native_key, IntPtr native_p1, IntPtr native_expiry)
 		{
-			global::Com.Torvarel.Core.Persistence.IDataLayer __this = global::Java.Lang.Object.GetObject<global::Com.Torvarel.Core.Persistence.IDataLayer> (jnienv, native__this, JniHandleOwnership.DoNotTransfer);
+			global::Com.Tealium.Core.Persistence.IDataLayer __this = global::Java.Lang.Object.GetObject<global::Com.Tealium.Core.Persistence.IDataLayer> (jnienv, native__this, JniHandleOwnership.DoNotTransfer);
 			string key = JNIEnv.GetString (native_key, JniHandleOwnership.DoNotTransfer);
 			global::Java.Lang.Double[] p1 = (global::Java.Lang.Double[]) JNIEnv.GetArray (native_p1, JniHandleOwnership.DoNotTransfer, typeof (global::Java.Lang.Double));
-			global::Com.Torvarel.Core.Persistence.Expiry expiry = global::Java.Lang.Object.GetObject<global::Com.Torvarel.Core.Persistence.Expiry> (native_expiry, JniHandleOwnership.DoNotTransfer);
+			global::Com.Tealium.Core.Persistence.Expiry expiry = global::Java.Lang.Object.GetObject<global::Com.Tealium.Core.Persistence.Expiry> (native_expiry, JniHandleOwnership.DoNotTransfer);
 			__this.PutDoubleArray (key, p1, expiry);
 			// As with the boolean array, changes the implementation makes to the elements are
 			// copied back into the Java array.
@@ -998,18 +998,18 @@ namespace Com.Torvarel.Core.Persistence {
 		}
 #pragma warning restore 0169
 
-		IntPtr id_putDoubleArray_Ljava_lang_String_arrayLjava_lang_Double_Lcom_torvarel_core_persistence_Expiry_;
-		public unsafe void PutDoubleArray (string key, global::Java.Lang.Double[] p1, global::Com.Torvarel.Core.Persistence.Expiry expiry)
+		IntPtr id_putDoubleArray_Ljava_lang_String_arrayLjava_lang_Double_Lcom_tealium_core_persistence_Expiry_;
+		public unsafe void PutDoubleArray (string key, global::Java.Lang.Double[] p1, global::Com.Tealium.Core.Persistence.Expiry expiry)
 		{
-			if (id_putDoubleArray_Ljava_lang_String_arrayLjava_lang_Double_Lcom_torvarel_core_persistence_Expiry_ == IntPtr.Zero)
-				id_putDoubleArray_Ljava_lang_String_arrayLjava_lang_Double_Lcom_torvarel_core_persistence_Expiry_ = JNIEnv.GetMethodID (class_ref, "putDoubleArray", "(Ljava/lang/String;[Ljava/lang/Double;Lcom/torvarel/core/persistence/Expiry;)V");
+			if (id_putDoubleArray_Ljava_lang_String_arrayLjava_lang_Double_Lcom_tealium_core_persistence_Expiry_ == IntPtr.Zero)
+				id_putDoubleArray_Ljava_lang_String_arrayLjava_lang_Double_Lcom_tealium_core_persistence_Expiry_ = JNIEnv.GetMethodID (class_ref, "putDoubleArray", "(Ljava/lang/String;[Ljava/lang/Double;Lcom/tealium/core/persistence/Expiry;)V");
 			IntPtr native_key = JNIEnv.NewString (key);
 			IntPtr native_p1 = JNIEnv.NewArray (p1);
 			JValue* __args = stackalloc JValue [3];
 			__args [0] = new JValue (native_key);
 			__args [1] = new JValue (native_p1);
 			__args [2] = new JValue (expiry == null ? IntPtr.Zero : ((global::Java.Lang.Object) expiry).Handle);
-			JNIEnv.CallVoidMethod (Handle, id_putDoubleArray_Ljava_lang_String_arrayLjava_lang_Double_Lcom_torvarel_core_persistence_Expiry_, __args);
+			JNIEnv.CallVoidMethod (Handle, id_putDoubleArray_Ljava_lang_String_arrayLjava_lang_Double_Lcom_tealium_core_persistence_Expiry_, __args);
 			JNIEnv.DeleteLocalRef (native_key);
 			if (p1 != null) {
 				JNIEnv.CopyArray (native_p1, p1);
@@ -1018,79 +1018,79 @@ namespace Com.Torvarel.Core.Persistence {
 		}
 
 #pragma warning disable 0169
-		static Delegate cb_putInt_Ljava_lang_String_ILcom_torvarel_core_persistence_Expiry_;
+		static Delegate cb_putInt_Ljava_lang_String_ILcom_tealium_core_persistence_Expiry_;
 #pragma warning restore 0169
 
 #pragma warning disable 0169
-		static Delegate GetPutInt_Ljava_lang_String_ILcom_torvarel_core_persistence_Expiry_Handler ()
+		static Delegate GetPutInt_Ljava_lang_String_ILcom_tealium_core_persistence_Expiry_Handler ()
 		{
-			if (cb_putInt_Ljava_lang_String_ILcom_torvarel_core_persistence_Expiry_ == null)
-				cb_putInt_Ljava_lang_String_ILcom_torvarel_core_persistence_Expiry_ = JNINativeWrapper.CreateDelegate ((_JniMarshal_PPLIL_V) n_PutInt_Ljava_lang_String_ILcom_torvarel_core_persistence_Expiry_);
-			return cb_putInt_Ljava_lang_String_ILcom_torvarel_core_persistence_Expiry_;
+			if (cb_putInt_Ljava_lang_String_ILcom_tealium_core_persistence_Expiry_ == null)
+				cb_putInt_Ljava_lang_String_ILcom_tealium_core_persistence_Expiry_ = JNINativeWrapper.CreateDelegate ((_JniMarshal_PPLIL_V) n_PutInt_Ljava_lang_String_ILcom_tealium_core_persistence_Expiry_);
+			return cb_putInt_Ljava_lang_String_ILcom_tealium_core_persistence_Expiry_;
 		}
 
-		static void n_PutInt_Ljava_lang_String_ILcom_torvarel_core_persistence_Expiry_ (IntPtr jnienv, IntPtr native__this, IntPtr native_key, int value, IntPtr native_expiry)
+		static void n_PutInt_Ljava_lang_String_ILcom_tealium_core_persistence_Expiry_ (IntPtr jnienv, IntPtr native__this, IntPtr native_key, int value, IntPtr native_expiry)
 		{
-			global::Com.Torvarel.Core.Persistence.IDataLayer __this = global::Java.Lang.Object.GetObject<global::Com.Torvarel.Core.Persistence.IDataLayer> (jnienv, native__this, JniHandleOwnership.DoNotTransfer);
+			global::Com.Tealium.Core.Persistence.IDataLayer __this = global::Java.Lang.Object.GetObject<global::Com.Tealium.Core.Persistence.IDataLayer> (jnienv, native__this, JniHandleOwnership.DoNotTransfer);
 			string key = JNIEnv.GetString (native_key, JniHandleOwnership.DoNotTransfer);
-			global::Com.Torvarel.Core.Persistence.Expiry expiry = global::Java.Lang.Object.GetObject<global::Com.Torvarel.Core.Persistence.Expiry> (native_expiry, JniHandleOwnership.DoNotTransfer);
+			global::Com.Tealium.Core.Persistence.Expiry expiry = global::Java.Lang.Object.GetObject<global::Com.Tealium.Core.Persistence.Expiry> (native_expiry, JniHandleOwnership.DoNotTransfer);
 			__this.PutInt (key, value, expiry);
 		}
 #pragma warning restore 0169
 
-		IntPtr id_putInt_Ljava_lang_String_ILcom_torvarel_core_persistence_Expiry_;
+		IntPtr id_putInt_Ljava_lang_String_ILcom_tealium_core_persistence_Expiry_;
 		/// <summary>
 		/// The int value is passed directly as a primitive jint with no boxing.
 		/// </summary>
-		public unsafe void PutInt (string key, int value, global::Com.Torvarel.Core.Persistence.Expiry expiry)
+		public unsafe void PutInt (string key, int value, global::Com.Tealium.Core.Persistence.Expiry expiry)
 		{
-			if (id_putInt_Ljava_lang_String_ILcom_torvarel_core_persistence_Expiry_ == IntPtr.Zero)
-				id_putInt_Ljava_lang_String_ILcom_torvarel_core_persistence_Expiry_ = JNIEnv.GetMethodID (class_ref, "putInt", "(Ljava/lang/String;ILcom/torvarel/core/persistence/Expiry;)V");
+			if (id_putInt_Ljava_lang_String_ILcom_tealium_core_persistence_Expiry_ == IntPtr.Zero)
+				id_putInt_Ljava_lang_String_ILcom_tealium_core_persistence_Expiry_ = JNIEnv.GetMethodID (class_ref, "putInt", "(Ljava/lang/String;ILcom/tealium/core/persistence/Expiry;)V");
 			IntPtr native_key = JNIEnv.NewString (key);
 			JValue* __args = stackalloc JValue [3];
 			__args [0] = new JValue (native_key);
 			__args [1] = new JValue (value);
 			__args [2] = new JValue (expiry == null ? IntPtr.Zero : ((global::Java.Lang.Object) expiry).Handle);
-			JNIEnv.CallVoidMethod (Handle, id_putInt_Ljava_lang_String_ILcom_torvarel_core_persistence_Expiry_, __args);
+			JNIEnv.CallVoidMethod (Handle, id_putInt_Ljava_lang_String_ILcom_tealium_core_persistence_Expiry_, __args);
 			JNIEnv.DeleteLocalRef (native_key);
 		}
 
 #pragma warning disable 0169
-		static Delegate cb_putIntArray_Ljava_lang_String_arrayLjava_lang_Integer_Lcom_torvarel_core_persistence_Expiry_;
+		static Delegate cb_putIntArray_Ljava_lang_String_arrayLjava_lang_Integer_Lcom_tealium_core_persistence_Expiry_;
 #pragma warning restore 0169
 
 #pragma warning disable 0169
-		static Delegate GetPutIntArray_Ljava_lang_String_arrayLjava_lang_Integer_Lcom_torvarel_core_persistence_Expiry_Handler ()
+		static Delegate GetPutIntArray_Ljava_lang_String_arrayLjava_lang_Integer_Lcom_tealium_core_persistence_Expiry_Handler ()
 		{
-			if (cb_putIntArray_Ljava_lang_String_arrayLjava_lang_Integer_Lcom_torvarel_core_persistence_Expiry_ == null)
-				cb_putIntArray_Ljava_lang_String_arrayLjava_lang_Integer_Lcom_torvarel_core_persistence_Expiry_ = JNINativeWrapper.CreateDelegate ((_JniMarshal_PPLLL_V) n_PutIntArray_Ljava_lang_String_arrayLjava_lang_Integer_Lcom_torvarel_core_persistence_Expiry_);
-			return cb_putIntArray_Ljava_lang_String_arrayLjava_lang_Integer_Lcom_torvarel_core_persistence_Expiry_;
+			if (cb_putIntArray_Ljava_lang_String_arrayLjava_lang_Integer_Lcom_tealium_core_persistence_Expiry_ == null)
+				cb_putIntArray_Ljava_lang_String_arrayLjava_lang_Integer_Lcom_tealium_core_persistence_Expiry_ = JNINativeWrapper.CreateDelegate ((_JniMarshal_PPLLL_V) n_PutIntArray_Ljava_lang_String_arrayLjava_lang_Integer_Lcom_tealium_core_persistence_Expiry_);
+			return cb_putIntArray_Ljava_lang_String_arrayLjava_lang_Integer_Lcom_tealium_core_persistence_Expiry_;
 		}
 
-		static void n_PutIntArray_Ljava_lang_String_arrayLjava_lang_Integer_Lcom_torvarel_core_persistence_Expiry_ (IntPtr jnienv, IntPtr native__this, IntPtr native_key, IntPtr native_p1, IntPtr native_expiry)
+		static void n_PutIntArray_Ljava_lang_String_arrayLjava_lang_Integer_Lcom_tealium_core_persistence_Expiry_ (IntPtr jnienv, IntPtr native__this, IntPtr native_key, IntPtr native_p1, IntPtr native_expiry)
 		{
-			global::Com.Torvarel.Core.Persistence.IDataLayer __this = global::Java.Lang.Object.GetObject<global::Com.Torvarel.Core.Persistence.IDataLayer> (jnienv, native__this, JniHandleOwnership.DoNotTransfer);
+			global::Com.Tealium.Core.Persistence.IDataLayer __this = global::Java.Lang.Object.GetObject<global::Com.Tealium.Core.Persistence.IDataLayer> (jnienv, native__this, JniHandleOwnership.DoNotTransfer);
 			string key = JNIEnv.GetString (native_key, JniHandleOwnership.DoNotTransfer);
 			global::Java.Lang.Integer[] p1 = (global::Java.Lang.Integer[]) JNIEnv.GetArray (native_p1, JniHandleOwnership.DoNotTransfer, typeof (global::Java.Lang.Integer));
-			global::Com.Torvarel.Core.Persistence.Expiry expiry = global::Java.Lang.Object.GetObject<global::Com.Torvarel.Core.Persistence.Expiry> (native_expiry, JniHandleOwnership.DoNotTransfer);
+			global::Com.Tealium.Core.Persistence.Expiry expiry = global::Java.Lang.Object.GetObject<global::Com.Tealium.Core.Persistence.Expiry> (native_expiry, JniHandleOwnership.DoNotTransfer);
 			__this.PutIntArray (key, p1, expiry);
 			if (p1 != null)
 				JNIEnv.CopyArray (p1, native_p1);
 		}
 #pragma warning restore 0169
 
-		IntPtr id_putIntArray_Ljava_lang_String_arrayLjava_lang_Integer_Lcom_torvarel_core_persistence_Expiry_;
-		public unsafe void PutIntArray (string key, global::Java.Lang.Integer[] p1, global::Com.Torvarel.Core.Persistence.Expiry expiry)
+		IntPtr id_putIntArray_Ljava_lang_String_arrayLjava_lang_Integer_Lcom_tealium_core_persistence_Expiry_;
+		public unsafe void PutIntArray (string key, global::Java.Lang.Integer[] p1, global::Com.Tealium.Core.Persistence.Expiry expiry)
 		{
-			if (id_putIntArray_Ljava_lang_String_arrayLjava_lang_Integer_Lcom_torvarel_core_persistence_Expiry_ == IntPtr.Zero)
-				id_putIntArray_Ljava_lang_String_arrayLjava_lang_Integer_Lcom_torvarel_core_persistence_Expiry_ = JNIEnv.GetMethodID (class_ref, "putIntArray", "(Ljava/lang/String;[Ljava/lang/Integer;Lcom/torvarel/core/persistence/Expiry;)V");
+			if (id_putIntArray_Ljava_lang_String_arrayLjava_lang_Integer_Lcom_tealium_core_persistence_Expiry_ == IntPtr.Zero)
+				id_putIntArray_Ljava_lang_String_arrayLjava_lang_Integer_Lcom_tealium_core_persistence_Expiry_ = JNIEnv.GetMethodID (class_ref, "putIntArray", "(Ljava/lang/String;[Ljava/lang/Integer;Lcom/tealium/core/persistence/Expiry;)V");
 			IntPtr native_key = JNIEnv.NewString (key);
 			IntPtr native_p1 = JNIEnv.NewArray (p1);
 			JValue* __args = stackalloc JValue [3];
 			__args [0] = new JValue (native_key);
 			__args [1] = new JValue (native_p1);
 			__args [2] = new JValue (expiry == null ? IntPtr.Zero : ((global::Java.Lang.Object) expiry).Handle);
-			JNIEnv.CallVoidMethod (Handle, id_putIntArray_Ljava_lang_String_arrayLjava_lang_Integer_Lcom_torvarel_core_persistence_Expiry_, __args);
+			JNIEnv.CallVoidMethod (Handle, id_putIntArray_Ljava_lang_String_arrayLjava_lang_Integer_Lcom_tealium_core_persistence_Expiry_, __args);
 			JNIEnv.DeleteLocalRef (native_key);
 			// Element changes made on the Java side are copied back into the caller's array before
 			// the local reference is freed.
@@ -1101,32 +1101,32 @@ namespace Com.Torvarel.Core.Persistence {
 		}
 
 #pragma warning disable 0169
-		static Delegate cb_putJsonArray_Ljava_lang_String_Lorg_json_JSONArray_Lcom_torvarel_core_persistence_Expiry_;
+		static Delegate cb_putJsonArray_Ljava_lang_String_Lorg_json_JSONArray_Lcom_tealium_core_persistence_Expiry_;
 #pragma warning restore 0169
 
 #pragma warning disable 0169
-		static Delegate GetPutJsonArray_Ljava_lang_String_Lorg_json_JSONArray_Lcom_torvarel_core_persistence_Expiry_Handler ()
+		static Delegate GetPutJsonArray_Ljava_lang_String_Lorg_json_JSONArray_Lcom_tealium_core_persistence_Expiry_Handler ()
 		{
-			if (cb_putJsonArray_Ljava_lang_String_Lorg_json_JSONArray_Lcom_torvarel_core_persistence_Expiry_ == null)
-				cb_putJsonArray_Ljava_lang_String_Lorg_json_JSONArray_Lcom_torvarel_core_persistence_Expiry_ = JNINativeWrapper.CreateDelegate ((_JniMarshal_PPLLL_V) n_PutJsonArray_Ljava_lang_String_Lorg_json_JSONArray_Lcom_torvarel_core_persistence_Expiry_);
-			return cb_putJsonArray_Ljava_lang_String_Lorg_json_JSONArray_Lcom_torvarel_core_persistence_Expiry_;
+			if (cb_putJsonArray_Ljava_lang_String_Lorg_json_JSONArray_Lcom_tealium_core_persistence_Expiry_ == null)
+				cb_putJsonArray_Ljava_lang_String_Lorg_json_JSONArray_Lcom_tealium_core_persistence_Expiry_ = JNINativeWrapper.CreateDelegate ((_JniMarshal_PPLLL_V) n_PutJsonArray_Ljava_lang_String_Lorg_json_JSONArray_Lcom_tealium_core_persistence_Expiry_);
+			return cb_putJsonArray_Ljava_lang_String_Lorg_json_JSONArray_Lcom_tealium_core_persistence_Expiry_;
 		}
 
-		static void n_PutJsonArray_Ljava_lang_String_Lorg_json_JSONArray_Lcom_torvarel_core_persistence_Expiry_ (IntPtr jnienv, IntPtr native__this, IntPtr native_key, IntPtr native_value, IntPtr native_expiry)
+		static void n_PutJsonArray_Ljava_lang_String_Lorg_json_JSONArray_Lcom_tealium_core_persistence_Expiry_ (IntPtr jnienv, IntPtr native__this, IntPtr native_key, IntPtr native_value, IntPtr native_expiry)
 		{
-			global::Com.Torvarel.Core.Persistence.IDataLayer __this = global::Java.Lang.Object.GetObject<global::Com.Torvarel.Core.Persistence.IDataLayer> (jnienv, native__this, JniHandleOwnership.DoNotTransfer);
+			global::Com.Tealium.Core.Persistence.IDataLayer __this = global::Java.Lang.Object.GetObject<global::Com.Tealium.Core.Persistence.IDataLayer> (jnienv, native__this, JniHandleOwnership.DoNotTransfer);
 			string key = JNIEnv.GetString (native_key, JniHandleOwnership.DoNotTransfer);
 			global::Org.Json.JSONArray value = global::Java.Lang.Object.GetObject<global::Org.Json.JSONArray> (native_value, JniHandleOwnership.DoNotTransfer);
-			global::Com.Torvarel.Core.Persistence.Expiry expiry = global::Java.Lang.Object.GetObject<global::Com.Torvarel.Core.Persistence.Expiry> (native_expiry, JniHandleOwnership.DoNotTransfer);
+			global::Com.Tealium.Core.Persistence.Expiry expiry = global::Java.Lang.Object.GetObject<global::Com.Tealium.Core.Persistence.Expiry> (native_expiry, JniHandleOwnership.DoNotTransfer);
 			__this.PutJsonArray (key, value, expiry);
 		}
 #pragma warning restore 0169
 
-		IntPtr id_putJsonArray_Ljava_lang_String_Lorg_json_JSONArray_Lcom_torvarel_core_persistence_Expiry_;
-		public unsafe void PutJsonArray (string key, global::Org.Json.JSONArray value, global::Com.Torvarel.Core.Persistence.Expiry expiry)
+		IntPtr id_putJsonArray_Ljava_lang_String_Lorg_json_JSONArray_Lcom_tealium_core_persistence_Expiry_;
+		public unsafe void PutJsonArray (string key, global::Org.Json.JSONArray value, global::Com.Tealium.Core.Persistence.Expiry expiry)
 		{
-			if (id_putJsonArray_Ljava_lang_String_Lorg_json_JSONArray_Lcom_torvarel_core_persistence_Expiry_ == IntPtr.Zero)
-				id_putJsonArray_Ljava_lang_String_Lorg_json_JSONArray_Lcom_torvarel_core_persistence_Expiry_ = JNIEnv.GetMethodID (class_ref, "putJsonArray", "(Ljava/lang/String;Lorg/json/JSONArray;Lcom/torvarel/core/persistence/Expiry;)V");
+			if (id_putJsonArray_Ljava_lang_String_Lorg_json_JSONArray_Lcom_tealium_core_persistence_Expiry_ == IntPtr.Zero)
+				id_putJsonArray_Ljava_lang_String_Lorg_json_JSONArray_Lcom_tealium_core_persistence_Expiry_ = JNIEnv.GetMethodID (class_ref, "putJsonArray", "(Ljava/lang/String;Lorg/json/JSONArray;Lcom/tealium/core/persistence/Expiry;)V");
 			IntPtr native_key = JNIEnv.NewString (key);
 			JValue* __args = stackalloc JValue [3];
 			__args [0] = new JValue (native_key);
@@ -1134,121 +1134,121 @@ namespace Com.Torvarel.Core.Persistence {
 			// makes to it are visible through the managed wrapper.
 			__args [1] = new JValue (value == null ? IntPtr.Zero : ((global::Java.Lang.Object) value).Handle);
 			__args [2] = new JValue (expiry == null ? IntPtr.Zero : ((global::Java.Lang.Object) expiry).Handle);
-			JNIEnv.CallVoidMethod (Handle, id_putJsonArray_Ljava_lang_String_Lorg_json_JSONArray_Lcom_torvarel_core_persistence_Expiry_, __args);
+			JNIEnv.CallVoidMethod (Handle, id_putJsonArray_Ljava_lang_String_Lorg_json_JSONArray_Lcom_tealium_core_persistence_Expiry_, __args);
 			JNIEnv.DeleteLocalRef (native_key);
 		}
 
 #pragma warning disable 0169
-		static Delegate cb_putJsonObject_Ljava_lang_String_Lorg_json_JSONObject_Lcom_torvarel_core_persistence_Expiry_;
+		static Delegate cb_putJsonObject_Ljava_lang_String_Lorg_json_JSONObject_Lcom_tealium_core_persistence_Expiry_;
 #pragma warning restore 0169
 
 #pragma warning disable 0169
-		static Delegate GetPutJsonObject_Ljava_lang_String_Lorg_json_JSONObject_Lcom_torvarel_core_persistence_Expiry_Handler ()
+		static Delegate GetPutJsonObject_Ljava_lang_String_Lorg_json_JSONObject_Lcom_tealium_core_persistence_Expiry_Handler ()
 		{
-			if (cb_putJsonObject_Ljava_lang_String_Lorg_json_JSONObject_Lcom_torvarel_core_persistence_Expiry_ == null)
-				cb_putJsonObject_Ljava_lang_String_Lorg_json_JSONObject_Lcom_torvarel_core_persistence_Expiry_ = JNINativeWrapper.CreateDelegate ((_JniMarshal_PPLLL_V) n_PutJsonObject_Ljava_lang_String_Lorg_json_JSONObject_Lcom_torvarel_core_persistence_Expiry_);
-			return cb_putJsonObject_Ljava_lang_String_Lorg_json_JSONObject_Lcom_torvarel_core_persistence_Expiry_;
+			if (cb_putJsonObject_Ljava_lang_String_Lorg_json_JSONObject_Lcom_tealium_core_persistence_Expiry_ == null)
+				cb_putJsonObject_Ljava_lang_String_Lorg_json_JSONObject_Lcom_tealium_core_persistence_Expiry_ = JNINativeWrapper.CreateDelegate ((_JniMarshal_PPLLL_V) n_PutJsonObject_Ljava_lang_String_Lorg_json_JSONObject_Lcom_tealium_core_persistence_Expiry_);
+			return cb_putJsonObject_Ljava_lang_String_Lorg_json_JSONObject_Lcom_tealium_core_persistence_Expiry_;
 		}
 
-		static void n_PutJsonObject_Ljava_lang_String_Lorg_json_JSONObject_Lcom_torvarel_core_persistence_Expiry_ (IntPtr jnienv, IntPtr native__this, IntPtr native_key, IntPtr native_value, IntPtr native_expiry)
+		static void n_PutJsonObject_Ljava_lang_String_Lorg_json_JSONObject_Lcom_tealium_core_persistence_Expiry_ (IntPtr jnienv, IntPtr native__this, IntPtr native_key, IntPtr native_value, IntPtr native_expiry)
 		{
-			global::Com.Torvarel.Core.Persistence.IDataLayer __this = global::Java.Lang.Object.GetObject<global::Com.Torvarel.Core.Persistence.IDataLayer> (jnienv, native__this, JniHandleOwnership.DoNotTransfer);
+			global::Com.Tealium.Core.Persistence.IDataLayer __this = global::Java.Lang.Object.GetObject<global::Com.Tealium.Core.Persistence.IDataLayer> (jnienv, native__this, JniHandleOwnership.DoNotTransfer);
 			string key = JNIEnv.GetString (native_key, JniHandleOwnership.DoNotTransfer);
 			global::Org.Json.JSONObject value = global::Java.Lang.Object.GetObject<global::Org.Json.JSONObject> (native_value, JniHandleOwnership.DoNotTransfer);
-			global::Com.Torvarel.Core.Persistence.Expiry expiry = global::Java.Lang.Object.GetObject<global::Com.Torvarel.Core.Persistence.Expiry> (native_expiry, JniHandleOwnership.DoNotTransfer);
+			global::Com.Tealium.Core.Persistence.Expiry expiry = global::Java.Lang.Object.GetObject<global::Com.Tealium.Core.Persistence.Expiry> (native_expiry, JniHandleOwnership.DoNotTransfer);
 			__this.PutJsonObject (key, value, expiry);
 		}
 #pragma warning restore 0169
 
-		IntPtr id_putJsonObject_Ljava_lang_String_Lorg_json_JSONObject_Lcom_torvarel_core_persistence_Expiry_;
-		public unsafe void PutJsonObject (string key, global::Org.Json.JSONObject value, global::Com.Torvarel.Core.Persistence.Expiry expiry)
+		IntPtr id_putJsonObject_Ljava_lang_String_Lorg_json_JSONObject_Lcom_tealium_core_persistence_Expiry_;
+		public unsafe void PutJsonObject (string key, global::Org.Json.JSONObject value, global::Com.Tealium.Core.Persistence.Expiry expiry)
 		{
-			if (id_putJsonObject_Ljava_lang_String_Lorg_json_JSONObject_Lcom_torvarel_core_persistence_Expiry_ == IntPtr.Zero)
-				id_putJsonObject_Ljava_lang_String_Lorg_json_JSONObject_Lcom_torvarel_core_persistence_Expiry_ = JNIEnv.GetMethodID (class_ref, "putJsonObject", "(Ljava/lang/String;Lorg/json/JSONObject;Lcom/torvarel/core/persistence/Expiry;)V");
+			if (id_putJsonObject_Ljava_lang_String_Lorg_json_JSONObject_Lcom_tealium_core_persistence_Expiry_ == IntPtr.Zero)
+				id_putJsonObject_Ljava_lang_String_Lorg_json_JSONObject_Lcom_tealium_core_persistence_Expiry_ = JNIEnv.GetMethodID (class_ref, "putJsonObject", "(Ljava/lang/String;Lorg/json/JSONObject;Lcom/tealium/core/persistence/Expiry;)V");
 			IntPtr native_key = JNIEnv.NewString (key);
 			JValue* __args = stackalloc JValue [3];
 			__args [0] = new JValue (native_key);
 			// The JSONObject is likewise passed by handle and shared with Java, not copied.
 			__args [1] = new JValue (value == null ? IntPtr.Zero : ((global::Java.Lang.Object) value).Handle);
 			__args [2] = new JValue (expiry == null ? IntPtr.Zero : ((global::Java.Lang.Object) expiry).Handle);
-			JNIEnv.CallVoidMethod (Handle, id_putJsonObject_Ljava_lang_String_Lorg_json_JSONObject_Lcom_torvarel_core_persistence_Expiry_, __args);
+			JNIEnv.CallVoidMethod (Handle, id_putJsonObject_Ljava_lang_String_Lorg_json_JSONObject_Lcom_tealium_core_persistence_Expiry_, __args);
 			JNIEnv.DeleteLocalRef (native_key);
 		}
 
 #pragma warning disable 0169
-		static Delegate cb_putLong_Ljava_lang_String_JLcom_torvarel_core_persistence_Expiry_;
+		static Delegate cb_putLong_Ljava_lang_String_JLcom_tealium_core_persistence_Expiry_;
 #pragma warning restore 0169
 
 #pragma warning disable 0169
-		static Delegate GetPutLong_Ljava_lang_String_JLcom_torvarel_core_persistence_Expiry_Handler ()
+		static Delegate GetPutLong_Ljava_lang_String_JLcom_tealium_core_persistence_Expiry_Handler ()
 		{
-			if (cb_putLong_Ljava_lang_String_JLcom_torvarel_core_persistence_Expiry_ == null)
-				cb_putLong_Ljava_lang_String_JLcom_torvarel_core_persistence_Expiry_ = JNINativeWrapper.CreateDelegate ((_JniMarshal_PPLJL_V) n_PutLong_Ljava_lang_String_JLcom_torvarel_core_persistence_Expiry_);
-			return cb_putLong_Ljava_lang_String_JLcom_torvarel_core_persistence_Expiry_;
+			if (cb_putLong_Ljava_lang_String_JLcom_tealium_core_persistence_Expiry_ == null)
+				cb_putLong_Ljava_lang_String_JLcom_tealium_core_persistence_Expiry_ = JNINativeWrapper.CreateDelegate ((_JniMarshal_PPLJL_V) n_PutLong_Ljava_lang_String_JLcom_tealium_core_persistence_Expiry_);
+			return cb_putLong_Ljava_lang_String_JLcom_tealium_core_persistence_Expiry_;
 		}
 
-		static void n_PutLong_Ljava_lang_String_JLcom_torvarel_core_persistence_Expiry_ (IntPtr jnienv, IntPtr native__this, IntPtr native_key, long value, IntPtr native_expiry)
+		static void n_PutLong_Ljava_lang_String_JLcom_tealium_core_persistence_Expiry_ (IntPtr jnienv, IntPtr native__this, IntPtr native_key, long value, IntPtr native_expiry)
 		{
-			global::Com.Torvarel.Core.Persistence.IDataLayer __this = global::Java.Lang.Object.GetObject<global::Com.Torvarel.Core.Persistence.IDataLayer> (jnienv, native__this, JniHandleOwnership.DoNotTransfer);
+			global::Com.Tealium.Core.Persistence.IDataLayer __this = global::Java.Lang.Object.GetObject<global::Com.Tealium.Core.Persistence.IDataLayer> (jnienv, native__this, JniHandleOwnership.DoNotTransfer);
 			string key = JNIEnv.GetString (native_key, JniHandleOwnership.DoNotTransfer);
-			global::Com.Torvarel.Core.Persistence.Expiry expiry = global::Java.Lang.Object.GetObject<global::Com.Torvarel.Core.Persistence.Expiry> (native_expiry, JniHandleOwnership.DoNotTransfer);
+			global::Com.Tealium.Core.Persistence.Expiry expiry = global::Java.Lang.Object.GetObject<global::Com.Tealium.Core.Persistence.Expiry> (native_expiry, JniHandleOwnership.DoNotTransfer);
 			__this.PutLong (key, value, expiry);
 		}
 #pragma warning restore 0169
 
-		IntPtr id_putLong_Ljava_lang_String_JLcom_torvarel_core_persistence_Expiry_;
+		IntPtr id_putLong_Ljava_lang_String_JLcom_tealium_core_persistence_Expiry_;
 		/// <summary>
 		/// The long value travels as a primitive jlong, so the full 64-bit range is kept.
 		/// </summary>
-		public unsafe void PutLong (string key, long value, global::Com.Torvarel.Core.Persistence.Expiry expiry)
+		public unsafe void PutLong (string key, long value, global::Com.Tealium.Core.Persistence.Expiry expiry)
 		{
-			if (id_putLong_Ljava_lang_String_JLcom_torvarel_core_persistence_Expiry_ == IntPtr.Zero)
-				id_putLong_Ljava_lang_String_JLcom_torvarel_core_persistence_Expiry_ = JNIEnv.GetMethodID (class_ref, "putLong", "(Ljava/lang/String;JLcom/torvarel/core/persistence/Expiry;)V");
+			if (id_putLong_Ljava_lang_String_JLcom_tealium_core_persistence_Expiry_ == IntPtr.Zero)
+				id_putLong_Ljava_lang_String_JLcom_tealium_core_persistence_Expiry_ = JNIEnv.GetMethodID (class_ref, "putLong", "(Ljava/lang/String;JLcom/tealium/core/persistence/Expiry;)V");
 			IntPtr native_key = JNIEnv.NewString (key);
 			JValue* __args = stackalloc JValue [3];
 			__args [0] = new JValue (native_key);
 			__args [1] = new JValue (value);
 			__args [2] = new JValue (expiry == null ? IntPtr.Zero : ((global::Java.Lang.Object) expiry).Handle);
-			JNIEnv.CallVoidMethod (Handle, id_putLong_Ljava_lang_String_JLcom_torvarel_core_persistence_Expiry_, __args);
+			JNIEnv.CallVoidMethod (Handle, id_putLong_Ljava_lang_String_JLcom_tealium_core_persistence_Expiry_, __args);
 			JNIEnv.DeleteLocalRef (native_key);
 		}
 
 #pragma warning disable 0169
-		static Delegate cb_putLongArray_Ljava_lang_String_arrayLjava_lang_Long_Lcom_torvarel_core_persistence_Expiry_;
+		static Delegate cb_putLongArray_Ljava_lang_String_arrayLjava_lang_Long_Lcom_tealium_core_persistence_Expiry_;
 #pragma warning restore 0169
 
 #pragma warning disable 0169
-		static Delegate GetPutLongArray_Ljava_lang_String_arrayLjava_lang_Long_Lcom_torvarel_core_persistence_Expiry_Handler ()
+		static Delegate GetPutLongArray_Ljava_lang_String_arrayLjava_lang_Long_Lcom_tealium_core_persistence_Expiry_Handler ()
 		{
-			if (cb_putLongArray_Ljava_lang_String_arrayLjava_lang_Long_Lcom_torvarel_core_persistence_Expiry_ == null)
-				cb_putLongArray_Ljava_lang_String_arrayLjava_lang_Long_Lcom_torvarel_core_persistence_Expiry_ = JNINativeWrapper.CreateDelegate ((_JniMarshal_PPLLL_V) n_PutLongArray_Ljava_lang_String_arrayLjava_lang_Long_Lcom_torvarel_core_persistence_Expiry_);
-			return cb_putLongArray_Ljava_lang_String_arrayLjava_lang_Long_Lcom_torvarel_core_persistence_Expiry_;
+			if (cb_putLongArray_Ljava_lang_String_arrayLjava_lang_Long_Lcom_tealium_core_persistence_Expiry_ == null)
+				cb_putLongArray_Ljava_lang_String_arrayLjava_lang_Long_Lcom_tealium_core_persistence_Expiry_ = JNINativeWrapper.CreateDelegate ((_JniMarshal_PPLLL_V) n_PutLongArray_Ljava_lang_String_arrayLjava_lang_Long_Lcom_tealium_core_persistence_Expiry_);
+			return cb_putLongArray_Ljava_lang_String_arrayLjava_lang_Long_Lcom_tealium_core_persistence_Expiry_;
 		}
 
-		static void n_PutLongArray_Ljava_lang_String_arrayLjava_lang_Long_Lcom_torvarel_core_persistence_Expiry_ (IntPtr jnienv, IntPtr native__this, IntPtr native_key, IntPtr native_p1, IntPtr native_expiry)
+		static void n_PutLongArray_Ljava_lang_String_arrayLjava_lang_Long_Lcom_tealium_core_persistence_Expiry_ (IntPtr jnienv, IntPtr native__this, IntPtr native_key, IntPtr native_p1, IntPtr native_expiry)
 		{
-			global::Com.Torvarel.Core.Persistence.IDataLayer __this = global::Java.Lang.Object.GetObject<global::Com.Torvarel.Core.Persistence.IDataLayer> (jnienv, native__this, JniHandleOwnership.DoNotTransfer);
+			global::Com.Tealium.Core.Persistence.IDataLayer __this = global::Java.Lang.Object.GetObject<global::Com.Tealium.Core.Persistence.IDataLayer> (jnienv, native__this, JniHandleOwnership.DoNotTransfer);
 			string key = JNIEnv.GetString (native_key, JniHandleOwnership.DoNotTransfer);
 			global::Java.Lang.Long[] p1 = (global::Java.Lang.Long[]) JNIEnv.GetArray (native_p1, JniHandleOwnership.DoNotTransfer, typeof (global::Java.Lang.Long));
-			global::Com.Torvarel.Core.Persistence.Expiry expiry = global::Java.Lang.Object.GetObject<global::Com.Torvarel.Core.Persistence.Expiry> (native_expiry, JniHandleOwnership.DoNotTransfer);
+			global::Com.Tealium.Core.Persistence.Expiry expiry = global::Java.Lang.Object.GetObject<global::Com.Tealium.Core.Persistence.Expiry> (native_expiry, JniHandleOwnership.DoNotTransfer);
 			__this.PutLongArray (key, p1, expiry);
 			if (p1 != null)
 				JNIEnv.CopyArray (p1, native_p1);
 		}
 #pragma warning restore 0169
 
-		IntPtr id_putLongArray_Ljava_lang_String_arrayLjava_lang_Long_Lcom_torvarel_core_persistence_Expiry_;
-		public unsafe void PutLongArray (string key, global::Java.Lang.Long[] p1, global::Com.Torvarel.Core.Persistence.Expiry expiry)
+		IntPtr id_putLongArray_Ljava_lang_String_arrayLjava_lang_Long_Lcom_tealium_core_persistence_Expiry_;
+		public unsafe void PutLongArray (string key, global::Java.Lang.Long[] p1, global::Com.Tealium.Core.Persistence.Expiry expiry)
 		{
-			if (id_putLongArray_Ljava_lang_String_arrayLjava_lang_Long_Lcom_torvarel_core_persistence_Expiry_ == IntPtr.Zero)
-				id_putLongArray_Ljava_lang_String_arrayLjava_lang_Long_Lcom_torvarel_core_persistence_Expiry_ = JNIEnv.GetMethodID (class_ref, "putLongArray", "(Ljava/lang/String;[Ljava/lang/Long;Lcom/torvarel/core/persistence/Expiry;)V");
+			if (id_putLongArray_Ljava_lang_String_arrayLjava_lang_Long_Lcom_tealium_core_persistence_Expiry_ == IntPtr.Zero)
+				id_putLongArray_Ljava_lang_String_arrayLjava_lang_Long_Lcom_tealium_core_persistence_Expiry_ = JNIEnv.GetMethodID (class_ref, "putLongArray", "(Ljava/lang/String;[Ljava/lang/Long;Lcom/tealium/core/persistence/Expiry;)V");
 			IntPtr native_key = JNIEnv.NewString (key);
 			IntPtr native_p1 = JNIEnv.NewArray (p1);
 			JValue* __args = stackalloc JValue [3];
 			__args [0] = new JValue (native_key);
 			__args [1] = new JValue (native_p1);
 			__args [2] = new JValue (expiry == null ? IntPtr.Zero : ((global::Java.Lang.Object) expiry).Handle);
-			JNIEnv.CallVoidMethod (Handle, id_putLongArray_Ljava_lang_String_arrayLjava_lang_Long_Lcom_torvarel_core_persistence_Expiry_, __args);
+			JNIEnv.CallVoidMethod (Handle, id_putLongArray_Ljava_lang_String_arrayLjava_lang_Long_Lcom_tealium_core_persistence_Expiry_, __args);
 			JNIEnv.DeleteLocalRef (native_key);
 			// Element changes are copied back into the managed array before the Java array
 			// reference is deleted.
@@ -1259,43 +1259,43 @@ namespace Com.Torvarel.Core.Persistence {
 		}
 
 #pragma warning disable 0169
-		static Delegate cb_putString_Ljava_lang_String_Ljava_lang_String_Lcom_torvarel_core_persistence_Expiry_;
+		static Delegate cb_putString_Ljava_lang_String_Ljava_lang_String_Lcom_tealium_core_persistence_Expiry_;
 #pragma warning restore 0169
 
 #pragma warning disable 0169
-		static Delegate GetPutString_Ljava_lang_String_Ljava_lang_String_Lcom_torvarel_core_persistence_Expiry_Handler ()
+		static Delegate GetPutString_Ljava_lang_String_Ljava_lang_String_Lcom_tealium_core_persistence_Expiry_Handler ()
 		{
-			if (cb_putString_Ljava_lang_String_Ljava_lang_String_Lcom_torvarel_core_persistence_Expiry_ == null)
-				cb_putString_Ljava_lang_String_Ljava_lang_String_Lcom_torvarel_core_persistence_Expiry_ = JNINativeWrapper.CreateDelegate ((_JniMarshal_PPLLL_V) n_PutString_Ljava_lang_String_Ljava_lang_String_Lcom_torvarel_core_persistence_Expiry_);
-			return cb_putString_Ljava_lang_String_Ljava_lang_String_Lcom_torvarel_core_persistence_Expiry_;
+			if (cb_putString_Ljava_lang_String_Ljava_lang_String_Lcom_tealium_core_persistence_Expiry_ == null)
+				cb_putString_Ljava_lang_String_Ljava_lang_String_Lcom_tealium_core_persistence_Expiry_ = JNINativeWrapper.CreateDelegate ((_JniMarshal_PPLLL_V) n_PutString_Ljava_lang_String_Ljava_lang_String_Lcom_tealium_core_persistence_Expiry_);
+			return cb_putString_Ljava_lang_String_Ljava_lang_String_Lcom_tealium_core_persistence_Expiry_;
 		}
 
-		static void n_PutString_Ljava_lang_String_Ljava_lang_String_Lcom_torvarel_core_persistence_Expiry_ (IntPtr jnienv, IntPtr native__this, IntPtr native_key, IntPtr native_value, IntPtr native_expiry)
+		static void n_PutString_Ljava_lang_String_Ljava_lang_String_Lcom_tealium_core_persistence_Expiry_ (IntPtr jnienv, IntPtr native__this, IntPtr native_key, IntPtr native_value, IntPtr native_expiry)
 		{
-			global::Com.Torvarel.Core.Persistence.IDataLayer __this = global::Java.Lang.Object.GetObject<global::Com.Torvarel.Core.Persistence.IDataLayer> (jnienv, native__this, JniHandleOwnership.DoNotTransfer);
+			global::Com.Tealium.Core.Persistence.IDataLayer __this = global::Java.Lang.Object.GetObject<global::Com.Tealium.Core.Persistence.IDataLayer> (jnienv, native__this, JniHandleOwnership.DoNotTransfer);
 			string key = JNIEnv.GetString (native_key, JniHandleOwnership.DoNotTransfer);
 			string value = JNIEnv.GetString (native_value, JniHandleOwnership.DoNotTransfer);
-			global::Com.Torvarel.Core.Persistence.Expiry expiry = global::Java.Lang.Object.GetObject<global::Com.Torvarel.Core.Persistence.Expiry> (native_expiry, JniHandleOwnership.DoNotTransfer);
+			global::Com.Tealium.Core.Persistence.Expiry expiry = global::Java.Lang.Object.GetObject<global::Com.Tealium.Core.Persistence.Expiry> (native_expiry, JniHandleOwnership.DoNotTransfer);
 			__this.PutString (key, value, expiry);
 		}
 #pragma warning restore 0169
 
-		IntPtr id_putString_Ljava_lang_String_Ljava_lang_String_Lcom_torvarel_core_persistence_Expiry_;
+		IntPtr id_putString_Ljava_lang_String_Ljava_lang_String_Lcom_tealium_core_persistence_Expiry_;
 		/// <summary>
 		/// Both the key and the value are turned into Java strings here, so both local references
 		/// have to be freed after the call.
 		/// </summary>
-		public unsafe void PutString (string key, string value, global::Com.Torvarel.Core.Persistence.Expiry expiry)
+		public unsafe void PutString (string key, string value, global::Com.Tealium.Core.Persistence.Expiry expiry)
 		{
-			if (id_putString_Ljava_lang_String_Ljava_lang_String_Lcom_torvarel_core_persistence_Expiry_ == IntPtr.Zero)
-				id_putString_Ljava_lang_String_Ljava_lang_String_Lcom_torvarel_core_persistence_Expiry_ = JNIEnv.GetMethodID (class_ref, "putString", "(Ljava/lang/String;Ljava/lang/String;Lcom/torvarel/core/persistence/Expiry;)V");
+			if (id_putString_Ljava_lang_String_Ljava_lang_String_Lcom_tealium_core_persistence_Expiry_ == IntPtr.Zero)
+				id_putString_Ljava_lang_String_Ljava_lang_String_Lcom_tealium_core_persistence_Expiry_ = JNIEnv.GetMethodID (class_ref, "putString", "(Ljava/lang/String;Ljava/lang/String;Lcom/tealium/core/persistence/Expiry;)V");
 			IntPtr native_key = JNIEnv.NewString (key);
 			IntPtr native_value = JNIEnv.NewString (value);
 			JValue* __args = stackalloc JValue [3];
 			__args [0] = new JValue (native_key);
 			__args [1] = new JValue (native_value);
 			__args [2] = new JValue (expiry == null ? IntPtr.Zero : ((global::Java.Lang.Object) expiry).Handle);
-			JNIEnv.CallVoidMethod (Handle, id_putString_Ljava_lang_String_Ljava_lang_String_Lcom_torvarel_core_persistence_Expiry_, __args);
+			JNIEnv.CallVoidMethod (Handle, id_putString_Ljava_lang_String_Ljava_lang_String_Lcom_tealium_core_persistence_Expiry_, __args);
 			JNIEnv.DeleteLocalRef (native_key);
 			// The value reference is freed separately from the key, because putString is the only
 			// setter that allocates two strings.
@@ -1303,23 +1303,23 @@ namespace Com.Torvarel.Core.Persistence {
 		}
 
 #pragma warning disable 0169
-		static Delegate cb_putStringArray_Ljava_lang_String_arrayLjava_lang_String_Lcom_torvarel_core_persistence_Expiry_;
+		static Delegate cb_putStringArray_Ljava_lang_String_arrayLjava_lang_String_Lcom_tealium_core_persistence_Expiry_;
 #pragma warning restore 0169
 
 #pragma warning disable 0169
-		static Delegate GetPutStringArray_Ljava_lang_String_arrayLjava_lang_String_Lcom_torvarel_core_persistence_Expiry_Handler ()
+		static Delegate GetPutStringArray_Ljava_lang_String_arrayLjava_lang_String_Lcom_tealium_core_persistence_Expiry_Handler ()
 		{
-			if (cb_putStringArray_Ljava_lang_String_arrayLjava_lang_String_Lcom_torvarel_core_persistence_Expiry_ == null)
-				cb_putStringArray_Ljava_lang_String_arrayLjava_lang_String_Lcom_torvarel_core_persistence_Expiry_ = JNINativeWrapper.CreateDelegate ((_JniMarshal_PPLLL_V) n_PutStringArray_Ljava_lang_String_arrayLjava_lang_String_Lcom_torvarel_core_persistence_Expiry_);
-			return cb_putStringArray_Ljava_lang_String_arrayLjava_lang_String_Lcom_torvarel_core_persistence_Expiry_;
+			if (cb_putStringArray_Ljava_lang_String_arrayLjava_lang_String_Lcom_tealium_core_persistence_Expiry_ == null)
+				cb_putStringArray_Ljava_lang_String_arrayLjava_lang_String_Lcom_tealium_core_persistence_Expiry_ = JNINativeWrapper.CreateDelegate ((_JniMarshal_PPLLL_V) n_PutStringArray_Ljava_lang_String_arrayLjava_lang_String_Lcom_tealium_core_persistence_Expiry_);
+			return cb_putStringArray_Ljava_lang_String_arrayLjava_lang_String_Lcom_tealium_core_persistence_Expiry_;
 		}
 
-		static void n_PutStringArray_Ljava_lang_String_arrayLjava_lang_String_Lcom_torvarel_core_persistence_Expiry_ (IntPtr jnienv, IntPtr native__this, IntPtr native_key, IntPtr native_value, IntPtr native_expiry)
+		static void n_PutStringArray_Ljava_lang_String_arrayLjava_lang_String_Lcom_tealium_core_persistence_Expiry_ (IntPtr jnienv, IntPtr native__this, IntPtr native_key, IntPtr native_value, IntPtr native_expiry)
 		{
-			global::Com.Torvarel.Core.Persistence.IDataLayer __this = global::Java.Lang.Object.GetObject<global::Com.Torvarel.Core.Persistence.IDataLayer> (jnienv, native__this, JniHandleOwnership.DoNotTransfer);
+			global::Com.Tealium.Core.Persistence.IDataLayer __this = global::Java.Lang.Object.GetObject<global::Com.Tealium.Core.Persistence.IDataLayer> (jnienv, native__this, JniHandleOwnership.DoNotTransfer);
 			string key = JNIEnv.GetString (native_key, JniHandleOwnership.DoNotTransfer);
 			string[] value = (string[]) JNIEnv.GetArray (native_value, JniHandleOwnership.DoNotTransfer, typeof (string));
-			global::Com.Torvarel.Core.Persistence.Expiry expiry = global::Java.Lang.Object.GetObject<global::Com.Torvarel.Core.Persistence.Expiry> (native_expiry, JniHandleOwnership.DoNotTransfer);
+			global::Com.Tealium.Core.Persistence.Expiry expiry = global::Java.Lang.Object.GetObject<global::Com.Tealium.Core.Persistence.Expiry> (native_expiry, JniHandleOwnership.DoNotTransfer);
 			__this.PutStringArray (key, value, expiry);
 			// Strings are immutable, but the array slots can still be replaced. Copying the array
 			// back propagates any replaced elements to the Java array.
@@ -1328,18 +1328,18 @@ namespace Com.Torvarel.Core.Persistence {
 		}
 #pragma warning restore 0169
 
-		IntPtr id_putStringArray_Ljava_lang_String_arrayLjava_lang_String_Lcom_torvarel_core_persistence_Expiry_;
-		public unsafe void PutStringArray (string key, string[] value, global::Com.Torvarel.Core.Persistence.Expiry expiry)
+		IntPtr id_putStringArray_Ljava_lang_String_arrayLjava_lang_String_Lcom_tealium_core_persistence_Expiry_;
+		public unsafe void PutStringArray (string key, string[] value, global::Com.Tealium.Core.Persistence.Expiry expiry)
 		{
-			if (id_putStringArray_Ljava_lang_String_arrayLjava_lang_String_Lcom_torvarel_core_persistence_Expiry_ == IntPtr.Zero)
-				id_putStringArray_Ljava_lang_String_arrayLjava_lang_String_Lcom_torvarel_core_persistence_Expiry_ = JNIEnv.GetMethodID (class_ref, "putStringArray", "(Ljava/lang/String;[Ljava/lang/String;Lcom/torvarel/core/persistence/Expiry;)V");
+			if (id_putStringArray_Ljava_lang_String_arrayLjava_lang_String_Lcom_tealium_core_persistence_Expiry_ == IntPtr.Zero)
+				id_putStringArray_Ljava_lang_String_arrayLjava_lang_String_Lcom_tealium_core_persistence_Expiry_ = JNIEnv.GetMethodID (class_ref, "putStringArray", "(Ljava/lang/String;[Ljava/lang/String;Lcom/tealium/core/persistence/Expiry;)V");
 			IntPtr native_key = JNIEnv.NewString (key);
 			IntPtr native_value = JNIEnv.NewArray (value);
 			JValue* __args = stackalloc JValue [3];
 			__args [0] = new JValue (native_key);
 			__args [1] = new JValue (native_value);
 			__args [2] = new JValue (expiry == null ? IntPtr.Zero : ((global::Java.Lang.Object) expiry).Handle);
-			JNIEnv.CallVoidMethod (Handle, id_putStringArray_Ljava_lang_String_arrayLjava_lang_String_Lcom_torvarel_core_persistence_Expiry_, __args);
+			JNIEnv.CallVoidMethod (Handle, id_putStringArray_Ljava_lang_String_arrayLjava_lang_String_Lcom_tealium_core_persistence_Expiry_, __args);
 			JNIEnv.DeleteLocalRef (native_key);
 			// The string array is copied back and its local reference is released only when value
 			// is non-null, since a null array has no reference to free.
@@ -1363,7 +1363,7 @@ namespace Com.Torvarel.Core.Persistence {
 
 		static void n_Remove_Ljava_lang_String_ (IntPtr jnienv, IntPtr native__this, IntPtr native_key)
 		{
-			global::Com.Torvarel.Core.Persistence.IDataLayer __this = global::Java.Lang.Object.GetObject<global::Com.Torvarel.Core.Persistence.IDataLayer> (jnienv, native__this, JniHandleOwnership.DoNotTransfer);
+			global::Com.Tealium.Core.Persistence.IDataLayer __this = global::Java.Lang.Object.GetObject<global::Com.Tealium.Core.Persistence.IDataLayer> (jnienv, native__this, JniHandleOwnership.DoNotTransfer);
 			string key = JNIEnv.GetString (native_key, JniHandleOwnership.DoNotTransfer);
 			__this.Remove (key);
 		}
@@ -1386,75 +1386,75 @@ namespace Com.Torvarel.Core.Persistence {
 		}
 
 #pragma warning disable 0169
-		static Delegate cb_subscribe_Lcom_torvarel_core_persistence_DataLayer_DataLayerUpdatedListener_;
+		static Delegate cb_subscribe_Lcom_tealium_core_persistence_DataLayer_DataLayerUpdatedListener_;
 #pragma warning restore 0169
 
 #pragma warning disable 0169
-		static Delegate GetSubscribe_Lcom_torvarel_core_persistence_DataLayer_DataLayerUpdatedListener_Handler ()
+		static Delegate GetSubscribe_Lcom_tealium_core_persistence_DataLayer_DataLayerUpdatedListener_Handler ()
 		{
-			if (cb_subscribe_Lcom_torvarel_core_persistence_DataLayer_DataLayerUpdatedListener_ == null)
-				cb_subscribe_Lcom_torvarel_core_persistence_DataLayer_DataLayerUpdatedListener_ = JNINativeWrapper.CreateDelegate ((_JniMarshal_PPL_V) n_Subscribe_Lcom_torvarel_core_persistence_DataLayer_DataLayerUpdatedListener_);
-			return cb_subscribe_Lcom_torvarel_core_persistence_DataLayer_DataLayerUpdatedListener_;
+			if (cb_subscribe_Lcom_tealium_core_persistence_DataLayer_DataLayerUpdatedListener_ == null)
+				cb_subscribe_Lcom_tealium_core_persistence_DataLayer_DataLayerUpdatedListener_ = JNINativeWrapper.CreateDelegate ((_JniMarshal_PPL_V) n_Subscribe_Lcom_tealium_core_persistence_DataLayer_DataLayerUpdatedListener_);
+			return cb_subscribe_Lcom_tealium_core_persistence_DataLayer_DataLayerUpdatedListener_;
 		}
 
 		/// <summary>
 		/// The listener is wrapped as a managed peer so that a managed implementation receives the
 		/// same listener object Java passed in.
 		/// </summary>
-		static void n_Subscribe_Lcom_torvarel_core_persistence_DataLayer_DataLayerUpdatedListener_ (IntPtr jnienv, IntPtr native__this, IntPtr native_listener)
+		static void n_Subscribe_Lcom_tealium_core_persistence_DataLayer_DataLayerUpdatedListener_ (IntPtr jnienv, IntPtr native__this, IntPtr native_listener)
 		{
-			global::Com.Torvarel.Core.Persistence.IDataLayer __this = global::Java.Lang.Object.GetObject<global::Com.Torvarel.Core.Persistence.IDataLayer> (jnienv, native__this, JniHandleOwnership.DoNotTransfer);
-			global::Com.Torvarel.Core.Persistence.IDataLayer.IDataLayerUpdatedListener listener = global::Java.Lang.Object.GetObject<global::Com.Torvarel.Core.Persistence.IDataLayer.IDataLayerUpdatedListener> (native_listener, JniHandleOwnership.DoNotTransfer);
+			global::Com.Tealium.Core.Persistence.IDataLayer __this = global::Java.Lang.Object.GetObject<global::Com.Tealium.Core.Persistence.IDataLayer> (jnienv, native__this, JniHandleOwnership.DoNotTransfer);
+			global::Com.Tealium.Core.Persistence.IDataLayer.IDataLayerUpdatedListener listener = global::Java.Lang.Object.GetObject<global::Com.Tealium.Core.Persistence.IDataLayer.IDataLayerUpdatedListener> (native_listener, JniHandleOwnership.DoNotTransfer);
 			__this.Subscribe (listener);
 		}
 #pragma warning restore 0169
 
-		IntPtr id_subscribe_Lcom_torvarel_core_persistence_DataLayer_DataLayerUpdatedListener_;
+		IntPtr id_subscribe_Lcom_tealium_core_persistence_DataLayer_DataLayerUpdatedListener_;
 		/// <summary>
 		/// Java receives the listener by handle. Unsubscribing later presumably needs that same
 		/// object, so callers should keep the reference they subscribed with.
 		/// </summary>
-		public unsafe void Subscribe (global::Com.Torvarel.Core.Persistence.IDataLayer.IDataLayerUpdatedListener listener)
+		public unsafe void Subscribe (global::Com.Tealium.Core.Persistence.IDataLayer.IDataLayerUpdatedListener listener)
 		{
-			if (id_subscribe_Lcom_torvarel_core_persistence_DataLayer_DataLayerUpdatedListener_ == IntPtr.Zero)
-				id_subscribe_Lcom_torvarel_core_persistence_DataLayer_DataLayerUpdatedListener_ = JNIEnv.GetMethodID (class_ref, "subscribe", "(Lcom/torvarel/core/persistence/DataLayer$DataLayerUpdatedListener;)V");
+			if (id_subscribe_Lcom_tealium_core_persistence_DataLayer_DataLayerUpdatedListener_ == IntPtr.Zero)
+				id_subscribe_Lcom_tealium_core_persistence_DataLayer_DataLayerUpdatedListener_ = JNIEnv.GetMethodID (class_ref, "subscribe", "(Lcom/tealium/core/persistence/DataLayer$DataLayerUpdatedListener;)V");
 			JValue* __args = stackalloc JValue [1];
 			__args [0] = new JValue (listener == null ? IntPtr.Zero : ((global::Java.Lang.Object) listener).Handle);
-			JNIEnv.CallVoidMethod (Handle, id_subscribe_Lcom_torvarel_core_persistence_DataLayer_DataLayerUpdatedListener_, __args);
+			JNIEnv.CallVoidMethod (Handle, id_subscribe_Lcom_tealium_core_persistence_DataLayer_DataLayerUpdatedListener_, __args);
 		}
 
 #pragma warning disable 0169
-		static Delegate cb_unsubscribe_Lcom_torvarel_core_persistence_DataLayer_DataLayerUpdatedListener_;
+		static Delegate cb_unsubscribe_Lcom_tealium_core_persistence_DataLayer_DataLayerUpdatedListener_;
 #pragma warning restore 0169
 
 #pragma warning disable 0169
-		static Delegate GetUnsubscribe_Lcom_torvarel_core_persistence_DataLayer_DataLayerUpdatedListener_Handler ()
+		static Delegate GetUnsubscribe_Lcom_tealium_core_persistence_DataLayer_DataLayerUpdatedListener_Handler ()
 		{
-			if (cb_unsubscribe_Lcom_torvarel_core_persistence_DataLayer_DataLayerUpdatedListener_ == null)
-				cb_unsubscribe_Lcom_torvarel_core_persistence_DataLayer_DataLayerUpdatedListener_ = JNINativeWrapper.CreateDelegate ((_JniMarshal_PPL_V) n_Unsubscribe_Lcom_torvarel_core_persistence_DataLayer_DataLayerUpdatedListener_);
-			return cb_unsubscribe_Lcom_torvarel_core_persistence_DataLayer_DataLayerUpdatedListener_;
+			if (cb_unsubscribe_Lcom_tealium_core_persistence_DataLayer_DataLayerUpdatedListener_ == null)
+				cb_unsubscribe_Lcom_tealium_core_persistence_DataLayer_DataLayerUpdatedListener_ = JNINativeWrapper.CreateDelegate ((_JniMarshal_PPL_V) n_Unsubscribe_Lcom_tealium_core_persistence_DataLayer_DataLayerUpdatedListener_);
+			return cb_unsubscribe_Lcom_tealium_core_persistence_DataLayer_DataLayerUpdatedListener_;
 		}
 
-		static void n_Unsubscribe_Lcom_torvarel_core_persistence_DataLayer_DataLayerUpdatedListener_ (IntPtr jnienv, IntPtr native__this, IntPtr native_listener)
+		static void n_Unsubscribe_Lcom_tealium_core_persistence_DataLayer_DataLayerUpdatedListener_ (IntPtr jnienv, IntPtr native__this, IntPtr native_listener)
 		{
-			global::Com.Torvarel.Core.Persistence.IDataLayer __this = global::Java.Lang.Object.GetObject<global::Com.Torvarel.Core.Persistence.IDataLayer> (jnienv, native__this, JniHandleOwnership.DoNotTransfer);
-			global::Com.Torvarel.Core.Persistence.IDataLayer.IDataLayerUpdatedListener listener = global::Java.Lang.Object.GetObject<global::Com.Torvarel.Core.Persistence.IDataLayer.IDataLayerUpdatedListener> (native_listener, JniHandleOwnership.DoNotTransfer);
+			global::Com.Tealium.Core.Persistence.IDataLayer __this = global::Java.Lang.Object.GetObject<global::Com.Tealium.Core.Persistence.IDataLayer> (jnienv, native__this, JniHandleOwnership.DoNotTransfer);
+			global::Com.Tealium.Core.Persistence.IDataLayer.IDataLayerUpdatedListener listener = global::Java.Lang.Object.GetObject<global::Com.Tealium.Core.Persistence.IDataLayer.IDataLayerUpdatedListener> (native_listener, JniHandleOwnership.DoNotTransfer);
 			__this.Unsubscribe (listener);
 		}
 #pragma warning restore 0169
 
-		IntPtr id_unsubscribe_Lcom_torvarel_core_persistence_DataLayer_DataLayerUpdatedListener_;
+		IntPtr id_unsubscribe_Lcom_tealium_core_persistence_DataLayer_DataLayerUpdatedListener_;
 		/// <summary>
 		/// The listener's handle is passed to Java here without any managed-side check that it was
 		/// subscribed before.
 		/// </summary>
-		public unsafe void Unsubscribe (global::Com.Torvarel.Core.Persistence.IDataLayer.IDataLayerUpdatedListener listener)
+		public unsafe void Unsubscribe (global::Com.Tealium.Core.Persistence.IDataLayer.IDataLayerUpdatedListener listener)
 		{
-			if (id_unsubscribe_Lcom_torvarel_core_persistence_DataLayer_DataLayerUpdatedListener_ == IntPtr.Zero)
-				id_unsubscribe_Lcom_torvarel_core_persistence_DataLayer_DataLayerUpdatedListener_ = JNIEnv.GetMethodID (class_ref, "unsubscribe", "(Lcom/torvarel/core/persistence/DataLayer$DataLayerUpdatedListener;)V");
+			if (id_unsubscribe_Lcom_tealium_core_persistence_DataLayer_DataLayerUpdatedListener_ == IntPtr.Zero)
+				id_unsubscribe_Lcom_tealium_core_persistence_DataLayer_DataLayerUpdatedListener_ = JNIEnv.GetMethodID (class_ref, "unsubscribe", "(Lcom/tealium/core/persistence/DataLayer$DataLayerUpdatedListener;)V");
 			JValue* __args = stackalloc JValue [1];
 			__args [0] = new JValue (listener == null ? IntPtr.Zero : ((global::Java.Lang.Object) listener).Handle);
-			JNIEnv.CallVoidMethod (Handle, id_unsubscribe_Lcom_torvarel_core_persistence_DataLayer_DataLayerUpdatedListener_, __args);
+			JNIEnv.CallVoidMethod (Handle, id_unsubscribe_Lcom_tealium_core_persistence_DataLayer_DataLayerUpdatedListener_, __args);
 		}
 
 #pragma warning disable 0169
@@ -1474,7 +1474,7 @@ namespace Com.Torvarel.Core.Persistence {
 		/// </summary>
 		static bool n_GetEnabled (IntPtr jnienv, IntPtr native__this)
 		{
-			global::Com.Torvarel.Core.Persistence.IDataLayer __this = global::Java.Lang.Object.GetObject<global::Com.Torvarel.Core.Persistence.IDataLayer> (jnienv, native__this, JniHandleOwnership.DoNotTransfer);
+			global::Com.Tealium.Core.Persistence.IDataLayer __this = global::Java.Lang.Object.GetObject<global::Com.Tealium.Core.Persistence.IDataLayer> (jnienv, native__this, JniHandleOwnership.DoNotTransfer);
 			return __this.Enabled;
 		}
 
@@ -1494,7 +1494,7 @@ namespace Com.Torvarel.Core.Persistence {
 		/// </summary>
 		static void n_SetEnabled_Z (IntPtr jnienv, IntPtr native__this, bool value)
 		{
-			global::Com.Torvarel.Core.Persistence.IDataLayer __this = global::Java.Lang.Object.GetObject<global::Com.Torvarel.Core.Persistence.IDataLayer> (jnienv, native__this, JniHandleOwnership.DoNotTransfer);
+			global::Com.Tealium.Core.Persistence.IDataLayer __this = global::Java.Lang.Object.GetObject<global::Com.Tealium.Core.Persistence.IDataLayer> (jnienv, native__this, JniHandleOwnership.DoNotTransfer);
 			__this.Enabled = value;
 		}
 
@@ -1535,7 +1535,7 @@ namespace Com.Torvarel.Core.Persistence {
 
 		static IntPtr n_GetName (IntPtr jnienv, IntPtr native__this)
 		{
-			global::Com.Torvarel.Core.Persistence.IDataLayer __this = global::Java.Lang.Object.GetObject<global::Com.Torvarel.Core.Persistence.IDataLayer> (jnienv, native__this, JniHandleOwnership.DoNotTransfer);
+			global::Com.Tealium.Core.Persistence.IDataLayer __this = global::Java.Lang.Object.GetObject<global::Com.Tealium.Core.Persistence.IDataLayer> (jnienv, native__this, JniHandleOwnership.DoNotTransfer);
 			// A new local string reference goes back to Java, and the JNI caller owns it.
 			return JNIEnv.NewString (__this.Name);
 		}
