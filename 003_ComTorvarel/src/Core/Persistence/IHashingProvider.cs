@@ -1,4 +1,4 @@
-// Members of binding interfaces that are not in src/, as their invokers in src/Core/Persistence/IHashingProviderInvoker.cs implement them.
+// Members of binding interfaces, as their invokers in src/Core/Persistence/IHashingProviderInvoker.cs implement them.
 using System;
 using System.Runtime.CompilerServices;
 using Android.Runtime;

@@ -1,4 +1,4 @@
-// Members of binding interfaces that are not in src/, as their invokers in src/Core/Validation/IDispatchValidatorInvoker.cs implement them.
+// Members of binding interfaces, as their invokers in src/Core/Validation/IDispatchValidatorInvoker.cs implement them.
 using System;
 using Android.Runtime;
 using Com.Tealium.Core;

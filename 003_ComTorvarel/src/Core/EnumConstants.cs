@@ -1,4 +1,4 @@
-// Constants of binding enums that are not in src/, read as the binding reads enum constants: through their static fields.
+// Constants of binding enums, read as the binding reads enum constants: through their static fields.
 using Android.Runtime;
 using Java.Interop;
 

@@ -1,4 +1,4 @@
-// Members of binding interfaces that are not in src/, as their invokers in src/Remotecommanddispatcher/RemoteCommandDispatcher.cs implement them.
+// Members of binding interfaces, as their invokers in src/Remotecommanddispatcher/RemoteCommandDispatcher.cs implement them.
 using Android.Runtime;
 using System;
 using System.Collections.Generic;

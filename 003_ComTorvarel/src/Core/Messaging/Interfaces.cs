@@ -1,15 +1,6 @@
-// Members of binding interfaces that are not in src/ and whose invokers are not in src/ either: as the binding's files call them.
+// Members of binding interfaces, as the binding's files call them.
 using System.Collections.Generic;
 using Android.Runtime;
-
-namespace Com.Tealium.Core
-{
-    public partial interface IModule
-    {
-        bool Enabled { get; set; }
-        string Name { get; }
-    }
-}
 
 namespace Com.Tealium.Core.Messaging
 {

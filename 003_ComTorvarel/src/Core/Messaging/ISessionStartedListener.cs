@@ -1,4 +1,4 @@
-// Members of binding interfaces that are not in src/, as their invokers in src/Core/Messaging/ISessionStartedListenerInvoker.cs implement them.
+// Members of binding interfaces, as their invokers in src/Core/Messaging/ISessionStartedListenerInvoker.cs implement them.
 using System;
 using Android.Runtime;
 using Java.Interop;

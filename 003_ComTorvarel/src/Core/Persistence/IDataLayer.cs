@@ -1,4 +1,4 @@
-// Members of binding interfaces that are not in src/, as their invokers in src/Core/Persistence/Com.Tealium.Core.Persistence.IDataLayer.cs implement them.
+// Members of binding interfaces, as their invokers in src/Core/Persistence/IDataLayerInvoker.cs implement them.
 using System;
 using System.Collections.Generic;
 using System.Runtime.CompilerServices;

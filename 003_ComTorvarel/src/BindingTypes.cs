@@ -1,4 +1,4 @@
-// Binding types of the analytics SDK that the binding's own files name but that are not in src/:
+// Binding types of the analytics SDK that the binding's own files name but do not declare:
 // declared in the binding's form (JNI name, peer constructor), with the members that are called.
 using System;
 using Android.Runtime;

@@ -1,4 +1,4 @@
-// Members of binding interfaces that are not in src/, as their invokers in src/Core/Events/Tealium.Platform.Droid.cs implement them.
+// Members of binding interfaces, as their invokers in src/Core/Events/Tealium.Platform.Droid.cs implement them.
 using System;
 using System.Collections.Generic;
 using System.Runtime.CompilerServices;

@@ -1,4 +1,4 @@
-// Nested binding types of the analytics SDK that the binding's own files name but that are not in src/.
+// Nested binding types of the analytics SDK that the binding's own files name but do not declare.
 using System;
 using Android.Runtime;
 
