@@ -45,16 +45,7 @@ namespace App.Claims
             set => this.ItemClicked = value;
         }
 
-        public Action<int, View> tfrxkbokhdmg
-        {
-            get => this.ItemClicked;
-            set => this.ItemClicked = value;
-        }
-
         public T FindViewById<T>(int id)
-            where T : View => this.FindView<T>(id);
-
-        public T qxqxxwcmgxes<T>(int id)
             where T : View => this.FindView<T>(id);
 
         public T FindViewByIdCached<T>(int id)

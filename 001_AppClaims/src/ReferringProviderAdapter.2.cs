@@ -139,11 +139,11 @@ namespace App.Claims
                     return;
                 }
 
-                var nameTextView = itemViewHolder.qxqxxwcmgxes<CheckedTextView>(Resource.Id.lhreferring_providerNameTagsTextView);
-                var addressTextView = itemViewHolder.qxqxxwcmgxes<CheckedTextView>(Resource.Id.lhreferring_providerAddressTagsTextView);
-                var radioButtonView = itemViewHolder.qxqxxwcmgxes<RadioButton>(Resource.Id.lhreferring_provider_child_radiobutton);
-                var topSeparatorView = itemViewHolder.qxqxxwcmgxes<View>(Resource.Id.lhreferring_provider_top_divider);
-                var bottomSeparatorView = itemViewHolder.qxqxxwcmgxes<View>(Resource.Id.lhreferring_provider_bottom_divider);
+                var nameTextView = itemViewHolder.FindView<CheckedTextView>(Resource.Id.lhreferring_providerNameTagsTextView);
+                var addressTextView = itemViewHolder.FindView<CheckedTextView>(Resource.Id.lhreferring_providerAddressTagsTextView);
+                var radioButtonView = itemViewHolder.FindView<RadioButton>(Resource.Id.lhreferring_provider_child_radiobutton);
+                var topSeparatorView = itemViewHolder.FindView<View>(Resource.Id.lhreferring_provider_top_divider);
+                var bottomSeparatorView = itemViewHolder.FindView<View>(Resource.Id.lhreferring_provider_bottom_divider);
 
                 nameTextView.Text = dataSourceItem.Initials + " " + StringExtensions2.ToPascalCase(dataSourceItem.ProviderName, false);
                 addressTextView.Text = $"{StringExtensions2.ToPascalCase(dataSourceItem.Address1, false)}, {StringExtensions2.ToPascalCase(dataSourceItem.Address2, false)}{(string.IsNullOrEmpty(dataSourceItem.Address3) ? string.Empty : ", " + StringExtensions2.ToPascalCase(dataSourceItem.Address3, false))}{(string.IsNullOrEmpty(dataSourceItem.State) ? string.Empty : ", " + dataSourceItem.State.ToUpper())}{(string.IsNullOrEmpty(dataSourceItem.Postcode) ? string.Empty : ", " + dataSourceItem.Postcode)}";
@@ -246,7 +246,7 @@ namespace App.Claims
             var referringSearchResultView = LayoutInflater.From(activity)?.Inflate(Resource.Layout.bh, parent, false);
             return new ItemViewHolder2(referringSearchResultView)
             {
-                tfrxkbokhdmg = this.OnItemClicked
+                ItemClicked = this.OnItemClicked
             };
         }
 
