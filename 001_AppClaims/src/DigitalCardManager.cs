@@ -331,7 +331,7 @@ public abstract class DigitalCardManager : DigitalCardService2, IDisposable
 
   private async void OnMembershipChanged(object sender, MembershipChangedMessage2 message)
   {
-    if (message.ehnokqfhebuo == null)
+    if (message.Card == null)
       return;
     // Cancels the earlier refresh so that only the newest membership wins, including one still
     // waiting on the semaphore.
@@ -355,7 +355,7 @@ public abstract class DigitalCardManager : DigitalCardService2, IDisposable
         return;
       // Guards against a stored JSON "null" that deserialized to a null list.
       List<DigitalCard3> cards = await cardsTask ?? new List<DigitalCard3>();
-      await this.MergeCardAsync(cards, policy, message.ehnokqfhebuo);
+      await this.MergeCardAsync(cards, policy, message.Card);
       // Checked after the merge so a cancelled refresh does not save its list over the newer one.
       token.ThrowIfCancellationRequested();
       await this.SaveCardsAsync(cards);

@@ -12,7 +12,5 @@ namespace App.Claims
         public DigitalCard3 Card { get; }
 
         public DigitalCard3 Inner => this.Card;
-
-        public DigitalCard3 ehnokqfhebuo => this.Card;
     }
 }
