@@ -33,7 +33,7 @@ namespace App.Claims
                         if (!taskAwaiter.IsCompleted)
                         {
                             State = 0;
-                            qfgaclvpdhwn = taskAwaiter;
+                            mapAwaiter = taskAwaiter;
                             // Resumes this same method at state 0 once the map-ready task
                             // completes.
                             Builder.AwaitUnsafeOnCompleted(ref taskAwaiter, ref this);
@@ -42,8 +42,8 @@ namespace App.Claims
                     }
                     else
                     {
-                        taskAwaiter = qfgaclvpdhwn;
-                        qfgaclvpdhwn = default(TaskAwaiter<GoogleMap>);
+                        taskAwaiter = mapAwaiter;
+                        mapAwaiter = default(TaskAwaiter<GoogleMap>);
                         State = -1;
                     }
                     owner.Map = taskAwaiter.GetResult();

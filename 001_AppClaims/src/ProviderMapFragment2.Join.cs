@@ -83,7 +83,7 @@ namespace App.Claims
 
             public ProviderMapFragment2 Owner;
 
-            private TaskAwaiter<GoogleMap> qfgaclvpdhwn;
+            private TaskAwaiter<GoogleMap> mapAwaiter;
         }
 
         private sealed partial class DelegateCache
