@@ -28,9 +28,9 @@ internal sealed partial class CacheService : ICacheService
     {
         // Only finished loads are removed, so a load still running keeps its entry and callers can
         // still find it.
-        if (hodersoruxcs.TryGetValue(key, out var value) && value?.IsCompleted == true)
+        if (RetrieverTasks.TryGetValue(key, out var value) && value?.IsCompleted == true)
         {
-            hodersoruxcs.TryRemove(key, out _);
+            RetrieverTasks.TryRemove(key, out _);
         }
     }
     /// <summary>
@@ -75,7 +75,7 @@ internal sealed partial class CacheService : ICacheService
     private bool IsExcluded(string key)
     {
         // Matching ignores case, so "Claims" and "claims" count as the same excluded key.
-        return hodersoruxcw.Any((string x) => string.Equals(key, x, StringComparison.InvariantCultureIgnoreCase));
+        return nonMembershipSpecificKeys.Any((string x) => string.Equals(key, x, StringComparison.InvariantCultureIgnoreCase));
     }
     /// <summary>
     /// Each cached entry has a matching expiry key built from its own key plus this suffix.
@@ -86,10 +86,10 @@ internal sealed partial class CacheService : ICacheService
     }
     static CacheService()
     {
-        hodersoruxcr = TimeSpan.FromHours(4.0);
-        hodersoruxcs = new ConcurrentDictionary<string, Task>();
-        hodersoruxct = new SemaphoreSlim(1);
-        hodersoruxcu = new ConcurrentDictionary<string, SemaphoreSlim>();
+        DefaultExpiry = TimeSpan.FromHours(4.0);
+        RetrieverTasks = new ConcurrentDictionary<string, Task>();
+        ConnectivityLock = new SemaphoreSlim(1);
+        Semaphores = new ConcurrentDictionary<string, SemaphoreSlim>();
     }
     private class KeyedLoader<TArg, TResult>
     {

@@ -10,7 +10,7 @@ namespace App.Claims
     {
         public async Task<bool> HasCachedValueAsync(string key)
         {
-            IMembershipIdentifier currentUserId = await this.hodersoruxda.Value.GetCurrentAsync();
+            IMembershipIdentifier currentUserId = await this.membershipIdentifierService.Value.GetCurrentAsync();
             bool result = await this.HasCachedValueAsync(key, currentUserId);
             return result;
         }
@@ -27,7 +27,7 @@ namespace App.Claims
             else
             {
                 // A stored empty string counts the same as an absent entry.
-                result = !string.IsNullOrEmpty(await this.hodersoruxcx.Value.GetStringAsync(cacheKey));
+                result = !string.IsNullOrEmpty(await this.dataStore.Value.GetStringAsync(cacheKey));
             }
             return result;
         }
@@ -35,7 +35,7 @@ namespace App.Claims
         public async Task<bool> HasCachedValueDeprecatedAsync(string timestampKey)
         {
             string timestampDataKey = this.AppendKeySuffix(timestampKey);
-            DateTime? dtNullable = await this.hodersoruxcx.Value.GetDateTimeAsync(timestampDataKey);
+            DateTime? dtNullable = await this.dataStore.Value.GetDateTimeAsync(timestampDataKey);
             // True when no timestamp is stored or the stored expiry is at or before now, which
             // means true signals a missing or expired entry.
             return !dtNullable.HasValue || dtNullable.Value <= DateTime.UtcNow;
@@ -43,7 +43,7 @@ namespace App.Claims
 
         public async Task RemoveCacheAsync(params string[] keys)
         {
-            IMembershipIdentifier membershipIdentifier = await this.hodersoruxda.Value.GetCurrentAsync();
+            IMembershipIdentifier membershipIdentifier = await this.membershipIdentifierService.Value.GetCurrentAsync();
             await this.RemoveAsync(membershipIdentifier, keys);
         }
 
@@ -62,8 +62,8 @@ namespace App.Claims
                         // Each entry has a companion timestamp under the suffixed key, and both
                         // are deleted so no expiry is left behind without its value.
                         string tenantSpecificKeyTimestamp = this.AppendKeySuffix(tenantSpecificKey);
-                        await this.hodersoruxcx.Value.DeleteItemAsync(tenantSpecificKey);
-                        await this.hodersoruxcx.Value.DeleteItemAsync(tenantSpecificKeyTimestamp);
+                        await this.dataStore.Value.DeleteItemAsync(tenantSpecificKey);
+                        await this.dataStore.Value.DeleteItemAsync(tenantSpecificKeyTimestamp);
                     }
                     array = null;
                 }
@@ -108,7 +108,7 @@ namespace App.Claims
             catch (Exception ex)
             {
                 Exception exception = ex;
-                await this.hodersoruxcy.Value.LogHandledExceptionAsync(exception);
+                await this.diagnostics.Value.LogHandledExceptionAsync(exception);
             }
             return response;
         }
