@@ -32,14 +32,14 @@ namespace App.Claims {
             Bundle savedInstanceState) {
             ScreenName = StringTable2.Text036;
             var view = inflater.Inflate(2131558478, null);
-            accountNameEditText = view.FindViewById<TextInputEditText>(2131361888);
-            bsbEditText = view.FindViewById<TextInputEditText>(2131362108);
-            accountNumberEditText = view.FindViewById<TextInputEditText>(2131361892);
-            accountNameLayout = view.FindViewById<TextInputLayout>(2131361890);
-            bsbLayout = view.FindViewById<TextInputLayout>(2131362110);
-            bankNameText = view.FindViewById<TextView>(2131362062);
-            accountNumberLayout = view.FindViewById<TextInputLayout>(2131361894);
-            detailsText = view.FindViewById<TextView>(2131362064);
+            accountNameEditText = view.FindViewById<TextInputEditText>(Resource.Id.account_name_edittext);
+            bsbEditText = view.FindViewById<TextInputEditText>(Resource.Id.bsb_edittext);
+            accountNumberEditText = view.FindViewById<TextInputEditText>(Resource.Id.account_number_edittext);
+            accountNameLayout = view.FindViewById<TextInputLayout>(Resource.Id.account_name_layout);
+            bsbLayout = view.FindViewById<TextInputLayout>(Resource.Id.bsb_layout);
+            bankNameText = view.FindViewById<TextView>(Resource.Id.bank_name);
+            accountNumberLayout = view.FindViewById<TextInputLayout>(Resource.Id.account_number_layout);
+            detailsText = view.FindViewById<TextView>(Resource.Id.bank_validation_error);
             return view;
         }
 

@@ -59,14 +59,14 @@ namespace App.Claims
         {
             var root = base.OnCreateView(inflater, container, savedInstanceState);
 
-            bottomSheetHandleView = root.FindViewById(2131362517);
-            combineImage = root.FindViewById<ImageView>(2131362744);
-            tapToCloseHintView = root.FindViewById(2131362406);
-            questionImage = root.FindViewById<ImageView>(2131362518);
-            hintBottomSheetView = root.FindViewById<ViewGroup>(2131362515);
-            questionTextView = root.FindViewById<TextView>(2131362520);
-            webView = root.FindViewById<WebView>(2131362519);
-            hintImage = root.FindViewById<Google.Android.Material.ImageView.ShapeableImageView>(2131362516);
+            bottomSheetHandleView = root.FindViewById(Resource.Id.expandable_popup_container_chevron);
+            combineImage = root.FindViewById<ImageView>(Resource.Id.image_overlay_open_icon);
+            tapToCloseHintView = root.FindViewById(Resource.Id.dimming_overlay);
+            questionImage = root.FindViewById<ImageView>(Resource.Id.expandable_popup_container_image);
+            hintBottomSheetView = root.FindViewById<ViewGroup>(Resource.Id.expandable_popup_container);
+            questionTextView = root.FindViewById<TextView>(Resource.Id.expandable_popup_container_title);
+            webView = root.FindViewById<WebView>(Resource.Id.expandable_popup_container_message);
+            hintImage = root.FindViewById<Google.Android.Material.ImageView.ShapeableImageView>(Resource.Id.expandable_popup_container_background);
 
             if (hintBottomSheetView?.ViewTreeObserver != null)
             {
@@ -100,7 +100,7 @@ namespace App.Claims
             autoCompleteTextView.Adapter = adapter;
             // Suggestions appear after a single typed character.
             autoCompleteTextView.Threshold = 1;
-            autoCompleteTextView.DropDownAnchor = 2131361944;
+            autoCompleteTextView.DropDownAnchor = Resource.Id.add_treatment_item_number_layout;
         }
 
         public override void OnResume()
@@ -153,12 +153,12 @@ namespace App.Claims
 
         protected override void BindTreatmentItem(ChoiceViewHolder view, ToothItemRecord viewModel, int position)
         {
-            var rowView = view.VisibilityFindViewById<View>(2131362796);
-            var descriptionTextView = view.VisibilityFindViewById<TextView>(2131362271);
-            var procedureCodeTextView = view.VisibilityFindViewById<TextView>(2131362270);
-            var itemMessageTextView = view.VisibilityFindViewById<TextView>(2131362269);
-            var invisibleClick = view.VisibilityFindViewById<ImageButton>(2131362798);
-            var divider = view.VisibilityFindViewById<View>(2131362508);
+            var rowView = view.VisibilityFindViewById<View>(Resource.Id.item_background);
+            var descriptionTextView = view.VisibilityFindViewById<TextView>(Resource.Id.claim_treatment_desc);
+            var procedureCodeTextView = view.VisibilityFindViewById<TextView>(Resource.Id.claim_treatment_date);
+            var itemMessageTextView = view.VisibilityFindViewById<TextView>(Resource.Id.claim_treatment_cost);
+            var invisibleClick = view.VisibilityFindViewById<ImageButton>(Resource.Id.item_context_menu_button);
+            var divider = view.VisibilityFindViewById<View>(Resource.Id.error_line);
 
             BindTreatmentRow(rowView, descriptionTextView, procedureCodeTextView, itemMessageTextView, invisibleClick, divider, viewModel, null);
             // When the item has a message, it is appended after the code in the same text view,
@@ -174,15 +174,15 @@ namespace App.Claims
         {
             base.SetupAddEditTreatmentLayout(root);
 
-            autoCompleteTextView = root.FindViewById<global::Android.Widget.AutoCompleteTextView>(2131361945);
-            autoCompleteTextInputLayout = root.FindViewById<Google.Android.Material.TextField.TextInputLayout>(2131361944);
-            toothIdTextInputLayout = root.FindViewById<Google.Android.Material.TextField.TextInputLayout>(2131361948);
-            toothIdTextInputEditText = root.FindViewById<Google.Android.Material.TextField.TextInputEditText>(2131361947);
-            toothIdTextView = root.FindViewById<TextView>(2131363922);
-            acknowledgementTextInputLayout = root.FindViewById<Google.Android.Material.TextField.TextInputLayout>(2131361944);
-            acknowledgementTextView = root.FindViewById<TextView>(2131362219);
-            acknowledgementDismissButton = root.FindViewById<ImageView>(2131362220);
-            spacerView = root.FindViewById(2131361929);
+            autoCompleteTextView = root.FindViewById<global::Android.Widget.AutoCompleteTextView>(Resource.Id.add_treatment_item_number_spinner);
+            autoCompleteTextInputLayout = root.FindViewById<Google.Android.Material.TextField.TextInputLayout>(Resource.Id.add_treatment_item_number_layout);
+            toothIdTextInputLayout = root.FindViewById<Google.Android.Material.TextField.TextInputLayout>(Resource.Id.add_treatment_tooth_id_layout);
+            toothIdTextInputEditText = root.FindViewById<Google.Android.Material.TextField.TextInputEditText>(Resource.Id.add_treatment_tooth_id_edittext);
+            toothIdTextView = root.FindViewById<TextView>(Resource.Id.tooth_id_description);
+            acknowledgementTextInputLayout = root.FindViewById<Google.Android.Material.TextField.TextInputLayout>(Resource.Id.add_treatment_item_number_layout);
+            acknowledgementTextView = root.FindViewById<TextView>(Resource.Id.claim_item_message);
+            acknowledgementDismissButton = root.FindViewById<ImageView>(Resource.Id.claim_item_message_icon);
+            spacerView = root.FindViewById(Resource.Id.add_edit_button_container);
         }
 
         protected override void AttachBindings()

@@ -48,7 +48,7 @@ namespace App.Claims
             this.codeAutoCompleteTextView.Adapter = exclusionListValidationAdapter;
             // With a threshold of 1, suggestions appear from the first typed character.
             this.codeAutoCompleteTextView.Threshold = 1;
-            this.codeAutoCompleteTextView.DropDownAnchor = 2131361944;
+            this.codeAutoCompleteTextView.DropDownAnchor = Resource.Id.add_treatment_item_number_layout;
         }
 
         public override void OnResume()
@@ -69,12 +69,12 @@ namespace App.Claims
 
         protected override void BindTreatmentItem(ChoiceViewHolder holder, TreatmentItem3 item, int position)
         {
-            var textViewTitle = holder.FindViewById<TextView>(2131362271);
-            var textViewSubtitle = holder.FindViewById<TextView>(2131362270);
-            var textViewDetails = holder.FindViewById<TextView>(2131362269);
-            var imageButtonVisibilityMarkContainer = holder.FindViewById<ImageButton>(2131362798);
-            var cardView = holder.FindViewById<View>(2131362796);
-            var rowContainer = holder.FindViewById<View>(2131362508);
+            var textViewTitle = holder.FindViewById<TextView>(Resource.Id.claim_treatment_desc);
+            var textViewSubtitle = holder.FindViewById<TextView>(Resource.Id.claim_treatment_date);
+            var textViewDetails = holder.FindViewById<TextView>(Resource.Id.claim_treatment_cost);
+            var imageButtonVisibilityMarkContainer = holder.FindViewById<ImageButton>(Resource.Id.item_context_menu_button);
+            var cardView = holder.FindViewById<View>(Resource.Id.item_background);
+            var rowContainer = holder.FindViewById<View>(Resource.Id.error_line);
 
             this.BindTreatmentRow(cardView, textViewTitle, textViewSubtitle, textViewDetails, imageButtonVisibilityMarkContainer, rowContainer, item, null);
         }
@@ -83,8 +83,8 @@ namespace App.Claims
         {
             base.SetupAddEditTreatmentLayout(view);
 
-            this.codeTextInputLayout = view.FindViewById<TextInputLayout>(2131361944);
-            this.codeAutoCompleteTextView = view.FindViewById<AutoCompleteTextView>(2131361945);
+            this.codeTextInputLayout = view.FindViewById<TextInputLayout>(Resource.Id.add_treatment_item_number_layout);
+            this.codeAutoCompleteTextView = view.FindViewById<AutoCompleteTextView>(Resource.Id.add_treatment_item_number_spinner);
         }
 
         protected override void AttachBindings()

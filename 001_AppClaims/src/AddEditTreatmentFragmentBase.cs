@@ -152,19 +152,19 @@ namespace App.Claims
 
             View view = inflater.Inflate(LayoutId, container, false);
 
-            treatmentsRecyclerView = view.FindViewById<RecyclerView>(2131362276);
-            newTreatmentButton = view.FindViewById<Button>(2131362207);
-            treatmentsHeader = view.FindViewById<TextView>(2131362274);
+            treatmentsRecyclerView = view.FindViewById<RecyclerView>(Resource.Id.claim_treatments_list);
+            newTreatmentButton = view.FindViewById<Button>(Resource.Id.claim_add_treatment);
+            treatmentsHeader = view.FindViewById<TextView>(Resource.Id.claim_treatment_total_cost);
             contentView = view.FindViewById<View>(Android.Resource.Id.Content);
-            treatmentButtonsContainer = view.FindViewById<View>(2131362496);
-            layout = view.FindViewById<View>(2131361800);
-            treatmentsContainer = view.FindViewById<ViewGroup>(2131363645);
-            paymentOptionsLayout = view.FindViewById<View>(2131363710);
-            emptyIndicator = view.FindViewById<View>(2131362627);
+            treatmentButtonsContainer = view.FindViewById<View>(Resource.Id.emptyRecyclerPlaceholder);
+            layout = view.FindViewById<View>(Resource.Id.ClaimTreatmentsHeader);
+            treatmentsContainer = view.FindViewById<ViewGroup>(Resource.Id.scroll_content);
+            paymentOptionsLayout = view.FindViewById<View>(Resource.Id.separator);
+            emptyIndicator = view.FindViewById<View>(Resource.Id.footer_line);
             preciousCurrencySymbol = culture.NumberFormat.CurrencySymbol;
-            coordinatorLayout = view.FindViewById<CoordinatorLayout>(2131361930);
-            treatmentsBottomBarStub = view.FindViewById<ViewStub>(2131363191);
-            bannerStub = view.FindViewById<ViewStub>(2131362010);
+            coordinatorLayout = view.FindViewById<CoordinatorLayout>(Resource.Id.add_item_container);
+            treatmentsBottomBarStub = view.FindViewById<ViewStub>(Resource.Id.no_items_container);
+            bannerStub = view.FindViewById<ViewStub>(Resource.Id.arrears_view_stub);
 
             // The banner stub is optional in the layout; its views are found and bound only once
             // it inflates, in OnStubInflated.
@@ -189,7 +189,7 @@ namespace App.Claims
 
             if (Activity != null)
             {
-                paymentLayout = Activity.FindViewById<LinearLayout>(2131362098);
+                paymentLayout = Activity.FindViewById<LinearLayout>(Resource.Id.bottom_toolbar);
 
                 foregroundColorSpan = new ForegroundColorSpan(new Color(ContextCompat.GetColor(Activity, 2131099741)));
                 preciousCurrencySymbol = culture.NumberFormat.CurrencySymbol;
@@ -353,17 +353,17 @@ namespace App.Claims
         /// <param name="view">The overlay view.</param>
         protected virtual void SetupAddEditTreatmentLayout(View view)
         {
-            treatmentMemberField = view.FindViewById<Spinner>(2131361943);
-            treatmentDateField = view.FindViewById<TextInputEditText>(2131361939);
-            this.treatmentCostField = view.FindViewById<TextInputEditText>(2131361937);
-            this.treatmentDateLayout = view.FindViewById<TextInputLayout>(2131361940);
-            this.treatmentCostLayout = view.FindViewById<TextInputLayout>(2131361938);
-            this.treatmentMedicareBenefitField = view.FindViewById<TextInputEditText>(2131363079);
-            this.treatmentMedicareBenefitLayout = view.FindViewById<TextInputLayout>(2131363080);
-            this.addTreatmentsButton = view.FindViewById<Button>(2131361935);
-            editButtonsLayout = view.FindViewById<View>(2131362462);
-            this.updateTreatmentButton = view.FindViewById<Button>(2131362466);
-            this.cancelUpdateButton = view.FindViewById<Button>(2131362465);
+            treatmentMemberField = view.FindViewById<Spinner>(Resource.Id.add_treatment_for_spinner);
+            treatmentDateField = view.FindViewById<TextInputEditText>(Resource.Id.add_treatment_date_edittext);
+            this.treatmentCostField = view.FindViewById<TextInputEditText>(Resource.Id.add_treatment_cost_edittext);
+            this.treatmentDateLayout = view.FindViewById<TextInputLayout>(Resource.Id.add_treatment_date_layout);
+            this.treatmentCostLayout = view.FindViewById<TextInputLayout>(Resource.Id.add_treatment_cost_layout);
+            this.treatmentMedicareBenefitField = view.FindViewById<TextInputEditText>(Resource.Id.medicare_benefit_cost_edittext);
+            this.treatmentMedicareBenefitLayout = view.FindViewById<TextInputLayout>(Resource.Id.medicare_benefit_cost_layout);
+            this.addTreatmentsButton = view.FindViewById<Button>(Resource.Id.add_treatment_add_button);
+            editButtonsLayout = view.FindViewById<View>(Resource.Id.edit_button_container);
+            this.updateTreatmentButton = view.FindViewById<Button>(Resource.Id.edit_treatment_save_button);
+            this.cancelUpdateButton = view.FindViewById<Button>(Resource.Id.edit_treatment_cancel_button);
 
             BindingFactory.BindCommand(this.addTreatmentsButton, this.ViewModel.AddEditTreatmentDetailsViewModel.AddItemCommand, new Action(this.DismissOverlayAndHideKeyboard));
 
@@ -703,10 +703,10 @@ namespace App.Claims
                 return;
             }
 
-            bannerBodyTextview = bannerView.FindViewById<TextView>(2131361980);
-            bannerTitleTextview = bannerView.FindViewById<TextView>(2131361981);
-            payOnlineButton = bannerView.FindViewById<Button>(2131362990);
-            errorIcon = bannerView.FindViewById<ImageView>(2131361979);
+            bannerBodyTextview = bannerView.FindViewById<TextView>(Resource.Id.alert_message);
+            bannerTitleTextview = bannerView.FindViewById<TextView>(Resource.Id.alert_title);
+            payOnlineButton = bannerView.FindViewById<Button>(Resource.Id.make_payment_button);
+            errorIcon = bannerView.FindViewById<ImageView>(Resource.Id.alert_icon);
 
             if (payOnlineButton != null)
             {
@@ -868,7 +868,7 @@ namespace App.Claims
 
             // Removes the click handler added in CreateTreatmentViewHolder before the button
             // wrapper is disposed.
-            ImageButton item = holder.FindView<ImageButton>(2131362798);
+            ImageButton item = holder.FindView<ImageButton>(Resource.Id.item_context_menu_button);
 
             item.Click -= this.DeleteTreatmentButton_OnClick;
             item.Dispose();
@@ -925,7 +925,7 @@ namespace App.Claims
         private CartItemViewHolder CreateTreatmentViewHolder(ViewGroup parent, int viewType)
         {
             var holder = new CartItemViewHolder(this.LayoutInflater.Inflate(this.TreatmentItemLayoutId, parent, false));
-            holder.FindView<ImageButton>(2131362798).Click += this.DeleteTreatmentButton_OnClick;
+            holder.FindView<ImageButton>(Resource.Id.item_context_menu_button).Click += this.DeleteTreatmentButton_OnClick;
             return holder;
         }
 
@@ -1138,7 +1138,7 @@ namespace App.Claims
                 bottomBarAddButton = null;
             }
 
-            bottomBarAddButton = View?.FindViewById<Button>(2131363179);
+            bottomBarAddButton = View?.FindViewById<Button>(Resource.Id.new_item_button);
 
             if (bottomBarAddButton != null)
             {

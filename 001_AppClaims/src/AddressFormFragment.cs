@@ -101,23 +101,23 @@ namespace App.Claims
         {
             var inflatedView = inflater.Inflate(2131558833, container, false);
 
-            this.toolbar = inflatedView.FindViewById<Toolbar>(2131362006);
-            this.alertTextView = inflatedView.FindViewById<TextView>(2131363932);
-            this.addressLine1_paragraphLayout = inflatedView.FindViewById<TextInputLayout>(2131361957);
-            this.addressLine1_paragraph = inflatedView.FindViewById<TextInputEditText>(2131361956);
-            this.addressLine2_paragraphLayout = inflatedView.FindViewById<TextInputLayout>(2131361959);
-            this.addressLine2_paragraph = inflatedView.FindViewById<TextInputEditText>(2131361958);
-            this.addressLine3_paragraphLayout = inflatedView.FindViewById<TextInputLayout>(2131361961);
-            this.addressLine3_paragraph = inflatedView.FindViewById<TextInputEditText>(2131361960);
-            this.suburb_paragraphLayout = inflatedView.FindViewById<TextInputLayout>(2131363843);
-            this.suburb_paragraph = inflatedView.FindViewById<TextInputEditText>(2131363842);
-            this.stateLayout = inflatedView.FindViewById<TextInputLayout>(2131363826);
-            this.spinner = inflatedView.FindViewById<DropDownSpinner2>(2131363825);
-            this.postcodeEditTextLayout = inflatedView.FindViewById<TextInputLayout>(2131363480);
-            this.postCodeEditText = inflatedView.FindViewById<TextInputEditText>(2131363479);
-            this.staticAddressTextView = inflatedView.FindViewById<TextView>(2131362385);
-            this.saveButton = inflatedView.FindViewById<Button>(2131363612);
-            this.deleteButton = inflatedView.FindViewById<Button>(2131362820);
+            this.toolbar = inflatedView.FindViewById<Toolbar>(Resource.Id.app_toolbar);
+            this.alertTextView = inflatedView.FindViewById<TextView>(Resource.Id.top_message);
+            this.addressLine1_paragraphLayout = inflatedView.FindViewById<TextInputLayout>(Resource.Id.address_line_1_layout);
+            this.addressLine1_paragraph = inflatedView.FindViewById<TextInputEditText>(Resource.Id.address_line_1_edittext);
+            this.addressLine2_paragraphLayout = inflatedView.FindViewById<TextInputLayout>(Resource.Id.address_line_2_layout);
+            this.addressLine2_paragraph = inflatedView.FindViewById<TextInputEditText>(Resource.Id.address_line_2_edittext);
+            this.addressLine3_paragraphLayout = inflatedView.FindViewById<TextInputLayout>(Resource.Id.address_line_3_layout);
+            this.addressLine3_paragraph = inflatedView.FindViewById<TextInputEditText>(Resource.Id.address_line_3_edittext);
+            this.suburb_paragraphLayout = inflatedView.FindViewById<TextInputLayout>(Resource.Id.suburb_layout);
+            this.suburb_paragraph = inflatedView.FindViewById<TextInputEditText>(Resource.Id.suburb_edittext);
+            this.stateLayout = inflatedView.FindViewById<TextInputLayout>(Resource.Id.state_spinner_layout);
+            this.spinner = inflatedView.FindViewById<DropDownSpinner2>(Resource.Id.state_spinner);
+            this.postcodeEditTextLayout = inflatedView.FindViewById<TextInputLayout>(Resource.Id.post_code_layout);
+            this.postCodeEditText = inflatedView.FindViewById<TextInputEditText>(Resource.Id.post_code_edittext);
+            this.staticAddressTextView = inflatedView.FindViewById<TextView>(Resource.Id.delete_alternate_address_help);
+            this.saveButton = inflatedView.FindViewById<Button>(Resource.Id.right_button);
+            this.deleteButton = inflatedView.FindViewById<Button>(Resource.Id.left_button);
 
             if (this.staticAddressTextView != null)
             {

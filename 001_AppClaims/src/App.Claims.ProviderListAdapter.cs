@@ -75,11 +75,11 @@ public class ProviderListAdapter : BindingRecyclerAdapter<HealthProvider, Choice
 		{
 			return;
 		}
-		CheckedTextView nameView = choiceViewHolder.FindView<CheckedTextView>(2131363528);
-		CheckedTextView addressView = choiceViewHolder.FindView<CheckedTextView>(2131363513);
-		RadioButton radioButton = choiceViewHolder.FindView<RadioButton>(2131363537);
-		View firstUnavailableView = choiceViewHolder.FindView<View>(2131362141);
-		View secondUnavailableView = choiceViewHolder.FindView<View>(2131362140);
+		CheckedTextView nameView = choiceViewHolder.FindView<CheckedTextView>(Resource.Id.provider_name_label);
+		CheckedTextView addressView = choiceViewHolder.FindView<CheckedTextView>(Resource.Id.provider_address_label);
+		RadioButton radioButton = choiceViewHolder.FindView<RadioButton>(Resource.Id.provider_radio_button);
+		View firstUnavailableView = choiceViewHolder.FindView<View>(Resource.Id.cant_claim_label);
+		View secondUnavailableView = choiceViewHolder.FindView<View>(Resource.Id.cant_claim_icon);
 		if (provider is UnknownPharmacyProvider)
 		{
 			nameView.Text = global::Android.App.Application.Context.GetString(2131953240);

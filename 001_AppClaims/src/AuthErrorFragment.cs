@@ -40,10 +40,10 @@ public class AuthErrorFragment : BaseFragment<ErrorViewModel>, IBackPressHandler
     {
         var view = inflater.Inflate(2131558444, container, false);
 
-        _titleLabel = view?.FindViewById<TextView>(2131362507);
-        _messageLabel = view?.FindViewById<TextView>(2131362509);
-        _messageWithButtonsLayout = view?.FindViewById<BottomButtonBar>(2131362094);
-        _toolbar = view?.FindViewById<Toolbar>(2131362006);
+        _titleLabel = view?.FindViewById<TextView>(Resource.Id.error_header_textview);
+        _messageLabel = view?.FindViewById<TextView>(Resource.Id.error_message_textview);
+        _messageWithButtonsLayout = view?.FindViewById<BottomButtonBar>(Resource.Id.bottom_button_bar);
+        _toolbar = view?.FindViewById<Toolbar>(Resource.Id.app_toolbar);
 
         return view;
     }

@@ -42,15 +42,15 @@ public class BiometricSettingsFragment : BindableActivity<LockScreenViewModel>
     /// Views are looked up lazily and cached; the caches are cleared in OnDestroyView so a
     /// recreated view is looked up afresh.
     /// </summary>
-    public Android.Widget.ImageView FaceIcon => this.faceIcon ??= this.View.FindViewById<Android.Widget.ImageView>(2131362085);
+    public Android.Widget.ImageView FaceIcon => this.faceIcon ??= this.View.FindViewById<Android.Widget.ImageView>(Resource.Id.biometric_image);
 
-    public Android.Widget.TextView StatusText => this.statusText ??= this.View.FindViewById<Android.Widget.TextView>(2131363106);
+    public Android.Widget.TextView StatusText => this.statusText ??= this.View.FindViewById<Android.Widget.TextView>(Resource.Id.message);
 
-    public Android.Widget.TextView EnrollText => this.enrollText ??= this.View.FindViewById<Android.Widget.TextView>(2131363204);
+    public Android.Widget.TextView EnrollText => this.enrollText ??= this.View.FindViewById<Android.Widget.TextView>(Resource.Id.not_configured_label);
 
-    public Android.Widget.TextView UseBiometricLabel => this.useBiometricLabel ??= this.View.FindViewById<Android.Widget.TextView>(2131363205);
+    public Android.Widget.TextView UseBiometricLabel => this.useBiometricLabel ??= this.View.FindViewById<Android.Widget.TextView>(Resource.Id.not_enabled_label);
 
-    public Android.Widget.TextView HintText => this.hintText ??= this.View.FindViewById<Android.Widget.TextView>(2131362417);
+    public Android.Widget.TextView HintText => this.hintText ??= this.View.FindViewById<Android.Widget.TextView>(Resource.Id.disabled_label);
 
     public override View? OnCreateView(LayoutInflater? inflater, ViewGroup? container, Android.OS.Bundle? savedInstanceState)
     {
@@ -335,7 +335,7 @@ public class BiometricSettingsFragment : BindableActivity<LockScreenViewModel>
 
         this.lastWindowInsets = insets;
 
-        if (this.View.FindViewById<Android.Widget.RelativeLayout>(2131363627) is { } mainContainer)
+        if (this.View.FindViewById<Android.Widget.RelativeLayout>(Resource.Id.root_layout) is { } mainContainer)
         {
             // Only bottom padding is applied, keeping the content above the navigation bar; the
             // top is left to the layout.

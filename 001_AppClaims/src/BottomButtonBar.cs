@@ -26,22 +26,22 @@ namespace App.Claims
         /// <summary>
         /// The resource id of the scroll view container in the parent layout.
         /// </summary>
-        private const int ScrollContainerId = 2131363651;
+        private const int ScrollContainerId = Resource.Id.scroll_view;
 
         /// <summary>
         /// The resource id of the shadow view.
         /// </summary>
-        private const int ShadowViewId = 2131363650;
+        private const int ShadowViewId = Resource.Id.scroll_indicator_view;
 
         /// <summary>
         /// The resource id of the primary button.
         /// </summary>
-        private const int PrimaryButtonId = 2131363491;
+        private const int PrimaryButtonId = Resource.Id.primary_button;
 
         /// <summary>
         /// The resource id of the secondary button.
         /// </summary>
-        private const int SecondaryButtonId = 2131363692;
+        private const int SecondaryButtonId = Resource.Id.secondary_button;
 
         /// <summary>
         /// The layout resource id for the low style.

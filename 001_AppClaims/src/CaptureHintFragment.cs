@@ -45,21 +45,21 @@ namespace App.Claims
         {
             View? view = base.OnCreateView(inflater, container, savedInstanceState)!;
 
-            titleTextView = view.FindViewById<TextView>(2131362520);
+            titleTextView = view.FindViewById<TextView>(Resource.Id.expandable_popup_container_title);
 
-            webView = view.FindViewById<WebView>(2131362519);
+            webView = view.FindViewById<WebView>(Resource.Id.expandable_popup_container_message);
 
-            captureHints = view.FindViewById<Android.Views.ViewGroup>(2131362515);
+            captureHints = view.FindViewById<Android.Views.ViewGroup>(Resource.Id.expandable_popup_container);
 
             // The sheet sizes are computed from measured heights, which only exist after the first
             // layout pass.
             captureHints.ViewTreeObserver.GlobalLayout += OnGlobalLayout;
 
-            dragHandle = view.FindViewById<Android.Views.View>(2131362517);
+            dragHandle = view.FindViewById<Android.Views.View>(Resource.Id.expandable_popup_container_chevron);
 
-            dropdownIcon = view.FindViewById<ImageView>(2131362518);
+            dropdownIcon = view.FindViewById<ImageView>(Resource.Id.expandable_popup_container_image);
 
-            header = view.FindViewById<Android.Views.View>(2131362406);
+            header = view.FindViewById<Android.Views.View>(Resource.Id.dimming_overlay);
 
             return view;
         }
@@ -187,7 +187,7 @@ namespace App.Claims
                     parentBehaviour.PeekHeight = (int)height;
                     // The list gets the same bottom padding so its last item is not hidden behind
                     // the collapsed sheet.
-                    View.FindViewById<AndroidX.RecyclerView.Widget.RecyclerView>(2131363525)!.SetPadding(0, 0, 0, (int)height);
+                    View.FindViewById<AndroidX.RecyclerView.Widget.RecyclerView>(Resource.Id.provider_listview)!.SetPadding(0, 0, 0, (int)height);
                 }
 
                 var layoutParameters = captureHints.LayoutParameters;

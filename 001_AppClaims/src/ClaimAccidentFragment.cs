@@ -57,20 +57,20 @@ namespace App.Claims
 		{
 			View view = inflater.Inflate(2131558430, null);
 
-			bottomSheetDialog = view.FindViewById<ViewGroup>(2131362515);
-			bottomSheetViewWatcher = view.FindViewById<View>(2131362517);
-			backgroundViewWatcher = view.FindViewById<View>(2131362406);
-			captureHintInfoView = view.FindViewById<ImageView>(2131362518);
-			captureHintWebView = view.FindViewById<WebView>(2131362519);
-			claimHintView = view.FindViewById<TextView>(2131362520);
-			hintTitleView = view.FindViewById<TextView>(2131363068);
-			hintDetailView = view.FindViewById<TextView>(2131363066);
-			stateLegalText = view.FindViewById<TextView>(2131363067);
-			_stateRadioGroup = view.FindViewById<BindableRadioGroup>(2131362793);
-			_radioGroup = view.FindViewById<BindableRadioGroup>(2131361874);
-			_radioGroupView = view.FindViewById<LinearLayout>(2131361873);
-			_claimManageDetailsView = view.FindViewById<EditText>(2131362222);
-			dragView = view.FindViewById<View>(2131363652);
+			bottomSheetDialog = view.FindViewById<ViewGroup>(Resource.Id.expandable_popup_container);
+			bottomSheetViewWatcher = view.FindViewById<View>(Resource.Id.expandable_popup_container_chevron);
+			backgroundViewWatcher = view.FindViewById<View>(Resource.Id.dimming_overlay);
+			captureHintInfoView = view.FindViewById<ImageView>(Resource.Id.expandable_popup_container_image);
+			captureHintWebView = view.FindViewById<WebView>(Resource.Id.expandable_popup_container_message);
+			claimHintView = view.FindViewById<TextView>(Resource.Id.expandable_popup_container_title);
+			hintTitleView = view.FindViewById<TextView>(Resource.Id.medical_is_accident_error_text);
+			hintDetailView = view.FindViewById<TextView>(Resource.Id.medical_accident_type_error_text);
+			stateLegalText = view.FindViewById<TextView>(Resource.Id.medical_claim_manager_error_text);
+			_stateRadioGroup = view.FindViewById<BindableRadioGroup>(Resource.Id.is_accident_radio_group);
+			_radioGroup = view.FindViewById<BindableRadioGroup>(Resource.Id.accident_type_radio_group);
+			_radioGroupView = view.FindViewById<LinearLayout>(Resource.Id.accident_type_container);
+			_claimManageDetailsView = view.FindViewById<EditText>(Resource.Id.claim_manager_input_text_view);
+			dragView = view.FindViewById<View>(Resource.Id.scroll_view_container);
 			return view;
 		}
 
@@ -210,8 +210,8 @@ namespace App.Claims
 			// null.
 			RegisterBinding(BindingFactory.Create<bool?, int>(this, () => ViewModel.IsAccident, () => _stateRadioGroup.CheckedId, ListStyle.Fourth, null, null)
 				.UpdateSourceOn<RadioGroup.CheckedChangeEventArgs>("CheckedChange")
-				.WithConverter(isAccident => isAccident.HasValue ? (isAccident.Value ? 2131361876 : 2131361870) : 0)
-				.WithBackConverter(resId => resId == 2131361876));
+				.WithConverter(isAccident => isAccident.HasValue ? (isAccident.Value ? Resource.Id.accident_yes_radio_button : Resource.Id.accident_no_radio_button) : 0)
+				.WithBackConverter(resId => resId == Resource.Id.accident_yes_radio_button));
 			// Both null and false hide the accident-type options, so the type group shows only
 			// after an explicit yes.
 			RegisterBinding(BindingFactory.Create<bool?, ViewStates>(this, () => ViewModel.IsAccident, () => _radioGroupView.Visibility, ListStyle.Third, null, null)
@@ -256,11 +256,11 @@ namespace App.Claims
 		{
 			return resID switch
 			{
-				2131361864 => Core.ViewModels.Claims.AccidentType.CommonLaw,
-				2131361866 => Core.ViewModels.Claims.AccidentType.CompulsoryThirdParty,
-				2131361869 => Core.ViewModels.Claims.AccidentType.MedicalNegligence,
-				2131361871 => Core.ViewModels.Claims.AccidentType.ProductLiability,
-				2131361875 => Core.ViewModels.Claims.AccidentType.WorkCover,
+				Resource.Id.accident_common_law_option => Core.ViewModels.Claims.AccidentType.CommonLaw,
+				Resource.Id.accident_ctp_option => Core.ViewModels.Claims.AccidentType.CompulsoryThirdParty,
+				Resource.Id.accident_medical_negligence_option => Core.ViewModels.Claims.AccidentType.MedicalNegligence,
+				Resource.Id.accident_product_liability_option => Core.ViewModels.Claims.AccidentType.ProductLiability,
+				Resource.Id.accident_work_cover_option => Core.ViewModels.Claims.AccidentType.WorkCover,
 				_ => Core.ViewModels.Claims.AccidentType.PublicLiability
 			};
 		}
@@ -277,12 +277,12 @@ namespace App.Claims
 			}
 			return activityType.Value switch
 			{
-				Core.ViewModels.Claims.AccidentType.CommonLaw => 2131361864,
-				Core.ViewModels.Claims.AccidentType.CompulsoryThirdParty => 2131361866,
-				Core.ViewModels.Claims.AccidentType.MedicalNegligence => 2131361869,
-				Core.ViewModels.Claims.AccidentType.ProductLiability => 2131361871,
-				Core.ViewModels.Claims.AccidentType.WorkCover => 2131361875,
-				_ => 2131361872
+				Core.ViewModels.Claims.AccidentType.CommonLaw => Resource.Id.accident_common_law_option,
+				Core.ViewModels.Claims.AccidentType.CompulsoryThirdParty => Resource.Id.accident_ctp_option,
+				Core.ViewModels.Claims.AccidentType.MedicalNegligence => Resource.Id.accident_medical_negligence_option,
+				Core.ViewModels.Claims.AccidentType.ProductLiability => Resource.Id.accident_product_liability_option,
+				Core.ViewModels.Claims.AccidentType.WorkCover => Resource.Id.accident_work_cover_option,
+				_ => Resource.Id.accident_public_liability_option
 			};
 		}
 

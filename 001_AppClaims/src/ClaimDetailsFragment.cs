@@ -70,55 +70,55 @@ namespace App.Claims
         /// ReleaseAndroidReferences nulls the fields, so the next access after the view is
         /// recreated looks the view up again.
         /// </summary>
-        public ScrollView ScrollContainer => this.scrollView ??= this.View.FindViewById<ScrollView>(2131363651);
+        public ScrollView ScrollContainer => this.scrollView ??= this.View.FindViewById<ScrollView>(Resource.Id.scroll_view);
 
-        public TextView FirstFieldErrorText => this.firstFieldErrorText ??= this.View.FindViewById<TextView>(2131363285);
+        public TextView FirstFieldErrorText => this.firstFieldErrorText ??= this.View.FindViewById<TextView>(Resource.Id.oshc_is_inpatient);
 
-        public TextView SecondFieldErrorText => this.secondFieldErrorText ??= this.View.FindViewById<TextView>(2131363284);
+        public TextView SecondFieldErrorText => this.secondFieldErrorText ??= this.View.FindViewById<TextView>(Resource.Id.oshc_is_accident);
 
-        public TextView ThirdFieldErrorText => this.thirdFieldErrorText ??= this.View.FindViewById<TextView>(2131363286);
+        public TextView ThirdFieldErrorText => this.thirdFieldErrorText ??= this.View.FindViewById<TextView>(Resource.Id.oshc_is_medical_consultation);
 
-        public Spinner MembersSpinner => this.memberSpinner ??= this.View.FindViewById<Spinner>(2131363269);
+        public Spinner MembersSpinner => this.memberSpinner ??= this.View.FindViewById<Spinner>(Resource.Id.oshc_claim_for_edittext);
 
-        public TextInputLayout AdmissionDateLayout => this.admissionDateLayout ??= this.View.FindViewById<TextInputLayout>(2131363264);
+        public TextInputLayout AdmissionDateLayout => this.admissionDateLayout ??= this.View.FindViewById<TextInputLayout>(Resource.Id.oshc_admission_date_layout);
 
-        public TextInputEditText AdmissionDateEdit => this.admissionDateEdit ??= this.View.FindViewById<TextInputEditText>(2131363263);
+        public TextInputEditText AdmissionDateEdit => this.admissionDateEdit ??= this.View.FindViewById<TextInputEditText>(Resource.Id.oshc_admission_date_edittext);
 
-        public TextInputLayout DischargeDateLayout => this.dischargeDateLayout ??= this.View.FindViewById<TextInputLayout>(2131363273);
+        public TextInputLayout DischargeDateLayout => this.dischargeDateLayout ??= this.View.FindViewById<TextInputLayout>(Resource.Id.oshc_discharge_date_layout);
 
-        public TextInputEditText DischargeDateEdit => this.dischargeDateEdit ??= this.View.FindViewById<TextInputEditText>(2131363272);
+        public TextInputEditText DischargeDateEdit => this.dischargeDateEdit ??= this.View.FindViewById<TextInputEditText>(Resource.Id.oshc_discharge_date_edittext);
 
-        public TextInputLayout MedicalConsultationLayout => this.medicalConsultationLayout ??= this.View.FindViewById<TextInputLayout>(2131363288);
+        public TextInputLayout MedicalConsultationLayout => this.medicalConsultationLayout ??= this.View.FindViewById<TextInputLayout>(Resource.Id.oshc_medical_consultation_layout);
 
-        public TextInputEditText ConditionDescriptionEdit => this.conditionDescriptionEdit ??= this.View.FindViewById<TextInputEditText>(2131363287);
+        public TextInputEditText ConditionDescriptionEdit => this.conditionDescriptionEdit ??= this.View.FindViewById<TextInputEditText>(Resource.Id.oshc_medical_consultation_edittext);
 
         /// <summary>
         /// Unlike the other views, this one is looked up on the hosting activity rather than on
         /// this fragment's view.
         /// </summary>
-        public TextView ActivityErrorText => this.activityErrorText ??= this.Activity.FindViewById<TextView>(2131363262);
+        public TextView ActivityErrorText => this.activityErrorText ??= this.Activity.FindViewById<TextView>(Resource.Id.oshc_accident_type_validation_error);
 
-        public TextInputLayout AccidentDescriptionLayout => this.accidentDescriptionLayout ??= this.View.FindViewById<TextInputLayout>(2131363260);
+        public TextInputLayout AccidentDescriptionLayout => this.accidentDescriptionLayout ??= this.View.FindViewById<TextInputLayout>(Resource.Id.oshc_accident_description_layout);
 
-        public TextInputEditText AccidentDescriptionEdit => this.accidentDescriptionEdit ??= this.View.FindViewById<TextInputEditText>(2131363259);
+        public TextInputEditText AccidentDescriptionEdit => this.accidentDescriptionEdit ??= this.View.FindViewById<TextInputEditText>(Resource.Id.oshc_accident_description_EditText);
 
-        public TextInputLayout HowToRecoverCostsLayout => this.howToRecoverCostsLayout ??= this.View.FindViewById<TextInputLayout>(2131363295);
+        public TextInputLayout HowToRecoverCostsLayout => this.howToRecoverCostsLayout ??= this.View.FindViewById<TextInputLayout>(Resource.Id.oshc_recover_costs_description_layout);
 
-        public TextInputEditText HowToRecoverCostsEdit => this.howToRecoverCostsEdit ??= this.View.FindViewById<TextInputEditText>(2131363294);
+        public TextInputEditText HowToRecoverCostsEdit => this.howToRecoverCostsEdit ??= this.View.FindViewById<TextInputEditText>(Resource.Id.oshc_recover_costs_description_edittext);
 
-        public BindableRadioGroup InpatientRadioGroup => this.inpatientRadioGroup ??= this.View.FindViewById<BindableRadioGroup>(2131363292);
+        public BindableRadioGroup InpatientRadioGroup => this.inpatientRadioGroup ??= this.View.FindViewById<BindableRadioGroup>(Resource.Id.oshc_patient_of_hospital_radio_group);
 
-        public BindableRadioGroup AccidentRadioGroup => this.accidentRadioGroup ??= this.View.FindViewById<BindableRadioGroup>(2131363281);
+        public BindableRadioGroup AccidentRadioGroup => this.accidentRadioGroup ??= this.View.FindViewById<BindableRadioGroup>(Resource.Id.oshc_from_accident_radio_group);
 
-        public OptionRadioGroup RecoverFromOtherSourceRadioGroup => this.recoverFromOtherSourceRadioGroup ??= this.View.FindViewById<OptionRadioGroup>(2131363267);
+        public OptionRadioGroup RecoverFromOtherSourceRadioGroup => this.recoverFromOtherSourceRadioGroup ??= this.View.FindViewById<OptionRadioGroup>(Resource.Id.oshc_can_recover_costs_radio_group);
 
-        public BindableRadioGroup MedicalConsultationRadioGroup => this.medicalConsultationRadioGroup ??= this.View.FindViewById<BindableRadioGroup>(2131363276);
+        public BindableRadioGroup MedicalConsultationRadioGroup => this.medicalConsultationRadioGroup ??= this.View.FindViewById<BindableRadioGroup>(Resource.Id.oshc_for_medical_consultation_radio_group);
 
-        public Spinner AccidentTypeSpinner => this.accidentTypeSpinner ??= this.View.FindViewById<Spinner>(2131363261);
+        public Spinner AccidentTypeSpinner => this.accidentTypeSpinner ??= this.View.FindViewById<Spinner>(Resource.Id.oshc_accident_spinner);
 
-        public LinearLayout AccidentSection => this.accidentSection ??= this.View.FindViewById<LinearLayout>(2131363278);
+        public LinearLayout AccidentSection => this.accidentSection ??= this.View.FindViewById<LinearLayout>(Resource.Id.oshc_from_accident_description_layout);
 
-        public LinearLayout InpatientSection => this.inpatientSection ??= this.View.FindViewById<LinearLayout>(2131363283);
+        public LinearLayout InpatientSection => this.inpatientSection ??= this.View.FindViewById<LinearLayout>(Resource.Id.oshc_hosipitalised_details_layout);
 
         /// <summary>
         /// Creates the view.
@@ -504,11 +504,11 @@ namespace App.Claims
                         {
                             if (!value.Value)
                             {
-                                return 2131363280;
+                                return Resource.Id.oshc_from_accident_no_radio_button;
                             }
                             else
                             {
-                                return 2131363282;
+                                return Resource.Id.oshc_from_accident_yes_radio_button;
                             }
                         }
                         else
@@ -518,7 +518,7 @@ namespace App.Claims
                     })
                     .ConvertTargetToSource(value =>
                     {
-                        return value == 2131363282;
+                        return value == Resource.Id.oshc_from_accident_yes_radio_button;
                     }));
 
             this.RegisterBinding(
@@ -530,11 +530,11 @@ namespace App.Claims
                         {
                             if (!value.Value)
                             {
-                                return 2131363291;
+                                return Resource.Id.oshc_patient_of_hospital_no_radio_button;
                             }
                             else
                             {
-                                return 2131363293;
+                                return Resource.Id.oshc_patient_of_hospital_yes_radio_button;
                             }
                         }
                         else
@@ -544,7 +544,7 @@ namespace App.Claims
                     })
                     .ConvertTargetToSource(value =>
                     {
-                        return value == 2131363293;
+                        return value == Resource.Id.oshc_patient_of_hospital_yes_radio_button;
                     }));
 
             this.RegisterBinding(
@@ -556,11 +556,11 @@ namespace App.Claims
                         {
                             if (!value.Value)
                             {
-                                return 2131363275;
+                                return Resource.Id.oshc_for_medical_consultation_no_radio_button;
                             }
                             else
                             {
-                                return 2131363277;
+                                return Resource.Id.oshc_for_medical_consultation_yes_radio_button;
                             }
                         }
                         else
@@ -570,7 +570,7 @@ namespace App.Claims
                     })
                     .ConvertTargetToSource(value =>
                     {
-                        return value == 2131363277;
+                        return value == Resource.Id.oshc_for_medical_consultation_yes_radio_button;
                     }));
 
             // Yes is both the fallback and the default for this binding. Any value other than Yes
@@ -585,25 +585,25 @@ namespace App.Claims
                         {
                             if (value == ThreeStateResponse.No)
                             {
-                                return 2131363266;
+                                return Resource.Id.oshc_can_recover_costs_no_radio_button;
                             }
                             else
                             {
-                                return 2131363265;
+                                return Resource.Id.oshc_can_recover_costs_dont_know_radio_button;
                             }
                         }
                         else
                         {
-                            return 2131363268;
+                            return Resource.Id.oshc_can_recover_costs_yes_radio_button;
                         }
                     })
                     .ConvertTargetToSource(value =>
                     {
-                        if (value == 2131363266)
+                        if (value == Resource.Id.oshc_can_recover_costs_no_radio_button)
                         {
                             return ThreeStateResponse.No;
                         }
-                        else if (value == 2131363268)
+                        else if (value == Resource.Id.oshc_can_recover_costs_yes_radio_button)
                         {
                             return ThreeStateResponse.Yes;
                         }

@@ -130,49 +130,49 @@ namespace App.Claims
         {
             ScreenName = StringTable2.Text037;
             View view = inflater.Inflate(2131558484, null);
-            viewClaimHeaderMedicalProviderOrPrescription = view?.FindViewById<TextView>(2131363486);
-            viewClaimTextPrescription = view?.FindViewById<TextView>(2131363488);
-            viewClaimViewMedicalProvider = view?.FindViewById<View>(2131363487);
-            viewClaimTextMedicalProviderLabel = view?.FindViewById<TextView>(2131363528);
-            viewClaimTextMedicalProviderContent = view?.FindViewById<TextView>(2131363530);
-            viewClaimViewMedicalProviderContent = view?.FindViewById<View>(2131362830);
-            viewClaimTextProvider = view?.FindViewById<TextView>(2131363513);
-            viewClaimTextProviderContent = view?.FindViewById<TextView>(2131363514);
-            viewClaimLayoutReferringProvider = view?.FindViewById<ConstraintLayout>(2131363576);
-            viewClaimTextReferringProviderName = view?.FindViewById<TextView>(2131363580);
-            viewClaimTextReferringProviderAddress = view?.FindViewById<TextView>(2131363575);
-            viewClaimAccountNameContent = view?.FindViewById<TextView>(2131361891);
-            viewClaimAccountNumberContent = view?.FindViewById<TextView>(2131361895);
-            viewClaimAccountBsbContent = view?.FindViewById<TextView>(2131362111);
-            emailTextInput = view?.FindViewById<TextInputEditText>(2131362330);
-            emailInput = view?.FindViewById<TextInputLayout>(2131362318);
-            textTotalCost = view?.FindViewById<TextView>(2131363941);
-            recyclerViewTreatments = view?.FindViewById<RecyclerView>(2131363956);
-            recyclerViewAttachments = view?.FindViewById<RecyclerView>(2131362027);
-            textTreatedAsInpatient = view?.FindViewById<TextView>(2131362786);
-            layoutInpatient = view?.FindViewById<ConstraintLayout>(2131362782);
-            layoutThirdParty = view?.FindViewById<ConstraintLayout>(2131361865);
-            layoutQuestion = view?.FindViewById<ConstraintLayout>(2131363550);
-            textAccident = view?.FindViewById<TextView>(2131363602);
-            textAccidentTypeLabel = view?.FindViewById<TextView>(2131363979);
-            textAccidentType = view?.FindViewById<TextView>(2131363981);
-            textManagerDetailsLabel = view?.FindViewById<TextView>(2131363905);
-            textManagerDetails = view?.FindViewById<TextView>(2131363907);
-            viewAccidentDetailsLine = view?.FindViewById<View>(2131363599);
-            viewAccidentTypeLine = view?.FindViewById<View>(2131363980);
-            layoutProvider = view?.FindViewById<ConstraintLayout>(2131363516);
-            layoutTreatment = view?.FindViewById<RelativeLayout>(2131363960);
-            layoutQuestionsSection = view?.FindViewById<LinearLayout>(2131362218);
-            layoutAttachments = view?.FindViewById<RelativeLayout>(2131362032);
-            layoutBankAccount = view?.FindViewById<RelativeLayout>(2131362061);
-            orthodonticsLayoutQuestion = view?.FindViewById<ConstraintLayout>(2131363257);
-            textPaidInFull = view?.FindViewById<TextView>(2131362227);
-            viewPaidInFullLine = view?.FindViewById<View>(2131362225);
-            textFinalClaimLabel = view?.FindViewById<TextView>(2131362587);
-            textFinalClaim = view?.FindViewById<TextView>(2131362591);
-            viewFinalClaimLine = view?.FindViewById<View>(2131362586);
-            textFinalCostLabel = view?.FindViewById<TextView>(2131363935);
-            textFinalCost = view?.FindViewById<TextView>(2131363939);
+            viewClaimHeaderMedicalProviderOrPrescription = view?.FindViewById<TextView>(Resource.Id.prescription_source_label);
+            viewClaimTextPrescription = view?.FindViewById<TextView>(Resource.Id.prescription_source_value);
+            viewClaimViewMedicalProvider = view?.FindViewById<View>(Resource.Id.prescription_source_separator);
+            viewClaimTextMedicalProviderLabel = view?.FindViewById<TextView>(Resource.Id.provider_name_label);
+            viewClaimTextMedicalProviderContent = view?.FindViewById<TextView>(Resource.Id.provider_name_value);
+            viewClaimViewMedicalProviderContent = view?.FindViewById<View>(Resource.Id.line1);
+            viewClaimTextProvider = view?.FindViewById<TextView>(Resource.Id.provider_address_label);
+            viewClaimTextProviderContent = view?.FindViewById<TextView>(Resource.Id.provider_address_value);
+            viewClaimLayoutReferringProvider = view?.FindViewById<ConstraintLayout>(Resource.Id.referring_provider_container);
+            viewClaimTextReferringProviderName = view?.FindViewById<TextView>(Resource.Id.referring_provider_name_value);
+            viewClaimTextReferringProviderAddress = view?.FindViewById<TextView>(Resource.Id.referring_provider_address_value);
+            viewClaimAccountNameContent = view?.FindViewById<TextView>(Resource.Id.account_name_value);
+            viewClaimAccountNumberContent = view?.FindViewById<TextView>(Resource.Id.account_number_value);
+            viewClaimAccountBsbContent = view?.FindViewById<TextView>(Resource.Id.bsb_value);
+            emailTextInput = view?.FindViewById<TextInputEditText>(Resource.Id.contact_value);
+            emailInput = view?.FindViewById<TextInputLayout>(Resource.Id.contact_layout);
+            textTotalCost = view?.FindViewById<TextView>(Resource.Id.total_value);
+            recyclerViewTreatments = view?.FindViewById<RecyclerView>(Resource.Id.treatment_list);
+            recyclerViewAttachments = view?.FindViewById<RecyclerView>(Resource.Id.attachment_list);
+            textTreatedAsInpatient = view?.FindViewById<TextView>(Resource.Id.inpatient_value);
+            layoutInpatient = view?.FindViewById<ConstraintLayout>(Resource.Id.inpatient_container);
+            layoutThirdParty = view?.FindViewById<ConstraintLayout>(Resource.Id.accident_container);
+            layoutQuestion = view?.FindViewById<ConstraintLayout>(Resource.Id.questions_container);
+            textAccident = view?.FindViewById<TextView>(Resource.Id.result_of_injury_value);
+            textAccidentTypeLabel = view?.FindViewById<TextView>(Resource.Id.type_of_injury_header);
+            textAccidentType = view?.FindViewById<TextView>(Resource.Id.type_of_injury_value);
+            textManagerDetailsLabel = view?.FindViewById<TextView>(Resource.Id.third_party_manager_header);
+            textManagerDetails = view?.FindViewById<TextView>(Resource.Id.third_party_manager_value);
+            viewAccidentDetailsLine = view?.FindViewById<View>(Resource.Id.result_injury_separator);
+            viewAccidentTypeLine = view?.FindViewById<View>(Resource.Id.type_of_injury_separator);
+            layoutProvider = view?.FindViewById<ConstraintLayout>(Resource.Id.provider_container);
+            layoutTreatment = view?.FindViewById<RelativeLayout>(Resource.Id.treatments_container);
+            layoutQuestionsSection = view?.FindViewById<LinearLayout>(Resource.Id.claim_details_container);
+            layoutAttachments = view?.FindViewById<RelativeLayout>(Resource.Id.attachments_container);
+            layoutBankAccount = view?.FindViewById<RelativeLayout>(Resource.Id.bank_details_container);
+            orthodonticsLayoutQuestion = view?.FindViewById<ConstraintLayout>(Resource.Id.orthodontic_treatment_details);
+            textPaidInFull = view?.FindViewById<TextView>(Resource.Id.claim_paid_in_full_value);
+            viewPaidInFullLine = view?.FindViewById<View>(Resource.Id.claim_paid_in_full_footer);
+            textFinalClaimLabel = view?.FindViewById<TextView>(Resource.Id.final_claim_header);
+            textFinalClaim = view?.FindViewById<TextView>(Resource.Id.final_claim_value);
+            viewFinalClaimLine = view?.FindViewById<View>(Resource.Id.final_claim_footer);
+            textFinalCostLabel = view?.FindViewById<TextView>(Resource.Id.total_cost_header);
+            textFinalCost = view?.FindViewById<TextView>(Resource.Id.total_cost_value);
             return view;
         }
 
@@ -436,7 +436,7 @@ namespace App.Claims
             // hidden when there is neither a provider nor any treatments.
             if (!ViewModel.HasProvider && !ViewModel.HasTreatments)
             {
-                TextView viewClaimTextTreatmentHeader = View?.FindViewById<TextView>(2131362672);
+                TextView viewClaimTextTreatmentHeader = View?.FindViewById<TextView>(Resource.Id.headerProviderDetails);
                 if (viewClaimTextTreatmentHeader != null)
                 {
                     viewClaimTextTreatmentHeader.Visibility = ViewStates.Gone;
@@ -650,10 +650,10 @@ namespace App.Claims
 
         private void TreatmentViewHolder(ChoiceViewHolder claimTreatmentViewHolderClass, ClaimItemViewModel2 claimTreatmentEntry)
         {
-            var viewClaimItemNumber = claimTreatmentViewHolderClass.FindCachedView<TextView>(2131362271);
-            var viewClaimItemPatientAndDate = claimTreatmentViewHolderClass.FindCachedView<TextView>(2131362270);
-            var viewClaimItemCost = claimTreatmentViewHolderClass.FindCachedView<TextView>(2131362269);
-            var viewClaimItemMedicareBenefit = claimTreatmentViewHolderClass.FindCachedView<TextView>(2131362224);
+            var viewClaimItemNumber = claimTreatmentViewHolderClass.FindCachedView<TextView>(Resource.Id.claim_treatment_desc);
+            var viewClaimItemPatientAndDate = claimTreatmentViewHolderClass.FindCachedView<TextView>(Resource.Id.claim_treatment_date);
+            var viewClaimItemCost = claimTreatmentViewHolderClass.FindCachedView<TextView>(Resource.Id.claim_treatment_cost);
+            var viewClaimItemMedicareBenefit = claimTreatmentViewHolderClass.FindCachedView<TextView>(Resource.Id.claim_medicare_benefit);
 
             // The line reads "<display text> X <item name>". When NumberOfPatients has a value, a
             // looked-up separator and the count are inserted after the display text.
@@ -695,9 +695,9 @@ namespace App.Claims
 
         private void TreatmentViewHolder(ChoiceViewHolder claimTreatmentViewHolderClass, TreatmentItem3 claimTreatmentAssessment)
         {
-            var viewClaimItemNumber = claimTreatmentViewHolderClass.FindCachedView<TextView>(2131362271);
-            var viewClaimItemPatientAndDate = claimTreatmentViewHolderClass.FindCachedView<TextView>(2131362270);
-            var viewClaimItemCost = claimTreatmentViewHolderClass.FindCachedView<TextView>(2131362269);
+            var viewClaimItemNumber = claimTreatmentViewHolderClass.FindCachedView<TextView>(Resource.Id.claim_treatment_desc);
+            var viewClaimItemPatientAndDate = claimTreatmentViewHolderClass.FindCachedView<TextView>(Resource.Id.claim_treatment_date);
+            var viewClaimItemCost = claimTreatmentViewHolderClass.FindCachedView<TextView>(Resource.Id.claim_treatment_cost);
 
             viewClaimItemNumber.Text = claimTreatmentAssessment.Item != null ? claimTreatmentAssessment.DisplayText : string.Empty;
 
@@ -731,9 +731,9 @@ namespace App.Claims
 
         private void TreatmentViewHolder(ChoiceViewHolder claimTreatmentViewHolderClass, ProcedureLine claimTreatmentReassessment)
         {
-            var viewClaimItemNumber = claimTreatmentViewHolderClass.FindCachedView<TextView>(2131362271);
-            var viewClaimItemPatientAndDate = claimTreatmentViewHolderClass.FindCachedView<TextView>(2131362270);
-            var viewClaimItemCost = claimTreatmentViewHolderClass.FindCachedView<TextView>(2131362269);
+            var viewClaimItemNumber = claimTreatmentViewHolderClass.FindCachedView<TextView>(Resource.Id.claim_treatment_desc);
+            var viewClaimItemPatientAndDate = claimTreatmentViewHolderClass.FindCachedView<TextView>(Resource.Id.claim_treatment_date);
+            var viewClaimItemCost = claimTreatmentViewHolderClass.FindCachedView<TextView>(Resource.Id.claim_treatment_cost);
 
             viewClaimItemNumber.Text = claimTreatmentReassessment.Item != null ? claimTreatmentReassessment.DisplayText : string.Empty;
 
@@ -760,8 +760,8 @@ namespace App.Claims
                 return;
             }
 
-            TextView textViewFileName = claimTreatmentViewHolderClass.FindCachedView<TextView>(2131362804);
-            ImageView imageViewFile = claimTreatmentViewHolderClass.FindCachedView<ImageView>(2131364002);
+            TextView textViewFileName = claimTreatmentViewHolderClass.FindCachedView<TextView>(Resource.Id.item_text);
+            ImageView imageViewFile = claimTreatmentViewHolderClass.FindCachedView<ImageView>(Resource.Id.upload_icon);
 
             textViewFileName.Text = attachment.DisplayName;
 

@@ -35,7 +35,7 @@ namespace App.Claims
                 switch (switchTable)
                 {
                     case 0:
-                        if (switchId == 0x7f0a0327)
+                        if (switchId == Bravavel.Mobile.GarvaRel.Droid.Resource.Id.findProvider_menu)
                         {
                             // Returning true marks the click as consumed even though no action is
                             // taken.
@@ -50,7 +50,7 @@ namespace App.Claims
                         switchTable = 3;
                         break;
                     case 2:
-                        if (switchId == 0x7f0a04ad)
+                        if (switchId == Resource.Id.makeClaim_menu)
                         {
                             switchTable = CountingStream.GetStateValue(40);
                             break;

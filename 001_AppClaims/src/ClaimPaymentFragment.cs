@@ -65,22 +65,22 @@ public class ClaimPaymentFragment : FormStepFragment<OrthodonticClaimViewModel>
         // Every view lookup uses a null-conditional call. The return value is still forced
         // non-null, because the layout is expected to inflate.
         var view = inflater.Inflate(2131558757, container, false);
-        this.humanSubmitMyBravavelRadioGroup = view?.FindViewById<BindableRadioGroup>(2131363316);
-        this.isleepSubmitRadioButtonYes = view?.FindViewById<AppCompatRadioButton>(2131363317);
-        this.isleepSubmitRadioButtonNo = view?.FindViewById<AppCompatRadioButton>(2131363313);
-        this.humanSubmitTextView = view?.FindViewById<TextView>(2131363318);
-        this.humanSubmitExceptionTextView = view?.FindViewById<TextView>(2131363314);
-        this.humanSubmitValidationTextView = view?.FindViewById<TextView>(2131363312);
-        this.humanSubmitBackgroundView = view?.FindViewById<View>(2131362427);
-        this.finalQuoteTextView = view?.FindViewById<TextView>(2131362589);
-        this.finalQuoteTextValidationTextView = view?.FindViewById<TextView>(2131362585);
-        this.finalQuoteRadioMyBravavelGroup = view?.FindViewById<BindableRadioGroup>(2131362590);
-        this.finalQuoteRadioButtonYes = view?.FindViewById<AppCompatRadioButton>(2131362592);
-        this.finalQuoteRadioButtonNo = view?.FindViewById<AppCompatRadioButton>(2131362588);
-        this.finalQuoteBackgroundView = view?.FindViewById<View>(2131362428);
-        this.finalQuoteEdit = view?.FindViewById<TextView>(2131363938);
-        this.finalQuoteEditLayout = view?.FindViewById<TextInputLayout>(2131363937);
-        this.finalQuoteEditTextEditText = view?.FindViewById<TextInputEditText>(2131363936);
+        this.humanSubmitMyBravavelRadioGroup = view?.FindViewById<BindableRadioGroup>(Resource.Id.paid_in_full_radio_group);
+        this.isleepSubmitRadioButtonYes = view?.FindViewById<AppCompatRadioButton>(Resource.Id.paid_in_full_yes_radio_button);
+        this.isleepSubmitRadioButtonNo = view?.FindViewById<AppCompatRadioButton>(Resource.Id.paid_in_full_no_radio_button);
+        this.humanSubmitTextView = view?.FindViewById<TextView>(Resource.Id.paid_in_full_yes_radio_button_text);
+        this.humanSubmitExceptionTextView = view?.FindViewById<TextView>(Resource.Id.paid_in_full_no_radio_button_text);
+        this.humanSubmitValidationTextView = view?.FindViewById<TextView>(Resource.Id.paid_in_full_error);
+        this.humanSubmitBackgroundView = view?.FindViewById<View>(Resource.Id.divider1);
+        this.finalQuoteTextView = view?.FindViewById<TextView>(Resource.Id.final_claim_question);
+        this.finalQuoteTextValidationTextView = view?.FindViewById<TextView>(Resource.Id.final_claim_error);
+        this.finalQuoteRadioMyBravavelGroup = view?.FindViewById<BindableRadioGroup>(Resource.Id.final_claim_radio_group);
+        this.finalQuoteRadioButtonYes = view?.FindViewById<AppCompatRadioButton>(Resource.Id.final_claim_yes_radio_button);
+        this.finalQuoteRadioButtonNo = view?.FindViewById<AppCompatRadioButton>(Resource.Id.final_claim_no_radio_button);
+        this.finalQuoteBackgroundView = view?.FindViewById<View>(Resource.Id.divider2);
+        this.finalQuoteEdit = view?.FindViewById<TextView>(Resource.Id.total_cost_question);
+        this.finalQuoteEditLayout = view?.FindViewById<TextInputLayout>(Resource.Id.total_cost_input_layout);
+        this.finalQuoteEditTextEditText = view?.FindViewById<TextInputEditText>(Resource.Id.total_cost_input_edit_text);
         return view!;
     }
 

@@ -85,8 +85,8 @@ namespace App.Claims
         {
             base.OnCreate(savedInstanceState);
             this.SetContentView(2131558762);
-            this.toolbar = this.FindViewById<Toolbar>(2131362006);
-            this.recyclerView = this.FindViewById<RecyclerView>(2131362435);
+            this.toolbar = this.FindViewById<Toolbar>(Resource.Id.app_toolbar);
+            this.recyclerView = this.FindViewById<RecyclerView>(Resource.Id.doc_list);
             this.recyclerView.SetLayoutManager(new LinearLayoutManager(this));
             var attachedFilesAdapter =
                 RecyclerAdapterFactory.Create<string>(
@@ -96,23 +96,23 @@ namespace App.Claims
                     null);
             this.recyclerView.SetAdapter(attachedFilesAdapter);
 
-            this.referenceNumberLabel = this.FindViewById<TextView>(2131363370);
-            this.subTitleLabel = this.FindViewById<TextView>(2131363320);
-            this.referenceValueTextView = this.FindViewById<TextView>(2131363568);
-            this.dividerView = this.FindViewById<View>(2131363363);
-            this.detailsCardDividerView = this.FindViewById<View>(2131363369);
-            this.topLayout = this.FindViewById<LinearLayout>(2131362098);
-            this.rootLayout = this.FindViewById<CoordinatorLayout>(2131362341);
-            this.collapsingToolbar = this.FindViewById<CollapsingToolbarLayout>(2131362296);
-            this.paymentDetailsCard = this.FindViewById<LinearLayout>(2131363534);
-            this.paymentMethodTextView = this.FindViewById<TextView>(2131362670);
-            this.paymentMethodDividerView = this.FindViewById<View>(2131363421);
-            this.paymentDetailsLabel = this.FindViewById<TextView>(2131362671);
-            this.medicareCardDividerView = this.FindViewById<View>(2131362033);
+            this.referenceNumberLabel = this.FindViewById<TextView>(Resource.Id.payment_method_text);
+            this.subTitleLabel = this.FindViewById<TextView>(Resource.Id.paid_text);
+            this.referenceValueTextView = this.FindViewById<TextView>(Resource.Id.reference_no_value);
+            this.dividerView = this.FindViewById<View>(Resource.Id.payment_info_layout);
+            this.detailsCardDividerView = this.FindViewById<View>(Resource.Id.payment_method_seperator);
+            this.topLayout = this.FindViewById<LinearLayout>(Resource.Id.bottom_toolbar);
+            this.rootLayout = this.FindViewById<CoordinatorLayout>(Resource.Id.coordinator_layout);
+            this.collapsingToolbar = this.FindViewById<CollapsingToolbarLayout>(Resource.Id.collapsing_toolbar);
+            this.paymentDetailsCard = this.FindViewById<LinearLayout>(Resource.Id.provider_paid_layout);
+            this.paymentMethodTextView = this.FindViewById<TextView>(Resource.Id.header2);
+            this.paymentMethodDividerView = this.FindViewById<View>(Resource.Id.payment_section_separator);
+            this.paymentDetailsLabel = this.FindViewById<TextView>(Resource.Id.header3);
+            this.medicareCardDividerView = this.FindViewById<View>(Resource.Id.attachments_section_separator);
 
-            this.detailsCard = this.FindViewById<LinearLayout>(2131362218);
+            this.detailsCard = this.FindViewById<LinearLayout>(Resource.Id.claim_details_container);
 
-            this.doneButton = this.FindViewById<Button>(2131362441);
+            this.doneButton = this.FindViewById<Button>(Resource.Id.done_button);
 
             BindingFactory.SetCommand(this.doneButton, this.ViewModel.DoneCommand);
             this.SetSupportActionBar(this.toolbar);
@@ -443,7 +443,7 @@ namespace App.Claims
         {
             // The cell view may be absent in the cached holder. In that case the row is left
             // unbound rather than throwing.
-            var fileTextView = holder.FindCachedViewById<TextView>(2131363917);
+            var fileTextView = holder.FindCachedViewById<TextView>(Resource.Id.title_text);
             if (fileTextView != null)
             {
                 fileTextView.Text = fileName;

@@ -40,25 +40,25 @@ namespace App.Claims
         /// Each lookup is cached until OnDestroyView. Reading it needs View to be non-null, so
         /// these getters only work between OnCreateView and OnDestroyView.
         /// </summary>
-        private ImageButton EditAddressButton => editAddressButton ??= View.FindViewById<ImageButton>(2131361951);
+        private ImageButton EditAddressButton => editAddressButton ??= View.FindViewById<ImageButton>(Resource.Id.address_edit_button);
 
-        private TextView AddressText => addressText ??= View.FindViewById<TextView>(2131361968);
+        private TextView AddressText => addressText ??= View.FindViewById<TextView>(Resource.Id.address_value);
 
-        private TextView AddressErrorText => addressErrorText ??= View.FindViewById<TextView>(2131361967);
+        private TextView AddressErrorText => addressErrorText ??= View.FindViewById<TextView>(Resource.Id.address_validation);
 
-        private TextInputLayout PhoneNumberLayout => phoneNumberLayout ??= View.FindViewById<TextInputLayout>(2131363446);
+        private TextInputLayout PhoneNumberLayout => phoneNumberLayout ??= View.FindViewById<TextInputLayout>(Resource.Id.phone_layout);
 
-        private TextInputLayout EmailLayout => emailLayout ??= View.FindViewById<TextInputLayout>(2131362486);
+        private TextInputLayout EmailLayout => emailLayout ??= View.FindViewById<TextInputLayout>(Resource.Id.email_layout);
 
-        private DropDownSpinner2 PhoneTypeSpinner => phoneTypeSpinner ??= View.FindViewById<DropDownSpinner2>(2131363454);
+        private DropDownSpinner2 PhoneTypeSpinner => phoneTypeSpinner ??= View.FindViewById<DropDownSpinner2>(Resource.Id.phone_type_spinner);
 
-        private TextInputEditText EmailInput => emailInput ??= View.FindViewById<TextInputEditText>(2131362479);
+        private TextInputEditText EmailInput => emailInput ??= View.FindViewById<TextInputEditText>(Resource.Id.email_edittext);
 
-        private TextInputEditText PhoneNumberInput => phoneNumberInput ??= View.FindViewById<TextInputEditText>(2131363440);
+        private TextInputEditText PhoneNumberInput => phoneNumberInput ??= View.FindViewById<TextInputEditText>(Resource.Id.phone_edittext);
 
-        private CheckBox InvoiceCheckBox => invoiceCheckBox ??= View.FindViewById<CheckBox>(2131363798);
+        private CheckBox InvoiceCheckBox => invoiceCheckBox ??= View.FindViewById<CheckBox>(Resource.Id.softcopy_checkbox);
 
-        private TextView InvoiceErrorText => invoiceErrorText ??= View.FindViewById<TextView>(2131363799);
+        private TextView InvoiceErrorText => invoiceErrorText ??= View.FindViewById<TextView>(Resource.Id.softcopy_validation);
 
         public override View OnCreateView(LayoutInflater inflater, ViewGroup container, Android.OS.Bundle savedInstanceState)
         {

@@ -50,16 +50,16 @@ public sealed partial class ContactSupportFragment : BaseFragment<ContactViewMod
     public override View? OnCreateView(LayoutInflater inflater, ViewGroup? container, Bundle? savedInstanceState)
     {
         var view = inflater.Inflate(2131558514, container, false);
-        _toolbar = view?.FindViewById<Toolbar>(2131362006);
-        _localNumberText = view?.FindViewById<TextView>(2131362859);
-        _overseasNumberText = view?.FindViewById<TextView>(2131363302);
-        _contactUsLocalLayout = view?.FindViewById<View>(2131363865);
-        _localNumberLayout = view?.FindViewById<View>(2131362860);
-        _contactUsInternationalLayout = view?.FindViewById<View>(2131363303);
-        _title = view?.FindViewById<TextView>(2131363866);
-        _message = view?.FindViewById<TextView>(2131363869);
-        _messagingButton = view?.FindViewById<View>(2131363868);
-        _messagingIcon = view?.FindViewById<Android.Widget.ImageView>(2131363867);
+        _toolbar = view?.FindViewById<Toolbar>(Resource.Id.app_toolbar);
+        _localNumberText = view?.FindViewById<TextView>(Resource.Id.local_number);
+        _overseasNumberText = view?.FindViewById<TextView>(Resource.Id.overseas_number);
+        _contactUsLocalLayout = view?.FindViewById<View>(Resource.Id.talk_to_us_clickable_view);
+        _localNumberLayout = view?.FindViewById<View>(Resource.Id.local_number_clickable_view);
+        _contactUsInternationalLayout = view?.FindViewById<View>(Resource.Id.overseas_number_clickable_view);
+        _title = view?.FindViewById<TextView>(Resource.Id.talk_to_us_header);
+        _message = view?.FindViewById<TextView>(Resource.Id.talk_to_us_subheader);
+        _messagingButton = view?.FindViewById<View>(Resource.Id.talk_to_us_separator);
+        _messagingIcon = view?.FindViewById<Android.Widget.ImageView>(Resource.Id.talk_to_us_icon);
 
         // The local contact layout opens chat, not a call, although it shares the phone-number
         // analytics tag; it is also shown and hidden with the messaging views.

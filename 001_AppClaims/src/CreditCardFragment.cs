@@ -66,17 +66,17 @@ namespace App.Claims
             }
 
             View result = inflater.Inflate(2131558840, container, attachToRoot: false);
-            cardNumberText = result?.FindViewById<TextView>(2131362154);
-            cardLayout = result?.FindViewById<LinearLayout>(2131362149);
+            cardNumberText = result?.FindViewById<TextView>(Resource.Id.card_number_text);
+            cardLayout = result?.FindViewById<LinearLayout>(Resource.Id.card_image_layout);
             // The tap command is bound before the child lookups, and it reads ViewModel, which the
             // null check above has already filled in.
             BindingFactory.BindCommand(cardLayout, StringTable3.Get(12776), ViewModel.NavigateToCreditCardInputCommand);
-            cardTypeImage = cardLayout?.FindViewById<ImageView>(2131362148);
+            cardTypeImage = cardLayout?.FindViewById<ImageView>(Resource.Id.card_image);
             // This lookup replaces the one made from the root view, so the number text used by
             // bindings is always the one inside the card row, or null when there is no row.
-            cardNumberText = cardLayout?.FindViewById<TextView>(2131362154);
-            cardContainer = result?.FindViewById<RelativeLayout>(2131362366);
-            cardView = result?.FindViewById<View>(2131362357);
+            cardNumberText = cardLayout?.FindViewById<TextView>(Resource.Id.card_number_text);
+            cardContainer = result?.FindViewById<RelativeLayout>(Resource.Id.credit_card_wrapper_view);
+            cardView = result?.FindViewById<View>(Resource.Id.credit_card_accessibility_view);
             return result;
         }
 

@@ -91,7 +91,7 @@ namespace App.Claims
         {
             var view = inflater.Inflate(2131558429, container, false);
 
-            this.buttonBar = view?.FindViewById<BottomButtonBar>(2131362094);
+            this.buttonBar = view?.FindViewById<BottomButtonBar>(Resource.Id.bottom_button_bar);
 
             // Without the bar no primary click is raised and nothing is logged.
             if (this.buttonBar != null)

@@ -271,7 +271,7 @@ using System.Linq;
             {
                 convertView = LayoutInflater.Inflate(2131558461, (ViewGroup)View, false);
             }
-            var textView = convertView?.FindViewById<CheckedTextView>(2131363707);
+            var textView = convertView?.FindViewById<CheckedTextView>(Resource.Id.selected_primary_text);
 
             if (!(textView is null))
             {
@@ -295,14 +295,14 @@ using System.Linq;
             {
                 convertView = LayoutInflater.Inflate(2131558459, (ViewGroup)View, false);
             }
-            var textView = convertView?.FindViewById<TextView>(2131363492);
+            var textView = convertView?.FindViewById<TextView>(Resource.Id.primary_text);
 
             if (!(textView is null))
             {
                 textView.Text = item?.PaymentFrequency?.GetPaymentFrequencyName();
             }
 
-            var taxTextView = convertView?.FindViewById<TextView>(2131363694);
+            var taxTextView = convertView?.FindViewById<TextView>(Resource.Id.secondary_text);
 
             if (!(taxTextView is null))
             {
@@ -409,14 +409,14 @@ using System.Linq;
         private void FindViews(Android.Views.View view)
         {
             BindViews(view);
-            toolbar = view?.FindViewById<AndroidX.AppCompat.Widget.Toolbar>(2131362006);
-            frequencySpinner = view?.FindViewById<AndroidX.AppCompat.Widget.AppCompatSpinner>(2131362640);
-            nextDebitDateEditText = view?.FindViewById<Google.Android.Material.TextField.TextInputEditText>(2131363183);
-            nextDebitDateHintText = view?.FindViewById<TextView>(2131363182);
-            catchUpPaymentContainer = view?.FindViewById<Android.Views.View>(2131363367);
-            catchUpPaymentHeaderText = view?.FindViewById<TextView>(2131363366);
-            catchUpPaymentBodyText = view?.FindViewById<TextView>(2131363365);
-            bottomButtonBar = view?.FindViewById<BottomButtonBar>(2131362094);
+            toolbar = view?.FindViewById<AndroidX.AppCompat.Widget.Toolbar>(Resource.Id.app_toolbar);
+            frequencySpinner = view?.FindViewById<AndroidX.AppCompat.Widget.AppCompatSpinner>(Resource.Id.frequency_spinner);
+            nextDebitDateEditText = view?.FindViewById<Google.Android.Material.TextField.TextInputEditText>(Resource.Id.next_direct_date_edittext);
+            nextDebitDateHintText = view?.FindViewById<TextView>(Resource.Id.next_debit_info_label);
+            catchUpPaymentContainer = view?.FindViewById<Android.Views.View>(Resource.Id.payment_manage_catchup_payment_view);
+            catchUpPaymentHeaderText = view?.FindViewById<TextView>(Resource.Id.payment_manage_catchup_payment_header);
+            catchUpPaymentBodyText = view?.FindViewById<TextView>(Resource.Id.payment_manage_catchup_payment_body);
+            bottomButtonBar = view?.FindViewById<BottomButtonBar>(Resource.Id.bottom_button_bar);
         }
 
         /// <param name="sender">sender.</param>

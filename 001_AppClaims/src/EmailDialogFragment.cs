@@ -67,17 +67,17 @@ namespace App.Claims
         {
             base.OnViewCreated(view, savedInstanceState);
             emailEditText =
-            view.FindViewById<Google.Android.Material.TextField.TextInputEditText>(2131362482);
-            alternateEmailLayout = view.FindViewById<Android.Widget.RelativeLayout>(2131361989);
+            view.FindViewById<Google.Android.Material.TextField.TextInputEditText>(Resource.Id.email_input);
+            alternateEmailLayout = view.FindViewById<Android.Widget.RelativeLayout>(Resource.Id.alternate_email_container);
             alternateEmailTextView =
-            view.FindViewById<Android.Widget.TextView>(2131361991);
+            view.FindViewById<Android.Widget.TextView>(Resource.Id.alternate_email_text);
             alternateEmailTitleTextView =
-            view.FindViewById<Android.Widget.TextView>(2131361992);
-            addAlternateEmailButton = view.FindViewById<Android.Widget.Button>(2131362473);
-            saveButton = view.FindViewById<Android.Widget.Button>(2131362478);
-            deleteAlternateEmailButton = view.FindViewById<Android.Widget.ImageButton>(2131362477);
-            separatorView = view.FindViewById<Android.Views.View>(2131362491);
-            emailInputLayout = view.FindViewById<Google.Android.Material.TextField.TextInputLayout>(2131362486);
+            view.FindViewById<Android.Widget.TextView>(Resource.Id.alternate_remove_label);
+            addAlternateEmailButton = view.FindViewById<Android.Widget.Button>(Resource.Id.email_cancel_button);
+            saveButton = view.FindViewById<Android.Widget.Button>(Resource.Id.email_done_button);
+            deleteAlternateEmailButton = view.FindViewById<Android.Widget.ImageButton>(Resource.Id.email_delete_alternate_button);
+            separatorView = view.FindViewById<Android.Views.View>(Resource.Id.email_separator);
+            emailInputLayout = view.FindViewById<Google.Android.Material.TextField.TextInputLayout>(Resource.Id.email_layout);
             // Snapshot taken before any binding changes the view model, used to restore on cancel
             // and to detect edits on save.
             originalEmail = ViewModel.PrimaryEmail;

@@ -99,7 +99,7 @@ namespace App.Claims
             var view = inflater.Inflate(2131558428, container, false);
 
             // The bar is optional; without it the fragment shows but raises no click events.
-            this.buttonBar = view?.FindViewById<BottomButtonBar>(2131362094);
+            this.buttonBar = view?.FindViewById<BottomButtonBar>(Resource.Id.bottom_button_bar);
 
             if (this.buttonBar != null)
             {

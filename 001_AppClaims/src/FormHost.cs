@@ -56,11 +56,11 @@ namespace App.Claims
 		{
 			var view = inflater.Inflate(2131558571, container, false);
 
-			this.toolbar = view.FindViewById<Toolbar>(2131362006);
-			this.continueButton = view.FindViewById<Button>(2131363180);
-			this.backButton = view.FindViewById<Button>(2131363490);
+			this.toolbar = view.FindViewById<Toolbar>(Resource.Id.app_toolbar);
+			this.continueButton = view.FindViewById<Button>(Resource.Id.next_button);
+			this.backButton = view.FindViewById<Button>(Resource.Id.prev_button);
 			this.adapter = new FormPagerAdapter2(this.ChildFragmentManager, this);
-			this.pager = view.FindViewById<FormPager>(2131362633);
+			this.pager = view.FindViewById<FormPager>(Resource.Id.form_viewpager);
 			this.pager.Adapter = this.adapter;
 			// The first page never shows a back button. UpdateButtons below applies the same rule
 			// to the restored page.

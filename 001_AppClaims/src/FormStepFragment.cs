@@ -93,7 +93,7 @@ namespace App.Claims
                 {
                     // The same resource id backs both scroll properties; the cast that fails
                     // yields null, so at most one of the two is non-null for a given layout.
-                    this.scrollView = this.View.FindViewById(2131363651) as ScrollView;
+                    this.scrollView = this.View.FindViewById(Resource.Id.scroll_view) as ScrollView;
                 }
 
                 return this.scrollView;
@@ -109,7 +109,7 @@ namespace App.Claims
             {
                 if (this.nestedScrollView == null)
                 {
-                    this.nestedScrollView = this.View.FindViewById(2131363651) as NestedScrollView;
+                    this.nestedScrollView = this.View.FindViewById(Resource.Id.scroll_view) as NestedScrollView;
                 }
 
                 return this.nestedScrollView;
@@ -515,7 +515,7 @@ namespace App.Claims
                 return;
             }
 
-            var footerButton = this.Activity.FindViewById<Button>(2131363180);
+            var footerButton = this.Activity.FindViewById<Button>(Resource.Id.next_button);
             // Invisible rather than Gone keeps the footer's space, so the layout does not shift
             // when the text is cleared.
             footerButton.Visibility = string.IsNullOrEmpty(this.footerText) ? ViewStates.Invisible : ViewStates.Visible;

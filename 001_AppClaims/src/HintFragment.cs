@@ -47,24 +47,24 @@ public class HintFragment : FormStepFragment<ReferringProviderViewModel>
             false);
 
         recyclerView = view?.FindViewById<AndroidX.RecyclerView.Widget.RecyclerView>(
-            2131363525);
+            Resource.Id.provider_listview);
         hintSheet = view!.FindViewById<Android.Views.ViewGroup>(
-            2131362515);
+            Resource.Id.expandable_popup_container);
         // Sizing needs measured heights, so it waits for the first layout pass; the handler
         // removes itself after running once.
         hintSheet!.ViewTreeObserver!.GlobalLayout += this.OnHintSheetGlobalLayout;
         arrowView = view.FindViewById<Android.Views.View>(
-            2131362517);
+            Resource.Id.expandable_popup_container_chevron);
         overlayView = view.FindViewById<Android.Views.View>(
-            2131362406);
+            Resource.Id.dimming_overlay);
         hintIcon = view.FindViewById<Android.Widget.ImageView>(
-            2131362518);
+            Resource.Id.expandable_popup_container_image);
         answerWebView = view.FindViewById<Android.Webkit.WebView>(
-            2131362519);
+            Resource.Id.expandable_popup_container_message);
         questionText = view.FindViewById<Android.Widget.TextView>(
-            2131362520);
+            Resource.Id.expandable_popup_container_title);
         headerImage = view.FindViewById<Android.Widget.ImageView>(
-            2131362742);
+            Resource.Id.image_help);
         headerImage?.SetImageResource(2131231167);
 
         return view!;
@@ -233,7 +233,7 @@ public class HintFragment : FormStepFragment<ReferringProviderViewModel>
                 // The list gets the same bottom padding, so its last rows can scroll clear of the
                 // collapsed sheet.
                 this.View.FindViewById<AndroidX.RecyclerView.Widget.RecyclerView>(
-                    2131363525)!
+                    Resource.Id.provider_listview)!
                 .SetPadding(0, 0, 0, (int)headerHeight);
             }
 

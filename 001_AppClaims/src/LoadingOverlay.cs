@@ -261,7 +261,7 @@ namespace App.Claims
         private class OverlayDialog : Android.App.Dialog, Android.Animation.Animator.IAnimatorListener
         {
             private const int OverlayLayoutId = 2131558848;
-            private const int SpinnerViewId = 2131363809;
+            private const int SpinnerViewId = Resource.Id.spinner;
 
             private readonly WeakReference<Context> contextWeakReference;
             private WaitSpinnerView spinner;

@@ -76,14 +76,14 @@ namespace App.Claims
             {
                 this.SupportFragmentManager.BeginTransaction()
                     .SetCustomAnimations(2130771998, 2130772000, 2130771997, 2130772001)
-                    .Replace(2131362731, fragment, fragmentTag)
+                    .Replace(Resource.Id.host_layout, fragment, fragmentTag)
                     .AddToBackStack(null)
                     .Commit();
             }
             else
             {
                 this.SupportFragmentManager.BeginTransaction()
-                    .Replace(2131362731, fragment, fragmentTag)
+                    .Replace(Resource.Id.host_layout, fragment, fragmentTag)
                     .AddToBackStack(null)
                     .Commit();
             }

@@ -85,9 +85,9 @@ namespace App.Claims
             base.OnViewCreated(view, savedInstanceState);
             // Views are only looked up here; their click handlers are attached in OnResume and
             // removed in OnPause.
-            this.closeButton = view.FindViewById<ImageView>(2131362439);
-            this.claimBenefitStatementBackChild = view.FindViewById<ImageView>(2131362210);
-            this.claimMedicareStatementBackChild = view.FindViewById<ImageView>(2131363081);
+            this.closeButton = view.FindViewById<ImageView>(Resource.Id.domestic_medical_chevron);
+            this.claimBenefitStatementBackChild = view.FindViewById<ImageView>(Resource.Id.claim_benefit_image);
+            this.claimMedicareStatementBackChild = view.FindViewById<ImageView>(Resource.Id.medicare_benefit_image);
         }
 
         /// <inheritdoc/>

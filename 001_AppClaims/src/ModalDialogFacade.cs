@@ -20,14 +20,14 @@ namespace App.Claims
         /// </summary>
         private const int ChoiceDialogLayoutId = 2131558729;
         private const int ChoiceItemLayoutId = 2131558728;
-        private const int ChoiceDialogMessageId = 2131363106;
-        private const int ChoiceDialogListId = 2131363151;
-        private const int ChoiceButtonId = 2131363253;
-        private const int ImageAttachIconId = 2131362016;
-        private const int ImageAttachPromptId = 2131362013;
+        private const int ChoiceDialogMessageId = Resource.Id.message;
+        private const int ChoiceDialogListId = Resource.Id.multi_option_listview;
+        private const int ChoiceButtonId = Resource.Id.option_button;
+        private const int ImageAttachIconId = Resource.Id.attach_image;
+        private const int ImageAttachPromptId = Resource.Id.attach_button;
         private const int EmailFormLayoutId = 2131558495;
-        private const int EmailFormHeadingId = 2131363840;
-        private const int EmailFormMessageId = 2131362471;
+        private const int EmailFormHeadingId = Resource.Id.subtitle;
+        private const int EmailFormMessageId = Resource.Id.email_address;
         private const int MessageDialogStyleId = 2132017478;
         private const int MessageTitleColorId = 2131099870;
         private const int MessageTitleTextSizeId = 2131165411;

@@ -22,43 +22,43 @@ public class PinEntryFragment : BindableActivity<LockScreenViewModel>
     /// Each getter looks its view up once and caches it; the cache is cleared in OnDestroyView and
     /// ReleaseAndroidReferences.
     /// </summary>
-    public Android.Widget.LinearLayout PinDisplayLayout => pinDisplayLayout ?? (pinDisplayLayout = View.FindViewById<Android.Widget.LinearLayout>(2131363463));
+    public Android.Widget.LinearLayout PinDisplayLayout => pinDisplayLayout ?? (pinDisplayLayout = View.FindViewById<Android.Widget.LinearLayout>(Resource.Id.pin_circles));
     private Android.Widget.ImageButton backspaceButton;
-    public Android.Widget.ImageButton BackspaceButton => backspaceButton ?? (backspaceButton = View.FindViewById<Android.Widget.ImageButton>(2131362051));
+    public Android.Widget.ImageButton BackspaceButton => backspaceButton ?? (backspaceButton = View.FindViewById<Android.Widget.ImageButton>(Resource.Id.backspace_button));
     private PinButton2 eightButton;
-    public PinButton2 EightButton => eightButton ?? (eightButton = View.FindViewById<PinButton2>(2131362467));
+    public PinButton2 EightButton => eightButton ?? (eightButton = View.FindViewById<PinButton2>(Resource.Id.eight_button));
     private PinButton2 fiveButton;
-    public PinButton2 FiveButton => fiveButton ?? (fiveButton = View.FindViewById<PinButton2>(2131362619));
+    public PinButton2 FiveButton => fiveButton ?? (fiveButton = View.FindViewById<PinButton2>(Resource.Id.five_button));
     private Android.Widget.Button forgotPinButton;
-    public Android.Widget.Button ForgotPinButton => forgotPinButton ?? (forgotPinButton = View.FindViewById<Android.Widget.Button>(2131362631));
+    public Android.Widget.Button ForgotPinButton => forgotPinButton ?? (forgotPinButton = View.FindViewById<Android.Widget.Button>(Resource.Id.forgot_pin));
     private PinButton2 fourButton;
-    public PinButton2 FourButton => fourButton ?? (fourButton = View.FindViewById<PinButton2>(2131362634));
+    public PinButton2 FourButton => fourButton ?? (fourButton = View.FindViewById<PinButton2>(Resource.Id.four_button));
     private PinButton2 nineButton;
-    public PinButton2 NineButton => nineButton ?? (nineButton = View.FindViewById<PinButton2>(2131363187));
+    public PinButton2 NineButton => nineButton ?? (nineButton = View.FindViewById<PinButton2>(Resource.Id.nine_button));
     private PinButton2 oneButton;
-    public PinButton2 OneButton => oneButton ?? (oneButton = View.FindViewById<PinButton2>(2131363220));
+    public PinButton2 OneButton => oneButton ?? (oneButton = View.FindViewById<PinButton2>(Resource.Id.one_button));
     private Android.Widget.Button pin1Button;
-    public Android.Widget.Button Pin1Button => pin1Button ?? (pin1Button = View.FindViewById<Android.Widget.Button>(2131363457));
+    public Android.Widget.Button Pin1Button => pin1Button ?? (pin1Button = View.FindViewById<Android.Widget.Button>(Resource.Id.pin1_circle));
     private Android.Widget.Button pin2Button;
-    public Android.Widget.Button Pin2Button => pin2Button ?? (pin2Button = View.FindViewById<Android.Widget.Button>(2131363458));
+    public Android.Widget.Button Pin2Button => pin2Button ?? (pin2Button = View.FindViewById<Android.Widget.Button>(Resource.Id.pin2_circle));
     private Android.Widget.Button pin3Button;
-    public Android.Widget.Button Pin3Button => pin3Button ?? (pin3Button = View.FindViewById<Android.Widget.Button>(2131363459));
+    public Android.Widget.Button Pin3Button => pin3Button ?? (pin3Button = View.FindViewById<Android.Widget.Button>(Resource.Id.pin3_circle));
     private Android.Widget.Button pin4Button;
-    public Android.Widget.Button Pin4Button => pin4Button ?? (pin4Button = View.FindViewById<Android.Widget.Button>(2131363460));
+    public Android.Widget.Button Pin4Button => pin4Button ?? (pin4Button = View.FindViewById<Android.Widget.Button>(Resource.Id.pin4_circle));
     private Android.Widget.Button pin5Button;
-    public Android.Widget.Button Pin5Button => pin5Button ?? (pin5Button = View.FindViewById<Android.Widget.Button>(2131363461));
+    public Android.Widget.Button Pin5Button => pin5Button ?? (pin5Button = View.FindViewById<Android.Widget.Button>(Resource.Id.pin5_circle));
     private Android.Widget.Button pin6Button;
-    public Android.Widget.Button Pin6Button => pin6Button ?? (pin6Button = View.FindViewById<Android.Widget.Button>(2131363462));
+    public Android.Widget.Button Pin6Button => pin6Button ?? (pin6Button = View.FindViewById<Android.Widget.Button>(Resource.Id.pin6_circle));
     private PinButton2 sevenButton;
-    public PinButton2 SevenButton => sevenButton ?? (sevenButton = View.FindViewById<PinButton2>(2131363766));
+    public PinButton2 SevenButton => sevenButton ?? (sevenButton = View.FindViewById<PinButton2>(Resource.Id.seven_button));
     private PinButton2 sixButton;
-    public PinButton2 SixButton => sixButton ?? (sixButton = View.FindViewById<PinButton2>(2131363787));
+    public PinButton2 SixButton => sixButton ?? (sixButton = View.FindViewById<PinButton2>(Resource.Id.six_button));
     private PinButton2 threeButton;
-    public PinButton2 ThreeButton => threeButton ?? (threeButton = View.FindViewById<PinButton2>(2131363909));
+    public PinButton2 ThreeButton => threeButton ?? (threeButton = View.FindViewById<PinButton2>(Resource.Id.three_button));
     private PinButton2 twoButton;
-    public PinButton2 TwoButton => twoButton ?? (twoButton = View.FindViewById<PinButton2>(2131363977));
+    public PinButton2 TwoButton => twoButton ?? (twoButton = View.FindViewById<PinButton2>(Resource.Id.two_button));
     private PinButton2 zeroButton;
-    public PinButton2 ZeroButton => zeroButton ?? (zeroButton = View.FindViewById<PinButton2>(2131364056));
+    public PinButton2 ZeroButton => zeroButton ?? (zeroButton = View.FindViewById<PinButton2>(Resource.Id.zero_button));
 
     public override Android.Views.View OnCreateView(Android.Views.LayoutInflater inflater, Android.Views.ViewGroup container, Android.OS.Bundle savedInstanceState)
     {
@@ -399,7 +399,7 @@ public class PinEntryFragment : BindableActivity<LockScreenViewModel>
             this.lastInsets = insets;
             // Looked up on each change rather than cached, so it is never held across view
             // recreation; a layout without this view still gets the relayout below.
-            var insetsLayout = this.View.FindViewById<Android.Widget.LinearLayout>(2131363627);
+            var insetsLayout = this.View.FindViewById<Android.Widget.LinearLayout>(Resource.Id.root_layout);
             if (insetsLayout is not null)
             {
                 // Only the bottom inset is applied, pushing the keypad above the navigation bar;

@@ -97,25 +97,25 @@ namespace App.Claims
 
             ScreenName = StringTable2.Text065;
 
-            appBar = rootView.FindViewById<AppBarLayout>(2131362007);
-            memberSpinner = rootView.FindViewById<AppCompatSpinner>(2131363090);
-            toolbar = rootView.FindViewById<Toolbar>(2131362006);
+            appBar = rootView.FindViewById<AppBarLayout>(Resource.Id.appbar);
+            memberSpinner = rootView.FindViewById<AppCompatSpinner>(Resource.Id.member_spinner);
+            toolbar = rootView.FindViewById<Toolbar>(Resource.Id.app_toolbar);
 
             toolbar?.SetNavigationIcon(2131231064);
             toolbar?.SetNavigationContentDescription(2131951708);
             toolbar?.SetNavigationOnClickListener(this);
 
-            collapsingToolbar = rootView.FindViewById<CollapsingToolbarLayout>(2131362296);
+            collapsingToolbar = rootView.FindViewById<CollapsingToolbarLayout>(Resource.Id.collapsing_toolbar);
 
-            AView view = rootView.FindViewById<CoordinatorLayout>(2131362341);
+            AView view = rootView.FindViewById<CoordinatorLayout>(Resource.Id.coordinator_layout);
             view?.SetFitsSystemWindows(true);
 
-            marketingTopicsList = rootView.FindViewById<RecyclerView>(2131363005);
+            marketingTopicsList = rootView.FindViewById<RecyclerView>(Resource.Id.marketing_recycler_view);
 
-            allMarketingSwitch = rootView.FindViewById<ASwitch>(2131361988);            
-            essentialTopicsList = rootView.FindViewById<RecyclerView>(2131362510);
-            optOutButton = rootView.FindViewById<AButton>(2131363252);
-            otherTopicsList = rootView.FindViewById<RecyclerView>(2131363296);
+            allMarketingSwitch = rootView.FindViewById<ASwitch>(Resource.Id.all_marketing_switch);            
+            essentialTopicsList = rootView.FindViewById<RecyclerView>(Resource.Id.essential_recycler_view);
+            optOutButton = rootView.FindViewById<AButton>(Resource.Id.opt_out_claims_button);
+            otherTopicsList = rootView.FindViewById<RecyclerView>(Resource.Id.other_recycler_view);
 
             // The opt-out button is optional in the layout. Its command and spoken description are
             // set only when it exists.
@@ -125,8 +125,8 @@ namespace App.Claims
                 optOutButton.ContentDescription = $"{GetString(2131952029)}. {GetString(2131952027)}.;";
             }
             
-            updateContactsTextView            = rootView.FindViewById<ATextView>(2131363006);
-            authorityMessageTextView            = rootView.FindViewById<ATextView>(2131362038);
+            updateContactsTextView            = rootView.FindViewById<ATextView>(Resource.Id.marketing_topics_header_description);
+            authorityMessageTextView            = rootView.FindViewById<ATextView>(Resource.Id.authority_text);
             contentView            = rootView.FindViewById<View>(Android.Resource.Id.Content);
             membersAdapter            = BindingExtensions.BindItemsObservable<PersonDetails>(ViewModel.Members,          GetMemberView, GetMemberDropDownView);
             // The spinner adapter reflects ViewModel.Members, so spinner positions map directly to
@@ -135,7 +135,7 @@ namespace App.Claims
 
             FormatAuthorityMessage(authorityMessageTextView);
 
-            scrollView            = rootView.FindViewById<NestedScrollView>(2131363170);
+            scrollView            = rootView.FindViewById<NestedScrollView>(Resource.Id.nested_scroll);
         }
 
         public override void OnActivityCreated(Bundle savedInstanceState)
@@ -402,13 +402,13 @@ namespace App.Claims
             if (holder is not ChoiceViewHolder myViewHolder)
                 return;
 
-            ATextView titleTextView         = myViewHolder.GetView<ATextView>(2131362805);
+            ATextView titleTextView         = myViewHolder.GetView<ATextView>(Resource.Id.item_title);
             titleTextView.Text              = item.Title;
 
-            ATextView descriptionTextView   = myViewHolder.GetView<ATextView>(2131362799);
+            ATextView descriptionTextView   = myViewHolder.GetView<ATextView>(Resource.Id.item_description);
             descriptionTextView.Text        = item.Description;
 
-            AImageView checkImageView       = myViewHolder.GetView<AImageView>(2131363705);
+            AImageView checkImageView       = myViewHolder.GetView<AImageView>(Resource.Id.selected_image);
             // Alpha hides the check mark without changing visibility, so the row keeps the same
             // size whether subscribed or not.
             checkImageView.Alpha            = item.IsSubscribed ? 1 : 0;
@@ -425,7 +425,7 @@ namespace App.Claims
 
             ViewModel.MarketingTopics[position].IsSubscribed = isSubscribed;
 
-            AImageView checkView                = itemView.FindViewById<AImageView>(2131363705);
+            AImageView checkView                = itemView.FindViewById<AImageView>(Resource.Id.selected_image);
             if (checkView is not null)
             {
                 checkView.Alpha                 = isSubscribed ? 1 : 0;
@@ -444,9 +444,9 @@ namespace App.Claims
             if (holder is not ChoiceViewHolder myViewHolder)
                 return;
 
-            ATextView titleTextView     = myViewHolder.GetView<ATextView>(2131362805);
-            ATextView valueTextView     = myViewHolder.GetView<ATextView>(2131363198);
-            ATextView switchTextView    = myViewHolder.GetView<ATextView>(2131362802);
+            ATextView titleTextView     = myViewHolder.GetView<ATextView>(Resource.Id.item_title);
+            ATextView valueTextView     = myViewHolder.GetView<ATextView>(Resource.Id.no_preference_set_error);
+            ATextView switchTextView    = myViewHolder.GetView<ATextView>(Resource.Id.item_method_selected);
             
             if (titleTextView is not null && valueTextView is not null && switchTextView is not null) {
                 // Exactly one of the value and switch views is visible, chosen by whether Value is

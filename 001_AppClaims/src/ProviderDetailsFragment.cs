@@ -66,14 +66,14 @@ namespace App.Claims
             Android.Views.View view = inflater.Inflate(2131558790, container, false);
 
             // Input layouts
-            this.providerPostCodeTextInputLayout = view?.FindViewById<TextInputLayout>(2131363843);
+            this.providerPostCodeTextInputLayout = view?.FindViewById<TextInputLayout>(Resource.Id.suburb_layout);
 
-            this.providerNameTextInputLayout = view?.FindViewById<TextInputLayout>(2131363529);
+            this.providerNameTextInputLayout = view?.FindViewById<TextInputLayout>(Resource.Id.provider_name_layout);
 
             // Inputs
-            this.providerPostCodeInput = view?.FindViewById<TextInputEditText>(2131363842);
+            this.providerPostCodeInput = view?.FindViewById<TextInputEditText>(Resource.Id.suburb_edittext);
 
-            this.providerBusinessNameInput = view?.FindViewById<TextInputEditText>(2131363527);
+            this.providerBusinessNameInput = view?.FindViewById<TextInputEditText>(Resource.Id.provider_name_edittext);
             // The filter is attached to the business name input despite its name.
             this.providerBusinessNameInput?.SetFilters(new IInputFilter[] { new PostcodeInputFilter() });
 

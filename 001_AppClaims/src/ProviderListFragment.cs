@@ -48,7 +48,7 @@ namespace App.Claims
                 container,
                 false);
 
-            this.recyclerView = view?.FindViewById<RecyclerView>(2131363525);
+            this.recyclerView = view?.FindViewById<RecyclerView>(Resource.Id.provider_listview);
 
 			return view;
 		}

@@ -59,10 +59,10 @@ namespace App.Claims
         {
             // Inflated without a parent, so the layout's root parameters are not applied here.
             View view = inflater.Inflate(2131558481, null);
-            selectModeButton = view.FindViewById<Button>(2131364006);
-            searchButton = view.FindViewById<Button>(2131362601);
-            providerNumberLayout = view.FindViewById<TextInputLayout>(2131363533);
-            providerNumberEditText = view.FindViewById<TextInputEditText>(2131363532);
+            selectModeButton = view.FindViewById<Button>(Resource.Id.use_provider_name);
+            searchButton = view.FindViewById<Button>(Resource.Id.find_provider);
+            providerNumberLayout = view.FindViewById<TextInputLayout>(Resource.Id.provider_number_layout);
+            providerNumberEditText = view.FindViewById<TextInputEditText>(Resource.Id.provider_number_edittext);
             return view;
         }
 

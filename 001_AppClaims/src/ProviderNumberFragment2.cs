@@ -45,10 +45,10 @@ namespace App.Claims
             Android.Views.View view = inflater.Inflate(2131558791, container, false);
 
             // Input layouts
-            this.providerRegistrationNumberTextInputLayout = view?.FindViewById<TextInputLayout>(2131363533);
+            this.providerRegistrationNumberTextInputLayout = view?.FindViewById<TextInputLayout>(Resource.Id.provider_number_layout);
 
             // Inputs
-            this.providerRegistrationNumberInput = view?.FindViewById<TextInputEditText>(2131363532);
+            this.providerRegistrationNumberInput = view?.FindViewById<TextInputEditText>(Resource.Id.provider_number_edittext);
 
             return view;
         }

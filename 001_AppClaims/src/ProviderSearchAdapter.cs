@@ -76,11 +76,11 @@ namespace App.Claims
 				return;
 			}
 
-			var providerName = vh.FindView<CheckedTextView>(2131363528);
-			var providerAddress = vh.FindView<CheckedTextView>(2131363513);
-			var selection = vh.FindView<RadioButton>(2131363537);
-			var existProviderAccountInfo = vh.FindView<View>(2131362141);
-			var border = vh.FindView<View>(2131362140);
+			var providerName = vh.FindView<CheckedTextView>(Resource.Id.provider_name_label);
+			var providerAddress = vh.FindView<CheckedTextView>(Resource.Id.provider_address_label);
+			var selection = vh.FindView<RadioButton>(Resource.Id.provider_radio_button);
+			var existProviderAccountInfo = vh.FindView<View>(Resource.Id.cant_claim_label);
+			var border = vh.FindView<View>(Resource.Id.cant_claim_icon);
 
 			providerName.Text = item.Initials + " " + StringExtensions.ToPascalCase(item.ProviderName, false);
 

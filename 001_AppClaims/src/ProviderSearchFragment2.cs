@@ -31,7 +31,7 @@ namespace App.Claims
         {
             this.ScreenName = StringTable2.Text032;
             var view = inflater.Inflate(2131558477, container, false);
-            this.searchResultsList = view?.FindViewById<RecyclerView>(2131363525);
+            this.searchResultsList = view?.FindViewById<RecyclerView>(Resource.Id.provider_listview);
             return view;
         }
 

@@ -86,10 +86,10 @@ namespace App.Claims
             // checks the layouts for null before touching them.
             var view = inflater.Inflate(2131558792, container, false);
 
-            this.postCodeTextInputLayout = view?.FindViewById<TextInputLayout>(2131363843);
-            this.providerPharmacyTextInputLayout = view?.FindViewById<TextInputLayout>(2131363536);
-            this.postCodeEditText = view?.FindViewById<TextInputEditText>(2131363842);
-            this.providerPharmacyEditText = view?.FindViewById<TextInputEditText>(2131363535);
+            this.postCodeTextInputLayout = view?.FindViewById<TextInputLayout>(Resource.Id.suburb_layout);
+            this.providerPharmacyTextInputLayout = view?.FindViewById<TextInputLayout>(Resource.Id.provider_pharmacy_layout);
+            this.postCodeEditText = view?.FindViewById<TextInputEditText>(Resource.Id.suburb_edittext);
+            this.providerPharmacyEditText = view?.FindViewById<TextInputEditText>(Resource.Id.provider_pharmacy_edittext);
 
             return view;
         }

@@ -42,27 +42,27 @@ namespace App.Claims
         TextView? textReceiptsReceived;
         private bool isTakingPhoto;
 
-        private RecyclerView AttachmentsView => this.attachments ??= this.FindViewById<RecyclerView>(2131362244)!;
+        private RecyclerView AttachmentsView => this.attachments ??= this.FindViewById<RecyclerView>(Resource.Id.claim_submitted_attachment_list)!;
 
-        private TextView AttachmentsEmptyTextView => this.attachmentsEmptyTextView ??= this.FindViewById<TextView>(2131362243)!;
+        private TextView AttachmentsEmptyTextView => this.attachmentsEmptyTextView ??= this.FindViewById<TextView>(Resource.Id.claim_submitted_attachd_files_header)!;
 
-        private View PendingView => this.pendingView ??= this.FindViewById<View>(2131362262)!;
+        private View PendingView => this.pendingView ??= this.FindViewById<View>(Resource.Id.claim_submitted_provider_treatment_line)!;
 
-        private FloatingActionButton AttachFabView => this.attachFAB ??= this.FindViewById<FloatingActionButton>(2131362240)!;
+        private FloatingActionButton AttachFabView => this.attachFAB ??= this.FindViewById<FloatingActionButton>(Resource.Id.claim_submitted_attach_button)!;
 
-        private Button DontHaveReceiptButton => this.dontHaveReceiptButton ??= this.FindViewById<Button>(2131362443)!;
+        private Button DontHaveReceiptButton => this.dontHaveReceiptButton ??= this.FindViewById<Button>(Resource.Id.dont_have_receipts_button)!;
 
-        private TextView ClaimNumberView => this.claimNumber ??= this.FindViewById<TextView>(2131362236)!;
+        private TextView ClaimNumberView => this.claimNumber ??= this.FindViewById<TextView>(Resource.Id.claim_reference_no_value)!;
 
-        private View ReceiptsReceivedView => this.receiptsReceivedView ??= this.FindViewById<View>(2131362263)!;
+        private View ReceiptsReceivedView => this.receiptsReceivedView ??= this.FindViewById<View>(Resource.Id.claim_submitted_receipts_submitted_description_layout)!;
 
-        private TextView TextReceiptsReceivedView => this.textReceiptsReceived ??= this.FindViewById<TextView>(2131362208)!;
+        private TextView TextReceiptsReceivedView => this.textReceiptsReceived ??= this.FindViewById<TextView>(Resource.Id.claim_attach_receipts_label)!;
 
-        private TextView AttachmentsTextView => this.attachmentsText ??= this.FindViewById<TextView>(2131362234)!;
+        private TextView AttachmentsTextView => this.attachmentsText ??= this.FindViewById<TextView>(Resource.Id.claim_receipts_received_label)!;
 
-        private TextView ErrorTextView => this.errorText ??= this.FindViewById<TextView>(2131362241)!;
+        private TextView ErrorTextView => this.errorText ??= this.FindViewById<TextView>(Resource.Id.claim_submitted_attach_description)!;
 
-        private View ReceiptsUploadedView => this.receiptsUploadedView ??= this.FindViewById<View>(2131362098)!;
+        private View ReceiptsUploadedView => this.receiptsUploadedView ??= this.FindViewById<View>(Resource.Id.bottom_toolbar)!;
 
         /// <summary>
         /// Base runs first. The picker helper then decides from requestCode whether the result is

@@ -79,14 +79,14 @@ namespace App.Claims
 
         private void InitializeViews()
         {
-            this.tabLayout = FindView<TabLayout>(2131363669);
+            this.tabLayout = FindView<TabLayout>(Resource.Id.search_method_tabs);
             TabLayoutExtensions.SetTabTitles(this.tabLayout, new int[] { 2131953395, 2131953396 });
-            this.searchResultsPager = FindView<ViewPager2>(2131363670);
-            this.searchButton = FindView<Button>(2131363657);
-            this.searchResultsLabels = FindView<LinearLayout>(2131363673);
-            this.resultsFoundLabel = FindView<TextView>(2131363544);
-            this.clearAllButton = FindView<Button>(2131363543);
-            this.searchLoadingLabel = FindView<TextView>(2131363199);
+            this.searchResultsPager = FindView<ViewPager2>(Resource.Id.search_method_view_pager);
+            this.searchButton = FindView<Button>(Resource.Id.search_button);
+            this.searchResultsLabels = FindView<LinearLayout>(Resource.Id.search_results_state_container);
+            this.resultsFoundLabel = FindView<TextView>(Resource.Id.providers_list_state_label);
+            this.clearAllButton = FindView<Button>(Resource.Id.providers_list_clear_button);
+            this.searchLoadingLabel = FindView<TextView>(Resource.Id.no_results_found_label);
 
             // The activity is held weakly so the panel does not keep it alive; if it has already
             // been collected, the pager gets no adapter and stays empty.

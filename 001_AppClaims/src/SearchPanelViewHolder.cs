@@ -124,15 +124,15 @@ namespace App.Claims
         {
             // The views are looked up by resource id. The tab titles are given in page order:
             // title 0 goes with page 0 and title 1 with page 1.
-            this.FindViewById<TextView>(2131362669).Text = this.ItemView.Context?.GetString(2131953238);
-            this.resultsLabel = this.FindViewById<TextView>(2131363544);
-            this.resultsTabLayout = this.FindViewById<TabLayout>(2131363669);
+            this.FindViewById<TextView>(Resource.Id.header).Text = this.ItemView.Context?.GetString(2131953238);
+            this.resultsLabel = this.FindViewById<TextView>(Resource.Id.providers_list_state_label);
+            this.resultsTabLayout = this.FindViewById<TabLayout>(Resource.Id.search_method_tabs);
             TabLayoutExtensions.SetTabTitles(this.resultsTabLayout, new[] { 2131953397, 2131953394 });
-            this.viewPager = this.FindViewById<ViewPager2>(2131363670);
-            this.buttonExpand = this.FindViewById<Button>(2131363657);
-            this.buttonClear = this.FindViewById<Button>(2131363543);
-            this.notification = this.FindViewById<TextView>(2131363199);
-            this.notificationRequiredBar = this.FindViewById<LinearLayout>(2131363673);
+            this.viewPager = this.FindViewById<ViewPager2>(Resource.Id.search_method_view_pager);
+            this.buttonExpand = this.FindViewById<Button>(Resource.Id.search_button);
+            this.buttonClear = this.FindViewById<Button>(Resource.Id.providers_list_clear_button);
+            this.notification = this.FindViewById<TextView>(Resource.Id.no_results_found_label);
+            this.notificationRequiredBar = this.FindViewById<LinearLayout>(Resource.Id.search_results_state_container);
             this.notification.Text = this.notification.Context?.GetString(2131951824);
 
             if (this.windowWeakReference.TryGetTarget(out var window))

@@ -113,14 +113,14 @@ namespace App.Claims
 
         private void InflateAndBindElements()
         {
-            this.searchTabLayout = this.FindViewById<TabLayout>(2131363669);
+            this.searchTabLayout = this.FindViewById<TabLayout>(Resource.Id.search_method_tabs);
             TabLayoutExtensions.SetTabTitles(this.searchTabLayout, new int[] { 2131953395, 2131953396 });
-            this.viewPager = this.FindViewById<ViewPager2>(2131363670);
-            this.searchResultStateText = this.FindViewById<Android.Widget.TextView>(2131363544);
-            this.resultsButton = this.FindViewById<Android.Widget.Button>(2131363657);
-            this.clearButton = this.FindViewById<Android.Widget.Button>(2131363543);
-            this.searchResultStateHeader = this.FindViewById<Android.Widget.TextView>(2131363199);
-            this.resultsContainer = this.FindViewById<Android.Widget.LinearLayout>(2131363673);
+            this.viewPager = this.FindViewById<ViewPager2>(Resource.Id.search_method_view_pager);
+            this.searchResultStateText = this.FindViewById<Android.Widget.TextView>(Resource.Id.providers_list_state_label);
+            this.resultsButton = this.FindViewById<Android.Widget.Button>(Resource.Id.search_button);
+            this.clearButton = this.FindViewById<Android.Widget.Button>(Resource.Id.providers_list_clear_button);
+            this.searchResultStateHeader = this.FindViewById<Android.Widget.TextView>(Resource.Id.no_results_found_label);
+            this.resultsContainer = this.FindViewById<Android.Widget.LinearLayout>(Resource.Id.search_results_state_container);
 
             // If the fragment has already been collected, no adapter is set and the pager stays
             // empty; the tabs and buttons are still wired up.

@@ -60,9 +60,9 @@ namespace App.Claims
 
         protected override void BindSectionViewHolder(ChoiceViewHolder holder, RedirectSection drawerGroup, int groupIndex)
         {
-            var groupTextView = holder.FindView<TextView>(2131362995);
-            var groupImageView = holder.FindView<ImageView>(2131362994);
-            var activeGroupIndicatorView = holder.FindView<View>(2131363695);
+            var groupTextView = holder.FindView<TextView>(Resource.Id.manage_cover_section_title);
+            var groupImageView = holder.FindView<ImageView>(Resource.Id.manage_cover_section_icon);
+            var activeGroupIndicatorView = holder.FindView<View>(Resource.Id.section_separator);
 
             if (activeGroupIndicatorView is not null)
             {
@@ -93,7 +93,7 @@ namespace App.Claims
 
         protected override void BindRowViewHolder(ChoiceViewHolder holder, RedirectSection section, RedirectItem row, int groupIndex, int childIndex)
         {
-            holder.FindView<TextView>(2131362992).Text = row.Title;
+            holder.FindView<TextView>(Resource.Id.manage_cover_link).Text = row.Title;
         }
 
         /// <summary>

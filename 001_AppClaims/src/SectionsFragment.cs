@@ -45,13 +45,13 @@ namespace App.Claims
 
             if (view is not null)
             {
-                drawerRecyclerView = view.FindViewById<RecyclerView>(2131362993);
+                drawerRecyclerView = view.FindViewById<RecyclerView>(Resource.Id.manage_cover_list);
 
-                notLoggedInTextView = view.FindViewById<TextView>(2131363177);
+                notLoggedInTextView = view.FindViewById<TextView>(Resource.Id.new_feature_message);
 
-                notLoggedInArrowImageView = view.FindViewById<ImageView>(2131363178);
+                notLoggedInArrowImageView = view.FindViewById<ImageView>(Resource.Id.new_feature_message_icon);
 
-                toolbar = view.FindViewById<Toolbar>(2131362006);
+                toolbar = view.FindViewById<Toolbar>(Resource.Id.app_toolbar);
             }
 
             return view;

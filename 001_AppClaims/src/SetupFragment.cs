@@ -30,7 +30,7 @@ public class SetupFragment : BaseFragment<ForceLogoutViewModel>, IBackPressHandl
     public override View? OnCreateView(LayoutInflater? inflater, ViewGroup? container, Android.OS.Bundle? savedInstanceState)
     {
         var view = inflater?.Inflate(2131558570, container, false);
-        this.bottomButtonBar = view?.FindViewById<BottomButtonBar>(2131362094);
+        this.bottomButtonBar = view?.FindViewById<BottomButtonBar>(Resource.Id.bottom_button_bar);
         return view;
     }
 

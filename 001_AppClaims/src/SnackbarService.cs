@@ -97,7 +97,7 @@ namespace App.Claims {
                 // attached to it.
                 Android.Views.ViewGroup parent = (Android.Views.ViewGroup)content;
                 Android.Views.View view = Android.Views.LayoutInflater.From(content.Context).Inflate(2131558815, parent, false);
-                view.FindViewById<Android.Widget.TextView>(2131363109).Text = message;
+                view.FindViewById<Android.Widget.TextView>(Resource.Id.message_text).Text = message;
                 // An indefinite bar with no close text gets a default close label. Without it the
                 // user would have no way to close the bar.
                 if (duration == LengthIndefinite && string.IsNullOrEmpty(closeText)) {
@@ -108,7 +108,7 @@ namespace App.Claims {
                     // replaced with the second one.
                     closeText = closeText.Contains(StringTable3.GetString(28794)) ? closeText.Replace(StringTable3.GetString(28794), StringTable3.GetString(28763)) : closeText;
                 }
-                Android.Widget.TextView closeButton = view.FindViewById<Android.Widget.TextView>(2131361920);
+                Android.Widget.TextView closeButton = view.FindViewById<Android.Widget.TextView>(Resource.Id.action_text);
                 closeButton.Text = closeText;
                 // When the close text is blank, the button is removed from layout instead of
                 // showing an empty tap target.
@@ -135,7 +135,7 @@ namespace App.Claims {
                 }
                 Android.Views.ViewGroup parent = (Android.Views.ViewGroup)content;
                 Android.Views.View view = Android.Views.LayoutInflater.From(content.Context).Inflate(2131558815, parent, false);
-                Android.Widget.TextView messageView = view.FindViewById<Android.Widget.TextView>(2131363109);
+                Android.Widget.TextView messageView = view.FindViewById<Android.Widget.TextView>(Resource.Id.message_text);
                 messageView.Text = message;
                 if (duration == LengthIndefinite && string.IsNullOrEmpty(closeText)) {
                     closeText = activity.GetString(2131952215);
@@ -143,7 +143,7 @@ namespace App.Claims {
                 if (!string.IsNullOrWhiteSpace(closeText)) {
                     closeText = closeText.Contains(StringTable3.GetString(29649)) ? closeText.Replace(StringTable3.GetString(29649), StringTable3.GetString(29604)) : closeText;
                 }
-                Android.Widget.TextView closeButton = view.FindViewById<Android.Widget.TextView>(2131361920);
+                Android.Widget.TextView closeButton = view.FindViewById<Android.Widget.TextView>(Resource.Id.action_text);
                 if (closeButton != null) {
                     closeButton.Text = closeText;
                     closeButton.Visibility = string.IsNullOrWhiteSpace(closeText) ? Android.Views.ViewStates.Gone : Android.Views.ViewStates.Visible;

@@ -25,10 +25,10 @@ namespace App.Claims
         /// exist.
         /// </summary>
         private Android.Widget.TextView EditTextView =>
-            editTextView ??= View.FindViewById<Android.Widget.TextView>(2131363871);
+            editTextView ??= View.FindViewById<Android.Widget.TextView>(Resource.Id.terms_and_conditions_text);
 
         private Android.Widget.TextView ImportantInfoTextView =>
-            importantInfoTextView ??= View.FindViewById<Android.Widget.TextView>(2131362758);
+            importantInfoTextView ??= View.FindViewById<Android.Widget.TextView>(Resource.Id.important_info_text);
 
         public override Android.Views.View OnCreateView(
             LayoutInflater inflater, ViewGroup container, Bundle savedInstanceState)

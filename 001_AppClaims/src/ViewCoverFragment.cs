@@ -113,43 +113,43 @@ namespace App.Claims
         {
             var view = inflater.Inflate(2131558847, container, false);
 
-            this.scrollview = view.FindViewById<NestedScrollView>(2131362353);
-            this.cardButton = view.FindViewById<RelativeLayout>(2131364021);
-            this.coverPackageText = view.FindViewById<TextView>(2131362349);
-            this.membershipNumberText = view.FindViewById<TextView>(2131363087);
-            this.memberSinceText = view.FindViewById<TextView>(2131363088);
-            this.coverUntilText = view.FindViewById<TextView>(2131362355);
-            this.lastPaymentReceivedText = view.FindViewById<TextView>(2131362812);
-            this.lifetimeHealthCoverText = view.FindViewById<TextView>(2131362824);
-            this.premiumFrequencyText = view.FindViewById<TextView>(2131363485);
-            this.premiumText = view.FindViewById<TextView>(2131363483);
-            this.governmentRebateText = view.FindViewById<TextView>(2131362656);
-            this.ageBasedDiscountText = view.FindViewById<TextView>(2131361923);
-            this.membershipDetailsLayout = view.FindViewById<LinearLayout>(2131363100);
-            this.familyTypeLayout = view.FindViewById<LinearLayout>(2131363101);
-            this.memberSinceLayout = view.FindViewById<LinearLayout>(2131363089);
-            this.expiredSectionLayout = view.FindViewById<LinearLayout>(2131362347);
-            this.lastPaymentReceivedLayout = view.FindViewById<LinearLayout>(2131362813);
-            this.lifetimeHealthCoverLayout = view.FindViewById<LinearLayout>(2131362825);
-            this.premiumLayout = view.FindViewById<LinearLayout>(2131363484);
-            this.governmentRebateLayout = view.FindViewById<LinearLayout>(2131362657);
-            this.ageBasedDiscountLayout = view.FindViewById<LinearLayout>(2131361976);
-            this.hospitalSectionView = view.FindViewById<View>(2131362719);
-            this.extrasSectionView = view.FindViewById<View>(2131362529);
-            this.coverSummaryView = view.FindViewById<View>(2131362118);
-            this.singleCoverSectionView = view.FindViewById<View>(2131363782);
-            this.hospitalBenefitView = view.FindViewById<WifiBarView2>(2131362720);
-            this.extrasBenefitView = view.FindViewById<WifiBarView2>(2131362531);
-            this.paTestBenefitView = view.FindViewById<WifiBarView2>(2131363784);
-            this.singleCoverTitleText = view.FindViewById<TextView>(2131363786);
-            this.coverDetailsText = view.FindViewById<TextView>(2131362120);
-            this.hospitalDescriptionText = view.FindViewById<TextView>(2131362726);
-            this.extrasDescriptionText = view.FindViewById<TextView>(2131362539);
-            this.digitalCardHolderNumber = view.FindViewById<TextView>(2131363091);
-            this.digitalCardNumberView = view.FindViewById<TextView>(2131363093);
-            this.digitalCardNumberText = view.FindViewById<TextView>(2131362155);
-            this.digitalCardNumbersLayout = view.FindViewById<ConstraintLayout>(2131363096);
-            this.digitalCardInfoButton = view.FindViewById<ImageButton>(2131362773);
+            this.scrollview = view.FindViewById<NestedScrollView>(Resource.Id.cover_scroll);
+            this.cardButton = view.FindViewById<RelativeLayout>(Resource.Id.view_cover_layout);
+            this.coverPackageText = view.FindViewById<TextView>(Resource.Id.cover_label);
+            this.membershipNumberText = view.FindViewById<TextView>(Resource.Id.member_number_value);
+            this.memberSinceText = view.FindViewById<TextView>(Resource.Id.member_since_label);
+            this.coverUntilText = view.FindViewById<TextView>(Resource.Id.cover_until_label);
+            this.lastPaymentReceivedText = view.FindViewById<TextView>(Resource.Id.last_payment_label);
+            this.lifetimeHealthCoverText = view.FindViewById<TextView>(Resource.Id.lifetime_health_cover_label);
+            this.premiumFrequencyText = view.FindViewById<TextView>(Resource.Id.premium_title);
+            this.premiumText = view.FindViewById<TextView>(Resource.Id.premium_label);
+            this.governmentRebateText = view.FindViewById<TextView>(Resource.Id.govt_rebate_label);
+            this.ageBasedDiscountText = view.FindViewById<TextView>(Resource.Id.adb_label);
+            this.membershipDetailsLayout = view.FindViewById<LinearLayout>(Resource.Id.membership_no_layout);
+            this.familyTypeLayout = view.FindViewById<LinearLayout>(Resource.Id.membership_type_layout);
+            this.memberSinceLayout = view.FindViewById<LinearLayout>(Resource.Id.member_since_layout);
+            this.expiredSectionLayout = view.FindViewById<LinearLayout>(Resource.Id.cover_expiry_layout);
+            this.lastPaymentReceivedLayout = view.FindViewById<LinearLayout>(Resource.Id.last_payment_layout);
+            this.lifetimeHealthCoverLayout = view.FindViewById<LinearLayout>(Resource.Id.lifetime_health_cover_layout);
+            this.premiumLayout = view.FindViewById<LinearLayout>(Resource.Id.premium_layout);
+            this.governmentRebateLayout = view.FindViewById<LinearLayout>(Resource.Id.govt_rebate_layout);
+            this.ageBasedDiscountLayout = view.FindViewById<LinearLayout>(Resource.Id.age_based_discount);
+            this.hospitalSectionView = view.FindViewById<View>(Resource.Id.hospital_cover_layout);
+            this.extrasSectionView = view.FindViewById<View>(Resource.Id.extras_cover_layout);
+            this.coverSummaryView = view.FindViewById<View>(Resource.Id.bundled_cover_layout);
+            this.singleCoverSectionView = view.FindViewById<View>(Resource.Id.single_column_cover_level_bar_layout);
+            this.hospitalBenefitView = view.FindViewById<WifiBarView2>(Resource.Id.hospital_cover_level_bar);
+            this.extrasBenefitView = view.FindViewById<WifiBarView2>(Resource.Id.extras_cover_level_bar);
+            this.paTestBenefitView = view.FindViewById<WifiBarView2>(Resource.Id.single_column_cover_level_progress_bar);
+            this.singleCoverTitleText = view.FindViewById<TextView>(Resource.Id.single_column_cover_type_label);
+            this.coverDetailsText = view.FindViewById<TextView>(Resource.Id.bundled_product_pdf_label);
+            this.hospitalDescriptionText = view.FindViewById<TextView>(Resource.Id.hospital_product_pdf_label);
+            this.extrasDescriptionText = view.FindViewById<TextView>(Resource.Id.extras_product_pdf_label);
+            this.digitalCardHolderNumber = view.FindViewById<TextView>(Resource.Id.member_type_label);
+            this.digitalCardNumberView = view.FindViewById<TextView>(Resource.Id.member_type_value);
+            this.digitalCardNumberText = view.FindViewById<TextView>(Resource.Id.card_number_value);
+            this.digitalCardNumbersLayout = view.FindViewById<ConstraintLayout>(Resource.Id.members_layout);
+            this.digitalCardInfoButton = view.FindViewById<ImageButton>(Resource.Id.infoButton);
 
             if (digitalCardInfoButton != null)
             {
@@ -158,8 +158,8 @@ namespace App.Claims
                 digitalCardInfoButton.SetImageDrawable(background);
             }
 
-            this.membershipIdButton = view.FindViewById<ImageButton>(2131363098);
-            this.toolbar = view.FindViewById<Toolbar>(2131362006);
+            this.membershipIdButton = view.FindViewById<ImageButton>(Resource.Id.membership_id_share_button);
+            this.toolbar = view.FindViewById<Toolbar>(Resource.Id.app_toolbar);
             return view;
         }
 
