@@ -31,7 +31,7 @@ namespace App.Claims {
         public override View OnCreateView(LayoutInflater inflater, ViewGroup container,
             Bundle savedInstanceState) {
             ScreenName = StringTable2.Text036;
-            var view = inflater.Inflate(2131558478, null);
+            var view = inflater.Inflate(Resource.Layout.ClaimPaymentDetailsStepFragment, null);
             accountNameEditText = view.FindViewById<TextInputEditText>(Resource.Id.account_name_edittext);
             bsbEditText = view.FindViewById<TextInputEditText>(Resource.Id.bsb_edittext);
             accountNumberEditText = view.FindViewById<TextInputEditText>(Resource.Id.account_number_edittext);

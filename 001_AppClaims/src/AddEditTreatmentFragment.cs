@@ -53,7 +53,7 @@ namespace App.Claims
         {
         }
 
-        protected override int LayoutId => 2131558519;
+        protected override int LayoutId => Resource.Layout.DentalClaimTreatmentItemsFragmentUplift;
 
         public override View OnCreateView(LayoutInflater inflater, ViewGroup container, Bundle savedInstanceState)
         {
@@ -387,7 +387,7 @@ namespace App.Claims
         {
             if (reusableView == null)
             {
-                reusableView = ((Activity)Activity)?.LayoutInflater.Inflate(2131558455, (ViewGroup)View, false);
+                reusableView = ((Activity)Activity)?.LayoutInflater.Inflate(Resource.Layout.BravavelDropDownItem, (ViewGroup)View, false);
             }
 
             if (reusableView is TextView textview)

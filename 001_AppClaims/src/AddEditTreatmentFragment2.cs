@@ -30,7 +30,7 @@ namespace App.Claims
         {
         }
 
-        protected override int LayoutId => 2131558506;
+        protected override int LayoutId => Resource.Layout.ClaimTreatmentItemsFragment;
 
         public override void OnActivityCreated(global::Android.OS.Bundle savedInstanceState)
         {
@@ -178,7 +178,7 @@ namespace App.Claims
             {
                 var myActivity = (FragmentActivity)this.Activity;
                 convertView = myActivity?.LayoutInflater.Inflate(
-                    2131558455,
+                    Resource.Layout.BravavelDropDownItem,
                     (ViewGroup)this.View,
                     attachToRoot: false);
             }

@@ -99,7 +99,7 @@ namespace App.Claims
             this.wrappers = new List<Binding2>();
             this.culture = CultureInfo.GetCultureInfo("en-AU");
             this.dateFormatterLazy = new Lazy<IDateFormatter>(() => ContainerBootstrap.Container.Resolve<IDateFormatter>());
-            this.treatmentItemDefaultLayout = 2131558545;
+            this.treatmentItemDefaultLayout = Resource.Layout.EditableClaimTreatmentItemLayout;
         }
 
         /// <summary>
@@ -113,7 +113,7 @@ namespace App.Claims
             this.wrappers = new List<Binding2>();
             this.culture = CultureInfo.GetCultureInfo("en-AU");
             this.dateFormatterLazy = new Lazy<IDateFormatter>(() => ContainerBootstrap.Container.Resolve<IDateFormatter>());
-            this.treatmentItemDefaultLayout = 2131558545;
+            this.treatmentItemDefaultLayout = Resource.Layout.EditableClaimTreatmentItemLayout;
         }
 
         /// <summary>
@@ -170,7 +170,7 @@ namespace App.Claims
             // it inflates, in OnStubInflated.
             if (bannerStub is not null)
             {
-                bannerStub.LayoutResource = 2131558829;
+                bannerStub.LayoutResource = Resource.Layout.TreatmentsUpliftedArrearsHeader;
                 bannerStub.InflateEvent += OnStubInflated;
             }
 
@@ -1054,12 +1054,12 @@ namespace App.Claims
 
         private View MemberSpinnerViewGetView(int position, CoveredPerson member, View convertView)
         {
-            return this.GetMemberView(2131558463, member, convertView);
+            return this.GetMemberView(Resource.Layout.BravavelSpinnerItem, member, convertView);
         }
 
         private View MemberSpinnerDropDownViewGetView(int position, CoveredPerson member, View convertView)
         {
-            return this.GetMemberView(2131558455, member, convertView);
+            return this.GetMemberView(Resource.Layout.BravavelDropDownItem, member, convertView);
         }
 
         private View GetMemberView(int layoutId, CoveredPerson member, View convertView)

@@ -99,7 +99,7 @@ namespace App.Claims
 
         public override View OnCreateView(LayoutInflater inflater, ViewGroup container, Bundle savedInstanceState)
         {
-            var inflatedView = inflater.Inflate(2131558833, container, false);
+            var inflatedView = inflater.Inflate(Resource.Layout.UpdateAddressFragment, container, false);
 
             this.toolbar = inflatedView.FindViewById<Toolbar>(Resource.Id.app_toolbar);
             this.alertTextView = inflatedView.FindViewById<TextView>(Resource.Id.top_message);
@@ -477,7 +477,7 @@ namespace App.Claims
             {
                 // A recycled row is reused when one is given. Otherwise a new one is inflated
                 // without attaching it to the fragment's view.
-                convertView = this.Activity.LayoutInflater.Inflate(2131558462, (ViewGroup)this.View, false);
+                convertView = this.Activity.LayoutInflater.Inflate(Resource.Layout.BravavelDropDownSpinnerItem, (ViewGroup)this.View, false);
             }
 
             if (convertView is TextView textView)

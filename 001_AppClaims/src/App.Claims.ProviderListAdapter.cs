@@ -141,10 +141,10 @@ public class ProviderListAdapter : BindingRecyclerAdapter<HealthProvider, Choice
 			if (viewType == 0)
 			{
 				LayoutInflater layoutInflater = LayoutInflater.From(target);
-				return new SearchPanelViewHolder(target, viewModel, (layoutInflater != null) ? layoutInflater.Inflate(2131558479, parent, attachToRoot: false) : null);
+				return new SearchPanelViewHolder(target, viewModel, (layoutInflater != null) ? layoutInflater.Inflate(Resource.Layout.ClaimPharmacySelectProviderStepHeaderLayout, parent, attachToRoot: false) : null);
 			}
 			LayoutInflater layoutInflater2 = LayoutInflater.From(target);
-			return new ChoiceViewHolder((layoutInflater2 != null) ? layoutInflater2.Inflate(2131558482, parent, attachToRoot: false) : null)
+			return new ChoiceViewHolder((layoutInflater2 != null) ? layoutInflater2.Inflate(Resource.Layout.ClaimProviderSearchResults, parent, attachToRoot: false) : null)
 			{
 				ItemClicked = OnProviderClicked
 			};

@@ -57,7 +57,7 @@ public class SearchResultsAdapter : RecyclerView.Adapter
 		{
 			// Inflates with attachToRoot false so the RecyclerView, not the inflater, adds the row
 			// to the parent.
-			viewHolder = new SearchViewHolder((layoutInflater != null) ? layoutInflater.Inflate(2131558777, parent, attachToRoot: false) : null, viewModel);
+			viewHolder = new SearchViewHolder((layoutInflater != null) ? layoutInflater.Inflate(Resource.Layout.PharmacyItemSearchHeaderLayout, parent, attachToRoot: false) : null, viewModel);
 		}
 		else
 		{

@@ -38,7 +38,7 @@ public class AuthErrorFragment : BaseFragment<ErrorViewModel>, IBackPressHandler
 
     public override View? OnCreateView(LayoutInflater inflater, ViewGroup? container, Bundle? savedInstanceState)
     {
-        var view = inflater.Inflate(2131558444, container, false);
+        var view = inflater.Inflate(Resource.Layout.AuthErrorLayout, container, false);
 
         _titleLabel = view?.FindViewById<TextView>(Resource.Id.error_header_textview);
         _messageLabel = view?.FindViewById<TextView>(Resource.Id.error_message_textview);

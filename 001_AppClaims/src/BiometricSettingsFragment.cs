@@ -54,7 +54,7 @@ public class BiometricSettingsFragment : BindableActivity<LockScreenViewModel>
 
     public override View? OnCreateView(LayoutInflater? inflater, ViewGroup? container, Android.OS.Bundle? savedInstanceState)
     {
-        return inflater?.Inflate(2131558452, container, false);
+        return inflater?.Inflate(Resource.Layout.BiometricIdFragment, container, false);
     }
 
     public override void OnViewCreated(View view, Android.OS.Bundle? savedInstanceState)

@@ -46,27 +46,27 @@ namespace App.Claims
         /// <summary>
         /// The layout resource id for the low style.
         /// </summary>
-        private const int LowLayoutId = 2131558841;
+        private const int LowLayoutId = Resource.Layout.VerticalSecondaryButtonLayout;
 
         /// <summary>
         /// The layout resource id for the normal style.
         /// </summary>
-        private const int NormalLayoutId = 2131558842;
+        private const int NormalLayoutId = Resource.Layout.VerticalSecondaryButtonNoBorderLayout;
 
         /// <summary>
         /// The layout resource id for the high style.
         /// </summary>
-        private const int HighLayoutId = 2131558579;
+        private const int HighLayoutId = Resource.Layout.HorizontalSecondaryButtonLayout;
 
         /// <summary>
         /// The layout resource id for the highest style.
         /// </summary>
-        private const int HighestLayoutId = 2131558578;
+        private const int HighestLayoutId = Resource.Layout.HorizontalIconSecondaryButtonLayout;
 
         /// <summary>
         /// The layout resource id used for any other style.
         /// </summary>
-        private const int DefaultLayoutId = 2131558786;
+        private const int DefaultLayoutId = Resource.Layout.PrimaryButtonLayout;
 
         /// <summary>
         /// The color resource id of the enabled primary button text.

@@ -55,7 +55,7 @@ namespace App.Claims
 
 		public override View OnCreateView(LayoutInflater inflater, ViewGroup container, Bundle savedInstanceState)
 		{
-			View view = inflater.Inflate(2131558430, null);
+			View view = inflater.Inflate(Resource.Layout.AccidentThirdPartyStepFragment, null);
 
 			bottomSheetDialog = view.FindViewById<ViewGroup>(Resource.Id.expandable_popup_container);
 			bottomSheetViewWatcher = view.FindViewById<View>(Resource.Id.expandable_popup_container_chevron);

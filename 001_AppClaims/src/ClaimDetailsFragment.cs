@@ -134,7 +134,7 @@ namespace App.Claims
             this.ScreenName = StringTable2.Text046;
             // Inflated without a parent; the framework attaches the returned view to the fragment
             // container itself.
-            return inflater.Inflate(2131558759, null);
+            return inflater.Inflate(Resource.Layout.OshcClaimDetailsStepFragment, null);
         }
 
         /// <summary>
@@ -188,7 +188,7 @@ namespace App.Claims
                     {
                         // attachToRoot is false because the adapter returns the view and the
                         // spinner adds it itself.
-                        convertView = this.Activity.LayoutInflater.Inflate(2131558463, (ViewGroup)this.View, false);
+                        convertView = this.Activity.LayoutInflater.Inflate(Resource.Layout.BravavelSpinnerItem, (ViewGroup)this.View, false);
                     }
 
                     (convertView as TextView).Text = stringItem;
@@ -198,7 +198,7 @@ namespace App.Claims
                 {
                     if (convertView == null)
                     {
-                        convertView = this.Activity.LayoutInflater.Inflate(2131558455, (ViewGroup)this.View, false);
+                        convertView = this.Activity.LayoutInflater.Inflate(Resource.Layout.BravavelDropDownItem, (ViewGroup)this.View, false);
                     }
 
                     (convertView as TextView).Text = stringItem;
@@ -213,7 +213,7 @@ namespace App.Claims
                 {
                     if (convertView == null)
                     {
-                        convertView = this.Activity.LayoutInflater.Inflate(2131558463, (ViewGroup)this.View, false);
+                        convertView = this.Activity.LayoutInflater.Inflate(Resource.Layout.BravavelSpinnerItem, (ViewGroup)this.View, false);
                     }
 
                     (convertView as TextView).Text = memberItem.DisplayName;
@@ -223,7 +223,7 @@ namespace App.Claims
                 {
                     if (convertView == null)
                     {
-                        convertView = this.Activity.LayoutInflater.Inflate(2131558455, (ViewGroup)this.View, false);
+                        convertView = this.Activity.LayoutInflater.Inflate(Resource.Layout.BravavelDropDownItem, (ViewGroup)this.View, false);
                     }
 
                     if (convertView is TextView textView)

@@ -129,7 +129,7 @@ namespace App.Claims
         public override View OnCreateView(LayoutInflater inflater, ViewGroup container, Bundle savedInstanceState)
         {
             ScreenName = StringTable2.Text037;
-            View view = inflater.Inflate(2131558484, null);
+            View view = inflater.Inflate(Resource.Layout.ClaimReviewStepFragment, null);
             viewClaimHeaderMedicalProviderOrPrescription = view?.FindViewById<TextView>(Resource.Id.prescription_source_label);
             viewClaimTextPrescription = view?.FindViewById<TextView>(Resource.Id.prescription_source_value);
             viewClaimViewMedicalProvider = view?.FindViewById<View>(Resource.Id.prescription_source_separator);
@@ -200,7 +200,7 @@ namespace App.Claims
                 // the section stays visible.
                 treatmentsAdapter = treatments == null
                     ? null
-                    : BindingExtensions.BindRecyclerViewWithCount<TreatmentBase, ChoiceViewHolder>(treatments.ToList(), 2131558485, TreatmentViewHolder, null);
+                    : BindingExtensions.BindRecyclerViewWithCount<TreatmentBase, ChoiceViewHolder>(treatments.ToList(), Resource.Layout.ClaimReviewStepTreatmentLayout, TreatmentViewHolder, null);
                 recyclerViewTreatments.SetAdapter(treatmentsAdapter);
             }
             else
@@ -212,7 +212,7 @@ namespace App.Claims
             {
                 recyclerViewAttachments.SetLayoutManager(new LinearLayoutManager(Activity));
                 recyclerViewAttachments.AddItemDecoration(new ItemDivider(Activity));
-                attachmentsAdapter = BindingExtensions.BindRecyclerViewWithCount<UploadItem, ChoiceViewHolder>(ViewModel.Attachments, 2131558731, AttachmentViewHolder, null);
+                attachmentsAdapter = BindingExtensions.BindRecyclerViewWithCount<UploadItem, ChoiceViewHolder>(ViewModel.Attachments, Resource.Layout.NonSwipableAttachmentItem, AttachmentViewHolder, null);
                 recyclerViewAttachments.SetAdapter(attachmentsAdapter);
             }
             else

@@ -64,7 +64,7 @@ public class ClaimPaymentFragment : FormStepFragment<OrthodonticClaimViewModel>
     {
         // Every view lookup uses a null-conditional call. The return value is still forced
         // non-null, because the layout is expected to inflate.
-        var view = inflater.Inflate(2131558757, container, false);
+        var view = inflater.Inflate(Resource.Layout.OrthodonticQuestionsStepLayout, container, false);
         this.humanSubmitMyBravavelRadioGroup = view?.FindViewById<BindableRadioGroup>(Resource.Id.paid_in_full_radio_group);
         this.isleepSubmitRadioButtonYes = view?.FindViewById<AppCompatRadioButton>(Resource.Id.paid_in_full_yes_radio_button);
         this.isleepSubmitRadioButtonNo = view?.FindViewById<AppCompatRadioButton>(Resource.Id.paid_in_full_no_radio_button);

@@ -84,7 +84,7 @@ namespace App.Claims
         protected override void OnCreate(Bundle savedInstanceState)
         {
             base.OnCreate(savedInstanceState);
-            this.SetContentView(2131558762);
+            this.SetContentView(Resource.Layout.OshcClaimSuccess);
             this.toolbar = this.FindViewById<Toolbar>(Resource.Id.app_toolbar);
             this.recyclerView = this.FindViewById<RecyclerView>(Resource.Id.doc_list);
             this.recyclerView.SetLayoutManager(new LinearLayoutManager(this));
@@ -92,7 +92,7 @@ namespace App.Claims
                 RecyclerAdapterFactory.Create<string>(
                     this.ViewModel.AttachmentFileNames,
                     new Action<ChoiceViewHolder, string, int>(this.BindAttachmentCell),
-                    2131558763,
+                    Resource.Layout.OshcClaimSuccessAttachmentItem,
                     null);
             this.recyclerView.SetAdapter(attachedFilesAdapter);
 

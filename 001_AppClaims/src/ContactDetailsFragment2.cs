@@ -64,7 +64,7 @@ namespace App.Claims
         {
             ScreenName = StringTable2.Text045;
             // With a null root, the layout params on the layout's root element are not applied.
-            return inflater.Inflate(2131558758, null);
+            return inflater.Inflate(Resource.Layout.OshcClaimConfirmDetailsStepFragment, null);
         }
 
         public override void OnActivityCreated(Android.OS.Bundle savedInstanceState)
@@ -149,7 +149,7 @@ namespace App.Claims
         {
             // A recycled view is reused as is. A new one is inflated against the fragment view for
             // its layout params but is not attached (attachToRoot false).
-            view ??= ((Android.App.Activity)Activity).LayoutInflater.Inflate(2131558462, (ViewGroup)View, false);
+            view ??= ((Android.App.Activity)Activity).LayoutInflater.Inflate(Resource.Layout.BravavelDropDownSpinnerItem, (ViewGroup)View, false);
 
             (view as TextView).Text = item;
 

@@ -49,7 +49,7 @@ public sealed partial class ContactSupportFragment : BaseFragment<ContactViewMod
 
     public override View? OnCreateView(LayoutInflater inflater, ViewGroup? container, Bundle? savedInstanceState)
     {
-        var view = inflater.Inflate(2131558514, container, false);
+        var view = inflater.Inflate(Resource.Layout.ContactLayout, container, false);
         _toolbar = view?.FindViewById<Toolbar>(Resource.Id.app_toolbar);
         _localNumberText = view?.FindViewById<TextView>(Resource.Id.local_number);
         _overseasNumberText = view?.FindViewById<TextView>(Resource.Id.overseas_number);

@@ -65,7 +65,7 @@ namespace App.Claims
                 viewModel = ViewModelLocator.Instance.Resolve<CreditCardViewModel2>();
             }
 
-            View result = inflater.Inflate(2131558840, container, attachToRoot: false);
+            View result = inflater.Inflate(Resource.Layout.UpliftedOneOffPaymentsCreditCardTabLayout, container, attachToRoot: false);
             cardNumberText = result?.FindViewById<TextView>(Resource.Id.card_number_text);
             cardLayout = result?.FindViewById<LinearLayout>(Resource.Id.card_image_layout);
             // The tap command is bound before the child lookups, and it reads ViewModel, which the

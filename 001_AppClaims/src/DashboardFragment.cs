@@ -89,7 +89,7 @@ namespace App.Claims
 
         public override View OnCreateView(LayoutInflater inflater, ViewGroup container, Bundle savedInstanceState)
         {
-            var view = inflater.Inflate(2131558429, container, false);
+            var view = inflater.Inflate(Resource.Layout.AccessVerificationSuccessLayout, container, false);
 
             this.buttonBar = view?.FindViewById<BottomButtonBar>(Resource.Id.bottom_button_bar);
 

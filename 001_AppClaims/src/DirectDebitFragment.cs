@@ -78,7 +78,7 @@ using System.Linq;
         /// <inheritdoc cref="AndroidX.Fragment.App.Fragment.OnCreateView(LayoutInflater, ViewGroup, Bundle)" />
         public override Android.Views.View OnCreateView(Android.Views.LayoutInflater inflater, Android.Views.ViewGroup container, Android.OS.Bundle savedInstanceState)
         {
-            var view = inflater.Inflate(2131558542, container, false);
+            var view = inflater.Inflate(Resource.Layout.DirectDebitLayout, container, false);
 
             // Views are only looked up when inflation returned a view.
             if(!(view is null))
@@ -269,7 +269,7 @@ using System.Linq;
             // A recycled view is reused, and its text is set again for the current item.
             if(convertView is null)
             {
-                convertView = LayoutInflater.Inflate(2131558461, (ViewGroup)View, false);
+                convertView = LayoutInflater.Inflate(Resource.Layout.BravavelDropDownMultiTextSpinnerItemUplifted, (ViewGroup)View, false);
             }
             var textView = convertView?.FindViewById<CheckedTextView>(Resource.Id.selected_primary_text);
 
@@ -293,7 +293,7 @@ using System.Linq;
             // Same reuse rule as the checked view: a new row is inflated only when none is recycled.
             if (convertView is null)
             {
-                convertView = LayoutInflater.Inflate(2131558459, (ViewGroup)View, false);
+                convertView = LayoutInflater.Inflate(Resource.Layout.BravavelDropDownMultiTextItemUplifted, (ViewGroup)View, false);
             }
             var textView = convertView?.FindViewById<TextView>(Resource.Id.primary_text);
 

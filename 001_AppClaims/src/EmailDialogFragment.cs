@@ -60,7 +60,7 @@ namespace App.Claims
         public override Android.Views.View OnCreateView(LayoutInflater inflater,
                                                      ViewGroup container, Bundle savedInstanceState)
         {
-            return inflater.Inflate(2131558546, container, false);
+            return inflater.Inflate(Resource.Layout.EmailDialogFragment, container, false);
         }
         public override void OnViewCreated(Android.Views.View view,
                                          Bundle savedInstanceState)

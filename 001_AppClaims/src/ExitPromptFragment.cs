@@ -96,7 +96,7 @@ namespace App.Claims
 
         public override View OnCreateView(LayoutInflater inflater, ViewGroup container, Bundle savedInstanceState)
         {
-            var view = inflater.Inflate(2131558428, container, false);
+            var view = inflater.Inflate(Resource.Layout.AccessVerificationEarlyExitLayout, container, false);
 
             // The bar is optional; without it the fragment shows but raises no click events.
             this.buttonBar = view?.FindViewById<BottomButtonBar>(Resource.Id.bottom_button_bar);

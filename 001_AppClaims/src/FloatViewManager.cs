@@ -210,7 +210,7 @@ namespace App.Claims
             LayoutInflater inflater = LayoutInflater.From(context);
             if (inflater == null)
                 throw new ApplicationException(StringTable3.Get(29336));
-            FloatView floatView = (FloatView)inflater.Inflate(2131558845, (ViewGroup)null);
+            FloatView floatView = (FloatView)inflater.Inflate(Resource.Layout.view_float, (ViewGroup)null);
             if (floatView == null)
                 throw new InflateException(StringTable3.Get(29263));
             floatView.IconResource = 2131231079;

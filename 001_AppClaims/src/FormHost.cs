@@ -54,7 +54,7 @@ namespace App.Claims
 
 		public override View OnCreateView(LayoutInflater inflater, ViewGroup container, Bundle savedInstanceState)
 		{
-			var view = inflater.Inflate(2131558571, container, false);
+			var view = inflater.Inflate(Resource.Layout.FormHostFragment, container, false);
 
 			this.toolbar = view.FindViewById<Toolbar>(Resource.Id.app_toolbar);
 			this.continueButton = view.FindViewById<Button>(Resource.Id.next_button);

@@ -42,7 +42,7 @@ public class HintFragment : FormStepFragment<ReferringProviderViewModel>
     {
         ScreenName = StringTable2.Text033;
         var view = inflater.Inflate(
-            2131558788,
+            Resource.Layout.ReferringProviderStepLayout,
             container,
             false);
 

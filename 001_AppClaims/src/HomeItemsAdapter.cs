@@ -30,15 +30,15 @@ namespace App.Claims
 
             if (itemType == default)
             {
-                resourceId = 2131558576;
+                resourceId = Resource.Layout.HomeScreenHeaderItem;
             }
             else if (itemType == HomeScreenItemType.Footer)
             {
-                resourceId = 2131558575;
+                resourceId = Resource.Layout.HomeScreenFooterItem;
             }
             else
             {
-                resourceId = 2131558577;
+                resourceId = Resource.Layout.HomeScreenItem;
             }
 
             view = layoutInflater?.Inflate(resourceId, parent, false);

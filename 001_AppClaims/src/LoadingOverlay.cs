@@ -260,7 +260,7 @@ namespace App.Claims
         /// </summary>
         private class OverlayDialog : Android.App.Dialog, Android.Animation.Animator.IAnimatorListener
         {
-            private const int OverlayLayoutId = 2131558848;
+            private const int OverlayLayoutId = Resource.Layout.WaitDialog;
             private const int SpinnerViewId = Resource.Id.spinner;
 
             private readonly WeakReference<Context> contextWeakReference;

@@ -28,7 +28,7 @@ namespace App.Claims
             // Must run after base.OnCreate so the MAUI Essentials APIs have a current activity
             // before any fragment uses them.
             Microsoft.Maui.ApplicationModel.Platform.Init(this, savedInstanceState);
-            SetContentView(2131558439);
+            SetContentView(Resource.Layout.AppHost);
 
             var intent = Intent;
 

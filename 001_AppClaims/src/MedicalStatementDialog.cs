@@ -61,7 +61,7 @@ namespace App.Claims
         /// <inheritdoc/>
         public override View OnCreateView(LayoutInflater inflater, ViewGroup container, Bundle savedInstanceState)
         {
-            return inflater.Inflate(2131558469, container, false);
+            return inflater.Inflate(Resource.Layout.ClaimAddItemHelperFragment, container, false);
         }
 
         /// <inheritdoc />

@@ -18,14 +18,14 @@ namespace App.Claims
         /// match the ids compiled into the app's resources; a mismatch inflates or looks up the
         /// wrong resource.
         /// </summary>
-        private const int ChoiceDialogLayoutId = 2131558729;
-        private const int ChoiceItemLayoutId = 2131558728;
+        private const int ChoiceDialogLayoutId = Resource.Layout.MultiOptionDialogLayout;
+        private const int ChoiceItemLayoutId = Resource.Layout.MultiOptionDialogItem;
         private const int ChoiceDialogMessageId = Resource.Id.message;
         private const int ChoiceDialogListId = Resource.Id.multi_option_listview;
         private const int ChoiceButtonId = Resource.Id.option_button;
         private const int ImageAttachIconId = Resource.Id.attach_image;
         private const int ImageAttachPromptId = Resource.Id.attach_button;
-        private const int EmailFormLayoutId = 2131558495;
+        private const int EmailFormLayoutId = Resource.Layout.ClaimSubmittedEmailFormDalog;
         private const int EmailFormHeadingId = Resource.Id.subtitle;
         private const int EmailFormMessageId = Resource.Id.email_address;
         private const int MessageDialogStyleId = 2132017478;

@@ -69,7 +69,7 @@ namespace App.Claims
         {
             // A null view means the layout did not inflate; no fields are looked up and no setup
             // runs.
-            var view = inflater.Inflate(2131558512, container, false);
+            var view = inflater.Inflate(Resource.Layout.ContactBravavelFragment, container, false);
             if (view == null)
             {
                 return null;

@@ -63,7 +63,7 @@ public class PinEntryFragment : BindableActivity<LockScreenViewModel>
     public override Android.Views.View OnCreateView(Android.Views.LayoutInflater inflater, Android.Views.ViewGroup container, Android.OS.Bundle savedInstanceState)
     {
         // The third argument is false because the fragment host attaches the returned view itself.
-        return inflater.Inflate(2131558781, container, false);
+        return inflater.Inflate(Resource.Layout.PinLockFragment, container, false);
     }
 
     private AndroidX.Core.View.IOnApplyWindowInsetsListener insetsListener;

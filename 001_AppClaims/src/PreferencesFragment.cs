@@ -88,7 +88,7 @@ namespace App.Claims
         {
             // attachToRoot is false because the fragment manager adds the returned view to the
             // container itself.
-            return inflater.Inflate(2131558799 , container, false);
+            return inflater.Inflate(Resource.Layout.SettingsCommPrefsFragment , container, false);
         }
 
         public override void OnViewCreated(AView rootView, ABundle savedInstanceState)
@@ -393,7 +393,7 @@ namespace App.Claims
         RecyclerView.ViewHolder CreateMarketingTopicViewHolder(AViewGroup parent, int viewType)
         {
             var layoutInflator  = ALayoutInflater.From(parent.Context);
-            var view            = layoutInflator?.Inflate(2131558674, parent, false);
+            var view            = layoutInflator?.Inflate(Resource.Layout.MarketingCommunicationItem, parent, false);
             return new ChoiceViewHolder(view) { ClickAction = OnMarketingTopicClicked };
         }
 
@@ -435,7 +435,7 @@ namespace App.Claims
         RecyclerView.ViewHolder CreateEssentialTopicViewHolder(AViewGroup parent, int viewType)
         {            
             var layoutInflator  = ALayoutInflater.From(parent.Context);
-            var view            = layoutInflator?.Inflate(2131558548, parent, false);
+            var view            = layoutInflator?.Inflate(Resource.Layout.EssentialCommunicationItem, parent, false);
             return new ChoiceViewHolder(view) { ClickAction = OnEssentialTopicClicked };
         }
 
@@ -472,7 +472,7 @@ namespace App.Claims
 
         CommPrefSummaryView CreateOtherTopicViewHolder(AViewGroup parent, int viewType) {
             var layoutInflator  = ALayoutInflater.From(parent.Context);
-            var view            = layoutInflator?.Inflate(2131558548, parent, false);
+            var view            = layoutInflator?.Inflate(Resource.Layout.EssentialCommunicationItem, parent, false);
             return new CommPrefSummaryView(view) { ClickAction = OnOtherTopicClicked };            
         }
 
@@ -502,7 +502,7 @@ namespace App.Claims
         {
             // A recycled view is reused and only newly inflated when none is passed in. The same
             // applies to the drop-down row.
-            convertView ??= LayoutInflater.Inflate(2131558456, contentView as ViewGroup, false);
+            convertView ??= LayoutInflater.Inflate(Resource.Layout.BravavelDropDownItemBlueText, contentView as ViewGroup, false);
             if (convertView is ATextView myView)
                 myView.Text = person.FullName;
 
@@ -511,7 +511,7 @@ namespace App.Claims
 
         AView GetMemberDropDownView(int position, PersonDetails person, AView convertView)
         {
-            convertView ??= LayoutInflater.Inflate(2131558455, contentView as ViewGroup, false);
+            convertView ??= LayoutInflater.Inflate(Resource.Layout.BravavelDropDownItem, contentView as ViewGroup, false);
             if (convertView is ATextView myView)
                 myView.Text = person.FullName;
 

@@ -63,7 +63,7 @@ namespace App.Claims
 
         public override View OnCreateView(LayoutInflater inflater, ViewGroup container, Bundle savedInstanceState)
         {
-            Android.Views.View view = inflater.Inflate(2131558790, container, false);
+            Android.Views.View view = inflater.Inflate(Resource.Layout.SearchByProviderNameLayout, container, false);
 
             // Input layouts
             this.providerPostCodeTextInputLayout = view?.FindViewById<TextInputLayout>(Resource.Id.suburb_layout);

@@ -44,7 +44,7 @@ namespace App.Claims
             this.ScreenName = StringTable2.Text032;
 
 			var view = inflater.Inflate (
-                2131558477,
+                Resource.Layout.ClaimNewSelectProviderStepLayout,
                 container,
                 false);
 

@@ -58,7 +58,7 @@ namespace App.Claims
         public override View OnCreateView(LayoutInflater inflater, ViewGroup container, Bundle savedInstanceState)
         {
             // Inflated without a parent, so the layout's root parameters are not applied here.
-            View view = inflater.Inflate(2131558481, null);
+            View view = inflater.Inflate(Resource.Layout.ClaimProviderNumberFragment, null);
             selectModeButton = view.FindViewById<Button>(Resource.Id.use_provider_name);
             searchButton = view.FindViewById<Button>(Resource.Id.find_provider);
             providerNumberLayout = view.FindViewById<TextInputLayout>(Resource.Id.provider_number_layout);

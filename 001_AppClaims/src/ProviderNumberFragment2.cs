@@ -42,7 +42,7 @@ namespace App.Claims
 
         public override View OnCreateView(LayoutInflater inflater, ViewGroup container, Bundle savedInstanceState)
         {
-            Android.Views.View view = inflater.Inflate(2131558791, container, false);
+            Android.Views.View view = inflater.Inflate(Resource.Layout.SearchByProviderNumberLayout, container, false);
 
             // Input layouts
             this.providerRegistrationNumberTextInputLayout = view?.FindViewById<TextInputLayout>(Resource.Id.provider_number_layout);

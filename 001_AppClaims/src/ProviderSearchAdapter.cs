@@ -149,11 +149,11 @@ namespace App.Claims
 
 			if (viewType == 0)
 			{
-				var header = LayoutInflater.From(target.Context)?.Inflate(2131558475, parent, false);
+				var header = LayoutInflater.From(target.Context)?.Inflate(Resource.Layout.ClaimNewSelectProviderStepHeaderDescriptionLayout, parent, false);
 				return new SearchTabsView(target, viewModel, header);
 			}
 
-			var v = LayoutInflater.From(target.Context)?.Inflate(2131558482, parent, false);
+			var v = LayoutInflater.From(target.Context)?.Inflate(Resource.Layout.ClaimProviderSearchResults, parent, false);
 			return new ChoiceViewHolder(v) { ItemClicked = OnItemClicked };
 		}
 

@@ -30,7 +30,7 @@ namespace App.Claims
         public override View OnCreateView(LayoutInflater inflater, ViewGroup container, Bundle savedInstanceState)
         {
             this.ScreenName = StringTable2.Text032;
-            var view = inflater.Inflate(2131558477, container, false);
+            var view = inflater.Inflate(Resource.Layout.ClaimNewSelectProviderStepLayout, container, false);
             this.searchResultsList = view?.FindViewById<RecyclerView>(Resource.Id.provider_listview);
             return view;
         }

@@ -84,7 +84,7 @@ namespace App.Claims
         {
             // The four views below are nulled in ReleaseAndroidReferences, and OnFieldValidated
             // checks the layouts for null before touching them.
-            var view = inflater.Inflate(2131558792, container, false);
+            var view = inflater.Inflate(Resource.Layout.SearchByProviderPharmacyLayout, container, false);
 
             this.postCodeTextInputLayout = view?.FindViewById<TextInputLayout>(Resource.Id.suburb_layout);
             this.providerPharmacyTextInputLayout = view?.FindViewById<TextInputLayout>(Resource.Id.provider_pharmacy_layout);

@@ -102,7 +102,7 @@ namespace App.Claims
             // Inject back view model data from saved bundle
             this.RestoreAttachments(savedInstanceState);
 
-            this.SetContentView(2131558494);
+            this.SetContentView(Resource.Layout.ClaimSubmittedAttach);
             this.SetSupportActionBar(this.ToolbarView);
             this.ToolbarView.SetNavigationIcon(2131231064);
             this.ToolbarView.SetNavigationContentDescription(2131951708);
@@ -121,7 +121,7 @@ namespace App.Claims
             (viewGroup, viewType) =>
             {
                 // Every row uses the same layout and an UploadProgressView. viewType is not used.
-                return new UploadProgressView(this.LayoutInflater.Inflate(2131558442, viewGroup, false)!);
+                return new UploadProgressView(this.LayoutInflater.Inflate(Resource.Layout.AttachmentItem, viewGroup, false)!);
             },
             null);
 

@@ -50,12 +50,12 @@ namespace App.Claims
         protected override ChoiceViewHolder CreateSectionViewHolder(ViewGroup parent, int viewType)
         {
             return new ChoiceViewHolder(
-                layoutInflater.Inflate(viewType == HeaderViewType ? 2131558670 : 2131558673, parent, false));
+                layoutInflater.Inflate(viewType == HeaderViewType ? Resource.Layout.ManageCoverHeader : Resource.Layout.ManageCoverSectionHeader, parent, false));
         }
 
         protected override ChoiceViewHolder CreateRowViewHolder(ViewGroup parent, int viewType)
         {
-            return new ChoiceViewHolder(layoutInflater.Inflate(2131558672, parent, false));
+            return new ChoiceViewHolder(layoutInflater.Inflate(Resource.Layout.ManageCoverRow, parent, false));
         }
 
         protected override void BindSectionViewHolder(ChoiceViewHolder holder, RedirectSection drawerGroup, int groupIndex)

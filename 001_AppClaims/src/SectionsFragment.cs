@@ -40,7 +40,7 @@ namespace App.Claims
         {
             // The view is inflated without attaching to the container, since the fragment manager
             // adds it.
-            View view = inflater.Inflate(2131558671, container, false);
+            View view = inflater.Inflate(Resource.Layout.ManageCoverLayout, container, false);
             ScreenName = StringTable2.Text052;
 
             if (view is not null)

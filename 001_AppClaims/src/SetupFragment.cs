@@ -29,7 +29,7 @@ public class SetupFragment : BaseFragment<ForceLogoutViewModel>, IBackPressHandl
 
     public override View? OnCreateView(LayoutInflater? inflater, ViewGroup? container, Android.OS.Bundle? savedInstanceState)
     {
-        var view = inflater?.Inflate(2131558570, container, false);
+        var view = inflater?.Inflate(Resource.Layout.ForceLogoutLayout, container, false);
         this.bottomButtonBar = view?.FindViewById<BottomButtonBar>(Resource.Id.bottom_button_bar);
         return view;
     }

@@ -96,7 +96,7 @@ namespace App.Claims {
                 // The window's content view is expected to be a ViewGroup, because the bar is
                 // attached to it.
                 Android.Views.ViewGroup parent = (Android.Views.ViewGroup)content;
-                Android.Views.View view = Android.Views.LayoutInflater.From(content.Context).Inflate(2131558815, parent, false);
+                Android.Views.View view = Android.Views.LayoutInflater.From(content.Context).Inflate(Resource.Layout.snack_bar_layout, parent, false);
                 view.FindViewById<Android.Widget.TextView>(Resource.Id.message_text).Text = message;
                 // An indefinite bar with no close text gets a default close label. Without it the
                 // user would have no way to close the bar.
@@ -134,7 +134,7 @@ namespace App.Claims {
                     return null;
                 }
                 Android.Views.ViewGroup parent = (Android.Views.ViewGroup)content;
-                Android.Views.View view = Android.Views.LayoutInflater.From(content.Context).Inflate(2131558815, parent, false);
+                Android.Views.View view = Android.Views.LayoutInflater.From(content.Context).Inflate(Resource.Layout.snack_bar_layout, parent, false);
                 Android.Widget.TextView messageView = view.FindViewById<Android.Widget.TextView>(Resource.Id.message_text);
                 messageView.Text = message;
                 if (duration == LengthIndefinite && string.IsNullOrEmpty(closeText)) {

@@ -35,7 +35,7 @@ namespace App.Claims
         {
             ScreenName = StringTable2.Text038;
             return
-                inflater.Inflate(2131558764, default);
+                inflater.Inflate(Resource.Layout.OshcClaimTermsConditionsStepFragment, default);
         }
 
         public override void OnActivityCreated(Android.OS.Bundle savedInstanceState)

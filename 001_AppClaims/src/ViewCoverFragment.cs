@@ -111,7 +111,7 @@ namespace App.Claims
         /// </summary>
         public override View OnCreateView(LayoutInflater inflater, ViewGroup container, Bundle savedInstanceState)
         {
-            var view = inflater.Inflate(2131558847, container, false);
+            var view = inflater.Inflate(Resource.Layout.ViewCoverUplifted, container, false);
 
             this.scrollview = view.FindViewById<NestedScrollView>(Resource.Id.cover_scroll);
             this.cardButton = view.FindViewById<RelativeLayout>(Resource.Id.view_cover_layout);
