@@ -144,7 +144,7 @@ namespace App.Claims
             var activity = this.Activity as AppCompatActivity;
             activity?.SetSupportActionBar(this.toolbar);
 
-            this.toolbar.SetNavigationIcon(2131231064);
+            this.toolbar.SetNavigationIcon(Resource.Drawable.ic_back);
             this.toolbar.SetNavigationContentDescription(2131951708);
             this.toolbar.SetNavigationOnClickListener(this);
             this.toolbar.SetCollapsible(false);

@@ -152,13 +152,13 @@ public class AuthErrorFragment : BaseFragment<ErrorViewModel>, IBackPressHandler
         // pick the title from whether there are no active policies.
         if (ViewModel.Reason == ErrorViewModel.ErrorReason.TechnicalError)
         {
-            _toolbar?.SetNavigationIcon(2131231001);
+            _toolbar?.SetNavigationIcon(Resource.Drawable.exit_to_app);
             _toolbar?.SetForegroundGravity(GravityFlags.End);
             _toolbar?.SetTitle(2131951744);
         }
         else
         {
-            _toolbar?.SetNavigationIcon(2131231090);
+            _toolbar?.SetNavigationIcon(Resource.Drawable.ic_close);
             _toolbar?.SetTitle(ViewModel.Reason == ErrorViewModel.ErrorReason.NoActivePolicies
                 ? 2131951735
                 : 2131951744);

@@ -176,11 +176,11 @@ public class BiometricSettingsFragment : BindableActivity<LockScreenViewModel>
         // it had.
         if(ViewModel.HasFaceSensor)
         {
-            FaceIcon.SetImageDrawable(Context.GetDrawable(2131231008));
+            FaceIcon.SetImageDrawable(Context.GetDrawable(Resource.Drawable.face_unlock));
         }
         else if(ViewModel.HasBiometricIdHardware)
         {
-            FaceIcon.SetImageDrawable(Context.GetDrawable(2131231621));
+            FaceIcon.SetImageDrawable(Context.GetDrawable(Resource.Drawable.thumbprint));
         }
     }
 

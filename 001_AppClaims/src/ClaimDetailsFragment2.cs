@@ -766,7 +766,7 @@ namespace App.Claims
             textViewFileName.Text = attachment.DisplayName;
 
             // The check is case-sensitive, so ".PDF" gets the other icon. A null Path throws here.
-            int icon = attachment.Path.EndsWith(".pdf") ? 2131231155 : 2131231123;
+            int icon = attachment.Path.EndsWith(".pdf") ? Resource.Drawable.ic_pdf : Resource.Drawable.ic_image2;
 
             imageViewFile.SetImageResource(icon);
         }

@@ -116,7 +116,7 @@ namespace App.Claims
 
             BindingFactory.SetCommand(this.doneButton, this.ViewModel.DoneCommand);
             this.SetSupportActionBar(this.toolbar);
-            this.toolbar.SetNavigationIcon(2131231064);
+            this.toolbar.SetNavigationIcon(Resource.Drawable.ic_back);
             this.toolbar.SetNavigationContentDescription(2131951708);
 
             if (savedInstanceState is null)

@@ -157,7 +157,7 @@ public sealed partial class ContactSupportFragment : BaseFragment<ContactViewMod
             return;
         }
 
-        _toolbar?.SetNavigationIcon(2131231090);
+        _toolbar?.SetNavigationIcon(Resource.Drawable.ic_close);
         _toolbar?.SetTitle(2131951725);
         appCompatActivity.SetSupportActionBar(_toolbar);
     }

@@ -220,18 +220,18 @@ namespace App.Claims
                 switch (cardType)
                 {
                     case CardType.Amex:
-                        cardTypeImage.SetImageDrawable(Context.GetDrawable(2131231061));
+                        cardTypeImage.SetImageDrawable(Context.GetDrawable(Resource.Drawable.ic_amex));
                         return;
                     case CardType.VisaCard:
-                        cardTypeImage.SetImageDrawable(Context.GetDrawable(2131231659));
+                        cardTypeImage.SetImageDrawable(Context.GetDrawable(Resource.Drawable.visa));
                         return;
                     case CardType.MasterCard:
-                        cardTypeImage.SetImageDrawable(Context.GetDrawable(2131231359));
+                        cardTypeImage.SetImageDrawable(Context.GetDrawable(Resource.Drawable.mastercard));
                         return;
                 }
             }
 
-            cardTypeImage.SetImageDrawable(Context.GetDrawable(2131231097));
+            cardTypeImage.SetImageDrawable(Context.GetDrawable(Resource.Drawable.ic_credit_card));
         }
 
         private void UpdateCardViewContentDescription()

@@ -62,7 +62,7 @@ namespace App.Claims
         /// </summary>
         private static Bitmap GetCardsLogo(bool addPadding)
         {
-            Bitmap image = BitmapFactory.DecodeResource(Application.Context.Resources, 2131231233);
+            Bitmap image = BitmapFactory.DecodeResource(Application.Context.Resources, Resource.Drawable.logo);
 
             if (addPadding)
             {

@@ -182,7 +182,7 @@ using System.Linq;
             // Sets the title only when hosted by MainActivity; any other host keeps its default
             // title.
             mainActivity.SetSupportActionBar(toolbar);
-            toolbar.SetNavigationIcon(2131231064);
+            toolbar.SetNavigationIcon(Resource.Drawable.ic_back);
             toolbar.SetNavigationContentDescription(2131951708);
             toolbar.SetTitle(2131952938);
         }
@@ -434,7 +434,7 @@ using System.Linq;
                 mainActivity.SetSupportActionBar(toolbar);
             }
 
-            toolbar.SetNavigationIcon(2131231064);
+            toolbar.SetNavigationIcon(Resource.Drawable.ic_back);
             toolbar.SetNavigationContentDescription(2131951708);
         }
 

@@ -236,7 +236,7 @@ namespace App.Claims
             this.SetMaxHeight(this.Height);
             // Icon is a square of Height * iconScale; example: height 48 and scale 0.9 give 43
             // pixels.
-            var bitmap = Android.Graphics.Bitmap.CreateScaledBitmap(BitmapFactory.DecodeResource(this.Context.Resources, 2131231108), (int)(this.Height * this.iconScale), (int)(this.Height * this.iconScale), false);
+            var bitmap = Android.Graphics.Bitmap.CreateScaledBitmap(BitmapFactory.DecodeResource(this.Context.Resources, Resource.Drawable.ic_dropdown), (int)(this.Height * this.iconScale), (int)(this.Height * this.iconScale), false);
             this.iconDrawable = new BitmapDrawable(this.Resources, bitmap);
             // Shifts the list up by the view's height so it opens over the field.
             this.DropDownVerticalOffset = this.DropDownVerticalOffset - this.Height;

@@ -213,7 +213,7 @@ namespace App.Claims
             FloatView floatView = (FloatView)inflater.Inflate(Resource.Layout.view_float, (ViewGroup)null);
             if (floatView == null)
                 throw new InflateException(StringTable3.Get(29263));
-            floatView.IconResource = 2131231079;
+            floatView.IconResource = Resource.Drawable.ic_chat_bubble;
             floatView.BadgeText = this.GetBadgeText();
 
             // A new button copies position, density mode, dock and alpha from the most recently

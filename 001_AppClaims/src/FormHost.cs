@@ -221,7 +221,7 @@ namespace App.Claims
 			// ITopLevelPage.
 			if (!(this is ITopLevelPage) && (!(this.adapter.GetItem(this.pager.CurrentItem) is ITopLevelPage)))
 			{
-				this.HostToolbar.SetNavigationIcon(2131230872);
+				this.HostToolbar.SetNavigationIcon(Resource.Drawable.BackIconPadded);
 				this.HostToolbar.SetNavigationContentDescription(2131951708);
 				return;
 			}

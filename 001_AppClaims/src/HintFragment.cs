@@ -65,7 +65,7 @@ public class HintFragment : FormStepFragment<ReferringProviderViewModel>
             Resource.Id.expandable_popup_container_title);
         headerImage = view.FindViewById<Android.Widget.ImageView>(
             Resource.Id.image_help);
-        headerImage?.SetImageResource(2131231167);
+        headerImage?.SetImageResource(Resource.Drawable.ic_question);
 
         return view!;
     }

@@ -183,7 +183,7 @@ namespace App.Claims
             if (Activity is MainActivity mainActivity)
             {
                 mainActivity.SetSupportActionBar(toolbar);
-                toolbar.SetNavigationIcon(2131231064);
+                toolbar.SetNavigationIcon(Resource.Drawable.ic_back);
                 toolbar.SetNavigationContentDescription(2131951708);
                 toolbar.SetTitle(2131952048);
             }
@@ -505,7 +505,7 @@ namespace App.Claims
                 ViewModel.NearestBravavelCentre.Location.Longitude))
             using (var optionsMarker = new MarkerOptions().SetPosition(latLng))
             {
-                optionsMarker.SetIcon(BitmapDescriptorFactory.FromResource(2131231136));
+                optionsMarker.SetIcon(BitmapDescriptorFactory.FromResource(Resource.Drawable.ic_marker));
                 // The anchor is relative to the icon bitmap: 0.3 across from the left and halfway
                 // down sits on the coordinate.
                 optionsMarker.Anchor(0.3f, 0.5f);
@@ -544,7 +544,7 @@ namespace App.Claims
 
         private void SetupUIComponents()
         {
-            toolbar.SetNavigationIcon(2131231064);
+            toolbar.SetNavigationIcon(Resource.Drawable.ic_back);
             mapFragment.GetMapAsync(this);
             txtVisitUsAddress.SetLineSpacing(1.2f, 1);
             // The map view is kept so its layout listener can be removed when references are

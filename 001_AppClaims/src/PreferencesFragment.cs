@@ -101,7 +101,7 @@ namespace App.Claims
             memberSpinner = rootView.FindViewById<AppCompatSpinner>(Resource.Id.member_spinner);
             toolbar = rootView.FindViewById<Toolbar>(Resource.Id.app_toolbar);
 
-            toolbar?.SetNavigationIcon(2131231064);
+            toolbar?.SetNavigationIcon(Resource.Drawable.ic_back);
             toolbar?.SetNavigationContentDescription(2131951708);
             toolbar?.SetNavigationOnClickListener(this);
 

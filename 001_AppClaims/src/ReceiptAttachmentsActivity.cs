@@ -104,7 +104,7 @@ namespace App.Claims
 
             this.SetContentView(Resource.Layout.ClaimSubmittedAttach);
             this.SetSupportActionBar(this.ToolbarView);
-            this.ToolbarView.SetNavigationIcon(2131231064);
+            this.ToolbarView.SetNavigationIcon(Resource.Drawable.ic_back);
             this.ToolbarView.SetNavigationContentDescription(2131951708);
 
             this.adapter = BindingExtensions.BindRecyclerViewTemplate<UploadItem, CartItemViewHolder>(

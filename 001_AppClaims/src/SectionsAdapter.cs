@@ -18,11 +18,11 @@ namespace App.Claims
         private static readonly Dictionary<FormStep, int> IconsMap = new Dictionary<FormStep, int>()
         {
             { FormStep.Start, -1 },
-            { FormStep.Verify, 2131231053 },
-            { FormStep.Close, 2131231151 },
-            { FormStep.Submit, 2131231096 },
-            { FormStep.Confirm, 2131231095 },
-            { FormStep.Complete, 2131231118 },
+            { FormStep.Verify, Resource.Drawable.ic_account },
+            { FormStep.Close, Resource.Drawable.ic_payment },
+            { FormStep.Submit, Resource.Drawable.ic_coverestimates },
+            { FormStep.Confirm, Resource.Drawable.ic_cover },
+            { FormStep.Complete, Resource.Drawable.ic_gift },
         };
 
         private LayoutInflater layoutInflater;

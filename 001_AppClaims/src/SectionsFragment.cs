@@ -71,7 +71,7 @@ namespace App.Claims
                 if (Activity is MainActivity mainActivity)
                 {
                     mainActivity.SetSupportActionBar(toolbar);
-                    toolbar.SetNavigationIcon(2131231064);
+                    toolbar.SetNavigationIcon(Resource.Drawable.ic_back);
                     toolbar.SetNavigationContentDescription(2131951708);
                     toolbar.SetTitle(2131952651);
                 }

@@ -21,12 +21,12 @@ namespace App.Claims
         /// </summary>
         private static readonly Dictionary<ClaimCategory, int> RowTypeIconList = new Dictionary<ClaimCategory, int>
         {
-            { ClaimCategory.First, 2131231173 },
-            { ClaimCategory.Second, 2131231128 },
-            { ClaimCategory.Third, 2131231172 },
-            { ClaimCategory.Fourth, 2131230839 },
-            { ClaimCategory.Fifth, 2131231493 },
-            { ClaimCategory.Sixth, 2131231587 }
+            { ClaimCategory.First, Resource.Drawable.ic_settings_shield },
+            { ClaimCategory.Second, Resource.Drawable.ic_key },
+            { ClaimCategory.Third, Resource.Drawable.ic_settings_biometric },
+            { ClaimCategory.Fourth, Resource.Drawable.account_circle },
+            { ClaimCategory.Fifth, Resource.Drawable.notification },
+            { ClaimCategory.Sixth, Resource.Drawable.settingsdigicard }
         };
 
         private readonly SettingsViewModel viewModel;

@@ -153,7 +153,7 @@ namespace App.Claims
 
             if (digitalCardInfoButton != null)
             {
-                var background = ContextCompat.GetDrawable(Application.Context, 2131231203);
+                var background = ContextCompat.GetDrawable(Application.Context, Resource.Drawable.infouplift);
                 DrawableCompat.SetTint(background, ContextCompat.GetColor(Application.Context, 2131099934));
                 digitalCardInfoButton.SetImageDrawable(background);
             }
@@ -350,7 +350,7 @@ namespace App.Claims
 
             mainActivity.SetSupportActionBar(this.toolbar);
 
-            this.toolbar.SetNavigationIcon(2131231064);
+            this.toolbar.SetNavigationIcon(Resource.Drawable.ic_back);
             this.toolbar.SetNavigationContentDescription(2131951708);
             this.toolbar.SetTitle(2131952375);
 

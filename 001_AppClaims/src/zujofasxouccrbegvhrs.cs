@@ -247,7 +247,7 @@ namespace App.Claims
             {
             case BackgroundSpec.BackgroundSide.jldexncsoqew:
                 {
-                    SetTintedBackground(view, 2131231629, spec.uxnlcowqtvex);
+                    SetTintedBackground(view, Resource.Drawable.tooltip_arrow_down, spec.uxnlcowqtvex);
                     return;
                 }
             case BackgroundSpec.BackgroundSide.jldexncsoqex:
@@ -266,7 +266,7 @@ namespace App.Claims
                     {
                         notRtl = 1;
                     }
-                    SetTintedBackground(target, notRtl != 0 ? 2131231630 : 2131231631, spec.uxnlcowqtvex);
+                    SetTintedBackground(target, notRtl != 0 ? Resource.Drawable.tooltip_arrow_down_left : Resource.Drawable.tooltip_arrow_down_right, spec.uxnlcowqtvex);
                     return;
                 }
             case BackgroundSpec.BackgroundSide.jldexncsoqey:
@@ -283,7 +283,7 @@ namespace App.Claims
                     {
                         notRtl = 1;
                     }
-                    SetTintedBackground(target, notRtl != 0 ? 2131231631 : 2131231630, spec.uxnlcowqtvex);
+                    SetTintedBackground(target, notRtl != 0 ? Resource.Drawable.tooltip_arrow_down_right : Resource.Drawable.tooltip_arrow_down_left, spec.uxnlcowqtvex);
                     return;
                 }
             }
@@ -298,7 +298,7 @@ namespace App.Claims
             {
             case BackgroundSpec.BackgroundSide.jldexncsoqew:
                 {
-                    SetTintedBackground(view, 2131231634, spec.uxnlcowqtvex);
+                    SetTintedBackground(view, Resource.Drawable.tooltip_arrow_up, spec.uxnlcowqtvex);
                     return;
                 }
             case BackgroundSpec.BackgroundSide.jldexncsoqex:
@@ -315,7 +315,7 @@ namespace App.Claims
                     {
                         notRtl = 1;
                     }
-                    SetTintedBackground(target, notRtl != 0 ? 2131231635 : 2131231636, spec.uxnlcowqtvex);
+                    SetTintedBackground(target, notRtl != 0 ? Resource.Drawable.tooltip_arrow_up_left : Resource.Drawable.tooltip_arrow_up_right, spec.uxnlcowqtvex);
                     return;
                 }
             case BackgroundSpec.BackgroundSide.jldexncsoqey:
@@ -332,7 +332,7 @@ namespace App.Claims
                     {
                         notRtl = 1;
                     }
-                    SetTintedBackground(target, notRtl != 0 ? 2131231636 : 2131231635, spec.uxnlcowqtvex);
+                    SetTintedBackground(target, notRtl != 0 ? Resource.Drawable.tooltip_arrow_up_right : Resource.Drawable.tooltip_arrow_up_left, spec.uxnlcowqtvex);
                     return;
                 }
             }
@@ -358,7 +358,7 @@ namespace App.Claims
             {
                 notRtl = 1;
             }
-            SetTintedBackground(target, notRtl != 0 ? 2131231633 : 2131231632, tint);
+            SetTintedBackground(target, notRtl != 0 ? Resource.Drawable.tooltip_arrow_right : Resource.Drawable.tooltip_arrow_left, tint);
             return;
         }
 
@@ -376,13 +376,13 @@ namespace App.Claims
             {
                 notRtl = 1;
             }
-            SetTintedBackground(target, notRtl != 0 ? 2131231632 : 2131231633, tint);
+            SetTintedBackground(target, notRtl != 0 ? Resource.Drawable.tooltip_arrow_left : Resource.Drawable.tooltip_arrow_right, tint);
             return;
         }
 
         private static void ApplyFullBackground(Android.Views.View view, int tint)
         {
-            SetTintedBackground(view, 2131231639, tint);
+            SetTintedBackground(view, Resource.Drawable.tooltip_no_arrow, tint);
             return;
         }
 
