@@ -351,7 +351,7 @@ public class ClaimSummaryFragment : ViewModelFragment2<UnsubmittedClaimDetailsVi
 
         base.OnSaveInstanceState(outState);
 
-        ((Android.OS.BaseBundle)outState).PutString(ResourceStrings.GetString(23041), Newtonsoft.Json.JsonConvert.SerializeObject((object)this.ViewModel.ClaimData));
+        outState.PutString(ResourceStrings.GetString(23041), Newtonsoft.Json.JsonConvert.SerializeObject((object)this.ViewModel.ClaimData));
     }
 
     /// <inheritdoc />
@@ -401,7 +401,7 @@ public class ClaimSummaryFragment : ViewModelFragment2<UnsubmittedClaimDetailsVi
         }
         else
         {
-            string? savedClaim = ((Android.OS.BaseBundle)savedInstanceState).GetString(ResourceStrings.GetString(23064));
+            string? savedClaim = savedInstanceState.GetString(ResourceStrings.GetString(23064));
 
             if (savedClaim != null)
             {

@@ -149,7 +149,7 @@ namespace App.Claims
         {
             // A recycled view is reused as is. A new one is inflated against the fragment view for
             // its layout params but is not attached (attachToRoot false).
-            view ??= ((Android.App.Activity)Activity).LayoutInflater.Inflate(Resource.Layout.BravavelDropDownSpinnerItem, (ViewGroup)View, false);
+            view ??= Activity.LayoutInflater.Inflate(Resource.Layout.BravavelDropDownSpinnerItem, (ViewGroup)View, false);
 
             (view as TextView).Text = item;
 

@@ -245,7 +245,7 @@ namespace App.Claims
                 if ((int)Build.VERSION.SdkInt >= 30)
                 {
                     // WindowMetrics include display cutouts
-                    WindowMetrics metrics = ((Android.App.Activity)this.Activity)?.WindowManager?.CurrentWindowMetrics;
+                    WindowMetrics metrics = this.Activity?.WindowManager?.CurrentWindowMetrics;
                     // With no metrics available, an empty Rect gives zero width and height. The
                     // minimum height then reduces to the action bar height alone.
                     Rect bounds = metrics != null ? metrics.Bounds : new Rect();
@@ -682,7 +682,7 @@ namespace App.Claims
 
         private void OnNearestCentreChanged()
         {
-            ((Android.App.Activity)this.Activity).RunOnUiThread(this.ShowNearestCentre);
+            this.Activity.RunOnUiThread(this.ShowNearestCentre);
         }
 
         /// <summary>
@@ -781,7 +781,7 @@ namespace App.Claims
 
         private void OnNavigationClicked(object sender, AndroidX.AppCompat.Widget.Toolbar.NavigationClickEventArgs e)
         {
-            ((Android.App.Activity)this.Activity).OnBackPressed();
+            this.Activity.OnBackPressed();
         }
 
         private void OnNavigateClicked(object sender, System.EventArgs e)

@@ -116,20 +116,20 @@ namespace App.Claims
 
         public override void OnSaveInstanceState(Bundle outState)
         {
-            ((Android.OS.BaseBundle)outState).PutString(ResourceStrings.GetString(18613), ViewModel.PaymentAmount);
-            ((Android.OS.BaseBundle)outState).PutString(ResourceStrings.GetString(18915), ViewModel.PaymentDate);
-            ((Android.OS.BaseBundle)outState).PutString(ResourceStrings.GetString(18890), ViewModel.PaymentFrequencyDisplayText);
-            ((Android.OS.BaseBundle)outState).PutString(ResourceStrings.GetString(18857), ViewModel.AccountDetailLabel);
-            ((Android.OS.BaseBundle)outState).PutBoolean(ResourceStrings.GetString(18690), ViewModel.HasDirectDebitSetup);
+            outState.PutString(ResourceStrings.GetString(18613), ViewModel.PaymentAmount);
+            outState.PutString(ResourceStrings.GetString(18915), ViewModel.PaymentDate);
+            outState.PutString(ResourceStrings.GetString(18890), ViewModel.PaymentFrequencyDisplayText);
+            outState.PutString(ResourceStrings.GetString(18857), ViewModel.AccountDetailLabel);
+            outState.PutBoolean(ResourceStrings.GetString(18690), ViewModel.HasDirectDebitSetup);
 
             // A null type is saved as 5, and restore casts whatever int comes back straight to the
             // nullable enum, so after recreation the type is never null; the same holds for the
             // card type below.
             System.Nullable<PaymentOptionType> paymentType = ViewModel.PaymentType;
-            ((Android.OS.BaseBundle)outState).PutInt(ResourceStrings.GetString(18933), paymentType.HasValue ? (int)paymentType.GetValueOrDefault() : 5);
+            outState.PutInt(ResourceStrings.GetString(18933), paymentType.HasValue ? (int)paymentType.GetValueOrDefault() : 5);
 
             System.Nullable<CardType> cardType = ViewModel.CreditCardType;
-            ((Android.OS.BaseBundle)outState).PutInt(ResourceStrings.GetString(19026), cardType.HasValue ? (int)cardType.GetValueOrDefault() : 5);
+            outState.PutInt(ResourceStrings.GetString(19026), cardType.HasValue ? (int)cardType.GetValueOrDefault() : 5);
 
             // The base state is saved after the screen's own values, all in the same bundle.
             base.OnSaveInstanceState(outState);
@@ -159,15 +159,15 @@ namespace App.Claims
 
             // Runs only when there is saved state; on a fresh start the view model keeps the
             // values it already had. Missing strings come back as empty rather than null.
-            this.ViewModel.PaymentAmount = ((Android.OS.BaseBundle)savedInstanceState).GetString(ResourceStrings.GetString(19061), string.Empty);
-            this.ViewModel.PaymentDate = ((Android.OS.BaseBundle)savedInstanceState).GetString(ResourceStrings.GetString(19119), string.Empty);
-            this.ViewModel.PaymentFrequencyDisplayText = ((Android.OS.BaseBundle)savedInstanceState).GetString(ResourceStrings.GetString(19251), string.Empty);
-            this.ViewModel.AccountDetailLabel = ((Android.OS.BaseBundle)savedInstanceState).GetString(ResourceStrings.GetString(19222), string.Empty);
-            this.ViewModel.HasDirectDebitSetup = ((Android.OS.BaseBundle)savedInstanceState).GetBoolean(ResourceStrings.GetString(19085));
+            this.ViewModel.PaymentAmount = savedInstanceState.GetString(ResourceStrings.GetString(19061), string.Empty);
+            this.ViewModel.PaymentDate = savedInstanceState.GetString(ResourceStrings.GetString(19119), string.Empty);
+            this.ViewModel.PaymentFrequencyDisplayText = savedInstanceState.GetString(ResourceStrings.GetString(19251), string.Empty);
+            this.ViewModel.AccountDetailLabel = savedInstanceState.GetString(ResourceStrings.GetString(19222), string.Empty);
+            this.ViewModel.HasDirectDebitSetup = savedInstanceState.GetBoolean(ResourceStrings.GetString(19085));
             // GetInt returns 0 when the key is absent, so a missing entry restores as the enum
             // value 0, not as null.
-            this.ViewModel.PaymentType = (PaymentOptionType?)((Android.OS.BaseBundle)savedInstanceState).GetInt(ResourceStrings.GetString(19137));
-            this.ViewModel.CreditCardType = (CardType?)((Android.OS.BaseBundle)savedInstanceState).GetInt(ResourceStrings.GetString(19272));
+            this.ViewModel.PaymentType = (PaymentOptionType?)savedInstanceState.GetInt(ResourceStrings.GetString(19137));
+            this.ViewModel.CreditCardType = (CardType?)savedInstanceState.GetInt(ResourceStrings.GetString(19272));
         }
 
         protected override void AttachBindings()

@@ -28,22 +28,22 @@ namespace App.Claims
             this.UnwireEvents();
             if ((object)this.collapsingToolbar != null)
             {
-                ((Java.Lang.Object)this.collapsingToolbar).Dispose();
+                this.collapsingToolbar.Dispose();
                 this.collapsingToolbar = null;
             }
             if ((object)this.appBar != null)
             {
-                ((Java.Lang.Object)this.appBar).Dispose();
+                this.appBar.Dispose();
                 this.appBar = null;
             }
             if ((object)this.toolbar != null)
             {
-                ((Java.Lang.Object)this.toolbar).Dispose();
+                this.toolbar.Dispose();
                 this.toolbar = null;
             }
             if ((object)this.categoryPanel != null)
             {
-                ((Java.Lang.Object)this.categoryPanel).Dispose();
+                this.categoryPanel.Dispose();
                 this.categoryPanel = null;
             }
             if ((object)this.providerTypeValue != null)
@@ -54,14 +54,14 @@ namespace App.Claims
                 this.providerTypeValue.Regeneration = null;
                 this.providerTypeValue.Items = null;
                 ((Android.Widget.AdapterView<Android.Widget.ISpinnerAdapter>)this.providerTypeSpinner).Adapter = (Android.Widget.ISpinnerAdapter)null;
-                ((Java.Lang.Object)this.providerTypeValue).Dispose();
+                this.providerTypeValue.Dispose();
                 this.providerTypeValue = null;
             }
             if ((object)this.providerTypeSpinner != null)
             {
                 ((Android.Widget.AdapterView<Android.Widget.ISpinnerAdapter>)this.providerTypeSpinner).Adapter = (Android.Widget.ISpinnerAdapter)null;
-                ((Android.Views.View)this.providerTypeSpinner).SetOnTouchListener((Android.Views.View.IOnTouchListener)null);
-                ((Java.Lang.Object)this.providerTypeSpinner).Dispose();
+                this.providerTypeSpinner.SetOnTouchListener((Android.Views.View.IOnTouchListener)null);
+                this.providerTypeSpinner.Dispose();
                 this.providerTypeSpinner = null;
             }
             if ((object)this.searchTermValue != null)
@@ -70,29 +70,29 @@ namespace App.Claims
                 this.searchTermValue.Regeneration = null;
                 this.searchTermValue.Items = null;
                 ((Android.Widget.AdapterView<Android.Widget.ISpinnerAdapter>)this.positionSpinner).Adapter = (Android.Widget.ISpinnerAdapter)null;
-                ((Java.Lang.Object)this.searchTermValue).Dispose();
+                this.searchTermValue.Dispose();
                 this.searchTermValue = null;
             }
             if ((object)this.positionSpinner != null)
             {
                 ((Android.Widget.AdapterView<Android.Widget.ISpinnerAdapter>)this.positionSpinner).Adapter = (Android.Widget.ISpinnerAdapter)null;
-                ((Android.Views.View)this.positionSpinner).SetOnTouchListener((Android.Views.View.IOnTouchListener)null);
-                ((Java.Lang.Object)this.positionSpinner).Dispose();
+                this.positionSpinner.SetOnTouchListener((Android.Views.View.IOnTouchListener)null);
+                this.positionSpinner.Dispose();
                 this.positionSpinner = null;
             }
             if ((object)this.emptyView != null)
             {
-                ((Java.Lang.Object)this.emptyView).Dispose();
+                this.emptyView.Dispose();
                 this.emptyView = null;
             }
             if ((object)this.memberBadge != null)
             {
-                ((Java.Lang.Object)this.memberBadge).Dispose();
+                this.memberBadge.Dispose();
                 this.memberBadge = null;
             }
             if ((object)this.contentRoot != null)
             {
-                ((Java.Lang.Object)this.contentRoot).Dispose();
+                this.contentRoot.Dispose();
                 this.contentRoot = null;
             }
             if ((object)this.expandAnimator != null)
@@ -100,15 +100,15 @@ namespace App.Claims
                 // The update handler is removed and the animator cancelled before disposal, so no
                 // update callback reaches this fragment during or after teardown.
                 this.expandAnimator.Update -= new EventHandler<Android.Animation.ValueAnimator.AnimatorUpdateEventArgs>(this.OnAnimationUpdate);
-                ((Android.Animation.Animator)this.expandAnimator).Cancel();
-                ((Java.Lang.Object)this.expandAnimator).Dispose();
+                this.expandAnimator.Cancel();
+                this.expandAnimator.Dispose();
                 this.expandAnimator = null;
             }
             if ((object)this.collapseAnimator != null)
             {
                 this.collapseAnimator.Update -= new EventHandler<Android.Animation.ValueAnimator.AnimatorUpdateEventArgs>(this.OnAnimationUpdate);
-                ((Android.Animation.Animator)this.collapseAnimator).Cancel();
-                ((Java.Lang.Object)this.collapseAnimator).Dispose();
+                this.collapseAnimator.Cancel();
+                this.collapseAnimator.Dispose();
                 this.collapseAnimator = null;
             }
             if ((object)this.fadeInAnimator != null)
@@ -117,70 +117,70 @@ namespace App.Claims
                 // the cancel still reaches a live fragment.
                 this.fadeInAnimator.Cancel();
                 this.fadeInAnimator.AnimationStart -= new EventHandler(this.OnExpandAnimationStart);
-                ((Java.Lang.Object)this.fadeInAnimator).Dispose();
+                this.fadeInAnimator.Dispose();
                 this.fadeInAnimator = null;
             }
             if ((object)this.fadeOutAnimator != null)
             {
                 this.fadeOutAnimator.Cancel();
                 this.fadeOutAnimator.AnimationStart -= new EventHandler(this.OnCollapseAnimationStart);
-                ((Java.Lang.Object)this.fadeOutAnimator).Dispose();
+                this.fadeOutAnimator.Dispose();
                 this.fadeOutAnimator = null;
             }
             if ((object)this.emptyStateText != null)
             {
-                ((Java.Lang.Object)this.emptyStateText).Dispose();
+                this.emptyStateText.Dispose();
                 this.emptyStateText = null;
             }
             if ((object)this.headerDivider != null)
             {
-                ((Java.Lang.Object)this.headerDivider).Dispose();
+                this.headerDivider.Dispose();
                 this.headerDivider = null;
             }
             if ((object)this.filterPanel != null)
             {
-                ((Java.Lang.Object)this.filterPanel).Dispose();
+                this.filterPanel.Dispose();
                 this.filterPanel = null;
             }
             if ((object)this.mapToggleButton != null)
             {
-                ((Java.Lang.Object)this.mapToggleButton).Dispose();
+                this.mapToggleButton.Dispose();
                 this.mapToggleButton = null;
             }
             if ((object)this.floatingControls != null)
             {
-                ((Java.Lang.Object)this.floatingControls).Dispose();
+                this.floatingControls.Dispose();
                 this.floatingControls = null;
             }
             if ((object)this.EmptyStateView != null)
             {
-                ((Java.Lang.Object)this.EmptyStateView).Dispose();
+                this.EmptyStateView.Dispose();
                 this.EmptyStateView = null;
             }
             if ((object)this.bottomSheet != null)
             {
-                ((Java.Lang.Object)this.bottomSheet).Dispose();
+                this.bottomSheet.Dispose();
                 this.bottomSheet = null;
             }
             if ((object)this.providerListAdapter != null)
             {
                 this.providerListAdapter.ShownChanged -= new EventHandler<bool>(this.SetMapInteractive);
-               ((Java.Lang.Object)this.providerListAdapter).Dispose();
+               this.providerListAdapter.Dispose();
                 this.providerListAdapter = null;
             }
             if ((object)this.resultCountText != null)
             {
-                ((Java.Lang.Object)this.resultCountText).Dispose();
+                this.resultCountText.Dispose();
                 this.resultCountText = null;
             }
             if ((object)this.ResultsList != null)
             {
-               ((Java.Lang.Object)this.ResultsList).Dispose();
+               this.ResultsList.Dispose();
                 this.ResultsList = null;
             }
             if ((object)this.mapPanel != null)
             {
-               ((Java.Lang.Object)this.mapPanel).Dispose();
+               this.mapPanel.Dispose();
                 this.mapPanel = null;
             }
             if ((object)this.clusterManager != null)
@@ -189,14 +189,14 @@ namespace App.Claims
                 // cannot run between that null check and the listener assignment.
                 lock (this.clusterManager)
                 {
-                    ((Java.Lang.Object)this.clusterManager).Dispose();
+                    this.clusterManager.Dispose();
                     this.clusterManager = null;
                 }
             }
             if ((object)this.transitionSet != null)
             {
-                ((Android.Animation.Animator)this.transitionSet).Cancel();
-                ((Java.Lang.Object)this.transitionSet).Dispose();
+                this.transitionSet.Cancel();
+                this.transitionSet.Dispose();
                 this.transitionSet = null;
             }
             if (this.searchAreaPolygons != null)
@@ -205,13 +205,13 @@ namespace App.Claims
                 // the list alone would not release them.
                 foreach (Android.Gms.Maps.Model.Polygon polygon in this.searchAreaPolygons)
                 {
-                    ((Java.Lang.Object)polygon).Dispose();
+                    polygon.Dispose();
                 }
                 this.searchAreaPolygons = null;
             }
             if ((object)this.MapFragment != null)
             {
-                ((Java.Lang.Object)this.MapFragment).Dispose();
+                this.MapFragment.Dispose();
                 this.MapFragment = null;
             }
             if ((object)this.googleMap != null)
@@ -219,22 +219,22 @@ namespace App.Claims
                 // The map-loaded callback is cleared so the map cannot call back into this
                 // fragment after it is gone.
                 this.googleMap.SetOnMapLoadedCallback((Android.Gms.Maps.GoogleMap.IOnMapLoadedCallback)null);
-                ((Java.Lang.Object)this.googleMap).Dispose();
+                this.googleMap.Dispose();
                 this.googleMap = null;
             }
             if ((object)this.MapOverlayView != null)
             {
-                ((Java.Lang.Object)this.MapOverlayView).Dispose();
+                this.MapOverlayView.Dispose();
                 this.MapOverlayView = null;
             }
             if ((object)this.resultsAdapter != null)
             {
-                ((Java.Lang.Object)this.resultsAdapter).Dispose();
+                this.resultsAdapter.Dispose();
                 this.resultsAdapter = null;
             }
             if ((object)this.suburbInput != null)
             {
-                ((Java.Lang.Object)this.suburbInput).Dispose();
+                this.suburbInput.Dispose();
                 this.suburbInput = null;
             }
             // Pending cluster and item are plain disposables, not Java views, so they are disposed
@@ -255,7 +255,7 @@ namespace App.Claims
                 // so later code that uses the map still finds an empty dictionary instead of null.
                 foreach (KeyValuePair<PartnershipType, Android.Gms.Maps.Model.BitmapDescriptor> current in this.PartnershipMarkerIcons)
                 {
-                    ((Java.Lang.Object)current.Value).Dispose();
+                    current.Value.Dispose();
                 }
                 Dictionary<PartnershipType, Android.Gms.Maps.Model.BitmapDescriptor> bitmapDescriptors = this.PartnershipMarkerIcons;
                 if (bitmapDescriptors != null)
@@ -263,17 +263,17 @@ namespace App.Claims
             }
             if ((object)this.filterSpinner != null)
             {
-                ((Java.Lang.Object)this.filterSpinner).Dispose();
+                this.filterSpinner.Dispose();
                 this.filterSpinner = null;
             }
             if ((object)this.providerFilterValue != null)
             {
-                ((Java.Lang.Object)this.providerFilterValue).Dispose();
+                this.providerFilterValue.Dispose();
                 this.providerFilterValue = null;
             }
             if ((object)this.windowInsets != null)
             {
-                ((Java.Lang.Object)this.windowInsets).Dispose();
+                this.windowInsets.Dispose();
                 this.windowInsets = null;
             }
             if ((object)this.mapViewState != null)
@@ -360,7 +360,7 @@ namespace App.Claims
             this.providerListAdapter.ShownChanged += new EventHandler<bool>(this.SetMapInteractive);
             ((View)this.emptyStateText).Click += new EventHandler(this.OnToggleClicked);
             this.toolbar.NavigationClick += new EventHandler<AndroidX.AppCompat.Widget.Toolbar.NavigationClickEventArgs>(this.OnNavigationClicked);
-            ((Android.Widget.TextView)this.suburbInput).EditorAction += new EventHandler<Android.Widget.TextView.EditorActionEventArgs>(this.OnSuburbEditorAction);
+            this.suburbInput.EditorAction += new EventHandler<Android.Widget.TextView.EditorActionEventArgs>(this.OnSuburbEditorAction);
             // View model events outlive the fragment's views, which is why they are the most
             // important ones to unwire.
             ViewModel.FilterChanged += new EventHandler<SearchStateContainer>(this.OnViewModelStateChanged);
@@ -401,7 +401,7 @@ namespace App.Claims
             ViewModel.PracticeSelected -= new EventHandler<Practice>(this.OnPracticeSelected);
             ViewModel.ListResults.CollectionChanged -= new NotifyCollectionChangedEventHandler(this.OnResultsCollectionChanged);
             if ((object)this.suburbInput != null)
-                ((Android.Widget.TextView)this.suburbInput).EditorAction -= new EventHandler<Android.Widget.TextView.EditorActionEventArgs>(this.OnSuburbEditorAction);
+                this.suburbInput.EditorAction -= new EventHandler<Android.Widget.TextView.EditorActionEventArgs>(this.OnSuburbEditorAction);
             this.providerTypeSpinner?.SetOnTouchListener((View.IOnTouchListener)null);
             this.positionSpinner?.SetOnTouchListener((View.IOnTouchListener)null);
             if ((object)this.toolbar != null)

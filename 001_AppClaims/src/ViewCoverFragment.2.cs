@@ -571,7 +571,7 @@ namespace App.Claims
         {
             if (Activity != null)
             {
-                ((Android.App.Activity)this.Activity).OnBackPressed();
+                this.Activity.OnBackPressed();
             }
         }
 
