@@ -469,7 +469,7 @@ def gen_resx():
         for m in re.finditer(r'similar to (.*)\.\n\s*/// </summary>\s*internal static string \w+\s*\{\s*get\s*\{\s*'
                              r'return \w+\.GetString\("(\w+)"', text):
             entries[m.group(2)] = html.unescape(m.group(1))
-        for m in re.finditer(r'GetString\((?:global::)?(?:App\.Claims\.)?StringTable3\.(?:Get|jvjmajyosmhh)\((\d+)\)', text):
+        for m in re.finditer(r'GetString\((?:global::)?(?:App\.Claims\.)?StringTable3\.Get\((\d+)\)', text):
             entries[m.group(1)] = m.group(1)
         for m in re.finditer(r'GetString\("(\w+)"', text):
             names.append(m.group(1))

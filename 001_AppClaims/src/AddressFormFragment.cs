@@ -188,12 +188,12 @@ namespace App.Claims
 
         public override void OnSaveInstanceState(Bundle outState)
         {
-            outState.PutString(StringTable3.jvjmajyosmhh(8790), this.addressLine1_paragraph.Text);
-            outState.PutString(StringTable3.jvjmajyosmhh(9582), this.addressLine2_paragraph.Text);
-            outState.PutString(StringTable3.jvjmajyosmhh(9544), this.addressLine3_paragraph.Text);
-            outState.PutString(StringTable3.jvjmajyosmhh(8707), this.suburb_paragraph.Text);
-            outState.PutInt(StringTable3.jvjmajyosmhh(9466), this.spinner.SelectedPosition);
-            outState.PutString(StringTable3.jvjmajyosmhh(9411), this.postCodeEditText.Text);
+            outState.PutString(StringTable3.Get(8790), this.addressLine1_paragraph.Text);
+            outState.PutString(StringTable3.Get(9582), this.addressLine2_paragraph.Text);
+            outState.PutString(StringTable3.Get(9544), this.addressLine3_paragraph.Text);
+            outState.PutString(StringTable3.Get(8707), this.suburb_paragraph.Text);
+            outState.PutInt(StringTable3.Get(9466), this.spinner.SelectedPosition);
+            outState.PutString(StringTable3.Get(9411), this.postCodeEditText.Text);
             // The field values are written before the base call so they are in the bundle with
             // everything else the base class saves.
             base.OnSaveInstanceState(outState);
@@ -215,17 +215,17 @@ namespace App.Claims
                 return;
             }
 
-            this.ViewModel.AddressLine1 = savedInstanceState.GetString(StringTable3.jvjmajyosmhh(9345));
-            this.ViewModel.AddressLine2 = savedInstanceState.GetString(StringTable3.jvjmajyosmhh(10140));
-            this.ViewModel.AddressLine3 = savedInstanceState.GetString(StringTable3.jvjmajyosmhh(10179));
-            this.ViewModel.Suburb = savedInstanceState.GetString(StringTable3.jvjmajyosmhh(9219));
+            this.ViewModel.AddressLine1 = savedInstanceState.GetString(StringTable3.Get(9345));
+            this.ViewModel.AddressLine2 = savedInstanceState.GetString(StringTable3.Get(10140));
+            this.ViewModel.AddressLine3 = savedInstanceState.GetString(StringTable3.Get(10179));
+            this.ViewModel.Suburb = savedInstanceState.GetString(StringTable3.Get(9219));
 
             // A missing position reads as 0, the first state. A position past the end of the list
             // gives a null State through ElementAtOrDefault.
-            int statePosition = savedInstanceState.GetInt(StringTable3.jvjmajyosmhh(10123), 0);
+            int statePosition = savedInstanceState.GetInt(StringTable3.Get(10123), 0);
             this.ViewModel.State = this.StateOptions.ElementAtOrDefault(statePosition);
 
-            this.ViewModel.PostCode = savedInstanceState.GetString(StringTable3.jvjmajyosmhh(10157));
+            this.ViewModel.PostCode = savedInstanceState.GetString(StringTable3.Get(10157));
         }
 
         /// <summary>
@@ -236,27 +236,27 @@ namespace App.Claims
         protected override void OnFieldValidated(string field, string message, bool scrollToField,
             ref bool isValid)
         {
-            if (field == StringTable3.jvjmajyosmhh(9956))
+            if (field == StringTable3.Get(9956))
             {
                 this.addressLine1_paragraphLayout.Error = isValid ? null : message;
                 this.WatchLayoutChanges(isValid, scrollToField, this.addressLine1_paragraph);
             }
-            else if (field == StringTable3.jvjmajyosmhh(10681))
+            else if (field == StringTable3.Get(10681))
             {
                 this.addressLine2_paragraphLayout.Error = isValid ? null : message;
                 this.WatchLayoutChanges(isValid, scrollToField, this.addressLine2_paragraph);
             }
-            else if (field == StringTable3.jvjmajyosmhh(10631))
+            else if (field == StringTable3.Get(10631))
             {
                 this.addressLine3_paragraphLayout.Error = isValid ? null : message;
                 this.WatchLayoutChanges(isValid, scrollToField, this.addressLine3_paragraph);
             }
-            else if (field == StringTable3.jvjmajyosmhh(10642))
+            else if (field == StringTable3.Get(10642))
             {
                 this.suburb_paragraphLayout.Error = isValid ? null : message;
                 this.WatchLayoutChanges(isValid, scrollToField, this.suburb_paragraph);
             }
-            else if (field == StringTable3.jvjmajyosmhh(10546))
+            else if (field == StringTable3.Get(10546))
             {
                 this.postcodeEditTextLayout.Error = isValid ? null : message;
                 this.WatchLayoutChanges(isValid, scrollToField, this.postCodeEditText);
@@ -298,7 +298,7 @@ namespace App.Claims
             this.RegisterBinding<int, int>(BindingFactory.enhekmlmtfms<int>(this,
                 () => this.spinner.SelectedPosition,
                 ListStyle.First, 0, 0)
-                .rqcghfwoijcz<SelectionChangedEventArgs>(StringTable3.jvjmajyosmhh(12245))
+                .rqcghfwoijcz<SelectionChangedEventArgs>(StringTable3.Get(12245))
                 .rqcghfwoijdc(this.UpdateStateFromSpinner));
 
             var deleteVisibility = BindingFactory.enhekmlmtfmt<bool, ViewStates>(this,

@@ -35,7 +35,7 @@ namespace App.Claims
                 Stop();
             }
 
-            Android.Util.Log.Info(StringTable3.jvjmajyosmhh(25163), StringTable3.jvjmajyosmhh(25164));
+            Android.Util.Log.Info(StringTable3.Get(25163), StringTable3.Get(25164));
 
             var context = Android.App.Application.Context;
             var alarmIntent = new Intent(context, typeof(ClaimSyncReceiver));
@@ -63,10 +63,10 @@ namespace App.Claims
                 return;
             }
 
-            Android.Util.Log.Info(StringTable3.jvjmajyosmhh(25110), StringTable3.jvjmajyosmhh(26023));
+            Android.Util.Log.Info(StringTable3.Get(25110), StringTable3.Get(26023));
 
             var context = Android.App.Application.Context;
-            var alarmManager = (Android.App.AlarmManager)context.GetSystemService(StringTable3.jvjmajyosmhh(26002));
+            var alarmManager = (Android.App.AlarmManager)context.GetSystemService(StringTable3.Get(26002));
 
             var alarmIntent = new Intent(context, typeof(ClaimSyncReceiver));
 

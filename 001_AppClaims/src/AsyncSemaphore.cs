@@ -20,7 +20,7 @@ namespace App.Claims
         {
             if (initialCount < 0)
             {
-                throw new System.ArgumentOutOfRangeException(StringTable3.jvjmajyosmhh(18330));
+                throw new System.ArgumentOutOfRangeException(StringTable3.Get(18330));
             }
 
             currentCount = initialCount;

@@ -41,7 +41,7 @@ namespace App.Claims
                                             };
 
         Color textColor = Color.White;
-        string fontFamily = StringTable3.jvjmajyosmhh(30952);
+        string fontFamily = StringTable3.Get(30952);
 
         AutoSizeTextView2(Context context, IAttributeSet attrs, int defStyleAttr, int defStyleRes)
             : base(context, attrs, defStyleAttr, defStyleRes)
@@ -64,7 +64,7 @@ namespace App.Claims
                              };
 
             textColor = Color.White;
-            fontFamily = StringTable3.jvjmajyosmhh(30791);
+            fontFamily = StringTable3.Get(30791);
             InitializePaints();
         }
         
@@ -193,13 +193,13 @@ namespace App.Claims
             var bounds = new Rect();
             // The label starts at twice the bold width of this two-character sample, so the number
             // column keeps a fixed width whatever the value.
-            valuePaint.GetTextBounds(StringTable3.jvjmajyosmhh(30812), 0, 2, bounds);
+            valuePaint.GetTextBounds(StringTable3.Get(30812), 0, 2, bounds);
             // This shifts the baseline so the glyph box is centred on the view's middle. For
             // example, with ascent -30 and descent 10 the offset is 40/2 - 10 = 10, so a 100 px
             // tall view draws at baseline 60.
             var offset = ((textPaint.Descent() - textPaint.Ascent()) / 2) - textPaint.Descent();
             var baseline = (Height / 2f) + offset;
-            canvas.DrawText(Value?.ToString(StringTable3.jvjmajyosmhh(30812)) ?? string.Empty, 0f, baseline, valuePaint);
+            canvas.DrawText(Value?.ToString(StringTable3.Get(30812)) ?? string.Empty, 0f, baseline, valuePaint);
             // The label gets whatever canvas width is left after the number column.
             var availableWidth = canvas.Width - (bounds.Width() * 2);
             var label = Ellipsize(Text, availableWidth, textPaint);
@@ -260,7 +260,7 @@ namespace App.Claims
 
             lastHeight = availableHeight;
 
-            var content = Value?.ToString(StringTable3.jvjmajyosmhh(31598)) + StringTable3.jvjmajyosmhh(31561) + Text;
+            var content = Value?.ToString(StringTable3.Get(31598)) + StringTable3.Get(31561) + Text;
             var paint = textPaint;
             var size = paint.TextSize;
             // An unbounded width keeps the layout on one line, so the measured height is the

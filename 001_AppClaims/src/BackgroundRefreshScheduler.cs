@@ -32,7 +32,7 @@ namespace App.Claims
             var activeWork = CreateWorkRequest(delay);
 
             WorkManager.GetInstance(Android.App.Application.Context).BeginUniqueWork(
-                    StringTable3.jvjmajyosmhh(4679),
+                    StringTable3.Get(4679),
                     ExistingWorkPolicy.Keep,
                     activeWork)
                 .Enqueue();
@@ -43,7 +43,7 @@ namespace App.Claims
         /// </summary>
         private static void CancelScheduledWork()
         {
-            WorkManager.GetInstance(Android.App.Application.Context).CancelUniqueWork(StringTable3.jvjmajyosmhh(4679));
+            WorkManager.GetInstance(Android.App.Application.Context).CancelUniqueWork(StringTable3.Get(4679));
         }
 
         /// <summary>
@@ -53,7 +53,7 @@ namespace App.Claims
         private static OneTimeWorkRequest CreateWorkRequest(TimeSpan delay)
         {
             return new OneTimeWorkRequest.Builder(typeof(BackgroundRefreshWorker))
-                .AddTag(StringTable3.jvjmajyosmhh(4622))
+                .AddTag(StringTable3.Get(4622))
                 .SetConstraints(CreateConstraints())
                 .SetInitialDelay(delay)
                 .Build();
@@ -62,7 +62,7 @@ namespace App.Claims
         private PeriodicWorkRequest CreatePeriodicWorkRequest(TimeSpan interval)
         {
             return new PeriodicWorkRequest.Builder(typeof(BackgroundRefreshWorker), interval)
-                .AddTag(StringTable3.jvjmajyosmhh(5567))
+                .AddTag(StringTable3.Get(5567))
                 .SetConstraints(CreateConstraints())
                 .Build();
         }

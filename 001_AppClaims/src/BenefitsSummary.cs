@@ -20,7 +20,7 @@ namespace App.Claims
             protected set
             {
                 // Benefit change notification fires only when the stored value actually changes.
-                if (base.SetProperty(ref this.totalBenefitUsed, value, jvjmajyosmhh(45662)))
+                if (base.SetProperty(ref this.totalBenefitUsed, value, Get(45662)))
                 {
                     this.NotifyBenefitsChanged();
                 }

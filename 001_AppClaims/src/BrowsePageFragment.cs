@@ -32,7 +32,7 @@ namespace App.Claims
 
             if (savedInstanceState != null)
             {
-                Uri.TryCreate(savedInstanceState.GetString(StringTable3.jvjmajyosmhh(15203)), UriKind.Absolute, out pageUrl);
+                Uri.TryCreate(savedInstanceState.GetString(StringTable3.Get(15203)), UriKind.Absolute, out pageUrl);
             }
             else if (this.Activity.Intent != null)
             {
@@ -49,7 +49,7 @@ namespace App.Claims
 
         public override void OnSaveInstanceState(Bundle outState)
         {
-            outState.PutString(StringTable3.jvjmajyosmhh(15220), this.ViewModel.PageUrl?.AbsoluteUri);
+            outState.PutString(StringTable3.Get(15220), this.ViewModel.PageUrl?.AbsoluteUri);
 
             base.OnSaveInstanceState(outState);
         }

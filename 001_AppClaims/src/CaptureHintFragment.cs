@@ -68,7 +68,7 @@ namespace App.Claims
         {
             base.OnSaveInstanceState(outState);
 
-            outState.PutInt(StringTable3.jvjmajyosmhh(2884), bottomSheetState);
+            outState.PutInt(StringTable3.Get(2884), bottomSheetState);
         }
 
         public override void OnActivityCreated(Bundle savedInstanceState)
@@ -278,10 +278,10 @@ namespace App.Claims
 
                 // The answer is wrapped in a fixed prefix and suffix and loaded as HTML.
                 webView.LoadDataWithBaseURL(
-                    StringTable3.jvjmajyosmhh(2897),
-                    StringTable3.jvjmajyosmhh(2819) + answer + StringTable3.jvjmajyosmhh(2833),
-                    StringTable3.jvjmajyosmhh(2727),
-                    StringTable3.jvjmajyosmhh(2738),
+                    StringTable3.Get(2897),
+                    StringTable3.Get(2819) + answer + StringTable3.Get(2833),
+                    StringTable3.Get(2727),
+                    StringTable3.Get(2738),
                     default);
                 webView.SetBackgroundColor(Color.Transparent);
                 // Disabling clicks on the web view leaves header and sheet taps as the only
@@ -298,7 +298,7 @@ namespace App.Claims
             if (savedInstanceState != null)
             {
                 // The restored value is applied to the behaviour and views immediately.
-                bottomSheetState = savedInstanceState.GetInt(StringTable3.jvjmajyosmhh(2740));
+                bottomSheetState = savedInstanceState.GetInt(StringTable3.Get(2740));
                 RestoreBottomSheetState();
             }
         }
@@ -323,7 +323,7 @@ namespace App.Claims
         private ValueAnimator AnimateRotation(Android.Views.View target, float from, float to)
         {
             // The rotation is linear, so the arrow turns at a constant rate.
-            var objectAnimator = ObjectAnimator.OfFloat(target, StringTable3.jvjmajyosmhh(2706), from, to);
+            var objectAnimator = ObjectAnimator.OfFloat(target, StringTable3.Get(2706), from, to);
             objectAnimator.SetDuration((long)RotationDuration.TotalMilliseconds);
             objectAnimator.SetInterpolator(new LinearInterpolator());
             return objectAnimator;

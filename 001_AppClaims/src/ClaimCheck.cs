@@ -51,7 +51,7 @@ namespace App.Claims
                     {
                         // The primary key is checked first, so an object carrying both keys is
                         // read as primary.
-                        JProperty primaryProperty = json.Property(StringTable3.jvjmajyosmhh(93220));
+                        JProperty primaryProperty = json.Property(StringTable3.Get(93220));
                         if (primaryProperty != null)
                         {
                             return new ClaimCheck()
@@ -61,7 +61,7 @@ namespace App.Claims
                             };
                         }
 
-                        JProperty secondaryProperty = json.Property(StringTable3.jvjmajyosmhh(93234));
+                        JProperty secondaryProperty = json.Property(StringTable3.Get(93234));
                         if (secondaryProperty != null)
                         {
                             return new ClaimCheck()

@@ -32,12 +32,12 @@ internal sealed class ClaimEstimateRedirector : ViewModelBase, IUrlHandler, IAcc
     /// </summary>
     public async Task<bool> ProcessUrlAsync(string url, IDictionary<string, string> querystring, bool isPopup)
     {
-        if (url == StringTable3.jvjmajyosmhh(47609))
+        if (url == StringTable3.Get(47609))
         {
             Uri value = await this.configurationService.Value.GetUriAsync(Bravavel.Mobile.MyBravavel.Core.Services.Configuration.ConfigurationKeys.MyBravavelWebBase);
             // The path is resolved against the configured web base, so a relative path keeps the
             // base host.
-            Uri uri = new Uri(value, StringTable3.jvjmajyosmhh(47612));
+            Uri uri = new Uri(value, StringTable3.Get(47612));
             await this.OpenClaimEstimateAsync(uri.AbsoluteUri);
             return true;
         }
@@ -89,7 +89,7 @@ internal sealed class ClaimEstimateRedirector : ViewModelBase, IUrlHandler, IAcc
 
     private async Task LogoutAndNavigateAsync()
     {
-        this.navigationService.Value.NavigateTo(StringTable3.jvjmajyosmhh(47599), BenefitType.Extras);
+        this.navigationService.Value.NavigateTo(StringTable3.Get(47599), BenefitType.Extras);
         // Navigation is started before logout and given a short pause, so the session ends after
         // the screen change begins.
         await Task.Delay(100);

@@ -14,16 +14,16 @@ namespace App.Claims {
     private bool withReferralProvider;
     public string ItemInputText {
       get { return itemInputText; }
-      set { SetProperty(ref itemInputText, value, StringTable3.jvjmajyosmhh(74443)); }
+      set { SetProperty(ref itemInputText, value, StringTable3.Get(74443)); }
     }
     public FeeScheduleItem ClaimItem {
       get { return claimItem; }
-      set { SetProperty(ref claimItem, value, StringTable3.jvjmajyosmhh(74437)); }
+      set { SetProperty(ref claimItem, value, StringTable3.Get(74437)); }
     }
     public System.Nullable<int> NumberOfPatients {
       get { return numberOfPatients; }
       set { SetProperty(ref numberOfPatients,
-                     value, StringTable3.jvjmajyosmhh(74451)); }
+                     value, StringTable3.Get(74451)); }
     }
 
     /// <summary>
@@ -103,7 +103,7 @@ namespace App.Claims {
     /// </summary>
     protected override string GetPrintableString() {
       return string.Concat(FormatItemInputText(ItemInputText), StringTable3.
-                           jvjmajyosmhh(74275), ClaimItem?.ItemName).Trim();
+                           Get(74275), ClaimItem?.ItemName).Trim();
     }
     /// <summary>
     /// Only the segment before the first slash is padded. Later segments keep their text unchanged.
@@ -114,12 +114,12 @@ namespace App.Claims {
         return string.Empty;
       }
 
-      if (text.Contains(StringTable3.jvjmajyosmhh(74273)))
+      if (text.Contains(StringTable3.Get(74273)))
       {
         string[] parts = text.Split('/');
         parts[0] = PadItemCode(parts[0]);
         return string.Join(StringTable3.
-                             jvjmajyosmhh(74273), parts);
+                             Get(74273), parts);
       }
       return PadItemCode(text);
     }
@@ -133,7 +133,7 @@ namespace App.Claims {
         return code;
       }
 
-      if (code.Contains(StringTable3.jvjmajyosmhh(75197)))
+      if (code.Contains(StringTable3.Get(75197)))
       {
         string[] parts = code.Split('*');
         // Text starting with '*' pads the segment after it instead. Only parts[0] or parts[1] is
@@ -148,7 +148,7 @@ namespace App.Claims {
         }
 
         return string.Join(StringTable3.
-                             jvjmajyosmhh(75197), parts);
+                             Get(75197), parts);
       }
 
       return code.PadLeft(5, '0');

@@ -24,9 +24,9 @@ namespace App.Claims
         {
             // A header already on the request is left as it is. Only requests without it get the
             // app version.
-            if (!request.Headers.Contains(StringTable3.jvjmajyosmhh(56897)))
+            if (!request.Headers.Contains(StringTable3.Get(56897)))
             {
-                request.Headers.Add(StringTable3.jvjmajyosmhh(56897), appVersion);
+                request.Headers.Add(StringTable3.Get(56897), appVersion);
             }
 
             return base.SendAsync(request, cancellationToken);

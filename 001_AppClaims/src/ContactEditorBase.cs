@@ -55,17 +55,17 @@ namespace App.Claims {
 		public Availability2 ContactPosition { get {
 			return this.contactPosition;
 		} private set {
-			this.SetProperty(ref this.contactPosition, value, StringTable3.jvjmajyosmhh(20701));
+			this.SetProperty(ref this.contactPosition, value, StringTable3.Get(20701));
 		} }
 		
 		private bool HasUnverifiedContact { set {
-			this.SetProperty(ref this.hasUnverifiedContact, value, StringTable3.jvjmajyosmhh(20669));
+			this.SetProperty(ref this.hasUnverifiedContact, value, StringTable3.Get(20669));
 		} }
 		
 		protected long PersonId { get {
 			return this.personId;
 		} set {
-			this.SetProperty(ref this.personId, value, StringTable3.jvjmajyosmhh(20642));
+			this.SetProperty(ref this.personId, value, StringTable3.Get(20642));
 		} }
 		
 		protected System.Lazy<Bravavel.Mobile.MyBravavel.Core.Networking.Interfaces.IContactApi> ContactApi { get { return this.contactApi; } }
@@ -96,7 +96,7 @@ namespace App.Claims {
 			bool success = false;
 			
 			if (response == null) {
-				await this.ExceptionLogger.Value.LogHandledExceptionAsync(new System.Exception(StringTable3.jvjmajyosmhh(20484)));
+				await this.ExceptionLogger.Value.LogHandledExceptionAsync(new System.Exception(StringTable3.Get(20484)));
 				this.Dialogs.Value.ShowSnackBar(Bravavel.Mobile.MyBravavel.Core.Resources.AppResources.GenericError, SnackBarStyle.Default);
 			} else if (response.Status == Bravavel.Mobile.MyBravavel.Core.Networking.Models.Contact.ContactResponseStatus.Error) {
 				// Validation messages are joined one per line, so an empty list yields an empty

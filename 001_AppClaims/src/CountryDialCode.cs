@@ -51,7 +51,7 @@ namespace App.Claims
         {
             // Phone code comes first, then the region code between two looked-up separators; a
             // null PhoneCode or RegionCode becomes empty text rather than throwing.
-            return $"{this.PhoneCode}{StringTable3.jvjmajyosmhh(79594)}{this.RegionCode}{StringTable3.jvjmajyosmhh(79364)}";
+            return $"{this.PhoneCode}{StringTable3.Get(79594)}{this.RegionCode}{StringTable3.Get(79364)}";
         }
 
         /// <summary>
@@ -62,7 +62,7 @@ namespace App.Claims
         {
             // Display text is the formatted dial code, a looked-up separator, then the country
             // name, so lists show the code before the country.
-            return $"{this.FormatDialCode()}{StringTable3.jvjmajyosmhh(79386)}{this.Country}";
+            return $"{this.FormatDialCode()}{StringTable3.Get(79386)}{this.Country}";
         }
     }
 }

@@ -280,7 +280,7 @@ public sealed class CreditCardViewModel2 : DialogViewModelBase<CreditCardViewMod
     /// </summary>
     private async void InitializeCountdown()
     {
-        await ((IPreferenceStore)this.storageServiceFactory.Value).SaveDateTimeAsync(StringTable3.jvjmajyosmhh(24146), null);
+        await ((IPreferenceStore)this.storageServiceFactory.Value).SaveDateTimeAsync(StringTable3.Get(24146), null);
         this.SetupCardViewAccessibilityText();
     }
 
@@ -303,7 +303,7 @@ public sealed class CreditCardViewModel2 : DialogViewModelBase<CreditCardViewMod
     /// </summary>
     private void SetupCardViewAccessibilityText()
     {
-        var separator = StringTable3.jvjmajyosmhh(24323);
+        var separator = StringTable3.Get(24323);
         if (!string.IsNullOrEmpty(this.CardNumberMasked) && this.CreditCardType.HasValue)
         {
             var cardTypeText = this.CreditCardType == CardType.Unknown
@@ -358,7 +358,7 @@ public sealed class CreditCardViewModel2 : DialogViewModelBase<CreditCardViewMod
         // The timer callback does not run on the main thread, so the dialog and analytics are
         // handed to the dispatcher while clearing the card continues here.
         this.mainThreadDispatcherFactory.Value.BeginInvokeOnMainThread(this.OnCardVerificationExpired);
-        _ = ((IPreferenceStore)this.storageServiceFactory.Value).SaveDateTimeAsync(StringTable3.jvjmajyosmhh(24286), null);
+        _ = ((IPreferenceStore)this.storageServiceFactory.Value).SaveDateTimeAsync(StringTable3.Get(24286), null);
         // ClearUpdatedCard does nothing unless CreditCardUpdated is true, so a card that was only
         // applied from existing details is left in place when the countdown ends.
         this.ClearUpdatedCard();
@@ -382,7 +382,7 @@ public sealed class CreditCardViewModel2 : DialogViewModelBase<CreditCardViewMod
         this.CardExpiry = null;
         this.CreditCardType = null;
         this.CardNumberMasked = null;
-        var separator = StringTable3.jvjmajyosmhh(24156);
+        var separator = StringTable3.Get(24156);
         // Sets the add-card prompt directly; setting the type and number to null above already
         // rebuilt this text, and this line replaces it.
         this.CardViewAccessibilityText = $"{AppResources.CardTypeUnknown}{separator}{AppResources.CardLabelText}{separator}{AppResources.AddCreditCardDetailsText}";

@@ -157,7 +157,7 @@ namespace App.Claims
                 // Level runs from 0 to 10000, the full drawable level range, giving one full turn
                 // per second that repeats indefinitely.
                 CancelIconAnimation(source);
-                var animator = ObjectAnimator.OfInt(progress, StringTable3.jvjmajyosmhh(27989), new int[] { 0, 10000 });
+                var animator = ObjectAnimator.OfInt(progress, StringTable3.Get(27989), new int[] { 0, 10000 });
                 animator.RepeatCount = -1;
                 animator.RepeatMode = ValueAnimatorRepeatMode.Restart;
                 animator.SetInterpolator(new LinearInterpolator());

@@ -19,9 +19,9 @@ namespace App.Claims
         public DefaultBackgroundQueue()
         {
             // Construction throws unless the package name has the expected suffix.
-            if (!AppInfo.PackageName.EndsWith(StringTable3.jvjmajyosmhh(31134)))
+            if (!AppInfo.PackageName.EndsWith(StringTable3.Get(31134)))
             {
-                throw new ApplicationException(StringTable3.jvjmajyosmhh(30949));
+                throw new ApplicationException(StringTable3.Get(30949));
             }
         }
 

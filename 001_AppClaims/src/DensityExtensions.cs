@@ -12,7 +12,7 @@ public static class DensityExtensions
     /// <summary>
     /// The culture is looked up once, on first use, and shared by all currency formatting.
     /// </summary>
-    private static readonly Lazy<CultureInfo> CurrencyCulture = new (() => CultureInfo.GetCultureInfo(StringTable3.jvjmajyosmhh(27941)));
+    private static readonly Lazy<CultureInfo> CurrencyCulture = new (() => CultureInfo.GetCultureInfo(StringTable3.Get(27941)));
 
     /// <summary>
     ///  Converts given number of dp to equal number of px.
@@ -74,11 +74,11 @@ public static class DensityExtensions
     /// </summary>
     /// <param name="price">Text to format</param>
     /// <returns>Formatted SpannableString</returns>
-    public static ICharSequence ToCharSequence(this decimal? price) => (price.HasValue ? (price.Value.ToString(StringTable3.jvjmajyosmhh(28060), CurrencyCulture.Value)) : string.Empty).ToCurrencySpannable();
+    public static ICharSequence ToCharSequence(this decimal? price) => (price.HasValue ? (price.Value.ToString(StringTable3.Get(28060), CurrencyCulture.Value)) : string.Empty).ToCurrencySpannable();
 
-    public static string ToFormattedString(this decimal? price) => price.HasValue ? price.Value.ToString(StringTable3.jvjmajyosmhh(28003), CurrencyCulture.Value) : string.Empty;
+    public static string ToFormattedString(this decimal? price) => price.HasValue ? price.Value.ToString(StringTable3.Get(28003), CurrencyCulture.Value) : string.Empty;
 
-    public static ICharSequence ToCharSequence(this decimal price) => price.ToString(StringTable3.jvjmajyosmhh(27951), CurrencyCulture.Value).ToCurrencySpannable();
+    public static ICharSequence ToCharSequence(this decimal price) => price.ToString(StringTable3.Get(27951), CurrencyCulture.Value).ToCurrencySpannable();
 
     /// <summary>
     /// The cents are drawn at 0.6364 of the normal size, starting at the '.' and running to the

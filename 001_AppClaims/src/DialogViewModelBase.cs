@@ -23,7 +23,7 @@ namespace App.Claims
         public bool IsFromOneOffScreen
         {
             get => isFromOneOffScreen;
-            set => SetProperty(ref isFromOneOffScreen, value, StringTable3.jvjmajyosmhh(23792));
+            set => SetProperty(ref isFromOneOffScreen, value, StringTable3.Get(23792));
         }
 
         public abstract bool HasDataChanged();

@@ -52,7 +52,7 @@ namespace App.Claims
 
             private set
             {
-                this.SetProperty(ref this.isAuthLoading, value, StringTable3.jvjmajyosmhh(24088));
+                this.SetProperty(ref this.isAuthLoading, value, StringTable3.Get(24088));
             }
         }
 

@@ -99,7 +99,7 @@ namespace App.Claims
                          PromptEventArgs e)
         {
             if (e.Title ==
-                StringTable3.jvjmajyosmhh(8905))
+                StringTable3.Get(8905))
             {
                 // A selected prompt clears the field error; otherwise the message is shown and
                 // focus moves to the field.

@@ -77,7 +77,7 @@ namespace App.Claims
 
             // A phone link with a non-empty number is claimed by the app and dialled; the callback
             // runs before the call starts.
-            if (uriResult.Scheme.Equals(StringTable3.jvjmajyosmhh(44654)) && !string.IsNullOrEmpty(uriResult.LocalPath))
+            if (uriResult.Scheme.Equals(StringTable3.Get(44654)) && !string.IsNullOrEmpty(uriResult.LocalPath))
             {
                 args.Callback?.Invoke(true);
                 this.deviceService.Value.MakeACall(uriResult.LocalPath);
@@ -87,7 +87,7 @@ namespace App.Claims
 
             // A link counts as internal only when both host and path prefix match; comparison is
             // case-sensitive because Equals and StartsWith use ordinal rules here.
-            bool isInternalUrl = uriResult.Host.Equals(StringTable3.jvjmajyosmhh(44664)) && uriResult.LocalPath.StartsWith(StringTable3.jvjmajyosmhh(44587));
+            bool isInternalUrl = uriResult.Host.Equals(StringTable3.Get(44664)) && uriResult.LocalPath.StartsWith(StringTable3.Get(44587));
             // Tapped links to anywhere but the internal address open in the external browser and
             // are reported as handled.
             if (args.IsLinkTapped && !isInternalUrl)

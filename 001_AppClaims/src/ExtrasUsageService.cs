@@ -84,7 +84,7 @@ internal sealed class ExtrasUsageService : IExtrasUsageService, IDisposable
                     var cacheKey = this.GetConcurrentJobsCacheKey(itemCode);
 
                     var limitsMetadata = await this.apiCacheProviderLazy.Value.GetAsync<IList<ClaimBenefit>>(
-                        StringTable3.jvjmajyosmhh(64052),
+                        StringTable3.Get(64052),
                         this.GetLimitsMetadataAsync,
                         token);
 
@@ -173,7 +173,7 @@ internal sealed class ExtrasUsageService : IExtrasUsageService, IDisposable
                 try
                 {
                     var limitsMetadata = await this.apiCacheProviderLazy.Value.GetAsync<IList<ClaimBenefit>>(
-                        StringTable3.jvjmajyosmhh(64888),
+                        StringTable3.Get(64888),
                         this.GetLimitsMetadataAsync,
                         token);
 
@@ -265,12 +265,12 @@ internal sealed class ExtrasUsageService : IExtrasUsageService, IDisposable
 
         // These keys must be built the same way as in GetConcurrentJobsCacheKey, or the bulk
         // invalidate misses the entries the single-code path stores.
-        await this.apiCacheProviderLazy.Value.SetExpiredAsync(itemCode.Select(x => $"{StringTable3.jvjmajyosmhh(64070)}{StringTable3.jvjmajyosmhh(64054)}{x}").ToArray());
+        await this.apiCacheProviderLazy.Value.SetExpiredAsync(itemCode.Select(x => $"{StringTable3.Get(64070)}{StringTable3.Get(64054)}{x}").ToArray());
     }
 
     private string GetConcurrentJobsCacheKey(int itemCode)
     {
-        return $"{StringTable3.jvjmajyosmhh(64540)}{StringTable3.jvjmajyosmhh(64542)}{itemCode}";
+        return $"{StringTable3.Get(64540)}{StringTable3.Get(64542)}{itemCode}";
     }
 
     private async Task<IList<ClaimBenefit>> GetLimitsMetadataAsync(

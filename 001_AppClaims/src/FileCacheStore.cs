@@ -371,7 +371,7 @@ internal sealed class FileCacheStore<T> : IFileCache<T>, IDisposable
         // and startup treats every existing file as an orphan.
         if (failed)
         {
-            await this.OffloadFileAsync(StringTable3.jvjmajyosmhh(61489));
+            await this.OffloadFileAsync(StringTable3.Get(61489));
         }
     }
 
@@ -386,7 +386,7 @@ internal sealed class FileCacheStore<T> : IFileCache<T>, IDisposable
         foreach (var file in files)
         {
             var fileName = Path.GetFileName(file);
-            if (fileName == StringTable3.jvjmajyosmhh(61800))
+            if (fileName == StringTable3.Get(61800))
             {
                 continue;
             }

@@ -70,7 +70,7 @@ namespace App.Claims
 
 			if (savedInstanceState != null)
 			{
-				pageIndex = savedInstanceState.GetInt(StringTable3.jvjmajyosmhh(16180));
+				pageIndex = savedInstanceState.GetInt(StringTable3.Get(16180));
 			}
 
 			this.pager.SetCurrentItem(pageIndex, false);
@@ -84,7 +84,7 @@ namespace App.Claims
 		public override void OnSaveInstanceState(Bundle outState)
 		{
 			base.OnSaveInstanceState(outState);
-			outState.PutInt(StringTable3.jvjmajyosmhh(16060), this.CurrentPageIndex);
+			outState.PutInt(StringTable3.Get(16060), this.CurrentPageIndex);
 		}
 
 		protected bool TryFindFragment<TFragment>(out TFragment fragment) where TFragment : AndroidX.Fragment.App.Fragment
@@ -211,7 +211,7 @@ namespace App.Claims
 			if (focusedView == null)
 			return;
 
-			(this.Activity.GetSystemService(StringTable3.jvjmajyosmhh(15917)) as InputMethodManager)
+			(this.Activity.GetSystemService(StringTable3.Get(15917)) as InputMethodManager)
 					?.HideSoftInputFromWindow(focusedView.WindowToken, HideSoftInputFlags.None);
 		}
 

@@ -17,6 +17,6 @@ namespace App.Claims {
     /// The format string comes from the string table and receives Latitude then Longitude.
     /// </summary>
     public override string ToString() {
-      return string.Format(StringTable3.jvjmajyosmhh(74591), Latitude, Longitude); }
+      return string.Format(StringTable3.Get(74591), Latitude, Longitude); }
   }
 }

@@ -11,7 +11,7 @@ namespace App.Claims
         {
             if (await ProviderServiceLazy.Value.IsFeatureOnAsync())
             {
-                ((INavigationService)ClaimsServiceLazy.Value).NavigateTo(StringTable3.jvjmajyosmhh(42986));
+                ((INavigationService)ClaimsServiceLazy.Value).NavigateTo(StringTable3.Get(42986));
                 LogAnalyticsEvent(StringTable.Text365);
             }
             else
@@ -73,7 +73,7 @@ namespace App.Claims
                 var membership = CoverStartLazy.Value.Membership;
                 // A null membership or cover gives an empty package name, and Trim strips the
                 // whitespace left around the suffix.
-                var downloadTitle = $"{membership?.Cover?.PackageName}{StringTable3.jvjmajyosmhh(42673)}".Trim();
+                var downloadTitle = $"{membership?.Cover?.PackageName}{StringTable3.Get(42673)}".Trim();
                 await ProfileServiceLazy.Value.DownloadAndViewPdfAsync(productSheetUri, AppResources.GenericDownloadFailMessage, null, downloadTitle);
                 // Analytics is logged only after the download call returns without throwing.
                 LogAnalyticsEvent(StringTable.Text072, new KeyValuePair<string, string>(StringTable.Text075, downloadTitle));

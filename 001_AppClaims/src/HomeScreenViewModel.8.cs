@@ -20,7 +20,7 @@ namespace App.Claims
                 // The save comes before the banner is cleared, so a failed save leaves the banner
                 // showing.
                 await MembersServiceLazy.Value.SaveDateTimeAsync(
-                    StringTable3.jvjmajyosmhh(45713) + bannerMessage.BannerMessageId.ToString(),
+                    StringTable3.Get(45713) + bannerMessage.BannerMessageId.ToString(),
                     DateTime.UtcNow);
                 BannerMessage = null;
                 await Task.Delay(TimeSpan.FromMilliseconds(500));
@@ -51,12 +51,12 @@ namespace App.Claims
             // return route is dropped.
             if (!await BannerServiceLazy.Value.IsDigitalCardFeatureOnAsync())
             {
-                ClaimsServiceLazy.Value.NavigateTo(StringTable3.jvjmajyosmhh(45642));
+                ClaimsServiceLazy.Value.NavigateTo(StringTable3.Get(45642));
                 return true;
             }
 
             await ClaimsServiceLazy.Value.NavigateToWithBackstackAsync(
-                StringTable3.jvjmajyosmhh(45642),
+                StringTable3.Get(45642),
                 null,
                 returnRoute,
                 null);
@@ -67,23 +67,23 @@ namespace App.Claims
         {
             if (!await ProviderServiceLazy.Value.IsFeatureOnAsync())
             {
-                ClaimsServiceLazy.Value.NavigateTo(StringTable3.jvjmajyosmhh(45645));
+                ClaimsServiceLazy.Value.NavigateTo(StringTable3.Get(45645));
                 return true;
             }
 
             if (forceReload)
             {
                 // A forced reload navigates only when the current page is a different one.
-                if (ClaimsServiceLazy.Value.CurrentPageKey != StringTable3.jvjmajyosmhh(45632))
+                if (ClaimsServiceLazy.Value.CurrentPageKey != StringTable3.Get(45632))
                 {
-                    ClaimsServiceLazy.Value.NavigateTo(StringTable3.jvjmajyosmhh(45632));
+                    ClaimsServiceLazy.Value.NavigateTo(StringTable3.Get(45632));
                 }
             }
             else
             {
                 await ClaimsServiceLazy.Value.NavigateToWithBackstackAsync(
-                    StringTable3.jvjmajyosmhh(45632),
-                    new[] { StringTable3.jvjmajyosmhh(45645) },
+                    StringTable3.Get(45632),
+                    new[] { StringTable3.Get(45645) },
                     null,
                     null);
             }
@@ -108,15 +108,15 @@ namespace App.Claims
             // Either check failing sends the member to the fallback route instead.
             if (!cardEnabled || !isEligible)
             {
-                ClaimsServiceLazy.Value.NavigateTo(StringTable3.jvjmajyosmhh(41792));
+                ClaimsServiceLazy.Value.NavigateTo(StringTable3.Get(41792));
                 return true;
             }
 
             // A fixed one-second pause runs before the payments navigation.
             await Task.Delay(1000);
             await ClaimsServiceLazy.Value.NavigateToWithBackstackAsync(
-                StringTable3.jvjmajyosmhh(41816),
-                new[] { StringTable3.jvjmajyosmhh(41792) },
+                StringTable3.Get(41816),
+                new[] { StringTable3.Get(41792) },
                 pendingRoute,
                 null);
             return true;

@@ -73,7 +73,7 @@ namespace App.Claims
                     // A token fetched after cancellation is dropped, and the caller gets null as
                     // with any other cancellation.
                     cancellationToken.ThrowIfCancellationRequested();
-                    return token?.Replace(StringTable3.jvjmajyosmhh(51720), string.Empty);
+                    return token?.Replace(StringTable3.Get(51720), string.Empty);
                 }
                 catch (OperationCanceledException)
                 {

@@ -62,7 +62,7 @@ public static class JavaObjectExtensions
             // below turns into null.
             if (value is not string stringValue)
             {
-                throw new System.ArgumentException($"{StringTable3.jvjmajyosmhh(27911)}{value.GetType()}{StringTable3.jvjmajyosmhh(27952)}");
+                throw new System.ArgumentException($"{StringTable3.Get(27911)}{value.GetType()}{StringTable3.Get(27952)}");
             }
 
             return new Java.Lang.String(stringValue);

@@ -41,7 +41,7 @@ namespace App.Claims
             ProviderFinderApplication.EnsureInitialised();
 
             var payload = intent
-                .GetStringExtra(StringTable3.jvjmajyosmhh(6940));
+                .GetStringExtra(StringTable3.Get(6940));
 
             var notification = NotificationSerializer
                 .DeserializeEntry(payload);
@@ -130,7 +130,7 @@ namespace App.Claims
             var value = await this
                 .storageService
                 .Value
-                .GetStringAsync(StringTable3.jvjmajyosmhh(6983));
+                .GetStringAsync(StringTable3.Get(6983));
 
             return NotificationSerializer
                 .DeserializeList(value);
@@ -145,7 +145,7 @@ namespace App.Claims
                 .storageService
                 .Value
                 .SaveStringAsync(StringTable3
-                    .jvjmajyosmhh(6826), value
+                    .Get(6826), value
                     .ToString());
         }
     }

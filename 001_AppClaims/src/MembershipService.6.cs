@@ -29,7 +29,7 @@ namespace App.Claims
             if (info?.MembershipStatus != MembershipStatus.Covered)
             {
                 messenger.Value.Send(new MembershipIdentity2(member, flag));
-                throw new ArgumentException(StringTable3.jvjmajyosmhh(58517));
+                throw new ArgumentException(StringTable3.Get(58517));
             }
             return info;
         }
@@ -86,7 +86,7 @@ namespace App.Claims
         public async Task<IList<PersonDetails>> GetOnlineAuthPersonsListAsync()
         {
             IMemberIdentity key = currentMembershipKey;
-            return await coverService.Value.GetAsync<IMemberIdentity, PersonDetails[]>(StringTable3.jvjmajyosmhh(58495), key, new Func<IMemberIdentity, CancellationToken, Task<PersonDetails[]>>(GetDependantsAsync), CancellationToken.None);
+            return await coverService.Value.GetAsync<IMemberIdentity, PersonDetails[]>(StringTable3.Get(58495), key, new Func<IMemberIdentity, CancellationToken, Task<PersonDetails[]>>(GetDependantsAsync), CancellationToken.None);
         }
 
         private async Task<IList<ClaimCheck>> GetUltimateHealthCoverAsync()

@@ -55,7 +55,7 @@ public sealed partial class MembershipService : IMembershipSession, IDisposable
 
     private async Task LoadPersonsAsync(IMemberIdentity member, CancellationToken cancellationToken)
     {
-        PersonDetails[] persons = await coverService.Value.GetForPolicyAsync<IMemberIdentity, PersonDetails[]>(StringTable3.jvjmajyosmhh(58396), member, member, GetCoveredPersonsAsync, cancellationToken);
+        PersonDetails[] persons = await coverService.Value.GetForPolicyAsync<IMemberIdentity, PersonDetails[]>(StringTable3.Get(58396), member, member, GetCoveredPersonsAsync, cancellationToken);
         // A null result leaves any cached persons for this member as they were.
         if (persons != null)
         {
@@ -66,7 +66,7 @@ public sealed partial class MembershipService : IMembershipSession, IDisposable
     private async Task ExpireCurrentEntryAsync()
     {
         IMemberIdentity current = currentMembershipKey;
-        await coverService.Value.SetExpiredAsync(current, new string[] { StringTable3.jvjmajyosmhh(59333) });
+        await coverService.Value.SetExpiredAsync(current, new string[] { StringTable3.Get(59333) });
         // Forced so the expired entry reloads regardless of cache age.
         await RefreshAsync(true);
     }

@@ -215,13 +215,13 @@ namespace App.Claims
             string text = simpleDateFormat.ToLocalizedPattern();
             // Each replacement is guarded by a Contains check, so a pattern that already has the
             // target token is left unchanged.
-            if (!text.Contains(StringTable3.jvjmajyosmhh(25237)))
+            if (!text.Contains(StringTable3.Get(25237)))
             {
-                text = text.Replace(StringTable3.jvjmajyosmhh(25194), StringTable3.jvjmajyosmhh(25237));
+                text = text.Replace(StringTable3.Get(25194), StringTable3.Get(25237));
             }
-            if (!text.Contains(StringTable3.jvjmajyosmhh(25192)))
+            if (!text.Contains(StringTable3.Get(25192)))
             {
-                text = text.Replace(StringTable3.jvjmajyosmhh(26055), StringTable3.jvjmajyosmhh(25192));
+                text = text.Replace(StringTable3.Get(26055), StringTable3.Get(25192));
             }
             // A localized pattern is read, so it must be written back with ApplyLocalizedPattern
             // rather than ApplyPattern.
@@ -247,17 +247,17 @@ namespace App.Claims
                 if ((object)longFormat != null)
                 {
                     string pattern = longFormat.ToLocalizedPattern();
-                    pattern = pattern.Replace(StringTable3.jvjmajyosmhh(25914), StringTable3.jvjmajyosmhh(26072));
-                    if (!pattern.Contains(StringTable3.jvjmajyosmhh(25623)))
+                    pattern = pattern.Replace(StringTable3.Get(25914), StringTable3.Get(26072));
+                    if (!pattern.Contains(StringTable3.Get(25623)))
                     {
-                        pattern = pattern.Replace(StringTable3.jvjmajyosmhh(26072), StringTable3.jvjmajyosmhh(25623));
+                        pattern = pattern.Replace(StringTable3.Get(26072), StringTable3.Get(25623));
                     }
-                    if (!pattern.Contains(StringTable3.jvjmajyosmhh(25906)))
+                    if (!pattern.Contains(StringTable3.Get(25906)))
                     {
-                        pattern = pattern.Replace(StringTable3.jvjmajyosmhh(25911), StringTable3.jvjmajyosmhh(25906));
+                        pattern = pattern.Replace(StringTable3.Get(25911), StringTable3.Get(25906));
                     }
                     // For Long, this token is removed entirely after the other rewrites.
-                    pattern = pattern.Replace(StringTable3.jvjmajyosmhh(25710), "");
+                    pattern = pattern.Replace(StringTable3.Get(25710), "");
                     longFormat.ApplyLocalizedPattern(pattern);
                 }
                 return dateFormat;
@@ -269,24 +269,24 @@ namespace App.Claims
                 return dateFormat;
             }
             string text = simpleDateFormat.ToLocalizedPattern();
-            text = text.Replace(StringTable3.jvjmajyosmhh(26072), StringTable3.jvjmajyosmhh(25914));
-            if (!text.Contains(StringTable3.jvjmajyosmhh(26053)))
+            text = text.Replace(StringTable3.Get(26072), StringTable3.Get(25914));
+            if (!text.Contains(StringTable3.Get(26053)))
             {
-                text = text.Replace(StringTable3.jvjmajyosmhh(25914), StringTable3.jvjmajyosmhh(26053));
+                text = text.Replace(StringTable3.Get(25914), StringTable3.Get(26053));
             }
-            if (!text.Contains(StringTable3.jvjmajyosmhh(25906)))
+            if (!text.Contains(StringTable3.Get(25906)))
             {
-                text = text.Replace(StringTable3.jvjmajyosmhh(25911), StringTable3.jvjmajyosmhh(25906));
+                text = text.Replace(StringTable3.Get(25911), StringTable3.Get(25906));
             }
-            if (!text.Contains(StringTable3.jvjmajyosmhh(25705)))
+            if (!text.Contains(StringTable3.Get(25705)))
             {
-                text = text.Replace(StringTable3.jvjmajyosmhh(25710), StringTable3.jvjmajyosmhh(25705));
+                text = text.Replace(StringTable3.Get(25710), StringTable3.Get(25705));
             }
             // If the target token is still missing after the replacement, for example when the
             // device pattern had neither form, a suffix is appended.
-            if (!text.Contains(StringTable3.jvjmajyosmhh(25705)))
+            if (!text.Contains(StringTable3.Get(25705)))
             {
-                text += StringTable3.jvjmajyosmhh(25708);
+                text += StringTable3.Get(25708);
             }
             simpleDateFormat.ApplyLocalizedPattern(text);
             return dateFormat;

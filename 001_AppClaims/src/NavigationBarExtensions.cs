@@ -62,7 +62,7 @@ public static class NavigationBarExtensions
         }
 
         int navigationBarHeight = 0; Resources? resources = context.Resources;
-        int? resourceId = resources?.GetIdentifier(StringTable3.jvjmajyosmhh(27281), StringTable3.jvjmajyosmhh(28146), StringTable3.jvjmajyosmhh(28148));
+        int? resourceId = resources?.GetIdentifier(StringTable3.Get(27281), StringTable3.Get(28146), StringTable3.Get(28148));
 
         // GetIdentifier returns 0 when the resource is not found, and a null Resources gives a
         // null id; either way the height stays 0.

@@ -71,7 +71,7 @@ namespace App.Claims
 
         public override ViewState FragmentViewState => ViewState.Onboarding;
 
-        public override string FragmentTag => StringTable3.jvjmajyosmhh(13604);
+        public override string FragmentTag => StringTable3.Get(13604);
 
         // Hide Status and Navigation bars as per 'Navigation and Status bars_<>' in Zeplin
         protected override bool IsFullscreen => true;

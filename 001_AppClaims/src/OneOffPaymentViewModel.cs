@@ -200,11 +200,11 @@ namespace App.Claims
                 // refresh only when the text actually changes.
                 if (this.SetProperty(ref this.outstandingAmount, value))
                 {
-                    this.OnPropertyChanged(StringTable3.jvjmajyosmhh(23213));
-                    this.OnPropertyChanged(StringTable3.jvjmajyosmhh(23090));
-                    this.OnPropertyChanged(StringTable3.jvjmajyosmhh(23216));
-                    this.OnPropertyChanged(StringTable3.jvjmajyosmhh(23155));
-                    this.OnPropertyChanged(StringTable3.jvjmajyosmhh(23071));
+                    this.OnPropertyChanged(StringTable3.Get(23213));
+                    this.OnPropertyChanged(StringTable3.Get(23090));
+                    this.OnPropertyChanged(StringTable3.Get(23216));
+                    this.OnPropertyChanged(StringTable3.Get(23155));
+                    this.OnPropertyChanged(StringTable3.Get(23071));
                 }
             }
         }
@@ -220,11 +220,11 @@ namespace App.Claims
             {
                 if (this.SetProperty(ref this.suggestedAmount, value))
                 {
-                    this.OnPropertyChanged(StringTable3.jvjmajyosmhh(24015));
-                    this.OnPropertyChanged(StringTable3.jvjmajyosmhh(23909));
-                    this.OnPropertyChanged(StringTable3.jvjmajyosmhh(23976));
-                    this.OnPropertyChanged(StringTable3.jvjmajyosmhh(23988));
-                    this.OnPropertyChanged(StringTable3.jvjmajyosmhh(23876));
+                    this.OnPropertyChanged(StringTable3.Get(24015));
+                    this.OnPropertyChanged(StringTable3.Get(23909));
+                    this.OnPropertyChanged(StringTable3.Get(23976));
+                    this.OnPropertyChanged(StringTable3.Get(23988));
+                    this.OnPropertyChanged(StringTable3.Get(23876));
                 }
             }
         }
@@ -378,8 +378,8 @@ namespace App.Claims
                     return;
                 }
 
-                this.OnPropertyChanged(StringTable3.jvjmajyosmhh(24321));
-                this.OnPropertyChanged(StringTable3.jvjmajyosmhh(24299));
+                this.OnPropertyChanged(StringTable3.Get(24321));
+                this.OnPropertyChanged(StringTable3.Get(24299));
             }
         }
 
@@ -397,8 +397,8 @@ namespace App.Claims
                     return;
                 }
 
-                this.OnPropertyChanged(StringTable3.jvjmajyosmhh(24271));
-                this.OnPropertyChanged(StringTable3.jvjmajyosmhh(24247));
+                this.OnPropertyChanged(StringTable3.Get(24271));
+                this.OnPropertyChanged(StringTable3.Get(24247));
             }
         }
 
@@ -453,7 +453,7 @@ namespace App.Claims
         /// <summary>
         /// Gets the navigation key of the screen.
         /// </summary>
-        public string NavigableKey => StringTable3.jvjmajyosmhh(23495);
+        public string NavigableKey => StringTable3.Get(23495);
 
         /// <summary>
         /// Logs that the page was loaded.
@@ -719,7 +719,7 @@ namespace App.Claims
             if (result == null)
             {
                 this.RestoreSelectedDate();
-                this.ShowConfirmationLog(StringTable3.jvjmajyosmhh(41128));
+                this.ShowConfirmationLog(StringTable3.Get(41128));
                 await this.ShowTechnicalIssuesAsync();
                 return;
             }
@@ -909,7 +909,7 @@ namespace App.Claims
             if (result == null)
             {
                 this.RestoreSelectedDate();
-                this.ShowConfirmationLog(StringTable3.jvjmajyosmhh(41693));
+                this.ShowConfirmationLog(StringTable3.Get(41693));
                 await this.ShowTechnicalIssuesAsync();
                 return;
             }
@@ -1096,7 +1096,7 @@ namespace App.Claims
                 // The short delay lets the back navigation settle before the new page is pushed.
                 await Task.Delay(100);
 
-                this.navigationService.Value.NavigateTo(StringTable3.jvjmajyosmhh(41617));
+                this.navigationService.Value.NavigateTo(StringTable3.Get(41617));
             }
             else
             {
@@ -1224,7 +1224,7 @@ namespace App.Claims
             }
 
             var paymentData = this.CreateRegistrationData();
-            this.navigationService.Value.NavigateTo(StringTable3.jvjmajyosmhh(41572), paymentData);
+            this.navigationService.Value.NavigateTo(StringTable3.Get(41572), paymentData);
         }
 
         private PaymentDetails7 CreateRegistrationData()
@@ -1317,7 +1317,7 @@ namespace App.Claims
             }
 
             // The joining text comes from the string table.
-            return AppResources.OneOffPaymentPayTodayLabel + StringTable3.jvjmajyosmhh(41269) + this.PaymentAmount;
+            return AppResources.OneOffPaymentPayTodayLabel + StringTable3.Get(41269) + this.PaymentAmount;
         }
 
         private string CreateDateText(DateTime? date)

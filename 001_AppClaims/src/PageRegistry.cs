@@ -11,7 +11,7 @@ using System.Linq;
 /// </summary>
 internal sealed class PageRegistry : IDictionary<string, ConfigurationGroup>
 {
-    private readonly string[] reservedKeys = { StringTable3.jvjmajyosmhh(64186), StringTable3.jvjmajyosmhh(64132), StringTable3.jvjmajyosmhh(64149), StringTable3.jvjmajyosmhh(64126) };
+    private readonly string[] reservedKeys = { StringTable3.Get(64186), StringTable3.Get(64132), StringTable3.Get(64149), StringTable3.Get(64126) };
     /// <summary>
     /// Keys compare with OrdinalIgnoreCase, so names differing only in case count as one entry.
     /// </summary>
@@ -30,7 +30,7 @@ internal sealed class PageRegistry : IDictionary<string, ConfigurationGroup>
         {
             if (reservedKeys.Any((item) => string.Equals(key, item, StringComparison.OrdinalIgnoreCase)))
             {
-                throw new ArgumentException(StringTable3.jvjmajyosmhh(63740) + key + StringTable3.jvjmajyosmhh(63552));
+                throw new ArgumentException(StringTable3.Get(63740) + key + StringTable3.Get(63552));
             }
 
             groups[key] = value;
@@ -52,7 +52,7 @@ internal sealed class PageRegistry : IDictionary<string, ConfigurationGroup>
     {
         if (reservedKeys.Any((item) => string.Equals(key, item, StringComparison.OrdinalIgnoreCase)))
         {
-            throw new ArgumentException(StringTable3.jvjmajyosmhh(63492) + key + StringTable3.jvjmajyosmhh(64410));
+            throw new ArgumentException(StringTable3.Get(63492) + key + StringTable3.Get(64410));
         }
 
         groups.Add(key, value);
@@ -65,7 +65,7 @@ internal sealed class PageRegistry : IDictionary<string, ConfigurationGroup>
     {
         if (reservedKeys.Any((reservedKey) => string.Equals(item.Key, reservedKey, StringComparison.OrdinalIgnoreCase)))
         {
-            throw new ArgumentException(StringTable3.jvjmajyosmhh(64290) + item.Key + StringTable3.jvjmajyosmhh(64284));
+            throw new ArgumentException(StringTable3.Get(64290) + item.Key + StringTable3.Get(64284));
         }
 
         groups.Add(item);

@@ -94,14 +94,14 @@ internal sealed class PinningKeyService : IPinningService
     {
         // Without a stored value the cached metadata is marked expired and not used, so metadata
         // cached earlier is not reused and a fetch happens once the value is stored again.
-        if (string.IsNullOrEmpty(await this.storageService.Value.GetStringAsync(StringTable3.jvjmajyosmhh(38500))))
+        if (string.IsNullOrEmpty(await this.storageService.Value.GetStringAsync(StringTable3.Get(38500))))
         {
-            await this.cacheService.Value.SetExpiredAsync(StringTable3.jvjmajyosmhh(38464));
+            await this.cacheService.Value.SetExpiredAsync(StringTable3.Get(38464));
             return null;
         }
 
         // The fetch runs only when the cache cannot supply the entry.
-        return await this.cacheService.Value.GetAsync<PinningConfiguration>(StringTable3.jvjmajyosmhh(38464), this.FetchSystemMetadataAsync);
+        return await this.cacheService.Value.GetAsync<PinningConfiguration>(StringTable3.Get(38464), this.FetchSystemMetadataAsync);
     }
 
     private async global::System.Threading.Tasks.Task<PinningConfiguration?> FetchSystemMetadataAsync()
@@ -118,14 +118,14 @@ internal sealed class PinningKeyService : IPinningService
 
         // Prefix checks ignore case; this prefix is tested first, so a key matching both prefixes
         // maps to Fourth.
-        if (key.StartsWith(StringTable3.jvjmajyosmhh(38549), global::System.StringComparison.InvariantCultureIgnoreCase))
+        if (key.StartsWith(StringTable3.Get(38549), global::System.StringComparison.InvariantCultureIgnoreCase))
         {
             return SecurityScope.Fourth;
         }
 
         // Keys that match neither prefix map to Second and are never returned, because Second
         // always gets an empty array.
-        if (!key.StartsWith(StringTable3.jvjmajyosmhh(38511), global::System.StringComparison.InvariantCultureIgnoreCase))
+        if (!key.StartsWith(StringTable3.Get(38511), global::System.StringComparison.InvariantCultureIgnoreCase))
         {
             return SecurityScope.Second;
         }

@@ -82,7 +82,7 @@ namespace App.Claims {
             // analytics event name is then logged with a fixed value in place of a preference.
             await this.digitalCardService.Value.SetCardPreferenceAsync(default(global::System.Nullable<CardPreference>));
             this.analyticsService.Value.LogEvent(StringTable.Text255, new global::System.Collections.Generic.List<global::System.Collections.Generic.KeyValuePair<string, string>>() {
-                new global::System.Collections.Generic.KeyValuePair<string, string>(StringTable.Text019, StringTable3.jvjmajyosmhh(47473))
+                new global::System.Collections.Generic.KeyValuePair<string, string>(StringTable.Text019, StringTable3.Get(47473))
             }, false, false, null);
             // With no close action supplied, closing falls back to navigating back; otherwise the
             // caller's action replaces navigation.

@@ -115,8 +115,8 @@ public static class PropertyExpressionExtensions
         // Only a direct member access is handled here; a body wrapped in Convert is not unwrapped.
         MemberExpression memberExpression = propertyExpression.Body as MemberExpression;
 
-        ParameterExpression sourceParameter = Expression.Parameter(typeof(TSource), StringTable3.jvjmajyosmhh(27755));
-        ParameterExpression valueParameter = Expression.Parameter(typeof(TProperty), StringTable3.jvjmajyosmhh(27746));
+        ParameterExpression sourceParameter = Expression.Parameter(typeof(TSource), StringTable3.Get(27755));
+        ParameterExpression valueParameter = Expression.Parameter(typeof(TProperty), StringTable3.Get(27746));
 
         Action<TSource, TProperty> setter = null;
 
@@ -126,7 +126,7 @@ public static class PropertyExpressionExtensions
 
             if (fieldInfo == null)
             {
-                throw new ArgumentException(StringTable3.jvjmajyosmhh(28655) + memberExpression.Member?.ToString());
+                throw new ArgumentException(StringTable3.Get(28655) + memberExpression.Member?.ToString());
             }
 
             MemberExpression fieldExpression = Expression.Field(sourceParameter, fieldInfo);
@@ -141,7 +141,7 @@ public static class PropertyExpressionExtensions
 
             if (propertyInfo == null)
             {
-                throw new ArgumentException(StringTable3.jvjmajyosmhh(28608) + memberExpression.Member?.ToString());
+                throw new ArgumentException(StringTable3.Get(28608) + memberExpression.Member?.ToString());
             }
 
             // This compares the source type, not the value type, with the property type before

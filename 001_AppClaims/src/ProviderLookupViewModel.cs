@@ -21,7 +21,7 @@ namespace App.Claims
         private readonly Lazy<IExceptionLogger> exceptionLogger;
         private static readonly Lazy<System.Text.RegularExpressions.Regex> providerNumberPattern = 
             new Lazy<System.Text.RegularExpressions.Regex>(() => new System.Text.RegularExpressions.Regex(
-                StringTable3.jvjmajyosmhh(48186)));
+                StringTable3.Get(48186)));
         private readonly Lazy<IAnalyticsService> analyticsService;
         private readonly WeakEventSource<EventArgs> validationChangedSource = new WeakEventSource<EventArgs>();
         private readonly WeakEventSource<int?> providerFoundSource = new WeakEventSource<int?>();

@@ -128,14 +128,14 @@ namespace App.Claims
                 // still creates and saves an ID if none existed.
                 if (string.IsNullOrWhiteSpace(pnsHandle))
                 {
-                    throw new Exception(StringTable3.jvjmajyosmhh(40666));
+                    throw new Exception(StringTable3.Get(40666));
                 }
 
                 // The hash is SHA-256 in Base64, so it is always 44 characters long whatever the
                 // handle's length.
                 var pnsHandleHash = StringExtensions.ComputeSha256Base64(pnsHandle);
                 await ((IPreferenceStore)this.preferencesService.Value).SaveStringAsync(PnsHandleDataKey, pnsHandleHash).ConfigureAwait(false);
-                await ((IPreferenceStore)this.preferencesService.Value).SaveStringAsync(StringTable3.jvjmajyosmhh(40607), pnsHandle).ConfigureAwait(false);
+                await ((IPreferenceStore)this.preferencesService.Value).SaveStringAsync(StringTable3.Get(40607), pnsHandle).ConfigureAwait(false);
                 await this.RegisterHandleIfNeededAsync(installationId, pnsHandle, pnsHandleHash).ConfigureAwait(false);
             }
             catch (Exception ex)
@@ -162,8 +162,8 @@ namespace App.Claims
                     return;
                 }
 
-                var pnsHandle = await ((IPreferenceStore)this.preferencesService.Value).GetStringAsync(StringTable3.jvjmajyosmhh(40755)).ConfigureAwait(false);
-                var pnsHandleHash = await ((IPreferenceStore)this.preferencesService.Value).GetStringAsync(StringTable3.jvjmajyosmhh(40706)).ConfigureAwait(false);
+                var pnsHandle = await ((IPreferenceStore)this.preferencesService.Value).GetStringAsync(StringTable3.Get(40755)).ConfigureAwait(false);
+                var pnsHandleHash = await ((IPreferenceStore)this.preferencesService.Value).GetStringAsync(StringTable3.Get(40706)).ConfigureAwait(false);
                 // Both the handle and its hash must be stored before a registration is attempted.
                 if (!string.IsNullOrWhiteSpace(pnsHandleHash) && !string.IsNullOrWhiteSpace(pnsHandle))
                 {
@@ -240,7 +240,7 @@ namespace App.Claims
 
         private async Task ProcessStoredRegistrationAsync()
         {
-            var storedRecord = await ((IPreferenceStore)this.storageService.Value).GetStringAsync(StringTable3.jvjmajyosmhh(40305)).ConfigureAwait(false);
+            var storedRecord = await ((IPreferenceStore)this.storageService.Value).GetStringAsync(StringTable3.Get(40305)).ConfigureAwait(false);
             if (string.IsNullOrWhiteSpace(storedRecord))
             {
                 return;
@@ -261,7 +261,7 @@ namespace App.Claims
         {
             // The stored data is read before the background task starts. The task works on this
             // snapshot even if the stored value changes afterwards.
-            var pnsData = await ((IPreferenceStore)this.storageService.Value).GetStringAsync(StringTable3.jvjmajyosmhh(40462)).ConfigureAwait(false);
+            var pnsData = await ((IPreferenceStore)this.storageService.Value).GetStringAsync(StringTable3.Get(40462)).ConfigureAwait(false);
             if (string.IsNullOrWhiteSpace(pnsData))
             {
                 return;
@@ -287,7 +287,7 @@ namespace App.Claims
                         }
                     }
 
-                    await ((IPreferenceStore)this.storageService.Value).DeleteItemAsync(StringTable3.jvjmajyosmhh(40394)).ConfigureAwait(false);
+                    await ((IPreferenceStore)this.storageService.Value).DeleteItemAsync(StringTable3.Get(40394)).ConfigureAwait(false);
                 }),
                 this.logger);
         }
@@ -381,7 +381,7 @@ namespace App.Claims
 
         private async Task SaveHandleAsync(PageMetadata record)
         {
-            await ((IPreferenceStore)this.storageService.Value).SaveStringAsync(StringTable3.jvjmajyosmhh(40210), record.ToString()).ConfigureAwait(false);
+            await ((IPreferenceStore)this.storageService.Value).SaveStringAsync(StringTable3.Get(40210), record.ToString()).ConfigureAwait(false);
 
             // At most one job with Low priority is kept in the queue. Repeated saves overwrite the
             // stored record but add no second job, and the queued job reads the latest record when
@@ -414,7 +414,7 @@ namespace App.Claims
 
                 var request = this.CreatePushNotificationDeviceRequest(record);
                 var serializedRequest = JsonConvert.SerializeObject(request);
-                var registeredDevices = await ((IPreferenceStore)this.storageService.Value).GetStringAsync(StringTable3.jvjmajyosmhh(40545)).ConfigureAwait(false);
+                var registeredDevices = await ((IPreferenceStore)this.storageService.Value).GetStringAsync(StringTable3.Get(40545)).ConfigureAwait(false);
                 // The match is plain substring search over every request stored so far. The
                 // request is serialized before CreatedDate is set, so the timestamp never affects
                 // the match. Re-registering the same tag, handle, hash, platform and membership
@@ -440,11 +440,11 @@ namespace App.Claims
                 // The new serialized request is appended to the earlier ones with no separator, so
                 // this stored value grows by one entry per distinct registration. If nothing was
                 // stored yet, string.Concat treats the null as empty.
-                await ((IPreferenceStore)this.storageService.Value).SaveStringAsync(StringTable3.jvjmajyosmhh(40545), string.Concat(registeredDevices, serializedRequest)).ConfigureAwait(false);
+                await ((IPreferenceStore)this.storageService.Value).SaveStringAsync(StringTable3.Get(40545), string.Concat(registeredDevices, serializedRequest)).ConfigureAwait(false);
                 // A deletion record for this registration is stored only after the backend
                 // accepted it. ScheduleCleanupAsync later reads that record.
                 await this.SaveDeletedHandleAsync(request).ConfigureAwait(false);
-                await ((IPreferenceStore)this.storageService.Value).SaveDateTimeAsync(StringTable3.jvjmajyosmhh(40525), record.LastModified).ConfigureAwait(false);
+                await ((IPreferenceStore)this.storageService.Value).SaveDateTimeAsync(StringTable3.Get(40525), record.LastModified).ConfigureAwait(false);
                 return true;
             }
             catch (Exception ex)
@@ -470,7 +470,7 @@ namespace App.Claims
                 DeletedDate = DateTime.UtcNow
             };
 
-            await ((IPreferenceStore)this.storageService.Value).SaveStringAsync(StringTable3.jvjmajyosmhh(40367), JsonConvert.SerializeObject(deletedRegistration)).ConfigureAwait(false);
+            await ((IPreferenceStore)this.storageService.Value).SaveStringAsync(StringTable3.Get(40367), JsonConvert.SerializeObject(deletedRegistration)).ConfigureAwait(false);
         }
 
         private DeviceRegistration CreatePushNotificationDeviceRequest(PageMetadata record)

@@ -61,7 +61,7 @@ namespace App.Claims
 
             // Only one field starts the error announcement; all other fields just refresh the
             // list.
-            if (fieldId != StringTable3.jvjmajyosmhh(736))
+            if (fieldId != StringTable3.Get(736))
             {
                 return;
             }
@@ -95,7 +95,7 @@ namespace App.Claims
             // The focus event is sent before the content description is set, so what is read may
             // be the earlier description.
             errorView.SendAccessibilityEvent(EventTypes.ViewFocused);
-            errorView.ContentDescription = whyField.ErrorMessage + StringTable3.jvjmajyosmhh(766) + whyField.QuestionText;
+            errorView.ContentDescription = whyField.ErrorMessage + StringTable3.Get(766) + whyField.QuestionText;
         }
 
         protected override void Dispose(bool disposing)

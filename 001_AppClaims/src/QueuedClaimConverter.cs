@@ -34,11 +34,11 @@ namespace App.Claims
             }
 
             var jsonObject = global::Newtonsoft.Json.Linq.JObject.Load(reader);
-            var claimFlowTypeJsonValue = jsonObject[StringTable3.jvjmajyosmhh(63823)];
+            var claimFlowTypeJsonValue = jsonObject[StringTable3.Get(63823)];
             // The flow type must be read before anything else, because it picks the concrete
             // request type to deserialize.
             ClaimFlowType? claimFlowType = claimFlowTypeJsonValue == null ? null : claimFlowTypeJsonValue.ToObject<ClaimFlowType>();
-            var claimRequestJsonValue = jsonObject[StringTable3.jvjmajyosmhh(63830)];
+            var claimRequestJsonValue = jsonObject[StringTable3.Get(63830)];
             // Without both a flow type and a request, there is no type to build, so the bare
             // queued claim is returned.
             if (claimFlowType == null || claimRequestJsonValue == null || claimRequestJsonValue.Type == global::Newtonsoft.Json.Linq.JTokenType.Null)

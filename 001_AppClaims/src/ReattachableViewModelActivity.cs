@@ -54,7 +54,7 @@ namespace App.Claims
             if (savedInstanceState is not null)
             {
                 if (Guid.TryParse(savedInstanceState
-                                          .GetString(StringTable3.jvjmajyosmhh(8912)), out var guid))
+                                          .GetString(StringTable3.Get(8912)), out var guid))
                 {
                     // Entries are removed once taken, so each saved Guid restores at most once; an
                     // unknown or missing Guid leaves the view model to be resolved lazily.
@@ -82,7 +82,7 @@ namespace App.Claims
                 RetainedViewModels.Add(guid, viewModel);
                 RetainedScopes.Add(guid, lifetimeScope);
                 scopeRetained = true;
-                outState.PutString(StringTable3.jvjmajyosmhh(8813),
+                outState.PutString(StringTable3.Get(8813),
                                    guid.ToString());
             }
 

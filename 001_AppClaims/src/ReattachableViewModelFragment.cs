@@ -56,7 +56,7 @@ namespace App.Claims
             }
             var guid = Guid.NewGuid();
             RetainedViewModels.Add(guid, ViewModel);
-            outState.PutString(StringTable3.jvjmajyosmhh(8977), guid.ToString());
+            outState.PutString(StringTable3.Get(8977), guid.ToString());
         }
         public override void OnResume()
         {
@@ -68,7 +68,7 @@ namespace App.Claims
             if (savedInstanceState is not null)
             {
                 if (Guid.TryParse(savedInstanceState
-                                          .GetString(StringTable3.jvjmajyosmhh(8933)), out var guid))
+                                          .GetString(StringTable3.Get(8933)), out var guid))
                 {
                     // Taking the entry also removes it, so a Guid restores only once.
                     if (RetainedViewModels.ContainsKey(guid))
@@ -99,7 +99,7 @@ namespace App.Claims
         {
             base.OnFragmentDisappeared();
             var inputMethodManager = (Android.Views.InputMethods.InputMethodManager)
-                Activity.GetSystemService(StringTable3.jvjmajyosmhh(8958));
+                Activity.GetSystemService(StringTable3.Get(8958));
             var currentFocus = Activity.CurrentFocus;
             // Without a focused view there is no window token to hide the keyboard from.
             if (currentFocus is null)

@@ -70,7 +70,7 @@ namespace App.Claims
             // model keeps its own value.
             if (savedInstanceState != null)
             {
-                ViewModel.ReceiptsReceived = savedInstanceState.GetBoolean(StringTable3.jvjmajyosmhh(290));
+                ViewModel.ReceiptsReceived = savedInstanceState.GetBoolean(StringTable3.Get(290));
             }
 
             ScreenName = StringTable2.Text030;
@@ -81,7 +81,7 @@ namespace App.Claims
         /// </summary>
         protected override void OnSaveInstanceState(Bundle outState)
         {
-            outState.PutBoolean(StringTable3.jvjmajyosmhh(310), ViewModel.ReceiptsReceived);
+            outState.PutBoolean(StringTable3.Get(310), ViewModel.ReceiptsReceived);
             base.OnSaveInstanceState(outState);
         }
 
@@ -110,7 +110,7 @@ namespace App.Claims
                     ListStyle.Third,
                     null,
                     null)
-                    .rqcghfwoijcw(input => StringTable3.jvjmajyosmhh(282) + input));
+                    .rqcghfwoijcw(input => StringTable3.Get(282) + input));
 
             // This binding and the next are mirror images, so only one of the receipts text and
             // its placeholder is visible at a time. Invisible keeps the layout space, so the other

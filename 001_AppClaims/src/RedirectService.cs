@@ -136,7 +136,7 @@ namespace App.Claims
             var redirectiveUrls = redirects
                 .Where(item => item.RedirectItemType == itemType);
 
-            var matchedUrl = redirectiveUrls.FirstOrDefault(item => item.WebRedirectUrl.Equals(StringTable3.jvjmajyosmhh(164780)));
+            var matchedUrl = redirectiveUrls.FirstOrDefault(item => item.WebRedirectUrl.Equals(StringTable3.Get(164780)));
 
             if (matchedUrl == null)
             {
@@ -184,7 +184,7 @@ namespace App.Claims
 
             // The target URL and the token are placed into a page that posts them as soon as it
             // loads.
-            var content = string.Format(StringTable3.jvjmajyosmhh(37634), targetUrl, token);
+            var content = string.Format(StringTable3.Get(37634), targetUrl, token);
             this.deviceService.Value.OpenContentsInAppWebView(content, windowTitle, true);
             return true;
         }
@@ -230,7 +230,7 @@ namespace App.Claims
                     return null;
                 }
 
-                var trustedUrl = string.Format(StringTable3.jvjmajyosmhh(164747), ssoToken, path);
+                var trustedUrl = string.Format(StringTable3.Get(164747), ssoToken, path);
                 // The token and the path are put into a relative URL, which is then resolved
                 // against the website base.
                 var uri = new Uri(this.webBaseUri, trustedUrl);

@@ -37,10 +37,10 @@ namespace App.Claims
             // by the factories.
             await initialization;
 
-            var context = new Context { { StringTable3.jvjmajyosmhh(55050), 0 } };
+            var context = new Context { { StringTable3.Get(55050), 0 } };
 
             request.Headers.Add(
-                StringTable3.jvjmajyosmhh(53816),
+                StringTable3.Get(53816),
                 context.CorrelationId.ToString());
 
             // Without any factories there is no policy: the request goes out once, and exceptions
@@ -77,12 +77,12 @@ namespace App.Claims
         {
             if (request is null)
             {
-                throw new ArgumentNullException(StringTable3.jvjmajyosmhh(73862));
+                throw new ArgumentNullException(StringTable3.Get(73862));
             }
 
             if (context is null)
             {
-                throw new ArgumentNullException(StringTable3.jvjmajyosmhh(73796));
+                throw new ArgumentNullException(StringTable3.Get(73796));
             }
 
             return SendAttemptCoreAsync(request, context, cancellationToken);
@@ -132,22 +132,22 @@ namespace App.Claims
             {
                 // Dispose the response from the previous attempt before resending. The latest
                 // response stays stored and is the one returned to the caller.
-                if (request.Properties.TryGetValue(StringTable3.jvjmajyosmhh(54495), out var previous)
+                if (request.Properties.TryGetValue(StringTable3.Get(54495), out var previous)
                     && previous is IDisposable disposable)
                 {
-                    request.Properties.Remove(StringTable3.jvjmajyosmhh(54495));
+                    request.Properties.Remove(StringTable3.Get(54495));
                     disposable.Dispose();
                 }
 
                 var httpResponseMessage = await base.SendAsync(request, cancellationToken).ConfigureAwait(false);
 
-                request.Properties[StringTable3.jvjmajyosmhh(54495)] = httpResponseMessage;
+                request.Properties[StringTable3.Get(54495)] = httpResponseMessage;
 
                 // The cast assumes the counter was seeded as an int in the context before the
                 // first attempt.
-                var attempt = (int)context[StringTable3.jvjmajyosmhh(55050)];
+                var attempt = (int)context[StringTable3.Get(55050)];
                 attempt++;
-                context[StringTable3.jvjmajyosmhh(55050)] = attempt;
+                context[StringTable3.Get(55050)] = attempt;
 
                 return httpResponseMessage;
             }

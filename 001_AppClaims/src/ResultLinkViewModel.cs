@@ -77,7 +77,7 @@ namespace App.Claims
         {
             // The selected result address is passed as the navigation parameter for the result
             // page.
-            this.navigationService.Value.NavigateTo(StringTable3.jvjmajyosmhh(44574), selectedItem);
+            this.navigationService.Value.NavigateTo(StringTable3.Get(44574), selectedItem);
         }
     }
 }

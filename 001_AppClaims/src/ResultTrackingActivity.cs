@@ -74,13 +74,13 @@ namespace App.Claims
 		protected override void OnSaveInstanceState(Bundle outState)
 		{
 			base.OnSaveInstanceState(outState);
-			outState.PutBoolean(StringTable3.jvjmajyosmhh(16234), this.ResultReceived);
+			outState.PutBoolean(StringTable3.Get(16234), this.ResultReceived);
 		}
 
 		protected override void OnRestoreInstanceState(Bundle savedInstanceState)
 		{
 			base.OnRestoreInstanceState(savedInstanceState);
-			this.ResultReceived = savedInstanceState.GetBoolean(StringTable3.jvjmajyosmhh(16201), false);
+			this.ResultReceived = savedInstanceState.GetBoolean(StringTable3.Get(16201), false);
 		}
 	}
 }

@@ -28,7 +28,7 @@ public sealed class SearchViewModel : MessengerViewModelBase, ISearchableResults
         }
         set
         {
-            if (!SetProperty(ref searchTerm, value, StringTable3.jvjmajyosmhh(48937)))
+            if (!SetProperty(ref searchTerm, value, StringTable3.Get(48937)))
             {
                 return;
             }
@@ -206,7 +206,7 @@ public sealed class SearchViewModel : MessengerViewModelBase, ISearchableResults
                           .Description
                           .ToLowerInvariant();
 
-        if (!term.Contains(StringTable3.jvjmajyosmhh(48934)))
+        if (!term.Contains(StringTable3.Get(48934)))
         {
             return procedureCode.Contains(term.ToLowerInvariant())
                    || description.Contains(term.ToLowerInvariant());

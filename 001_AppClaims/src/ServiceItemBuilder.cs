@@ -12,8 +12,8 @@ namespace App.Claims
     {
         private static readonly string[] LeafServiceCodes = new[]
         {
-            StringTable3.jvjmajyosmhh(45613),
-            StringTable3.jvjmajyosmhh(45604),
+            StringTable3.Get(45613),
+            StringTable3.Get(45604),
         };
 
         /// <summary>

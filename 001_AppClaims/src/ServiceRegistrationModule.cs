@@ -24,8 +24,8 @@ namespace App.Claims
             builder.RegisterType<UploadService>().As<ICrashReporter>().SingleInstance();
             // These stores carry no lifetime setting, so each resolve builds a new instance. Lazy
             // delays creating the logger and cipher until the store first uses them.
-            builder.Register(context => new EncryptedFileStore<ClaimItem2>(StringTable3.jvjmajyosmhh(17063), context.Resolve<Lazy<IExceptionLogger>>(), context.Resolve<Lazy<ICipherService>>())).As<IItemStore<ClaimItem2>>();
-            builder.Register(context => new EncryptedFileStore<TypeReference>(StringTable3.jvjmajyosmhh(17025), context.Resolve<Lazy<IExceptionLogger>>(), context.Resolve<Lazy<ICipherService>>())).As<IItemStore<TypeReference>>();
+            builder.Register(context => new EncryptedFileStore<ClaimItem2>(StringTable3.Get(17063), context.Resolve<Lazy<IExceptionLogger>>(), context.Resolve<Lazy<ICipherService>>())).As<IItemStore<ClaimItem2>>();
+            builder.Register(context => new EncryptedFileStore<TypeReference>(StringTable3.Get(17025), context.Resolve<Lazy<IExceptionLogger>>(), context.Resolve<Lazy<ICipherService>>())).As<IItemStore<TypeReference>>();
         }
     }
 }

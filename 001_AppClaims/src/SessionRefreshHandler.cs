@@ -59,7 +59,7 @@ namespace App.Claims
 			}
 			while (retry < numRetries);
 
-			throw new InvalidSessionException(StringTable3.jvjmajyosmhh(55334));
+			throw new InvalidSessionException(StringTable3.Get(55334));
 		}
 
 		private async Task GetValueFromResponse(HttpResponseMessage response, HttpRequestMessage request)
@@ -79,7 +79,7 @@ namespace App.Claims
 				var exceptionContent = exception.Content;
 				// Only a 403 whose body, lowercased, matches exactly counts; other 403s propagate
 				// to the caller unchanged.
-				return exceptionContent?.ToLowerInvariant() == StringTable3.jvjmajyosmhh(54980);
+				return exceptionContent?.ToLowerInvariant() == StringTable3.Get(54980);
 			}
 
 			return false;
@@ -114,9 +114,9 @@ namespace App.Claims
 				&& session.Context is PermissionStatus2.First or PermissionStatus2.Fifth
 				&& session.Identifier.HasValue)
 			{
-				request.Headers.Remove(StringTable3.jvjmajyosmhh(55728));
+				request.Headers.Remove(StringTable3.Get(55728));
 				request.Headers.Add(
-					StringTable3.jvjmajyosmhh(55728),
+					StringTable3.Get(55728),
 					session.Identifier.Value.ToString());
 			}
 		}
@@ -130,12 +130,12 @@ namespace App.Claims
 		private async Task NetworkLoggingForManager(HttpRequestMessage request)
 		{
 			var path = request.RequestUri?.AbsolutePath ?? string.Empty;
-			if (path.EndsWith(StringTable3.jvjmajyosmhh(56025)))
+			if (path.EndsWith(StringTable3.Get(56025)))
 			{
 				return;
 			}
 
-			if (!request.Headers.TryGetValues(StringTable3.jvjmajyosmhh(55983), out var headers))
+			if (!request.Headers.TryGetValues(StringTable3.Get(55983), out var headers))
 			{
 				return;
 			}
@@ -161,7 +161,7 @@ namespace App.Claims
 			long? id = default;
 			int? token = default;
 
-			if (request.Properties.TryGetValue(StringTable3.jvjmajyosmhh(54907), out var correlationIdValue))
+			if (request.Properties.TryGetValue(StringTable3.Get(54907), out var correlationIdValue))
 			{
 				if (long.TryParse(correlationIdValue.ToString(), out var parsedId))
 				{
@@ -169,7 +169,7 @@ namespace App.Claims
 				}
 			}
 
-			if (request.Properties.TryGetValue(StringTable3.jvjmajyosmhh(54847), out var correlationTokenValue))
+			if (request.Properties.TryGetValue(StringTable3.Get(54847), out var correlationTokenValue))
 			{
 				if (int.TryParse(correlationTokenValue.ToString(), out var parsedToken))
 				{

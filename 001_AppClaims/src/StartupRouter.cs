@@ -53,10 +53,10 @@ namespace App.Claims
                 // cancellation arrives meanwhile.
                 await sessionService.Value.LogoutAsync().ConfigureAwait(false);
                 cancellationToken.ThrowIfCancellationRequested();
-                return NamedValue.Create(StringTable3.jvjmajyosmhh(39303));
+                return NamedValue.Create(StringTable3.Get(39303));
             }
 
-            var switchPolicyOnLaunch = await ((IPreferenceStore)storageService.Value).GetBoolAsync(StringTable3.jvjmajyosmhh(39314)).ConfigureAwait(false);
+            var switchPolicyOnLaunch = await ((IPreferenceStore)storageService.Value).GetBoolAsync(StringTable3.Get(39314)).ConfigureAwait(false);
             cancellationToken.ThrowIfCancellationRequested();
 
             // A missing preference counts as false, so no switch happens unless it was explicitly
@@ -71,7 +71,7 @@ namespace App.Claims
             // ready before the main destination is returned.
             await membershipSession.Value.IsReadyAsync().ConfigureAwait(false);
             cancellationToken.ThrowIfCancellationRequested();
-            return NamedValue.Create(StringTable3.jvjmajyosmhh(39289));
+            return NamedValue.Create(StringTable3.Get(39289));
         }
 
         private async Task<NamedValue> CompleteOnboardingAsync(System.Threading.CancellationToken cancellationToken)
@@ -98,12 +98,12 @@ namespace App.Claims
             {
                 await onboardingService.Value.CompleteAsync().ConfigureAwait(false);
                 cancellationToken.ThrowIfCancellationRequested();
-                return NamedValue.Create(StringTable3.jvjmajyosmhh(39292));
+                return NamedValue.Create(StringTable3.Get(39292));
             }
 
             var hasInitialOnboarded = await hasInitialOnboardedTask.ConfigureAwait(false);
             // The flag is inverted, so true means first-time onboarding is still required.
-            return NamedValue.CreateWithValue(StringTable3.jvjmajyosmhh(39244), !hasInitialOnboarded);
+            return NamedValue.CreateWithValue(StringTable3.Get(39244), !hasInitialOnboarded);
         }
 
         private async Task<bool> IsOnboardingCompleteAsync()
@@ -117,13 +117,13 @@ namespace App.Claims
 
         private async Task<bool> IsFeatureEnabledAsync()
         {
-            var isEnabled = await ((IPreferenceStore)storageService.Value).GetBoolAsync(StringTable3.jvjmajyosmhh(39376)).ConfigureAwait(false);
+            var isEnabled = await ((IPreferenceStore)storageService.Value).GetBoolAsync(StringTable3.Get(39376)).ConfigureAwait(false);
             return isEnabled.GetValueOrDefault();
         }
 
         private async Task<bool> IsFeatureDisabledAsync()
         {
-            var isEnabled = await ((IPreferenceStore)storageService.Value).GetBoolAsync(StringTable3.jvjmajyosmhh(39328)).ConfigureAwait(false);
+            var isEnabled = await ((IPreferenceStore)storageService.Value).GetBoolAsync(StringTable3.Get(39328)).ConfigureAwait(false);
             // A missing preference counts as disabled, so an unset flag leads to logout.
             return !isEnabled.GetValueOrDefault();
         }
@@ -138,7 +138,7 @@ namespace App.Claims
                 return false;
             }
 
-            var membershipInfo = await cacheService.Value.GetCachedValueAsync<MembershipInfo>(StringTable3.jvjmajyosmhh(38428), (IMemberIdentity)currentPolicy).ConfigureAwait(false);
+            var membershipInfo = await cacheService.Value.GetCachedValueAsync<MembershipInfo>(StringTable3.Get(38428), (IMemberIdentity)currentPolicy).ConfigureAwait(false);
             // Both the identifier and the suffix must be present; a cached entry with either
             // missing counts as no membership.
             return membershipInfo != null && membershipInfo.MembershipId.HasValue && membershipInfo.MembershipSuffix.HasValue;

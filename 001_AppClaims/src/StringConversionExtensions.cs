@@ -16,7 +16,7 @@ public static class StringConversionExtensions
     public static string ToHtml(this string value)
     {
         // One substring is replaced before the text is handed to CommonMark with default settings.
-        return CommonMarkConverter.Convert(value.Replace(StringTable3.jvjmajyosmhh(28557), StringTable3.jvjmajyosmhh(28492)), null);
+        return CommonMarkConverter.Convert(value.Replace(StringTable3.Get(28557), StringTable3.Get(28492)), null);
     }
 
     /// <summary>
@@ -43,9 +43,9 @@ public static class StringConversionExtensions
         var separator = DecimalFormatSymbols.Instance?.DecimalSeparator.ToString();
 
         if (!string.IsNullOrEmpty(separator)
-            && !StringTable3.jvjmajyosmhh(28385).Equals(separator))
+            && !StringTable3.Get(28385).Equals(separator))
         {
-            sanitisedDecimalValue = sanitisedDecimalValue.Replace(separator, StringTable3.jvjmajyosmhh(28385));
+            sanitisedDecimalValue = sanitisedDecimalValue.Replace(separator, StringTable3.Get(28385));
         }
 
         // Unparseable input returns zero, so zero cannot be told apart from bad input.
@@ -81,14 +81,14 @@ public static class StringConversionExtensions
         }
 
         if (!string.IsNullOrEmpty(separator)
-            && !StringTable3.jvjmajyosmhh(28338).Equals(separator))
+            && !StringTable3.Get(28338).Equals(separator))
         {
-            sanitisedDecimalValue = sanitisedDecimalValue.Replace(separator, StringTable3.jvjmajyosmhh(28338));
+            sanitisedDecimalValue = sanitisedDecimalValue.Replace(separator, StringTable3.Get(28338));
         }
 
         // Non-empty input that does not parse gives zero, not null.
         return decimal.TryParse(sanitisedDecimalValue, NumberStyles.Number, Culture, out decimal val) ? val : decimal.Zero;
     }
 
-    private static readonly CultureInfo Culture = CultureInfo.GetCultureInfo(StringTable3.jvjmajyosmhh(28341));
+    private static readonly CultureInfo Culture = CultureInfo.GetCultureInfo(StringTable3.Get(28341));
 }

@@ -14,8 +14,6 @@ namespace App.Claims
         public static string GetString(int id) => Get(id);
 
         public static string Lookup(int id) => Get(id);
-
-        public static string jvjmajyosmhh(int id) => Get(id);
     }
 
     /// <summary>

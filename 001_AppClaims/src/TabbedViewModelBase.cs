@@ -13,7 +13,7 @@ namespace App.Claims
             {
                 // SetProperty reports whether the value changed, so reselecting the current tab
                 // does not call SelectedTabIndexChanged.
-                if (SetProperty(ref selectedTabIndex, value, StringTable3.jvjmajyosmhh(23695)))
+                if (SetProperty(ref selectedTabIndex, value, StringTable3.Get(23695)))
                 {
                     SelectedTabIndexChanged();
                 }

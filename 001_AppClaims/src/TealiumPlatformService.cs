@@ -55,8 +55,8 @@ namespace App.Claims
             var instanceManager = new TealiumInstanceManager(new TealiumInstanceFactoryDroid(ProviderFinderApplication.Current));
 
             var config = new TealiumConfig(
-                StringTable3.jvjmajyosmhh(27949),
-                StringTable3.jvjmajyosmhh(27967),
+                StringTable3.Get(27949),
+                StringTable3.Get(27967),
                 global::Tealium.Environment.Prod,
                 new List<Dispatchers>() { Dispatchers.Collect },
                 new List<Collectors>
@@ -78,7 +78,7 @@ namespace App.Claims
             if (this.dispatchValidator is null)
             {
                 this.dispatchValidator =
-                    new DelegateDispatchValidator(StringTable3.jvjmajyosmhh(27869))
+                    new DelegateDispatchValidator(StringTable3.Get(27869))
                     {
                         ShouldQueueDispatchDelegate = this.ShouldQueueDispatch,
                     };
@@ -98,7 +98,7 @@ namespace App.Claims
         /// </summary>
         private bool ShouldQueueDispatch(Dispatch dispatch)
         {
-            var cookie = dispatch.DataLayer[StringTable3.jvjmajyosmhh(27782)];
+            var cookie = dispatch.DataLayer[StringTable3.Get(27782)];
             // Events without the cookie leave the last known session id in place, so GetSessionId
             // can return null until the first event carries one.
             if (cookie is not null)

@@ -16,5 +16,5 @@ public static class TextSanitizer
         }
         return result;
     }
-    private static string SeparatorCharacters = StringTable3.jvjmajyosmhh(28090);
+    private static string SeparatorCharacters = StringTable3.Get(28090);
 }

@@ -18,7 +18,7 @@ namespace App.Claims
 
             set
             {
-                SetProperty(ref toothId, value, StringTable3.jvjmajyosmhh(73786));
+                SetProperty(ref toothId, value, StringTable3.Get(73786));
             }
         }
 
@@ -31,7 +31,7 @@ namespace App.Claims
 
             set
             {
-                SetProperty(ref itemMessage, value, StringTable3.jvjmajyosmhh(73755));
+                SetProperty(ref itemMessage, value, StringTable3.Get(73755));
             }
         }
 
@@ -88,7 +88,7 @@ namespace App.Claims
             var toothIdText =
                 string.IsNullOrEmpty(ToothId) ? AppResources.ToothIdNotProvidedLabel : string.Format(AppResources.ToothIdListLabel, ToothId);
 
-            printable = string.Concat(printable, StringTable3.jvjmajyosmhh(74621), toothIdText);
+            printable = string.Concat(printable, StringTable3.Get(74621), toothIdText);
 
             return printable;
         }

@@ -259,7 +259,7 @@ namespace App.Claims
         {
             this.analyticsService.Value.LogEvent(StringTable.Text386, null, false, false, null);
 
-            this.navigationService.Value.NavigateTo(StringTable3.jvjmajyosmhh(21611));
+            this.navigationService.Value.NavigateTo(StringTable3.Get(21611));
         }
 
         /// <summary>
@@ -286,7 +286,7 @@ namespace App.Claims
                 // below do not wait for it while the lock is held.
                 _ = Task.Run(this.QueuePnsRegistrationAsync).ConfigureAwait(false);
                 this.analyticsService.Value.LogEvent(StringTable.Text384, null, false, false, null);
-                this.navigationService.Value.NavigateTo(StringTable3.jvjmajyosmhh(20627));
+                this.navigationService.Value.NavigateTo(StringTable3.Get(20627));
             }
         }
 
@@ -357,7 +357,7 @@ namespace App.Claims
                 var session = this.sessionService.Value;
 
                 // Change screen
-                this.navigationService.Value.NavigateTo(StringTable3.jvjmajyosmhh(21620), false);
+                this.navigationService.Value.NavigateTo(StringTable3.Get(21620), false);
 
                 // Navigation happens before logout, so the screen changes without waiting for the
                 // logout to complete.

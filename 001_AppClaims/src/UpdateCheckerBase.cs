@@ -105,7 +105,7 @@ namespace App.Claims
             var updateNow = await completion.Task;
 
             // Saved whichever button was chosen, so declining also starts the 14-day wait.
-            await ((IPreferenceStore)this.preferences.Value).SaveDateTimeAsync(StringTable3.jvjmajyosmhh(52394), DateTime.UtcNow);
+            await ((IPreferenceStore)this.preferences.Value).SaveDateTimeAsync(StringTable3.Get(52394), DateTime.UtcNow);
 
             return updateNow;
         }

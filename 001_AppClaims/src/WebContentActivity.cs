@@ -143,23 +143,23 @@ namespace App.Claims
                 return;
             }
 
-            string pageUrl = intent.GetStringExtra(StringTable3.jvjmajyosmhh(14338));
+            string pageUrl = intent.GetStringExtra(StringTable3.Get(14338));
             if (string.IsNullOrEmpty(pageUrl))
             {
                 return;
             }
 
-            if (pageUrl == StringTable3.jvjmajyosmhh(14362))
+            if (pageUrl == StringTable3.Get(14362))
             {
                 this.ShowPage<ResultPageFragment>(new ResultPageFragment(), pageUrl, newIntent);
             }
-            else if (pageUrl == StringTable3.jvjmajyosmhh(14358))
+            else if (pageUrl == StringTable3.Get(14358))
             {
                 this.ShowPage<BrowsePageFragment>(new BrowsePageFragment(), pageUrl, newIntent);
             }
             else
             {
-                throw new ArgumentException(StringTable3.jvjmajyosmhh(15353) + pageUrl);
+                throw new ArgumentException(StringTable3.Get(15353) + pageUrl);
             }
         }
 

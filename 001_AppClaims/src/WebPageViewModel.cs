@@ -46,7 +46,7 @@ namespace App.Claims
 
             set
             {
-                this.SetProperty(ref this.pageUrl, value, StringTable3.jvjmajyosmhh(45539));
+                this.SetProperty(ref this.pageUrl, value, StringTable3.Get(45539));
             }
         }
 

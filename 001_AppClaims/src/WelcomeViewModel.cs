@@ -29,6 +29,6 @@ public sealed class WelcomeViewModel : ViewModelBase
         // The event is logged before navigating, so it is recorded even if navigation leaves this
         // screen.
         this.analytics.Value.LogEvent(StringTable.Text041, null, false, false, null);
-        this.navigationService.Value.NavigateTo(StringTable3.jvjmajyosmhh(40977), true);
+        this.navigationService.Value.NavigateTo(StringTable3.Get(40977), true);
     }
 }

@@ -16,19 +16,19 @@ namespace App.Claims
         {
             var units = new[]
             {
-                StringTable3.jvjmajyosmhh(96578),
-                StringTable3.jvjmajyosmhh(96557),
-                StringTable3.jvjmajyosmhh(96546),
-                StringTable3.jvjmajyosmhh(96551),
-                StringTable3.jvjmajyosmhh(96357),
-                StringTable3.jvjmajyosmhh(96378),
-                StringTable3.jvjmajyosmhh(96383),
+                StringTable3.Get(96578),
+                StringTable3.Get(96557),
+                StringTable3.Get(96546),
+                StringTable3.Get(96551),
+                StringTable3.Get(96357),
+                StringTable3.Get(96378),
+                StringTable3.Get(96383),
             };
 
             // Zero is handled apart because Log(0) is negative infinity and cannot index a unit.
             if (bytes == 0)
             {
-                return StringTable3.jvjmajyosmhh(96380) + units[0];
+                return StringTable3.Get(96380) + units[0];
             }
 
             // Math.Abs throws OverflowException for long.MinValue.
@@ -40,7 +40,7 @@ namespace App.Claims
 
             // The sign is applied after rounding, so negative sizes format with the same unit as
             // their absolute value.
-            return (Math.Sign(bytes) * size) + StringTable3.jvjmajyosmhh(96369) +
+            return (Math.Sign(bytes) * size) + StringTable3.Get(96369) +
                    units[unitIndex];
         }
 
@@ -74,11 +74,11 @@ namespace App.Claims
         {
             var vowels = new[]
             {
-                StringTable3.jvjmajyosmhh(96375),
-                StringTable3.jvjmajyosmhh(96373),
-                StringTable3.jvjmajyosmhh(96300),
-                StringTable3.jvjmajyosmhh(96290),
-                StringTable3.jvjmajyosmhh(97181),
+                StringTable3.Get(96375),
+                StringTable3.Get(96373),
+                StringTable3.Get(96300),
+                StringTable3.Get(96290),
+                StringTable3.Get(97181),
             };
 
             if (string.IsNullOrEmpty(value))
@@ -86,13 +86,13 @@ namespace App.Claims
                 return value;
             }
 
-            var vowelArticle = capitalize ? StringTable3.jvjmajyosmhh(97168) : StringTable3.jvjmajyosmhh(97171);
-            var consonantArticle = capitalize ? StringTable3.jvjmajyosmhh(96832) : StringTable3.jvjmajyosmhh(96375);
+            var vowelArticle = capitalize ? StringTable3.Get(97168) : StringTable3.Get(97171);
+            var consonantArticle = capitalize ? StringTable3.Get(96832) : StringTable3.Get(96375);
             // Only the first character decides the article, compared lowercased against the vowels
             // list.
             var firstLetter = value[..1].ToLower();
 
-            return (vowels.Contains(firstLetter) ? vowelArticle : consonantArticle) + StringTable3.jvjmajyosmhh(96838) + value;
+            return (vowels.Contains(firstLetter) ? vowelArticle : consonantArticle) + StringTable3.Get(96838) + value;
         }
 
         public static bool IsLongText(string value) =>
@@ -103,7 +103,7 @@ namespace App.Claims
         /// <summary>
         /// The regex is built on first use and then shared.
         /// </summary>
-        private static readonly Lazy<Regex> PatternRegex = new(() => new Regex(StringTable3.jvjmajyosmhh(97329)));
+        private static readonly Lazy<Regex> PatternRegex = new(() => new Regex(StringTable3.Get(97329)));
 
         public static bool MatchesPattern(string value)
         {
@@ -111,7 +111,7 @@ namespace App.Claims
         }
         public static bool ContainsDelimiter(this string value)
         {
-            return string.IsNullOrEmpty(value) ? false : value.Contains(StringTable3.jvjmajyosmhh(96836));
+            return string.IsNullOrEmpty(value) ? false : value.Contains(StringTable3.Get(96836));
         }
 
         public static string GetTextAfterDelimiter(this string value)
@@ -121,16 +121,16 @@ namespace App.Claims
                 return string.Empty;
             }
 
-            var index = value.IndexOf(StringTable3.jvjmajyosmhh(97566));
+            var index = value.IndexOf(StringTable3.Get(97566));
 
             // When the marker is missing, IndexOf returns -1, so the slice starts at 0 and the
             // whole value is kept before the replacement.
-            return value[(index + 1)..].Replace(StringTable3.jvjmajyosmhh(97564), "");
+            return value[(index + 1)..].Replace(StringTable3.Get(97564), "");
         }
 
         public static bool ContainsKeyword(string value)
         {
-            return string.IsNullOrEmpty(value) ? false : value.Contains(StringTable3.jvjmajyosmhh(97554));
+            return string.IsNullOrEmpty(value) ? false : value.Contains(StringTable3.Get(97554));
         }
 
         public static bool IsValidNumberSuffix(string value)
@@ -140,7 +140,7 @@ namespace App.Claims
             // absent, IndexOf returns -1 and the range throws.
             return string.IsNullOrEmpty(value) || !ContainsDelimiter(value) ? false : int.TryParse(
                 value[
-                    value.IndexOf(StringTable3.jvjmajyosmhh(97552))..]
+                    value.IndexOf(StringTable3.Get(97552))..]
                 .Trim('*', '/'),
                 out var number) &&
                    number is <= 99 and > 0;
@@ -158,7 +158,7 @@ namespace App.Claims
             // Empty or whitespace parts are left out together with their separator. State is
             // uppercased and the postcode is kept as given.
             return
-                $"{StringExtensions.ToPascalCase(address.AddressLine1, false)}{(string.IsNullOrWhiteSpace(address.AddressLine2) ? string.Empty : StringTable3.jvjmajyosmhh(98263) + StringExtensions.ToPascalCase(address.AddressLine2, false))}{(string.IsNullOrWhiteSpace(address.AddressLine3) ? string.Empty : StringTable3.jvjmajyosmhh(98263) + StringExtensions.ToPascalCase(address.AddressLine3, false))}{(string.IsNullOrWhiteSpace(address.Suburb) ? string.Empty : StringTable3.jvjmajyosmhh(98263) + StringExtensions.ToPascalCase(address.Suburb, false))}{(string.IsNullOrWhiteSpace(address.State) ? string.Empty : StringTable3.jvjmajyosmhh(98263) + address.State.ToUpper())}{(string.IsNullOrWhiteSpace(address.PostCode) ? string.Empty : StringTable3.jvjmajyosmhh(97801) + address.PostCode)}";
+                $"{StringExtensions.ToPascalCase(address.AddressLine1, false)}{(string.IsNullOrWhiteSpace(address.AddressLine2) ? string.Empty : StringTable3.Get(98263) + StringExtensions.ToPascalCase(address.AddressLine2, false))}{(string.IsNullOrWhiteSpace(address.AddressLine3) ? string.Empty : StringTable3.Get(98263) + StringExtensions.ToPascalCase(address.AddressLine3, false))}{(string.IsNullOrWhiteSpace(address.Suburb) ? string.Empty : StringTable3.Get(98263) + StringExtensions.ToPascalCase(address.Suburb, false))}{(string.IsNullOrWhiteSpace(address.State) ? string.Empty : StringTable3.Get(98263) + address.State.ToUpper())}{(string.IsNullOrWhiteSpace(address.PostCode) ? string.Empty : StringTable3.Get(97801) + address.PostCode)}";
         }
     }
     internal static partial class ViewModelJsonExtensions

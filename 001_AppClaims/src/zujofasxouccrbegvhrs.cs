@@ -104,9 +104,9 @@ namespace App.Claims
             view.Alpha = 0f;
             view.Visibility = ViewStates.Visible;
 
-            var animator = ObjectAnimator.OfPropertyValuesHolder(view, PropertyValuesHolder.OfFloat(StringTable3.jvjmajyosmhh(28200), 0f, 1f),
-                                                                 PropertyValuesHolder.OfFloat(StringTable3.jvjmajyosmhh(28194), 0f, 1f),
-                                                                 PropertyValuesHolder.OfFloat(StringTable3.jvjmajyosmhh(28219), 0f, 1f));
+            var animator = ObjectAnimator.OfPropertyValuesHolder(view, PropertyValuesHolder.OfFloat(StringTable3.Get(28200), 0f, 1f),
+                                                                 PropertyValuesHolder.OfFloat(StringTable3.Get(28194), 0f, 1f),
+                                                                 PropertyValuesHolder.OfFloat(StringTable3.Get(28219), 0f, 1f));
             animator.SetDuration(duration);
             animator.SetInterpolator(new Android.Views.Animations.OvershootInterpolator());
 
@@ -124,9 +124,9 @@ namespace App.Claims
             var state = new PopupAnimator.PopoutState();
             state.Target = view;
             state.Listener = listener;
-            state.Animator = ObjectAnimator.OfPropertyValuesHolder(state.Target, PropertyValuesHolder.OfFloat(StringTable3.jvjmajyosmhh(29180), 1f, 0f),
-                                                                   PropertyValuesHolder.OfFloat(StringTable3.jvjmajyosmhh(29150), 1f, 0f), 
-                                                                   PropertyValuesHolder.OfFloat(StringTable3.jvjmajyosmhh(29048), 1f, 0f));
+            state.Animator = ObjectAnimator.OfPropertyValuesHolder(state.Target, PropertyValuesHolder.OfFloat(StringTable3.Get(29180), 1f, 0f),
+                                                                   PropertyValuesHolder.OfFloat(StringTable3.Get(29150), 1f, 0f), 
+                                                                   PropertyValuesHolder.OfFloat(StringTable3.Get(29048), 1f, 0f));
             state.Animator.SetDuration(duration);
             // This interpolator pulls back slightly before shrinking, so the view briefly grows
             // before it disappears.

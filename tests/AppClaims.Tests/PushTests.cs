@@ -67,7 +67,7 @@ namespace AppClaims.Tests
             var token = FirebaseMessaging.Instance.GetToken().Result.ToString();
             var preferences = (IPreferenceStore)ContainerBootstrap.Container.Resolve<FallbackStoreFactory>();
 
-            Assert.True(SpinWait.SpinUntil(() => preferences.GetStringAsync(StringTable3.jvjmajyosmhh(40607)).Result == token, TimeSpan.FromSeconds(30)));
+            Assert.True(SpinWait.SpinUntil(() => preferences.GetStringAsync(StringTable3.Get(40607)).Result == token, TimeSpan.FromSeconds(30)));
         }
     }
 }

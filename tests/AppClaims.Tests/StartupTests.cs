@@ -21,7 +21,7 @@ namespace AppClaims.Tests
             // first-time onboarding still to do.
             var destination = app.FirstDestination;
 
-            Assert.Equal((StringTable3.jvjmajyosmhh(39244), (object)true), (destination.Name, destination.Value));
+            Assert.Equal((StringTable3.Get(39244), (object)true), (destination.Name, destination.Value));
         }
     }
 }

@@ -20,7 +20,7 @@ namespace Bravavel.Mobile.MyBravavel.Common.Resources {
         internal static global::System.Resources.ResourceManager ResourceStore {
             get {
                 if (object.ReferenceEquals(resourceMan, null)) {
-                    resourceMan = new global::System.Resources.ResourceManager(global::App.Claims.StringTable3.jvjmajyosmhh(17392), typeof(AppResources).Assembly);
+                    resourceMan = new global::System.Resources.ResourceManager(global::App.Claims.StringTable3.Get(17392), typeof(AppResources).Assembly);
                 }
                 return resourceMan;
             }
@@ -41,7 +41,7 @@ namespace Bravavel.Mobile.MyBravavel.Common.Resources {
         
         internal static string DefaultErrorText {
             get {
-                return ResourceStore.GetString(global::App.Claims.StringTable3.jvjmajyosmhh(17090), resourceCulture);
+                return ResourceStore.GetString(global::App.Claims.StringTable3.Get(17090), resourceCulture);
             }
         }
     }

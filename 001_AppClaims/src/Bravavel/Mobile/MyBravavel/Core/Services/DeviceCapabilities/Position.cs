@@ -108,7 +108,7 @@ namespace Bravavel.Mobile.MyBravavel.Core.Services.DeviceCapabilities
         /// </summary>
         public override string ToString()
         {
-            return $"{StringTable3.jvjmajyosmhh(63684)}{Latitude}{StringTable3.jvjmajyosmhh(63680)}{Longitude}{StringTable3.jvjmajyosmhh(63686)}";
+            return $"{StringTable3.Get(63684)}{Latitude}{StringTable3.Get(63680)}{Longitude}{StringTable3.Get(63686)}";
         }
 
         /// <summary>
