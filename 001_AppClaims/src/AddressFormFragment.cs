@@ -291,15 +291,15 @@ namespace App.Claims
             // When State changes in the view model, the spinner selection is moved to match.
             this.RegisterBinding<string, string>(BindingFactory.enhekmlmtfms<string>(this,
                 () => this.ViewModel.State,
-                ListStyle.First, null, null).rqcghfwoijdc(this.UpdateSpinnerFromState));
+                ListStyle.First, null, null).WhenSourceChanges(this.UpdateSpinnerFromState));
             // The spinner selection is watched through the named selection event, and each change
             // is written back to State. Together with the binding above, this keeps the two in
             // step in both directions.
             this.RegisterBinding<int, int>(BindingFactory.enhekmlmtfms<int>(this,
                 () => this.spinner.SelectedPosition,
                 ListStyle.First, 0, 0)
-                .rqcghfwoijcz<SelectionChangedEventArgs>(StringTable3.Get(12245))
-                .rqcghfwoijdc(this.UpdateStateFromSpinner));
+                .ObserveSourceEvent<SelectionChangedEventArgs>(StringTable3.Get(12245))
+                .WhenSourceChanges(this.UpdateStateFromSpinner));
 
             var deleteVisibility = BindingFactory.enhekmlmtfmt<bool, ViewStates>(this,
                 () => this.ViewModel.CanDelete,
@@ -307,14 +307,14 @@ namespace App.Claims
                 ListStyle.Third, false, false);
             // Delete is removed from the layout entirely when the address cannot be deleted, not
             // just disabled.
-            this.RegisterBinding<bool, ViewStates>(deleteVisibility.rqcghfwoijcw(canDelete => canDelete ? ViewStates.Visible : ViewStates.Gone));
+            this.RegisterBinding<bool, ViewStates>(deleteVisibility.ConvertSourceToTarget(canDelete => canDelete ? ViewStates.Visible : ViewStates.Gone));
 
             var saveVisibility = BindingFactory.enhekmlmtfmt<bool, ViewStates>(this,
                 () => this.ViewModel.IsEditable,
                 () => this.saveButton.Visibility,
                 ListStyle.Third, false, false);
             // Save is hidden in the same way when the address is not editable.
-            this.RegisterBinding<bool, ViewStates>(saveVisibility.rqcghfwoijcw(isEditable => isEditable ? ViewStates.Visible : ViewStates.Gone));
+            this.RegisterBinding<bool, ViewStates>(saveVisibility.ConvertSourceToTarget(isEditable => isEditable ? ViewStates.Visible : ViewStates.Gone));
 
             this.RegisterBinding<string, string>(BindingFactory.enhekmlmtfmt<string, string>(this,
                 () => this.ViewModel.RightButtonText,
@@ -439,15 +439,15 @@ namespace App.Claims
             this.RegisterBinding<string, ViewStates>(BindingFactory.enhekmlmtfmt<string, ViewStates>(this,
                 () => this.ViewModel.AddressLine1,
                 () => this.addressLine1_paragraphLayout.Visibility,
-                ListStyle.First, null, null).rqcghfwoijcw(text => this.ToVisibility(string.IsNullOrEmpty(text))));
+                ListStyle.First, null, null).ConvertSourceToTarget(text => this.ToVisibility(string.IsNullOrEmpty(text))));
             this.RegisterBinding<string, ViewStates>(BindingFactory.enhekmlmtfmt<string, ViewStates>(this,
                 () => this.ViewModel.AddressLine2,
                 () => this.addressLine2_paragraphLayout.Visibility,
-                ListStyle.First, null, null).rqcghfwoijcw(text => this.ToVisibility(string.IsNullOrEmpty(text))));
+                ListStyle.First, null, null).ConvertSourceToTarget(text => this.ToVisibility(string.IsNullOrEmpty(text))));
             this.RegisterBinding<string, ViewStates>(BindingFactory.enhekmlmtfmt<string, ViewStates>(this,
                 () => this.ViewModel.AddressLine3,
                 () => this.addressLine3_paragraphLayout.Visibility,
-                ListStyle.First, null, null).rqcghfwoijcw(text => this.ToVisibility(string.IsNullOrEmpty(text))));
+                ListStyle.First, null, null).ConvertSourceToTarget(text => this.ToVisibility(string.IsNullOrEmpty(text))));
         }
 
         protected virtual void NavigateBack()

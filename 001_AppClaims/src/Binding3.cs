@@ -100,10 +100,6 @@ namespace App.Claims
             return this;
         }
 
-        public Binding3<TSource, TTarget> rqcghfwoijcw(Func<TSource, TTarget> convert) => this.ConvertSourceToTarget(convert);
-
-        public Binding3<TSource, TTarget> rqcghfwoijdc(Action callback) => this.WhenSourceChanges(callback);
-
         public Binding3<TSource, TTarget> BindElseDo(Action callback) => this.WhenSourceChanges(callback);
 
         public override void ForceUpdateValueFromSourceToTarget()

@@ -72,12 +72,6 @@ namespace App.Claims
 
         public Binding3<TSource, TTarget> ObserveSourceEvent<TEventArgs>(string eventName) => this.ObserveEvent(eventName);
 
-        public Binding3<TSource, TTarget> ilwvctqncucy<TEventArgs>(string eventName) => this.ObserveEvent(eventName);
-
-        public Binding3<TSource, TTarget> ilwvctqncucv(Func<TSource, TTarget> convert) => this.ConvertSourceToTarget(convert);
-
-        public Binding3<TSource, TTarget> ilwvctqncudb(Action callback) => this.WhenSourceChanges(callback);
-
         public Binding3<TSource, TTarget> ObserveTargetEvent<TEventArgs>(string eventName) => this.ObserveEvent(eventName);
 
         public Binding3<TSource, TTarget> UpdateTargetTrigger(string eventName) => this.ObserveEvent(eventName);
@@ -107,8 +101,6 @@ namespace App.Claims
         public Binding3<TSource, TTarget> WithEventArg<TEventArgs>(string eventName) => this.ObserveEvent(eventName);
 
         public Binding3<TSource, TTarget> AddBinding<TEventArgs>(string eventName) => this.ObserveEvent(eventName);
-
-        public Binding3<TSource, TTarget> rqcghfwoijcz<TEventArgs>(string eventName) => this.ObserveEvent(eventName);
 
         /// <summary>
         /// An event that neither owner has (a hidden name among them) leaves the binding as it is.

@@ -73,7 +73,7 @@ namespace App.Claims
                     ListStyle.Third,
                     null,
                     null)
-                    .rqcghfwoijcw(input => StringTable3.Get(356) + input));
+                    .ConvertSourceToTarget(input => StringTable3.Get(356) + input));
             // The treatment list is bound here, after the claim number binding.
             BindTreatmentList();
         }

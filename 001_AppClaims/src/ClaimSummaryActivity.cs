@@ -104,7 +104,7 @@ namespace App.Claims
                     ListStyle.Third,
                     default(decimal?),
                     default(decimal?))
-                    .rqcghfwoijcw(value => DensityExtensions.ToCharSequence(value)));
+                    .ConvertSourceToTarget(value => DensityExtensions.ToCharSequence(value)));
 
             // The benefit paid is shown in ClaimsPaidText, converted the same way as the fee.
             AddBinding(
@@ -115,7 +115,7 @@ namespace App.Claims
                     ListStyle.Third,
                     default(decimal?),
                     default(decimal?))
-                    .rqcghfwoijcw(value => DensityExtensions.ToCharSequence(value)));
+                    .ConvertSourceToTarget(value => DensityExtensions.ToCharSequence(value)));
 
             // The out-of-pocket value goes into the view named LimitPerClaimValueText, found by
             // the pendingClaims id.
@@ -127,7 +127,7 @@ namespace App.Claims
                     ListStyle.Third,
                     default(decimal?),
                     default(decimal?))
-                    .rqcghfwoijcw(value => DensityExtensions.ToCharSequence(value)));
+                    .ConvertSourceToTarget(value => DensityExtensions.ToCharSequence(value)));
 
             // This binding has no target property. Each change of CoverageUsed runs
             // AnimateCoverageProgress instead of setting the bar directly. Both defaults are 0f.
@@ -138,7 +138,7 @@ namespace App.Claims
                     ListStyle.First,
                     0f,
                     0f)
-                    .rqcghfwoijdc(new Action(AnimateCoverageProgress)));
+                    .WhenSourceChanges(new Action(AnimateCoverageProgress)));
 
             // The description text is bound as plain string to string, with null defaults.
             AddBinding(

@@ -175,7 +175,7 @@ namespace App.Claims
                                   ListStyle.Fourth, null, null));
             this.RegisterBinding(BindingFactory.enhekmlmtfms<RegisterEmailViewModel>(this,
                                   () => ViewModel.AlternateEmailViewModel,
-                                  ListStyle.First, null, null).rqcghfwoijdc(OnAlternateEmailViewModelChanged));
+                                  ListStyle.First, null, null).WhenSourceChanges(OnAlternateEmailViewModelChanged));
         }
         void OnAlternateEmailViewModelChanged()
         {

@@ -175,7 +175,7 @@ namespace App.Claims
         {
             base.AttachBindings();
 
-            RegisterBinding<bool, bool>(BindingExtensions.BindProperty(this, () => ViewModel.IsAuthLoading, ListStyle.First, false, false).rqcghfwoijdc(OnAuthLoadingChanged));
+            RegisterBinding<bool, bool>(BindingExtensions.BindProperty(this, () => ViewModel.IsAuthLoading, ListStyle.First, false, false).WhenSourceChanges(OnAuthLoadingChanged));
         }
 
         protected override void ReleaseAndroidReferences()

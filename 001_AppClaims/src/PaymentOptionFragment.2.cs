@@ -186,29 +186,29 @@ namespace App.Claims
             // The set-up prompt and the direct-debit details are bound to the same flag with
             // opposite results, so exactly one of the two is visible.
             this.lvktmxxpicbe(BindingFactory.ecshbxwrvsbt(this, () => this.ViewModel.HasDirectDebitSetup, () => this.setUpDirectDebitLayout.Visibility, BindingMode.cijelcbngyqz, false, false)
-                .ilwvctqncucv(hasDirectDebit => hasDirectDebit ? ViewStates.Gone : ViewStates.Visible));
+                .ConvertSourceToTarget(hasDirectDebit => hasDirectDebit ? ViewStates.Gone : ViewStates.Visible));
             this.lvktmxxpicbe(BindingFactory.ecshbxwrvsbt(this, () => this.ViewModel.HasDirectDebitSetup, () => this.directDebitLinkText.Text, BindingMode.cijelcbngyqz, false, false)
-                .ilwvctqncucv(this.GetDirectDebitLinkText));
+                .ConvertSourceToTarget(this.GetDirectDebitLinkText));
             this.lvktmxxpicbe(BindingFactory.ecshbxwrvsbt(this, () => this.ViewModel.HasDirectDebitSetup, () => this.directDebitLayout.Visibility, BindingMode.cijelcbngyqz, false, false)
-                .ilwvctqncucv(hasDirectDebit => hasDirectDebit ? ViewStates.Visible : ViewStates.Gone));
+                .ConvertSourceToTarget(hasDirectDebit => hasDirectDebit ? ViewStates.Visible : ViewStates.Gone));
 
             this.lvktmxxpicbe(BindingFactory2.CreateBinding(this, () => this.ViewModel.CardAccessibilityLabel, () => this.paymentMethodLayout.ContentDescription, BindingMode.cijelcbngyqz, null, null));
             this.lvktmxxpicbe(BindingFactory2.CreateBinding(this, () => this.ViewModel.DirectDebitAccessibilityLabel, () => this.directDebitLayout.ContentDescription, BindingMode.cijelcbngyqz, null, null));
             // Both the payment type and the card type trigger the icon refresh, because the card
             // icon depends on the pair.
-            this.lvktmxxpicbe(BindingFactory2.kdsnrrirkmix(this, () => this.ViewModel.PaymentType, BindingMode.cijelcbngyqz, null, null).ilwvctqncudb(this.UpdatePaymentMethodIcon));
-            this.lvktmxxpicbe(BindingFactory2.kdsnrrirkmix(this, () => this.ViewModel.CreditCardType, BindingMode.cijelcbngyqz, null, null).ilwvctqncudb(this.UpdatePaymentMethodIcon));
+            this.lvktmxxpicbe(BindingFactory2.kdsnrrirkmix(this, () => this.ViewModel.PaymentType, BindingMode.cijelcbngyqz, null, null).WhenSourceChanges(this.UpdatePaymentMethodIcon));
+            this.lvktmxxpicbe(BindingFactory2.kdsnrrirkmix(this, () => this.ViewModel.CreditCardType, BindingMode.cijelcbngyqz, null, null).WhenSourceChanges(this.UpdatePaymentMethodIcon));
             // The Unknown defaults mean an unset option counts as not agent branch, so amount and
             // frequency stay visible.
-            this.lvktmxxpicbe(BindingFactory2.kdsnrrirkmix(this, () => this.ViewModel.PaymentOption, BindingMode.cijelcbngyqz, PaymentOption.Unknown, PaymentOption.Unknown).ilwvctqncudb(this.UpdatePaymentOptionVisibility));
+            this.lvktmxxpicbe(BindingFactory2.kdsnrrirkmix(this, () => this.ViewModel.PaymentOption, BindingMode.cijelcbngyqz, PaymentOption.Unknown, PaymentOption.Unknown).WhenSourceChanges(this.UpdatePaymentOptionVisibility));
 
             this.lvktmxxpicbe(BindingFactory.ecshbxwrvsbt(this, () => this.ViewModel.HideDirectDebitButton, () => this.manageDirectDebitView.Visibility, BindingMode.cijelcbngyqz, false, false)
-                .ilwvctqncucv(hideButton => hideButton ? ViewStates.Gone : ViewStates.Visible));
+                .ConvertSourceToTarget(hideButton => hideButton ? ViewStates.Gone : ViewStates.Visible));
 
             // Both banner flags share one banner view; each change recomputes visibility from both
             // flags so that either can keep it shown.
-            this.lvktmxxpicbe(BindingFactory.ecshbxwrvsbs(this, () => this.ViewModel.BannerVisibility, BindingMode.cijelcbngyqz, false, false).ilwvctqncudb(this.OnBannerVisibilityChanged));
-            this.lvktmxxpicbe(BindingFactory.ecshbxwrvsbs(this, () => this.ViewModel.PendingPaymentBannerVisibility, BindingMode.cijelcbngyqz, false, false).ilwvctqncudb(this.OnPendingPaymentBannerVisibilityChanged));
+            this.lvktmxxpicbe(BindingFactory.ecshbxwrvsbs(this, () => this.ViewModel.BannerVisibility, BindingMode.cijelcbngyqz, false, false).WhenSourceChanges(this.OnBannerVisibilityChanged));
+            this.lvktmxxpicbe(BindingFactory.ecshbxwrvsbs(this, () => this.ViewModel.PendingPaymentBannerVisibility, BindingMode.cijelcbngyqz, false, false).WhenSourceChanges(this.OnPendingPaymentBannerVisibilityChanged));
             this.lvktmxxpicbe(BindingFactory.ecshbxwrvsbt(this, () => this.ViewModel.BannerMessageTitle, () => this.bannerTitleText.Text, BindingMode.cijelcbngyrb, null, null));
             this.lvktmxxpicbe(BindingFactory.ecshbxwrvsbt(this, () => this.ViewModel.BannerMessageBody, () => this.bannerBodyText.Text, BindingMode.cijelcbngyrb, null, null));
         }

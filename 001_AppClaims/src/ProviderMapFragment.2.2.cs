@@ -33,11 +33,11 @@ public partial class ProviderMapFragment2 : ViewModelFragment2<ProviderSearchVie
         base.AttachBindings();
         // The spinner's position is read each time the event named by this resource string fires,
         // not on every property change.
-        this.lvktmxxpicbe(BindingFactory2.kdsnrrirkmix(this, () => ProviderTypeSpinner.SelectedItemPosition, BindingMode.cijelcbngyqz, 0, 0).ilwvctqncucy<AdapterView.ItemSelectedEventArgs>(ResourceStrings.GetString(23884)).ilwvctqncudb(OnCategorySpinnerSelected));
-        this.lvktmxxpicbe(BindingFactory2.kdsnrrirkmix(this, () => ViewModel.ProviderCategory, BindingMode.cijelcbngyqz, ProviderCategory.NotDecided, ProviderCategory.NotDecided).ilwvctqncudb(OnProviderCategoryChanged));
-        this.lvktmxxpicbe(BindingFactory2.CreateBinding(this, () => ViewModel.ProviderCategory, () => FilterDivider.Visibility, BindingMode.cijelcbngyrb, ProviderCategory.NotDecided, ProviderCategory.NotDecided).ilwvctqncucv(GetProviderTypeVisibility));
-        this.lvktmxxpicbe(BindingFactory2.kdsnrrirkmix(this, () => ViewModel.ProviderType, BindingMode.cijelcbngyqz, ProviderType.Empty, ProviderType.Empty).ilwvctqncudb(ApplyProviderSelection));
-        this.lvktmxxpicbe(BindingFactory2.kdsnrrirkmix(this, () => SortSpinner.SelectedItem, BindingMode.cijelcbngyqz, null, null).ilwvctqncucy<AdapterView.ItemSelectedEventArgs>(ResourceStrings.GetString(23884)).ilwvctqncudb(OnProviderTypeSelected));
+        this.lvktmxxpicbe(BindingFactory2.kdsnrrirkmix(this, () => ProviderTypeSpinner.SelectedItemPosition, BindingMode.cijelcbngyqz, 0, 0).ObserveSourceEvent<AdapterView.ItemSelectedEventArgs>(ResourceStrings.GetString(23884)).WhenSourceChanges(OnCategorySpinnerSelected));
+        this.lvktmxxpicbe(BindingFactory2.kdsnrrirkmix(this, () => ViewModel.ProviderCategory, BindingMode.cijelcbngyqz, ProviderCategory.NotDecided, ProviderCategory.NotDecided).WhenSourceChanges(OnProviderCategoryChanged));
+        this.lvktmxxpicbe(BindingFactory2.CreateBinding(this, () => ViewModel.ProviderCategory, () => FilterDivider.Visibility, BindingMode.cijelcbngyrb, ProviderCategory.NotDecided, ProviderCategory.NotDecided).ConvertSourceToTarget(GetProviderTypeVisibility));
+        this.lvktmxxpicbe(BindingFactory2.kdsnrrirkmix(this, () => ViewModel.ProviderType, BindingMode.cijelcbngyqz, ProviderType.Empty, ProviderType.Empty).WhenSourceChanges(ApplyProviderSelection));
+        this.lvktmxxpicbe(BindingFactory2.kdsnrrirkmix(this, () => SortSpinner.SelectedItem, BindingMode.cijelcbngyqz, null, null).ObserveSourceEvent<AdapterView.ItemSelectedEventArgs>(ResourceStrings.GetString(23884)).WhenSourceChanges(OnProviderTypeSelected));
 
         // The converter is created once and kept in the shared cache, so every later attach reuses
         // the same delegate instance instead of allocating a new one.
@@ -49,7 +49,7 @@ public partial class ProviderMapFragment2 : ViewModelFragment2<ProviderSearchVie
         }
         // The OSHC flag drives two views, the results title here and the type spinner below,
         // through opposite selectors, so one shows as the other hides.
-        lvktmxxpicbe(BindingFactory2.CreateBinding(this, () => ViewModel.IsOshcMember, () => ResultsTitle.Visibility, BindingMode.cijelcbngyrb, false, false).ilwvctqncucv(func));
+        lvktmxxpicbe(BindingFactory2.CreateBinding(this, () => ViewModel.IsOshcMember, () => ResultsTitle.Visibility, BindingMode.cijelcbngyrb, false, false).ConvertSourceToTarget(func));
         // This is the same lazy caching as above, for the inverse selector.
         Func<bool, ViewStates> func2 = DelegateCache.InverseViewStateSelector;
         if (func2 == null)
@@ -57,37 +57,37 @@ public partial class ProviderMapFragment2 : ViewModelFragment2<ProviderSearchVie
             func2 = DelegateCache.Instance.ToInverseVisibility;
             DelegateCache.InverseViewStateSelector = func2;
         }
-        lvktmxxpicbe(BindingFactory2.CreateBinding(this, () => ViewModel.IsOshcMember, () => ProviderTypeSpinner.Visibility, BindingMode.cijelcbngyrb, false, false).ilwvctqncucv(func2));
+        lvktmxxpicbe(BindingFactory2.CreateBinding(this, () => ViewModel.IsOshcMember, () => ProviderTypeSpinner.Visibility, BindingMode.cijelcbngyrb, false, false).ConvertSourceToTarget(func2));
 
         // The search term has its own binding mode, unlike the one-way reads around it, so the
         // model and the input box stay in step.
         this.lvktmxxpicbe(BindingFactory2.CreateBinding(this, () => ViewModel.SearchTerm, () => SearchInput.Text, BindingMode.cijelcbngyrc, null, null));
-        this.lvktmxxpicbe(BindingFactory2.kdsnrrirkmix(this, () => ViewModel.SelectedSuburb, BindingMode.cijelcbngyqz, null, null).ilwvctqncudb(UpdateSuburbText));
-        this.lvktmxxpicbe(BindingFactory2.kdsnrrirkmix(this, () => ViewModel.SuburbBoundary, BindingMode.cijelcbngyqz, null, null).ilwvctqncudb(DrawSuburbBoundary2));
+        this.lvktmxxpicbe(BindingFactory2.kdsnrrirkmix(this, () => ViewModel.SelectedSuburb, BindingMode.cijelcbngyqz, null, null).WhenSourceChanges(UpdateSuburbText));
+        this.lvktmxxpicbe(BindingFactory2.kdsnrrirkmix(this, () => ViewModel.SuburbBoundary, BindingMode.cijelcbngyqz, null, null).WhenSourceChanges(DrawSuburbBoundary2));
         // This is bound to the input's text-change event, so a cleared suburb is caught while the
         // user types, not only when the model changes.
-        this.lvktmxxpicbe(BindingFactory2.kdsnrrirkmix(this, () => SearchInput.Text, BindingMode.cijelcbngyqz, null, null).ilwvctqncucy<TextChangedEventArgs>(ResourceStrings.GetString(23931)).ilwvctqncudb(OnSuburbTextCleared));
-        this.lvktmxxpicbe(BindingFactory2.CreateBinding(this, () => ViewModel.ProviderCategory, () => MapBackgroundView.Visibility, BindingMode.cijelcbngyrb, ProviderCategory.NotDecided, ProviderCategory.NotDecided).ilwvctqncucv(GetCategoryVisibility));
-        this.lvktmxxpicbe(BindingFactory2.kdsnrrirkmix(this, () => ViewModel.IsLocatedInAustralia, BindingMode.cijelcbngyqz, false, false).ilwvctqncudb(MoveCameraToLocation));
-        this.lvktmxxpicbe(BindingFactory2.kdsnrrirkmix(this, () => ViewModel.CurrentLocation, BindingMode.cijelcbngyqz, null, null).ilwvctqncudb(QueueMapSetup));
+        this.lvktmxxpicbe(BindingFactory2.kdsnrrirkmix(this, () => SearchInput.Text, BindingMode.cijelcbngyqz, null, null).ObserveSourceEvent<TextChangedEventArgs>(ResourceStrings.GetString(23931)).WhenSourceChanges(OnSuburbTextCleared));
+        this.lvktmxxpicbe(BindingFactory2.CreateBinding(this, () => ViewModel.ProviderCategory, () => MapBackgroundView.Visibility, BindingMode.cijelcbngyrb, ProviderCategory.NotDecided, ProviderCategory.NotDecided).ConvertSourceToTarget(GetCategoryVisibility));
+        this.lvktmxxpicbe(BindingFactory2.kdsnrrirkmix(this, () => ViewModel.IsLocatedInAustralia, BindingMode.cijelcbngyqz, false, false).WhenSourceChanges(MoveCameraToLocation));
+        this.lvktmxxpicbe(BindingFactory2.kdsnrrirkmix(this, () => ViewModel.CurrentLocation, BindingMode.cijelcbngyqz, null, null).WhenSourceChanges(QueueMapSetup));
         // A type change and a category change each trigger a refresh, because either one alone can
         // change the search results.
-        this.lvktmxxpicbe(BindingFactory2.kdsnrrirkmix(this, () => ViewModel.ProviderType, BindingMode.cijelcbngyqz, ProviderType.Empty, ProviderType.Empty).ilwvctqncudb(RefreshSearchIfTypeSet));
-        this.lvktmxxpicbe(BindingFactory2.kdsnrrirkmix(this, () => ViewModel.ProviderCategory, BindingMode.cijelcbngyqz, ProviderCategory.NotDecided, ProviderCategory.NotDecided).ilwvctqncudb(RefreshOnCategoryChange));
+        this.lvktmxxpicbe(BindingFactory2.kdsnrrirkmix(this, () => ViewModel.ProviderType, BindingMode.cijelcbngyqz, ProviderType.Empty, ProviderType.Empty).WhenSourceChanges(RefreshSearchIfTypeSet));
+        this.lvktmxxpicbe(BindingFactory2.kdsnrrirkmix(this, () => ViewModel.ProviderCategory, BindingMode.cijelcbngyqz, ProviderCategory.NotDecided, ProviderCategory.NotDecided).WhenSourceChanges(RefreshOnCategoryChange));
         // The filter has two bindings: this one pushes the model value to the spinner, and the
         // spinner binding below sends user picks back.
-        this.lvktmxxpicbe(BindingFactory2.kdsnrrirkmix(this, () => ViewModel.ProviderFilter, BindingMode.cijelcbngyqz, ProviderFilter.AllProviders, ProviderFilter.AllProviders).ilwvctqncudb(SyncFilterSelection));
-        this.lvktmxxpicbe(BindingFactory2.kdsnrrirkmix(this, () => ProviderFilterSpinner.SelectedItem, BindingMode.cijelcbngyqz, null, null).ilwvctqncucy<AdapterView.ItemSelectedEventArgs>(ResourceStrings.GetString(23884)).ilwvctqncudb(OnProviderFilterSelected));
-        this.lvktmxxpicbe(BindingFactory2.kdsnrrirkmix(this, () => ViewModel.ProviderType, BindingMode.cijelcbngyqz, ProviderType.Empty, ProviderType.Empty).ilwvctqncudb(ScheduleLayoutUpdate));
+        this.lvktmxxpicbe(BindingFactory2.kdsnrrirkmix(this, () => ViewModel.ProviderFilter, BindingMode.cijelcbngyqz, ProviderFilter.AllProviders, ProviderFilter.AllProviders).WhenSourceChanges(SyncFilterSelection));
+        this.lvktmxxpicbe(BindingFactory2.kdsnrrirkmix(this, () => ProviderFilterSpinner.SelectedItem, BindingMode.cijelcbngyqz, null, null).ObserveSourceEvent<AdapterView.ItemSelectedEventArgs>(ResourceStrings.GetString(23884)).WhenSourceChanges(OnProviderFilterSelected));
+        this.lvktmxxpicbe(BindingFactory2.kdsnrrirkmix(this, () => ViewModel.ProviderType, BindingMode.cijelcbngyqz, ProviderType.Empty, ProviderType.Empty).WhenSourceChanges(ScheduleLayoutUpdate));
         // Toggle button visibility depends on three inputs, so it is recomputed whenever any of
         // membership, category or type changes.
-        this.lvktmxxpicbe(BindingFactory2.kdsnrrirkmix(this, () => ViewModel.IsOshcMember, BindingMode.cijelcbngyqz, false, false).ilwvctqncudb(UpdateToggleButtonVisibility));
-        this.lvktmxxpicbe(BindingFactory2.kdsnrrirkmix(this, () => ViewModel.ProviderCategory, BindingMode.cijelcbngyqz, ProviderCategory.NotDecided, ProviderCategory.NotDecided).ilwvctqncudb(UpdateToggleButtonVisibility));
-        this.lvktmxxpicbe(BindingFactory2.kdsnrrirkmix(this, () => ViewModel.ProviderType, BindingMode.cijelcbngyqz, ProviderType.Empty, ProviderType.Empty).ilwvctqncudb(UpdateToggleButtonVisibility));
-        this.lvktmxxpicbe(BindingFactory2.kdsnrrirkmix(this, () => ViewModel.ProviderCategory, BindingMode.cijelcbngyqz, ProviderCategory.NotDecided, ProviderCategory.NotDecided).ilwvctqncudb(ScheduleLayoutUpdate));
-        this.lvktmxxpicbe(BindingFactory2.kdsnrrirkmix(this, () => ViewModel.ProviderType, BindingMode.cijelcbngyqz, ProviderType.Empty, ProviderType.Empty).ilwvctqncudb(ScheduleLayoutUpdate));
+        this.lvktmxxpicbe(BindingFactory2.kdsnrrirkmix(this, () => ViewModel.IsOshcMember, BindingMode.cijelcbngyqz, false, false).WhenSourceChanges(UpdateToggleButtonVisibility));
+        this.lvktmxxpicbe(BindingFactory2.kdsnrrirkmix(this, () => ViewModel.ProviderCategory, BindingMode.cijelcbngyqz, ProviderCategory.NotDecided, ProviderCategory.NotDecided).WhenSourceChanges(UpdateToggleButtonVisibility));
+        this.lvktmxxpicbe(BindingFactory2.kdsnrrirkmix(this, () => ViewModel.ProviderType, BindingMode.cijelcbngyqz, ProviderType.Empty, ProviderType.Empty).WhenSourceChanges(UpdateToggleButtonVisibility));
+        this.lvktmxxpicbe(BindingFactory2.kdsnrrirkmix(this, () => ViewModel.ProviderCategory, BindingMode.cijelcbngyqz, ProviderCategory.NotDecided, ProviderCategory.NotDecided).WhenSourceChanges(ScheduleLayoutUpdate));
+        this.lvktmxxpicbe(BindingFactory2.kdsnrrirkmix(this, () => ViewModel.ProviderType, BindingMode.cijelcbngyqz, ProviderType.Empty, ProviderType.Empty).WhenSourceChanges(ScheduleLayoutUpdate));
         // This boundary binding comes from the older factory, which is separate from the redraw
         // bound through the newer factory above.
-        this.lvktmxxpicbe(BindingFactory.ecshbxwrvsbs(this, () => ViewModel.SuburbBoundary, BindingMode.cijelcbngyqz, null, null).ilwvctqncudb(ShowSuburbBoundaryIfAny));
+        this.lvktmxxpicbe(BindingFactory.ecshbxwrvsbs(this, () => ViewModel.SuburbBoundary, BindingMode.cijelcbngyqz, null, null).WhenSourceChanges(ShowSuburbBoundaryIfAny));
     }
 }

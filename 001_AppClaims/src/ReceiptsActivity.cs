@@ -110,7 +110,7 @@ namespace App.Claims
                     ListStyle.Third,
                     null,
                     null)
-                    .rqcghfwoijcw(input => StringTable3.Get(282) + input));
+                    .ConvertSourceToTarget(input => StringTable3.Get(282) + input));
 
             // This binding and the next are mirror images, so only one of the receipts text and
             // its placeholder is visible at a time. Invisible keeps the layout space, so the other
@@ -123,7 +123,7 @@ namespace App.Claims
                     ListStyle.Third,
                     false,
                     false)
-                    .rqcghfwoijcw(input => input ? ViewStates.Visible : ViewStates.Invisible));
+                    .ConvertSourceToTarget(input => input ? ViewStates.Visible : ViewStates.Invisible));
 
             // The placeholder shows while receipts have not yet been received.
             AddBinding(
@@ -134,7 +134,7 @@ namespace App.Claims
                     ListStyle.Third,
                     false,
                     false)
-                    .rqcghfwoijcw(input => input ? ViewStates.Invisible : ViewStates.Visible));
+                    .ConvertSourceToTarget(input => input ? ViewStates.Invisible : ViewStates.Visible));
 
             BindTreatmentList();
         }
