@@ -267,41 +267,41 @@ namespace App.Claims
         {
             base.AttachBindings();
 
-            this.RegisterBinding<string, string>(BindingFactory.enhekmlmtfmt<string, string>(this,
+            this.RegisterBinding<string, string>(BindingFactory.SetBinding<string, string>(this,
                 () => this.ViewModel.AddressLine1,
                 () => this.addressLine1_paragraph.Text,
                 ListStyle.Fourth, null, null));
-            this.RegisterBinding<string, string>(BindingFactory.enhekmlmtfmt<string, string>(this,
+            this.RegisterBinding<string, string>(BindingFactory.SetBinding<string, string>(this,
                 () => this.ViewModel.AddressLine2,
                 () => this.addressLine2_paragraph.Text,
                 ListStyle.Fourth, null, null));
-            this.RegisterBinding<string, string>(BindingFactory.enhekmlmtfmt<string, string>(this,
+            this.RegisterBinding<string, string>(BindingFactory.SetBinding<string, string>(this,
                 () => this.ViewModel.AddressLine3,
                 () => this.addressLine3_paragraph.Text,
                 ListStyle.Fourth, null, null));
-            this.RegisterBinding<string, string>(BindingFactory.enhekmlmtfmt<string, string>(this,
+            this.RegisterBinding<string, string>(BindingFactory.SetBinding<string, string>(this,
                 () => this.ViewModel.Suburb,
                 () => this.suburb_paragraph.Text,
                 ListStyle.Fourth, null, null));
-            this.RegisterBinding<string, string>(BindingFactory.enhekmlmtfmt<string, string>(this,
+            this.RegisterBinding<string, string>(BindingFactory.SetBinding<string, string>(this,
                 () => this.ViewModel.PostCode,
                 () => this.postCodeEditText.Text,
                 ListStyle.Fourth, null, null));
 
             // When State changes in the view model, the spinner selection is moved to match.
-            this.RegisterBinding<string, string>(BindingFactory.enhekmlmtfms<string>(this,
+            this.RegisterBinding<string, string>(BindingFactory.SetBinding<string>(this,
                 () => this.ViewModel.State,
                 ListStyle.First, null, null).WhenSourceChanges(this.UpdateSpinnerFromState));
             // The spinner selection is watched through the named selection event, and each change
             // is written back to State. Together with the binding above, this keeps the two in
             // step in both directions.
-            this.RegisterBinding<int, int>(BindingFactory.enhekmlmtfms<int>(this,
+            this.RegisterBinding<int, int>(BindingFactory.SetBinding<int>(this,
                 () => this.spinner.SelectedPosition,
                 ListStyle.First, 0, 0)
                 .ObserveSourceEvent<SelectionChangedEventArgs>(StringTable3.Get(12245))
                 .WhenSourceChanges(this.UpdateStateFromSpinner));
 
-            var deleteVisibility = BindingFactory.enhekmlmtfmt<bool, ViewStates>(this,
+            var deleteVisibility = BindingFactory.SetBinding<bool, ViewStates>(this,
                 () => this.ViewModel.CanDelete,
                 () => this.deleteButton.Visibility,
                 ListStyle.Third, false, false);
@@ -309,14 +309,14 @@ namespace App.Claims
             // just disabled.
             this.RegisterBinding<bool, ViewStates>(deleteVisibility.ConvertSourceToTarget(canDelete => canDelete ? ViewStates.Visible : ViewStates.Gone));
 
-            var saveVisibility = BindingFactory.enhekmlmtfmt<bool, ViewStates>(this,
+            var saveVisibility = BindingFactory.SetBinding<bool, ViewStates>(this,
                 () => this.ViewModel.IsEditable,
                 () => this.saveButton.Visibility,
                 ListStyle.Third, false, false);
             // Save is hidden in the same way when the address is not editable.
             this.RegisterBinding<bool, ViewStates>(saveVisibility.ConvertSourceToTarget(isEditable => isEditable ? ViewStates.Visible : ViewStates.Gone));
 
-            this.RegisterBinding<string, string>(BindingFactory.enhekmlmtfmt<string, string>(this,
+            this.RegisterBinding<string, string>(BindingFactory.SetBinding<string, string>(this,
                 () => this.ViewModel.RightButtonText,
                 () => this.saveButton.Text,
                 ListStyle.Third, null, null));
@@ -436,15 +436,15 @@ namespace App.Claims
 
             // These bindings are registered each time this path runs. Calling DisableEditing again
             // on an Unavailable address adds more of them.
-            this.RegisterBinding<string, ViewStates>(BindingFactory.enhekmlmtfmt<string, ViewStates>(this,
+            this.RegisterBinding<string, ViewStates>(BindingFactory.SetBinding<string, ViewStates>(this,
                 () => this.ViewModel.AddressLine1,
                 () => this.addressLine1_paragraphLayout.Visibility,
                 ListStyle.First, null, null).ConvertSourceToTarget(text => this.ToVisibility(string.IsNullOrEmpty(text))));
-            this.RegisterBinding<string, ViewStates>(BindingFactory.enhekmlmtfmt<string, ViewStates>(this,
+            this.RegisterBinding<string, ViewStates>(BindingFactory.SetBinding<string, ViewStates>(this,
                 () => this.ViewModel.AddressLine2,
                 () => this.addressLine2_paragraphLayout.Visibility,
                 ListStyle.First, null, null).ConvertSourceToTarget(text => this.ToVisibility(string.IsNullOrEmpty(text))));
-            this.RegisterBinding<string, ViewStates>(BindingFactory.enhekmlmtfmt<string, ViewStates>(this,
+            this.RegisterBinding<string, ViewStates>(BindingFactory.SetBinding<string, ViewStates>(this,
                 () => this.ViewModel.AddressLine3,
                 () => this.addressLine3_paragraphLayout.Visibility,
                 ListStyle.First, null, null).ConvertSourceToTarget(text => this.ToVisibility(string.IsNullOrEmpty(text))));

@@ -45,12 +45,6 @@ namespace App.Claims
         public static Binding3<TSource, TTarget> CreateWithTarget<TSource, TTarget>(object source, Expression<Func<TSource>> sourceExpression, Expression<Func<TTarget>> targetExpression, ListStyle mode, TSource fallbackValue, TSource targetNullValue)
             => SetBinding(source, sourceExpression, targetExpression, mode, fallbackValue, targetNullValue);
 
-        public static Binding3<TSource, TTarget> enhekmlmtfmt<TSource, TTarget>(object source, Expression<Func<TSource>> sourceExpression, Expression<Func<TTarget>> targetExpression, ListStyle mode, TSource fallbackValue, TSource targetNullValue)
-            => SetBinding(source, sourceExpression, targetExpression, mode, fallbackValue, targetNullValue);
-
-        public static Binding3<TSource, TSource> enhekmlmtfms<TSource>(object source, Expression<Func<TSource>> sourceExpression, ListStyle mode, TSource fallbackValue, TSource targetNullValue)
-            => SetBinding(source, sourceExpression, mode, fallbackValue, targetNullValue);
-
         public static Binding3<TSource, TSource> BindSource<TSource>(object source, Expression<Func<TSource>> sourceExpression, ListStyle mode, TSource fallbackValue, TSource targetNullValue)
             => SetBinding(source, sourceExpression, mode, fallbackValue, targetNullValue);
 
@@ -64,8 +58,6 @@ namespace App.Claims
         public static void BindCommand(View view, ICommand command) => SetCommand(view, command);
 
         public static void BindCommand(View view, string eventName, ICommand command) => SetCommand(view, eventName, command);
-
-        public static void enhekmlmtfne(View view, ICommand command) => SetCommand(view, command);
 
         public static void BindEvent(View view, string eventName, ICommand command) => SetCommand(view, eventName, command);
 

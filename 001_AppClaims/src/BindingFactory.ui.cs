@@ -36,17 +36,6 @@ namespace App.Claims
 
         public static void SetSearchCommand(View view, ICommand command) => SetCommand(view, command);
 
-        public static Binding3<TSource, TSource> kdsnrrirkmix<TSource>(object source, Expression<Func<TSource>> sourceExpression, ListStyle mode, TSource fallbackValue, TSource targetNullValue)
-            => SetBinding(source, sourceExpression, mode, fallbackValue, targetNullValue);
-
-        public static Binding3<TSource, TSource> ecshbxwrvsbs<TSource>(object source, Expression<Func<TSource>> sourceExpression, ListStyle mode, TSource fallbackValue, TSource targetNullValue)
-            => SetBinding(source, sourceExpression, mode, fallbackValue, targetNullValue);
-
-        public static Binding3<TSource, TTarget> ecshbxwrvsbt<TSource, TTarget>(object source, Expression<Func<TSource>> sourceExpression, Expression<Func<TTarget>> targetExpression, ListStyle mode, TSource fallbackValue, TSource targetNullValue)
-            => SetBinding(source, sourceExpression, targetExpression, mode, fallbackValue, targetNullValue);
-
-        public static void kdsnrrirkmjd(View view, string eventName, ICommand command) => SetCommand(view, eventName, command);
-
         /// <summary>
         /// Runs the command with the binding's current value when the target raises the named event.
         /// </summary>

@@ -66,7 +66,7 @@ namespace App.Claims
             // A fixed text is put in front of the claim number. If the number is null, C# string
             // concatenation leaves just that text.
             AddBinding(
-                BindingFactory.enhekmlmtfmt<string, string>(
+                BindingFactory.SetBinding<string, string>(
                     this,
                     () => ViewModel.ClaimNumber,
                     () => ClaimNumberText.Text,

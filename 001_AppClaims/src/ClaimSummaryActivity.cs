@@ -97,7 +97,7 @@ namespace App.Claims
             // The fee charged is pushed into BalanceText as a char sequence. Both fallback values
             // are null, so a missing amount goes through the same converter.
             AddBinding(
-                BindingFactory.enhekmlmtfmt<decimal?, Java.Lang.ICharSequence>(
+                BindingFactory.SetBinding<decimal?, Java.Lang.ICharSequence>(
                     this,
                     () => ViewModel.FeeCharged,
                     () => BalanceText.TextFormatted,
@@ -108,7 +108,7 @@ namespace App.Claims
 
             // The benefit paid is shown in ClaimsPaidText, converted the same way as the fee.
             AddBinding(
-                BindingFactory.enhekmlmtfmt<decimal?, Java.Lang.ICharSequence>(
+                BindingFactory.SetBinding<decimal?, Java.Lang.ICharSequence>(
                     this,
                     () => ViewModel.BenefitPaid,
                     () => ClaimsPaidText.TextFormatted,
@@ -120,7 +120,7 @@ namespace App.Claims
             // The out-of-pocket value goes into the view named LimitPerClaimValueText, found by
             // the pendingClaims id.
             AddBinding(
-                BindingFactory.enhekmlmtfmt<decimal?, Java.Lang.ICharSequence>(
+                BindingFactory.SetBinding<decimal?, Java.Lang.ICharSequence>(
                     this,
                     () => ViewModel.OutOfPocketValue,
                     () => LimitPerClaimValueText.TextFormatted,
@@ -132,7 +132,7 @@ namespace App.Claims
             // This binding has no target property. Each change of CoverageUsed runs
             // AnimateCoverageProgress instead of setting the bar directly. Both defaults are 0f.
             AddBinding(
-                BindingFactory.enhekmlmtfms<float>(
+                BindingFactory.SetBinding<float>(
                     this,
                     () => ViewModel.CoverageUsed,
                     ListStyle.First,
@@ -142,7 +142,7 @@ namespace App.Claims
 
             // The description text is bound as plain string to string, with null defaults.
             AddBinding(
-                BindingFactory.enhekmlmtfmt<string, string>(
+                BindingFactory.SetBinding<string, string>(
                     this,
                     () => ViewModel.ClaimPaidDescriptionText,
                     () => BenefitLimitConsumedValueText.Text,

@@ -170,10 +170,10 @@ namespace App.Claims
         protected override void AttachBindings()
         {
             base.AttachBindings();
-            this.RegisterBinding(BindingFactory.enhekmlmtfmt<string, string>(this,
+            this.RegisterBinding(BindingFactory.SetBinding<string, string>(this,
                                   () => ViewModel.PrimaryEmail, () => emailEditText.Text,
                                   ListStyle.Fourth, null, null));
-            this.RegisterBinding(BindingFactory.enhekmlmtfms<RegisterEmailViewModel>(this,
+            this.RegisterBinding(BindingFactory.SetBinding<RegisterEmailViewModel>(this,
                                   () => ViewModel.AlternateEmailViewModel,
                                   ListStyle.First, null, null).WhenSourceChanges(OnAlternateEmailViewModelChanged));
         }

@@ -64,7 +64,7 @@ namespace App.Claims
 
             // The view-receipts button runs the download-claim-form command. It is wired once per
             // creation.
-            BindingFactory.enhekmlmtfne(ViewReceiptsButton, ViewModel.DownloadClaimFormCommand);
+            BindingFactory.SetCommand(ViewReceiptsButton, ViewModel.DownloadClaimFormCommand);
 
             // The flag is restored only when the activity is recreated. On a fresh start, the view
             // model keeps its own value.
@@ -103,7 +103,7 @@ namespace App.Claims
 
             // The claim number gets a fixed text in front. A null number shows only that text.
             AddBinding(
-                BindingFactory.enhekmlmtfmt<string, string>(
+                BindingFactory.SetBinding<string, string>(
                     this,
                     () => ViewModel.ClaimNumber,
                     () => ClaimNumberText.Text,
@@ -116,7 +116,7 @@ namespace App.Claims
             // its placeholder is visible at a time. Invisible keeps the layout space, so the other
             // views do not shift.
             AddBinding(
-                BindingFactory.enhekmlmtfmt<bool, ViewStates>(
+                BindingFactory.SetBinding<bool, ViewStates>(
                     this,
                     () => ViewModel.ReceiptsReceived,
                     () => ViewReceiptsText.Visibility,
@@ -127,7 +127,7 @@ namespace App.Claims
 
             // The placeholder shows while receipts have not yet been received.
             AddBinding(
-                BindingFactory.enhekmlmtfmt<bool, ViewStates>(
+                BindingFactory.SetBinding<bool, ViewStates>(
                     this,
                     () => ViewModel.ReceiptsReceived,
                     () => ViewReceiptsPlaceholderText.Visibility,

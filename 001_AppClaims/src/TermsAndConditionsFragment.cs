@@ -95,7 +95,7 @@ namespace App.Claims
         {
             // Shows the terms text from the view model in the terms text view.
             this.RegisterBinding(
-                BindingFactory.enhekmlmtfmt<string, string>(
+                BindingFactory.SetBinding<string, string>(
                     this,
                     (System.Linq.Expressions.Expression<System.Func<string>>)(() => ViewModel.TermsAndConditions),
                     (System.Linq.Expressions.Expression<System.Func<string>>)(() => EditTextView.Text),
@@ -105,7 +105,7 @@ namespace App.Claims
 
             // Shows the important information text from the view model in its own text view.
             this.RegisterBinding(
-                BindingFactory.enhekmlmtfmt<string, string>(
+                BindingFactory.SetBinding<string, string>(
                     this,
                     (System.Linq.Expressions.Expression<System.Func<string>>)(() => ViewModel.ImportantInformation),
                     (System.Linq.Expressions.Expression<System.Func<string>>)(() => ImportantInfoTextView.Text),
