@@ -17,9 +17,6 @@ namespace App.Claims
         OneWay = Third,
         TwoWay = Fourth,
         SourceToTarget = Third,
-        cijelcbngyqz = First,
-        cijelcbngyrb = Third,
-        cijelcbngyrc = Fourth,
     }
 
     /// <summary>
