@@ -174,43 +174,43 @@ namespace App.Claims
         {
             base.AttachBindings();
 
-            this.lvktmxxpicbe(BindingFactory.SetBinding(this, () => this.ViewModel.PaymentFrequencyDisplayText, () => this.paymentFrequencyText.Text, BindingMode.OneWay, null, null));
-            this.lvktmxxpicbe(BindingFactory.SetBinding(this, () => this.ViewModel.PaymentDateLabel, () => this.paymentDateLabelText.Text, BindingMode.OneWay, null, null));
-            this.lvktmxxpicbe(BindingFactory.SetBinding(this, () => this.ViewModel.PaymentDate, () => this.paymentDateText.Text, BindingMode.OneWay, null, null));
-            this.lvktmxxpicbe(BindingFactory.SetBinding(this, () => this.ViewModel.AccountDetailLabel, () => this.accountDetailText.Text, BindingMode.OneWay, null, null));
-            this.lvktmxxpicbe(BindingFactory.SetBinding(this, () => this.ViewModel.DirectDebitLinkLabel, () => this.directDebitLinkText.Text, BindingMode.OneWay, null, null));
+            this.AddBinding(BindingFactory.SetBinding(this, () => this.ViewModel.PaymentFrequencyDisplayText, () => this.paymentFrequencyText.Text, BindingMode.OneWay, null, null));
+            this.AddBinding(BindingFactory.SetBinding(this, () => this.ViewModel.PaymentDateLabel, () => this.paymentDateLabelText.Text, BindingMode.OneWay, null, null));
+            this.AddBinding(BindingFactory.SetBinding(this, () => this.ViewModel.PaymentDate, () => this.paymentDateText.Text, BindingMode.OneWay, null, null));
+            this.AddBinding(BindingFactory.SetBinding(this, () => this.ViewModel.AccountDetailLabel, () => this.accountDetailText.Text, BindingMode.OneWay, null, null));
+            this.AddBinding(BindingFactory.SetBinding(this, () => this.ViewModel.DirectDebitLinkLabel, () => this.directDebitLinkText.Text, BindingMode.OneWay, null, null));
             // The amount, the three direct-debit bindings, the accessibility labels and the banner
             // flags use the second binding mode; the other text bindings use the first.
-            this.lvktmxxpicbe(BindingFactory.SetBinding(this, () => this.ViewModel.PaymentAmount, () => this.paymentAmountText.Text, BindingMode.Default, null, null));
+            this.AddBinding(BindingFactory.SetBinding(this, () => this.ViewModel.PaymentAmount, () => this.paymentAmountText.Text, BindingMode.Default, null, null));
 
             // The set-up prompt and the direct-debit details are bound to the same flag with
             // opposite results, so exactly one of the two is visible.
-            this.lvktmxxpicbe(BindingFactory.SetBinding(this, () => this.ViewModel.HasDirectDebitSetup, () => this.setUpDirectDebitLayout.Visibility, BindingMode.Default, false, false)
+            this.AddBinding(BindingFactory.SetBinding(this, () => this.ViewModel.HasDirectDebitSetup, () => this.setUpDirectDebitLayout.Visibility, BindingMode.Default, false, false)
                 .ConvertSourceToTarget(hasDirectDebit => hasDirectDebit ? ViewStates.Gone : ViewStates.Visible));
-            this.lvktmxxpicbe(BindingFactory.SetBinding(this, () => this.ViewModel.HasDirectDebitSetup, () => this.directDebitLinkText.Text, BindingMode.Default, false, false)
+            this.AddBinding(BindingFactory.SetBinding(this, () => this.ViewModel.HasDirectDebitSetup, () => this.directDebitLinkText.Text, BindingMode.Default, false, false)
                 .ConvertSourceToTarget(this.GetDirectDebitLinkText));
-            this.lvktmxxpicbe(BindingFactory.SetBinding(this, () => this.ViewModel.HasDirectDebitSetup, () => this.directDebitLayout.Visibility, BindingMode.Default, false, false)
+            this.AddBinding(BindingFactory.SetBinding(this, () => this.ViewModel.HasDirectDebitSetup, () => this.directDebitLayout.Visibility, BindingMode.Default, false, false)
                 .ConvertSourceToTarget(hasDirectDebit => hasDirectDebit ? ViewStates.Visible : ViewStates.Gone));
 
-            this.lvktmxxpicbe(BindingFactory2.CreateBinding(this, () => this.ViewModel.CardAccessibilityLabel, () => this.paymentMethodLayout.ContentDescription, BindingMode.Default, null, null));
-            this.lvktmxxpicbe(BindingFactory2.CreateBinding(this, () => this.ViewModel.DirectDebitAccessibilityLabel, () => this.directDebitLayout.ContentDescription, BindingMode.Default, null, null));
+            this.AddBinding(BindingFactory2.CreateBinding(this, () => this.ViewModel.CardAccessibilityLabel, () => this.paymentMethodLayout.ContentDescription, BindingMode.Default, null, null));
+            this.AddBinding(BindingFactory2.CreateBinding(this, () => this.ViewModel.DirectDebitAccessibilityLabel, () => this.directDebitLayout.ContentDescription, BindingMode.Default, null, null));
             // Both the payment type and the card type trigger the icon refresh, because the card
             // icon depends on the pair.
-            this.lvktmxxpicbe(BindingFactory2.SetBinding(this, () => this.ViewModel.PaymentType, BindingMode.Default, null, null).WhenSourceChanges(this.UpdatePaymentMethodIcon));
-            this.lvktmxxpicbe(BindingFactory2.SetBinding(this, () => this.ViewModel.CreditCardType, BindingMode.Default, null, null).WhenSourceChanges(this.UpdatePaymentMethodIcon));
+            this.AddBinding(BindingFactory2.SetBinding(this, () => this.ViewModel.PaymentType, BindingMode.Default, null, null).WhenSourceChanges(this.UpdatePaymentMethodIcon));
+            this.AddBinding(BindingFactory2.SetBinding(this, () => this.ViewModel.CreditCardType, BindingMode.Default, null, null).WhenSourceChanges(this.UpdatePaymentMethodIcon));
             // The Unknown defaults mean an unset option counts as not agent branch, so amount and
             // frequency stay visible.
-            this.lvktmxxpicbe(BindingFactory2.SetBinding(this, () => this.ViewModel.PaymentOption, BindingMode.Default, PaymentOption.Unknown, PaymentOption.Unknown).WhenSourceChanges(this.UpdatePaymentOptionVisibility));
+            this.AddBinding(BindingFactory2.SetBinding(this, () => this.ViewModel.PaymentOption, BindingMode.Default, PaymentOption.Unknown, PaymentOption.Unknown).WhenSourceChanges(this.UpdatePaymentOptionVisibility));
 
-            this.lvktmxxpicbe(BindingFactory.SetBinding(this, () => this.ViewModel.HideDirectDebitButton, () => this.manageDirectDebitView.Visibility, BindingMode.Default, false, false)
+            this.AddBinding(BindingFactory.SetBinding(this, () => this.ViewModel.HideDirectDebitButton, () => this.manageDirectDebitView.Visibility, BindingMode.Default, false, false)
                 .ConvertSourceToTarget(hideButton => hideButton ? ViewStates.Gone : ViewStates.Visible));
 
             // Both banner flags share one banner view; each change recomputes visibility from both
             // flags so that either can keep it shown.
-            this.lvktmxxpicbe(BindingFactory.SetBinding(this, () => this.ViewModel.BannerVisibility, BindingMode.Default, false, false).WhenSourceChanges(this.OnBannerVisibilityChanged));
-            this.lvktmxxpicbe(BindingFactory.SetBinding(this, () => this.ViewModel.PendingPaymentBannerVisibility, BindingMode.Default, false, false).WhenSourceChanges(this.OnPendingPaymentBannerVisibilityChanged));
-            this.lvktmxxpicbe(BindingFactory.SetBinding(this, () => this.ViewModel.BannerMessageTitle, () => this.bannerTitleText.Text, BindingMode.OneWay, null, null));
-            this.lvktmxxpicbe(BindingFactory.SetBinding(this, () => this.ViewModel.BannerMessageBody, () => this.bannerBodyText.Text, BindingMode.OneWay, null, null));
+            this.AddBinding(BindingFactory.SetBinding(this, () => this.ViewModel.BannerVisibility, BindingMode.Default, false, false).WhenSourceChanges(this.OnBannerVisibilityChanged));
+            this.AddBinding(BindingFactory.SetBinding(this, () => this.ViewModel.PendingPaymentBannerVisibility, BindingMode.Default, false, false).WhenSourceChanges(this.OnPendingPaymentBannerVisibilityChanged));
+            this.AddBinding(BindingFactory.SetBinding(this, () => this.ViewModel.BannerMessageTitle, () => this.bannerTitleText.Text, BindingMode.OneWay, null, null));
+            this.AddBinding(BindingFactory.SetBinding(this, () => this.ViewModel.BannerMessageBody, () => this.bannerBodyText.Text, BindingMode.OneWay, null, null));
         }
 
         protected override void ReleaseAndroidReferences()

@@ -42,8 +42,6 @@ namespace App.Claims
 
         protected void ConnectBinding(Binding2 binding) => this.AddBinding(binding);
 
-        protected void lvktmxxpicbe(Binding2 binding) => this.AddBinding(binding);
-
         protected void AddBinding<TSource, TTarget>(Binding3<TSource, TTarget> binding) => this.AddBinding((Binding2)binding);
 
         protected void HideKeyboard()
