@@ -1,4 +1,4 @@
-// Stand-in for further members of the Android types (see the folders beside this one) that the app's other-version
+// Stand-in for further members of the Android types (see the other files of stubs/Android) that the app's other-version
 // screens call; plain, state kept in memory.
 namespace Android.OS
 {

@@ -1,4 +1,4 @@
-// Stand-in for further members of the Android, AndroidX, Java and Maui types (see the folders beside this one)
+// Stand-in for further members of the Android, AndroidX, Java and Maui types (see the other files of stubs/Android)
 // that the app's ui code calls; plain, nothing drawn, state kept in memory.
 using System;
 namespace Android.Views

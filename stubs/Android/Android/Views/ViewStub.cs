@@ -1,4 +1,4 @@
-// Stand-in for further members of the Android types (see the folders beside this one) that the app's claims code
+// Stand-in for further members of the Android types (see the other files of stubs/Android) that the app's claims code
 // calls; plain, nothing drawn, state kept in memory.
 using System;
 
