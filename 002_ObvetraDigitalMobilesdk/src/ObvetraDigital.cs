@@ -1,4 +1,4 @@
-// Binding types of the feedback SDK that the binding's own files and the app name but that are not in src/:
+// Binding types of the feedback SDK that the binding's own files and the app name but that no other file of src/ defines:
 // written in the binding's form, each call going through the JNI stand-in.
 using System;
 using System.Collections.Generic;
