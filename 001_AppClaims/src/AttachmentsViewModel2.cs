@@ -189,7 +189,7 @@ namespace App.Claims
                 await ValidateTotalSizeAsync();
             }
 
-            if (!IsValidExtension(file.djejebuptnef))
+            if (!IsValidExtension(file.Path))
             {
                 await dialogService.Value.ShowMessage(AppResources.InvalidFileOrImageFormatDescription, AppResources.InvalidFileFormatTitle, AppResources.OkButton);
                 return;
@@ -199,23 +199,23 @@ namespace App.Claims
 
             // Only extensions outside UnResizableExtensions reach the image checks. PDF, BMP and
             // GIF files are attached unchanged, with the size reported by the source.
-            if (CanResize(file.djejebuptnef))
+            if (CanResize(file.Path))
             {
-                if (!imageService.Value.IsValidImage(file.djejebuptnef))
+                if (!imageService.Value.IsValidImage(file.Path))
                 {
                     await dialogService.Value.ShowMessage(AppResources.InvalidImageFormatDescription, AppResources.InvalidFileFormatTitle, AppResources.OkButton);
                     // A file that claims a resizable type but is not a valid image is removed from
                     // storage before returning.
-                    fileService.Value.Delete(file.djejebuptnef);
+                    fileService.Value.Delete(file.Path);
                     return;
                 }
 
                 // Resizing produces a new file, and its size is read from that new path.
-                var resizedPath = await imageService.Value.ResizeImageAsync(file.djejebuptnef, 3500);
+                var resizedPath = await imageService.Value.ResizeImageAsync(file.Path, 3500);
                 attachment = new AttachmentItem
                 {
                     Path = resizedPath,
-                    DisplayPath = file.djejebuptneg,
+                    DisplayPath = file.Name,
                     FileSize = fileService.Value.GetFileSize(resizedPath),
                     UploadStatus = UploadStatus.Uploading,
                     Progress = 0,
@@ -225,9 +225,9 @@ namespace App.Claims
             {
                 attachment = new AttachmentItem
                 {
-                    Path = file.djejebuptnef,
-                    DisplayPath = file.djejebuptneg,
-                    FileSize = file.djejebuptnee,
+                    Path = file.Path,
+                    DisplayPath = file.Name,
+                    FileSize = file.Size,
                     UploadStatus = UploadStatus.Uploading,
                     Progress = 0,
                 };
@@ -236,7 +236,7 @@ namespace App.Claims
             // Each attachment gets a fresh Id. Merging with the claim flow relies on this Id.
             attachment.Id = Guid.NewGuid().ToString();
 
-            attachment.AttachmentSource = file.djejebuptneh;
+            attachment.AttachmentSource = file.SourceType;
 
             // This check runs after resizing, so images are measured at their resized size and not
             // at their original size.
