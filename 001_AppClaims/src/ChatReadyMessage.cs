@@ -16,7 +16,5 @@ namespace App.Claims
         public Policy2 OldPolicy { get; }
 
         public Policy2 ChangedPolicy { get; }
-
-        public Policy2 pwbslwqacrqu => this.ChangedPolicy;
     }
 }

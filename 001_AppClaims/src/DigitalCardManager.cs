@@ -294,8 +294,8 @@ public abstract class DigitalCardManager : DigitalCardService2, IDisposable
   /// </summary>
   private async void OnChatReady(object sender, ChatReadyMessage message)
   {
-    Policy2 policy = message.pwbslwqacrqu;
-    if (policy == null || !policy.MembershipNumber.HasValue || !message.pwbslwqacrqu.Suffix.HasValue)
+    Policy2 policy = message.ChangedPolicy;
+    if (policy == null || !policy.MembershipNumber.HasValue || !message.ChangedPolicy.Suffix.HasValue)
       return;
     List<DigitalCard3> cards = await this.GetAllDigitalCardsAsync();
     // Exits before taking the semaphore, so the finally below never releases a semaphore it did
@@ -305,8 +305,8 @@ public abstract class DigitalCardManager : DigitalCardService2, IDisposable
     try
     {
       await this.semaphore.WaitAsync();
-      long membershipNumber = message.pwbslwqacrqu.MembershipNumber.Value;
-      int suffix = message.pwbslwqacrqu.Suffix.Value;
+      long membershipNumber = message.ChangedPolicy.MembershipNumber.Value;
+      int suffix = message.ChangedPolicy.Suffix.Value;
       DigitalCard3 defaultCard = null;
       foreach (DigitalCard3 card in cards)
       {
