@@ -243,7 +243,7 @@ namespace App.Claims
             if (attachment.FileSize > maxFileSize)
             {
                 // The limit is shown to the user in readable form.
-                var readableMaxSize = FileSizeFormatter.oxqvcuxdfhyk(maxFileSize);
+                var readableMaxSize = FileSizeFormatter.FormatMegabytes(maxFileSize);
 
                 var message = string.Format(AppResources.FileTooLargeDescription, readableMaxSize);
                 await dialogService.Value.ShowMessage(message, AppResources.FileTooLargeTitle, AppResources.OkButton);
@@ -395,8 +395,8 @@ namespace App.Claims
                 // limit gives a 30 MB total limit.
                 maxTotalSize = maxFileSize * 6;
 
-                var readableMaxFileSize = FileSizeFormatter.oxqvcuxdfhyk(maxFileSize);
-                var readableMaxTotalSize = FileSizeFormatter.oxqvcuxdfhyk(maxTotalSize);
+                var readableMaxFileSize = FileSizeFormatter.FormatMegabytes(maxFileSize);
+                var readableMaxTotalSize = FileSizeFormatter.FormatMegabytes(maxTotalSize);
                 var description = string.Format(AppResources.ClaimAttachmentFileText, readableMaxFileSize, readableMaxTotalSize);
                 UploadFileDescription = description;
                 totalSizeError = string.Format(AppResources.ClaimAttachmentMaximumAttachmentsSizeError, readableMaxTotalSize);

@@ -8,7 +8,5 @@ namespace App.Claims
     internal static partial class NumberFormatExtensions
     {
         public static string Format(double value) => value.FormatDouble();
-
-        public static string oxqvcuxdfhyk(long value) => value.FormatMegabytes();
     }
 }
