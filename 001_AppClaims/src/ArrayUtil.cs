@@ -6,7 +6,5 @@ namespace App.Claims
     public static class ArrayUtil
     {
         public static bool IsNullOrEmpty<T>(IEnumerable<T> items) => items == null || !items.Any();
-
-        public static bool qpnoiwyxjjjf<T>(IEnumerable<T> items) => IsNullOrEmpty(items);
     }
 }

@@ -300,7 +300,7 @@ public abstract class DigitalCardManager : DigitalCardService2, IDisposable
     List<DigitalCard3> cards = await this.GetAllDigitalCardsAsync();
     // Exits before taking the semaphore, so the finally below never releases a semaphore it did
     // not acquire.
-    if (ArrayUtil.qpnoiwyxjjjf<DigitalCard3>(cards))
+    if (ArrayUtil.IsNullOrEmpty<DigitalCard3>(cards))
       return;
     try
     {

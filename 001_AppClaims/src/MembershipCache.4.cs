@@ -50,10 +50,10 @@ namespace App.Claims
         public async Task RemoveAsync(IMembershipIdentifier membershipIdentifier, params string[] otherKeys)
         {
             // A null or empty key list removes nothing.
-            if (!ArrayUtil.qpnoiwyxjjjf<string>(otherKeys))
+            if (!ArrayUtil.IsNullOrEmpty<string>(otherKeys))
             {
                 string[] tenantSpecificKeys = this.BuildKeys(otherKeys, membershipIdentifier);
-                if (!ArrayUtil.qpnoiwyxjjjf<string>(tenantSpecificKeys))
+                if (!ArrayUtil.IsNullOrEmpty<string>(tenantSpecificKeys))
                 {
                     string[] array = tenantSpecificKeys;
                     for (int i = 0; i < array.Length; i++)
