@@ -209,30 +209,30 @@ namespace App.Claims
             }
             if (notFull == 0)
             {
-                ApplyFullBackground(view, spec.uxnlcowqtvex);
+                ApplyFullBackground(view, spec.BackgroundColor);
                 return;
             }
             // An edge value not listed here leaves the view's current background unchanged.
-            switch (spec.uxnlcowqtveo)
+            switch (spec.Edge)
             {
-            case BackgroundSpec.BackgroundEdge.rmvsctrxaxri:
+            case BackgroundSpec.BackgroundEdge.Top:
                 {
                     ApplyFirstEdgeBackground(view, spec);
                     return;
                 }
-            case BackgroundSpec.BackgroundEdge.rmvsctrxaxrj:
+            case BackgroundSpec.BackgroundEdge.Bottom:
                 {
                     ApplySecondEdgeBackground(view, spec);
                     return;
                 }
-            case BackgroundSpec.BackgroundEdge.rmvsctrxaxrk:
+            case BackgroundSpec.BackgroundEdge.Start:
                 {
-                    ApplyThirdEdgeBackground(view, spec.uxnlcowqtvex);
+                    ApplyThirdEdgeBackground(view, spec.BackgroundColor);
                     return;
                 }
-            case BackgroundSpec.BackgroundEdge.rmvsctrxaxrl:
+            case BackgroundSpec.BackgroundEdge.End:
                 {
-                    ApplyFourthEdgeBackground(view, spec.uxnlcowqtvex);
+                    ApplyFourthEdgeBackground(view, spec.BackgroundColor);
                     return;
                 }
             }
@@ -243,14 +243,14 @@ namespace App.Claims
         {
             // For this edge, one side uses a single drawable in both directions. The other two
             // sides swap drawables under right-to-left, so they mirror each other.
-            switch (spec.uxnlcowqtvep)
+            switch (spec.Side)
             {
-            case BackgroundSpec.BackgroundSide.jldexncsoqew:
+            case BackgroundSpec.BackgroundSide.Center:
                 {
-                    SetTintedBackground(view, Resource.Drawable.tooltip_arrow_down, spec.uxnlcowqtvex);
+                    SetTintedBackground(view, Resource.Drawable.tooltip_arrow_down, spec.BackgroundColor);
                     return;
                 }
-            case BackgroundSpec.BackgroundSide.jldexncsoqex:
+            case BackgroundSpec.BackgroundSide.Start:
                 {
                     Android.Views.View target;
                     int notRtl;
@@ -266,10 +266,10 @@ namespace App.Claims
                     {
                         notRtl = 1;
                     }
-                    SetTintedBackground(target, notRtl != 0 ? Resource.Drawable.tooltip_arrow_down_left : Resource.Drawable.tooltip_arrow_down_right, spec.uxnlcowqtvex);
+                    SetTintedBackground(target, notRtl != 0 ? Resource.Drawable.tooltip_arrow_down_left : Resource.Drawable.tooltip_arrow_down_right, spec.BackgroundColor);
                     return;
                 }
-            case BackgroundSpec.BackgroundSide.jldexncsoqey:
+            case BackgroundSpec.BackgroundSide.End:
                 {
                     Android.Views.View target;
                     int notRtl;
@@ -283,7 +283,7 @@ namespace App.Claims
                     {
                         notRtl = 1;
                     }
-                    SetTintedBackground(target, notRtl != 0 ? Resource.Drawable.tooltip_arrow_down_right : Resource.Drawable.tooltip_arrow_down_left, spec.uxnlcowqtvex);
+                    SetTintedBackground(target, notRtl != 0 ? Resource.Drawable.tooltip_arrow_down_right : Resource.Drawable.tooltip_arrow_down_left, spec.BackgroundColor);
                     return;
                 }
             }
@@ -294,14 +294,14 @@ namespace App.Claims
         {
             // This follows the same pattern as the first edge with its own set of drawables. An
             // unlisted side leaves the background unchanged.
-            switch (spec.uxnlcowqtvep)
+            switch (spec.Side)
             {
-            case BackgroundSpec.BackgroundSide.jldexncsoqew:
+            case BackgroundSpec.BackgroundSide.Center:
                 {
-                    SetTintedBackground(view, Resource.Drawable.tooltip_arrow_up, spec.uxnlcowqtvex);
+                    SetTintedBackground(view, Resource.Drawable.tooltip_arrow_up, spec.BackgroundColor);
                     return;
                 }
-            case BackgroundSpec.BackgroundSide.jldexncsoqex:
+            case BackgroundSpec.BackgroundSide.Start:
                 {
                     Android.Views.View target;
                     int notRtl;
@@ -315,10 +315,10 @@ namespace App.Claims
                     {
                         notRtl = 1;
                     }
-                    SetTintedBackground(target, notRtl != 0 ? Resource.Drawable.tooltip_arrow_up_left : Resource.Drawable.tooltip_arrow_up_right, spec.uxnlcowqtvex);
+                    SetTintedBackground(target, notRtl != 0 ? Resource.Drawable.tooltip_arrow_up_left : Resource.Drawable.tooltip_arrow_up_right, spec.BackgroundColor);
                     return;
                 }
-            case BackgroundSpec.BackgroundSide.jldexncsoqey:
+            case BackgroundSpec.BackgroundSide.End:
                 {
                     Android.Views.View target;
                     int notRtl;
@@ -332,7 +332,7 @@ namespace App.Claims
                     {
                         notRtl = 1;
                     }
-                    SetTintedBackground(target, notRtl != 0 ? Resource.Drawable.tooltip_arrow_up_right : Resource.Drawable.tooltip_arrow_up_left, spec.uxnlcowqtvex);
+                    SetTintedBackground(target, notRtl != 0 ? Resource.Drawable.tooltip_arrow_up_right : Resource.Drawable.tooltip_arrow_up_left, spec.BackgroundColor);
                     return;
                 }
             }

@@ -25,10 +25,6 @@ namespace App.Claims
             Bottom,
             Start,
             End,
-            rmvsctrxaxri = Top,
-            rmvsctrxaxrj = Bottom,
-            rmvsctrxaxrk = Start,
-            rmvsctrxaxrl = End,
         }
 
         public enum BackgroundSide
@@ -36,9 +32,6 @@ namespace App.Claims
             Center,
             Start,
             End,
-            jldexncsoqew = Center,
-            jldexncsoqex = Start,
-            jldexncsoqey = End,
         }
 
         public View AnchorView { get; }
@@ -58,12 +51,6 @@ namespace App.Claims
         public int BackgroundColor { get; set; }
 
         public float CornerRadius { get; set; }
-
-        public int uxnlcowqtvex => BackgroundColor;
-
-        public BackgroundEdge uxnlcowqtveo => Edge;
-
-        public BackgroundSide uxnlcowqtvep => Side;
 
         public bool pdyxstwhqiiz() => AnchorView == null;
 
