@@ -199,7 +199,7 @@ namespace App.Claims
         {
             int notFull;
 
-            if (spec.pdyxstwhqiiz())
+            if (spec.HasNoAnchor())
             {
                 notFull = 0;
             }

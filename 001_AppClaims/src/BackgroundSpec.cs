@@ -52,7 +52,7 @@ namespace App.Claims
 
         public float CornerRadius { get; set; }
 
-        public bool pdyxstwhqiiz() => AnchorView == null;
+        public bool HasNoAnchor() => AnchorView == null;
 
         public void Dispose()
         {
