@@ -31,12 +31,6 @@ namespace App.Claims
             set => this.ItemClicked = value;
         }
 
-        public Action<int, View> spbgohnanxil
-        {
-            get => this.ItemClicked;
-            set => this.ItemClicked = value;
-        }
-
         public T FindView<T>(int id)
             where T : View
         {

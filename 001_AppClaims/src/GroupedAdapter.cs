@@ -125,7 +125,7 @@ namespace App.Claims
                 t = CreateRowViewHolder(parent, viewType);
                 // Only ChoiceViewHolder rows receive the tap callback. Headers never report taps.
                 if (t is ChoiceViewHolder mt)
-                    mt.spbgohnanxil = (position, v) => RowSelected(position, v);
+                    mt.ItemClicked = (position, v) => RowSelected(position, v);
             }
             else
                 t = CreateSectionViewHolder(parent, viewType);
