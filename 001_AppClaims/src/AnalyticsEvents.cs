@@ -389,17 +389,11 @@ namespace App.Claims
         public const string UserEnjoysApp = "UserEnjoysApp";
         public const string VerificationCancelled = "VerificationCancelled";
 
-        public const string kfwxcpmcrwjb = PackageName;
-        public const string kfwxcpmcrwjj = Action;
-        public const string kfwxcpmcrwjk = ProductSubCategory;
         public static readonly string kfwxcpmcrwjm = StringTable.Text014;
         public static readonly string kfwxcpmcrwjr = StringTable.Text019;
-        public const string kfwxcpmcrwkc = PostCodeKey;
         public static readonly string kfwxcpmcrwlb = StringTable.Text054;
         public static readonly string kfwxcpmcrwlc = StringTable.Text055;
         public static readonly string kfwxcpmcrwnm = StringTable.Text116;
         public static readonly string kfwxcpmcrwnn = StringTable.Text117;
-        public const string kfwxcpmcrwxf = LiveChatLaunched;
-        public const string kfwxcpmcrwxq = Navigation;
     }
 }

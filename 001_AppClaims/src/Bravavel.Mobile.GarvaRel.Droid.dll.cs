@@ -68,14 +68,14 @@ namespace App.Claims
             string text = coverTiming.Value.Membership.Cover?.PackageName;
             if (!string.IsNullOrEmpty(text))
             {
-                list.Add(new KeyValuePair<string, string>(AnalyticsEvents.kfwxcpmcrwjb, text));
+                list.Add(new KeyValuePair<string, string>(AnalyticsEvents.PackageName, text));
             }
             // The sub-category value is added only when it is non-empty, just like the package
             // name.
             string text2 = coverTiming.Value.ProductSubCategoryAnalyticsValue;
             if (!string.IsNullOrEmpty(text2))
             {
-                list.Add(new KeyValuePair<string, string>(AnalyticsEvents.kfwxcpmcrwjk, text2));
+                list.Add(new KeyValuePair<string, string>(AnalyticsEvents.ProductSubCategory, text2));
             }
             return list;
         }
@@ -85,19 +85,19 @@ namespace App.Claims
             string text = coverTiming.Value.Membership.Cover?.PackageName;
             if (!string.IsNullOrEmpty(text))
             {
-                list.Add(new KeyValuePair<string, string>(AnalyticsEvents.kfwxcpmcrwjb, text));
+                list.Add(new KeyValuePair<string, string>(AnalyticsEvents.PackageName, text));
             }
             string text2 = coverTiming.Value.ProductSubCategoryAnalyticsValue;
             if (!string.IsNullOrEmpty(text2))
             {
-                list.Add(new KeyValuePair<string, string>(AnalyticsEvents.kfwxcpmcrwjk, text2));
+                list.Add(new KeyValuePair<string, string>(AnalyticsEvents.ProductSubCategory, text2));
             }
             // Only the first address's postcode is used. No contact information, no addresses or
             // an empty postcode all leave the postcode entry out.
             string text3 = coverTiming.Value.Membership.ContactInformation?.Addresses?.FirstOrDefault()?.PostCode;
             if (!string.IsNullOrEmpty(text3))
             {
-                list.Add(new KeyValuePair<string, string>(AnalyticsEvents.kfwxcpmcrwkc, text3));
+                list.Add(new KeyValuePair<string, string>(AnalyticsEvents.PostCodeKey, text3));
             }
             return list;
         }

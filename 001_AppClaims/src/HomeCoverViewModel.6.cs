@@ -115,7 +115,7 @@ namespace App.Claims
 
                 // This event is logged on every path where the feature is on, whether or not chat
                 // was relaunched.
-                this.coverStateSource.Value.LogEvent(AnalyticsEvents.kfwxcpmcrwxf, new List<KeyValuePair<string, string>> { new KeyValuePair<string, string>(AnalyticsEvents.kfwxcpmcrwjj, AnalyticsEvents.kfwxcpmcrwxq) }, false, false, null);
+                this.coverStateSource.Value.LogEvent(AnalyticsEvents.LiveChatLaunched, new List<KeyValuePair<string, string>> { new KeyValuePair<string, string>(AnalyticsEvents.Action, AnalyticsEvents.Navigation) }, false, false, null);
             }
             else
             {
