@@ -209,15 +209,15 @@ namespace App.Claims
         /// <summary>
         /// Map the given preferences.
         /// </summary>
-        /// <param name="lyxrpuowvtsl">The preferences.</param>
-        public void ApplyPreferences(DigitalCardPreferences lyxrpuowvtsl)
+        /// <param name="preferences">The preferences.</param>
+        public void ApplyPreferences(DigitalCardPreferences preferences)
         {
             // SetProperty raises a change only when a value differs. Each property here notifies
             // separately, in this order, and the installed flag notifies last.
-            this.DigitalSwitchChanged = lyxrpuowvtsl.DigitalSwitchChanged;
-            this.HasCardPreferenceSet = lyxrpuowvtsl.HasCardPreferenceSet;
-            this.DigitalCardUsed = lyxrpuowvtsl.DigitalCardUsed;
-            this.DigitalCardInstalled = lyxrpuowvtsl.DigitalCardInstalled;
+            this.DigitalSwitchChanged = preferences.DigitalSwitchChanged;
+            this.HasCardPreferenceSet = preferences.HasCardPreferenceSet;
+            this.DigitalCardUsed = preferences.DigitalCardUsed;
+            this.DigitalCardInstalled = preferences.DigitalCardInstalled;
         }
 
         /// <summary>
@@ -281,7 +281,7 @@ namespace App.Claims
             }
         }
 
-        private async Task AddToWalletAsync(Task lyxrpuowvtsl)
+        private async Task AddToWalletAsync(Task task)
         {
             // The use timestamp and a false used flag are saved before the install starts. If the
             // install throws, both values stay saved.
@@ -298,9 +298,9 @@ namespace App.Claims
             await this.digitalCardService.Value.InstallDigitalCardAsync();
 
             // A null task is skipped, so callers may invoke the command without a parameter.
-            if (lyxrpuowvtsl != null)
+            if (task != null)
             {
-                await lyxrpuowvtsl;
+                await task;
             }
         }
 
@@ -312,7 +312,7 @@ namespace App.Claims
             await ((IPreferenceStore)this.preferencesService.Value).SaveBoolAsync(StringTable3.Get(19670), used);
         }
 
-        private async Task OpenWalletAsync(Task lyxrpuowvtsl)
+        private async Task OpenWalletAsync(Task task)
         {
             // If the card is installed it is opened; otherwise it is installed. Analytics are
             // logged only after this step succeeds, and any exception here skips the event.
@@ -326,9 +326,9 @@ namespace App.Claims
                                                             });
 
             // A null task is skipped here in the same way as in AddToWalletAsync.
-            if (lyxrpuowvtsl != null)
+            if (task != null)
             {
-                await lyxrpuowvtsl;
+                await task;
             }
         }
 
@@ -366,11 +366,11 @@ namespace App.Claims
         /// This is async void for the same reason as OpenLearnMore: the command returns as soon as
         /// the first await yields.
         /// </summary>
-        private async void OnAddDigitalCard(Task lyxrpuowvtsl)
+        private async void OnAddDigitalCard(Task task)
         {
             try
             {
-                await this.AddToWalletAsync(lyxrpuowvtsl);
+                await this.AddToWalletAsync(task);
             }
             catch (Exception exception)
             {
@@ -378,9 +378,9 @@ namespace App.Claims
             }
         }
 
-        private async void OnDigitalCardTap(Task lyxrpuowvtsl)
+        private async void OnDigitalCardTap(Task task)
         {
-            await this.OpenWalletAsync(lyxrpuowvtsl);
+            await this.OpenWalletAsync(task);
         }
 
         private async Task RefreshDigitalCardInstalledAsync()
