@@ -45,9 +45,9 @@ namespace App.Claims
 
             foreach (Region region in regions)
             {
-                // Radius is compared directly with the value yjjdvxiplejc returns, so both must
+                // Radius is compared directly with the value DistanceTo returns, so both must
                 // use the same distance unit.
-                if (position.yjjdvxiplejc(region.Centre) <= region.Radius)
+                if (position.DistanceTo(region.Centre) <= region.Radius)
                 {
                     result = true;
                     break;
