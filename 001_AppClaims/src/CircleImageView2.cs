@@ -328,12 +328,12 @@ namespace App.Claims
         {
             // Finds the largest square centred in the padded area. Example: a 120×80 view with
             // padding 10 gives 100×60 content, side 60, and the rect (30,10)-(90,70).
-            int num = base.Width - PaddingLeft - PaddingRight;
-            int num2 = base.Height - PaddingTop - PaddingBottom;
-            int num5 = Math.Min(num, num2);
-            float num3 = PaddingLeft + (num - num5) / 2f;
-            float num4 = PaddingTop + (num2 - num5) / 2f;
-            return new RectF(num3, num4, num3 + num5, num4 + num5);
+            int availableWidth = base.Width - PaddingLeft - PaddingRight;
+            int availableHeight = base.Height - PaddingTop - PaddingBottom;
+            int side = Math.Min(availableWidth, availableHeight);
+            float left = PaddingLeft + (availableWidth - side) / 2f;
+            float top = PaddingTop + (availableHeight - side) / 2f;
+            return new RectF(left, top, left + side, top + side);
         }
         private void Initialize()
         {
@@ -455,27 +455,27 @@ namespace App.Claims
         }
         private void UpdateShaderMatrix()
         {
-            float num;
-            float num2 = 0f;
-            float num3 = 0f;
+            float scale;
+            float dx = 0f;
+            float dy = 0f;
             shaderMatrix.Reset();
             // Compares aspect ratios without division. True means the picture is relatively wider,
             // so it is scaled to the height and centred horizontally; otherwise it is scaled to
             // the width and centred vertically. Insets shrink the target area before scaling.
             if (bitmapWidth * drawableRect.Height() > drawableRect.Width() * bitmapHeight)
             {
-                num = (drawableRect.Height() - ImageTopInset - ImageBottomInset) / (float)bitmapHeight;
-                num2 = (drawableRect.Width() - ImageLeftInset - ImageRightInset - (float)bitmapWidth * num) * 0.5f;
+                scale = (drawableRect.Height() - ImageTopInset - ImageBottomInset) / (float)bitmapHeight;
+                dx = (drawableRect.Width() - ImageLeftInset - ImageRightInset - (float)bitmapWidth * scale) * 0.5f;
             }
             else
             {
-                num = (drawableRect.Width() - ImageLeftInset - ImageRightInset) / (float)bitmapWidth;
-                num3 = (drawableRect.Height() - ImageTopInset - ImageBottomInset - (float)bitmapHeight * num) * 0.5f;
+                scale = (drawableRect.Width() - ImageLeftInset - ImageRightInset) / (float)bitmapWidth;
+                dy = (drawableRect.Height() - ImageTopInset - ImageBottomInset - (float)bitmapHeight * scale) * 0.5f;
             }
-            shaderMatrix.SetScale(num, num);
+            shaderMatrix.SetScale(scale, scale);
             // Offsets get +0.5 and an int cast, which truncates toward zero. Example: a 400×200
             // picture in a 100 square gives scale 0.5 and offset −50, which casts to −49.
-            shaderMatrix.PostTranslate((int)(num2 + 0.5f) + drawableRect.Left + ImageLeftInset, (int)(num3 + 0.5f) + drawableRect.Top + ImageTopInset);
+            shaderMatrix.PostTranslate((int)(dx + 0.5f) + drawableRect.Left + ImageLeftInset, (int)(dy + 0.5f) + drawableRect.Top + ImageTopInset);
             bitmapShader.SetLocalMatrix(shaderMatrix);
         }
 

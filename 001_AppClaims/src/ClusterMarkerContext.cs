@@ -156,21 +156,21 @@ namespace App.Claims
             }
 
             var bucket = this.GetBucket(cluster);
-            string text;
+            string label;
             // An exact count is shown as is; a count rounded down to a bucket gets a resource
             // suffix appended.
             if (bucket == cluster.Count)
             {
-                text = bucket.ToString();
+                label = bucket.ToString();
             }
             else
             {
-                text = $"{bucket}{ResourceStrings.GetString(23943)}";
+                label = $"{bucket}{ResourceStrings.GetString(23943)}";
             }
 
             ClusterStyleKey clusterStyleKey = default;
             clusterStyleKey.Color = this.GetColor(bucket);
-            clusterStyleKey.Label = text;
+            clusterStyleKey.Label = label;
             clusterStyleKey.Color = this.getClusterColorFromStringHandler?.Execute(staticCluster) ??
                                     this.defaultClusterColor.Value;
 
@@ -188,7 +188,7 @@ namespace App.Claims
                 }
 
                 icon = BitmapDescriptorFactory.FromBitmap(
-                    this._iconGenerator.MakeIcon(text));
+                    this._iconGenerator.MakeIcon(label));
                 this.clusterIcons.Add(clusterStyleKey, icon);
             }
 

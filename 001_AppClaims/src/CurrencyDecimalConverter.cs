@@ -19,9 +19,9 @@ namespace App.Claims
             // Values that are not decimals write nothing.
             if (value is decimal)
             {
-                var num = (decimal)value;
+                var amount = (decimal)value;
                 // The "C" format with en-AU gives, for example, 12.5m as "$12.50".
-                writer.WriteValue(num.ToString("C", CultureInfo.Value));
+                writer.WriteValue(amount.ToString("C", CultureInfo.Value));
             }
         }
 

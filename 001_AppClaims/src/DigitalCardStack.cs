@@ -209,8 +209,8 @@ public class DigitalCardStack : ConstraintLayout, LayoutTransition.ITransitionLi
 
             // Changing animations stay disabled while views are added. They are turned back on
             // only once the restored layout is in place.
-            var view3 = LayoutTransition;
-            view3?.EnableTransitionType(LayoutTransitionType.Changing);
+            var transition = LayoutTransition;
+            transition?.EnableTransitionType(LayoutTransitionType.Changing);
         }
         finally
         {

@@ -49,10 +49,10 @@ namespace App.Claims
         {
             // Only 0-9, A-F and a-f are mapped; any other character gives a value outside 0-15 and
             // no error is raised.
-            int val = hex;
+            int charCode = hex;
 
             // Handles both uppercase and lowercase a-f letters.
-            return val - (val < 58 ? 48 : val < 97 ? 55 : 87);
+            return charCode - (charCode < 58 ? 48 : charCode < 97 ? 55 : 87);
         }
     }
 }

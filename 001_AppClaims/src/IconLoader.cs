@@ -92,13 +92,13 @@ namespace App.Claims
         /// <param name="imageView">The image view.</param>
         public void LoadIconInto(SupportedItemKind iconType, ImageView imageView)
         {
-            string text = StringTable3.GetString(25046);
+            string iconName = StringTable3.GetString(25046);
             if (IconFileNames.ContainsKey(iconType))
             {
-                text = iconType.ToString();
+                iconName = iconType.ToString();
             }
 
-            this.LoadIconInto(text, imageView);
+            this.LoadIconInto(iconName, imageView);
         }
 
         /// <summary>
