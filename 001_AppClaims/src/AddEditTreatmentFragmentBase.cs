@@ -1173,13 +1173,13 @@ namespace App.Claims
             // re-enters this method and reformats without end.
             isProgrammaticTextChange = true;
 
-            string text = e?.Editable?.ToString();
+            string costText = e?.Editable?.ToString();
             // Removes the culture's symbol wherever it appears, so a symbol typed by the user is
             // dropped along with the prefix added on the last pass.
-            text = text?.Replace(culture.NumberFormat.CurrencySymbol, string.Empty);
-            text = text?.Trim();
+            costText = costText?.Replace(culture.NumberFormat.CurrencySymbol, string.Empty);
+            costText = costText?.Trim();
 
-            field.TextFormatted = GetCostWithColor(text);
+            field.TextFormatted = GetCostWithColor(costText);
             // Replacing the text resets the caret, so it is put back at the end to let typing
             // continue after the digits.
             field.SetSelection(field.Text?.Length ?? 0);

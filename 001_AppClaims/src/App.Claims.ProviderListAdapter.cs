@@ -100,17 +100,17 @@ public class ProviderListAdapter : BindingRecyclerAdapter<HealthProvider, Choice
 		}
 		// Only providers that pass IsSuspensionLapsed can be chosen; the others get the
 		// unavailable background and markers and are disabled.
-		bool flag = MembershipExtensions3.IsSuspensionLapsed(provider);
-		radioButton.Enabled = flag;
-		ViewStates visibility = flag ? ViewStates.Gone : ViewStates.Visible;
+		bool selectable = MembershipExtensions3.IsSuspensionLapsed(provider);
+		radioButton.Enabled = selectable;
+		ViewStates visibility = selectable ? ViewStates.Gone : ViewStates.Visible;
 		secondUnavailableView.Visibility = visibility;
 		firstUnavailableView.Visibility = visibility;
-		choiceViewHolder.ItemView.SetBackgroundColor(flag ? selectableBackgroundColor : unavailableBackgroundColor);
-		choiceViewHolder.ItemView.Enabled = flag;
+		choiceViewHolder.ItemView.SetBackgroundColor(selectable ? selectableBackgroundColor : unavailableBackgroundColor);
+		choiceViewHolder.ItemView.Enabled = selectable;
 		// Disabled rows are always shown unchecked; only enabled rows are compared with the
 		// selection. Provider IDs are compared case-insensitively here, but IsSelectedProvider
 		// uses an exact match.
-		bool isChecked = flag && string.Equals(viewModel.SelectedProvider?.ProviderId, provider.ProviderId, StringComparison.OrdinalIgnoreCase);
+		bool isChecked = selectable && string.Equals(viewModel.SelectedProvider?.ProviderId, provider.ProviderId, StringComparison.OrdinalIgnoreCase);
 		addressView.Checked = isChecked;
 		nameView.Checked = isChecked;
 		radioButton.Checked = isChecked;
@@ -165,12 +165,12 @@ public class ProviderListAdapter : BindingRecyclerAdapter<HealthProvider, Choice
 			HealthProvider provider = viewModel.SearchResults.FirstOrDefault(IsSelectedProvider);
 			if (provider != null)
 			{
-				// Adds 1 for the header; IndexOf gives -1 when the item is missing, making num 0,
+				// Adds 1 for the header; IndexOf gives -1 when the item is missing, making newPosition 0,
 				// which the next check rejects.
-				int num = viewModel.SearchResults.IndexOf(provider) + 1;
-				if (num > 0)
+				int newPosition = viewModel.SearchResults.IndexOf(provider) + 1;
+				if (newPosition > 0)
 				{
-					NotifyItemChanged(num);
+					NotifyItemChanged(newPosition);
 				}
 			}
 		}
@@ -186,8 +186,8 @@ public class ProviderListAdapter : BindingRecyclerAdapter<HealthProvider, Choice
 	{
 		if (provider != null && viewModel.SearchResults.Contains(provider))
 		{
-			int num = viewModel.SearchResults.IndexOf(provider) + 1;
-			NotifyItemChanged(num);
+			int position = viewModel.SearchResults.IndexOf(provider) + 1;
+			NotifyItemChanged(position);
 		}
 	}
 

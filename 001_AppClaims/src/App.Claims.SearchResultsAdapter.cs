@@ -159,9 +159,9 @@ public class SearchResultsAdapter : RecyclerView.Adapter
 	{
 		// The result kind is read before the command runs, in case the command changes
 		// SearchResults.
-		bool flag = viewModel.SearchResults.ElementAtOrDefault(position - 1)?.ResultType == PharmacyItemSearchViewModel.SearchResultKind.Procedure;
+		bool isProcedure = viewModel.SearchResults.ElementAtOrDefault(position - 1)?.ResultType == PharmacyItemSearchViewModel.SearchResultKind.Procedure;
 		viewModel.SearchResultSelectedCommand.Execute(position - 1);
-		if (flag)
+		if (isProcedure)
 		{
 			// Choosing a procedure ends selection; TrySetResult ignores a second completion
 			// instead of throwing.

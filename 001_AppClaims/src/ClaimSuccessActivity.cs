@@ -511,24 +511,24 @@ namespace App.Claims
         /// These four converters share one rule: visible when either payment field has a value,
         /// gone only when both are null.
         /// </summary>
-        private ViewStates RejectionFileSourceApple(bool? val)
+        private ViewStates RejectionFileSourceApple(bool? isProviderPaid)
         {
-            return (val.HasValue || this.ViewModel.PaymentMethod.HasValue) ? ViewStates.Visible : ViewStates.Gone;
+            return (isProviderPaid.HasValue || this.ViewModel.PaymentMethod.HasValue) ? ViewStates.Visible : ViewStates.Gone;
         }
 
-        private ViewStates RejectionFileSourcePhoto(bool? val)
+        private ViewStates RejectionFileSourcePhoto(bool? isProviderPaid)
         {
-            return (val.HasValue || this.ViewModel.PaymentMethod.HasValue) ? ViewStates.Visible : ViewStates.Gone;
+            return (isProviderPaid.HasValue || this.ViewModel.PaymentMethod.HasValue) ? ViewStates.Visible : ViewStates.Gone;
         }
 
-        private ViewStates RejectionFileSourceTablet(PaymentMethod? val)
+        private ViewStates RejectionFileSourceTablet(PaymentMethod? paymentMethod)
         {
-            return (val.HasValue || this.ViewModel.IsProviderPaid.HasValue) ? ViewStates.Visible : ViewStates.Gone;
+            return (paymentMethod.HasValue || this.ViewModel.IsProviderPaid.HasValue) ? ViewStates.Visible : ViewStates.Gone;
         }
 
-        private ViewStates RejectionFileSourceDoc(PaymentMethod? val)
+        private ViewStates RejectionFileSourceDoc(PaymentMethod? paymentMethod)
         {
-            return (val.HasValue || this.ViewModel.IsProviderPaid.HasValue) ? ViewStates.Visible : ViewStates.Gone;
+            return (paymentMethod.HasValue || this.ViewModel.IsProviderPaid.HasValue) ? ViewStates.Visible : ViewStates.Gone;
         }
 
         private void RefreshDetailsCardAction()

@@ -100,8 +100,8 @@ namespace App.Claims
             {
                 try
                 {
-                    var val = JsonConvert.DeserializeObject<TValue>(selectedOption);
-                    viewModel.Value = val;
+                    var selectedValue = JsonConvert.DeserializeObject<TValue>(selectedOption);
+                    viewModel.Value = selectedValue;
                 }
                 catch (JsonException)
                 {
@@ -183,10 +183,10 @@ namespace App.Claims
             // the locator is reused and patched from the bundle.
             if (savedInstanceState == null)
             {
-                TViewModel val = parameterStore.Value.GetAndRemoveParameter(intent) as TViewModel;
-                if (val != null)
+                TViewModel storedViewModel = parameterStore.Value.GetAndRemoveParameter(intent) as TViewModel;
+                if (storedViewModel != null)
                 {
-                    ViewModelLocator.Instance.Register(val);
+                    ViewModelLocator.Instance.Register(storedViewModel);
                 }
             }
             else

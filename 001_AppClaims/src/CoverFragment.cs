@@ -321,15 +321,15 @@ namespace App.Claims
                 return;
             }
 
-            var array = savedInstanceState.GetIntArray(StringTable3.Get(14136));
+            var scrollOffsets = savedInstanceState.GetIntArray(StringTable3.Get(14136));
 
             // The array holds the x and y scroll offsets, in that order, as written by
             // OnSaveInstanceState.
-            if (array != null)
+            if (scrollOffsets != null)
             {
                 // The scroll is posted so it runs after layout. Scrolling before the content has
                 // been measured would be clamped to 0.
-                scrollView?.Post(() => scrollView.ScrollTo(array[0], array[1]));
+                scrollView?.Post(() => scrollView.ScrollTo(scrollOffsets[0], scrollOffsets[1]));
             }
         }
 

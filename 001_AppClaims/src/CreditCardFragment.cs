@@ -91,12 +91,12 @@ namespace App.Claims
                 ViewModel.CreditCardType = (CardType)savedInstanceState.GetInt(StringTable3.Get(12691));
                 ViewModel.CardViewAccessibilityText = savedInstanceState.GetString(StringTable3.Get(12596));
                 ViewModel.CardNumberMasked = savedInstanceState.GetString(StringTable3.Get(12634));
-                string text = savedInstanceState.GetString(StringTable3.Get(12534));
+                string savedCardId = savedInstanceState.GetString(StringTable3.Get(12534));
                 // The id is saved only when it has a value, so a missing key leaves CardId
                 // unchanged. int.Parse throws if a non-numeric string was stored.
-                if (!string.IsNullOrEmpty(text))
+                if (!string.IsNullOrEmpty(savedCardId))
                 {
-                    ViewModel.CardId = int.Parse(text);
+                    ViewModel.CardId = int.Parse(savedCardId);
                 }
 
                 ViewModel.IsFromOneOffScreen = savedInstanceState.GetBoolean(StringTable3.Get(12440));
@@ -244,8 +244,8 @@ namespace App.Claims
 
             // The full description is a prefix string, a separator, the card text, the same
             // separator again, and a suffix string.
-            string text = $"{GetString(2131952120)}{StringTable3.Get(13035)}{ViewModel.CardViewAccessibilityText}{StringTable3.Get(13035)}{GetString(2131953121)}";
-            cardView.ContentDescription = text;
+            string description = $"{GetString(2131952120)}{StringTable3.Get(13035)}{ViewModel.CardViewAccessibilityText}{StringTable3.Get(13035)}{GetString(2131953121)}";
+            cardView.ContentDescription = description;
         }
 
         private void HideKeyboard()
@@ -268,10 +268,10 @@ namespace App.Claims
                 }
             }
             IBinder windowToken = iBinder;
-            InputMethodManager obj = (Activity == null) ? null : Activity.GetSystemService(StringTable3.Get(13002)).JavaCast<InputMethodManager>();
-            if (obj != null)
+            InputMethodManager inputMethodManager = (Activity == null) ? null : Activity.GetSystemService(StringTable3.Get(13002)).JavaCast<InputMethodManager>();
+            if (inputMethodManager != null)
             {
-                obj.HideSoftInputFromWindow(windowToken, HideSoftInputFlags.None);
+                inputMethodManager.HideSoftInputFromWindow(windowToken, HideSoftInputFlags.None);
             }
         }
 
