@@ -142,9 +142,9 @@ public partial class CountingStream : Stream
         /// </summary>
         public override int Read(byte[] buffer, int offset, int count)
         {
-            int num = stream.Read(buffer, offset, count);
-            OnBytesRead(num);
-            return num;
+            int bytesRead = stream.Read(buffer, offset, count);
+            OnBytesRead(bytesRead);
+            return bytesRead;
         }
 
         /// <summary>
@@ -159,20 +159,20 @@ public partial class CountingStream : Stream
         private void OnBytesRead(long numBytes)
         {
             bytesReadCount += numBytes;
-            ByteCountHandler? obj = bytesWrittenHandler;
-            if (obj != null)
+            ByteCountHandler? handler = bytesWrittenHandler;
+            if (handler != null)
             {
-                obj(this, numBytes, bytesReadCount);
+                handler(this, numBytes, bytesReadCount);
             }
         }
 
         private void OnBytesWritten(long numBytes)
         {
             bytesWrittenCount += numBytes;
-            ByteCountHandler? obj = bytesReadHandler;
-            if (obj != null)
+            ByteCountHandler? handler = bytesReadHandler;
+            if (handler != null)
             {
-                obj(this, numBytes, bytesWrittenCount);
+                handler(this, numBytes, bytesWrittenCount);
             }
         }
     }

@@ -65,39 +65,39 @@ namespace App.Claims
             List<KeyValuePair<string, string>> list = new List<KeyValuePair<string, string>>();
             // An empty or missing package name is left out, so the list never carries an empty
             // value for that key.
-            string text = coverTiming.Value.Membership.Cover?.PackageName;
-            if (!string.IsNullOrEmpty(text))
+            string packageName = coverTiming.Value.Membership.Cover?.PackageName;
+            if (!string.IsNullOrEmpty(packageName))
             {
-                list.Add(new KeyValuePair<string, string>(AnalyticsEvents.PackageName, text));
+                list.Add(new KeyValuePair<string, string>(AnalyticsEvents.PackageName, packageName));
             }
             // The sub-category value is added only when it is non-empty, just like the package
             // name.
-            string text2 = coverTiming.Value.ProductSubCategoryAnalyticsValue;
-            if (!string.IsNullOrEmpty(text2))
+            string subCategory = coverTiming.Value.ProductSubCategoryAnalyticsValue;
+            if (!string.IsNullOrEmpty(subCategory))
             {
-                list.Add(new KeyValuePair<string, string>(AnalyticsEvents.ProductSubCategory, text2));
+                list.Add(new KeyValuePair<string, string>(AnalyticsEvents.ProductSubCategory, subCategory));
             }
             return list;
         }
         private List<KeyValuePair<string, string>> BuildAnalyticsParamsWithPostcode()
         {
             List<KeyValuePair<string, string>> list = new List<KeyValuePair<string, string>>();
-            string text = coverTiming.Value.Membership.Cover?.PackageName;
-            if (!string.IsNullOrEmpty(text))
+            string packageName = coverTiming.Value.Membership.Cover?.PackageName;
+            if (!string.IsNullOrEmpty(packageName))
             {
-                list.Add(new KeyValuePair<string, string>(AnalyticsEvents.PackageName, text));
+                list.Add(new KeyValuePair<string, string>(AnalyticsEvents.PackageName, packageName));
             }
-            string text2 = coverTiming.Value.ProductSubCategoryAnalyticsValue;
-            if (!string.IsNullOrEmpty(text2))
+            string subCategory = coverTiming.Value.ProductSubCategoryAnalyticsValue;
+            if (!string.IsNullOrEmpty(subCategory))
             {
-                list.Add(new KeyValuePair<string, string>(AnalyticsEvents.ProductSubCategory, text2));
+                list.Add(new KeyValuePair<string, string>(AnalyticsEvents.ProductSubCategory, subCategory));
             }
             // Only the first address's postcode is used. No contact information, no addresses or
             // an empty postcode all leave the postcode entry out.
-            string text3 = coverTiming.Value.Membership.ContactInformation?.Addresses?.FirstOrDefault()?.PostCode;
-            if (!string.IsNullOrEmpty(text3))
+            string postCode = coverTiming.Value.Membership.ContactInformation?.Addresses?.FirstOrDefault()?.PostCode;
+            if (!string.IsNullOrEmpty(postCode))
             {
-                list.Add(new KeyValuePair<string, string>(AnalyticsEvents.PostCodeKey, text3));
+                list.Add(new KeyValuePair<string, string>(AnalyticsEvents.PostCodeKey, postCode));
             }
             return list;
         }
@@ -106,9 +106,9 @@ namespace App.Claims
             // A null item or a missing OrderSequence counts as int.MinValue and sorts first. For
             // example, null against sequence 3 compares as int.MinValue against 3 and gives a
             // negative result.
-            int num = (int)(first?.OrderSequence ?? (HomeScreenOrder)int.MinValue);
-            int num2 = (int)(second?.OrderSequence ?? (HomeScreenOrder)int.MinValue);
-            return num.CompareTo(num2);
+            int firstOrder = (int)(first?.OrderSequence ?? (HomeScreenOrder)int.MinValue);
+            int secondOrder = (int)(second?.OrderSequence ?? (HomeScreenOrder)int.MinValue);
+            return firstOrder.CompareTo(secondOrder);
         }
         private void OnMembershipChanged(object? sender, OpenConversationsSummary e)
         {
@@ -168,8 +168,8 @@ namespace App.Claims
             }
             // A null type maps to int.MinValue, so items without a type sort before all typed
             // items.
-            int num = (int)(firstType ?? (HomeScreenItemType)int.MinValue);
-            return num.CompareTo((int)(secondType ?? (HomeScreenItemType)int.MinValue));
+            int firstTypeValue = (int)(firstType ?? (HomeScreenItemType)int.MinValue);
+            return firstTypeValue.CompareTo((int)(secondType ?? (HomeScreenItemType)int.MinValue));
         }
         private void NavigateToPrimaryDestination()
         {

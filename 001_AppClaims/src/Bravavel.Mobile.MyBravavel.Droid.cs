@@ -112,14 +112,14 @@ namespace App.Claims
         /// <inheritdoc/>
         public async Task<bool> CheckReadyAndEnabledAsync()
         {
-            var task1 = this.configurationProvider.Value.IsReadyAsync();
-            var task2 = this.IsPaymentFeatureOnAsync();
+            var readyTask = this.configurationProvider.Value.IsReadyAsync();
+            var paymentFeatureTask = this.IsPaymentFeatureOnAsync();
 
-            await Task.WhenAll(task1, task2);
+            await Task.WhenAll(readyTask, paymentFeatureTask);
             // Task.WhenAll has already finished both tasks, so these awaits return at once. If
             // configuration is not ready, permissions are never checked and the feature flag alone
             // decides.
-            if (await task1)
+            if (await readyTask)
             {
                 if (!this.configurationProvider.Value.Permissions.HasFlag(SecurityPermissions.AccessPayment))
                 {
@@ -127,7 +127,7 @@ namespace App.Claims
                 }
             }
 
-            return await task2;
+            return await paymentFeatureTask;
         }
 
         /// <inheritdoc/>

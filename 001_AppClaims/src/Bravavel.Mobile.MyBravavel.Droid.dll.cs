@@ -48,14 +48,14 @@ namespace App.Claims
 					}
 					this.searchCancellation = new CancellationTokenSource();
 					CancellationToken token = this.searchCancellation.Token;
-					string text = value != null ? value.Trim() : null;
-					if (StringChecks.HasText(text))
+					string searchText = value != null ? value.Trim() : null;
+					if (StringChecks.HasText(searchText))
 					{
 						// The search runs off the UI thread, and the token is passed to Task.Run
 						// so a search cancelled before it starts never runs.
 						Task.Run(async delegate()
 						{
-							await this.LoadClaimItemAsync(text, this.TreatmentDate, token);
+							await this.LoadClaimItemAsync(searchText, this.TreatmentDate, token);
 						}, token);
 						return;
 					}
@@ -158,7 +158,7 @@ namespace App.Claims
 		{
 			// Measure the change before overwriting the fields, because the item may be the one
 			// being edited.
-			bool flag = this.HasItemChanged();
+			bool changed = this.HasItemChanged();
 			item.Cost = this.TreatmentCost;
 			item.ClaimItem = this.ClaimItem;
 			item.DateOfTreatment = this.TreatmentDate;
@@ -166,7 +166,7 @@ namespace App.Claims
 			item.NumberOfPatients = this.NumberOfPatients;
 			item.ItemInputText = this.ItemInputText;
 			item.MedicareBenefit = this.TreatmentMedicareBenefit;
-			return flag;
+			return changed;
 		}
 
 		private async Task LoadClaimItemAsync(string itemName, DateTime? treatmentDate, CancellationToken cancellationToken)
@@ -177,10 +177,10 @@ namespace App.Claims
 			}
 			// With no treatment date the lookup uses the current time. The invariant culture keeps
 			// the date format independent of the device locale.
-			string text = treatmentDate.GetValueOrDefault(DateTime.Now).ToString(ResourceStrings.GetString(51491), CultureInfo.InvariantCulture);
+			string dateOfService = treatmentDate.GetValueOrDefault(DateTime.Now).ToString(ResourceStrings.GetString(51491), CultureInfo.InvariantCulture);
 			try
 			{
-				ApiResponse data = await this.claimApi.Value.GetClaimItemAsync(this.providerId, this.providerNumber, itemName, text, cancellationToken);
+				ApiResponse data = await this.claimApi.Value.GetClaimItemAsync(this.providerId, this.providerNumber, itemName, dateOfService, cancellationToken);
 				// Check again after the network call so a reply for superseded text cannot
 				// overwrite the result of a newer search.
 				cancellationToken.ThrowIfCancellationRequested();

@@ -79,9 +79,9 @@ namespace Bravavel.Mobile.MyBravavel.Core.Services.NearestBravavelCentre
             {
                 // Trimming strips separators left dangling when the suburb, state or postcode is
                 // empty.
-                string text = $"{this.Suburb}{StringTable3.GetString(58260)}{this.State}{StringTable3.GetString(58262)}{this.PostCode}".Trim(' ', ',', '\n', '\r');
+                string suburbStatePostcode = $"{this.Suburb}{StringTable3.GetString(58260)}{this.State}{StringTable3.GetString(58262)}{this.PostCode}".Trim(' ', ',', '\n', '\r');
                 return string.Join(StringTable3.GetString(58217),
-                    new[] { this.Address1, this.Address2, text }.Where(str => !string.IsNullOrEmpty(str)));
+                    new[] { this.Address1, this.Address2, suburbStatePostcode }.Where(str => !string.IsNullOrEmpty(str)));
             }
         }
     }
