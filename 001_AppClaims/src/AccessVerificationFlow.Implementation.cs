@@ -412,9 +412,9 @@ namespace App.Claims
         /// <summary>
         /// Executes when the membership session ends.
         /// </summary>
-        /// <param name="arg1">Message Sender.</param>
-        /// <param name="arg2">Event instance.</param>
-        private async void OnSessionEndedAsync(object arg1, MembershipChangedMessage arg2)
+        /// <param name="recipient">Message Sender.</param>
+        /// <param name="message">Event instance.</param>
+        private async void OnSessionEndedAsync(object recipient, MembershipChangedMessage message)
         {
             // Analytics context is cleared before local storage. Because this is async void, any
             // exception is raised on the context rather than returned to the sender.
@@ -422,7 +422,7 @@ namespace App.Claims
             await this.ClearLocalStorage();
         }
 
-        private void OnLogout(object arg1, AuthorityChangedMessage arg2)
+        private void OnLogout(object recipient, AuthorityChangedMessage message)
         {
             // The old source is cancelled before it is replaced, so launch switching and pending
             // syncs tied to the previous session stop. Later work then picks up the new token.

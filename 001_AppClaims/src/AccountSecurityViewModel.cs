@@ -156,34 +156,34 @@ namespace App.Claims
         private void ShowBannerSuccess(AccountManageAction action)
         {
             string analyticEvent = default;
-            string text = string.Empty;
+            string successMessage = string.Empty;
 
             switch (action)
             {
                 case AccountManageAction.UpdatePassword:
                     analyticEvent = AnalyticsEvents.SuccessBannerEvent;
-                    text = AnalyticsEvents.ChangePasswordSuccessMessage;
+                    successMessage = AnalyticsEvents.ChangePasswordSuccessMessage;
                     break;
                 case AccountManageAction.UpdateMobile:
                     analyticEvent = AnalyticsEvents.SuccessBannerEvent;
-                    text = AnalyticsEvents.ChangeMobileSuccessMessage;
+                    successMessage = AnalyticsEvents.ChangeMobileSuccessMessage;
                     break;
                 case AccountManageAction.UpdateEmail:
                     analyticEvent = AnalyticsEvents.SuccessBannerEvent;
-                    text = AnalyticsEvents.ChangeEmailSuccessMessage;
+                    successMessage = AnalyticsEvents.ChangeEmailSuccessMessage;
                     break;
             }
 
             // Actions with no case in the switch leave both values unset, so no event is logged
             // for them.
-            if (string.IsNullOrEmpty(analyticEvent) || string.IsNullOrEmpty(text))
+            if (string.IsNullOrEmpty(analyticEvent) || string.IsNullOrEmpty(successMessage))
             {
                 return;
             }
 
             this.analyticsTracker.Value.LogEvent(analyticEvent, new System.Collections.Generic.List<System.Collections.Generic.KeyValuePair<string, string>>()
             {
-                new System.Collections.Generic.KeyValuePair<string, string>(AnalyticsEvents.SuccessBannerTextStatus, text),
+                new System.Collections.Generic.KeyValuePair<string, string>(AnalyticsEvents.SuccessBannerTextStatus, successMessage),
             }, false, true);
         }
 

@@ -190,11 +190,11 @@ namespace App.Claims
                             AddEditTreatmentDetailsViewModel.TreatmentItemViewModel.Data = new ObservableCollection<TreatmentItem2>(items);
                         }
                     }
-                    catch (Exception ex1)
+                    catch (Exception ex)
                     {
                         dialogService.Value.ShowSnackBar(AppResources.GenericError, SnackBarStyle.Default, null, null, false);
 
-                        await exceptionLogger.Value.LogHandledExceptionAsync(ex1);
+                        await exceptionLogger.Value.LogHandledExceptionAsync(ex);
                     }
                 }
                 finally

@@ -18,14 +18,14 @@ public partial class HomeCoverViewModel : DeactivatableBase, IClaimServiceSelect
 
     private async Task ActivateAsync()
     {
-        bool flag = false;
+        bool registered = false;
         try
         {
             try
             {
                 await this.PauseAsync();
                 await this.RefreshAsync();
-                flag = this.RegisterMessages2();
+                registered = this.RegisterMessages2();
                 await this.benefitsSource.Value.RefreshAsync();
             }
             catch (Exception ex)
@@ -37,7 +37,7 @@ public partial class HomeCoverViewModel : DeactivatableBase, IClaimServiceSelect
         {
             // RegisterMessages2 runs here whenever it has not returned true, including when an
             // earlier step threw before reaching it.
-            if (!flag)
+            if (!registered)
                 this.RegisterMessages2();
             // Released on every path, so the caller must already hold initLock; a missed release
             // would block the next activation.

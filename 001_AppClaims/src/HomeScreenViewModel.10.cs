@@ -28,9 +28,9 @@ namespace App.Claims
             await InitializeAsync2();
         }
 
-        private async void ReloadAsync(bool flag)
+        private async void ReloadAsync(bool isPremiumService)
         {
-            await LoadDetailsAsync(flag);
+            await LoadDetailsAsync(isPremiumService);
         }
 
         private async void OnCoverUpdated(object recipient, AlertWrapper message)
