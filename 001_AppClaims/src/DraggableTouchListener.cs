@@ -65,13 +65,13 @@ namespace App.Claims
 
                 if (_owner.TryGetTarget(out var target))
                 {
-                    var x1 = e1.EventTime;
-                    var x2 = e2.EventTime;
+                    var startTime = e1.EventTime;
+                    var endTime = e2.EventTime;
 
                     // Projects where the fling would end from the time between events and the
                     // horizontal velocity. Example: RawX 300, events 100 ms apart, velocityX -6000
                     // px/s gives -600 and an end of -300, which is a left swipe.
-                    distance = (x2 - x1) / 1000f * velocityX;
+                    distance = (endTime - startTime) / 1000f * velocityX;
                     rawXEndEvent = e1.RawX + distance;
 
                     var leftSwipe = rawXEndEvent < 0;
