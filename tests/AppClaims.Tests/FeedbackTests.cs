@@ -9,7 +9,7 @@ using Xunit;
 
 namespace AppClaims.Tests
 {
-    // Feedback: the survey SDK through ExperienceManagerImplementationDroid (ObvetraSurveyService) into part 002's
+    // Feedback: the survey SDK through ObvetraSurveyService into part 002's
     // binding, whose calls the JNI stand-in records; the feedback form's report as IContactApi sends it.
     [Collection("app")]
     public class FeedbackTests
