@@ -507,21 +507,21 @@ namespace App.Claims
         private ValueAnimator? ObjectAnimate(View? view, float startAlpha, float endAlpha,
             TimeSpan duration)
         {
-            var val = ObjectAnimator.OfFloat(view, AlphaPropertyName, startAlpha, endAlpha);
-            if (val != null)
+            var animator = ObjectAnimator.OfFloat(view, AlphaPropertyName, startAlpha, endAlpha);
+            if (animator != null)
             {
-                val.SetDuration((long)duration.TotalMilliseconds);
+                animator.SetDuration((long)duration.TotalMilliseconds);
             }
 
-            val?.SetInterpolator(new global::Android.Views.Animations.LinearInterpolator());
-            if (val != null)
+            animator?.SetInterpolator(new global::Android.Views.Animations.LinearInterpolator());
+            if (animator != null)
             {
                 // Each single animator detaches itself and disposes its Java peer when it ends.
                 // Callers must not reuse the returned animator after it has finished.
-                val.AnimationEnd += this.OnCardFragmentAnimationEnd;
+                animator.AnimationEnd += this.OnCardFragmentAnimationEnd;
             }
 
-            return val;
+            return animator;
         }
 
         private async void FadeIntoMembershipCardAnimationEnded(object? sender, EventArgs e)

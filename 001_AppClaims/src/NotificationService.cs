@@ -47,13 +47,13 @@ public class NotificationService : INotificationService2
             Category = 2131231578
         };
         await SaveToHistoryAsync(item).ConfigureAwait(continueOnCapturedContext: false);
-        string text = NotificationSerializer.SerializeEntry(item);
-        intent.PutExtra(ResourceStrings.GetString(29471), text);
+        string serializedItem = NotificationSerializer.SerializeEntry(item);
+        intent.PutExtra(ResourceStrings.GetString(29471), serializedItem);
         // CancelCurrent replaces any alarm already pending for the same id instead of adding a
         // second one.
         PendingIntent broadcast = PendingIntent.GetBroadcast(Application.Context, 0, intent, PendingIntentExtensions.WithImmutableFlagIfNeeded(PendingIntentFlags.CancelCurrent));
-        long num = ToUnixMilliseconds(item.Delay);
-        GetAlarmManager().Set(AlarmType.RtcWakeup, num, broadcast);
+        long triggerAtMillis = ToUnixMilliseconds(item.Delay);
+        GetAlarmManager().Set(AlarmType.RtcWakeup, triggerAtMillis, broadcast);
     }
 
     /// <summary>
@@ -62,12 +62,12 @@ public class NotificationService : INotificationService2
     /// </summary>
     public Task PublishNotificationAsync(int id, string title, string body)
     {
-        string text = Application.Context.GetString(2131951689);
+        string channelId = Application.Context.GetString(2131951689);
         // On API 26 and later a notification posted to a channel that does not exist is not shown,
         // so the channel is created first.
-        EnsureChannel(text);
+        EnsureChannel(channelId);
         Android.Graphics.Color color = new Android.Graphics.Color(ContextCompat.GetColor(Application.Context, 2131099733));
-        NotificationCompat.Builder builder = new NotificationCompat.Builder(Application.Context, text).SetContentTitle(title).SetContentText(body).SetAutoCancel(autoCancel: true).SetSmallIcon(2131231578).SetColor(color.ToArgb()).SetStyle(new NotificationCompat.BigTextStyle().BigText(body)).SetLights(color.ToArgb(), 1000, 500);
+        NotificationCompat.Builder builder = new NotificationCompat.Builder(Application.Context, channelId).SetContentTitle(title).SetContentText(body).SetAutoCancel(autoCancel: true).SetSmallIcon(2131231578).SetColor(color.ToArgb()).SetStyle(new NotificationCompat.BigTextStyle().BigText(body)).SetLights(color.ToArgb(), 1000, 500);
         Intent intent = NotificationService.CreateLaunchIntent();
         // NewTask together with ClearTask starts the launcher activity on a fresh task and drops
         // any existing back stack.
@@ -87,10 +87,10 @@ public class NotificationService : INotificationService2
     /// </summary>
     public Task PublishNotificationAsync(int id, string title, string body, string imageUrl)
     {
-        string text = Application.Context.GetString(2131951689);
-        EnsureChannel(text);
+        string channelId = Application.Context.GetString(2131951689);
+        EnsureChannel(channelId);
         Android.Graphics.Color color = new Android.Graphics.Color(ContextCompat.GetColor(Application.Context, 2131099733));
-        NotificationCompat.Builder builder = new NotificationCompat.Builder(Application.Context, text).SetContentTitle(title).SetContentText(body).SetAutoCancel(autoCancel: true).SetSmallIcon(2131231578)
+        NotificationCompat.Builder builder = new NotificationCompat.Builder(Application.Context, channelId).SetContentTitle(title).SetContentText(body).SetAutoCancel(autoCancel: true).SetSmallIcon(2131231578)
             .SetColor(color.ToArgb())
             .SetStyle(new NotificationCompat.BigTextStyle().BigText(body))
             .SetBadgeIconType(1)
@@ -127,8 +127,8 @@ public class NotificationService : INotificationService2
         Intent intent = new Intent(Application.Context, typeof(LocalNotificationReceiver));
         PendingIntent broadcast = PendingIntent.GetBroadcast(Application.Context, 0, intent, PendingIntentExtensions.WithImmutableFlagIfNeeded(PendingIntentFlags.CancelCurrent));
         GetAlarmManager().Cancel(broadcast);
-        string text = await secureKeyStore.Value.GetStringAsync(ResourceStrings.GetString(29313)).ConfigureAwait(continueOnCapturedContext: false);
-        foreach (PendingNotification item in NotificationSerializer.DeserializeList(text))
+        string serializedHistory = await secureKeyStore.Value.GetStringAsync(ResourceStrings.GetString(29313)).ConfigureAwait(continueOnCapturedContext: false);
+        foreach (PendingNotification item in NotificationSerializer.DeserializeList(serializedHistory))
         {
             await CancelNotificationAsync(item.Id).ConfigureAwait(continueOnCapturedContext: false);
         }
@@ -142,10 +142,9 @@ public class NotificationService : INotificationService2
     /// </summary>
     public Task CancelNotificationAsync(params int[] ids)
     {
-        int[] array = ids;
-        for (int num = 0; num < array.Length; num++)
+        for (int index = 0; index < ids.Length; index++)
         {
-            int id = array[num];
+            int id = ids[index];
             Intent intent = CreateReceiverIntent(id);
             PendingIntent broadcast = PendingIntent.GetBroadcast(Application.Context, 0, intent, PendingIntentExtensions.WithImmutableFlagIfNeeded(PendingIntentFlags.CancelCurrent));
             GetAlarmManager().Cancel(broadcast);
@@ -201,16 +200,16 @@ public class NotificationService : INotificationService2
 
     private async Task SaveToHistoryAsync(PendingNotification item)
     {
-        string text = await secureKeyStore.Value.GetStringAsync(ResourceStrings.GetString(29313)).ConfigureAwait(continueOnCapturedContext: false);
-        List<PendingNotification> list = NotificationSerializer.DeserializeList(text);
+        string serializedHistory = await secureKeyStore.Value.GetStringAsync(ResourceStrings.GetString(29313)).ConfigureAwait(continueOnCapturedContext: false);
+        List<PendingNotification> history = NotificationSerializer.DeserializeList(serializedHistory);
         // An item that is already in the list is not added again. Equality here depends on how
         // PendingNotification defines it.
-        if (!list.Contains(item))
+        if (!history.Contains(item))
         {
-            list.Add(item);
+            history.Add(item);
         }
 
-        text = NotificationSerializer.SerializeList(list);
-        await secureKeyStore.Value.SaveStringAsync(ResourceStrings.GetString(29313), text).ConfigureAwait(continueOnCapturedContext: false);
+        serializedHistory = NotificationSerializer.SerializeList(history);
+        await secureKeyStore.Value.SaveStringAsync(ResourceStrings.GetString(29313), serializedHistory).ConfigureAwait(continueOnCapturedContext: false);
     }
 }

@@ -72,21 +72,21 @@ public sealed class OtherTopicsPreference : SelectionSetting<bool>, IEquatable<O
         };
 
         // Tracks whether the submit succeeded; any exception clears it.
-        bool flag = true;
+        bool submitted = true;
         try
         {
             await _commsPrefServerClient.Value.SubmitCommsPrefAsync(request);
         }
         catch (Exception)
         {
-            flag = false;
+            submitted = false;
         }
         finally
         {
             // The analytics event is logged whether or not the server accepted the choice, so it
             // records the member's selection rather than the saved state.
             SetOtherCommPrefEvent(optIn);
-            if (!flag)
+            if (!submitted)
             {
                 _snackBarService.Value.ShowSnackBar(Bravavel.Mobile.MyBravavel.Core.Resources.AppResources.GenericServerError, SnackBarStyle.Default);
             }

@@ -80,12 +80,12 @@ namespace App.Claims
             {
                 return true;
             }
-            long? num = this.PayerId;
-            long? num2 = other.PayerId;
+            long? payerId = this.PayerId;
+            long? otherPayerId = other.PayerId;
             // This is lifted nullable equality. Null equals null, and null differs from 0, because
             // both the values and HasValue must match. For example, null compared with 0 gives
             // false.
-            if (!((num.GetValueOrDefault() == num2.GetValueOrDefault()) & (num != null == (num2 != null))))
+            if (!((payerId.GetValueOrDefault() == otherPayerId.GetValueOrDefault()) & (payerId != null == (otherPayerId != null))))
             {
                 return false;
             }

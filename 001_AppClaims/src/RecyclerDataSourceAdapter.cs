@@ -58,9 +58,9 @@ namespace App.Claims
                             lastRemovedItem = default(TItem);
                         }
 
-                        if (e.OldItems[i] is INotifyPropertyChanged obj)
+                        if (e.OldItems[i] is INotifyPropertyChanged notifyingItem)
                         {
-                            obj.PropertyChanged -= HandlePropertyChanged;
+                            notifyingItem.PropertyChanged -= HandlePropertyChanged;
                         }
 
                         // Each removal is reported at OldStartingIndex, as earlier notices have
@@ -73,17 +73,17 @@ namespace App.Claims
                 case NotifyCollectionChangedAction.Replace:
                     foreach (object oldItem in e.OldItems)
                     {
-                        if (oldItem is INotifyPropertyChanged obj)
+                        if (oldItem is INotifyPropertyChanged notifyingItem)
                         {
-                            obj.PropertyChanged -= HandlePropertyChanged;
+                            notifyingItem.PropertyChanged -= HandlePropertyChanged;
                         }
                     }
 
                     foreach (object newItem in e.NewItems)
                     {
-                        if (newItem is INotifyPropertyChanged obj)
+                        if (newItem is INotifyPropertyChanged notifyingItem)
                         {
-                            obj.PropertyChanged += HandlePropertyChanged;
+                            notifyingItem.PropertyChanged += HandlePropertyChanged;
                         }
                     }
 
@@ -98,10 +98,10 @@ namespace App.Claims
                     // remains; items removed by the reset keep their subscription.
                     foreach (object item in DataSource)
                     {
-                        if (item is INotifyPropertyChanged obj)
+                        if (item is INotifyPropertyChanged notifyingItem)
                         {
-                            obj.PropertyChanged -= HandlePropertyChanged;
-                            obj.PropertyChanged += HandlePropertyChanged;
+                            notifyingItem.PropertyChanged -= HandlePropertyChanged;
+                            notifyingItem.PropertyChanged += HandlePropertyChanged;
                         }
                     }
 
@@ -158,9 +158,9 @@ namespace App.Claims
 
             foreach (TItem item in DataSource)
             {
-                if (item is INotifyPropertyChanged obj)
+                if (item is INotifyPropertyChanged notifyingItem)
                 {
-                    obj.PropertyChanged -= HandlePropertyChanged;
+                    notifyingItem.PropertyChanged -= HandlePropertyChanged;
                 }
             }
         }
@@ -174,9 +174,9 @@ namespace App.Claims
 
             foreach (TItem item in DataSource)
             {
-                if (item is INotifyPropertyChanged obj)
+                if (item is INotifyPropertyChanged notifyingItem)
                 {
-                    obj.PropertyChanged += HandlePropertyChanged;
+                    notifyingItem.PropertyChanged += HandlePropertyChanged;
                 }
             }
         }

@@ -12,14 +12,14 @@ namespace App.Claims {
         /// across threads.
         /// </summary>
         public static int IncrementCounter(ToolbarStyle type) {
-            int val;
+            int count;
             if (type == ToolbarStyle.Dark) {
-                val = ++CounterPush;
+                count = ++CounterPush;
             } else {
-                val = ++CounterLiveChat;
+                count = ++CounterLiveChat;
             }
 
-            return val;
+            return count;
         }
     }
 }

@@ -54,10 +54,10 @@ namespace App.Claims
 
         private void OnOtherTextChanged(object? sender, TextChangedEventArgs e)
         {
-            string text = this.otherInputLayout?.EditText?.Text;
+            string otherText = this.otherInputLayout?.EditText?.Text;
             // Every keystroke overwrites the response, so the stored answer is always the current
             // text of the box.
-            this.question.Response = text;
+            this.question.Response = otherText;
 
             if (this.errorTextView is null)
             {
@@ -67,7 +67,7 @@ namespace App.Claims
             this.errorTextView.Text = this.question.ErrorMessage;
             // Shown while the typed text is empty and hidden once anything is typed, regardless of
             // whether ErrorMessage is empty.
-            this.errorTextView.Visibility = string.IsNullOrEmpty(text) ? ViewStates.Visible : ViewStates.Invisible;
+            this.errorTextView.Visibility = string.IsNullOrEmpty(otherText) ? ViewStates.Visible : ViewStates.Invisible;
             this.onResponseChanged();
         }
 
@@ -83,9 +83,9 @@ namespace App.Claims
 
             // The "other" button is found by its label text, not by id, so every option whose text
             // equals otherOptionText opens the free-text box.
-            bool flag = appCompatRadioButton.Text == this.otherOptionText;
+            bool isOtherOption = appCompatRadioButton.Text == this.otherOptionText;
 
-            if (flag)
+            if (isOtherOption)
             {
                 if (this.otherInputLayout != null && this.otherInputLayout.Visibility != ViewStates.Visible)
                 {
@@ -151,8 +151,8 @@ namespace App.Claims
 
             this.rootView.Visibility = question.IsVisible ? ViewStates.Visible : ViewStates.Gone;
 
-            float? num = this.rootView.Resources?.GetDimension(2131165896);
-            float? num2 = this.rootView.Resources?.GetDimension(2131166212);
+            float? topMargin = this.rootView.Resources?.GetDimension(2131165896);
+            float? paddingStart = this.rootView.Resources?.GetDimension(2131166212);
             string? hint = this.rootView.Context?.GetString(2131953336);
 
             // Views are built on the first bind, and again when the options of the rebound question
@@ -183,10 +183,10 @@ namespace App.Claims
                 // stored response below also writes Response and calls onResponseChanged.
                 this.radioGroup.CheckedChange += this.OnCheckedChanged;
 
-                this.AddOptions(options, num2, num);
+                this.AddOptions(options, paddingStart, topMargin);
             }
 
-            bool flag = false;
+            bool showOther = false;
 
             // An empty or null response leaves the group unchecked on first bind; on rebinds the
             // previous check is not cleared.
@@ -196,7 +196,7 @@ namespace App.Claims
                 // After SetCheckedByText, a null checked text means no radio button carries the
                 // stored response, so the response is treated as free text typed into the "other"
                 // box.
-                flag = RadioGroupExtensions.GetCheckedText(this.radioGroup) == null;
+                showOther = RadioGroupExtensions.GetCheckedText(this.radioGroup) == null;
             }
 
             // The radio group goes in first, then the "other" label and input, then the error
@@ -208,16 +208,16 @@ namespace App.Claims
                 this.optionsContainer.AddView(this.radioGroup, marginLayoutParams);
                 // showOther is computed before the radio group is attached, so the "other" input
                 // is opened here on first bind and again below for rebinds.
-                this.AddOtherInput(options, hint, num, flag, response);
+                this.AddOtherInput(options, hint, topMargin, showOther, response);
 
                 this.errorTextView = new TextView(this.rootView?.Context)
                 { Id = 30000002, Text = errorText };
 
                 Core.TextViewCompat.SetTextAppearance(this.errorTextView, 2132017487);
 
-                if (num != null)
+                if (topMargin != null)
                 {
-                    this.errorTextView.SetPadding(0, (int)num, 0, (int)num);
+                    this.errorTextView.SetPadding(0, (int)topMargin, 0, (int)topMargin);
                 }
 
                 AndroidViewGroup.MarginLayoutParams errorLayoutParams =
@@ -227,7 +227,7 @@ namespace App.Claims
 
             // Runs on every bind where the response matched no button, which also covers holders
             // already initialized when the "other" views exist.
-            if (flag && this.otherEditText != null)
+            if (showOther && this.otherEditText != null)
             {
                 RadioGroupExtensions.SelectByText(this.radioGroup, this.otherOptionText);
                 this.otherEditText.Text = response;
@@ -300,14 +300,14 @@ namespace App.Claims
 
             for (int i = 0; i < options.Length; i++)
             {
-                string text = options[i];
+                string option = options[i];
                 // This rename is what lets the "other" button be recognised by text in
                 // OnCheckedChanged.
-                string text2 = text.Equals(ResourceStrings.GetString(26065)) ? this.otherOptionText : text;
+                string optionLabel = option.Equals(ResourceStrings.GetString(26065)) ? this.otherOptionText : option;
 
                 AppCompatRadioButton view = new AppCompatRadioButton(this.rootView?.Context)
                 {
-                    Text = text2,
+                    Text = optionLabel,
                     Gravity = GravityFlags.CenterVertical
                 };
 
