@@ -18,9 +18,9 @@ internal sealed partial class MembershipService2 : IDisposable
 		{
 			return null;
 		}
-		long value = membershipIdentifier.MembershipNumber.Value;
-		int value2 = membershipIdentifier.Suffix.Value;
-		return await membershipApi.Value.GetEnrolmentYearAsync(value, value2, cancellationToken);
+		long membershipNumber = membershipIdentifier.MembershipNumber.Value;
+		int suffix = membershipIdentifier.Suffix.Value;
+		return await membershipApi.Value.GetEnrolmentYearAsync(membershipNumber, suffix, cancellationToken);
 	}
 
 	public async Task<bool?> LoadComplexProduct(Tuple<IMembershipIdentifier, string> prodOptId, CancellationToken cancellationToken)
@@ -31,9 +31,9 @@ internal sealed partial class MembershipService2 : IDisposable
 		{
 			return null;
 		}
-		long value = identifier.MembershipNumber.Value;
-		int value2 = identifier.Suffix.Value;
-		return await productsApi.Value.IsComplexExtrasProductByAncillaryprodoptidAsync(value, value2, ancillaryProdOptId, cancellationToken);
+		long membershipNumber = identifier.MembershipNumber.Value;
+		int suffix = identifier.Suffix.Value;
+		return await productsApi.Value.IsComplexExtrasProductByAncillaryprodoptidAsync(membershipNumber, suffix, ancillaryProdOptId, cancellationToken);
 	}
 
 	public async Task<Membership2> LoadMembership(Tuple<IMembershipIdentifier, bool> identifierTuple, CancellationToken cancellationToken)
@@ -44,9 +44,9 @@ internal sealed partial class MembershipService2 : IDisposable
 		{
 			return null;
 		}
-		long value = identifier.MembershipNumber.Value;
-		int value2 = identifier.Suffix.Value;
-		Membership2 membership = await membershipApi.Value.GetMembershipSnapshotAsync(value, value2, cancellationToken);
+		long membershipNumber = identifier.MembershipNumber.Value;
+		int suffix = identifier.Suffix.Value;
+		Membership2 membership = await membershipApi.Value.GetMembershipSnapshotAsync(membershipNumber, suffix, cancellationToken);
 		// The call may complete after cancellation was requested; this stops a stale snapshot from
 		// being rejected, announced or returned.
 		cancellationToken.ThrowIfCancellationRequested();
@@ -65,8 +65,8 @@ internal sealed partial class MembershipService2 : IDisposable
 		if (membershipIdentifier != null && membershipIdentifier.MembershipNumber.HasValue && membershipIdentifier.Suffix.HasValue)
 		{
 			long membershipNumber = membershipIdentifier.MembershipNumber.Value;
-			int value = membershipIdentifier.Suffix.Value;
-			return await claimApi.Value.GetPeopleByOnlineAuthorityAsync(membershipNumber, value, cancellationToken);
+			int suffix = membershipIdentifier.Suffix.Value;
+			return await claimApi.Value.GetPeopleByOnlineAuthorityAsync(membershipNumber, suffix, cancellationToken);
 		}
 		return null;
 	}

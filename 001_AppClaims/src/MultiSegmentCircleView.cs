@@ -124,9 +124,9 @@ namespace App.Claims
                     var segment = this.segments[index];
                     // Each value is clamped so the running total never exceeds 1; for 0.7, 0.5 the
                     // second becomes 0.3, and any later values become 0.
-                    var val = total + seg > 1 ? Math.Max(1 - total, 0) : seg;
-                    total += val;
-                    segment.AnimateTo(val, animate);
+                    var clampedValue = total + seg > 1 ? Math.Max(1 - total, 0) : seg;
+                    total += clampedValue;
+                    segment.AnimateTo(clampedValue, animate);
                     index++;
                 }
             }

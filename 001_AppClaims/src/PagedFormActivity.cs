@@ -148,12 +148,12 @@ namespace App.Claims
             // Clears the fullscreen and stable layout flags so the content is laid out below the
             // system bars. Any other flags already set are left as they were.
             var view = this.Window.DecorView;
-            var flag = (Android.Views.SystemUiFlags)view.SystemUiVisibility;
+            var systemUiFlags = (Android.Views.SystemUiFlags)view.SystemUiVisibility;
 
-            flag &= ~Android.Views.SystemUiFlags.LayoutFullscreen;
-            flag &= ~Android.Views.SystemUiFlags.LayoutStable;
+            systemUiFlags &= ~Android.Views.SystemUiFlags.LayoutFullscreen;
+            systemUiFlags &= ~Android.Views.SystemUiFlags.LayoutStable;
 
-            view.SystemUiVisibility = (Android.Views.StatusBarVisibility)flag;
+            view.SystemUiVisibility = (Android.Views.StatusBarVisibility)systemUiFlags;
 
             // The adapter has to be attached before the page is restored or selected further down.
             // Otherwise CurrentItem would have no pages to move to.

@@ -162,14 +162,14 @@ namespace App.Claims
             {
                 // Standard-scope pins are cached after the first non-empty fetch; any other pinned
                 // scope fetches keys on every request.
-                if (!this.pinnedKeysByHost.TryGetValue(uriHost, out var array)
-                    || !array.Any() || pinningRequestResult != SecurityScope.First)
+                if (!this.pinnedKeysByHost.TryGetValue(uriHost, out var pinnedKeys)
+                    || !pinnedKeys.Any() || pinningRequestResult != SecurityScope.First)
                 {
-                    var stringArray = await this.pinningKeyProvider.Value.GetPinningKeysAsync(pinningRequestResult);
+                    var fetchedKeys = await this.pinningKeyProvider.Value.GetPinningKeysAsync(pinningRequestResult);
                     // An empty or null key list unpins the host rather than storing an empty
                     // entry.
-                    if (stringArray != null && stringArray.Any())
-                        DictionaryExtensions.AddOrUpdateItem(this.pinnedKeysByHost, uriHost, stringArray);
+                    if (fetchedKeys != null && fetchedKeys.Any())
+                        DictionaryExtensions.AddOrUpdateItem(this.pinnedKeysByHost, uriHost, fetchedKeys);
                     else
                         this.RemovePinnedKeys(uriHost);
                 }
@@ -190,10 +190,10 @@ namespace App.Claims
             string host)
         {
             if (string.IsNullOrEmpty(host)) return Array.Empty<string>();
-            var text = host.ToLowerInvariant();
+            var lowerHost = host.ToLowerInvariant();
             // Lookup is case-insensitive because both the stored keys and the lookup host are
             // lower-cased.
-            return !this.pinnedKeysByHost.TryGetValue(text, out var array) ? Empty() : array;
+            return !this.pinnedKeysByHost.TryGetValue(lowerHost, out var pinnedKeys) ? Empty() : pinnedKeys;
 
             static string[] Empty()
             {
@@ -209,12 +209,12 @@ namespace App.Claims
             var x509Certificate =
                 this.GetTrustedChain(host, session.GetPeerCertificates()).FirstOrDefault();
             var encodedCertificate = this.GetCertificateFingerprint(x509Certificate);
-            var array = this.GetPinnedKeys(host);
+            var pinnedKeys = this.GetPinnedKeys(host);
             // With no pins for the host, the check passes once the chain has been trusted.
-            if (!array.Any()) return true;
+            if (!pinnedKeys.Any()) return true;
             // A fingerprint mismatch throws instead of returning false, so the caller sees an
             // ApiSecurityException.
-            return array.Contains(encodedCertificate) ? true : throw this.CreateTrustException(host);
+            return pinnedKeys.Contains(encodedCertificate) ? true : throw this.CreateTrustException(host);
         }
 
         private System.Collections.Generic.IEnumerable<X509Certificate>

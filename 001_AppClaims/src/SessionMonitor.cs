@@ -123,8 +123,7 @@ namespace App.Claims
 
 		private async System.Threading.Tasks.Task LogSecurityErrorAsync(SecurityStatus status)
 		{
-			string text = this.GetSecurityErrorMessage(status);
-			await this.loggingService.Value.LogHandledExceptionAsync(new SecurityException(text));
+			await this.loggingService.Value.LogHandledExceptionAsync(new SecurityException(this.GetSecurityErrorMessage(status)));
 		}
 
 		private string GetSecurityErrorMessage(SecurityStatus status)

@@ -137,10 +137,10 @@ namespace App.Claims
             Action<object, MessageType> nativeHandler = (m, message) =>
             {
                 // Convert native to shared message
-                k message1 = (k)this.messageConverter.Value.ConvertToShared(message);
+                k sharedMessage = (k)this.messageConverter.Value.ConvertToShared(message);
 
                 // wrap as user defined action. so on unregister has to be done.
-                handler(m, message1);
+                handler(m, sharedMessage);
             };
 
             // register to native subscription.

@@ -354,24 +354,24 @@ namespace App.Claims
             var backstackPageKeysSafe = backStackKeys ?? Array.Empty<string>();
             foreach (var pageInBackstack in backstackPageKeysSafe)
             {
-                if (this.viewRegistrations.TryGetValue(pageInBackstack, out var page2))
+                if (this.viewRegistrations.TryGetValue(pageInBackstack, out var backstackViewType))
                 {
                     // A repeated type adds its page key to the existing entry's list instead of
                     // adding a second intent.
-                    if (taskStackBuilderIntentMap.ContainsKey(page2))
+                    if (taskStackBuilderIntentMap.ContainsKey(backstackViewType))
                     {
                         // remove and add the intent in order to keep the right order
-                        _ = taskStackBuilderIntentMap.Remove(page2, out var sub);
+                        _ = taskStackBuilderIntentMap.Remove(backstackViewType, out var sub);
                         sub.Add(pageInBackstack);
-                        taskStackBuilderIntentMap.Add(page2, sub);
+                        taskStackBuilderIntentMap.Add(backstackViewType, sub);
                     }
                     else
                     {
-                        var backstackIntentList = new BackStackEntry(new Intent(context, page2))
+                        var backstackIntentList = new BackStackEntry(new Intent(context, backstackViewType))
                         {
                             pageInBackstack,
                         };
-                        taskStackBuilderIntentMap.Add(page2, backstackIntentList);
+                        taskStackBuilderIntentMap.Add(backstackViewType, backstackIntentList);
                     }
                 }
             }

@@ -73,9 +73,9 @@ namespace App.Claims
 
         public override View GetView(int position, View convertView, ViewGroup parent)
         {
-            string text = this.Items[position];
+            string item = this.Items[position];
             // ViewFactory must be set before the first row is requested, or this call throws.
-            View view = this.ViewFactory(position, text, convertView);
+            View view = this.ViewFactory(position, item, convertView);
             CheckedTextView textView = view as CheckedTextView;
             if (textView != null)
             {
