@@ -212,20 +212,20 @@ namespace App.Claims
             {
                 return dateFormat;
             }
-            string text = simpleDateFormat.ToLocalizedPattern();
+            string pattern = simpleDateFormat.ToLocalizedPattern();
             // Each replacement is guarded by a Contains check, so a pattern that already has the
             // target token is left unchanged.
-            if (!text.Contains(StringTable3.Get(25237)))
+            if (!pattern.Contains(StringTable3.Get(25237)))
             {
-                text = text.Replace(StringTable3.Get(25194), StringTable3.Get(25237));
+                pattern = pattern.Replace(StringTable3.Get(25194), StringTable3.Get(25237));
             }
-            if (!text.Contains(StringTable3.Get(25192)))
+            if (!pattern.Contains(StringTable3.Get(25192)))
             {
-                text = text.Replace(StringTable3.Get(26055), StringTable3.Get(25192));
+                pattern = pattern.Replace(StringTable3.Get(26055), StringTable3.Get(25192));
             }
             // A localized pattern is read, so it must be written back with ApplyLocalizedPattern
             // rather than ApplyPattern.
-            simpleDateFormat.ApplyLocalizedPattern(text);
+            simpleDateFormat.ApplyLocalizedPattern(pattern);
             return dateFormat;
         }
 
@@ -268,27 +268,27 @@ namespace App.Claims
             {
                 return dateFormat;
             }
-            string text = simpleDateFormat.ToLocalizedPattern();
-            text = text.Replace(StringTable3.Get(26072), StringTable3.Get(25914));
-            if (!text.Contains(StringTable3.Get(26053)))
+            string shortPattern = simpleDateFormat.ToLocalizedPattern();
+            shortPattern = shortPattern.Replace(StringTable3.Get(26072), StringTable3.Get(25914));
+            if (!shortPattern.Contains(StringTable3.Get(26053)))
             {
-                text = text.Replace(StringTable3.Get(25914), StringTable3.Get(26053));
+                shortPattern = shortPattern.Replace(StringTable3.Get(25914), StringTable3.Get(26053));
             }
-            if (!text.Contains(StringTable3.Get(25906)))
+            if (!shortPattern.Contains(StringTable3.Get(25906)))
             {
-                text = text.Replace(StringTable3.Get(25911), StringTable3.Get(25906));
+                shortPattern = shortPattern.Replace(StringTable3.Get(25911), StringTable3.Get(25906));
             }
-            if (!text.Contains(StringTable3.Get(25705)))
+            if (!shortPattern.Contains(StringTable3.Get(25705)))
             {
-                text = text.Replace(StringTable3.Get(25710), StringTable3.Get(25705));
+                shortPattern = shortPattern.Replace(StringTable3.Get(25710), StringTable3.Get(25705));
             }
             // If the target token is still missing after the replacement, for example when the
             // device pattern had neither form, a suffix is appended.
-            if (!text.Contains(StringTable3.Get(25705)))
+            if (!shortPattern.Contains(StringTable3.Get(25705)))
             {
-                text += StringTable3.Get(25708);
+                shortPattern += StringTable3.Get(25708);
             }
-            simpleDateFormat.ApplyLocalizedPattern(text);
+            simpleDateFormat.ApplyLocalizedPattern(shortPattern);
             return dateFormat;
         }
     }

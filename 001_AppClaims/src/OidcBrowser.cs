@@ -62,13 +62,13 @@ namespace App.Claims
                 // as the redirect response.
                 var uri = Android.Net.Uri.Parse(m.Message);
                 var error = uri?.GetQueryParameter("error");
-                var tcs2 = this.tcs;
-                if (tcs2 is null)
+                var resultSource = this.tcs;
+                if (resultSource is null)
                 {
                     return;
                 }
 
-                tcs2.TrySetResult(string.IsNullOrEmpty(error)
+                resultSource.TrySetResult(string.IsNullOrEmpty(error)
                     ? CreateResult(m.Message)
                     : CreateError(m.Message));
             });

@@ -533,15 +533,15 @@ namespace App.Claims
             // a different string. That string must match the start of the message, and N must not
             // exceed the message length or SetSpan throws.
             int boundIndex                                  = GetString(2131951707).Length;
-            string text                                     = GetString(2131952034);            
+            string message                                  = GetString(2131952034);            
 
             var alignment                                   = new AStyleSpanStandard(AAlignment.AlignCenter);
             var boldFaceStyle                               = new AStyleSpan(TypefaceStyle.Bold);
 
-            var ssb                                         = new ASpannableString(text);
+            var ssb                                         = new ASpannableString(message);
             // Centering spans the whole text, and bolding spans only the leading part. Both spans
             // are exclusive at their ends.
-            ssb.SetSpan(alignment          , 0, text.Length, ASpanTypes.ExclusiveExclusive);
+            ssb.SetSpan(alignment          , 0, message.Length, ASpanTypes.ExclusiveExclusive);
             ssb.SetSpan(boldFaceStyle      , 0, boundIndex , ASpanTypes.ExclusiveExclusive);
             textView.TextFormatted                      = ssb;
         }

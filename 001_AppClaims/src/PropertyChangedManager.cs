@@ -145,23 +145,23 @@ internal sealed class PropertyChangedManager
 			context = new RemoveContext();
 			key = null;
 			context.Entry = null;
-			using (Dictionary<string, List<ListenerEntry>>.Enumerator enumerator = listeners.GetEnumerator())
+			using (Dictionary<string, List<ListenerEntry>>.Enumerator bucketEnumerator = listeners.GetEnumerator())
 			{
-				while (enumerator.MoveNext())
+				while (bucketEnumerator.MoveNext())
 				{
-					KeyValuePair<string, List<ListenerEntry>> current = enumerator.Current;
-					using (List<ListenerEntry>.Enumerator enumerator2 = current.Value.GetEnumerator())
+					KeyValuePair<string, List<ListenerEntry>> bucket = bucketEnumerator.Current;
+					using (List<ListenerEntry>.Enumerator entryEnumerator = bucket.Value.GetEnumerator())
 					{
-						ListenerEntry current2;
-						while (enumerator2.MoveNext())
+						ListenerEntry entry;
+						while (entryEnumerator.MoveNext())
 						{
-							current2 = enumerator2.Current;
-							if (current2.Listener != listener)
+							entry = entryEnumerator.Current;
+							if (entry.Listener != listener)
 							{
 								continue;
 							}
-							key = current.Key;
-							context.Entry = current2;
+							key = bucket.Key;
+							context.Entry = entry;
 							break;
 						}
 					}

@@ -75,10 +75,10 @@ namespace App.Claims
             // OnSaveInstanceState writes.
             if (savedInstanceState != null)
             {
-                string text = savedInstanceState.GetString("provider.number");
+                string providerNumber = savedInstanceState.GetString("provider.number");
                 // This sets the model, not the field; the binding is what brings the text back
                 // into the view.
-                ViewModel.ProviderNumber = text;
+                ViewModel.ProviderNumber = providerNumber;
             }
         }
 

@@ -26,25 +26,25 @@ namespace App.Claims
             // read and the exchange.
             add
             {
-                EventHandler<string> handler2;
+                EventHandler<string> snapshot;
                 EventHandler<string> handler = urlTappedHandler;
                 do
                 {
-                    handler2 = handler;
-                    handler = System.Threading.Interlocked.CompareExchange(ref urlTappedHandler, handler2 + value, handler);
-                } while (handler != handler2);
+                    snapshot = handler;
+                    handler = System.Threading.Interlocked.CompareExchange(ref urlTappedHandler, snapshot + value, handler);
+                } while (handler != snapshot);
             }
 
             // Same compare-and-swap loop as add, removing the handler instead.
             remove
             {
-                EventHandler<string> handler2;
+                EventHandler<string> snapshot;
                 EventHandler<string> handler = urlTappedHandler;
                 do
                 {
-                    handler2 = handler;
-                    handler = System.Threading.Interlocked.CompareExchange(ref urlTappedHandler, handler2 - value, handler);
-                } while (handler != handler2);
+                    snapshot = handler;
+                    handler = System.Threading.Interlocked.CompareExchange(ref urlTappedHandler, snapshot - value, handler);
+                } while (handler != snapshot);
             }
         }
 
