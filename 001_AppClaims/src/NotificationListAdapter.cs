@@ -35,10 +35,10 @@ public class NotificationListAdapter : RecyclerView.Adapter
 
     public override void OnBindViewHolder(RecyclerView.ViewHolder holder, int position)
     {
-        PageThumbnailViewHolder? obj = holder as PageThumbnailViewHolder;
-        if (obj != null)
+        PageThumbnailViewHolder? thumbnailHolder = holder as PageThumbnailViewHolder;
+        if (thumbnailHolder != null)
         {
-            obj.PageIndex = position;
+            thumbnailHolder.PageIndex = position;
         }
     }
 

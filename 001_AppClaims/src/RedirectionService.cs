@@ -149,8 +149,8 @@ internal sealed class RedirectionService : RedirectionServiceBase, IRemoteConfig
     /// <returns>Task long.</returns>
     public async Task<long> GetLongAsync(ConfigurationKeys featureKey)
     {
-        return long.TryParse(await this.GetStringAsync(featureKey).ConfigureAwait(false), out var val)
-            ? val
+        return long.TryParse(await this.GetStringAsync(featureKey).ConfigureAwait(false), out var parsed)
+            ? parsed
             : 0;
     }
 
@@ -163,8 +163,8 @@ internal sealed class RedirectionService : RedirectionServiceBase, IRemoteConfig
     {
         // Anything that is not an integer in range gives 0. For example, "12.5" gives 0, the same
         // as a missing value.
-        return int.TryParse(await this.GetStringAsync(featureKey).ConfigureAwait(false), out var val)
-            ? val
+        return int.TryParse(await this.GetStringAsync(featureKey).ConfigureAwait(false), out var parsed)
+            ? parsed
             : 0;
     }
 

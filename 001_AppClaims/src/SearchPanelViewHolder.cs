@@ -187,7 +187,7 @@ namespace App.Claims
         /// OnTabSelected moves the pager, so the tab and the page do not keep triggering each
         /// other.
         /// </summary>
-        private void OnSearchPageChanged(object obj, int viewPageNumber) => this.SetTabsLayout(viewPageNumber);
+        private void OnSearchPageChanged(object sender, int viewPageNumber) => this.SetTabsLayout(viewPageNumber);
 
         /// <summary>
         /// Expand reruns the search with scope First, while clear uses scope Third.

@@ -199,9 +199,9 @@ namespace App.Claims
             this.viewModel.SearchCommand.Execute(searchMode);
         }
 
-        private void OnSearchTabSelected(object obj, TabLayout.TabSelectedEventArgs e)
+        private void OnSearchTabSelected(object sender, TabLayout.TabSelectedEventArgs e)
         {
-            if (obj is TabLayout tabLayout)
+            if (sender is TabLayout tabLayout)
             {
                 ProviderSearchKind mode = tabLayout.SelectedTabPosition == 0 ? ProviderSearchKind.First : ProviderSearchKind.Second;
                 this.viewModel.SearchMode = mode;

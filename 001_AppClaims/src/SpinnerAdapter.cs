@@ -124,12 +124,12 @@ namespace App.Claims
 
                 // Array of nulls sized to the full count: the constraint is ignored and every item
                 // stays.
-                var objArray = new Java.Lang.Object[target.Count];
+                var values = new Java.Lang.Object[target.Count];
                 return new FilterResults()
                 {
-                    Values = (Java.Lang.Object)objArray,
+                    Values = (Java.Lang.Object)values,
 
-                    Count = objArray.Length
+                    Count = values.Length
                 };
             }
 

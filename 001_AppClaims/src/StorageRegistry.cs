@@ -40,38 +40,38 @@ namespace App.Claims
         /// </summary>
         public void Register(int id, string preferenceBase, string secureName, IKeyStoragePreferences store)
         {
-            int b = 0;
+            int preferenceBaseInUse = 0;
 
             if (this.preferenceBases.Contains(preferenceBase))
             {
-                b = 1;
+                preferenceBaseInUse = 1;
             }
 
-            if (b == 1)
+            if (preferenceBaseInUse == 1)
             {
                 throw new Java.Lang.IllegalArgumentException("The preference base is already in use");
             }
 
-            int c = 0;
+            int secureNameInUse = 0;
 
             if (this.secureNames.Contains(secureName))
             {
-                c = 1;
+                secureNameInUse = 1;
             }
 
-            if (c == 1)
+            if (secureNameInUse == 1)
             {
                 throw new Java.Lang.IllegalArgumentException("The secure store is already in use");
             }
 
-            int d = 0;
+            int idInUse = 0;
 
             if (this.instanceMap.Get(id) != null)
             {
-                d = 1;
+                idInUse = 1;
             }
 
-            if (d == 1)
+            if (idInUse == 1)
             {
                 throw new Java.Lang.IllegalArgumentException("An instance is already bound to that id");
             }

@@ -87,7 +87,7 @@ public static class StringConversionExtensions
         }
 
         // Non-empty input that does not parse gives zero, not null.
-        return decimal.TryParse(sanitisedDecimalValue, NumberStyles.Number, Culture, out decimal val) ? val : decimal.Zero;
+        return decimal.TryParse(sanitisedDecimalValue, NumberStyles.Number, Culture, out decimal parsed) ? parsed : decimal.Zero;
     }
 
     private static readonly CultureInfo Culture = CultureInfo.GetCultureInfo(StringTable3.Get(28341));

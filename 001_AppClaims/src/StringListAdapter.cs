@@ -114,8 +114,8 @@ namespace App.Claims
 
                 // The filter never narrows anything. It only reports the current count, so every
                 // item stays visible whatever the constraint.
-                Java.Lang.Object[] o = new Java.Lang.Object[adapter.Count];
-                return new FilterResults { Values = o, Count = o.Length };
+                Java.Lang.Object[] values = new Java.Lang.Object[adapter.Count];
+                return new FilterResults { Values = values, Count = values.Length };
             }
 
             protected override void PublishResults(ICharSequence constraint, FilterResults results)
