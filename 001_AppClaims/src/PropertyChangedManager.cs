@@ -212,12 +212,12 @@ internal sealed class PropertyChangedManager
 			{
 				return;
 			}
-			List<ListenerEntry> source = listeners[e.PropertyName];
-			if (source == null)
+			List<ListenerEntry> propertyListeners = listeners[e.PropertyName];
+			if (propertyListeners == null)
 			{
 				return;
 			}
-			targets = source.Where(new Func<ListenerEntry, bool>(context.IsLiveListenerForSender)).ToList();
+			targets = propertyListeners.Where(new Func<ListenerEntry, bool>(context.IsLiveListenerForSender)).ToList();
 		}
 		using List<ListenerEntry>.Enumerator enumerator = targets.GetEnumerator();
 		while (enumerator.MoveNext())

@@ -186,9 +186,9 @@ namespace App.Claims
             /// </summary>
             public Java.Lang.ICharSequence FilterFormatted(Java.Lang.ICharSequence source, int start, int end, ISpanned dest, int dstart, int dend)
             {
-                var s = source.ToString();
+                var chunk = source.ToString();
 
-                if (!this.regex.IsMatch(s))
+                if (!this.regex.IsMatch(chunk))
                 {
                     return null;
                 }

@@ -456,12 +456,12 @@ namespace App.Claims
         /// Zoom camera to the given positions
         /// </summary>
         /// <param name="obj">Enumerable list</param>
-        private void ZoomToPositions(IEnumerable<IList<Position>> obj)
+        private void ZoomToPositions(IEnumerable<IList<Position>> polygons)
         {
             var bc = new LatLngBounds.Builder();
             var hasPoints = false;
 
-            foreach (var item in obj)
+            foreach (var item in polygons)
             {
                 for (var i = 0; i < item.Count; i++)
                 {

@@ -210,10 +210,10 @@ namespace App.Claims
                     // Only the first ring (the outer boundary) of each polygon is kept, and holes
                     // are ignored. Positions are built latitude first, while GeoJSON coordinates
                     // store longitude and latitude separately.
-                    var list = polygon.Coordinates?.FirstOrDefault()?.Coordinates?.Select(c => new Position(c.Latitude, c.Longitude)).ToList();
+                    var outerRing = polygon.Coordinates?.FirstOrDefault()?.Coordinates?.Select(c => new Position(c.Latitude, c.Longitude)).ToList();
                     return new List<List<Position>>
                     {
-                        list
+                        outerRing
                     };
                 }
 
@@ -225,8 +225,8 @@ namespace App.Claims
                     // a null list inside the result.
                     foreach (var polygons in multiPolygon.Coordinates)
                     {
-                        var list = polygons.Coordinates?.FirstOrDefault()?.Coordinates?.Select(c => new Position(c.Latitude, c.Longitude)).ToList();
-                        boundaries.Add(list);
+                        var outerRing = polygons.Coordinates?.FirstOrDefault()?.Coordinates?.Select(c => new Position(c.Latitude, c.Longitude)).ToList();
+                        boundaries.Add(outerRing);
                     }
 
                     return boundaries;

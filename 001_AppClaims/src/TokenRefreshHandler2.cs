@@ -149,7 +149,7 @@ namespace App.Claims
             return hasResponseHeader;
         }
 
-        private void OnAuthorityChanged(object recipient, AuthorityChangedMessage obj)
+        private void OnAuthorityChanged(object recipient, AuthorityChangedMessage message)
         {
             // Resetting both caches makes the next request reload the flag and the tokens from the
             // secure store under the new authority.

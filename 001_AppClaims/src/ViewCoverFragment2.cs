@@ -528,7 +528,7 @@ namespace App.Claims
         /// A tap anywhere on the root closes an open tip. The flag is cleared through
         /// OnTipDismissed.
         /// </summary>
-        private void RootLayoutClicked(object o, EventArgs eventArgs)
+        private void RootLayoutClicked(object sender, EventArgs eventArgs)
         {
             if (this.popupWindowDisplayed)
             {
