@@ -107,7 +107,7 @@ namespace App.Claims
                 int resourceId;
                 switch(resourceId = Resources.GetIdentifier("action_bar_size", "attr", "android"))
                 {
-                    case var case1 when case1 > 0:
+                    case var foundId when foundId > 0:
                         size = Resources.GetDimensionPixelSize(resourceId);
                         break;
                 }

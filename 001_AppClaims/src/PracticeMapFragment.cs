@@ -548,10 +548,10 @@ namespace App.Claims
                     this.SetPartnershipText(ViewModel.ProviderParameter);
                     break;
                 case PartnershipType.MembersFirstUltimate:
-                    var string1 = GetString(Resource.String.hospital_details_page_partnership_ultimate_description);
-                    var string2 = GetString(Resource.String.hospital_details_page_partnership_ultimate_can_order_test);
-                    _bulletPointText.Text = string1;
-                    this.SetInformation(string2, () => this.ShowPartnershipInfo());
+                    var description = GetString(Resource.String.hospital_details_page_partnership_ultimate_description);
+                    var canOrderTestText = GetString(Resource.String.hospital_details_page_partnership_ultimate_can_order_test);
+                    _bulletPointText.Text = description;
+                    this.SetInformation(canOrderTestText, () => this.ShowPartnershipInfo());
                     break;
                 default:
                     // Unknown types clear the text, so text from a previous practice is not left

@@ -253,9 +253,9 @@ namespace App.Claims
             {
                 // Each marker icon is disposed, then the dictionary is emptied rather than nulled,
                 // so later code that uses the map still finds an empty dictionary instead of null.
-                foreach (KeyValuePair<PartnershipType, Android.Gms.Maps.Model.BitmapDescriptor> current in this.PartnershipMarkerIcons)
+                foreach (KeyValuePair<PartnershipType, Android.Gms.Maps.Model.BitmapDescriptor> entry in this.PartnershipMarkerIcons)
                 {
-                    current.Value.Dispose();
+                    entry.Value.Dispose();
                 }
                 Dictionary<PartnershipType, Android.Gms.Maps.Model.BitmapDescriptor> bitmapDescriptors = this.PartnershipMarkerIcons;
                 if (bitmapDescriptors != null)

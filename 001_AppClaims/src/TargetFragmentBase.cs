@@ -30,22 +30,22 @@ namespace App.Claims
             {
                 return intercept;
             }
-            else if (fragment is ConnectedCareFragment fragment1)
+            else if (fragment is ConnectedCareFragment connectedCareFragment)
             {
                 try
                 {
-                    intercept = fragment1.ReferencesReleased;
+                    intercept = connectedCareFragment.ReferencesReleased;
                 }
                 catch (Exception)
                 {
                     intercept = true;
                 }
             }
-            else if (fragment is CardPreferenceFragment fragment2)
+            else if (fragment is CardPreferenceFragment cardPreferenceFragment)
             {
                 try
                 {
-                    intercept = fragment2.ReferencesReleased;
+                    intercept = cardPreferenceFragment.ReferencesReleased;
                 }
                 catch (Exception)
                 {

@@ -275,8 +275,8 @@ namespace App.Claims
                 return yIntercept;
             }
 
-            var h1 = ((decimal)this.Height - yIntercept) / ((decimal)this.BarCount - 1);
-            return (int)Math.Floor(yIntercept + (h1 * x));
+            var slope = ((decimal)this.Height - yIntercept) / ((decimal)this.BarCount - 1);
+            return (int)Math.Floor(yIntercept + (slope * x));
         }
 
         private int HighestPoint()
