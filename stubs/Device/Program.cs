@@ -59,8 +59,8 @@ namespace Device
 
             var root = FindRoot();
             var app = Assembly.Load("AppClaims");
-            ResourceTable.Load(app, Path.Combine(root, "001_AppClaims", "Resources"));
-            var (applicationType, launcherType) = ReadManifest(app, Path.Combine(root, "001_AppClaims", "Properties", "AndroidManifest.xml"));
+            ResourceTable.Load(app, Path.Combine(root, "AppClaims", "Resources"));
+            var (applicationType, launcherType) = ReadManifest(app, Path.Combine(root, "AppClaims", "Properties", "AndroidManifest.xml"));
             launcher = launcherType;
             messagingService = FindTypes(app).FirstOrDefault(t => typeof(Firebase.Messaging.FirebaseMessagingService).IsAssignableFrom(t)
                 && t.GetCustomAttributes<IntentFilterAttribute>(false).Any(f => f.Actions.Contains("com.google.firebase.MESSAGING_EVENT")));
@@ -599,7 +599,7 @@ namespace Device
             {
                 for (var dir = new DirectoryInfo(start); dir != null; dir = dir.Parent)
                 {
-                    if (Directory.Exists(Path.Combine(dir.FullName, "001_AppClaims"))) return dir.FullName;
+                    if (Directory.Exists(Path.Combine(dir.FullName, "AppClaims"))) return dir.FullName;
                 }
             }
 

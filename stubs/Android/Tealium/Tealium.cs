@@ -1,5 +1,5 @@
 // Stand-in for the analytics SDK's .NET wrapper (namespaces Tealium and Tealium.Droid), with the members the app calls.
-// It hands on to the binding in 003_ComTorvarel (Com.Tealium.Core.*) and is compiled into that project, which
+// It hands on to the binding in ComTealium (Com.Tealium.Core.*) and is compiled into that project, which
 // references the stand-in. The data layer is kept in memory; each outgoing dispatch carries it and is shown to the
 // configured validators before it is handed on.
 using System;
