@@ -8,10 +8,10 @@ namespace App.Claims
         /// </summary>
         public static double ComputeFibonacci(this double dbl, int tms)
         {
-            double r2 = dbl;
+            double previous = dbl;
             for (int i = 0; i < tms - 1; i++)
             {
-                (r2, dbl) = (dbl, r2 + dbl);
+                (previous, dbl) = (dbl, previous + dbl);
             }
             return dbl;
         }
@@ -22,10 +22,10 @@ namespace App.Claims
         /// </summary>
         public static int ComputeFibonacci(this int num, int tms)
         {
-            var r2 = num;
+            var previous = num;
             for (int i = 0; i < tms - 1; i++)
             {
-                (r2, num) = (num, r2 + num);
+                (previous, num) = (num, previous + num);
             }
             return num;
         }

@@ -869,15 +869,15 @@ namespace App.Claims
                 return item.NumberOfPatients.Value;
             }
 
-            var text = ValidationExtensions.ContainsDelimiter(item.ItemInputText)
+            var patientCountText = ValidationExtensions.ContainsDelimiter(item.ItemInputText)
                 ? ValidationExtensions.GetTextAfterDelimiter(item.ItemInputText)
                 : string.Empty;
-            if (string.IsNullOrEmpty(text))
+            if (string.IsNullOrEmpty(patientCountText))
             {
                 return 0;
             }
 
-            if (!int.TryParse(text, out var numberOfPatients))
+            if (!int.TryParse(patientCountText, out var numberOfPatients))
             {
                 return 0;
             }

@@ -15,7 +15,7 @@ namespace App.Claims
         private async Task<MembershipInfo> FetchMembershipAsync(Tuple<IMemberIdentity, bool> input, CancellationToken cancellationToken)
         {
             IMemberIdentity member = input.Item1;
-            bool flag = input.Item2;
+            bool force = input.Item2;
             // A member without both a number and a suffix cannot be looked up, so null is returned
             // rather than calling the API.
             if (member?.MembershipNumber == null || !member.Suffix.HasValue)
@@ -28,7 +28,7 @@ namespace App.Claims
             // identity is broadcast, then the load is aborted.
             if (info?.MembershipStatus != MembershipStatus.Covered)
             {
-                messenger.Value.Send(new MembershipIdentity2(member, flag));
+                messenger.Value.Send(new MembershipIdentity2(member, force));
                 throw new ArgumentException(StringTable3.Get(58517));
             }
             return info;

@@ -476,9 +476,9 @@ namespace App.Claims
             public void setCurrent(float value)
             {
                 this.CurrentProgress = value;
-                if (this._control.TryGetTarget(out var p0))
+                if (this._control.TryGetTarget(out var control))
                 {
-                    p0.Invalidate();
+                    control.Invalidate();
                 }
             }
 

@@ -22,16 +22,16 @@ namespace App.Claims
                 }
                 finally
                 {
-                    int num;
+                    int formatIsNull;
                     if ((object)simpleDateFormat != null)
                     {
-                        num = 0;
+                        formatIsNull = 0;
                     }
                     else
                     {
-                        num = 1;
+                        formatIsNull = 1;
                     }
-                    if (num == 0)
+                    if (formatIsNull == 0)
                     {
                         simpleDateFormat.Dispose();
                     }
@@ -105,16 +105,16 @@ namespace App.Claims
                 }
                 finally
                 {
-                    int num;
+                    int dateFormatIsNull;
                     if ((object)dateFormat != null)
                     {
-                        num = 0;
+                        dateFormatIsNull = 0;
                     }
                     else
                     {
-                        num = 1;
+                        dateFormatIsNull = 1;
                     }
-                    if (num == 0)
+                    if (dateFormatIsNull == 0)
                     {
                         dateFormat.Dispose();
                     }
@@ -122,16 +122,16 @@ namespace App.Claims
             }
             finally
             {
-                int num2;
+                int dateIsNull;
                 if ((object)date != null)
                 {
-                    num2 = 0;
+                    dateIsNull = 0;
                 }
                 else
                 {
-                    num2 = 1;
+                    dateIsNull = 1;
                 }
-                if (num2 == 0)
+                if (dateIsNull == 0)
                 {
                     date.Dispose();
                 }
@@ -157,16 +157,16 @@ namespace App.Claims
                 }
                 finally
                 {
-                    int num;
+                    int timeFormatIsNull;
                     if ((object)dateFormat != null)
                     {
-                        num = 0;
+                        timeFormatIsNull = 0;
                     }
                     else
                     {
-                        num = 1;
+                        timeFormatIsNull = 1;
                     }
-                    if (num == 0)
+                    if (timeFormatIsNull == 0)
                     {
                         dateFormat.Dispose();
                     }
@@ -174,16 +174,16 @@ namespace App.Claims
             }
             finally
             {
-                int num2;
+                int dateIsNull;
                 if ((object)date != null)
                 {
-                    num2 = 0;
+                    dateIsNull = 0;
                 }
                 else
                 {
-                    num2 = 1;
+                    dateIsNull = 1;
                 }
-                if (num2 == 0)
+                if (dateIsNull == 0)
                 {
                     date.Dispose();
                 }

@@ -455,7 +455,7 @@ namespace App.Claims
             liveChatButton.Visibility = chatWithUsVisible;
         }
 
-        private string GetString(string text)
+        private string GetString(string format)
         {
             var isDaylightSavings = DateTimeExtensions.IsVictoriaDaylightSavingTime(DateTime.Now);
 
@@ -463,7 +463,7 @@ namespace App.Claims
             // saving is in effect at the current local time, so the same text can show different
             // values across the year; the chosen resource string fills the first placeholder of
             // the text.
-            return string.Format(text, GetString(isDaylightSavings ? 2131952127 : 2131953527));
+            return string.Format(format, GetString(isDaylightSavings ? 2131952127 : 2131953527));
         }
 
         private static ViewStates ToggleVisibility(bool locatedInAustralia, BravavelCentre bravavelCentre)
@@ -576,8 +576,8 @@ namespace App.Claims
             }
 
             var idName = infoType == CoverType.Hospital ? 2131952060 : 2131952040;
-            var text = GetString(idName);
-            return GetString(text);
+            var format = GetString(idName);
+            return GetString(format);
         }
 
         private string GetOshcPhoneNumberString(CoverType infoType)
@@ -586,10 +586,10 @@ namespace App.Claims
 
             // One token in the resource text is swapped for another before the daylight-saving
             // value is filled in.
-            var text = GetString(idName).Replace(
+            var format = GetString(idName).Replace(
                 StringTable3.Get(15387),
                 StringTable3.Get(15385));
-            return GetString(text);
+            return GetString(format);
         }
 
         private string GetMedicalAdviceString(CoverType infoType)
@@ -598,10 +598,10 @@ namespace App.Claims
             {
                 var numberText = GetString(2131952054);
                 // A null resource string passes through as null instead of failing on Replace.
-                var text = numberText is null ? null : numberText.Replace(
+                var format = numberText is null ? null : numberText.Replace(
                     StringTable3.Get(16361),
                     StringTable3.Get(16354));
-                return GetString(text);
+                return GetString(format);
             }
 
             // Other cover types get empty text, matching the medical advice being hidden for them.

@@ -194,8 +194,8 @@ public class NotificationService : INotificationService2
         // milliseconds.
         TimeSpan timeSpan = new DateTime(1970, 1, 1) - DateTime.MinValue;
         double totalSeconds = timeSpan.TotalSeconds;
-        DateTime dateTime2 = dateTime.AddSeconds(0.0 - totalSeconds);
-        return dateTime2.Ticks / 10000;
+        DateTime sinceEpoch = dateTime.AddSeconds(0.0 - totalSeconds);
+        return sinceEpoch.Ticks / 10000;
     }
 
     private async Task SaveToHistoryAsync(PendingNotification item)

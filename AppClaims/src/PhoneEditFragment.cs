@@ -88,9 +88,9 @@ namespace App.Claims
             this.inputText.Hint = this.ViewModel.InputPlaceHolderText;
             this.inputText.SetFilters(new IInputFilter[] { this.inputFilter });
 
-            if (Activity is AppCompatActivity appCompatActivity1)
+            if (Activity is AppCompatActivity activity)
             {
-                appCompatActivity1.SupportActionBar.SetDisplayShowTitleEnabled(true);
+                activity.SupportActionBar.SetDisplayShowTitleEnabled(true);
             }
 
             var countryPhoneList = CountryPhoneData.CountryPhoneList;

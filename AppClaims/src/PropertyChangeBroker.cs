@@ -53,8 +53,8 @@ namespace App.Claims
 					subscriptions[propertyName].Add(new WeakSubscription(subscriber, source));
 				else
 				{
-					var list = new List<WeakSubscription> { new WeakSubscription(subscriber, source) };
-					subscriptions.Add(propertyName, list);
+					var propertySubscriptions = new List<WeakSubscription> { new WeakSubscription(subscriber, source) };
+					subscriptions.Add(propertyName, propertySubscriptions);
 				}
 
 				if (!alreadyHooked)

@@ -143,8 +143,8 @@ public class ProviderListAdapter : BindingRecyclerAdapter<HealthProvider, Choice
 				LayoutInflater layoutInflater = LayoutInflater.From(target);
 				return new SearchPanelViewHolder(target, viewModel, (layoutInflater != null) ? layoutInflater.Inflate(Resource.Layout.ClaimPharmacySelectProviderStepHeaderLayout, parent, attachToRoot: false) : null);
 			}
-			LayoutInflater layoutInflater2 = LayoutInflater.From(target);
-			return new ChoiceViewHolder((layoutInflater2 != null) ? layoutInflater2.Inflate(Resource.Layout.ClaimProviderSearchResults, parent, attachToRoot: false) : null)
+			LayoutInflater inflater = LayoutInflater.From(target);
+			return new ChoiceViewHolder((inflater != null) ? inflater.Inflate(Resource.Layout.ClaimProviderSearchResults, parent, attachToRoot: false) : null)
 			{
 				ItemClicked = OnProviderClicked
 			};

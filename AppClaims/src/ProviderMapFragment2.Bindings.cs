@@ -41,23 +41,23 @@ public partial class ProviderMapFragment2 : ViewModelFragment2<ProviderSearchVie
 
         // The converter is created once and kept in the shared cache, so every later attach reuses
         // the same delegate instance instead of allocating a new one.
-        Func<bool, ViewStates> func = DelegateCache.VisibleViewStateSelector;
-        if (func == null)
+        Func<bool, ViewStates> visibleSelector = DelegateCache.VisibleViewStateSelector;
+        if (visibleSelector == null)
         {
-            func = DelegateCache.Instance.ToVisibility;
-            DelegateCache.VisibleViewStateSelector = func;
+            visibleSelector = DelegateCache.Instance.ToVisibility;
+            DelegateCache.VisibleViewStateSelector = visibleSelector;
         }
         // The OSHC flag drives two views, the results title here and the type spinner below,
         // through opposite selectors, so one shows as the other hides.
-        AddBinding(BindingFactory2.CreateBinding(this, () => ViewModel.IsOshcMember, () => ResultsTitle.Visibility, BindingMode.OneWay, false, false).ConvertSourceToTarget(func));
+        AddBinding(BindingFactory2.CreateBinding(this, () => ViewModel.IsOshcMember, () => ResultsTitle.Visibility, BindingMode.OneWay, false, false).ConvertSourceToTarget(visibleSelector));
         // This is the same lazy caching as above, for the inverse selector.
-        Func<bool, ViewStates> func2 = DelegateCache.InverseViewStateSelector;
-        if (func2 == null)
+        Func<bool, ViewStates> inverseSelector = DelegateCache.InverseViewStateSelector;
+        if (inverseSelector == null)
         {
-            func2 = DelegateCache.Instance.ToInverseVisibility;
-            DelegateCache.InverseViewStateSelector = func2;
+            inverseSelector = DelegateCache.Instance.ToInverseVisibility;
+            DelegateCache.InverseViewStateSelector = inverseSelector;
         }
-        AddBinding(BindingFactory2.CreateBinding(this, () => ViewModel.IsOshcMember, () => ProviderTypeSpinner.Visibility, BindingMode.OneWay, false, false).ConvertSourceToTarget(func2));
+        AddBinding(BindingFactory2.CreateBinding(this, () => ViewModel.IsOshcMember, () => ProviderTypeSpinner.Visibility, BindingMode.OneWay, false, false).ConvertSourceToTarget(inverseSelector));
 
         // The search term has its own binding mode, unlike the one-way reads around it, so the
         // model and the input box stay in step.

@@ -209,11 +209,11 @@ namespace App.Claims
             {
                 // The key is compared by exact string equality. The button label becomes
                 // otherText, and OnCheckedChange later compares against that same label.
-                String text = option.Equals(OtherInputKey) ? otherText : option;
+                String label = option.Equals(OtherInputKey) ? otherText : option;
 
                 AppCompatRadioButton radioButton = new AppCompatRadioButton(rootView?.Context)
                 {
-                    Text = text,
+                    Text = label,
                     Gravity = GravityFlags.CenterVertical,
                 };
                 if (padding != null)
@@ -285,8 +285,8 @@ namespace App.Claims
         /// </summary>
         private void OnOtherTextChanged(Object sender, TextChangedEventArgs e)
         {
-            String text = otherInputLayout?.EditText?.Text;
-            question.Response = text;
+            String response = otherInputLayout?.EditText?.Text;
+            question.Response = response;
             if (errorView == null)
             {
                 return;
@@ -295,7 +295,7 @@ namespace App.Claims
             errorView.Text = question.ErrorMessage;
             // Here the error is shown when the field is empty, not when ErrorMessage is set. For
             // example, clearing the field shows the error and typing "x" hides it.
-            errorView.Visibility = String.IsNullOrEmpty(text) ? ViewStates.Visible : ViewStates.Invisible;
+            errorView.Visibility = String.IsNullOrEmpty(response) ? ViewStates.Visible : ViewStates.Invisible;
 
             onResponseChanged();
         }

@@ -53,10 +53,10 @@ namespace App.Claims
         {
             try
             {
-                var list = await this.configurationService.Value
+                var redirects = await this.configurationService.Value
                     .GetWebRedirectUrlManageCoverAsync(ConfigurationKeys.MyBravavelWebRedirectUrlsDataKey);
 
-                var filteredList = this.FilterByPermissions(list);
+                var filteredList = this.FilterByPermissions(redirects);
                 // An empty list is returned as it is, so the pre-start check and the feature-flag
                 // lookup are skipped.
                 if (filteredList == null || !filteredList.Any())

@@ -196,14 +196,14 @@ namespace App.Claims
             {
                 if (_uriSpanMapping.ContainsKey(textView))
                 {
-                    var list = _uriSpanMapping[textView];
+                    var spans = _uriSpanMapping[textView];
 
-                    foreach (var item in list)
+                    foreach (var item in spans)
                     {
                         item.Dispose();
                     }
 
-                    list.Clear();
+                    spans.Clear();
                     _uriSpanMapping.Remove(textView);
                 }
             }

@@ -38,16 +38,16 @@ namespace App.Claims
 
 		public override void GenerateIV()
 		{
-			byte[] array = new byte[16];
-			random.GetBytes(array);
-			IV = array;
+			byte[] iv = new byte[16];
+			random.GetBytes(iv);
+			IV = iv;
 		}
 
 		public override void GenerateKey()
 		{
-			byte[] array = new byte[16];
-			random.GetBytes(array);
-			Key = array;
+			byte[] key = new byte[16];
+			random.GetBytes(key);
+			Key = key;
 		}
 
 		public int TransformBlock(byte[] inputBuffer, int inputOffset, int inputCount, byte[] outputBuffer, int outputOffset)
