@@ -217,8 +217,8 @@ namespace App.Claims
             activity.RunOnUiThread(() =>
             {
                 // With no item, text that names no item is the user's own typing and is kept.
-                string text = this.codeAutoCompleteTextView.Text?.Trim();
-                if (this.ViewModel.AddEditTreatmentDetailsViewModel.TreatmentItem == null && !this.ViewModel.AddEditTreatmentDetailsViewModel.TreatmentItemViewModel.Data.Any(t => (t.ProcedureCode + ", " + t.Description).Equals(text) || t.ProcedureCode.Equals(text)))
+                string enteredText = this.codeAutoCompleteTextView.Text?.Trim();
+                if (this.ViewModel.AddEditTreatmentDetailsViewModel.TreatmentItem == null && !this.ViewModel.AddEditTreatmentDetailsViewModel.TreatmentItemViewModel.Data.Any(t => (t.ProcedureCode + ", " + t.Description).Equals(enteredText) || t.ProcedureCode.Equals(enteredText)))
                 {
                     return;
                 }

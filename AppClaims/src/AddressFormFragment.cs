@@ -397,9 +397,9 @@ namespace App.Claims
 
             this.stateLayout.SetBackgroundColor(new Color(ContextCompat.GetColor(this.Context, 2131100795)));
 
-            bool flag;
-            this.spinner.Focusable = flag = true;
-            this.spinner.Clickable = flag;
+            bool focusable;
+            this.spinner.Focusable = focusable = true;
+            this.spinner.Clickable = focusable;
             this.spinner.ShowIcon = true;
         }
 
@@ -420,9 +420,9 @@ namespace App.Claims
 
             this.stateLayout.SetBackgroundColor(new Color(ContextCompat.GetColor(this.Context, 2131099742)));
 
-            bool flag;
-            this.spinner.Focusable = flag = false;
-            this.spinner.Clickable = flag;
+            bool focusable;
+            this.spinner.Focusable = focusable = false;
+            this.spinner.Clickable = focusable;
             this.spinner.ShowIcon = false;
 
             // The rest of this method applies only when the address is Unavailable. There the
@@ -459,11 +459,11 @@ namespace App.Claims
 
         private void SetEditable(TextInputEditText inputField, TextInputLayout inputFieldLayout, bool editable)
         {
-            bool flag;
+            bool focusable;
             // Focus, touch focus and clickability all follow the same flag. A locked field can be
             // neither focused nor tapped.
-            inputField.Focusable = flag = inputField.FocusableInTouchMode = editable;
-            inputField.Clickable = flag;
+            inputField.Focusable = focusable = inputField.FocusableInTouchMode = editable;
+            inputField.Clickable = focusable;
             // The Null input type stops the soft keyboard from opening on a locked field. Editable
             // fields get plain text input.
             inputField.InputType = editable ? InputTypes.ClassText : InputTypes.Null;

@@ -208,8 +208,8 @@ namespace App.Claims
                     {
                         // For schemes other than http, https and file, the intent is started only
                         // if some activity resolves it.
-                        var list = manager?.QueryIntentActivities(sendIntent, PackageInfoFlags.MatchDefaultOnly);
-                        if (list != null && list.Count > 0)
+                        var resolvedActivities = manager?.QueryIntentActivities(sendIntent, PackageInfoFlags.MatchDefaultOnly);
+                        if (resolvedActivities != null && resolvedActivities.Count > 0)
                         {
                             var act = MauiPlatform.CurrentActivity;
                             if (act == null)

@@ -54,8 +54,8 @@ namespace App.Claims
         {
             if (!EnumerableExtensions.IsNullOrEmpty<string>(keys))
             {
-                string[] keys2 = this.BuildKeys(keys, identity);
-                foreach(string key in keys2)
+                string[] fullKeys = this.BuildKeys(keys, identity);
+                foreach(string key in fullKeys)
                 {
                     string localCopyKey = this.WithVersionSuffix(key);
                     await ((IPreferenceStore)this.keyBuilder.Value).DeleteItemAsync(localCopyKey).ConfigureAwait(false);

@@ -1021,11 +1021,11 @@ namespace App.Claims
             // After the loop, topView holds the id of the last question's divider, and that
             // divider is hidden so the section doesn't end in a stray line. With no questions,
             // topView stays 0.
-            var divider1 = layoutQuestions?.FindViewById(topView);
+            var lastDivider = layoutQuestions?.FindViewById(topView);
 
-            if (divider1 is not null)
+            if (lastDivider is not null)
             {
-                divider1.Visibility = ViewStates.Gone;
+                lastDivider.Visibility = ViewStates.Gone;
             }
         }
 

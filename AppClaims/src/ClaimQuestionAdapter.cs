@@ -103,11 +103,11 @@ namespace App.Claims
         /// <inheritdoc/>
         public override int GetItemViewType(int position)
         {
-            var list = this.internalList.Where(x => x.IsVisible).ToList();
+            var visibleQuestions = this.internalList.Where(x => x.IsVisible).ToList();
 
             // A question type not listed falls back to the text layout, whose binder ignores it in
             // OnBindViewHolder, so the row shows an unfilled text field.
-            switch (list[position].Type)
+            switch (visibleQuestions[position].Type)
             {
                 case GenericClaimQuestionType.String:
                     return 0;

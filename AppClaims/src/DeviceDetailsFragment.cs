@@ -155,16 +155,16 @@ namespace App.Claims
             // With no details nothing is added and the list stays empty.
             if (this.ViewModel.DiagnosticInfo != null)
             {
-                foreach (var dict in this.ViewModel.DiagnosticInfo.ToDetailsDictionary())
+                foreach (var detail in this.ViewModel.DiagnosticInfo.ToDetailsDictionary())
                 {
                     // Inflated without a parent, so the child is attached only by the AddView call
                     // below.
                     var detailsChildView = this.LayoutInflater.Inflate(Resource.Layout.layout_device_details_child, null);
-                    detailsChildView.FindViewById<TextView>(Resource.Id.title).Text = dict.Key;
-                    detailsChildView.FindViewById<TextView>(Resource.Id.valueText).Text = dict.Value;
+                    detailsChildView.FindViewById<TextView>(Resource.Id.title).Text = detail.Key;
+                    detailsChildView.FindViewById<TextView>(Resource.Id.valueText).Text = detail.Value;
                     // The key and value are read as one phrase, for example "Model. Pixel 7", so
                     // accessibility tools announce each row as a unit.
-                    detailsChildView.ContentDescription = dict.Key + ". " + dict.Value;
+                    detailsChildView.ContentDescription = detail.Key + ". " + detail.Value;
                     this.detailsParent.AddView(detailsChildView);
                 }
             }

@@ -307,9 +307,9 @@ public class DigitalCardStack : ConstraintLayout, LayoutTransition.ITransitionLi
             AttachBottomGuideline(this);
         }
 
-        var transition2 = LayoutTransition;
+        var layoutTransition = LayoutTransition;
 
-        transition2?.EnableTransitionType(LayoutTransitionType.Changing);
+        layoutTransition?.EnableTransitionType(LayoutTransitionType.Changing);
 
         StartCardFlipping(selectedChild);
 
@@ -632,8 +632,8 @@ public class DigitalCardStack : ConstraintLayout, LayoutTransition.ITransitionLi
         childViews.Remove(topChild);
         childViews.Add(topChild);
 
-        var items2 = childViews.Select(s => s.View).ToList();
-        ConfigureChildViews(items2, false);
+        var cardViews = childViews.Select(s => s.View).ToList();
+        ConfigureChildViews(cardViews, false);
 
         UpdateTopCard();
     }

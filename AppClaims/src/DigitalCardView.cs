@@ -1004,8 +1004,8 @@ namespace App.Claims
             };
             containerLayoutParams.AddView(framelayout, flipperLayoutParams);
 
-            var framelayout2 = new FrameLayout.LayoutParams(ViewGroup.LayoutParams.MatchParent, ViewGroup.LayoutParams.MatchParent);
-            framelayout.AddView(progressBar, framelayout2);
+            var progressBarLayoutParams = new FrameLayout.LayoutParams(ViewGroup.LayoutParams.MatchParent, ViewGroup.LayoutParams.MatchParent);
+            framelayout.AddView(progressBar, progressBarLayoutParams);
 
             ConstraintLayout.LayoutParams membershipTransitionLayout1 = new ConstraintLayout.LayoutParams(0, 0)
             {

@@ -35,9 +35,9 @@ public class HeaderViewHolder : RecyclerView.ViewHolder
       Text = context.GetString(Resource.String.help_support_header)
     };
     textView.SetTextAppearance(Resource.Style.Drawer_SectionHeader);
-    int pixel1 = (int) DensityExtensions.ToPixels(50f);
-    int pixelSize = context.Resources.GetDimensionPixelSize(Resource.Dimension.drawer_section_header_vertical_padding);
-    textView.SetPadding(pixel1, pixelSize, pixel1, pixelSize);
+    int horizontalPadding = (int) DensityExtensions.ToPixels(50f);
+    int verticalPadding = context.Resources.GetDimensionPixelSize(Resource.Dimension.drawer_section_header_vertical_padding);
+    textView.SetPadding(horizontalPadding, verticalPadding, horizontalPadding, verticalPadding);
     return new HeaderViewHolder((global::Android.Views.View) textView);
   }
 }

@@ -53,7 +53,7 @@ internal sealed class InboxDocumentService : IInboxClient
         // membership 0.
         var inboxQuery = new InboxQuery(personId, loggedInUserMembershipId ?? 0, forceRefresh || !hasValue);
         var loaded = false;
-        var list = await this.cacheProvider.Value.GetAsync<InboxQuery, StatementDocument[]>(inboxKey, inboxQuery, (query, token) =>
+        var documents = await this.cacheProvider.Value.GetAsync<InboxQuery, StatementDocument[]>(inboxKey, inboxQuery, (query, token) =>
         {
             loaded = true;
             return this.LoadDocumentsAsync(query, token);
@@ -64,10 +64,10 @@ internal sealed class InboxDocumentService : IInboxClient
         // GetAsync returned.
         if (inboxQuery.Completion != null && loaded)
         {
-            list = await inboxQuery.Completion.Task;
+            documents = await inboxQuery.Completion.Task;
         }
 
-        return list;
+        return documents;
     }
 
     public async Task ClearCacheAsync()
@@ -105,17 +105,17 @@ internal sealed class InboxDocumentService : IInboxClient
     {
         try
         {
-            var list = await this.documentApi.Value.GetDocumentsAsync(query.MembershipId, query.PersonId, token) ?? new StatementDocument[0];
+            var documents = await this.documentApi.Value.GetDocumentsAsync(query.MembershipId, query.PersonId, token) ?? new StatementDocument[0];
 
             // Completing the caller's source here lets GetInboxItemsAsync receive the freshly
             // loaded list even if the cache service returns a different value. The copy from
             // ToArray keeps the caller's array separate from the one handed back to the cache.
             if (query.Completion != null)
             {
-                query.Completion.TrySetResult(list.ToArray());
+                query.Completion.TrySetResult(documents.ToArray());
             }
 
-            return list;
+            return documents;
         }
         catch (Exception exception)
         {

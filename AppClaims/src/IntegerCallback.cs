@@ -46,9 +46,9 @@ namespace App.Claims
             try
             {
                 // A result that is not an Integer faults the task instead of completing it.
-                var num = result.JavaCast<Integer>();
+                var integerResult = result.JavaCast<Integer>();
 
-                this.taskCompletionSourceInit.TrySetResult(num.IntValue());
+                this.taskCompletionSourceInit.TrySetResult(integerResult.IntValue());
             }
             catch (Java.Lang.Exception ex)
             {
