@@ -611,9 +611,9 @@ namespace App.Claims
             }
         }
 
-        private ValueAnimator StartRotationAnimation(View view, float value1, float value2)
+        private ValueAnimator StartRotationAnimation(View view, float fromRotation, float toRotation)
         {
-            ObjectAnimator oa = ObjectAnimator.OfFloat(view, nameof(View.Rotation), value1, value2);
+            ObjectAnimator oa = ObjectAnimator.OfFloat(view, nameof(View.Rotation), fromRotation, toRotation);
             oa?.SetDuration((long)this._questionRootViewAnimationDuration.TotalMilliseconds);
             oa?.SetInterpolator(new LinearInterpolator());
 

@@ -294,7 +294,7 @@ namespace App.Claims
             foreach (var p in flow.Attachments.ToList())
             {
                 // Items are merged by Id, so setting the same flow again does not add duplicates.
-                if (!Attachments.Any(p2 => p2.Id == p.Id))
+                if (!Attachments.Any(existing => existing.Id == p.Id))
                 {
                     Attachments.Add(p);
                 }
@@ -449,7 +449,7 @@ namespace App.Claims
                 // On a Remove, any old item whose Path still appears among the new items keeps its
                 // file. Only paths that really left the list are deleted from disk.
                 var removedItems = e.NewItems != null
-                    ? oldItems.Where(p => !e.NewItems.Cast<AttachmentItem>().Any(p2 => p2.Path.Equals(p.Path))).ToList()
+                    ? oldItems.Where(p => !e.NewItems.Cast<AttachmentItem>().Any(newItem => newItem.Path.Equals(p.Path))).ToList()
                     : oldItems.ToList();
 
                 foreach (var p in removedItems)

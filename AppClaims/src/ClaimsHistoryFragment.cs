@@ -647,7 +647,7 @@ namespace App.Claims
         /// Uses ElementAtOrDefault, so a position outside Claims sends null to
         /// ClaimSelectedCommand.
         /// </summary>
-        private void ClaimClicked(int position, View arg2, int itemPosition, View view)
+        private void ClaimClicked(int previousPosition, View previousView, int itemPosition, View view)
         {
             var claim = ViewModel.Claims.ElementAtOrDefault(itemPosition);
             ViewModel.ClaimSelectedCommand.Execute(claim);

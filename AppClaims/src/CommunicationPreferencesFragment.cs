@@ -395,14 +395,14 @@ namespace App.Claims
             var subText = this.GetString(Resource.String.authorised_contacts);
             var alignmentSpan = new AlignmentSpanStandard(Layout.Alignment.AlignCenter);
             var styleSpan = new StyleSpan(TypefaceStyle.Bold);
-            var s = new SpannableString(mainText);
+            var styledText = new SpannableString(mainText);
             // The bold span covers the first subText.Length characters of mainText, so the message
             // is expected to begin with the authorised-contacts text. If mainText is shorter than
             // subText, SetSpan throws.
-            s.SetSpan(styleSpan, 0, subText.Length, SpanTypes.ExclusiveExclusive);
-            s.SetSpan(alignmentSpan, 0, mainText.Length, SpanTypes.ExclusiveExclusive);
+            styledText.SetSpan(styleSpan, 0, subText.Length, SpanTypes.ExclusiveExclusive);
+            styledText.SetSpan(alignmentSpan, 0, mainText.Length, SpanTypes.ExclusiveExclusive);
 
-            view.TextFormatted = s;
+            view.TextFormatted = styledText;
         }
 
         private RecyclerView.ViewHolder MarketingCreator(ViewGroup parent, int position)
@@ -432,12 +432,12 @@ namespace App.Claims
         /// The model is changed and the visible check mark updated straight away. The collection's
         /// ItemChanged event, where raised, also calls NotifyItemChanged for the same position.
         /// </summary>
-        private void CommunicationPreferencesViewOnMarketingClicked(int position, View obj)
+        private void CommunicationPreferencesViewOnMarketingClicked(int position, View itemView)
         {
             var topic = this.ViewModel.MarketingTopics[position];
             var newStatus = !topic.IsSubscribed;
             this.ViewModel.MarketingTopics[position].IsSubscribed = newStatus;
-            var checkMarkImageView = obj.FindViewById<ImageView>(Resource.Id.checkMarkImageView);
+            var checkMarkImageView = itemView.FindViewById<ImageView>(Resource.Id.checkMarkImageView);
             if (checkMarkImageView != null)
             {
                 checkMarkImageView.Alpha = newStatus ? 1F : 0F;

@@ -551,7 +551,7 @@ namespace App.Claims
             base.OnDeactivated();
         }
 
-        private void PushNotificationReceivedMessageHandler(object obj, ReadOnlyFlag msg)
+        private void PushNotificationReceivedMessageHandler(object recipient, ReadOnlyFlag msg)
         {
             this.RefreshContactDetails();
         }
@@ -817,7 +817,7 @@ namespace App.Claims
             await this.HasMembershipForFamily();
         }
 
-        private void AppActiveMessageHandler(object obj, MembershipState msg)
+        private void AppActiveMessageHandler(object recipient, MembershipState msg)
         {
             // Only membership messages with HasCompleteSuffix reload members; all others are
             // ignored.
@@ -834,7 +834,7 @@ namespace App.Claims
             Task.Run(this.ReloadMembersAsync);
         }
 
-        private void DismissViewCallback(object obj, PlainWrapper msg)
+        private void DismissViewCallback(object recipient, PlainWrapper msg)
         {
             this.ClearMembers();
         }

@@ -1179,7 +1179,7 @@ namespace App.Claims
             }
         }
 
-        private void DisplayInfoTip(object obj, EventArgs args)
+        private void DisplayInfoTip(object sender, EventArgs args)
         {
             // The tip is shown before the flag is set and before the announcement. TipView is read
             // afterwards and may depend on the tip already being shown.

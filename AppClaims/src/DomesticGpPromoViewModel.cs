@@ -56,23 +56,23 @@ namespace App.Claims
         /// </summary>
         public RelayCommand<OptOutPrompt> CloseCommand => this.closeCommand ??= new RelayCommand<OptOutPrompt>(this.OnClose);
 
-        private async void OnClose(OptOutPrompt obj)
+        private async void OnClose(OptOutPrompt prompt)
         {
             this.analyticsLogger.Value.LogEvent(StringTable.Text155, this.GetAnalyticsLogEventProperties(), false, true, null);
-            await this.StopLoadingAsync(obj);
+            await this.StopLoadingAsync(prompt);
         }
 
         public RelayCommand<OptOutPrompt> OkCommand => this.okCommand ??= new RelayCommand<OptOutPrompt>(this.OnOk);
 
-        private async void OnOk(OptOutPrompt obj)
+        private async void OnOk(OptOutPrompt prompt)
         {
             this.analyticsLogger.Value.LogEvent(StringTable.Text156, this.GetAnalyticsLogEventProperties(), false, true, null);
-            await this.StopLoadingAsync(obj);
+            await this.StopLoadingAsync(prompt);
         }
 
         public RelayCommand<OptOutPrompt> LearnMoreCommand => this.learnMoreCommand ??= new RelayCommand<OptOutPrompt>(this.OnLearnMore);
 
-        private async void OnLearnMore(OptOutPrompt obj)
+        private async void OnLearnMore(OptOutPrompt prompt)
         {
             this.analyticsLogger.Value.LogEvent(StringTable.Text157, this.GetAnalyticsLogEventProperties(), false, true, null);
 
@@ -103,7 +103,7 @@ namespace App.Claims
                 // The URL is opened through customInput, so it only runs after the opt-out choice
                 // is saved and the prompt's success action completes.
                 await this.StopLoadingAsync(
-                    obj: obj,
+                    prompt: prompt,
                     customInput: new Action(() => this.OpenUrl(connectedCareUrl)));
             }
             catch (Exception ex)
@@ -185,15 +185,15 @@ namespace App.Claims
         /// then the prompt's own success action runs on the main thread and is awaited before
         /// customInput, so any page opened by customInput appears after that action finishes.
         /// </summary>
-        private async Task StopLoadingAsync(OptOutPrompt obj, System.Action customInput = null)
+        private async Task StopLoadingAsync(OptOutPrompt prompt, System.Action customInput = null)
         {
-            await this.SaveOptOutPreferencesAsync(obj.OptOutPref);
+            await this.SaveOptOutPreferencesAsync(prompt.OptOutPref);
 
             await this.myBravavelApp.Value.InvokeOnMainThreadAsync(async () =>
             {
-                if (obj.OnSuccessAction is not null)
+                if (prompt.OnSuccessAction is not null)
                 {
-                    await obj.OnSuccessAction.Invoke();
+                    await prompt.OnSuccessAction.Invoke();
                 }
 
                 customInput?.Invoke();

@@ -95,9 +95,9 @@ namespace App.Claims
             private readonly WeakReference<FilterableCollectionAdapter> adapterReference;
             private bool isDisposed;
 
-            public CollectionItemFilter(FilterableCollectionAdapter obj)
+            public CollectionItemFilter(FilterableCollectionAdapter adapter)
             {
-                this.adapterReference = new WeakReference<FilterableCollectionAdapter>(obj);
+                this.adapterReference = new WeakReference<FilterableCollectionAdapter>(adapter);
             }
 
             public CollectionItemFilter(nint javaReference, JniHandleOwnership transfer)

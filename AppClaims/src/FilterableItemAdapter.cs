@@ -96,9 +96,9 @@ namespace App.Claims
             private readonly WeakReference<FilterableItemAdapter> adapterReference;
             private bool isDisposed;
 
-            public ItemFilter(FilterableItemAdapter obj)
+            public ItemFilter(FilterableItemAdapter adapter)
             {
-                this.adapterReference = new WeakReference<FilterableItemAdapter>(obj);
+                this.adapterReference = new WeakReference<FilterableItemAdapter>(adapter);
             }
 
             public ItemFilter(nint javaReference, JniHandleOwnership transfer)

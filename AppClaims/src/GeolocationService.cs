@@ -309,7 +309,7 @@ public class GeolocationService : ILocationService2, IDisposable
             activity.RequestPermissions(this._permissions, RequestLocationId);
         }
 
-        void HandleOnPermissionResult(object o, PermissionsRequestedEventArgs permissionsRequestedEventArgs)
+        void HandleOnPermissionResult(object sender, PermissionsRequestedEventArgs permissionsRequestedEventArgs)
         {
             activity.PermissionsRequested -= HandleOnPermissionResult;
             permissionsRequestTcs.TrySetResult(permissionsRequestedEventArgs);

@@ -107,11 +107,11 @@ public class HomeScreenItemViewHolder : ChoiceViewHolder
 
         this.AddBinding(
             BindingExtensions.BindPropertyPair(this, () => this.itemModel.Icon, () => this.icon.Visibility, ListStyle.Third, null, null)
-                .ConvertSourceToTarget((ScreenKind? val) => ViewStateExtensions.ToGoneIfFalse(val.HasValue)));
+                .ConvertSourceToTarget((ScreenKind? iconKind) => ViewStateExtensions.ToGoneIfFalse(iconKind.HasValue)));
 
         this.AddBinding(
             BindingExtensions.BindPropertyPair(this, () => this.itemModel.ActionType, () => this.actionIcon.Visibility, ListStyle.Third, HomeScreenItemAction.None, HomeScreenItemAction.None)
-                .ConvertSourceToTarget((HomeScreenItemAction val) => ViewStateExtensions.ToGoneIfTrue(val == HomeScreenItemAction.None)));
+                .ConvertSourceToTarget((HomeScreenItemAction actionType) => ViewStateExtensions.ToGoneIfTrue(actionType == HomeScreenItemAction.None)));
 
         this.AddBinding(
             BindingExtensions.BindPropertyPair(this, () => this.itemModel.SubValue, () => this.attachedActionOverlay.Visibility, ListStyle.Third, null, null)
@@ -123,11 +123,11 @@ public class HomeScreenItemViewHolder : ChoiceViewHolder
 
         this.AddBinding(
             BindingExtensions.BindPropertyPair(this, () => this.itemModel.AttachedScreenItem.ItemType, () => this.divider.Visibility, ListStyle.Third, null, null)
-                .ConvertSourceToTarget((HomeScreenItemType? val) => ViewStateExtensions.ToGoneIfFalse(val.HasValue)));
+                .ConvertSourceToTarget((HomeScreenItemType? itemType) => ViewStateExtensions.ToGoneIfFalse(itemType.HasValue)));
 
         this.AddBinding(
             BindingExtensions.BindPropertyPair(this, () => this.itemModel.AttachedScreenItem.ItemType, () => this.attachedContainer.Visibility, ListStyle.Third, null, null)
-                .ConvertSourceToTarget((HomeScreenItemType? val) => ViewStateExtensions.ToGoneIfFalse(val.HasValue)));
+                .ConvertSourceToTarget((HomeScreenItemType? itemType) => ViewStateExtensions.ToGoneIfFalse(itemType.HasValue)));
 
         this.AddBinding(
             BindingExtensions.BindPropertyPair(this, () => this.itemModel.AttachedScreenItem.Title, () => this.attachedSubHeading.Text, ListStyle.Third, null, null));
@@ -155,11 +155,11 @@ public class HomeScreenItemViewHolder : ChoiceViewHolder
 
         this.AddBinding(
             BindingExtensions.BindPropertyPair(this, () => this.itemModel.AttachedScreenItem.Icon, () => this.attachedIcon.Visibility, ListStyle.Third, null, null)
-                .ConvertSourceToTarget((ScreenKind? val) => ViewStateExtensions.ToGoneIfFalse(val.HasValue)));
+                .ConvertSourceToTarget((ScreenKind? iconKind) => ViewStateExtensions.ToGoneIfFalse(iconKind.HasValue)));
 
         this.AddBinding(
             BindingExtensions.BindPropertyPair(this, () => this.itemModel.AttachedScreenItem.ActionType, () => this.attachedActionIcon.Visibility, ListStyle.Third, HomeScreenItemAction.None, HomeScreenItemAction.None)
-                .ConvertSourceToTarget((HomeScreenItemAction val) => ViewStateExtensions.ToGoneIfTrue(val == HomeScreenItemAction.None)));
+                .ConvertSourceToTarget((HomeScreenItemAction actionType) => ViewStateExtensions.ToGoneIfTrue(actionType == HomeScreenItemAction.None)));
 
         this.AddBinding(
             BindingExtensions.BindPropertyPair(this, () => this.itemModel.SubText, () => this.gradientOverlay.Visibility, ListStyle.Third, null, null)

@@ -591,16 +591,16 @@ namespace App.Claims
             return false;
         }
 
-        private bool TryGetResult<T>(Intent intent, out T obj)
+        private bool TryGetResult<T>(Intent intent, out T value)
         {
             var result = this.parameterExtractor.Value.GetAndRemoveParameter(intent);
             if (result is T)
             {
-                obj = (T)result;
+                value = (T)result;
                 return true;
             }
 
-            obj = default(T);
+            value = default(T);
             return false;
         }
 

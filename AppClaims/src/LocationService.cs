@@ -313,7 +313,7 @@ namespace App.Claims
             var tcs = new TaskCompletionSource<PermissionsResultEventArgs>();
             // This is a local handler so it can unsubscribe itself after the first result.
             // TrySetResult ignores any result that arrives after completion.
-            void OnPermissionsRequested(object s, PermissionsResultEventArgs e)
+            void OnPermissionsRequested(object sender, PermissionsResultEventArgs e)
             {
                 currentActivity.PermissionsRequested -= OnPermissionsRequested;
                 tcs.TrySetResult(e);
