@@ -235,7 +235,7 @@ namespace App.Claims
         {
             this.Finish();
             this.messenger.Value.Send(new ToggleMessage(this, false));
-            ((INavigationService)this.navigationHost.Value).NavigateTo(AppConstants.LoginScreen, false);
+            this.navigationHost.Value.NavigateTo(AppConstants.LoginScreen, false);
         }
     }
 }

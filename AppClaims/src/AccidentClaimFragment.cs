@@ -98,14 +98,14 @@ namespace App.Claims
             // Click handlers are attached in OnResume and removed in OnPause, so each pair stays
             // balanced and no handler is added twice.
             hintOverlay.Click += OnHintToggleClick;
-            ((View)hintBottomSheet).Click += OnHintToggleClick;
+            hintBottomSheet.Click += OnHintToggleClick;
             ApplyHintSheetState();
         }
 
         public override void OnPause()
         {
             hintOverlay.Click -= OnHintToggleClick;
-            ((View)hintBottomSheet).Click -= OnHintToggleClick;
+            hintBottomSheet.Click -= OnHintToggleClick;
             base.OnPause();
         }
 
@@ -120,7 +120,7 @@ namespace App.Claims
             accidentTypeLayout = null;
             claimManagerDetailsEditText = null;
             hintWebView = null;
-            ((View)hintBottomSheet).ViewTreeObserver.GlobalLayout -= OnHintSheetGlobalLayout;
+            hintBottomSheet.ViewTreeObserver.GlobalLayout -= OnHintSheetGlobalLayout;
             hintBottomSheet = null;
             hintArrow = null;
             hintOverlay = null;
@@ -138,7 +138,7 @@ namespace App.Claims
         {
             if (hintBottomSheet != null)
             {
-                ((View)hintBottomSheet).ViewTreeObserver.GlobalLayout -= OnHintSheetGlobalLayout;
+                hintBottomSheet.ViewTreeObserver.GlobalLayout -= OnHintSheetGlobalLayout;
                 hintBottomSheet.Dispose();
                 hintBottomSheet = null;
             }
@@ -400,7 +400,7 @@ namespace App.Claims
                 return;
             }
 
-            ((View)hintBottomSheet).ViewTreeObserver.GlobalLayout -= OnHintSheetGlobalLayout;
+            hintBottomSheet.ViewTreeObserver.GlobalLayout -= OnHintSheetGlobalLayout;
 
             if (View != null)
             {
@@ -502,7 +502,7 @@ namespace App.Claims
                         hintSheetState = wasCollapsed
                             ? BottomSheetBehavior.StateExpanded
                             : BottomSheetBehavior.StateCollapsed;
-                        ((View) hintBottomSheet).Clickable = !wasCollapsed;
+                        hintBottomSheet.Clickable = !wasCollapsed;
                         if (hintSheetState == BottomSheetBehavior.StateExpanded)
                         {
                             // The tap is reported only on expand, never on collapse.
@@ -543,8 +543,8 @@ namespace App.Claims
             hintTitle.Text = question;
             hintImage.Visibility = ViewStates.Gone;
             hintWebView.Clickable = false;
-            ((View)hintBottomSheet).Clickable = true;
-            ((View)hintBottomSheet).Enabled = true;
+            hintBottomSheet.Clickable = true;
+            hintBottomSheet.Enabled = true;
             hintWebView.SetBackgroundColor(Color.Transparent);
             
 
@@ -576,7 +576,7 @@ namespace App.Claims
             hintOverlay.Visibility = isCollapsed ? ViewStates.Gone : ViewStates.Visible;
             hintOverlay.Alpha = isCollapsed ? 0f : 1f;
 
-            ((View) hintWebView).Visibility = isCollapsed ? ViewStates.Invisible : ViewStates.Visible;
+            hintWebView.Visibility = isCollapsed ? ViewStates.Invisible : ViewStates.Visible;
             // The arrow is at 180 degrees when collapsed and 0 degrees when expanded, matching the
             // end values used by the toggle animation.
             hintArrow.Rotation = isCollapsed ? 180f : 0f;

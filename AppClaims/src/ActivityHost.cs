@@ -108,7 +108,7 @@ public class ActivityHost : ViewModelActivity<LockScreenViewModel>,
         LogoImage.SetImageBitmap(bitmap);
         _handler = new Android.OS.Handler(Looper.MainLooper!);
 
-        ((global::CommunityToolkit.Mvvm.ComponentModel.ObservableObject)ViewModel).PropertyChanged += ThisOnPropertyChanged;
+        ViewModel.PropertyChanged += ThisOnPropertyChanged;
 
         SetFullScreenUi();
     }
@@ -243,13 +243,13 @@ public class ActivityHost : ViewModelActivity<LockScreenViewModel>,
         Keycode keyCode,
         KeyEvent? e)
     {
-        var pageCount = ((PagerAdapter)_pagerAdapter!).Count;
+        var pageCount = _pagerAdapter!.Count;
 
         // Keys are forwarded only while the PIN page is showing: it is the only page when there is
         // one page, and index 1 when there are two.
         if (pageCount == 1 || (pageCount == 2 && _viewPager!.CurrentItem == 1))
         {
-            var fragment = ((PagerAdapter)_pagerAdapter!).InstantiateItem((ViewGroup)ContentViewPager, _viewPager!.CurrentItem) as PinEntryFragment;
+            var fragment = _pagerAdapter!.InstantiateItem(ContentViewPager, _viewPager!.CurrentItem) as PinEntryFragment;
             fragment?.HandleKeyDown(keyCode, e);
         }
 
@@ -330,7 +330,7 @@ public class ActivityHost : ViewModelActivity<LockScreenViewModel>,
 
     protected override void OnDestroy()
     {
-        ((global::CommunityToolkit.Mvvm.ComponentModel.ObservableObject)ViewModel).PropertyChanged -= ThisOnPropertyChanged;
+        ViewModel.PropertyChanged -= ThisOnPropertyChanged;
 
         base.OnDestroy();
     }

@@ -48,7 +48,7 @@ namespace App.Claims
                     // only when it does not.
                     if (convertView == null)
                     {
-                        var activity = Activity as FragmentActivity;
+                        var activity = Activity;
                         // The row is inflated without being attached because the list adds it
                         // itself. If Activity is not a FragmentActivity, convertView stays null.
                         convertView = activity?.LayoutInflater.Inflate(2131558456, (ViewGroup)View, false);
@@ -66,7 +66,7 @@ namespace App.Claims
                 ItemsSource = ViewModel.AddEditTreatmentDetailsViewModel.TreatmentItemViewModel
             };
 
-            mTreatmentItemsAutoCompleteTextView.Adapter = (IListAdapter)optionsViewAdapter;
+            mTreatmentItemsAutoCompleteTextView.Adapter = optionsViewAdapter;
             // The drop-down is anchored to the surrounding input layout, so it lines up under the
             // whole box rather than the bare text field.
             mTreatmentItemsAutoCompleteTextView.DropDownAnchor = 2131361954;

@@ -680,7 +680,7 @@ namespace App.Claims
                 hintImage.Visibility = ViewStates.Gone;
             }
 
-            var colorValue = Activity != null ? (Context)Activity : Application.Context;
+            var colorValue = Activity != null ? Activity : Application.Context;
             var color = new Color(ContextCompat.GetColor(colorValue, 2131100715));
 
             this.tapToCloseHintView.SetBackgroundColor(color);

@@ -176,7 +176,7 @@ namespace App.Claims
         {
             if (convertView == null)
             {
-                var myActivity = (FragmentActivity)this.Activity;
+                var myActivity = this.Activity;
                 convertView = myActivity?.LayoutInflater.Inflate(
                     Resource.Layout.BravavelDropDownItem,
                     (ViewGroup)this.View,

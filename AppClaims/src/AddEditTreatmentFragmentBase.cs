@@ -480,7 +480,7 @@ namespace App.Claims
                     .ConvertTargetToSource(s =>
                     {
                         string stringWithoutCurrency = s?.ToString() ?? string.Empty;
-                        return (decimal?)stringWithoutCurrency.ToDecimal();
+                        return stringWithoutCurrency.ToDecimal();
                     }));
             }
 
@@ -915,7 +915,7 @@ namespace App.Claims
             this.treatmentsRecyclerView.SetAdapter(this.treatmentsAdapter);
             this.treatmentsRecyclerView.AddItemDecoration(new SectionBackgroundDecoration(this.attentionSectionColor));
 
-            new ItemTouchHelper(new SwipeActionCallback<T, CartItemViewHolder>(this.Activity, (SelectableAdapter<T, CartItemViewHolder>)this.treatmentsAdapter, 2131099740) { IsSwipeEnabled = true })
+            new ItemTouchHelper(new SwipeActionCallback<T, CartItemViewHolder>(this.Activity, this.treatmentsAdapter, 2131099740) { IsSwipeEnabled = true })
                 .AttachToRecyclerView(this.treatmentsRecyclerView);
 
             this.treatmentsRecyclerView.HasFixedSize = false;

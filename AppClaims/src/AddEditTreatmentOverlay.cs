@@ -260,7 +260,7 @@ namespace App.Claims
                     {
                         // Showing is delayed by the animation span on the main looper. The
                         // container is only scheduled to appear when it is currently gone.
-                        new Handler(Looper.MainLooper).PostDelayed(this.ShowAmountContainer, (long)this.animateTimeSpan.Milliseconds);
+                        new Handler(Looper.MainLooper).PostDelayed(this.ShowAmountContainer, this.animateTimeSpan.Milliseconds);
                     }
                 }
                 else if (this.amountContainer.Visibility == ViewStates.Visible)

@@ -276,7 +276,7 @@ namespace App.Claims
             {
                 // Inflated against View without attaching, so the row gets layout parameters from
                 // the fragment's root; a recycled convertView skips this.
-                convertView = ((global::Android.App.Activity)Activity).LayoutInflater.Inflate(2131558463, View as global::Android.Views.ViewGroup, false);
+                convertView = Activity.LayoutInflater.Inflate(2131558463, View as global::Android.Views.ViewGroup, false);
             }
 
             (convertView as global::Android.Widget.TextView).Text = text;
@@ -390,7 +390,7 @@ namespace App.Claims
         {
             // Maps the enum to a spinner index: any non-zero PhoneNumberType selects position 1
             // and zero selects position 0, so a value such as 2 also shows as the second entry.
-            PhoneTypeSpinner.SelectedPosition = (int)ViewModel.PhoneNumberType != 0 ? 1 : 0;
+            PhoneTypeSpinner.SelectedPosition = ViewModel.PhoneNumberType != 0 ? 1 : 0;
         }
 
         private void OnSelectedPositionChanged()

@@ -90,7 +90,7 @@ namespace App.Claims
                 // A fresh adapter is built over the new list and handed to the spinner before the
                 // old one is disposed.
                 this.spinnerAdapter = BindingExtensions.BindStringItems(value, this.CreateItemView);
-                ((AutoCompleteTextView)this.spinner).Adapter = this.spinnerAdapter;
+                this.spinner.Adapter = this.spinnerAdapter;
                 oldAdapter.Dispose();
 
                 this.spinnerAdapter?.NotifyDataSetChanged();
@@ -134,7 +134,7 @@ namespace App.Claims
             // StateOptions must be readable here, because it resolves the view model. The adapter
             // is created only after the activity exists, which the setter relies on.
             this.spinnerAdapter = BindingExtensions.BindStringItems(this.StateOptions, this.CreateItemView);
-            ((AutoCompleteTextView)this.spinner).Adapter = this.spinnerAdapter;
+            this.spinner.Adapter = this.spinnerAdapter;
             // The first entry is selected by default until a binding or restored state picks
             // another.
             this.spinnerAdapter.SelectedPosition = 0;
@@ -360,7 +360,7 @@ namespace App.Claims
             // never keeps a reference to a disposed adapter.
             if (this.spinnerAdapter != null)
             {
-                ((AutoCompleteTextView)this.spinner).Adapter = null;
+                this.spinner.Adapter = null;
             }
 
             this.spinner?.Dispose();

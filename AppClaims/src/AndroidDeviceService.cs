@@ -373,7 +373,7 @@ namespace App.Claims
                 if (this.feedbackService != null)
                 {
                     var callFailed = mainActivity?.GetString(Resource.String.call_failed);
-                    ((IDialogService)this.feedbackService.Value).ShowMessage(callFailed, string.Empty);
+                    this.feedbackService.Value.ShowMessage(callFailed, string.Empty);
                 }
             }
         }
@@ -411,7 +411,7 @@ namespace App.Claims
                 if (this.feedbackService != null)
                 {
                     var emailFailed = mainActivity?.GetString(Resource.String.email_failed);
-                    ((IDialogService)this.feedbackService.Value).ShowMessage(emailFailed, string.Empty);
+                    this.feedbackService.Value.ShowMessage(emailFailed, string.Empty);
                 }
             }
         }

@@ -17,7 +17,7 @@ namespace App.Claims
         {
             // The cast selects the overload taking an Action third, so actionTitle and
             // actionAction land in the action slots.
-            this.ShowSnackBar(message, style, (System.Action)null, actionTitle, actionAction, dismissIfNavigate);
+            this.ShowSnackBar(message, style, null, actionTitle, actionAction, dismissIfNavigate);
         }
 
         /// <summary>

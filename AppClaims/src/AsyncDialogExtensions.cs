@@ -38,7 +38,7 @@ namespace App.Claims
             message = isNoInternetConnection ? AppResources.ConnectToNetwork : AppResources.GenericErrorDialogMessage;
             // The feedback service behind the Lazy must also implement IDialogService, or this
             // cast throws InvalidCastException.
-            await ((IDialogService)serviceCall.Value).ShowMessage(message, title);
+            await serviceCall.Value.ShowMessage(message, title);
         }
     }
 }

@@ -132,7 +132,7 @@ namespace App.Claims
                 // Only the extensions in ValidImageTypes pass this check.
                 if (!this.IsAllowedFileType(attachmentFile.Path))
                 {
-                    await ((IDialogService)this.dialogService.Value).ShowMessage(
+                    await this.dialogService.Value.ShowMessage(
                         AppResources.InvalidImageFormatDescription,
                         AppResources.InvalidFileFormatTitle,
                         AppResources.OkButton);
@@ -153,7 +153,7 @@ namespace App.Claims
                 }
                 else if (!this.imageServiceProvider.Value.IsValidImage(attachmentFile.Path))
                 {
-                    await ((IDialogService)this.dialogService.Value).ShowMessage(
+                    await this.dialogService.Value.ShowMessage(
                     AppResources.InvalidImageFormatDescription,
                     AppResources.InvalidFileFormatTitle,
                     AppResources.OkButton);
@@ -190,7 +190,7 @@ namespace App.Claims
 
                 if (attachment.FileSize > maxFileSize)
                 {
-                    await ((IDialogService)this.dialogService.Value).ShowMessage(
+                    await this.dialogService.Value.ShowMessage(
                             string.Format(
                                 AppResources.FileTooLargeDescription,
                                 maxFileSizeFormatted),

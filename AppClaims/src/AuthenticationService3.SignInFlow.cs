@@ -20,7 +20,7 @@ namespace App.Claims {
             // The error dialog is awaited, so navigation below only runs after the member closes
             // it.
             if (state == LoadMode.Failed) {
-                await ((IDialogService)policyLinker.Value).ShowMessage(Bravavel.Mobile.MyBravavel.Core.Resources.AppResources.SignInErrorDescription, Bravavel.Mobile.MyBravavel.Core.Resources.AppResources.SignInErrorTitle, Bravavel.Mobile.MyBravavel.Core.Resources.AppResources.OkButton, default(System.Action));
+                await policyLinker.Value.ShowMessage(Bravavel.Mobile.MyBravavel.Core.Resources.AppResources.SignInErrorDescription, Bravavel.Mobile.MyBravavel.Core.Resources.AppResources.SignInErrorTitle, Bravavel.Mobile.MyBravavel.Core.Resources.AppResources.OkButton, default(System.Action));
             }
             navigationService.Value.NavigateTo(ResourceStrings.GetString(57739), false);
         }
@@ -42,7 +42,7 @@ namespace App.Claims {
             // Only an InvalidOperationException wrapping an ApiSecurityException counts; true
             // tells the caller the failure was already shown to the member.
             if (exception is System.InvalidOperationException && exception.InnerException is Bravavel.Mobile.MyBravavel.Core.Networking.ApiSecurityException) {
-                await ((IDialogService)policyLinker.Value).ShowMessage(Bravavel.Mobile.MyBravavel.Core.Resources.AppResources.ConnectionNotSecureDescription, Bravavel.Mobile.MyBravavel.Core.Resources.AppResources.ConnectionNotSecureTitle, Bravavel.Mobile.MyBravavel.Core.Resources.AppResources.OkButton, default(System.Action));
+                await policyLinker.Value.ShowMessage(Bravavel.Mobile.MyBravavel.Core.Resources.AppResources.ConnectionNotSecureDescription, Bravavel.Mobile.MyBravavel.Core.Resources.AppResources.ConnectionNotSecureTitle, Bravavel.Mobile.MyBravavel.Core.Resources.AppResources.OkButton, default(System.Action));
                 return true;
             }
             return false;

@@ -411,7 +411,7 @@ namespace App.Claims
             int missing;
 
             drawable = context.Resources.GetDrawable(drawableId, null);
-            if ((object)drawable != null)
+            if (drawable != null)
             {
                 missing = 0;
             }

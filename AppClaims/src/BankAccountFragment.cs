@@ -37,7 +37,7 @@ public class BankAccountFragment : ViewModelFragment3<BankAccountViewModel2>
 
     public override View OnCreateView(LayoutInflater inflater, ViewGroup container, Bundle savedInstanceState)
     {
-        var view = inflater.Inflate(Resource.Layout.fragment_bank_account, (ViewGroup)null);
+        var view = inflater.Inflate(Resource.Layout.fragment_bank_account, null);
         accountNameEditText = view.FindViewById<TextInputEditText>(Resource.Id.account_name_edit_text);
         bsbEditText = view.FindViewById<TextInputEditText>(Resource.Id.bsb_edit_text);
         accountNumberEditText = view.FindViewById<TextInputEditText>(Resource.Id.account_number_edit_text);

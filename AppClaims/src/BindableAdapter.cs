@@ -202,7 +202,7 @@ public class BindableAdapter<h, p> : RecyclerItemList<h, p> where h : class wher
                     {
                         while (items.MoveNext())
                         {
-                            System.ComponentModel.INotifyPropertyChanged item = items.Current as System.ComponentModel.INotifyPropertyChanged;
+                            System.ComponentModel.INotifyPropertyChanged item = items.Current;
                             if (item != null)
                             {
                                 item.PropertyChanged -= new System.ComponentModel.PropertyChangedEventHandler(OnItemPropertyChanged);

@@ -337,7 +337,7 @@ namespace App.Claims
                     throw new InvalidOperationException("Can't call OnCreateViewHolder because there is no ViewResource or OnCreateViewHolder function defined. Make sure to set one of these on the adapter to use RecyclerView.");
                 }
 
-                viewHolder = (TViewHolder)this.ViewHolderFactory(parent, viewType);
+                viewHolder = this.ViewHolderFactory(parent, viewType);
             }
 
             // A null holder is returned as it is but is never tracked for disposal.

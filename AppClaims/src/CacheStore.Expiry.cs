@@ -20,7 +20,7 @@ namespace App.Claims
         /// <returns>The cached value.</returns>
         private async Task<T> GetAsync2<T>(string key, TimeSpan? expiresOn)
         {
-            var content = await ((IPreferenceStore)this.keyBuilder.Value).GetStringAsync(key);
+            var content = await this.keyBuilder.Value.GetStringAsync(key);
             // A missing entry yields default(T) rather than an error.
             if (content == null)
             {
@@ -150,7 +150,7 @@ namespace App.Claims
         {
             var versionedKey = this.WithVersionSuffix(key);
             // The timestamp lives under the versioned form of the key, not under the key itself.
-            var actual = await ((IPreferenceStore)this.keyBuilder.Value).GetDateTimeAsync(versionedKey);
+            var actual = await this.keyBuilder.Value.GetDateTimeAsync(versionedKey);
             var offset = expiresOn;
             if (actual == null || offset == null)
             {

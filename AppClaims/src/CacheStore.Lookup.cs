@@ -43,8 +43,8 @@ namespace App.Claims
 
         private async Task<bool> ContainsEntryAsync(string key)
         {
-            string cachedValue = await ((IPreferenceStore)keyBuilder.Value).GetStringAsync(key);
-            DateTime? date = await ((IPreferenceStore)keyBuilder.Value).GetDateTimeAsync(WithVersionSuffix(key));
+            string cachedValue = await keyBuilder.Value.GetStringAsync(key);
+            DateTime? date = await keyBuilder.Value.GetDateTimeAsync(WithVersionSuffix(key));
             // An entry counts as stored only when both the value and the date under the suffixed
             // key exist.
             return cachedValue != null && date.HasValue;

@@ -24,7 +24,7 @@ namespace App.Claims
             string fullKey = this.BuildKey(key, identity);
             if (string.IsNullOrEmpty(fullKey) == false)
             {
-                var value = await ((IPreferenceStore)keyBuilder.Value).GetStringAsync(fullKey);
+                var value = await keyBuilder.Value.GetStringAsync(fullKey);
                 return !string.IsNullOrEmpty(value);
             }
             return false;
@@ -34,7 +34,7 @@ namespace App.Claims
         {
             var url = this.WithVersionSuffix(key);
 
-            var dt = await ((IPreferenceStore)keyBuilder.Value).GetDateTimeAsync(url);
+            var dt = await keyBuilder.Value.GetDateTimeAsync(url);
             // A missing expiry timestamp counts as expired, and so does an expiry exactly equal to
             // now, so callers reload in both cases.
             return !dt.HasValue || dt.Value <= DateTime.UtcNow;
@@ -101,8 +101,8 @@ namespace App.Claims
                     foreach (var key in fullKeys)
                     {
                         var token = this.WithVersionSuffix(key);
-                        await ((IPreferenceStore)keyBuilder.Value).DeleteItemAsync(key);
-                        await ((IPreferenceStore)keyBuilder.Value).DeleteItemAsync(token);
+                        await keyBuilder.Value.DeleteItemAsync(key);
+                        await keyBuilder.Value.DeleteItemAsync(token);
                     }
                 }
             }

@@ -58,7 +58,7 @@ namespace App.Claims
                 foreach(string key in fullKeys)
                 {
                     string localCopyKey = this.WithVersionSuffix(key);
-                    await ((IPreferenceStore)this.keyBuilder.Value).DeleteItemAsync(localCopyKey).ConfigureAwait(false);
+                    await this.keyBuilder.Value.DeleteItemAsync(localCopyKey).ConfigureAwait(false);
                 }
             }
         }
@@ -77,8 +77,8 @@ namespace App.Claims
             string data = JsonConvert.SerializeObject(value);
             expiryDate = DateTime.UtcNow + expiryTime;
             localCopyKey = this.WithVersionSuffix(key);
-            await ((IPreferenceStore)this.keyBuilder.Value).SaveStringAsync(key, data);
-            await ((IPreferenceStore)this.keyBuilder.Value).SaveDateTimeAsync(localCopyKey, expiryDate);
+            await this.keyBuilder.Value.SaveStringAsync(key, data);
+            await this.keyBuilder.Value.SaveDateTimeAsync(localCopyKey, expiryDate);
             this.valueChangedSource.Raise(this, new CacheChangedEventArgs(key, cachedValue, value));
         }
     }

@@ -24,7 +24,7 @@ namespace App.Claims
         private Android.Views.View header;
         private Android.Widget.ImageView dropdownIcon;
         private Android.Widget.TextView titleTextView;
-        private int bottomSheetState = (int)BottomSheetBehavior.StateCollapsed;
+        private int bottomSheetState = BottomSheetBehavior.StateCollapsed;
 
         private static readonly TimeSpan RotationDuration = TimeSpan.FromMilliseconds(400);
         public CaptureHintFragment()
@@ -201,8 +201,8 @@ namespace App.Claims
             using var parentBehaviour = BottomSheetBehavior.From(captureHints);
             // Any state other than collapsed, including dragging or settling, is treated as open
             // and leads to collapsing.
-            var mustExpand = parentBehaviour.State == (int)BottomSheetBehavior.StateCollapsed;
-            parentBehaviour.State = mustExpand ? (int)BottomSheetBehavior.StateExpanded : (int)BottomSheetBehavior.StateCollapsed;
+            var mustExpand = parentBehaviour.State == BottomSheetBehavior.StateCollapsed;
+            parentBehaviour.State = mustExpand ? BottomSheetBehavior.StateExpanded : BottomSheetBehavior.StateCollapsed;
 
             // Cancels an unfinished fade so rapid taps do not stack animations on the header.
             header.ClearAnimation();
@@ -256,7 +256,7 @@ namespace App.Claims
 
                             // The state is recorded only when the animation ends, so saving
                             // mid-animation keeps the previous state.
-                            bottomSheetState = mustExpand ? (int)BottomSheetBehavior.StateExpanded : (int)BottomSheetBehavior.StateCollapsed;
+                            bottomSheetState = mustExpand ? BottomSheetBehavior.StateExpanded : BottomSheetBehavior.StateCollapsed;
                             // The sheet body is tappable only while collapsed, so tapping it opens
                             // the sheet.
                             captureHints.Clickable = !mustExpand;
@@ -312,7 +312,7 @@ namespace App.Claims
 
             // This is true when the state is collapsed. That case hides the header and web view
             // and turns the arrow to 180.
-            var isExpanded = bottomSheetState == (int)BottomSheetBehavior.StateCollapsed;
+            var isExpanded = bottomSheetState == BottomSheetBehavior.StateCollapsed;
 
             header.Visibility = isExpanded ? ViewStates.Gone : ViewStates.Visible;
             header.Alpha = isExpanded ? 0 : 1;

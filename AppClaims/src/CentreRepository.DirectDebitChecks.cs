@@ -98,7 +98,7 @@ namespace App.Claims
 
             // The same payment repository instance is used as the dialog service here, so the cast
             // fails at runtime if it does not implement IDialogService.
-            await ((IDialogService)this.paymentRepository.Value).ShowMessage(
+            await this.paymentRepository.Value.ShowMessage(
                 AppResources.DirectDebitDoneAlertBody,
                 AppResources.DirectDebitDoneAlertTitle,
                 AppResources.OkButton,

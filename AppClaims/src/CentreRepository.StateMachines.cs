@@ -131,7 +131,7 @@ namespace App.Claims
                                 // The analytics event is logged before the done message is shown,
                                 // so it is recorded even if the dialog then faults.
                                 owner.analyticsTracker.Value.LogEvent(StringTable.Text283, null, false, false, null);
-                                TaskAwaiter doneMessage = ((IDialogService)owner.paymentRepository.Value).ShowMessage(AppResources.DirectDebitDoneAlertBody, AppResources.DirectDebitDoneAlertTitle).GetAwaiter();
+                                TaskAwaiter doneMessage = owner.paymentRepository.Value.ShowMessage(AppResources.DirectDebitDoneAlertBody, AppResources.DirectDebitDoneAlertTitle).GetAwaiter();
                                 if (!doneMessage.IsCompleted)
                                 {
                                     SuspendOnDialog(doneMessage, 2);

@@ -85,7 +85,7 @@ public class CertificatePinningHandler : AndroidMessageHandler
         TrustManagerFactory? factory = TrustManagerFactory.GetInstance(TrustManagerFactory.DefaultAlgorithm);
 
         // Initialize the factory with a null keystore to load the default keystore.
-        factory?.Init((Java.Security.KeyStore?)null);
+        factory?.Init(null);
         var tmArray = factory?.GetTrustManagers();
         SSLContext? sslContext = SSLContext.GetInstance("TLS");
         sslContext?.Init(null, tmArray, null);

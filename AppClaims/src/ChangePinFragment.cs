@@ -41,7 +41,7 @@ public class ChangePinFragment : FormFragment<SettingsChangePinViewModel>, IWiza
       Bundle? savedInstanceState)
     {
       this.ScreenName = StringTable2.Text054;
-      View view = inflater.Inflate(Resource.Layout.fragment_onboarding_change_pin, (ViewGroup) null);
+      View view = inflater.Inflate(Resource.Layout.fragment_onboarding_change_pin, null);
       this.__existingPinEditText = view.FindViewById<TextInputEditText>(Resource.Id.existing_pin_edit_text);
       this.__existingPinLayout = view.FindViewById<TextInputLayout>(Resource.Id.existing_pin_text_input_);
       this.Activity!.Title = this.GetString(Resource.String.onboarding_change_pin_title);
@@ -58,7 +58,7 @@ public class ChangePinFragment : FormFragment<SettingsChangePinViewModel>, IWiza
       this.__toolBar.SetNavigationIcon(Resource.Drawable.vector_arrow_back);
       // The back arrow calls OnClick, which performs the same back navigation as the system back
       // button.
-      this.__toolBar.SetNavigationOnClickListener((View.IOnClickListener) this);
+      this.__toolBar.SetNavigationOnClickListener(this);
       this.__toolBar.SetNavigationContentDescription(Resource.String.accessibility_back_button_content_description);
       this.__toolBar.SetCollapsible(false);
       if (this.Activity as AndroidX.AppCompat.App.AppCompatActivity != null)
@@ -69,7 +69,7 @@ public class ChangePinFragment : FormFragment<SettingsChangePinViewModel>, IWiza
     /// <summary>
     /// Leaves the screen; a successful update calls this too, so the argument is never read.
     /// </summary>
-    public void OnClick(View? v) => ((AndroidX.AppCompat.App.AppCompatActivity) this.Activity as AndroidX.AppCompat.App.AppCompatActivity).OnBackPressed();
+    public void OnClick(View? v) => ((AndroidX.AppCompat.App.AppCompatActivity) this.Activity).OnBackPressed();
 
     /// <summary>
     /// Disposes each cached Java wrapper and nulls it so the fragment keeps no live view after
@@ -82,42 +82,42 @@ public class ChangePinFragment : FormFragment<SettingsChangePinViewModel>, IWiza
       if (this.__existingPinLayout != null)
       {
         this.__existingPinLayout.Dispose();
-        this.__existingPinLayout = (TextInputLayout) null;
+        this.__existingPinLayout = null;
       }
       if (this.__existingPinEditText != null)
       {
         this.__existingPinEditText.Dispose();
-        this.__existingPinEditText = (TextInputEditText) null;
+        this.__existingPinEditText = null;
       }
       if (this.__newPinLayout != null)
       {
         this.__newPinLayout.Dispose();
-        this.__newPinLayout = (TextInputLayout) null;
+        this.__newPinLayout = null;
       }
       if (this.__newPinEditText != null)
       {
         this.__newPinEditText.Dispose();
-        this.__newPinEditText = (TextInputEditText) null;
+        this.__newPinEditText = null;
       }
       if (this.__confirmNewPinLayout != null)
       {
         this.__confirmNewPinLayout.Dispose();
-        this.__confirmNewPinLayout = (TextInputLayout) null;
+        this.__confirmNewPinLayout = null;
       }
       if (this.__confirmNewPinEditText != null)
       {
         this.__confirmNewPinEditText.Dispose();
-        this.__confirmNewPinEditText = (TextInputEditText) null;
+        this.__confirmNewPinEditText = null;
       }
       if (this.__toolBar != null)
       {
         this.__toolBar.Dispose();
-        this.__toolBar = (AndroidX.AppCompat.Widget.Toolbar) null;
+        this.__toolBar = null;
       }
       if (this.updatePinButton == null)
         return;
       this.updatePinButton.Dispose();
-      this.updatePinButton = (Button) null;
+      this.updatePinButton = null;
     }
 
     /// <summary>
@@ -126,14 +126,14 @@ public class ChangePinFragment : FormFragment<SettingsChangePinViewModel>, IWiza
     public override void OnDestroyView()
     {
       base.OnDestroyView();
-      this.__newPinLayout = (TextInputLayout) null;
-      this.__confirmNewPinEditText = (TextInputEditText) null;
-      this.__confirmNewPinLayout = (TextInputLayout) null;
-      this.__existingPinLayout = (TextInputLayout) null;
-      this.updatePinButton = (Button) null;
-      this.__toolBar = (AndroidX.AppCompat.Widget.Toolbar) null;
-      this.__existingPinEditText = (TextInputEditText) null;
-      this.__newPinEditText = (TextInputEditText) null;
+      this.__newPinLayout = null;
+      this.__confirmNewPinEditText = null;
+      this.__confirmNewPinLayout = null;
+      this.__existingPinLayout = null;
+      this.updatePinButton = null;
+      this.__toolBar = null;
+      this.__existingPinEditText = null;
+      this.__newPinEditText = null;
     }
 
     public string GetNextButtonTitle() => this.GetString(Resource.String.onboarding_continue_button_title);
@@ -168,9 +168,9 @@ public class ChangePinFragment : FormFragment<SettingsChangePinViewModel>, IWiza
     /// </summary>
     private void __invalidPinEventHandlerEditor(object? sender, EventArgs e)
     {
-      this.__existingPinLayout.Error = (string) null;
-      this.__newPinLayout.Error = (string) null;
-      this.__confirmNewPinLayout.Error = (string) null;
+      this.__existingPinLayout.Error = null;
+      this.__newPinLayout.Error = null;
+      this.__confirmNewPinLayout.Error = null;
     }
 
     /// <summary>
@@ -198,14 +198,14 @@ public class ChangePinFragment : FormFragment<SettingsChangePinViewModel>, IWiza
     {
       if (pinResult.PinType == YesNoChoice.First)
       {
-        this.__existingPinLayout.Error = pinResult.Success ? (string) null : pinResult.Message;
-        this.WatchLayoutChanges(pinResult.Success, true, (View) this.__existingPinLayout);
+        this.__existingPinLayout.Error = pinResult.Success ? null : pinResult.Message;
+        this.WatchLayoutChanges(pinResult.Success, true, this.__existingPinLayout);
         this.__existingPinEditText.RequestFocus();
       }
       else
       {
-        this.__newPinLayout.Error = pinResult.Success ? (string) null : pinResult.Message;
-        this.WatchLayoutChanges(pinResult.Success, true, (View) this.__newPinLayout);
+        this.__newPinLayout.Error = pinResult.Success ? null : pinResult.Message;
+        this.WatchLayoutChanges(pinResult.Success, true, this.__newPinLayout);
         this.__newPinEditText.RequestFocus();
       }
     }
@@ -222,13 +222,13 @@ public class ChangePinFragment : FormFragment<SettingsChangePinViewModel>, IWiza
     {
       if (fieldName == AccessibilityHelper.GetResourceString(Resource.String.accessibility_change_pin_existing_pin_text_input_text))
       {
-        this.__existingPinLayout.Error = isValid ? (string) null : errorMessage;
-        this.WatchLayoutChanges(isValid, isErrorVisible, (View) this.__existingPinEditText);
+        this.__existingPinLayout.Error = isValid ? null : errorMessage;
+        this.WatchLayoutChanges(isValid, isErrorVisible, this.__existingPinEditText);
       }
       else if (fieldName == AccessibilityHelper.GetResourceString(Resource.String.accessibility_change_pin_new_pin_text_input_text))
       {
-        this.__newPinLayout.Error = isValid ? (string) null : errorMessage;
-        this.WatchLayoutChanges(isValid, isErrorVisible, (View) this.__newPinEditText);
+        this.__newPinLayout.Error = isValid ? null : errorMessage;
+        this.WatchLayoutChanges(isValid, isErrorVisible, this.__newPinEditText);
       }
       else
       {
@@ -236,8 +236,8 @@ public class ChangePinFragment : FormFragment<SettingsChangePinViewModel>, IWiza
         // that matches none of the three is ignored.
         if (!(fieldName == AccessibilityHelper.GetResourceString(Resource.String.accessibility_change_pin_confirm_button_content_description)))
           return;
-        this.__confirmNewPinLayout.Error = isValid ? (string) null : errorMessage;
-        this.WatchLayoutChanges(isValid, isErrorVisible, (View) this.__confirmNewPinEditText);
+        this.__confirmNewPinLayout.Error = isValid ? null : errorMessage;
+        this.WatchLayoutChanges(isValid, isErrorVisible, this.__confirmNewPinEditText);
       }
     }
 

@@ -429,7 +429,7 @@ namespace App.Claims
             borderPaint.AntiAlias = true;
             borderPaint.Color = borderColor;
             borderPaint.SetStyle(Paint.Style.Stroke);
-            borderPaint.StrokeWidth = (float)borderWidth;
+            borderPaint.StrokeWidth = borderWidth;
             bitmapHeight = bitmap.Height;
             this.bitmapWidth = bitmap.Width;
             this.borderRect.Set(CalculateBounds());
@@ -464,13 +464,13 @@ namespace App.Claims
             // the width and centred vertically. Insets shrink the target area before scaling.
             if (bitmapWidth * drawableRect.Height() > drawableRect.Width() * bitmapHeight)
             {
-                scale = (drawableRect.Height() - ImageTopInset - ImageBottomInset) / (float)bitmapHeight;
-                dx = (drawableRect.Width() - ImageLeftInset - ImageRightInset - (float)bitmapWidth * scale) * 0.5f;
+                scale = (drawableRect.Height() - ImageTopInset - ImageBottomInset) / bitmapHeight;
+                dx = (drawableRect.Width() - ImageLeftInset - ImageRightInset - bitmapWidth * scale) * 0.5f;
             }
             else
             {
-                scale = (drawableRect.Width() - ImageLeftInset - ImageRightInset) / (float)bitmapWidth;
-                dy = (drawableRect.Height() - ImageTopInset - ImageBottomInset - (float)bitmapHeight * scale) * 0.5f;
+                scale = (drawableRect.Width() - ImageLeftInset - ImageRightInset) / bitmapWidth;
+                dy = (drawableRect.Height() - ImageTopInset - ImageBottomInset - bitmapHeight * scale) * 0.5f;
             }
             shaderMatrix.SetScale(scale, scale);
             // Offsets get +0.5 and an int cast, which truncates toward zero. Example: a 400×200

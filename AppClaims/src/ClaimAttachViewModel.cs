@@ -362,7 +362,7 @@ public sealed class ClaimAttachViewModel : ClaimDetailBase<ClaimAttachViewModel>
                 // Gives 0 when nothing is queued, which avoids dividing by zero. The ratio is
                 // BytesTotal over BytesQueued, so 512 of 2048 gives 25. Idle messages are shown as
                 // Uploading too.
-                var percentComplete = message.BytesQueued == 0 ? 0 : ((float)message.BytesTotal / (float)message.BytesQueued) * 100;
+                var percentComplete = message.BytesQueued == 0 ? 0 : (message.BytesTotal / (float)message.BytesQueued) * 100;
                 claimAttachment.Progress = percentComplete;
                 claimAttachment.UploadStatus = UploadStatus.Uploading;
                 break;

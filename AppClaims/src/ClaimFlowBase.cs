@@ -144,7 +144,7 @@ namespace App.Claims {
             await DiscardSavedClaimAsync();
             // CloseStoredClaim is passed as the button action and runs only when the member
             // dismisses the dialog.
-            await ((IDialogService)feedbackService.Value).ShowMessage(global::Bravavel.Mobile.MyBravavel.Core.Resources.AppResources.ClaimSubmissionMessage, global::Bravavel.Mobile.MyBravavel.Core.Resources.AppResources.ClaimSubmissionTakeLongerMessage, global::Bravavel.Mobile.MyBravavel.Core.Resources.AppResources.ContinueButton, new System.Action(CloseStoredClaim));
+            await feedbackService.Value.ShowMessage(global::Bravavel.Mobile.MyBravavel.Core.Resources.AppResources.ClaimSubmissionMessage, global::Bravavel.Mobile.MyBravavel.Core.Resources.AppResources.ClaimSubmissionTakeLongerMessage, global::Bravavel.Mobile.MyBravavel.Core.Resources.AppResources.ContinueButton, new System.Action(CloseStoredClaim));
             analyticsService.Value.LogEvent(StringTable.Text083, null, false, false, null);
         }
 

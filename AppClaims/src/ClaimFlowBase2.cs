@@ -104,13 +104,13 @@ namespace App.Claims
         /// </summary>
         public virtual void Initialise()
         {
-            sharedMessenger.Value.Register<OptionedMessage>((object)this, OnSubmissionResultReceived);
+            sharedMessenger.Value.Register<OptionedMessage>(this, OnSubmissionResultReceived);
         }
 
         protected override void OnDeactivated()
         {
             // Unregistering stops results being handled after the flow is deactivated.
-            sharedMessenger.Value.Unregister<OptionedMessage>((object)this);
+            sharedMessenger.Value.Unregister<OptionedMessage>(this);
             base.OnDeactivated();
         }
 
@@ -228,7 +228,7 @@ namespace App.Claims
         protected async Task HandleSlowSubmissionAsync()
         {
             await DiscardSavedClaimAsync();
-            await ((IDialogService)dialogService.Value).ShowMessage(Bravavel.Mobile.MyBravavel.Core.Resources.AppResources.ClaimSubmissionMessage, Bravavel.Mobile.MyBravavel.Core.Resources.AppResources.ClaimSubmissionTakeLongerMessage, Bravavel.Mobile.MyBravavel.Core.Resources.AppResources.ContinueButton, CloseClaim);
+            await dialogService.Value.ShowMessage(Bravavel.Mobile.MyBravavel.Core.Resources.AppResources.ClaimSubmissionMessage, Bravavel.Mobile.MyBravavel.Core.Resources.AppResources.ClaimSubmissionTakeLongerMessage, Bravavel.Mobile.MyBravavel.Core.Resources.AppResources.ContinueButton, CloseClaim);
             analyticsTracker.Value.LogEvent(AnalyticsEvents.ClaimSubmissionTakingLonger);
         }
 

@@ -52,7 +52,7 @@ namespace App.Claims {
 
       ClaimItemViewModel2 item = other as ClaimItemViewModel2;
 
-      if ((object)item == null)
+      if (item == null)
       {
         return false;
       }

@@ -101,7 +101,7 @@ namespace App.Claims
 
         private async Task<bool> GetModelityResponseCacheValiditAsync()
         {
-            var versions = await ((IPreferenceStore)this.sharedPreferenceManager.Value).GetStringAsync(SharedPreferencesKeys.CachedInformationKey);
+            var versions = await this.sharedPreferenceManager.Value.GetStringAsync(SharedPreferencesKeys.CachedInformationKey);
 
             if (string.IsNullOrEmpty(versions))
             {
@@ -173,7 +173,7 @@ namespace App.Claims
                 Enum.GetName(typeof(CustomerClassification), classification),
                 Enum.GetName(typeof(ProductType), productType));
 
-            await ((IPreferenceStore)this.sharedPreferenceManager.Value).SaveStringAsync(SharedPreferencesKeys.CachedInformationKey, modalityState);
+            await this.sharedPreferenceManager.Value.SaveStringAsync(SharedPreferencesKeys.CachedInformationKey, modalityState);
 
             return modalitiesList;
         }

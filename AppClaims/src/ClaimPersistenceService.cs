@@ -302,7 +302,7 @@ namespace App.Claims
         {
             this.LogMessage(StringTable.Text145);
 
-            ((IDialogService)this.alertServiceLazy.Value).ShowMessage(
+            this.alertServiceLazy.Value.ShowMessage(
                 AppResources.RestoreClaimAbandonDialogMessage,
                 AppResources.RestoreClaimDialogTitle,
                 AppResources.Yes,

@@ -32,7 +32,7 @@ namespace App.Claims
             JObject jsonObject = JObject.Load(reader);
             JToken flowTypeToken = jsonObject[ResourceStrings.GetString(39830)];
             ClaimFlowType? flowType = flowTypeToken == null
-                ? (ClaimFlowType?)null
+                ? null
                 : flowTypeToken.ToObject<ClaimFlowType>();
             JToken requestToken = jsonObject[ResourceStrings.GetString(42007)];
 

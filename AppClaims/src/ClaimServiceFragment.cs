@@ -191,7 +191,7 @@ public class ClaimServiceFragment : FormStepFragment<StartClaimViewModel>, ITool
         this.RegisterBinding(
             this.SetBinding(() => this.ViewModel.IsClaimingCriteriaMet, () => this.termsCheckBox.Checked, ListStyle.Fourth)
                 .ConvertTo(isChecked => isChecked.GetValueOrDefault())
-                .ConvertBack(isChecked => (bool?)isChecked));
+                .ConvertBack(isChecked => isChecked));
 
         this.RegisterBinding(
            this.SetBinding(() => this.ViewModel.CurrentService, () => this.termsCheckBox.Visibility, ListStyle.Third).ConvertTo(

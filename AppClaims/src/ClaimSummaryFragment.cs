@@ -171,8 +171,8 @@ public class ClaimSummaryFragment : ViewModelFragment2<UnsubmittedClaimDetailsVi
     /// </summary>
     public ClaimSummaryFragment()
     {
-        this.parameterExtractor = new Lazy<IParameterExtractor>((() => Autofac.ResolutionExtensions.Resolve<IParameterExtractor>((Autofac.IComponentContext)ContainerBootstrap.Container)));
-        this.dateFormatter = new Lazy<IDateFormatter>((() => Autofac.ResolutionExtensions.Resolve<IDateFormatter>((Autofac.IComponentContext)ContainerBootstrap.Container)));
+        this.parameterExtractor = new Lazy<IParameterExtractor>((() => Autofac.ResolutionExtensions.Resolve<IParameterExtractor>(ContainerBootstrap.Container)));
+        this.dateFormatter = new Lazy<IDateFormatter>((() => Autofac.ResolutionExtensions.Resolve<IDateFormatter>(ContainerBootstrap.Container)));
 
     }
 
@@ -182,8 +182,8 @@ public class ClaimSummaryFragment : ViewModelFragment2<UnsubmittedClaimDetailsVi
     /// </summary>
     public ClaimSummaryFragment(nint javaReference, Android.Runtime.JniHandleOwnership transfer) : base(javaReference, transfer)
     {
-        this.parameterExtractor = new Lazy<IParameterExtractor>((() => Autofac.ResolutionExtensions.Resolve<IParameterExtractor>((Autofac.IComponentContext)ContainerBootstrap.Container)));
-        this.dateFormatter = new Lazy<IDateFormatter>((() => Autofac.ResolutionExtensions.Resolve<IDateFormatter>((Autofac.IComponentContext)ContainerBootstrap.Container)));
+        this.parameterExtractor = new Lazy<IParameterExtractor>((() => Autofac.ResolutionExtensions.Resolve<IParameterExtractor>(ContainerBootstrap.Container)));
+        this.dateFormatter = new Lazy<IDateFormatter>((() => Autofac.ResolutionExtensions.Resolve<IDateFormatter>(ContainerBootstrap.Container)));
 
     }
 
@@ -351,7 +351,7 @@ public class ClaimSummaryFragment : ViewModelFragment2<UnsubmittedClaimDetailsVi
 
         base.OnSaveInstanceState(outState);
 
-        outState.PutString(ResourceStrings.GetString(23041), Newtonsoft.Json.JsonConvert.SerializeObject((object)this.ViewModel.ClaimData));
+        outState.PutString(ResourceStrings.GetString(23041), Newtonsoft.Json.JsonConvert.SerializeObject(this.ViewModel.ClaimData));
     }
 
     /// <inheritdoc />
@@ -397,7 +397,7 @@ public class ClaimSummaryFragment : ViewModelFragment2<UnsubmittedClaimDetailsVi
         {
             // The parameter is removed from the intent as it is read, so a later first-start read
             // of the same intent finds nothing.
-            claim = this.parameterExtractor!.Value.GetAndRemoveParameter<QueuedClaim2.QueuedClaim>(((Android.App.Activity)this!.Activity!).Intent!);
+            claim = this.parameterExtractor!.Value.GetAndRemoveParameter<QueuedClaim2.QueuedClaim>(this!.Activity!.Intent!);
         }
         else
         {
@@ -450,27 +450,27 @@ public class ClaimSummaryFragment : ViewModelFragment2<UnsubmittedClaimDetailsVi
             // leaves the list with no adapter, but the section stays visible.
             if (this.ViewModel.ClaimData.ClaimFlowType == default(Bravavel.Mobile.MyBravavel.Core.ViewModels.Claims.Flows.ClaimFlowType) || this.ViewModel.ClaimData.ClaimFlowType == Bravavel.Mobile.MyBravavel.Core.ViewModels.Claims.Flows.ClaimFlowType.RetailDental || this.ViewModel.ClaimData.ClaimFlowType == Bravavel.Mobile.MyBravavel.Core.ViewModels.Claims.Flows.ClaimFlowType.RetailOrthodontic || this.ViewModel.ClaimData.ClaimFlowType == Bravavel.Mobile.MyBravavel.Core.ViewModels.Claims.Flows.ClaimFlowType.Pharmacy)
             {
-                this.treatmentsList!.SetLayoutManager((AndroidX.RecyclerView.Widget.RecyclerView.LayoutManager)new AndroidX.RecyclerView.Widget.LinearLayoutManager((Android.Content.Context?)this.Activity));
+                this.treatmentsList!.SetLayoutManager(new AndroidX.RecyclerView.Widget.LinearLayoutManager(this.Activity));
 
-                this.treatmentsList.AddItemDecoration((AndroidX.RecyclerView.Widget.RecyclerView.ItemDecoration)new ItemDivider((Android.Content.Context?)this.Activity));
+                this.treatmentsList.AddItemDecoration(new ItemDivider(this.Activity));
 
                 // The adapter gets a copy of the treatments made here, so later changes to the
                 // view model list are not shown by this adapter.
-                this.treatmentsAdapter = this.ViewModel.Treatments != null ? BindingFactory.CreateAdapter<ClaimItem4, ItemViewHolder2>(System.Linq.Enumerable.ToList<ClaimItem4>((IEnumerable<ClaimItem4>)this.ViewModel.Treatments), 2131558841, this.BindTreatmentAt, null) : null;
+                this.treatmentsAdapter = this.ViewModel.Treatments != null ? BindingFactory.CreateAdapter<ClaimItem4, ItemViewHolder2>(System.Linq.Enumerable.ToList<ClaimItem4>(this.ViewModel.Treatments), 2131558841, this.BindTreatmentAt, null) : null;
 
-                this.treatmentsList.SetAdapter((AndroidX.RecyclerView.Widget.RecyclerView.Adapter?)this.treatmentsAdapter);
+                this.treatmentsList.SetAdapter(this.treatmentsAdapter);
             }
             else if (this.ViewModel.ClaimData.ClaimFlowType == Bravavel.Mobile.MyBravavel.Core.ViewModels.Claims.Flows.ClaimFlowType.OshcMedicalProvider)
             {
-                this.treatmentsList!.SetLayoutManager((AndroidX.RecyclerView.Widget.RecyclerView.LayoutManager)new AndroidX.RecyclerView.Widget.LinearLayoutManager((Android.Content.Context?)this.Activity));
+                this.treatmentsList!.SetLayoutManager(new AndroidX.RecyclerView.Widget.LinearLayoutManager(this.Activity));
 
-                this.treatmentsList.AddItemDecoration((AndroidX.RecyclerView.Widget.RecyclerView.ItemDecoration)new ItemDivider((Android.Content.Context?)this.Activity));
+                this.treatmentsList.AddItemDecoration(new ItemDivider(this.Activity));
 
                 // The medical flow uses the same item layout but a different item type and bind
                 // method.
-                this.medicalTreatmentsAdapter = this.ViewModel.MedicalTreatments != null ? BindingFactory.CreateAdapter<MedicalTreatmentItem, ItemViewHolder2>(System.Linq.Enumerable.ToList<MedicalTreatmentItem>((IEnumerable<MedicalTreatmentItem>)this.ViewModel.MedicalTreatments), 2131558841, this.BindMedicalTreatmentAt, null) : null;
+                this.medicalTreatmentsAdapter = this.ViewModel.MedicalTreatments != null ? BindingFactory.CreateAdapter<MedicalTreatmentItem, ItemViewHolder2>(System.Linq.Enumerable.ToList<MedicalTreatmentItem>(this.ViewModel.MedicalTreatments), 2131558841, this.BindMedicalTreatmentAt, null) : null;
 
-                this.treatmentsList.SetAdapter((AndroidX.RecyclerView.Widget.RecyclerView.Adapter?)this.medicalTreatmentsAdapter);
+                this.treatmentsList.SetAdapter(this.medicalTreatmentsAdapter);
             }
         }
         else
@@ -480,15 +480,15 @@ public class ClaimSummaryFragment : ViewModelFragment2<UnsubmittedClaimDetailsVi
 
         if (this.ViewModel.HasAttachments == true)
         {
-            this.attachmentsList!.SetLayoutManager((AndroidX.RecyclerView.Widget.RecyclerView.LayoutManager)new AndroidX.RecyclerView.Widget.LinearLayoutManager((Android.Content.Context?)this.Activity));
+            this.attachmentsList!.SetLayoutManager(new AndroidX.RecyclerView.Widget.LinearLayoutManager(this.Activity));
 
-            this.attachmentsList.AddItemDecoration((AndroidX.RecyclerView.Widget.RecyclerView.ItemDecoration)new ItemDivider((Android.Content.Context?)this.Activity));
+            this.attachmentsList.AddItemDecoration(new ItemDivider(this.Activity));
 
             // The attachments list is used as it is, so HasAttachments must only be true when
             // Attachments is not null.
             this.attachmentsAdapter = BindingFactory.CreateAdapter<AttachmentItem, ItemViewHolder2>(this.ViewModel.Attachments!, 2131558737, this.BindAttachment, null);
 
-            this.attachmentsList.SetAdapter((AndroidX.RecyclerView.Widget.RecyclerView.Adapter?)this.attachmentsAdapter);
+            this.attachmentsList.SetAdapter(this.attachmentsAdapter);
         }
         else
         {
@@ -539,7 +539,7 @@ public class ClaimSummaryFragment : ViewModelFragment2<UnsubmittedClaimDetailsVi
 
         foreach (var question in this.ViewModel.Questions!)
         {
-            Android.Widget.TextView keyView = new Android.Widget.TextView((Android.Content.Context?)new Android.Views.ContextThemeWrapper(this.Context, 2132017570), (Android.Util.IAttributeSet?)null, 0)
+            Android.Widget.TextView keyView = new Android.Widget.TextView(new Android.Views.ContextThemeWrapper(this.Context, 2132017570), null, 0)
             {
                 Id = Android.Views.View.GenerateViewId(),
 
@@ -550,7 +550,7 @@ public class ClaimSummaryFragment : ViewModelFragment2<UnsubmittedClaimDetailsVi
 
             keyView.SetPadding(startPadding, 0, endPadding, 0);
 
-            Android.Widget.TextView valueView = new Android.Widget.TextView((Android.Content.Context?)new Android.Views.ContextThemeWrapper(this.Context, 2132017586), (Android.Util.IAttributeSet?)null, 0)
+            Android.Widget.TextView valueView = new Android.Widget.TextView(new Android.Views.ContextThemeWrapper(this.Context, 2132017586), null, 0)
             {
                 Id = Android.Views.View.GenerateViewId(),
 
@@ -563,7 +563,7 @@ public class ClaimSummaryFragment : ViewModelFragment2<UnsubmittedClaimDetailsVi
 
             // Barrier type 3 is the bottom barrier. It follows whichever of the key and the value
             // is taller, so the divider clears both.
-            AndroidX.ConstraintLayout.Widget.Barrier barrier = new AndroidX.ConstraintLayout.Widget.Barrier((Android.Content.Context?)this.Activity)
+            AndroidX.ConstraintLayout.Widget.Barrier barrier = new AndroidX.ConstraintLayout.Widget.Barrier(this.Activity)
             {
                 Id = Android.Views.View.GenerateViewId(),
 
@@ -587,11 +587,11 @@ public class ClaimSummaryFragment : ViewModelFragment2<UnsubmittedClaimDetailsVi
 
             AndroidX.ConstraintLayout.Widget.ConstraintLayout.LayoutParams valueParams = new AndroidX.ConstraintLayout.Widget.ConstraintLayout.LayoutParams(0, -2);
 
-            keyView.LayoutParameters = (Android.Views.ViewGroup.LayoutParams)keyParams;
+            keyView.LayoutParameters = keyParams;
 
-            valueView.LayoutParameters = (Android.Views.ViewGroup.LayoutParams)valueParams;
+            valueView.LayoutParameters = valueParams;
 
-            Android.Views.View divider = new Android.Views.View((Android.Content.Context?)new Android.Views.ContextThemeWrapper(this.Context, 2132017504), (Android.Util.IAttributeSet?)null, 0)
+            Android.Views.View divider = new Android.Views.View(new Android.Views.ContextThemeWrapper(this.Context, 2132017504), null, 0)
             {
                 Id = Android.Views.View.GenerateViewId()
             };
@@ -611,7 +611,7 @@ public class ClaimSummaryFragment : ViewModelFragment2<UnsubmittedClaimDetailsVi
 
             AndroidX.ConstraintLayout.Widget.ConstraintLayout.LayoutParams dividerParams = new AndroidX.ConstraintLayout.Widget.ConstraintLayout.LayoutParams(0, dividerHeight);
 
-            divider.LayoutParameters = (Android.Views.ViewGroup.LayoutParams)dividerParams;
+            divider.LayoutParameters = dividerParams;
 
             // Changing the order of these AddView calls breaks the four-at-a-time child reading in
             // the loop below.
@@ -715,29 +715,29 @@ public class ClaimSummaryFragment : ViewModelFragment2<UnsubmittedClaimDetailsVi
         {
             // The prescription label, text and divider all hide together when the prescription
             // source is null or empty.
-            this.AddBinding<string, Android.Views.ViewStates>(BindingFactory2.CreateBinding<string, Android.Views.ViewStates>(this, (System.Linq.Expressions.Expression<System.Func<string>>)(() => this.ViewModel.PrescriptionSource!), (System.Linq.Expressions.Expression<System.Func<Android.Views.ViewStates>>)(() => this!.prescriptionSourceLabel!.Visibility), BindingMode.OneWay, null, null).WithConverter(value => ViewStateExtensions.ToVisibilityGoneWhenTrue(string.IsNullOrEmpty(value))));
+            this.AddBinding<string, Android.Views.ViewStates>(BindingFactory2.CreateBinding<string, Android.Views.ViewStates>(this, () => this.ViewModel.PrescriptionSource!, () => this!.prescriptionSourceLabel!.Visibility, BindingMode.OneWay, null, null).WithConverter(value => ViewStateExtensions.ToVisibilityGoneWhenTrue(string.IsNullOrEmpty(value))));
 
-            this.AddBinding<string, Android.Views.ViewStates>(BindingFactory2.CreateBinding<string, Android.Views.ViewStates>(this, (System.Linq.Expressions.Expression<System.Func<string>>)(() => this.ViewModel.PrescriptionSource!), (System.Linq.Expressions.Expression<System.Func<Android.Views.ViewStates>>)(() => this!.prescriptionSourceText!.Visibility), BindingMode.OneWay, null, null).WithConverter(value => ViewStateExtensions.ToVisibilityGoneWhenTrue(string.IsNullOrEmpty(value))));
+            this.AddBinding<string, Android.Views.ViewStates>(BindingFactory2.CreateBinding<string, Android.Views.ViewStates>(this, () => this.ViewModel.PrescriptionSource!, () => this!.prescriptionSourceText!.Visibility, BindingMode.OneWay, null, null).WithConverter(value => ViewStateExtensions.ToVisibilityGoneWhenTrue(string.IsNullOrEmpty(value))));
 
-            this.AddBinding<string, Android.Views.ViewStates>(BindingFactory2.CreateBinding<string, Android.Views.ViewStates>(this, (System.Linq.Expressions.Expression<System.Func<string>>)(() => this.ViewModel.PrescriptionSource!), (System.Linq.Expressions.Expression<System.Func<Android.Views.ViewStates>>)(() => this!.prescriptionSourceDivider!.Visibility), BindingMode.OneWay, null, null).WithConverter(value => ViewStateExtensions.ToVisibilityGoneWhenTrue(string.IsNullOrEmpty(value))));
+            this.AddBinding<string, Android.Views.ViewStates>(BindingFactory2.CreateBinding<string, Android.Views.ViewStates>(this, () => this.ViewModel.PrescriptionSource!, () => this!.prescriptionSourceDivider!.Visibility, BindingMode.OneWay, null, null).WithConverter(value => ViewStateExtensions.ToVisibilityGoneWhenTrue(string.IsNullOrEmpty(value))));
 
-            this.AddBinding<string, string>(BindingFactory2.CreateBinding<string, string>(this, (System.Linq.Expressions.Expression<System.Func<string>>)(() => this.ViewModel.PrescriptionSource!), (System.Linq.Expressions.Expression<System.Func<string>>)(() => this!.prescriptionSourceText!.Text), BindingMode.OneWay, null, null));
+            this.AddBinding<string, string>(BindingFactory2.CreateBinding<string, string>(this, () => this.ViewModel.PrescriptionSource!, () => this!.prescriptionSourceText!.Text, BindingMode.OneWay, null, null));
 
-            this.AddBinding<string, string>(BindingFactory2.CreateBinding<string, string>(this, (System.Linq.Expressions.Expression<System.Func<string>>)(() => this.ViewModel.ProviderAddress!), (System.Linq.Expressions.Expression<System.Func<string>>)(() => this!.providerAddressText!.Text), BindingMode.OneWay, null, null));
+            this.AddBinding<string, string>(BindingFactory2.CreateBinding<string, string>(this, () => this.ViewModel.ProviderAddress!, () => this!.providerAddressText!.Text, BindingMode.OneWay, null, null));
 
             // The provider title also comes from the prescription source, choosing one of two
             // strings by whether it is empty.
-            this.AddBinding<string, string>(BindingFactory2.CreateBinding<string, string>(this, (System.Linq.Expressions.Expression<System.Func<string>>)(() => this.ViewModel.PrescriptionSource!), (System.Linq.Expressions.Expression<System.Func<string>>)(() => this!.providerTitleText!.Text), BindingMode.OneWay, null, null).WithConverter(this.FormatProviderTitle));
+            this.AddBinding<string, string>(BindingFactory2.CreateBinding<string, string>(this, () => this.ViewModel.PrescriptionSource!, () => this!.providerTitleText!.Text, BindingMode.OneWay, null, null).WithConverter(this.FormatProviderTitle));
 
-            this.AddBinding<string, string>(BindingFactory2.CreateBinding<string, string>(this, (System.Linq.Expressions.Expression<System.Func<string>>)(() => this.ViewModel.ProviderName!), (System.Linq.Expressions.Expression<System.Func<string>>)(() => this!.providerNameText!.Text), BindingMode.OneWay, null, null));
+            this.AddBinding<string, string>(BindingFactory2.CreateBinding<string, string>(this, () => this.ViewModel.ProviderName!, () => this!.providerNameText!.Text, BindingMode.OneWay, null, null));
 
-            this.AddBinding<string, string>(BindingFactory2.CreateBinding<string, string>(this, (System.Linq.Expressions.Expression<System.Func<string>>)(() => this.ViewModel.PrescriptionSource!), (System.Linq.Expressions.Expression<System.Func<string>>)(() => this!.providerAddressLabel!.Text), BindingMode.OneWay, null, null).WithConverter(this.FormatProviderAddressLabel));
+            this.AddBinding<string, string>(BindingFactory2.CreateBinding<string, string>(this, () => this.ViewModel.PrescriptionSource!, () => this!.providerAddressLabel!.Text, BindingMode.OneWay, null, null).WithConverter(this.FormatProviderAddressLabel));
 
-            this.AddBinding<string, Android.Views.ViewStates>(BindingFactory2.CreateBinding<string, Android.Views.ViewStates>(this, (System.Linq.Expressions.Expression<System.Func<string>>)(() => this.ViewModel.ProviderAddress!), (System.Linq.Expressions.Expression<System.Func<Android.Views.ViewStates>>)(() => this!.providerAddressDivider!.Visibility), BindingMode.OneWay, null, null).WithConverter(value => ViewStateExtensions.ToVisibilityGoneWhenTrue(string.IsNullOrEmpty(value))));
+            this.AddBinding<string, Android.Views.ViewStates>(BindingFactory2.CreateBinding<string, Android.Views.ViewStates>(this, () => this.ViewModel.ProviderAddress!, () => this!.providerAddressDivider!.Visibility, BindingMode.OneWay, null, null).WithConverter(value => ViewStateExtensions.ToVisibilityGoneWhenTrue(string.IsNullOrEmpty(value))));
 
-            this.AddBinding<string, Android.Views.ViewStates>(BindingFactory2.CreateBinding<string, Android.Views.ViewStates>(this, (System.Linq.Expressions.Expression<System.Func<string>>)(() => this.ViewModel.ProviderAddress!), (System.Linq.Expressions.Expression<System.Func<Android.Views.ViewStates>>)(() => this!.providerAddressLabel!.Visibility), BindingMode.OneWay, null, null).WithConverter(value => ViewStateExtensions.ToVisibilityGoneWhenTrue(string.IsNullOrEmpty(value))));
+            this.AddBinding<string, Android.Views.ViewStates>(BindingFactory2.CreateBinding<string, Android.Views.ViewStates>(this, () => this.ViewModel.ProviderAddress!, () => this!.providerAddressLabel!.Visibility, BindingMode.OneWay, null, null).WithConverter(value => ViewStateExtensions.ToVisibilityGoneWhenTrue(string.IsNullOrEmpty(value))));
 
-            this.AddBinding<string, Android.Views.ViewStates>(BindingFactory2.CreateBinding<string, Android.Views.ViewStates>(this, (System.Linq.Expressions.Expression<System.Func<string>>)(() => this.ViewModel.ProviderAddress!), (System.Linq.Expressions.Expression<System.Func<Android.Views.ViewStates>>)(() => this!.providerAddressText!.Visibility), BindingMode.OneWay, null, null).WithConverter(value => ViewStateExtensions.ToVisibilityGoneWhenTrue(string.IsNullOrEmpty(value))));
+            this.AddBinding<string, Android.Views.ViewStates>(BindingFactory2.CreateBinding<string, Android.Views.ViewStates>(this, () => this.ViewModel.ProviderAddress!, () => this!.providerAddressText!.Visibility, BindingMode.OneWay, null, null).WithConverter(value => ViewStateExtensions.ToVisibilityGoneWhenTrue(string.IsNullOrEmpty(value))));
         }
         else
         {
@@ -746,11 +746,11 @@ public class ClaimSummaryFragment : ViewModelFragment2<UnsubmittedClaimDetailsVi
             this.providerSection!.Visibility = Android.Views.ViewStates.Gone;
         }
 
-        this.AddBinding<bool, Android.Views.ViewStates>(BindingFactory2.CreateBinding<bool, Android.Views.ViewStates>(this, (System.Linq.Expressions.Expression<System.Func<bool>>)(() => this.ViewModel.IsReferralRequired!), (System.Linq.Expressions.Expression<System.Func<Android.Views.ViewStates>>)(() => this!.referralContainer!.Visibility), BindingMode.OneWay, false, false).WithConverter(value => value == false ? Android.Views.ViewStates.Gone : Android.Views.ViewStates.Visible));
+        this.AddBinding<bool, Android.Views.ViewStates>(BindingFactory2.CreateBinding<bool, Android.Views.ViewStates>(this, () => this.ViewModel.IsReferralRequired!, () => this!.referralContainer!.Visibility, BindingMode.OneWay, false, false).WithConverter(value => value == false ? Android.Views.ViewStates.Gone : Android.Views.ViewStates.Visible));
 
-        this.AddBinding<string, string>(BindingFactory2.CreateBinding<string, string>(this, (System.Linq.Expressions.Expression<System.Func<string>>)(() => this.ViewModel.ReferringProviderName!), (System.Linq.Expressions.Expression<System.Func<string>>)(() => this!.referringProviderNameText!.Text), BindingMode.OneWay, null, null));
+        this.AddBinding<string, string>(BindingFactory2.CreateBinding<string, string>(this, () => this.ViewModel.ReferringProviderName!, () => this!.referringProviderNameText!.Text, BindingMode.OneWay, null, null));
 
-        this.AddBinding<string, string>(BindingFactory2.CreateBinding<string, string>(this, (System.Linq.Expressions.Expression<System.Func<string>>)(() => this.ViewModel.ReferringProviderAddress!), (System.Linq.Expressions.Expression<System.Func<string>>)(() => this!.referringProviderAddressText!.Text), BindingMode.OneWay, null, null));
+        this.AddBinding<string, string>(BindingFactory2.CreateBinding<string, string>(this, () => this.ViewModel.ReferringProviderAddress!, () => this!.referringProviderAddressText!.Text, BindingMode.OneWay, null, null));
 
         // Bank details and cheque details share one payment section, and only one layout is shown
         // at a time.
@@ -758,13 +758,13 @@ public class ClaimSummaryFragment : ViewModelFragment2<UnsubmittedClaimDetailsVi
         {
             this.paymentSection!.Visibility = Android.Views.ViewStates.Visible;
 
-            this.AddBinding<string, string>(BindingFactory2.CreateBinding<string, string>(this, (System.Linq.Expressions.Expression<System.Func<string>>)(() => this.ViewModel.AccountName!), (System.Linq.Expressions.Expression<System.Func<string>>)(() => this!.accountNameText!.Text), BindingMode.OneWay, null, null));
+            this.AddBinding<string, string>(BindingFactory2.CreateBinding<string, string>(this, () => this.ViewModel.AccountName!, () => this!.accountNameText!.Text, BindingMode.OneWay, null, null));
 
             this.chequePaymentLayout!.Visibility = Android.Views.ViewStates.Gone;
 
-            this.AddBinding<string, string>(BindingFactory2.CreateBinding<string, string>(this, (System.Linq.Expressions.Expression<System.Func<string>>)(() => this.ViewModel.AccountNumber!), (System.Linq.Expressions.Expression<System.Func<string>>)(() => this!.accountNumberText!.Text), BindingMode.OneWay, null, null));
+            this.AddBinding<string, string>(BindingFactory2.CreateBinding<string, string>(this, () => this.ViewModel.AccountNumber!, () => this!.accountNumberText!.Text, BindingMode.OneWay, null, null));
 
-            this.AddBinding<string, string>(BindingFactory2.CreateBinding<string, string>(this, (System.Linq.Expressions.Expression<System.Func<string>>)(() => this.ViewModel.AccountBsb!), (System.Linq.Expressions.Expression<System.Func<string>>)(() => this!.accountBsbText!.Text), BindingMode.OneWay, null, null));
+            this.AddBinding<string, string>(BindingFactory2.CreateBinding<string, string>(this, () => this.ViewModel.AccountBsb!, () => this!.accountBsbText!.Text, BindingMode.OneWay, null, null));
 
             this.bankAccountLayout!.Visibility = Android.Views.ViewStates.Visible;
         }
@@ -787,23 +787,23 @@ public class ClaimSummaryFragment : ViewModelFragment2<UnsubmittedClaimDetailsVi
 
             this.bankAccountLayout!.Visibility = Android.Views.ViewStates.Gone;
 
-            this.AddBinding<string, string>(BindingFactory2.CreateBinding<string, string>(this, (System.Linq.Expressions.Expression<System.Func<string>>)(() => this.ViewModel.Address!), (System.Linq.Expressions.Expression<System.Func<string>>)(() => this!.addressText!.Text), BindingMode.OneWay, null, null));
+            this.AddBinding<string, string>(BindingFactory2.CreateBinding<string, string>(this, () => this.ViewModel.Address!, () => this!.addressText!.Text, BindingMode.OneWay, null, null));
         }
 
         // This is the only two-way binding, so edits in the email view flow back into the view
         // model.
-        this.AddBinding<string, string>(BindingFactory2.CreateBinding<string, string>(this, (System.Linq.Expressions.Expression<System.Func<string>>)(() => this.ViewModel.EmailAddress!), (System.Linq.Expressions.Expression<System.Func<string>>)(() => this!.emailAddressText!.Text), BindingMode.TwoWay, null, null));
+        this.AddBinding<string, string>(BindingFactory2.CreateBinding<string, string>(this, () => this.ViewModel.EmailAddress!, () => this!.emailAddressText!.Text, BindingMode.TwoWay, null, null));
 
         if (string.IsNullOrEmpty(this.ViewModel.PhoneNumber) == false)
         {
-            this.AddBinding<string, string>(BindingFactory2.CreateBinding<string, string>(this, (System.Linq.Expressions.Expression<System.Func<string>>)(() => this.ViewModel.PhoneNumber!), (System.Linq.Expressions.Expression<System.Func<string>>)(() => this!.phoneNumberText!.Text), BindingMode.OneWay, null, null));
+            this.AddBinding<string, string>(BindingFactory2.CreateBinding<string, string>(this, () => this.ViewModel.PhoneNumber!, () => this!.phoneNumberText!.Text, BindingMode.OneWay, null, null));
         }
 
         if (this.ViewModel.HasTreatments == true)
         {
             // The total is formatted with the fixed display culture, so its output does not follow
             // the device locale.
-            this.AddBinding<decimal, string>(BindingFactory2.CreateBinding<decimal, string>(this, (System.Linq.Expressions.Expression<System.Func<decimal>>)(() => this.ViewModel.TotalCost!), (System.Linq.Expressions.Expression<System.Func<string>>)(() => this!.totalCostText!.Text), BindingMode.OneWay, decimal.Zero, decimal.Zero).WithConverter(value => value.ToString(ResourceStrings.GetString(25748), (System.IFormatProvider)DisplayCulture)));
+            this.AddBinding<decimal, string>(BindingFactory2.CreateBinding<decimal, string>(this, () => this.ViewModel.TotalCost!, () => this!.totalCostText!.Text, BindingMode.OneWay, decimal.Zero, decimal.Zero).WithConverter(value => value.ToString(ResourceStrings.GetString(25748), DisplayCulture)));
         }
         else
         {
@@ -824,7 +824,7 @@ public class ClaimSummaryFragment : ViewModelFragment2<UnsubmittedClaimDetailsVi
             }
             else
             {
-                this.AddBinding<bool, string>(BindingFactory2.CreateBinding<bool, string>(this, (System.Linq.Expressions.Expression<System.Func<bool>>)(() => this.ViewModel.TreatedAsInpatient!), (System.Linq.Expressions.Expression<System.Func<string>>)(() => this!.inpatientText!.Text), BindingMode.OneWay, false, false).WithConverter(this.FormatInpatient));
+                this.AddBinding<bool, string>(BindingFactory2.CreateBinding<bool, string>(this, () => this.ViewModel.TreatedAsInpatient!, () => this!.inpatientText!.Text, BindingMode.OneWay, false, false).WithConverter(this.FormatInpatient));
             }
 
             if (this.ViewModel.HasThirdParty == false && this.ViewModel.HasClaimDetails == false)
@@ -841,24 +841,24 @@ public class ClaimSummaryFragment : ViewModelFragment2<UnsubmittedClaimDetailsVi
                 // description rows are hidden.
                 if (accidentType.HasValue == true)
                 {
-                    this.AddBinding<System.Nullable<Bravavel.Mobile.MyBravavel.Core.ViewModels.Claims.AccidentType>, string>(BindingFactory2.CreateBinding<System.Nullable<Bravavel.Mobile.MyBravavel.Core.ViewModels.Claims.AccidentType>, string>(this, (System.Linq.Expressions.Expression<System.Func<System.Nullable<Bravavel.Mobile.MyBravavel.Core.ViewModels.Claims.AccidentType>>>)(() => this.ViewModel.AccidentType), (System.Linq.Expressions.Expression<System.Func<string>>)(() => this!.thirdPartyText!.Text), BindingMode.OneWay, null, null).WithConverter(this.FormatHasAccident));
+                    this.AddBinding<System.Nullable<Bravavel.Mobile.MyBravavel.Core.ViewModels.Claims.AccidentType>, string>(BindingFactory2.CreateBinding<System.Nullable<Bravavel.Mobile.MyBravavel.Core.ViewModels.Claims.AccidentType>, string>(this, () => this.ViewModel.AccidentType, () => this!.thirdPartyText!.Text, BindingMode.OneWay, null, null).WithConverter(this.FormatHasAccident));
 
-                    this.AddBinding<System.Nullable<Bravavel.Mobile.MyBravavel.Core.ViewModels.Claims.AccidentType>, string>(BindingFactory2.CreateBinding<System.Nullable<Bravavel.Mobile.MyBravavel.Core.ViewModels.Claims.AccidentType>, string>(this, (System.Linq.Expressions.Expression<System.Func<System.Nullable<Bravavel.Mobile.MyBravavel.Core.ViewModels.Claims.AccidentType>>>)(() => this.ViewModel.AccidentType), (System.Linq.Expressions.Expression<System.Func<string>>)(() => this!.accidentTypeText!.Text), BindingMode.OneWay, null, null).WithConverter(this.FormatAccidentType));
+                    this.AddBinding<System.Nullable<Bravavel.Mobile.MyBravavel.Core.ViewModels.Claims.AccidentType>, string>(BindingFactory2.CreateBinding<System.Nullable<Bravavel.Mobile.MyBravavel.Core.ViewModels.Claims.AccidentType>, string>(this, () => this.ViewModel.AccidentType, () => this!.accidentTypeText!.Text, BindingMode.OneWay, null, null).WithConverter(this.FormatAccidentType));
 
                     // Manager details are trimmed for display. A null value stays null.
-                    this.AddBinding<string, string>(BindingFactory2.CreateBinding<string, string>(this, (System.Linq.Expressions.Expression<System.Func<string>>)(() => this.ViewModel.ManagerDetails!), (System.Linq.Expressions.Expression<System.Func<string>>)(() => this!.managerDetailsText!.Text), BindingMode.OneWay, null, null).WithConverter(value => value != null ? value.Trim() : null));
+                    this.AddBinding<string, string>(BindingFactory2.CreateBinding<string, string>(this, () => this.ViewModel.ManagerDetails!, () => this!.managerDetailsText!.Text, BindingMode.OneWay, null, null).WithConverter(value => value != null ? value.Trim() : null));
 
-                    this.AddBinding<System.Nullable<Bravavel.Mobile.MyBravavel.Core.ViewModels.Claims.AccidentType>, Android.Views.ViewStates>(BindingFactory2.CreateBinding<System.Nullable<Bravavel.Mobile.MyBravavel.Core.ViewModels.Claims.AccidentType>, Android.Views.ViewStates>(this, (System.Linq.Expressions.Expression<System.Func<System.Nullable<Bravavel.Mobile.MyBravavel.Core.ViewModels.Claims.AccidentType>>>)(() => this.ViewModel.AccidentType), (System.Linq.Expressions.Expression<System.Func<Android.Views.ViewStates>>)(() => this!.accidentTypeLabel!.Visibility), BindingMode.OneWay, null, null).WithConverter(value => value.HasValue == true ? Android.Views.ViewStates.Visible : Android.Views.ViewStates.Gone));
+                    this.AddBinding<System.Nullable<Bravavel.Mobile.MyBravavel.Core.ViewModels.Claims.AccidentType>, Android.Views.ViewStates>(BindingFactory2.CreateBinding<System.Nullable<Bravavel.Mobile.MyBravavel.Core.ViewModels.Claims.AccidentType>, Android.Views.ViewStates>(this, () => this.ViewModel.AccidentType, () => this!.accidentTypeLabel!.Visibility, BindingMode.OneWay, null, null).WithConverter(value => value.HasValue == true ? Android.Views.ViewStates.Visible : Android.Views.ViewStates.Gone));
 
-                    this.AddBinding<System.Nullable<Bravavel.Mobile.MyBravavel.Core.ViewModels.Claims.AccidentType>, Android.Views.ViewStates>(BindingFactory2.CreateBinding<System.Nullable<Bravavel.Mobile.MyBravavel.Core.ViewModels.Claims.AccidentType>, Android.Views.ViewStates>(this, (System.Linq.Expressions.Expression<System.Func<System.Nullable<Bravavel.Mobile.MyBravavel.Core.ViewModels.Claims.AccidentType>>>)(() => this.ViewModel.AccidentType), (System.Linq.Expressions.Expression<System.Func<Android.Views.ViewStates>>)(() => this!.accidentTypeText!.Visibility), BindingMode.OneWay, null, null).WithConverter(value => value.HasValue == true ? Android.Views.ViewStates.Visible : Android.Views.ViewStates.Gone));
+                    this.AddBinding<System.Nullable<Bravavel.Mobile.MyBravavel.Core.ViewModels.Claims.AccidentType>, Android.Views.ViewStates>(BindingFactory2.CreateBinding<System.Nullable<Bravavel.Mobile.MyBravavel.Core.ViewModels.Claims.AccidentType>, Android.Views.ViewStates>(this, () => this.ViewModel.AccidentType, () => this!.accidentTypeText!.Visibility, BindingMode.OneWay, null, null).WithConverter(value => value.HasValue == true ? Android.Views.ViewStates.Visible : Android.Views.ViewStates.Gone));
 
-                    this.AddBinding<System.Nullable<Bravavel.Mobile.MyBravavel.Core.ViewModels.Claims.AccidentType>, Android.Views.ViewStates>(BindingFactory2.CreateBinding<System.Nullable<Bravavel.Mobile.MyBravavel.Core.ViewModels.Claims.AccidentType>, Android.Views.ViewStates>(this, (System.Linq.Expressions.Expression<System.Func<System.Nullable<Bravavel.Mobile.MyBravavel.Core.ViewModels.Claims.AccidentType>>>)(() => this.ViewModel.AccidentType), (System.Linq.Expressions.Expression<System.Func<Android.Views.ViewStates>>)(() => this!.managerDetailsLabel!.Visibility), BindingMode.OneWay, null, null).WithConverter(value => value.HasValue == true ? Android.Views.ViewStates.Visible : Android.Views.ViewStates.Gone));
+                    this.AddBinding<System.Nullable<Bravavel.Mobile.MyBravavel.Core.ViewModels.Claims.AccidentType>, Android.Views.ViewStates>(BindingFactory2.CreateBinding<System.Nullable<Bravavel.Mobile.MyBravavel.Core.ViewModels.Claims.AccidentType>, Android.Views.ViewStates>(this, () => this.ViewModel.AccidentType, () => this!.managerDetailsLabel!.Visibility, BindingMode.OneWay, null, null).WithConverter(value => value.HasValue == true ? Android.Views.ViewStates.Visible : Android.Views.ViewStates.Gone));
 
-                    this.AddBinding<System.Nullable<Bravavel.Mobile.MyBravavel.Core.ViewModels.Claims.AccidentType>, Android.Views.ViewStates>(BindingFactory2.CreateBinding<System.Nullable<Bravavel.Mobile.MyBravavel.Core.ViewModels.Claims.AccidentType>, Android.Views.ViewStates>(this, (System.Linq.Expressions.Expression<System.Func<System.Nullable<Bravavel.Mobile.MyBravavel.Core.ViewModels.Claims.AccidentType>>>)(() => this.ViewModel.AccidentType), (System.Linq.Expressions.Expression<System.Func<Android.Views.ViewStates>>)(() => this!.managerDetailsText!.Visibility), BindingMode.OneWay, null, null).WithConverter(value => value.HasValue == true ? Android.Views.ViewStates.Visible : Android.Views.ViewStates.Gone));
+                    this.AddBinding<System.Nullable<Bravavel.Mobile.MyBravavel.Core.ViewModels.Claims.AccidentType>, Android.Views.ViewStates>(BindingFactory2.CreateBinding<System.Nullable<Bravavel.Mobile.MyBravavel.Core.ViewModels.Claims.AccidentType>, Android.Views.ViewStates>(this, () => this.ViewModel.AccidentType, () => this!.managerDetailsText!.Visibility, BindingMode.OneWay, null, null).WithConverter(value => value.HasValue == true ? Android.Views.ViewStates.Visible : Android.Views.ViewStates.Gone));
 
-                    this.AddBinding<System.Nullable<Bravavel.Mobile.MyBravavel.Core.ViewModels.Claims.AccidentType>, Android.Views.ViewStates>(BindingFactory2.CreateBinding<System.Nullable<Bravavel.Mobile.MyBravavel.Core.ViewModels.Claims.AccidentType>, Android.Views.ViewStates>(this, (System.Linq.Expressions.Expression<System.Func<System.Nullable<Bravavel.Mobile.MyBravavel.Core.ViewModels.Claims.AccidentType>>>)(() => this.ViewModel.AccidentType), (System.Linq.Expressions.Expression<System.Func<Android.Views.ViewStates>>)(() => this!.thirdPartyDivider!.Visibility), BindingMode.OneWay, null, null).WithConverter(value => value.HasValue == true ? Android.Views.ViewStates.Visible : Android.Views.ViewStates.Gone));
+                    this.AddBinding<System.Nullable<Bravavel.Mobile.MyBravavel.Core.ViewModels.Claims.AccidentType>, Android.Views.ViewStates>(BindingFactory2.CreateBinding<System.Nullable<Bravavel.Mobile.MyBravavel.Core.ViewModels.Claims.AccidentType>, Android.Views.ViewStates>(this, () => this.ViewModel.AccidentType, () => this!.thirdPartyDivider!.Visibility, BindingMode.OneWay, null, null).WithConverter(value => value.HasValue == true ? Android.Views.ViewStates.Visible : Android.Views.ViewStates.Gone));
 
-                    this.AddBinding<System.Nullable<Bravavel.Mobile.MyBravavel.Core.ViewModels.Claims.AccidentType>, Android.Views.ViewStates>(BindingFactory2.CreateBinding<System.Nullable<Bravavel.Mobile.MyBravavel.Core.ViewModels.Claims.AccidentType>, Android.Views.ViewStates>(this, (System.Linq.Expressions.Expression<System.Func<System.Nullable<Bravavel.Mobile.MyBravavel.Core.ViewModels.Claims.AccidentType>>>)(() => this.ViewModel.AccidentType), (System.Linq.Expressions.Expression<System.Func<Android.Views.ViewStates>>)(() => this!.accidentTypeDivider!.Visibility), BindingMode.OneWay, null, null).WithConverter(value => value.HasValue == true ? Android.Views.ViewStates.Visible : Android.Views.ViewStates.Gone));
+                    this.AddBinding<System.Nullable<Bravavel.Mobile.MyBravavel.Core.ViewModels.Claims.AccidentType>, Android.Views.ViewStates>(BindingFactory2.CreateBinding<System.Nullable<Bravavel.Mobile.MyBravavel.Core.ViewModels.Claims.AccidentType>, Android.Views.ViewStates>(this, () => this.ViewModel.AccidentType, () => this!.accidentTypeDivider!.Visibility, BindingMode.OneWay, null, null).WithConverter(value => value.HasValue == true ? Android.Views.ViewStates.Visible : Android.Views.ViewStates.Gone));
 
                     this.accidentDescriptionContainer!.Visibility = Android.Views.ViewStates.Gone;
 
@@ -868,14 +868,14 @@ public class ClaimSummaryFragment : ViewModelFragment2<UnsubmittedClaimDetailsVi
                 {
                     // Without an accident type, the free-text type and description are shown only
                     // when they are non-empty.
-                    this.AddBinding<System.Nullable<Bravavel.Mobile.MyBravavel.Core.ViewModels.Claims.AccidentType>, string>(BindingFactory2.CreateBinding<System.Nullable<Bravavel.Mobile.MyBravavel.Core.ViewModels.Claims.AccidentType>, string>(this, (System.Linq.Expressions.Expression<System.Func<System.Nullable<Bravavel.Mobile.MyBravavel.Core.ViewModels.Claims.AccidentType>>>)(() => this.ViewModel.AccidentType), (System.Linq.Expressions.Expression<System.Func<string>>)(() => this!.thirdPartyText!.Text), BindingMode.OneWay, null, null).WithConverter(this.FormatNoAccident));
+                    this.AddBinding<System.Nullable<Bravavel.Mobile.MyBravavel.Core.ViewModels.Claims.AccidentType>, string>(BindingFactory2.CreateBinding<System.Nullable<Bravavel.Mobile.MyBravavel.Core.ViewModels.Claims.AccidentType>, string>(this, () => this.ViewModel.AccidentType, () => this!.thirdPartyText!.Text, BindingMode.OneWay, null, null).WithConverter(this.FormatNoAccident));
 
                     // This repeats the outer test and is always true inside this branch.
                     if (this.ViewModel.AccidentType.HasValue == false)
                     {
                         if (string.IsNullOrEmpty(this.ViewModel.TypeOfAccident) == false)
                         {
-                            this.AddBinding<string, string>(BindingFactory2.CreateBinding<string, string>(this, (System.Linq.Expressions.Expression<System.Func<string>>)(() => this.ViewModel.TypeOfAccident!), (System.Linq.Expressions.Expression<System.Func<string>>)(() => this!.typeOfAccidentText!.Text), BindingMode.OneWay, null, null));
+                            this.AddBinding<string, string>(BindingFactory2.CreateBinding<string, string>(this, () => this.ViewModel.TypeOfAccident!, () => this!.typeOfAccidentText!.Text, BindingMode.OneWay, null, null));
                         }
                         else
                         {
@@ -884,7 +884,7 @@ public class ClaimSummaryFragment : ViewModelFragment2<UnsubmittedClaimDetailsVi
 
                         if (string.IsNullOrEmpty(this.ViewModel.AccidentDescription) == false)
                         {
-                            this.AddBinding<string, string>(BindingFactory2.CreateBinding<string, string>(this, (System.Linq.Expressions.Expression<System.Func<string>>)(() => this.ViewModel.AccidentDescription!), (System.Linq.Expressions.Expression<System.Func<string>>)(() => this!.accidentDescriptionText!.Text), BindingMode.OneWay, null, null));
+                            this.AddBinding<string, string>(BindingFactory2.CreateBinding<string, string>(this, () => this.ViewModel.AccidentDescription!, () => this!.accidentDescriptionText!.Text, BindingMode.OneWay, null, null));
                         }
                         else
                         {
@@ -892,17 +892,17 @@ public class ClaimSummaryFragment : ViewModelFragment2<UnsubmittedClaimDetailsVi
                         }
                     }
 
-                    this.AddBinding<System.Nullable<Bravavel.Mobile.MyBravavel.Core.ViewModels.Claims.AccidentType>, Android.Views.ViewStates>(BindingFactory2.CreateBinding<System.Nullable<Bravavel.Mobile.MyBravavel.Core.ViewModels.Claims.AccidentType>, Android.Views.ViewStates>(this, (System.Linq.Expressions.Expression<System.Func<System.Nullable<Bravavel.Mobile.MyBravavel.Core.ViewModels.Claims.AccidentType>>>)(() => this.ViewModel.AccidentType), (System.Linq.Expressions.Expression<System.Func<Android.Views.ViewStates>>)(() => this!.accidentTypeLabel!.Visibility), BindingMode.OneWay, null, null).WithConverter(value => value.HasValue == true ? Android.Views.ViewStates.Visible : Android.Views.ViewStates.Gone));
+                    this.AddBinding<System.Nullable<Bravavel.Mobile.MyBravavel.Core.ViewModels.Claims.AccidentType>, Android.Views.ViewStates>(BindingFactory2.CreateBinding<System.Nullable<Bravavel.Mobile.MyBravavel.Core.ViewModels.Claims.AccidentType>, Android.Views.ViewStates>(this, () => this.ViewModel.AccidentType, () => this!.accidentTypeLabel!.Visibility, BindingMode.OneWay, null, null).WithConverter(value => value.HasValue == true ? Android.Views.ViewStates.Visible : Android.Views.ViewStates.Gone));
 
-                    this.AddBinding<System.Nullable<Bravavel.Mobile.MyBravavel.Core.ViewModels.Claims.AccidentType>, Android.Views.ViewStates>(BindingFactory2.CreateBinding<System.Nullable<Bravavel.Mobile.MyBravavel.Core.ViewModels.Claims.AccidentType>, Android.Views.ViewStates>(this, (System.Linq.Expressions.Expression<System.Func<System.Nullable<Bravavel.Mobile.MyBravavel.Core.ViewModels.Claims.AccidentType>>>)(() => this.ViewModel.AccidentType), (System.Linq.Expressions.Expression<System.Func<Android.Views.ViewStates>>)(() => this!.accidentTypeText!.Visibility), BindingMode.OneWay, null, null).WithConverter(value => value.HasValue == true ? Android.Views.ViewStates.Visible : Android.Views.ViewStates.Gone));
+                    this.AddBinding<System.Nullable<Bravavel.Mobile.MyBravavel.Core.ViewModels.Claims.AccidentType>, Android.Views.ViewStates>(BindingFactory2.CreateBinding<System.Nullable<Bravavel.Mobile.MyBravavel.Core.ViewModels.Claims.AccidentType>, Android.Views.ViewStates>(this, () => this.ViewModel.AccidentType, () => this!.accidentTypeText!.Visibility, BindingMode.OneWay, null, null).WithConverter(value => value.HasValue == true ? Android.Views.ViewStates.Visible : Android.Views.ViewStates.Gone));
 
-                    this.AddBinding<System.Nullable<Bravavel.Mobile.MyBravavel.Core.ViewModels.Claims.AccidentType>, Android.Views.ViewStates>(BindingFactory2.CreateBinding<System.Nullable<Bravavel.Mobile.MyBravavel.Core.ViewModels.Claims.AccidentType>, Android.Views.ViewStates>(this, (System.Linq.Expressions.Expression<System.Func<System.Nullable<Bravavel.Mobile.MyBravavel.Core.ViewModels.Claims.AccidentType>>>)(() => this.ViewModel.AccidentType), (System.Linq.Expressions.Expression<System.Func<Android.Views.ViewStates>>)(() => this!.managerDetailsLabel!.Visibility), BindingMode.OneWay, null, null).WithConverter(value => value.HasValue == true ? Android.Views.ViewStates.Visible : Android.Views.ViewStates.Gone));
+                    this.AddBinding<System.Nullable<Bravavel.Mobile.MyBravavel.Core.ViewModels.Claims.AccidentType>, Android.Views.ViewStates>(BindingFactory2.CreateBinding<System.Nullable<Bravavel.Mobile.MyBravavel.Core.ViewModels.Claims.AccidentType>, Android.Views.ViewStates>(this, () => this.ViewModel.AccidentType, () => this!.managerDetailsLabel!.Visibility, BindingMode.OneWay, null, null).WithConverter(value => value.HasValue == true ? Android.Views.ViewStates.Visible : Android.Views.ViewStates.Gone));
 
-                    this.AddBinding<System.Nullable<Bravavel.Mobile.MyBravavel.Core.ViewModels.Claims.AccidentType>, Android.Views.ViewStates>(BindingFactory2.CreateBinding<System.Nullable<Bravavel.Mobile.MyBravavel.Core.ViewModels.Claims.AccidentType>, Android.Views.ViewStates>(this, (System.Linq.Expressions.Expression<System.Func<System.Nullable<Bravavel.Mobile.MyBravavel.Core.ViewModels.Claims.AccidentType>>>)(() => this.ViewModel.AccidentType), (System.Linq.Expressions.Expression<System.Func<Android.Views.ViewStates>>)(() => this!.managerDetailsText!.Visibility), BindingMode.OneWay, null, null).WithConverter(value => value.HasValue == true ? Android.Views.ViewStates.Visible : Android.Views.ViewStates.Gone));
+                    this.AddBinding<System.Nullable<Bravavel.Mobile.MyBravavel.Core.ViewModels.Claims.AccidentType>, Android.Views.ViewStates>(BindingFactory2.CreateBinding<System.Nullable<Bravavel.Mobile.MyBravavel.Core.ViewModels.Claims.AccidentType>, Android.Views.ViewStates>(this, () => this.ViewModel.AccidentType, () => this!.managerDetailsText!.Visibility, BindingMode.OneWay, null, null).WithConverter(value => value.HasValue == true ? Android.Views.ViewStates.Visible : Android.Views.ViewStates.Gone));
 
-                    this.AddBinding<System.Nullable<Bravavel.Mobile.MyBravavel.Core.ViewModels.Claims.AccidentType>, Android.Views.ViewStates>(BindingFactory2.CreateBinding<System.Nullable<Bravavel.Mobile.MyBravavel.Core.ViewModels.Claims.AccidentType>, Android.Views.ViewStates>(this, (System.Linq.Expressions.Expression<System.Func<System.Nullable<Bravavel.Mobile.MyBravavel.Core.ViewModels.Claims.AccidentType>>>)(() => this.ViewModel.AccidentType), (System.Linq.Expressions.Expression<System.Func<Android.Views.ViewStates>>)(() => this!.thirdPartyDivider!.Visibility), BindingMode.OneWay, null, null).WithConverter(value => value.HasValue == true ? Android.Views.ViewStates.Visible : Android.Views.ViewStates.Gone));
+                    this.AddBinding<System.Nullable<Bravavel.Mobile.MyBravavel.Core.ViewModels.Claims.AccidentType>, Android.Views.ViewStates>(BindingFactory2.CreateBinding<System.Nullable<Bravavel.Mobile.MyBravavel.Core.ViewModels.Claims.AccidentType>, Android.Views.ViewStates>(this, () => this.ViewModel.AccidentType, () => this!.thirdPartyDivider!.Visibility, BindingMode.OneWay, null, null).WithConverter(value => value.HasValue == true ? Android.Views.ViewStates.Visible : Android.Views.ViewStates.Gone));
 
-                    this.AddBinding<System.Nullable<Bravavel.Mobile.MyBravavel.Core.ViewModels.Claims.AccidentType>, Android.Views.ViewStates>(BindingFactory2.CreateBinding<System.Nullable<Bravavel.Mobile.MyBravavel.Core.ViewModels.Claims.AccidentType>, Android.Views.ViewStates>(this, (System.Linq.Expressions.Expression<System.Func<System.Nullable<Bravavel.Mobile.MyBravavel.Core.ViewModels.Claims.AccidentType>>>)(() => this.ViewModel.AccidentType), (System.Linq.Expressions.Expression<System.Func<Android.Views.ViewStates>>)(() => this!.accidentTypeDivider!.Visibility), BindingMode.OneWay, null, null).WithConverter(value => value.HasValue == true ? Android.Views.ViewStates.Visible : Android.Views.ViewStates.Gone));
+                    this.AddBinding<System.Nullable<Bravavel.Mobile.MyBravavel.Core.ViewModels.Claims.AccidentType>, Android.Views.ViewStates>(BindingFactory2.CreateBinding<System.Nullable<Bravavel.Mobile.MyBravavel.Core.ViewModels.Claims.AccidentType>, Android.Views.ViewStates>(this, () => this.ViewModel.AccidentType, () => this!.accidentTypeDivider!.Visibility, BindingMode.OneWay, null, null).WithConverter(value => value.HasValue == true ? Android.Views.ViewStates.Visible : Android.Views.ViewStates.Gone));
                 }
             }
         }
@@ -911,7 +911,7 @@ public class ClaimSummaryFragment : ViewModelFragment2<UnsubmittedClaimDetailsVi
         {
             // The question rows are built from the source value through BuildQuestions rather than
             // bound to a single view.
-            this.AddBinding<System.Collections.Generic.IDictionary<string, string>, System.Collections.Generic.IDictionary<string, string>>(BindingFactory.CreateSourceBinding<System.Collections.Generic.IDictionary<string, string>>(this, (System.Linq.Expressions.Expression<System.Func<System.Collections.Generic.IDictionary<string, string>>>)(() => this.ViewModel.Questions!), BindingMode.OneTime, null, null).WhenSourceChanged(this.BuildQuestions));
+            this.AddBinding<System.Collections.Generic.IDictionary<string, string>, System.Collections.Generic.IDictionary<string, string>>(BindingFactory.CreateSourceBinding<System.Collections.Generic.IDictionary<string, string>>(this, () => this.ViewModel.Questions!, BindingMode.OneTime, null, null).WhenSourceChanged(this.BuildQuestions));
         }
 
         System.Nullable<System.DateTime> dateValue = this.ViewModel.FromDate;
@@ -920,7 +920,7 @@ public class ClaimSummaryFragment : ViewModelFragment2<UnsubmittedClaimDetailsVi
         {
             // The date text uses DateTime.ToString with the current culture, not the fixed display
             // culture.
-            this.AddBinding<System.Nullable<System.DateTime>, string>(BindingFactory2.CreateBinding<System.Nullable<System.DateTime>, string>(this, (System.Linq.Expressions.Expression<System.Func<System.Nullable<System.DateTime>>>)(() => this.ViewModel.FromDate), (System.Linq.Expressions.Expression<System.Func<string>>)(() => this!.fromDateText!.Text), BindingMode.OneWay, null, null).WithConverter(value => value != null ? value.ToString() : null));
+            this.AddBinding<System.Nullable<System.DateTime>, string>(BindingFactory2.CreateBinding<System.Nullable<System.DateTime>, string>(this, () => this.ViewModel.FromDate, () => this!.fromDateText!.Text, BindingMode.OneWay, null, null).WithConverter(value => value != null ? value.ToString() : null));
         }
         else
         {
@@ -931,7 +931,7 @@ public class ClaimSummaryFragment : ViewModelFragment2<UnsubmittedClaimDetailsVi
 
         if (dateValue.HasValue == true)
         {
-            this.AddBinding<System.Nullable<System.DateTime>, string>(BindingFactory2.CreateBinding<System.Nullable<System.DateTime>, string>(this, (System.Linq.Expressions.Expression<System.Func<System.Nullable<System.DateTime>>>)(() => this.ViewModel.ToDate), (System.Linq.Expressions.Expression<System.Func<string>>)(() => this!.toDateText!.Text), BindingMode.OneWay, null, null).WithConverter(value => value != null ? value.ToString() : null));
+            this.AddBinding<System.Nullable<System.DateTime>, string>(BindingFactory2.CreateBinding<System.Nullable<System.DateTime>, string>(this, () => this.ViewModel.ToDate, () => this!.toDateText!.Text, BindingMode.OneWay, null, null).WithConverter(value => value != null ? value.ToString() : null));
         }
         else
         {
@@ -940,7 +940,7 @@ public class ClaimSummaryFragment : ViewModelFragment2<UnsubmittedClaimDetailsVi
 
         if (string.IsNullOrEmpty(this.ViewModel.CostRecoveryPossible) == false)
         {
-            this.AddBinding<string, string>(BindingFactory2.CreateBinding<string, string>(this, (System.Linq.Expressions.Expression<System.Func<string>>)(() => this.ViewModel.CostRecoveryPossible!), (System.Linq.Expressions.Expression<System.Func<string>>)(() => this!.costRecoveryPossibleText!.Text), BindingMode.OneWay, null, null));
+            this.AddBinding<string, string>(BindingFactory2.CreateBinding<string, string>(this, () => this.ViewModel.CostRecoveryPossible!, () => this!.costRecoveryPossibleText!.Text, BindingMode.OneWay, null, null));
         }
         else
         {
@@ -949,7 +949,7 @@ public class ClaimSummaryFragment : ViewModelFragment2<UnsubmittedClaimDetailsVi
 
         if (string.IsNullOrEmpty(this.ViewModel.CostRecoveryDetails) == false)
         {
-            this.AddBinding<string, string>(BindingFactory2.CreateBinding<string, string>(this, (System.Linq.Expressions.Expression<System.Func<string>>)(() => this.ViewModel.CostRecoveryDetails!), (System.Linq.Expressions.Expression<System.Func<string>>)(() => this!.costRecoveryDetailsText!.Text), BindingMode.OneWay, null, null));
+            this.AddBinding<string, string>(BindingFactory2.CreateBinding<string, string>(this, () => this.ViewModel.CostRecoveryDetails!, () => this!.costRecoveryDetailsText!.Text, BindingMode.OneWay, null, null));
         }
         else
         {
@@ -962,11 +962,11 @@ public class ClaimSummaryFragment : ViewModelFragment2<UnsubmittedClaimDetailsVi
         // FormatMedicalConsultation reads Value directly.
         if (medicalConsultation.HasValue == true)
         {
-            this.AddBinding<System.Nullable<bool>, string>(BindingFactory2.CreateBinding<System.Nullable<bool>, string>(this, (System.Linq.Expressions.Expression<System.Func<System.Nullable<bool>>>)(() => this.ViewModel.IsMedicalConsultation), (System.Linq.Expressions.Expression<System.Func<string>>)(() => this!.medicalConsultationText!.Text), BindingMode.OneWay, null, null).WithConverter(this.FormatMedicalConsultation));
+            this.AddBinding<System.Nullable<bool>, string>(BindingFactory2.CreateBinding<System.Nullable<bool>, string>(this, () => this.ViewModel.IsMedicalConsultation, () => this!.medicalConsultationText!.Text, BindingMode.OneWay, null, null).WithConverter(this.FormatMedicalConsultation));
 
             if (string.IsNullOrEmpty(this.ViewModel.MedicalConsultationDetails) == false)
             {
-                this.AddBinding<string, string>(BindingFactory2.CreateBinding<string, string>(this, (System.Linq.Expressions.Expression<System.Func<string>>)(() => this.ViewModel.MedicalConsultationDetails!), (System.Linq.Expressions.Expression<System.Func<string>>)(() => this!.medicalConsultationDetailsText!.Text), BindingMode.OneWay, null, null));
+                this.AddBinding<string, string>(BindingFactory2.CreateBinding<string, string>(this, () => this.ViewModel.MedicalConsultationDetails!, () => this!.medicalConsultationDetailsText!.Text, BindingMode.OneWay, null, null));
             }
             else
             {
@@ -982,23 +982,23 @@ public class ClaimSummaryFragment : ViewModelFragment2<UnsubmittedClaimDetailsVi
 
         // These bindings are one-time, so later changes to the answers are not reflected in the
         // text.
-        this.AddBinding<System.Nullable<bool>, string>(BindingFactory.CreateBinding<System.Nullable<bool>, string>(this, (System.Linq.Expressions.Expression<System.Func<System.Nullable<bool>>>)(() => this.ViewModel.HasPaidInFull!), (System.Linq.Expressions.Expression<System.Func<string>>)(() => this!.paidInFullText!.Text), BindingMode.OneTime, null, null).WithConverter(this.FormatYesNo));
+        this.AddBinding<System.Nullable<bool>, string>(BindingFactory.CreateBinding<System.Nullable<bool>, string>(this, () => this.ViewModel.HasPaidInFull!, () => this!.paidInFullText!.Text, BindingMode.OneTime, null, null).WithConverter(this.FormatYesNo));
 
-        this.AddBinding<System.Nullable<bool>, string>(BindingFactory.CreateBinding<System.Nullable<bool>, string>(this, (System.Linq.Expressions.Expression<System.Func<System.Nullable<bool>>>)(() => this.ViewModel.IsThisFinalClaim!), (System.Linq.Expressions.Expression<System.Func<string>>)(() => this!.finalClaimText!.Text), BindingMode.OneTime, null, null).WithConverter(this.FormatYesNo));
+        this.AddBinding<System.Nullable<bool>, string>(BindingFactory.CreateBinding<System.Nullable<bool>, string>(this, () => this.ViewModel.IsThisFinalClaim!, () => this!.finalClaimText!.Text, BindingMode.OneTime, null, null).WithConverter(this.FormatYesNo));
 
-        this.AddBinding<System.Nullable<decimal>, string>(BindingFactory.CreateBinding<System.Nullable<decimal>, string>(this, (System.Linq.Expressions.Expression<System.Func<System.Nullable<decimal>>>)(() => this.ViewModel.FinalCost!), (System.Linq.Expressions.Expression<System.Func<string>>)(() => this!.finalCostText!.Text), BindingMode.OneTime, default(System.Nullable<decimal>), default(System.Nullable<decimal>)).WithConverter(value => value != null ? CurrencyExtensions.ToCurrencyString(value.Value) : string.Empty));
+        this.AddBinding<System.Nullable<decimal>, string>(BindingFactory.CreateBinding<System.Nullable<decimal>, string>(this, () => this.ViewModel.FinalCost!, () => this!.finalCostText!.Text, BindingMode.OneTime, default(System.Nullable<decimal>), default(System.Nullable<decimal>)).WithConverter(value => value != null ? CurrencyExtensions.ToCurrencyString(value.Value) : string.Empty));
 
-        this.AddBinding<bool, Android.Views.ViewStates>(BindingFactory.CreateBinding<bool, Android.Views.ViewStates>(this, (System.Linq.Expressions.Expression<System.Func<bool>>)(() => this.ViewModel.ShowOrthodonticQuestions), (System.Linq.Expressions.Expression<System.Func<Android.Views.ViewStates>>)(() => this!.orthodonticContainer!.Visibility), BindingMode.OneTime, false, false).WithConverter(value => ViewStateExtensions.ToVisibilityGoneWhenFalse(value)));
+        this.AddBinding<bool, Android.Views.ViewStates>(BindingFactory.CreateBinding<bool, Android.Views.ViewStates>(this, () => this.ViewModel.ShowOrthodonticQuestions, () => this!.orthodonticContainer!.Visibility, BindingMode.OneTime, false, false).WithConverter(value => ViewStateExtensions.ToVisibilityGoneWhenFalse(value)));
 
         // One-time source bindings run their handlers once with the initial values to set margins
         // and payment visibility.
-        this.AddBinding<bool, bool>(BindingFactory.CreateSourceBinding<bool>(this, (System.Linq.Expressions.Expression<System.Func<bool>>)(() => this.ViewModel.ShowOrthodonticQuestions), BindingMode.OneTime, false, false).WhenSourceChanged(this.UpdateAttachmentsMargin));
+        this.AddBinding<bool, bool>(BindingFactory.CreateSourceBinding<bool>(this, () => this.ViewModel.ShowOrthodonticQuestions, BindingMode.OneTime, false, false).WhenSourceChanged(this.UpdateAttachmentsMargin));
 
         // Both answers feed the same handler, so either change recomputes all payment-question
         // visibility.
-        this.AddBinding<System.Nullable<bool>, System.Nullable<bool>>(BindingFactory.CreateSourceBinding<System.Nullable<bool>>(this, (System.Linq.Expressions.Expression<System.Func<System.Nullable<bool>>>)(() => this.ViewModel.HasPaidInFull!), BindingMode.OneTime, null, null).WhenSourceChanged(this.UpdatePaymentQuestions));
+        this.AddBinding<System.Nullable<bool>, System.Nullable<bool>>(BindingFactory.CreateSourceBinding<System.Nullable<bool>>(this, () => this.ViewModel.HasPaidInFull!, BindingMode.OneTime, null, null).WhenSourceChanged(this.UpdatePaymentQuestions));
 
-        this.AddBinding<System.Nullable<bool>, System.Nullable<bool>>(BindingFactory.CreateSourceBinding<System.Nullable<bool>>(this, (System.Linq.Expressions.Expression<System.Func<System.Nullable<bool>>>)(() => this.ViewModel.IsThisFinalClaim!), BindingMode.OneTime, null, null).WhenSourceChanged(this.UpdatePaymentQuestions));
+        this.AddBinding<System.Nullable<bool>, System.Nullable<bool>>(BindingFactory.CreateSourceBinding<System.Nullable<bool>>(this, () => this.ViewModel.IsThisFinalClaim!, BindingMode.OneTime, null, null).WhenSourceChanged(this.UpdatePaymentQuestions));
     }
 
     /// <inheritdoc />
@@ -1027,7 +1027,7 @@ public class ClaimSummaryFragment : ViewModelFragment2<UnsubmittedClaimDetailsVi
     /// </summary>
     private void BindTreatmentAt(ItemViewHolder2 holder, ClaimItem4 item, int position)
     {
-        ClaimItem4? treatment = System.Linq.Enumerable.ElementAtOrDefault<ClaimItem4>((IEnumerable<ClaimItem4>)this.ViewModel.Treatments!, position);
+        ClaimItem4? treatment = System.Linq.Enumerable.ElementAtOrDefault<ClaimItem4>(this.ViewModel.Treatments!, position);
 
         this.BindTreatment(holder, treatment);
     }
@@ -1036,7 +1036,7 @@ public class ClaimSummaryFragment : ViewModelFragment2<UnsubmittedClaimDetailsVi
     {
         // ElementAtOrDefault returns null for an out-of-range position, and the bind method then
         // dereferences it.
-        MedicalTreatmentItem? treatment = System.Linq.Enumerable.ElementAtOrDefault<MedicalTreatmentItem>((IEnumerable<MedicalTreatmentItem>)this.ViewModel.MedicalTreatments!, position);
+        MedicalTreatmentItem? treatment = System.Linq.Enumerable.ElementAtOrDefault<MedicalTreatmentItem>(this.ViewModel.MedicalTreatments!, position);
 
         this.BindMedicalTreatment(holder, treatment);
     }
@@ -1054,7 +1054,7 @@ public class ClaimSummaryFragment : ViewModelFragment2<UnsubmittedClaimDetailsVi
         {
             if (string.IsNullOrEmpty(treatment.BodyPart) == false)
             {
-                descriptionView!.Text = treatment.ProcedureCode + ResourceStrings.GetString(23421) + treatment.ProcedureDescription + ResourceStrings.GetString(23421) + string.Format(this.GetString(2131953612), (object)treatment.BodyPart);
+                descriptionView!.Text = treatment.ProcedureCode + ResourceStrings.GetString(23421) + treatment.ProcedureDescription + ResourceStrings.GetString(23421) + string.Format(this.GetString(2131953612), treatment.BodyPart);
             }
             else
             {
@@ -1071,11 +1071,11 @@ public class ClaimSummaryFragment : ViewModelFragment2<UnsubmittedClaimDetailsVi
         Android.Widget.TextView memberView = holder.FindView<Android.Widget.TextView>(2131362292);
 
         // A missing treatment date gives an empty date slot in the member text, not a hidden row.
-        memberView!.Text = treatment!.Member != null ? string.Format(memberFormat, (object)treatment.Member.DisplayName, (object)(treatment.DateOfTreatment.HasValue == true ? treatment.DateOfTreatment!.Value.ToShortDateString() : string.Empty)) : string.Empty;
+        memberView!.Text = treatment!.Member != null ? string.Format(memberFormat, treatment.Member.DisplayName, treatment.DateOfTreatment.HasValue == true ? treatment.DateOfTreatment!.Value.ToShortDateString() : string.Empty) : string.Empty;
 
         Android.Widget.TextView costView = holder.FindView<Android.Widget.TextView>(2131362291);
 
-        costView!.Text = treatment!.Cost.ToString(ResourceStrings.GetString(23427), (IFormatProvider?)DisplayCulture);
+        costView!.Text = treatment!.Cost.ToString(ResourceStrings.GetString(23427), DisplayCulture);
     }
 
     /// <summary>
@@ -1101,13 +1101,13 @@ public class ClaimSummaryFragment : ViewModelFragment2<UnsubmittedClaimDetailsVi
 
         // ParseExact throws if the service date does not match the expected format. A null
         // provider means the current culture is used.
-        DateTime serviceDate = System.DateTime.ParseExact(treatment.DateOfService, ResourceStrings.GetString(25638), (IFormatProvider?)null);
+        DateTime serviceDate = System.DateTime.ParseExact(treatment.DateOfService, ResourceStrings.GetString(25638), null);
 
         string serviceDateText = serviceDate.ToShortDateString();
 
-        memberView!.Text = treatment.Member != null ? string.Format(memberFormat, (object)treatment.Member.DisplayName, (object)serviceDateText) : string.Empty;
+        memberView!.Text = treatment.Member != null ? string.Format(memberFormat, treatment.Member.DisplayName, serviceDateText) : string.Empty;
 
-        costView!.Text = treatment.BilledAmount.ToString(ResourceStrings.GetString(25645), (IFormatProvider?)DisplayCulture);
+        costView!.Text = treatment.BilledAmount.ToString(ResourceStrings.GetString(25645), DisplayCulture);
 
         // The benefit line is empty when there is no benefit amount.
         benefitView!.Text = treatment.MedicareBenefit != null ? string.Format(this.GetString(2131952003), (object)CurrencyExtensions.ToCurrencyForUnit(treatment.MedicareBenefit.Value, Bravavel.Mobile.MyBravavel.Core.Networking.Models.Claim.UnitType.Dollar)) : string.Empty;
@@ -1123,7 +1123,7 @@ public class ClaimSummaryFragment : ViewModelFragment2<UnsubmittedClaimDetailsVi
         {
             // The adapter is cleared from the list before either is disposed, so the list never
             // keeps a disposed adapter.
-            this.treatmentsList.SetAdapter((AndroidX.RecyclerView.Widget.RecyclerView.Adapter?)null);
+            this.treatmentsList.SetAdapter(null);
 
             this.treatmentsList.Dispose();
 
@@ -1146,7 +1146,7 @@ public class ClaimSummaryFragment : ViewModelFragment2<UnsubmittedClaimDetailsVi
 
         if (this.attachmentsList != null)
         {
-            this.attachmentsList.SetAdapter((AndroidX.RecyclerView.Widget.RecyclerView.Adapter?)null);
+            this.attachmentsList.SetAdapter(null);
 
             this.attachmentsList.Dispose();
 

@@ -302,7 +302,7 @@ namespace App.Claims
                 return;
             }
 
-            await ((IDialogService)dialogService.Value).ShowError(Bravavel.Mobile.MyBravavel.Core.Resources.AppResources.LoadingModalitiesErrorMessage, Bravavel.Mobile.MyBravavel.Core.Resources.AppResources.ErrorDialogTitle, null, null);
+            await dialogService.Value.ShowError(Bravavel.Mobile.MyBravavel.Core.Resources.AppResources.LoadingModalitiesErrorMessage, Bravavel.Mobile.MyBravavel.Core.Resources.AppResources.ErrorDialogTitle, null, null);
             callBack(false);
         }
 

@@ -118,7 +118,7 @@ namespace App.Claims
             }
             else
             {
-                await ((IDialogService)dialogService.Value).ShowError(AppResources.LoadingModalitiesErrorMessage, AppResources.ErrorDialogTitle, null, null);
+                await dialogService.Value.ShowError(AppResources.LoadingModalitiesErrorMessage, AppResources.ErrorDialogTitle, null, null);
                 onAdded(false);
             }
         }

@@ -231,7 +231,7 @@ namespace App.Claims
         {
             // Each line counts as cost times quantity. For example, Cost 40 and Qty 3 add 120 to
             // the total.
-            return treatments.Sum(_ => _.Cost * (decimal)_.Qty);
+            return treatments.Sum(_ => _.Cost * _.Qty);
         }
 
         /// <inheritdoc />

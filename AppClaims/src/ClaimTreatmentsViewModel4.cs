@@ -192,7 +192,7 @@ public sealed class ClaimTreatmentsViewModel4 : TreatmentListViewModelBase<Claim
 
     private void ShowCoPaymentInfo()
     {
-        ((INavigationService)backstackNavigationService.Value).NavigateTo(
+        backstackNavigationService.Value.NavigateTo(
             ViewNames.ClaimFormPopupPage,
             PopupScreenType.CoPayment);
 

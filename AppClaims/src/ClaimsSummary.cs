@@ -42,7 +42,7 @@ namespace App.Claims
 			{
 				// The cast throws InvalidCastException for a Policy2 that does not implement
 				// IMembershipIdentifier.
-				IMembershipIdentifier key = (IMembershipIdentifier)identifier;
+				IMembershipIdentifier key = identifier;
 				await policyApi.Value.RemoveAsync(key, new string[]
 				{
 					ResourceStrings.GetString(36820),

@@ -159,7 +159,7 @@ namespace App.Claims
                             {
                                 radioButton.Enabled = false;
                                 radioButton.SetBackgroundResource(Resource.Color.bravavelScar);
-                                ((TextView)radioButton).SetTextColor(new Color(ContextCompat.GetColor(Context, Resource.Color.bravavelDarkGrey)));
+                                radioButton.SetTextColor(new Color(ContextCompat.GetColor(Context, Resource.Color.bravavelDarkGrey)));
                             }
                         }
                     }

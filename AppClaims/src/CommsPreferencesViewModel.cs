@@ -82,9 +82,9 @@ namespace App.Claims
             this.MarketingTopics.ItemPropertyChanged += this.OnMarketingTopicPropertyChanged;
             this.OtherTopics.ItemPropertyChanged += this.OnOtherTopicPropertyChanged;
 
-            CommunityToolkit.Mvvm.Messaging.IMessengerExtensions.Register<FlaggedEntry>(this.messenger.Value, (object)this, this.OnFlaggedEntry);
-            CommunityToolkit.Mvvm.Messaging.IMessengerExtensions.Register<MembershipState>(this.messenger.Value, (object)this, this.OnRefreshRequested);
-            CommunityToolkit.Mvvm.Messaging.IMessengerExtensions.Register<PlainWrapper>(this.messenger.Value, (object)this, this.OnPersonChanged);
+            CommunityToolkit.Mvvm.Messaging.IMessengerExtensions.Register<FlaggedEntry>(this.messenger.Value, this, this.OnFlaggedEntry);
+            CommunityToolkit.Mvvm.Messaging.IMessengerExtensions.Register<MembershipState>(this.messenger.Value, this, this.OnRefreshRequested);
+            CommunityToolkit.Mvvm.Messaging.IMessengerExtensions.Register<PlainWrapper>(this.messenger.Value, this, this.OnPersonChanged);
 
             // Created without a due time, so it only fires once a topic change arms it.
             this.saveTimer = new Timer(this.OnSaveTimerElapsed);
@@ -208,9 +208,9 @@ namespace App.Claims
             this.MarketingTopics.Clear();
             this.OtherTopics.ItemPropertyChanged -= this.OnOtherTopicPropertyChanged;
             this.OtherTopics.Clear();
-            CommunityToolkit.Mvvm.Messaging.IMessengerExtensions.Unregister<FlaggedEntry>(this.messenger.Value, (object)this);
-            CommunityToolkit.Mvvm.Messaging.IMessengerExtensions.Unregister<MembershipState>(this.messenger.Value, (object)this);
-            CommunityToolkit.Mvvm.Messaging.IMessengerExtensions.Unregister<PlainWrapper>(this.messenger.Value, (object)this);
+            CommunityToolkit.Mvvm.Messaging.IMessengerExtensions.Unregister<FlaggedEntry>(this.messenger.Value, this);
+            CommunityToolkit.Mvvm.Messaging.IMessengerExtensions.Unregister<MembershipState>(this.messenger.Value, this);
+            CommunityToolkit.Mvvm.Messaging.IMessengerExtensions.Unregister<PlainWrapper>(this.messenger.Value, this);
             base.Dispose(disposing);
         }
 
@@ -538,7 +538,7 @@ namespace App.Claims
 
         private void GoToEssentialTopic(CommPrefEssentialSetting setting)
         {
-            this.navigationService.Value.NavigateTo(StringTable3.Get(23456), (object)setting);
+            this.navigationService.Value.NavigateTo(StringTable3.Get(23456), setting);
         }
 
         /// <summary>
@@ -551,7 +551,7 @@ namespace App.Claims
                 return;
             }
 
-            this.navigationService.Value.NavigateTo(StringTable3.Get(23407), (object)preference);
+            this.navigationService.Value.NavigateTo(StringTable3.Get(23407), preference);
         }
 
         /// <summary>
@@ -769,7 +769,7 @@ namespace App.Claims
 
         private async void ShowOptOutConfirmation()
         {
-            await ((IDialogService)this.userFeedbackService.Value).ShowMessage(AppResources.OptOutAlertConfirmationMessage, AppResources.CommPrefOptOutSwitchLabel);
+            await this.userFeedbackService.Value.ShowMessage(AppResources.OptOutAlertConfirmationMessage, AppResources.CommPrefOptOutSwitchLabel);
         }
 
         /// <summary>
@@ -793,7 +793,7 @@ namespace App.Claims
 
         private Task ShowCommsErrorAsync()
         {
-            return ((IDialogService)this.userFeedbackService.Value).ShowMessage(AppResources.CommsErrorMessage, AppResources.CommsErrorTitle);
+            return this.userFeedbackService.Value.ShowMessage(AppResources.CommsErrorMessage, AppResources.CommsErrorTitle);
         }
     }
 }

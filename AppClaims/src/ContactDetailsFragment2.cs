@@ -88,7 +88,7 @@ namespace App.Claims
         /// </summary>
         public override void OnPause()
         {
-            ((AutoCompleteTextView)PhoneTypeSpinner).Adapter = null;
+            PhoneTypeSpinner.Adapter = null;
             base.OnPause();
         }
 
@@ -97,7 +97,7 @@ namespace App.Claims
             // The adapter is set before base.OnResume and before LoadFromClaimFlow, so the spinner
             // already has its items when the loaded phone type reaches the selection binding.
             var adapter = BindingExtensions.BindStringItems(ViewModel.PhoneTypes, CreateSpinnerItemView);
-            ((AutoCompleteTextView)PhoneTypeSpinner).Adapter = adapter;
+            PhoneTypeSpinner.Adapter = adapter;
             base.OnResume();
             ViewModel.LoadFromClaimFlow();
         }
@@ -131,7 +131,7 @@ namespace App.Claims
             {
                 // Maps the enum to a list position. Value 0 goes to position 0 and any nonzero
                 // value goes to position 1, so a value of 2 would also show position 1.
-                PhoneTypeSpinner.SelectedPosition = (int)ViewModel.PhoneNumberType != 0 ? 1 : 0;
+                PhoneTypeSpinner.SelectedPosition = ViewModel.PhoneNumberType != 0 ? 1 : 0;
             }));
             RegisterBinding(BindingFactory.CreateSourceBinding(this, () => PhoneTypeSpinner.SelectedPosition, ListStyle.First, 0, 0).For<SelectionChangedEventArgs>("SelectedItemPosition").WhenSourceChanges(() =>
             {

@@ -60,7 +60,7 @@ namespace App.Claims
                 return false;
             }
             // A reference-equal instance short-circuits before any field comparison.
-            if ((object)this == (object)other)
+            if (this == other)
             {
                 return true;
             }
@@ -77,7 +77,7 @@ namespace App.Claims
             {
                 return false;
             }
-            if ((object)this == obj)
+            if (this == obj)
             {
                 return true;
             }

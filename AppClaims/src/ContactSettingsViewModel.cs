@@ -893,7 +893,7 @@ namespace App.Claims
 
         private void AlternateEmailDeleteDialog()
         {
-            ((IDialogService)this.dialogManager.Value).ShowMessage(
+            this.dialogManager.Value.ShowMessage(
                 AppResources.AlternateEmailRemoveLabel,
                 AppResources.DeleteAlternateAlertTitle,
                 AppResources.Yes,

@@ -283,7 +283,7 @@ namespace App.Claims
 
         private void StartMessaging()
         {
-            ((INavigationService)this.navigationService.Value).NavigateTo("ContactUsChat");
+            this.navigationService.Value.NavigateTo("ContactUsChat");
             this.monitoringService.Value.LogEvent(StringTable.Text364);
         }
 

@@ -97,7 +97,7 @@ namespace App.Claims
             // CountrySpinnerTextLayoutCreated renders the closed spinner and
             // CountrySpinnerCountryLayoutCreated renders each dropdown row with its flag.
             var adapter = BindingFactory.CreateAdapter<CountryDialCode>(CountryPhoneData.CountryPhoneList, CountrySpinnerTextLayoutCreated, CountrySpinnerCountryLayoutCreated);
-            this.countrySpinner.Adapter = (ISpinnerAdapter)adapter;
+            this.countrySpinner.Adapter = adapter;
             if (bundle != null)
             {
                 this.countrySpinner.SetSelection(bundle.GetInt(SettingsPhoneCountry, 0));

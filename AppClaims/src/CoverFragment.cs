@@ -982,7 +982,7 @@ namespace App.Claims
                 {
                     var memberTextView = new TextView(
                         new ContextThemeWrapper(this.Context, Resource.Style.digitalCardMembersTextView),
-                        (IAttributeSet)null,
+                        null,
                         0)
                     {
                         Id = View.GenerateViewId()

@@ -207,7 +207,7 @@ namespace App.Claims
 
         private void NavigateToMyCover()
         {
-            ((INavigationService)this.lazyNavigation.Value).NavigateTo("manageCover");
+            this.lazyNavigation.Value.NavigateTo("manageCover");
         }
     }
 }

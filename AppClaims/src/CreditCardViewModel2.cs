@@ -280,7 +280,7 @@ public sealed class CreditCardViewModel2 : DialogViewModelBase<CreditCardViewMod
     /// </summary>
     private async void InitializeCountdown()
     {
-        await ((IPreferenceStore)this.storageServiceFactory.Value).SaveDateTimeAsync(StringTable3.Get(24146), null);
+        await this.storageServiceFactory.Value.SaveDateTimeAsync(StringTable3.Get(24146), null);
         this.SetupCardViewAccessibilityText();
     }
 
@@ -328,12 +328,12 @@ public sealed class CreditCardViewModel2 : DialogViewModelBase<CreditCardViewMod
         this.timerCreditCardCountDown?.Cancel();
         // The stored value is read as the countdown start; when none exists the current UTC time
         // is saved, so later refreshes resume the same countdown instead of restarting it.
-        var expiryDateTime = await ((IPreferenceStore)this.storageServiceFactory.Value).GetDateTimeAsync(DatePrefKeyConstants.CreditCardcountdownExpires);
+        var expiryDateTime = await this.storageServiceFactory.Value.GetDateTimeAsync(DatePrefKeyConstants.CreditCardcountdownExpires);
 
         if (expiryDateTime == null)
         {
             var countdownStart = DateTime.UtcNow;
-            await ((IPreferenceStore)this.storageServiceFactory.Value).SaveDateTimeAsync(DatePrefKeyConstants.CreditCardcountdownExpires, countdownStart);
+            await this.storageServiceFactory.Value.SaveDateTimeAsync(DatePrefKeyConstants.CreditCardcountdownExpires, countdownStart);
             expiryDateTime = countdownStart;
         }
 
@@ -358,7 +358,7 @@ public sealed class CreditCardViewModel2 : DialogViewModelBase<CreditCardViewMod
         // The timer callback does not run on the main thread, so the dialog and analytics are
         // handed to the dispatcher while clearing the card continues here.
         this.mainThreadDispatcherFactory.Value.BeginInvokeOnMainThread(this.OnCardVerificationExpired);
-        _ = ((IPreferenceStore)this.storageServiceFactory.Value).SaveDateTimeAsync(StringTable3.Get(24286), null);
+        _ = this.storageServiceFactory.Value.SaveDateTimeAsync(StringTable3.Get(24286), null);
         // ClearUpdatedCard does nothing unless CreditCardUpdated is true, so a card that was only
         // applied from existing details is left in place when the countdown ends.
         this.ClearUpdatedCard();
@@ -416,6 +416,6 @@ public sealed class CreditCardViewModel2 : DialogViewModelBase<CreditCardViewMod
             });
         }
 
-        await ((IDialogService)this.DialogService.Value).ShowMessage(AppResources.CardVerificationExpiredContent, AppResources.CardVerificationExpiredTitle, AppResources.OkButton, null);
+        await this.DialogService.Value.ShowMessage(AppResources.CardVerificationExpiredContent, AppResources.CardVerificationExpiredTitle, AppResources.OkButton, null);
     }
 }
