@@ -51,7 +51,7 @@ public static class DensityExtensions
 
         // DensityDpi / 160 gives the density scale; for example, 480 dpi gives 3, so 300 px
         // becomes 100 dp.
-        return value / ((int)Resources.System.DisplayMetrics.DensityDpi / 160f);
+        return value / (Resources.System.DisplayMetrics.DensityDpi / 160f);
     }
 
     /// <summary>
@@ -66,7 +66,7 @@ public static class DensityExtensions
     /// </summary>
     /// <param name="value">The numeric value representing DP units.</param>
     /// <returns>The number of px.</returns>
-    public static double ToPixels(this double value) => (int)Math.Floor(value * ((int)Resources.System.DisplayMetrics.DensityDpi / 160f));
+    public static double ToPixels(this double value) => (int)Math.Floor(value * (Resources.System.DisplayMetrics.DensityDpi / 160f));
 
     /// <summary>
     /// Formats plain text to use a currency style font in TextView.

@@ -119,7 +119,7 @@ namespace App.Claims
             }
 
             // Inherited card fields are compared first, then every field this class adds.
-            return base.Equals((CardDetails2)other) &&
+            return base.Equals(other) &&
                 CoverType == other.CoverType &&
                 MembershipId == other.MembershipId &&
                 Suffix == other.Suffix &&

@@ -229,7 +229,7 @@ namespace App.Claims
 
         private void OnToolBarNavigationClicked(object sender, AndroidX.AppCompat.Widget.Toolbar.NavigationClickEventArgs e)
         {
-            Activity activity = this.Activity as Activity;
+            Activity activity = this.Activity;
             activity?.OnBackPressed();
         }
 

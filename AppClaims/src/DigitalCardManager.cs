@@ -240,7 +240,7 @@ public abstract class DigitalCardManager : DigitalCardService2, IDisposable
     if (policy == null)
       return false;
     // A policy with no stored reminder date counts as due, so the first check always prompts.
-    DateTime? reminderDate = await ((IDataStore)this.dataStore.Value).GetDateTimeAsync(ResourceStrings.GetString(40308), (IMembershipIdentifier)policy);
+    DateTime? reminderDate = await ((IDataStore)this.dataStore.Value).GetDateTimeAsync(ResourceStrings.GetString(40308), policy);
     if (!reminderDate.HasValue)
       return true;
     // Compared by date only: a reminder set for today is already due.
@@ -257,23 +257,23 @@ public abstract class DigitalCardManager : DigitalCardService2, IDisposable
     if (policy == null)
       return;
     IDataStore store = (IDataStore)this.dataStore.Value;
-    DateTime? firstPrompt = await store.GetDateTimeAsync(ResourceStrings.GetString(38916), (IMembershipIdentifier)policy);
+    DateTime? firstPrompt = await store.GetDateTimeAsync(ResourceStrings.GetString(38916), policy);
     // First prompt for this policy: record today as the start, then give an undecided member
     // another prompt tomorrow and a plastic-card member one in six months.
     if (!firstPrompt.HasValue)
     {
-      await store.SaveDateTimeAsync(ResourceStrings.GetString(38916), today, (IMembershipIdentifier)policy);
+      await store.SaveDateTimeAsync(ResourceStrings.GetString(38916), today, policy);
       if (!preference.HasValue)
-        await store.SaveDateTimeAsync(ResourceStrings.GetString(38981), today.AddDays(1.0), (IMembershipIdentifier)policy);
+        await store.SaveDateTimeAsync(ResourceStrings.GetString(38981), today.AddDays(1.0), policy);
       else if (preference == CardPreference.PlasticCard)
-        await store.SaveDateTimeAsync(ResourceStrings.GetString(38981), today.AddMonths(6), (IMembershipIdentifier)policy);
+        await store.SaveDateTimeAsync(ResourceStrings.GetString(38981), today.AddMonths(6), policy);
       return;
     }
     // A plastic choice always pushes the next reminder six months out, however long ago the first
     // prompt was.
     if (preference == CardPreference.PlasticCard)
     {
-      await store.SaveDateTimeAsync(ResourceStrings.GetString(38981), today.AddMonths(6), (IMembershipIdentifier)policy);
+      await store.SaveDateTimeAsync(ResourceStrings.GetString(38981), today.AddMonths(6), policy);
       return;
     }
     // Still undecided, so the gap grows with time since the first prompt: under 7 days gives daily
@@ -281,11 +281,11 @@ public abstract class DigitalCardManager : DigitalCardService2, IDisposable
     // 10 days ago sets the next reminder 7 days from today.
     double elapsedDays = (today - firstPrompt.Value).TotalDays;
     if (elapsedDays < 7.0)
-      await store.SaveDateTimeAsync(ResourceStrings.GetString(38981), today.AddDays(1.0), (IMembershipIdentifier)policy);
+      await store.SaveDateTimeAsync(ResourceStrings.GetString(38981), today.AddDays(1.0), policy);
     else if (elapsedDays < 28.0)
-      await store.SaveDateTimeAsync(ResourceStrings.GetString(38981), today.AddDays(7.0), (IMembershipIdentifier)policy);
+      await store.SaveDateTimeAsync(ResourceStrings.GetString(38981), today.AddDays(7.0), policy);
     else
-      await store.SaveDateTimeAsync(ResourceStrings.GetString(38981), today.AddDays(14.0), (IMembershipIdentifier)policy);
+      await store.SaveDateTimeAsync(ResourceStrings.GetString(38981), today.AddDays(14.0), policy);
   }
 
   /// <summary>

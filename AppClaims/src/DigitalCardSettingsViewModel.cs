@@ -308,8 +308,8 @@ namespace App.Claims
         {
             // These are two separate writes with the date written first. If the second write
             // fails, the new timestamp is kept without the flag.
-            await ((IPreferenceStore)this.preferencesService.Value).SaveDateTimeAsync(StringTable3.Get(19710), DateTime.UtcNow);
-            await ((IPreferenceStore)this.preferencesService.Value).SaveBoolAsync(StringTable3.Get(19670), used);
+            await this.preferencesService.Value.SaveDateTimeAsync(StringTable3.Get(19710), DateTime.UtcNow);
+            await this.preferencesService.Value.SaveBoolAsync(StringTable3.Get(19670), used);
         }
 
         private async Task OpenWalletAsync(Task task)

@@ -479,7 +479,7 @@ public class DigitalCardStack : ConstraintLayout, LayoutTransition.ITransitionLi
             // its upper strip shows beneath the top card. The height is measured once and cached,
             // which assumes every card has the same layout.
             var offset = GetMeasuredChildHeight(child);
-            ((MarginLayoutParams)layoutParams).BottomMargin = -offset;
+            layoutParams.BottomMargin = -offset;
         }
         else
         {
@@ -487,7 +487,7 @@ public class DigitalCardStack : ConstraintLayout, LayoutTransition.ITransitionLi
             // Further cards sit on top of the previous card of the stack
             var aboveViewId = childViews[index - 1].View.Id;
             layoutParams.TopToTop = aboveViewId;
-            ((MarginLayoutParams)layoutParams).TopMargin = -collapsedOffset;
+            layoutParams.TopMargin = -collapsedOffset;
         }
 
         if (ignoreAnimationState && child.Parent == null)

@@ -141,7 +141,7 @@ using System.Linq;
                 ScreenName = ViewModel.AnalyticsPageStateId;
                 ViewModel.SelectedFrequency = (Bravavel.Mobile.MyBravavel.Core.Networking.Models.Payment.PaymentFrequencyType)savedInstanceState.GetInt(StringTable3.Get(12946));
                 // If parsing fails, no date is restored and the next debit date is left empty.
-                ViewModel.NextDebitDate = System.DateTime.TryParse(savedInstanceState.GetString(StringTable3.Get(12887)), out dateTime) ? dateTime : (System.DateTime?)null;
+                ViewModel.NextDebitDate = System.DateTime.TryParse(savedInstanceState.GetString(StringTable3.Get(12887)), out dateTime) ? dateTime : null;
             }
 
             SetupToolbar();

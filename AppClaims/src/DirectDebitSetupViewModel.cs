@@ -756,12 +756,12 @@ namespace App.Claims
             // that is not showing.
             if (this.HasChanges(true))
             {
-                if (await ((IDialogService)this.userFeedbackService.Value).ShowMessage(
+                if (await this.userFeedbackService.Value.ShowMessage(
                     AppResources.PaymentManageDirectDebitBackButtonMessage,
                     AppResources.PaymentManageDirectDebitBackButtonTitle,
                     AppResources.PaymentManageDirectDebitBackButtonOk,
                     AppResources.CancelButton,
-                    (Action<bool>)null))
+                    null))
                 {
                     this.ClearValidationAndGoBack();
                 }
@@ -878,7 +878,7 @@ namespace App.Claims
             if (!this.HasChanges(false))
             {
                 this.LogErrorEvent(StringTable.Text303, StringTable.Text311);
-                await ((IDialogService)this.userFeedbackService.Value).ShowMessage(
+                await this.userFeedbackService.Value.ShowMessage(
                     AppResources.DirectDebitNoChangesDescriptionText,
                     AppResources.DirectDebitNoChangesText);
                 return false;
@@ -1270,7 +1270,7 @@ namespace App.Claims
 
             // Choosing the second button takes the member to payment assistance; either way the
             // date is reset in the close callback.
-            await ((IDialogService)this.userFeedbackService.Value).ShowMessage(
+            await this.userFeedbackService.Value.ShowMessage(
                 AppResources.PendingPaymentDialogDescription,
                 AppResources.PendingPaymentDialogTitle,
                 AppResources.OkButton,
@@ -1296,12 +1296,12 @@ namespace App.Claims
             await this.mainThreadDispatcher.Value.InvokeOnMainThreadAsync(
                 async () =>
                 {
-                    bool accepted = await ((IDialogService)this.userFeedbackService.Value).ShowMessage(
+                    bool accepted = await this.userFeedbackService.Value.ShowMessage(
                         AppResources.AccountIssueBodyLabel,
                         AppResources.AccountIssueTitleLabel,
                         AppResources.MessageUsLabel,
                         AppResources.CancelButton,
-                        (Action<bool>)null);
+                        null);
 
                     // The screen is left whatever the user answers, so the setup cannot continue
                     // after an account issue.
@@ -1355,7 +1355,7 @@ namespace App.Claims
         /// <returns>Task.</returns>
         private async Task DisplayUnknownFrequencyMessageAsync()
         {
-            await ((IDialogService)this.userFeedbackService.Value).ShowMessage(
+            await this.userFeedbackService.Value.ShowMessage(
                 AppResources.UnknownFrequencyBodyLabel,
                 AppResources.UnknownFrequencyTitleLabel,
                 AppResources.OkButton,
@@ -1485,7 +1485,7 @@ namespace App.Claims
                 : StringTable.Text354,
                 StringTable.Text313);
 
-            ((IDialogService)this.userFeedbackService.Value).ShowMessage(
+            this.userFeedbackService.Value.ShowMessage(
                 AppResources.CreditCardDetailsRequiredDescriptionLabel,
                 AppResources.CreditCardDetailsRequiredLabel);
         }
@@ -1497,7 +1497,7 @@ namespace App.Claims
         {
             this.LogErrorEvent(StringTable.Text353, StringTable.Text312);
 
-            ((IDialogService)this.userFeedbackService.Value).ShowMessage(
+            this.userFeedbackService.Value.ShowMessage(
                AppResources.UpdateCreditCardAlertDescription,
                AppResources.UpdateCreditCardAlertTitle);
         }
@@ -1507,7 +1507,7 @@ namespace App.Claims
         /// </summary>
         private void ShowCreditCardValidationMessage()
         {
-            ((IDialogService)this.userFeedbackService.Value).ShowMessage(
+            this.userFeedbackService.Value.ShowMessage(
                AppResources.UpdateCreditCardAlertDescription,
                AppResources.UpdateCreditCardAlertTitle);
         }

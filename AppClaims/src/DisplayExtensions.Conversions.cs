@@ -42,7 +42,7 @@ namespace App.Claims
                 return 0;
             }
 
-            var result = d / ((int) Resources.System.DisplayMetrics.DensityDpi / 160f);
+            var result = d / (Resources.System.DisplayMetrics.DensityDpi / 160f);
             return result;
         }
 
@@ -57,7 +57,7 @@ namespace App.Claims
         /// </summary>
         public static double DpToPixelsDouble(this double d)
         {
-            var densityDpi = (int) Resources.System.DisplayMetrics.DensityDpi / 160f;
+            var densityDpi = Resources.System.DisplayMetrics.DensityDpi / 160f;
             var result = Math.Floor(d * densityDpi);
             return result;
         }

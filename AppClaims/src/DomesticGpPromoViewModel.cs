@@ -216,15 +216,15 @@ namespace App.Claims
             var lastDisplayedDate = DateTime.UtcNow;
             var currentPolicy = await this.policyService.Value.GetCurrentPolicyAsync();
 
-            await ((IPreferenceStore)this.storageService.Value).SaveDateTimeAsync(
+            await this.storageService.Value.SaveDateTimeAsync(
                 UserPreferenceKeys.ConnectedCarePromoLastDisplayedDate,
                 lastDisplayedDate,
-                (IMemberIdentity)currentPolicy);
+                currentPolicy);
 
             await ((IPreferenceStore)this.preferenceStoreFactory.Value).SaveBoolAsync(
                 UserPreferenceKeys.ConnectedCarePromoOptOut,
                 optOutPref,
-                (IMemberIdentity)currentPolicy);
+                currentPolicy);
         }
 
         /// <summary>

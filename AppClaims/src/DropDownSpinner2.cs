@@ -242,7 +242,7 @@ namespace App.Claims
             this.DropDownVerticalOffset = this.DropDownVerticalOffset - this.Height;
             if (this.showIcon)
             {
-                this.SetCompoundDrawablesWithIntrinsicBounds((Drawable) null, (Drawable) null, this.iconDrawable, (Drawable) null);
+                this.SetCompoundDrawablesWithIntrinsicBounds(null, null, this.iconDrawable, null);
             }
 
             if (!(this.Adapter is SpinnerAdapter adapter))
@@ -258,11 +258,11 @@ namespace App.Claims
         {
             if (this.showIcon)
             {
-                this.SetCompoundDrawablesWithIntrinsicBounds((Drawable) null, (Drawable) null, this.iconDrawable, (Drawable) null);
+                this.SetCompoundDrawablesWithIntrinsicBounds(null, null, this.iconDrawable, null);
             }
             else
             {
-                this.SetCompoundDrawablesWithIntrinsicBounds((Drawable) null, (Drawable) null, (Drawable) null, (Drawable) null);
+                this.SetCompoundDrawablesWithIntrinsicBounds(null, null, null, null);
             }
         }
     }

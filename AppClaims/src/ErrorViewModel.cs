@@ -274,7 +274,7 @@ namespace App.Claims
             // yet.
             this.TrackAction(ErrorScreenAction.SignOut);
 
-            var shouldClose = await ((IDialogService)this.alertService.Value).ShowMessage(AppResources.SignOutPopupMessage, AppResources.SignOutPopupTitle, AppResources.Yes, AppResources.No, null);
+            var shouldClose = await this.alertService.Value.ShowMessage(AppResources.SignOutPopupMessage, AppResources.SignOutPopupTitle, AppResources.Yes, AppResources.No, null);
 
             // The recorded value is the localized Yes or No button text, so it varies with the app
             // language.
@@ -298,7 +298,7 @@ namespace App.Claims
             // Push registration is started without waiting, so navigation to the contact page is
             // not held up by it.
             Task.Run(this.RegisterPushHandleAsync);
-            ((INavigationService)this.navigationService.Value).NavigateTo(NavigationTokens.ContactBrandErrorView, this.Reason);
+            this.navigationService.Value.NavigateTo(NavigationTokens.ContactBrandErrorView, this.Reason);
         }
 
         /// <summary>
@@ -325,7 +325,7 @@ namespace App.Claims
                 // This runs whether or not LogoutAsync succeeds. The indicator is dismissed and
                 // the app always goes to the login view.
                 await this.alertService.Value.DismissWaitAsync();
-                ((INavigationService)this.navigationService.Value).NavigateTo(NavigationTokens.LoginView, false);
+                this.navigationService.Value.NavigateTo(NavigationTokens.LoginView, false);
             }
         }
 

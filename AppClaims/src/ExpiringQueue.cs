@@ -249,7 +249,7 @@ if (++item.Version <= MaxRetries)
 // Delay grows with the retry count; DeletedAt is reused as the time before which the retry-queue
 // pop skips the item.
 var time = MathExtensions.ComputeFibonacci(delay, item.Version);
-(item as EntityBase<T>).DeletedAt = DateTime.UtcNow.AddSeconds(time);
+item.DeletedAt = DateTime.UtcNow.AddSeconds(time);
 }
 else
 {

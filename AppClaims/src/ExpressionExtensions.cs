@@ -24,7 +24,7 @@ namespace App.Claims
         {
             GetPropertyInfo(item, exp);
             var value = exp.Compile()(item);
-            return !IsThisDefault(value) ? (object) value : null;
+            return !IsThisDefault(value) ? value : null;
         }
         
         /// <summary>
@@ -75,7 +75,7 @@ namespace App.Claims
 
                     var fieldNode = Expression.Field(objParam, fi);
                     conversion = valParam.Type == fi.FieldType
-                        ? (Expression) valParam
+                        ? valParam
                         : Expression.Convert(valParam, fi.FieldType);
                     setter = Expression.Lambda<Action<T, TValue>>(Expression.Assign(fieldNode, conversion),
                         new[] {objParam, valParam}).Compile();
@@ -88,7 +88,7 @@ namespace App.Claims
                     }
 
                     conversion = objParam.Type == pi.PropertyType
-                        ? (Expression) valParam
+                        ? valParam
                         : Expression.Convert(valParam, pi.PropertyType);
                     if (pi.CanWrite)
                     {

@@ -129,7 +129,7 @@ namespace App.Claims
     protected override void UnregisterMessage()
     {
       base.UnregisterMessage();
-      this._sharedMessenger.Value.Unregister<ClaimsUpdatedMessage>((object) this);
+      this._sharedMessenger.Value.Unregister<ClaimsUpdatedMessage>(this);
     }
 
     private void OnClaimsUpdated(object sender, ClaimsUpdatedMessage message)
@@ -142,7 +142,7 @@ namespace App.Claims
 
     private void SubscribeToClaimsUpdated()
     {
-      this._sharedMessenger.Value.Register<ClaimsUpdatedMessage>((object) this, new Action<object, ClaimsUpdatedMessage>(this.OnClaimsUpdated));
+      this._sharedMessenger.Value.Register<ClaimsUpdatedMessage>(this, new Action<object, ClaimsUpdatedMessage>(this.OnClaimsUpdated));
     }
 
     private void NavigateToExtras()

@@ -807,7 +807,7 @@ namespace App.Claims
             // the message type stays First.
             if (serviceArray.Any(HasNaturalTherapiesRemoved) && serviceArray.Count() == 4)
             {
-                var seen = await ((IPreferenceStore)this.applicationSettings.Value).GetBoolAsync(ApplicationSettings.ServiceSelection4NaturalTherapiesSeen);
+                var seen = await this.applicationSettings.Value.GetBoolAsync(ApplicationSettings.ServiceSelection4NaturalTherapiesSeen);
 
                 if (seen.GetValueOrDefault())
                 {
@@ -870,7 +870,7 @@ namespace App.Claims
             {
                 if (this.ServiceSelectionMessageType == ReferralKind.Sixth)
                 {
-                    await ((IPreferenceStore)this.applicationSettings.Value).SaveBoolAsync(ApplicationSettings.ServiceSelection4NaturalTherapiesSeen, true);
+                    await this.applicationSettings.Value.SaveBoolAsync(ApplicationSettings.ServiceSelection4NaturalTherapiesSeen, true);
                 }
             }
             finally

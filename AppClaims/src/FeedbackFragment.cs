@@ -140,19 +140,19 @@ namespace App.Claims
             textViewDescription = view?.FindViewById<Android.Views.View>(Resource.Id.textViewDescription) as Android.Widget.TextView;
             textViewDescriptionLabel = view?.FindViewById<Android.Views.View>(Resource.Id.textViewDescriptionLabel) as Android.Widget.TextView;
             switchContactDetails = view?.FindViewById<Android.Views.View>(Resource.Id.switchContactDetails) as Android.Widget.Switch;
-            viewDescription = view?.FindViewById<Android.Views.View>(Resource.Id.viewDescription) as Android.Views.View;
+            viewDescription = view?.FindViewById<Android.Views.View>(Resource.Id.viewDescription);
             textViewContactNameLabel = view?.FindViewById<Android.Views.View>(Resource.Id.textViewContactName) as Android.Widget.TextView;
             editContactName = view?.FindViewById<Android.Views.View>(Resource.Id.editTextContactName) as Android.Widget.EditText;
             textViewContactName = view?.FindViewById<Android.Views.View>(Resource.Id.textViewContactNameLabel) as Android.Widget.TextView;
-            viewContactName = view?.FindViewById<Android.Views.View>(Resource.Id.viewContactName) as Android.Views.View;
+            viewContactName = view?.FindViewById<Android.Views.View>(Resource.Id.viewContactName);
             textViewContactNumberLabel = view?.FindViewById<Android.Views.View>(Resource.Id.textViewContactNumber) as Android.Widget.TextView;
             editContactNumber = view?.FindViewById<Android.Views.View>(Resource.Id.editTextContactNumber) as Android.Widget.EditText;
             textViewContactNumber = view?.FindViewById<Android.Views.View>(Resource.Id.textViewContactNumberLabel) as Android.Widget.TextView;
-            viewContactNumber = view?.FindViewById<Android.Views.View>(Resource.Id.viewContactNumber) as Android.Views.View;
+            viewContactNumber = view?.FindViewById<Android.Views.View>(Resource.Id.viewContactNumber);
             textViewContactEmailAddressLabel = view?.FindViewById<Android.Views.View>(Resource.Id.textViewContactEmailAddress) as Android.Widget.TextView;
             editContactEmailAddress = view?.FindViewById<Android.Views.View>(Resource.Id.editTextContactEmailAddress) as Android.Widget.EditText;
             textViewContactEmailAddress = view?.FindViewById<Android.Views.View>(Resource.Id.textViewContactEmailAddressLabel) as Android.Widget.TextView;
-            viewContactEmailAddress = view?.FindViewById<Android.Views.View>(Resource.Id.viewContactEmailAddress) as Android.Views.View;
+            viewContactEmailAddress = view?.FindViewById<Android.Views.View>(Resource.Id.viewContactEmailAddress);
             buttonSendLabel = view?.FindViewById<Android.Views.View>(Resource.Id.buttonSendLabel) as Android.Widget.TextView;
             textViewContactDetailsLabel = view?.FindViewById<Android.Views.View>(Resource.Id.textViewContactDetailsLabel) as Android.Widget.TextView;
             buttonClose = view?.FindViewById<Android.Views.View>(Resource.Id.buttonClose) as Android.Widget.Button;
@@ -631,7 +631,7 @@ namespace App.Claims
         private bool IsInView(View view, ScrollView scrollView)
         {
             var rect = new Rect();
-            ((View)scrollView).GetDrawingRect(rect);
+            scrollView.GetDrawingRect(rect);
             var viewLocScrollView = view.Top;
             var viewLocBottomScrollView = viewLocScrollView + view.Height;
             if (rect.Top >= viewLocScrollView)

@@ -517,7 +517,7 @@ namespace App.Claims
       // contact errors the inline messages are left to explain the problem.
       if (!isFeedbackValid & isContactValid)
       {
-        await ((IDialogService)_snackBarService.Value).ShowError(AppResources.FeedbackContactDataError,
+        await _snackBarService.Value.ShowError(AppResources.FeedbackContactDataError,
           AppResources.ErrorDialogTitle, AppResources.OkButton, null);
         callback?.Invoke();
       }

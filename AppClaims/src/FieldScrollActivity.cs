@@ -213,13 +213,13 @@ namespace App.Claims
             {
                 // The field's Y in the scroll content, clamped at 0 so it cannot give a negative
                 // scroll target.
-                scrollView.SmoothScrollTo(0, (int)Math.Max(0f, (float)offsetViewBounds[1]));
+                scrollView.SmoothScrollTo(0, (int)Math.Max(0f, offsetViewBounds[1]));
                 return;
             }
 
             if (viewToScroll is NestedScrollView nestedScrollView)
             {
-                nestedScrollView.SmoothScrollTo(0, (int)Math.Max(0f, (float)offsetViewBounds[1]));
+                nestedScrollView.SmoothScrollTo(0, (int)Math.Max(0f, offsetViewBounds[1]));
             }
         }
 

@@ -254,11 +254,11 @@ namespace App.Claims
                 {
                     // Scrolls to the field's Y in the scroll content, clamped at 0 so it never
                     // gives a negative scroll; a field at Y = -40 scrolls to 0.
-                    ParentScrollView.SmoothScrollTo(0, (int)Math.Max(0f, (float)offsetViewBounds[1]));
+                    ParentScrollView.SmoothScrollTo(0, (int)Math.Max(0f, offsetViewBounds[1]));
                 }
                 else if (NestedScrollView != null)
                 {
-                    NestedScrollView.SmoothScrollTo(0, (int)Math.Max(0f, (float)offsetViewBounds[1]));
+                    NestedScrollView.SmoothScrollTo(0, (int)Math.Max(0f, offsetViewBounds[1]));
                 }
             }
         }

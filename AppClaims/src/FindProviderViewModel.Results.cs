@@ -125,7 +125,7 @@ namespace App.Claims
             // Unless the caller says the message was already shown, skip once the stored flag is
             // true. A missing flag counts as false, so the prompt can appear.
             if (!messageShown
-                && (await ((IPreferenceStore)lazyConnectivity.Value).GetBoolAsync(Constants.Properties.MembersFirstPlatinumOptionApiCallInteractedKey)).GetValueOrDefault(false))
+                && (await lazyConnectivity.Value.GetBoolAsync(Constants.Properties.MembersFirstPlatinumOptionApiCallInteractedKey)).GetValueOrDefault(false))
             {
                 return;
             }
@@ -148,7 +148,7 @@ namespace App.Claims
 
                 // The flag is saved only after the snackbar is shown, so a view that fails the
                 // location check can still prompt later.
-                await ((IPreferenceStore)lazyConnectivity.Value).SaveBoolAsync(Constants.Properties.MembersFirstPlatinumOptionApiCallInteractedKey, true);
+                await lazyConnectivity.Value.SaveBoolAsync(Constants.Properties.MembersFirstPlatinumOptionApiCallInteractedKey, true);
             }
         }
     }

@@ -210,7 +210,7 @@ namespace App.Claims
             LayoutInflater inflater = LayoutInflater.From(context);
             if (inflater == null)
                 throw new ApplicationException(StringTable3.Get(29336));
-            FloatView floatView = (FloatView)inflater.Inflate(Resource.Layout.view_float, (ViewGroup)null);
+            FloatView floatView = (FloatView)inflater.Inflate(Resource.Layout.view_float, null);
             if (floatView == null)
                 throw new InflateException(StringTable3.Get(29263));
             floatView.IconResource = Resource.Drawable.ic_chat_bubble;
@@ -267,7 +267,7 @@ namespace App.Claims
             floatView.FocusableInTouchMode = false;
             floatView.Clickable = false;
             View lastChild = contentView.GetChildAt(contentView.ChildCount - 1);
-            int? lastChildId = lastChild == null ? (int?)null : lastChild.Id;
+            int? lastChildId = lastChild == null ? null : lastChild.Id;
             // Places the button after the content's last child in traversal order. This does
             // nothing if that child has no id (-1 is still set) or is the button itself.
             if (lastChildId.HasValue && lastChildId.Value != floatView.Id)
@@ -347,7 +347,7 @@ namespace App.Claims
                 return;
             foreach (FloatView target in this.floatViews.Values)
             {
-                if (sender == (object)target)
+                if (sender == target)
                     continue;
                 string propertyName = e.PropertyName;
                 if (propertyName == null)

@@ -70,7 +70,7 @@ namespace App.Claims
                 // The storage service is cast to IPreferenceStore, so the registered
                 // implementation must also implement that interface or this throws
                 // InvalidCastException.
-                var value = await ((IPreferenceStore)this.storageService.Value).GetStringAsync(StringTable3.GetString(41082));
+                var value = await this.storageService.Value.GetStringAsync(StringTable3.GetString(41082));
 
                 this.analyticsService.Value.LogEvent(
                     StringTable.Text381,
@@ -79,7 +79,7 @@ namespace App.Claims
                     false,
                     null);
 
-                ((INavigationService)this.navigationService.Value).NavigateTo(StringTable3.GetString(41027), false);
+                this.navigationService.Value.NavigateTo(StringTable3.GetString(41027), false);
             }
         }
 
@@ -95,7 +95,7 @@ namespace App.Claims
         private async Task FetchAndLogAsync()
         {
             // Runs without the logout lock, so it may overlap a logout that is in progress.
-            var value = await ((IPreferenceStore)this.storageService.Value).GetStringAsync(StringTable3.GetString(41103));
+            var value = await this.storageService.Value.GetStringAsync(StringTable3.GetString(41103));
 
             this.analyticsService.Value.LogEvent(
                 StringTable2.Text085,

@@ -208,7 +208,7 @@ namespace App.Claims
                 // The y position within the scroll content is clamped at zero so the scroll is
                 // never negative.
                 ScrollContainer.GetLocationInWindow(containerLocation);
-                ScrollContainer.SmoothScrollTo(0, (int) Math.Max(0, location[1] - containerLocation[1] + ScrollContainer.ScrollY));
+                ScrollContainer.SmoothScrollTo(0, Math.Max(0, location[1] - containerLocation[1] + ScrollContainer.ScrollY));
             }
             else
             {
@@ -218,7 +218,7 @@ namespace App.Claims
                 }
 
                 NestedScrollContainer.GetLocationInWindow(containerLocation);
-                NestedScrollContainer.SmoothScrollTo(0, (int) Math.Max(0, location[1] - containerLocation[1] + NestedScrollContainer.ScrollY));
+                NestedScrollContainer.SmoothScrollTo(0, Math.Max(0, location[1] - containerLocation[1] + NestedScrollContainer.ScrollY));
             }
         }
 

@@ -117,7 +117,7 @@ namespace App.Claims
 
 		public void OnClick(Android.Views.View view)
 		{
-			((Android.App.Activity)(this.Activity)).OnBackPressed();
+			this.Activity.OnBackPressed();
 		}
 
 		protected virtual void OnBeforePageChange(int position, bool forward, ref bool cancel)

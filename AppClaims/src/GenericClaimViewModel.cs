@@ -671,7 +671,7 @@ namespace App.Claims
                 return;
             }
 
-            await ((IDialogService)this.dialogBox.Value).ShowMessage(title, message, AppResources.OkButton, this.CloseStoredClaim);
+            await this.dialogBox.Value.ShowMessage(title, message, AppResources.OkButton, this.CloseStoredClaim);
         }
 
         /// <summary>

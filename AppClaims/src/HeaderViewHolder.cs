@@ -38,6 +38,6 @@ public class HeaderViewHolder : RecyclerView.ViewHolder
     int horizontalPadding = (int) DensityExtensions.ToPixels(50f);
     int verticalPadding = context.Resources.GetDimensionPixelSize(Resource.Dimension.drawer_section_header_vertical_padding);
     textView.SetPadding(horizontalPadding, verticalPadding, horizontalPadding, verticalPadding);
-    return new HeaderViewHolder((global::Android.Views.View) textView);
+    return new HeaderViewHolder(textView);
   }
 }

@@ -278,13 +278,13 @@ namespace App.Claims
                     // above it and the text just below.
                     constraintSet.SetGuidelinePercent(guideline.Id, 0.5f);
 
-                    constraintSet.Connect(loadingProgressBar.Id, (int)ConstraintSet.Start, loadingOverlay.Id, (int)ConstraintSet.Start);
-                    constraintSet.Connect(loadingProgressBar.Id, (int)ConstraintSet.End, loadingOverlay.Id, (int)ConstraintSet.End);
-                    constraintSet.Connect(loadingProgressBar.Id, (int)ConstraintSet.Bottom, guideline.Id, (int)ConstraintSet.Top);
+                    constraintSet.Connect(loadingProgressBar.Id, ConstraintSet.Start, loadingOverlay.Id, ConstraintSet.Start);
+                    constraintSet.Connect(loadingProgressBar.Id, ConstraintSet.End, loadingOverlay.Id, ConstraintSet.End);
+                    constraintSet.Connect(loadingProgressBar.Id, ConstraintSet.Bottom, guideline.Id, ConstraintSet.Top);
 
-                    constraintSet.Connect(loadingText.Id, (int)ConstraintSet.Start, loadingOverlay.Id, (int)ConstraintSet.Start);
-                    constraintSet.Connect(loadingText.Id, (int)ConstraintSet.End, loadingOverlay.Id, (int)ConstraintSet.End);
-                    constraintSet.Connect(loadingText.Id, (int)ConstraintSet.Top, loadingProgressBar.Id, (int)ConstraintSet.Bottom);
+                    constraintSet.Connect(loadingText.Id, ConstraintSet.Start, loadingOverlay.Id, ConstraintSet.Start);
+                    constraintSet.Connect(loadingText.Id, ConstraintSet.End, loadingOverlay.Id, ConstraintSet.End);
+                    constraintSet.Connect(loadingText.Id, ConstraintSet.Top, loadingProgressBar.Id, ConstraintSet.Bottom);
 
                     constraintSet.ApplyTo(loadingOverlay);
                     loadingOverlay.Invalidate();

@@ -84,7 +84,7 @@ public override global::Android.Views.View OnCreateView(LayoutInflater inflater,
 			protected override void AttachBindings() {
 			base.AttachBindings();
 			// Reloads the web view each time HelpContentsHtml changes.
-			RegisterBinding<string, string>(BindingExtensions.BindProperty<string>(this, (Expression<Func<string>>)(() => ViewModel.HelpContentsHtml), ListStyle.First, null, null).WhenSourceChanged(new Action(LoadHelpContents)));
+			RegisterBinding<string, string>(BindingExtensions.BindProperty<string>(this, () => ViewModel.HelpContentsHtml, ListStyle.First, null, null).WhenSourceChanged(new Action(LoadHelpContents)));
 			}
 			protected override void ReleaseAndroidReferences() {
 			base.ReleaseAndroidReferences();

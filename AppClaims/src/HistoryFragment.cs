@@ -467,7 +467,7 @@ public class HistoryFragment : BaseFragment<ClaimsHistoryViewModel>, IOnClickLis
         statusTypeSpinner!.Adapter = statusTypeSpinnerAdapter;
 
         // Setup Periods Spinner
-        periodsSpinnerAdapter = new ArrayAdapter(Activity!, Resource.Layout.spinner_named_item, (System.Collections.IList)ViewModel.Years);
+        periodsSpinnerAdapter = new ArrayAdapter(Activity!, Resource.Layout.spinner_named_item, ViewModel.Years);
         periodsSpinnerAdapter.SetDropDownViewResource(Resource.Layout.simple_layout_dropdown);
         periodsSpinner!.Adapter = periodsSpinnerAdapter;
 

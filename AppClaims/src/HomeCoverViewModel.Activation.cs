@@ -78,7 +78,7 @@ public partial class HomeCoverViewModel : DeactivatableBase, IClaimServiceSelect
         if (!delayEnabled)
             return;
         this.coverStateSource.Value.LogEvent(AnalyticsEvents.HomeNavigated, null, false, false, null);
-        ((NavigationService) this.lazyNavigator.Value).NavigateTo(ResourceStrings.GetString(12739), (object) false);
+        ((NavigationService) this.lazyNavigator.Value).NavigateTo(ResourceStrings.GetString(12739), false);
         await Task.Delay(100);
         await this.LoadItemsAsync();
     }

@@ -59,7 +59,7 @@ namespace App.Claims
                     return false;
                 }
 
-                var isDomesticGPPilotEligible = await ((IDataStore)this.appLifetimeKeystore.Value).GetBoolAsync(ResourceStrings.GetString(13987), (IMembershipIdentifier)policy);
+                var isDomesticGPPilotEligible = await ((IDataStore)this.appLifetimeKeystore.Value).GetBoolAsync(ResourceStrings.GetString(13987), policy);
                 token.ThrowIfCancellationRequested();
                 if (!isDomesticGPPilotEligible.GetValueOrDefault())
                 {
@@ -71,7 +71,7 @@ namespace App.Claims
                 await Task.Delay(100, token);
                 token.ThrowIfCancellationRequested();
 
-                var lastShownDate = await ((IDataStore)this.secureKeyStore.Value).GetDateTimeAsync(ResourceStrings.GetString(14028), (IMembershipIdentifier)policy);
+                var lastShownDate = await ((IDataStore)this.secureKeyStore.Value).GetDateTimeAsync(ResourceStrings.GetString(14028), policy);
                 // The offer is due when it has never been shown or when the last showing plus
                 // pollInterval lies in the past, measured in UTC.
                 if (!lastShownDate.HasValue || lastShownDate.Value.Add(pollInterval) < DateTime.UtcNow)
@@ -118,7 +118,7 @@ namespace App.Claims
             // The seen flag is saved before the dialog opens, so the warning is shown at most once
             // even if the dialog or logout fails.
             await ((IDataStore)this.secureKeyStore.Value).SaveBoolAsync(ResourceStrings.GetString(14077), true);
-            await ((IDialogService)this.rebateSource.Value).ShowMessage(
+            await this.rebateSource.Value.ShowMessage(
                 message,
                 AppResources.CoverNotCommencedTitle,
                 AppResources.OkButton,

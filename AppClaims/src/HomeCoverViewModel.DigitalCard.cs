@@ -40,14 +40,14 @@ namespace App.Claims
                     return;
                 }
 
-                bool? alreadyShown = await ((IDataStore)secureKeyStore.Value).GetBoolAsync(ResourceStrings.GetString(12663), (IMembershipIdentifier)coverType);
+                bool? alreadyShown = await ((IDataStore)secureKeyStore.Value).GetBoolAsync(ResourceStrings.GetString(12663), coverType);
                 token.ThrowIfCancellationRequested();
                 if (alreadyShown.GetValueOrDefault() && !forceRefresh)
                 {
                     return;
                 }
 
-                DateTime? lastShown = await ((IDataStore)secureKeyStore.Value).GetDateTimeAsync(ResourceStrings.GetString(12699), (IMembershipIdentifier)coverType);
+                DateTime? lastShown = await ((IDataStore)secureKeyStore.Value).GetDateTimeAsync(ResourceStrings.GetString(12699), coverType);
                 token.ThrowIfCancellationRequested();
                 // The page is skipped while lastShown plus retryInterval is today or later; with a
                 // 7-day interval, a date of the 1st suppresses it through the 8th. forceRefresh

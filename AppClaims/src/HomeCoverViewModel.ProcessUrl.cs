@@ -12,7 +12,7 @@ namespace App.Claims
         {
             // A non-empty queue switches the prompt to the file deletion warning.
             bool hasItems = await productSheetSource.Value.HasItemsInQueueAsync();
-            await ((IDialogService)rebateSource.Value).ShowMessage(
+            await rebateSource.Value.ShowMessage(
                 hasItems
                     ? AppResources.MenuSignoutFileDeletionMessage
                     : AppResources.MainMenuUpliftSignoutMessage,

@@ -305,7 +305,7 @@ namespace App.Claims
             var totalHeight = this.scrollView is null ? 0 : (this.scrollView.GetChildAt(0)?.Height ?? 0) - this.scrollView.Height;
             // A range of zero or less yields 0 rather than dividing by zero. With a range of 1000
             // and ScrollY 100 the result is 10, in percent of the range.
-            var percentageToScroll = totalHeight > 0 ? (float)e.ScrollY / (float)totalHeight * 100 : 0;
+            var percentageToScroll = totalHeight > 0 ? e.ScrollY / (float)totalHeight * 100 : 0;
             // Alpha and scale change only for a positive percentage. At 0 the header image and
             // arrow keep whatever values they were last given.
             switch (percentageToScroll > 0)
@@ -475,7 +475,7 @@ namespace App.Claims
                             return;
                         }
 
-                        var alertViewContainer = alertPlugin.GetAlertsContainerView(this.alertContainer, this.LayoutInflater, (ILifecycleOwner)this);
+                        var alertViewContainer = alertPlugin.GetAlertsContainerView(this.alertContainer, this.LayoutInflater, this);
                         // From here on the view the plugin returns is used as the alert container,
                         // so later refreshes clear and fill that view.
                         this.alertContainer = alertViewContainer;
@@ -553,12 +553,12 @@ namespace App.Claims
             {
                 // The plugin builds its alerts inside the current container and the returned view
                 // replaces it for later updates.
-                this.alertContainer = alertPlugin.GetAlertsContainerView(this.alertContainer!, this.LayoutInflater, (ILifecycleOwner)this);
+                this.alertContainer = alertPlugin.GetAlertsContainerView(this.alertContainer!, this.LayoutInflater, this);
             });
         }
         private void InitializeHometileAsync(INativeHomeTilePlugin tilePlugin, IHomeTilePlugin homeTilePlugin)
         {
-            var tileView = tilePlugin.GetHomeTileView(this.LayoutInflater, (ILifecycleOwner)this);
+            var tileView = tilePlugin.GetHomeTileView(this.LayoutInflater, this);
             // An Android view can have only one parent. A tile view the plugin reuses is detached
             // first, otherwise AddView below would throw.
             var parentView = (ViewGroup?)tileView.Parent;

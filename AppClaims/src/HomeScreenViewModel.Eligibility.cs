@@ -11,7 +11,7 @@ namespace App.Claims
         {
             // A true result means the user chose the message-us button; the closing event below is
             // logged for both choices.
-            if (await ((IDialogService)this.SettingsServiceLazy.Value).ShowMessage(isAccountIssue ? AppResources.AccountIssueBodyLabel : AppResources.OverduePaymentAlertBody, isAccountIssue ? AppResources.AccountIssueTitleLabel : AppResources.OverduePaymentAlertMessage, AppResources.MessageUsLabel, AppResources.CancelButton, null))
+            if (await this.SettingsServiceLazy.Value.ShowMessage(isAccountIssue ? AppResources.AccountIssueBodyLabel : AppResources.OverduePaymentAlertBody, isAccountIssue ? AppResources.AccountIssueTitleLabel : AppResources.OverduePaymentAlertMessage, AppResources.MessageUsLabel, AppResources.CancelButton, null))
             {
                 this.LogAnalyticsEvent(StringTable.Text371, Array.Empty<KeyValuePair<string, string>>());
                 await this.WaitForSyncAsync();
@@ -67,7 +67,7 @@ namespace App.Claims
             }
 
             string key = StringTable3.GetString(43631) + item.Id.Value.ToString(StringTable3.GetString(43623));
-            DateTime? dateTime = await ((IPreferenceStore)this.MembersServiceLazy.Value).GetDateTimeAsync(key);
+            DateTime? dateTime = await this.MembersServiceLazy.Value.GetDateTimeAsync(key);
 
             Guid? id = item.Id;
             Guid expiringItemId = new Guid(StringTable3.GetString(43621));
@@ -90,7 +90,7 @@ namespace App.Claims
                 return false;
             }
 
-            DateTime? dateTime = await ((IPreferenceStore)this.MembersServiceLazy.Value).GetDateTimeAsync(banner.DismissKey);
+            DateTime? dateTime = await this.MembersServiceLazy.Value.GetDateTimeAsync(banner.DismissKey);
             if (banner.BannerMessageType == ReasonCode.Second)
             {
                 // Banners of type Second expire like the timed item: hidden only while the gap

@@ -53,7 +53,7 @@ namespace App.Claims
                 this.LoadCount++;
             }
 
-            this.HomeScreenItems.Insert(index, (HomeScreenItemBase)item);
+            this.HomeScreenItems.Insert(index, item);
         }
 
         /// <summary>
@@ -73,7 +73,7 @@ namespace App.Claims
             NotifyingCollection<HomeScreenItemBase> items = this.HomeScreenItems;
             if (!viewModel.IsVisible)
             {
-                items.Remove((HomeScreenItemBase)viewModel.HomeScreenItem);
+                items.Remove(viewModel.HomeScreenItem);
             }
             else
             {
@@ -86,10 +86,10 @@ namespace App.Claims
                     if (other == viewModel)
                     {
                         HomeScreenItem homeScreenItem = viewModel.HomeScreenItem;
-                        items.Remove((HomeScreenItemBase)homeScreenItem);
+                        items.Remove(homeScreenItem);
                         // Removing the card before inserting it stops it from appearing twice when
                         // it is already in the list.
-                        items.Insert(index, (HomeScreenItemBase)homeScreenItem);
+                        items.Insert(index, homeScreenItem);
                         break;
                     }
 
@@ -142,9 +142,9 @@ namespace App.Claims
                     return;
                 }
 
-                if (this.HomeScreenItems.Contains((HomeScreenItemBase)removedItem))
+                if (this.HomeScreenItems.Contains(removedItem))
                 {
-                    this.HomeScreenItems.Remove((HomeScreenItemBase)removedItem);
+                    this.HomeScreenItems.Remove(removedItem);
                     // The urgent and non-urgent counters fix the insert positions, so each one
                     // drops only when its card really was in the list.
                     if (removedItem.ItemType == Bravavel.Mobile.MyBravavel.Core.Model.HomeScreenItemType.Urgent)
@@ -195,12 +195,12 @@ namespace App.Claims
 
         private void NavigateToPrimaryPage()
         {
-            ((INavigationService)this.ClaimsServiceLazy.Value).NavigateTo(StringTable3.GetString(44814));
+            this.ClaimsServiceLazy.Value.NavigateTo(StringTable3.GetString(44814));
         }
 
         private void NavigateToSecondaryPage()
         {
-            ((INavigationService)this.ClaimsServiceLazy.Value).NavigateTo(StringTable3.GetString(45294));
+            this.ClaimsServiceLazy.Value.NavigateTo(StringTable3.GetString(45294));
         }
     }
 }

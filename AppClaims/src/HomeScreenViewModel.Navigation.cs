@@ -23,7 +23,7 @@ namespace App.Claims
             bool isFormSavedLocally = await this.TelemetryLazy.Value.HasItemsInQueueAsync();
             // The last argument is the callback run when the member confirms with the sign-out
             // button; cancelling runs nothing.
-            await ((IDialogService)this.SettingsServiceLazy.Value).ShowMessage(
+            await this.SettingsServiceLazy.Value.ShowMessage(
                     isFormSavedLocally ? AppResources.MenuSignoutFileDeletionMessage : AppResources.MainMenuUpliftSignoutMessage,
                     AppResources.MainMenuUpliftSignoutTitle,
                     AppResources.MenuSignOut,
@@ -73,12 +73,12 @@ namespace App.Claims
                         }
                         else
                         {
-                            ((INavigationService)this.ClaimsServiceLazy.Value).NavigateTo(isPremiumService ? MyBravavelNavigationWebPath.ManageMyPayment : MyBravavelNavigationWebPath.MakePayment);
+                            this.ClaimsServiceLazy.Value.NavigateTo(isPremiumService ? MyBravavelNavigationWebPath.ManageMyPayment : MyBravavelNavigationWebPath.MakePayment);
                         }
                     }
                     else
                     {
-                        ((INavigationService)this.ClaimsServiceLazy.Value).NavigateTo(isPremiumService ? MyBravavelNavigationWebPath.ManageMyPayment : MyBravavelNavigationWebPath.MakePayment);
+                        this.ClaimsServiceLazy.Value.NavigateTo(isPremiumService ? MyBravavelNavigationWebPath.ManageMyPayment : MyBravavelNavigationWebPath.MakePayment);
                     }
                 }
                 else

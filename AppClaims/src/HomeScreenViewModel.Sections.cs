@@ -17,52 +17,52 @@ public partial class HomeScreenViewModel
 
     void OpenFirstSection()
     {
-        ((INavigationService)ClaimsServiceLazy.Value).NavigateTo(
+        ClaimsServiceLazy.Value.NavigateTo(
             StringTable3.GetString(44085));
     }
 
     void OpenSecondSection()
     {
-        ((INavigationService)ClaimsServiceLazy.Value)
+        ClaimsServiceLazy.Value
             .NavigateTo(StringTable3.GetString(44032), this);
     }
 
     void OpenThirdSection()
     {
-        ((INavigationService)ClaimsServiceLazy.Value).NavigateTo(StringTable3.GetString(44055));
+        ClaimsServiceLazy.Value.NavigateTo(StringTable3.GetString(44055));
     }
 
     void OpenFourthSection()
     {
-        ((INavigationService)ClaimsServiceLazy.Value).NavigateTo(StringTable3.GetString(45047));
+        ClaimsServiceLazy.Value.NavigateTo(StringTable3.GetString(45047));
     }
 
     void OpenFifthSection()
     {
-        ((INavigationService)ClaimsServiceLazy.Value).NavigateTo(StringTable3.GetString(44992));
+        ClaimsServiceLazy.Value.NavigateTo(StringTable3.GetString(44992));
     }
 
     void OpenSixthSection()
     {
-        ((INavigationService)ClaimsServiceLazy.Value)
+        ClaimsServiceLazy.Value
             .NavigateTo(StringTable3.GetString(45021));
     }
 
     void OpenSeventhSection()
     {
-        ((INavigationService)ClaimsServiceLazy.Value)
+        ClaimsServiceLazy.Value
             .NavigateTo(StringTable3.GetString(45015));
     }
 
     void OpenEighthSection()
     {
-        ((INavigationService)ClaimsServiceLazy.Value)
+        ClaimsServiceLazy.Value
             .NavigateTo(StringTable3.GetString(44989));
     }
 
     void OpenNinthSection()
     {
-        ((INavigationService)ClaimsServiceLazy.Value)
+        ClaimsServiceLazy.Value
             .NavigateTo(StringTable3.GetString(44943));
     }
 
@@ -103,12 +103,12 @@ public partial class HomeScreenViewModel
 
     void OpenTenthSection()
     {
-        ((INavigationService)ClaimsServiceLazy.Value).NavigateTo(StringTable3.GetString(44842));
+        ClaimsServiceLazy.Value.NavigateTo(StringTable3.GetString(44842));
     }
 
     void OpenCardAndLogShare()
     {
-        ((INavigationService)ClaimsServiceLazy.Value).NavigateTo(StringTable3.GetString(44833));
+        ClaimsServiceLazy.Value.NavigateTo(StringTable3.GetString(44833));
         // Navigation is requested before the share event is logged.
         LogAnalyticsEvent(StringTable.Text067, System.Array.Empty<KeyValuePair<string, string>>());
     }

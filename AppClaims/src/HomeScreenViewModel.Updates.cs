@@ -11,7 +11,7 @@ namespace App.Claims
         {
             if (await ProviderServiceLazy.Value.IsFeatureOnAsync())
             {
-                ((INavigationService)ClaimsServiceLazy.Value).NavigateTo(StringTable3.Get(42986));
+                ClaimsServiceLazy.Value.NavigateTo(StringTable3.Get(42986));
                 LogAnalyticsEvent(StringTable.Text365);
             }
             else

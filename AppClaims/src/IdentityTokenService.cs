@@ -131,7 +131,7 @@ namespace App.Claims
 
         private async Task<string> GetAccessTokenForRelyingPartyAsync(CancellationToken cancellationToken)
         {
-            var useRelyingPartyApi = await ((IPreferenceStore)storageService.Value).GetBoolAsync("INFO-142-useEncandaV4RelyingPartyAPI");
+            var useRelyingPartyApi = await storageService.Value.GetBoolAsync("INFO-142-useEncandaV4RelyingPartyAPI");
             // A missing preference counts as off.
             if (useRelyingPartyApi.GetValueOrDefault())
             {

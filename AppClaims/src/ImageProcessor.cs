@@ -200,8 +200,8 @@ namespace App.Claims
                     {
                         // The smaller ratio keeps the aspect ratio: 4000x3000 with maxSize 1000
                         // gives 0.25, so the target is 1000x750.
-                        float widthRatio = (float)maxSize / (float)width;
-                        float heightRatio = (float)maxSize / (float)height;
+                        float widthRatio = maxSize / (float)width;
+                        float heightRatio = maxSize / (float)height;
                         float number = Math.Min(widthRatio, heightRatio);
                         result = await ResizeImageAsync(path, (int)(width * number), (int)(height * number));
                     }

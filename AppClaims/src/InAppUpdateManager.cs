@@ -87,7 +87,7 @@ public class InAppUpdateManager : UpdateCheckerBase
         // immediate update is resumed.
         return (updateStatus.Equals(UpdateAvailability.UpdateAvailable)
                 || updateStatus.Equals(UpdateAvailability.DeveloperTriggeredUpdateInProgress))
-            && this.appUpdateInfo.IsUpdateTypeAllowed((int)AppUpdateType.Immediate);
+            && this.appUpdateInfo.IsUpdateTypeAllowed(AppUpdateType.Immediate);
     }
 
     protected override void Dispose(bool disposing)
@@ -119,7 +119,7 @@ public class InAppUpdateManager : UpdateCheckerBase
 
         TaskCompletionSource<bool> onComplete = new TaskCompletionSource<bool>();
 
-        this.AppUpdateManager.StartUpdateFlow(this.appUpdateInfo, activity, AppUpdateOptions.DefaultOptions((int)AppUpdateType.Immediate))
+        this.AppUpdateManager.StartUpdateFlow(this.appUpdateInfo, activity, AppUpdateOptions.DefaultOptions(AppUpdateType.Immediate))
             .AddOnCompleteListener(new UpdateFlowCompleteListener(onComplete));
 
         // Completes when the flow ends, whether it succeeded or not; the outcome is not reported

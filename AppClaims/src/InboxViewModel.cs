@@ -720,7 +720,7 @@ namespace App.Claims
 
             string title = isConnectionError ? AppResources.NoInternetConnection : AppResources.GenericErrorDialogTitle;
             string message = isConnectionError ? AppResources.ConnectToNetwork : AppResources.GenericErrorDialogMessage;
-            await ((IDialogService)this.dialogServiceLazy.Value).ShowMessage(message, title);
+            await this.dialogServiceLazy.Value.ShowMessage(message, title);
             this.analyticsServiceLazy.Value.LogEvent(StringTable.Text376, new List<KeyValuePair<string, string>>
             {
                 new KeyValuePair<string, string>(StringTable.Text019, description),

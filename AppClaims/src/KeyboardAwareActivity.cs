@@ -216,7 +216,7 @@ namespace App.Claims
 
             // The keyboard counts as open when it covers more than 15% of the height; for example,
             // with a 2000 px root, a gap over 300 px.
-            if ((double)keypadHeight > (double)screenHeight * 0.15)
+            if (keypadHeight > screenHeight * 0.15)
             {
                 if (!this.isKeyboardOpen)
                 {

@@ -621,7 +621,7 @@ namespace App.Claims
         /// </summary>
         private async void ForgotPin()
         {
-            await ((IDialogService)this.userFeedbackService.Value).ShowMessage(AppResources.LoginScreenForgotPasswordConfirm, string.Empty, AppResources.Yes, AppResources.No, this.OnForgotPinConfirmed);
+            await this.userFeedbackService.Value.ShowMessage(AppResources.LoginScreenForgotPasswordConfirm, string.Empty, AppResources.Yes, AppResources.No, this.OnForgotPinConfirmed);
         }
 
         private async Task SubmitPinAsync()
@@ -756,7 +756,7 @@ namespace App.Claims
             // A success resets the counter to zero and a failure adds one. The value is saved
             // after every check, so it is written even when unchanged.
             this.unsuccessfulAttempts = isValid ? 0 : this.unsuccessfulAttempts + 1;
-            await ((IPreferenceStore)this.localStorageService.Value).SaveIntAsync(StringTable3.Get(45178), this.unsuccessfulAttempts);
+            await this.localStorageService.Value.SaveIntAsync(StringTable3.Get(45178), this.unsuccessfulAttempts);
             return isValid;
         }
 
@@ -770,7 +770,7 @@ namespace App.Claims
             // counter.
             if (attempts >= 5)
             {
-                await ((IDialogService)this.userFeedbackService.Value).ShowMessage(AppResources.LockScreenLoggedOut, string.Empty);
+                await this.userFeedbackService.Value.ShowMessage(AppResources.LockScreenLoggedOut, string.Empty);
                 this.Logout(false);
                 return;
             }

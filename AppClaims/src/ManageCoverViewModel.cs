@@ -482,7 +482,7 @@ namespace App.Claims
 
             // This cast assumes the storage service also implements IPreferenceStore. If it does
             // not, the cast throws, and AsyncUpdateUi turns that into the generic error toast.
-            IPreferenceStore preferences = (IPreferenceStore)this.storageService.Value;
+            IPreferenceStore preferences = this.storageService.Value;
             DateTime? savedDate = await preferences.GetDateTimeAsync(PreferenceKeys.ManageCoverMessageShownDate);
             // On the first visit the current time is stored, and this starts the display window.
             if (!savedDate.HasValue)
@@ -599,7 +599,7 @@ namespace App.Claims
                 // always fails the 30-day check.
                 this.ShowMessage = false;
 
-                await ((IPreferenceStore)this.storageService.Value).SaveDateTimeAsync(PreferenceKeys.ManageCoverMessageShownDate, DateTime.MinValue);
+                await this.storageService.Value.SaveDateTimeAsync(PreferenceKeys.ManageCoverMessageShownDate, DateTime.MinValue);
             }
 
             // Track each slide and right click on item.

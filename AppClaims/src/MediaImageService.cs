@@ -65,7 +65,7 @@ namespace App.Claims
 
                             // Runs the query synchronously on the handler thread, so the result is
                             // ready before TrySetResult below.
-                            var cursor = cursorLoader.LoadInBackground() as Android.Database.ICursor;
+                            var cursor = cursorLoader.LoadInBackground();
 
                             // Zero is returned when there is no cursor, no rows, or the ID column
                             // cannot be read.

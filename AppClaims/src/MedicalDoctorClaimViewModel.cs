@@ -1127,7 +1127,7 @@ namespace App.Claims
             ClaimErrorMessages.GetErrorMessages(rawStatus?.ClaimResult, out var title, out var message);
             if (!string.IsNullOrEmpty(title) && !string.IsNullOrEmpty(message))
             {
-                await ((IDialogService)this.dialogService.Value).ShowMessage(title, message, AppResources.OkButton, this.CloseStoredClaim);
+                await this.dialogService.Value.ShowMessage(title, message, AppResources.OkButton, this.CloseStoredClaim);
             }
             else
             {

@@ -732,7 +732,7 @@ namespace App.Claims
             ClaimErrorMessages.GetErrorMessages(responseStatus?.ClaimResult, out var title, out var message);
             if (!string.IsNullOrEmpty(title) && !string.IsNullOrEmpty(message))
             {
-                await ((IDialogService)_userFeedbackService.Value).ShowMessage(title, message, AppResources.OkButton, CloseStoredClaim);
+                await _userFeedbackService.Value.ShowMessage(title, message, AppResources.OkButton, CloseStoredClaim);
             }
             else
             {

@@ -44,7 +44,7 @@ namespace App.Claims
         /// </summary>
         public static string GetPaymentFrequencyText(this CoverPremiumDetails details)
         {
-			System.Nullable<Bravavel.Mobile.MyBravavel.Core.Networking.Models.Membership.PremiumPaymentFrequency> frequency = details == null ? (System.Nullable<Bravavel.Mobile.MyBravavel.Core.Networking.Models.Membership.PremiumPaymentFrequency>) null : details.PaymentFrequency;
+			System.Nullable<Bravavel.Mobile.MyBravavel.Core.Networking.Models.Membership.PremiumPaymentFrequency> frequency = details == null ? null : details.PaymentFrequency;
 
             if (frequency == null)
             {

@@ -242,7 +242,7 @@ namespace App.Claims
             }
 
             digitalCardView.Data = retrievedLocalMembershipCard;
-            Android.App.Activity activity = (Android.App.Activity)Activity;
+            Android.App.Activity activity = Activity;
             if (activity == null)
             {
                 return;

@@ -325,7 +325,7 @@ namespace App.Claims
                 // TargetIdentifier to implement IEquatable<IMembershipIdentifier>, otherwise it
                 // throws InvalidCastException.
                 return identifier != null
-                       && !((IEquatable<IMembershipIdentifier>)TargetIdentifier).Equals(identifier);
+                       && !TargetIdentifier.Equals(identifier);
             }
 
             internal Task ApplyIdentifierAsync(IMembershipIdentifier identifier)
@@ -340,7 +340,7 @@ namespace App.Claims
                 // The cast requires the identifier to implement IEquatable<IMembershipIdentifier>.
                 return Owner.GetOrStartMembershipTask(
                     identifier,
-                    ((IEquatable<IMembershipIdentifier>)identifier).Equals(TargetIdentifier),
+                    identifier.Equals(TargetIdentifier),
                     Token);
             }
         }

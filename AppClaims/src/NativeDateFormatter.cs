@@ -23,7 +23,7 @@ namespace App.Claims
                 finally
                 {
                     int formatIsNull;
-                    if ((object)simpleDateFormat != null)
+                    if (simpleDateFormat != null)
                     {
                         formatIsNull = 0;
                     }
@@ -65,7 +65,7 @@ namespace App.Claims
                     }
                     finally
                     {
-                        if ((object)date != null)
+                        if (date != null)
                         {
                             date.Dispose();
                         }
@@ -78,7 +78,7 @@ namespace App.Claims
             }
             finally
             {
-                if ((object)dateFormat != null)
+                if (dateFormat != null)
                 {
                     dateFormat.Dispose();
                 }
@@ -106,7 +106,7 @@ namespace App.Claims
                 finally
                 {
                     int dateFormatIsNull;
-                    if ((object)dateFormat != null)
+                    if (dateFormat != null)
                     {
                         dateFormatIsNull = 0;
                     }
@@ -123,7 +123,7 @@ namespace App.Claims
             finally
             {
                 int dateIsNull;
-                if ((object)date != null)
+                if (date != null)
                 {
                     dateIsNull = 0;
                 }
@@ -158,7 +158,7 @@ namespace App.Claims
                 finally
                 {
                     int timeFormatIsNull;
-                    if ((object)dateFormat != null)
+                    if (dateFormat != null)
                     {
                         timeFormatIsNull = 0;
                     }
@@ -175,7 +175,7 @@ namespace App.Claims
             finally
             {
                 int dateIsNull;
-                if ((object)date != null)
+                if (date != null)
                 {
                     dateIsNull = 0;
                 }
@@ -208,7 +208,7 @@ namespace App.Claims
             }
             dateFormat = DateFormat.GetDateInstance(DateFormat.Short);
             SimpleDateFormat simpleDateFormat = dateFormat as SimpleDateFormat;
-            if ((object)simpleDateFormat == null)
+            if (simpleDateFormat == null)
             {
                 return dateFormat;
             }
@@ -244,7 +244,7 @@ namespace App.Claims
                 }
                 dateFormat = DateFormat.GetTimeInstance(DateFormat.Short);
                 SimpleDateFormat longFormat = dateFormat as SimpleDateFormat;
-                if ((object)longFormat != null)
+                if (longFormat != null)
                 {
                     string pattern = longFormat.ToLocalizedPattern();
                     pattern = pattern.Replace(StringTable3.Get(25914), StringTable3.Get(26072));
@@ -264,7 +264,7 @@ namespace App.Claims
             }
             dateFormat = DateFormat.GetTimeInstance(DateFormat.Short);
             SimpleDateFormat simpleDateFormat = dateFormat as SimpleDateFormat;
-            if ((object)simpleDateFormat == null)
+            if (simpleDateFormat == null)
             {
                 return dateFormat;
             }

@@ -34,7 +34,7 @@ public abstract class NetworkAwareViewModel : DeactivatableBase
 			// A forced notice always shows and restarts the throttle, so unforced notices within
 			// the interval are suppressed.
 			_lastMessageShownUtc = DateTime.UtcNow;
-			await ((IDialogService)_dialogService.Value).ShowMessage(AppResources.NoInternetConnectionDescription, AppResources.NoInternetConnectionTitle, AppResources.OkButton);
+			await _dialogService.Value.ShowMessage(AppResources.NoInternetConnectionDescription, AppResources.NoInternetConnectionTitle, AppResources.OkButton);
 		}
 		else
 		{
@@ -46,7 +46,7 @@ public abstract class NetworkAwareViewModel : DeactivatableBase
 				// Stamped before awaiting the dialog, so another message arriving while it is open
 				// is suppressed.
 				_lastMessageShownUtc = DateTime.UtcNow;
-				await ((IDialogService)_dialogService.Value).ShowMessage(AppResources.NoInternetConnectionDescription, AppResources.NoInternetConnectionTitle, AppResources.OkButton);
+				await _dialogService.Value.ShowMessage(AppResources.NoInternetConnectionDescription, AppResources.NoInternetConnectionTitle, AppResources.OkButton);
 			}
 		}
 	}

@@ -61,7 +61,7 @@ namespace App.Claims
         {
             using (await ConfigLoader.LockAsync().ConfigureAwait(false))
             {
-                var serializedNotifications = await ((IPreferenceStore)Storage.Value).GetStringAsync(StringTable3.Get(6450)).ConfigureAwait(false);
+                var serializedNotifications = await Storage.Value.GetStringAsync(StringTable3.Get(6450)).ConfigureAwait(false);
                 if (string.IsNullOrEmpty(serializedNotifications))
                 {
                     return;
@@ -81,7 +81,7 @@ namespace App.Claims
                 // Saves an empty list rather than removing the key, so the next run deserializes
                 // zero entries.
                 var serialisedHealthUpdate = NotificationSerializer.SerializeList(new List<PendingNotification>());
-                await ((IPreferenceStore)Storage.Value).SaveStringAsync(StringTable3.Get(6450), serialisedHealthUpdate).ConfigureAwait(false);
+                await Storage.Value.SaveStringAsync(StringTable3.Get(6450), serialisedHealthUpdate).ConfigureAwait(false);
             }
         }
     }

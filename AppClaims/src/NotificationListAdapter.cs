@@ -46,7 +46,7 @@ public class NotificationListAdapter : RecyclerView.Adapter
     {
         // Falls back to the application context when the parent has none, so inflation always gets
         // a context.
-        Android.Content.Context context = ((View)parent).Context;
+        Android.Content.Context context = parent.Context;
         if (context == null)
         {
             context = Android.App.Application.Context;

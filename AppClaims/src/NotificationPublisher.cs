@@ -162,7 +162,7 @@ namespace App.Claims
 
             GetAlarmManager().Cancel(pendingIntent);
 
-            var storedNotifications = await ((IPreferenceStore)this.storageService.Value).GetStringAsync(StringTable3.Get(6416)).ConfigureAwait(false);
+            var storedNotifications = await this.storageService.Value.GetStringAsync(StringTable3.Get(6416)).ConfigureAwait(false);
             foreach (var notification in NotificationSerializer.DeserializeList(storedNotifications))
             {
                 await CancelNotificationAsync(notification.Id).ConfigureAwait(false);
@@ -248,7 +248,7 @@ namespace App.Claims
 
         private async Task SavePendingNotificationAsync(PendingNotification notification)
         {
-            var storedNotifications = await ((IPreferenceStore)this.storageService.Value).GetStringAsync(StringTable3.Get(6416)).ConfigureAwait(false);
+            var storedNotifications = await this.storageService.Value.GetStringAsync(StringTable3.Get(6416)).ConfigureAwait(false);
 
             var notifications = NotificationSerializer.DeserializeList(storedNotifications);
 
@@ -260,7 +260,7 @@ namespace App.Claims
             }
 
             storedNotifications = NotificationSerializer.SerializeList(notifications);
-            await ((IPreferenceStore)this.storageService.Value).SaveStringAsync(StringTable3.Get(6416), storedNotifications).ConfigureAwait(false);
+            await this.storageService.Value.SaveStringAsync(StringTable3.Get(6416), storedNotifications).ConfigureAwait(false);
         }
     }
 }

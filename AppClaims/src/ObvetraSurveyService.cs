@@ -302,8 +302,8 @@ namespace App.Claims
             // type throws InvalidCastException here.
             return new ServiceInfo
             {
-                ServiceCode = ((ObvetraDigitalError)error).ErrorCode,
-                ServiceName = ((ObvetraDigitalError)error).Message
+                ServiceCode = error.ErrorCode,
+                ServiceName = error.Message
             };
         }
     }

@@ -252,7 +252,7 @@ namespace App.Claims
                 true).ConfigureAwait(false);
 
             // The logged-in flag that TokenRefreshHandler reads before it sends a request.
-            await ((IPreferenceStore)this.securePreferencesStorage.Value).SaveBoolAsync(StringTable3.GetString(55418), true).ConfigureAwait(false);
+            await this.securePreferencesStorage.Value.SaveBoolAsync(StringTable3.GetString(55418), true).ConfigureAwait(false);
         }
 
         private async Task SetLoginEmailAsync(string email)

@@ -520,7 +520,7 @@ namespace App.Claims
 
             this.analyticsService.Value.LogEvent(StringTable.Text283);
 
-            await ((IDialogService)this.dialogService.Value).ShowMessage(
+            await this.dialogService.Value.ShowMessage(
                 AppResources.DirectDebitDoneAlertBody,
                 AppResources.DirectDebitDoneAlertTitle,
                 AppResources.OkButton,
@@ -1070,7 +1070,7 @@ namespace App.Claims
         /// </summary>
         private async Task ShowAccountIssueDialogAsync()
         {
-            var messageUs = await ((IDialogService)this.dialogService.Value).ShowMessage(
+            var messageUs = await this.dialogService.Value.ShowMessage(
                 AppResources.AccountIssueBodyLabel,
                 AppResources.AccountIssueTitleLabel,
                 AppResources.MessageUsLabel,
@@ -1214,7 +1214,7 @@ namespace App.Claims
             {
                 if (!this.CreditCardViewModel.Validate())
                 {
-                    await ((IDialogService)this.dialogService.Value).ShowMessage(
+                    await this.dialogService.Value.ShowMessage(
                         AppResources.CreditCardDetailsRequiredDescriptionLabel,
                         AppResources.CreditCardDetailsRequiredLabel);
 
@@ -1339,7 +1339,7 @@ namespace App.Claims
             if ((this.BankAccountViewModel != null && this.BankAccountViewModel.HasDataChanged())
                 || (this.CreditCardViewModel != null && this.CreditCardViewModel.HasDataChanged()))
             {
-                var discardChanges = await ((IDialogService)this.dialogService.Value).ShowMessage(
+                var discardChanges = await this.dialogService.Value.ShowMessage(
                     AppResources.PaymentManageDirectDebitBackButtonMessage,
                     AppResources.PaymentManageDirectDebitBackButtonTitle,
                     AppResources.PaymentManageDirectDebitBackButtonOk,
