@@ -76,7 +76,7 @@ namespace App.Claims
             {
                 return false;
             }
-            if ((object)this == (object)other)
+            if (this == (object)other)
             {
                 return true;
             }
@@ -105,7 +105,7 @@ namespace App.Claims
         /// </summary>
         public override bool Equals(object other)
         {
-            if ((object)other == null)
+            if (other == null)
             {
                 return false;
             }
@@ -134,11 +134,11 @@ namespace App.Claims
         /// </summary>
         public static bool operator ==(PayPalAccount left, PayPalAccount right)
         {
-            return object.Equals((object)left, (object)right);
+            return object.Equals(left, right);
         }
         public static bool operator !=(PayPalAccount left, PayPalAccount right)
         {
-            return !object.Equals((object)left, (object)right);
+            return !object.Equals(left, right);
         }
     }
 }

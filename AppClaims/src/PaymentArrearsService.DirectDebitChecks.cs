@@ -90,7 +90,7 @@ namespace App.Claims
 
             lazyPaymentRepository.Value.LogEvent(AnalyticsEvents.TriggerTriggerProductPageDirectDebitError, null, false, false, null);
 
-            await ((IDialogService)lazyFrequencyService.Value).ShowMessage(AppResources.DirectDebitDoneAlertBody, AppResources.DirectDebitDoneAlertTitle);
+            await lazyFrequencyService.Value.ShowMessage(AppResources.DirectDebitDoneAlertBody, AppResources.DirectDebitDoneAlertTitle);
             return false;
         }
 

@@ -105,7 +105,7 @@ namespace App.Claims
                     if (nextDueDate != null && currentDate < nextDueDate)
                     {
                         this.lazyPaymentRepository.Value.LogEvent(AnalyticsEvents.GarvaRelCurrentMembersSendPaymentDoneEvent);
-                        await ((IDialogService)this.lazyFrequencyService.Value).ShowMessage(AppResources.DirectDebitDoneAlertBody, AppResources.DirectDebitDoneAlertTitle, AppResources.OkButton);
+                        await this.lazyFrequencyService.Value.ShowMessage(AppResources.DirectDebitDoneAlertBody, AppResources.DirectDebitDoneAlertTitle, AppResources.OkButton);
                         return true;
                     }
                 }

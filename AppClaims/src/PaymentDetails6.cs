@@ -78,7 +78,7 @@ namespace App.Claims {
     /// matches the string == used for the other texts.
     /// </summary>
     public bool Equals(PaymentDetails6 other) {
-      if ((object)other == null) {
+      if (other == null) {
         return false;
       }
 

@@ -404,13 +404,13 @@ namespace App.Claims
         {
             // The dismiss command runs before the animation, so the view model state changes
             // first.
-            this.ViewModel.DismissCommand.Execute((object)null);
+            this.ViewModel.DismissCommand.Execute(null);
             this.AnimateBanner();
         }
 
         private void OnPayNowClick(object sender, System.EventArgs e)
         {
-            this.ViewModel.PayNowCommand.Execute((object)null);
+            this.ViewModel.PayNowCommand.Execute(null);
         }
 
         private void AnimateBanner()

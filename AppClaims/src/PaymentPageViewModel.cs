@@ -724,7 +724,7 @@ namespace App.Claims
 				: StringTable.Text324,
 				null);
 
-			await ((IDialogService)this.dialogService.Value).ShowMessage(
+			await this.dialogService.Value.ShowMessage(
 				AppResources.PendingPaymentDialogDescription,
 				AppResources.PendingPaymentDialogTitle,
 				AppResources.OkButton,

@@ -242,7 +242,7 @@ public sealed class PaymentReviewViewModel : ViewModelBase
             return;
         }
         _scheduledTimer?.Cancel();
-        DateTime? savedDate = await ((IPreferenceStore)_storageService.Value).GetDateTimeAsync(StringTable3.GetString(23284));
+        DateTime? savedDate = await _storageService.Value.GetDateTimeAsync(StringTable3.GetString(23284));
         TimeSpan remainingTime = MaskingHelpers.GetRemainingTime(savedDate);
         // Time has already run out, so the expiry is handled at once instead of scheduling a
         // zero-length timer.
@@ -434,7 +434,7 @@ public sealed class PaymentReviewViewModel : ViewModelBase
         if (!string.IsNullOrEmpty(rejectionReason) && PaymentMethod == ConfigSource.Remote)
         {
             LogPaymentError(paymentResult.Entity.PaymentStatus.RejectionReason);
-            await ((IDialogService)_userFeedbackService.Value).ShowMessage(AppResources.PaymentGatewayErrorBody, AppResources.PaymentGatewayErrorTitle);
+            await _userFeedbackService.Value.ShowMessage(AppResources.PaymentGatewayErrorBody, AppResources.PaymentGatewayErrorTitle);
             return;
         }
         // Clears the stored card validation so the validated token is not reused after the
@@ -588,7 +588,7 @@ public sealed class PaymentReviewViewModel : ViewModelBase
         {
             _mainThreadDispatcher.Value.BeginInvokeOnMainThread(ShowCardExpiredDialog);
         }
-        ((IPreferenceStore)_storageService.Value).SaveDateTimeAsync(StringTable3.GetString(23412), null);
+        _storageService.Value.SaveDateTimeAsync(StringTable3.GetString(23412), null);
         _creditCardValidator.Value.UpdateValidation(null);
         DisposeScheduledTimer();
     }
@@ -803,7 +803,7 @@ public sealed class PaymentReviewViewModel : ViewModelBase
         {
             _analyticsService.Value.LogEvent(StringTable.Text328, new List<KeyValuePair<string, string>> { new KeyValuePair<string, string>(StringTable.Text014, StringTable.Text314) }, false, false);
         }
-        await ((IDialogService)_userFeedbackService.Value).ShowMessage(AppResources.CardVerificationExpiredContent, AppResources.CardVerificationExpiredTitle, AppResources.OkButton, null);
+        await _userFeedbackService.Value.ShowMessage(AppResources.CardVerificationExpiredContent, AppResources.CardVerificationExpiredTitle, AppResources.OkButton, null);
         _navigationService.Value.GoBack();
     }
 }

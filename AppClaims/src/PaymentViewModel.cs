@@ -712,7 +712,7 @@ public sealed class PaymentViewModel : DeactivatableBase, INavigable, IAccountSe
     {
         this.lazyAnalyticsService.Value.LogEvent(
             includeAssistance ? AnalyticsEvents.PendingPaymentAlertWithAssistance : AnalyticsEvents.PendingPaymentAlertAvailable);
-        await ((IDialogService)this.lazyUserDialogService.Value).ShowMessage(
+        await this.lazyUserDialogService.Value.ShowMessage(
             AppResources.PendingPaymentDialogDescription,
             AppResources.PendingPaymentDialogTitle,
             AppResources.OkButton,

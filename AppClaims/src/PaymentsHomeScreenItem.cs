@@ -531,7 +531,7 @@ namespace App.Claims
         private async Task ShowTechnicalIssuesDialogAsync(bool isAccountIssue = false)
         {
             var result =
-                    await ((IDialogService)this.dialogViewModelService.Value)
+                    await this.dialogViewModelService.Value
                     .ShowMessage(
                         isAccountIssue ? AppResources.AccountIssueBodyLabel : AppResources.OverduePaymentAlertBody,
                         isAccountIssue ? AppResources.AccountIssueTitleLabel : AppResources.OverduePaymentAlertMessage,

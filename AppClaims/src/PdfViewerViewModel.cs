@@ -129,7 +129,7 @@ namespace App.Claims
 
         private async Task InvokeUnsupportedTypeErrorMessageAsync()
         {
-            await ((IDialogService)this.alertService.Value).ShowMessage(AppResources.CouldNotOpenFileDescription, AppResources.CouldNotOpenFileTitle, AppResources.OkButton, null);
+            await this.alertService.Value.ShowMessage(AppResources.CouldNotOpenFileDescription, AppResources.CouldNotOpenFileTitle, AppResources.OkButton, null);
         }
 
         private async Task SaveAndSharePdfAsync()
@@ -203,7 +203,7 @@ namespace App.Claims
                 else
                 {
                     // Something have gone wrong
-                    await ((IDialogService)this.alertService.Value).ShowMessage(AppResources.SomethingWentWrongDescription, AppResources.SomethingWentWrongTitle, AppResources.OkButton, null);
+                    await this.alertService.Value.ShowMessage(AppResources.SomethingWentWrongDescription, AppResources.SomethingWentWrongTitle, AppResources.OkButton, null);
                 }
             }
         }

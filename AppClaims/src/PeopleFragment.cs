@@ -73,7 +73,7 @@ namespace App.Claims
         /// </summary>
         public override void OnActivityCreated(Bundle savedInstanceState)
         {
-            ((Android.App.Activity) Activity).Window?.SetLayout(ViewGroup.LayoutParams.MatchParent, ViewGroup.LayoutParams.MatchParent);
+            Activity.Window?.SetLayout(ViewGroup.LayoutParams.MatchParent, ViewGroup.LayoutParams.MatchParent);
             base.OnActivityCreated(savedInstanceState);
         }
 

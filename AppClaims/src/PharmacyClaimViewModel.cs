@@ -593,7 +593,7 @@ namespace App.Claims
                 // falls back to the generic snackbar that offers a retry.
                 if (!string.IsNullOrEmpty(message) && !string.IsNullOrEmpty(code))
                 {
-                    await ((IDialogService)this.userFeedbackService.Value).ShowMessage(message, code, AppResources.OkButton, this.CloseStoredClaim);
+                    await this.userFeedbackService.Value.ShowMessage(message, code, AppResources.OkButton, this.CloseStoredClaim);
                 }
                 else
                 {

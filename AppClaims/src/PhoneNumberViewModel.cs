@@ -342,7 +342,7 @@ namespace App.Claims
                 return false;
             }
 
-            ((IDialogService)Dialogs.Value).ShowError(message, AppResources.DuplicateContactErrorTitle, AppResources.OkButton, null);
+            Dialogs.Value.ShowError(message, AppResources.DuplicateContactErrorTitle, AppResources.OkButton, null);
             return true;
         }
 

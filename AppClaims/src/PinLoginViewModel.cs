@@ -552,7 +552,7 @@ namespace App.Claims
 
         private async void OnForgotPinPressed()
         {
-            await ((IDialogService)this.viewAlertService.Value).ShowMessage(
+            await this.viewAlertService.Value.ShowMessage(
                 AppResources.LoginScreenForgotPasswordConfirm,
                 string.Empty,
                 AppResources.Yes,
@@ -735,7 +735,7 @@ namespace App.Claims
             // value.
             if (attempts >= 5)
             {
-                await ((IDialogService)this.viewAlertService.Value).ShowMessage(AppResources.LockScreenLoggedOut, string.Empty);
+                await this.viewAlertService.Value.ShowMessage(AppResources.LockScreenLoggedOut, string.Empty);
                 this.ForceLogout(false);
                 return;
             }
@@ -751,11 +751,11 @@ namespace App.Claims
             // remaining attempt.
             var remainingAttempts = 5 - attempts;
 
-            await ((IDialogService)this.viewAlertService.Value).ShowMessage(
+            await this.viewAlertService.Value.ShowMessage(
                 string.Format(AppResources.IncorrectPinDescription, remainingAttempts),
                 AppResources.IncorrectPinTitle,
                 AppResources.OkButton,
-                (Action)null);
+                null);
         }
 
         private void ForceLogout(bool isUserLogout = false)

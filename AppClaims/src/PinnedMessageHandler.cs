@@ -123,7 +123,7 @@ namespace App.Claims
         {
             var trustManagerFactory = TrustManagerFactory.GetInstance(TrustManagerFactory.DefaultAlgorithm);
             // A null KeyStore initialises the factory with the platform's default trusted CAs.
-            trustManagerFactory?.Init((Java.Security.KeyStore)null);
+            trustManagerFactory?.Init(null);
             var trustManagers = trustManagerFactory?.GetTrustManagers();
             var context = SSLContext.GetInstance(@"TLS");
             context?.Init(null, trustManagers, null);
@@ -249,7 +249,7 @@ namespace App.Claims
         {
             if (certificate == null) return null;
             var instance = MessageDigest.GetInstance(@"SHA-1");
-            var encoded = ((Certificate)certificate).GetEncoded();
+            var encoded = certificate.GetEncoded();
             instance.Update(encoded);
             var digest = instance.Digest();
             var empty = string.Empty;

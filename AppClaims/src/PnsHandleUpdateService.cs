@@ -94,7 +94,7 @@ namespace App.Claims
                         }
 
                         // Keep the pending update so that the background job can retry it.
-                        await ((IPreferenceStore)this.appPersistenceService.Value).SaveStringAsync(PnsHandleUpdateDateDataKey, update.ToString()).ConfigureAwait(false);
+                        await this.appPersistenceService.Value.SaveStringAsync(PnsHandleUpdateDateDataKey, update.ToString()).ConfigureAwait(false);
 
                         // Only one job with Normal priority is kept in the queue. Re-queuing on
                         // every failed day would pile up duplicate jobs for the same stored
@@ -153,7 +153,7 @@ namespace App.Claims
         /// </summary>
         private async Task ExecuteContinouslyAsync()
         {
-            var pnsHandleUpdateJson = await ((IPreferenceStore)this.appPersistenceService.Value).GetStringAsync(PnsHandleUpdateDateDataKey).ConfigureAwait(false);
+            var pnsHandleUpdateJson = await this.appPersistenceService.Value.GetStringAsync(PnsHandleUpdateDateDataKey).ConfigureAwait(false);
 
             // With nothing pending, the job ends without doing anything.
             if (string.IsNullOrWhiteSpace(pnsHandleUpdateJson))
@@ -190,7 +190,7 @@ namespace App.Claims
                 // The JSON is built before UpdatedDate is assigned, so this comparison string
                 // never carries this update's date.
                 var pnsTagJson = JsonConvert.SerializeObject(pnsTag);
-                var storePnsTag = await ((IPreferenceStore)this.appPersistenceService.Value).GetStringAsync(PersistedData.PushNotificationsTagPnsHandleHash).ConfigureAwait(false);
+                var storePnsTag = await this.appPersistenceService.Value.GetStringAsync(PersistedData.PushNotificationsTagPnsHandleHash).ConfigureAwait(false);
                 // The stored value is a run of JSON objects joined end to end. A substring match
                 // means this handle and tag pair was saved before, so it counts as done and
                 // nothing is written.
@@ -215,8 +215,8 @@ namespace App.Claims
                 // The new JSON is appended to the earlier content, so the stored value only ever
                 // grows. The content is written before the date, so a day is marked done only
                 // after its content is saved.
-                await ((IPreferenceStore)this.appPersistenceService.Value).SaveStringAsync(PersistedData.PushNotificationsTagPnsHandleHash, fileContent).ConfigureAwait(false);
-                await ((IPreferenceStore)this.appPersistenceService.Value).SaveDateTimeAsync(PersistedData.PushNotificationsTagLastUpdatedDate, pnsTag.UpdatedDate).ConfigureAwait(false);
+                await this.appPersistenceService.Value.SaveStringAsync(PersistedData.PushNotificationsTagPnsHandleHash, fileContent).ConfigureAwait(false);
+                await this.appPersistenceService.Value.SaveDateTimeAsync(PersistedData.PushNotificationsTagLastUpdatedDate, pnsTag.UpdatedDate).ConfigureAwait(false);
                 return true;
             }
             catch (Exception exception)
@@ -246,7 +246,7 @@ namespace App.Claims
         /// <returns>True if the update was already done on or after the given day.</returns>
         private async Task<bool> IsAlreadyUpdatedAsync(DateTime updateDate)
         {
-            var previousUpdateDate = await ((IPreferenceStore)this.appPersistenceService.Value).GetDateTimeAsync(PersistedData.PushNotificationsTagLastUpdatedDate).ConfigureAwait(false);
+            var previousUpdateDate = await this.appPersistenceService.Value.GetDateTimeAsync(PersistedData.PushNotificationsTagLastUpdatedDate).ConfigureAwait(false);
             if (previousUpdateDate.HasValue)
             {
                 // Time of day is dropped and only calendar days are compared. For example, a

@@ -512,7 +512,7 @@ namespace App.Claims
             // Only a response for the membership being switched to completes the wait; responses
             // for other memberships are ignored.
             if (_selectedMembershipIdentifier != null &&
-                ((IEquatable<IMembershipIdentifier>)_selectedMembershipIdentifier).Equals((IMembershipIdentifier)membership))
+                _selectedMembershipIdentifier.Equals(membership))
             {
                 // Null-conditional and Try form because the source may already be completed,
                 // cancelled, or cleared by GetSelectPolicyStatus.

@@ -490,11 +490,11 @@ public sealed class PolicyViewModel : ViewModelBase
             // outcome it keeps the policy that was current before the switch.
             case PolicyChangeResult.Pending:
                 this.CurrentPolicy = policy;
-                ((INavigationService)this.navigationServiceLazy.Value).NavigateTo(HomeViewModel.HealthCheckPresenter);
+                this.navigationServiceLazy.Value.NavigateTo(HomeViewModel.HealthCheckPresenter);
                 break;
             case PolicyChangeResult.AwaitingResponse:
                 this.CurrentPolicy = policy;
-                ((INavigationService)this.navigationServiceLazy.Value).NavigateTo(HomeViewModel.MedicalOverviewPresenter);
+                this.navigationServiceLazy.Value.NavigateTo(HomeViewModel.MedicalOverviewPresenter);
                 break;
             case PolicyChangeResult.Cancelled:
                 await AsyncDialogExtensions.ShowGenericErrorAsync(this.initLoaderLazy, true);

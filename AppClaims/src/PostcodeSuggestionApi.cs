@@ -93,7 +93,7 @@ namespace App.Claims
         public VersionHeaderHandler(System.Net.Http.HttpMessageHandler innerHandler) : base(innerHandler)
         {
             // The header value is built once per handler and reused for every request.
-            headerValue = string.Format(StringTable3.Get(53800), (object)StringTable3.Get(54603), (object)StringTable3.Get(54618));
+            headerValue = string.Format(StringTable3.Get(53800), StringTable3.Get(54603), StringTable3.Get(54618));
         }
 
         protected override System.Threading.Tasks.Task<System.Net.Http.HttpResponseMessage> SendAsync(System.Net.Http.HttpRequestMessage request, System.Threading.CancellationToken cancellationToken)

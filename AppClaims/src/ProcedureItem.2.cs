@@ -34,7 +34,7 @@ public sealed class ProcedureItem : DentalProcedure, IEquatable<ProcedureItem>
         }
         // The cast picks the base class's typed equality, not this overload, which avoids
         // recursing into itself.
-        return base.Equals((DentalProcedure)other) && ValidationCode == other.ValidationCode;
+        return base.Equals(other) && ValidationCode == other.ValidationCode;
     }
 
     public override bool Equals(object? obj)

@@ -27,7 +27,7 @@ namespace App.Claims
         }
         public override bool AreEqual(TreatmentBase other)
         {
-            if ((object)other == this)
+            if (other == this)
             {
                 return true;
             }

@@ -144,8 +144,8 @@ namespace App.Claims
                 // LoadDurationAsync.
                 if (SetProperty(ref _providerParameter, value))
                 {
-                    ((IPreferenceStore)_storageService.Value).SaveStringAsync(ProviderDetailsKey, ProviderParameter.Practice.Name);
-                    ((IPreferenceStore)_storageService.Value).SaveStringAsync(ProviderNavigationDataKey, JsonConvert.SerializeObject(value));
+                    _storageService.Value.SaveStringAsync(ProviderDetailsKey, ProviderParameter.Practice.Name);
+                    _storageService.Value.SaveStringAsync(ProviderNavigationDataKey, JsonConvert.SerializeObject(value));
                     CommunityToolkit.Mvvm.Messaging.IMessengerExtensions.Send(_messenger.Value, new TextWrapper(this, ProviderParameter.Practice.Name));
                     // Runs on a pool thread and is not awaited; LoadDurationAsync marshals its
                     // Duration update back through the main-thread dispatcher, and its exceptions
@@ -208,7 +208,7 @@ namespace App.Claims
             }
             else
             {
-                ((IDialogService)_userFeedbackService.Value).ShowError(AppResources.NoNavigationCapabilityError, AppResources.ErrorDialogTitle, AppResources.OkButton, null);
+                _userFeedbackService.Value.ShowError(AppResources.NoNavigationCapabilityError, AppResources.ErrorDialogTitle, AppResources.OkButton, null);
             }
         }
 

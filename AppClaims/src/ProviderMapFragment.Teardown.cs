@@ -26,76 +26,76 @@ namespace App.Claims
             base.ReleaseAndroidReferences();
             this.DetachMapEvents();
             this.UnwireEvents();
-            if ((object)this.collapsingToolbar != null)
+            if (this.collapsingToolbar != null)
             {
                 this.collapsingToolbar.Dispose();
                 this.collapsingToolbar = null;
             }
-            if ((object)this.appBar != null)
+            if (this.appBar != null)
             {
                 this.appBar.Dispose();
                 this.appBar = null;
             }
-            if ((object)this.toolbar != null)
+            if (this.toolbar != null)
             {
                 this.toolbar.Dispose();
                 this.toolbar = null;
             }
-            if ((object)this.categoryPanel != null)
+            if (this.categoryPanel != null)
             {
                 this.categoryPanel.Dispose();
                 this.categoryPanel = null;
             }
-            if ((object)this.providerTypeValue != null)
+            if (this.providerTypeValue != null)
             {
                 // The binders and items are cleared and the spinner's adapter is detached before
                 // this adapter is disposed, so the spinner no longer holds a disposed adapter.
                 this.providerTypeValue.Generator = null;
                 this.providerTypeValue.Regeneration = null;
                 this.providerTypeValue.Items = null;
-                ((Android.Widget.AdapterView<Android.Widget.ISpinnerAdapter>)this.providerTypeSpinner).Adapter = (Android.Widget.ISpinnerAdapter)null;
+                this.providerTypeSpinner.Adapter = null;
                 this.providerTypeValue.Dispose();
                 this.providerTypeValue = null;
             }
-            if ((object)this.providerTypeSpinner != null)
+            if (this.providerTypeSpinner != null)
             {
-                ((Android.Widget.AdapterView<Android.Widget.ISpinnerAdapter>)this.providerTypeSpinner).Adapter = (Android.Widget.ISpinnerAdapter)null;
-                this.providerTypeSpinner.SetOnTouchListener((Android.Views.View.IOnTouchListener)null);
+                this.providerTypeSpinner.Adapter = null;
+                this.providerTypeSpinner.SetOnTouchListener(null);
                 this.providerTypeSpinner.Dispose();
                 this.providerTypeSpinner = null;
             }
-            if ((object)this.searchTermValue != null)
+            if (this.searchTermValue != null)
             {
                 this.searchTermValue.Generator = null;
                 this.searchTermValue.Regeneration = null;
                 this.searchTermValue.Items = null;
-                ((Android.Widget.AdapterView<Android.Widget.ISpinnerAdapter>)this.positionSpinner).Adapter = (Android.Widget.ISpinnerAdapter)null;
+                this.positionSpinner.Adapter = null;
                 this.searchTermValue.Dispose();
                 this.searchTermValue = null;
             }
-            if ((object)this.positionSpinner != null)
+            if (this.positionSpinner != null)
             {
-                ((Android.Widget.AdapterView<Android.Widget.ISpinnerAdapter>)this.positionSpinner).Adapter = (Android.Widget.ISpinnerAdapter)null;
-                this.positionSpinner.SetOnTouchListener((Android.Views.View.IOnTouchListener)null);
+                this.positionSpinner.Adapter = null;
+                this.positionSpinner.SetOnTouchListener(null);
                 this.positionSpinner.Dispose();
                 this.positionSpinner = null;
             }
-            if ((object)this.emptyView != null)
+            if (this.emptyView != null)
             {
                 this.emptyView.Dispose();
                 this.emptyView = null;
             }
-            if ((object)this.memberBadge != null)
+            if (this.memberBadge != null)
             {
                 this.memberBadge.Dispose();
                 this.memberBadge = null;
             }
-            if ((object)this.contentRoot != null)
+            if (this.contentRoot != null)
             {
                 this.contentRoot.Dispose();
                 this.contentRoot = null;
             }
-            if ((object)this.expandAnimator != null)
+            if (this.expandAnimator != null)
             {
                 // The update handler is removed and the animator cancelled before disposal, so no
                 // update callback reaches this fragment during or after teardown.
@@ -104,14 +104,14 @@ namespace App.Claims
                 this.expandAnimator.Dispose();
                 this.expandAnimator = null;
             }
-            if ((object)this.collapseAnimator != null)
+            if (this.collapseAnimator != null)
             {
                 this.collapseAnimator.Update -= new EventHandler<Android.Animation.ValueAnimator.AnimatorUpdateEventArgs>(this.OnAnimationUpdate);
                 this.collapseAnimator.Cancel();
                 this.collapseAnimator.Dispose();
                 this.collapseAnimator = null;
             }
-            if ((object)this.fadeInAnimator != null)
+            if (this.fadeInAnimator != null)
             {
                 // Cancel comes before the start handler is removed, so any handler run caused by
                 // the cancel still reaches a live fragment.
@@ -120,70 +120,70 @@ namespace App.Claims
                 this.fadeInAnimator.Dispose();
                 this.fadeInAnimator = null;
             }
-            if ((object)this.fadeOutAnimator != null)
+            if (this.fadeOutAnimator != null)
             {
                 this.fadeOutAnimator.Cancel();
                 this.fadeOutAnimator.AnimationStart -= new EventHandler(this.OnCollapseAnimationStart);
                 this.fadeOutAnimator.Dispose();
                 this.fadeOutAnimator = null;
             }
-            if ((object)this.emptyStateText != null)
+            if (this.emptyStateText != null)
             {
                 this.emptyStateText.Dispose();
                 this.emptyStateText = null;
             }
-            if ((object)this.headerDivider != null)
+            if (this.headerDivider != null)
             {
                 this.headerDivider.Dispose();
                 this.headerDivider = null;
             }
-            if ((object)this.filterPanel != null)
+            if (this.filterPanel != null)
             {
                 this.filterPanel.Dispose();
                 this.filterPanel = null;
             }
-            if ((object)this.mapToggleButton != null)
+            if (this.mapToggleButton != null)
             {
                 this.mapToggleButton.Dispose();
                 this.mapToggleButton = null;
             }
-            if ((object)this.floatingControls != null)
+            if (this.floatingControls != null)
             {
                 this.floatingControls.Dispose();
                 this.floatingControls = null;
             }
-            if ((object)this.EmptyStateView != null)
+            if (this.EmptyStateView != null)
             {
                 this.EmptyStateView.Dispose();
                 this.EmptyStateView = null;
             }
-            if ((object)this.bottomSheet != null)
+            if (this.bottomSheet != null)
             {
                 this.bottomSheet.Dispose();
                 this.bottomSheet = null;
             }
-            if ((object)this.providerListAdapter != null)
+            if (this.providerListAdapter != null)
             {
                 this.providerListAdapter.ShownChanged -= new EventHandler<bool>(this.SetMapInteractive);
                this.providerListAdapter.Dispose();
                 this.providerListAdapter = null;
             }
-            if ((object)this.resultCountText != null)
+            if (this.resultCountText != null)
             {
                 this.resultCountText.Dispose();
                 this.resultCountText = null;
             }
-            if ((object)this.ResultsList != null)
+            if (this.ResultsList != null)
             {
                this.ResultsList.Dispose();
                 this.ResultsList = null;
             }
-            if ((object)this.mapPanel != null)
+            if (this.mapPanel != null)
             {
                this.mapPanel.Dispose();
                 this.mapPanel = null;
             }
-            if ((object)this.clusterManager != null)
+            if (this.clusterManager != null)
             {
                 // Locking on the cluster manager matches the lock in WireMapListeners, so disposal
                 // cannot run between that null check and the listener assignment.
@@ -193,7 +193,7 @@ namespace App.Claims
                     this.clusterManager = null;
                 }
             }
-            if ((object)this.transitionSet != null)
+            if (this.transitionSet != null)
             {
                 this.transitionSet.Cancel();
                 this.transitionSet.Dispose();
@@ -209,30 +209,30 @@ namespace App.Claims
                 }
                 this.searchAreaPolygons = null;
             }
-            if ((object)this.MapFragment != null)
+            if (this.MapFragment != null)
             {
                 this.MapFragment.Dispose();
                 this.MapFragment = null;
             }
-            if ((object)this.googleMap != null)
+            if (this.googleMap != null)
             {
                 // The map-loaded callback is cleared so the map cannot call back into this
                 // fragment after it is gone.
-                this.googleMap.SetOnMapLoadedCallback((Android.Gms.Maps.GoogleMap.IOnMapLoadedCallback)null);
+                this.googleMap.SetOnMapLoadedCallback(null);
                 this.googleMap.Dispose();
                 this.googleMap = null;
             }
-            if ((object)this.MapOverlayView != null)
+            if (this.MapOverlayView != null)
             {
                 this.MapOverlayView.Dispose();
                 this.MapOverlayView = null;
             }
-            if ((object)this.resultsAdapter != null)
+            if (this.resultsAdapter != null)
             {
                 this.resultsAdapter.Dispose();
                 this.resultsAdapter = null;
             }
-            if ((object)this.suburbInput != null)
+            if (this.suburbInput != null)
             {
                 this.suburbInput.Dispose();
                 this.suburbInput = null;
@@ -261,37 +261,37 @@ namespace App.Claims
                 if (bitmapDescriptors != null)
                     bitmapDescriptors.Clear();
             }
-            if ((object)this.filterSpinner != null)
+            if (this.filterSpinner != null)
             {
                 this.filterSpinner.Dispose();
                 this.filterSpinner = null;
             }
-            if ((object)this.providerFilterValue != null)
+            if (this.providerFilterValue != null)
             {
                 this.providerFilterValue.Dispose();
                 this.providerFilterValue = null;
             }
-            if ((object)this.windowInsets != null)
+            if (this.windowInsets != null)
             {
                 this.windowInsets.Dispose();
                 this.windowInsets = null;
             }
-            if ((object)this.mapViewState != null)
+            if (this.mapViewState != null)
             {
                 this.mapViewState.Dispose();
                 this.mapViewState = null;
             }
-            if ((object)this.clusterAlgorithm != null)
+            if (this.clusterAlgorithm != null)
             {
-               ((System.IDisposable)this.clusterAlgorithm).Dispose();
+               this.clusterAlgorithm.Dispose();
                 this.clusterAlgorithm = null;
             }
             // The activity's action bar is cleared so it no longer refers to the toolbar disposed
             // above. If the host is not an AppCompatActivity, there is nothing to clear.
             AndroidX.AppCompat.App.AppCompatActivity appCompatActivity1 = this.Activity as AndroidX.AppCompat.App.AppCompatActivity;
-            if ((object)appCompatActivity1 == null)
+            if (appCompatActivity1 == null)
                 return;
-            appCompatActivity1.SetSupportActionBar((AndroidX.AppCompat.Widget.Toolbar)null);
+            appCompatActivity1.SetSupportActionBar(null);
         }
 
         /// <summary>
@@ -305,7 +305,7 @@ namespace App.Claims
             refresh.ZoomLevel = zoomLevel;
             refresh.Animate = animate;
             refresh.Owner = this;
-            if ((object)this.googleMap == null || !this.HasPendingSearch)
+            if (this.googleMap == null || !this.HasPendingSearch)
                 return;
             // The camera is marked as set before the async load is queued, so code that checks
             // isCameraSet treats the move as done right away.
@@ -336,7 +336,7 @@ namespace App.Claims
             PositionBoundsCheck boundsCheck = new PositionBoundsCheck();
             boundsCheck.owner = this;
             boundsCheck.position = position;
-            if ((object)this.googleMap == null || boundsCheck.position == null)
+            if (this.googleMap == null || boundsCheck.position == null)
                 return Task.FromResult<bool>(false);
             // The completion source is created only after the early return, so the false path
             // never allocates one.
@@ -354,11 +354,11 @@ namespace App.Claims
         private void WireEvents()
         {
             this.suburbInput.ItemClick += new EventHandler<Android.Widget.AdapterView.ItemClickEventArgs>(this.OnSuburbSelected);
-            ((View)this.mapToggleButton).Click += new EventHandler(this.OnSearchRequested);
-            ((View)this.suburbInput).Click += new EventHandler(this.OnPanelRefresh);
-            ((View)this.collapsingToolbar).Click += new EventHandler(this.OnSnackBarDismissed);
+            this.mapToggleButton.Click += new EventHandler(this.OnSearchRequested);
+            this.suburbInput.Click += new EventHandler(this.OnPanelRefresh);
+            this.collapsingToolbar.Click += new EventHandler(this.OnSnackBarDismissed);
             this.providerListAdapter.ShownChanged += new EventHandler<bool>(this.SetMapInteractive);
-            ((View)this.emptyStateText).Click += new EventHandler(this.OnToggleClicked);
+            this.emptyStateText.Click += new EventHandler(this.OnToggleClicked);
             this.toolbar.NavigationClick += new EventHandler<AndroidX.AppCompat.Widget.Toolbar.NavigationClickEventArgs>(this.OnNavigationClicked);
             this.suburbInput.EditorAction += new EventHandler<Android.Widget.TextView.EditorActionEventArgs>(this.OnSuburbEditorAction);
             // View model events outlive the fragment's views, which is why they are the most
@@ -371,8 +371,8 @@ namespace App.Claims
             ViewModel.ListResults.CollectionChanged += new NotifyCollectionChangedEventHandler(this.OnResultsCollectionChanged);
             // The fragment itself is the touch listener for both spinners, and the
             // null-conditional skips a spinner that is absent.
-            this.providerTypeSpinner?.SetOnTouchListener((View.IOnTouchListener)this);
-            this.positionSpinner?.SetOnTouchListener((View.IOnTouchListener)this);
+            this.providerTypeSpinner?.SetOnTouchListener(this);
+            this.positionSpinner?.SetOnTouchListener(this);
         }
 
         /// <summary>
@@ -381,30 +381,30 @@ namespace App.Claims
         /// </summary>
         private void UnwireEvents()
         {
-            if ((object)this.suburbInput != null)
+            if (this.suburbInput != null)
             {
                 this.suburbInput.ItemClick -= new EventHandler<Android.Widget.AdapterView.ItemClickEventArgs>(this.OnSuburbSelected);
-                ((View)this.suburbInput).Click -= new EventHandler(this.OnPanelRefresh);
+                this.suburbInput.Click -= new EventHandler(this.OnPanelRefresh);
             }
-            if ((object)this.mapToggleButton != null)
-                ((View)this.mapToggleButton).Click -= new EventHandler(this.OnSearchRequested);
-            if ((object)this.collapsingToolbar != null)
-                ((View)this.collapsingToolbar).Click -= new EventHandler(this.OnSnackBarDismissed);
-            if ((object)this.providerListAdapter != null)
+            if (this.mapToggleButton != null)
+                this.mapToggleButton.Click -= new EventHandler(this.OnSearchRequested);
+            if (this.collapsingToolbar != null)
+                this.collapsingToolbar.Click -= new EventHandler(this.OnSnackBarDismissed);
+            if (this.providerListAdapter != null)
                 this.providerListAdapter.ShownChanged -= new EventHandler<bool>(this.SetMapInteractive);
-            if ((object)this.emptyStateText != null)
-                ((View)this.emptyStateText).Click -= new EventHandler(this.OnToggleClicked);
+            if (this.emptyStateText != null)
+                this.emptyStateText.Click -= new EventHandler(this.OnToggleClicked);
             ViewModel.FilterChanged -= new EventHandler<SearchStateContainer>(this.OnViewModelStateChanged);
             ViewModel.SuburbChanged -= new EventHandler<PracticeSelectedArgs>(this.OnPracticesChanged);
             ViewModel.ResultsChanged -= new EventHandler<EventArgs>(this.OnViewModelRefreshed);
             ViewModel.SearchCleared -= new EventHandler<EventArgs>(this.OnResultsChanged);
             ViewModel.PracticeSelected -= new EventHandler<Practice>(this.OnPracticeSelected);
             ViewModel.ListResults.CollectionChanged -= new NotifyCollectionChangedEventHandler(this.OnResultsCollectionChanged);
-            if ((object)this.suburbInput != null)
+            if (this.suburbInput != null)
                 this.suburbInput.EditorAction -= new EventHandler<Android.Widget.TextView.EditorActionEventArgs>(this.OnSuburbEditorAction);
-            this.providerTypeSpinner?.SetOnTouchListener((View.IOnTouchListener)null);
-            this.positionSpinner?.SetOnTouchListener((View.IOnTouchListener)null);
-            if ((object)this.toolbar != null)
+            this.providerTypeSpinner?.SetOnTouchListener(null);
+            this.positionSpinner?.SetOnTouchListener(null);
+            if (this.toolbar != null)
                 this.toolbar.NavigationClick -= new EventHandler<AndroidX.AppCompat.Widget.Toolbar.NavigationClickEventArgs>(this.OnNavigationClicked);
             // ObjectDisposedException is swallowed because the root view's managed peer may
             // already be disposed by the time this runs, and a dead observer cannot fire the
@@ -414,8 +414,8 @@ namespace App.Claims
                 // The root is copied to a local so the null check and the observer read use the
                 // same reference.
                 View contentRoot = this.contentRoot;
-                if ((contentRoot != null ? contentRoot.ViewTreeObserver : (ViewTreeObserver)null) != null)
-                    ((View)this.contentRoot).ViewTreeObserver.GlobalLayout -= new EventHandler(this.OnGlobalLayout);
+                if ((contentRoot != null ? contentRoot.ViewTreeObserver : null) != null)
+                    this.contentRoot.ViewTreeObserver.GlobalLayout -= new EventHandler(this.OnGlobalLayout);
             }
             catch (ObjectDisposedException)
             {
@@ -430,7 +430,7 @@ namespace App.Claims
             // The isLoading flag guards against double subscription: C# events accept the same
             // handler twice, so without it each call would add another copy of the map click and
             // camera handlers.
-            if ((object)this.googleMap == null || !this.HasPendingSearch || this.isLoading)
+            if (this.googleMap == null || !this.HasPendingSearch || this.isLoading)
                 return;
             // The flag is set before subscribing, so a re-entrant call returns early.
             this.isLoading = true;
@@ -439,7 +439,7 @@ namespace App.Claims
             this.googleMap.CameraMoveStarted += new EventHandler<Android.Gms.Maps.GoogleMap.CameraMoveStartedEventArgs>(this.HandleCameraMoveStarted);
             // Without a cluster manager the camera and click events stay wired, but marker and
             // info window clicks are left as they were.
-            if ((object)this.clusterManager == null)
+            if (this.clusterManager == null)
                 return;
             // The cluster manager is locked here and again where it is disposed, so these two
             // listeners are set while the manager is still a live object.
@@ -447,8 +447,8 @@ namespace App.Claims
             {
                 // The cluster manager handles info window and marker clicks for the map, which
                 // routes them to its cluster and item listeners.
-                this.googleMap.SetOnInfoWindowClickListener((Android.Gms.Maps.GoogleMap.IOnInfoWindowClickListener)this.clusterManager);
-                this.googleMap.SetOnMarkerClickListener((Android.Gms.Maps.GoogleMap.IOnMarkerClickListener)this.clusterManager);
+                this.googleMap.SetOnInfoWindowClickListener(this.clusterManager);
+                this.googleMap.SetOnMarkerClickListener(this.clusterManager);
             }
         }
     }

@@ -253,7 +253,7 @@ namespace App.Claims
         {
             // The row position is used as an index into ListResults, so the list and the adapter
             // must stay in the same order.
-            Practice practice = ((IEnumerable<Practice>)this.ViewModel.ListResults).ElementAt(position);
+            Practice practice = this.ViewModel.ListResults.ElementAt(position);
             var command
                 = this.ViewModel.ShowDetailedViewCommand;
 

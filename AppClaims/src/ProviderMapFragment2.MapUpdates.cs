@@ -357,7 +357,7 @@ namespace App.Claims
                 {
                     // Collapsing keeps the sheet at its peek height; HideBottomSheet below removes
                     // it entirely.
-                    bs.State = (int)BottomSheetBehavior.StateCollapsed;
+                    bs.State = BottomSheetBehavior.StateCollapsed;
                 }
             }
 
@@ -373,7 +373,7 @@ namespace App.Claims
             {
                 if (layoutParams?.Behavior is BottomSheetBehavior bs)
                 {
-                    bs.State = (int)BottomSheetBehavior.StateHidden;
+                    bs.State = BottomSheetBehavior.StateHidden;
                 }
             }
 

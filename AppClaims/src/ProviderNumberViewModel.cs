@@ -209,7 +209,7 @@ namespace App.Claims
                 // Runs on every exit from the try, including the early success return, so
                 // subscribers always get a count: 1 when a provider came back, null when none did,
                 // the lookup threw or was cancelled.
-                this.countChanged.Raise(this, latestProviderEnquiry != null ? 1 : (int?)null);
+                this.countChanged.Raise(this, latestProviderEnquiry != null ? 1 : null);
             }
 
             // Only the general catch sets a message, so a cancellation or a caught exception whose

@@ -38,7 +38,7 @@ namespace App.Claims
 			this.fragment = new WeakReference<Fragment>(fragment);
 			this.viewModel = viewModel;
 			this.viewModel.ProviderChanged += OnProviderChanged;
-			((ObservableObject)this.viewModel).PropertyChanged += OnViewModelPropertyChanged;
+			this.viewModel.PropertyChanged += OnViewModelPropertyChanged;
 			ViewHolderFactory = BuildViewHolder;
 			enabledColor = new Color(ContextCompat.GetColor(fragment.Context, Android.Resource.Color.Transparent));
 			disabledColor = new Color(ContextCompat.GetColor(fragment.Context, 2131099742));
@@ -129,7 +129,7 @@ namespace App.Claims
 
 		protected override void Dispose(bool disposing)
 		{
-			((ObservableObject)viewModel).PropertyChanged -= OnViewModelPropertyChanged;
+			viewModel.PropertyChanged -= OnViewModelPropertyChanged;
 			viewModel.ProviderChanged -= OnProviderChanged;
 			base.Dispose(disposing);
 		}

@@ -235,7 +235,7 @@ namespace App.Claims
             var count = SearchResults.Count;
             // The found flag is null in history mode. The flag only describes name or number
             // searches.
-            FoundProvidersMatchingCriteria = SearchMode != ProviderSearchKind.Third ? count > 0 : (bool?)null;
+            FoundProvidersMatchingCriteria = SearchMode != ProviderSearchKind.Third ? count > 0 : null;
             ShowClearButton = SearchMode != ProviderSearchKind.Third;
             // In history mode the label stays empty when there is nothing to show. For example,
             // two restored results in number mode give ResultsFoundLabel formatted with 2.
@@ -669,7 +669,7 @@ namespace App.Claims
             SearchResultStateLabel = !isHistory
                 ? string.Format(AppResources.ResultsFoundLabel, resultCount.GetValueOrDefault())
                 : (resultCount > 0 ? AppResources.PreviouslyUsedProvidersLabel : string.Empty);
-            FoundProvidersMatchingCriteria = !isHistory ? resultCount > 0 : (bool?)null;
+            FoundProvidersMatchingCriteria = !isHistory ? resultCount > 0 : null;
         }
 
         private ProviderHistorySearch CreateHistorySearch()

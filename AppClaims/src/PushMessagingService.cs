@@ -161,7 +161,7 @@ namespace App.Claims
         {
             // Personalized pushes are handled only when this preference holds a non-empty value. A
             // missing or empty value means they are ignored silently.
-            return !string.IsNullOrEmpty(await ((IPreferenceStore)_storageService.Value).GetStringAsync("PushPersonalizationKey"));
+            return !string.IsNullOrEmpty(await _storageService.Value.GetStringAsync("PushPersonalizationKey"));
         }
 
         private PlatformServices ParsePayload(IDictionary<string, string> data)

@@ -240,7 +240,7 @@ namespace App.Claims
 
         private async Task ProcessStoredRegistrationAsync()
         {
-            var storedRecord = await ((IPreferenceStore)this.storageService.Value).GetStringAsync(StringTable3.Get(40305)).ConfigureAwait(false);
+            var storedRecord = await this.storageService.Value.GetStringAsync(StringTable3.Get(40305)).ConfigureAwait(false);
             if (string.IsNullOrWhiteSpace(storedRecord))
             {
                 return;
@@ -261,7 +261,7 @@ namespace App.Claims
         {
             // The stored data is read before the background task starts. The task works on this
             // snapshot even if the stored value changes afterwards.
-            var pnsData = await ((IPreferenceStore)this.storageService.Value).GetStringAsync(StringTable3.Get(40462)).ConfigureAwait(false);
+            var pnsData = await this.storageService.Value.GetStringAsync(StringTable3.Get(40462)).ConfigureAwait(false);
             if (string.IsNullOrWhiteSpace(pnsData))
             {
                 return;
@@ -287,7 +287,7 @@ namespace App.Claims
                         }
                     }
 
-                    await ((IPreferenceStore)this.storageService.Value).DeleteItemAsync(StringTable3.Get(40394)).ConfigureAwait(false);
+                    await this.storageService.Value.DeleteItemAsync(StringTable3.Get(40394)).ConfigureAwait(false);
                 }),
                 this.logger);
         }
@@ -381,7 +381,7 @@ namespace App.Claims
 
         private async Task SaveHandleAsync(PageMetadata record)
         {
-            await ((IPreferenceStore)this.storageService.Value).SaveStringAsync(StringTable3.Get(40210), record.ToString()).ConfigureAwait(false);
+            await this.storageService.Value.SaveStringAsync(StringTable3.Get(40210), record.ToString()).ConfigureAwait(false);
 
             // At most one job with Low priority is kept in the queue. Repeated saves overwrite the
             // stored record but add no second job, and the queued job reads the latest record when
@@ -414,7 +414,7 @@ namespace App.Claims
 
                 var request = this.CreatePushNotificationDeviceRequest(record);
                 var serializedRequest = JsonConvert.SerializeObject(request);
-                var registeredDevices = await ((IPreferenceStore)this.storageService.Value).GetStringAsync(StringTable3.Get(40545)).ConfigureAwait(false);
+                var registeredDevices = await this.storageService.Value.GetStringAsync(StringTable3.Get(40545)).ConfigureAwait(false);
                 // The match is plain substring search over every request stored so far. The
                 // request is serialized before CreatedDate is set, so the timestamp never affects
                 // the match. Re-registering the same tag, handle, hash, platform and membership
@@ -440,11 +440,11 @@ namespace App.Claims
                 // The new serialized request is appended to the earlier ones with no separator, so
                 // this stored value grows by one entry per distinct registration. If nothing was
                 // stored yet, string.Concat treats the null as empty.
-                await ((IPreferenceStore)this.storageService.Value).SaveStringAsync(StringTable3.Get(40545), string.Concat(registeredDevices, serializedRequest)).ConfigureAwait(false);
+                await this.storageService.Value.SaveStringAsync(StringTable3.Get(40545), string.Concat(registeredDevices, serializedRequest)).ConfigureAwait(false);
                 // A deletion record for this registration is stored only after the backend
                 // accepted it. ScheduleCleanupAsync later reads that record.
                 await this.SaveDeletedHandleAsync(request).ConfigureAwait(false);
-                await ((IPreferenceStore)this.storageService.Value).SaveDateTimeAsync(StringTable3.Get(40525), record.LastModified).ConfigureAwait(false);
+                await this.storageService.Value.SaveDateTimeAsync(StringTable3.Get(40525), record.LastModified).ConfigureAwait(false);
                 return true;
             }
             catch (Exception ex)
@@ -470,7 +470,7 @@ namespace App.Claims
                 DeletedDate = DateTime.UtcNow
             };
 
-            await ((IPreferenceStore)this.storageService.Value).SaveStringAsync(StringTable3.Get(40367), JsonConvert.SerializeObject(deletedRegistration)).ConfigureAwait(false);
+            await this.storageService.Value.SaveStringAsync(StringTable3.Get(40367), JsonConvert.SerializeObject(deletedRegistration)).ConfigureAwait(false);
         }
 
         private DeviceRegistration CreatePushNotificationDeviceRequest(PageMetadata record)

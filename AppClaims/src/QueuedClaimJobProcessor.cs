@@ -271,7 +271,7 @@ namespace App.Claims
             }
 
             await claimSubmissionBackgroundJobLifetimeManager.Value.RemoveAsync(claimId).ConfigureAwait(false);
-            await claimSubmissionBackgroundJobLifetimeManager.Value.QueueAsync((IBackgroundJobHandler)this, (string)null).ConfigureAwait(false);
+            await claimSubmissionBackgroundJobLifetimeManager.Value.QueueAsync(this, null).ConfigureAwait(false);
         }
 
         private async Task ScheduleRetry(ClaimQueue.QueuedClaim claim)

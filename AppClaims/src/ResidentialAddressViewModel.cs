@@ -210,7 +210,7 @@ public sealed class ResidentialAddressViewModel : AddressEditViewModel
         }
 
         // The dialog result decides whether saving continues; cancelling returns false.
-        return await ((IDialogService)this.Dialogs.Value).ShowMessage(
+        return await this.Dialogs.Value.ShowMessage(
             AppResources.InferredAddressWarningMessage,
             AppResources.InferredAddressWarningTitle,
             AppResources.ContinueButton,

@@ -326,7 +326,7 @@ namespace App.Claims
                 return;
             }
 
-            await ((IDialogService)this.dialogService.Value).ShowMessage(
+            await this.dialogService.Value.ShowMessage(
                 errorTitle,
                 errorMessage,
                 AppResources.OkButton,

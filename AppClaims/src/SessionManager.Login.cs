@@ -48,7 +48,7 @@ namespace App.Claims
 				{
 					// When the app is not running, the requested mode is stored instead of
 					// navigated to.
-					await ((IPreferenceStore)this.lazyEventPublisher.Value).SaveIntAsync(FeatureFlagConstants.JwtSigninMethodViewed, (int)mode);
+					await this.lazyEventPublisher.Value.SaveIntAsync(FeatureFlagConstants.JwtSigninMethodViewed, (int)mode);
 				}
 
 				if (mode == BenefitType.Ambulance || mode == BenefitType.Wellness)

@@ -32,8 +32,8 @@ internal sealed partial class SessionManager : ISessionService, IPolicyLinking
                 // These deletions run concurrently, so none of them may depend on another having
                 // finished.
                 await Task.WhenAll(
-                    ((IPreferenceStore)lazyStorageService.Value).DeleteItemAsync(StringTable3.GetString(39394)),
-                    ((IPreferenceStore)lazyStorageService.Value).DeleteItemAsync(StringTable3.GetString(39374)),
+                    lazyStorageService.Value.DeleteItemAsync(StringTable3.GetString(39394)),
+                    lazyStorageService.Value.DeleteItemAsync(StringTable3.GetString(39374)),
                     lazyTokenProvider.Value.CancelNotificationsAsync(),
                     lazySessionCache.Value.ClearAsync(),
                     lazyConnectivityMonitor.Value.ClearCacheAsync(),
@@ -72,7 +72,7 @@ internal sealed partial class SessionManager : ISessionService, IPolicyLinking
         // All five tasks run concurrently; if any faults, the awaited exception skips the
         // analytics event.
         await Task.WhenAll(
-            ((IPreferenceStore)lazyStorageService.Value).SaveIntAsync(StringTable3.GetString(39262), 0),
+            lazyStorageService.Value.SaveIntAsync(StringTable3.GetString(39262), 0),
             lazyAccountService.Value.SetDataAsync(settings),
             ((IPreferenceStore)lazyLoginService.Value).SaveStringAsync(StringTable3.GetString(39204), settings.HashedMembershipIdentifier),
             lazyUserProfileService.Value.QueuePnsHandleRegistrationAsync(),

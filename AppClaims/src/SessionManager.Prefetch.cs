@@ -91,11 +91,11 @@ namespace App.Claims
 
         private async Task SaveDateTimeAsync()
         {
-            DateTime? stored = await ((IPreferenceStore)lazyStorageService.Value).GetDateTimeAsync(StringTable3.GetString(39045));
+            DateTime? stored = await lazyStorageService.Value.GetDateTimeAsync(StringTable3.GetString(39045));
             // Only the first date is kept; later calls never overwrite it.
             if (!stored.HasValue)
             {
-                await ((IPreferenceStore)lazyStorageService.Value).SaveDateTimeAsync(StringTable3.GetString(39045), DateTime.UtcNow);
+                await lazyStorageService.Value.SaveDateTimeAsync(StringTable3.GetString(39045), DateTime.UtcNow);
             }
         }
     }

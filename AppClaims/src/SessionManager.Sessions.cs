@@ -140,7 +140,7 @@ namespace App.Claims
                 return;
             }
             string storeText = JsonConvert.SerializeObject(sessionLock2);
-            await ((IPreferenceStore)lazyStorageService.Value).SaveStringAsync(StringTable3.GetString(38853), storeText);
+            await lazyStorageService.Value.SaveStringAsync(StringTable3.GetString(38853), storeText);
         }
     }
 }

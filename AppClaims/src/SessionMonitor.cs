@@ -118,7 +118,7 @@ namespace App.Claims
 
 		private async System.Threading.Tasks.Task ShowInsecureConnectionAsync()
 		{
-			await ((IDialogService)this.dialogService.Value).ShowMessage(AppResources.ConnectionNotSecureDescription, AppResources.ConnectionNotSecureTitle, AppResources.OkButton, null);
+			await this.dialogService.Value.ShowMessage(AppResources.ConnectionNotSecureDescription, AppResources.ConnectionNotSecureTitle, AppResources.OkButton, null);
 		}
 
 		private async System.Threading.Tasks.Task LogSecurityErrorAsync(SecurityStatus status)

@@ -249,7 +249,7 @@ namespace App.Claims
 
         private static int? GetIconResource(ClaimCategory rowType)
         {
-            return RowTypeIconList.TryGetValue(rowType, out int resourceId) ? resourceId : (int?)null;
+            return RowTypeIconList.TryGetValue(rowType, out int resourceId) ? resourceId : null;
         }
     }
 }

@@ -73,12 +73,12 @@ namespace App.Claims
         public Filter Filter => this.filter;
 
         public override string this[int position] => System.Linq.Enumerable.ElementAt<string>(
-                (IEnumerable<string>)this.Items,
+                this.Items,
                 position);
 
         public override long GetItemId(int position)
         {
-            return (long)position;
+            return position;
         }
 
         public override View GetView(int position, View convertView, ViewGroup parent)

@@ -56,7 +56,7 @@ namespace App.Claims
                 return NamedValue.Create(StringTable3.Get(39303));
             }
 
-            var switchPolicyOnLaunch = await ((IPreferenceStore)storageService.Value).GetBoolAsync(StringTable3.Get(39314)).ConfigureAwait(false);
+            var switchPolicyOnLaunch = await storageService.Value.GetBoolAsync(StringTable3.Get(39314)).ConfigureAwait(false);
             cancellationToken.ThrowIfCancellationRequested();
 
             // A missing preference counts as false, so no switch happens unless it was explicitly
@@ -117,13 +117,13 @@ namespace App.Claims
 
         private async Task<bool> IsFeatureEnabledAsync()
         {
-            var isEnabled = await ((IPreferenceStore)storageService.Value).GetBoolAsync(StringTable3.Get(39376)).ConfigureAwait(false);
+            var isEnabled = await storageService.Value.GetBoolAsync(StringTable3.Get(39376)).ConfigureAwait(false);
             return isEnabled.GetValueOrDefault();
         }
 
         private async Task<bool> IsFeatureDisabledAsync()
         {
-            var isEnabled = await ((IPreferenceStore)storageService.Value).GetBoolAsync(StringTable3.Get(39328)).ConfigureAwait(false);
+            var isEnabled = await storageService.Value.GetBoolAsync(StringTable3.Get(39328)).ConfigureAwait(false);
             // A missing preference counts as disabled, so an unset flag leads to logout.
             return !isEnabled.GetValueOrDefault();
         }
@@ -138,7 +138,7 @@ namespace App.Claims
                 return false;
             }
 
-            var membershipInfo = await cacheService.Value.GetCachedValueAsync<MembershipInfo>(StringTable3.Get(38428), (IMemberIdentity)currentPolicy).ConfigureAwait(false);
+            var membershipInfo = await cacheService.Value.GetCachedValueAsync<MembershipInfo>(StringTable3.Get(38428), currentPolicy).ConfigureAwait(false);
             // Both the identifier and the suffix must be present; a cached entry with either
             // missing counts as no membership.
             return membershipInfo != null && membershipInfo.MembershipId.HasValue && membershipInfo.MembershipSuffix.HasValue;

@@ -190,7 +190,7 @@ namespace App.Claims
             if (!this.deviceService.Value.HasInternetAccess())
             {
                 await this.SetSurveyEnabledAsync(false);
-                await ((IDialogService)this.userFeedbackService.Value).ShowMessage(AppResources.ConnectToNetwork, AppResources.NoInternetConnection);
+                await this.userFeedbackService.Value.ShowMessage(AppResources.ConnectToNetwork, AppResources.NoInternetConnection);
                 return new ServiceInfo()
                 {
                     ServiceCode = 10011

@@ -257,14 +257,14 @@ namespace App.Claims
             // The unbranded and permanent ids come from the storage service, while the global id
             // comes from the fallback store factory. Each is cast to the preference store and read
             // separately.
-            var unbrandedGuid = await ((IPreferenceStore)_storageService.Value).GetStringAsync(HybridConstants.UnbrandedGuidKey);
+            var unbrandedGuid = await _storageService.Value.GetStringAsync(HybridConstants.UnbrandedGuidKey);
 
             if (!string.IsNullOrEmpty(unbrandedGuid))
             {
                 attributeData.Add(StringTable.Text001, unbrandedGuid);
             }
 
-            var uhiPermId = await ((IPreferenceStore)_storageService.Value).GetStringAsync(HybridConstants.UhiPermIdKey);
+            var uhiPermId = await _storageService.Value.GetStringAsync(HybridConstants.UhiPermIdKey);
             if (!string.IsNullOrEmpty(uhiPermId))
             {
                 attributeData.Add(StringTable.Text026, uhiPermId);

@@ -97,8 +97,8 @@ namespace App.Claims
             this.RegisterBinding(
                 BindingFactory.SetBinding<string, string>(
                     this,
-                    (System.Linq.Expressions.Expression<System.Func<string>>)(() => ViewModel.TermsAndConditions),
-                    (System.Linq.Expressions.Expression<System.Func<string>>)(() => EditTextView.Text),
+                    () => ViewModel.TermsAndConditions,
+                    () => EditTextView.Text,
                     ListStyle.Third,
                     null,
                     null));
@@ -107,8 +107,8 @@ namespace App.Claims
             this.RegisterBinding(
                 BindingFactory.SetBinding<string, string>(
                     this,
-                    (System.Linq.Expressions.Expression<System.Func<string>>)(() => ViewModel.ImportantInformation),
-                    (System.Linq.Expressions.Expression<System.Func<string>>)(() => ImportantInfoTextView.Text),
+                    () => ViewModel.ImportantInformation,
+                    () => ImportantInfoTextView.Text,
                     ListStyle.Third,
                     null,
                     null));

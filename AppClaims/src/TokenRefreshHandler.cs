@@ -139,7 +139,7 @@ namespace App.Claims
 
                 // The cached flag is reused when present; after a session clear it is null, so
                 // storage is read again on the next request.
-                var isLoggedIn = _isLoggedIn ?? await ((IPreferenceStore)_settingsStorageService.Value)
+                var isLoggedIn = _isLoggedIn ?? await _settingsStorageService.Value
                     .GetBoolAsync(StringTable3.GetString(55418)).ConfigureAwait(false);
                 if (!isLoggedIn.GetValueOrDefault(false))
                 {
@@ -175,7 +175,7 @@ namespace App.Claims
 
         private async Task<BffApiTokenDetails> GetStoredAccessTokenAsync()
         {
-            var tokenString = await ((IPreferenceStore)_settingsStorageService.Value)
+            var tokenString = await _settingsStorageService.Value
                 .GetStringAsync(CoreConstants.MemoryKeys.BffApiResult).ConfigureAwait(false);
             if (tokenString == null)
             {
@@ -306,12 +306,12 @@ namespace App.Claims
             _accessTokenDetails = accessTokenDetails;
             if (accessTokenDetails == null)
             {
-                await ((IPreferenceStore)_settingsStorageService.Value)
+                await _settingsStorageService.Value
                     .DeleteItemAsync(StringTable3.GetString(57165)).ConfigureAwait(false);
                 return;
             }
 
-            await ((IPreferenceStore)_settingsStorageService.Value)
+            await _settingsStorageService.Value
                 .SaveStringAsync(StringTable3.GetString(57165), JsonConvert.SerializeObject(accessTokenDetails)).ConfigureAwait(false);
         }
 
@@ -323,7 +323,7 @@ namespace App.Claims
             {
                 // With no cached token and no stored login flag there is no session to end, which
                 // also keeps a burst of failing requests from forcing logout repeatedly.
-                var isLoggedIn = await ((IPreferenceStore)_settingsStorageService.Value)
+                var isLoggedIn = await _settingsStorageService.Value
                     .GetBoolAsync(StringTable3.GetString(55418)).ConfigureAwait(false);
                 if (_accessTokenDetails == null && !isLoggedIn.GetValueOrDefault(false))
                 {
@@ -343,7 +343,7 @@ namespace App.Claims
             // The configured tolerance replaces the default of 180 seconds.
             _accessTokenLifeExpiryToleranceSeconds = await _configurationService.Value
                 .GetIntAsync(ConfigurationKeys.AccessTokenEndLifeToleranceSeconds).ConfigureAwait(false);
-            _isLoggedIn = await ((IPreferenceStore)_settingsStorageService.Value)
+            _isLoggedIn = await _settingsStorageService.Value
                 .GetBoolAsync(StringTable3.GetString(55418)).ConfigureAwait(false);
             _messenger.Value.Register<PlainWrapper>(this, OnSessionCleared);
             _messenger.Value.Register<TokenDetailsMessage>(this, OnTokenDetailsReceived);

@@ -628,7 +628,7 @@ namespace App.Claims
                 return null;
             }
 
-            valueAnimator?.SetDuration((long)this.animationDuration.Milliseconds);
+            valueAnimator?.SetDuration(this.animationDuration.Milliseconds);
             valueAnimator?.SetInterpolator(new AccelerateDecelerateInterpolator());
 
 #pragma warning disable CA1416 // Validate platform compatibility
@@ -786,7 +786,7 @@ namespace App.Claims
                             this.numberOfPatientSection.Visibility = ViewStates.Visible;
                             this.AlphaAnimator(true)?.Start();
                         },
-                        (long)this.animationDuration.Milliseconds);
+                        this.animationDuration.Milliseconds);
 
                     // Already visible, so nothing changes.
                     return;

@@ -600,7 +600,7 @@ namespace App.Claims
             }
 
             LogValidationEvent(StringTable.Text121, null);
-            await ((IDialogService)dialogService.Value).ShowError(AppResources.ClaimTreatmentItemsMaxReachedMessage, AppResources.ClaimTreatmentItemsMaxReachedTitle, AppResources.Close, null);
+            await dialogService.Value.ShowError(AppResources.ClaimTreatmentItemsMaxReachedMessage, AppResources.ClaimTreatmentItemsMaxReachedTitle, AppResources.Close, null);
             return false;
         }
 
@@ -735,7 +735,7 @@ namespace App.Claims
         {
             string body = isCostValid ? AppResources.InvalidMedicareBenefitBody : AppResources.InvalidCostOfServicedMedicareBenefitBody;
             string title = isCostValid ? AppResources.InvalidMedicareBenefitHeader : AppResources.InvalidCostOfServiceMedicareBenefitHeader;
-            await ((IDialogService)dialogService.Value).ShowMessage(body, title);
+            await dialogService.Value.ShowMessage(body, title);
         }
 
         /// <summary>
@@ -927,7 +927,7 @@ namespace App.Claims
 
                     if (!CanAccessPayments)
                     {
-                        if (await ((IDialogService)dialogService.Value).ShowMessage(
+                        if (await dialogService.Value.ShowMessage(
                             AppResources.OshcOverduePaymentAlertBody,
                             AppResources.OshcOverduePaymentAlertMessage,
                             AppResources.MessageUsLabel,
@@ -994,7 +994,7 @@ namespace App.Claims
                 // Wait for the dismiss to finish
                 await Task.Delay(2000).ConfigureAwait(true);
 
-                ((INavigationService)_navigationService.Value).NavigateTo(ClaimsPageKeys.CheckAddDirectDebitWithBackstackPage);
+                _navigationService.Value.NavigateTo(ClaimsPageKeys.CheckAddDirectDebitWithBackstackPage);
             }
 
             LogValidationEvent(StringTable.Text111, null);
@@ -1010,13 +1010,13 @@ namespace App.Claims
             {
                 await _navigationService.Value.DismissToRootAsync().ConfigureAwait(true);
 
-                ((INavigationService)_navigationService.Value).NavigateTo(ClaimsPageKeys.AddDirectDebitPage);
+                _navigationService.Value.NavigateTo(ClaimsPageKeys.AddDirectDebitPage);
             }
         }
 
         private async Task ShowOverdueAlertAsync(bool hasBackStack)
         {
-            if (await ((IDialogService)dialogService.Value).ShowMessage(AppResources.ClaimSaveArrearsNavigationMessage, AppResources.ClaimSaveArrearsNavigationTitle, AppResources.YesProceed, AppResources.No, null).ConfigureAwait(true))
+            if (await dialogService.Value.ShowMessage(AppResources.ClaimSaveArrearsNavigationMessage, AppResources.ClaimSaveArrearsNavigationTitle, AppResources.YesProceed, AppResources.No, null).ConfigureAwait(true))
             {
                 await ShowDirectDebitPromptAsync(hasBackStack).ConfigureAwait(true);
             }
@@ -1048,8 +1048,8 @@ namespace App.Claims
             {
                 LogValidationEvent(StringTable.Text113, null);
 
-                if (await ((IDialogService)dialogService.Value).ShowMessage(AppResources.OverduePaymentAlertBody, AppResources.OverduePaymentAlertMessage, AppResources.MessageUsLabel, AppResources.CancelButton, null).ConfigureAwait(true)
-                    && await ((IDialogService)dialogService.Value).ShowMessage(AppResources.ClaimSaveArrearsNavigationMessage, AppResources.ClaimSaveArrearsNavigationTitle, AppResources.YesProceed, AppResources.No, null).ConfigureAwait(true))
+                if (await dialogService.Value.ShowMessage(AppResources.OverduePaymentAlertBody, AppResources.OverduePaymentAlertMessage, AppResources.MessageUsLabel, AppResources.CancelButton, null).ConfigureAwait(true)
+                    && await dialogService.Value.ShowMessage(AppResources.ClaimSaveArrearsNavigationMessage, AppResources.ClaimSaveArrearsNavigationTitle, AppResources.YesProceed, AppResources.No, null).ConfigureAwait(true))
                 {
                     LogValidationEvent(StringTable.Text112, null);
 

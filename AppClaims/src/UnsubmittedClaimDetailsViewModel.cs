@@ -718,7 +718,7 @@ public sealed class UnsubmittedClaimDetailsViewModel : ValidatableModel<Unsubmit
 
     private void ConfirmRetry()
     {
-        ((IDialogService)this.userFeedbackService.Value).ShowMessage(
+        this.userFeedbackService.Value.ShowMessage(
             AppResources.RetrySubmissionConfirmationLabelText,
             AppResources.RetrySubmittingDialogTitle,
             AppResources.ClaimSubmissionRetryButton,
@@ -769,7 +769,7 @@ public sealed class UnsubmittedClaimDetailsViewModel : ValidatableModel<Unsubmit
 
     private async Task QueueClaimAsync()
     {
-        await this.persistentQueue.Value.QueueAsync(typeof(ClaimPushJob).FullName, (string?)null);
+        await this.persistentQueue.Value.QueueAsync(typeof(ClaimPushJob).FullName, null);
         await this.jobQueueProcessor.Value.ProcessBackgroundQueueNowAsync(CancellationToken.None);
     }
 

@@ -105,14 +105,14 @@ namespace App.Claims
             var updateNow = await completion.Task;
 
             // Saved whichever button was chosen, so declining also starts the 14-day wait.
-            await ((IPreferenceStore)this.preferences.Value).SaveDateTimeAsync(StringTable3.Get(52394), DateTime.UtcNow);
+            await this.preferences.Value.SaveDateTimeAsync(StringTable3.Get(52394), DateTime.UtcNow);
 
             return updateNow;
         }
 
         private async Task<bool> IsWithinReminderWindowAsync()
         {
-            var lastPromptTime = await ((IPreferenceStore)this.preferences.Value).GetDateTimeAsync("NextCheckForUpdateTime");
+            var lastPromptTime = await this.preferences.Value.GetDateTimeAsync("NextCheckForUpdateTime");
             // Never prompted before, so prompt now.
             if (lastPromptTime == null)
             {

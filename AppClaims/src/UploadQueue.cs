@@ -160,7 +160,7 @@ namespace App.Claims
         {
             // The storage service must also implement IPreferenceStore, otherwise this cast throws
             // InvalidCastException.
-            var apiSwitchResponse = await ((IPreferenceStore)this.storageService.Value).GetStringAsync("BffApiData")
+            var apiSwitchResponse = await this.storageService.Value.GetStringAsync("BffApiData")
                 .ConfigureAwait(false);
 
             // No stored value means no token; skip parsing.

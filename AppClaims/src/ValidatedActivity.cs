@@ -187,7 +187,7 @@ namespace App.Claims
             var plainScroll = content as ScrollView;
             if (plainScroll != null)
             {
-                plainScroll.SmoothScrollTo(0, (int)Math.Max(0, location[1]));
+                plainScroll.SmoothScrollTo(0, Math.Max(0, location[1]));
                 return;
             }
 
@@ -198,7 +198,7 @@ namespace App.Claims
             }
 
             var scroll = (NestedScrollView)content;
-            scroll.SmoothScrollTo(0, (int)Math.Max(0, location[1]));
+            scroll.SmoothScrollTo(0, Math.Max(0, location[1]));
         }
 
         private void FindFocusableSubview(View view)

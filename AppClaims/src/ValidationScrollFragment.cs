@@ -229,11 +229,11 @@ namespace App.Claims
             
             if (ScrollView != null)
             {
-                ScrollView.SmoothScrollTo(0, (int)Math.Max(0, location[1]));
+                ScrollView.SmoothScrollTo(0, Math.Max(0, location[1]));
             }
             else if (NestedScroll != null)
             {
-                NestedScroll.SmoothScrollTo(0, (int)Math.Max(0, location[1]));
+                NestedScroll.SmoothScrollTo(0, Math.Max(0, location[1]));
             }
         }
 

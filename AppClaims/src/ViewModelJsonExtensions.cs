@@ -205,7 +205,7 @@ namespace App.Claims
 
             foreach (var answer in answers)
             {
-                ((ICollection<KeyValuePair<string, string>>)questionnaire.QuestionAnswers).Add(answer);
+                questionnaire.QuestionAnswers.Add(answer);
             }
         }
 

@@ -45,7 +45,7 @@ namespace App.Claims
         /// defaults from Initialize apply.
         /// </summary>
         public WaitSpinnerView(global::Android.Content.Context context)
-        : this(context, (global::Android.Util.IAttributeSet)null)
+        : this(context, null)
         {
         }
 
@@ -87,7 +87,7 @@ namespace App.Claims
             };
             // Start and stop do nothing after Dispose has cleared the handler.
             global::App.Claims.WaitSpinnerView.SpinAnimationHandler androidWaitSpinnerHandler = animationHandler;
-            if ((object)androidWaitSpinnerHandler == null)
+            if (androidWaitSpinnerHandler == null)
             {
                 return;
             }
@@ -101,7 +101,7 @@ namespace App.Claims
                 What = 776
             };
             global::App.Claims.WaitSpinnerView.SpinAnimationHandler androidWaitSpinnerHandler = animationHandler;
-            if ((object)androidWaitSpinnerHandler == null)
+            if (androidWaitSpinnerHandler == null)
             {
                 return;
             }
@@ -118,9 +118,9 @@ namespace App.Claims
             int width = Width - PaddingLeft - PaddingRight;
             int height = Height - PaddingTop - PaddingBottom;
             int size = global::System.Math.Min(width, height);
-            float left = (float)PaddingLeft + (float)(width - size) / 2f;
-            float top = (float)PaddingTop + (float)(height - size) / 2f;
-            return new global::Android.Graphics.RectF(left, top, left + (float)size, top + (float)size);
+            float left = PaddingLeft + (width - size) / 2f;
+            float top = PaddingTop + (height - size) / 2f;
+            return new global::Android.Graphics.RectF(left, top, left + size, top + size);
         }
 
         /// <summary>
@@ -140,7 +140,7 @@ namespace App.Claims
         protected override void Dispose(bool disposing)
         {
             StopAnimation();
-            if ((object)animationHandler != null)
+            if (animationHandler != null)
             {
                 animationHandler.Dispose();
                 animationHandler = null;
@@ -159,7 +159,7 @@ namespace App.Claims
             base.OnDraw(canvas);
             // arcBounds stays null until the view has a size, so nothing is drawn before the first
             // layout.
-            if ((object)arcBounds != null)
+            if (arcBounds != null)
             {
                 canvas.Save();
                 // Track, arc and dot share one rotation around the centre; only this angle changes
@@ -171,7 +171,7 @@ namespace App.Claims
                 canvas.DrawArc(arcBounds, 360f - sweepAngle, sweepAngle, useCenter: false, arcPaint);
                 // The dot sits at the arc's leading end and has a diameter close to the stroke
                 // width (integer division, so an odd width loses half a pixel).
-                canvas.DrawCircle(arcBounds.CenterX() + radius, arcBounds.CenterY(), (float)(strokeWidth / 2), dotPaint);
+                canvas.DrawCircle(arcBounds.CenterX() + radius, arcBounds.CenterY(), strokeWidth / 2, dotPaint);
                 canvas.Restore();
             }
         }
@@ -204,7 +204,7 @@ namespace App.Claims
             bounds.Set(CalculateBounds());
             // The stroke is centred on the path, so half the stroke is subtracted on each side to
             // keep the ring inside bounds. A 100px square with a 10px stroke gives radius 45.
-            radius = global::System.Math.Min((bounds.Height() - (float)strokeWidth) / 2f, (bounds.Width() - (float)strokeWidth) / 2f);
+            radius = global::System.Math.Min((bounds.Height() - strokeWidth) / 2f, (bounds.Width() - strokeWidth) / 2f);
             arcBounds = new global::Android.Graphics.RectF(bounds.CenterX() - radius, bounds.CenterY() - radius, bounds.CenterX() + radius, bounds.CenterY() + radius);
             trackPaint.Color = trackColor;
             trackPaint.AntiAlias = true;
@@ -262,7 +262,7 @@ namespace App.Claims
 
             public override void HandleMessage(global::Android.OS.Message message)
             {
-                if ((object)view == null)
+                if (view == null)
                 {
                     return;
                 }
@@ -286,7 +286,7 @@ namespace App.Claims
                         {
                             // Elapsed milliseconds modulo 1000 gives one full turn per second. For
                             // example, 2350 ms elapsed gives progress 0.35, which is 126 degrees.
-                            float progress = (float)(global::Java.Lang.JavaSystem.CurrentTimeMillis() - lastTime) % 1000f / 1000f;
+                            float progress = (global::Java.Lang.JavaSystem.CurrentTimeMillis() - lastTime) % 1000f / 1000f;
                             progress = interpolator.GetInterpolation(progress);
                             // With the modulo and a linear interpolator, progress stays below 1.
                             // This branch runs only if the interpolator is changed.
