@@ -66,7 +66,7 @@ namespace Android.App
 
 namespace Android.OS
 {
-    public sealed partial class Bundle : BaseBundle
+    public sealed partial class Bundle : Java.Lang.Object
     {
         public Bundle() { }
     }
