@@ -123,6 +123,8 @@ namespace App.Claims
             this.shouldListenForBiometrics = false;
             this.IsBiometricEnabled = true;
             this.Entered = string.Empty;
+            // The failure count saved by ValidatePinAsync carries over a restart of the app.
+            this.unsuccessfulAttempts = Task.Run(() => this.localStorageService.Value.GetIntAsync(StringTable3.Get(45178))).GetAwaiter().GetResult() ?? 0;
             this.RefreshBiometricState();
             // Both registrations are removed in OnDeactivated.
             this.messengerService.Value.Register<MembershipState>(this, this.OnMembershipStateChanged);

@@ -102,6 +102,8 @@ namespace App.Claims
             // The PIN starts empty rather than null, so the Length checks in digit entry and
             // backspace do not fail.
             this.Pin1 = string.Empty;
+            // The failure count saved by VerifyPinAsync carries over a restart of the app.
+            this.failedAttempts = Task.Run(async () => await ((IDataStore)this.secureKeyStore.Value).GetIntAsync(LockKey)).GetAwaiter().GetResult() ?? 0;
 
             this.RefreshBiometricState();
 

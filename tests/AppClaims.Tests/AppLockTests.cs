@@ -52,6 +52,32 @@ namespace AppClaims.Tests
         }
 
         [Fact]
+        public async Task WrongPinsCountOnAfterTheAppRestarts()
+        {
+            var appLock = ContainerBootstrap.Container.Resolve<IAppLockService>();
+            try
+            {
+                // Two wrong PINs saved before the app was closed; the restarted app's lock screen takes a third.
+                await appLock.SetAuthAsync("123456", false);
+                await Storage.SaveIntAsync(StringTable3.Get(45178), 2);
+                using var restarted = ContainerBootstrap.Container.BeginLifetimeScope(b => b.RegisterType<LockScreenViewModel>());
+                var lockScreen = restarted.Resolve<LockScreenViewModel>();
+                for (var i = 0; i < 6; i++)
+                {
+                    Android.OS.Looper.MainLooper.Invoke(() => lockScreen.OneCommand.Execute(null));
+                }
+
+                Assert.True(SpinWait.SpinUntil(() => Storage.GetIntAsync(StringTable3.Get(45178)).Result == 3, TimeSpan.FromSeconds(10)));
+            }
+            finally
+            {
+                await Storage.DeleteItemAsync(StringTable3.Get(45178));
+                await Storage.DeleteItemAsync(LocalSettingKeys.HCIdentityId);
+                await Storage.DeleteItemAsync(LocalSettingKeys.IsAuthenticated);
+            }
+        }
+
+        [Fact]
         public async Task LockStillShowsAfterThePinIsChangedWithBiometricsOn()
         {
             var appLock = ContainerBootstrap.Container.Resolve<IAppLockService>();
