@@ -145,11 +145,11 @@ namespace App.Claims
 
             switch (position)
             {
-                case 0:
+                case 1:
                     // Have significant using PIN - Keep title as a string resource.
                     return new Java.Lang.String(pinTitle);
-                case 1:
-                    // 1st page after PIN page is always biometrics out of two pages - Title should be based on device type.
+                case 0:
+                    // The page before the PIN page is always biometrics out of two pages - Title should be based on device type.
                     string biometricTitle = string.Empty;
 
                     // Face is checked before fingerprint, so a device reporting both gets the face

@@ -32,6 +32,9 @@ namespace AppClaims.Tests
                 // The fingerprint prompt, when the lock screen opens on it, is turned down for the PIN pad.
                 var locked = app.Run("resume", "wait", "tap button2", "wait", "screen");
                 Assert.Contains("activity: ActivityHost", locked);
+                // The PIN pad is the second page, under the PIN title.
+                Assert.Contains("fragment: PinEntryFragment", locked);
+                Assert.Contains("1 \"reset_pin_pin_text\"", locked);
 
                 app.Run("tap one_button", "tap one_button", "tap one_button", "tap one_button", "tap one_button", "tap one_button", "wait");
                 Assert.True(SpinWait.SpinUntil(() => Storage.GetIntAsync(StringTable3.Get(45178)).Result == 1, TimeSpan.FromSeconds(10)));
