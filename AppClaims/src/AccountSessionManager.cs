@@ -365,9 +365,8 @@ namespace App.Claims
             }
             catch (OperationCanceledException)
             {
-                // A cancelled refresh returns true, so HandleCallbackAsync treats it as Done
-                // rather than as a failure.
-                return true;
+                // A cancelled or timed-out refresh gave no new tokens, so it fails like any other.
+                return false;
             }
             catch (Exception ex)
             {

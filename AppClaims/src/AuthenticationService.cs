@@ -392,9 +392,8 @@ namespace App.Claims
             }
             catch (OperationCanceledException)
             {
-                // A cancelled refresh reports true, so callers do not treat it as a rejected
-                // refresh.
-                return true;
+                // A cancelled or timed-out refresh gave no new tokens, so it fails like any other.
+                return false;
             }
             catch (Exception exception)
             {
