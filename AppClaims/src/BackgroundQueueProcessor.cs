@@ -347,7 +347,8 @@ namespace App.Claims
             // the background error callback, even for foreground runs.
             switch (await job.OnBackgroundProcessJobErrorAsync(jobItem.Alias, cancellationToken))
             {
-                case JobErrorAction.Retry:
+                case JobErrorAction.Discard:
+                default:
                     await this.jobs.Value.RemoveAsync(jobItem.Id);
                     break;
                 case JobErrorAction.Defer:
@@ -360,8 +361,7 @@ namespace App.Claims
 
                     await this.jobs.Value.QueueAsync(job, jobItem.Alias);
                     break;
-                case JobErrorAction.Discard:
-                default:
+                case JobErrorAction.Retry:
                     if (!await this.jobs.Value.ContainsAsync(jobItem.Id))
                     {
                         await this.jobs.Value.QueueAsync(job, jobItem.Alias);

@@ -217,5 +217,31 @@ namespace AppClaims.Tests
             var file = Directory.GetFiles(ContainerBootstrap.Container.Resolve<IAppPaths>().ClaimDirectoryPath).Single();
             Assert.DoesNotContain("A Sample", File.ReadAllText(file));
         }
+
+        [Fact]
+        public async Task FailedJobThatAsksForARetryStaysQueued()
+        {
+            using var scope = ContainerBootstrap.Container.BeginLifetimeScope(b => b.RegisterType<FailingJob>());
+            var queue = scope.Resolve<IPersistentQueue>();
+            var id = await queue.QueueAsync(new FailingJob());
+
+            await scope.Resolve<IJobQueueProcessor>().ProcessForegroundQueueNowAsync();
+
+            Assert.True(await queue.ContainsAsync(id));
+            await queue.RemoveAsync(id);
+        }
+
+        public sealed class FailingJob : IBackgroundJobHandler
+        {
+            public Type ContainerLookup => typeof(FailingJob);
+
+            public Task OnBackgroundProcessJobAsync(Guid jobId, string payload, System.Threading.CancellationToken token) => throw new IOException("offline");
+
+            public Task<JobErrorAction> OnBackgroundProcessJobErrorAsync(string payload, System.Threading.CancellationToken token) => Task.FromResult(JobErrorAction.Retry);
+
+            public Task OnForegroundProcessJobAsync(Guid jobId, string payload, System.Threading.CancellationToken token) => throw new IOException("offline");
+
+            public Task<JobErrorAction> OnForegroundProcessJobErrorAsync(string payload, System.Threading.CancellationToken token) => Task.FromResult(JobErrorAction.Retry);
+        }
     }
 }
