@@ -159,7 +159,7 @@ public partial class CountingStream : Stream
         private void OnBytesRead(long numBytes)
         {
             bytesReadCount += numBytes;
-            ByteCountHandler? handler = bytesWrittenHandler;
+            ByteCountHandler? handler = bytesReadHandler;
             if (handler != null)
             {
                 handler(this, numBytes, bytesReadCount);
@@ -169,7 +169,7 @@ public partial class CountingStream : Stream
         private void OnBytesWritten(long numBytes)
         {
             bytesWrittenCount += numBytes;
-            ByteCountHandler? handler = bytesReadHandler;
+            ByteCountHandler? handler = bytesWrittenHandler;
             if (handler != null)
             {
                 handler(this, numBytes, bytesWrittenCount);

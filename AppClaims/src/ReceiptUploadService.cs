@@ -201,7 +201,7 @@ namespace App.Claims
         {
             foreach (var readStream in readStreams)
             {
-                readStream.BytesWritten -= OnUploadProgress;
+                readStream.BytesRead -= OnUploadProgress;
                 readStream.Dispose();
             }
         }
@@ -259,7 +259,7 @@ namespace App.Claims
                 }
 
                 var readStream = TaggedStream<Tuple<ClaimItem2, FileSource>>.Create(fileStream, new Tuple<ClaimItem2, FileSource>(queueItem, fileSource));
-                readStream.BytesWritten += OnUploadProgress;
+                readStream.BytesRead += OnUploadProgress;
                 readStreamList.Add(readStream);
                 streams.Add(new StreamPart(readStream, sanitizedFilename, OctetStream, ReceiptImage));
             }

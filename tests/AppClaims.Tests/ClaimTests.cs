@@ -177,10 +177,14 @@ namespace AppClaims.Tests
             Assert.Contains("attachment_file_name TextView \"receipt.jpg\"", screen);
             app.Run("back", "wait");
 
-            using var photo = File.OpenRead(Path.Combine(pictures, "receipt.jpg"));
+            // Wrapped as the upload service wraps a receipt, whose progress counts the bytes read from it.
+            using var photo = CountingStream.Wrap(File.OpenRead(Path.Combine(pictures, "receipt.jpg")));
+            long sent = 0;
+            photo.BytesRead += (_, _, total) => sent = total;
             var report = await ServerApi.For<IClaimApi>(app).UploadReceiptsAsync(MemoryStore.TestMembershipNumber, 1, long.Parse(waiting.ClaimNumber), new[] { new StreamPart(photo, "receipt.jpg", "application/octet-stream", "ReceiptImage") }, default);
 
             Assert.Equal(Bravavel.Mobile.MyBravavel.Core.Networking.Models.Claim.UploadStatus.Success, report.OverallStatus);
+            Assert.Equal(4, sent);
             Assert.Single(app.Server.Store.Receipts[waiting.ClaimNumber]);
             Assert.Equal(Status.Paid, waiting.Status);
         }
