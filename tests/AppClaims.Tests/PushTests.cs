@@ -1,11 +1,13 @@
 using System;
 using System.Linq;
 using System.Threading;
+using System.Threading.Tasks;
 using Android.App;
 using Android.Content;
 using Android.OS;
 using App.Claims;
 using Autofac;
+using Bravavel.Mobile.MyBravavel.Core.Networking.Interfaces;
 using Firebase.Messaging;
 using Stubs.Server;
 using Xunit;
@@ -57,6 +59,12 @@ namespace AppClaims.Tests
             // The tap's intent as MainActivity.ProcessIntent reads it: the status to log and, for a view action, the link.
             var intent = ActivityThread.Stack.OfType<MainActivity>().Last().Intent;
             Assert.Equal((Intent.ActionView, "c-2", "claims", "claims/history"), (intent.Action, intent.GetStringExtra("correlationId"), intent.GetStringExtra("categoryTag"), intent.GetStringExtra("url")));
+        }
+
+        [Fact]
+        public async Task PushServiceLivenessCheckSucceedsOnItsBodylessReply()
+        {
+            await ServerApi.For<IPushNotificationApi>(app).IsAliveAsync();
         }
 
         [Fact]

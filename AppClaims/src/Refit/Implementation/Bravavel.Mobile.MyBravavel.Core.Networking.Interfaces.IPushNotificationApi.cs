@@ -41,22 +41,22 @@ namespace Refit.Implementation
             /// </summary>
             public HttpClient Client { get; }
             /// <inheritdoc />
-            public Task<bool> IsAliveAsync()
+            public Task IsAliveAsync()
             {
                 // This call takes no arguments at all, not even a token, so it cannot be cancelled
                 // by the caller.
                 var arguments = new object[] {  };
                 // The empty Type array is what matches this parameterless method. It is unrelated
                 // to ISystemApi.IsAliveAsync, which takes a token.
-                return (Task<bool>)requestBuilder.BuildRestResultFuncForMethod("IsAliveAsync", new Type[] {  })(Client, arguments);
+                return (Task)requestBuilder.BuildRestResultFuncForMethod("IsAliveAsync", new Type[] {  })(Client, arguments);
             }
 
             /// <inheritdoc />
-            Task<bool> global::Bravavel.Mobile.MyBravavel.Core.Networking.Interfaces.IPushNotificationApi.IsAliveAsync()
+            Task global::Bravavel.Mobile.MyBravavel.Core.Networking.Interfaces.IPushNotificationApi.IsAliveAsync()
             {
                 // The explicit implementation mirrors the public one.
                 var arguments = new object[] {  };
-                return (Task<bool>)requestBuilder.BuildRestResultFuncForMethod("IsAliveAsync", new Type[] {  })(Client, arguments);
+                return (Task)requestBuilder.BuildRestResultFuncForMethod("IsAliveAsync", new Type[] {  })(Client, arguments);
             }
 
             /// <inheritdoc />

@@ -43,8 +43,7 @@ namespace Refit.Implementation
             /// <inheritdoc />
             public Task IsAliveAsync(CancellationToken token)
             {
-                // This takes a token and returns a plain Task, unlike the push client's
-                // IsAliveAsync, which returns Task of bool.
+                // This takes a token, unlike the push client's IsAliveAsync, which takes none.
                 var arguments = new object[] { token };
                 // The Type array (CancellationToken) separates this method from the parameterless
                 // one on the push client.

@@ -13,10 +13,11 @@ namespace Bravavel.Mobile.MyBravavel.Core.Networking.Interfaces
     internal interface IPushNotificationApi : IBffApiClientInterface
     {
         /// <summary>
-        /// A HEAD request with no cancellation token, so the caller cannot cancel it.
+        /// A HEAD request with no cancellation token, so the caller cannot cancel it. Its reply has
+        /// no body: a failed status throws, a success completes the task.
         /// </summary>
         [Head("/api/pushnotifications/isAlive")]
-        Task<bool> IsAliveAsync();
+        Task IsAliveAsync();
 
         /// <summary>
         /// Each handle call puts member and suffix in the path and the device details in the body.
