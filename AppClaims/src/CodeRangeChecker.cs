@@ -302,8 +302,8 @@ namespace App.Claims
         /// <returns>The corresponding name, or an empty string.</returns>
         public static string GetInsurerName(string shortState)
         {
-            // A null state gets here through the lookup helper, where calling ToLower on it
-            // throws, so the null check below is never reached for null input.
+            // A null state matches no key and comes back from the lookup helper as null, so the
+            // check below returns an empty string for it.
             string standardizedState = GetUppercasedStateFromShortState(shortState);
             if (standardizedState != null)
             {
@@ -346,7 +346,7 @@ namespace App.Claims
             // case-insensitive way is the one returned.
             foreach (KeyValuePair<string, string> c in CommonStates)
             {
-                if (c.Key.ToLower() == shortState.ToLower())
+                if (c.Key.ToLower() == shortState?.ToLower())
                 {
                     return c.Value;
                 }

@@ -85,5 +85,12 @@ namespace AppClaims.Tests
 
             Assert.Equal((line1Valid, postCodeValid), (results[nameof(form.AddressLine1)], results[nameof(form.PostCode)]));
         }
+
+        [Fact]
+        public void AnAddressWithNoStateHasNoInsurerNameAndMatchesNoPostcodeRange()
+        {
+            Assert.Equal(string.Empty, CodeRangeChecker.GetInsurerName(null));
+            Assert.False(CodeRangeChecker.MatchesCodeRange("3053", null, false));
+        }
     }
 }
