@@ -358,18 +358,18 @@ namespace App.Claims
                 return;
             }
 
-            var cardList = await GetAllDigitalCardsAsync();
-
-            if (EnumerableExtensions.IsNullOrEmpty(cardList))
-            {
-                return;
-            }
-
             try
             {
                 // Serialises edits of the stored card list with OnCardsRefresh, so one handler's
                 // save does not overwrite the other's changes.
                 await _semaphoreSlim.WaitAsync();
+
+                var cardList = await GetAllDigitalCardsAsync();
+
+                if (EnumerableExtensions.IsNullOrEmpty(cardList))
+                {
+                    return;
+                }
 
                 var membershipNumber = message.Second.MembershipNumber.Value;
                 var suffix = message.Second.Suffix.Value;
