@@ -27,10 +27,10 @@ namespace App.Claims
         /// </summary>
         private readonly Dictionary<string, string> supportedFileAndLocalAssetMap = new Dictionary<string, string>
         {
-            { ImageFileNames.SpirometryPeakFlow, "jpg" },
-            { ImageFileNames.GpFitnessRoutineCodeView, "png" },
-            { ImageFileNames.GpFitnessRoutineDefaultView, "png" },
-            { ImageFileNames.MyHealthProfile, "png" },
+            { ImageFileNames.SpirometryPeakFlow, ImageFileNames.SpirometryPeakFlow + ".jpg" },
+            { ImageFileNames.GpFitnessRoutineCodeView, ImageFileNames.GpFitnessRoutineCodeView + ".png" },
+            { ImageFileNames.GpFitnessRoutineDefaultView, ImageFileNames.GpFitnessRoutineDefaultView + ".png" },
+            { ImageFileNames.MyHealthProfile, ImageFileNames.MyHealthProfile + ".png" },
         };
 
         /// <summary>
