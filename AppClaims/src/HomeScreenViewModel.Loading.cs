@@ -152,9 +152,9 @@ namespace App.Claims
                     return;
                 }
 
-                // Only notices whose hide-until date has been reached are offered; a null date
-                // never qualifies.
-                foreach (var pullBackCard in pullBackCards.Where(card => card.StartDate is not null && card.StartDate <= date))
+                // Only notices whose hide-until date has been reached, or that have none, are
+                // offered.
+                foreach (var pullBackCard in pullBackCards.Where(card => card.StartDate is null || card.StartDate <= date))
                 {
                     var noticeBanner = BannerMessage2.CreateFromNotice(pullBackCard);
                     if (!await this.IsItemVisibleAsync(noticeBanner))
