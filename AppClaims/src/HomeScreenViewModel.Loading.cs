@@ -152,9 +152,9 @@ namespace App.Claims
                     return;
                 }
 
-                // Only notices whose hide-until date has been reached, or that have none, are
-                // offered.
-                foreach (var pullBackCard in pullBackCards.Where(card => card.StartDate is null || card.StartDate <= date))
+                // Only notices whose hide-until date has been reached, or that have none, and
+                // whose end date has not passed are offered.
+                foreach (var pullBackCard in pullBackCards.Where(card => (card.StartDate is null || card.StartDate <= date) && (card.EndDate is null || card.EndDate >= date)))
                 {
                     var noticeBanner = BannerMessage2.CreateFromNotice(pullBackCard);
                     if (!await this.IsItemVisibleAsync(noticeBanner))
