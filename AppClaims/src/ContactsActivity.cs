@@ -407,6 +407,9 @@ public class ContactsActivity : ResultTrackingActivity, IWizardHost
             var stepIndex = savedInstanceState.GetInt(StepIndexKey);
             await ViewModel!.ResumeClaimAsync(LifetimeScope, claimFlowType, stepIndex);
 
+            // The restored back stack is cleared first, so back never replays its transactions
+            // over the rebuilt steps.
+            SupportFragmentManager.PopBackStackImmediate(null, AndroidX.Fragment.App.FragmentManager.PopBackStackInclusive);
             foreach (var fragment in SupportFragmentManager.Fragments)
             {
                 // Every fragment restored by the framework is removed before the flow is rebuilt,

@@ -165,6 +165,34 @@ namespace AppClaims.Tests
         }
 
         [Fact]
+        public async Task ClaimScreenRestoredAfterProcessDeathBacksOnlyThroughItsRebuiltSteps()
+        {
+            // The claim host as the system brings it back after its process was ended: its own back stack restored (the
+            // first step), then the saved flow and step handed to it.
+            ContainerBootstrap.Container.Resolve<INavigationService>().NavigateTo(StringTable3.Get(9328), null);
+            app.Run("wait");
+            var host = (ContactsActivity)Android.App.ActivityThread.Stack.Last();
+            var saved = new Android.OS.Bundle();
+            saved.PutString("claim.current.flow", nameof(ClaimFlowType.RetailStandard));
+            saved.PutInt("claim.current.stepindex", 1);
+            await ContainerBootstrap.Container.Resolve<ISavedClaimStore>().DeleteSavedClaimAsync();
+
+            try
+            {
+                Android.OS.Looper.MainLooper.Invoke(() => typeof(ContactsActivity).GetMethod("OnRestoreInstanceState", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).Invoke(host, new object[] { saved }));
+                app.Run("wait");
+
+                // The rebuilt claim type step and steps 0 and 1 over it, nothing of the restored back stack under them.
+                Assert.Equal(3, host.SupportFragmentManager.BackStackEntryCount);
+            }
+            finally
+            {
+                ContainerBootstrap.Container.Resolve<IClaimFlowService>().CloseClaim();
+                app.Run("wait");
+            }
+        }
+
+        [Fact]
         public async Task ReceiptFromTheGalleryIsAddedAndTheServerKeepsReceiptsWithTheirClaim()
         {
             var pictures = Path.Combine(Android.App.Application.DataDirectory, "Pictures");
