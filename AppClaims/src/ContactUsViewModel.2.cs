@@ -400,6 +400,12 @@ namespace App.Claims
             {
                 this.NearestBravavelCentre = this.nearestCentreService.Value.LastFoundNearestCentre;
                 this.GoogleEmailAddress = await googleEmailAddressTask;
+                // An unready session keeps the reset's cover type and empty numbers.
+                if (!await isReadyTask)
+                {
+                    return;
+                }
+
                 // Setting this can also queue a reload of the phone numbers when the value differs
                 // from the current one.
                 this.IsLocatedInAustralia = this.locationClassifier.Value.IsLocatedInAustralia(this.nearestCentreService.Value.LastKnownLocation);

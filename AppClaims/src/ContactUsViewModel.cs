@@ -345,8 +345,8 @@ namespace App.Claims
             var isReadyTask = this.membershipSession.Value.IsReadyAsync();
             var googleEmailTask = this.configurationService.Value.GetStringAsync(ConfigurationKeys.GoogleCorporateEmail);
             await Task.WhenAll(isReadyTask, googleEmailTask);
-            // If the session is not ready, the screen is reset to Travel with empty numbers. The
-            // steps below still run and may overwrite those values.
+            // If the session is not ready, the screen is reset to Travel with empty numbers, and
+            // the steps below keep them.
             if (!await isReadyTask)
             {
                 this.UpdateData();
@@ -357,6 +357,11 @@ namespace App.Claims
                 this.NearestBravavelCentre = this.nearestBranchService.Value.LastFoundNearestCentre;
                 var googleEmail = await googleEmailTask;
                 this.GoogleEmailAddress = googleEmail;
+                if (!await isReadyTask)
+                {
+                    return;
+                }
+
                 var coverType = await this.membershipSession.Value.GetCoverTypeAsync();
                 this.InfoType = coverType;
                 // Location must be set before the numbers are looked up, because the health advice
