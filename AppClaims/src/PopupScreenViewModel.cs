@@ -200,8 +200,8 @@ namespace App.Claims
         private void StartLoadingContent()
         {
             // Fire-and-forget: the caller returns at once, and an exception escaping
-            // LoadContentAsync is not observed here.
-            Task.Run(this.LoadContentAsync);
+            // LoadContentAsync is logged.
+            TaskExtensions.ObserveFaultsWithLogging(Task.Run(this.LoadContentAsync), this.loggingService);
         }
 
         /// <summary>
@@ -216,30 +216,35 @@ namespace App.Claims
             using (await this.asyncLock.LockAsync().ConfigureAwait(true))
             {
                 await this.dialogService.Value.ShowWaitAsync().ConfigureAwait(true);
-                // Reads popupScreenType inside the lock, so it reflects the most recent ShowPopup
-                // call rather than the one that started this load.
-                var popupTitle = this.GetPopupScreenTitle();
-                await this.dispatcher.Value.InvokeOnMainThreadAsync(() => this.PopupScreenTitle = popupTitle).ConfigureAwait(true);
-
-                var popupContent = string.Empty;
-                // A type other than Exclusions or CoPayment leaves the content empty, matching the
-                // empty title from GetPopupScreenTitle.
-                if (this.popupScreenType == PopupScreenType.Exclusions)
+                try
                 {
-                    popupContent = await this.GetExclusionsAsync().ConfigureAwait(true);
+                    // Reads popupScreenType inside the lock, so it reflects the most recent ShowPopup
+                    // call rather than the one that started this load.
+                    var popupTitle = this.GetPopupScreenTitle();
+                    await this.dispatcher.Value.InvokeOnMainThreadAsync(() => this.PopupScreenTitle = popupTitle).ConfigureAwait(true);
+
+                    var popupContent = string.Empty;
+                    // A type other than Exclusions or CoPayment leaves the content empty, matching the
+                    // empty title from GetPopupScreenTitle.
+                    if (this.popupScreenType == PopupScreenType.Exclusions)
+                    {
+                        popupContent = await this.GetExclusionsAsync().ConfigureAwait(true);
+                    }
+                    else if (this.popupScreenType == PopupScreenType.CoPayment)
+                    {
+                        popupContent = await this.GetCoPaymentDetailsAsync().ConfigureAwait(true);
+                    }
+
+                    // Property changes are raised on the main thread because the load runs on a
+                    // thread-pool thread started by Task.Run.
+                    await this.dispatcher.Value.InvokeOnMainThreadAsync(() => this.PopupScreenContent = popupContent).ConfigureAwait(true);
                 }
-                else if (this.popupScreenType == PopupScreenType.CoPayment)
+                finally
                 {
-                    popupContent = await this.GetCoPaymentDetailsAsync().ConfigureAwait(true);
+                    // Reached whether or not an earlier step throws, so the wait dialog never
+                    // stays shown.
+                    await this.dialogService.Value.DismissWaitAsync().ConfigureAwait(true);
                 }
-
-                // Property changes are raised on the main thread because the load runs on a
-                // thread-pool thread started by Task.Run.
-                await this.dispatcher.Value.InvokeOnMainThreadAsync(() => this.PopupScreenContent = popupContent).ConfigureAwait(true);
-
-                // Reached only when every earlier step succeeds; an exception above skips this
-                // line and the wait dialog stays shown.
-                await this.dialogService.Value.DismissWaitAsync().ConfigureAwait(true);
             }
         }
     }

@@ -153,9 +153,9 @@ namespace App.Claims
 
         private void UpdatePopupScreenContent()
         {
-            // Loading runs on the thread pool and is not awaited, so ShowPopup returns at once.
-            // The property setters are marshalled back to the main thread below.
-            _ = Task.Run(async () =>
+            // Loading runs on the thread pool and is not awaited, so ShowPopup returns at once; a
+            // fault in it is logged. The property setters are marshalled back to the main thread below.
+            TaskExtensions.ObserveExceptions(Task.Run(async () =>
             {
                 // The lock serializes loads so that a second ShowPopup waits for the first to
                 // finish, and its content cannot be overwritten by an older, slower load. Wait
@@ -163,27 +163,33 @@ namespace App.Claims
                 using (await this.asyncLock.LockAsync())
                 {
                     await this.userFeedbackService.Value.ShowWaitAsync();
-                    var popupScreenTitle = this.GetPopupTitle();
-                    await this.mainThread.Value.InvokeOnMainThreadAsync(() => this.PopupScreenTitle = popupScreenTitle);
-                    var popupScreenContent = string.Empty;
-
-                    if (this.popupScreenType == PopupScreenType.Exclusions)
+                    try
                     {
-                        popupScreenContent = await this.GetExclusionsDescriptionAsync();
-                    }
-                    else if (this.popupScreenType == PopupScreenType.CoPayment)
-                    {
-                        popupScreenContent = await this.SetCoPaymentContentAsync();
-                    }
+                        var popupScreenTitle = this.GetPopupTitle();
+                        await this.mainThread.Value.InvokeOnMainThreadAsync(() => this.PopupScreenTitle = popupScreenTitle);
+                        var popupScreenContent = string.Empty;
 
-                    // Content is published only after all awaits finish. For an unknown popup type
-                    // it is published as an empty string.
-                    await this.mainThread.Value.InvokeOnMainThreadAsync(() => this.PopupScreenContent = popupScreenContent);
-                    // Dismiss is not in a finally block. If the exclusions lookup throws, the wait
-                    // indicator stays shown and the lock is released by the using block.
-                    await this.userFeedbackService.Value.DismissWaitAsync();
+                        if (this.popupScreenType == PopupScreenType.Exclusions)
+                        {
+                            popupScreenContent = await this.GetExclusionsDescriptionAsync();
+                        }
+                        else if (this.popupScreenType == PopupScreenType.CoPayment)
+                        {
+                            popupScreenContent = await this.SetCoPaymentContentAsync();
+                        }
+
+                        // Content is published only after all awaits finish. For an unknown popup type
+                        // it is published as an empty string.
+                        await this.mainThread.Value.InvokeOnMainThreadAsync(() => this.PopupScreenContent = popupScreenContent);
+                    }
+                    finally
+                    {
+                        // Dismissed even when a lookup throws, so the wait indicator never stays
+                        // shown; the lock is released by the using block.
+                        await this.userFeedbackService.Value.DismissWaitAsync();
+                    }
                 }
-            });
+            }), this.logger);
         }
     }
 }
