@@ -79,14 +79,14 @@ public sealed partial class MembershipService : IMembershipSession, IDisposable
 
     private async Task SynchronizeAsync(bool force, CancellationToken cancellationToken)
     {
+        // Only one synchronization runs at a time; a call that finds refreshCount already at 1
+        // returns at once instead of waiting, leaving the running one's flag and timestamp alone.
+        if (Interlocked.CompareExchange(ref refreshCount, 1, 0) != 0)
+        {
+            return;
+        }
         try
         {
-            // Only one synchronization runs at a time; a call that finds refreshCount already at 1
-            // returns at once instead of waiting.
-            if (Interlocked.CompareExchange(ref refreshCount, 1, 0) != 0)
-            {
-                return;
-            }
             TimeSpan elapsed = DateTime.UtcNow - lastRefreshed;
             if (!force && elapsed.TotalSeconds < cacheLifetimeSeconds)
             {

@@ -58,13 +58,13 @@ namespace App.Claims
         /// </summary>
         private async Task SyncMembershipAsync(bool force)
         {
+            if (Interlocked.CompareExchange(ref this.loadAttempts, 1, 0) != 0)
+            {
+                return;
+            }
+
             try
             {
-                if (Interlocked.CompareExchange(ref this.loadAttempts, 1, 0) != 0)
-                {
-                    return;
-                }
-
                 if (!force && (DateTime.UtcNow - this.lastLoad).TotalSeconds < this.refreshPeriod)
                 {
                     return;
