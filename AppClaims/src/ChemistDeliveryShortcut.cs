@@ -32,6 +32,7 @@ namespace App.Claims
             _messenger = messenger;
             _ePharmaPresenter = ePharmaPresenter;
             RegisterAsyncMessages();
+            StartInitialization();
         }
 
         public override HomeScreenItem HomeScreenItem { get; } = new HomeScreenItem(HomeScreenItemType.Standard)

@@ -34,6 +34,7 @@ namespace App.Claims
             // Registration happens in the constructor, so messages can reach this instance before
             // it is first shown. UnregisterMessage undoes this registration.
             this.RegisterEventHandling();
+            this.StartInitialization();
         }
 
         protected override string PrimaryNavigationPath => ResourceStrings.GetString(16016);

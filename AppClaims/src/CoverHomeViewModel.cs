@@ -60,6 +60,7 @@ namespace App.Claims
             this.lazyDeviceCapabilities = lazyDeviceCapabilities;
             this.lazyAnalyticsTracker = lazyAnalyticsTracker;
             this.lazySharedMessenger = lazySharedMessenger;
+            this.StartInitialization();
         }
 
         /// <summary>

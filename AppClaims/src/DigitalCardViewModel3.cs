@@ -63,6 +63,7 @@ namespace App.Claims
             this.deviceCapabilities = deviceCapabilities;
 
             RegisterMessage();
+            StartInitialization();
         }
 
         /// <inheritdoc/>

@@ -42,6 +42,7 @@ namespace App.Claims {
             this.analyticsTracker = analyticsTracker;
             this.deviceCapabilities = deviceCapabilities;
             this.remoteConfiguration = remoteConfiguration;
+            this.StartInitialization();
         }
 
         public override HomeScreenItem HomeScreenItem

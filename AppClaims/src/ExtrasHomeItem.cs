@@ -41,6 +41,7 @@ namespace App.Claims
       // The tile subscribes at construction and stays subscribed until UnregisterMessage is
       // called.
       this.SubscribeToClaimsUpdated();
+      this.StartInitialization();
     }
 
     protected override string PrimaryNavigationPath

@@ -65,6 +65,7 @@ namespace App.Claims
             this.savedKeyStoreLazy = savedKeyStoreLazy;
 
             this.RegisterMessage();
+            this.StartInitialization();
         }
 
         public override HomeScreenItem HomeScreenItem => this.DefaultBanner;

@@ -55,11 +55,6 @@ namespace App.Claims
             this.LazyNavigationService = navigationService;
             this.sharedMessenger = sharedMessenger;
             this.LazyLoggingService = logger;
-            // The constructor returns before loading finishes; InitializeAsync runs on the thread
-            // pool, so a derived constructor's fields may not be set yet when
-            // AddActionsIfNeededAsync or UpdateDetailsAsync first run. Faults are handed to the
-            // logger rather than lost.
-            TaskExtensions.ObserveFaultsWithLogging(Task.Run(() => this.InitializeAsync()), this.LazyLoggingService);
         }
 
         /// <summary>
@@ -157,6 +152,16 @@ namespace App.Claims
                 // or logged here, unlike the initial load.
                 _ = Task.Run(() => this.RefreshDetailsAsync()).ConfigureAwait(false);
             }
+        }
+
+        /// <summary>
+        /// Starts <see cref="InitializeAsync"/> on the thread pool. Each derived constructor calls it last, once its own
+        /// fields are set, so AddActionsIfNeededAsync and UpdateDetailsAsync never read them unset. Faults are handed to
+        /// the logger rather than lost.
+        /// </summary>
+        protected void StartInitialization()
+        {
+            TaskExtensions.ObserveFaultsWithLogging(Task.Run(() => this.InitializeAsync()), this.LazyLoggingService);
         }
 
         /// <summary>

@@ -57,6 +57,7 @@ namespace App.Claims
             // Registered in the constructor so a centre reported before the first refresh is still
             // picked up.
             this.RegisterMessage();
+            this.StartInitialization();
         }
 
         /// <inheritdoc />

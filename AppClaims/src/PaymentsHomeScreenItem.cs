@@ -75,6 +75,7 @@ namespace App.Claims
             this.sharedMessenger = sharedMessenger;
             this.nawService = nawService;
             this.RegisterMessages();
+            this.StartInitialization();
         }
 
         /// <inheritdoc/>

@@ -41,6 +41,7 @@ namespace App.Claims
             this.sharedMessenger = sharedMessenger;
 
             this.RegisterMessage();
+            this.StartInitialization();
         }
 
         /// <inheritdoc/>

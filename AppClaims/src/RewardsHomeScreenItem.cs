@@ -54,6 +54,7 @@ public sealed class RewardsHomeScreenItem : HomeScreenViewModelBase, AlertingIte
         _dialogService = dialogService;
 
         _loyaltyCallbackUrl = new Lazy<Task<string>>(() => _remoteConfiguration.Value.GetStringAsync(ConfigurationKeys.LoyaltyCallbackUrl));
+        StartInitialization();
     }
 
     /// <inheritdoc />
