@@ -439,20 +439,23 @@ namespace App.Claims
 
         public static void SetPreSelectedMember(this IClaimFlow flow, string json)
         {
-            // This matches only flows whose step type argument is exactly TreatmentBase. A flow
-            // implementing ITreatmentStep of a derived treatment type does not match, and the call
-            // does nothing.
-            if (flow is ITreatmentStep<TreatmentBase> treatmentStep)
+            // ITreatmentStep<T> is invariant, so the helper is called with the treatment type of the
+            // ITreatmentStep the flow implements. A flow with no treatment step is left as it is.
+            var stepType = flow?.GetType().GetInterfaces().FirstOrDefault(i => i.IsGenericType && i.GetGenericTypeDefinition() == typeof(ITreatmentStep<>));
+            if (stepType != null)
             {
-                treatmentStep.ApplyPreSelectedMemberId(json);
+                typeof(ViewModelJsonExtensions).GetMethod(nameof(ApplyPreSelectedMemberId), System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static)
+                    .MakeGenericMethod(stepType.GetGenericArguments()).Invoke(null, new object[] { flow, json });
             }
         }
 
         public static void SetPreSelectedTreatmentDate(this IClaimFlow flow, string json)
         {
-            if (flow is ITreatmentStep<TreatmentBase> treatmentStep)
+            var stepType = flow?.GetType().GetInterfaces().FirstOrDefault(i => i.IsGenericType && i.GetGenericTypeDefinition() == typeof(ITreatmentStep<>));
+            if (stepType != null)
             {
-                treatmentStep.ApplyPreSelectedTreatmentDate(json);
+                typeof(ViewModelJsonExtensions).GetMethod(nameof(ApplyPreSelectedTreatmentDate), System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static)
+                    .MakeGenericMethod(stepType.GetGenericArguments()).Invoke(null, new object[] { flow, json });
             }
         }
 

@@ -165,6 +165,17 @@ namespace AppClaims.Tests
         }
 
         [Fact]
+        public void RestoredFlowGetsBackItsPreSelectedMemberAndTreatmentDate()
+        {
+            using var scope = LifetimeScopeHolder.LifetimeScope.BeginLifetimeScope();
+            var flow = scope.Resolve<RetailClaimViewModel>();
+            flow.RestoreState(new Dictionary<string, string> { ["PreSelectedMemberId"] = "700102", ["PreSelectedTreatmentDate"] = JsonConvert.SerializeObject(new DateTime(2026, 3, 2)) });
+
+            Assert.Equal(SamPersonId, flow.PreSelectedMemberId);
+            Assert.Equal(new DateTime(2026, 3, 2), flow.PreSelectedTreatmentDate);
+        }
+
+        [Fact]
         public async Task ClaimScreenRestoredAfterProcessDeathBacksOnlyThroughItsRebuiltSteps()
         {
             // The claim host as the system brings it back after its process was ended: its own back stack restored (the
