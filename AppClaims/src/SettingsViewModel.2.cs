@@ -324,9 +324,9 @@ public sealed class SettingsViewModel : ViewModelBase<SettingsViewModel>
     private async System.Threading.Tasks.Task UpdateBiometricStateAsync(System.Threading.CancellationToken cancellationToken)
     {
         await this.biometricStateLock.WaitAsync(cancellationToken);
-        cancellationToken.ThrowIfCancellationRequested();
         try
         {
+            cancellationToken.ThrowIfCancellationRequested();
             var value = await this.secureKeyStore.Value.GetBoolAsync(ResourceStrings.GetString(7076)).ConfigureAwait(false);
             // Both properties are set on the main thread because they raise change notifications
             // for bound views. Availability is re-read here because biometric enrolment can change
