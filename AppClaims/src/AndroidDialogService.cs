@@ -160,8 +160,7 @@ namespace App.Claims
         /// <returns></returns>
         public async Task ShowMessage(string message, string title, string positiveButton, System.Action positiveButtonCallback)
         {
-            // Cleared after the first call for the same reason as in ShowError: the button click
-            // and the dismiss both reach this callback.
+            // Cleared after the first call, as in ShowError.
             Action<bool> resultCallback = _ =>
             {
                 positiveButtonCallback?.Invoke();
@@ -355,8 +354,8 @@ namespace App.Claims
         {
             builder.SetPositiveButton(positiveButton ?? Bravavel.Mobile.MyBravavel.Core.Resources.AppResources.OkButton, (sender, args) =>
             {
-                // A button press also dismisses the dialog, so the dismiss listener runs afterward
-                // and calls resultCallback(false) a second time.
+                // A button press also dismisses the dialog; the dismiss listener runs afterward but
+                // finds the result set, so it does not call resultCallback again.
                 confirmTaskCompletion.TrySetResult(true);
                 resultCallback?.Invoke(true);
             });
@@ -389,8 +388,10 @@ namespace App.Claims
                 ConfirmActionLogic(positiveButton, negativeButton, resultCallback, builder, confirmTaskCompletion);
                 builder.SetOnDismissListener(new DialogInterfaceOnDismissListener(() =>
                 {
-                    confirmTaskCompletion.TrySetResult(false);
-                    resultCallback?.Invoke(false);
+                    if (confirmTaskCompletion.TrySetResult(false))
+                    {
+                        resultCallback?.Invoke(false);
+                    }
                 }));
 
                 var textView = new TextView(context);

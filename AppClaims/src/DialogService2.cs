@@ -108,8 +108,8 @@ public partial class DialogService2 : IExtendedDialogService, IDialogService, ID
     public async Task ShowError(string message, string title, string buttonTitle, Action onDismissed)
     {
         var pendingAction = onDismissed;
-        // Both the positive button and the dismiss listener call this handler, so clearing
-        // pendingAction after the first call makes onDismissed run at most once per dialog.
+        // Clearing pendingAction after the first call makes onDismissed run at most once per
+        // dialog.
         Action<bool> onResult = _ =>
         {
             pendingAction?.Invoke();
@@ -124,8 +124,7 @@ public partial class DialogService2 : IExtendedDialogService, IDialogService, ID
     public async Task ShowError(Exception exception, string title, string buttonTitle, Action onDismissed)
     {
         var pendingAction = onDismissed;
-        // Same run-once guard as in the message overload, because the button and the dismiss
-        // listener both report a result.
+        // Same run-once guard as in the message overload.
         Action<bool> onResult = _ =>
         {
             pendingAction?.Invoke();
@@ -163,8 +162,7 @@ public partial class DialogService2 : IExtendedDialogService, IDialogService, ID
     public async Task ShowMessage(string message, string title, string buttonTitle, Action onDismissed)
     {
         var pendingAction = onDismissed;
-        // Clearing pendingAction keeps the caller's callback from firing twice, once on the button
-        // click and again on the dismiss that follows.
+        // Clearing pendingAction keeps the caller's callback from firing more than once.
         Action<bool> onResult = _ =>
         {
             pendingAction?.Invoke();
@@ -444,12 +442,14 @@ public partial class DialogService2 : IExtendedDialogService, IDialogService, ID
             builder.SetMessage(message);
             builder.SetTitle(title);
             SetMessageDialogButtons(buttonTitle, cancelText, onDismissed, builder, dialogTask);
-            // Dismissing without a button press, or after one, reports false. TrySetResult keeps
-            // any earlier button result.
+            // Dismissing without a button press reports false. After a button press TrySetResult
+            // fails, so onDismissed is not called a second time.
             builder.SetOnDismissListener(new DismissListener(() =>
             {
-                dialogTask.TrySetResult(false);
-                onDismissed?.Invoke(false);
+                if (dialogTask.TrySetResult(false))
+                {
+                    onDismissed?.Invoke(false);
+                }
             }));
 
             // A custom title view replaces the default title so that the color, size and padding

@@ -176,6 +176,17 @@ namespace AppClaims.Tests
         }
 
         [Fact]
+        public void ClaimTermsAcceptedInTheirDialogAnswerOnceWithoutAnError()
+        {
+            var terms = LifetimeScopeHolder.LifetimeScope.Resolve<ClaimTermsConfirmer>();
+            var accepted = Task.Run(terms.ConfirmAgreementWithTermsAndConditionsAsync);
+            app.Run("wait");
+
+            Assert.DoesNotContain("error:", app.Run("tap button1", "wait"));
+            Assert.True(accepted.Wait(AppFixture.Patience) && accepted.Result);
+        }
+
+        [Fact]
         public async Task ClaimScreenRestoredAfterProcessDeathBacksOnlyThroughItsRebuiltSteps()
         {
             // The claim host as the system brings it back after its process was ended: its own back stack restored (the
