@@ -88,7 +88,7 @@ namespace App.Claims
         public Type ContainerLookup => typeof(IStatusHubLogger);
 
         /// <inheritdoc/>
-        public Task LogToStatusHubAsync(PushPayload request, bool isOpened, CancellationToken cancellationToken, DateTime? createdDateUtc = default)
+        public Task LogToStatusHubAsync(PushPayload request, bool isReceived, CancellationToken cancellationToken, DateTime? createdDateUtc = default)
         {
             // Only the second half of the pair is filled. The correlation id and category tag are
             // carried in its Name and Path, which LogToStatusHub reads back.
@@ -99,7 +99,9 @@ namespace App.Claims
                     request.CategoryTag,
                     createdDateUtc ?? DateTime.UtcNow),
             };
-            return this.LogToStatusHub(pushNotification, isOpened, cancellationToken);
+            // Callers pass true for a message received (PushMessagingService) and false for a
+            // notification the member opened (MainActivity, HostActivity).
+            return this.LogToStatusHub(pushNotification, !isReceived, cancellationToken);
         }
 
         /// <inheritdoc/>

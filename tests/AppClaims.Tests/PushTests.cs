@@ -1,5 +1,6 @@
 using System;
 using System.Linq;
+using System.Reflection;
 using System.Threading;
 using System.Threading.Tasks;
 using Android.App;
@@ -59,6 +60,36 @@ namespace AppClaims.Tests
             // The tap's intent as MainActivity.ProcessIntent reads it: the status to log and, for a view action, the link.
             var intent = ActivityThread.Stack.OfType<MainActivity>().Last().Intent;
             Assert.Equal((Intent.ActionView, "c-2", "claims", "claims/history"), (intent.Action, intent.GetStringExtra("correlationId"), intent.GetStringExtra("categoryTag"), intent.GetStringExtra("url")));
+        }
+
+        [Fact]
+        public async Task NotificationOpenedIsReportedAsOpenedAndOneReceivedAsReceived()
+        {
+            // MainActivity reports a tapped notification with false, PushMessagingService a received one with true; the
+            // status goes to a recording API, past the session lookup that waits after sign-in (see the README).
+            app.SignIn();
+            using var scope = ContainerBootstrap.Container.BeginLifetimeScope(b =>
+            {
+                b.RegisterInstance(DispatchProxy.Create<IPushNotificationApi, Recorder>());
+                b.RegisterInstance(DispatchProxy.Create<ISessionService, Recorder>());
+            });
+            var statusHub = scope.Resolve<IStatusHubLogger>();
+
+            await statusHub.LogToStatusHubAsync(new PushPayload { CorrelationId = "c-3" }, false, CancellationToken.None);
+            Assert.Equal("NotificationOpenedOnDevice", Recorder.Status?.Action);
+            await statusHub.LogToStatusHubAsync(new PushPayload { CorrelationId = "c-4" }, true, CancellationToken.None);
+            Assert.Equal("NotificationReceivedOnDevice", Recorder.Status?.Action);
+        }
+
+        public class Recorder : DispatchProxy
+        {
+            internal static OperationResult2 Status;
+
+            protected override object Invoke(MethodInfo method, object[] args)
+            {
+                Status = args.OfType<OperationResult2>().FirstOrDefault() ?? Status;
+                return method.ReturnType == typeof(Task<bool>) ? Task.FromResult(true) : method.ReturnType == typeof(Task<LookupResult>) ? Task.FromResult<LookupResult>(null) : Task.CompletedTask;
+            }
         }
 
         [Fact]
