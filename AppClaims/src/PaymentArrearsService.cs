@@ -628,6 +628,7 @@ internal sealed partial class PaymentArrearsService : CoverMembershipService, ID
                 // move DD payment due weekend and public holiday
                 if (payment2.Date.AddDays(10).IsWeekend() || payment2.Date.AddDays(10).IsBankHoliday())
                 {
+                    payment2 = payment2.AddDays(1);
                     weekDaysDiff += 1;
                     // Once a loop has moved a date, its difference is replaced by the counter, not
                     // added to the earlier gap.
@@ -644,6 +645,7 @@ internal sealed partial class PaymentArrearsService : CoverMembershipService, ID
                 // move DD payment due weekend and public holiday
                 if (payment3.Date.AddDays(10).IsWeekend() || payment3.Date.AddDays(10).IsBankHoliday())
                 {
+                    payment3 = payment3.AddDays(1);
                     weekDaysDiff += 1;
                     payment3DateDiff = new TimeSpan(weekDaysDiff, 0, 0, 0);
                 }
@@ -658,6 +660,7 @@ internal sealed partial class PaymentArrearsService : CoverMembershipService, ID
                 // move DD payment due weekend and public holiday
                 if (payment4.Date.AddDays(10).IsWeekend() || payment4.Date.AddDays(10).IsBankHoliday())
                 {
+                    payment4 = payment4.AddDays(1);
                     weekDaysDiff += 1;
                     payment4DateDiff = new TimeSpan(weekDaysDiff, 0, 0, 0);
                 }
@@ -744,6 +747,7 @@ internal sealed partial class PaymentArrearsService : CoverMembershipService, ID
                 // move DD payment due weekend and public holiday
                 if (payment2.Date.IsWeekend() || payment2.Date.IsBankHoliday())
                 {
+                    payment2 = payment2.AddDays(1);
                     weekDaysDiff += 1;
                     payment2DateDiff = new TimeSpan(weekDaysDiff, 0, 0, 0);
                 }
@@ -765,6 +769,7 @@ internal sealed partial class PaymentArrearsService : CoverMembershipService, ID
                 // move DD payment due weekend and public holiday
                 if (payment3.Date.IsWeekend() || payment3.Date.IsBankHoliday())
                 {
+                    payment3 = payment3.AddDays(1);
                     weekDaysDiff += 1;
                     payment3DateDiff = new TimeSpan(weekDaysDiff, 0, 0, 0);
                 }
@@ -779,6 +784,7 @@ internal sealed partial class PaymentArrearsService : CoverMembershipService, ID
                 // move DD payment due weekend and public holiday
                 if (payment4.Date.IsWeekend() || payment4.Date.IsBankHoliday())
                 {
+                    payment4 = payment4.AddDays(1);
                     weekDaysDiff += 1;
                     payment4DateDiff = new TimeSpan(weekDaysDiff, 0, 0, 0);
                 }
