@@ -63,8 +63,8 @@ namespace App.Claims
         }
 
         /// <summary>
-        /// Text is set only when a new item view is inflated; a recycled convertView is returned
-        /// unchanged, so its text stays as it was first set.
+        /// A new item view is inflated only when none is recycled; the text is set on every call,
+        /// so a recycled convertView shows the item at its new position.
         /// </summary>
         protected View? CreateFrequencyItemView(int position, ScheduledPaymentAmount? paymentFrequency, View? convertView)
         {
@@ -73,44 +73,46 @@ namespace App.Claims
                 // Inflated against the fragment's root view for layout parameters, without
                 // attaching it.
                 convertView = LayoutInflater.Inflate(Resource.Layout.payment_method_selection_multiple_action_tap_spinner_item, (ViewGroup?)View, false);
-                var textView = convertView?.FindViewById<CheckedTextView>(Resource.Id.claims_payment_frequency_multi_item_value);
-                if (textView != null)
-                {
-                    // A missing frequency leaves the label empty rather than throwing.
-                    textView.Text = paymentFrequency?.PaymentFrequency != null
-                    ? PaymentFrequencyExtensions.GetPaymentFrequencyName(paymentFrequency.PaymentFrequency.Value) : null;
-                }
+            }
+
+            var textView = convertView?.FindViewById<CheckedTextView>(Resource.Id.claims_payment_frequency_multi_item_value);
+            if (textView != null)
+            {
+                // A missing frequency leaves the label empty rather than throwing.
+                textView.Text = paymentFrequency?.PaymentFrequency != null
+                ? PaymentFrequencyExtensions.GetPaymentFrequencyName(paymentFrequency.PaymentFrequency.Value) : null;
             }
 
             return convertView;
         }
 
         /// <summary>
-        /// Same recycling rule as CreateFrequencyItemView: only a freshly inflated view gets its
-        /// frequency and amount text.
+        /// Same recycling rule as CreateFrequencyItemView: the frequency and amount text are set
+        /// on every call, whether the view is freshly inflated or recycled.
         /// </summary>
         protected View? CreatePaymentItemView(int position, ScheduledPaymentAmount? paymentFrequency, View? convertView)
         {
             if (convertView == null)
             {
                 convertView = LayoutInflater.Inflate(Resource.Layout.payment_method_selection_selected_item, (ViewGroup?)View, false);
-                var paymentFrequencyTextView = convertView?.FindViewById<TextView>(Resource.Id.claims_payment_frequency_selected_item_value);
+            }
 
-                if (paymentFrequencyTextView != null)
-                {
-                    paymentFrequencyTextView.Text = paymentFrequency?.PaymentFrequency != null
-                    ? PaymentFrequencyExtensions.GetPaymentFrequencyName(paymentFrequency.PaymentFrequency.Value) : null;
-                }
+            var paymentFrequencyTextView = convertView?.FindViewById<TextView>(Resource.Id.claims_payment_frequency_selected_item_value);
 
-                var amountTextView = convertView?.FindViewById<TextView>(Resource.Id.claims_amount_selected_item_value);
+            if (paymentFrequencyTextView != null)
+            {
+                paymentFrequencyTextView.Text = paymentFrequency?.PaymentFrequency != null
+                ? PaymentFrequencyExtensions.GetPaymentFrequencyName(paymentFrequency.PaymentFrequency.Value) : null;
+            }
 
-                // Amount text is set only when an amount exists; otherwise the layout's own text
-                // stays.
-                if (amountTextView != null && paymentFrequency != null && paymentFrequency.Amount.HasValue)
-                {
-                    // Amount is always formatted as dollars here.
-                    amountTextView.Text = DecimalExtensions.ToClaimUnitText(paymentFrequency.Amount.Value, Bravavel.Mobile.MyBravavel.Core.Networking.Models.Claim.UnitType.Dollar);
-                }
+            var amountTextView = convertView?.FindViewById<TextView>(Resource.Id.claims_amount_selected_item_value);
+
+            // Amount text is set only when an amount exists; otherwise the view's current text
+            // stays.
+            if (amountTextView != null && paymentFrequency != null && paymentFrequency.Amount.HasValue)
+            {
+                // Amount is always formatted as dollars here.
+                amountTextView.Text = DecimalExtensions.ToClaimUnitText(paymentFrequency.Amount.Value, Bravavel.Mobile.MyBravavel.Core.Networking.Models.Claim.UnitType.Dollar);
             }
 
             return convertView;
