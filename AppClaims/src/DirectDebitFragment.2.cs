@@ -246,12 +246,10 @@ namespace App.Claims
 
         private View GetFrequencyOptionsView(int position, RecurringPaymentRequest item, View convertView)
         {
-            if (convertView is not null)
+            if (convertView is null)
             {
-                return convertView;
+                convertView = this.LayoutInflater.Inflate(Resource.Layout.layout_cell_account_detail, this.View as ViewGroup, false);
             }
-
-            convertView = this.LayoutInflater.Inflate(Resource.Layout.layout_cell_account_detail, this.View as ViewGroup, false);
 
             var textView = convertView?.FindViewById<CheckedTextView>(Resource.Id.itemTextView);
             if (textView is not null)
