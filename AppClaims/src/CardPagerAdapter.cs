@@ -11,8 +11,8 @@ namespace App.Claims
     /// </summary>
     public class CardPagerAdapter : FragmentStateAdapter
     {
-        private readonly BankDetailsFragment bankDetailsFragment;
-        private readonly CreditCardFragment creditCardFragment;
+        private readonly DirectDebitViewModel directDebitViewModel;
+        private readonly CreditCardViewModel2 creditCardViewModel;
 
         public CardPagerAdapter(IntPtr javaReference, Android.Runtime.JniHandleOwnership transfer) : base(javaReference, transfer)
         {
@@ -20,10 +20,10 @@ namespace App.Claims
 
         public CardPagerAdapter(Fragment fragment, DirectDebitViewModel directDebitViewModel, CreditCardViewModel2 creditCardViewModel) : base(fragment)
         {
-            // Both pages are built once here and returned on every CreateFragment call, so they
-            // share the view models passed in.
-            bankDetailsFragment = new BankDetailsFragment(directDebitViewModel);
-            creditCardFragment = new CreditCardFragment(creditCardViewModel);
+            // The view models are kept here; every CreateFragment call builds a new page on them,
+            // so the pages share the view models passed in.
+            this.directDebitViewModel = directDebitViewModel;
+            this.creditCardViewModel = creditCardViewModel;
         }
 
         public override int ItemCount => 2;
@@ -34,8 +34,8 @@ namespace App.Claims
             // never reached.
             return position switch
             {
-                0 => bankDetailsFragment, 
-                1 => creditCardFragment, 
+                0 => new BankDetailsFragment(directDebitViewModel), 
+                1 => new CreditCardFragment(creditCardViewModel), 
                 2 => new Fragment(), 
                 _ => null, 
             };

@@ -9,11 +9,11 @@ namespace App.Claims
     public class PaymentPagerAdapter : FragmentStateAdapter
     {
         /// <summary>
-        /// Both pages are built once in the constructor, and CreateFragment hands out these same
-        /// instances.
+        /// The pages' view models, kept from the constructor; CreateFragment builds a new page on
+        /// them each time it is asked.
         /// </summary>
-        private readonly BankDetailsFragment summaryFragment;
-        private readonly CreditCardFragment creditCardFragment;
+        private readonly DirectDebitViewModel paymentNavigation;
+        private readonly CreditCardViewModel2 creditCardViewModel;
 
         /// <inheritdoc/>
         public PaymentPagerAdapter(nint handle, Android.Runtime.JniHandleOwnership transfer)
@@ -30,10 +30,10 @@ namespace App.Claims
         public PaymentPagerAdapter(Fragment fragment, DirectDebitViewModel paymentNavigation, CreditCardViewModel2 creditCardViewModel)
             : base(fragment)
         {
-            this.summaryFragment = new BankDetailsFragment(paymentNavigation);
+            this.paymentNavigation = paymentNavigation;
             // The credit card page shares the view model passed in by the host, rather than
             // resolving its own.
-            this.creditCardFragment = new CreditCardFragment(creditCardViewModel);
+            this.creditCardViewModel = creditCardViewModel;
         }
 
         /// <inheritdoc/>
@@ -55,10 +55,10 @@ namespace App.Claims
             {
                 // Position 0 is the payment summary and position 1 is the credit card page.
                 case 0:
-                    fragment = this.summaryFragment;
+                    fragment = new BankDetailsFragment(this.paymentNavigation);
                     break;
                 case 1:
-                    fragment = this.creditCardFragment;
+                    fragment = new CreditCardFragment(this.creditCardViewModel);
                     break;
                 case 2:
                     fragment = new Fragment();

@@ -218,6 +218,15 @@ namespace AppClaims.Tests
             Assert.False(bank.Validate());
         }
 
+        // ViewPager2 asks again for a page whose fragment it removed (the stand-in on each tab switch): a new one is due.
+        [Fact]
+        public void ThePaymentTabsGiveANewPageEachTimeOneIsAskedForAgain()
+        {
+            var pager = new CardPagerAdapter(new AndroidX.Fragment.App.Fragment(), null, null);
+            Assert.NotSame(pager.CreateFragment(0), pager.CreateFragment(0));
+            Assert.NotSame(pager.CreateFragment(1), pager.CreateFragment(1));
+        }
+
         [Fact]
         public async Task DirectDebitToAnUnknownBranchOrAShortAccountNumberIsRefusedAndKeepsTheCurrentOne()
         {
