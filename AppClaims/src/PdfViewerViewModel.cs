@@ -156,11 +156,11 @@ namespace App.Claims
                     var fileDir = Path.Combine(this.essentialsService.Value.MakeAbsolute(this.essentialsService.Value.TempFolder), TempDirectoryName);
                     var fileName = this.Title;
 
-                    // A title that does not end in "pdf" (ignoring case) gets "pdf" appended as
-                    // is, so "Claim" becomes "Claimpdf" and "Claim.PDF" stays unchanged.
+                    // A title that does not end in "pdf" (ignoring case) gets ".pdf" appended, so
+                    // "Claim" becomes "Claim.pdf" and "Claim.PDF" stays unchanged.
                     if (!this.Title.EndsWith(TempPdfName, StringComparison.InvariantCultureIgnoreCase))
                     {
-                        fileName = this.Title + TempPdfName;
+                        fileName = $"{this.Title}.{TempPdfName}";
                     }
 
                     path = Path.Combine(fileDir, fileName);

@@ -4,12 +4,14 @@ using System.Linq;
 using System.Net;
 using System.Net.Http;
 using System.Net.Http.Headers;
+using System.Reflection;
 using System.Text;
 using System.Threading;
 using System.Threading.Tasks;
 using App.Claims;
 using Autofac;
 using Bravavel.Mobile.MyBravavel.Core.Networking.Interfaces;
+using Bravavel.Mobile.Framework.Shared.Diagnostics.Interfaces;
 using Bravavel.Mobile.MyBravavel.Core.Networking.Models.Document;
 using Microsoft.Maui.Networking;
 using Newtonsoft.Json;
@@ -111,6 +113,41 @@ namespace AppClaims.Tests
             Assert.True(SpinWait.SpinUntil(() => !cache.CheckHasExpiredAsync($"INBOX_ITEM_{Person}").GetAwaiter().GetResult(), AppFixture.Patience));
 
             Assert.Equal(saved.Select(d => d.Id), (await inbox.GetInboxItemsAsync(Person)).Select(d => d.Id));
+        }
+
+        // The viewer's share saves the document under its title with a ".pdf" extension for the receiving app.
+        [Fact]
+        public void ADocumentSharedFromTheViewerIsSavedWithAPdfExtension()
+        {
+            var container = ContainerBootstrap.Container;
+            string shared = null;
+            var viewer = new PdfViewerViewModel(
+                new(container.Resolve<IFileSystem>), new(container.Resolve<IAppPaths>), new(Fake.Of<IExtendedDialogService>()), new(Fake.Of<ILoggingService>()),
+                new(Fake.Of<IDeviceCapabilities>((name, args) => shared = (string)args[0])), new(container.Resolve<IMainThreadDispatcher>), new(container.Resolve<IAnalyticsTracker>));
+            viewer.LoadDocument(new NamedStream(new MemoryStream(new byte[] { 1 }), "Statement"));
+            viewer.SharePdfCommand.Execute(null);
+
+            Assert.True(SpinWait.SpinUntil(() => shared != null, AppFixture.Patience));
+            Assert.Equal("Statement.pdf", Path.GetFileName(shared));
+        }
+
+        // Stands in for a service the running app doesn't register: each call is handed to the given action.
+        public class Fake : DispatchProxy
+        {
+            private Action<string, object[]> called;
+
+            public static T Of<T>(Action<string, object[]> called = null)
+            {
+                var fake = Create<T, Fake>();
+                ((Fake)(object)fake).called = called;
+                return fake;
+            }
+
+            protected override object Invoke(MethodInfo method, object[] args)
+            {
+                called?.Invoke(method.Name, args);
+                return method.ReturnType == typeof(Task<bool>) ? Task.FromResult(false) : method.ReturnType == typeof(Task) ? Task.CompletedTask : null;
+            }
         }
 
         private async Task<StatementDocument[]> GetDocumentsAsync(long person, int type) =>
