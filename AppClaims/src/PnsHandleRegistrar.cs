@@ -179,14 +179,13 @@ namespace App.Claims
         {
             try
             {
+                await PnsHandleQueueSemaphore.WaitAsync().ConfigureAwait(false);
                 var installationId = await this.RetrieveOrCreateInstallationIdAsync();
-                // This returns before WaitAsync, yet the finally block still calls Release.
                 if (string.IsNullOrWhiteSpace(installationId))
                 {
                     return;
                 }
 
-                await PnsHandleQueueSemaphore.WaitAsync().ConfigureAwait(false);
                 var pnsHandle = await this.appLifetimeSharedKeystore.Value.GetStringAsync(ResourceStrings.GetString(65304));
                 var pnsHandleHash = await this.appLifetimeSharedKeystore.Value.GetStringAsync(ResourceStrings.GetString(65341)).ConfigureAwait(false);
                 if (string.IsNullOrWhiteSpace(pnsHandleHash) || string.IsNullOrWhiteSpace(pnsHandle))
