@@ -56,7 +56,7 @@ namespace App.Claims
             _startY = state.StartY;
             _leftLimit = state.LeftLimit;
             _bottomLimit = state.BottomLimit;
-            _animateSnap = state.InstantMove;
+            _animateSnap = !state.InstantMove;
             _snapMode = state.SnapMode;
         }
 
