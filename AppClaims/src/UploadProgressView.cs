@@ -318,7 +318,7 @@ namespace App.Claims
                     // The icon is made transparent before it is swapped, so the new image fades in
                     // after the bar fades out.
                     uploadRetryImage.Alpha = 0;
-                    uploadRetryImage.SetImageResource(Resource.Drawable.icon_transfer_failed);
+                    uploadRetryImage.SetImageResource(Resource.Drawable.ic_tick);
                     HideViewWithFade(messageView);
                     HideViewWithFade(UploadProgress, () =>
                     {

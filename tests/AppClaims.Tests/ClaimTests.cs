@@ -240,6 +240,19 @@ namespace AppClaims.Tests
         }
 
         [Fact]
+        public void ReceiptRowShowsTheTickWhenItsUploadFinishes()
+        {
+            // A failed receipt sent again that then finishes: the row swaps its bar for the success icon.
+            var item = new UploadItem { Path = "receipt.jpg", UploadStatus = Bravavel.Mobile.MyBravavel.Core.Messages.UploadStatus.Failed };
+            Android.Views.View row = null;
+            Android.OS.Looper.MainLooper.Invoke(() => new UploadProgressView(row = Android.Views.LayoutInflater.From(Android.App.Application.Context).Inflate(App.Claims.Resource.Layout.AttachmentItem, null, false)).ViewModel = item);
+            app.Run("wait");
+            Android.OS.Looper.MainLooper.Invoke(() => item.UploadStatus = Bravavel.Mobile.MyBravavel.Core.Messages.UploadStatus.Complete);
+            app.Run("wait");
+            Assert.Equal(App.Claims.Resource.Drawable.ic_tick, row.FindViewById<Android.Widget.ImageView>(App.Claims.Resource.Id.user_attachment_upload_retry).ImageResourceId);
+        }
+
+        [Fact]
         public void PaidClaimReadsBackAsPaidFromTheCachedJson()
         {
             // The claim caches keep a claim as JSON through its own status converter and read it back from there.
