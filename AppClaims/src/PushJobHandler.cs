@@ -115,7 +115,7 @@ namespace App.Claims
 
         public Task OnForegroundProcessJobAsync(Guid jobId, string innerWorkData, CancellationToken cancellationToken)
         {
-            return this.ProcessInnerWorkDataAsync(innerWorkData, isDataMessage: true, cancellationToken);
+            return this.ProcessInnerWorkDataAsync(innerWorkData, isDataMessage: false, cancellationToken);
         }
 
         public Task<JobErrorAction> OnForegroundProcessJobErrorAsync(string innerWorkData, CancellationToken cancellationToken)
