@@ -195,7 +195,7 @@ namespace App.Claims
             {
                 // Optical providers use a different configured page from all other provider types.
                 ConfigurationKeys keyToGet =
-                    ProviderParameter.Type == ProviderType.Optical ? ConfigurationKeys.BravavelMFOticalWebPageUrl : ConfigurationKeys.BravavelMFPWebPageUrl;
+                    ProviderParameter.Type == ProviderType.Optical ? ConfigurationKeys.MemberFirstInfoUrl : ConfigurationKeys.MemberFirstNonOpticalInfoUrl;
                 _providerWebUri = await _configurationService.Value.GetUriAsync(keyToGet);
             }
 

@@ -307,9 +307,9 @@ namespace App.Claims
             // decides the address for later taps on this instance.
             if (_oshcWebsiteUri == null)
             {
-                // Optical providers get the optical page; every other provider type gets the
-                // medical page.
-                ConfigurationKeys configKey = ProviderParameter.Type == ProviderType.Optical ? ConfigurationKeys.OshcOpticalWebsiteUrl : ConfigurationKeys.OshcMedicalWebsiteUrl;
+                // Optical providers get the Members First optical page; every other provider type
+                // gets the non-optical one.
+                ConfigurationKeys configKey = ProviderParameter.Type == ProviderType.Optical ? ConfigurationKeys.MemberFirstInfoUrl : ConfigurationKeys.MemberFirstNonOpticalInfoUrl;
                 _oshcWebsiteUri = await _configurationService.Value.GetUriAsync(configKey);
             }
 

@@ -6,8 +6,10 @@ using System.Threading;
 using System.Threading.Tasks;
 using App.Claims;
 using Autofac;
+using Bravavel.Mobile.MyBravavel.Core.Model;
 using Bravavel.Mobile.MyBravavel.Core.Networking.Interfaces;
 using Bravavel.Mobile.MyBravavel.Core.Networking.Models.FindProvider;
+using Bravavel.Mobile.MyBravavel.Core.Services.Configuration;
 using Bravavel.Mobile.MyBravavel.Core.Services.NearestBravavelCentre;
 using Bravavel.Mobile.MyBravavel.Core.ViewModels.FindProvider;
 using CommunityToolkit.Mvvm.Messaging;
@@ -165,6 +167,28 @@ namespace AppClaims.Tests
             using var response = await client.SendAsync(request);
             response.EnsureSuccessStatusCode();
             return JsonConvert.DeserializeObject<T>(await response.Content.ReadAsStringAsync());
+        }
+
+        [Fact]
+        public async Task MembersFirstInfoOfANonOpticalPracticeOpensTheNonOpticalMembersFirstPage()
+        {
+            var details = ContainerBootstrap.Container.Resolve<ProviderDetailsViewModel>();
+            details.ProviderParameter = new ProviderSearchCriteria(true, Device, new Practice { Name = "Harbour Dental", Type = PartnershipType.MembersFirst }, ProviderCategory.ExtraProvider, ProviderType.Dentist);
+            var expected = await ContainerBootstrap.Container.Resolve<IConfigurationService>().GetUriAsync(ConfigurationKeys.MemberFirstNonOpticalInfoUrl);
+            var asked = new TaskCompletionSource<Android.Content.Intent>();
+            var outside = Android.App.ActivityThread.ExternalIntent;
+            Android.App.ActivityThread.ExternalIntent = intent => asked.TrySetResult(intent);
+            try
+            {
+                Android.OS.Looper.MainLooper.Invoke(() => details.ShowPartnershipInfoCommand.Execute(null));
+                Assert.True(asked.Task.Wait(AppFixture.Patience));
+            }
+            finally
+            {
+                Android.App.ActivityThread.ExternalIntent = outside;
+            }
+
+            Assert.Equal(expected.AbsoluteUri, asked.Task.Result.Data.ToString());
         }
 
         [Fact]
