@@ -28,7 +28,9 @@ namespace AppClaims.Tests
             // session on the server, the policy the app stored and the snapshot naming the member are what it has done by then.
             var account = app.Server.Store.FindAccount(MemoryStore.TestUsername, MemoryStore.TestPassword);
             var policy = await ContainerBootstrap.Container.Resolve<IPolicyService>().GetCurrentPolicyAsync();
-            Assert.Equal(account.MembershipNumber, app.Server.Store.Sessions.Values.Single().MembershipNumber);
+            // A request that runs while sign-in makes its session may make its own for the same membership.
+            Assert.NotEmpty(app.Server.Store.Sessions.Values);
+            Assert.All(app.Server.Store.Sessions.Values, session => Assert.Equal(account.MembershipNumber, session.MembershipNumber));
             Assert.Equal(account.MembershipNumber, policy.MembershipNumber);
             Assert.Equal("Alex", ContainerBootstrap.Container.Resolve<IMembershipSession>().GreetingName);
         }
