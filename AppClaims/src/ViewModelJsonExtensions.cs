@@ -439,22 +439,22 @@ namespace App.Claims
 
         public static void SetPreSelectedMember(this IClaimFlow flow, string json)
         {
+            ApplyToTreatmentStep(flow, nameof(ApplyPreSelectedMemberId), json);
+        }
+
+        public static void SetPreSelectedTreatmentDate(this IClaimFlow flow, string json)
+        {
+            ApplyToTreatmentStep(flow, nameof(ApplyPreSelectedTreatmentDate), json);
+        }
+
+        private static void ApplyToTreatmentStep(IClaimFlow flow, string helperName, string json)
+        {
             // ITreatmentStep<T> is invariant, so the helper is called with the treatment type of the
             // ITreatmentStep the flow implements. A flow with no treatment step is left as it is.
             var stepType = flow?.GetType().GetInterfaces().FirstOrDefault(i => i.IsGenericType && i.GetGenericTypeDefinition() == typeof(ITreatmentStep<>));
             if (stepType != null)
             {
-                typeof(ViewModelJsonExtensions).GetMethod(nameof(ApplyPreSelectedMemberId), System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static)
-                    .MakeGenericMethod(stepType.GetGenericArguments()).Invoke(null, new object[] { flow, json });
-            }
-        }
-
-        public static void SetPreSelectedTreatmentDate(this IClaimFlow flow, string json)
-        {
-            var stepType = flow?.GetType().GetInterfaces().FirstOrDefault(i => i.IsGenericType && i.GetGenericTypeDefinition() == typeof(ITreatmentStep<>));
-            if (stepType != null)
-            {
-                typeof(ViewModelJsonExtensions).GetMethod(nameof(ApplyPreSelectedTreatmentDate), System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static)
+                typeof(ViewModelJsonExtensions).GetMethod(helperName, System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static)
                     .MakeGenericMethod(stepType.GetGenericArguments()).Invoke(null, new object[] { flow, json });
             }
         }
