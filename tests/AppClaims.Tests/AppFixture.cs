@@ -2,7 +2,9 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using System.Reflection;
 using System.Threading;
+using System.Threading.Tasks;
 using Android.App;
 using Android.OS;
 using Android.Widget;
@@ -139,6 +141,25 @@ namespace AppClaims.Tests
                 SpinWait.SpinUntil(() => session.Membership != null, Patience);
                 Reset();
             }
+        }
+    }
+
+    // Stands in for a service the running app doesn't register: each call is handed to the given action.
+    public class Fake : DispatchProxy
+    {
+        private Action<string, object[]> called;
+
+        public static T Of<T>(Action<string, object[]> called = null)
+        {
+            var fake = Create<T, Fake>();
+            ((Fake)(object)fake).called = called;
+            return fake;
+        }
+
+        protected override object Invoke(MethodInfo method, object[] args)
+        {
+            called?.Invoke(method.Name, args);
+            return method.ReturnType == typeof(Task<bool>) ? Task.FromResult(false) : method.ReturnType == typeof(Task) ? Task.CompletedTask : null;
         }
     }
 }

@@ -4,7 +4,6 @@ using System.Linq;
 using System.Net;
 using System.Net.Http;
 using System.Net.Http.Headers;
-using System.Reflection;
 using System.Text;
 using System.Threading;
 using System.Threading.Tasks;
@@ -129,25 +128,6 @@ namespace AppClaims.Tests
 
             Assert.True(SpinWait.SpinUntil(() => shared != null, AppFixture.Patience));
             Assert.Equal("Statement.pdf", Path.GetFileName(shared));
-        }
-
-        // Stands in for a service the running app doesn't register: each call is handed to the given action.
-        public class Fake : DispatchProxy
-        {
-            private Action<string, object[]> called;
-
-            public static T Of<T>(Action<string, object[]> called = null)
-            {
-                var fake = Create<T, Fake>();
-                ((Fake)(object)fake).called = called;
-                return fake;
-            }
-
-            protected override object Invoke(MethodInfo method, object[] args)
-            {
-                called?.Invoke(method.Name, args);
-                return method.ReturnType == typeof(Task<bool>) ? Task.FromResult(false) : method.ReturnType == typeof(Task) ? Task.CompletedTask : null;
-            }
         }
 
         private async Task<StatementDocument[]> GetDocumentsAsync(long person, int type) =>

@@ -2,9 +2,7 @@ using System;
 using System.Collections.Concurrent;
 using System.Linq;
 using System.Net.Http;
-using System.Reflection;
 using System.Threading;
-using System.Threading.Tasks;
 using App.Claims;
 using Autofac;
 using Bravavel.Mobile.MyBravavel.Core.Resources;
@@ -36,24 +34,14 @@ namespace AppClaims.Tests
         [Fact]
         public void PopupDismissesItsWaitWhenTheConfigurationLookupFails()
         {
+            // The wait indicator's calls are recorded and done; the configuration's lookups fail as with no network.
+            var calls = new ConcurrentQueue<string>();
             var popup = ContainerBootstrap.Container.Resolve<PopupViewModel>(
-                TypedParameter.From(new Lazy<IUserFeedbackService>(DispatchProxy.Create<IUserFeedbackService, Offline>)),
-                TypedParameter.From(new Lazy<IConfigurationService>(DispatchProxy.Create<IConfigurationService, Offline>)));
+                TypedParameter.From(new Lazy<IUserFeedbackService>(() => Fake.Of<IUserFeedbackService>((name, _) => calls.Enqueue(name)))),
+                TypedParameter.From(new Lazy<IConfigurationService>(() => Fake.Of<IConfigurationService>((_, _) => throw new HttpRequestException("offline")))));
             popup.ShowPopup(PopupScreenType.Exclusions);
 
-            Assert.True(SpinWait.SpinUntil(() => Offline.Calls.Contains(nameof(IUserFeedbackService.DismissWaitAsync)), TimeSpan.FromSeconds(30)));
-        }
-
-        // The wait indicator's calls are recorded and done; the configuration's lookups fail as with no network.
-        public class Offline : DispatchProxy
-        {
-            public static readonly ConcurrentQueue<string> Calls = new();
-
-            protected override object Invoke(MethodInfo method, object[] args)
-            {
-                Calls.Enqueue(method.Name);
-                return method.Name.EndsWith("WaitAsync") ? Task.CompletedTask : throw new HttpRequestException("offline");
-            }
+            Assert.True(SpinWait.SpinUntil(() => calls.Contains(nameof(IUserFeedbackService.DismissWaitAsync)), TimeSpan.FromSeconds(30)));
         }
     }
 }
