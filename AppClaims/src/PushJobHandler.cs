@@ -138,11 +138,11 @@ namespace App.Claims
 
             if (this.failingRetriesCount >= 10)
             {
-                return Task.FromResult(JobErrorAction.Retry);
+                return Task.FromResult(JobErrorAction.Discard);
             }
 
             this.failingRetriesCount++;
-            return Task.FromResult(JobErrorAction.Discard);
+            return Task.FromResult(JobErrorAction.Retry);
         }
 
         private Task ProcessInnerWorkDataAsync(string innerWorkData, bool isDataMessage, CancellationToken cancellationToken)

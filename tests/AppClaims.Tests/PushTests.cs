@@ -10,6 +10,7 @@ using App.Claims;
 using Autofac;
 using Bravavel.Mobile.MyBravavel.Core.Networking.Interfaces;
 using Firebase.Messaging;
+using Newtonsoft.Json;
 using Stubs.Server;
 using Xunit;
 
@@ -90,6 +91,20 @@ namespace AppClaims.Tests
                 Status = args.OfType<OperationResult2>().FirstOrDefault() ?? Status;
                 return method.ReturnType == typeof(Task<bool>) ? Task.FromResult(true) : method.ReturnType == typeof(Task<LookupResult>) ? Task.FromResult<LookupResult>(null) : Task.CompletedTask;
             }
+        }
+
+        [Fact]
+        public async Task AFailedStatusJobIsRetriedTenTimesThenDiscarded()
+        {
+            var handler = new PushJobHandler(null, null, null, null, null, null, null);
+            var job = JsonConvert.SerializeObject(new JobMessage { Details = new JobMessageDetails("c-5", "claims", null) });
+
+            for (var failure = 0; failure < 10; failure++)
+            {
+                Assert.Equal(JobErrorAction.Retry, await handler.OnBackgroundProcessJobErrorAsync(job, CancellationToken.None));
+            }
+
+            Assert.Equal(JobErrorAction.Discard, await handler.OnBackgroundProcessJobErrorAsync(job, CancellationToken.None));
         }
 
         [Fact]
