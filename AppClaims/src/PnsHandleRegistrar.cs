@@ -362,12 +362,15 @@ namespace App.Claims
                 var dataAsString = JsonConvert.SerializeObject(installation);
                 var registrationInStorage = await this.secureKeyStore.Value.GetStringAsync(ResourceStrings.GetString(64331)).ConfigureAwait(false);
                 // The stored value is a concatenation of every serialized installation sent so
-                // far. A substring match means this exact installation (same tag, handle, hash,
-                // platform and timestamp) was already registered, so the network call is skipped.
+                // far. The installation is serialized before CreatedDateTime is set, so a substring
+                // match means this installation (same tag, handle, hash and platform) was already
+                // registered, and the network call is skipped.
                 if (!string.IsNullOrWhiteSpace(registrationInStorage) && registrationInStorage.Contains(dataAsString))
                 {
                     return true;
                 }
+
+                installation.CreatedDateTime = registration.CreatedAt;
 
                 // The API call comes before any local write. If it throws, nothing is persisted
                 // and the catch returns false, so the next attempt retries.
@@ -412,7 +415,6 @@ namespace App.Claims
                     Platform = this.deviceCapabilities.Value.PlatformString,
                     PnsHandle = registration.CategoryTag,
                     PnsHandleHash = registration.Action,
-                    CreatedDateTime = registration.CreatedAt,
                 };
         }
 
@@ -437,6 +439,7 @@ namespace App.Claims
                     return true;
                 }
 
+                installation.CreatedDateTime = registration.CreatedAt;
                 await this.pushNotificationApi.Value.RegisterPnsHandleAsync(installation, CancellationToken.None);
                 var value = string.Concat(registrationInStorage, dataAsString);
                 await this.secureKeyStore.Value.SaveStringAsync(ResourceStrings.GetString(63594), value);
