@@ -216,6 +216,11 @@ namespace App.Claims
 
             try
             {
+                // The configured URL is awaited first (GetUriAsync gives null rather than throwing),
+                // so a failing policy, push registration or pending-message step below leaves it set.
+                var termsTask = this.configurationService.Value.GetUriAsync(ConfigurationKeys.UnderAgeTermsAndConditionsUrl).ConfigureAwait(false);
+                this.termsAndConditionsUri = await termsTask;
+
                 var policyGroupLinkedPolicy = await this.policyService.Value.
                     GetAllLinkedPoliciesAsync(CancellationToken.None).ConfigureAwait(false);
                 // A null result or a single linked policy gives false. Only two or more policies
@@ -226,16 +231,11 @@ namespace App.Claims
                 await this.pushNotificationRegistration.Value.QueuePnsHandleRegistrationAsync().ConfigureAwait(false);
 
                 await this.messagingService.Value.CheckPendingMessagesAsync().ConfigureAwait(false);
-
-                // The configured URL is awaited last, after the policy, push registration and
-                // pending-message steps. So it is unset until all of those steps have succeeded.
-                var termsTask = this.configurationService.Value.GetUriAsync(ConfigurationKeys.UnderAgeTermsAndConditionsUrl).ConfigureAwait(false);
-                this.termsAndConditionsUri = await termsTask;
             }
             finally
             {
                 // Releasing in finally means a failing step still opens the gate, so waiters are
-                // not blocked forever. In that case termsAndConditionsUri may still be unset.
+                // not blocked forever.
                 this.initializationMutex.Release();
             }
         }
@@ -383,7 +383,7 @@ namespace App.Claims
             using (await analyticsLock.LockAsync().ConfigureAwait(false))
             {
                 // The terms page is opened only after initialization has released the mutex,
-                // because termsAndConditionsUri is assigned as the last step of InitializeAsync.
+                // because termsAndConditionsUri is assigned in InitializeAsync.
                 await this.WaitForInitializationAsync().ConfigureAwait(false);
 
                 this.deviceService.Value.ShowWebPage(this.termsAndConditionsUri, false);

@@ -1,4 +1,8 @@
+using System;
+using System.Collections.Concurrent;
 using System.Linq;
+using System.Net.Http;
+using System.Threading;
 using System.Threading.Tasks;
 using App.Claims;
 using Autofac;
@@ -33,6 +37,20 @@ namespace AppClaims.Tests
             Assert.All(app.Server.Store.Sessions.Values, session => Assert.Equal(account.MembershipNumber, session.MembershipNumber));
             Assert.Equal(account.MembershipNumber, policy.MembershipNumber);
             Assert.Equal("Alex", ContainerBootstrap.Container.Resolve<IMembershipSession>().GreetingName);
+        }
+
+        [Fact]
+        public void UnderAgeTermsLinkOpensItsPageWhenPushRegistrationFails()
+        {
+            // The under-age screen's push registration fails as with no network; the pages it opens are recorded.
+            var opened = new ConcurrentQueue<Uri>();
+            var policy = ContainerBootstrap.Container.Resolve<UnderAgePolicyViewModel>(
+                TypedParameter.From(new Lazy<IPushNotificationRegistration>(() => Fake.Of<IPushNotificationRegistration>((_, _) => throw new HttpRequestException("offline")))),
+                TypedParameter.From(new Lazy<IDeviceService>(() => Fake.Of<IDeviceService>((name, args) => { if (name == nameof(IDeviceService.ShowWebPage)) opened.Enqueue((Uri)args[0]); }))));
+            policy.TermsAndConditionsCommand.Execute(null);
+
+            Assert.True(SpinWait.SpinUntil(() => !opened.IsEmpty, TimeSpan.FromSeconds(30)));
+            Assert.NotNull(opened.Single());
         }
     }
 }
