@@ -48,6 +48,7 @@ namespace App.Claims
         /// </summary>
         private bool mIsDisabled = true;
         private int? themeColor;
+        private TaskCompletionSource<bool> fadeCompletion;
 
         private FloatViewManager()
         {
@@ -105,7 +106,11 @@ namespace App.Claims
                     // given. In every other case the alpha is applied at once to all buttons.
                     if (mAttachedViews != null && aDuration.HasValue && mAttachedViews.TryGetValue(activity, out var floatView))
                     {
-                        TaskCompletionSource<bool> waitForAnimationCompletion = new TaskCompletionSource<bool>();
+                        // A new fade cancels one still running on the button, and a cancelled
+                        // animation never runs its end action, so the earlier fade's task is
+                        // completed here instead of waiting forever.
+                        fadeCompletion?.TrySetResult(false);
+                        TaskCompletionSource<bool> waitForAnimationCompletion = fadeCompletion = new TaskCompletionSource<bool>();
 
                         floatView.Animate()
                          .SetStartDelay(0)
@@ -114,7 +119,8 @@ namespace App.Claims
                          .WithEndAction(new Java.Lang.Runnable(() => waitForAnimationCompletion.TrySetResult(true)))
                          .Start();
 
-                        // The task completes only when the animation's end action runs.
+                        // The task completes when the animation's end action runs, or when a
+                        // later fade replaces this one.
                         await waitForAnimationCompletion.Task;
                     }
                     else

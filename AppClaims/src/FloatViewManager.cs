@@ -33,6 +33,7 @@ namespace App.Claims
         private readonly WeakEventSource<EventArgs> clickedSource;
         private readonly WeakEventSource<bool> visibilityChangedSource;
         private bool isHidden;
+        private TaskCompletionSource<bool> fadeCompletion;
 
         public static FloatViewManager Instance
         {
@@ -126,9 +127,12 @@ namespace App.Claims
                 return;
             }
             // Completed from the Java end action, so the await lasts as long as the animation. If
-            // Animate() returns null the chain never starts, the end action never runs and this
-            // task never finishes.
-            var completion = new TaskCompletionSource<bool>();
+            // Animate() returns null the chain never starts and the end action never runs. A new
+            // fade cancels one still running on the button, and a cancelled animation never runs
+            // its end action, so each fade completes the earlier fade's task here; otherwise that
+            // task would never finish.
+            this.fadeCompletion?.TrySetResult(false);
+            var completion = this.fadeCompletion = new TaskCompletionSource<bool>();
             floatView.Animate()?
                 .SetStartDelay(0L)?
                 .SetDuration(duration.Value)?
