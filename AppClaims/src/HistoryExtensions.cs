@@ -28,15 +28,16 @@ namespace App.Claims
             }
 
             var twoYearsAgo = DateTime.Now.Date.AddYears(-2);
-            // True only if the latest end falls within the last two years and before now; for
-            // example, ending three years ago yields false.
+            // An end within the last two years counts once it has passed; an end more than two
+            // years ago has passed too, so ending three years ago yields true. A missing end yields
+            // false.
             var isPolicyEnded = (period.EndDate ?? DateTime.MinValue) > twoYearsAgo;
             if (isPolicyEnded)
             {
                 isPolicyEnded = (period.EndDate ?? DateTime.MinValue) < DateTime.Now;
             }
 
-            return isPolicyEnded;
+            return isPolicyEnded || period.EndDate <= twoYearsAgo;
         }
 
         /// <summary>

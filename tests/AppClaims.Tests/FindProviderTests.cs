@@ -135,6 +135,16 @@ namespace AppClaims.Tests
             Assert.Equal(new[] { "Harbour Dental", "Dr Mia Chen", "Dr Omar Haddad" }, found.Select(p => p.Name));
         }
 
+        [Fact]
+        public void ProviderWhoseLastSuspensionEndedYearsAgoCanBeChosen()
+        {
+            var provider = new HealthProvider { SuspendedCeasedHistory = new[] { new SuspensionPeriod { StartDate = DateTime.Today.AddYears(-4), EndDate = DateTime.Today.AddYears(-3) } } };
+            var suspended = new HealthProvider { SuspendedCeasedHistory = new[] { new SuspensionPeriod { StartDate = DateTime.Today.AddYears(-1), EndDate = DateTime.Today.AddYears(1) } } };
+
+            Assert.True(provider.IsSuspensionExpired());
+            Assert.False(suspended.IsSuspensionExpired());
+        }
+
         private static string DistanceTo(ContactUsViewModel contact, Position location)
         {
             var centre = new BravavelCentre("Test centre", "1 Test Street", null, "Sydney", "NSW", "2000", location);
