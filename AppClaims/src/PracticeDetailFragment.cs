@@ -364,6 +364,7 @@ public class PracticeDetailFragment : BaseFragment<ProviderDetailsViewModel>, Vi
         {
             googleMap.Dispose();
             googleMap = null;
+            isMapLoaded = false;
         }
 
         if (providerTitleTextView is not null)

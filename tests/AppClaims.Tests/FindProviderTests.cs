@@ -145,6 +145,26 @@ namespace AppClaims.Tests
             Assert.False(suspended.IsSuspensionExpired());
         }
 
+        [Fact]
+        public void PracticePageShownAgainMarksItsPracticeOnTheMap()
+        {
+            app.Run("start route=provider-detail", "wait");
+            var details = ViewModelLocator.Instance.Resolve<ProviderDetailsViewModel>();
+            var page = (PracticeDetailFragment)null;
+            Android.OS.Looper.MainLooper.Invoke(() => page = Android.App.ActivityThread.Stack.OfType<MainActivity>().Last().SupportFragmentManager.Fragments
+                .OfType<ProviderDetailFragment>().Last().ChildFragmentManager.Fragments.OfType<PracticeDetailFragment>().Single());
+
+            // The page's view is destroyed and made again, as when its screen leaves and comes back, once for each practice.
+            foreach (var location in new[] { new Position(-33.8671, 151.2071), new Position(-33.8704, 151.2078) })
+            {
+                Android.OS.Looper.MainLooper.Invoke(() => page.ParentFragmentManager.BeginTransaction().Detach(page).CommitNow());
+                details.ProviderParameter = new ProviderSearchCriteria(true, Device, new Practice { Name = "Harbour Dental", Location = location }, ProviderCategory.ExtraProvider, ProviderType.Dentist);
+                Android.OS.Looper.MainLooper.Invoke(() => page.ParentFragmentManager.BeginTransaction().Attach(page).CommitNow());
+
+                Assert.Contains(FormattableString.Invariant($"marker {location.Latitude},{location.Longitude}"), app.Run("wait", "screen"));
+            }
+        }
+
         private static string DistanceTo(ContactUsViewModel contact, Position location)
         {
             var centre = new BravavelCentre("Test centre", "1 Test Street", null, "Sydney", "NSW", "2000", location);
