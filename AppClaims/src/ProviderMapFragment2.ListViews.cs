@@ -145,10 +145,9 @@ namespace App.Claims
             if (ViewModel.ProviderCategory == ProviderCategory.ExtraProvider)
             {
                 var type = item.Type;
-                // The label is visible for Unknown, Partner, MembersFirstUltimate and
-                // MembersFirst. It stays hidden for MembersFirstPlatinum, even though the switch
-                // below still sets its text and colour.
-                partnerLabel.Visibility = type == PartnershipType.None ||
+                // The label is visible for MembersFirstPlatinum, Partner, MembersFirstUltimate and
+                // MembersFirst, the types the switch below gives a text and colour.
+                partnerLabel.Visibility = type == PartnershipType.MembersFirstPlatinum ||
                                           type == PartnershipType.Partner ||
                                           type == PartnershipType.MembersFirstUltimate ||
                                           type == PartnershipType.MembersFirst
