@@ -152,6 +152,10 @@ namespace App.Claims
                 {
                     dialog.Show();
                 }
+                else
+                {
+                    selectionTaskCompletion.TrySetResult(false);
+                }
             });
 
             return await selectionTaskCompletion.Task;

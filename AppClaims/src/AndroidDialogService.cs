@@ -260,10 +260,14 @@ namespace App.Claims
                 dialog = builder.Create();
 
                 // If the activity is finishing the dialog is never shown and the returned task
-                // does not complete.
+                // completes with false, no callback run.
                 if (activity != null && !activity.IsFinishing)
                 {
                     dialog.Show();
+                }
+                else
+                {
+                    confirmTaskCompletion.TrySetResult(false);
                 }
             });
 

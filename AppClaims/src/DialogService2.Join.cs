@@ -72,6 +72,10 @@ public partial class DialogService2
             {
                 dialog.Show();
             }
+            else
+            {
+                selected.TrySetResult(false);
+            }
         });
 
         return await selected.Task;

@@ -268,10 +268,14 @@ public partial class DialogService2 : IExtendedDialogService, IDialogService, ID
 
             builder.SetView(view);
             dialog = builder.Create();
-            // A dialog is never shown on an activity that is finishing.
+            // A dialog is never shown on an activity that is finishing: the result is then false.
             if (activity != null && !activity.IsFinishing)
             {
                 dialog.Show();
+            }
+            else
+            {
+                dialogClickTask.TrySetResult(false);
             }
         });
 

@@ -253,6 +253,32 @@ namespace AppClaims.Tests
         }
 
         [Fact]
+        public async Task ChoiceDialogsAskedWhileTheirActivityFinishesAnswerNo()
+        {
+            // A choice asked for (e.g. where to attach a receipt from) as the screen closes is never shown; each version's
+            // dialog service then answers false instead of leaving its caller waiting.
+            ContainerBootstrap.Container.Resolve<INavigationService>().NavigateTo(StringTable3.Get(8497), new ServiceResponseError());
+            app.Run("wait");
+            var dialogs = (AndroidDialogService)ContainerBootstrap.Container.Resolve<IUserFeedbackService>();
+            var other = new DialogService2(new Lazy<Bravavel.Mobile.Framework.Shared.Diagnostics.Interfaces.ILoggingService>(() => Fake.Of<Bravavel.Mobile.Framework.Shared.Diagnostics.Interfaces.ILoggingService>()), ContainerBootstrap.Container.Resolve<Lazy<IMainThreadDispatcher>>());
+            Task<bool>[] answers = null;
+            Android.OS.Looper.MainLooper.Invoke(() =>
+            {
+                Android.App.ActivityThread.Top.Finish();
+                answers = new[]
+                {
+                    dialogs.ShowMessage("Attach", "Receipt", "Camera", "Cancel", "Gallery", null, null),
+                    dialogs.ShowImageAttachSourcesAsync("Receipt", new List<IFileSource>()),
+                    other.ShowMessage("Attach", "Receipt", "Camera", "Cancel", "Gallery", null, null),
+                    other.ShowImageAttachSourcesAsync("Receipt", new List<IFileSource>()),
+                };
+            });
+            app.Run("wait");
+
+            Assert.All(await Task.WhenAll(answers).WaitAsync(AppFixture.Patience), Assert.False);
+        }
+
+        [Fact]
         public void PaidClaimReadsBackAsPaidFromTheCachedJson()
         {
             // The claim caches keep a claim as JSON through its own status converter and read it back from there.
