@@ -15,12 +15,13 @@ namespace App.Claims
 		{
 			var type = IsNullable(objectType) == true ? System.Nullable.GetUnderlyingType(objectType) : objectType;
 
-			return IntrospectionExtensions.GetTypeInfo(type).IsEnum;
+			// Only nullable enums: a plain enum, which ReadJson refuses, is left to the serializer.
+			return IsNullable(objectType) && IntrospectionExtensions.GetTypeInfo(type).IsEnum;
 		}
 
 		/// <summary>
-		/// Only nullable enum targets are accepted. A plain enum throws here even though CanConvert
-		/// accepts it.
+		/// Only nullable enum targets are accepted. A plain enum, which CanConvert leaves to the
+		/// serializer, throws here when an attribute names this converter for it.
 		/// </summary>
 		public override System.Object ReadJson(JsonReader reader, System.Type objectType, System.Object existingValue, JsonSerializer serializer)
 		{

@@ -13,9 +13,9 @@ namespace App.Claims
     {
         public override bool CanConvert(Type objectType)
         {
-            // Handles both T and T? so the serializer also routes plain enums here.
+            // Handles only T?: a plain enum, which ReadJson refuses, is left to the serializer.
             var type = IsNullableType(objectType) ? Nullable.GetUnderlyingType(objectType) : objectType;
-            return type.GetTypeInfo().IsEnum;
+            return IsNullableType(objectType) && type.GetTypeInfo().IsEnum;
         }
 
         public override object ReadJson(JsonReader reader, Type objectType, object existingValue, JsonSerializer serializer)
@@ -23,8 +23,8 @@ namespace App.Claims
             var isNullable = IsNullableType(objectType);
             var enumType = isNullable ? Nullable.GetUnderlyingType(objectType) : objectType;
 
-            // Plain enums are accepted by CanConvert but rejected here, so they must not get this
-            // converter.
+            // CanConvert leaves plain enums to the serializer; one given this converter by an
+            // attribute is rejected here.
             if (!isNullable)
             {
                 throw new JsonException($"Invalid Enum type: {enumType.GetTypeInfo().Name}");

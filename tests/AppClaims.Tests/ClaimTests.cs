@@ -279,6 +279,15 @@ namespace AppClaims.Tests
         }
 
         [Fact]
+        public void PlainEnumIsLeftToTheSerializerBesideTheNullableEnumConverter()
+        {
+            var settings = new JsonSerializerSettings { Converters = { new NullableEnumConverter() } };
+
+            Assert.Equal(ClaimPaymentMethod.Eft, JsonConvert.DeserializeObject<ClaimPaymentMethod>("\"Eft\"", settings));
+            Assert.Equal(ClaimPaymentMethod.Eft, JsonConvert.DeserializeObject<ClaimPaymentMethod?>("\"Eft\"", settings));
+        }
+
+        [Fact]
         public void PaidClaimReadsBackAsPaidFromTheCachedJson()
         {
             // The claim caches keep a claim as JSON through its own status converter and read it back from there.
