@@ -18,7 +18,8 @@ namespace App.Claims
     /// </summary>
     public class OidcBrowser : Java.Lang.Object, IAuthFlowBrowser, IBrowser
     {
-        public const string TimeoutKey = "timeout";
+        // The error value that BrowserActivity.TimeoutCallbackQuery carries.
+        public const string TimeoutKey = NativeBrowser.CancelledValue;
 
         private readonly Lazy<IMainThreadDispatcher> mainThreadService;
         private readonly Lazy<IAnalyticsService> telemetryService;
@@ -57,9 +58,9 @@ namespace App.Claims
                     return;
                 }
 
-                // A message whose URL carries an "error" query parameter becomes an error result.
-                // This includes the timeout URL when it has one. Any other URL is passed through
-                // as the redirect response.
+                // A message whose URL carries an "error" query parameter becomes an error result
+                // holding that parameter's value. This includes the timeout URL. Any other URL is
+                // passed through as the redirect response.
                 var uri = Android.Net.Uri.Parse(m.Message);
                 var error = uri?.GetQueryParameter("error");
                 var resultSource = this.tcs;
@@ -70,7 +71,7 @@ namespace App.Claims
 
                 resultSource.TrySetResult(string.IsNullOrEmpty(error)
                     ? CreateResult(m.Message)
-                    : CreateError(m.Message));
+                    : CreateError(error));
             });
         }
 
@@ -165,14 +166,14 @@ namespace App.Claims
                 Response = uri,
             };
 
-        private BrowserResult CreateError(string uri)
+        private BrowserResult CreateError(string error)
         {
             // Only the exact text of TimeoutKey maps to Timeout. Every other error string becomes
             // UnknownError.
-            var resultType = uri == TimeoutKey ? BrowserResultType.Timeout : BrowserResultType.UnknownError;
+            var resultType = error == TimeoutKey ? BrowserResultType.Timeout : BrowserResultType.UnknownError;
             return new BrowserResult()
             {
-                Error = uri,
+                Error = error,
                 ResultType = resultType,
                 Response = default,
             };

@@ -6,7 +6,10 @@ using System.Threading;
 using System.Threading.Tasks;
 using App.Claims;
 using Autofac;
+using CommunityToolkit.Mvvm.Messaging;
+using IdentityModel.OidcClient.Browser;
 using Stubs.Server;
+using Stubs.Server.SignIn;
 using Xunit;
 
 namespace AppClaims.Tests
@@ -51,6 +54,29 @@ namespace AppClaims.Tests
 
             Assert.True(SpinWait.SpinUntil(() => !opened.IsEmpty, TimeSpan.FromSeconds(30)));
             Assert.NotNull(opened.Single());
+        }
+
+        [Fact]
+        public async Task SignInPageErrorAndTimeoutReachTheLoginAsTheirErrorCode()
+        {
+            app.Reset();
+            var container = ContainerBootstrap.Container;
+            using var browser = new OidcBrowser(container.Resolve<Lazy<IMainThreadDispatcher>>(), container.Resolve<Lazy<IAnalyticsService>>(), container.Resolve<Lazy<IMessenger>>());
+            var redirect = OidcLoginService.BuildRedirectUri();
+
+            // The sign-in server sends the member back with an error: the result holds its code, which the login service
+            // matches (e.g. blocked_access), not the whole address.
+            var authorize = app.Server.BaseUrl + SignInRoutes.AuthorizePath + "?client_id=app&response_type=token&redirect_uri=" + Uri.EscapeDataString(redirect);
+            var refused = browser.InvokeAsync(new BrowserOptions(authorize, redirect) { Timeout = AppFixture.Patience });
+            app.Run("wait");
+            var result = await refused.WaitAsync(AppFixture.Patience);
+            Assert.Equal((BrowserResultType.UnknownError, "unsupported_response_type"), (result.ResultType, result.Error));
+
+            // The page is left open past the browser's timeout: the result is a timeout.
+            var waited = browser.InvokeAsync(new BrowserOptions(app.Server.BaseUrl + "/connected-care/domestic-gp", redirect) { Timeout = TimeSpan.FromSeconds(2) });
+            app.Run("wait");
+            Assert.Equal(BrowserResultType.Timeout, (await waited.WaitAsync(AppFixture.Patience)).ResultType);
+            app.Run("wait");
         }
     }
 }
