@@ -58,8 +58,9 @@ namespace App.Claims
                     try
                     {
                         DateTime dateTime = DateExtensions.ToDateTime(date);
-                        // One day is added to the parsed date and the time of day is dropped
-                        // before returning.
+                        // The parsed local midnight comes back as its UTC time, the day before
+                        // in the users' zone (east of UTC), so one day is added before the time
+                        // of day is dropped: the result is the parsed calendar date.
                         dateTime = dateTime.AddDays(1.0);
                         return new DateTime?(dateTime.Date);
                     }

@@ -301,8 +301,9 @@ namespace App.Claims
 					using (var parsedDate = format.Parse(input))
 					{
 						var result = DateConverter.ToDateTime(parsedDate);
-						// The parsed date is shifted forward by one day before the time part is
-						// dropped; callers get the day after the parsed calendar date.
+						// The parsed local midnight comes back as its UTC time, the day before in
+						// the users' zone (east of UTC), so one day is added before the time part
+						// is dropped: callers get the parsed calendar date.
 						result = result.AddDays(1);
 
 						return result.Date;
