@@ -380,11 +380,12 @@ internal sealed class ContactDetailsViewModel : IPersonContactInfo, IDisposable
 	public async Task UpdateSmsState(bool enabled)
 	{
 		// The token is captured before waiting. If a later persist or clear replaces the source,
-		// this call stops at its next check.
+		// this call stops at its next check. The wait itself takes no token, so the finally block
+		// releases only a gate this call holds.
 		CancellationToken cancellationToken = _cancellationTokenSource!.Token;
 		try
 		{
-			await _semaphore.WaitAsync(cancellationToken).ConfigureAwait(continueOnCapturedContext: false);
+			await _semaphore.WaitAsync().ConfigureAwait(continueOnCapturedContext: false);
 			cancellationToken.ThrowIfCancellationRequested();
 			long? loggedInPersonId = _membershipSession.Value.Membership?.LoggedInPersonId;
 			if (!loggedInPersonId.HasValue)
@@ -420,7 +421,7 @@ internal sealed class ContactDetailsViewModel : IPersonContactInfo, IDisposable
 		CancellationToken cancellationToken = _cancellationTokenSource!.Token;
 		try
 		{
-			await _semaphore.WaitAsync(cancellationToken).ConfigureAwait(continueOnCapturedContext: false);
+			await _semaphore.WaitAsync().ConfigureAwait(continueOnCapturedContext: false);
 			cancellationToken.ThrowIfCancellationRequested();
 			long? membershipId = _membershipSession.Value.Membership?.MembershipId;
 			long? loggedInPersonId = _membershipSession.Value.Membership?.LoggedInPersonId;

@@ -5,6 +5,7 @@ using App.Claims;
 using Autofac;
 using Bravavel.Mobile.MyBravavel.Core.Networking.Interfaces;
 using Bravavel.Mobile.MyBravavel.Core.Networking.Models.Contact;
+using CommunityToolkit.Mvvm.Messaging;
 using Xunit;
 
 namespace AppClaims.Tests
@@ -53,6 +54,25 @@ namespace AppClaims.Tests
 
             var api = ServerApi.For<IContactApi>(app);
             Assert.True(SpinWait.SpinUntil(() => api.GetAllInfoForPersonAsync(PersonId, CancellationToken.None).Result.PhoneNumbers.Mobile.PhoneNumber == "0412777111", TimeSpan.FromSeconds(10)));
+        }
+
+        [Fact]
+        public async Task SmsSwitchCancelledWhileTheFirstLoadRunsLetsNoOtherUpdateInBeforeTheLoadEnds()
+        {
+            // The first load holds the contact details' gate until the cache answers.
+            using var cacheAnswers = new ManualResetEventSlim();
+            var messenger = new WeakReferenceMessenger();
+            var contacts = new ContactDetailsViewModel(new Lazy<IContactApi>(Fake.Of<IContactApi>()), new Lazy<IPersonApi>(Fake.Of<IPersonApi>()),
+                new Lazy<IMembershipSession>(Fake.Of<IMembershipSession>()), new Lazy<ICacheService2>(Fake.Of<ICacheService2>((_, _) => cacheAnswers.Wait())),
+                new Lazy<IMessenger>(messenger));
+
+            var cancelled = contacts.UpdateSmsState(true);
+            messenger.Send(new PlainWrapper(null)); // a person change cancels the waiting switch
+            var later = contacts.UpdateSmsState(false);
+
+            Assert.NotSame(later, await Task.WhenAny(later, Task.Delay(500)));
+            cacheAnswers.Set();
+            await Task.WhenAll(cancelled, later).WaitAsync(AppFixture.Patience);
         }
 
         [Theory]
