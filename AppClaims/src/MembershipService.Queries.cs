@@ -253,8 +253,8 @@ namespace App.Claims
             // instance.
             var membership = Membership;
             var year = EnrolmentYear;
-            var isOverseasStudent = membership.Cover?.IsOverseasStudent;
-            var organisation = membership.Organisation;
+            var isOverseasStudent = membership?.Cover?.IsOverseasStudent;
+            var organisation = membership?.Organisation;
             return GetMembershipStatusAsync(isOverseasStudent, year, organisation);
         }
 

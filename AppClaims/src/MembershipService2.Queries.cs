@@ -350,8 +350,8 @@ namespace App.Claims
 
         public Task<CoverType> GetCoverTypeAsync() =>
            ResolveCoverTypeAsync(
-               Membership.Cover?.IsOverseasStudent,
-               Membership.Organisation,
+               Membership?.Cover?.IsOverseasStudent,
+               Membership?.Organisation,
                EnrolmentYear);
 
         public void Dispose()

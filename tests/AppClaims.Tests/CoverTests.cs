@@ -5,6 +5,7 @@ using System.Threading;
 using System.Threading.Tasks;
 using Bravavel.Mobile.MyBravavel.Core.Networking.Interfaces;
 using App.Claims;
+using CommunityToolkit.Mvvm.Messaging;
 using Refit;
 using Stubs.Server;
 using Xunit;
@@ -42,6 +43,16 @@ namespace AppClaims.Tests
             using var response = await new HttpClient().GetAsync(hospital);
             Assert.Equal("application/pdf", response.Content.Headers.ContentType?.MediaType);
             Assert.Contains("(Gold Hospital: Gold hospital cover) Tj", await response.Content.ReadAsStringAsync());
+        }
+
+        [Fact]
+        public async Task CoverTypeWithNoMembershipLoadedIsTheUnknownType()
+        {
+            var session = new MembershipService(new(Fake.Of<IMembershipApi>()), new(Fake.Of<IClaimApi>()), new(Fake.Of<ICacheService2>()), new(Fake.Of<IPolicyService>()),
+                new(Fake.Of<IConfigurationService>()), new(Fake.Of<IProductsApi>()), new(Fake.Of<IDateFormatter>()), new(Fake.Of<IExceptionLogger>()), new(new WeakReferenceMessenger()));
+            await session.ClearAsync();
+
+            Assert.Equal(CoverType.Unknown, await session.GetCoverTypeAsync());
         }
 
         [Fact]
