@@ -154,9 +154,9 @@ namespace App.Claims
                     return this.PhoneNumber;
                 }
 
-                // Only one leading character is removed. This throws if PhoneNumber is null while
-                // an ISD code is set.
-                var number = this.PhoneNumber.StartsWith(ResourceStrings.GetString(48238)) ? this.PhoneNumber.Substring(1, this.PhoneNumber.Length - 1) : this.PhoneNumber;
+                // Only one leading character is removed. A null PhoneNumber with an ISD code set
+                // leaves the code alone.
+                var number = this.PhoneNumber?.StartsWith(ResourceStrings.GetString(48238)) == true ? this.PhoneNumber.Substring(1, this.PhoneNumber.Length - 1) : this.PhoneNumber;
                 return this.FormattedCountryCode + ResourceStrings.GetString(48236) + number;
             }
         }

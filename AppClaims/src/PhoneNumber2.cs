@@ -111,15 +111,14 @@ namespace App.Claims
             get
             {
                 // Checks the raw CountryIsdCode, not FormattedCountryCode as FormattedNumber does.
-                // PhoneNumber must be non-null past this point, since StartsWith is called on it.
                 if (string.IsNullOrEmpty(this.CountryIsdCode))
                 {
                     return this.PhoneNumber;
                 }
 
                 // Drops exactly one leading zero: FormattedCountryCode "+12" with "0345" gives
-                // "+12 345", and "00345" gives "+12 0345".
-                string formattedPhone = this.PhoneNumber.StartsWith("0")
+                // "+12 345", and "00345" gives "+12 0345"; a null PhoneNumber gives "+12 ".
+                string formattedPhone = this.PhoneNumber?.StartsWith("0") == true
                     ? this.PhoneNumber.Substring(1, this.PhoneNumber.Length - 1)
                     : this.PhoneNumber;
                 return $"{this.FormattedCountryCode} {formattedPhone}";

@@ -6,6 +6,7 @@ using Autofac;
 using Bravavel.Mobile.MyBravavel.Core.Networking.Interfaces;
 using Bravavel.Mobile.MyBravavel.Core.Networking.Models.Contact;
 using CommunityToolkit.Mvvm.Messaging;
+using Newtonsoft.Json;
 using Xunit;
 
 namespace AppClaims.Tests
@@ -73,6 +74,17 @@ namespace AppClaims.Tests
             Assert.NotSame(later, await Task.WhenAny(later, Task.Delay(500)));
             cacheAnswers.Set();
             await Task.WhenAll(cancelled, later).WaitAsync(AppFixture.Patience);
+        }
+
+        [Fact]
+        public void PhoneWithAnIsdCodeButNoNumberShowsTheCodeAlone()
+        {
+            const string partial = "{\"countryIsdCode\":\"61\"}";
+            var phone = JsonConvert.DeserializeObject<PhoneNumber2>(partial);
+            var details = JsonConvert.DeserializeObject<PhoneDetails>(partial);
+
+            Assert.Equal("+61 ", phone.DisplayFormattedNumber);
+            Assert.StartsWith(details.FormattedCountryCode, details.DisplayFormattedNumber);
         }
 
         [Theory]
