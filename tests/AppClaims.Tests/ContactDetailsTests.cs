@@ -62,7 +62,7 @@ namespace AppClaims.Tests
         {
             // The first load holds the contact details' gate until the cache answers.
             using var cacheAnswers = new ManualResetEventSlim();
-            var messenger = new WeakReferenceMessenger();
+            var messenger = new StrongReferenceMessenger();
             var contacts = new ContactDetailsViewModel(new Lazy<IContactApi>(Fake.Of<IContactApi>()), new Lazy<IPersonApi>(Fake.Of<IPersonApi>()),
                 new Lazy<IMembershipSession>(Fake.Of<IMembershipSession>()), new Lazy<ICacheService2>(Fake.Of<ICacheService2>((_, _) => cacheAnswers.Wait())),
                 new Lazy<IMessenger>(messenger));

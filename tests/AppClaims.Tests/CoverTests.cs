@@ -49,7 +49,7 @@ namespace AppClaims.Tests
         public async Task CoverTypeWithNoMembershipLoadedIsTheUnknownType()
         {
             var session = new MembershipService(new(Fake.Of<IMembershipApi>()), new(Fake.Of<IClaimApi>()), new(Fake.Of<ICacheService2>()), new(Fake.Of<IPolicyService>()),
-                new(Fake.Of<IConfigurationService>()), new(Fake.Of<IProductsApi>()), new(Fake.Of<IDateFormatter>()), new(Fake.Of<IExceptionLogger>()), new(new WeakReferenceMessenger()));
+                new(Fake.Of<IConfigurationService>()), new(Fake.Of<IProductsApi>()), new(Fake.Of<IDateFormatter>()), new(Fake.Of<IExceptionLogger>()), new(new StrongReferenceMessenger()));
             await session.ClearAsync();
 
             Assert.Equal(CoverType.Unknown, await session.GetCoverTypeAsync());
