@@ -92,10 +92,10 @@ namespace App.Claims
             }
 
             var errorView = errorViewProvider.GetErrorView();
-            // The focus event is sent before the content description is set, so what is read may
-            // be the earlier description.
-            errorView.SendAccessibilityEvent(EventTypes.ViewFocused);
+            // The content description is set before the focus event is sent, so the error is what
+            // is read.
             errorView.ContentDescription = whyField.ErrorMessage + StringTable3.Get(766) + whyField.QuestionText;
+            errorView.SendAccessibilityEvent(EventTypes.ViewFocused);
         }
 
         protected override void Dispose(bool disposing)
