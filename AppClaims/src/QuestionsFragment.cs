@@ -78,10 +78,10 @@ namespace App.Claims
             if (errorViewHolder is IErrorViewProvider holder)
             {
                 var view = holder.GetErrorView();
-                view.SendAccessibilityEvent(EventTypes.ViewFocused);
                 // The announced description puts the error text first, then a comma, then the
                 // question text.
                 view.ContentDescription = firstInValidQuestion.ErrorMessage + " ," + firstInValidQuestion.QuestionText;
+                view.SendAccessibilityEvent(EventTypes.ViewFocused);
             }
         }
 
