@@ -152,7 +152,8 @@ namespace App.Claims
             }
 
             // DownloadAsync returns a path even when the download failed, and it deletes
-            // zero-length files. Whether the file exists is therefore the only success signal.
+            // zero-length files and the file of a failed download. Whether the file exists is
+            // therefore the only success signal.
             if (!string.IsNullOrEmpty(localFilePath) && this.fileSystem.Value.Exists(localFilePath))
             {
                 this.ShowPdf(localFilePath, this.password);
@@ -197,12 +198,13 @@ namespace App.Claims
                 /// Show in then download
                 await this.userFeedbackService.Value.ShowWaitAsync();
 
-                // Any write failure is swallowed by the empty catch. The outcome is judged
-                // afterwards by whether a non-empty file exists.
+                // A write failure is swallowed once its partly written file is deleted. The outcome
+                // is judged afterwards by whether a non-empty file exists.
                 await this.fileSystem.Value.WriteFileAsync(stream, localFilePath);
             }
             catch (Exception)
             {
+                this.fileSystem.Value.Delete(localFilePath);
             }
             finally
             {
@@ -291,14 +293,11 @@ namespace App.Claims
             }
             catch (Exception ex)
             {
-                // The same zero-length cleanup runs when the download throws. The exception is
-                // logged and not rethrown, so the caller still receives the path.
+                // A download that throws leaves no file, not even a partly written one. The
+                // exception is logged and not rethrown, so the caller still receives the path.
                 if (this.fileSystem.Value.Exists(localFilePath))
                 {
-                    if (this.fileSystem.Value.GetFileSize(localFilePath) == 0)
-                    {
-                        this.fileSystem.Value.Delete(localFilePath);
-                    }
+                    this.fileSystem.Value.Delete(localFilePath);
                 }
 
                 await this.exceptionLogger.Value.LogHandledExceptionAsync(ex);

@@ -130,6 +130,23 @@ namespace AppClaims.Tests
             Assert.Equal("Statement.pdf", Path.GetFileName(shared));
         }
 
+        // A PDF download whose connection drops after its first bytes keeps no part of the file: the caller's error shows
+        // instead of the device's PDF viewer opening the part.
+        [Fact]
+        public async Task PdfDownloadCutOffPartWayShowsTheErrorInsteadOfThePart()
+        {
+            var container = ContainerBootstrap.Container;
+            string shown = null;
+            var pdfViewer = new AndroidPdfService(
+                new(new CutOffDownload(container.Resolve<IFileSystem>())), new(container.Resolve<IAppPaths>), new(container.Resolve<IFileSystem>),
+                new(Fake.Of<IUserFeedbackService>((name, args) => shown = name == "ShowMessage" ? (string)args[0] : shown)),
+                new(Fake.Of<IDeviceService>()), new(Fake.Of<IExceptionLogger>()), new(Fake.Of<IBackstackNavigationService>()));
+
+            await pdfViewer.DownloadAndViewPdfAsync(new Uri("https://documents.example/statement.pdf"), "Download failed");
+
+            Assert.Equal("Download failed", shown);
+        }
+
         private async Task<StatementDocument[]> GetDocumentsAsync(long person, int type) =>
             JsonConvert.DeserializeObject<StatementDocument[]>(await this.SendAsync(new HttpRequestMessage(HttpMethod.Get, $"/api/document/{Member}/person/{person}/documents/{type}")));
 
@@ -152,6 +169,22 @@ namespace AppClaims.Tests
             using var response = await client.SendAsync(request);
             response.EnsureSuccessStatusCode();
             return Encoding.Latin1.GetString(await response.Content.ReadAsByteArrayAsync());
+        }
+
+        // The network's part of a download: the server says PDF, and the connection drops after the first bytes are written.
+        private sealed class CutOffDownload : IDocumentDownloader
+        {
+            private readonly IFileSystem files;
+
+            public CutOffDownload(IFileSystem files) => this.files = files;
+
+            public Task<string> GetContentTypeAsync(Uri uri) => Task.FromResult("application/pdf");
+
+            public async Task DownloadAsync(Uri uri, string fileName)
+            {
+                await files.WriteFileAsync(new MemoryStream(Encoding.Latin1.GetBytes("%PDF-1.4\n")), fileName);
+                throw new HttpRequestException("The connection was reset.");
+            }
         }
     }
 }
