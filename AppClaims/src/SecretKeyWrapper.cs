@@ -61,7 +61,7 @@ namespace App.Claims
         {
             get
             {
-                return KeyStorageKind.HardwareBacked;
+                return KeyStorageKind.Software;
             }
         }
 
