@@ -406,11 +406,11 @@ namespace App.Claims
                     return;
                 }
 
+                this.InfoType = await this.membershipService.Value.GetCoverTypeAsync();
                 // Setting this can also queue a reload of the phone numbers when the value differs
                 // from the current one.
                 this.IsLocatedInAustralia = this.locationClassifier.Value.IsLocatedInAustralia(this.nearestCentreService.Value.LastKnownLocation);
                 this.IsOshc = this.membershipService.Value.IsOshcMember;
-                this.InfoType = await this.membershipService.Value.GetCoverTypeAsync();
 
                 this.LoadPhoneNumbers();
             });
