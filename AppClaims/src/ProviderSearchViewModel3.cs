@@ -200,7 +200,6 @@ namespace App.Claims
                 return;
             this.SearchResultStateLabel = null;
             this.ShowClearButton = false;
-            this.SearchMode = pharmacyStep.SearchMode;
             if (string.IsNullOrEmpty(pharmacyStep.ProviderPharmacy) && string.IsNullOrEmpty(pharmacyStep.PostCode))
             {
                 this.PharmacyProviderSearchMethod.ClearSearchFields();
@@ -210,6 +209,9 @@ namespace App.Claims
                 this.ProviderPharmacy = pharmacyStep.ProviderPharmacy;
                 this.PostCode = pharmacyStep.PostCode;
             }
+            // Set after the search text, so a First search with stored text does not fall back to
+            // the history list.
+            this.SearchMode = pharmacyStep.SearchMode;
             ObservableCollection<HealthProvider>? storedResults = pharmacyStep.SearchResults;
             if (storedResults is not null && storedResults.Count > 0)
             {

@@ -304,7 +304,6 @@ namespace App.Claims
             {
                 this.SearchResultStateLabel = null;
                 this.ShowClearButton = false;
-                this.SearchMode = (SearchKind)step.SearchMode;
 
                 // Both empty clears the criteria; otherwise the stored values are copied in.
                 if (string.IsNullOrEmpty(step.ProviderPharmacy) && string.IsNullOrEmpty(step.PostCode))
@@ -316,6 +315,10 @@ namespace App.Claims
                     this.ProviderPharmacy = step.ProviderPharmacy;
                     this.PostCode = step.PostCode;
                 }
+
+                // Set after the criteria, so a name-or-number search with stored criteria does not
+                // fall back to the recently used providers.
+                this.SearchMode = (SearchKind)step.SearchMode;
 
                 var searchResults = step.SearchResults;
 

@@ -1,4 +1,5 @@
 using System;
+using System.Collections.ObjectModel;
 using System.Linq;
 using System.Net.Http;
 using System.Text;
@@ -163,6 +164,24 @@ namespace AppClaims.Tests
 
                 Assert.Contains(FormattableString.Invariant($"marker {location.Latitude},{location.Longitude}"), app.Run("wait", "screen"));
             }
+        }
+
+        [Fact]
+        public void PharmacySearchShownAgainKeepsItsFoundResultsAndShowsNoError()
+        {
+            using var scope = ContainerBootstrap.Container.BeginLifetimeScope(b => { b.RegisterModule<ServiceModule>(); b.RegisterModule<RepositoryModule>(); });
+            var chosen = new HealthProvider { ProviderId = "2401001A", ProviderName = "Harbour Pharmacy" };
+            var flow = scope.Resolve<PharmacyClaimViewModel>();
+            (flow.CurrentModality, flow.SearchMode, flow.ProviderPharmacy, flow.PostCode) = (new ClaimForm { ModalityId = 1 }, PharmacySearchScope.First, "harbour", "2000");
+            (flow.SearchResults, flow.SelectedProvider) = (new ObservableCollection<HealthProvider> { chosen }, chosen);
+            var search = scope.Resolve<ProviderSearchViewModel3>();
+            search.ClaimFlow = flow;
+
+            // As the pharmacy step's screen does when it is shown again, on a fresh search view model.
+            Android.OS.Looper.MainLooper.Invoke(search.CopyFromClaimFlow);
+
+            Assert.DoesNotContain("GenericErrorDialog", app.Run("wait", "screen"));
+            Assert.True(search.FoundProvidersMatchingCriteria);
         }
 
         private static string DistanceTo(ContactUsViewModel contact, Position location)
