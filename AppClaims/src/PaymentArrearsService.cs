@@ -698,10 +698,10 @@ internal sealed partial class PaymentArrearsService : CoverMembershipService, ID
             }
             catch
             {
-                // Worked number: 20 Jan 2023 gives day 48, which throws. February 2023 has 28
-                // days, so 28 - (28 - 20) = 20, which gives 20 Feb.
+                // Worked number: 20 Jan 2023 gives day 48, which throws. January has 31 days, so
+                // 28 - (31 - 20) = 17, which gives 17 Feb.
                 var nextMonth = currentPaymentDetail.PaymentDate.Value.AddMonths(1);
-                payment2RelativeToPayment1 = 28 - (DateTime.DaysInMonth(nextMonth.Year, nextMonth.Month) -
+                payment2RelativeToPayment1 = 28 - (DateTime.DaysInMonth(currentPaymentDetail.PaymentDate.Value.Year, currentPaymentDetail.PaymentDate.Value.Month) -
                                                    currentPaymentDetail.PaymentDate.Value.Day);
                 payment2 = new DateTime(nextMonth.Year, nextMonth.Month, payment2RelativeToPayment1);
             }

@@ -2,12 +2,14 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Net.Http;
+using System.Reflection;
 using System.Threading;
 using System.Threading.Tasks;
 using App.Claims;
 using Android.App;
 using Android.OS;
 using Autofac;
+using Bravavel.Mobile.Framework.Shared.MessageBus.Interfaces;
 using Bravavel.Mobile.MyBravavel.Core.Resources;
 using Bravavel.Mobile.MyBravavel.Core.Networking.Interfaces;
 using Bravavel.Mobile.MyBravavel.Core.Networking.Models.Payment;
@@ -244,6 +246,14 @@ namespace AppClaims.Tests
             Assert.Equal((before.BankAccount.BsbNumber, before.DirectDebitDate), (after.BankAccount.BsbNumber, after.DirectDebitDate));
         }
 
+        [Fact]
+        public async Task SecondPaymentOfAPlanPaidOnTheFirstOfFebruaryFallsOnTheFirstOfMarch()
+        {
+            var dates = await DirectDebitDatesAsync(new DateTime(2023, 2, 1), new DateTime(2023, 3, 1));
+
+            Assert.Equal(new DateTime(2023, 3, 1), dates.Payment2Date);
+        }
+
         // The card screen's view model (it gets no member token for its page here, README: hidden strings), made once:
         // each shows the technical-issues dialog.
         private static readonly Lazy<CreditCardInputViewModel> CardInput = new Lazy<CreditCardInputViewModel>(() => ContainerBootstrap.Container.Resolve<CreditCardInputViewModel>());
@@ -276,6 +286,31 @@ namespace AppClaims.Tests
             }).ReadAsByteArrayAsync();
             Looper.MainLooper.Invoke(() => web.PostUrl(web.Url.AbsoluteUri, form));
             return await answer.Task.WaitAsync(TimeSpan.FromSeconds(30));
+        }
+
+        // PaymentArrearsService (the other version's payment service, which the running app doesn't make) working out
+        // the direct debit dates from a plan paid on the given day and a bank debit on the selected day; the third
+        // transaction date, when given, takes it down the DPT branch.
+        private static Task<DatePickerState> DirectDebitDatesAsync(DateTime? paid, DateTime? selected, DateTime? thirdTransaction = null)
+        {
+            var api = DispatchProxy.Create<IPaymentApi, PlanApi>();
+            ((PlanApi)(object)api).Plan = paid == null ? null : new PaymentDetails3 { PaymentDate = paid, DirectDebitThirdTransactionDate = thirdTransaction };
+            ((PlanApi)(object)api).Debit = selected == null ? null : new PaymentDetails2 { BankAccount = new BankAccountDetails { SelectedDate = selected.Value } };
+            var service = new PaymentArrearsService(new(api), new(() => (MembershipService)ContainerBootstrap.Container.Resolve<IMembershipSession>()),
+                new(Fake.Of<ICacheService>()), new(Fake.Of<IRemoteConfiguration>()), new(Fake.Of<ISiblingTokenIssuer>()), new(Fake.Of<IExtendedDialogService>()),
+                new(Fake.Of<IAnalyticsTracker>()), new(Fake.Of<ISharedMessenger>()));
+            return service.AssignDirectDebitDatesAsync();
+        }
+
+        // The payment API answering with a plan and a direct debit, and nothing else.
+        public class PlanApi : DispatchProxy
+        {
+            internal PaymentDetails3 Plan;
+            internal PaymentDetails2 Debit;
+
+            protected override object Invoke(MethodInfo method, object[] args) =>
+                method.Name == nameof(IPaymentApi.GetCurrentPaymentDetailsAsync) ? Task.FromResult(Plan)
+                : method.Name == nameof(IPaymentApi.GetCurrentDirectDebitDetailsAsync) ? Task.FromResult(Debit) : null;
         }
 
         // The amount the catch-up calculator gives for cover between two days, as the one-off screen asks it.
