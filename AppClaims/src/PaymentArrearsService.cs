@@ -569,12 +569,12 @@ internal sealed partial class PaymentArrearsService : CoverMembershipService, ID
             }
             catch
             {
-                // Worked number: PaymentDate 25 Jan 2023 gives day 35, which throws. February 2023
-                // has 28 days, so 10 - (28 - 25) = 7, which gives 7 Feb.
-                // payment2RelativeToPayment1 keeps the rolled value, so payment3 starts from 7 +
+                // Worked number: PaymentDate 25 Jan 2023 gives day 35, which throws. January has
+                // 31 days, so 10 - (31 - 25) = 4, which gives 4 Feb.
+                // payment2RelativeToPayment1 keeps the rolled value, so payment3 starts from 4 +
                 // 28.
                 var nextMonth = currentPaymentDetail.PaymentDate.Value.AddMonths(1);
-                payment2RelativeToPayment1 = 10 - (DateTime.DaysInMonth(nextMonth.Year, nextMonth.Month) -
+                payment2RelativeToPayment1 = 10 - (DateTime.DaysInMonth(currentPaymentDetail.PaymentDate.Value.Year, currentPaymentDetail.PaymentDate.Value.Month) -
                                                    currentPaymentDetail.PaymentDate.Value.Day);
                 payment2 = new DateTime(nextMonth.Year, nextMonth.Month, payment2RelativeToPayment1);
             }

@@ -254,6 +254,15 @@ namespace AppClaims.Tests
             Assert.Equal(new DateTime(2023, 3, 1), dates.Payment2Date);
         }
 
+        [Fact]
+        public async Task DptSecondPaymentTenDaysAfterThe21stOfA30DayMonthFallsOnTheFirstOfTheNext()
+        {
+            // A third transaction in the past and the bank debit still ahead take the DPT branch.
+            var dates = await DirectDebitDatesAsync(new DateTime(2100, 9, 21), new DateTime(2100, 9, 21), new DateTime(2020, 1, 1));
+
+            Assert.Equal(new DateTime(2100, 10, 1), dates.Payment2Date);
+        }
+
         // The card screen's view model (it gets no member token for its page here, README: hidden strings), made once:
         // each shows the technical-issues dialog.
         private static readonly Lazy<CreditCardInputViewModel> CardInput = new Lazy<CreditCardInputViewModel>(() => ContainerBootstrap.Container.Resolve<CreditCardInputViewModel>());
