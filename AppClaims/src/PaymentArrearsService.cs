@@ -685,6 +685,11 @@ internal sealed partial class PaymentArrearsService : CoverMembershipService, ID
             var currentPaymentDetail = await GetCurrentPaymentDetailsAsync();
             var currentDDDetails = await GetCurrentDirectDebitDetailsAsync();
 
+            // The DPT check also lands here when the plan or the bank debit is missing; with no payment
+            // date or selected date to start from, no dates are given.
+            if (currentPaymentDetail?.PaymentDate == null || currentDDDetails?.BankAccount == null)
+                return null;
+
             // This is the ordinary schedule, with the second payment 28 days after PaymentDate.
             var payment2RelativeToPayment1 = currentPaymentDetail.PaymentDate.Value.Day + 28;
 

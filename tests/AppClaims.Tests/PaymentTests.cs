@@ -247,6 +247,13 @@ namespace AppClaims.Tests
         }
 
         [Fact]
+        public async Task DirectDebitDatesAreNoneWhenThePlanOrTheDirectDebitIsMissing()
+        {
+            Assert.Null(await DirectDebitDatesAsync(null, new DateTime(2023, 3, 1)));
+            Assert.Null(await DirectDebitDatesAsync(new DateTime(2023, 2, 1), null));
+        }
+
+        [Fact]
         public async Task SecondPaymentOfAPlanPaidOnTheFirstOfFebruaryFallsOnTheFirstOfMarch()
         {
             var dates = await DirectDebitDatesAsync(new DateTime(2023, 2, 1), new DateTime(2023, 3, 1));
