@@ -799,11 +799,13 @@ internal sealed partial class PaymentArrearsService : CoverMembershipService, ID
                 }
             }
 
+            // Each payment date already lies its difference from the selected date on (a moved one
+            // with its moves), so the difference is not added to it again.
             var assignedDates = new DatePickerState
             {
-                Payment2Date = payment2.Date.AddDays(payment2DateDiff.Days),
-                Payment3Date = payment3.Date.AddDays(payment3DateDiff.Days),
-                Payment4Date = payment4.Date.AddDays(payment4DateDiff.Days),
+                Payment2Date = payment2.Date,
+                Payment3Date = payment3.Date,
+                Payment4Date = payment4.Date,
             };
 
             return assignedDates;

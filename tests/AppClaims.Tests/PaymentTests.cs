@@ -262,6 +262,14 @@ namespace AppClaims.Tests
         }
 
         [Fact]
+        public async Task ScheduledPaymentsAre28DaysApartWhenTheSelectedDateIsAnotherDay()
+        {
+            var dates = await DirectDebitDatesAsync(new DateTime(2025, 3, 4), new DateTime(2025, 3, 25));
+
+            Assert.Equal((new DateTime(2025, 4, 1), new DateTime(2025, 4, 29)), (dates.Payment2Date, dates.Payment3Date));
+        }
+
+        [Fact]
         public async Task DptSecondPaymentTenDaysAfterThe21stOfA30DayMonthFallsOnTheFirstOfTheNext()
         {
             // A third transaction in the past and the bank debit still ahead take the DPT branch.
