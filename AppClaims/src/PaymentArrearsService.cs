@@ -588,11 +588,11 @@ internal sealed partial class PaymentArrearsService : CoverMembershipService, ID
             }
             catch
             {
-                // Worked number: payment2 on 7 Feb gives day 35 for February, which throws. March
-                // has 31 days, so 31 - 7 + 1 = 25, which gives 25 Mar.
+                // Worked number: payment2 on 7 Feb 2023 gives day 35 for February, which throws.
+                // February has 28 days, so 28 - (28 - 7) = 7, which gives 7 Mar.
                 var nextMonth = payment2.AddMonths(1);
-                payment3RelativeToPayment2 = DateTime.DaysInMonth(nextMonth.Year, nextMonth.Month) -
-                                             payment2.Day + 1;
+                payment3RelativeToPayment2 = 28 - (DateTime.DaysInMonth(payment2.Year, payment2.Month) -
+                                                   payment2.Day);
                 payment3 = new DateTime(nextMonth.Year, nextMonth.Month, payment3RelativeToPayment2);
             }
 
@@ -606,8 +606,8 @@ internal sealed partial class PaymentArrearsService : CoverMembershipService, ID
             catch
             {
                 var nextMonth = payment3.AddMonths(1);
-                payment4RelativeToPayment3 = DateTime.DaysInMonth(nextMonth.Year, nextMonth.Month) -
-                                             payment3.Day + 1;
+                payment4RelativeToPayment3 = 28 - (DateTime.DaysInMonth(payment3.Year, payment3.Month) -
+                                                   payment3.Day);
                 payment4 = new DateTime(nextMonth.Year, nextMonth.Month, payment4RelativeToPayment3);
             }
 
@@ -721,8 +721,8 @@ internal sealed partial class PaymentArrearsService : CoverMembershipService, ID
             catch
             {
                 var nextMonth = payment2.AddMonths(1);
-                payment3RelativeToPayment2 = DateTime.DaysInMonth(nextMonth.Year, nextMonth.Month) -
-                                             payment2.Day + 1;
+                payment3RelativeToPayment2 = 28 - (DateTime.DaysInMonth(payment2.Year, payment2.Month) -
+                                                   payment2.Day);
                 payment3 = new DateTime(nextMonth.Year, nextMonth.Month, payment3RelativeToPayment2);
             }
 
@@ -736,8 +736,8 @@ internal sealed partial class PaymentArrearsService : CoverMembershipService, ID
             catch
             {
                 var nextMonth = payment3.AddMonths(1);
-                payment4RelativeToPayment3 = DateTime.DaysInMonth(nextMonth.Year, nextMonth.Month) -
-                                             payment3.Day + 1;
+                payment4RelativeToPayment3 = 28 - (DateTime.DaysInMonth(payment3.Year, payment3.Month) -
+                                                   payment3.Day);
                 payment4 = new DateTime(nextMonth.Year, nextMonth.Month, payment4RelativeToPayment3);
             }
 

@@ -270,6 +270,14 @@ namespace AppClaims.Tests
         }
 
         [Fact]
+        public async Task LaterPaymentsFollow28DaysOnWhenTheyRunPastTheMonthsEnd()
+        {
+            var dates = await DirectDebitDatesAsync(new DateTime(2023, 1, 10), new DateTime(2023, 2, 7));
+
+            Assert.Equal((new DateTime(2023, 3, 7), new DateTime(2023, 4, 4)), (dates.Payment3Date, dates.Payment4Date));
+        }
+
+        [Fact]
         public async Task DptSecondPaymentTenDaysAfterThe21stOfA30DayMonthFallsOnTheFirstOfTheNext()
         {
             // A third transaction in the past and the bank debit still ahead take the DPT branch.
